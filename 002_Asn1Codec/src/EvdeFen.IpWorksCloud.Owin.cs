@@ -286,7 +286,7 @@ internal sealed class ColumnNumericScaleConverter : IComputedColumn
 
     public override EFR ke()
     {
-        EEQ value = null;
+        ISqlVisitable value = null;
         return (EFR) (object) value;
     }
 
@@ -469,7 +469,7 @@ internal sealed class ParameterNumericScaleConverter : IComputedColumn
 
     public override EFR ke()
     {
-        EEQ value = null;
+        ISqlVisitable value = null;
         return (EFR) (object) value;
     }
 

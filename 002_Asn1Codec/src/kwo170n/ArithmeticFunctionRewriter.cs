@@ -10,7 +10,7 @@ namespace kwo170n
         {
         }
 
-        protected internal override ERT Rewrite(ERT b)
+        protected internal override SqlExpressionNode Rewrite(SqlExpressionNode b)
         {
             object result;
             if (b is EFa)
@@ -18,24 +18,24 @@ namespace kwo170n
                 EFa arithmetic = (EFa) b;
                 object left = arithmetic.w();
                 object right = arithmetic.O();
-                CloneableList<ERT> arguments = new CloneableList<ERT>();
+                CloneableList<SqlExpressionNode> arguments = new CloneableList<SqlExpressionNode>();
                 // The operator comes first as a constant, so a + b becomes EXPR(op, a, b).
                 arguments.Add(new EgM(SqlLiteralKind.k, arithmetic.B()));
-                arguments.Add(this.Rewrite(left as ERT));
-                arguments.Add(this.Rewrite(right as ERT));
+                arguments.Add(this.Rewrite(left as SqlExpressionNode));
+                arguments.Add(this.Rewrite(right as SqlExpressionNode));
                 result = new EFR("EXPR", arguments);
             }
             else
             {
                 result = base.Rewrite(b);
             }
-            return result as ERT;
+            return result as SqlExpressionNode;
         }
 
         protected internal override ERj Rewrite(EFY b)
         {
             EFa arithmetic = (EFa) b.nj();
-            EFR function = (EFR) this.Rewrite((ERT) arithmetic);
+            EFR function = (EFR) this.Rewrite((SqlExpressionNode) arithmetic);
             return new EFR(function.f(), b.P(), function.K(), function.u());
         }
 

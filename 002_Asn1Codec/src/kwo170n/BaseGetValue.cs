@@ -5,7 +5,7 @@ using System.IO;
 
 namespace kwo170n
 {
-	public sealed class EFY : ERj, EEQ
+	public sealed class EFY : ERj, ISqlVisitable
 	{
 		private readonly EFa mOperation;
 
@@ -21,9 +21,9 @@ namespace kwo170n
 			mOperation = pOne;
 		}
 
-		public override ERT nj()
+		public override SqlExpressionNode nj()
 		{
-			return mOperation as ERT;
+			return mOperation as SqlExpressionNode;
 		}
 
 		/// <summary>
@@ -87,21 +87,21 @@ namespace kwo170n
 		}
 	}
 
-	public sealed class EFa : ERT
+	public sealed class EFa : SqlExpressionNode
 	{
-		private readonly EFQ mOperator;
+		private readonly ArithmeticOperator mOperator;
 		private nnZ.t mOperands = new nnZ.t();
 
-		public EFa(EFQ pOp, ERT pOne, ERT pTwo)
+		public EFa(ArithmeticOperator pOp, SqlExpressionNode pOne, SqlExpressionNode pTwo)
 		{
 			mOperator = pOp;
-			mOperands.S = (ERT)pOne;
-			mOperands.W = (object)pTwo as ERT;
+			mOperands.S = (SqlExpressionNode)pOne;
+			mOperands.W = (object)pTwo as SqlExpressionNode;
 		}
 
-		public EFQ a()
+		public ArithmeticOperator a()
 		{
-			EFQ tOp = mOperator;
+			ArithmeticOperator tOp = mOperator;
 			return tOp;
 		}
 
@@ -112,17 +112,17 @@ namespace kwo170n
 		{
 			ICloneable tOp;
 
-			if (EFQ.W == mOperator)
+			if (ArithmeticOperator.W == mOperator)
 				tOp = "+";
-			else if (EFQ.r == mOperator)
+			else if (ArithmeticOperator.r == mOperator)
 				tOp = "-";
-			else if (EFQ.h == mOperator)
+			else if (ArithmeticOperator.h == mOperator)
 				tOp = "*";
-			else if (EFQ.D == mOperator)
+			else if (ArithmeticOperator.D == mOperator)
 				tOp = "/";
-			else if (EFQ.e == mOperator)
+			else if (ArithmeticOperator.e == mOperator)
 				tOp = "%";
-			else if (EFQ.o == mOperator)
+			else if (ArithmeticOperator.o == mOperator)
 				tOp = "||";
 			else
 				tOp = null;
@@ -162,7 +162,7 @@ namespace kwo170n
 
 					// For the "||" operator both operands are joined as text and no numeric
 					// parsing is attempted.
-					if (EFQ.o == mOperator)
+					if (ArithmeticOperator.o == mOperator)
 						tTemp = new SqlLiteral(SqlLiteralKind.k, TwoPartConcatProxy.B<string, string>(tOperandA, tOperandB, 'ƛ', 395));
 					else
 					{
@@ -183,15 +183,15 @@ namespace kwo170n
 						// Division and modulo use doubles, so a zero divisor gives Infinity or NaN
 						// instead of throwing; for example 7 / 0 yields Infinity and 7 % 0 yields
 						// NaN.
-						if (EFQ.W == mOperator)
+						if (ArithmeticOperator.W == mOperator)
 							tResult = tNumA + tNumB;
-						else if (EFQ.r == mOperator)
+						else if (ArithmeticOperator.r == mOperator)
 							tResult = tNumA - tNumB;
-						else if (EFQ.e == mOperator)
+						else if (ArithmeticOperator.e == mOperator)
 							tResult = tNumA % tNumB;
-						else if (EFQ.h == mOperator)
+						else if (ArithmeticOperator.h == mOperator)
 							tResult = tNumA * tNumB;
-						else if (EFQ.D == mOperator)
+						else if (ArithmeticOperator.D == mOperator)
 							tResult = tNumA / tNumB;
 						else
 							tResult = 0;
@@ -204,16 +204,16 @@ namespace kwo170n
 			return tTemp as SqlLiteral;
 		}
 
-		public ERT w()
+		public SqlExpressionNode w()
 		{
 			object tTemp = mOperands.S;
-			return (ERT)tTemp;
+			return (SqlExpressionNode)tTemp;
 		}
 
-		public ERT O()
+		public SqlExpressionNode O()
 		{
 			ICopyable tTemp = mOperands.W;
-			return (object)tTemp as ERT;
+			return (object)tTemp as SqlExpressionNode;
 		}
 
 		public override object nY()
@@ -223,7 +223,7 @@ namespace kwo170n
 			return tValue;
 		}
 
-		protected override void WF(ERT pOne)
+		protected override void WF(SqlExpressionNode pOne)
 		{
 			;
 		}
@@ -231,7 +231,7 @@ namespace kwo170n
 
 	public class EFB : ICopyable
 	{
-		private readonly ERT mExpression;
+		private readonly SqlExpressionNode mExpression;
 		private readonly bool mIsStar;
 		private Tu.aat mOrder;
 
@@ -239,7 +239,7 @@ namespace kwo170n
 		/// The sort expression, the ERk value, its flag and the star marker are all fixed at
 		/// construction.
 		/// </summary>
-		public EFB(ERT pOne, ERk pTwo, bool pThree, bool pStar)
+		public EFB(SqlExpressionNode pOne, ERk pTwo, bool pThree, bool pStar)
 		{
 			mExpression = pOne;
 			mOrder.M = (ERk)pTwo;
@@ -268,10 +268,10 @@ namespace kwo170n
 			return (ERk)tOrder;
 		}
 
-		public ERT v()
+		public SqlExpressionNode v()
 		{
 			object tOne = mExpression;
-			return tOne as ERT;
+			return tOne as SqlExpressionNode;
 		}
 
 		public bool T()
@@ -307,13 +307,13 @@ namespace kwo170n
 		/// tokens are copied into new lists, so later changes to the arrays do not reach this
 		/// object.
 		/// </summary>
-		public EFO(ERT[] pTok, EFB[] pOrderBys, EFF pLimitations)
+		public EFO(SqlExpressionNode[] pTok, EFB[] pOrderBys, EFF pLimitations)
 		{
 			mParts = new ECu.y();
 			object tOrderBy = new CloneableList<EFB>();
 			mParts.J = (CloneableList<EFB>)tOrderBy;
-			object tTok = new CloneableList<ERT>();
-			mParts.i = (CloneableList<ERT>)tTok;
+			object tTok = new CloneableList<SqlExpressionNode>();
+			mParts.i = (CloneableList<SqlExpressionNode>)tTok;
 			for (int ty = 0; ty < pOrderBys.Length; ty++)
 				mParts.J.Add(pOrderBys[ty]);
 			for (int ty = 0; ty < pTok.Length; ty++)
@@ -328,10 +328,10 @@ namespace kwo170n
 			return (CloneableList<EFB>)tOrderBys;
 		}
 
-		public CloneableList<ERT> J()
+		public CloneableList<SqlExpressionNode> J()
 		{
 			object tToks = mParts.i;
-			return (CloneableList<ERT>)tToks;
+			return (CloneableList<SqlExpressionNode>)tToks;
 		}
 
 		public EFF i()
@@ -637,7 +637,7 @@ namespace kwo170n
 			EFX n = this;
 			// The visitor result replaces the statement before its error is checked, so the
 			// statement is already swapped when the exception is thrown.
-			EEQ tResult = tVisitor.L(pSpecifiers, mStatement.y);
+			ISqlVisitable tResult = tVisitor.L(pSpecifiers, mStatement.y);
 			n.mStatement.y = (object)tResult as ERE;
 			if (tVisitor.T() != null)
 				throw tVisitor.T();
@@ -803,9 +803,9 @@ namespace kwo170n
 
 	public abstract class EFC : ERE
 	{
-		protected ERT dpu;
-		protected ERT d;
-		protected ERT dpv;
+		protected SqlExpressionNode dpu;
+		protected SqlExpressionNode d;
+		protected SqlExpressionNode dpv;
 		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
 		internal struct e { internal byte[] f; }
 		protected Egv G;
@@ -844,10 +844,10 @@ namespace kwo170n
 			return tToks as CloneableList<EFL>;
 		}
 
-		public virtual CloneableList<ERT> nz()
+		public virtual CloneableList<SqlExpressionNode> nz()
 		{
-			object tToks = new CloneableList<ERT>();
-			return tToks as CloneableList<ERT>;
+			object tToks = new CloneableList<SqlExpressionNode>();
+			return tToks as CloneableList<SqlExpressionNode>;
 		}
 
 		public virtual bool oA()
@@ -867,29 +867,29 @@ namespace kwo170n
 			return tDistinct;
 		}
 
-		public void E(ERT pWhere)
+		public void E(SqlExpressionNode pWhere)
 		{
 			this.d = pWhere;
 		}
 
-		public ERT K()
+		public SqlExpressionNode K()
 		{
 			object tWhere = this.d;
-			return tWhere as ERT;
+			return tWhere as SqlExpressionNode;
 		}
 
-		public void P(ERT pHaving)
+		public void P(SqlExpressionNode pHaving)
 		{
 			dpu = pHaving;
 		}
 
-		public ERT E()
+		public SqlExpressionNode E()
 		{
 			object tHaving = dpu;
-			return (ERT)tHaving;
+			return (SqlExpressionNode)tHaving;
 		}
 
-		public void r(ERT pIDType)
+		public void r(SqlExpressionNode pIDType)
 		{
 			dpv = pIDType;
 		}
@@ -953,11 +953,11 @@ namespace kwo170n
 		{
 			base.WM(pStatementType);
 			ERE tSelInt = (EFC)pStatementType;
-			dpu = ((EFC)tSelInt).dpu != null ? (ERT)((EFC)tSelInt).dpu.nY() : null;
+			dpu = ((EFC)tSelInt).dpu != null ? (SqlExpressionNode)((EFC)tSelInt).dpu.nY() : null;
 			// The WHERE, HAVING and dpv expressions are deep-copied, while the CTE structure G is
 			// shared by reference.
-			this.d = ((EFC)pStatementType).d != null ? ((object)tSelInt as EFC).d != null ? (ERT)((object)tSelInt as EFC).d.nY() : null : null;
-			dpv = ((EFC)pStatementType).dpv != null ? (ERT)((EFC)pStatementType).dpv.nY() : null;
+			this.d = ((EFC)pStatementType).d != null ? ((object)tSelInt as EFC).d != null ? (SqlExpressionNode)((object)tSelInt as EFC).d.nY() : null : null;
+			dpv = ((EFC)pStatementType).dpv != null ? (SqlExpressionNode)((EFC)pStatementType).dpv.nY() : null;
 			A = ((EFC)tSelInt).A;
 			G = ((EFC)pStatementType).G != null ? ((EFC)pStatementType).G : null;
 		}

@@ -12,27 +12,27 @@ namespace kwo170n
             {
                 ERB binary = (ERB) b;
                 object left = binary.v();
-                if ((left as ERT) is ERQ)
+                if ((left as SqlExpressionNode) is ERQ)
                 {
-                    left = this.Rewrite((ERQ) (left as ERT));
+                    left = this.Rewrite((ERQ) (left as SqlExpressionNode));
                 }
                 else
                 {
-                    left = new ERX(left as ERT, EEw.P, "PREDICT TRUE", (ERT) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
+                    left = new ERX(left as SqlExpressionNode, EEw.P, "PREDICT TRUE", (SqlExpressionNode) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
                 }
                 object right = binary.X();
-                if ((ERT) right is ERQ)
+                if ((SqlExpressionNode) right is ERQ)
                 {
-                    right = this.Rewrite((ERQ) (right as ERT));
+                    right = this.Rewrite((ERQ) (right as SqlExpressionNode));
                 }
                 else
                 {
-                    right = new ERX((ERT) right, EEw.P, "PREDICT TRUE", (ERT) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
+                    right = new ERX((SqlExpressionNode) right, EEw.P, "PREDICT TRUE", (SqlExpressionNode) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
                 }
                 // A new connective is built only if either side was wrapped or rewritten.
                 if (left != (object) binary.v() || right != (object) binary.X())
                 {
-                    b = new ERB(left as ERT, binary.T(), (ERT) right);
+                    b = new ERB(left as SqlExpressionNode, binary.T(), (SqlExpressionNode) right);
                 }
             }
             else if (b is ERC)
@@ -40,9 +40,9 @@ namespace kwo170n
                 ERC negation = (ERC) b;
                 object operand = negation.L();
                 // NOT over a condition is left unchanged and its operand is not rewritten further.
-                if (!((ERT) operand is ERQ))
+                if (!((SqlExpressionNode) operand is ERQ))
                 {
-                    return new ERC(new ERX(operand as ERT, EEw.P, "PREDICT TRUE", (ERT) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE"))));
+                    return new ERC(new ERX(operand as SqlExpressionNode, EEw.P, "PREDICT TRUE", (SqlExpressionNode) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE"))));
                 }
             }
             else

@@ -16,7 +16,7 @@ namespace kwo170n
         protected internal override ERj Rewrite(EFg b)
         {
             object result = b;
-            ERT resolved = EdM.g(b, this.sourceTable.u().nt());
+            SqlExpressionNode resolved = EdM.g(b, this.sourceTable.u().nt());
             if (b is Egi)
             {
                 // Columns of this kind are left unresolved inside function arguments.
@@ -50,14 +50,14 @@ namespace kwo170n
                 ERB binary = (ERB) b;
                 object left = ((ExpressionRewriter) this).Rewrite(binary.v());
                 object right = ((ExpressionRewriter) this).Rewrite(binary.X());
-                result = new ERB(left as ERT, binary.T(), (ERT) right);
+                result = new ERB(left as SqlExpressionNode, binary.T(), (SqlExpressionNode) right);
             }
             else if (b is ERX)
             {
                 ERX comparison = (ERX) b;
                 object left = ((ExpressionRewriter) this).Rewrite(comparison.Q());
                 object right = ((ExpressionRewriter) this).Rewrite(comparison.J());
-                result = new ERX((ERT) left, comparison.a(), comparison.B(), right as ERT, comparison.WQ());
+                result = new ERX((SqlExpressionNode) left, comparison.a(), comparison.B(), right as SqlExpressionNode, comparison.WQ());
             }
             else if (b is ERC)
             {
@@ -148,17 +148,17 @@ namespace kwo170n
                 EFR function = (EFR) b;
                 if (c != null)
                 {
-                    CloneableList<ERT> arguments = new CloneableList<ERT>();
+                    CloneableList<SqlExpressionNode> arguments = new CloneableList<SqlExpressionNode>();
                     // Function arguments are requalified to the reference's table and the function
                     // takes the reference's alias.
                     TableQualifier qualifier = new TableQualifier(c.no());
-                    using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) function.K().g())
+                    using (CloneableListEnumerator<SqlExpressionNode> enumerator = (CloneableListEnumerator<SqlExpressionNode>) function.K().g())
                     {
                         while (enumerator.MoveNext())
                         {
-                            qualifier.Apply(enumerator.i as ERT);
+                            qualifier.Apply(enumerator.i as SqlExpressionNode);
                             object argument = qualifier.Result();
-                            arguments.Add(argument as ERT);
+                            arguments.Add(argument as SqlExpressionNode);
                         }
                     }
                     result = new EFR(b.f(), c.P(), arguments);

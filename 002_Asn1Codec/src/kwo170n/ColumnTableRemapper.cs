@@ -33,12 +33,12 @@ namespace kwo170n
             else if (!(b is EFY || b is ERi) && b is EFR && dbf == nvg.cV.h)
             {
                 EFR function = (EFR) b;
-                CloneableList<ERT> arguments = new CloneableList<ERT>();
-                using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) function.K().g())
+                CloneableList<SqlExpressionNode> arguments = new CloneableList<SqlExpressionNode>();
+                using (CloneableListEnumerator<SqlExpressionNode> enumerator = (CloneableListEnumerator<SqlExpressionNode>) function.K().g())
                 {
                     while (enumerator.MoveNext())
                     {
-                        arguments.Add(this.Visit(enumerator.i as ERT));
+                        arguments.Add(this.Visit(enumerator.i as SqlExpressionNode));
                     }
                 }
                 // The rebuilt function does not carry the original alias.
@@ -51,7 +51,7 @@ namespace kwo170n
         {
             if (dbf == nvg.cV.f && b.v() is ERj)
             {
-                ERT visited = this.Visit((ERj) b.v());
+                SqlExpressionNode visited = this.Visit((ERj) b.v());
                 b = new EFB((ERj) visited, b.D(), b.T(), b.X());
             }
             return b;

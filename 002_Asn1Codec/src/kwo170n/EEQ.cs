@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  public interface EEQ
+  public interface ISqlVisitable
   {
     void WG(EvdeFen.Sql.ISqlQueryVisitor value);
   }

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	public sealed partial class EFE
+	public sealed partial class GroupingExpression
 	{
 		/// <summary>
 		/// Holder of a node's name, child list and type its users keep behind one field.

@@ -8,14 +8,14 @@ namespace kwo170n {
   /// <summary>
   /// Grouping expression.
   /// </summary>
-  public sealed partial class EFE : ERT {
+  public sealed partial class GroupingExpression : SqlExpressionNode {
 
     private dbops.DB2DataAccess.S _group = new dbops.DB2DataAccess.S();
     /// <summary>
     /// Constructs a new grouping expression.
     /// </summary>
     /// <param name="expression">containing expressions</param>
-    public EFE(ERT[] expression) {
+    public GroupingExpression(SqlExpressionNode[] expression) {
       // The array is kept by reference, not copied.
       this._group.l = expression;
     }
@@ -24,8 +24,8 @@ namespace kwo170n {
     /// Gets the expressions of this group.
     /// </summary>
     /// <returns>Grouped expressions</returns>
-    public ERT[] v() {
-      return this._group.l as ERT[];
+    public SqlExpressionNode[] v() {
+      return this._group.l as SqlExpressionNode[];
     }
 
     /// <summary>
@@ -41,15 +41,15 @@ namespace kwo170n {
 
     public override object nY() {
         // The clone shares the same expression array with the source.
-        object t = new EFE(this._group.l);
-        ((EFE)t).WF(this);
-        return t as EFE;
+        object t = new GroupingExpression(this._group.l);
+        ((GroupingExpression)t).WF(this);
+        return t as GroupingExpression;
     }
 
     /// <summary>
     /// Nothing is copied here, so the clone keeps only what its constructor set.
     /// </summary>
-    protected override void WF(ERT _target) {	  
+    protected override void WF(SqlExpressionNode _target) {	  
     }
     internal sealed class Item
     {

@@ -4,7 +4,7 @@ namespace kwo170n
     /// Function-call expression: a named call with an argument list and an alias that is generated
     /// from the name and arguments unless one is given.
     /// </summary>
-    public sealed class EFR : ERj, EEQ
+    public sealed class EFR : ERj, ISqlVisitable
     {
         public const string i = "fn ";
         private readonly bool hasAlias;
@@ -14,22 +14,22 @@ namespace kwo170n
         /// Without an explicit alias, the alias is derived from the name and arguments and nb()
         /// reports false.
         /// </summary>
-        public EFR(string name, CloneableList<ERT> arguments)
+        public EFR(string name, CloneableList<SqlExpressionNode> arguments)
             : this(name, BuildAlias(name, arguments), arguments, false, null)
         {
         }
 
-        public EFR(string name, CloneableList<ERT> arguments, EFO options)
+        public EFR(string name, CloneableList<SqlExpressionNode> arguments, EFO options)
             : this(name, BuildAlias(name, arguments), arguments, false, options)
         {
         }
 
-        public EFR(string name, string alias, CloneableList<ERT> arguments)
+        public EFR(string name, string alias, CloneableList<SqlExpressionNode> arguments)
             : this(name, alias, arguments, true, null)
         {
         }
 
-        public EFR(string name, string alias, CloneableList<ERT> arguments, EFO options)
+        public EFR(string name, string alias, CloneableList<SqlExpressionNode> arguments, EFO options)
             : this(name, alias, arguments, true, options)
         {
         }
@@ -40,7 +40,7 @@ namespace kwo170n
         /// All public constructors funnel here; hasAlias records whether the alias was supplied
         /// rather than generated.
         /// </summary>
-        private EFR(string name, string alias, CloneableList<ERT> arguments, bool hasAlias, EFO options)
+        private EFR(string name, string alias, CloneableList<SqlExpressionNode> arguments, bool hasAlias, EFO options)
             : base(name, alias)
         {
             argumentsHolder.n = arguments;
@@ -59,9 +59,9 @@ namespace kwo170n
             return Ek.p(name, f());
         }
 
-        public CloneableList<ERT> K()
+        public CloneableList<SqlExpressionNode> K()
         {
-            return argumentsHolder.n as CloneableList<ERT>;
+            return argumentsHolder.n as CloneableList<SqlExpressionNode>;
         }
 
         public EFO u()
@@ -124,19 +124,19 @@ namespace kwo170n
         /// Builds the alias as the name followed by "_"-separated parts, one per argument; nested
         /// calls recurse, so f(g(a), b) gives roughly f_g_a_b.
         /// </summary>
-        private static string BuildAlias(string name, CloneableList<ERT> arguments)
+        private static string BuildAlias(string name, CloneableList<SqlExpressionNode> arguments)
         {
             EF builder = new EF();
             // A null name skips the arguments entirely.
             if (name != null)
             {
                 builder.l(name);
-                CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>)arguments.g();
+                CloneableListEnumerator<SqlExpressionNode> enumerator = (CloneableListEnumerator<SqlExpressionNode>)arguments.g();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        ERT argument = enumerator.i;
+                        SqlExpressionNode argument = enumerator.i;
                         // EgM arguments are skipped unless the StringTools.Fb check on "EXPR" and the name
                         // passes.
                         if (argument is EgM && !StringTools.Fb("EXPR", name))
@@ -170,7 +170,7 @@ namespace kwo170n
         /// Maps one argument to its alias fragment; anything not handled below yields an empty
         /// string.
         /// </summary>
-        private static string AliasPart(ERT expression)
+        private static string AliasPart(SqlExpressionNode expression)
         {
             if (expression is EFR)
             {
@@ -190,7 +190,7 @@ namespace kwo170n
                 object left = pair.w();
                 object right = pair.O();
                 EF builder = new EF();
-                builder.l(AliasPart((ERT)left)).l("_").l(AliasPart((ERT)right));
+                builder.l(AliasPart((SqlExpressionNode)left)).l("_").l(AliasPart((SqlExpressionNode)right));
                 return (string)nXk.Y<object>(builder, 27, 'V');
             }
 

@@ -211,7 +211,7 @@ namespace kwo170n
             int index = 0;
             while (true)
             {
-                ERT value = (ERT)Edd.N(parser, this);
+                SqlExpressionNode value = (SqlExpressionNode)Edd.N(parser, this);
                 if (value == null)
                 {
                     throw parser.m(Asn1Codec.ErrorFactory2.Format("Expected value but statement ended prematurely.", new object[0]));

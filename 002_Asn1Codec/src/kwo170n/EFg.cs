@@ -5,10 +5,10 @@ namespace kwo170n
     /// <summary>
     /// Column reference, optionally bound to a table and to a value expression.
     /// </summary>
-    public class EFg : ERj, EEQ
+    public class EFg : ERj, ISqlVisitable
     {
         protected readonly EgF dpo;
-        private readonly ERT value;
+        private readonly SqlExpressionNode value;
         private readonly bool hasAlias;
 
         /// <summary>
@@ -24,12 +24,12 @@ namespace kwo170n
         {
         }
 
-        public EFg(string name, ERT value)
+        public EFg(string name, SqlExpressionNode value)
         : this(null, name, name, value, false)
         {
         }
 
-        public EFg(string name, string alias, ERT value)
+        public EFg(string name, string alias, SqlExpressionNode value)
         : this(null, name, alias, value, true)
         {
         }
@@ -44,17 +44,17 @@ namespace kwo170n
         {
         }
 
-        public EFg(EgF table, string name, string alias, ERT value)
+        public EFg(EgF table, string name, string alias, SqlExpressionNode value)
         : this(table, name, alias, value, true)
         {
         }
 
-        public EFg(EgF table, string name, ERT value)
+        public EFg(EgF table, string name, SqlExpressionNode value)
         : this(table, name, name, value, false)
         {
         }
 
-        private EFg(EgF table, string name, string alias, ERT value, bool hasAlias)
+        private EFg(EgF table, string name, string alias, SqlExpressionNode value, bool hasAlias)
         : base(name, alias)
         {
             // The table is cloned on the way in so later changes to the caller's object do not
@@ -64,7 +64,7 @@ namespace kwo170n
             this.hasAlias = hasAlias;
         }
 
-        public override ERT nq()
+        public override SqlExpressionNode nq()
         {
             return value;
         }
@@ -79,7 +79,7 @@ namespace kwo170n
             // Any evaluation failure counts as false instead of propagating.
             try
             {
-                ERT expression = nq();
+                SqlExpressionNode expression = nq();
                 if (expression != null)
                 {
                     return expression.nn().J() == SqlLiteralKind.y;

@@ -77,7 +77,7 @@ namespace kwo170n {
     private void g(EgS tokenStream) {
       object p;
       object name;
-      EEQ param;
+      ISqlVisitable param;
       // No parameter list is built when the stream is already finished, so nt() then falls back to
       // the base list.
       if (tokenStream.v()) {

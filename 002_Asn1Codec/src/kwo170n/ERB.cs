@@ -10,10 +10,10 @@ namespace kwo170n
     public sealed class ERB: ERQ
     {
         private readonly EFT operation;
-        private readonly ERT left;
-        private readonly ERT right;
+        private readonly SqlExpressionNode left;
+        private readonly SqlExpressionNode right;
 
-        public ERB(ERT leftNode, EFT with, ERT rightNode)
+        public ERB(SqlExpressionNode leftNode, EFT with, SqlExpressionNode rightNode)
         {
             this.left = leftNode;
             this.operation = with;
@@ -125,14 +125,14 @@ namespace kwo170n
             }
         }
 
-        public ERT v()
+        public SqlExpressionNode v()
         {
-            return this.left as ERT;
+            return this.left as SqlExpressionNode;
         }
 
-        public ERT X()
+        public SqlExpressionNode X()
         {
-            return this.right as ERT;
+            return this.right as SqlExpressionNode;
         }
 
         public EFT T()
@@ -177,15 +177,15 @@ namespace kwo170n
         {
             var newJoin1 = this.v();
             var newJoin2 = this.X();
-            if (newJoin1 is ERT && newJoin1 is ERQ)
+            if (newJoin1 is SqlExpressionNode && newJoin1 is ERQ)
             {
-                newJoin1 = (newJoin1 as ERT).nY() as ERT;
+                newJoin1 = (newJoin1 as SqlExpressionNode).nY() as SqlExpressionNode;
             }
-            if (newJoin2 is ERT && newJoin2 is ERQ)
+            if (newJoin2 is SqlExpressionNode && newJoin2 is ERQ)
             {
-                newJoin2 = (newJoin2 as ERT).nY() as ERT;
+                newJoin2 = (newJoin2 as SqlExpressionNode).nY() as SqlExpressionNode;
             }
-            var join = new ERB(newJoin1 as ERT, this.T(), newJoin2 as ERT);
+            var join = new ERB(newJoin1 as SqlExpressionNode, this.T(), newJoin2 as SqlExpressionNode);
             return join as object;
         }
 
@@ -193,7 +193,7 @@ namespace kwo170n
         /// Any exception thrown by nn is swallowed and counts as not constant FALSE. Only results
         /// whose J() is SqlLiteralKind.F are tested.
         /// </summary>
-        private static bool IsConstantFalse(ERT node)
+        private static bool IsConstantFalse(SqlExpressionNode node)
         {
             var rez = false;
             try
@@ -217,7 +217,7 @@ namespace kwo170n
         /// Like IsConstantFalse: exceptions count as not constant TRUE, and only SqlLiteralKind.F results are
         /// tested.
         /// </summary>
-        private static bool IsConstantTrue(ERT node)
+        private static bool IsConstantTrue(SqlExpressionNode node)
         {
             var rez = false;
             try

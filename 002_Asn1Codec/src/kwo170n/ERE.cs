@@ -6,7 +6,7 @@ namespace kwo170n
 /// Shared state for parsed commands. Subclasses implement WG and nY, and copy their own fields in a
 /// WM override that calls this one first.
 /// </summary>
-public abstract class ERE : EEQ, ICopyable {
+public abstract class ERE : ISqlVisitable, ICopyable {
     protected EgF dpb;
     protected njv doz = null;
     protected string dpa = null;
@@ -188,7 +188,7 @@ public abstract class ERE : EEQ, ICopyable {
     public string E() {
         if (!Edd.K(this.dpa)) {
             if (this.nk() != null) {
-                EEQ owningObject = this.nk().E();
+                ISqlVisitable owningObject = this.nk().E();
                 if (owningObject is EgF && (owningObject as EgF).f() != null) {
                     return (owningObject as EgF).f() as string;
                 }

@@ -1,11 +1,11 @@
 namespace kwo170n
 {
-    public abstract class ERQ: ERT, EEQ
+    public abstract class ERQ: SqlExpressionNode, ISqlVisitable
     {
         /// <summary>
         /// These nodes keep no extra state to copy.
         /// </summary>
-        protected override void WF(ERT other)
+        protected override void WF(SqlExpressionNode other)
         {
         }
 

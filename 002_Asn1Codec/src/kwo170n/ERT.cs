@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    public abstract class ERT: ICopyable
+    public abstract class SqlExpressionNode: ICopyable
     {
         internal ERY R;
         internal SqlLiteral x;
@@ -8,7 +8,7 @@ namespace kwo170n
         public abstract SqlLiteral nn();
         public abstract object nY();
 
-        protected ERT()
+        protected SqlExpressionNode()
         { 
         }
 
@@ -16,6 +16,6 @@ namespace kwo170n
         /// Copies state from another node; ERj casts the argument to ERj, so there it must be an
         /// ERj.
         /// </summary>
-        protected abstract void WF(ERT other);
+        protected abstract void WF(SqlExpressionNode other);
     }
 }

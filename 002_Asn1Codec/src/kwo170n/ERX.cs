@@ -15,7 +15,7 @@ namespace kwo170n {
         public const string e = "PREDICT TRUE";
 
         private readonly EEw _operator;
-        private readonly ERT _escapeExpr;
+        private readonly SqlExpressionNode _escapeExpr;
         private dL.t _terms = new dL.t();
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace kwo170n {
         /// <param name="oper">Operator.</param>
         /// <param name="oterm">additional operator term.</param>
         /// <param name="rightExpr">Right expression.</param>
-        public ERX(ERT leftExpr, EEw oper, string oterm, ERT rightExpr) :
+        public ERX(SqlExpressionNode leftExpr, EEw oper, string oterm, SqlExpressionNode rightExpr) :
             this(leftExpr, oper, oterm, rightExpr, null) {
         }
 
@@ -36,11 +36,11 @@ namespace kwo170n {
         /// <param name="leftExpr">Left expression.</param>
         /// <param name="oper">Operator.</param>
         /// <param name="rightExpr">Right expression.</param>
-        public ERX(ERT leftExpr, EEw oper, ERT rightExpr) :
+        public ERX(SqlExpressionNode leftExpr, EEw oper, SqlExpressionNode rightExpr) :
             this(leftExpr, oper, null, rightExpr) {
         }
 
-        public ERX(ERT leftExpr, string oterm, ERT rightExpr) :
+        public ERX(SqlExpressionNode leftExpr, string oterm, SqlExpressionNode rightExpr) :
             this(leftExpr, EEw.r, oterm, rightExpr) {
         }
 
@@ -53,7 +53,7 @@ namespace kwo170n {
         /// <param name="oterm">additional operator term.</param>
         /// <param name="rightExpr">Right expression.</param>
         /// <param name="escapeExpr">escape expr for bcp</param>
-        public ERX(ERT leftExpr, EEw oper, string oterm, ERT rightExpr, ERT escapeExpr) {
+        public ERX(SqlExpressionNode leftExpr, EEw oper, string oterm, SqlExpressionNode rightExpr, SqlExpressionNode escapeExpr) {
           _terms.i = leftExpr;
           this._operator = oper;
           _terms.Q = oterm;
@@ -67,7 +67,7 @@ namespace kwo170n {
         /// <param name="leftExpr">Left expression.</param>
         /// <param name="rightExpr">Right expression.</param>
         /// <param name="escapeExpr">escape expr for bcp</param>
-        public ERX(ERT leftExpr, ERT rightExpr, ERT escapeExpr)
+        public ERX(SqlExpressionNode leftExpr, SqlExpressionNode rightExpr, SqlExpressionNode escapeExpr)
             : this(leftExpr, EEw.B, null, rightExpr, escapeExpr) {
         }
 
@@ -202,7 +202,7 @@ namespace kwo170n {
         /// Gets the left expression of this instance.
         /// </summary>
         /// <returns>Left expression</returns>
-        public ERT Q() {
+        public SqlExpressionNode Q() {
             return _terms.i;
         }
 
@@ -210,8 +210,8 @@ namespace kwo170n {
         /// Gets the right expression of this instance.
         /// </summary>
         /// <returns>Right expression</returns>
-        public ERT J() {
-            return (ERT)(_terms.p);
+        public SqlExpressionNode J() {
+            return (SqlExpressionNode)(_terms.p);
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace kwo170n {
         /// Get escape expression 
         /// </summary>
         /// <returns></returns>
-        public ERT WQ() {
+        public SqlExpressionNode WQ() {
             return _escapeExpr;
         }
         
@@ -442,7 +442,7 @@ namespace kwo170n {
         /// <param name="leftExpr">Left expression.</param>
         /// 
         /// <param name="rightRegexExpr">Right side regular expression.</param>
-        public ERM(ERT leftExpr, EFC rightRegexExpr, bool beggining, EEw oper)
+        public ERM(SqlExpressionNode leftExpr, EFC rightRegexExpr, bool beggining, EEw oper)
             : base(leftExpr, oper, new EgR(rightRegexExpr)) {
             this._regex = rightRegexExpr;
             this._matchBeginning = beggining;
@@ -511,8 +511,8 @@ namespace kwo170n {
         /// Constructs a new unary expression.
         /// </summary>
         /// <param name="expr">Expression.</param>
-        public ERC(ERT expr) {
-          _holder.A=expr as ERT;
+        public ERC(SqlExpressionNode expr) {
+          _holder.A=expr as SqlExpressionNode;
         }
 
         public override bool ns() {
@@ -526,7 +526,7 @@ namespace kwo170n {
         }
 
         /// <summary>
-        /// This throws when the node was built with a null or non-ERT expression, because the cast
+        /// This throws when the node was built with a null or non-SqlExpressionNode expression, because the cast
         /// in the constructor leaves the holder null.
         /// </summary>
         public override bool np() {
@@ -576,7 +576,7 @@ namespace kwo170n {
         /// Gets the expression.
         /// </summary>
         /// <returns>Embedded expression</returns>
-        public ERT L() {
+        public SqlExpressionNode L() {
             return _holder.A;
         }
         /// <summary>
@@ -586,10 +586,10 @@ namespace kwo170n {
         public override object nY() {
             object A = this.L();
             // Only ERQ operands are deep-copied; any other expression is shared with the copy.
-            if ((A as ERT) is ERQ) {
-                A = (ERT)((ERQ)(ERT)A).nY();
+            if ((A as SqlExpressionNode) is ERQ) {
+                A = (SqlExpressionNode)((ERQ)(SqlExpressionNode)A).nY();
             }
-            return new ERC((ERT)A);
+            return new ERC((SqlExpressionNode)A);
         }
 
         internal sealed class Node
@@ -609,7 +609,7 @@ namespace kwo170n {
     ///
     /// <seealso cref="ERj"/>
     /// <seealso cref="ERu"/>
-    public sealed class ERi : ERj, EEQ {
+    public sealed class ERi : ERj, ISqlVisitable {
         
         private FRg.akn _access = new FRg.akn();
 
@@ -624,16 +624,16 @@ namespace kwo170n {
             this._access.G = tableAccessExpr;
         }
 
-        public override ERT nj() {
+        public override SqlExpressionNode nj() {
             return this._access.G;
         }
 
         public override object nY() {
-            EEQ tp = new ERi(P(), this._access.G);
+            ISqlVisitable tp = new ERi(P(), this._access.G);
             ((ERi)tp).WF(this);
             // WF copies the base state from the source; the access expression is already shared
             // through the constructor.
-            return ((EEQ)tp) as ERi;
+            return ((ISqlVisitable)tp) as ERi;
         }
 
         public override bool Equals(string o) {

@@ -30,7 +30,7 @@ public class ERd : ERE {
     private void ParseParameters(EgS stream) {
 	while (true) {
 		EEH param = Edd.N(stream, this);
-		if (!Edd.m(param as ERT)) {
+		if (!Edd.m(param as SqlExpressionNode)) {
 			if (param is EgM) {
 				this.dpc.Add(param as EgM);
 			} else {

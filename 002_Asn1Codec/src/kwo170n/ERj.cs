@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    public abstract class ERj: ERT, EEQ
+    public abstract class ERj: SqlExpressionNode, ISqlVisitable
     {
         private Lv.TextPair identifiers = new Lv.TextPair();
 
@@ -26,7 +26,7 @@ namespace kwo170n
         /// </summary>
         public virtual EgF no()
         {
-            EEQ result = null;
+            ISqlVisitable result = null;
             return (EgF)result;
         }
 
@@ -65,9 +65,9 @@ namespace kwo170n
             return nXk.Y<object>(currentString, 542, 'ɓ') as string;
         }
 
-        public virtual ERT nq()
+        public virtual SqlExpressionNode nq()
         {
-            ERT result = null;
+            SqlExpressionNode result = null;
             return result;
         }
 
@@ -85,14 +85,14 @@ namespace kwo170n
 
         public virtual SqlLiteral r()
         {
-            ERT localJoin;
+            SqlExpressionNode localJoin;
             // With no node from nq, which is null by default, the result is SqlLiteral.L().
             return (localJoin = nq()) == null ? SqlLiteral.L() : localJoin.nn();
         }
 
-        public virtual ERT nj()
+        public virtual SqlExpressionNode nj()
         {
-            ERT result = null;
+            SqlExpressionNode result = null;
             return result;
         }
 
@@ -138,7 +138,7 @@ namespace kwo170n
         /// Only R is copied; the name and alias set in the constructor stay as they are. A non-ERj
         /// argument throws InvalidCastException.
         /// </summary>
-        protected override void WF(ERT other)
+        protected override void WF(SqlExpressionNode other)
         {
             ERj local = (ERj)other;
             this.R = local.R;

@@ -49,22 +49,22 @@ namespace kwo170n
 
         protected internal override string cz(EgF table, ColumnDescription[] columns)
         {
-            EEQ whereExpression = null;
+            ISqlVisitable whereExpression = null;
 
             for (int i = 0; i < columns.Length; i++)
             {
-                EEQ idbLeftExp = new EFg(columns[i].r());
+                ISqlVisitable idbLeftExp = new EFg(columns[i].r());
                 EgM iRightExp = new EgM(String.Concat("@p", (i + 1)));
 
                 // The first column starts the expression; each later one is chained to it with
                 // EFT.t.
                 if (whereExpression as ERQ == null)
                 {
-                    whereExpression = new ERX((ERT)(idbLeftExp as EFg), EEw.W, iRightExp);
+                    whereExpression = new ERX((SqlExpressionNode)(idbLeftExp as EFg), EEw.W, iRightExp);
                 }
                 else
                 {
-                    whereExpression = new ERB((ERQ)whereExpression, EFT.t, new ERX((ERT)(EFg)idbLeftExp, EEw.W, iRightExp));
+                    whereExpression = new ERB((ERQ)whereExpression, EFT.t, new ERX((SqlExpressionNode)(EFg)idbLeftExp, EEw.W, iRightExp));
                 }
             }
 

@@ -16,7 +16,7 @@ namespace kwo170n
 
 		private string content;
 
-		private EFE.a state = new EFE.a();
+		private GroupingExpression.a state = new GroupingExpression.a();
 
 		public Eaa() : this(null, null, Eaa.W, null)
 		{

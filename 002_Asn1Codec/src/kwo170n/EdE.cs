@@ -28,7 +28,7 @@ namespace kwo170n
 		/// <param name="physicalColumn">
 		/// The physical column.
 		/// </param>
-		public EdE(EdR physicalTable, ERT physicalColumn)
+		public EdE(EdR physicalTable, SqlExpressionNode physicalColumn)
 		{
 			_physicalTable = physicalTable;
 			_physicalColumn.A = physicalColumn;
@@ -50,7 +50,7 @@ namespace kwo170n
 		/// Gets the physical column.
 		/// </summary>
 		/// <value>The physical column.</value>
-		public ERT C() => (ERT)_physicalColumn.A;
+		public SqlExpressionNode C() => (SqlExpressionNode)_physicalColumn.A;
 
 		#endregion
 

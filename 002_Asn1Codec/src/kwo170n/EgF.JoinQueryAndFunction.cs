@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace kwo170n
 {
-	public partial class EgF : EEQ, ICopyable
+	public partial class EgF : ISqlVisitable, ICopyable
 	{
 		private readonly EFL join;
 		private readonly EgF nestedJoin;

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	public sealed class EgM : ERT
+	public sealed class EgM : SqlExpressionNode
 	{
 		private readonly string name;
 
@@ -101,7 +101,7 @@ namespace kwo170n
 			return _ as EgM;
 		}
 
-		protected override void WF (ERT source)
+		protected override void WF (SqlExpressionNode source)
 		{
 			// Throws InvalidCastException if source is not an EgM.
 			EgM _ = (EgM) source;

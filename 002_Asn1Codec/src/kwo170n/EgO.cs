@@ -131,7 +131,7 @@ namespace kwo170n
                     // the check runs over that table's relation without any real column list.
                     var rightField = new CloneableList<ERj>();
                     rightField.Add(new Egi());
-                    var onClause = new EFZ(rightField, null, null, new CloneableList<EFB>(), new CloneableList<ERT>(),
+                    var onClause = new EFZ(rightField, null, null, new CloneableList<EFB>(), new CloneableList<SqlExpressionNode>(),
                                            false, joinPhysTable, new CloneableList<EgM>(), false, null, null, false, null);
                     Egp.S(onClause);
                 }

@@ -3,7 +3,7 @@ namespace kwo170n
     /// <summary>
     /// Describes a field.
     /// </summary>
-    public sealed class Egi : EFg, EEQ
+    public sealed class Egi : EFg, ISqlVisitable
     {
         #region Constructors
 

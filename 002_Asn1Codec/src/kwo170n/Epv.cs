@@ -2255,7 +2255,7 @@ namespace kwo170n
 		/// <param name="query">查询语句.</param>
 		private static void VerifyParameterizedQuery(String query)
 		{
-			EEQ statement = null;
+			ISqlVisitable statement = null;
 			String err = "This query cannot be parsed for verification. Please set the EnforceParameterizedQuery option to false to execute this query.";
 
 			if (query != null)
@@ -2366,7 +2366,7 @@ namespace kwo170n
 			{
 				for (int i = 0; i < vls.v(); i++)
 				{
-					ERT item = vls.u(i);
+					SqlExpressionNode item = vls.u(i);
 					ERj value = ((object)item) as ERj;
 					if (value != null)
 					{

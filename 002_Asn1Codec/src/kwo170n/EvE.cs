@@ -37,7 +37,7 @@ public class nLk : nvi
 	/// Prefers the column's known type, then a constant's type, then the referenced expression's
 	/// type, and falls back to tx.
 	/// </summary>
-	public virtual int eU(EFR column, ERT expression)
+	public virtual int eU(EFR column, SqlExpressionNode expression)
 	{
 		object source = column.a();
 		int type;
@@ -112,7 +112,7 @@ internal sealed class SumFunction : nLk
 	{
 	}
 
-	public override int eU(EFR column, ERT expression)
+	public override int eU(EFR column, SqlExpressionNode expression)
 	{
 		object source = column.a();
 		int type;
@@ -168,7 +168,7 @@ internal class AverageFunction : nLk
 	{
 	}
 
-	public override int eU(EFR column, ERT expression)
+	public override int eU(EFR column, SqlExpressionNode expression)
 	{
 		int type = base.eU(column, expression);
 		// Every type other than 7 becomes 8, so averages of integer types are not integers.

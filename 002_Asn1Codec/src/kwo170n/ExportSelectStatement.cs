@@ -127,7 +127,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		for (int s = 0; s < columns.Length; s++)
 		{
 			ColumnDescription column = columns[s];
-			values.Add(new EFg(column.r(), (ERT)new EgM("?")));
+			values.Add(new EFg(column.r(), (SqlExpressionNode)new EgM("?")));
 		}
 		builder.xL(values);
 		builder.xB(values);

@@ -14,7 +14,7 @@ namespace kwo170n
         /// True when the expression is, or contains through function arguments, an arithmetic node;
         /// non-expression arguments are skipped.
         /// </summary>
-        private static bool ContainsArithmetic(ERT b)
+        private static bool ContainsArithmetic(SqlExpressionNode b)
         {
             bool result = false;
             if (b is EFY)
@@ -28,18 +28,18 @@ namespace kwo170n
             else if (b is EFR)
             {
                 EFR function = (EFR) b;
-                using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) function.K().g())
+                using (CloneableListEnumerator<SqlExpressionNode> enumerator = (CloneableListEnumerator<SqlExpressionNode>) function.K().g())
                 {
                     while (enumerator.MoveNext())
                     {
                         object item = enumerator.i;
-                        if (item as ERT == null)
+                        if (item as SqlExpressionNode == null)
                         {
                             continue;
                         }
                         // Stops at the first argument that contains arithmetic, so later arguments
                         // are not examined.
-                        result = ContainsArithmetic(item as ERT);
+                        result = ContainsArithmetic(item as SqlExpressionNode);
                         if (result)
                         {
                             break;
@@ -66,7 +66,7 @@ namespace kwo170n
                 ERX comparison = (ERX) b;
                 object left = comparison.Q();
                 object right = comparison.J();
-                if (ContainsArithmetic((ERT) left) || ContainsArithmetic((ERT) right))
+                if (ContainsArithmetic((SqlExpressionNode) left) || ContainsArithmetic((SqlExpressionNode) right))
                 {
                     result = true;
                 }
@@ -91,28 +91,28 @@ namespace kwo170n
         /// </summary>
         private static ERQ RewriteCondition(ERQ b)
         {
-            ERT expression = b;
+            SqlExpressionNode expression = b;
             ExpressionRewriter rewriter;
             if (b is ERX)
             {
                 ERX comparison = (ERX) b;
                 object left = comparison.Q();
-                if (ContainsArithmetic((ERT) left))
+                if (ContainsArithmetic((SqlExpressionNode) left))
                 {
                     // A fresh rewriter per side, because a rewriter keeps its scope and result
                     // between calls.
                     rewriter = new ArithmeticFunctionRewriter();
-                    rewriter.Apply(left as ERT);
+                    rewriter.Apply(left as SqlExpressionNode);
                     left = rewriter.Result();
                 }
                 object right = comparison.J();
-                if (ContainsArithmetic((ERT) right))
+                if (ContainsArithmetic((SqlExpressionNode) right))
                 {
                     rewriter = new ArithmeticFunctionRewriter();
-                    rewriter.Apply(right as ERT);
+                    rewriter.Apply(right as SqlExpressionNode);
                     right = rewriter.Result();
                 }
-                expression = new ERX(left as ERT, comparison.a(), comparison.B(), right as ERT, comparison.WQ());
+                expression = new ERX(left as SqlExpressionNode, comparison.a(), comparison.B(), right as SqlExpressionNode, comparison.WQ());
             }
             else if (b is ERB)
             {
@@ -120,16 +120,16 @@ namespace kwo170n
                 object left = binary.v();
                 // Only condition operands are recursed into; plain expression operands of a
                 // connective are left as they are.
-                if ((ERT) left is ERQ && ConditionContainsArithmetic((ERQ) (left as ERT)))
+                if ((SqlExpressionNode) left is ERQ && ConditionContainsArithmetic((ERQ) (left as SqlExpressionNode)))
                 {
-                    left = RewriteCondition((ERQ) (left as ERT));
+                    left = RewriteCondition((ERQ) (left as SqlExpressionNode));
                 }
                 object right = binary.X();
-                if ((right as ERT) is ERQ && ConditionContainsArithmetic((ERQ) (right as ERT)))
+                if ((right as SqlExpressionNode) is ERQ && ConditionContainsArithmetic((ERQ) (right as SqlExpressionNode)))
                 {
-                    right = RewriteCondition((ERQ) (ERT) right);
+                    right = RewriteCondition((ERQ) (SqlExpressionNode) right);
                 }
-                expression = new ERB((ERT) left, binary.T(), right as ERT);
+                expression = new ERB((SqlExpressionNode) left, binary.T(), right as SqlExpressionNode);
             }
             return expression as ERQ;
         }
@@ -202,15 +202,15 @@ namespace kwo170n
             else if (b is EFR && StringTools.Fb("IF", b.f()))
             {
                 EFR function = (EFR) b;
-                CloneableList<ERT> arguments = new CloneableList<ERT>();
+                CloneableList<SqlExpressionNode> arguments = new CloneableList<SqlExpressionNode>();
                 // CASE takes a leading null slot before the IF arguments, so IF(c, a, b) becomes
                 // CASE(null, c, a, b).
                 arguments.Add(null);
-                using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) function.K().g())
+                using (CloneableListEnumerator<SqlExpressionNode> enumerator = (CloneableListEnumerator<SqlExpressionNode>) function.K().g())
                 {
                     while (enumerator.MoveNext())
                     {
-                        arguments.Add(enumerator.i as ERT);
+                        arguments.Add(enumerator.i as SqlExpressionNode);
                     }
                 }
                 result = new EFR("CASE", function.P(), arguments);
@@ -231,18 +231,18 @@ namespace kwo170n
                         if (StringTools.Fb("MIN", function.f()))
                         {
                             function = new EFR("MAX", function.P(), function.K());
-                            function.K().D(0, (ERT) operand);
+                            function.K().D(0, (SqlExpressionNode) operand);
                         }
                         else if (StringTools.Fb("MAX", function.f()))
                         {
                             function = new EFR("MIN", function.P(), function.K());
-                            function.K().D(0, (ERT) operand);
+                            function.K().D(0, (SqlExpressionNode) operand);
                         }
                         else
                         {
                             // Other aggregates keep their name and only have the negation moved
                             // outside.
-                            function.K().D(0, (ERT) operand);
+                            function.K().D(0, (SqlExpressionNode) operand);
                         }
                         // The inner NEGATE argument list is reused to hold the aggregate, so the
                         // outer NEGATE wraps it.

@@ -6,9 +6,9 @@ namespace kwo170n
     /// </summary>
     internal abstract class ExpressionRewriter
     {
-        protected internal ERT original;
+        protected internal SqlExpressionNode original;
         protected internal ExpressionRewriter.Scope scope;
-        private ERT rewritten;
+        private SqlExpressionNode rewritten;
         internal EgF table;
 
         protected internal ExpressionRewriter()
@@ -19,19 +19,19 @@ namespace kwo170n
         /// <summary>
         /// Returns true only when the rewrite produced a different instance from the input.
         /// </summary>
-        protected internal bool Apply(ERT b)
+        protected internal bool Apply(SqlExpressionNode b)
         {
             this.original = b;
             this.rewritten = this.Rewrite(this.original);
             return (object) this.rewritten != this.original;
         }
 
-        protected internal ERT Result()
+        protected internal SqlExpressionNode Result()
         {
             return this.rewritten;
         }
 
-        protected internal virtual ERT Rewrite(ERT b)
+        protected internal virtual SqlExpressionNode Rewrite(SqlExpressionNode b)
         {
             object result = b;
             if (b is ERj)
@@ -52,12 +52,12 @@ namespace kwo170n
                 }
                 result = this.Rewrite((ERQ) b);
             }
-            return result as ERT;
+            return result as SqlExpressionNode;
         }
 
         protected internal virtual ERj Rewrite(ERj b)
         {
-            ERT result = b;
+            SqlExpressionNode result = b;
             if (b is EFg)
             {
                 result = this.Rewrite((EFg) b);
@@ -88,16 +88,16 @@ namespace kwo170n
 
         protected internal virtual ERj Rewrite(EFR b)
         {
-            CloneableList<ERT> arguments = new CloneableList<ERT>();
+            CloneableList<SqlExpressionNode> arguments = new CloneableList<SqlExpressionNode>();
             ExpressionRewriter.Scope previousScope = this.scope;
             // Arguments are rewritten in FunctionArgument scope; the previous scope is restored
             // afterwards so siblings see the outer context.
             this.scope = ExpressionRewriter.Scope.FunctionArgument;
-            using (CloneableListEnumerator<ERT> enumerator = (CloneableListEnumerator<ERT>) b.K().g())
+            using (CloneableListEnumerator<SqlExpressionNode> enumerator = (CloneableListEnumerator<SqlExpressionNode>) b.K().g())
             {
                 while (enumerator.MoveNext())
                 {
-                    ERT argument = this.Rewrite(enumerator.i as ERT);
+                    SqlExpressionNode argument = this.Rewrite(enumerator.i as SqlExpressionNode);
                     arguments.Add(argument);
                 }
             }
@@ -113,11 +113,11 @@ namespace kwo170n
             object result = arithmetic;
             object left = arithmetic.w();
             object right = arithmetic.O();
-            object newLeft = this.Rewrite(left as ERT);
-            object newRight = this.Rewrite(right as ERT);
+            object newLeft = this.Rewrite(left as SqlExpressionNode);
+            object newRight = this.Rewrite(right as SqlExpressionNode);
             if (newLeft != left || newRight != right)
             {
-                result = new EFa(arithmetic.a(), (ERT) newLeft, (ERT) newRight);
+                result = new EFa(arithmetic.a(), (SqlExpressionNode) newLeft, (SqlExpressionNode) newRight);
             }
             // Keeps the original node when neither operand changed.
             return (result == (object) arithmetic) ? (ERj) b : new EFY(b.P(), (EFa) result);
@@ -139,24 +139,24 @@ namespace kwo170n
             {
                 ERB binary = (ERB) b;
                 object left = binary.v();
-                object newLeft = this.Rewrite(left as ERT);
+                object newLeft = this.Rewrite(left as SqlExpressionNode);
                 object right = binary.X();
-                object newRight = this.Rewrite(right as ERT);
+                object newRight = this.Rewrite(right as SqlExpressionNode);
                 if (newLeft != left || newRight != right)
                 {
-                    b = new ERB(newLeft as ERT, binary.T(), newRight as ERT);
+                    b = new ERB(newLeft as SqlExpressionNode, binary.T(), newRight as SqlExpressionNode);
                 }
             }
             else if (b is ERX)
             {
                 ERX comparison = (ERX) b;
                 object left = comparison.Q();
-                object newLeft = this.Rewrite((ERT) left);
+                object newLeft = this.Rewrite((SqlExpressionNode) left);
                 object right = comparison.J();
-                object newRight = this.Rewrite(right as ERT);
+                object newRight = this.Rewrite(right as SqlExpressionNode);
                 if (newLeft != left || newRight != right)
                 {
-                    b = new ERX((ERT) newLeft, comparison.a(), comparison.B(), newRight as ERT, comparison.WQ());
+                    b = new ERX((SqlExpressionNode) newLeft, comparison.a(), comparison.B(), newRight as SqlExpressionNode, comparison.WQ());
                 }
             }
             else if (b is ERC)
@@ -165,7 +165,7 @@ namespace kwo170n
                 object operand = this.Rewrite(negation.L());
                 if (operand != (object) negation.L())
                 {
-                    b = new ERC(operand as ERT);
+                    b = new ERC(operand as SqlExpressionNode);
                 }
             }
             return b;

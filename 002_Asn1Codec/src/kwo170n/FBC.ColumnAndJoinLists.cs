@@ -4,7 +4,7 @@ namespace kwo170n
     {
         internal sealed class r
         {
-            internal CloneableList<ERT> C;
+            internal CloneableList<SqlExpressionNode> C;
 
             internal CloneableList<EvdeFen.Sql.SqlJoin> x;
 

@@ -541,7 +541,7 @@ namespace kwo170n
         while (getDictionaryEnumerator.MoveNext())
         {
           IScriptItem row = (IScriptItem)getDictionaryEnumerator.i;
-          if (this.Matches(row, (ERT)e))
+          if (this.Matches(row, (SqlExpressionNode)e))
           {
             returnedRows.Add(row);
           }
@@ -560,7 +560,7 @@ namespace kwo170n
     /// Determine whether the row is qualified with the condition.
     /// <para>Evaluates only AND, OR and comparison expressions.</para>
     /// </summary>
-    private bool Matches(IScriptItem c, ERT e)
+    private bool Matches(IScriptItem c, SqlExpressionNode e)
     {
       if (e is ERB)
       {

@@ -292,8 +292,8 @@ namespace kwo170n {
         }
 
         internal sealed class t {
-            internal ERT S;
-            internal ERT W;
+            internal SqlExpressionNode S;
+            internal SqlExpressionNode W;
 
             internal t() {
             }

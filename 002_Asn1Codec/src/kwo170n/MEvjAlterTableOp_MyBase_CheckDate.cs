@@ -23,7 +23,7 @@ namespace kwo170n {
         /// The base name is "ORDER BY" only when no group columns are given, even if order columns
         /// are also absent.
         /// </summary>
-        public SortGroupOperator(CloneableList<ERT> groupColumns, CloneableList<EFB> orderColumns) : base((groupColumns == null) ? "ORDER BY" : "GROUP", null) {
+        public SortGroupOperator(CloneableList<SqlExpressionNode> groupColumns, CloneableList<EFB> orderColumns) : base((groupColumns == null) ? "ORDER BY" : "GROUP", null) {
             // A group list that is present but empty does not count as grouping.
             w = groupColumns != null && groupColumns.v() > 0;
             var hasOrder = !(orderColumns == null) && orderColumns.v() > 0;
@@ -63,11 +63,11 @@ namespace kwo170n {
             }
 
             if (w) {
-                var groups = (CloneableListEnumerator<ERT>)(object)groupColumns.g();
+                var groups = (CloneableListEnumerator<SqlExpressionNode>)(object)groupColumns.g();
                 try {
                     while (groups.MoveNext()) {
                         var group = (object)groups.i;
-                        AddSqlElement((ERT)group);
+                        AddSqlElement((SqlExpressionNode)group);
                     }
                 }
                 finally {
@@ -324,8 +324,8 @@ namespace kwo170n {
             if (isConstant) {
                 var expression = (object)((IPlugOperand)(object)(argument as IOperator)).ValueExpression();
 
-                if ((expression as ERT).np()) {
-                    return ParseSize(((ERT)expression).nn().T("varchar"));
+                if ((expression as SqlExpressionNode).np()) {
+                    return ParseSize(((SqlExpressionNode)expression).nn().T("varchar"));
                 }
             }
 

@@ -2,7 +2,7 @@ namespace kwo170n
 {
     internal class ParameterVisitor : nvg
     {
-        protected override ERT Visit(ERT expression)
+        protected override SqlExpressionNode Visit(SqlExpressionNode expression)
         {
             if (this.dbf == nvg.cV.h || this.dbf == nvg.cV.a)
             {
@@ -19,11 +19,11 @@ namespace kwo170n
                         return numbered;
                     }
                 }
-                else if (expression is EFE)
+                else if (expression is GroupingExpression)
                 {
                     // Arguments are rewritten in place, so the same call expression object is
                     // returned.
-                    ERT[] arguments = ((EFE)expression).v();
+                    SqlExpressionNode[] arguments = ((GroupingExpression)expression).v();
                     for (int index = 0; index < arguments.Length; index++)
                     {
                         arguments[index] = this.Visit(arguments[index]);
@@ -41,7 +41,7 @@ namespace kwo170n
                 EFg assignment = (EFg)binding;
                 if (assignment.nq() != null)
                 {
-                    ERT visited = this.Visit(assignment.nq());
+                    SqlExpressionNode visited = this.Visit(assignment.nq());
                     // A new assignment is built only when its value actually changed; otherwise
                     // the base visit handles it.
                     if ((object)visited != (object)assignment.nq())

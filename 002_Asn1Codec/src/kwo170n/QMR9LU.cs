@@ -999,7 +999,7 @@ namespace kwo170n {
 
         protected internal virtual EgF px()
         {
-            EEQ connection;
+            ISqlVisitable connection;
             if (R.FN() != null)
             {
                 connection = R.Q().nk();

@@ -11,7 +11,7 @@ namespace kwo170n
 
         protected internal static ERj FindMatchingColumn(ERj column, CloneableList<ERj> candidates)
         {
-            ERT found = null;
+            SqlExpressionNode found = null;
             var enumerator = candidates.g();
             try
             {
@@ -257,7 +257,7 @@ namespace kwo170n
                 var second = comparison.J();
                 // Both sides of a comparison must be column references; a comparison against any
                 // other value fails.
-                if (!((first as ERT) is EFg && second is EFg))
+                if (!((first as SqlExpressionNode) is EFg && second is EFg))
                 {
                     valid = false;
                 }

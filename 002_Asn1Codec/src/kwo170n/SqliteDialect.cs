@@ -191,7 +191,7 @@ namespace kwo170n
                 {
                     while (items.MoveNext())
                     {
-                        ERT item = items.i;
+                        SqlExpressionNode item = items.i;
                         if ((object)item is EFR)
                         {
                             (v as CloneableList<ERj>).Add(ConvertFunction((EFR)(object)item));
@@ -353,10 +353,10 @@ namespace kwo170n
                 return call;
             }
 
-            object d = new CloneableList<ERT>();
-            (d as CloneableList<ERT>).Add(new EgM(SqlLiteralKind.k, format));
-            (d as CloneableList<ERT>).Add((object)argument as ERT);
-            object next167 = new EFR("strftime", call.P(), d as CloneableList<ERT>);
+            object d = new CloneableList<SqlExpressionNode>();
+            (d as CloneableList<SqlExpressionNode>).Add(new EgM(SqlLiteralKind.k, format));
+            (d as CloneableList<SqlExpressionNode>).Add((object)argument as SqlExpressionNode);
+            object next167 = new EFR("strftime", call.P(), d as CloneableList<SqlExpressionNode>);
             return (EFR)next167;
         }
 
@@ -441,7 +441,7 @@ namespace kwo170n
             /// (checked through WW) and whose original type code is 3. The value goes through cl;
             /// all other nodes use the default visit.
             /// </summary>
-            protected override ERT Visit(ERT A_0)
+            protected override SqlExpressionNode Visit(SqlExpressionNode A_0)
             {
                 bool v24 = ((A_0 is EgM) == true);
                 if (v24)
@@ -459,12 +459,12 @@ namespace kwo170n
                             v = literal.S(false);
                             object cl971 = this.Scope.x.cl(v, nLj.vA(literal.Q()));
                             object d = new EgM(new SqlLiteral((int)c26, cl971, (string)null));
-                            return (ERT)d;
+                            return (SqlExpressionNode)d;
                         }
                     }
                 }
                 object next = base.Visit(A_0);
-                return (ERT)next;
+                return (SqlExpressionNode)next;
             }
         }
     }

@@ -112,7 +112,7 @@ public override bool tG()
 		}
 	}
 
-	EEQ previous = R.Q();
+	ISqlVisitable previous = R.Q();
 
 	kV(R);
 	// When resolution replaced the source object, the table information is refreshed and a change

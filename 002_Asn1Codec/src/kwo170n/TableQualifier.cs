@@ -13,7 +13,7 @@ namespace kwo170n
 
         protected internal override ERj Rewrite(EFg b)
         {
-            ERT result = b;
+            SqlExpressionNode result = b;
             object currentTable = b.no();
             if (currentTable != null)
             {

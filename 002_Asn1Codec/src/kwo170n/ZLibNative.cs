@@ -30,7 +30,7 @@ namespace kwo170n
 
   public interface EEB
   {
-    SqlLiteral x(ERT request);
+    SqlLiteral x(SqlExpressionNode request);
   }
 
   public interface ICopyable

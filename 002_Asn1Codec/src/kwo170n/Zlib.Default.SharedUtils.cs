@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  public enum EFQ
+  public enum ArithmeticOperator
   {
     o = 0,
     W = 1,

@@ -19,7 +19,7 @@ namespace kwo170n {
 		{
 			state.I = password;
 			state.w = new X509Store(TextByteUtil.Hu(storeName), location == 0 ? StoreLocation.CurrentUser : StoreLocation.LocalMachine);
-			ERT.A<X509Store>(state.w, OpenFlags.ReadWrite, '͑', 776);
+			SqlExpressionNode.A<X509Store>(state.w, OpenFlags.ReadWrite, '͑', 776);
 		}
 
 		public void Fl()
@@ -462,7 +462,7 @@ namespace kwo170n {
 			string[] userStores = (string[])TextByteUtil.g(settings.ya(), "\r\n", true, false);
 			for (int i = 0; i < userStores.Length; i++) {
 				X509Store store = new X509Store(userStores[i], StoreLocation.CurrentUser);
-				ERT.A<X509Store>(store, OpenFlags.ReadOnly, 'Ŀ', 358);
+				SqlExpressionNode.A<X509Store>(store, OpenFlags.ReadOnly, 'Ŀ', 358);
 				X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(store, 980, 'Ϲ'), 893, '̡');
 				while (jM.A<X509Certificate2Enumerator>(enumerator, 247, 235)) {
 					X509Certificate2 candidate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 459, 436) as X509Certificate2;
@@ -487,7 +487,7 @@ namespace kwo170n {
 			string[] machineStores = (string[])TextByteUtil.g(settings.yj(), "\r\n", true, false);
 			for (int i = 0; i < machineStores.Length; i++) {
 				X509Store store = new X509Store(machineStores[i], StoreLocation.LocalMachine);
-				ERT.A<X509Store>(store, OpenFlags.ReadOnly, 'Ȝ', 581);
+				SqlExpressionNode.A<X509Store>(store, OpenFlags.ReadOnly, 'Ȝ', 581);
 				X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(store, 143, '¢'), V, 'ˠ');
 				while (enumerator.MoveNext()) {
 					X509Certificate2 candidate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 559, 592) as X509Certificate2;
@@ -520,7 +520,7 @@ namespace kwo170n {
 			} else {
 				certificate = new X509Certificate2(data, (string)null, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 			}
-			ERT.A<X509Store>(state.w, OpenFlags.ReadWrite, 'Ų', 299);
+			SqlExpressionNode.A<X509Store>(state.w, OpenFlags.ReadWrite, 'Ų', 299);
 			EkZ.a<X509Store, X509Certificate2>(state.w, certificate, 193, 'Ô');
 			state.w.Close();
 		}
@@ -528,7 +528,7 @@ namespace kwo170n {
 		public byte[] hI(string password)
 		{
 			byte[] result = (byte[])ComponentCore.gfr;
-			ERT.A<X509Store>(state.w, OpenFlags.ReadWrite, '¯', 246);
+			SqlExpressionNode.A<X509Store>(state.w, OpenFlags.ReadWrite, '¯', 246);
 			X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)Bd.H<X509Certificate2Collection>(EZH.f<X509Store>(state.w, 427, 'Ɔ'), 922, 'φ');
 			while (enumerator.MoveNext()) {
 				X509Certificate2 certificate = MelmeTro.AppOps.GetAPIRequestLogs.d<X509Certificate2Enumerator>(enumerator, 163, 220) as X509Certificate2;
@@ -545,7 +545,7 @@ namespace kwo170n {
 
 		public void lo(string fileName, string password, string keyName, int flags)
 		{
-			ERT.A<X509Store>(state.w, OpenFlags.ReadWrite, 'ʵ', 748);
+			SqlExpressionNode.A<X509Store>(state.w, OpenFlags.ReadWrite, 'ʵ', 748);
 			X509Certificate2 certificate = new X509Certificate2(EgH.E<string>(fileName, 887, 825), aR.h<string>(password, 'ƶ', 'Ǔ') == 0 ? null : password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 			state.w.Add(certificate);
 			state.w.Close();
@@ -560,7 +560,7 @@ namespace kwo170n {
 			} else {
 				certificate = new X509Certificate2(data, (string)null, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 			}
-			ERT.A<X509Store>(state.w, OpenFlags.ReadWrite, '͛', 770);
+			SqlExpressionNode.A<X509Store>(state.w, OpenFlags.ReadWrite, '͛', 770);
 			EkZ.a<X509Store, X509Certificate2>(state.w, certificate, 844, '͙');
 			state.w.Close();
 		}

@@ -319,7 +319,7 @@ namespace kwo170n
 					}
 					else
 					{
-						CloneableList<ERT> arguments = ((EFR)item).K();
+						CloneableList<SqlExpressionNode> arguments = ((EFR)item).K();
 						if (arguments.v() > 0)
 						{
 							EFg argument = (EFg)(object)arguments.u(0);

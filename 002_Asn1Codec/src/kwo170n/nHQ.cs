@@ -26,7 +26,7 @@ namespace kwo170n
 
 		protected override ERj Visit(ERj expression)
 		{
-			EEQ result;
+			ISqlVisitable result;
 			if (expression is EFg)
 			{
 				ICopyable source = expression.no();

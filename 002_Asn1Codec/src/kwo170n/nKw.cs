@@ -183,7 +183,7 @@ namespace kwo170n {
 					var enumerator = grouped.nz().g();
 					try {
 						while (enumerator.MoveNext()) {
-							ERT item = enumerator.i;
+							SqlExpressionNode item = enumerator.i;
 							if (item is ERj) {
 								if (seeder++ != 0)
 									sql.l(", ");
@@ -393,7 +393,7 @@ namespace kwo170n {
 			var enumerator = originalArray.K().g();
 			try {
 				while (enumerator.MoveNext()) {
-					ERT item = enumerator.i;
+					SqlExpressionNode item = enumerator.i;
 					if (item is ERj) {
 						var originalColumn = (ERj)item;
 						if (originalColumn is EFR) {
@@ -422,7 +422,7 @@ namespace kwo170n {
 			var enumerator = inputCollection.K().g();
 			try {
 				while (enumerator.MoveNext()) {
-					ERT current = enumerator.i;
+					SqlExpressionNode current = enumerator.i;
 					if (current is ERj) {
 						var column = (ERj)current;
 						if (column is EFR) {
@@ -448,7 +448,7 @@ namespace kwo170n {
 			selectCondition.l(")");
 		}
 
-		private void AppendCondition(ERT expression, EF sqlBuilder, npw pInfo,
+		private void AppendCondition(SqlExpressionNode expression, EF sqlBuilder, npw pInfo,
 		                             CloneableList<ERj> sortAttributeList, bool pInfoIsFunction) {
 			if (expression is ERB) {
 				var expressionAnd = (ERB)expression;
@@ -490,7 +490,7 @@ namespace kwo170n {
 				else
 					sqlBuilder.l(name);
 				sqlBuilder.l(" ").l(EdE.F<string>(expressionGroup.WJ(), 357, 'Ř')).l(" ");
-				ERT comparisonValue = expressionGroup.J();
+				SqlExpressionNode comparisonValue = expressionGroup.J();
 				if (expressionGroup.v()) {
 					var object2 = (EgM)expressionGroup.J();
 					if (object2 != null && object2.v() != null) {
@@ -520,7 +520,7 @@ namespace kwo170n {
 			}
 		}
 
-		private void AppendTypedCondition(ERT expression, EF sqlBuilder, EEi pInfo, CloneableList<ERj> sortAttributeList, npw metaData) {
+		private void AppendTypedCondition(SqlExpressionNode expression, EF sqlBuilder, EEi pInfo, CloneableList<ERj> sortAttributeList, npw metaData) {
 			if (expression is ERB) {
 				var expressionAnd = (ERB)expression;
 				sqlBuilder.l("(");
@@ -610,7 +610,7 @@ namespace kwo170n {
 			container.l(EgS.g((SqlLiteral)eEa, dialect));
 		}
 
-		private void AppendRightOperand(ERX expression, EF container, ERT value, EEi dialect, int dataType) {
+		private void AppendRightOperand(ERX expression, EF container, SqlExpressionNode value, EEi dialect, int dataType) {
 			if (expression.J() is EFR) {
 				nTw builder = null;
 				try {

@@ -29,7 +29,7 @@ namespace kwo170n
 			return returnVal;
 		}
 		
-		public override int eU(EFR function,ERT argument)
+		public override int eU(EFR function,SqlExpressionNode argument)
 		{
 			int resultType = base.eU(function, argument);
 			int returnValue;

@@ -73,10 +73,10 @@ namespace kwo170n
 				EFg replaced;
 				if (d.nb())
 				{
-					replaced = new EFg(d.no(), d.f(), d.P(), (ERT)new EgM(TwoPartConcatProxy.B<string, string>("@", parameterName, '\u0375', 869)));
+					replaced = new EFg(d.no(), d.f(), d.P(), (SqlExpressionNode)new EgM(TwoPartConcatProxy.B<string, string>("@", parameterName, '\u0375', 869)));
 				}
 				else {
-					replaced = new EFg(d.no(), d.f(), (ERT)new EgM(TwoPartConcatProxy.B<string, string>("@", parameterName, '\u00B8', 168)));
+					replaced = new EFg(d.no(), d.f(), (SqlExpressionNode)new EgM(TwoPartConcatProxy.B<string, string>("@", parameterName, '\u00B8', 168)));
 				}
 
 				// The name is recorded before the next column so each generated parameter stays

@@ -63,7 +63,7 @@ namespace kwo170n
 		private  String GetValue(String name)
 		{
 			Object writer = nTw.P();
-			EEQ statement = state.x.Q();
+			ISqlVisitable statement = state.x.Q();
 			ERE query = (ERE)statement;
 			// Unknown names and inapplicable branches return the empty string, not null.
 			Object result = "";

@@ -38,9 +38,9 @@ namespace kwo170n
 				Object right = comparison.J();
 				// A literal on the left is rebuilt with a type taken from its value: null,
 				// numeric, boolean or string text.
-				if (Edd.m((ERT)left))
+				if (Edd.m((SqlExpressionNode)left))
 				{
-					EgM literal = (EgM)(left as ERT);
+					EgM literal = (EgM)(left as SqlExpressionNode);
 					if (literal != null)
 					{
 						SqlLiteral value = (SqlLiteral)literal.nn();
@@ -79,13 +79,13 @@ namespace kwo170n
 				// is kept.
 				if (!(left == (Object)comparison.Q() && right == (Object)comparison.J()))
 				{
-					return new ERX((ERT)left, comparison.a(), comparison.B(), right as ERT);
+					return new ERX((SqlExpressionNode)left, comparison.a(), comparison.B(), right as SqlExpressionNode);
 				}
 			}
 			return a;
 		}
 
-		private ERT ConvertLiteral(EFg column, EgM literal)
+		private SqlExpressionNode ConvertLiteral(EFg column, EgM literal)
 		{
 			bool returnLiteral = true;
 			Object result;
@@ -123,16 +123,16 @@ namespace kwo170n
 							if (returnLiteral)
 							{
 								result = literal;
-								return result as ERT;
+								return result as SqlExpressionNode;
 							}
 							// Rebuilds keep the column's extra part when nb() reports one.
 							if (column.nb())
 							{
-								result = new EFg(column.no(), ((ERj)column).f(), column.P(), (ERT)literal);
-								return result as ERT;
+								result = new EFg(column.no(), ((ERj)column).f(), column.P(), (SqlExpressionNode)literal);
+								return result as SqlExpressionNode;
 							}
-							result = new EFg(column.no(), ((ERj)column).f(), (ERT)literal);
-							return result as ERT;
+							result = new EFg(column.no(), ((ERj)column).f(), (SqlExpressionNode)literal);
+							return result as SqlExpressionNode;
 						}
 					}
 				}
@@ -146,7 +146,7 @@ namespace kwo170n
 			{
 				result = column;
 			}
-			return result as ERT;
+			return result as SqlExpressionNode;
 		}
 
 		private Boolean CulturesMatch(CultureInfo b, CultureInfo c)

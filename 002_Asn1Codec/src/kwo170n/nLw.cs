@@ -150,7 +150,7 @@ namespace kwo170n
                     // stops at the first one that has a wildcard.
                     while (table.yt())
                     {
-                        EEQ joinedTable = table.S().Q();
+                        ISqlVisitable joinedTable = table.S().Q();
                         ret = TableHasPseudoColumns((EgF)(object)joinedTable);
                         if (ret) break;
                         else table = (object)joinedTable as EgF;
@@ -404,8 +404,8 @@ namespace kwo170n
                     join = new ERM(((ERX)otherJoin).Q(), ExpandPseudoColumns(otherJoin.w(), pseudoColumns, provider), otherJoin.Q(), otherJoin.a());
                 }
 
-                ret = new EFZ(newColumns, (ERQ)source, join as ERQ, (CloneableList<EFB>)sortItems, expressions as CloneableList<ERT>, query.oA()
-                            , newTables, groups as CloneableList<EgM>, flag, (ERT)condition, limit as ERT, select.f(), ((ERE)select).f());
+                ret = new EFZ(newColumns, (ERQ)source, join as ERQ, (CloneableList<EFB>)sortItems, expressions as CloneableList<SqlExpressionNode>, query.oA()
+                            , newTables, groups as CloneableList<EgM>, flag, (SqlExpressionNode)condition, limit as SqlExpressionNode, select.f(), ((ERE)select).f());
             }
             else if (select is Egn == true && HasPseudoColumns(select))
             {

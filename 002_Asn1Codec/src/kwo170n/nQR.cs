@@ -111,7 +111,7 @@ internal class nQR : nQE
 			throw new Exception("There is no PK to use by update, delete or upsert operation");
 		}
 		nTw writer = nTw.P();
-		EEQ filter = tY().Q().nU();
+		ISqlVisitable filter = tY().Q().nU();
 		IComparable comparable = null;
 		if (filter != null)
 		{
@@ -194,7 +194,7 @@ internal class nQR : nQE
 
 	private IResultCursor RunQuery(EFX query, StatementParameterList parameters)
 	{
-		EEQ statement = query.Q();
+		ISqlVisitable statement = query.Q();
 		// The query is rewritten through the writer so it reaches the executor in its final text
 		// form.
 		query = EFX.m(nTw.P().qf(statement as ERE));

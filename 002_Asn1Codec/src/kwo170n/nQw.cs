@@ -24,16 +24,16 @@ namespace kwo170n
         object enumerator = ((EFR)column).K().g();
         try
         {
-          while (((CloneableListEnumerator<ERT>)enumerator).MoveNext())
+          while (((CloneableListEnumerator<SqlExpressionNode>)enumerator).MoveNext())
           {
-            object item = (enumerator as CloneableListEnumerator<ERT>).i;
-            nQw.AddExpression(cols, item as ERT);
+            object item = (enumerator as CloneableListEnumerator<SqlExpressionNode>).i;
+            nQw.AddExpression(cols, item as SqlExpressionNode);
           }
         }
         finally
         {
-          if (enumerator is CloneableListEnumerator<ERT>)
-            ((IDisposable)(CloneableListEnumerator<ERT>)enumerator).Dispose();
+          if (enumerator is CloneableListEnumerator<SqlExpressionNode>)
+            ((IDisposable)(CloneableListEnumerator<SqlExpressionNode>)enumerator).Dispose();
         }
       }
       else if (column is EgE || column is EFY)
@@ -102,7 +102,7 @@ namespace kwo170n
       }
     }
 
-    private static void AddExpression(ng<ERj> cols, ERT sx)
+    private static void AddExpression(ng<ERj> cols, SqlExpressionNode sx)
     {
       if (sx is ERj)
         nQw.AddColumn(cols, (ERj)(object)sx);
@@ -115,9 +115,9 @@ namespace kwo170n
       }
       else if (sx is ERQ)
         nQw.AddCondition(cols, (ERQ)(object)sx);
-      else if (sx is EFE)
+      else if (sx is GroupingExpression)
       {
-        ERT[] local = ((EFE)(object)sx).v();
+        SqlExpressionNode[] local = ((GroupingExpression)(object)sx).v();
         for (int index = 0; index < local.Length; ++index)
           nQw.AddExpression(cols, local[index]);
       }
@@ -146,10 +146,10 @@ namespace kwo170n
         ERM local3 = (ERM)(object)md;
         nQw.AddExpression(cols, local3.Q());
         ICopyable local4 = local3.J();
-        // When the J() value is an ERT it is walked as an expression, so subqueries and other
+        // When the J() value is an SqlExpressionNode it is walked as an expression, so subqueries and other
         // expressions are both handled.
-        if (local4 is ERT)
-          nQw.AddExpression(cols, (ERT)(object)local4);
+        if (local4 is SqlExpressionNode)
+          nQw.AddExpression(cols, (SqlExpressionNode)(object)local4);
       }
       else
       {

@@ -149,12 +149,12 @@ namespace kwo170n
 			dgg.J(first, second);
 		}
 
-		public void K(ERT first,ERT second)
+		public void K(SqlExpressionNode first,SqlExpressionNode second)
 		{
 			dgg.i(first, second);
 		}
 
-		public void xC(CloneableList<ERT> value)
+		public void xC(CloneableList<SqlExpressionNode> value)
 		{
 			dgg.De(value);
 		}
@@ -230,7 +230,7 @@ namespace kwo170n
 			return (string)dgg.CH(value);
 		}
 
-		public string qx(ERT value)
+		public string qx(SqlExpressionNode value)
 		{
 			return (string)(dgg.XG(value) as string);
 		}
@@ -245,7 +245,7 @@ namespace kwo170n
 			return (string)dgg.XO(value);
 		}
 
-		public string qm(CloneableList<ERT> value)
+		public string qm(CloneableList<SqlExpressionNode> value)
 		{
 			return (string)(dgg.Xf(value) as string);
 		}

@@ -19,7 +19,7 @@ namespace kwo170n
 			czs.a(1);
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -30,7 +30,7 @@ namespace kwo170n
 			czs.a(2);
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -64,7 +64,7 @@ namespace kwo170n
 			czs.lK(-1);
 			czs = new EHa(czs.ys(), 1, 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -74,7 +74,7 @@ namespace kwo170n
 			EHa czs = new EHa();
 			czs = new EHa(czs.ys(), 1, 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -97,7 +97,7 @@ namespace kwo170n
 			czs.a(-1 * ((czs.yP() - 1) % 3 + 3));
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -110,7 +110,7 @@ namespace kwo170n
 			czs.a(-1 * ((czs.yP() - 1) % 3));
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -132,7 +132,7 @@ namespace kwo170n
 			czs.a(3 - ((czs.yP() - 1) % 3));
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -145,7 +145,7 @@ namespace kwo170n
 			czs.a(6 - ((czs.yP() - 1) % 3));
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -167,7 +167,7 @@ namespace kwo170n
 			czs.u(-90);
 			czs = new EHa(czs.ys(), czs.yP(), czs.yn(), 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -177,7 +177,7 @@ namespace kwo170n
 			EHa czs = new EHa();
 			czs = new EHa(czs.ys(), czs.yP(), czs.yn(), 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -196,7 +196,7 @@ namespace kwo170n
 			EHa czs = new EHa();
 			czs = new EHa(czs.ys(), czs.yP(), czs.yn(), 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -208,7 +208,7 @@ namespace kwo170n
 			czs.u(N);
 			czs = new EHa(czs.ys(), czs.yP(), czs.yn(), 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -230,7 +230,7 @@ namespace kwo170n
 			czs.u(-1 * (czs.yU() + 7 * N));
 			czs = new EHa(czs.ys(), czs.yP(), czs.yn(), 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -243,7 +243,7 @@ namespace kwo170n
 			czs.u(-1 * (czs.yU()));
 			czs = new EHa(czs.ys(), czs.yP(), czs.yn(), 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -265,7 +265,7 @@ namespace kwo170n
 			czs.a(-1 * N);
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -275,7 +275,7 @@ namespace kwo170n
 			EHa czs = new EHa();
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -295,7 +295,7 @@ namespace kwo170n
 			czs.a(3 - ((czs.yP() - 1) % 3));
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -308,7 +308,7 @@ namespace kwo170n
 			czs.a(3 - ((czs.yP() - 1) % 3) + 3 * N);
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -330,7 +330,7 @@ namespace kwo170n
 			czs.a(-1 * ((czs.yP() - 1) % 3 + 3 * N));
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -341,7 +341,7 @@ namespace kwo170n
 			czs.a(-1 * ((czs.yP() - 1) % 3));
 			czs = new EHa(czs.ys(), czs.yP(), 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -361,7 +361,7 @@ namespace kwo170n
 			czs.lK(1);
 			czs = new EHa(czs.ys(), 1, 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -374,7 +374,7 @@ namespace kwo170n
 			czs.lK(1 + N);
 			czs = new EHa(czs.ys(), 1, 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -396,7 +396,7 @@ namespace kwo170n
 			czs.lK(-1 * N);
 			czs = new EHa(czs.ys(), 1, 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}
@@ -406,7 +406,7 @@ namespace kwo170n
 			EHa czs = new EHa();
 			czs = new EHa(czs.ys(), 1, 1, 0, 0, 0);
 
-			ERT period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
+			SqlExpressionNode period = new EgM(SqlLiteralKind.P, y.mD().X(czs));
 			EgM result = period as EgM;
 			return result;
 		}

@@ -87,7 +87,7 @@ namespace kwo170n
 		private void Collect(ERE query, nn<string, npw> tables)
 		{
 			object columns = null;
-			EEQ table = null;
+			ISqlVisitable table = null;
 			if (query is EFZ)
 			{
 				columns = query.nt();
@@ -116,7 +116,7 @@ namespace kwo170n
 				}
 				for (int i = 0; i < (columns as CloneableList<ERj>).v(); i++)
 				{
-					ERT column = (columns as CloneableList<ERj>).u(i);
+					SqlExpressionNode column = (columns as CloneableList<ERj>).u(i);
 					npT<ColumnDescription> tableColumns = null;
 					if (column is EFR || column is EFY)
 					{
@@ -163,7 +163,7 @@ namespace kwo170n
 						}
 						else
 						{
-							CloneableList<ERT> arguments = new CloneableList<ERT>();
+							CloneableList<SqlExpressionNode> arguments = new CloneableList<SqlExpressionNode>();
 							arguments.Add(((ERj)column).nj());
 							object alias = null;
 							if (((ERj)column).nb())
@@ -207,7 +207,7 @@ namespace kwo170n
 								// A nested select column recurses into its inner query and shares
 								// the same table cache. A column of any other kind raises an error
 								// naming the column.
-								ERT nested = (EgR)((EgE)(column as ERj)).nj();
+								SqlExpressionNode nested = (EgR)((EgE)(column as ERj)).nj();
 								if ((EgR)nested != null)
 								{
 									this.Collect(((EgR)nested).v(), tables);

@@ -26,7 +26,7 @@ namespace kwo170n
 			{
 				while (enumerator.MoveNext())
 				{
-					ERT column = enumerator.i;
+					SqlExpressionNode column = enumerator.i;
 					if (column is EFg)
 					{
 						this.d.Add((ERj)column);
@@ -130,7 +130,7 @@ namespace kwo170n
 		{
 			if (this.dbf == nvg.cV.f && b.v() is ERj)
 			{
-				ERT original = (ERj)b.v();
+				SqlExpressionNode original = (ERj)b.v();
 				object visited = this.Visit((ERj)b.v());
 				if ((object)original != (object)(visited as ERj))
 				{
@@ -155,7 +155,7 @@ namespace kwo170n
 					E current = enumerator.i;
 					if (current is ERj)
 					{
-						ERT visited = this.Visit((ERj)(object)current);
+						SqlExpressionNode visited = this.Visit((ERj)(object)current);
 						if ((object)(visited as ERj) != (object)current)
 						{
 							changed = true;
@@ -167,7 +167,7 @@ namespace kwo170n
 							// the columns they stand for.
 							if (!this.IsKnownFunction(context as string, (EFR)visited))
 							{
-								object expanded = Edp.w((ERT)(ERj)visited, this.d, this.A, context as string);
+								object expanded = Edp.w((SqlExpressionNode)(ERj)visited, this.d, this.A, context as string);
 								CloneableListEnumerator<ERj> inner = (CloneableListEnumerator<ERj>)(object)((CloneableList<ERj>)expanded).g();
 								try
 								{
@@ -267,7 +267,7 @@ namespace kwo170n
 		/// </summary>
 		private static ERj StripAlias(ERj column)
 		{
-			ERT result = column;
+			SqlExpressionNode result = column;
 			if (column.nb())
 			{
 				if (column is EFg)

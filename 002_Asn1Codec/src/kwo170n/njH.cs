@@ -178,11 +178,11 @@ namespace kwo170n
 				if (StringTools.Fb(dgo, M)) //check if the formula passed in a statement is partial or full 
                 {
                     _result.a(EST.t);
-					P((ERT)statement.nU());
+					P((SqlExpressionNode)statement.nU());
 				}
 				else
 				{ 
-					if (P((ERT)statement.nU()) == false)
+					if (P((SqlExpressionNode)statement.nU()) == false)
 					{
 						_result.a(EST.t);
 					}
@@ -192,7 +192,7 @@ namespace kwo170n
 
 			if (statement.nz() != null)
 			{
-				foreach (ERT groupItem in statement.nz())
+				foreach (SqlExpressionNode groupItem in statement.nz())
 				{
 					if(w(groupItem) == false)
 					{
@@ -334,7 +334,7 @@ namespace kwo170n
                 }
 
 				
-				foreach (ERT _arg in ((EFR)expression).K())
+				foreach (SqlExpressionNode _arg in ((EFR)expression).K())
 				{
 					if (_arg is EFR && T((ERj)_arg) == false)
 					{
@@ -388,7 +388,7 @@ namespace kwo170n
 		/// Both sides of a binary condition are always evaluated, with no short-circuit, so a later
 		/// caller can rely on both being visited.
 		/// </summary>
-		protected internal virtual bool P(ERT condition)
+		protected internal virtual bool P(SqlExpressionNode condition)
 		{
 		if (condition is ERB) 
 			{
@@ -443,7 +443,7 @@ namespace kwo170n
 		}
 
 
-		protected internal virtual bool K(ERT operand)
+		protected internal virtual bool K(SqlExpressionNode operand)
 		{
 			// A function operand passes only when dgr's resolver is an nHp that accepts it. With
 			// no connection set, it is rejected.
@@ -488,24 +488,24 @@ namespace kwo170n
 				}
 				else
 				{
-					return P((ERT)having);
+					return P((SqlExpressionNode)having);
 				} 
 			}
 
 			return true;
 		}
 
-		protected internal virtual bool w(ERT groupItem) //group by
+		protected internal virtual bool w(SqlExpressionNode groupItem) //group by
 		{
 			return d;
 		}
 
-		protected internal virtual bool B(ERT limit) //TOP
+		protected internal virtual bool B(SqlExpressionNode limit) //TOP
 		{
 			return e;
 		}
 
-		protected internal virtual bool E(ERT offset) //OFFSET
+		protected internal virtual bool E(SqlExpressionNode offset) //OFFSET
 		{
 			if(offset != null && offset.np())
 			{

@@ -156,7 +156,7 @@ namespace kwo170n
 									// entry, and reused for the remaining entries.
 									if (target == null)
 									{
-										EEQ declaredWhere = cmd.nk();
+										ISqlVisitable declaredWhere = cmd.nk();
 										//get the column collection of the target table
 										target = parent.F((declaredWhere as EgF).y(), (declaredWhere as EgF).v(), (declaredWhere as EgF).f(), false, true);
 									}
@@ -197,7 +197,7 @@ namespace kwo170n
 		/// <param name="pms"></param>
 		/// <param name="cond"></param>
 		/// <param name="icurData"></param>
-		private void ParseConditions(nk pms, ERT cond, StatementParameterList icurData)
+		private void ParseConditions(nk pms, SqlExpressionNode cond, StatementParameterList icurData)
 		{
 			// Walks the condition tree recursively: a wrapped condition is unwrapped, a binary one
 			// visits both sides left then right, and only a leaf comparison adds a parameter.
@@ -222,7 +222,7 @@ namespace kwo170n
 		/// <param name="pms">parameters for the query</param>
 		/// <param name="col">the column that contains the value</param>
 		/// <param name="val">the value to add</param>
-		private void AddParameter(nk pms, EFg col,  ERT val, StatementParameterList icurData, bool append)
+		private void AddParameter(nk pms, EFg col,  SqlExpressionNode val, StatementParameterList icurData, bool append)
 		{
 			string paramName = Http2ConnectionState.T<string>(this.cmd.Q().E(), 975, 'Ϩ') as string;
 			string columnName = ((ERj)col).f() as string;
@@ -307,13 +307,13 @@ namespace kwo170n
 					SetParameter(pms, paramCheck, paramValue, append);
 				}
 			}
-			else if (val is EFE)
+			else if (val is GroupingExpression)
 			{
 				EF inList = new EF();
-				ERT[] items = ((EFE)val).v() as ERT[];
+				SqlExpressionNode[] items = ((GroupingExpression)val).v() as SqlExpressionNode[];
 				for (int i = 0; i < items.Length; i++)
 				{
-					ERT item = items[i];
+					SqlExpressionNode item = items[i];
 					// Items are comma separated; the first item gets no leading comma.
 					if (inList.x > 0)
 					{

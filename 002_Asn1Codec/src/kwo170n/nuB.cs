@@ -362,11 +362,11 @@ namespace kwo170n
 				{
 					if (inclusive)
 					{
-						fromCondition = new ERX((ERT)new EFg(checkColumn), EEw.Y, (ERT)new EgM("@p1"));
+						fromCondition = new ERX((SqlExpressionNode)new EFg(checkColumn), EEw.Y, (SqlExpressionNode)new EgM("@p1"));
 					}
 					else
 					{
-						fromCondition = new ERX((ERT)new EFg(checkColumn), EEw.F, (ERT)new EgM("@p1"));
+						fromCondition = new ERX((SqlExpressionNode)new EFg(checkColumn), EEw.F, (SqlExpressionNode)new EgM("@p1"));
 					}
 					parameters.Add(new StatementParameter("@p1", 6, convertToGmt ? (object)from.L() : from));
 				}
@@ -381,7 +381,7 @@ namespace kwo170n
 						{
 							text = "@p1";
 						}
-						toCondition = new ERX((ERT)new EFg(checkColumn), EEw.j, (ERT)new EgM(text));
+						toCondition = new ERX((SqlExpressionNode)new EFg(checkColumn), EEw.j, (SqlExpressionNode)new EgM(text));
 						parameters.Add(new StatementParameter(text, 6, convertToGmt ? (object)to.L() : to));
 					}
 				}
@@ -877,7 +877,7 @@ namespace kwo170n
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
 			CloneableList<ERj> fields = new CloneableList<ERj>();
-			CloneableList<ERT> arguments = new CloneableList<ERT>();
+			CloneableList<SqlExpressionNode> arguments = new CloneableList<SqlExpressionNode>();
 			arguments.Add(new EFg(column));
 			fields.Add(new EFR("MAX", "Max", arguments, (EFO)null));
 			builder.xL(fields);
@@ -889,7 +889,7 @@ namespace kwo170n
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
 			CloneableList<ERj> fields = new CloneableList<ERj>();
-			CloneableList<ERT> arguments = new CloneableList<ERT>();
+			CloneableList<SqlExpressionNode> arguments = new CloneableList<SqlExpressionNode>();
 			arguments.Add(new EFg(column));
 			fields.Add(new EFR(functionName, "Min", arguments, (EFO)null));
 			builder.xL(fields);
@@ -901,7 +901,7 @@ namespace kwo170n
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
 			CloneableList<ERj> fields = new CloneableList<ERj>();
-			CloneableList<ERT> arguments = new CloneableList<ERT>();
+			CloneableList<SqlExpressionNode> arguments = new CloneableList<SqlExpressionNode>();
 			arguments.Add(new EFg(column));
 			fields.Add(new EFR("COUNT", "Count", arguments, (EFO)null));
 			builder.xL(fields);
@@ -912,7 +912,7 @@ namespace kwo170n
 		{
 			EFd deleted = new EFd((njv)null);
 			deleted.Wh(sourceTable);
-			ERX condition = new ERX((ERT)new EFg(column), EEw.Y, (ERT)new EgM(new SqlLiteral(SqlLiteralKind.P, nXk.Y<object>(since, 746, 'ʧ'))));
+			ERX condition = new ERX((SqlExpressionNode)new EFg(column), EEw.Y, (SqlExpressionNode)new EgM(new SqlLiteral(SqlLiteralKind.P, nXk.Y<object>(since, 746, 'ʧ'))));
 			deleted.Wj(condition);
 			nTw builder = nTw.P() as nTw;
 			ERg statement = new ERg((njv)null);

@@ -129,7 +129,7 @@ namespace kwo170n
         public IResultCursor P(ERS statement)
         {
             this.m_convertToGmt = m_state.f.m("convertdatetimetogmt", false);
-            EEQ table = statement.nk();
+            ISqlVisitable table = statement.nk();
             // When the statement carries its own source query, the column metadata comes from that
             // query's table rather than the named table.
             if (statement.T() != null)

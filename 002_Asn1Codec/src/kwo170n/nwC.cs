@@ -647,18 +647,18 @@ namespace kwo170n {
                         } catch (System.Exception) {
                             throw new ua("ParseReference", ProviderMessages.f("Reference value is invalid.", new object[0]));
                         }
-                        EFE list;
-                        if (parsed is EFE) {
-                            list = (EFE)parsed;
+                        GroupingExpression list;
+                        if (parsed is GroupingExpression) {
+                            list = (GroupingExpression)parsed;
                         }
                         else {
                             // A single parsed reference is wrapped in a one-item list so the loop
                             // below treats both cases alike.
-                            list = new EFE(new ERT[] { parsed as ERT });
+                            list = new GroupingExpression(new SqlExpressionNode[] { parsed as SqlExpressionNode });
                         }
-                        ERT[] references = (ERT[])list.v();
+                        SqlExpressionNode[] references = (SqlExpressionNode[])list.v();
                         for (int k = 0; k < references.Length; ++k) {
-                            ERT item = references[k];
+                            SqlExpressionNode item = references[k];
                             // Each reference row starts as a copy of the column's row, so it keeps
                             // every column value and only overrides the key fields.
                             IScriptItem keyRow = (IScriptItem)nBk.J(row);
@@ -1666,7 +1666,7 @@ namespace kwo170n {
             if (predicate == null) {
                 value = null;
             }
-            else if (Edd.m((ERT)predicate)) {
+            else if (Edd.m((SqlExpressionNode)predicate)) {
                 // A parameter reference must exist in the collection; otherwise the query fails
                 // with status 400.
                 StatementParameter parameter = (StatementParameter)nLj.C(parameters, ((EgM)predicate).Q());
@@ -1676,7 +1676,7 @@ namespace kwo170n {
                 value = parameter.a();
             }
             else {
-                SqlLiteral constant = (SqlLiteral)((ERT)predicate).nn();
+                SqlLiteral constant = (SqlLiteral)((SqlExpressionNode)predicate).nn();
                 // A NULL literal yields null, the same as an absent criterion.
                 if (constant.J() == SqlLiteralKind.y) {
                     value = null;
