@@ -11,7 +11,7 @@ namespace EvdeFen {
 		private EvdeFen.Sql.SqlColumn second;
 
 		public PairNode(EvdeFen.Sql.SqlColumn first, EvdeFen.Sql.SqlColumn second)
-			: base(ERn.E, new CloneableList<ERw>(), false, false, false)
+			: base(ERn.E, new CloneableList<ColumnDeclaration>(), false, false, false)
 		{
 			this.first = first;
 			this.second = second;

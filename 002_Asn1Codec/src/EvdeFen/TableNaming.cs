@@ -68,7 +68,7 @@ namespace EvdeFen {
 			}
 			// Only one rewrite applies, and the catalog setting wins over the owner setting.
 			if (this.IsCatalogName()) {
-				value = EdE.F<string>(SE.V<string>(value, 629, 581), 569, '\u0204');
+				value = ResultColumn.F<string>(SE.V<string>(value, 629, 581), 569, '\u0204');
 			} else if (this.IsUseOwner()) {
 				value = Http2ConnectionState.T<string>(SE.V<string>(value, 750, 734), 801, '\u0306');
 			}
@@ -102,7 +102,7 @@ namespace EvdeFen {
 				return value;
 			}
 			if (this.IsCatalogName()) {
-				value = EdE.F<string>(SE.V<string>(value, 96, 80), 40, '\u0015');
+				value = ResultColumn.F<string>(SE.V<string>(value, 96, 80), 40, '\u0015');
 			} else if (this.IsUseOwner()) {
 				value = Http2ConnectionState.T<string>(SE.V<string>(value, 925, 941), 914, '\u03B5');
 			}

@@ -6,14 +6,14 @@ namespace EvdeFen {
 	/// Query element holding one value fixed at construction.
 	/// </summary>
 	public sealed class ValueNode : EEp {
-		private readonly EgF value;
+		private readonly StatementTable value;
 
-		public ValueNode(EgF value) : base(ERn.l, new CloneableList<ERw>(), false, false, false) {
+		public ValueNode(StatementTable value) : base(ERn.l, new CloneableList<ColumnDeclaration>(), false, false, false) {
 			this.value = value;
 		}
 
-		public EgF GetValue() {
-			EgF result = this.value;
+		public StatementTable GetValue() {
+			StatementTable result = this.value;
 			return result;
 		}
 	}

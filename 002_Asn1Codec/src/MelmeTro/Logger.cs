@@ -31,7 +31,7 @@ internal class Logger
 		m_oLoggerThread = null;
 		// This is only set when a URI is given. When true, Log passes entries to the sink and
 		// never queues them for the file writer.
-		m_bSinkLogEvents = (null != sUri) && Fwa.K<string, string>(EdE.F<string>(sUri, 270, 'ĳ'), LogEventSinkUriPrefix, 'Ǉ', 388);
+		m_bSinkLogEvents = (null != sUri) && Fwa.K<string, string>(ResultColumn.F<string>(sUri, 270, 'ĳ'), LogEventSinkUriPrefix, 'Ǉ', 388);
 	} 
 
 	#endregion
@@ -73,7 +73,7 @@ internal class Logger
 			}
 			if (sUri2 != null && sUri2.Length > 0)
 			{
-				string text = EdE.F<string>(sUri2, 498, 'Ǐ');
+				string text = ResultColumn.F<string>(sUri2, 498, 'Ǐ');
 				if (Logger.m_types.Contains(text))
 				{
 					oLogger = (MelmeTro.Logger)Logger.m_types[text];
@@ -116,7 +116,7 @@ internal class Logger
 			}
 			if (sUri2 != null && sUri2.Length > 0)
 			{
-				string text = EdE.F<string>(sUri2, 506, 'Ǉ');
+				string text = ResultColumn.F<string>(sUri2, 506, 'Ǉ');
 				if (Logger.m_types.Contains(text))
 				{
 					oLogger = (MelmeTro.Logger)Logger.m_types[text];

@@ -166,7 +166,7 @@ namespace WelviVel
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string text = EdE.F<string>(b, 1014, 'ϋ');
+                string text = ResultColumn.F<string>(b, 1014, 'ϋ');
                 if (text is string)
                 {
                     if (StringSwitchTables.ef == null)
@@ -566,7 +566,7 @@ namespace WelviVel
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string text = EdE.F<string>(b, 258, 'Ŀ');
+                string text = ResultColumn.F<string>(b, 258, 'Ŀ');
                 if (text is string)
                 {
                     if (FRC.F<string, string>(text as string, "NONE", 92, 101))
@@ -722,7 +722,7 @@ namespace WelviVel
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string text = EdE.F<string>(b, 441, 'Ƅ');
+                string text = ResultColumn.F<string>(b, 441, 'Ƅ');
                 if (text is string)
                 {
                     if (FRC.F<string, string>(text, "NEVER", 952, 897))
@@ -1062,7 +1062,7 @@ namespace WelviVel
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string text = EdE.F<string>(b, 84, 'i');
+                string text = ResultColumn.F<string>(b, 84, 'i');
                 if (text != null)
                 {
                     if (StringSwitchTables.eA == null)
@@ -1234,7 +1234,7 @@ namespace WelviVel
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string text = EdE.F<string>(b, 618, 'ɗ');
+                string text = ResultColumn.F<string>(b, 618, 'ɗ');
                 if (text is string)
                 {
                     if (FRC.F<string, string>(text, "AUTOMATIC", 591, 630))
@@ -1752,7 +1752,7 @@ namespace WelviVel
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string text = EdE.F<string>(b, 879, '͒');
+                string text = ResultColumn.F<string>(b, 879, '͒');
                 if (text != null)
                 {
                     if (StringSwitchTables.eQ == null)
@@ -2375,7 +2375,7 @@ namespace WelviVel
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string text = EdE.F<string>(b, 104, 'U');
+                string text = ResultColumn.F<string>(b, 104, 'U');
                 if (text != null)
                 {
                     if (StringSwitchTables.eP == null)
@@ -2818,7 +2818,7 @@ namespace WelviVel
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string text = EdE.F<string>(b, 619, 'ɖ');
+                string text = ResultColumn.F<string>(b, 619, 'ɖ');
                 if (text is string)
                 {
                     if (StringSwitchTables.el == null)

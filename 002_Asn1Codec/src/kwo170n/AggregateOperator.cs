@@ -491,7 +491,7 @@ internal sealed class AggregateOperator : BaseOperator, IAggregate
 				other = !this.info.N;
 				if (!other)
 				{
-					throw new Exception(RvB.J<string, string, string>("Aggregate function ", EdE.F<string>(Name(), 1020, 'ρ'), " cannot contain '*' argument", '«', 157));
+					throw new Exception(RvB.J<string, string, string>("Aggregate function ", ResultColumn.F<string>(Name(), 1020, 'ρ'), " cannot contain '*' argument", '«', 157));
 				}
 				other = !Utilities.EqualsIgnoreCase__(Name(), nLk.Avg);
 				if (!other)

@@ -813,7 +813,7 @@ namespace kwo170n
 		internal ERQ S;
 		internal ERQ B;
 		internal CloneableList<EFB> n;
-		internal CloneableList<EgF> R;
+		internal CloneableList<StatementTable> R;
 		internal bool m;
 		internal bool W;
 		internal CloneableList<EFB> T;

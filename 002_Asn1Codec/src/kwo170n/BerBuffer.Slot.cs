@@ -7,7 +7,7 @@ namespace kwo170n
         [StructLayout(LayoutKind.Auto)]
         internal struct Slot
         {
-            internal EgF First;
+            internal StatementTable First;
             internal EvdeFen.Sql.SqlParser Second;
             internal IResultCursor Third;
         }

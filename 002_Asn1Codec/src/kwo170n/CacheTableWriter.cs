@@ -29,7 +29,7 @@ namespace kwo170n
         {
             writerOptions.o = value;
         }
-        public virtual nid Write(IResultCursor reader, EgF table, niS options)
+        public virtual nid Write(IResultCursor reader, StatementTable table, niS options)
         {
             // State is created on first use and kept across calls, so TableCreated and TableTruncated
             // carry over to later writes on this instance; a cleaned-up Backup does not.
@@ -62,7 +62,7 @@ namespace kwo170n
         /// Row-write failures restore from the backup with nl before the original exception is
         /// rethrown; truncation failures happen before this try and skip that restore.
         /// </summary>
-        protected internal virtual nid WriteRows(IResultCursor reader, EgF table, niS options)
+        protected internal virtual nid WriteRows(IResultCursor reader, StatementTable table, niS options)
         {
             int currentAction = action;
             // Skipped when PrepareSchema created the table in this state, since a new table has
@@ -96,7 +96,7 @@ namespace kwo170n
         /// Returns the cache table's column list, creating, backing up or altering the table first
         /// as the options require.
         /// </summary>
-        protected internal virtual ColumnDescription[] PrepareSchema(ExportState state, EgF table, ColumnDescription[] metadata, niS options)
+        protected internal virtual ColumnDescription[] PrepareSchema(ExportState state, StatementTable table, ColumnDescription[] metadata, niS options)
         {
             object existing;
             try
@@ -140,7 +140,7 @@ namespace kwo170n
             }
             return (ColumnDescription[])existing;
         }
-        protected internal virtual void TruncateTable(ExportState state, EgF table)
+        protected internal virtual void TruncateTable(ExportState state, StatementTable table)
         {
             // Reuses any backup made by PrepareSchema, so a table is backed up only once per
             // state; otherwise an ETY backup is taken before emptying.
@@ -163,7 +163,7 @@ namespace kwo170n
                 throw;
             }
         }
-        protected internal virtual EgF CreateTable(EgF table, ColumnDescription[] columns)
+        protected internal virtual StatementTable CreateTable(StatementTable table, ColumnDescription[] columns)
         {
             // Throws when the table is null or there are no columns, since a table needs at least
             // one column.
@@ -171,10 +171,10 @@ namespace kwo170n
             {
                 throw new Exception("Lack of table name or the column information for creating table.");
             }
-            CloneableList<ERw> definitions = new CloneableList<ERw>();
+            CloneableList<ColumnDeclaration> definitions = new CloneableList<ColumnDeclaration>();
             foreach (ColumnDescription column in columns)
             {
-                ERw definition = new ERw();
+                ColumnDeclaration definition = new ColumnDeclaration();
                 // Uses r() when it is non-null, otherwise P(); AddColumn names columns the same
                 // way.
                 definition.R = column.r() == null ? column.P() : column.r();
@@ -217,7 +217,7 @@ namespace kwo170n
         /// <summary>
         /// Returns true when a column was added, renamed, resized or dropped.
         /// </summary>
-        protected internal virtual bool UpdateSchema(EgF table, ColumnDescription[] sourceColumns, ColumnDescription[] cachedColumns, niS options)
+        protected internal virtual bool UpdateSchema(StatementTable table, ColumnDescription[] sourceColumns, ColumnDescription[] cachedColumns, niS options)
         {
             // With either column list missing, nothing is compared and the schema is reported
             // unchanged.
@@ -357,13 +357,13 @@ namespace kwo170n
             }
             return modified;
         }
-        protected internal virtual void AddColumn(EgF table, ColumnDescription column)
+        protected internal virtual void AddColumn(StatementTable table, ColumnDescription column)
         {
             if (table == null || column == null)
             {
                 throw new Exception("Lack of table name or the column information for adding column.");
             }
-            ERw definition = new ERw();
+            ColumnDeclaration definition = new ColumnDeclaration();
             definition.R = column.r() == null ? column.P() : column.r();
             definition.p = Egp.r(column.m());
             definition.v = Ega.K<object, object>("", (object)column.Q(), '\u001A', 'e');
@@ -372,7 +372,7 @@ namespace kwo170n
             definition.H = column.af();
             definition.c = false;
             definition.d = column.av() ? "AutoIncrement" : "";
-            CloneableList<ERw> definitions = new CloneableList<ERw>();
+            CloneableList<ColumnDeclaration> definitions = new CloneableList<ColumnDeclaration>();
             definitions.Add(definition);
             EET addClause = new EET(definitions, false, false);
             ERR statement = new ERR(false, (EEp)addClause);
@@ -400,7 +400,7 @@ namespace kwo170n
                 }
             }
         }
-        protected internal virtual void AlterColumn(EgF table, ColumnDescription oldColumn, ColumnDescription newColumn)
+        protected internal virtual void AlterColumn(StatementTable table, ColumnDescription oldColumn, ColumnDescription newColumn)
         {
             if (table == null || oldColumn == null || newColumn == null)
             {
@@ -432,7 +432,7 @@ namespace kwo170n
                 }
             }
         }
-        protected internal virtual void RenameColumn(EgF table, ColumnDescription oldColumn, ColumnDescription newColumn)
+        protected internal virtual void RenameColumn(StatementTable table, ColumnDescription oldColumn, ColumnDescription newColumn)
         {
             if (table == null || oldColumn == null || newColumn == null)
             {
@@ -462,7 +462,7 @@ namespace kwo170n
                 }
             }
         }
-        protected internal virtual void DropColumn(EgF table, ColumnDescription column)
+        protected internal virtual void DropColumn(StatementTable table, ColumnDescription column)
         {
             // Reads the column name before the null checks, so the column itself must not be null.
             string columnName = column.P();
@@ -470,8 +470,8 @@ namespace kwo170n
             {
                 throw new Exception("Lack of the table name or the column name for dropping column.");
             }
-            ERw definition = new ERw();
-            CloneableList<ERw> definitions = new CloneableList<ERw>();
+            ColumnDeclaration definition = new ColumnDeclaration();
+            CloneableList<ColumnDeclaration> definitions = new CloneableList<ColumnDeclaration>();
             definitions.Add(definition);
             definition.R = columnName;
             EEY dropClause = new EEY(definitions, false);
@@ -603,7 +603,7 @@ namespace kwo170n
             }
             logger.xx(verbosity, "", nXk.Y<object>(message, 428, 'ǡ'));
         }
-        private static int ResolveAction(IProviderLog logger, EgF table, ExportState state, int action)
+        private static int ResolveAction(IProviderLog logger, StatementTable table, ExportState state, int action)
         {
             // A table created or truncated by this instance starts empty, so insert-only is chosen
             // without looking for a key column.

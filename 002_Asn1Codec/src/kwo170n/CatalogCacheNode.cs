@@ -2,7 +2,7 @@ namespace kwo170n {
 	internal sealed partial class CatalogCacheNode : MetadataCacheNode {
 		public CatalogCacheNode(string name, IConnectionInfo connection) : base(connection) {
 			base.f = name;
-			this.T = EdE.F<string>(name, 764, '\u02C1');
+			this.T = ResultColumn.F<string>(name, 764, '\u02C1');
 			this.G = new ng<SchemaCacheNode>();
 		}
 
@@ -33,10 +33,10 @@ namespace kwo170n {
 				return -1;
 			}
 			// The name is converted to the same key form as T before comparing.
-			name = EdE.F<string>(name, 969, '\u03F4');
+			name = ResultColumn.F<string>(name, 969, '\u03F4');
 			int result;
 			for (int i = 0; i < this.G.h(); i++) {
-				if (StringEqualsProxy.Q<string, string>(EdE.F<string>(name, 297, '\u0114'), ((MetadataCacheNode)this.G.Get(i)).T, 447, 389)) {
+				if (StringEqualsProxy.Q<string, string>(ResultColumn.F<string>(name, 297, '\u0114'), ((MetadataCacheNode)this.G.Get(i)).T, 447, 389)) {
 					result = i;
 					return result;
 				}
@@ -100,7 +100,7 @@ namespace kwo170n {
 			if (name == null) {
 				name = base.ded.GetSchemaName();
 			}
-			name = EdE.F<string>(name, 994, '\u03DF');
+			name = ResultColumn.F<string>(name, 994, '\u03DF');
 			for (int i = 0; i < this.G.h(); i++) {
 				if (StringEqualsProxy.Q<string, string>(name, ((MetadataCacheNode)this.G.Get(i)).T, 542, 548)) {
 					num = i;

@@ -6,9 +6,9 @@ namespace kwo170n
     /// </summary>
     internal sealed class ColumnResolver : ExpressionRewriter
     {
-        internal EgF sourceTable;
+        internal StatementTable sourceTable;
 
-        protected internal ColumnResolver(EgF b)
+        protected internal ColumnResolver(StatementTable b)
         {
             this.sourceTable = b;
         }
@@ -89,18 +89,18 @@ namespace kwo170n
                                 {
                                     // A different table on the found column wins over the
                                     // reference's table.
-                                    if (!StringTools.Fb(((EgF) b.no()).P(), ((EgF) c.no()).P()))
+                                    if (!StringTools.Fb(((StatementTable) b.no()).P(), ((StatementTable) c.no()).P()))
                                     {
                                         table = b.no();
                                     }
                                 }
                                 if (b.nb())
                                 {
-                                    result = new EFg(table as EgF, b.f(), b.P());
+                                    result = new EFg(table as StatementTable, b.f(), b.P());
                                 }
                                 else
                                 {
-                                    result = new EFg(table as EgF, b.f());
+                                    result = new EFg(table as StatementTable, b.f());
                                 }
                             }
                             else
@@ -114,7 +114,7 @@ namespace kwo170n
                         object table = c.no();
                         if (c.nb())
                         {
-                            result = new EFg(table as EgF, b.f(), c.P());
+                            result = new EFg(table as StatementTable, b.f(), c.P());
                         }
                         else
                         {
@@ -129,11 +129,11 @@ namespace kwo170n
                             }
                             if (useAlias)
                             {
-                                result = new EFg((EgF) table, name as string, alias as string);
+                                result = new EFg((StatementTable) table, name as string, alias as string);
                             }
                             else
                             {
-                                result = new EFg((EgF) table, name as string);
+                                result = new EFg((StatementTable) table, name as string);
                             }
                         }
                     }

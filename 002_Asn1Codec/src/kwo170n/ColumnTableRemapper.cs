@@ -5,9 +5,9 @@ namespace kwo170n
     /// </summary>
     internal sealed class ColumnTableRemapper : nvg
     {
-        private EgF table;
+        private StatementTable table;
 
-        public ColumnTableRemapper(EgF b)
+        public ColumnTableRemapper(StatementTable b)
         {
             this.table = b;
         }

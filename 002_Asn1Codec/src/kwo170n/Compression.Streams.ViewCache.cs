@@ -7,6 +7,6 @@ namespace kwo170n
 
   internal interface INodeComparer
   {
-    bool AreEqual(EgF left, EgF right);
+    bool AreEqual(StatementTable left, StatementTable right);
   }
 }

@@ -158,7 +158,7 @@ namespace kwo170n
 
                 // Only a string result is looked up. Anything else leads to the invalid-value
                 // error.
-                object svalue=EdE.F<string>(value, 894, '̓');
+                object svalue=ResultColumn.F<string>(value, 894, '̓');
 
                 if (svalue is string) {
                     if (StringSwitchTables.kqz==null)
@@ -457,7 +457,7 @@ namespace kwo170n
                 if (value==null)
                     throw new OpmlException("The Enum string value can't be null.");
 
-                object svalue=EdE.F<string>(value, 620, 'ɑ');
+                object svalue=ResultColumn.F<string>(value, 620, 'ɑ');
 
                 if (svalue is string)
                 {

@@ -169,9 +169,9 @@ namespace kwo170n
                 if (value==null)
                     throw new CodedException("The Enum string value can't be null.");
 
-                // Only a string result from EdE.F is looked up. Any other result falls through to
+                // Only a string result from ResultColumn.F is looked up. Any other result falls through to
                 // the invalid-value error.
-                IEquatable<string> svalue=EdE.F<string>(value, 708, '˹');
+                IEquatable<string> svalue=ResultColumn.F<string>(value, 708, '˹');
 
                 if (svalue is string) {
                     // The name table is built on first use and shared through StringSwitchTables.kqy. If two
@@ -192,7 +192,7 @@ namespace kwo170n
 
                     int iValue=0;
                     // Dictionary lookup uses the default comparer, so it is exact and
-                    // case-sensitive against the value EdE.F returned.
+                    // case-sensitive against the value ResultColumn.F returned.
                     if (StringSwitchTables.kqy.TryGetValue((string)svalue, out iValue))
                     {
                         switch (iValue)
@@ -479,7 +479,7 @@ namespace kwo170n
 
                 // A result that is not a string skips every comparison and goes straight to the
                 // invalid-value error.
-                IEquatable<string> svalue=EdE.F<string>(value, 758, 'ˋ');
+                IEquatable<string> svalue=ResultColumn.F<string>(value, 758, 'ˋ');
 
                 if (svalue is string)
                 {

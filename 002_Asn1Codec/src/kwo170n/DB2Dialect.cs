@@ -7,7 +7,7 @@ namespace kwo170n
 		/// Returns an empty string when the condition on b is false. Otherwise it returns the name
 		/// with a leading space.
 		/// </summary>
-		public override string Uc(EgF b)
+		public override string Uc(StatementTable b)
 		{
 			object obj = new EF();
 			bool flag = b.yG();
@@ -51,14 +51,14 @@ namespace kwo170n
 				flag = (obj3 == ERn.y);
 				if (flag)
 				{
-					flag = (((CloneableList<ERw>)obj2).v() != 1);
+					flag = (((CloneableList<ColumnDeclaration>)obj2).v() != 1);
 					if (flag)
 					{
 						throw new ua("DB2Dialect", "Add column action must have one column definition.");
 					}
 					object obj4 = new EF();
 					((EF)obj4).l(" ADD");
-					((EF)obj4).l(this.Ut(((CloneableList<ERw>)obj2).u(0)));
+					((EF)obj4).l(this.Ut(((CloneableList<ColumnDeclaration>)obj2).u(0)));
 					result = nXk.Y<object>((EF)obj4, 323, 'Ď');
 				}
 				else
@@ -66,16 +66,16 @@ namespace kwo170n
 					flag = (obj3 == ERn.u);
 					if (flag)
 					{
-						flag = ((CloneableList<ERw>)obj2).v() != 1;
+						flag = ((CloneableList<ColumnDeclaration>)obj2).v() != 1;
 						if (flag)
 						{
 							throw new ua("DB2Dialect", "Alter column action must have one column definition.");
 						}
 						object obj5 = new EF();
 						((EF)obj5).l(" ALTER");
-						object obj6 = ((CloneableList<ERw>)obj2).u(0);
-						((EF)obj5).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((ERw)obj6).R, DB2Dialect.identifierStyle)));
-						((EF)obj5).l(" SET DATA TYPE ").l(nTB.L(((ERw)obj6).p, ((ERw)obj6).v, ((ERw)obj6).n));
+						object obj6 = ((CloneableList<ColumnDeclaration>)obj2).u(0);
+						((EF)obj5).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((ColumnDeclaration)obj6).R, DB2Dialect.identifierStyle)));
+						((EF)obj5).l(" SET DATA TYPE ").l(nTB.L(((ColumnDeclaration)obj6).p, ((ColumnDeclaration)obj6).v, ((ColumnDeclaration)obj6).n));
 						result = nXk.Y<object>((EF)obj5, 548, 'ɩ');
 					}
 					else
@@ -85,13 +85,13 @@ namespace kwo170n
 						{
 							object obj7 = new EF();
 							((EF)obj7).l(" DROP");
-							flag = ((CloneableList<ERw>)obj2).v() != 1;
+							flag = ((CloneableList<ColumnDeclaration>)obj2).v() != 1;
 							if (flag)
 							{
 								throw new ua("DB2Dialect", "Drop column action must have one column definition.");
 							}
-							object obj8 = ((CloneableList<ERw>)obj2).u(0);
-							((EF)obj7).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((ERw)obj8).R, DB2Dialect.identifierStyle)));
+							object obj8 = ((CloneableList<ColumnDeclaration>)obj2).u(0);
+							((EF)obj7).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((ColumnDeclaration)obj8).R, DB2Dialect.identifierStyle)));
 							result = nXk.Y<object>((EF)obj7, 121, '4');
 						}
 						else
@@ -132,19 +132,19 @@ namespace kwo170n
 			bool flag = EwT.t<object, object>((Egd)obj, "ADD", 766, 707);
 			if (flag)
 			{
-				object obj2 = new CloneableList<ERw>();
+				object obj2 = new CloneableList<ColumnDeclaration>();
 				b.S();
-				((CloneableList<ERw>)obj2).Add(this.Uk(b));
-				return new EET((CloneableList<ERw>)obj2, false, false);
+				((CloneableList<ColumnDeclaration>)obj2).Add(this.Uk(b));
+				return new EET((CloneableList<ColumnDeclaration>)obj2, false, false);
 			}
 			flag = EwT.t<object, object>((Egd)obj, "ALTER", 858, 871);
 			if (flag)
 			{
-				object obj3 = new CloneableList<ERw>();
+				object obj3 = new CloneableList<ColumnDeclaration>();
 				b.S();
 				obj = b.S();
-				object obj4 = new ERw();
-				((ERw)obj4).R = nTB.es((Egd)obj, this);
+				object obj4 = new ColumnDeclaration();
+				((ColumnDeclaration)obj4).R = nTB.es((Egd)obj, this);
 				obj = b.g();
 				flag = EwT.t<object, object>((Egd)obj, "SET", 655, 690);
 				if (flag)
@@ -157,19 +157,19 @@ namespace kwo170n
 						b.S();
 						b.u("TYPE");
 						object obj5 = nTB.ej(b, DB2Dialect.dataTypeNames);
-						((ERw)obj4).p = ((ParsedTypeName)obj5).UG();
+						((ColumnDeclaration)obj4).p = ((ParsedTypeName)obj5).UG();
 						bool flag2 = ((ParsedTypeName)obj5).Ud().Length >= 1;
 						if (flag2)
 						{
-							((ERw)obj4).v = ((ParsedTypeName)obj5).Ud()[0];
+							((ColumnDeclaration)obj4).v = ((ParsedTypeName)obj5).Ud()[0];
 						}
 						flag2 = ((ParsedTypeName)obj5).Ud().Length >= 2;
 						if (flag2)
 						{
-							((ERw)obj4).n = ((ParsedTypeName)obj5).Ud()[1];
+							((ColumnDeclaration)obj4).n = ((ParsedTypeName)obj5).Ud()[1];
 						}
-						((CloneableList<ERw>)obj3).Add((ERw)obj4);
-						return new EEj((CloneableList<ERw>)obj3);
+						((CloneableList<ColumnDeclaration>)obj3).Add((ColumnDeclaration)obj4);
+						return new EEj((CloneableList<ColumnDeclaration>)obj3);
 					}
 				}
 				return base.UR(b);
@@ -177,13 +177,13 @@ namespace kwo170n
 			flag = EwT.t<object, object>((Egd)obj, "DROP", 316, 257);
 			if (flag)
 			{
-				object obj6 = new CloneableList<ERw>();
+				object obj6 = new CloneableList<ColumnDeclaration>();
 				b.S();
 				obj = b.S();
-				object obj7 = new ERw();
-				((ERw)obj7).R = nTB.es((Egd)obj, this);
-				((CloneableList<ERw>)obj6).Add((ERw)obj7);
-				return new EEY((CloneableList<ERw>)obj6, false);
+				object obj7 = new ColumnDeclaration();
+				((ColumnDeclaration)obj7).R = nTB.es((Egd)obj, this);
+				((CloneableList<ColumnDeclaration>)obj6).Add((ColumnDeclaration)obj7);
+				return new EEY((CloneableList<ColumnDeclaration>)obj6, false);
 			}
 			flag = EwT.t<object, object>((Egd)obj, "RENAME", 662, 683);
 			if (!flag)
@@ -235,10 +235,10 @@ namespace kwo170n
 			b.u("TO");
 			obj = b.S();
 			newName = nTB.es((Egd)obj, this);
-			return new EEu(new EFg(new EgF(catalog, schema, table), column), new EFg(newName));
+			return new EEu(new EFg(new StatementTable(catalog, schema, table), column), new EFg(newName));
 		}
 
-		public override string Ut(ERw b)
+		public override string Ut(ColumnDeclaration b)
 		{
 			object obj = new EF();
 			((EF)obj).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(b.R, DB2Dialect.identifierStyle)));
@@ -258,22 +258,22 @@ namespace kwo170n
 			return result;
 		}
 
-		public override ERw Uk(EgS b)
+		public override ColumnDeclaration Uk(EgS b)
 		{
 			object obj = b.S();
-			object obj2 = new ERw();
-			((ERw)obj2).R = this.UI((Egd)obj);
+			object obj2 = new ColumnDeclaration();
+			((ColumnDeclaration)obj2).R = this.UI((Egd)obj);
 			object obj3 = nTB.ej(b, DB2Dialect.dataTypeNames);
-			((ERw)obj2).p = ((ParsedTypeName)obj3).UG();
+			((ColumnDeclaration)obj2).p = ((ParsedTypeName)obj3).UG();
 			bool flag = ((ParsedTypeName)obj3).Ud().Length >= 1;
 			if (flag)
 			{
-				((ERw)obj2).v = ((ParsedTypeName)obj3).Ud()[0];
+				((ColumnDeclaration)obj2).v = ((ParsedTypeName)obj3).Ud()[0];
 			}
 			flag = ((ParsedTypeName)obj3).Ud().Length >= 2;
 			if (flag)
 			{
-				((ERw)obj2).n = ((ParsedTypeName)obj3).Ud()[1];
+				((ColumnDeclaration)obj2).n = ((ParsedTypeName)obj3).Ud()[1];
 			}
 			obj = b.g();
 			flag = EwT.t<object, object>((Egd)obj, "PRIMARY", 153, 164);
@@ -281,7 +281,7 @@ namespace kwo170n
 			{
 				b.S();
 				b.u("KEY");
-				((ERw)obj2).H = true;
+				((ColumnDeclaration)obj2).H = true;
 			}
 			obj = b.g();
 			flag = EwT.t<object, object>((Egd)obj, "NOT", 989, 992);
@@ -289,9 +289,9 @@ namespace kwo170n
 			{
 				b.S();
 				b.u("NULL");
-				((ERw)obj2).K = false;
+				((ColumnDeclaration)obj2).K = false;
 			}
-			return (ERw)obj2;
+			return (ColumnDeclaration)obj2;
 		}
 
 		public DB2Dialect()

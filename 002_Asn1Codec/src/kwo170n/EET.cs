@@ -4,6 +4,6 @@ namespace kwo170n {
 	/// argument.
 	/// </summary>
 	public sealed class EET : EEp {
-		public EET(CloneableList<ERw> defines, bool distinct, bool all) : base(ERn.y, defines, all, distinct, false) { }
+		public EET(CloneableList<ColumnDeclaration> defines, bool distinct, bool all) : base(ERn.y, defines, all, distinct, false) { }
     }
 }

@@ -3,6 +3,6 @@ namespace kwo170n {
         /// <summary>
         /// The all flag is always true; only distinctRow varies.
         /// </summary>
-        public EEY(CloneableList<ERw> defines, bool distinctRow) : base(ERn.B, defines, false, true, distinctRow) {}
+        public EEY(CloneableList<ColumnDeclaration> defines, bool distinctRow) : base(ERn.B, defines, false, true, distinctRow) {}
     }
 }

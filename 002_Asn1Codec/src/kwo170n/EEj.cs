@@ -3,6 +3,6 @@ namespace kwo170n {
         /// <summary>
         /// Kind u with every flag false.
         /// </summary>
-        public EEj(CloneableList<ERw> defines) : base(ERn.u, defines, false, false, false) { }
+        public EEj(CloneableList<ColumnDeclaration> defines) : base(ERn.u, defines, false, false, false) { }
     }
 }

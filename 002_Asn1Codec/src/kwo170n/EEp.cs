@@ -10,12 +10,12 @@ namespace kwo170n {
         /// <summary>
         /// Not readonly, since a() can replace the definitions after construction.
         /// </summary>
-        protected CloneableList<ERw> M;
+        protected CloneableList<ColumnDeclaration> M;
 
         /// <summary>
         /// Argument order is distinct, all, distinctRow; subclasses must pass them in this order.
         /// </summary>
-        protected EEp(ERn kind, CloneableList<ERw> define, bool distinct, bool all, bool distinctRow) {
+        protected EEp(ERn kind, CloneableList<ColumnDeclaration> define, bool distinct, bool all, bool distinctRow) {
             this.dor = kind;
             this.M = define;
             this.i = distinct;
@@ -26,10 +26,10 @@ namespace kwo170n {
         /// <summary>
         /// Starts with an empty definition list and all flags false.
         /// </summary>
-        protected EEp(ERn kind) : this(kind, new CloneableList<ERw>(), false, false, false) { }
+        protected EEp(ERn kind) : this(kind, new CloneableList<ColumnDeclaration>(), false, false, false) { }
 
-        public CloneableList<ERw> K() {
-            return M as CloneableList<ERw>;
+        public CloneableList<ColumnDeclaration> K() {
+            return M as CloneableList<ColumnDeclaration>;
         }
 
         public bool m() {
@@ -48,7 +48,7 @@ namespace kwo170n {
             return this.dor;
         }
 
-        public void a(CloneableList<ERw> defs) {
+        public void a(CloneableList<ColumnDeclaration> defs) {
             this.M = defs;
         }
     }

@@ -6,22 +6,22 @@ namespace kwo170n
     public sealed class EFF
     {
         private readonly EdF definition;
-        private readonly EdE firstEntry;
-        private readonly EdE secondEntry;
+        private readonly ResultColumn firstEntry;
+        private readonly ResultColumn secondEntry;
 
-        public EFF(EdF definition, EdE firstEntry, EdE secondEntry)
+        public EFF(EdF definition, ResultColumn firstEntry, ResultColumn secondEntry)
         {
             this.definition = definition;
             this.firstEntry = firstEntry;
             this.secondEntry = secondEntry;
         }
 
-        public EdE Q()
+        public ResultColumn Q()
         {
             return firstEntry;
         }
 
-        public EdE J()
+        public ResultColumn J()
         {
             return secondEntry;
         }

@@ -5,11 +5,11 @@ namespace kwo170n
     /// </summary>
     public sealed class EFL : ICopyable
     {
-        private readonly EgF table;
+        private readonly StatementTable table;
         private readonly bool isOuter;
         private ESM.F state = new ESM.F();
 
-        public EFL(EEO joinType, EgF table, ERQ condition, bool flag, bool isOuter)
+        public EFL(EEO joinType, StatementTable table, ERQ condition, bool flag, bool isOuter)
         {
             state.R = joinType;
             this.table = table;
@@ -18,12 +18,12 @@ namespace kwo170n
             this.isOuter = isOuter;
         }
 
-        public EFL(EEO joinType, EgF table, ERQ condition, bool flag)
+        public EFL(EEO joinType, StatementTable table, ERQ condition, bool flag)
         : this(joinType, table, condition, flag, false)
         {
         }
 
-        public EFL(EEO joinType, EgF table, ERQ condition)
+        public EFL(EEO joinType, StatementTable table, ERQ condition)
         : this(joinType, table, condition, false, false)
         {
         }
@@ -78,7 +78,7 @@ namespace kwo170n
             return "";
         }
 
-        public EgF Q()
+        public StatementTable Q()
         {
             return table;
         }

@@ -175,7 +175,7 @@ namespace kwo170n
             }
 
             dpa = parts[2];
-            dpb = new EgF(parts[0], parts[1], dpa, dpa);
+            dpb = new StatementTable(parts[0], parts[1], dpa, dpa);
         }
 
         private bool TryParseDefaultValues(EgS parser)

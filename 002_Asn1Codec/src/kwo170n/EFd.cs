@@ -80,7 +80,7 @@ namespace kwo170n
             // parts[2] is the table name; parts[0] and parts[1] qualify it, and the alias is set
             // to the name.
             dpa = parts[2];
-            dpb = new EgF(parts[0], parts[1], dpa, dpa);
+            dpb = new StatementTable(parts[0], parts[1], dpa, dpa);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace kwo170n
     /// </summary>
     public class EFg : ERj, ISqlVisitable
     {
-        protected readonly EgF dpo;
+        protected readonly StatementTable dpo;
         private readonly SqlExpressionNode value;
         private readonly bool hasAlias;
 
@@ -34,32 +34,32 @@ namespace kwo170n
         {
         }
 
-        public EFg(EgF table, string name)
+        public EFg(StatementTable table, string name)
         : this(table, name, name, null, false)
         {
         }
 
-        public EFg(EgF table, string name, string alias)
+        public EFg(StatementTable table, string name, string alias)
         : this(table, name, alias, null, true)
         {
         }
 
-        public EFg(EgF table, string name, string alias, SqlExpressionNode value)
+        public EFg(StatementTable table, string name, string alias, SqlExpressionNode value)
         : this(table, name, alias, value, true)
         {
         }
 
-        public EFg(EgF table, string name, SqlExpressionNode value)
+        public EFg(StatementTable table, string name, SqlExpressionNode value)
         : this(table, name, name, value, false)
         {
         }
 
-        private EFg(EgF table, string name, string alias, SqlExpressionNode value, bool hasAlias)
+        private EFg(StatementTable table, string name, string alias, SqlExpressionNode value, bool hasAlias)
         : base(name, alias)
         {
             // The table is cloned on the way in so later changes to the caller's object do not
             // reach this column.
-            dpo = table == null ? null : (EgF)table.nY();
+            dpo = table == null ? null : (StatementTable)table.nY();
             this.value = value;
             this.hasAlias = hasAlias;
         }
@@ -135,9 +135,9 @@ namespace kwo170n
         /// <summary>
         /// Returns a fresh clone, so callers cannot mutate the stored table.
         /// </summary>
-        public override EgF no()
+        public override StatementTable no()
         {
-            return dpo == null ? null : (EgF)dpo.nY();
+            return dpo == null ? null : (StatementTable)dpo.nY();
         }
 
         public override bool nb()

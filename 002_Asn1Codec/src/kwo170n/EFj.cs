@@ -11,7 +11,7 @@ namespace kwo170n
         : base(context)
         {
             dpa = tableName;
-            dpb = new EgF(dpa);
+            dpb = new StatementTable(dpa);
             state.F = text;
         }
 
@@ -21,7 +21,7 @@ namespace kwo170n
             parser.S();
             // The table token is read with E(), and then the text with S().
             dpa = parser.E().G;
-            dpb = new EgF(dpa);
+            dpb = new StatementTable(dpa);
             state.F = parser.S().G;
             Edd.J(this, parser);
         }

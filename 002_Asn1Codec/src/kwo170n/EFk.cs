@@ -62,7 +62,7 @@ namespace kwo170n {
       //Database name, Database Owner and Table name, so we get the Table Name that would be in position [2] of the array
       accessorStringArray = Edd.L(tokenStream, f());
       this.dpa = ((string[])(accessorStringArray))[2];
-      this.dpb=new EgF(((string[])(accessorStringArray))[0], //Database name
+      this.dpb=new StatementTable(((string[])(accessorStringArray))[0], //Database name
         ((string[])(accessorStringArray))[1],                 //Database Owner
         this.dpa,                                      //Table Name
         this.dpa);                                     //Alias

@@ -27,7 +27,7 @@ namespace kwo170n {
     /// </summary>
     /// <param name="name">Qualified stored procedure name.</param>
     /// <param name="parameters">List of parameter name/value pairs.</param>
-    public EFn(EgF name,
+    public EFn(StatementTable name,
         CloneableList<ERj> parameters,
         njv c) : base(c) {
       this.dpb = name;
@@ -68,7 +68,7 @@ namespace kwo170n {
         throw tokenStream.m(Asn1Codec.ErrorFactory2.Format("Expected stored procedure name but statement ended prematurely."));
       }
       this.dpa=((string[])(accessorStringArray))[2];
-      this.dpb = new EgF(((string[])(accessorStringArray))[0], //Database name
+      this.dpb = new StatementTable(((string[])(accessorStringArray))[0], //Database name
         ((string[])(accessorStringArray))[1],                 //Database Owner
         this.dpa,                                      //Procedure Name
         this.dpa);                                     //Alias

@@ -7,7 +7,7 @@ namespace kwo170n
 /// WM override that calls this one first.
 /// </summary>
 public abstract class ERE : ISqlVisitable, ICopyable {
-    protected EgF dpb;
+    protected StatementTable dpb;
     protected njv doz = null;
     protected string dpa = null;
     internal EEp A = null;
@@ -28,15 +28,15 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     protected CloneableList<string> V = new CloneableList<string>();
     protected CloneableList<EgM> dpc = new CloneableList<EgM>();
     protected int dpd = 0;
-    protected CloneableList<EgF> dpe = null;
+    protected CloneableList<StatementTable> dpe = null;
     protected ERE(njv schema) {
         this.doz = schema;
     }
     public njv f() {
         return this.doz as njv;
     }
-    public virtual EgF nk() {
-        return this.dpb as EgF;
+    public virtual StatementTable nk() {
+        return this.dpb as StatementTable;
     }
     public CloneableList<string> r() {
         return this.V as CloneableList<string>;
@@ -46,10 +46,10 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     }
     public virtual void Wd(CloneableList<ERj> columnsToReturn) {
     }
-    public virtual void C(CloneableList<EgF> prepareTables) {
+    public virtual void C(CloneableList<StatementTable> prepareTables) {
         this.dpe = prepareTables;
     }
-    public virtual CloneableList<EgF> X() {
+    public virtual CloneableList<StatementTable> X() {
         return this.dpe;
     }
     public virtual ERQ nU() {
@@ -98,7 +98,7 @@ public abstract class ERE : ISqlVisitable, ICopyable {
         if (null == aliasName) {
             return (null as ERj);
         }
-        EgF tableMatchingQualifier = null;
+        StatementTable tableMatchingQualifier = null;
         if (columnName != null && aR.h<string>(columnName, 'Ļ', 'Ş') > 0) {
             tableMatchingQualifier = this.Ws(columnName);
             // When the qualifier resolves to a table that passes yA(), the lookup goes to that
@@ -113,7 +113,7 @@ public abstract class ERE : ISqlVisitable, ICopyable {
         foreach (ERj currColumn in this.nt()) {
             string name = currColumn.f();
             string alias = currColumn.P();
-            EgF table = (EgF)currColumn.no();
+            StatementTable table = (StatementTable)currColumn.no();
             bool columnIsCandidate = false;
             if (tableMatchingQualifier != null) {
                 string tableName = tableMatchingQualifier.f();
@@ -146,10 +146,10 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     /// Returns str unchanged when no table matches it, or when the matched table's u() has no nk().
     /// </summary>
     public string Q(string str) {
-        EgF tableObj = this.Ws(str);
+        StatementTable tableObj = this.Ws(str);
         if (tableObj != null) {
             if (tableObj.u() != null) {
-                EgF baseTable = tableObj.u().nk();
+                StatementTable baseTable = tableObj.u().nk();
                 if (baseTable != null) {
                     return tableObj.u().Q(baseTable.f()) as string;
                 }
@@ -163,17 +163,17 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     /// The qualifier filters only when both it and nk() are set. Otherwise nk() is returned as is,
     /// possibly null.
     /// </summary>
-    public virtual EgF Ws(string tableQualifier) {
-        EgF foundTable = null;
+    public virtual StatementTable Ws(string tableQualifier) {
+        StatementTable foundTable = null;
         if (this.nk() != null && tableQualifier != null) {
-            EgF table = this.nk();
+            StatementTable table = this.nk();
             if (StringTools.Fb(tableQualifier, table.f()) || StringTools.Fb(tableQualifier, table.N())) {
-                foundTable = table as EgF;
+                foundTable = table as StatementTable;
             }
         } else {
-            foundTable = this.nk() as EgF;
+            foundTable = this.nk() as StatementTable;
         }
-        return (foundTable as EgF);
+        return (foundTable as StatementTable);
     }
     public CloneableList<EgM> m() {
         return this.dpc as CloneableList<EgM>;
@@ -183,21 +183,21 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     }
     /// <summary>
     /// When Edd.K rejects dpa, the name comes from the target table's owning object if it is a
-    /// named EgF. Otherwise this returns an empty string, never null.
+    /// named StatementTable. Otherwise this returns an empty string, never null.
     /// </summary>
     public string E() {
         if (!Edd.K(this.dpa)) {
             if (this.nk() != null) {
                 ISqlVisitable owningObject = this.nk().E();
-                if (owningObject is EgF && (owningObject as EgF).f() != null) {
-                    return (owningObject as EgF).f() as string;
+                if (owningObject is StatementTable && (owningObject as StatementTable).f() != null) {
+                    return (owningObject as StatementTable).f() as string;
                 }
             }
             return "" as string;
         }
         return dpa as string;
     }
-    public virtual void Wh(EgF tableDef) {
+    public virtual void Wh(StatementTable tableDef) {
         this.dpb = tableDef;
     }
     public void N(string tableName) {

@@ -17,7 +17,7 @@ namespace kwo170n
 
         internal sealed class w
         {
-            internal EgF o;
+            internal StatementTable o;
         }
     }
 }

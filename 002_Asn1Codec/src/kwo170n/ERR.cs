@@ -14,14 +14,14 @@ public class ERR : ERE {
 	}
 	/// <summary>
 	/// Order matters: "TABLE", then the Edd.i flag, then the qualified name. qualifiers[2] fills
-	/// both name arguments of EgF.
+	/// both name arguments of StatementTable.
 	/// </summary>
 	public ERR(EgS stream, njv schema) : base(schema) {
 		stream.u("TABLE");
 		this.isReplace = Edd.i(stream);
 		string[] qualifiers = Edd.L(stream,this.doz);
                 this.dpa = qualifiers[2];
-                this.dpb = new EgF(qualifiers[0],qualifiers[1],this.dpa,this.dpa);
+                this.dpb = new StatementTable(qualifiers[0],qualifiers[1],this.dpa,this.dpa);
 
 		// The schema may parse the action first. The built-in parser runs only when there is no
 		// schema or it returns null.
@@ -61,7 +61,7 @@ public class ERR : ERE {
 		bool ifExists = false;
 		bool ifNotExists = false;
 		bool hasColumnKeyword = false;
-		CloneableList<ERw> subparts = new CloneableList<ERw>();
+		CloneableList<ColumnDeclaration> subparts = new CloneableList<ColumnDeclaration>();
 		// With IF NOT EXISTS only one column is read. Otherwise a leading Egd.c token starts a
 		// list for Edd.g.
 		if (stream.g().Equals("ADD")) {
@@ -78,8 +78,8 @@ public class ERR : ERE {
 				stream.u("EXISTS");
 				ifNotExists = true;
 	
-				ERw column = Edd.Po(stream, this.doz);
-				subparts.Add(column as ERw);
+				ColumnDeclaration column = Edd.Po(stream, this.doz);
+				subparts.Add(column as ColumnDeclaration);
 			}
 	
 			else {
@@ -87,8 +87,8 @@ public class ERR : ERE {
 			        Edd.g(stream,subparts,this.doz);
 			    }
 			    else {
-				    ERw column = Edd.Po(stream, this.doz);
-				    subparts.Add(column as ERw);
+				    ColumnDeclaration column = Edd.Po(stream, this.doz);
+				    subparts.Add(column as ColumnDeclaration);
 				}
 			}
 			return new EET(subparts,hasColumnKeyword,ifNotExists);
@@ -106,17 +106,17 @@ public class ERR : ERE {
 				columns = Edd.B(stream, this);
 			}
 			foreach (ERj currColumn in columns) {
-				ERw column = new ERw();
+				ColumnDeclaration column = new ColumnDeclaration();
 				column.R = currColumn.f();
-				subparts.Add(column as ERw);
+				subparts.Add(column as ColumnDeclaration);
 			}
 			return new EEY(subparts, ifExists);
 		} else if (stream.g().Equals("ALTER")) {
 			stream.S();
 			stream.u("COLUMN");
 	
-			ERw column = Edd.Po(stream, this.doz);
-			subparts.Add(column as ERw);
+			ColumnDeclaration column = Edd.Po(stream, this.doz);
+			subparts.Add(column as ColumnDeclaration);
 	
 			return new EEj(subparts);
 		} else if (stream.g().Equals("RENAME")) {
@@ -131,7 +131,7 @@ public class ERR : ERE {
 			} else {
 				stream.u("TO");
 				IEquatable<string> newName = stream.S().G;
-				return new EEZ(new EgF(newName as string));
+				return new EEZ(new StatementTable(newName as string));
 			}
 		} else {
 			// Any keyword other than ADD, DROP, ALTER or RENAME throws with the token in the

@@ -100,7 +100,7 @@ namespace kwo170n {
         throw tokenStream.m(Asn1Codec.ErrorFactory2.Format("Expected table name but statement ended prematurely."));
       }
       this.dpa=((string[])(accessorStringArray))[2];
-      this.dpb=new EgF(((string[])(accessorStringArray))[0], //Database name
+      this.dpb=new StatementTable(((string[])(accessorStringArray))[0], //Database name
         ((string[])(accessorStringArray))[1],                 //Database Owner
         this.dpa,                                      //Table Name
         this.dpa);                                     //Alias

@@ -21,7 +21,7 @@ public class ERd : ERE {
 		throw stream.m(Asn1Codec.ErrorFactory2.Format("Expected stored procedure name but statement ended prematurely.", new object[0]));
 	}
 	this.dpa = qualifiers[2];
-	this.dpb = new EgF(qualifiers[0],qualifiers[1],this.dpa,this.dpa);
+	this.dpb = new StatementTable(qualifiers[0],qualifiers[1],this.dpa,this.dpa);
     }
     /// <summary>
     /// Parameters are comma-separated. Each must be an EgM unless Edd.m lets it pass. The list must

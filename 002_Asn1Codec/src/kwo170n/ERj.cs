@@ -24,15 +24,15 @@ namespace kwo170n
         /// Always null in this class, so D returns null and E has no schema prefix unless a
         /// subclass overrides this.
         /// </summary>
-        public virtual EgF no()
+        public virtual StatementTable no()
         {
             ISqlVisitable result = null;
-            return (EgF)result;
+            return (StatementTable)result;
         }
 
         public string D()
         {
-            EgF localSchema;
+            StatementTable localSchema;
             return (localSchema = no()) == null ? null : localSchema.f() as string;
         }
 
@@ -40,7 +40,7 @@ namespace kwo170n
         public string E()
         {
             EF currentString = new EF();
-            EgF localSchema;
+            StatementTable localSchema;
             if ((localSchema = no()) != null)
             {
                 currentString.l(localSchema.L());

@@ -8,8 +8,8 @@ namespace kwo170n {
     private Egi.d _definition;
     public bool T() { return _definition.a; }
     
-    public CloneableList<ERw> B() { return _definition.h; }
-    public void v(CloneableList<ERw> h) { _definition.h = h; }
+    public CloneableList<ColumnDeclaration> B() { return _definition.h; }
+    public void v(CloneableList<ColumnDeclaration> h) { _definition.h = h; }
     public override void WG(nSg visitor) {}
     /// <summary>
     /// Constructs an empty CREATE TABLE parse tree node.
@@ -17,7 +17,7 @@ namespace kwo170n {
     public ERu(njv c) : base(c) {
       // The column list is never null after construction, so callers can add to it without a
       // check.
-      _definition.h = new CloneableList<ERw>();
+      _definition.h = new CloneableList<ColumnDeclaration>();
       _definition.a = false;
     }
     
@@ -27,7 +27,7 @@ namespace kwo170n {
     /// <param name="tokenStream">Stream of parse tokens</param>
     public ERu(EgS tokenStream,
                njv c) : base(c) {
-      _definition.h = new CloneableList<ERw>();
+      _definition.h = new CloneableList<ColumnDeclaration>();
       _definition.a = false;
       // skip CREATE
       tokenStream.S();
@@ -62,7 +62,7 @@ namespace kwo170n {
       // The qualifier array holds the database name, owner and table name in that order, so index
       // 2 is the table name, which also serves as the alias.
       this.dpa=((string[])(accessorStringArray))[2];
-      this.dpb=new EgF(((string[])(accessorStringArray))[0], //Database name
+      this.dpb=new StatementTable(((string[])(accessorStringArray))[0], //Database name
         ((string[])(accessorStringArray))[1],                 //Database Owner
         this.dpa,                                      //Table Name               
         this.dpa);                                     //Alias
@@ -82,7 +82,7 @@ namespace kwo170n {
       base.WM(_target);
       ERu _t = (ERu)_target;
       // The column list is deep-copied so that changing the clone does not change the source.
-      _definition.h = null == _t._definition.h ? null : (CloneableList<ERw>)_t._definition.h.nY();
+      _definition.h = null == _t._definition.h ? null : (CloneableList<ColumnDeclaration>)_t._definition.h.nY();
       _definition.a = _t._definition.a;
       
     }

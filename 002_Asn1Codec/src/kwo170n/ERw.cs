@@ -2,7 +2,7 @@ using System.Collections;
 
 namespace kwo170n
 {
-    public class ERw: ICopyable
+    public class ColumnDeclaration: ICopyable
     {
         public string R = "";
         public string v = "";
@@ -66,7 +66,7 @@ namespace kwo170n
 
         private static string MapType(string typeName)
         {
-            object localObject1 = EdE.F<string>(typeName, 419, 'ƞ');
+            object localObject1 = ResultColumn.F<string>(typeName, 419, 'ƞ');
             // A name missing from the table raises a QueryException error that shows the name, so
             // the lookup below only runs for known types.
             if (OrdinalKeyList.b<object, Hashtable>(DataTypes(), localObject1 as string, 912, 'Δ') == false)
@@ -81,7 +81,7 @@ namespace kwo170n
         {
             // Every field is copied; all of them are strings or bools, so the copy can be changed
             // without affecting this column.
-            ERw localColumn = new ERw() { R = R, v = v, n = n, p = this.p, Y = this.Y, K = K, H = H, c = c, d = this.d };
+            ColumnDeclaration localColumn = new ColumnDeclaration() { R = R, v = v, n = n, p = this.p, Y = this.Y, K = K, H = H, c = c, d = this.d };
             return localColumn as object;
         }
     }

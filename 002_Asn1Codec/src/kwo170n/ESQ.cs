@@ -30,7 +30,7 @@ namespace kwo170n {
                 a keyEnumerator = (a)selectionBody.k();
                 while (keyEnumerator.l()) {
                     string key = (string)keyEnumerator.A();
-                    dsr.R(EdE.F<string>(key, 461, 'ǰ'), selectionBody.K(key));
+                    dsr.R(ResultColumn.F<string>(key, 461, 'ǰ'), selectionBody.K(key));
                 }
             }
         }
@@ -71,14 +71,14 @@ namespace kwo170n {
             a keyEnumerator = (a)dsr.k();
             while (keyEnumerator.l()) {
                 string key = (string)keyEnumerator.A();
-                copy.R(EdE.F<string>(key, 237, 'Ð'), dsr.K(key));
+                copy.R(ResultColumn.F<string>(key, 237, 'Ð'), dsr.K(key));
             }
             return copy;
         }
 
         public string w(string key) {
             if (dsr != null && key != null) {
-                string lookupKey = EdE.F<string>(key, 774, '\u033B');
+                string lookupKey = ResultColumn.F<string>(key, 774, '\u033B');
                 if (OrdinalKeyList.b<object, System.Collections.Hashtable>(dsr, lookupKey, 696, 'ʼ')) {
                     return (string)dsr.K(lookupKey);
                 }

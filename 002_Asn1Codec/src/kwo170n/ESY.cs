@@ -56,7 +56,7 @@ namespace kwo170n {
                 a keyEnumerator = (a)properties.k();
                 while (keyEnumerator.l()) {
                     string key = (string)keyEnumerator.A();
-                    dso.R(EdE.F<string>(key, 898, 'ο'), properties.K(key));
+                    dso.R(ResultColumn.F<string>(key, 898, 'ο'), properties.K(key));
                 }
             }
         }
@@ -125,7 +125,7 @@ namespace kwo170n {
             a keyEnumerator = (a)dso.k();
             while (keyEnumerator.l()) {
                 string key = (string)keyEnumerator.A();
-                copy.R(EdE.F<string>(key, 742, '˛'), dso.K(key));
+                copy.R(ResultColumn.F<string>(key, 742, '˛'), dso.K(key));
             }
             return copy;
         }
@@ -136,7 +136,7 @@ namespace kwo170n {
         /// </summary>
         public string L(string key) {
             if (dso != null && key != null) {
-                string lookupKey = EdE.F<string>(key, 135, 'º');
+                string lookupKey = ResultColumn.F<string>(key, 135, 'º');
                 if (OrdinalKeyList.b<object, System.Collections.Hashtable>(dso, lookupKey, 158, '\u009A')) {
                     return (string)dso.K(lookupKey);
                 }

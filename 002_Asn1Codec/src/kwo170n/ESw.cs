@@ -26,7 +26,7 @@ namespace kwo170n {
                 a keyEnumerator = (a)properties.k();
                 while (keyEnumerator.l()) {
                     string key = (string)keyEnumerator.A();
-                    this.dsg.R(EdE.F<string>(key, 228, 'Ù'), properties.K(key));
+                    this.dsg.R(ResultColumn.F<string>(key, 228, 'Ù'), properties.K(key));
                 }
             }
         }
@@ -60,7 +60,7 @@ namespace kwo170n {
             a keyEnumerator = (a)dsg.k();
             while (keyEnumerator.l()) {
                 string key = (string)keyEnumerator.A();
-                copy.R(EdE.F<string>(key, 808, '\u0315'), dsg.K(key));
+                copy.R(ResultColumn.F<string>(key, 808, '\u0315'), dsg.K(key));
             }
             return copy;
         }
@@ -70,7 +70,7 @@ namespace kwo170n {
         /// </summary>
         public string r(string key) {
             if (dsg != null && key != null) {
-                string lookupKey = EdE.F<string>(key, 77, 'p');
+                string lookupKey = ResultColumn.F<string>(key, 77, 'p');
                 if (OrdinalKeyList.b<object, System.Collections.Hashtable>(dsg, lookupKey, 664, 'ʜ')) {
                     return (string)dsg.K(lookupKey);
                 }

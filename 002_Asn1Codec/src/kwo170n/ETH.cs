@@ -16,7 +16,7 @@ namespace kwo170n {
 		/// <summary>
 		///  A strategy to write the rows.
 		/// </summary>
-		public override nid M(IResultCursor reader, EgF table, ColumnDescription[] columns, niS options){
+		public override nid M(IResultCursor reader, StatementTable table, ColumnDescription[] columns, niS options){
 			// regular execute
 			DataTable schema;
 			DbCommand command=null;
@@ -46,12 +46,12 @@ namespace kwo170n {
 			return result as nid;
 		}
 
-		protected internal override string cz(EgF table, ColumnDescription[] columns){
+		protected internal override string cz(StatementTable table, ColumnDescription[] columns){
 			// No SQL text is built here; the command comes from PrepareUpsertStatement in xo.
 			return null;
 		}
 
-		protected internal override DbCommand xo(EgF table, ColumnDescription[] columns, out DataTable schema){
+		protected internal override DbCommand xo(StatementTable table, ColumnDescription[] columns, out DataTable schema){
 			DbCommand command=null;
 			if(ear != null) {
 				ear.xx(4, "", "Preparing upsert statement.");

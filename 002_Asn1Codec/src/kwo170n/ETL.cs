@@ -19,11 +19,11 @@ namespace kwo170n {
 		/// <summary>
 		///  A strategy to write the rows.
 		/// </summary>
-		public override nid M(IResultCursor reader, EgF table, ColumnDescription[] columns, niS options){
+		public override nid M(IResultCursor reader, StatementTable table, ColumnDescription[] columns, niS options){
 			// temporary table
 			object result=null;
 			DbCommand command=null;
-			EgF tempTable=null;
+			StatementTable tempTable=null;
 			DataTable schema;
 			// Errors from creating, loading or merging are logged and not rethrown; the caller
 			// then gets the result set so far, or an empty nid.
@@ -38,8 +38,8 @@ namespace kwo170n {
 				try {
 					// The name is the target's f() plus "(evdefen_temporary_table)"; the object
 					// CreateTemporaryTable returns replaces it and is the one dropped later.
-					tempTable=new EgF(table.y(), table.v(), table.f()+"(evdefen_temporary_table)");
-					tempTable=eaq.CreateTemporaryTable(table, tempTable, true) as EgF;
+					tempTable=new StatementTable(table.y(), table.v(), table.f()+"(evdefen_temporary_table)");
+					tempTable=eaq.CreateTemporaryTable(table, tempTable, true) as StatementTable;
 					if(ear != null) {
 						ear.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "The temporary table {0} was created. ", 
 						new string[]{tempTable.J('[',']')});
@@ -104,7 +104,7 @@ namespace kwo170n {
 		/// <summary>
 		/// Builds the parameterized SQL (@p1, @p2, ...) for a row of the table.
 		/// </summary>
-		protected internal override string cz(EgF table, ColumnDescription[] columns){
+		protected internal override string cz(StatementTable table, ColumnDescription[] columns){
 			CloneableList<ERj> parameters=new CloneableList<ERj>();
 			// Placeholders are numbered from 1 in column order, so three columns give @p1, @p2,
 			// @p3.
@@ -119,7 +119,7 @@ namespace kwo170n {
 			return sql;
 		}
 
-		private void MergeTable(EgF source, EgF target, bool useTransaction){
+		private void MergeTable(StatementTable source, StatementTable target, bool useTransaction){
 			if(useTransaction) {
 				eaq.BeginTransaction();
 			}

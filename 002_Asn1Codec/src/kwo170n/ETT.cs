@@ -15,7 +15,7 @@ namespace kwo170n
         /// Reads rows for rowIdsDesc while holding the connection lock, so building the command and
         /// reading run as one step on that connection.
         /// </summary>
-        public override nid M(IResultCursor source, EgF table, ColumnDescription[] rowIdsDesc, niS databaseBuildProperties)
+        public override nid M(IResultCursor source, StatementTable table, ColumnDescription[] rowIdsDesc, niS databaseBuildProperties)
         {
             nid dataContainer;
             DbCommand command = null;
@@ -47,7 +47,7 @@ namespace kwo170n
             return dataContainer;
         }
 
-        protected internal override string cz(EgF table, ColumnDescription[] columns)
+        protected internal override string cz(StatementTable table, ColumnDescription[] columns)
         {
             ISqlVisitable whereExpression = null;
 

@@ -15,7 +15,7 @@ namespace kwo170n {
 		/// <summary>
 		///  A strategy to write the rows.
 		/// </summary>
-		public override nid M(IResultCursor reader, EgF table, ColumnDescription[] columns, niS options){
+		public override nid M(IResultCursor reader, StatementTable table, ColumnDescription[] columns, niS options){
 			// regular execute
 			DataTable schema;
 			DbCommand command=null;
@@ -49,7 +49,7 @@ namespace kwo170n {
 		/// <summary>
 		/// Builds the parameterized SQL (@p1, @p2, ...) for a row in Insert_Update mode.
 		/// </summary>
-		protected internal override string cz(EgF table, ColumnDescription[] columns){
+		protected internal override string cz(StatementTable table, ColumnDescription[] columns){
 			CloneableList<ERj> parameters=new CloneableList<ERj>();
 			// Placeholders are numbered from 1 in column order, so columns [a, b] map to @p1 and
 			// @p2; eaq turns the resulting statement into native SQL.

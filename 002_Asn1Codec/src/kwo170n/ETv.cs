@@ -14,8 +14,8 @@ namespace kwo170n
 		protected bool x;
 		protected internal RealDbDataAccess eaq;
 		protected internal IProviderLog ear;
-		public abstract nid M(IResultCursor p0, EgF p1, ColumnDescription[] p2, niS p3);
-		protected internal abstract string cz(EgF p0, ColumnDescription[] p1);
+		public abstract nid M(IResultCursor p0, StatementTable p1, ColumnDescription[] p2, niS p3);
+		protected internal abstract string cz(StatementTable p0, ColumnDescription[] p1);
 
 		protected internal ETv(RealDbDataAccess b, IProviderLog c)
 		{
@@ -327,7 +327,7 @@ namespace kwo170n
 			return result;
 		}
 
-		protected internal virtual DbCommand xo(EgF b, ColumnDescription[] c, out DataTable e)
+		protected internal virtual DbCommand xo(StatementTable b, ColumnDescription[] c, out DataTable e)
 		{
 			string statement = this.cz(b, c);
 

@@ -280,9 +280,9 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				// The name is passed through EdE.F before it is compared. If the result is not a
+				// The name is passed through ResultColumn.F before it is compared. If the result is not a
 				// string, every match is skipped and the invalid-value error is raised.
-				object converted = EdE.F<string>(value, 354, 'ş');
+				object converted = ResultColumn.F<string>(value, 354, 'ş');
 				string name = converted as string;
 				if (name != null)
 				{
@@ -914,7 +914,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object name = EdE.F<string>(value, 935, 'Κ');
+				object name = ResultColumn.F<string>(value, 935, 'Κ');
 				if (name is string)
 				{
 					// The name-to-code table is built on first use and then kept in a static field
@@ -1552,7 +1552,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object name = EdE.F<string>(value, 912, 'έ');
+				object name = ResultColumn.F<string>(value, 912, 'έ');
 				if (name is string)
 				{
 					// This table works like the one in oF but lives in its own static field. It is
@@ -2028,7 +2028,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object name = EdE.F<string>(value, 71, 'z');
+				object name = ResultColumn.F<string>(value, 71, 'z');
 				if (name is string)
 				{
 					// This is a third lazily built copy of the store-type table, used by the mj()
@@ -2301,7 +2301,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object converted = EdE.F<string>(value, 752, 'ˍ');
+				object converted = ResultColumn.F<string>(value, 752, 'ˍ');
 				string name = converted as string;
 				if (name != null)
 				{

@@ -197,7 +197,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Null is rejected explicitly before matching. The value passes through EdE.F first, and
+		/// Null is rejected explicitly before matching. The value passes through ResultColumn.F first, and
 		/// only its result is compared with the names. Any unmatched text throws, and that is also
 		/// rethrown as FpB.
 		/// </summary>
@@ -211,7 +211,7 @@ namespace kwo170n
 				}
 				// Each recognised name goes through P(int), so the numeric setter's own checks
 				// still apply.
-				switch (EdE.F<string>(value, 714, '˷') as string)
+				switch (ResultColumn.F<string>(value, 714, '˷') as string)
 				{
 					case "USER_PASSWORD":
 						P(0);
@@ -421,7 +421,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 338, 'ů') as string)
+				switch (ResultColumn.F<string>(value, 338, 'ů') as string)
 				{
 					case "NONE":
 						this.uu(0);
@@ -590,7 +590,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 893, '̀') as string)
+				switch (ResultColumn.F<string>(value, 893, '̀') as string)
 				{
 					case "UNSPECIFIED":
 						ur(0);
@@ -1015,7 +1015,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 151, 'ª') as string)
+				switch (ResultColumn.F<string>(value, 151, 'ª') as string)
 				{
 					case "UNSPECIFIED":
 						tP(0);
@@ -1159,7 +1159,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 794, '̧') as string)
+				switch (ResultColumn.F<string>(value, 794, '̧') as string)
 				{
 					case "UNSPECIFIED":
 						tS(0);
@@ -1658,7 +1658,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 924, 'Ρ') as string)
+				switch (ResultColumn.F<string>(value, 924, 'Ρ') as string)
 				{
 					case "USER":
 						this.da(0);
@@ -2254,7 +2254,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 654, 'ʳ') as string)
+				switch (ResultColumn.F<string>(value, 654, 'ʳ') as string)
 				{
 					case "USER":
 						this.En(0);
@@ -2684,7 +2684,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 27, '&') as string)
+				switch (ResultColumn.F<string>(value, 27, '&') as string)
 				{
 					case "USER":
 						EG(0);
@@ -2882,7 +2882,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 746, '˗') as string)
+				switch (ResultColumn.F<string>(value, 746, '˗') as string)
 				{
 					case "AUTOMATIC":
 						this.Ej(0);

@@ -235,17 +235,17 @@ namespace kwo170n {
         }
         /// <summary>
         /// This is the reverse of u(): it parses the name and stores its code through u(int). Null
-        /// is rejected up front, before the string is passed to EdE.F.
+        /// is rejected up front, before the string is passed to ResultColumn.F.
         /// </summary>
         public void v(string value) {
             try {
                 if (value == null) {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                // The switch compares the result of EdE.F, not the raw value, so the accepted
+                // The switch compares the result of ResultColumn.F, not the raw value, so the accepted
                 // spellings depend on that helper. The error message still quotes the caller's
                 // original text.
-                switch (EdE.F<string>(value, 479, 'Ǣ')) {
+                switch (ResultColumn.F<string>(value, 479, 'Ǣ')) {
                 case "NONE":
                     u(0);
                     break;
@@ -443,7 +443,7 @@ namespace kwo170n {
                 if (value == null) {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                switch (EdE.F<string>(value, 712, '˵')) {
+                switch (ResultColumn.F<string>(value, 712, '˵')) {
                 case "NORMAL":
                     this.iX(0);
                     break;
@@ -519,7 +519,7 @@ namespace kwo170n {
                 if (value == null) {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                switch (EdE.F<string>(value, 592, 'ɭ')) {
+                switch (ResultColumn.F<string>(value, 592, 'ɭ')) {
                 case "OFFLINE":
                     this.ia(0);
                     break;
@@ -888,7 +888,7 @@ namespace kwo170n {
                 if (value == null) {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                switch (EdE.F<string>(value, 804, '̙')) {
+                switch (ResultColumn.F<string>(value, 804, '̙')) {
                 case "USER":
                     PP(0);
                     break;
@@ -1294,7 +1294,7 @@ namespace kwo170n {
                 if (value == null) {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                switch (EdE.F<string>(value, 376, 'Ņ')) {
+                switch (ResultColumn.F<string>(value, 376, 'Ņ')) {
                 case "USER":
                     Pu(0);
                     break;
@@ -1594,7 +1594,7 @@ namespace kwo170n {
                 if (value == null) {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                switch (EdE.F<string>(value, 190, '\u0083')) {
+                switch (ResultColumn.F<string>(value, 190, '\u0083')) {
                 case "USER":
                     this.CH(0);
                     break;
@@ -1743,7 +1743,7 @@ namespace kwo170n {
                 if (value == null) {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                switch (EdE.F<string>(value, 545, 'Ȝ')) {
+                switch (ResultColumn.F<string>(value, 545, 'Ȝ')) {
                 case "AUTOMATIC":
                     this.Ck(0);
                     break;

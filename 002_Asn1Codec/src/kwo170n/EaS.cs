@@ -1060,9 +1060,9 @@ namespace kwo170n {
 						requestUrl = state.G.Lx();
 						requestUrl = RedactUrl(requestUrl);
 						if (!StringTools.jd(connectionId))
-							ELu.O(logFile).P(2, "[Connection: {0}]\t[Request] {1} {2}", new string[] { connectionId, EdE.F<string>(method, 395, 'ƶ'), requestUrl });
+							ELu.O(logFile).P(2, "[Connection: {0}]\t[Request] {1} {2}", new string[] { connectionId, ResultColumn.F<string>(method, 395, 'ƶ'), requestUrl });
 						else
-							ELu.O(logFile).P(2, "[Request] {0} {1}", new string[] { EdE.F<string>(method, 577, 'ɼ'), requestUrl });
+							ELu.O(logFile).P(2, "[Request] {0} {1}", new string[] { ResultColumn.F<string>(method, 577, 'ɼ'), requestUrl });
 					}
 
 					if (Ek.p(method, "get"))
@@ -1286,7 +1286,7 @@ namespace kwo170n {
 			if (validateMethodParam) {
 				if (metaText.x > 0)
 					metaText.l(" | ");
-				metaText.l("ValidateHTTPMethod=").l(EdE.F<string>(method, 600, 'ɥ'));
+				metaText.l("ValidateHTTPMethod=").l(ResultColumn.F<string>(method, 600, 'ɥ'));
 			}
 			if (requestLinesParam) {
 				string httpSentText = null;

@@ -7,7 +7,7 @@ namespace kwo170n
 	/// <summary>
 	/// Описывает колонку, которая будет выведена в результат запроса.
 	/// </summary>
-	public sealed partial class EdE
+	public sealed partial class ResultColumn
 	{
 		#region Fields
 
@@ -20,7 +20,7 @@ namespace kwo170n
 		#region Constructors
 
 		/// <summary>
-		/// Initializes a new instance of the <see cref="EdE"/> class.
+		/// Initializes a new instance of the <see cref="ResultColumn"/> class.
 		/// </summary>
 		/// <param name="physicalTable">
 		/// The physical table.
@@ -28,7 +28,7 @@ namespace kwo170n
 		/// <param name="physicalColumn">
 		/// The physical column.
 		/// </param>
-		public EdE(EdR physicalTable, SqlExpressionNode physicalColumn)
+		public ResultColumn(EdR physicalTable, SqlExpressionNode physicalColumn)
 		{
 			_physicalTable = physicalTable;
 			_physicalColumn.A = physicalColumn;

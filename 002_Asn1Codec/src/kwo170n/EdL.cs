@@ -126,7 +126,7 @@ namespace kwo170n {
         {
             ng<EdH> list = new ng<EdH>();
             int count = this.e.h();
-            EgF oldUser = dbg.Ws((f.no() == null) ? null : f.no().f());
+            StatementTable oldUser = dbg.Ws((f.no() == null) ? null : f.no().f());
             int j = 0;
             while (j < count)
             {

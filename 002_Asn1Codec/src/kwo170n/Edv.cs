@@ -42,7 +42,7 @@ namespace kwo170n {
             this.state.P = b;
         }
 
-        protected override EgF Visit(EgF b)
+        protected override StatementTable Visit(StatementTable b)
         {
             bool flag = this.dbf == nvg.cV.L;
             if (flag)
@@ -99,12 +99,12 @@ namespace kwo170n {
                 {
                     // The fourth argument keeps the node's existing value when yG() is true and
                     // otherwise falls back to the untruncated text.
-                    b = new EgF(text, text2, (string)asserts, b.yG() ? b.N() : text3, b.S(), b.J(), b.u(), b.Q());
+                    b = new StatementTable(text, text2, (string)asserts, b.yG() ? b.N() : text3, b.S(), b.J(), b.u(), b.Q());
                 }
             }
             // Base traversal runs for every node, including ones replaced above, so children are
             // still visited.
-            return (base.Visit(b)) as EgF;
+            return (base.Visit(b)) as StatementTable;
         }
 
         protected override ERj Visit(ERj b)

@@ -21,7 +21,7 @@ namespace kwo170n
         /// <summary>
         /// A list of physical tables.
         /// </summary>
-        private readonly CloneableList<EgF> _physicalTables;
+        private readonly CloneableList<StatementTable> _physicalTables;
 
         #endregion Fields
 
@@ -33,7 +33,7 @@ namespace kwo170n
         /// <param name="physicalTables">
         /// A list of physical tables.
         /// </param>
-        public EgB(CloneableList<EgF> physicalTables)
+        public EgB(CloneableList<StatementTable> physicalTables)
         {
             _physicalTables = physicalTables;
         }
@@ -42,10 +42,10 @@ namespace kwo170n
 
         #region Visiting methods
 
-        public void kt(EgF physicalTable)
+        public void kt(StatementTable physicalTable)
         {
             // Build the list of physical tables.
-            CloneableList<EgF> rootTableList = new CloneableList<EgF>();
+            CloneableList<StatementTable> rootTableList = new CloneableList<StatementTable>();
 
             // Prepare the visitor.
             EgQ rootTableVisitor = new EgQ(rootTableList, new Ega());
@@ -72,7 +72,7 @@ namespace kwo170n
                 ICopyable subQuery = physicalTable.S();
 
                 // Collect the physical tables of the subquery.
-                CloneableList<EgF> subQueryList = new CloneableList<EgF>();
+                CloneableList<StatementTable> subQueryList = new CloneableList<StatementTable>();
                 EgQ subQueryVisitor = new EgQ(subQueryList, new Ega());
                 // The cast has no type check; a subquery that is not an EFL would give null and
                 // fail on the next call.
@@ -165,17 +165,17 @@ namespace kwo170n
         /// <returns>
         ///   <c>true</c> if such alias is in the list; false otherwise.
         /// </returns>
-        public static bool r(string alias, CloneableList<EgF> physicalTables)
+        public static bool r(string alias, CloneableList<StatementTable> physicalTables)
         {
             // An empty table list leaves this false, so any qualified column then fails the check.
             var result = false;
 
-            CloneableListEnumerator<EgF> table = physicalTables.g();
+            CloneableListEnumerator<StatementTable> table = physicalTables.g();
             try
             {
                 while (table.MoveNext())
                 {
-                    EgF physTable = table.i;
+                    StatementTable physTable = table.i;
                     // The table name or its alias must match the given alias.
                     if (StringTools.Fg(alias, physTable.N()) || StringTools.Fg(alias, physTable.f()))
                     {

@@ -2,14 +2,14 @@ using EvdeFen.Sql;
 
 namespace kwo170n
 {
-	public partial class EgF : ISqlVisitable, ICopyable
+	public partial class StatementTable : ISqlVisitable, ICopyable
 	{
 		private readonly EFL join;
-		private readonly EgF nestedJoin;
+		private readonly StatementTable nestedJoin;
 		private readonly EFC query;
 		private readonly EFR function;
 
-		public EgF(string catalog, string schema, string name, string alias, EFL join, EgF nestedJoin, EFC query, EFR function)
+		public StatementTable(string catalog, string schema, string name, string alias, EFL join, StatementTable nestedJoin, EFC query, EFR function)
 			: base(catalog, schema, name, alias, null, nestedJoin, null, null)
 		{
 			this.join = join;
@@ -23,7 +23,7 @@ namespace kwo170n
 			return join;
 		}
 
-		public EgF J()
+		public StatementTable J()
 		{
 			return nestedJoin;
 		}
@@ -45,7 +45,7 @@ namespace kwo170n
 
 		public object nY()
 		{
-			return new EgF(GetCatalog(), GetSchema(), GetName(), HasAlias() ? GetAlias() : null, join == null ? null : (EFL) join.nY(), nestedJoin == null ? null : (EgF) nestedJoin.nY(), query == null ? null : (EFC) query.nY(), function == null ? null : (EFR) function.nY());
+			return new StatementTable(GetCatalog(), GetSchema(), GetName(), HasAlias() ? GetAlias() : null, join == null ? null : (EFL) join.nY(), nestedJoin == null ? null : (StatementTable) nestedJoin.nY(), query == null ? null : (EFC) query.nY(), function == null ? null : (EFR) function.nY());
 		}
 	}
 }

@@ -4,23 +4,23 @@ namespace kwo170n
 {
 	/// <summary>
 	/// A table of a statement: EvdeFen.Sql.SqlTable under the short names kwo170n's statement model calls.
-	/// EgF.JoinQueryAndFunction.cs adds that model's join (EFL), query (EFC) and table-valued function (EFR).
+	/// StatementTable.JoinQueryAndFunction.cs adds that model's join (EFL), query (EFC) and table-valued function (EFR).
 	/// </summary>
-	public partial class EgF : SqlTable
+	public partial class StatementTable : SqlTable
 	{
-		public EgF(string name) : this(null, null, name, null)
+		public StatementTable(string name) : this(null, null, name, null)
 		{
 		}
 
-		public EgF(string name, string alias) : this(null, null, name, alias)
+		public StatementTable(string name, string alias) : this(null, null, name, alias)
 		{
 		}
 
-		public EgF(string catalog, string schema, string name) : this(catalog, schema, name, null)
+		public StatementTable(string catalog, string schema, string name) : this(catalog, schema, name, null)
 		{
 		}
 
-		public EgF(string catalog, string schema, string name, string alias) : base(catalog, schema, name, alias)
+		public StatementTable(string catalog, string schema, string name, string alias) : base(catalog, schema, name, alias)
 		{
 		}
 

@@ -12,12 +12,12 @@ namespace kwo170n
         /// <summary>
         /// A list of a root physical tables.
         /// </summary>
-        private readonly CloneableList<EgF> _rootTables;
+        private readonly CloneableList<StatementTable> _rootTables;
 
         /// <summary>
         /// A list of subqueries from the root physical table.
         /// </summary>
-        private readonly CloneableList<EgF> _subqueries;
+        private readonly CloneableList<StatementTable> _subqueries;
 
         #endregion Fields
 
@@ -32,7 +32,7 @@ namespace kwo170n
         /// <param name="subqueries">
         /// A list of subqueries.
         /// </param>
-        public EgO(CloneableList<EgF> rootTables, CloneableList<EgF> subqueries)
+        public EgO(CloneableList<StatementTable> rootTables, CloneableList<StatementTable> subqueries)
         {
             _rootTables = rootTables;
             _subqueries = subqueries;
@@ -42,7 +42,7 @@ namespace kwo170n
 
         #region Visiting methods
 
-        public void kt(EgF table)
+        public void kt(StatementTable table)
         {
         }
 
@@ -104,7 +104,7 @@ namespace kwo170n
 
         #region Methods
 
-        public static void S(EgF physicalTable)
+        public static void S(StatementTable physicalTable)
         {
             // A table with a condition has that condition checked; a joined table instead gets a
             // synthetic clause built around it.

@@ -20,7 +20,7 @@ namespace kwo170n
         /// <param name="physicalTable">
         /// A parent physical table.
         /// </param>
-        public Egi(EgF physicalTable) : base(physicalTable, "*")
+        public Egi(StatementTable physicalTable) : base(physicalTable, "*")
         {
         }
 

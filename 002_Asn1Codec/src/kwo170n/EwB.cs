@@ -272,7 +272,7 @@ namespace kwo170n
 
         /// <summary>
         /// Sets the login method by name. Null is rejected first, because the lookup below cannot
-        /// run on it. The text goes through EdE.F before matching, and any name not in the table
+        /// run on it. The text goes through ResultColumn.F before matching, and any name not in the table
         /// throws. For example, "NTLM" stores code 2.
         /// </summary>
         public void y(string value)
@@ -284,7 +284,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                switch (EdE.F<string>(value, 5, '8'))
+                switch (ResultColumn.F<string>(value, 5, '8'))
                 {
                     case "USER_PASSWORD":
                         f(0);
@@ -485,7 +485,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Sets the proxy kind by name. If EdE.F returns null, or no name matches, the code falls
+        /// Sets the proxy kind by name. If ResultColumn.F returns null, or no name matches, the code falls
         /// through to the invalid-value throw. No setting is changed on failure.
         /// </summary>
         public void lB(string value)
@@ -497,7 +497,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string key = EdE.F<string>(value, 914, 'ί');
+                string key = ResultColumn.F<string>(value, 914, 'ί');
                 if (key != null)
                 {
                     if (FRC.F<string, string>(key, "NONE", 882, 843))
@@ -834,7 +834,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Null is rejected before lookup. Names are compared after EdE.F, and an unmatched name
+        /// Null is rejected before lookup. Names are compared after ResultColumn.F, and an unmatched name
         /// throws without changing the priority.
         /// </summary>
         public void jt(string value)
@@ -846,7 +846,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string key = EdE.F<string>(value, 254, 'Ã');
+                string key = ResultColumn.F<string>(value, 254, 'Ã');
                 if (key != null)
                 {
                     if (FRC.F<string, string>(key, "UNSPECIFIED", 716, 757))
@@ -1220,7 +1220,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string key = EdE.F<string>(value, 491, 'ǖ');
+                string key = ResultColumn.F<string>(value, 491, 'ǖ');
                 if (key != null)
                 {
                     if (FRC.F<string, string>(key, "UNSPECIFIED", 756, 717))
@@ -1365,7 +1365,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string key = EdE.F<string>(value, 184, '\u0085');
+                string key = ResultColumn.F<string>(value, 184, '\u0085');
                 if (key != null)
                 {
                     if (FRC.F<string, string>(key, "UNSPECIFIED", 550, 543))
@@ -1872,7 +1872,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                switch (EdE.F<string>(value, 62, '\u0003'))
+                switch (ResultColumn.F<string>(value, 62, '\u0003'))
                 {
                     case "USER":
                         Cf(0);
@@ -2471,7 +2471,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                switch (EdE.F<string>(value, 912, 'έ'))
+                switch (ResultColumn.F<string>(value, 912, 'έ'))
                 {
                     case "USER":
                         kw(0);
@@ -2903,7 +2903,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                switch (EdE.F<string>(value, 900, 'ι'))
+                switch (ResultColumn.F<string>(value, 900, 'ι'))
                 {
                     case "USER":
                         Vo(0);
@@ -3103,7 +3103,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string key = EdE.F<string>(value, 498, 'Ǐ');
+                string key = ResultColumn.F<string>(value, 498, 'Ǐ');
                 if (key != null)
                 {
                     if (FRC.F<string, string>(key, "AUTOMATIC", 83, 106))

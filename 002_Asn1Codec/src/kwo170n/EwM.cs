@@ -198,7 +198,7 @@ namespace kwo170n
 		{
 			if (eValue == null)
 				throw new CodedException("The Enum string value can't be null.");
-			switch (EdE.F<string>(eValue, 162, '\u009F'))
+			switch (ResultColumn.F<string>(eValue, 162, '\u009F'))
 			{
 				case "BASIC":
 					P(0);
@@ -419,7 +419,7 @@ namespace kwo170n
 		{
 			if (eValue == null)
 				throw new CodedException("The Enum string value can't be null.");
-			switch (EdE.F<string>(eValue, 466, 'ǯ'))
+			switch (ResultColumn.F<string>(eValue, 466, 'ǯ'))
 			{
 				case "NONE":
 					Tc(0);
@@ -550,7 +550,7 @@ namespace kwo170n
 		{
 			if (eValue == null)
 				throw new CodedException("The Enum string value can't be null.");
-			switch (EdE.F<string>(eValue, 697, 'ʄ'))
+			switch (ResultColumn.F<string>(eValue, 697, 'ʄ'))
 			{
 				case "NEVER":
 					TN(0);
@@ -888,7 +888,7 @@ namespace kwo170n
 		{
 			if (eValue == null)
 				throw new CodedException("The Enum string value can't be null.");
-			switch (EdE.F<string>(eValue, 158, '£'))
+			switch (ResultColumn.F<string>(eValue, 158, '£'))
 			{
 				case "BASIC":
 					Te(0);
@@ -1027,7 +1027,7 @@ namespace kwo170n
 		{
 			if (eValue == null)
 				throw new CodedException("The Enum string value can't be null.");
-			switch (EdE.F<string>(eValue, 143, '²'))
+			switch (ResultColumn.F<string>(eValue, 143, '²'))
 			{
 				case "AUTOMATIC":
 					cw(0);
@@ -1516,7 +1516,7 @@ namespace kwo170n
 		{
 			if (eValue == null)
 				throw new CodedException("The Enum string value can't be null.");
-			switch (EdE.F<string>(eValue, 793, '̤'))
+			switch (ResultColumn.F<string>(eValue, 793, '̤'))
 			{
 				case "USER":
 					VV(0);
@@ -2072,7 +2072,7 @@ namespace kwo170n
 		{
 			if (eValue == null)
 				throw new CodedException("The Enum string value can't be null.");
-			switch (EdE.F<string>(eValue, 92, 'a'))
+			switch (ResultColumn.F<string>(eValue, 92, 'a'))
 			{
 				case "USER":
 					VX(0);
@@ -2463,7 +2463,7 @@ namespace kwo170n
 		{
 			if (eValue == null)
 				throw new CodedException("The Enum string value can't be null.");
-			switch (EdE.F<string>(eValue, 87, 'j'))
+			switch (ResultColumn.F<string>(eValue, 87, 'j'))
 			{
 				case "USER":
 					JJ(0);

@@ -91,18 +91,18 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		return new nBB(rowsAffected);
 	}
 
-	private static string BuildCreateTable(EgF table, ColumnDescription[] columns)
+	private static string BuildCreateTable(StatementTable table, ColumnDescription[] columns)
 	{
 		nTw builder = (nTw)nTw.P();
 		builder.J(new ERu((njv)null));
 		builder.xD(table);
 
-		CloneableList<ERw> definitions = new CloneableList<ERw>();
+		CloneableList<ColumnDeclaration> definitions = new CloneableList<ColumnDeclaration>();
 
 		for (int s = 0; s < columns.Length; s++)
 		{
 			ColumnDescription column = columns[s];
-			ERw definition = new ERw();
+			ColumnDeclaration definition = new ColumnDeclaration();
 			definition.R = column.r();
 			definition.v = Ega.K<object, object>("", column.Q(), 'ɗ', 'Ȩ');
 			definition.n = Ega.K<object, object>("", column.X(), '˥', 'ʚ');
@@ -116,7 +116,7 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 		return builder.L() as string;
 	}
 
-	private static string BuildInsert(EgF table, ColumnDescription[] columns)
+	private static string BuildInsert(StatementTable table, ColumnDescription[] columns)
 	{
 		nTw builder = (nTw)nTw.P();
 		builder.S(new EFv((njv)null));

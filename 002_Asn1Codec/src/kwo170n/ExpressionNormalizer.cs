@@ -147,7 +147,7 @@ namespace kwo170n
         /// Rebuilds the query only when the join clause, derived table or nested query changed,
         /// otherwise the same instance is returned.
         /// </summary>
-        protected override EgF Visit(EgF b)
+        protected override StatementTable Visit(StatementTable b)
         {
             object joinClause = b.u();
             object derivedTable = b.J();
@@ -160,7 +160,7 @@ namespace kwo170n
             }
             if (derivedTable != null)
             {
-                EgF visited = this.Visit((EgF) derivedTable);
+                StatementTable visited = this.Visit((StatementTable) derivedTable);
                 // Reference comparison: the recursive visit returns the same object when it made
                 // no change.
                 if ((object) visited != derivedTable)
@@ -175,13 +175,13 @@ namespace kwo170n
                 object visitedQuery = this.Visit(((EFL) where).Q());
                 if (visitedQuery != (object) ((EFL) where).Q())
                 {
-                    where = new EFL(((EFL) where).T(), (EgF) visitedQuery, ((EFL) where).w(), ((EFL) where).O(), ((EFL) where).m());
+                    where = new EFL(((EFL) where).T(), (StatementTable) visitedQuery, ((EFL) where).w(), ((EFL) where).O(), ((EFL) where).m());
                     changed = true;
                 }
             }
             if (changed)
             {
-                b = new EgF(b.y(), b.v(), b.f(), b.N(), (EFL) where, (EgF) derivedTable, (EFC) joinClause, b.Q());
+                b = new StatementTable(b.y(), b.v(), b.f(), b.N(), (EFL) where, (StatementTable) derivedTable, (EFC) joinClause, b.Q());
             }
             return b;
         }

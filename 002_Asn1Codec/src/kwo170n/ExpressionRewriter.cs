@@ -9,7 +9,7 @@ namespace kwo170n
         protected internal SqlExpressionNode original;
         protected internal ExpressionRewriter.Scope scope;
         private SqlExpressionNode rewritten;
-        internal EgF table;
+        internal StatementTable table;
 
         protected internal ExpressionRewriter()
         {

@@ -209,7 +209,7 @@ namespace kwo170n
         }
         
         /// <summary>
-        /// Null is rejected before EdE.F is called. Matching is done on the value EdE.F returns,
+        /// Null is rejected before ResultColumn.F is called. Matching is done on the value ResultColumn.F returns,
         /// but the error message shows the caller's original string.
         /// </summary>
         public void S(string p)
@@ -221,9 +221,9 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                // The switch compares EdE.F's result, not p itself, so a name passes only if that
+                // The switch compares ResultColumn.F's result, not p itself, so a name passes only if that
                 // result equals one of the listed names.
-                string u = EdE.F<string>(p, 547, '\u021E');
+                string u = ResultColumn.F<string>(p, 547, '\u021E');
                 switch (u)
                 {
                     case "NONE"               : { this.E(0); break; }
@@ -848,7 +848,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// This uses the same null check and the same EdE.F-then-match steps as S, with the 18
+        /// This uses the same null check and the same ResultColumn.F-then-match steps as S, with the 18
         /// names from kC mapped to 0 through 17.
         /// </summary>
         public void NI(string p)
@@ -860,7 +860,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string u = EdE.F<string>(p, 711, '\u02FA');
+                string u = ResultColumn.F<string>(p, 711, '\u02FA');
                 switch (u)
                 {
                     case "USER"               : { this.NM(0); break; }
@@ -1402,7 +1402,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// This uses the same null-then-EdE.F steps as NI, calling Hp with the index of the matched
+        /// This uses the same null-then-ResultColumn.F steps as NI, calling Hp with the index of the matched
         /// name.
         /// </summary>
         public void Hc(string p)
@@ -1414,7 +1414,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string u = EdE.F<string>(p, 835, '\u037E');
+                string u = ResultColumn.F<string>(p, 835, '\u037E');
                 switch (u)
                 {
                     case "USER"               : { this.Hp(0); break; }
@@ -1796,7 +1796,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string u = EdE.F<string>(p, 323, '\u017E');
+                string u = ResultColumn.F<string>(p, 323, '\u017E');
                 switch (u)
                 {
                     case "USER"               : { this.HK(0); break; }
@@ -1948,7 +1948,7 @@ namespace kwo170n
         }
          
         /// <summary>
-        /// This rejects null first, then matches the EdE.F result against the four names and calls
+        /// This rejects null first, then matches the ResultColumn.F result against the four names and calls
         /// HX with indices 0 to 3.
         /// </summary>
         public void Hv(string p)
@@ -1960,7 +1960,7 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                string u = EdE.F<string>(p, 913, '\u03AC');
+                string u = ResultColumn.F<string>(p, 913, '\u03AC');
                 switch (u)
                 {
                     case "AUTOMATIC"             : { this.HX(0); break; }

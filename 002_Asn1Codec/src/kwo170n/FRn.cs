@@ -167,7 +167,7 @@ namespace kwo170n
 			}
 
 			mask = 0;
-			value = EdE.F<string>(value, 428, 'Ƒ');
+			value = ResultColumn.F<string>(value, 428, 'Ƒ');
 			if (EMd.V<string>(value, 'H', 'Ί', 967) != -1)
 			{
 				mask |= 0x2;
@@ -1069,8 +1069,8 @@ namespace kwo170n
 			bool result;
 			if (!FRk.izx)
 			{
-				first = EdE.F<string>(first, 347, 'Ŧ');
-				second = EdE.F<string>(second, 380, 'Ł');
+				first = ResultColumn.F<string>(first, 347, 'Ŧ');
+				second = ResultColumn.F<string>(second, 380, 'Ł');
 			}
 
 			result = first.Equals(second);
@@ -1087,8 +1087,8 @@ namespace kwo170n
 			bool result;
 			if (!FRk.izx)
 			{
-				value = EdE.F<string>(value, 798, '̣');
-				prefix = EdE.F<string>(prefix, 704, '˽');
+				value = ResultColumn.F<string>(value, 798, '̣');
+				prefix = ResultColumn.F<string>(prefix, 704, '˽');
 			}
 
 			result = value.StartsWith(prefix);
@@ -1101,8 +1101,8 @@ namespace kwo170n
 			bool result;
 			if (!FRk.izx)
 			{
-				name = EdE.F<string>(name, 544, 'ȝ');
-				pattern = EdE.F<string>(pattern, 146, '¯');
+				name = ResultColumn.F<string>(name, 544, 'ȝ');
+				pattern = ResultColumn.F<string>(pattern, 146, '¯');
 			}
 
 			// Case is folded on both sides only when FRk.izx is false, so matching is

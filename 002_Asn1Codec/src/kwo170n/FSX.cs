@@ -65,21 +65,21 @@ namespace kwo170n
             for (int i = 0; i < this.i.v() && (num == -1 || num2 == -1); i++)
             {
                 string entryName = ((FSM)this.i.i(i)).B();
-                bool flag2 = StringEqualsProxy.Q<string, string>(EdE.F<string>(entryName, 361, '\u0154'), "META-INF/", 991, 997);
+                bool flag2 = StringEqualsProxy.Q<string, string>(ResultColumn.F<string>(entryName, 361, '\u0154'), "META-INF/", 991, 997);
                 if (flag2)
                 {
                     num = i;
                 }
                 else
                 {
-                    flag2 = StringEqualsProxy.Q<string, string>(EdE.F<string>(entryName, 32, '\u001D'), "/META-INF/", 600, 610);
+                    flag2 = StringEqualsProxy.Q<string, string>(ResultColumn.F<string>(entryName, 32, '\u001D'), "/META-INF/", 600, 610);
                     if (flag2)
                     {
                         num = i;
                     }
                     else
                     {
-                        flag2 = (StringEqualsProxy.Q<string, string>(EdE.F<string>(entryName, 387, '\u01BE'), "META-INF/MANIFEST.MF", 274, 296) || StringEqualsProxy.Q<string, string>(EdE.F<string>(entryName, 770, '\u033F'), "/META-INF/MANIFEST.MF", 961, 1019));
+                        flag2 = (StringEqualsProxy.Q<string, string>(ResultColumn.F<string>(entryName, 387, '\u01BE'), "META-INF/MANIFEST.MF", 274, 296) || StringEqualsProxy.Q<string, string>(ResultColumn.F<string>(entryName, 770, '\u033F'), "/META-INF/MANIFEST.MF", 961, 1019));
                         if (flag2)
                         {
                             num2 = i;
@@ -125,7 +125,7 @@ namespace kwo170n
             this.manifest = "";
             for (int i = 0; i < this.i.v(); i++)
             {
-                IComparable comparable = EdE.F<string>(((FSM)this.i.i(i)).B(), 449, '\u01FC');
+                IComparable comparable = ResultColumn.F<string>(((FSM)this.i.i(i)).B(), 449, '\u01FC');
                 bool flag = StringEqualsProxy.Q<string, string>((string)comparable, "META-INF/MANIFEST.MF", 820, 782) || StringEqualsProxy.Q<string, string>((string)comparable, "/META-INF/MANIFEST.MF", 25, 35);
                 if (flag)
                 {
@@ -137,7 +137,7 @@ namespace kwo170n
 
         protected internal override void np(int index, FHQ output)
         {
-            IComparable comparable = EdE.F<string>(((FSM)this.i.i(index)).B(), 977, '\u03EC');
+            IComparable comparable = ResultColumn.F<string>(((FSM)this.i.i(index)).B(), 977, '\u03EC');
             bool flag = this.metaInfPending;
             if (flag)
             {
@@ -181,7 +181,7 @@ namespace kwo170n
 
         protected internal override void zI(int index)
         {
-            IEquatable<string> equatable = EdE.F<string>(((FSM)this.i.i(index)).B(), 485, '\u01D8');
+            IEquatable<string> equatable = ResultColumn.F<string>(((FSM)this.i.i(index)).B(), 485, '\u01D8');
             bool flag = (StringEqualsProxy.Q<string, string>((string)equatable, "META-INF/MANIFEST.MF", 914, 936) || StringEqualsProxy.Q<string, string>((string)equatable, "/META-INF/MANIFEST.MF", 130, 184)) && !StringEqualsProxy.Q<string, string>(this.manifest, "", 942, 916) && !base.F;
             if (flag)
             {

@@ -209,7 +209,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				System.ICloneable normalized = EdE.F<string>(name, 98, '_');
+				System.ICloneable normalized = ResultColumn.F<string>(name, 98, '_');
 				if (normalized is string)
 				{
 					// The lookup table is built lazily and cached in a shared static. Concurrent
@@ -401,7 +401,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				System.Collections.Generic.IEnumerable<char> normalized = EdE.F<string>(name, 236, 'Ñ');
+				System.Collections.Generic.IEnumerable<char> normalized = ResultColumn.F<string>(name, 236, 'Ñ');
 				if (normalized != null)
 				{
 					if (StringSwitchTables.kqp == null)
@@ -772,7 +772,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				System.ICloneable normalized = EdE.F<string>(name, 84, 'i');
+				System.ICloneable normalized = ResultColumn.F<string>(name, 84, 'i');
 				if (normalized is string)
 				{
 					// A match on "PKCS7" takes the else branch at the end, which sets code 0.

@@ -485,7 +485,7 @@ internal class FTg : Ewj, IDisposable
             {
                 throw new CodedException("The Enum string value can't be null.");
             }
-            object obj = EdE.F<string>(value, 659, '\u02AE');
+            object obj = ResultColumn.F<string>(value, 659, '\u02AE');
             switch (obj as string)
             {
             case "USER":
@@ -812,7 +812,7 @@ internal class FTg : Ewj, IDisposable
             {
                 throw new CodedException("The Enum string value can't be null.");
             }
-            object obj = EdE.F<string>(value, 790, '\u032B');
+            object obj = ResultColumn.F<string>(value, 790, '\u032B');
             switch (obj as string)
             {
             case "USER":

@@ -138,7 +138,7 @@ namespace kwo170n
     }
 
     /// <summary>
-    /// Accepts a generator name. The name passes through EdE.F, then each known name is checked
+    /// Accepts a generator name. The name passes through ResultColumn.F, then each known name is checked
     /// with FRC.F. A null or unmatched name throws FpO.
     /// </summary>
     public void a(string value)
@@ -147,7 +147,7 @@ namespace kwo170n
       {
         if (value == null)
           throw new CodedException("The Enum string value can't be null.");
-        object normalized = EdE.F<string>(value, 274, 'į');
+        object normalized = ResultColumn.F<string>(value, 274, 'į');
         if (normalized is string)
         {
           if (FRC.F<string, string>((string) normalized, "ISAAC", 78, 119))
@@ -176,7 +176,7 @@ namespace kwo170n
             return;
           }
         }
-        // Reached when EdE.F returns something other than a string, or when no name matched. The
+        // Reached when ResultColumn.F returns something other than a string, or when no name matched. The
         // message quotes the caller's original text.
         throw new CodedException("The Enum string value '" + value + "' is invalid.");
       }

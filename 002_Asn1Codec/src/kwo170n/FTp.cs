@@ -171,7 +171,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string text = EdE.F<string>(value, 901, 'θ') as string;
+				string text = ResultColumn.F<string>(value, 901, 'θ') as string;
 				if (text != null)
 				{
 					// The name table is built lazily once and cached in the static StringSwitchTables.kqk.
@@ -243,7 +243,7 @@ namespace kwo170n
 						}
 					}
 				}
-				// Reached when the name is not in the table, or when EdE.F returns null.
+				// Reached when the name is not in the table, or when ResultColumn.F returns null.
 				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", '\u0016', 32));
 			}
 			catch (CodedException ex)
@@ -513,7 +513,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Each comparison is made against the string EdE.F returned, not against the raw value.
+		/// Each comparison is made against the string ResultColumn.F returned, not against the raw value.
 		/// PKCS7 is checked first.
 		/// </summary>
 		public void FQ(string value)
@@ -524,7 +524,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string text = EdE.F<string>(value, 546, 'ȟ') as string;
+				string text = ResultColumn.F<string>(value, 546, 'ȟ') as string;
 				if (text != null)
 				{
 					if (!FRC.F<string, string>(text, "PKCS7", 24, 33))
@@ -556,7 +556,7 @@ namespace kwo170n
 						return;
 					}
 				}
-				// Reached when no known name matches, or when EdE.F returns null.
+				// Reached when no known name matches, or when ResultColumn.F returns null.
 				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
 			catch (CodedException ex)

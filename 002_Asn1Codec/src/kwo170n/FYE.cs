@@ -253,7 +253,7 @@ namespace kwo170n
 		}
 		/// <summary>
 		/// This is the inverse of C: a name becomes the code passed to O, so "NTLM" leads to O(4).
-		/// null is rejected before EdE.F is ever called.
+		/// null is rejected before ResultColumn.F is ever called.
 		/// </summary>
 		public void S(string value)
 		{
@@ -264,10 +264,10 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				// Matching is done on what EdE.F returns, not on value itself. A null result skips
+				// Matching is done on what ResultColumn.F returns, not on value itself. A null result skips
 				// the lookup and ends in the invalid-value error. That error still quotes the
-				// original value, not the EdE.F result.
-				object obj = EdE.F<string>(value, 191, '\u0082');
+				// original value, not the ResultColumn.F result.
+				object obj = ResultColumn.F<string>(value, 191, '\u0082');
 				bool flag2 = obj != null;
 				if (flag2)
 				{
@@ -290,7 +290,7 @@ namespace kwo170n
 					}
 					int num;
 					// Dictionary<string, int> is built with the default string comparer. The
-					// lookup is therefore ordinal and case-sensitive on the EdE.F result.
+					// lookup is therefore ordinal and case-sensitive on the ResultColumn.F result.
 					bool flag4 = StringSwitchTables.rJ.TryGetValue((string)obj, out num);
 					if (flag4)
 					{
@@ -339,7 +339,7 @@ namespace kwo170n
 					}
 				}
 				// This is also reached when the lookup finds no entry, so an unknown name and a
-				// null EdE.F result give the same error.
+				// null ResultColumn.F result give the same error.
 				throw new CodedException("The Enum string value '" + value + "' is invalid.");
 			}
 			catch (CodedException ex)
@@ -743,8 +743,8 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				// null is already rejected above, so EdE.F always receives a non-null string here.
-				object obj = EdE.F<string>(value, 357, 'Ř');
+				// null is already rejected above, so ResultColumn.F always receives a non-null string here.
+				object obj = ResultColumn.F<string>(value, 357, 'Ř');
 				bool flag2 = obj != null;
 				if (flag2)
 				{
@@ -842,7 +842,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 103, 'Z');
+				object obj = ResultColumn.F<string>(value, 103, 'Z');
 				bool flag2 = obj != null;
 				if (flag2)
 				{
@@ -940,7 +940,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 840, '͵');
+				object obj = ResultColumn.F<string>(value, 840, '͵');
 				bool flag2 = obj != null;
 				if (flag2)
 				{
@@ -1869,7 +1869,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 12, '1');
+				object obj = ResultColumn.F<string>(value, 12, '1');
 				// Only a string result is matched. Anything else, including null, ends in the
 				// invalid-value error.
 				bool flag2 = obj is string;
@@ -2024,7 +2024,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 261, 'ĸ');
+				object obj = ResultColumn.F<string>(value, 261, 'ĸ');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -2373,7 +2373,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 314, 'ć');
+				object obj = ResultColumn.F<string>(value, 314, 'ć');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -2557,7 +2557,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 616, 'ɕ');
+				object obj = ResultColumn.F<string>(value, 616, 'ɕ');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -3105,7 +3105,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 340, 'ũ');
+				object obj = ResultColumn.F<string>(value, 340, 'ũ');
 				bool flag2 = obj != null;
 				if (flag2)
 				{
@@ -3757,7 +3757,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 512, 'Ƚ');
+				object obj = ResultColumn.F<string>(value, 512, 'Ƚ');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -4239,7 +4239,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 425, 'Ɣ');
+				object obj = ResultColumn.F<string>(value, 425, 'Ɣ');
 				bool flag2 = obj != null;
 				if (flag2)
 				{
@@ -4693,7 +4693,7 @@ namespace kwo170n
 		}
 		/// <summary>
 		/// TEXT leads to nv(0), HTML to nv(1) and XHTML to nv(2). Any other name, or a non-string
-		/// EdE.F result, is invalid.
+		/// ResultColumn.F result, is invalid.
 		/// </summary>
 		public void nL(string value)
 		{
@@ -4704,7 +4704,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 515, 'Ⱦ');
+				object obj = ResultColumn.F<string>(value, 515, 'Ⱦ');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -5042,7 +5042,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 165, '\u0098');
+				object obj = ResultColumn.F<string>(value, 165, '\u0098');
 				bool flag2 = obj != null;
 				if (flag2)
 				{
@@ -5155,7 +5155,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 831, '̂');
+				object obj = ResultColumn.F<string>(value, 831, '̂');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -5253,7 +5253,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 378, 'Ň');
+				object obj = ResultColumn.F<string>(value, 378, 'Ň');
 				bool flag2 = obj is string;
 				if (flag2)
 				{

@@ -312,9 +312,9 @@ namespace kwo170n
                 {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                // The input is passed through EdE.F before matching; a null result is treated the
+                // The input is passed through ResultColumn.F before matching; a null result is treated the
                 // same as an unknown name.
-                string text = EdE.F<string>(reqType, 235, 'Ö') as string;
+                string text = ResultColumn.F<string>(reqType, 235, 'Ö') as string;
                 if (text != null)
                 {
                     switch (text)
@@ -586,7 +586,7 @@ namespace kwo170n
                 {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                string text = EdE.F<string>(recordType, 59, '\u0006') as string;
+                string text = ResultColumn.F<string>(recordType, 59, '\u0006') as string;
                 if (text != null)
                 {
                     if (FRC.F<string, string>(text, "ANSWER_SECTION", 35, 26))

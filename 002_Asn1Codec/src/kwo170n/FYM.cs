@@ -169,7 +169,7 @@ namespace kwo170n
 		}
 		/// <summary>
 		/// Sets the code by name. A null name, or one not in the map, throws FpB. The lookup uses
-		/// the string returned by EdE.F, while the error message quotes the raw input.
+		/// the string returned by ResultColumn.F, while the error message quotes the raw input.
 		/// </summary>
 		public void T(string value)
 		{
@@ -181,7 +181,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 88, 'e');
+				object normalized = ResultColumn.F<string>(value, 88, 'e');
 				if (normalized is string)
 				{
 					// The map is built on first use and then kept in the static field, so every
@@ -231,7 +231,7 @@ namespace kwo170n
 						}
 					}
 				}
-				// Also reached when EdE.F returns something that is not a string.
+				// Also reached when ResultColumn.F returns something that is not a string.
 				throw new CodedException(RvB.J<string, string, string>("The Enum string value '", value, "' is invalid.", 'υ', 1011));
 			}
 			catch (CodedException error)
@@ -419,10 +419,10 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 130, '¿');
+				object normalized = ResultColumn.F<string>(value, 130, '¿');
 				if (normalized is string)
 				{
-					// The comparison is made on the string returned by EdE.F, not on the raw
+					// The comparison is made on the string returned by ResultColumn.F, not on the raw
 					// value.
 					if (!FRC.F<string, string>(normalized as string, "NONE", 1000, 977))
 					{
@@ -1657,7 +1657,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				System.IEquatable<string> normalized = EdE.F<string>(value, 534, 'ȫ');
+				System.IEquatable<string> normalized = ResultColumn.F<string>(value, 534, 'ȫ');
 				if ((string)normalized != null)
 				{
 					// This map is kept in its own static field and built once on first use. It has
@@ -2316,7 +2316,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string normalized = EdE.F<string>(value, 698, 'ʇ');
+				string normalized = ResultColumn.F<string>(value, 698, 'ʇ');
 				if ((object)normalized != null)
 				{
 					if (StringSwitchTables.hn == null)
@@ -2807,7 +2807,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				System.IComparable<string> normalized = EdE.F<string>(value, 887, '͊');
+				System.IComparable<string> normalized = ResultColumn.F<string>(value, 887, '͊');
 				if ((string)normalized != null)
 				{
 					if (StringSwitchTables.hm == null)
@@ -3049,7 +3049,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string normalized = EdE.F<string>(value, 713, '˴');
+				string normalized = ResultColumn.F<string>(value, 713, '˴');
 				if ((object)normalized != null)
 				{
 					if (!FRC.F<string, string>((string)normalized, "AUTOMATIC", 156, 165))

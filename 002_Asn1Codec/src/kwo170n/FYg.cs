@@ -400,7 +400,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 476, 'ǡ');
+				object normalized = ResultColumn.F<string>(value, 476, 'ǡ');
 				if (normalized is string)
 				{
 					if (StringSwitchTables.rl == null)
@@ -771,7 +771,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 525, 'Ȱ');
+				object normalized = ResultColumn.F<string>(value, 525, 'Ȱ');
 				if (normalized is string)
 				{
 					if (FRC.F<string, string>(normalized as string, "UNSPECIFIED", 773, 828))
@@ -968,7 +968,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 860, '͡');
+				object normalized = ResultColumn.F<string>(value, 860, '͡');
 				if (normalized is string)
 				{
 					if (FRC.F<string, string>(normalized as string, "EVENT", 625, 584))
@@ -1099,7 +1099,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 396, 'Ʊ');
+				object normalized = ResultColumn.F<string>(value, 396, 'Ʊ');
 				if (normalized is string)
 				{
 					if (FRC.F<string, string>(normalized as string, "NONE", 1, 56))
@@ -1257,7 +1257,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 530, 'ȯ');
+				object normalized = ResultColumn.F<string>(value, 530, 'ȯ');
 				if (normalized is string)
 				{
 					if (FRC.F<string, string>(normalized as string, "NEVER", 16, 41))
@@ -1701,7 +1701,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 55, '\n');
+				object normalized = ResultColumn.F<string>(value, 55, '\n');
 				if (normalized is string)
 				{
 					if (StringSwitchTables.rK == null)
@@ -1879,7 +1879,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 1016, 'υ');
+				object normalized = ResultColumn.F<string>(value, 1016, 'υ');
 				if (normalized is string)
 				{
 					if (FRC.F<string, string>(normalized as string, "AUTOMATIC", 454, 511))
@@ -2199,7 +2199,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 462, 'ǳ');
+				object normalized = ResultColumn.F<string>(value, 462, 'ǳ');
 				if (normalized is string)
 				{
 					if (FRC.F<string, string>(normalized as string, "EVENT", 458, 499))
@@ -2845,7 +2845,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 732, 'ˡ');
+				object normalized = ResultColumn.F<string>(value, 732, 'ˡ');
 				if (normalized is string)
 				{
 					if (StringSwitchTables.rZ == null)
@@ -3509,7 +3509,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 523, 'ȶ');
+				object normalized = ResultColumn.F<string>(value, 523, 'ȶ');
 				if (normalized is string)
 				{
 					if (StringSwitchTables.ho == null)
@@ -3993,7 +3993,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object normalized = EdE.F<string>(value, 136, 'µ');
+				object normalized = ResultColumn.F<string>(value, 136, 'µ');
 				if (normalized is string)
 				{
 					if (StringSwitchTables.hW == null)

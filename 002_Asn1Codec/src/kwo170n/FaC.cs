@@ -182,7 +182,7 @@ namespace kwo170n
 		public const int o = 3;
 
 		/// <summary>
-		/// Null is rejected before conversion. The match runs on the value returned by EdE.F, while
+		/// Null is rejected before conversion. The match runs on the value returned by ResultColumn.F, while
 		/// the error message quotes the caller's original n. Anything that does not match falls
 		/// through to the final throw.
 		/// </summary>
@@ -195,7 +195,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 426, 'Ɨ');
+				object obj = ResultColumn.F<string>(n, 426, 'Ɨ');
 				bool flag2 = obj != null;
 				if (flag2)
 				{
@@ -674,7 +674,7 @@ namespace kwo170n
 
 		/// <summary>
 		/// Same conversion and null rule as B(string), but the match goes through FRC.F one name at
-		/// a time. A non-string result from EdE.F is rejected just like an unknown name.
+		/// a time. A non-string result from ResultColumn.F is rejected just like an unknown name.
 		/// </summary>
 		public void Nq(string n)
 		{
@@ -685,7 +685,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 586, 'ɷ');
+				object obj = ResultColumn.F<string>(n, 586, 'ɷ');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -804,7 +804,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 437, 'ƈ');
+				object obj = ResultColumn.F<string>(n, 437, 'ƈ');
 				bool flag2 = obj as string != null;
 				if (flag2)
 				{
@@ -922,7 +922,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 52, '\t');
+				object obj = ResultColumn.F<string>(n, 52, '\t');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -1512,7 +1512,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 294, 'ě');
+				object obj = ResultColumn.F<string>(n, 294, 'ě');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -1719,7 +1719,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 169, '\u0094');
+				object obj = ResultColumn.F<string>(n, 169, '\u0094');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -1989,7 +1989,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 426, 'Ɨ');
+				object obj = ResultColumn.F<string>(n, 426, 'Ɨ');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -2158,7 +2158,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 290, 'ğ');
+				object obj = ResultColumn.F<string>(n, 290, 'ğ');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -3337,7 +3337,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 682, 'ʗ');
+				object obj = ResultColumn.F<string>(n, 682, 'ʗ');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -3984,7 +3984,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 146, '¯');
+				object obj = ResultColumn.F<string>(n, 146, '¯');
 				bool flag2 = obj is string;
 				if (flag2)
 				{
@@ -4446,7 +4446,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(n, 683, 'ʖ');
+				object obj = ResultColumn.F<string>(n, 683, 'ʖ');
 				bool flag2 = obj is string;
 				if (flag2)
 				{

@@ -117,7 +117,7 @@ namespace kwo170n {
         public void T (string b) {
             try {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
-                object text = EdE.F<string>(b, 477, '\u01E0');
+                object text = ResultColumn.F<string>(b, 477, '\u01E0');
                 if (text != null) {
                     if (StringSwitchTables.hQ == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(6);
@@ -295,7 +295,7 @@ namespace kwo170n {
         public void ng (string b) {
             try {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
-                object text = EdE.F<string>(b, 882, '\u034F');
+                object text = ResultColumn.F<string>(b, 882, '\u034F');
                 if (text != null) {
                     if (FRC.F((string)text, "NONE", (int)438, (int)399)) {
                         nE(FaO.t);
@@ -390,7 +390,7 @@ namespace kwo170n {
         public void nw (string b) {
             try {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
-                object text = EdE.F<string>(b, 556, '\u0211');
+                object text = ResultColumn.F<string>(b, 556, '\u0211');
                 if (text is string) {
                     if (FRC.F((string)text, "NEVER", (int)190, (int)135)) {
                         nT(FaO.t);
@@ -533,7 +533,7 @@ namespace kwo170n {
         public void ni (string b) {
             try {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
-                object text = EdE.F<string>(b, 763, '\u02C6');
+                object text = ResultColumn.F<string>(b, 763, '\u02C6');
                 if (text is string) {
                     if (StringSwitchTables.hP == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(6);
@@ -660,7 +660,7 @@ namespace kwo170n {
         public void ER (string b) {
             try {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
-                object text = EdE.F<string>(b, 928, '\u039D');
+                object text = ResultColumn.F<string>(b, 928, '\u039D');
                 if (text is string) {
                     if (FRC.F((string)text, "AUTOMATIC", (int)190, (int)135)) {
                         EE(FaO.t);
@@ -1011,7 +1011,7 @@ namespace kwo170n {
         public void EX (string b) {
             try {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
-                object text = EdE.F<string>(b, 806, '\u031B');
+                object text = ResultColumn.F<string>(b, 806, '\u031B');
                 if (text is string) {
                     if (StringSwitchTables.hl == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(18);
@@ -1459,7 +1459,7 @@ namespace kwo170n {
         public void RQ (string b) {
             try {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
-                object text = EdE.F<string>(b, 977, '\u03EC');
+                object text = ResultColumn.F<string>(b, 977, '\u03EC');
                 if (text is string) {
                     if (StringSwitchTables.hK == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(18);
@@ -1802,7 +1802,7 @@ namespace kwo170n {
         public void FL (string b) {
             try {
                 if (b == null) throw new CodedException("The Enum string value can't be null.");
-                object text = EdE.F<string>(b, 295, '\u011A');
+                object text = ResultColumn.F<string>(b, 295, '\u011A');
                 if (text is string) {
                     if (StringSwitchTables.hZ == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(18);

@@ -456,7 +456,7 @@ namespace kwo170n
                 }
                 // The raw value passes through the helper before matching. A null result is
                 // reported with the caller's original text, not the transformed one.
-                IComparable<string> comparable = EdE.F<string>(value, 920, 'Υ');
+                IComparable<string> comparable = ResultColumn.F<string>(value, 920, 'Υ');
                 if ((string)comparable == null)
                 {
                     throw new CodedException("The Enum string value '" + value + "' is invalid.");
@@ -1376,7 +1376,7 @@ namespace kwo170n
                 {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                ICloneable cloneable = EdE.F<string>(value, 0x2f7, 'ˊ');
+                ICloneable cloneable = ResultColumn.F<string>(value, 0x2f7, 'ˊ');
                 // Parsing only goes on when the helper gives back a string. Any other result falls
                 // through to the shared invalid-value error below.
                 if (cloneable is string)
@@ -2047,7 +2047,7 @@ namespace kwo170n
                 {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                IConvertible convertible = EdE.F<string>(value, 0x18c, 'Ʊ');
+                IConvertible convertible = ResultColumn.F<string>(value, 0x18c, 'Ʊ');
                 // Same null-or-string guard as the first certificate store parser. A non-string
                 // result goes straight to the invalid-value error.
                 if ((string)convertible != null)
@@ -2548,7 +2548,7 @@ namespace kwo170n
                 {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                IEnumerable enumerable = EdE.F<string>(value, 0x361, '͜');
+                IEnumerable enumerable = ResultColumn.F<string>(value, 0x361, '͜');
                 // Third copy of the lazy name table. This one serves the store set through nm.
                 if (enumerable is string)
                 {
@@ -2796,7 +2796,7 @@ namespace kwo170n
                 {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                ICloneable cloneable = EdE.F<string>(value, 0x30d, '̰');
+                ICloneable cloneable = ResultColumn.F<string>(value, 0x30d, '̰');
                 // The mode name must come back from the helper as a string. Otherwise the original
                 // value is reported as invalid.
                 if (!(cloneable is string))

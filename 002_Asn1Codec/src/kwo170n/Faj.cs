@@ -353,7 +353,7 @@ namespace kwo170n
 				}
 				// The name is normalized before lookup, and if that does not give a string it is
 				// treated as unknown.
-				object normalized = EdE.F<string>(name, 886, '͋');
+				object normalized = ResultColumn.F<string>(name, 886, '͋');
 				bool isString = normalized is string;
 				if (isString)
 				{

@@ -326,7 +326,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Name-to-code setter. Null is rejected first. The input then goes through EdE.F and is
+		/// Name-to-code setter. Null is rejected first. The input then goes through ResultColumn.F and is
 		/// compared exactly (TextCompare: false means binary, case-sensitive). The error message
 		/// quotes the caller's original text, not the changed one.
 		/// </summary>
@@ -338,7 +338,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string value2 = EdE.F<string>(value, 149, '¨');
+				string value2 = ResultColumn.F<string>(value, 149, '¨');
 				if (Operators.CompareString(value2, "SIMPLE", TextCompare: false) != 0)
 				{
 					if (Operators.CompareString(value2, "DIGEST_MD5", TextCompare: false) != 0)
@@ -540,7 +540,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Same null check, EdE.F transform and exact match as a(string), using the proxy names.
+		/// Same null check, ResultColumn.F transform and exact match as a(string), using the proxy names.
 		/// </summary>
 		public void pu(string value)
 		{
@@ -550,7 +550,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string value2 = EdE.F<string>(value, 522, 'ȷ');
+				string value2 = ResultColumn.F<string>(value, 522, 'ȷ');
 				if (Operators.CompareString(value2, "NONE", TextCompare: false) != 0)
 				{
 					if (Operators.CompareString(value2, "TUNNEL", TextCompare: false) != 0)
@@ -865,7 +865,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string value2 = EdE.F<string>(value, 180, '\u0089');
+				string value2 = ResultColumn.F<string>(value, 180, '\u0089');
 				if (Operators.CompareString(value2, "NEVER", TextCompare: false) != 0)
 				{
 					if (Operators.CompareString(value2, "IN_SEARCHING", TextCompare: false) != 0)
@@ -976,7 +976,7 @@ namespace kwo170n
 		}
 
 		/// <summary>
-		/// Exact, case-sensitive match against the three scope names after EdE.F.
+		/// Exact, case-sensitive match against the three scope names after ResultColumn.F.
 		/// </summary>
 		public void Qt(string value)
 		{
@@ -986,7 +986,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string value2 = EdE.F<string>(value, 292, 'ę');
+				string value2 = ResultColumn.F<string>(value, 292, 'ę');
 				if (Operators.CompareString(value2, "BASE_OBJECT", TextCompare: false) != 0)
 				{
 					if (Operators.CompareString(value2, "SINGLE_LEVEL", TextCompare: false) != 0)
@@ -1639,7 +1639,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string value2 = EdE.F<string>(value, 774, '̻');
+				string value2 = ResultColumn.F<string>(value, 774, '̻');
 				// The name-to-code table is built the first time it is needed and kept in StringSwitchTables.hx
 				// for later calls. Two threads arriving first at the same moment may each build
 				// one; the tables are identical and the last assignment is kept.
@@ -2344,7 +2344,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string value2 = EdE.F<string>(value, 541, 'Ƞ');
+				string value2 = ResultColumn.F<string>(value, 541, 'Ƞ');
 				// A separate cached table, StringSwitchTables.hC, is used for this setter. It has the same
 				// contents as StringSwitchTables.hx, so a change to one list must be made in all three.
 				if (StringSwitchTables.hC == null)
@@ -2865,7 +2865,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string value2 = EdE.F<string>(value, 653, 'ʰ');
+				string value2 = ResultColumn.F<string>(value, 653, 'ʰ');
 				// Third copy of the store-type table, kept in StringSwitchTables.hg for the mj() object.
 				if (StringSwitchTables.hg == null)
 				{
@@ -3120,7 +3120,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string value2 = EdE.F<string>(value, 893, '̀');
+				string value2 = ResultColumn.F<string>(value, 893, '̀');
 				if (Operators.CompareString(value2, "AUTOMATIC", TextCompare: false) != 0)
 				{
 					if (Operators.CompareString(value2, "IMPLICIT", TextCompare: false) != 0)

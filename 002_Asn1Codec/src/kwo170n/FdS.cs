@@ -428,7 +428,7 @@ internal sealed class FdS : IContentSink
 				throw new SignatureVerificationException(220, "Message digest was encrypted with unknown algorithm.");
 			}
 			byte[] serial = signerInfo.t.A.t;
-			string serialHex = EdE.F<string>(new Asn1Codec.BigNumber(1, serial).vi(16), 584, 'ɵ');
+			string serialHex = ResultColumn.F<string>(new Asn1Codec.BigNumber(1, serial).vi(16), 584, 'ɵ');
 			for (int i = aR.h<string>(serialHex, ']', '8'); i < serial.Length * 2; i++)
 			{
 				serialHex = TwoPartConcatProxy.B<string, string>("0", serialHex, 'Ƚ', 557);
@@ -483,7 +483,7 @@ internal sealed class FdS : IContentSink
 				for (int i = 0; i < stores.v(); i++)
 				{
 					certificate = (RSS)stores.r(i);
-					if (certificate != null && StringEqualsProxy.Q<string, string>(certificate.DP(), issuer, 583, 637) && StringEqualsProxy.Q<string, string>(EdE.F<string>(certificate.AD(), 352, 'ŝ'), EdE.F<string>(serialHex, 911, 'β'), 820, 782))
+					if (certificate != null && StringEqualsProxy.Q<string, string>(certificate.DP(), issuer, 583, 637) && StringEqualsProxy.Q<string, string>(ResultColumn.F<string>(certificate.AD(), 352, 'ŝ'), ResultColumn.F<string>(serialHex, 911, 'β'), 820, 782))
 					{
 						break;
 					}

@@ -762,7 +762,7 @@ namespace kwo170n
         /// </summary>
         public void fP(string ab)
         {
-            ab = EdE.F<string>(ab, 406, 'ƫ');
+            ab = ResultColumn.F<string>(ab, 406, 'ƫ');
             this.jgs = TextByteUtil.H(ab);
             bool flag = StringEqualsProxy.Q<string, string>(this.jgs, "RC2CBC40", 410, 416);
             if (flag)
@@ -999,7 +999,7 @@ namespace kwo170n
 
         public void fr(string ab)
         {
-            ab = EdE.F<string>(ab, 788, '̩');
+            ab = ResultColumn.F<string>(ab, 788, '̩');
             this.F = Fdj.O(TextByteUtil.H(ab));
         }
 

@@ -151,7 +151,7 @@ namespace kwo170n
         /// </summary>
         public void E(string algorithm)
         {
-            algorithm = EdE.F<string>(algorithm, 235, 'Ö');
+            algorithm = ResultColumn.F<string>(algorithm, 235, 'Ö');
             settings.k = TextByteUtil.H(algorithm);
             if (StringEqualsProxy.Q<string, string>(settings.k, "RC2CBC40", 279, 301))
             {

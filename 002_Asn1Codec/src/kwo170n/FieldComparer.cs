@@ -2,7 +2,7 @@ namespace kwo170n
 {
     internal sealed class FieldComparer : Edi
     {
-        public bool cY(EgF source, EgF target)
+        public bool cY(StatementTable source, StatementTable target)
         {
             bool forward, backward, same;
             // A missing field on either side counts as equal, so columns without fields are

@@ -268,7 +268,7 @@ namespace kwo170n
     /// </summary>
     private void CreateTable(ERu createTable)
     {
-      EgF selectableTable = (EgF)createTable.nk();
+      StatementTable selectableTable = (StatementTable)createTable.nk();
       String cacheKey = (String)Http2ConnectionState.T<string>(selectableTable.f(), 110, 'I');
       // An existing table is an error unless the statement allows it, in which case the table is
       // kept with its stored rows.
@@ -284,12 +284,12 @@ namespace kwo170n
       ng<ColumnDescription> columnDefinitions = new ng<ColumnDescription>();
       int ordinalPosition = 0;
 
-      CloneableListEnumerator<ERw> columns = (CloneableListEnumerator<ERw>)createTable.B().g();
+      CloneableListEnumerator<ColumnDeclaration> columns = (CloneableListEnumerator<ColumnDeclaration>)createTable.B().g();
       try
       {
         while (columns.MoveNext())
         {
-          ERw col = (ERw)columns.i;
+          ColumnDeclaration col = (ColumnDeclaration)columns.i;
 
           // Ordinal positions start at 0 and follow the column order of the CREATE statement.
           Object col_s = nwZ.A(null, null, selectableTable.f(), col.R, col.v, ordinalPosition++, col.w(), col.H, false, col.K ? "true" : "false", "", "", col.n, false, "false", false);
@@ -312,7 +312,7 @@ namespace kwo170n
     /// </summary>
     private void DropTable(EFk dropTable)
     {
-      EgF selectableTable = (EgF)dropTable.nk();
+      StatementTable selectableTable = (StatementTable)dropTable.nk();
       Object gaurd = LockTarget;
       Yd.w<object>(gaurd, 236, 219);
       try
@@ -622,7 +622,7 @@ namespace kwo170n
 
   sealed class MemoryResultSet : IResultCursor
   {
-    private EdE.g m_Cursor = new EdE.g();
+    private ResultColumn.g m_Cursor = new ResultColumn.g();
 
     public MemoryResultSet(nau rows)
     {

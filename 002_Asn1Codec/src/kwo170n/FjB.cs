@@ -278,7 +278,7 @@ namespace kwo170n {
                 if (enumValue == null) {
                     throw new CodedException("The Enum string value can\'t be null.");
                 }
-                Object convertedValue = EdE.F<System.String>(enumValue, 640, 'ʽ');
+                Object convertedValue = ResultColumn.F<System.String>(enumValue, 640, 'ʽ');
                 if (convertedValue != null) {
                     // The name-to-index table is built once, lazily, and shared in a static field.
                     // It is not locked, so two first calls may each build one; the last assignment
@@ -579,7 +579,7 @@ namespace kwo170n {
                 }
                 // Only a string result is compared, so a null or non-string conversion is rejected
                 // as invalid.
-                Object convertedValue = EdE.F<System.String>(enumValue, 4, '9');
+                Object convertedValue = ResultColumn.F<System.String>(enumValue, 4, '9');
                 if (convertedValue is System.String) {
                     if (FRC.F<System.String, System.String>(((System.String)(convertedValue)), "PBKDF1", 726, 751)) {
                         this.E(FjB.F);

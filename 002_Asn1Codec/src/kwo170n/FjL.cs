@@ -225,9 +225,9 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                // The name is passed through EdE.F before lookup, and only a string result is
+                // The name is passed through ResultColumn.F before lookup, and only a string result is
                 // accepted; any other result is reported as an invalid name rather than as a null.
-                object obj = EdE.F<string>(value, 805, '\u0318');
+                object obj = ResultColumn.F<string>(value, 805, '\u0318');
 
                 if (!(obj is string)) {
                     throw new CodedException(
@@ -1180,9 +1180,9 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                // Works like zz for store types: the name goes through EdE.F, and only a string
+                // Works like zz for store types: the name goes through ResultColumn.F, and only a string
                 // result is looked up in the cached eighteen-entry table.
-                object obj = EdE.F<string>(value, 558, '\u0213');
+                object obj = ResultColumn.F<string>(value, 558, '\u0213');
 
                 if (obj is string) {
                     string member = (string)obj;

@@ -159,7 +159,7 @@ namespace kwo170n
       {
         if (value == null)
           throw new CodedException("The Enum string value can't be null.");
-        object normalized = EdE.F<string>(value, 786, '̯');
+        object normalized = ResultColumn.F<string>(value, 786, '̯');
         if (normalized is string)
         {
           // The table is built on first use and kept static. Its values are table positions, not
@@ -206,7 +206,7 @@ namespace kwo170n
             }
           }
         }
-        // Reached for a null result from EdE.F, a non-string result, or an unknown name.
+        // Reached for a null result from ResultColumn.F, a non-string result, or an unknown name.
         throw new CodedException("The Enum string value '" + value + "' is invalid.");
       }
       catch (CodedException ex)
@@ -473,7 +473,7 @@ namespace kwo170n
       {
         if (value == null)
           throw new CodedException("The Enum string value can't be null.");
-        object normalized = EdE.F<string>(value, 241, 'Ì');
+        object normalized = ResultColumn.F<string>(value, 241, 'Ì');
         if (normalized is string)
         {
           if (FRC.F<string, string>(normalized as string, "PKCS7", 505, 448))

@@ -180,7 +180,7 @@ namespace kwo170n
     }
 
     /// <summary>
-    /// Parses an algorithm name through EdE.F and then the shared table. A null or unknown name
+    /// Parses an algorithm name through ResultColumn.F and then the shared table. A null or unknown name
     /// throws FpO.
     /// </summary>
     public void C(string value)
@@ -189,7 +189,7 @@ namespace kwo170n
       {
         if (value == null)
           throw new CodedException("The Enum string value can't be null.");
-        object normalized = EdE.F<string>(value, 960, 'Ͻ');
+        object normalized = ResultColumn.F<string>(value, 960, 'Ͻ');
         if (normalized != null)
         {
           // The lookup table is built on first use and stored in the static StringSwitchTables.kqq, so later
@@ -197,7 +197,7 @@ namespace kwo170n
           if (StringSwitchTables.kqq == null)
           {
             // Keys are compared with the default string comparer, so the match is exact and
-            // case-sensitive on whatever EdE.F returns.
+            // case-sensitive on whatever ResultColumn.F returns.
             Dictionary<string, int> dictionary = new Dictionary<string, int>(23);
             dictionary.Add("SHA1", 0);
             dictionary.Add("SHA224", 1);
@@ -302,7 +302,7 @@ namespace kwo170n
             }
           }
         }
-        // Reached when EdE.F returns null or the name is not in the table.
+        // Reached when ResultColumn.F returns null or the name is not in the table.
         throw new CodedException("The Enum string value '" + value + "' is invalid.");
       }
       catch (CodedException ex)

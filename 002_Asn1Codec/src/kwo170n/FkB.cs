@@ -101,7 +101,7 @@ namespace kwo170n
       internal string y;
       internal string k;
       internal EFL F;
-      internal EgF s;
+      internal StatementTable s;
 
       internal akj()
       {

@@ -152,10 +152,10 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                // EdE.F turns the constant arguments into the comparison value; the result goes
+                // ResultColumn.F turns the constant arguments into the comparison value; the result goes
                 // through "as string", so a non-string result matches no case and counts as
                 // invalid.
-                object normalized = EdE.F<string>(value, 19, '.');
+                object normalized = ResultColumn.F<string>(value, 19, '.');
 
                 switch (normalized as string)
                 {
@@ -438,9 +438,9 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                // Padding names are normalized by the same EdE.F call with different constant
+                // Padding names are normalized by the same ResultColumn.F call with different constant
                 // arguments than the cipher mode names.
-                object normalized = EdE.F<string>(value, 884, '\u0349');
+                object normalized = ResultColumn.F<string>(value, 884, '\u0349');
 
                 switch (normalized as string)
                 {

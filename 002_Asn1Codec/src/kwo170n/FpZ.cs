@@ -135,8 +135,8 @@ namespace kwo170n
                 }
 
                 // The normalizing arguments differ from those in SymmetricCipher, so each class
-                // compares against its own EdE.F result.
-                object normalized = EdE.F<string>(value, 370, '\u014F');
+                // compares against its own ResultColumn.F result.
+                object normalized = ResultColumn.F<string>(value, 370, '\u014F');
 
                 switch (normalized as string)
                 {
@@ -411,9 +411,9 @@ namespace kwo170n
                     throw new CodedException("The Enum string value can't be null.");
                 }
 
-                // Padding names are normalized through EdE.F with this class's own constant
+                // Padding names are normalized through ResultColumn.F with this class's own constant
                 // arguments.
-                object normalized = EdE.F<string>(value, 996, '\u03D9');
+                object normalized = ResultColumn.F<string>(value, 996, '\u03D9');
 
                 switch (normalized as string)
                 {

@@ -536,7 +536,7 @@ namespace kwo170n
             {
                 if (value == null)
                     throw new CodedException("The Enum string value can't be null.");
-                ICloneable iCloneable = EdE.F<string>(value, 964, 'Ϲ');
+                ICloneable iCloneable = ResultColumn.F<string>(value, 964, 'Ϲ');
                 if (iCloneable != null)
                 {
                     if (StringSwitchTables.rm == null)
@@ -1424,7 +1424,7 @@ namespace kwo170n
             {
                 if (value == null)
                     throw new CodedException("The Enum string value can't be null.");
-                IEquatable<string> equatable = EdE.F<string>(value, 978, 'ϯ');
+                IEquatable<string> equatable = ResultColumn.F<string>(value, 978, 'ϯ');
                 if (equatable != null)
                 {
                     if (StringSwitchTables.rx == null)

@@ -177,7 +177,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 755, 'ˎ');
+				object obj = ResultColumn.F<string>(value, 755, 'ˎ');
 				if (obj is string)
 				{
 					Dictionary<string, int> modes;
@@ -537,7 +537,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(value, 723, 'ˮ');
+				object obj = ResultColumn.F<string>(value, 723, 'ˮ');
 				if (obj is string)
 				{
 					// Each name is checked in turn; the first match sets the padding number.

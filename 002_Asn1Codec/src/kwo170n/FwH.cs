@@ -593,9 +593,9 @@ namespace kwo170n
                 {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                // The input goes through EdE.F first. Only a string result is looked up, so any
+                // The input goes through ResultColumn.F first. Only a string result is looked up, so any
                 // other result type falls through to the invalid-value error.
-                object obj2 = EdE.F<string>(b, 648, 'ʵ');
+                object obj2 = ResultColumn.F<string>(b, 648, 'ʵ');
                 if (obj2 is string)
                 {
                     int num;
@@ -1996,9 +1996,9 @@ namespace kwo170n
                 {
                     throw new CodedException("The Enum string value can't be null.");
                 }
-                // Passes different arguments to EdE.F than E(string) does. Only a string result
+                // Passes different arguments to ResultColumn.F than E(string) does. Only a string result
                 // goes on to the lookup.
-                object obj2 = EdE.F<string>(b, 268, 'ı');
+                object obj2 = ResultColumn.F<string>(b, 268, 'ı');
                 if (obj2 is string)
                 {
                     int num;

@@ -588,9 +588,9 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				// The switch compares the result of EdE.F, not the raw input, but the error
-				// message below quotes the raw input. Null is rejected before EdE.F is reached.
-				switch (EdE.F<string>(value, 207, 'ò'))
+				// The switch compares the result of ResultColumn.F, not the raw input, but the error
+				// message below quotes the raw input. Null is rejected before ResultColumn.F is reached.
+				switch (ResultColumn.F<string>(value, 207, 'ò'))
 				{
 				case "USER":
 					w(0);
@@ -808,7 +808,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 572, 'ȁ'))
+				switch (ResultColumn.F<string>(value, 572, 'ȁ'))
 				{
 				case "SHA1":
 					tr(0);
@@ -1978,9 +1978,9 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				// As in tP, the switch tests the EdE.F result while the error message quotes the
+				// As in tP, the switch tests the ResultColumn.F result while the error message quotes the
 				// raw input.
-				switch (EdE.F<string>(value, 209, 'ì'))
+				switch (ResultColumn.F<string>(value, 209, 'ì'))
 				{
 				case "USER":
 					PL(0);
@@ -3038,7 +3038,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				switch (EdE.F<string>(value, 46, '\u0013'))
+				switch (ResultColumn.F<string>(value, 46, '\u0013'))
 				{
 				case "USER":
 					uQ(0);

@@ -150,9 +150,9 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				// The name is first passed through EdE.F; only a string result is looked up, so
+				// The name is first passed through ResultColumn.F; only a string result is looked up, so
 				// any other result falls through to the invalid-value error below.
-				object key = EdE.F<string>(name, 546, 'ȟ');
+				object key = ResultColumn.F<string>(name, 546, 'ȟ');
 				if (key is string)
 				{
 					// The name table is built lazily on first use and cached in a shared static,
@@ -686,7 +686,7 @@ namespace kwo170n
 				}
 				// Works the same as w(string) but with the 18-entry store type table, cached
 				// separately in StringSwitchTables.rg.
-				object key = EdE.F<string>(name, 666, 'ʧ');
+				object key = ResultColumn.F<string>(name, 666, 'ʧ');
 				if (key is string)
 				{
 					if (StringSwitchTables.rg == null)
@@ -1563,7 +1563,7 @@ namespace kwo170n
 				}
 				// The third store type name table is cached in StringSwitchTables.rS, separate from StringSwitchTables.rg,
 				// although both hold the same 18 entries.
-				object key = EdE.F<string>(name, 71, 'z');
+				object key = ResultColumn.F<string>(name, 71, 'z');
 				if (key is string)
 				{
 					if (StringSwitchTables.rS == null)

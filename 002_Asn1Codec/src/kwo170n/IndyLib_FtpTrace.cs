@@ -1238,7 +1238,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				string e = (string) (object) EdE.F<string>(b, 406, 'ƫ');
+				string e = (string) (object) ResultColumn.F<string>(b, 406, 'ƫ');
 				if (e != null && FRC.F<string, string>(e, "TIME", 104, 81))
 				{
 					v(0);

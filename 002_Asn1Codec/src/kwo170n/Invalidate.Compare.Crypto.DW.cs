@@ -46,7 +46,7 @@ namespace kwo170n
   /// </summary>
   internal interface INodeResolver
   {
-    EgF Resolve(EgF node);
-    bool Matches(EgF node, MatchKind kind);
+    StatementTable Resolve(StatementTable node);
+    bool Matches(StatementTable node, MatchKind kind);
   }
 }

@@ -312,7 +312,7 @@ namespace kwo170n
 			// suffix or an unknown one falls back to 1.
 			if (length > 7)
 			{
-				string encoding = EdE.F<string>(Ek.n(typeName, 7), 711, '˺');
+				string encoding = ResultColumn.F<string>(Ek.n(typeName, 7), 711, '˺');
 				if (StringEqualsProxy.Q<string, string>(encoding, "RAW", 335, 373)) return 2;
 				if (StringEqualsProxy.Q<string, string>(encoding, "STREAM", 97, 91)) return 3;
 				if (StringEqualsProxy.Q<string, string>(encoding, "BASE64", 288, 282)) return 1;
@@ -562,7 +562,7 @@ namespace kwo170n
 			int columnCount = columns.Length;
 			int actualColumnCount = 0;
 
-			var table = query.nk() as EgF;
+			var table = query.nk() as StatementTable;
 			// Only a query on a named table is checked; otherwise the count stays 0 and the result
 			// is true only for an empty column array.
 			if (table != null && !StringTools.jd(table.f()))

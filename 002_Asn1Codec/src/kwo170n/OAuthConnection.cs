@@ -208,7 +208,7 @@ namespace kwo170n
             {
                 if (value != null)
                 {
-                    value = EdE.F<string>(value, 272, 'ĭ');
+                    value = ResultColumn.F<string>(value, 272, 'ĭ');
                     if (StringEqualsProxy.Q<string, string>(value, "HMAC-SHA1", 26, 32))
                     {
                         _signaturemethod = SIGNATURE_METHOD_HMAC_SHA1;
@@ -660,7 +660,7 @@ namespace kwo170n
         private string BuildBaseString(string method, string url)
         {
             EF sb = new EF();
-            sb.l(EdE.F<string>(method, 580, 'ɹ'));
+            sb.l(ResultColumn.F<string>(method, 580, 'ɹ'));
             sb.l('&');
 
             int pos = DeleteTable.t<string, string>(url, "://", 985, 915);

@@ -125,7 +125,7 @@ namespace kwo170n
                     }
                     else if (buildColumns)
                     {
-                        EgF table = null;
+                        StatementTable table = null;
                         if (this.Statement.y().Q() == null)
                         {
                             // Without a table object the statement text is split and the third
@@ -134,7 +134,7 @@ namespace kwo170n
                             string[] parts = Edd.P(new EgS(this.Statement.y().C())) as string[];
                             if (parts.Length >= 3)
                             {
-                                table = new EgF(parts[2]);
+                                table = new StatementTable(parts[2]);
                             }
                         }
                         else
@@ -145,7 +145,7 @@ namespace kwo170n
                         {
                             // A placeholder table name keeps BuildColumns from getting nulls for
                             // catalog, schema and table.
-                            table = new EgF("DUMMY");
+                            table = new StatementTable("DUMMY");
                         }
                         this.Columns = this.BuildColumns(table.y(), table.v(), table.f(), rows);
                         if (ColumnFlagBits.K(this.Behavior))

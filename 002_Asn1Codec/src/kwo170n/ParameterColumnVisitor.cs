@@ -52,7 +52,7 @@ namespace kwo170n
 		}
 
 		public void kt(kwo170n.ERQ node) {}
-		public void kt(kwo170n.EgF node) {}
+		public void kt(kwo170n.StatementTable node) {}
 		private kwo170n.nvL context;
 		private int position;
 		private kwo170n.EFj.adk parameters;

@@ -23,7 +23,7 @@ namespace kwo170n
     {
       settingsByProduct = new nn<string, nn<string, string>>();
       nn<string, string> defaults = new nn<string, string>();
-      settingsByProduct.t(EdE.F<string>("APIServer", 933, 'Θ'), defaults);
+      settingsByProduct.t(ResultColumn.F<string>("APIServer", 933, 'Θ'), defaults);
     }
 
     public string GetValue(string name)
@@ -31,7 +31,7 @@ namespace kwo170n
       // A name that fails this check returns null before any lookup is made.
       if (MemoryStreamWrapper.R<string>(name, 737, 701))
         return null;
-      string key = EdE.F<string>(name, 766, '˃');
+      string key = ResultColumn.F<string>(name, 766, '˃');
       // A missing key also returns null, so callers cannot tell an absent setting from a rejected
       // name.
       if (!OrdinalKeyList.b<object, Hashtable>(this.values, key, 258, 'Ć'))
@@ -65,7 +65,7 @@ namespace kwo170n
 
     public static ProductSettings ForProduct(string product)
     {
-      string key = EdE.F<string>(product, 28, '!');
+      string key = ResultColumn.F<string>(product, 28, '!');
       ProductSettings settings = new ProductSettings();
       // An unknown product still gets an instance, but with its own empty value map.
       if (OrdinalKeyList.b<object, Hashtable>(ProductSettings.settingsByProduct, key, 999, 'ϣ'))

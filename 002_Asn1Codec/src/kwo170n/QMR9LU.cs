@@ -901,7 +901,7 @@ namespace kwo170n {
         {
             if (this.d == null)
             {
-                EgF connection = px();
+                StatementTable connection = px();
                 try
                 {
                     string catalog = (string)connection.y();
@@ -997,7 +997,7 @@ namespace kwo170n {
             nLj.D(R, l, ProcessOptions.A.L(OptionKey.Rx, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
         }
 
-        protected internal virtual EgF px()
+        protected internal virtual StatementTable px()
         {
             ISqlVisitable connection;
             if (R.FN() != null)
@@ -1006,18 +1006,18 @@ namespace kwo170n {
             }
             else
             {
-                connection = new EgF(R.C());
+                connection = new StatementTable(R.C());
             }
-            return (EgF)connection;
+            return (StatementTable)connection;
         }
     }
 
     internal sealed class nBL : nBv
     {
-        protected internal override EgF px()
+        protected internal override StatementTable px()
         {
             ICopyable val = R.FY().nk();
-            return val as EgF;
+            return val as StatementTable;
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace kwo170n
             return found as ERj;
         }
 
-        protected internal static void CollectFields(CloneableList<EgF> fields, EgF field)
+        protected internal static void CollectFields(CloneableList<StatementTable> fields, StatementTable field)
         {
             if (field == null) return;
 
@@ -61,11 +61,11 @@ namespace kwo170n
             }
             else if (field.yG())
             {
-                fields.Add(new EgF(field.f(), field.N()));
+                fields.Add(new StatementTable(field.f(), field.N()));
             }
             else
             {
-                fields.Add(new EgF(field.f()));
+                fields.Add(new StatementTable(field.f()));
             }
             if (field.yt())
             {
@@ -75,9 +75,9 @@ namespace kwo170n
             }
         }
 
-        protected internal static CloneableList<EgF> CollectFields(EFC query)
+        protected internal static CloneableList<StatementTable> CollectFields(EFC query)
         {
-            var fields = new CloneableList<EgF>();
+            var fields = new CloneableList<StatementTable>();
             if (IsUnion(query))
             {
                 var parts = ((EFZ)query).r();
@@ -88,7 +88,7 @@ namespace kwo170n
                     {
                         // Parts that are not fields arrive as null and are skipped by the null
                         // check.
-                        CollectFields(fields, enumerator.i as EgF);
+                        CollectFields(fields, enumerator.i as StatementTable);
                     }
                 }
                 finally
@@ -100,7 +100,7 @@ namespace kwo170n
             {
                 CollectFields(fields, query.nk());
             }
-            return fields as CloneableList<EgF>;
+            return fields as CloneableList<StatementTable>;
         }
 
         protected internal static bool IsUnion(EFC query)
@@ -173,7 +173,7 @@ namespace kwo170n
             else return false;
         }
 
-        protected internal static bool ContainsFunction(EgF field)
+        protected internal static bool ContainsFunction(StatementTable field)
         {
             bool contains = false;
             if (field.yW()) contains = true;
@@ -181,7 +181,7 @@ namespace kwo170n
             return contains;
         }
 
-        protected internal static bool IsComplete(EgF field)
+        protected internal static bool IsComplete(StatementTable field)
         {
             bool complete = false;
             if (field.yW())
@@ -199,7 +199,7 @@ namespace kwo170n
                     // not the function itself.
                     if (field.yW()) target = GetInnermost(field.J());
                     var argument = GetInnerFunctionArgument(source.Q());
-                    var matches = MatchesJoinCondition(source.w(), target as EgF, argument);
+                    var matches = MatchesJoinCondition(source.w(), target as StatementTable, argument);
                     // A missing join condition counts as matching; only a present condition that
                     // names neither pairing makes the field incomplete.
                     complete = (source.w() == null || matches);
@@ -213,7 +213,7 @@ namespace kwo170n
             return complete;
         }
 
-        protected internal static bool MatchesJoinCondition(ERQ condition, EgF left, EgF right)
+        protected internal static bool MatchesJoinCondition(ERQ condition, StatementTable left, StatementTable right)
         {
             bool matches = false;
             if (condition is ERX)
@@ -273,7 +273,7 @@ namespace kwo170n
             return valid;
         }
 
-        protected internal static bool AreFieldsLinked(ERQ condition, CloneableList<EgF> fields)
+        protected internal static bool AreFieldsLinked(ERQ condition, CloneableList<StatementTable> fields)
         {
             int index = 0;
             var linked = true;
@@ -289,7 +289,7 @@ namespace kwo170n
             return linked;
         }
 
-        protected internal static bool AreLinked(ERQ condition, EgF left, EgF right)
+        protected internal static bool AreLinked(ERQ condition, StatementTable left, StatementTable right)
         {
             bool linked = false;
             if (condition is ERB)
@@ -358,19 +358,19 @@ namespace kwo170n
             return matches;
         }
 
-        private static EgF GetInnermost(EgF field)
+        private static StatementTable GetInnermost(StatementTable field)
         {
             object current = field;
             if (field.yt())
             {
                 var source = field.S();
                 var inner = source.Q();
-                current = GetInnermost(inner as EgF);
+                current = GetInnermost(inner as StatementTable);
             }
-            return (EgF)current;
+            return (StatementTable)current;
         }
 
-        private static EgF GetInnerFunctionArgument(EgF field)
+        private static StatementTable GetInnerFunctionArgument(StatementTable field)
         {
             object current = field;
             if (field.yW())
@@ -378,7 +378,7 @@ namespace kwo170n
                 var argument = field.J();
                 current = GetInnerFunctionArgument(argument);
             }
-            return (EgF)current;
+            return (StatementTable)current;
         }
     }
 }

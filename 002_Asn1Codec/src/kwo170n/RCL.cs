@@ -366,7 +366,7 @@ namespace kwo170n {
 
       String format = "";
       if (outputFormats.Length > 0) {
-        format = EdE.F<String>(outputFormats[0], 598, 'ɫ');
+        format = ResultColumn.F<String>(outputFormats[0], 598, 'ɫ');
       }
 
       byte[] output = ComponentCore.gfr;
@@ -1144,7 +1144,7 @@ namespace kwo170n {
     private byte[] ExportKey(string password) {
       try {
         String format = exportFormats.Length > 0 ?
-          EdE.F<String>(exportFormats[0], 839, 'ͺ') :
+          ResultColumn.F<String>(exportFormats[0], 839, 'ͺ') :
           "";
         if (StringEqualsProxy.Q<String, string>(format, "PKCS1", 881, 843) ||
             StringEqualsProxy.Q<String, string>(format, "PEM", 203, 241)) {

@@ -121,7 +121,7 @@ namespace kwo170n
 			byte[] digestInfo;
 			if (hashName != null)
 			{
-				hashName = EdE.F<string>(hashName, 627, (char) 590);
+				hashName = ResultColumn.F<string>(hashName, 627, (char) 590);
 			}
 			if (hashName == null || StringEqualsProxy.Q<string, string>(hashName, "SHA1", 373, 335))
 			{

@@ -1143,8 +1143,8 @@ namespace kwo170n
 					string certSerial = GetSerialNumber(record.w);
 
 					// This loop has no break, so when several certificates match, the last one
-					// wins. Both serials pass through EdE.F before the comparison.
-					if (StringEqualsProxy.Q<string, string>(issuerName, issuer, 273, 299) && StringEqualsProxy.Q<string, string>(EdE.F<string>(certSerial, 1, '<'), EdE.F<string>(serialNumber, 504, 'ǅ'), 795, 801))
+					// wins. Both serials pass through ResultColumn.F before the comparison.
+					if (StringEqualsProxy.Q<string, string>(issuerName, issuer, 273, 299) && StringEqualsProxy.Q<string, string>(ResultColumn.F<string>(certSerial, 1, '<'), ResultColumn.F<string>(serialNumber, 504, 'ǅ'), 795, 801))
 					{
 						certificateStruct = record;
 					}
@@ -1343,7 +1343,7 @@ namespace kwo170n
 		protected internal string GetSerialNumber(RXL certificate)
 		{
 			byte[] sn = certificate.j.Q.T.t;
-			string hex = EdE.F<string>(new Asn1Codec.BigNumber(1, sn).vi(16), 117, 'H');
+			string hex = ResultColumn.F<string>(new Asn1Codec.BigNumber(1, sn).vi(16), 117, 'H');
 			int ctr = aR.h<string>(hex, 'ź', 'ğ');
 			while (ctr < sn.Length * 2)
 			{

@@ -1083,7 +1083,7 @@ namespace kwo170n
             bool flag2 = algorithm != null && aR.h<string>(algorithm, 'ƍ', 'Ǩ') > 0;
             if (flag2)
             {
-                algorithm = EdE.F<string>(algorithm, 892, '́');
+                algorithm = ResultColumn.F<string>(algorithm, 892, '́');
                 // In compliance mode, any algorithm name that matches "MD" is refused before
                 // hashing.
                 flag2 = (ComponentCore.K && Fwa.K<string, string>(algorithm, "MD", '0', 115));
@@ -1107,7 +1107,7 @@ namespace kwo170n
             bool flag2 = algorithm != null && aR.h<string>(algorithm, 'ʃ', '˦') > 0;
             if (flag2)
             {
-                algorithm = EdE.F<string>(algorithm, 842, 'ͷ');
+                algorithm = ResultColumn.F<string>(algorithm, 842, 'ͷ');
                 flag2 = (ComponentCore.K && Fwa.K<string, string>(algorithm, "MD", 'M', 14));
                 if (flag2)
                 {

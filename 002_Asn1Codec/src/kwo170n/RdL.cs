@@ -3923,7 +3923,7 @@ namespace kwo170n
                 else
                 {
                     uint suiteId = 0u;
-                    valid = Q(EdE.F<string>(suites[index], 839, 'ͺ'), ref suiteId);
+                    valid = Q(ResultColumn.F<string>(suites[index], 839, 'ͺ'), ref suiteId);
                 }
                 if (!valid)
                 {

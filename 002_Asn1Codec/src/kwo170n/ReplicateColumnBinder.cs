@@ -6,7 +6,7 @@ namespace kwo170n
 {
 	partial class ReplicateColumnBinder
 	{
-		private EgF tableName;
+		private StatementTable tableName;
 		private EF parameterLog;
 		private nn<string, int> reportedColumns = null;
 		private RXT.o context = new RXT.o();
@@ -14,7 +14,7 @@ namespace kwo170n
 		/// <summary>
 		/// Columns are loaded right away, so the binder is usable as soon as it is built.
 		/// </summary>
-		public ReplicateColumnBinder(nuT connection, EgF table)
+		public ReplicateColumnBinder(nuT connection, StatementTable table)
 		{
 			this.context.t = connection.N().j;
 			this.context.P = connection.N().dmi || ProcessOptions.A.i(OptionKey.Qx);

@@ -13,7 +13,7 @@ namespace kwo170n
 
 		MelmeTro.FeedOps.Sort.abz state = new MelmeTro.FeedOps.Sort.abz();
 
-		internal ReplicateTableBackup(nug table, EgF tableName)
+		internal ReplicateTableBackup(nug table, StatementTable tableName)
 		{
 			IComparable schema = table.uw();
 			// A null schema from the table falls back to the schema carried by the table name.
@@ -28,8 +28,8 @@ namespace kwo170n
 			// The backup name is built from the table name plus the "_BACKUP" suffix.
 			var backupName = nuB.i(state.G, state.G.uj().T, (string)name, BackupSuffix);
 
-			state.h = new EgF(tableName.y(), (string)schema, (string)name);
-			state.L = new EgF((string)null, (string)null, (string)backupName, backupName as string);
+			state.h = new StatementTable(tableName.y(), (string)schema, (string)name);
+			state.L = new StatementTable((string)null, (string)null, (string)backupName, backupName as string);
 		}
 
 		public void Backup()

@@ -312,7 +312,7 @@ namespace kwo170n
                 q = "*";
             }
             RwZ ae = this;
-            System.IConvertible ab = EdE.F<string>(q, 196, 'ù');
+            System.IConvertible ab = ResultColumn.F<string>(q, 196, 'ù');
             ae.hzm.i = (object)ab as string;
         }
         public bool SW()

@@ -280,7 +280,7 @@ namespace kwo170n
 			object nc = Rwv.Encode(8, TextByteUtil.BF(this.nonceCount++, 4));
 			// hashMode stays -1 unless the algorithm starts with MD5.
 			int hashMode = -1;
-			string algorithm = EdE.F<string>(this.state.E, 518, '\u023B') as string;
+			string algorithm = ResultColumn.F<string>(this.state.E, 518, '\u023B') as string;
 			if (algorithm.StartsWith("MD5"))
 			{
 				hashMode = 6;

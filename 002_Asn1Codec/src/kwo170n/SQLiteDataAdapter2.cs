@@ -12,12 +12,12 @@ namespace kwo170n
         /// <summary>
         /// Rename-based backup, run only in state T; state becomes B only if the rename succeeds.
         /// </summary>
-        public override void nA(EgF table)
+        public override void nA(StatementTable table)
         {
             if (!P(ETj.T))
                 return;
 
-            EgF backupTable = ETj.w(table);
+            StatementTable backupTable = ETj.w(table);
 
             // A drop failure is logged at level 5 and the rename is still attempted.
             try
@@ -49,7 +49,7 @@ namespace kwo170n
         /// <summary>
         /// Restores only from state B: drops the table, then renames the backup back to its name.
         /// </summary>
-        public override void nl(EgF table)
+        public override void nl(StatementTable table)
         {
             if (!P(ETj.B))
                 return;
@@ -66,7 +66,7 @@ namespace kwo170n
                 }
             }
 
-            EgF backupTable = ETj.w(table);
+            StatementTable backupTable = ETj.w(table);
 
             try
             {
@@ -95,12 +95,12 @@ namespace kwo170n
         /// Copy-based backup: the original table keeps its rows and they are merged into a separate
         /// backup table.
         /// </summary>
-        public override void nA(EgF table)
+        public override void nA(StatementTable table)
         {
             if (!P(ETj.T))
                 return;
 
-            EgF backupTable = ETj.w(table);
+            StatementTable backupTable = ETj.w(table);
 
             try
             {
@@ -131,7 +131,7 @@ namespace kwo170n
             }
         }
 
-        public override void nl(EgF table)
+        public override void nl(StatementTable table)
         {
             if (!P(ETj.B))
                 return;
@@ -150,7 +150,7 @@ namespace kwo170n
                 return;
             }
 
-            EgF backupTable = ETj.w(table);
+            StatementTable backupTable = ETj.w(table);
 
             try
             {

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace kwo170n
 {
 	/// <summary>
-	/// Holds three independent timed caches, each keyed by the value returned from EdE.F on the
+	/// Holds three independent timed caches, each keyed by the value returned from ResultColumn.F on the
 	/// item name, with its own load time and completeness state.
 	/// </summary>
 	internal sealed class SchemaCacheNode : MetadataCacheNode
@@ -46,11 +46,11 @@ namespace kwo170n
 			{
 				// With no name from the metadata, the name from ded.GetSchemaName() is used
 				// instead.
-				base.T = EdE.F<string>(ded.GetSchemaName(), 46, '\u0013');
+				base.T = ResultColumn.F<string>(ded.GetSchemaName(), 46, '\u0013');
 			}
 			else
 			{
-				base.T = EdE.F<string>(metadata.r(), 52, '\t');
+				base.T = ResultColumn.F<string>(metadata.r(), 52, '\t');
 			}
 			// A state of 1 means nothing was requested, 2 means one named lookup, and 3 means a
 			// full listing, which lets a miss be reported as "known absent".
@@ -111,7 +111,7 @@ namespace kwo170n
 			int index = 0;
 			while (index < items.Length)
 			{
-				string key = EdE.F<string>(items[index].C(), 251, '\u00C6');
+				string key = ResultColumn.F<string>(items[index].C(), 251, '\u00C6');
 				// An existing key is removed before the add so the newer item replaces it, where a
 				// plain add could clash with the old entry.
 				if (OrdinalKeyList.b<object, Hashtable>(this.j, key, 528, '\u0214'))
@@ -130,9 +130,9 @@ namespace kwo170n
 			// upper-cased key is removed from that set.
 			if (name != null)
 			{
-				if (!OrdinalKeyList.b<object, Hashtable>(this.j, EdE.F<string>(name, 188, '\u0081'), 95, '['))
+				if (!OrdinalKeyList.b<object, Hashtable>(this.j, ResultColumn.F<string>(name, 188, '\u0081'), 95, '['))
 				{
-					base.e.t(EdE.F<string>(name, 755, '\u02CE'), name);
+					base.e.t(ResultColumn.F<string>(name, 755, '\u02CE'), name);
 				}
 				else
 				{
@@ -170,7 +170,7 @@ namespace kwo170n
 			}
 			else
 			{
-				name = EdE.F<string>(name, 154, '\u00A7');
+				name = ResultColumn.F<string>(name, 154, '\u00A7');
 				if (OrdinalKeyList.b<object, Hashtable>(base.e, name, 487, '\u01E3'))
 				{
 					// A name known to be absent gives an empty list, so the source is not asked
@@ -207,7 +207,7 @@ namespace kwo170n
 			int index = 0;
 			while (index < items.Length)
 			{
-				string key = EdE.F<string>(items[index].C(), 245, '\u00C8');
+				string key = ResultColumn.F<string>(items[index].C(), 245, '\u00C8');
 				if (OrdinalKeyList.b<object, Hashtable>(this.t, key, 241, '\u00F5'))
 				{
 					this.t.K(key);
@@ -221,9 +221,9 @@ namespace kwo170n
 			}
 			if (name != null)
 			{
-				if (!OrdinalKeyList.b<object, Hashtable>(this.t, EdE.F<string>(name, 938, '\u0397'), 463, '\u01CB'))
+				if (!OrdinalKeyList.b<object, Hashtable>(this.t, ResultColumn.F<string>(name, 938, '\u0397'), 463, '\u01CB'))
 				{
-					this.K.t(EdE.F<string>(name, 681, '\u0294'), name);
+					this.K.t(ResultColumn.F<string>(name, 681, '\u0294'), name);
 				}
 				else
 				{
@@ -258,7 +258,7 @@ namespace kwo170n
 			}
 			else
 			{
-				name = EdE.F<string>(name, 738, '\u02DF');
+				name = ResultColumn.F<string>(name, 738, '\u02DF');
 				if (OrdinalKeyList.b<object, Hashtable>(this.K, name, 935, '\u03A3'))
 				{
 					return new ng<ESQ>();
@@ -292,7 +292,7 @@ namespace kwo170n
 			int index = 0;
 			while (index < items.Length)
 			{
-				string key = EdE.F<string>(items[index].B(), 882, '\u034F');
+				string key = ResultColumn.F<string>(items[index].B(), 882, '\u034F');
 				if (OrdinalKeyList.b<object, Hashtable>(this.o, key, 385, '\u0185'))
 				{
 					this.o.K(key);
@@ -306,9 +306,9 @@ namespace kwo170n
 			}
 			if (name != null)
 			{
-				if (!OrdinalKeyList.b<object, Hashtable>(this.o, EdE.F<string>(name, 122, 'G'), 357, '\u0161'))
+				if (!OrdinalKeyList.b<object, Hashtable>(this.o, ResultColumn.F<string>(name, 122, 'G'), 357, '\u0161'))
 				{
-					this.cacheState.d.t(EdE.F<string>(name, 454, '\u01FB'), name);
+					this.cacheState.d.t(ResultColumn.F<string>(name, 454, '\u01FB'), name);
 				}
 				else
 				{
@@ -343,7 +343,7 @@ namespace kwo170n
 			}
 			else
 			{
-				name = EdE.F<string>(name, 792, '\u0325');
+				name = ResultColumn.F<string>(name, 792, '\u0325');
 				if (OrdinalKeyList.b<object, Hashtable>(this.cacheState.d, name, 824, '\u033C'))
 				{
 					return new ng<ESw>();

@@ -128,7 +128,7 @@ protected internal override IResultCursor td()
 		// Each table is cached first, then every column is mapped to its cache column under the
 		// key "table[column]", and the rewritten statement runs against the cache instead of the
 		// provider.
-		CloneableList<EgF> tables = (CloneableList<EgF>)Egp.g(R.Q());
+		CloneableList<StatementTable> tables = (CloneableList<StatementTable>)Egp.g(R.Q());
 		CacheTables(tables);
 
 		nHH cacheQuery = new nHH();
@@ -139,7 +139,7 @@ protected internal override IResultCursor td()
 		EdL records = new EdL();
 		for (int i = 0; i < tableCount; i++)
 		{
-			EgF table = (EgF)tables.u(i);
+			StatementTable table = (StatementTable)tables.u(i);
 			npw columns = (npw)nLj.L((IConnectionInfo)A, table.y(), table.v(), table.f());
 			int columnCount = columns.y();
 			for (int j = 0; j < columnCount; j++)
@@ -177,7 +177,7 @@ public override void kV(EFX c)
 /// Caches the given tables with a tolerance taken from CacheTolerance, defaulting to 600. When both
 /// pM and pJ are empty, both are set to the same value from the cache manager.
 /// </summary>
-private void CacheTables(CloneableList<EgF> tables)
+private void CacheTables(CloneableList<StatementTable> tables)
 {
 	EFi source = new EFi((njv)null);
 	source.u(tables);
@@ -205,7 +205,7 @@ protected internal IResultCursor StoreInCache(nuT cache, IResultCursor data)
 		EFZ cacheTable = new EFZ((njv)null);
 		EFX source = (EFX)nLw.T(R, this);
 		cacheTable.Wd((CloneableList<ERj>)source.a().nt().nY());
-		cacheTable.Wh(new EgF(name));
+		cacheTable.Wh(new StatementTable(name));
 		EFX cacheStatement = new EFX((string)null, (ERE)cacheTable, EgZ.y);
 		ColumnDescription[] metadata = (ColumnDescription[])data.GetMetadata();
 		for (int i = 0; i < metadata.Length; i++)
@@ -223,9 +223,9 @@ protected internal IResultCursor StoreInCache(nuT cache, IResultCursor data)
 		// it.
 		if (isProtected)
 		{
-			cache.i(new EgF(name));
+			cache.i(new StatementTable(name));
 		}
-		cache.S(new EgF(name), cacheStatement.Q(), metadata, protect, isLocal);
+		cache.S(new StatementTable(name), cacheStatement.Q(), metadata, protect, isLocal);
 		try
 		{
 			result = new nai(data, rows => cache.m(rows), success => cache.P(success));
@@ -271,10 +271,10 @@ protected internal EFX BuildQuery(string mode)
 	// has a non-null third name part.
 	if (columns.v() > 0 && columns.u(0).a() == null)
 	{
-		EgF table = x as EgF;
+		StatementTable table = x as StatementTable;
 		if (table == null)
 		{
-			table = new EgF("");
+			table = new StatementTable("");
 		}
 		if (table.f() != null)
 		{

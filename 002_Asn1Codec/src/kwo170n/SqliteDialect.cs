@@ -216,14 +216,14 @@ namespace kwo170n
             tf7 = (selectStmt.E() != null);
             if (tf7)
             {
-                ERw pkata = null;
+                ColumnDeclaration pkata = null;
                 int pkpos = 0;
-                CloneableListEnumerator<ERw> columns = (CloneableListEnumerator<ERw>)selectStmt.E().B().g();
+                CloneableListEnumerator<ColumnDeclaration> columns = (CloneableListEnumerator<ColumnDeclaration>)selectStmt.E().B().g();
                 try
                 {
                     while (columns.MoveNext())
                     {
-                        ERw set = (object)columns.i as ERw;
+                        ColumnDeclaration set = (object)columns.i as ColumnDeclaration;
                         if (set.d != null && aR.h<string>(set.d, '\u03BD', '\u03D8') > 0)
                         {
                             if (set.H == false)
@@ -288,7 +288,7 @@ namespace kwo170n
         private EFR ConvertFunction(EFR call)
         {
             object d;
-            bool v16 = StringEqualsProxy.Q<string,string>(EdE.F<string>(call.f(), 364, '\u0151'), "DATEPART", 227, 217);
+            bool v16 = StringEqualsProxy.Q<string,string>(ResultColumn.F<string>(call.f(), 364, '\u0151'), "DATEPART", 227, 217);
             if (v16)
             {
                 d = ToStrftime(call);

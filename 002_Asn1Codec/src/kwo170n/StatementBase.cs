@@ -26,7 +26,7 @@ namespace kwo170n
 
 		protected internal IResultCursor Results;
 
-		protected internal EgF QueryInfo;
+		protected internal StatementTable QueryInfo;
 
 		protected internal nn<string, npw> TableInfos;
 
@@ -371,7 +371,7 @@ namespace kwo170n
 			return processor;
 		}
 
-		public static EgF CreateQueryInfo(nvL connection, EFX query, int queryFlags)
+		public static StatementTable CreateQueryInfo(nvL connection, EFX query, int queryFlags)
 		{
 			object info;
 			// A query with no parsed form gets an empty info object. A query on a connection where
@@ -379,7 +379,7 @@ namespace kwo170n
 			// the converted E() form.
 			if (query.Q() == null)
 			{
-				info = new EgF("");
+				info = new StatementTable("");
 			}
 			else if (connection.w())
 			{
@@ -389,15 +389,15 @@ namespace kwo170n
 				}
 				else
 				{
-					info = new EgF("");
+					info = new StatementTable("");
 				}
 			}
 			else if (queryFlags == 1 || query.FY() != null)
 			{
 				info = query.Q().nk();
-				if (info is EgF)
+				if (info is StatementTable)
 				{
-					info = ((EgF)info).E();
+					info = ((StatementTable)info).E();
 				}
 			}
 			else if (query.FN() != null)
@@ -406,9 +406,9 @@ namespace kwo170n
 			}
 			else
 			{
-				info = new EgF("");
+				info = new StatementTable("");
 			}
-			return (EgF)info;
+			return (StatementTable)info;
 		}
 
 		public nvp CreateConnection(ESF source)
@@ -519,7 +519,7 @@ namespace kwo170n
 			}
 		}
 
-		protected internal EgF BuildQueryInfo()
+		protected internal StatementTable BuildQueryInfo()
 		{
 			return CreateQueryInfo(Connection, Query, QueryFlags);
 		}

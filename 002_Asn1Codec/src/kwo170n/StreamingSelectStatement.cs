@@ -6,7 +6,7 @@ namespace kwo170n
 internal class StreamingSelectStatement : SelectStatement
 {
 
-internal EgF targetTable;
+internal StatementTable targetTable;
 internal string exportProvider;
 
 protected internal override void tn()
@@ -30,7 +30,7 @@ protected internal override void tn()
 				{
 					nQu provider = new nQu(null);
 					provider.SetConnection(A);
-					EgF table = R.Q().nk() as EgF;
+					StatementTable table = R.Q().nk() as StatementTable;
 					if (table != null)
 					{
 						columns = (ColumnDescription[])provider.GetColumns(table.y(), table.v(), table.f());

@@ -6,7 +6,7 @@ namespace kwo170n
     /// </summary>
     internal sealed class TableQualifier : ExpressionRewriter
     {
-        protected internal TableQualifier(EgF b)
+        protected internal TableQualifier(StatementTable b)
         {
             this.table = b;
         }
@@ -17,12 +17,12 @@ namespace kwo170n
             object currentTable = b.no();
             if (currentTable != null)
             {
-                EgF targetTable = null;
+                StatementTable targetTable = null;
                 if (this.table != null)
                 {
                     // With no target table, qualified columns lose their table but keep name and
                     // alias.
-                    targetTable = new EgF(this.table.N());
+                    targetTable = new StatementTable(this.table.N());
                 }
                 if (b.nb())
                 {

@@ -1465,7 +1465,7 @@ namespace kwo170n
 			}
 			else
 			{
-				String algs = EdE.F(sig, 803, '\u031E');
+				String algs = ResultColumn.F(sig, 803, '\u031E');
 				if (MelmeTro.OdataOps.DeleteTable.t(algs, "MD2", 701, 759) >= 0)
 				{
 					oid = "1.2.840.113549.1.1.2";

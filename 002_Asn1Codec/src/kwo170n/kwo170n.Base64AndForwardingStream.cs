@@ -171,7 +171,7 @@ namespace kwo170n {
 				for (int i = 0; i < envelope.t.f(); i++) {
 					ROa recipient = (ROa)envelope.t.L(i);
 					byte[] serialBytes = recipient.j.A.t as byte[];
-					string serial = EdE.F<string>(new Asn1Codec.BigNumber(1, serialBytes).vi(16), 8, '5');
+					string serial = ResultColumn.F<string>(new Asn1Codec.BigNumber(1, serialBytes).vi(16), 8, '5');
 					// A leading "0" is added when the length check gives an odd result, so the hex
 					// serial has an even digit count.
 					serial = aR.h<string>(serial, '\u0381', 'Ϥ') % 2 == 1 ? TwoPartConcatProxy.B<string, string>("0", serial, 'ē', 259) : serial;

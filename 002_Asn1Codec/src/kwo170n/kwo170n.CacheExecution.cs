@@ -362,7 +362,7 @@ namespace kwo170n
 			return result as IResultCursor;
 		}
 
-		private IResultCursor RenameTable(EgF table, string newName)
+		private IResultCursor RenameTable(StatementTable table, string newName)
 		{
 			bool valid = table != null && !StringTools.jd(table.f()) && !StringTools.jd(newName);
 			if (!valid)
@@ -468,7 +468,7 @@ namespace kwo170n
 			object result;
 			try
 			{
-				EgF table = statement.nk();
+				StatementTable table = statement.nk();
 				object columns = this.GetDataAccess().GetColumns(table.y(), table.v(), table.f());
 				if (!(columns is ColumnDescription[]) || ((ColumnDescription[])columns).Length < 1)
 				{
@@ -912,7 +912,7 @@ namespace kwo170n
 				int count = metadata.E.Length;
 				metadata.b = new ColumnDescription[count];
 				nn<string, string> usedNames = new nn<string, string>();
-				EgF table = new EgF("");
+				StatementTable table = new StatementTable("");
 				for (int index = 0; index < count; index++)
 				{
 					ColumnDescription column = (ColumnDescription)metadata.E[index];

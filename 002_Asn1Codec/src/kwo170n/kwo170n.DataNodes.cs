@@ -912,7 +912,7 @@ namespace kwo170n
 			{
 				try
 				{
-					nij converter = (nij)nij.Wh(EdE.F<string>(platform, 363, 'Ŗ'));
+					nij converter = (nij)nij.Wh(ResultColumn.F<string>(platform, 363, 'Ŗ'));
 					if (converter != null)
 					{
 						ICopyable parsed = EFX.m(arglpctext);

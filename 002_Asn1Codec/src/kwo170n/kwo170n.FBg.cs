@@ -182,7 +182,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				IComparable<string> comparable = EdE.F<string>(c, 987, 'Ϧ');
+				IComparable<string> comparable = ResultColumn.F<string>(c, 987, 'Ϧ');
 				if (comparable is string)
 				{
 					if (StringSwitchTables.eV == null)
@@ -411,7 +411,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				IConvertible convertible = EdE.F<string>(c, 613, 'ɘ');
+				IConvertible convertible = ResultColumn.F<string>(c, 613, 'ɘ');
 				if (convertible is string)
 				{
 					if (FRC.F<string, string>(convertible as string, "URLENCODING", 731, 738))
@@ -537,7 +537,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(c, 820, '̉');
+				object obj = ResultColumn.F<string>(c, 820, '̉');
 				if (obj != null)
 				{
 					if (FRC.F<string, string>(obj as string, "NONE", 785, 808))
@@ -695,7 +695,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				IEnumerable enumerable = EdE.F<string>(c, 190, '\u0083');
+				IEnumerable enumerable = ResultColumn.F<string>(c, 190, '\u0083');
 				if (enumerable is string)
 				{
 					if (FRC.F<string, string>((string)enumerable, "NEVER", 299, 274))
@@ -1051,7 +1051,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				IEnumerable enumerable = EdE.F<string>(c, 289, 'Ĝ');
+				IEnumerable enumerable = ResultColumn.F<string>(c, 289, 'Ĝ');
 				if (enumerable != null)
 				{
 					if (StringSwitchTables.ey == null)
@@ -1229,7 +1229,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				ICloneable cloneable = EdE.F<string>(c, 393, 'ƴ');
+				ICloneable cloneable = ResultColumn.F<string>(c, 393, 'ƴ');
 				if (cloneable != null)
 				{
 					if (FRC.F<string, string>(cloneable as string, "AUTOMATIC", 213, 236))
@@ -1780,7 +1780,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				IComparable<string> comparable = EdE.F<string>(c, 858, 'ͧ');
+				IComparable<string> comparable = ResultColumn.F<string>(c, 858, 'ͧ');
 				if (comparable is string)
 				{
 					if (StringSwitchTables.et == null)
@@ -2444,7 +2444,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				IEquatable<string> equatable = EdE.F<string>(c, 704, '˽');
+				IEquatable<string> equatable = ResultColumn.F<string>(c, 704, '˽');
 				if (equatable != null)
 				{
 					if (StringSwitchTables.en == null)
@@ -2928,7 +2928,7 @@ namespace kwo170n
 				{
 					throw new CodedException("The Enum string value can't be null.");
 				}
-				object obj = EdE.F<string>(c, 654, 'ʳ');
+				object obj = ResultColumn.F<string>(c, 654, 'ʳ');
 				if (obj != null)
 				{
 					if (StringSwitchTables.em == null)

@@ -210,7 +210,7 @@ namespace kwo170n
 			this.data.h			= description;
 			this.data.v			= remarks;
 			// The property map is always a fresh map, never the caller's, so later changes to the
-			// passed map do not reach this column; keys are passed through EdE.F before they are
+			// passed map do not reach this column; keys are passed through ResultColumn.F before they are
 			// stored.
 			this.data.l			= new nk();
 
@@ -221,7 +221,7 @@ namespace kwo170n
 				while (it.l())
 				{
 					string key = (string)it.A();
-					this.data.l.R(EdE.F<string>(key, 557, 'Ȑ'), properties.K(key));
+					this.data.l.R(ResultColumn.F<string>(key, 557, 'Ȑ'), properties.K(key));
 				}
 			}
 		}
@@ -349,7 +349,7 @@ namespace kwo170n
 			a it = (a)this.data.l.k();
 			while (it.l()) {
 				var k = (string)it.A();
-				listAll.R(EdE.F<string>(k, 371, 'Ŏ'), this.data.l.K(k));
+				listAll.R(ResultColumn.F<string>(k, 371, 'Ŏ'), this.data.l.K(k));
 			}
 
 			return listAll;
@@ -361,10 +361,10 @@ namespace kwo170n
 
 			if ((data.l != null) && (name != null))
 			{
-				// The name goes through the same EdE.F call used when the keys are stored, so a
+				// The name goes through the same ResultColumn.F call used when the keys are stored, so a
 				// lookup finds the key under the same form it was stored in; a null name or a
 				// missing key returns null.
-				string key = EdE.F<string>(name, 856, 'ͥ');
+				string key = ResultColumn.F<string>(name, 856, 'ͥ');
 				if (OrdinalKeyList.b<object, Hashtable>(data.l, key, 1, '\u0005'))
 					value = (String)data.l.K(key);
 			}
@@ -810,7 +810,7 @@ namespace kwo170n
 				while (it.l())
 				{
 					var key = (String)it.A();
-					this.properties.R(EdE.F<string>(key, 94, 'c'), properties.K(key));
+					this.properties.R(ResultColumn.F<string>(key, 94, 'c'), properties.K(key));
 				}
 			}
 			
@@ -874,7 +874,7 @@ namespace kwo170n
 			while (it.l())
 			{
 				String k = (string)it.A();
-				listAll.R(EdE.F<string>(k, 176, '\u008D'), this.properties.K(k));
+				listAll.R(ResultColumn.F<string>(k, 176, '\u008D'), this.properties.K(k));
 			}
 
 			return listAll;
@@ -886,7 +886,7 @@ namespace kwo170n
 
 			if ((properties != null) && (name != null))
 			{
-				string key = EdE.F<string>(name, 430, 'Ɠ');
+				string key = ResultColumn.F<string>(name, 430, 'Ɠ');
 				if (OrdinalKeyList.b<object, Hashtable>(properties, key, 978, 'ϖ'))
 					value = (String)properties.K(key);
 			}
@@ -1145,7 +1145,7 @@ namespace kwo170n
 				while (it.l())
 				{
 					String key = (string)it.A();
-					this.properties.R(EdE.F<string>(key, 522, 'ȷ'), h.K(key));
+					this.properties.R(ResultColumn.F<string>(key, 522, 'ȷ'), h.K(key));
 				}
 			}
 		}
@@ -1176,7 +1176,7 @@ namespace kwo170n
 			while (it.l())
 			{
 				var h = (String)it.A();
-				answ.R(EdE.F<string>(h, 881, '͌'), properties.K(h));
+				answ.R(ResultColumn.F<string>(h, 881, '͌'), properties.K(h));
 			}
 
 			return answ;
@@ -1187,7 +1187,7 @@ namespace kwo170n
 			String o = null;
 			if (properties != null && name != null)
 			{
-				string key = EdE.F<string>(name, 109, 'P');
+				string key = ResultColumn.F<string>(name, 109, 'P');
 				if (OrdinalKeyList.b<object, Hashtable>(properties, key, 523, 'ȏ'))
 				{
 					o = (String)properties.K(key);

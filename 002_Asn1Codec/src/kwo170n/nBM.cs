@@ -87,7 +87,7 @@ namespace kwo170n
 		/// Writes the pending edits back to the table. The SET parameters come first, then the key
 		/// parameters, in the same order as the placeholders in BuildUpdateSql.
 		/// </summary>
-		public void Q(EgF table)
+		public void Q(StatementTable table)
 		{
 			nBi pendingRow = this.GetPendingRow();
 			if (pendingRow == null || table == null)
@@ -132,7 +132,7 @@ namespace kwo170n
 		/// Re-reads the row by primary key and caches it for the current position; a vanished row
 		/// is dropped from the cache.
 		/// </summary>
-		public void m(EgF table, nBi row)
+		public void m(StatementTable table, nBi row)
 		{
 			if (null == table)
 			{

@@ -20,7 +20,7 @@ namespace kwo170n
 				return "0000";
 			}
 			IComparable<string> text = nvi.b.w(args[0], null);
-			text = EdE.F<string>(text as string, 550, 'ț');
+			text = ResultColumn.F<string>(text as string, 550, 'ț');
 			if (((string)text).Length == 0)
 			{
 				return "0000";

@@ -25,7 +25,7 @@ namespace kwo170n
 			}
 			// Both strings pass through the same conversion before comparing, so the test does not
 			// depend on which side was converted.
-			IComparable<string> text = EdE.F<string>(nvi.b.w(args[0], ""), 259, 'ľ'), prefix = EdE.F<string>(nvi.b.w(args[1], ""), 1019, 'φ');
+			IComparable<string> text = ResultColumn.F<string>(nvi.b.w(args[0], ""), 259, 'ľ'), prefix = ResultColumn.F<string>(nvi.b.w(args[1], ""), 1019, 'φ');
 			return Fwa.K<string, string>(text as string, prefix as string, 'm', 46) ? 1 : 0;
 		}
 	}

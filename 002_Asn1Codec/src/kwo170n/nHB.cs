@@ -91,7 +91,7 @@ namespace kwo170n
 			return this.metadata.b;
 		}
 
-		public virtual void kt(EgF gasExpr)
+		public virtual void kt(StatementTable gasExpr)
 		{
 		}
 

@@ -65,10 +65,10 @@ namespace kwo170n {
         /// </summary>
         public ColumnDescription[] N(string name, int maxAge)
         {
-            // The lookup key is derived from the name by EdE.F with these fixed arguments. The
+            // The lookup key is derived from the name by ResultColumn.F with these fixed arguments. The
             // store in D uses different arguments, so a maintainer changing either call must keep
             // the two producing the same key for the same name.
-            nHn entry = state.a.e(EdE.F<string>(name, 9, '4'));
+            nHn entry = state.a.e(ResultColumn.F<string>(name, 9, '4'));
             if (entry == null || entry.u(maxAge))
             {
                 return null;
@@ -85,7 +85,7 @@ namespace kwo170n {
             nHn entry = new nHn();
             entry.x = columns;
             entry.L = kwo170n.E.T();
-            state.a.t(EdE.F<string>(name, 823, '\u030a'), entry);
+            state.a.t(ResultColumn.F<string>(name, 823, '\u030a'), entry);
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace kwo170n {
         /// </summary>
         public ESv[] B(string name, int maxAge)
         {
-            nHn entry = state.L.e(EdE.F<string>(name, 672, '\u029d'));
+            nHn entry = state.L.e(ResultColumn.F<string>(name, 672, '\u029d'));
             if (entry == null || entry.u(maxAge))
             {
                 return null;
@@ -107,7 +107,7 @@ namespace kwo170n {
             nHn entry = new nHn();
             entry.x = values;
             entry.L = kwo170n.E.T();
-            state.L.t(EdE.F<string>(name, 520, '\u0235'), entry);
+            state.L.t(ResultColumn.F<string>(name, 520, '\u0235'), entry);
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace kwo170n {
         /// </summary>
         public ESY[] f(string name, int maxAge)
         {
-            nHn entry = detailCache.e(EdE.F<string>(name, 190, '\u0083'));
+            nHn entry = detailCache.e(ResultColumn.F<string>(name, 190, '\u0083'));
             if (entry == null || entry.u(maxAge))
             {
                 return null;
@@ -129,7 +129,7 @@ namespace kwo170n {
             nHn entry = new nHn();
             entry.x = values;
             entry.L = kwo170n.E.T();
-            detailCache.t(EdE.F<string>(name, 494, '\u01d3'), entry);
+            detailCache.t(ResultColumn.F<string>(name, 494, '\u01d3'), entry);
         }
 
         /// <summary>

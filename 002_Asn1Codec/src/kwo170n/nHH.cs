@@ -148,13 +148,13 @@ namespace kwo170n
 			if (this.w == null)
 			{
 				nn<string, npw> columns = new nn<string, npw>();
-				CloneableList<EgF> tables = (CloneableList<EgF>)Egp.g(this.R.Q());
-				CloneableListEnumerator<EgF> enumerator = tables.g();
+				CloneableList<StatementTable> tables = (CloneableList<StatementTable>)Egp.g(this.R.Q());
+				CloneableListEnumerator<StatementTable> enumerator = tables.g();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
-						EgF table = (EgF)(object)enumerator.i;
+						StatementTable table = (StatementTable)(object)enumerator.i;
 						string catalog = table.y();
 						string schema = table.v();
 						string name = table.f();
@@ -290,11 +290,11 @@ namespace kwo170n
 				object item = sourceColumns.u(index);
 				if (item is EFg)
 				{
-					EgF table = (EgF)(object)((ERj)item).no();
+					StatementTable table = (StatementTable)(object)((ERj)item).no();
 					if (table != null)
 					{
 						string tableName = source.Q(table.f()) as string;
-						table = new EgF(table.y(), table.v(), tableName, tableName);
+						table = new StatementTable(table.y(), table.v(), tableName, tableName);
 					}
 					item = new EFg(table, ((ERj)item).f(), ((ERj)item).P());
 				}
@@ -302,7 +302,7 @@ namespace kwo170n
 				{
 					// A literal or expression column becomes a plain column named from the
 					// returned metadata.
-					item = new EFg((EgF)null, column.P(), column.r());
+					item = new EFg((StatementTable)null, column.P(), column.r());
 				}
 				else if (item is EgE)
 				{
@@ -315,7 +315,7 @@ namespace kwo170n
 					// alias.
 					if (this.functionFilter.ep(null, ((ERj)item).f()))
 					{
-						item = new EFg((EgF)null, column.P(), column.r());
+						item = new EFg((StatementTable)null, column.P(), column.r());
 					}
 					else
 					{
@@ -327,13 +327,13 @@ namespace kwo170n
 							string schema = null;
 							string tableName = null;
 							object table = argument.no();
-							if (table is EgF)
+							if (table is StatementTable)
 							{
-								catalog = ((EgF)table).y();
-								schema = ((EgF)table).v();
-								tableName = source.Q(((EgF)table).f()) as string;
+								catalog = ((StatementTable)table).y();
+								schema = ((StatementTable)table).v();
+								tableName = source.Q(((StatementTable)table).f()) as string;
 							}
-							arguments.D(0, new EFg(new EgF(catalog, schema, tableName), ((ERj)argument).f(), argument.P()));
+							arguments.D(0, new EFg(new StatementTable(catalog, schema, tableName), ((ERj)argument).f(), argument.P()));
 						}
 					}
 				}

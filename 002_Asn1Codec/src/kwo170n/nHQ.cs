@@ -30,7 +30,7 @@ namespace kwo170n
 			if (expression is EFg)
 			{
 				ICopyable source = expression.no();
-				EgF table = (EgF)dbg.Ws(source is EgF ? ((EgF)source).f() : null);
+				StatementTable table = (StatementTable)dbg.Ws(source is StatementTable ? ((StatementTable)source).f() : null);
 				string column = expression.f() as string;
 				string key = StringTools.Kb(FL.t<string, string, string, string>(table.L(), "[", column, "]", 755, 'ʧ'));
 				string columnName;
@@ -77,7 +77,7 @@ namespace kwo170n
 			return result as ERj;
 		}
 
-		public static string S(nn<string, string> normalizedNames, EgF gf, string column, int maxLength, bool normalizeCapsVowels)
+		public static string S(nn<string, string> normalizedNames, StatementTable gf, string column, int maxLength, bool normalizeCapsVowels)
 		{
 			string text = column;
 			if (normalizeCapsVowels)
@@ -113,7 +113,7 @@ namespace kwo170n
 			return text;
 		}
 
-		private static bool IsNameConflicting(nn<string, string> normalizedNames, EgF gf, string normName)
+		private static bool IsNameConflicting(nn<string, string> normalizedNames, StatementTable gf, string normName)
 		{
 			if (normalizedNames != null)
 			{
@@ -142,7 +142,7 @@ namespace kwo170n
 		/// column names of the same table.
 		/// </summary>
 		/// <returns>A non-conflicting name, or NULL if the given name can not be resolved.</returns>
-		private static string ResolveConflict(nn<string, string> normalizedNames, EgF gf, string normName, int maxLength)
+		private static string ResolveConflict(nn<string, string> normalizedNames, StatementTable gf, string normName, int maxLength)
 		{
 			if (StringTools.jd(normName))
 			{

@@ -32,7 +32,7 @@ namespace kwo170n
             string currentDatabase, niL ddc, bool useTableAlias)
         {
             qualifier = new nXT.aco();
-            var ncash = new nn<string, EgF>();
+            var ncash = new nn<string, StatementTable>();
             qualifier.t = ncash;
             l = false;
             this.aliasedQualifier = false;
@@ -49,14 +49,14 @@ namespace kwo170n
             this.aliasedQualifier = useTableAlias;
         }
 
-        public nn<string, EgF> m()
+        public nn<string, StatementTable> m()
         {
             object o = qualifier.t;
-            return o as nn<string, EgF>;
+            return o as nn<string, StatementTable>;
         } // getTableAliases
 
         // Visit table reference nodes.
-        protected override EgF Visit(EgF node)
+        protected override StatementTable Visit(StatementTable node)
         {
             string realTableName, value;
             if (this.aliasedQualifier)
@@ -69,7 +69,7 @@ namespace kwo170n
                     value = Http2ConnectionState.T<string>(node.f(), 886, '͑');
                     if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(qualifier.t, value, 1011, '϶'))
                     {
-                        qualifier.t.t(value, new EgF(null, n, realTableName,
+                        qualifier.t.t(value, new StatementTable(null, n, realTableName,
                                                      null, null, null,
                                                      null, null));
                     }
@@ -96,25 +96,25 @@ namespace kwo170n
                         // The join predicate and the alternate name are visited first, so the new
                         // node carries rewritten children rather than the originals.
                         var tmppred = Visit(tmpjoin.Q());
-                        tmpjoin = new EFL(tmpjoin.T(), tmppred as EgF, tmpjoin.w(), tmpjoin.O(), tmpjoin.m());
+                        tmpjoin = new EFL(tmpjoin.T(), tmppred as StatementTable, tmpjoin.w(), tmpjoin.O(), tmpjoin.m());
                     }
 
                     // Need to visit the alternate name if present.
-                    EgF tmpalt = node.J();
+                    StatementTable tmpalt = node.J();
                     if (tmpalt != null)
                     {
                         tmpalt = Visit(tmpalt);
                     }
-                    EgF value1;
+                    StatementTable value1;
                     if (node.yG())
                     {
-                        value1 = new EgF(null, n, realTableName, node.N(),
+                        value1 = new StatementTable(null, n, realTableName, node.N(),
                                          tmpjoin, tmpalt, node.u(),
                                          node.Q());
                     }
                     else
                     {
-                        value1 = new EgF(null, n, realTableName, null,
+                        value1 = new StatementTable(null, n, realTableName, null,
                                          tmpjoin, tmpalt, node.u(),
                                          node.Q());
                     }
@@ -172,7 +172,7 @@ namespace kwo170n
                 } // if
                 else
                 {
-                    EgF q = modifyTableName(node.no());
+                    StatementTable q = modifyTableName(node.no());
                     if (dbf == nvg.cV.a && !l)
                     {
                         node = new EFg(q, realName, node.P(), node.nq());
@@ -328,9 +328,9 @@ namespace kwo170n
         } // modifyTableName
 
         // Trim names to max length.
-        private EgF modifyTableName(EgF tableRefNode)
+        private StatementTable modifyTableName(StatementTable tableRefNode)
         {
-            EgF value = tableRefNode;
+            StatementTable value = tableRefNode;
             if (tableRefNode != null)
             {
                 string realTableName = modifyTableName(tableRefNode.f());
@@ -341,7 +341,7 @@ namespace kwo170n
                 {
                     if (tableRefNode.yG()) //alias
                     {
-                        value = new EgF
+                        value = new StatementTable
                         (
                                 tableRefNode.y(), tableRefNode.v(), realTableName, tableRefNode.N(),
                                 tableRefNode.S(), tableRefNode.J(), tableRefNode.u(),
@@ -350,7 +350,7 @@ namespace kwo170n
                     } // if
                     else
                     {
-                        value = new EgF
+                        value = new StatementTable
                         (
                                 tableRefNode.y(), tableRefNode.v(), realTableName, null,
                                 tableRefNode.S(), tableRefNode.J(), tableRefNode.u(),

@@ -413,7 +413,7 @@ namespace kwo170n
                                     if (StringTools.jd(tablePath))
                                     {
                                         var source = t.nk();
-                                        tablePath = source is EgF ? ((EgF) source).N() as string : null;
+                                        tablePath = source is StatementTable ? ((StatementTable) source).N() as string : null;
                                     }
                                 }
                                 string metaColumnMap;
@@ -486,11 +486,11 @@ namespace kwo170n
                                 {
                                     var efc = ((ERj) pj).no();
                                     if (efc == null)
-                                        efc = stringT as EgF;
+                                        efc = stringT as StatementTable;
 
-                                    if (efc is EgF)
+                                    if (efc is StatementTable)
                                     {
-                                        var schemaName = ((EgF) efc).N() as string;
+                                        var schemaName = ((StatementTable) efc).N() as string;
                                         if (!StringTools.jd(schemaName))
                                         {
                                             columnName = RvB.J<string, string, string>(Http2ConnectionState.T<string>(schemaName, 24, '?'), ".", columnName, 'Ƥ', 402);
@@ -527,9 +527,9 @@ namespace kwo170n
                             {
                                 if (StringTools.jd(tableName))
                                 {
-                                    if (stringT is EgF)
+                                    if (stringT is StatementTable)
                                     {
-                                        var schemaName = ((EgF) stringT).N() as string;
+                                        var schemaName = ((StatementTable) stringT).N() as string;
                                         if (!StringTools.jd(schemaName))
                                         {
                                             columnName = RvB.J<string, string, string>(Http2ConnectionState.T<string>(schemaName, 635, 'ɜ'), ".", columnName, 'ʤ', 658);

@@ -58,7 +58,7 @@ namespace kwo170n {
     /// <summary>
     /// Does nothing when the cache already has the table q.
     /// </summary>
-    private static void v(nvL c, nuT n, EgF q, CloneableList<ERj> s, StatementParameterList z) {
+    private static void v(nvL c, nuT n, StatementTable q, CloneableList<ERj> s, StatementParameterList z) {
       if (n.N(q))
         return;
       object schema = n.S();

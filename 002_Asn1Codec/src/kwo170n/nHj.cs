@@ -95,7 +95,7 @@ namespace kwo170n
 			{
 				ERj column = (ERj)(object)columns.u(index);
 				ColumnDescription source = (ColumnDescription)(object)column.a().y();
-				EgF table = (EgF)(object)column.no();
+				StatementTable table = (StatementTable)(object)column.no();
 				string tableName = (table == null) ? null : table.N();
 				string name = source.v();
 				// Column metadata is indexed by position in the query.

@@ -460,7 +460,7 @@ namespace kwo170n
             {
                 if (StringTools.jd(criteria.nF()) == false)
                 {
-                    cache = transactionCaches.e(EdE.F<string>(criteria.nF(), 89, 'd'));
+                    cache = transactionCaches.e(ResultColumn.F<string>(criteria.nF(), 89, 'd'));
                     if (cache == null)
                     {
                         throw ProviderMessages.T("ExecutionException", "The transaction [{0}] does not exist.",
@@ -507,14 +507,14 @@ namespace kwo170n
             try
             {
                 reader = ((nLX) command).tA(parameters);
-                if (cache.N(table as EgF) == false)
+                if (cache.N(table as StatementTable) == false)
                 {
                     return new nBB(0);
                 }
 
                 bool dropMissing = !criteria.nG() && (cache.N().dmd || criteria.nq());
                 bool cacheSchema = criteria.nd() || cache.N().w;
-                cache.S(table as EgF, ((nLX) command).tY().Q(), ((IResultCursor) reader).GetMetadata(), dropMissing, cacheSchema);
+                cache.S(table as StatementTable, ((nLX) command).tY().Q(), ((IResultCursor) reader).GetMetadata(), dropMissing, cacheSchema);
 
                 int count = 0;
                 while (((IResultCursor) reader).Next())
@@ -598,7 +598,7 @@ namespace kwo170n
             object result;
             lock (syncRoot)
             {
-                string key = EdE.F<string>(database, 693, 'ʈ');
+                string key = ResultColumn.F<string>(database, 693, 'ʈ');
                 object lockObject;
                 if (OrdinalKeyList.b<object, Hashtable>(ddq, key, 835, '͇'))
                 {
@@ -624,7 +624,7 @@ namespace kwo170n
         /// <param name="rows"></param>
         /// <param name="tableFilter"></param>
         /// <returns>bool</returns>
-        public bool f(nug database, EgF table, ng<IScriptItem> rows, string tableFilter)
+        public bool f(nug database, StatementTable table, ng<IScriptItem> rows, string tableFilter)
         {
             bool isSuccess = false;
 
@@ -632,7 +632,7 @@ namespace kwo170n
             {
                 if (wI().R)
                 {
-                    tableFilter = EdE.F<string>(tableFilter, 535, 'Ȫ');
+                    tableFilter = ResultColumn.F<string>(tableFilter, 535, 'Ȫ');
                 }
 
                 if (wI().dml)
@@ -719,34 +719,34 @@ namespace kwo170n
             return procedures as ESw[];
         }
 
-        public void O(EgF table, ColumnDescription[] columns)
+        public void O(StatementTable table, ColumnDescription[] columns)
         {
             SaveColumns(cacheKey, table, columns, settings.e);
         }
 
-        public void a(EgF table, ESv[] indexes)
+        public void a(StatementTable table, ESv[] indexes)
         {
             SaveIndexes(cacheKey, table, indexes, settings.e);
         }
 
-        public void C(EgF procedure, ESY[] parameters)
+        public void C(StatementTable procedure, ESY[] parameters)
         {
             SaveParameters(cacheKey, procedure, parameters, settings.e);
         }
 
-        public ColumnDescription[] u(EgF table)
+        public ColumnDescription[] u(StatementTable table)
         {
             object columns = LoadColumns(cacheKey, table, settings.e);
             return (ColumnDescription[])columns;
         }
 
-        public ESv[] D(EgF table)
+        public ESv[] D(StatementTable table)
         {
             object items = LoadIndexes(cacheKey, table, settings.e);
             return (items as ESv[]);
         }
 
-        public ESY[] T(EgF procedure)
+        public ESY[] T(StatementTable procedure)
         {
             object items = LoadParameters(cacheKey, procedure, settings.e);
             return (items as ESY[]);
@@ -837,7 +837,7 @@ namespace kwo170n
         /// and an empty list when the table does not exist. On a read failure the list is emptied
         /// and the table is dropped, so a damaged table is not read again.
         /// </summary>
-        public ng<IScriptItem> C(nug database, EgF table, string tableFilter)
+        public ng<IScriptItem> C(nug database, StatementTable table, string tableFilter)
         {
             ng<IScriptItem> items = new ng<IScriptItem>();
 
@@ -857,8 +857,8 @@ namespace kwo170n
                 // writes agree on the stored name.
                 if (wI().R)
                 {
-                    tableName = EdE.F<string>(tableName, 222, 'ã');
-                    tableFilter = EdE.F<string>(tableFilter, 303, 'Ē');
+                    tableName = ResultColumn.F<string>(tableName, 222, 'ã');
+                    tableFilter = ResultColumn.F<string>(tableFilter, 303, 'Ē');
                 }
                 else if (wI().dml)
                 {
@@ -866,7 +866,7 @@ namespace kwo170n
                     tableFilter = Http2ConnectionState.T<string>(tableFilter, 23, '0');
                 }
 
-                table = new EgF(table.y(), table.v(), tableName, tableName);
+                table = new StatementTable(table.y(), table.v(), tableName, tableName);
 
                 try
                 {
@@ -927,19 +927,19 @@ namespace kwo170n
         /// come from the first row, and every column is text with length 2000. On any failure the
         /// table is dropped and false is returned.
         /// </summary>
-        public bool H(nug database, EgF table, ng<IScriptItem> rows)
+        public bool H(nug database, StatementTable table, ng<IScriptItem> rows)
         {
             string tableName = table.f();
             if (wI().R)
             {
-                tableName = EdE.F<string>(tableName, 823, '̊');
+                tableName = ResultColumn.F<string>(tableName, 823, '̊');
             }
             else if (wI().dml)
             {
                 tableName = Http2ConnectionState.T<string>(tableName, 297, 'Ď');
             }
 
-            table = new EgF(table.y(), table.v(), tableName, tableName);
+            table = new StatementTable(table.y(), table.v(), tableName, tableName);
 
             bool isSuccess = false;
             // This line runs before the null check below, so a null database fails here rather
@@ -1422,7 +1422,7 @@ namespace kwo170n
             connection.et(nXk.Y<object>(message, 267, 'ņ'), 2);
         }
 
-        private void SaveColumns(string key, EgF table, ColumnDescription[] columns, int duration)
+        private void SaveColumns(string key, StatementTable table, ColumnDescription[] columns, int duration)
         {
             if (columns == null || columns.Length == 0 || table == null || aR.h<string>(table.f(), '͐', '̵') == 0)
             {
@@ -1431,18 +1431,18 @@ namespace kwo170n
 
 
             nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
-            cache.D(EdE.F<string>(table.L(), 461, 'ǰ'), columns);
+            cache.D(ResultColumn.F<string>(table.L(), 461, 'ǰ'), columns);
 
 
             if (duration == 0)
             {
-                dds.D(EdE.F<string>(table.L(), 268, 'ı'), columns);
+                dds.D(ResultColumn.F<string>(table.L(), 268, 'ı'), columns);
             }
 
             connection.et(string.Concat(new object[] { "Caching ", columns.Length, " columns of the table ", table.f(), "." }), 5);
         }
 
-        private void SaveIndexes(string key, EgF table, ESv[] indexes, int duration)
+        private void SaveIndexes(string key, StatementTable table, ESv[] indexes, int duration)
         {
             if (indexes == null || indexes.Length == 0 || table == null || aR.h<string>(table.f(), '˗', 'ʲ') == 0)
             {
@@ -1451,18 +1451,18 @@ namespace kwo170n
 
 
             nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
-            cache.w(EdE.F<string>(table.L(), 869, '͘'), indexes);
+            cache.w(ResultColumn.F<string>(table.L(), 869, '͘'), indexes);
 
 
             if (duration == 0)
             {
-                dds.w(EdE.F<string>(table.L(), 252, 'Á'), indexes);
+                dds.w(ResultColumn.F<string>(table.L(), 252, 'Á'), indexes);
             }
 
             connection.et(string.Concat(new object[] { "Caching ", indexes.Length, " indexes of the table ", table.f(), "." }), 5);
         }
 
-        private void SaveParameters(string key, EgF procedure, ESY[] parameters, int duration)
+        private void SaveParameters(string key, StatementTable procedure, ESY[] parameters, int duration)
         {
             // procedure is dereferenced before any null check, so a null procedure throws here.
             string procedureName = procedure.L();
@@ -1473,11 +1473,11 @@ namespace kwo170n
             }
 
             nHE cache = GetSchemaCache(key, (IConnectionInfo) connection);
-            cache.y(EdE.F<string>(procedureName, 739, '˞'), parameters);
+            cache.y(ResultColumn.F<string>(procedureName, 739, '˞'), parameters);
 
             if (duration == 0)
             {
-                dds.y(EdE.F<string>(procedureName, 666, 'ʧ'), parameters);
+                dds.y(ResultColumn.F<string>(procedureName, 666, 'ʧ'), parameters);
 
             }
 
@@ -1563,7 +1563,7 @@ namespace kwo170n
             return items as ESw[];
         }
 
-        private ColumnDescription[] LoadColumns(string key, EgF table, int duration)
+        private ColumnDescription[] LoadColumns(string key, StatementTable table, int duration)
         {
             object columns = null;
 
@@ -1571,11 +1571,11 @@ namespace kwo170n
             {
                 columns =
                     GetSchemaCache(key, (IConnectionInfo) connection)
-                        .N(EdE.F<string>(table.L(), 630, 'ɋ'), duration);
+                        .N(ResultColumn.F<string>(table.L(), 630, 'ɋ'), duration);
             }
             else
             {
-                columns = dds.N(EdE.F<string>(table.L(), 187, '\u0086'), DefaultCacheDuration);
+                columns = dds.N(ResultColumn.F<string>(table.L(), 187, '\u0086'), DefaultCacheDuration);
 
             }
 
@@ -1588,7 +1588,7 @@ namespace kwo170n
             return columns as ColumnDescription[];
         }
 
-        private ESv[] LoadIndexes(string key, EgF table, int duration)
+        private ESv[] LoadIndexes(string key, StatementTable table, int duration)
         {
             object indexes = null;
 
@@ -1596,11 +1596,11 @@ namespace kwo170n
             {
                 indexes =
                     GetSchemaCache(key, (IConnectionInfo) connection)
-                        .B(EdE.F<string>(table.L(), 790, '̫'), duration);
+                        .B(ResultColumn.F<string>(table.L(), 790, '̫'), duration);
             }
             else
             {
-                indexes = dds.B(EdE.F<string>(table.L(), 552, 'ȕ'), DefaultCacheDuration);
+                indexes = dds.B(ResultColumn.F<string>(table.L(), 552, 'ȕ'), DefaultCacheDuration);
             }
 
             if (indexes as ESv[] != null)
@@ -1612,7 +1612,7 @@ namespace kwo170n
             return indexes as ESv[];
         }
 
-        private ESY[] LoadParameters(string key, EgF procedure, int duration)
+        private ESY[] LoadParameters(string key, StatementTable procedure, int duration)
         {
             string procedureName = procedure.L();
 
@@ -1622,11 +1622,11 @@ namespace kwo170n
             {
                 items =
                     GetSchemaCache(key, (IConnectionInfo) connection)
-                        .f(EdE.F<string>(procedureName, 141, '°'), duration);
+                        .f(ResultColumn.F<string>(procedureName, 141, '°'), duration);
             }
             else
             {
-                items = dds.f(EdE.F<string>(procedureName, 112, 'M'), DefaultCacheDuration);
+                items = dds.f(ResultColumn.F<string>(procedureName, 112, 'M'), DefaultCacheDuration);
 
             }
 
@@ -1668,7 +1668,7 @@ namespace kwo170n
                 throw ProviderMessages.T("ExecutionException", "Transaction Id was missing.", new object[0]);
             }
 
-            if (OrdinalKeyList.b<object, Hashtable>(transactionCaches, EdE.F<string>(criteria.nF(), 847, 'Ͳ'), 447, 'ƻ'))
+            if (OrdinalKeyList.b<object, Hashtable>(transactionCaches, ResultColumn.F<string>(criteria.nF(), 847, 'Ͳ'), 447, 'ƻ'))
             {
                 throw ProviderMessages.T("ExecutionException", "Transaction [{0}] is already open.",
                     new object[] { criteria.nF() });
@@ -1678,7 +1678,7 @@ namespace kwo170n
             nuT cache = owner.K();
             // The id is normalized before it is stored, but the duplicate check above uses the raw
             // id. Ids that only match after normalizing therefore replace an existing entry.
-            transactionCaches.t(EdE.F<string>(criteria.nF(), 847, 'Ͳ'), cache);
+            transactionCaches.t(ResultColumn.F<string>(criteria.nF(), 847, 'Ͳ'), cache);
             cache.dnv = true;
             cache.B();
 
@@ -1695,7 +1695,7 @@ namespace kwo170n
             }
 
 
-            nuT cache = transactionCaches.e(EdE.F<string>(criteria.nF(), 553, 'Ȕ'));
+            nuT cache = transactionCaches.e(ResultColumn.F<string>(criteria.nF(), 553, 'Ȕ'));
             if (cache == null)
             {
                 throw ProviderMessages.T("ExecutionException", "The transaction [{0}] does not exist.",
@@ -1708,7 +1708,7 @@ namespace kwo170n
             cache.CommitTransaction();
             cache.E();
 
-            transactionCaches.K(EdE.F<string>(criteria.nF(), 108, 'Q'));
+            transactionCaches.K(ResultColumn.F<string>(criteria.nF(), 108, 'Q'));
 
             return new nBB(0);
         }
@@ -1721,7 +1721,7 @@ namespace kwo170n
             }
 
 
-            nuT cache = transactionCaches.e(EdE.F<string>(criteria.nF(), 150, '«'));
+            nuT cache = transactionCaches.e(ResultColumn.F<string>(criteria.nF(), 150, '«'));
             if (cache == null)
             {
                 throw ProviderMessages.T("ExecutionException", "The transaction [{0}] does not exist.",
@@ -1732,7 +1732,7 @@ namespace kwo170n
             cache.RollbackTransaction();
             cache.E();
 
-            transactionCaches.K(EdE.F<string>(criteria.nF(), 493, 'ǐ'));
+            transactionCaches.K(ResultColumn.F<string>(criteria.nF(), 493, 'ǐ'));
 
             return new nBB(0);
         }
@@ -1746,7 +1746,7 @@ namespace kwo170n
             object table = criteria.nk();
             object targetName = criteria.nz();
 
-            cache.a(table as EgF, new EgF(((EgF) table).y(), (table as EgF).v(), (string) targetName, (string) targetName));
+            cache.a(table as StatementTable, new StatementTable(((StatementTable) table).y(), (table as StatementTable).v(), (string) targetName, (string) targetName));
         }
 
         /// <summary>
@@ -1810,7 +1810,7 @@ namespace kwo170n
                 {
                     if (dropTable)
                     {
-                        cache.i(table as EgF);
+                        cache.i(table as StatementTable);
                     }
 
                     ERE statement = BuildStatement(sql as string, reader);
@@ -1823,7 +1823,7 @@ namespace kwo170n
                         connection.mE().ddt.dnv = true;
                     }
 
-                    cache.o(table as EgF, statement, reader.GetMetadata(), dropMissing, cacheSchema, settings.j);
+                    cache.o(table as StatementTable, statement, reader.GetMetadata(), dropMissing, cacheSchema, settings.j);
 
                     if (rebuildIndexes)
                     {
@@ -1837,7 +1837,7 @@ namespace kwo170n
                     // Individual record values are only collected for tables named in the
                     // configured list or in the ReplicateQueryIndividualRecords property. The
                     // first column index that nuw.P accepts is used; -1 means none was found.
-                    if (K(((EgF) table).f(), connection.GetConnectionProperty("ReplicateQueryIndividualRecords") as string))
+                    if (K(((StatementTable) table).f(), connection.GetConnectionProperty("ReplicateQueryIndividualRecords") as string))
                     {
                         for (int index = 0; index < nuw.T(reader); index++)
                         {

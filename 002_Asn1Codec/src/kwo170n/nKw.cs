@@ -489,7 +489,7 @@ namespace kwo170n {
 					sqlBuilder.l(RvB.J<string, string, string>("[", name, "]", 'ˆ', 752));
 				else
 					sqlBuilder.l(name);
-				sqlBuilder.l(" ").l(EdE.F<string>(expressionGroup.WJ(), 357, 'Ř')).l(" ");
+				sqlBuilder.l(" ").l(ResultColumn.F<string>(expressionGroup.WJ(), 357, 'Ř')).l(" ");
 				SqlExpressionNode comparisonValue = expressionGroup.J();
 				if (expressionGroup.v()) {
 					var object2 = (EgM)expressionGroup.J();
@@ -561,7 +561,7 @@ namespace kwo170n {
 				sqlBuilder.l("(");
 				AppendLeftOperand(expressionGroup, sqlBuilder, pInfo, binaryDataType);
 				if (expressionGroup.WJ() != null && aR.h<string>(expressionGroup.WJ(), 'ȹ', 'ɜ') > 0) {
-					sqlBuilder.l(" ").l(EdE.F<string>(expressionGroup.WJ(), 357, 'Ř')).l(" ");
+					sqlBuilder.l(" ").l(ResultColumn.F<string>(expressionGroup.WJ(), 357, 'Ř')).l(" ");
 					AppendRightOperand(expressionGroup, sqlBuilder, expressionGroup.J(), pInfo, binaryDataType);
 				}
 

@@ -33,7 +33,7 @@ namespace kwo170n
 			
 		}
 
-		protected override EgF Visit(EgF c)
+		protected override StatementTable Visit(StatementTable c)
 		{
 			Object name = c.f();
 			// Table names that normalize differently are replaced; an alias equal to the old name
@@ -48,7 +48,7 @@ namespace kwo170n
 					{
 						alias = normalized;
 					}
-					return new EgF(c.y(), c.v(), normalized, alias, c.S(), c.J(), c.u(), c.Q());
+					return new StatementTable(c.y(), c.v(), normalized, alias, c.S(), c.J(), c.u(), c.Q());
 				}
 			}
 			return base.Visit(c);

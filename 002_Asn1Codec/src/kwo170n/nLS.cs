@@ -89,16 +89,16 @@ namespace kwo170n
 					Object table = query.nk();
 					// IsJoin and IsSchemaOnly return the literal strings "True" or "False" for use
 					// in templates.
-					result = (table as EgF).yt() ? "True" : "False";
+					result = (table as StatementTable).yt() ? "True" : "False";
 				}
 				else if (StringTools.Fb(JoinTableKey, name))
 				{
 					Object table = query.nk();
 					// A join table is written only when the table is a join and has a joined
 					// table.
-					if ((table as EgF).yt() && (table as EgF).S() != null)
+					if ((table as StatementTable).yt() && (table as StatementTable).S() != null)
 					{
-						result = (writer as nTw).qq((table as EgF).S().Q());
+						result = (writer as nTw).qq((table as StatementTable).S().Q());
 					}
 				}
 				else if (StringTools.Fb(CriteriaKey, name))

@@ -113,7 +113,7 @@ namespace kwo170n
 					if (text is String && IsNumericType((value as SqlLiteral).J()) && !CulturesMatch(culture as CultureInfo, sourceCulture as CultureInfo))
 					{
 						Object table = dbg.Ws(column.no() == null ? null : column.no().N());
-						Object columns = w.C(dbg).e(Http2ConnectionState.T<string>(((EgF)table).f(), 769, '\u0326'));
+						Object columns = w.C(dbg).e(Http2ConnectionState.T<string>(((StatementTable)table).f(), 769, '\u0326'));
 						Object formatted = ReformatNumber((npw)columns, ((ERj)column).f(), (String)text, sourceCulture as CultureInfo, (CultureInfo)culture);
 						// Reference comparison: ReformatNumber returns the same string when
 						// nothing applied, so no new node is built then.

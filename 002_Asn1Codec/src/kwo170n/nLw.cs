@@ -36,7 +36,7 @@ namespace kwo170n
                             object element = froms.u(i);
                             if (element is Egi == true)
                             {
-                                EgF table = (EgF)(object)((ERj)element).no();
+                                StatementTable table = (StatementTable)(object)((ERj)element).no();
                                 if (table != null)
                                 {
                                     string tableName = StringTools.Kb(table.P());
@@ -69,7 +69,7 @@ namespace kwo170n
                                                 if (columns.y() != 0)
                                                 {
                                                     ColumnDescription first = (ColumnDescription)columns.P(0);
-                                                    table = new EgF(first.i(), first.f(), first.v(), first.y());
+                                                    table = new StatementTable(first.i(), first.f(), first.v(), first.y());
                                                 }
                                                 for (int j = 0; j < columns.y(); j++)
                                                     selectColumns.Add(new EFg(table, columns.jL(j)));
@@ -135,7 +135,7 @@ namespace kwo170n
             return ret;
         }
 
-        private static bool TableHasPseudoColumns(EgF table)
+        private static bool TableHasPseudoColumns(StatementTable table)
         {
             bool ret = false;
             if (table != null)
@@ -151,9 +151,9 @@ namespace kwo170n
                     while (table.yt())
                     {
                         ISqlVisitable joinedTable = table.S().Q();
-                        ret = TableHasPseudoColumns((EgF)(object)joinedTable);
+                        ret = TableHasPseudoColumns((StatementTable)(object)joinedTable);
                         if (ret) break;
-                        else table = (object)joinedTable as EgF;
+                        else table = (object)joinedTable as StatementTable;
                     }
                 }
             }
@@ -182,9 +182,9 @@ namespace kwo170n
         /// so later expansion emits columns in FROM order. Returns the table rebuilt with any
         /// expanded subquery and join.
         /// </summary>
-        private static EgF ExpandTableColumns(EgF table, nn<string, npw> pseudoColumns, nLX provider, nn<string, CloneableList<ERj>> tableColumns, ng<string> tableNames)
+        private static StatementTable ExpandTableColumns(StatementTable table, nn<string, npw> pseudoColumns, nLX provider, nn<string, CloneableList<ERj>> tableColumns, ng<string> tableNames)
         {
-            EgF result = table;
+            StatementTable result = table;
             if (table.yA())
             {
                 object subquery = table.u();
@@ -198,18 +198,18 @@ namespace kwo170n
                     while (columnEnum.MoveNext())
                     {
                         ERj column = columnEnum.i;
-                        EgF aliasTable = new EgF(result.N());
+                        StatementTable aliasTable = new StatementTable(result.N());
                         columns.Add(new EFg(aliasTable, column.P()));
                     }
                 }
                 tableNames.Add(alias);
                 tableColumns.t(alias, columns);
-                result = new EgF(table.y(), table.v(), table.f(), table.N(), table.S(), table.J(), subquery as EFC, table.Q());
+                result = new StatementTable(table.y(), table.v(), table.f(), table.N(), table.S(), table.J(), subquery as EFC, table.Q());
             }
             else if (table.yW() == true)
             {
-                EgF nestedTable = ExpandTableColumns(table.J(), pseudoColumns, provider, tableColumns, tableNames);
-                result = new EgF(table.y(), table.v(), table.f(), table.N(), table.S(), nestedTable, table.u(), table.Q());
+                StatementTable nestedTable = ExpandTableColumns(table.J(), pseudoColumns, provider, tableColumns, tableNames);
+                result = new StatementTable(table.y(), table.v(), table.f(), table.N(), table.S(), nestedTable, table.u(), table.Q());
             }
             else
             {
@@ -246,7 +246,7 @@ namespace kwo170n
                         {
                             internalTableName = table.N();
                         }
-                        EFg column = new EFg(new EgF(internalTableName as string), metadata.jL(k));
+                        EFg column = new EFg(new StatementTable(internalTableName as string), metadata.jL(k));
                         columns.Add(column);
                     }
                     tableNames.Add(StringTools.Kb(table.N()));
@@ -257,17 +257,17 @@ namespace kwo170n
             if (table.yt() == true)
             {
                 object join = table.S();
-                EgF joinedTable = (EgF)((EFL)join).Q();
+                StatementTable joinedTable = (StatementTable)((EFL)join).Q();
                 // Joined tables are gathered into separate collections. They are merged only for
                 // aliases that are not yet present, so the outer table's entry is never
                 // overwritten and its order is kept first.
                 nn<string, CloneableList<ERj>> joinedColumns = new nn<string, CloneableList<ERj>>();
                 ng<string> joinedNames = new ng<string>();
-                EgF expandedTable = ExpandTableColumns(joinedTable, pseudoColumns, provider, joinedColumns, joinedNames);
+                StatementTable expandedTable = ExpandTableColumns(joinedTable, pseudoColumns, provider, joinedColumns, joinedNames);
 
                 join = new EFL(((EFL)join).T(), expandedTable, ((EFL)join).w(), ((EFL)join).O(), ((EFL)join).m());
 
-                result = new EgF(result.y(), result.v(), result.f(),
+                result = new StatementTable(result.y(), result.v(), result.f(),
                                 result.N(), (EFL)join, result.J(),
                                 result.u(), result.Q());
 
@@ -314,7 +314,7 @@ namespace kwo170n
                 object limit = query.K();
 
                 CloneableList<ERj> newColumns = new CloneableList<ERj>();
-                CloneableList<EgF> newTables = new CloneableList<EgF>();
+                CloneableList<StatementTable> newTables = new CloneableList<StatementTable>();
                 nn<string, CloneableList<ERj>> tableColumns = new nn<string, CloneableList<ERj>>();
                 ng<string> tableNames = new ng<string>();
 
@@ -329,12 +329,12 @@ namespace kwo170n
                 }
 
                 //original froms
-                using (CloneableListEnumerator<EgF> tableEnum = ((CloneableList<EgF>)tables).g())
+                using (CloneableListEnumerator<StatementTable> tableEnum = ((CloneableList<StatementTable>)tables).g())
                 {
                     while (tableEnum.MoveNext())
                     {
-                        EgF table = tableEnum.i;
-                        EgF expandedTable = ExpandTableColumns(table, pseudoColumns, provider, tableColumns, tableNames);
+                        StatementTable table = tableEnum.i;
+                        StatementTable expandedTable = ExpandTableColumns(table, pseudoColumns, provider, tableColumns, tableNames);
                         newTables.Add(expandedTable);
                     }
                 }
@@ -347,7 +347,7 @@ namespace kwo170n
                         newColumns.Add(column as ERj);
                         continue;
                     }
-                    EgF owner = (EgF)(object)((ERj)column).no();
+                    StatementTable owner = (StatementTable)(object)((ERj)column).no();
                     // An unqualified wildcard expands to the columns of every recorded table, in
                     // FROM order. When nothing was recorded, it is dropped from the list.
                     if (null == owner)
@@ -459,9 +459,9 @@ namespace kwo170n
                         if (column is Egi == true)
                         {
                             Egi allColumns = (Egi)column;
-                            if (allColumns.no() as EgF == null)
+                            if (allColumns.no() as StatementTable == null)
                             {
-                                outColumns.Add(new Egi((EgF)select.nk().nY()));
+                                outColumns.Add(new Egi((StatementTable)select.nk().nY()));
                                 if (select.g() == true)
                                 {
                                     using (CloneableListEnumerator<EFL> joinEnum = select.nV().g())
@@ -469,7 +469,7 @@ namespace kwo170n
                                         while (joinEnum.MoveNext())
                                         {
                                             EFL join = joinEnum.i;
-                                            outColumns.Add(new Egi((EgF)join.Q().nY()));
+                                            outColumns.Add(new Egi((StatementTable)join.Q().nY()));
                                         }
                                     }
                                 }
@@ -561,12 +561,12 @@ namespace kwo170n
                             }
 
                             // The resolved name is passed to select.Ws and replaced with the P()
-                            // of the result when that is an EgF, so the map key follows that name
+                            // of the result when that is an StatementTable, so the map key follows that name
                             // rather than the metadata name.
                             object found = select.Ws(tableName);
-                            if (found as EgF != null)
+                            if (found as StatementTable != null)
                             {
-                                tableName = (found as EgF).P();
+                                tableName = (found as StatementTable).P();
                             }
 
                             if (StringTools.jd(tableName) == false)

@@ -50,7 +50,7 @@ internal sealed class nQF : nQR
 		eF.j(0);
 		nTw writer = nTw.P();
 		string target = writer.qq(x) as string;
-		string tempTable = writer.qq(new EgF(x.y(), x.v(), TwoPartConcatProxy.B(x.f(), "#TEMP", 'Ϛ', 970))) as string;
+		string tempTable = writer.qq(new StatementTable(x.y(), x.v(), TwoPartConcatProxy.B(x.f(), "#TEMP", 'Ϛ', 970))) as string;
 		eF.l("DELETE FROM ").l(target)
 			.l(" WHERE EXISTS")
 			.l(" (SELECT ")

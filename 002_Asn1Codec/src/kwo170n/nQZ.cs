@@ -548,8 +548,8 @@ if(!StringTools.jd(normalized)&&!StringTools.FV(normalized,true)){isHidden=true;
 if(includeHidden||!isHidden){
 string columnName=row.YY("ColumnName");
 if(j.mH()){
-if(columnName!=null){columnName=EdE.F<string>(columnName,897,'μ');}
-if(normalizedTableName!=null){normalizedTableName=EdE.F<string>(normalizedTableName,283,'Ħ');}
+if(columnName!=null){columnName=ResultColumn.F<string>(columnName,897,'μ');}
+if(normalizedTableName!=null){normalizedTableName=ResultColumn.F<string>(normalizedTableName,283,'Ħ');}
 }
 string catalogName=j.GetCatalogName();
 string schemaName=j.GetSchemaName();
@@ -734,7 +734,7 @@ if(!(methods!=null&&FRH.f<string,string>(Http2ConnectionState.T<string>(methods,
 throw ProviderMessages.T("ExecuteException","The query cannot be executed: [DROP TABLE] is not supported.",new object[0]);
 }
 object tableName=dropTable.nk();
-object existing=j.P(((EgF)tableName).y(),((EgF)tableName).v(),((EgF)tableName).f());
+object existing=j.P(((StatementTable)tableName).y(),((StatementTable)tableName).v(),((StatementTable)tableName).f());
 if(!(((nBT)existing).y()>0)){
 if(!dropTable.P()){
 throw ProviderMessages.T("ExecuteException","The table [{0}] does not exist.",new object[]{dropTable.E()});
@@ -787,7 +787,7 @@ if(!(methods!=null&&FRH.f<string,string>(Http2ConnectionState.T<string>(methods,
 throw ProviderMessages.T("ExecuteException","The query cannot be executed: [ALTER TABLE] is not supported.",new object[0]);
 }
 object tableName=alterTable.nk();
-object existing=j.P(((EgF)tableName).y(),((EgF)tableName).v(),((EgF)tableName).f());
+object existing=j.P(((StatementTable)tableName).y(),((StatementTable)tableName).v(),((StatementTable)tableName).f());
 if(!(((nBT)existing).y()>0)){
 if(!alterTable.T()){
 throw ProviderMessages.T("ExecuteException","The table [{0}] does not exist.",new object[]{alterTable.E()});
@@ -807,7 +807,7 @@ return (nHj)result;
 /// Sends parallel lists, where index i of every list describes the same column; the entry lists are
 /// left unset when columns is null.
 /// </summary>
-private static void SpecifyColumns(nk parameters,CloneableList<ERw> columns,bool isDropColumn){
+private static void SpecifyColumns(nk parameters,CloneableList<ColumnDeclaration> columns,bool isDropColumn){
 if(columns!=null){
 ng<string> columnNames=new ng<string>();
 ng<string> dataTypes=new ng<string>();
@@ -818,10 +818,10 @@ ng<string> scales=new ng<string>();
 ng<string> isNullables=new ng<string>();
 ng<string> columnDefaults=new ng<string>();
 ng<string> autoIncrements=new ng<string>();
-CloneableListEnumerator<ERw> enumerator=columns.g();
+CloneableListEnumerator<ColumnDeclaration> enumerator=columns.g();
 try{
 while(enumerator.MoveNext()){
-ERw column=enumerator.i;
+ColumnDeclaration column=enumerator.i;
 columnNames.Add(column.R);
 dataTypes.Add(column.p);
 object mirorelDataType=null;
@@ -880,7 +880,7 @@ else{throw ProviderMessages.T("ConnectionException","Invalid method {0} found in
 }else{
 string[] parts=StringTools.lZ(methods,true,", ") as string[];
 for(int index=0;index<parts.Length;index++){
-ListAddProxy.R<object,ArrayList>(methodList,EdE.F<string>(parts[index],94,'c'),872,779);
+ListAddProxy.R<object,ArrayList>(methodList,ResultColumn.F<string>(parts[index],94,'c'),872,779);
 }
 if(RXu.K<ArrayList,object>(methodList,"GET",'\'',17)){
 if(methodList.R()<=1){schemaType=nYR.K;}

@@ -34,7 +34,7 @@ namespace kwo170n
           if (!b)
             ((nLB)owner).S();
         }
-        this.x = new EgF(value as string);
+        this.x = new StatementTable(value as string);
         object builder = (object)nTw.K("Sqlite");
         (builder as nTw).S(this.R.Q());
         (builder as nTw).xD(this.x);

@@ -202,7 +202,7 @@ while (items.MoveNext()) {
 IScriptItem item = items.i;
 string proc = item.YY("TableName");
 if (!StringTools.jd(proc)) {
-tableNames.Add(EdE.F<string>(proc, 479, 'Ǣ'));
+tableNames.Add(ResultColumn.F<string>(proc, 479, 'Ǣ'));
 }
 }
 }
@@ -210,7 +210,7 @@ ng<IScriptItem> schemaInfos;
 try {
 // Parameters come from the script's own schema when procName names a cached script, and from the
 // session otherwise; a failure in either lookup yields no parameters.
-if (tableNames.Contains(EdE.F<string>(procName, 622, 'ɓ'))) {
+if (tableNames.Contains(ResultColumn.F<string>(procName, 622, 'ɓ'))) {
 schemaInfos = this.f(procName, false);
 }
 else {
@@ -249,7 +249,7 @@ string colSize = item2.YY("info:columnsize");
 if (colSize == null || aR.h<string>(colSize, '\u0093', 'ö') <= 0) {
 colSize = "2000";
 }
-string direction = infotype == null ? null : EdE.F<string>(infotype, 194, 'ÿ');
+string direction = infotype == null ? null : ResultColumn.F<string>(infotype, 194, 'ÿ');
 // Only an "input" type maps to IN; every other type, including a null type, is reported as OUT.
 if (Ek.p(direction, "input")) {
 direction = "IN";
@@ -417,7 +417,7 @@ for(int i=0;i<cache_schemas.h();i++) {
 string islist = "false";
 IScriptItem itemheaders = cache_schemas.Get(i);
 bool col_isPsuedo = false;
-string infotype = EdE.F<string>(itemheaders.YY("info:type"), 774, '̻');
+string infotype = ResultColumn.F<string>(itemheaders.YY("info:type"), 774, '̻');
 // Summary rows are skipped. OUTPUT and DATA rows become columns, INPUT rows become pseudo columns,
 // and rows of any other type are dropped.
 if (StringEqualsProxy.Q<string, string>(infotype, "SUMMARY", 351, 357)) {
@@ -465,7 +465,7 @@ continue;
 }
 }
 if (j.mH()) {
-columnName = EdE.F<string>(columnName, 811, '̖');
+columnName = ResultColumn.F<string>(columnName, 811, '̖');
 }
 nk headers = new nk();
 headers.R("islist",islist);
@@ -786,7 +786,7 @@ throw ProviderMessages.T("ConnectionException", "Invalid method {0} found in the
 }
 
 foreach (string meth in StringTools.lZ(method,true,", ")) {
-ListAddProxy.R<object, ArrayList>(comb, EdE.F<string>(meth, 805, '̘'), 630, 533);
+ListAddProxy.R<object, ArrayList>(comb, ResultColumn.F<string>(meth, 805, '̘'), 630, 533);
 }
 if (RXu.K<ArrayList, object>(comb, "GET", 'Ǧ', 464)) {
 if (comb.R() > 1) {
@@ -915,14 +915,14 @@ if (hasName && !StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<strin
 continue;
 }
 if (tablename != null && j.mH()) {
-tablename = EdE.F<string>(tablename, 500, 'ǉ');
+tablename = ResultColumn.F<string>(tablename, 500, 'ǉ');
 }
 bool isrsd = nQu.IsRsdFile(csn.YY("mirorel:filename"));
 if (result && isrsd) {
 nYR mtype = nQu.ParseMethodType(csn.YY("mirorel:methods"));
 IScriptItem nschemah = nBk.y();
 if (methodtype == mtype) {
-table_names.Add(EdE.F<string>(tablename, 85, 'h'));
+table_names.Add(ResultColumn.F<string>(tablename, 85, 'h'));
 nschemah.xz("TableName", tablename);
 nschemah.xz("Properties", csn.YY("mirorel:properties"));
 nschemah.xz("Description", csn.YY("mirorel:description"));
@@ -935,7 +935,7 @@ tablemeta.Add(nschemah);
 }
 else if ((result || isrsd)==false) {
 IScriptItem nschemah = nBk.y();
-table_names.Add(EdE.F<string>(tablename, 703, 'ʂ'));
+table_names.Add(ResultColumn.F<string>(tablename, 703, 'ʂ'));
 nschemah.xz("TableName", tablename);
 nschemah.xz("Properties", csn.YY("mirorel:properties"));
 nschemah.xz("Description", csn.YY("mirorel:description"));
@@ -958,21 +958,21 @@ for (int i = 0; i < embedschemas.h(); i++) {
 string tablename = embedschemas.Get(i).YY("embeddedname");
 string tablename1 = this.NormalizeName(tablename);
 if (tablename1 != null && j.mH()) {
-tablename1 = EdE.F<string>(tablename1, 308, 'ĉ');
+tablename1 = ResultColumn.F<string>(tablename1, 308, 'ĉ');
 }
 // Embedded schemas already named by a file on disk are skipped, and so are schemas whose names
 // begin with SYS_.
-if (table_names.Contains(this.NormalizeName(EdE.F<string>(tablename, 939, 'Ζ')))) {
+if (table_names.Contains(this.NormalizeName(ResultColumn.F<string>(tablename, 939, 'Ζ')))) {
 continue;
 }
-if (Fwa.K<string, string>(EdE.F<string>(tablename, 220, 'á'), "SYS_", 'ǣ', 416)) {
+if (Fwa.K<string, string>(ResultColumn.F<string>(tablename, 220, 'á'), "SYS_", 'ǣ', 416)) {
 continue;
 }
 if (result && FRC.F<string, string>(tablename, ".RSD", 452, 510)) {
 IScriptItem nschemah = nBk.y();
 nYR mtype = nQu.ParseMethodType(embedschemas.Get(i).YY("info:methods"));
 if (methodtype == mtype) {
-table_names.Add(EdE.F<string>(this.NormalizeName(tablename), 1020, 'ρ'));
+table_names.Add(ResultColumn.F<string>(this.NormalizeName(tablename), 1020, 'ρ'));
 nschemah.xz("TableName", tablename1);
 nschemah.xz("Properties", embedschemas.Get(i).YY("info:properties"));
 tablemeta.Add(nschemah);
@@ -980,7 +980,7 @@ tablemeta.Add(nschemah);
 }
 else if ((result == false) && (FRC.F<string, string>(tablename, ".RSD", 862, 868)==false)) {
 IScriptItem nschemah = nBk.y();
-table_names.Add(EdE.F<string>(this.NormalizeName(tablename), 369, 'Ō'));
+table_names.Add(ResultColumn.F<string>(this.NormalizeName(tablename), 369, 'Ō'));
 nschemah.xz("TableName", tablename1);
 nschemah.xz("Properties", embedschemas.Get(i).YY("info:properties"));
 tablemeta.Add(nschemah);

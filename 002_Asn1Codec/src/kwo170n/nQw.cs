@@ -42,7 +42,7 @@ namespace kwo170n
         cols.Add(column);
     }
 
-    private static void AddTable(ng<ERj> cols, EgF table)
+    private static void AddTable(ng<ERj> cols, StatementTable table)
     {
       // The table's own source is walked first, then, for a join, its condition, the joined table
       // and the join column, in that order.
@@ -88,16 +88,16 @@ namespace kwo170n
         object enumerator1 = local1.r().g();
         try
         {
-          while (((CloneableListEnumerator<EgF>)enumerator1).MoveNext())
+          while (((CloneableListEnumerator<StatementTable>)enumerator1).MoveNext())
           {
-            object item = ((CloneableListEnumerator<EgF>)enumerator1).i;
-            nQw.AddTable(cols, (EgF)item);
+            object item = ((CloneableListEnumerator<StatementTable>)enumerator1).i;
+            nQw.AddTable(cols, (StatementTable)item);
           }
         }
         finally
         {
-          if ((CloneableListEnumerator<EgF>)enumerator1 != null)
-            ((IDisposable)(CloneableListEnumerator<EgF>)enumerator1).Dispose();
+          if ((CloneableListEnumerator<StatementTable>)enumerator1 != null)
+            ((IDisposable)(CloneableListEnumerator<StatementTable>)enumerator1).Dispose();
         }
       }
     }

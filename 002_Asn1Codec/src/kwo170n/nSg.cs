@@ -6,7 +6,7 @@ namespace kwo170n
 	/// </summary>
 	public interface nSg
 	{
-		void kt(EgF table);
+		void kt(StatementTable table);
 
 		void kt(ERE expression);
 

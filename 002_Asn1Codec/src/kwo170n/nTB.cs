@@ -107,7 +107,7 @@ namespace kwo170n
 		/// <summary>
 		/// Returns a valid SQL version of this specified column
 		/// </summary>
-		public static string eb(ERw column,EEi emitter)
+		public static string eb(ColumnDeclaration column,EEi emitter)
 		{
 			EF builder = new EF();
 			// The result starts with a space, e.g. " name VARCHAR(20) PRIMARY KEY", so callers
@@ -125,20 +125,20 @@ namespace kwo170n
 		/// <summary>
 		/// Parses the specified column object into the class structure
 		/// </summary>
-		public static ERw S(EgS tokens,string[] knownTypes,njv dialect)
+		public static ColumnDeclaration S(EgS tokens,string[] knownTypes,njv dialect)
 		{
 			object token = tokens.S();
-			object column = new ERw();
-			((ERw)column).R = nTB.es(token as Egd, dialect);
+			object column = new ColumnDeclaration();
+			((ColumnDeclaration)column).R = nTB.es(token as Egd, dialect);
 			object type = nTB.ej(tokens, knownTypes);
-			((ERw)column).p = ((ParsedTypeName)type).UG();
+			((ColumnDeclaration)column).p = ((ParsedTypeName)type).UG();
 			if (((ParsedTypeName)type).Ud().Length >= 1)
 			{
-				(column as ERw).v = ((ParsedTypeName)type).Ud()[0];
+				(column as ColumnDeclaration).v = ((ParsedTypeName)type).Ud()[0];
 			}
 			if (((ParsedTypeName)type).Ud().Length >= 2)
 			{
-				(column as ERw).n = ((ParsedTypeName)type).Ud()[1];
+				(column as ColumnDeclaration).n = ((ParsedTypeName)type).Ud()[1];
 			}
 			token = tokens.g();
 			if (EwT.t<object, object>((Egd)token, "PRIMARY", 796, 801))
@@ -146,9 +146,9 @@ namespace kwo170n
 				tokens.S();
 				// After PRIMARY the token KEY is required.
 				tokens.u("KEY");
-				(column as ERw).H = true;
+				(column as ColumnDeclaration).H = true;
 			}
-			return (ERw)column;
+			return (ColumnDeclaration)column;
 		}
 
 		/// <summary>

@@ -431,10 +431,10 @@ namespace kwo170n
 			object items = new p();
 			var index = 0;
 
-			while (index < (values as CloneableList<ERw>).v())
+			while (index < (values as CloneableList<ColumnDeclaration>).v())
 			{
-				object value = (values as CloneableList<ERw>).u(index);
-				ListAddProxy.R<object, System.Collections.ArrayList>((p)items, (value as ERw).R, 500, 407);
+				object value = (values as CloneableList<ColumnDeclaration>).u(index);
+				ListAddProxy.R<object, System.Collections.ArrayList>((p)items, (value as ColumnDeclaration).R, 500, 407);
 				index++;
 			}
 

@@ -2,7 +2,7 @@ namespace kwo170n
 {
 	internal class nTO : nLX
 	{
-		protected internal EgF e;
+		protected internal StatementTable e;
 
 		private njE schemaProvider;
 

@@ -397,14 +397,14 @@ namespace kwo170n
 
 				if (((string[])parts).Length >= 3)
 				{
-					table = new EgF(((System.String[])parts)[2]);
+					table = new StatementTable(((System.String[])parts)[2]);
 				}
 			}
 			// Statements with no resolvable table still get a placeholder named DUMMY, so the
 			// column code below always has a table.
-			if (table as EgF == null)
+			if (table as StatementTable == null)
 			{
-				table = new EgF("DUMMY");
+				table = new StatementTable("DUMMY");
 			}
 			object rows = z.Wp();
 			// fullSchema can only be true when q equals W and the ConnectionSettingNames.Uy connection property is
@@ -426,9 +426,9 @@ namespace kwo170n
 					{
 						affected = StringTools.FK(((ng<IScriptItem>)rows).Get(0).YY("affectedrows"), 1);
 					}
-					object statement = nwu.r(((ng<IScriptItem>)rows).Get(0), table as EgF);
+					object statement = nwu.r(((ng<IScriptItem>)rows).Get(0), table as StatementTable);
 					object columns = j.C(((EFX)statement).Q());
-					object handler = new nwu(j, (nHT)null, ((EgF)table).y(), ((EgF)table).v(), ((EgF)table).f(), (nn<string, npw>)columns);
+					object handler = new nwu(j, (nHT)null, ((StatementTable)table).y(), ((StatementTable)table).v(), ((StatementTable)table).f(), (nn<string, npw>)columns);
 					((EFX)statement).Q().WG(handler as nwu);
 					result = new nau(rows as ng<IScriptItem>, ((EFX)statement).Q(), j, h, affected, ColumnFlagBits.X(s), false, true);
 				}
@@ -479,8 +479,8 @@ namespace kwo170n
 							return empty as nHj;
 						}
 						columns = new nn<string, npw>();
-						((nn<string, npw>)columns).t(Http2ConnectionState.T<string>(((EgF)table).f(), 270, 'ĩ'), (npw)rowColumns);
-						statement = nwu.y((npw)rowColumns, ((EgF)table).f(), false);
+						((nn<string, npw>)columns).t(Http2ConnectionState.T<string>(((StatementTable)table).f(), 270, 'ĩ'), (npw)rowColumns);
+						statement = nwu.y((npw)rowColumns, ((StatementTable)table).f(), false);
 					}
 					else
 					{
@@ -515,7 +515,7 @@ namespace kwo170n
 									}
 								}
 							}
-							string tableName = ((EgF)table).f();
+							string tableName = ((StatementTable)table).f();
 
 							if (keyList.x > 0)
 							{
@@ -533,12 +533,12 @@ namespace kwo170n
 					}
 					nHT provider = new njE(j);
 					((njE)provider).v(m, null);
-					handler = new nwu(j, provider, ((EgF)table).y(), ((EgF)table).v(), ((EgF)table).f(), columns as nn<string, npw>);
+					handler = new nwu(j, provider, ((StatementTable)table).y(), ((StatementTable)table).v(), ((StatementTable)table).f(), columns as nn<string, npw>);
 				}
 				else if (Ek.p(mode, "FullSchema"))
 				{
-					handler = new nHB(j, ((EgF)table).f(), (ng<IScriptItem>)rows, extra as ng<IScriptItem>);
-					statement = nwu.O(((nHB)handler).J(), ((EgF)table).f(), false, m.Q());
+					handler = new nHB(j, ((StatementTable)table).f(), (ng<IScriptItem>)rows, extra as ng<IScriptItem>);
+					statement = nwu.O(((nHB)handler).J(), ((StatementTable)table).f(), false, m.Q());
 				}
 				else
 				{

@@ -36,7 +36,7 @@ namespace kwo170n
 		/// </summary>
 		public static nTw K(string name)
 		{
-			string key = (name == null) ? "" : EdE.F<string>(name, 434, 'Ə');
+			string key = (name == null) ? "" : ResultColumn.F<string>(name, 434, 'Ə');
 			// Ud() makes a new instance, so callers never share the registered prototype's emitter
 			// state.
 			return (!OrdinalKeyList.b<object, Hashtable>(Edg.Y, key, 825, '̽')) ? nTw.K("Sqlite") : (Edg.Y.e(key) as nTw).Ud();
@@ -64,7 +64,7 @@ namespace kwo170n
 		/// Every setter below forwards to the Edg built in the constructor, so f(Edg) replaces the
 		/// target of all of them at once.
 		/// </summary>
-		public void C(CloneableList<EgF> value)
+		public void C(CloneableList<StatementTable> value)
 		{
 			dgg.C(value);
 		}
@@ -184,7 +184,7 @@ namespace kwo170n
 			dgg.DJ(value);
 		}
 
-		public void xg(CloneableList<ERw> value)
+		public void xg(CloneableList<ColumnDeclaration> value)
 		{
 			dgg.Da(value);
 		}
@@ -194,12 +194,12 @@ namespace kwo170n
 			dgg.Dn(value);
 		}
 
-		public void xu(CloneableList<EgF> value)
+		public void xu(CloneableList<StatementTable> value)
 		{
 			dgg.Dm(value);
 		}
 
-		public void xD(EgF value)
+		public void xD(StatementTable value)
 		{
 			dgg.DG(value);
 		}
@@ -235,7 +235,7 @@ namespace kwo170n
 			return (string)(dgg.XG(value) as string);
 		}
 
-		public string qq(EgF value)
+		public string qq(StatementTable value)
 		{
 			return (string)dgg.CX(value);
 		}

@@ -25,8 +25,8 @@ namespace kwo170n
                 {
                     throw nXj.f("Function", nXj.S("The parameter is not a valid value.", new object[0]), new object[0]);
                 }
-                text = EdE.F<string>(nvi.b.w(c[0], ""), 645, 'ʸ');
-                suffix = EdE.F<string>(nvi.b.w(c[1], ""), 607, 'ɢ');
+                text = ResultColumn.F<string>(nvi.b.w(c[0], ""), 645, 'ʸ');
+                suffix = ResultColumn.F<string>(nvi.b.w(c[1], ""), 607, 'ɢ');
                 result = (text.EndsWith(suffix) ? 1 : 0);
             }
             return (result);

@@ -29,17 +29,17 @@ namespace kwo170n {
 
 		protected internal static string[] t;
 
-		private static ERw[] ConstraintColumnsColumns;
+		private static ColumnDeclaration[] ConstraintColumnsColumns;
 
-		private static ERw[] ConstraintsColumns;
+		private static ColumnDeclaration[] ConstraintsColumns;
 
-		private static ERw[] ProcedureParametersColumns;
+		private static ColumnDeclaration[] ProcedureParametersColumns;
 
-		private static ERw[] ProceduresColumns;
+		private static ColumnDeclaration[] ProceduresColumns;
 
-		private static ERw[] TableColumnsColumns;
+		private static ColumnDeclaration[] TableColumnsColumns;
 
-		private static ERw[] TablesColumns;
+		private static ColumnDeclaration[] TablesColumns;
 
 		/// <summary>
 		/// Rejects the request before any table is built unless its single source table is one of
@@ -98,7 +98,7 @@ namespace kwo170n {
 					// Each drop is attempted on its own and errors are swallowed, so one missing
 					// table does not stop the others being removed.
 					try {
-						evdefenConnection.i(new EgF(t[i]));
+						evdefenConnection.i(new StatementTable(t[i]));
 					}
 					catch (Exception) {
 					}
@@ -163,7 +163,7 @@ namespace kwo170n {
 
 		private bool IsMetaTableExist(nuT evdefenConnection)
 		{
-			return evdefenConnection.N(new EgF(TablesTable)) && evdefenConnection.N(new EgF(TableColumnsTable)) ? true : false;
+			return evdefenConnection.N(new StatementTable(TablesTable)) && evdefenConnection.N(new StatementTable(TableColumnsTable)) ? true : false;
 		}
 
 		/// <summary>
@@ -184,7 +184,7 @@ namespace kwo170n {
 		/// Drops an existing table first so a rebuild never fails on a name clash and never keeps
 		/// stale rows.
 		/// </summary>
-		private void RecreateMetaTable(nuT evdefenConnection, EgF tableId, ERw[] columns)
+		private void RecreateMetaTable(nuT evdefenConnection, StatementTable tableId, ColumnDeclaration[] columns)
 		{
 			if (evdefenConnection.N(tableId)) {
 
@@ -194,7 +194,7 @@ namespace kwo170n {
 			var createSQL = new ERu((njv)null);
 			createSQL.Wh(tableId);
 
-			var columnList = new CloneableList<ERw>();
+			var columnList = new CloneableList<ColumnDeclaration>();
 			for (var i = 0; i < columns.Length; i++) {
 				columnList.Add(columns[i]);
 			}
@@ -333,7 +333,7 @@ namespace kwo170n {
 			// to remove duplicated parameter
 			for (var i = 0; i < _procedureResult.y(); ++i) {
 
-				string parameterName = EdE.F<string>(_procedureResult.T(i), 834, 'Ϳ');
+				string parameterName = ResultColumn.F<string>(_procedureResult.T(i), 834, 'Ϳ');
 
 				if (OrdinalKeyList.b<object, System.Collections.Hashtable>(parameterNameMap, parameterName, 446, 'ƺ')) {
 
@@ -403,9 +403,9 @@ namespace kwo170n {
 			evdefenConnection.ExecuteQuery(new ESa(EFX.m(_sql), 1), _insertSQL, 0);
 		}
 
-		private EgF ToTableId(string tableName)
+		private StatementTable ToTableId(string tableName)
 		{
-			return new EgF(tableName);
+			return new StatementTable(tableName);
 		}
 
 		/// <summary>
@@ -436,7 +436,7 @@ namespace kwo170n {
 		/// <summary>
 		/// The SQL builder is created on first use and cached for later calls.
 		/// </summary>
-		private static string CreateMetaTableName(EgF tableId)
+		private static string CreateMetaTableName(StatementTable tableId)
 		{
 			if (sqlBuilder == null) {
 				sqlBuilder = nTw.P();
@@ -444,9 +444,9 @@ namespace kwo170n {
 			return sqlBuilder.qq(tableId);
 		}
 
-		private static ERw CreateColumn(string name, string type, bool isKey, int length)
+		private static ColumnDeclaration CreateColumn(string name, string type, bool isKey, int length)
 		{
-			var column = new ERw();
+			var column = new ColumnDeclaration();
 			column.R = name;
 			column.p = type;
 			column.H = isKey;
@@ -461,7 +461,7 @@ namespace kwo170n {
 		/// Parameter names come from column positions, so values passed to ExecuteSQL must be named
 		/// p0, p1 and so on in the same order as the column array.
 		/// </summary>
-		private static CloneableList<ERj> CreateValueList(ERw[] columns)
+		private static CloneableList<ERj> CreateValueList(ColumnDeclaration[] columns)
 		{
 			var values = new CloneableList<ERj>();
 			for (int i = 0; i < columns.Length; i++) {
@@ -470,7 +470,7 @@ namespace kwo170n {
 			return values;
 		}
 
-		private static string CreateInsertSql(EgF tableId, CloneableList<ERj> values)
+		private static string CreateInsertSql(StatementTable tableId, CloneableList<ERj> values)
 		{
 			var insertSQL = new EFv((njv)null);
 			insertSQL.Wh(tableId);
@@ -498,16 +498,16 @@ namespace kwo170n {
 			t[3] = ProcedureParametersTable;
 			t[4] = ConstraintsTable;
 			t[5] = ConstraintColumnsTable;
-			ConstraintColumnsColumns = new ERw[3];
+			ConstraintColumnsColumns = new ColumnDeclaration[3];
 			ConstraintColumnsColumns[0] = CreateColumn("Id", "string", false, 200);
 			ConstraintColumnsColumns[1] = CreateColumn("ConstraintId", "string", true, 200);
 			ConstraintColumnsColumns[2] = CreateColumn("ColumnId", "string", false, 200);
-			ConstraintsColumns = new ERw[4];
+			ConstraintsColumns = new ColumnDeclaration[4];
 			ConstraintsColumns[0] = CreateColumn("Id", "string", true, 200);
 			ConstraintsColumns[1] = CreateColumn("TableName", "string", false, 200);
 			ConstraintsColumns[2] = CreateColumn("ConstraintName", "string", false, 200);
 			ConstraintsColumns[3] = CreateColumn("ConstraintType", "string", false, 40);
-			ProcedureParametersColumns = new ERw[10];
+			ProcedureParametersColumns = new ColumnDeclaration[10];
 			ProcedureParametersColumns[0] = CreateColumn("Id", "string", true, 200);
 			ProcedureParametersColumns[1] = CreateColumn("ParentId", "string", false, 200);
 			ProcedureParametersColumns[2] = CreateColumn("CatalogName", "string", false, 200);
@@ -518,13 +518,13 @@ namespace kwo170n {
 			ProcedureParametersColumns[7] = CreateColumn("Direction", "string", false, 10);
 			ProcedureParametersColumns[8] = CreateColumn("DataType", "string", false, 200);
 			ProcedureParametersColumns[9] = CreateColumn("Scale", "int", false, 200);
-			ProceduresColumns = new ERw[5];
+			ProceduresColumns = new ColumnDeclaration[5];
 			ProceduresColumns[0] = CreateColumn("Id", "string", true, 200);
 			ProceduresColumns[1] = CreateColumn("CatalogName", "string", false, 200);
 			ProceduresColumns[2] = CreateColumn("SchemaName", "string", false, 200);
 			ProceduresColumns[3] = CreateColumn("ProcedureName", "string", false, 200);
 			ProceduresColumns[4] = CreateColumn("ProcedureType", "string", false, 200);
-			TableColumnsColumns = new ERw[11];
+			TableColumnsColumns = new ColumnDeclaration[11];
 			TableColumnsColumns[0] = CreateColumn("Id", "string", true, 200);
 			TableColumnsColumns[1] = CreateColumn("ParentId", "string", false, 200);
 			TableColumnsColumns[2] = CreateColumn("CatalogName", "string", false, 200);
@@ -536,7 +536,7 @@ namespace kwo170n {
 			TableColumnsColumns[8] = CreateColumn("IsDbGenerated", "int", false, 0);
 			TableColumnsColumns[9] = CreateColumn("IsOwnedByDB", "int", false, 0);
 			TableColumnsColumns[10] = CreateColumn("Scale", "int", false, 0);
-			TablesColumns = new ERw[5];
+			TablesColumns = new ColumnDeclaration[5];
 			TablesColumns[0] = CreateColumn("Id", "string", true, 200);
 			TablesColumns[1] = CreateColumn("TableName", "string", false, 200);
 			TablesColumns[2] = CreateColumn("TableType", "string", false, 200);

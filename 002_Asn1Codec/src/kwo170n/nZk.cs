@@ -33,9 +33,9 @@ namespace kwo170n
        private nug cacheProvider;
        private RMp.Q state;
 
-       public bool f(EgF table)
+       public bool f(StatementTable table)
        {
-           EgF statusTable = this.GetStatusTable(table);
+           StatementTable statusTable = this.GetStatusTable(table);
            ng<Ya> parameters = new ng<Ya>();
            if (table != null)
                parameters.Add(new Ya(tableNameColumn, table.N()));
@@ -61,7 +61,7 @@ namespace kwo170n
            return statuses;
        }
 
-       public Yx P(EgF table)
+       public Yx P(StatementTable table)
        {
            if (!this.EnsureStatusTable(table.y(), table.v()))
                return null;
@@ -129,14 +129,14 @@ namespace kwo170n
            // Throws if tables is null, because only u fills in a default list for null.
            for (int index = 0; index < tables.h(); index++)
            {
-               EgF table = new EgF(tables.Get(index)[0], tables.Get(index)[1], "");
+               StatementTable table = new StatementTable(tables.Get(index)[0], tables.Get(index)[1], "");
                if (this.TableExists(this.GetStatusTable(table)))
                    this.ExecuteStatement("DROP TABLE " + this.GetStatusTableName(table), new ng<Ya>());
            }
            return true;
        }
 
-       public bool T(EgF table, EHa lastModTime, EHa lastRunTime, string status, string info)
+       public bool T(StatementTable table, EHa lastModTime, EHa lastRunTime, string status, string info)
        {
            var entry = new Yx(table, lastModTime, lastRunTime, status, info);
            bool ready = this.EnsureConnection() && this.EnsureStatusTable(entry.e.y(), entry.e.v());
@@ -180,7 +180,7 @@ namespace kwo170n
            return saved;
        }
 
-       public EHa a(EgF table, string tableName)
+       public EHa a(StatementTable table, string tableName)
        {
            if (!this.EnsureStatusTable(table.y(), table.v()))
                return null;
@@ -255,7 +255,7 @@ namespace kwo170n
            return state.K;
        }
 
-       private bool TableExists(EgF table)
+       private bool TableExists(StatementTable table)
        {
            if (connection == null || state.f == null)
                return false;
@@ -294,7 +294,7 @@ namespace kwo170n
        {
            if (connection == null || state.f == null)
                return false;
-           EgF table = new EgF(catalog, schema, W);
+           StatementTable table = new StatementTable(catalog, schema, W);
            if (!this.TableExists(table))
            {
                // Placeholders 0 to 3 take the provider's type names and 4 to 8 the column names;
@@ -378,17 +378,17 @@ namespace kwo170n
            return connected;
        }
 
-       private string GetStatusTableName(EgF table)
+       private string GetStatusTableName(StatementTable table)
        {
            string tableName = cacheProvider.Du(this.GetStatusTable(table));
            return tableName;
        }
 
-       private EgF GetStatusTable(EgF table)
+       private StatementTable GetStatusTable(StatementTable table)
        {
            string catalog = table != null ? table.y() : null;
            string schema = table != null ? table.v() : null;
-           EgF statusTable = new EgF(catalog, schema, W, W);
+           StatementTable statusTable = new StatementTable(catalog, schema, W, W);
            return statusTable;
        }
 
@@ -412,7 +412,7 @@ namespace kwo170n
            {
                string catalog = tables.Get(index)[0];
                string schema = tables.Get(index)[1];
-               EgF statusTable = new EgF(catalog, schema, W, W);
+               StatementTable statusTable = new StatementTable(catalog, schema, W, W);
                if (this.EnsureStatusTable(catalog, schema))
                {
                    DbDataReader reader = nuZ.a(connection, "SELECT * FROM " + this.GetStatusTableName(statusTable)) as DbDataReader;
@@ -426,7 +426,7 @@ namespace kwo170n
            return statuses.h() == 0 ? null : statuses;
        }
 
-       private static Yx FindStatus(ng<Yx> statuses, EgF table)
+       private static Yx FindStatus(ng<Yx> statuses, StatementTable table)
        {
            // Every status is scanned, so if several match, the last match is returned.
            Yx found = null;
@@ -476,7 +476,7 @@ namespace kwo170n
                status.b = value != null ? new EHa((DateTime)value) : null;
            }
            var tableName = (string)this.GetColumnValue(reader, "TableName", false);
-           status.e = new EgF(catalog, schema, tableName, tableName);
+           status.e = new StatementTable(catalog, schema, tableName, tableName);
            return status;
        }
 
@@ -497,7 +497,7 @@ namespace kwo170n
            return true;
        }
 
-       private static bool AreSameTable(EgF first, EgF second)
+       private static bool AreSameTable(StatementTable first, StatementTable second)
        {
            bool same = StringTools.Fb(first.y(), second.y());
            same &= StringTools.Fb(first.v(), second.v());
@@ -573,14 +573,14 @@ namespace kwo170n
            return properties;
        }
 
-       private static string BuildStatusQuery(EgF table, string tableName)
+       private static string BuildStatusQuery(StatementTable table, string tableName)
        {
            nTw builder = nTw.P();
            builder.S(new EFZ((njv)null));
            CloneableList<ERj> columns = new CloneableList<ERj>();
            columns.Add(new Egi());
            builder.xL(columns);
-           builder.xD(new EgF(table.y(), table.v(), W));
+           builder.xD(new StatementTable(table.y(), table.v(), W));
            ERX criteria = new ERX(new EFg("TableName"), EEw.W, new EgM(SqlLiteralKind.k, tableName));
            builder.xO(criteria);
            object query = builder.L();
@@ -604,7 +604,7 @@ namespace kwo170n
             public Yx() : this(null, null, null, "", "")
             {
             }
-            public Yx(EgF table, EHa lastModTime, EHa lastRunTime, string status, string info)
+            public Yx(StatementTable table, EHa lastModTime, EHa lastRunTime, string status, string info)
             {
                 e = table;
                 b = lastModTime;
@@ -613,7 +613,7 @@ namespace kwo170n
                 t = info;
             }
 
-            public EgF e;
+            public StatementTable e;
             public EHa b;
             public EHa a;
             public string j;

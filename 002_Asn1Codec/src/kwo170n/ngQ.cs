@@ -18,7 +18,7 @@ namespace kwo170n
 			}
 			object format = b.Rx("format");
 			object result = null;
-			format = EdE.F<string>(format as string, 404, 'Ʃ');
+			format = ResultColumn.F<string>(format as string, 404, 'Ʃ');
 			if (StringEqualsProxy.Q<string, string>((string)format, "XML", 208, 234))
 			{
 				result = ngQ.j;

@@ -28,7 +28,7 @@ namespace kwo170n
 		/// </summary>
 		public IComputedColumn tk(string c)
 		{
-			object key = EdE.F<string>(c, 70, '{');
+			object key = ResultColumn.F<string>(c, 70, '{');
 			object result;
 			if (OrdinalKeyList.b<object, Hashtable>(state.y, key as string, 750, '˪'))
 			{
@@ -46,7 +46,7 @@ namespace kwo170n
 		/// </summary>
 		public SqlLiteral tt(string c)
 		{
-			object key = EdE.F<string>(c, 863, '͢');
+			object key = ResultColumn.F<string>(c, 863, '͢');
 			object result;
 			if (OrdinalKeyList.b<object, Hashtable>(literals, (string)key, 83, 'W'))
 			{
@@ -110,9 +110,9 @@ namespace kwo170n
 				object tableName = "";
 				if (table != null)
 				{
-					catalog = ((EgF)table).y();
-					schema = ((EgF)table).v();
-					tableName = ((EgF)table).P();
+					catalog = ((StatementTable)table).y();
+					schema = ((StatementTable)table).v();
+					tableName = ((StatementTable)table).P();
 				}
 				for (int i = 0; i < (columns as CloneableList<ERj>).v(); i++)
 				{
@@ -192,13 +192,13 @@ namespace kwo170n
 						{
 							format = state.D;
 						}
-						state.y.t(EdE.F<string>((column as ERj).P(), 242, 'Ï'), njn.x(this.connection, query, function, (string)tableName, (npw)(object)tableColumns, (string)format));
+						state.y.t(ResultColumn.F<string>((column as ERj).P(), 242, 'Ï'), njn.x(this.connection, query, function, (string)tableName, (npw)(object)tableColumns, (string)format));
 					}
 					else
 					{
 						if (column as ERj is ERi)
 						{
-							literals.t(EdE.F<string>((column as ERj).P(), 885, '͈'), (column as ERj).nn());
+							literals.t(ResultColumn.F<string>((column as ERj).P(), 885, '͈'), (column as ERj).nn());
 						}
 						else
 						{

@@ -135,7 +135,7 @@ namespace kwo170n
 
 			if(statement is EFZ)
 			{
-				foreach(EgF table in ((EFZ)statement).r())
+				foreach(StatementTable table in ((EFZ)statement).r())
 				{
 					if(H(table) == false)
 					{
@@ -143,7 +143,7 @@ namespace kwo170n
 					}
 				}
 			}
-			else if (H((EgF)statement.nk()) == false)
+			else if (H((StatementTable)statement.nk()) == false)
 			{
 				_result.a(EST.W);
 			}
@@ -164,7 +164,7 @@ namespace kwo170n
 			}
 			if (statement is EFZ)
 			{
-				CloneableList<EgF> tables = ((EFZ)statement).r() as CloneableList<EgF>;
+				CloneableList<StatementTable> tables = ((EFZ)statement).r() as CloneableList<StatementTable>;
 				if (tables != null && tables.v() > 1 && !I)
 				{
 					_result.a(EST.W);
@@ -367,7 +367,7 @@ namespace kwo170n
 			return false;
 		}
 
-		protected internal virtual bool H(EgF table)
+		protected internal virtual bool H(StatementTable table)
 		{
 			// A table that reports yA or yk cannot be used here.
 			if (table.yA() == true)

@@ -267,7 +267,7 @@ namespace kwo170n
 				{
 					// With no source table, an empty-named table stands in so that name lookups
 					// below still have a target.
-					table = new EgF("");
+					table = new StatementTable("");
 				}
 				if ((query as EFX).a() != null && reader != null)
 				{
@@ -281,14 +281,14 @@ namespace kwo170n
 						// table. Aliased names are mapped to the real table they refer to.
 						if (StringTools.jd((string)tableName))
 						{
-							tableName = (table as EgF).P();
+							tableName = (table as StatementTable).P();
 						}
 						else
 						{
 							ICopyable source = (select as ERE).Ws((string)tableName);
-							if ((source as EgF) != null)
+							if ((source as StatementTable) != null)
 							{
-								tableName = (source as EgF).P();
+								tableName = (source as StatementTable).P();
 							}
 						}
 						object key = Http2ConnectionState.T<string>(tableName as string, 685, 'ʊ');
@@ -325,7 +325,7 @@ namespace kwo170n
 					((njE)resolver).v(query as EFX, tables);
 					// The resolver and the per-table column map are attached to the select before
 					// the reader is wrapped, so the wrapper can evaluate the rewritten columns.
-					nSg context = new nwu(this.i, resolver, ((EgF)table).y(), (table as EgF).v(), ((EgF)table).P(), tables);
+					nSg context = new nwu(this.i, resolver, ((StatementTable)table).y(), (table as StatementTable).v(), ((StatementTable)table).P(), tables);
 					(query as EFX).Q().WG((nwu)context);
 					result = new nHY((IResultCursor)reader, ((EFX)query).Q(), this.i, ProcessOptions.A.f(OptionKey.RV, false));
 				}
@@ -411,14 +411,14 @@ namespace kwo170n
 				ColumnDescription column = metadata[i];
 				// Each metadata column becomes a field bound to its own catalog, schema and table,
 				// and keeps the metadata for later lookup.
-				ERj field = new EFg(new EgF(column.i(), column.f(), column.y()), column.P(), column.r());
+				ERj field = new EFg(new StatementTable(column.i(), column.f(), column.y()), column.P(), column.r());
 				field.K(new ERY(column));
 				((CloneableList<ERj>)columns).Add(field);
 			}
 			EFZ select = new EFZ((njv)null);
 			((ERE)select).Wd(columns as CloneableList<ERj>);
 			object table = ((query as EFX).Q() as ERE).nk();
-			EgF source = new EgF((table as EgF).f(), (table as EgF).N());
+			StatementTable source = new StatementTable((table as StatementTable).f(), (table as StatementTable).N());
 			((ERE)select).Wh(source);
 			object result = new nHY((IResultCursor)reader, (ERE)select, this.i, true);
 			return (IResultCursor)result;

@@ -158,7 +158,7 @@ namespace kwo170n
 									{
 										ISqlVisitable declaredWhere = cmd.nk();
 										//get the column collection of the target table
-										target = parent.F((declaredWhere as EgF).y(), (declaredWhere as EgF).v(), (declaredWhere as EgF).f(), false, true);
+										target = parent.F((declaredWhere as StatementTable).y(), (declaredWhere as StatementTable).v(), (declaredWhere as StatementTable).f(), false, true);
 									}
 
 									//throw exception if the column does not exist or is read-only
@@ -512,7 +512,7 @@ namespace kwo170n
 
 			// The procedure is named by the command itself for EgZ.B, otherwise by the parsed
 			// statement.
-			ICopyable declaredProc = cmd.N() == EgZ.B ? new EgF(cmd.C()) : cmd.Q().nk();
+			ICopyable declaredProc = cmd.N() == EgZ.B ? new StatementTable(cmd.C()) : cmd.Q().nk();
 
 			ESY[] procDsParms = new ESY[] { };
 
@@ -520,7 +520,7 @@ namespace kwo170n
 			{
 				// If parameter lookup fails, the list stays empty and every value is treated as
 				// type 16.
-				procDsParms = parent.GetProcedureParameters((declaredProc as EgF).y(), (declaredProc as EgF).v(), (declaredProc as EgF).f());
+				procDsParms = parent.GetProcedureParameters((declaredProc as StatementTable).y(), (declaredProc as StatementTable).v(), (declaredProc as StatementTable).f());
 			}
 			catch (System.Exception stgParam)
 			{

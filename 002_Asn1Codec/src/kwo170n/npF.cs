@@ -122,7 +122,7 @@ namespace kwo170n {
     /// Throws on any mode name that is not one of the eight known names.
     /// </summary>
     private void v(string b) {
-      object c = (object)EdE.F<string>(b, 116, 'I');
+      object c = (object)ResultColumn.F<string>(b, 116, 'I');
       if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(npF.E, c as string, 196, 'À'))
         throw ProviderMessages.T("ConnectionException", "Unknown mode encountered: [{0}]", new object[1] { (object)b });
       this.y |= npF.E.e(c as string);

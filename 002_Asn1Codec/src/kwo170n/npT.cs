@@ -159,7 +159,7 @@ namespace kwo170n {
     public bool v(string b) {
       try {
         this.m();
-        return OrdinalKeyList.b<object, System.Collections.Hashtable>(this.dey, b == null ? "" : EdE.F<string>(b, 199, 'ú'), 79, 'K');
+        return OrdinalKeyList.b<object, System.Collections.Hashtable>(this.dey, b == null ? "" : ResultColumn.F<string>(b, 199, 'ú'), 79, 'K');
       }
       catch (Exception ex) {
         return false;
@@ -175,7 +175,7 @@ namespace kwo170n {
     /// </summary>
     public int Q(string b) {
       this.m();
-      object obj = b == null ? (object)"" : (object)EdE.F<string>(b, 856, 'ͥ');
+      object obj = b == null ? (object)"" : (object)ResultColumn.F<string>(b, 856, 'ͥ');
       if (OrdinalKeyList.b<object, System.Collections.Hashtable>(this.dey, obj as string, 425, 'ƭ'))
         return this.dey.e(obj as string);
       this.td(b);
@@ -216,7 +216,7 @@ namespace kwo170n {
 
     protected internal npj X(string b) {
       this.m();
-      object obj1 = b == null ? (object)"" : (object)EdE.F<string>(b, 640, 'ʽ');
+      object obj1 = b == null ? (object)"" : (object)ResultColumn.F<string>(b, 640, 'ʽ');
       if (OrdinalKeyList.b<object, System.Collections.Hashtable>(this.dey, obj1 as string, 906, 'Ύ')) {
         int index = this.dey.e((string)obj1);
         return this.dex.Get(index);
@@ -256,7 +256,7 @@ namespace kwo170n {
           ++num;
           object t = this.tj(item);
           if (!StringTools.jd(t as string)) {
-            object t1 = EdE.F<string>(t as string, 705, '˼');
+            object t1 = ResultColumn.F<string>(t as string, 705, '˼');
             this.dey.t(t1 as string, num);
           }
         }

@@ -26,8 +26,8 @@ namespace kwo170n
 		{
 			ERg statement = dog.FQ();
 			EFi source = (EFi)(object)statement;
-			EgF sourceTable = GetSourceTable(source);
-			EgF cacheTable = GetCacheTable(o, source);
+			StatementTable sourceTable = GetSourceTable(source);
+			StatementTable cacheTable = GetCacheTable(o, source);
 			string checkColumn = GetTimeCheckColumn(j, sourceTable.f());
 			return GetLastModified(cacheTable, source.E(), checkColumn);
 		}
@@ -46,11 +46,11 @@ namespace kwo170n
 			}
 			return (IResultCursor)executor.tA(parameters);
 		}
-		private bool CacheTableExists(EgF table)
+		private bool CacheTableExists(StatementTable table)
 		{
 			return o.N(table);
 		}
-		private int CountCacheRows(EgF table, string column)
+		private int CountCacheRows(StatementTable table, string column)
 		{
 			int result = 0;
 			IResultCursor reader = null;
@@ -101,7 +101,7 @@ namespace kwo170n
 			j.et(log.ToString(), 1);
 			return result;
 		}
-		private EHa GetLastModified(EgF cacheTable, string tableName, string checkColumn)
+		private EHa GetLastModified(StatementTable cacheTable, string tableName, string checkColumn)
 		{
 			if (Ek.p(checkColumn, "*"))
 			{
@@ -174,7 +174,7 @@ namespace kwo170n
 			}
 			return lastModified;
 		}
-		private EHa GetMinimumFromSource(string cacheKey, EgF sourceTable, string checkColumn, string functionName)
+		private EHa GetMinimumFromSource(string cacheKey, StatementTable sourceTable, string checkColumn, string functionName)
 		{
 			if (Ek.p(checkColumn, "*"))
 			{
@@ -214,7 +214,7 @@ namespace kwo170n
 			}
 			return null;
 		}
-		private int ReplicateDeletes(string cacheKey, EgF sourceTable, EgF cacheTable, string checkColumn, EHa since)
+		private int ReplicateDeletes(string cacheKey, StatementTable sourceTable, StatementTable cacheTable, string checkColumn, EHa since)
 		{
 			if (since == null)
 			{
@@ -270,7 +270,7 @@ namespace kwo170n
 			}
 			return affected;
 		}
-		private int ReplicateInBatches(string cacheKey, EgF sourceTable, EgF cacheTable, string checkColumn, EHa from, EHa to, bool inclusive, bool flag)
+		private int ReplicateInBatches(string cacheKey, StatementTable sourceTable, StatementTable cacheTable, string checkColumn, EHa from, EHa to, bool inclusive, bool flag)
 		{
 			// The cache table is created from the full source select before the column batches are
 			// written.
@@ -340,7 +340,7 @@ namespace kwo170n
 			}
 			return result;
 		}
-		private int ReplicateRows(string cacheKey, EgF cacheTable, string checkColumn, EHa from, EHa to, bool inclusive, bool flag, EFC query)
+		private int ReplicateRows(string cacheKey, StatementTable cacheTable, string checkColumn, EHa from, EHa to, bool inclusive, bool flag, EFC query)
 		{
 			ERg statement = new ERg((njv)null);
 			if (o.N().dmn)
@@ -413,7 +413,7 @@ namespace kwo170n
 			}
 			return result;
 		}
-		private void CreateCacheTable(string cacheKey, EFi source, EgF cacheTable, EFC query, string checkColumn)
+		private void CreateCacheTable(string cacheKey, EFi source, StatementTable cacheTable, EFC query, string checkColumn)
 		{
 			ERg statement = new ERg((njv)null);
 			bool first = source != null && source.nG();
@@ -467,8 +467,8 @@ namespace kwo170n
 			string minimumFunction = ProcessOptions.A.L(OptionKey.RF, (string)null) as string;
 			ERg statement = dog.FQ();
 			EFi source = (EFi)(object)statement;
-			EgF sourceTable = GetSourceTable(source);
-			EgF cacheTable = GetCacheTable(o, source);
+			StatementTable sourceTable = GetSourceTable(source);
+			StatementTable cacheTable = GetCacheTable(o, source);
 			string cacheTableName = source.E();
 			string checkColumn = GetTimeCheckColumn(j, sourceTable.f());
 			object selectedColumns = source.r();
@@ -656,13 +656,13 @@ namespace kwo170n
 				}
 			}
 		}
-		private void ResetCacheStatus(nuT provider, EgF table)
+		private void ResetCacheStatus(nuT provider, StatementTable table)
 		{
 			nZk status = new nZk(provider);
 			status.f(table);
 			status.X();
 		}
-		private void WriteStatus(nuT provider, string error, EgF table, EHa to, EHa from, int count)
+		private void WriteStatus(nuT provider, string error, StatementTable table, EHa to, EHa from, int count)
 		{
 			nZk status = new nZk(provider);
 			string state;
@@ -801,7 +801,7 @@ namespace kwo170n
 			}
 			return result;
 		}
-		private bool IsFullReplicate(bool cacheExists, EgF table)
+		private bool IsFullReplicate(bool cacheExists, StatementTable table)
 		{
 			if (cacheExists)
 			{
@@ -822,7 +822,7 @@ namespace kwo170n
 			}
 			return result;
 		}
-		private bool SupportsDeletes(nvL connection, ERE statement, EgF table)
+		private bool SupportsDeletes(nvL connection, ERE statement, StatementTable table)
 		{
 			bool excluded = ((ERg)statement).nb() || o.N().l;
 			bool enabled = ProcessOptions.A.f(OptionKey.RQ, false);
@@ -850,29 +850,29 @@ namespace kwo170n
 			}
 			return false;
 		}
-		private static EgF GetSourceTable(EFi source)
+		private static StatementTable GetSourceTable(EFi source)
 		{
 			if (source.nV() != null)
 			{
-				return source.nV().nk() as EgF;
+				return source.nV().nk() as StatementTable;
 			}
-			return source.nk() as EgF;
+			return source.nk() as StatementTable;
 		}
-		private static EgF GetCacheTable(nuT provider, EFi source)
+		private static StatementTable GetCacheTable(nuT provider, EFi source)
 		{
 			string name = i(provider.S(), provider.N().T, source.E(), "");
-			EgF table;
+			StatementTable table;
 			if (source.nV() != null)
 			{
-				table = new EgF(source.nk().y(), source.nk().v(), name);
+				table = new StatementTable(source.nk().y(), source.nk().v(), name);
 			}
 			else
 			{
-				table = new EgF((string)null, provider.S().uw(), name, name, (EFL)null, (EgF)null, (EFC)null, (EFR)null);
+				table = new StatementTable((string)null, provider.S().uw(), name, name, (EFL)null, (StatementTable)null, (EFC)null, (EFR)null);
 			}
 			return table;
 		}
-		private static string BuildMaxQuery(EgF table, string column)
+		private static string BuildMaxQuery(StatementTable table, string column)
 		{
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
@@ -884,7 +884,7 @@ namespace kwo170n
 			builder.xD(table);
 			return builder.L();
 		}
-		private static string BuildMinQuery(EgF table, string functionName, string column)
+		private static string BuildMinQuery(StatementTable table, string functionName, string column)
 		{
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
@@ -896,7 +896,7 @@ namespace kwo170n
 			builder.xD(table);
 			return builder.L();
 		}
-		private static string BuildCountQuery(EgF table, string column)
+		private static string BuildCountQuery(StatementTable table, string column)
 		{
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));
@@ -908,7 +908,7 @@ namespace kwo170n
 			builder.xD(table);
 			return builder.L();
 		}
-		private static string BuildDeletedQuery(EgF cacheTable, EgF sourceTable, string column, EHa since)
+		private static string BuildDeletedQuery(StatementTable cacheTable, StatementTable sourceTable, string column, EHa since)
 		{
 			EFd deleted = new EFd((njv)null);
 			deleted.Wh(sourceTable);
@@ -921,7 +921,7 @@ namespace kwo170n
 			builder.S(statement);
 			return builder.L();
 		}
-		private static string BuildCreateTableQuery(EgF cacheTable, EgF sourceTable)
+		private static string BuildCreateTableQuery(StatementTable cacheTable, StatementTable sourceTable)
 		{
 			EFZ select = new EFZ((njv)null);
 			CloneableList<ERj> fields = new CloneableList<ERj>();
@@ -936,7 +936,7 @@ namespace kwo170n
 			builder.S(statement);
 			return builder.L();
 		}
-		private static EFC BuildSelect(nn<string, npw> tableColumns, EgF table, CloneableList<ERj> fields, string schema, niL settings, bool flag)
+		private static EFC BuildSelect(nn<string, npw> tableColumns, StatementTable table, CloneableList<ERj> fields, string schema, niL settings, bool flag)
 		{
 			nTw builder = nTw.P() as nTw;
 			builder.S(new EFZ((njv)null));

@@ -7,6 +7,6 @@ namespace kwo170n
 	{
 		void SetWriterOption(bool value);
 
-		nid Write(IResultCursor reader, EgF table, niS options);
+		nid Write(IResultCursor reader, StatementTable table, niS options);
 	}
 }

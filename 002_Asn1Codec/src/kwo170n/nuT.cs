@@ -236,7 +236,7 @@ namespace kwo170n
                     object resultSet = new dbops.RealDbSingleResultSet(reader, schema, -1, (dbops.RealDbDataAccess)null);
                     if (query.a() != null)
                     {
-                        EgF table = schema == null ? new EgF("") : (EgF)schema.nk();
+                        StatementTable table = schema == null ? new StatementTable("") : (StatementTable)schema.nk();
                         nua checker = new nua(this.state.i);
                         checker.S(query.Q());
                         if (checker.r())
@@ -288,7 +288,7 @@ namespace kwo170n
             return parent as IObjectTreeNode;
         }
 
-        public void S(EgF table, ERE schema, ColumnDescription[] columns, bool alter, bool commit)
+        public void S(StatementTable table, ERE schema, ColumnDescription[] columns, bool alter, bool commit)
         {
             this.o(table, schema, columns, alter, commit, false);
         }
@@ -297,7 +297,7 @@ namespace kwo170n
         /// Only one caching operation may be open at a time; P must be called to end it before the
         /// next starts. The connection count taken by B is released in P.
         /// </summary>
-        public void o(EgF table, ERE schema, ColumnDescription[] columns, bool alter, bool commit, bool skipSchemaCheck)
+        public void o(StatementTable table, ERE schema, ColumnDescription[] columns, bool alter, bool commit, bool skipSchemaCheck)
         {
             if (this.caching)
             {
@@ -348,10 +348,10 @@ namespace kwo170n
             return this.state.Q;
         }
 
-        public EgF H()
+        public StatementTable H()
         {
             object table = this.state.t;
-            return table as EgF;
+            return table as StatementTable;
         }
 
         /// <summary>
@@ -710,7 +710,7 @@ namespace kwo170n
         /// EFd schemas skip table creation and schema sync entirely. Otherwise a missing table is
         /// created, and an existing one is reconciled with the columns.
         /// </summary>
-        public void h(EgF table, ERE schema, ColumnDescription[] columns, bool alter)
+        public void h(StatementTable table, ERE schema, ColumnDescription[] columns, bool alter)
         {
             if (!(schema is EFd))
             {
@@ -730,7 +730,7 @@ namespace kwo170n
         /// queried with quotes doubled in the name. Other dialects rely on a zero-row SELECT that
         /// throws when the table is absent.
         /// </summary>
-        public bool N(EgF table)
+        public bool N(StatementTable table)
         {
             IDataReader reader = null;
             bool exists = false;
@@ -739,7 +739,7 @@ namespace kwo170n
                 this.B();
                 if (this.S().uk() is niQ)
                 {
-                    string tableName = EdE.F<string>(table.N(), 704, '˽') as string;
+                    string tableName = ResultColumn.F<string>(table.N(), 704, '˽') as string;
                     if (tableName != null)
                     {
                         tableName = tableName.Replace("'", "''");
@@ -785,7 +785,7 @@ namespace kwo170n
             return exists;
         }
 
-        private void CreateTable(EgF table, ColumnDescription[] columns)
+        private void CreateTable(StatementTable table, ColumnDescription[] columns)
         {
             this.B();
             EF sql = new EF();
@@ -831,7 +831,7 @@ namespace kwo170n
             }
         }
 
-        private void UpdateTableSchema(EgF table, ERE schema, ColumnDescription[] columns, bool alter)
+        private void UpdateTableSchema(StatementTable table, ERE schema, ColumnDescription[] columns, bool alter)
         {
             ng<ERj> added = new ng<ERj>();
             ng<string> removed = new ng<string>();
@@ -951,7 +951,7 @@ namespace kwo170n
             }
         }
 
-        internal int j(EgF table, ERE schema, ng<ERj> added, ng<string> removed, ng<ERj> resized)
+        internal int j(StatementTable table, ERE schema, ng<ERj> added, ng<string> removed, ng<ERj> resized)
         {
             this.B();
             try
@@ -1108,17 +1108,17 @@ namespace kwo170n
             return result;
         }
 
-        private void DropColumn(EgF table, string column)
+        private void DropColumn(StatementTable table, string column)
         {
             this.AlterColumn(table, column, null, true);
         }
 
-        private void AddColumn(EgF table, string column, string type)
+        private void AddColumn(StatementTable table, string column, string type)
         {
             this.AlterColumn(table, column, type, false);
         }
 
-        private void AlterColumn(EgF table, string column, string type, bool drop)
+        private void AlterColumn(StatementTable table, string column, string type, bool drop)
         {
             string action = drop ? " DROP COLUMN " : " ADD ";
             string[] parts = new string[6];
@@ -1151,7 +1151,7 @@ namespace kwo170n
             }
         }
 
-        private void ModifyColumn(EgF table, string column, string type)
+        private void ModifyColumn(StatementTable table, string column, string type)
         {
             EF sql = new EF("ALTER TABLE ");
             sql.l(this.database.Du(table));
@@ -1204,7 +1204,7 @@ namespace kwo170n
             this.ExecuteNonQuery(sql, new ng<nud>());
         }
 
-        public void i(EgF table)
+        public void i(StatementTable table)
         {
             object lockObject;
             Yd.w<object>(lockObject = syncRoot, 161, 150);
@@ -1330,7 +1330,7 @@ namespace kwo170n
             return this.database.DD(query) as string;
         }
 
-        public void a(EgF source, EgF target)
+        public void a(StatementTable source, StatementTable target)
         {
             this.B();
             try

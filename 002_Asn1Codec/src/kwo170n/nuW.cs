@@ -136,7 +136,7 @@ namespace kwo170n
             {
                 table = statement.T().nk();
             }
-            ColumnDescription[] columns = (ColumnDescription[])(object)nLj.v((IConnectionInfo)m_state.f, ((EgF)(object)table).y(), ((EgF)(object)table).v(), ((EgF)(object)table).f());
+            ColumnDescription[] columns = (ColumnDescription[])(object)nLj.v((IConnectionInfo)m_state.f, ((StatementTable)(object)table).y(), ((StatementTable)(object)table).v(), ((StatementTable)(object)table).f());
             CloneableList<ERj> keyColumns = GetKeyColumns(columns);
             string modifiedColumn = GetModifiedColumn(columns);
             ColumnDescription mappedKeyColumn = GetMappedKeyColumn(columns);
@@ -172,13 +172,13 @@ namespace kwo170n
                 // deleted first, so this depends on the cache accepting the insert.
                 if (statement.E())
                 {
-                    InsertRecords(statement.nk(), (EgF)(object)table, cacheKeys, this.Y);
-                    InsertRecords(statement.nk(), (EgF)(object)table, cacheKeys, X);
+                    InsertRecords(statement.nk(), (StatementTable)(object)table, cacheKeys, this.Y);
+                    InsertRecords(statement.nk(), (StatementTable)(object)table, cacheKeys, X);
                 }
                 // Orphaned cache rows are handled only when S() is false.
                 if (statement.E() && !statement.S())
                 {
-                    ReplaceOrDeleteRecords(statement.nk(), (EgF)(object)table, cacheKeys, dof);
+                    ReplaceOrDeleteRecords(statement.nk(), (StatementTable)(object)table, cacheKeys, dof);
                 }
                 // The in-sync message is logged only when no list holds a record. The lists are
                 // kept on the instance, so they are empty only if nothing was added during earlier
@@ -432,7 +432,7 @@ namespace kwo170n
             return differences;
         }
 
-        private string BuildInsertSql(EgF cacheTable, EgF sourceTable, CloneableList<ERj> keys)
+        private string BuildInsertSql(StatementTable cacheTable, StatementTable sourceTable, CloneableList<ERj> keys)
         {
             EFZ select = new EFZ((njv)null);
             select.Wh(sourceTable);
@@ -448,7 +448,7 @@ namespace kwo170n
             return writer.L() as string;
         }
 
-        private string BuildDeleteSql(EgF cacheTable, CloneableList<ERj> keys)
+        private string BuildDeleteSql(StatementTable cacheTable, CloneableList<ERj> keys)
         {
             ERZ delete = new ERZ((njv)null);
             delete.Wh(cacheTable);
@@ -462,7 +462,7 @@ namespace kwo170n
         /// Copies each record's rows from the source into the cache, matching on the key values. A
         /// new command is created for each record, while the parameter objects are reused.
         /// </summary>
-        private int InsertRecords(EgF cacheTable, EgF sourceTable, CloneableList<ERj> keys, ng<Ye> records)
+        private int InsertRecords(StatementTable cacheTable, StatementTable sourceTable, CloneableList<ERj> keys, ng<Ye> records)
         {
             int rowsAffected = 0;
             StatementParameterList parameters = new StatementParameterList();
@@ -493,7 +493,7 @@ namespace kwo170n
         /// Tries to copy each orphan row from the source. When nothing is inserted, the row is
         /// absent there, so it is deleted from the cache instead.
         /// </summary>
-        private int ReplaceOrDeleteRecords(EgF cacheTable, EgF sourceTable, CloneableList<ERj> keys, ng<Ye> records)
+        private int ReplaceOrDeleteRecords(StatementTable cacheTable, StatementTable sourceTable, CloneableList<ERj> keys, ng<Ye> records)
         {
             int rowsAffected = 0;
             StatementParameterList parameters = new StatementParameterList();

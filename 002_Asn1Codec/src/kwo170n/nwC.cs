@@ -269,7 +269,7 @@ namespace kwo170n {
                 }
             }
             nn<String, npw> tableColumns = new nn<String, npw>();
-            EgF reference = (EgF)criteria.nk();
+            StatementTable reference = (StatementTable)criteria.nk();
             // When the FROM clause names a table, its column layout is registered under the
             // select's name. The criteria are then wrapped so later evaluation sees those columns.
             if (reference != null && !StringTools.jd(reference.f())) {
@@ -438,7 +438,7 @@ namespace kwo170n {
         /// <summary>
         /// Returns the name of the first key column of the given table, or an empty string.
         /// </summary>
-        private string GetKeyColumnName(EgF reference) {
+        private string GetKeyColumnName(StatementTable reference) {
             // Any lookup failure is swallowed and leaves "". The caller then reads the "Id" field
             // instead.
             string keyName = "";
@@ -678,7 +678,7 @@ namespace kwo170n {
                                 if (right is EFg) {
                                     EFg target = (EFg)right;
                                     object owner = target.no();
-                                    EgF targetTable = owner as EgF;
+                                    StatementTable targetTable = owner as StatementTable;
                                     // A target column not qualified by a table is rejected.
                                     if (targetTable == null) {
                                         throw new ua("ParseReference", ProviderMessages.f("Reference value is invalid.", new object[0]));
@@ -691,7 +691,7 @@ namespace kwo170n {
                             }
                             else if (item is EFg) {
                                 object owner = ((EFg)item).no();
-                                EgF targetTable = owner as EgF;
+                                StatementTable targetTable = owner as StatementTable;
                                 if (targetTable == null) {
                                     throw new ua("ParseReference", ProviderMessages.f("Reference value is invalid.", new object[0]));
                                 }
@@ -1452,7 +1452,7 @@ namespace kwo170n {
             string setting = ProcessOptions.A.Q(OptionKey.Rg);
             if (!StringTools.jd(setting)) {
                 EF functions = new EF();
-                // Each configured name is cut down by EdE.F before it is joined with commas. An
+                // Each configured name is cut down by ResultColumn.F before it is joined with commas. An
                 // empty setting falls back to the built-in list.
                 string[] names = StringTools.RN(setting, ',');           // split all operations by a comma delimiter
                 for (int i = 0; i < names.Length; ++i) {
@@ -1460,7 +1460,7 @@ namespace kwo170n {
                     if (functions.x > 0) {
                         functions.l(",");
                     }
-                    functions.l(EdE.F<string>(name, 21, '('));
+                    functions.l(ResultColumn.F<string>(name, 21, '('));
                 }
                 return nXk.Y<object>(functions, 609, 'Ȭ');
             } else {
@@ -1482,7 +1482,7 @@ namespace kwo170n {
                     if (functions.x > 0) {
                         functions.l(",");
                     }
-                    functions.l(EdE.F<string>(name, 569, 'Ȅ'));
+                    functions.l(ResultColumn.F<string>(name, 569, 'Ȅ'));
                 }
                 return nXk.Y<object>(functions, 58, 'w');
             } else {
@@ -1504,7 +1504,7 @@ namespace kwo170n {
                     if (functions.x > 0) {
                         functions.l(",");
                     }
-                    functions.l(EdE.F<string>(name, 393, 'ƴ'));
+                    functions.l(ResultColumn.F<string>(name, 393, 'ƴ'));
                 }
                 return nXk.Y<object>(functions, 369, 'ļ');
             } else {

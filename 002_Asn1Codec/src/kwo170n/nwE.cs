@@ -40,7 +40,7 @@ namespace kwo170n
         public string w()
         {
             string obj = this.srcTable;
-            return EdE.F<string>(obj, 290, 'ğ') as string;
+            return ResultColumn.F<string>(obj, 290, 'ğ') as string;
         }
 
         public string P()
@@ -63,7 +63,7 @@ namespace kwo170n
 
         public void B(string col)
         {
-            string id = EdE.F<string>(col, 864, '͝') as string;
+            string id = ResultColumn.F<string>(col, 864, '͝') as string;
             // Columns are deduplicated by their converted id, and the first spelling is kept, so
             // the column list keeps the order of first use.
             if (!OrdinalKeyList.b<object, System.Collections.Hashtable>(this.Predicates, id, 358, 'Ţ'))

@@ -395,7 +395,7 @@ namespace kwo170n
 				query = query.ToLowerInvariant();
 			}
 
-			var localHandle = new EgF(tableName);
+			var localHandle = new StatementTable(tableName);
 			try
 			{
 				if (nuS.T(handle, localHandle))
@@ -592,7 +592,7 @@ namespace kwo170n
 			if (tableName == "")
 				return;
 
-			var localHandle = new EgF(tableName);
+			var localHandle = new StatementTable(tableName);
 			try
 			{
 				var createParameters = new EF();

@@ -22,11 +22,11 @@ namespace kwo170n
         /// <summary>
         /// Clean up operation to execute on the given object - schema schema_input.
         /// </summary>
-        public abstract void nA(EgF schema_input);
+        public abstract void nA(StatementTable schema_input);
         /// <summary>
         /// Restore the backup table.
         /// </summary>
-        public abstract void nl(EgF schema_input);
+        public abstract void nl(StatementTable schema_input);
 
         /// <summary>
         /// Creates a new instance of the this object.
@@ -45,7 +45,7 @@ namespace kwo170n
         /// Cleanup the database backup tables.
         /// </summary>
         /// <param name="schema_input"></param>
-        public void v(EgF schema_input)
+        public void v(StatementTable schema_input)
         {
             // Backup cleanup runs only when the B bit is set in x, so with only T set this returns
             // without touching the database.
@@ -55,10 +55,10 @@ namespace kwo170n
             }
             // The backup table keeps the database and schema parts of the input and differs only
             // in its table name.
-            EgF id=w(schema_input);
+            StatementTable id=w(schema_input);
             try
             {
-                ETa.K(this.j,id as EgF);
+                ETa.K(this.j,id as StatementTable);
                 // After a successful drop only alter operations stay allowed, so a second call
                 // does nothing until the B bit is set again.
                 this.x=T;
@@ -93,10 +93,10 @@ namespace kwo170n
         /// </summary>
         /// <param name="schema_input"></param>
         /// <returns></returns>
-        protected internal static EgF w(EgF schema_input)
+        protected internal static StatementTable w(StatementTable schema_input)
         {
-            ICopyable result=new EgF(schema_input.y(),schema_input.v(),TwoPartConcatProxy.B<string, string>(schema_input.f(),"(evdefen_backup_table)",'Ƭ',444));
-            return result as EgF;
+            ICopyable result=new StatementTable(schema_input.y(),schema_input.v(),TwoPartConcatProxy.B<string, string>(schema_input.f(),"(evdefen_backup_table)",'Ƭ',444));
+            return result as StatementTable;
         }
         /// <summary>
         /// The table alter operations accepted.
@@ -169,7 +169,7 @@ namespace kwo170n
         /// </summary>
         /// <param name="db"></param>
         /// <param name="input_table"></param>
-        public static void K(dbops.RealDbDataAccess db, EgF input_table) 
+        public static void K(dbops.RealDbDataAccess db, StatementTable input_table) 
         {
             object datasource_command=new EF();
             ((datasource_command as EF)).l("DROP TABLE ").l(input_table.J('[',']'));
@@ -203,7 +203,7 @@ namespace kwo170n
         /// <param name="db"></param>
         /// <param name="schema_input"></param>
         /// <param name="local_schemaname"></param>
-        public static void D(dbops.RealDbDataAccess db, EgF schema_input, EgF local_schemaname) 
+        public static void D(dbops.RealDbDataAccess db, StatementTable schema_input, StatementTable local_schemaname) 
         {
             // Only the new table's name part goes inside brackets, because RENAME TO takes a bare
             // table name.
@@ -226,7 +226,7 @@ namespace kwo170n
         /// <summary>
         /// Removes every row with DELETE FROM and keeps the table and its columns.
         /// </summary>
-        public static void m(dbops.RealDbDataAccess db, EgF schema_input) 
+        public static void m(dbops.RealDbDataAccess db, StatementTable schema_input) 
         {
             object command="DELETE FROM "+schema_input.J('[',']');
             object transformation_input=new ESa(EFX.m(command as String),1);
@@ -253,7 +253,7 @@ namespace kwo170n
         /// Copies every row from schema_input into local_schemaname with SELECT *, so both tables
         /// must have the same column order and count.
         /// </summary>
-        public static void E(dbops.RealDbDataAccess db, EgF schema_input, EgF local_schemaname) 
+        public static void E(dbops.RealDbDataAccess db, StatementTable schema_input, StatementTable local_schemaname) 
         {
             object command="INSERT INTO "+local_schemaname.J('[',']')+" SELECT * FROM "+schema_input.J('[',']');
             object transformation_input = new ESa(EFX.m(command as String),1);
@@ -328,7 +328,7 @@ namespace kwo170n
         /// <param name="schema_columns"></param>
         /// <param name="operations"></param>
         /// <returns></returns>
-        protected internal override ColumnDescription[] h(ETd.gL schemaChangesStack, EgF output_outputtable, ColumnDescription[] schema_columns, niS operations)
+        protected internal override ColumnDescription[] h(ETd.gL schemaChangesStack, StatementTable output_outputtable, ColumnDescription[] schema_columns, niS operations)
         {
             object config=this.Q.GetDbOption();
             object operation=StringTools.Kr((config as ESg).W);
@@ -426,7 +426,7 @@ namespace kwo170n
         /// <param name="output_outputtable">The target table, which is the table being inserted.</param>
         /// <param name="options">The operations requested.</param>
         /// <returns></returns>
-        protected internal override nid xn(IResultCursor statement, EgF output_outputtable, niS options)
+        protected internal override nid xn(IResultCursor statement, StatementTable output_outputtable, niS options)
         {
             object resolver=new ETp(this.Q, this.r);
             // The table is truncated only when requested and when it was not just created in this
@@ -442,7 +442,7 @@ namespace kwo170n
         /// </summary>
         /// <param name="schemaChangesStack"></param>
         /// <param name="output_outputtable"></param>
-        private void i(ETd.gL schemaChangesStack, EgF output_outputtable)
+        private void i(ETd.gL schemaChangesStack, StatementTable output_outputtable)
         {
             try
             {
@@ -473,7 +473,7 @@ namespace kwo170n
         /// Drops the table from the data store.
         /// </summary>
         /// <param name="output_outputtable"></param>
-        private void S(EgF output_outputtable)
+        private void S(StatementTable output_outputtable)
         {
             try
             {
