@@ -14,7 +14,7 @@ namespace kwo170n
 		{
 			if (args.Length > 0)
 			{
-				throw EkS.f(GetType().FullName, "No parameters are accepted.");
+				throw SqlFunctionMessages.f(GetType().FullName, "No parameters are accepted.");
 			}
 			return date.lW("", new string[0]);
 		}

@@ -8,7 +8,7 @@ namespace kwo170n {
     public class EEE : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             if (args.Length < 1) {
-                throw EkS.f("TAN", "You must set one parameter.", new object[0]);
+                throw SqlFunctionMessages.f("TAN", "You must set one parameter.", new object[0]);
             }
 
             double[] dArray = new double[1];

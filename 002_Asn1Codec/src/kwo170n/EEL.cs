@@ -8,7 +8,7 @@ namespace kwo170n {
         private static MelmeTro.Formatters.YearFormatter yearFormatter = new MelmeTro.Formatters.YearFormatter();
         public override string Wq(string[] args) {
             if (args.Length != 1) {
-                throw EkS.f("YEAR", "You must set one parameter.", new object[0]);
+                throw SqlFunctionMessages.f("YEAR", "You must set one parameter.", new object[0]);
             }
 
             return (string)yearFormatter.Format(args[0], new string[0]);

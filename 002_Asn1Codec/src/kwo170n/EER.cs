@@ -8,7 +8,7 @@ namespace kwo170n {
     public class EER : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             if (args.Length != 5) {
-                throw EkS.f(StringTools.FA(this), "You must set five parameters.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "You must set five parameters.", new object[0]);
             }
 
             int hour;
@@ -17,35 +17,35 @@ namespace kwo170n {
             } catch (Exception e) {
                 // Any parse failure, including overflow, is reported as an invalid value rather
                 // than passed on.
-                throw EkS.f(StringTools.FA(this), "Hour is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Hour is not a valid value.", new object[0]);
             }
 
             int minute;
             try {
                 minute = int.Parse(args[1]);
             } catch (Exception e) {
-                throw EkS.f(StringTools.FA(this), "Minutes is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Minutes is not a valid value.", new object[0]);
             }
 
             int second;
             try {
                 second = int.Parse(args[2]);
             } catch (Exception e) {
-                throw EkS.f(StringTools.FA(this), "Seconds is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Seconds is not a valid value.", new object[0]);
             }
 
             int fraction;
             try {
                 fraction = int.Parse(args[3]);
             } catch (Exception e) {
-                throw EkS.f(StringTools.FA(this), "Fraction is not valid.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Fraction is not valid.", new object[0]);
             }
 
             int precision;
             try {
                 precision = int.Parse(args[4]);
             } catch (Exception e) {
-                throw EkS.f(StringTools.FA(this), "Precision parameter is not valid.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Precision parameter is not valid.", new object[0]);
             }
 
             // Ranges are checked only after all five arguments parse, so a format error is

@@ -8,7 +8,7 @@ namespace kwo170n {
     public class EES : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             if (args.Length != 1) {
-                throw EkS.f("upper", "You must set one parameter.", new object[0]);
+                throw SqlFunctionMessages.f("upper", "You must set one parameter.", new object[0]);
             }
 
             string result;

@@ -8,7 +8,7 @@ namespace kwo170n {
         private static MelmeTro.Formatters.trim trimFormatter = new MelmeTro.Formatters.trim();
         public override string Wq(string[] args) {
             if (args.Length != 1) {
-                throw EkS.f(StringTools.FA(this), "You must set one parameter.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "You must set one parameter.", new object[0]);
             }
 
             // No options are passed; a null argument goes to the formatter as is.

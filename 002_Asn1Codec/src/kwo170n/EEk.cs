@@ -9,7 +9,7 @@ namespace kwo170n {
     public class EEk : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             if (args == null || args.Length != 3) {
-                throw EkS.f(StringTools.FA(this), "You must set three parameters.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "You must set three parameters.", new object[0]);
             }
 
 	    string str = "";
@@ -40,7 +40,7 @@ namespace kwo170n {
                 size = int.Parse(args[2]);
             } catch (Exception) { }
             if (size < 0) {
-                throw EkS.f(StringTools.FA(this), "You must specify a positive number for the length.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "You must specify a positive number for the length.", new object[0]);
             }
 
             // The length is capped at the remaining characters, e.g. "hello" with start 2 and

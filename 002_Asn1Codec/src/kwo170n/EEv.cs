@@ -9,7 +9,7 @@ namespace kwo170n {
         private static MelmeTro.Formatters.flattenxml flattenFormatter = new MelmeTro.Formatters.flattenxml();
         public override string Wq(string[] args) {
             if (args.Length < 2) {
-                throw EkS.f("FLATTENXML", "You must set at least two parameters.", new object[0]);
+                throw SqlFunctionMessages.f("FLATTENXML", "You must set at least two parameters.", new object[0]);
             }
 
             // The copy drops args[0], so the options start with the XPath, e.g. (xml, path, ";")

@@ -15,7 +15,7 @@ namespace kwo170n
 		public override string Wq(string[] args)
 		{
 			if (args.Length > 0)
-				throw EkS.f(StringTools.FA(this), "No parameters are accepted."); 
+				throw SqlFunctionMessages.f(StringTools.FA(this), "No parameters are accepted."); 
 
 			object result = MelmeTro.AppOps.UpdateUser.W (941, 930).ToString();
 			return (result as string);

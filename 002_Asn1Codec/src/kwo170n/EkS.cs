@@ -7,7 +7,7 @@ namespace kwo170n
 	/// <summary>
 	/// Error messages used by the SQL functions, with their localized translations.
 	/// </summary>
-	internal class EkS : ILocalizer
+	internal class SqlFunctionMessages : ILocalizer
 	{
 
         public const string M = "At least one parameter is required."; 
@@ -68,7 +68,7 @@ namespace kwo170n
         private nn<string, string> dop = null;
 
 		// Constructor
-		protected internal EkS()
+		protected internal SqlFunctionMessages()
 		{
 			
             dop = new nn<string, string>();
@@ -168,6 +168,6 @@ namespace kwo170n
 			return (r as ua);
 		}
 
-		public static EkS doo = new EkS();
+		public static SqlFunctionMessages doo = new SqlFunctionMessages();
 	}
 }

@@ -20,12 +20,12 @@ namespace kwo170n
                         bool cgr = args.Length >= 2;
                         
 			if (!cgr)
-				throw EkS.f(StringTools.FA(this), "You must set at least two parameters.");
+				throw SqlFunctionMessages.f(StringTools.FA(this), "You must set at least two parameters.");
 			
                         cgr = args.Length <= 3;
 
 			if (!cgr)
-				throw EkS.f(StringTools.FA(this), "You can set at most three parameters.");
+				throw SqlFunctionMessages.f(StringTools.FA(this), "You can set at most three parameters.");
 			
                         cgr = args.Length != 2;
 

@@ -27,7 +27,7 @@ namespace kwo170n
 			bool cgr = args.Length >= 1;
 
 			if (!cgr)
-				throw EkS.f("JSON_AVG", "You must set at least one parameter.");
+				throw SqlFunctionMessages.f("JSON_AVG", "You must set at least one parameter.");
 
 			cgr = args [0] == null;
 

@@ -12,7 +12,7 @@ public class EkZ : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args.Length != 1) {
-            throw EkS.f("lower", "You must set one parameter.");
+            throw SqlFunctionMessages.f("lower", "You must set one parameter.");
         }
 
         object ret;

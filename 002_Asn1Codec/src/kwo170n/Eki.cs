@@ -13,7 +13,7 @@ public class Eki : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args.Length < 1) {
-            throw EkS.f("LOG", "At least one parameter is required.");
+            throw SqlFunctionMessages.f("LOG", "At least one parameter is required.");
         }
 
         var val = new double[1];

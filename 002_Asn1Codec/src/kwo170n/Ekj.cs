@@ -24,12 +24,12 @@ namespace kwo170n
 			bool m9x53 = args.Length >= 1;
 
 			if (!m9x53)
-				throw EkS.f(StringTools.FA(this), "At least one parameter is required.");
+				throw SqlFunctionMessages.f(StringTools.FA(this), "At least one parameter is required.");
 
 			m9x53 = args.Length <= 2;
 
 			if (!m9x53)
-				throw EkS.f(StringTools.FA(this), "You must set two parameters.");
+				throw SqlFunctionMessages.f(StringTools.FA(this), "You must set two parameters.");
 
 			value = args [0];
 			format = "";

@@ -12,7 +12,7 @@ public partial class Eku : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args.Length < 1) {
-            throw EkS.f("LOG10", "You must set one parameter.");
+            throw SqlFunctionMessages.f("LOG10", "You must set one parameter.");
         }
 
         var val = new double[1];

@@ -27,7 +27,7 @@ namespace kwo170n
 			bool cgr = args.Length >= 1;
 			
 			if (!cgr)
-				throw EkS.f("FROM_UNIXTIME", "You must set at least one parameter.");
+				throw SqlFunctionMessages.f("FROM_UNIXTIME", "You must set at least one parameter.");
 			seconds = StringTools.Fa (args [0], -1L);
 			format = "";
 

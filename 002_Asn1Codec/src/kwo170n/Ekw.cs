@@ -19,7 +19,7 @@ namespace kwo170n
 			object result;
 
 			if (!cgr)
-				throw EkS.f("isnull", "Two parameters are required.");
+				throw SqlFunctionMessages.f("isnull", "Two parameters are required.");
 			
                         cgr = !((args [0] != null) && ((args [0]).Length > 0));
                         

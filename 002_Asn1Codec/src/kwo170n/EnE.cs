@@ -15,7 +15,7 @@ namespace kwo170n {
         {
             if (args.Length != 1)
             {
-                throw EkS.f("MONTH", "You must set one parameter.");
+                throw SqlFunctionMessages.f("MONTH", "You must set one parameter.");
             }
 
             // An empty option array is passed; any failure to parse the date is left to the formatter.

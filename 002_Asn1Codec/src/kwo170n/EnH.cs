@@ -11,7 +11,7 @@ public class EnH : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args == null || args.Length != 3) {
-            throw EkS.f(StringTools.FA(this), "You must set three parameters.");
+            throw SqlFunctionMessages.f(StringTools.FA(this), "You must set three parameters.");
         }
 
         // If any argument is null the result is null, and the formatter is not called.

@@ -10,11 +10,11 @@ public class EnS : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {      
         if (args.Length < 1) {
-            throw EkS.f(StringTools.FA(this), "At least one parameter is required.");
+            throw SqlFunctionMessages.f(StringTools.FA(this), "At least one parameter is required.");
         }
 
         if (args.Length > 2) {
-            throw EkS.f(StringTools.FA(this), "You must set two parameters.");
+            throw SqlFunctionMessages.f(StringTools.FA(this), "You must set two parameters.");
         }
 
         // Null, empty and over-128-character inputs all return null. The 128 limit matches the

@@ -10,7 +10,7 @@ public class EnT : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args.Length != 1) {
-            throw EkS.f("reverse", "You must set one parameter.");
+            throw SqlFunctionMessages.f("reverse", "You must set one parameter.");
         }
 
         string ret;

@@ -12,7 +12,7 @@ public class End : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args.Length != 2) {
-            throw EkS.f("POWER", "Two parameters are required.");
+            throw SqlFunctionMessages.f("POWER", "Two parameters are required.");
         }
 
         var val = new double[1];

@@ -12,7 +12,7 @@ public class Eng : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args.Length > 0) {
-            throw EkS.f("PI", "No parameters are accepted.");
+            throw SqlFunctionMessages.f("PI", "No parameters are accepted.");
         }
 
         // The double is turned into a string with the current culture's formatting.

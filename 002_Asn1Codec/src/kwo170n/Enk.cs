@@ -12,7 +12,7 @@ public class Enk : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args.Length != 1) {
-            throw EkS.f(StringTools.FA(this), "You must set one parameter.");
+            throw SqlFunctionMessages.f(StringTools.FA(this), "You must set one parameter.");
         }
 
         // An empty option array is passed because LTRIM takes no options beyond the string itself.

@@ -183,7 +183,7 @@ namespace kwo170n {
         /// <param name="s">The string with the value to be parsed.</param>
         /// <exception cref = "ParseException">A parse exception.</exception>
         public static void K(string funcName, string s) {
-            throw EkS.f(funcName, "Unable to cast [{0}] to a float.", s);
+            throw SqlFunctionMessages.f(funcName, "Unable to cast [{0}] to a float.", s);
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace kwo170n {
         /// <param name="s">The string with the value to be parsed.</param>
         /// <exception cref = "ParseException">A parse exception.</exception>
         public static void a(string funcName, string s) {
-            throw EkS.f(funcName, "Unable to cast [{0}] to an integer.", s);
+            throw SqlFunctionMessages.f(funcName, "Unable to cast [{0}] to an integer.", s);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace kwo170n {
         /// <exception cref = "ParseException">A parse exception.</exception>
 
         public static void D(string funcName, string s) {
-            throw EkS.f(funcName, "Unable to cast [{0}] to number.", s);
+            throw SqlFunctionMessages.f(funcName, "Unable to cast [{0}] to number.", s);
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace kwo170n {
         /// <param name="s">The string with the value to be parsed.</param>
         /// <exception cref = "ParseException">A parse exception.</exception>
         public static void E(string funcName, string s) {
-            throw EkS.f(funcName, "This argument requires a positive number. Provided: [{0}].", s);
+            throw SqlFunctionMessages.f(funcName, "This argument requires a positive number. Provided: [{0}].", s);
         }
 
 

@@ -13,7 +13,7 @@ public class Enp : TemplateFunctionBase, iw {
     public override string Wq(string[] args) {
 
         if (args.Length != 2) {
-            throw EkS.f(StringTools.FA(this), "You must set two parameters.");
+            throw SqlFunctionMessages.f(StringTools.FA(this), "You must set two parameters.");
         }
 
 
@@ -28,7 +28,7 @@ public class Enp : TemplateFunctionBase, iw {
                 // instead of raising one.
                 count = Int32.Parse(args[1]);
             } catch (Exception e) {
-                throw EkS.f("replicate", "You must provide a positive number for the repeat count.");
+                throw SqlFunctionMessages.f("replicate", "You must provide a positive number for the repeat count.");
             }
             if (count < 1) {
                 return null;

@@ -10,7 +10,7 @@ public class Env : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args.Length < 1) {
-            throw EkS.f("RADIANS", "You must set one parameter.");
+            throw SqlFunctionMessages.f("RADIANS", "You must set one parameter.");
         }
 
         var val = new double[1];

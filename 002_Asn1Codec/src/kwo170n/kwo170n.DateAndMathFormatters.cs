@@ -17,47 +17,47 @@ namespace kwo170n {
             // Exactly eight arguments are required; there is no default for fractions or
             // precision.
             if (args.Length != 8) {
-                throw EkS.f(StringTools.FA(this), "Eight parameters are required.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Eight parameters are required.", new object[0]);
             }
             try {
                 year = System.Convert.ToInt32(args[0]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Year is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Year is not a valid value.", new object[0]);
             }
             try {
                 month = System.Convert.ToInt32(args[1]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Month is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Month is not a valid value.", new object[0]);
             }
             try {
                 day = System.Convert.ToInt32(args[2]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Day is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Day is not a valid value.", new object[0]);
             }
             try {
                 hour = System.Convert.ToInt32(args[3]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Hour is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Hour is not a valid value.", new object[0]);
             }
             try {
                 minute = System.Convert.ToInt32(args[4]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Minutes is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Minutes is not a valid value.", new object[0]);
             }
             try {
                 second = System.Convert.ToInt32(args[5]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Seconds is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Seconds is not a valid value.", new object[0]);
             }
             try {
                 fraction = System.Convert.ToInt32(args[6]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Fraction is not valid.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Fraction is not valid.", new object[0]);
             }
             try {
                 precision = System.Convert.ToInt32(args[7]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Precision parameter is not valid.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Precision parameter is not valid.", new object[0]);
             }
             // The fraction is never passed into the date itself; it is formatted separately and
             // appended as text after the seconds.
@@ -106,42 +106,42 @@ namespace kwo170n {
         public override string Wq(string[] args) {
             int year, month, day, hour, minute, second, millisecond;
             if (args.Length != 7) {
-                throw EkS.f(StringTools.FA(this), "You must set seven parameters.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "You must set seven parameters.", new object[0]);
             }
             try {
                 year = System.Convert.ToInt32(args[0]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Year is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Year is not a valid value.", new object[0]);
             }
             try {
                 month = System.Convert.ToInt32(args[1]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Month is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Month is not a valid value.", new object[0]);
             }
             try {
                 day = System.Convert.ToInt32(args[2]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Day is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Day is not a valid value.", new object[0]);
             }
             try {
                 hour = System.Convert.ToInt32(args[3]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Hour is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Hour is not a valid value.", new object[0]);
             }
             try {
                 minute = System.Convert.ToInt32(args[4]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Minutes is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Minutes is not a valid value.", new object[0]);
             }
             try {
                 second = System.Convert.ToInt32(args[5]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Seconds is not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Seconds is not a valid value.", new object[0]);
             }
             try {
                 millisecond = System.Convert.ToInt32(args[6]);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "Milliseconds are not a valid value.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Milliseconds are not a valid value.", new object[0]);
             }
             // Milliseconds are always printed with three digits, so 5 milliseconds appears as
             // ".005".
@@ -158,7 +158,7 @@ namespace kwo170n {
 
         public override string Wq(string[] args) {
             if (args.Length != 1) {
-                throw EkS.f("DAY", "You must set one parameter.", new object[0]);
+                throw SqlFunctionMessages.f("DAY", "You must set one parameter.", new object[0]);
             }
             // The whole result depends on the shared day formatter, which is created once per
             // class and reused by every call.
@@ -174,7 +174,7 @@ namespace kwo170n {
 
         public override string Wq(string[] args) {
             if (args.Length != 1) {
-                throw EkS.f("DEGREES", "You must set one parameter.", new object[0]);
+                throw SqlFunctionMessages.f("DEGREES", "You must set one parameter.", new object[0]);
             }
             double[] value = new double[1];
             // Parsing writes into the one-element array; on failure the error helper is called
@@ -200,7 +200,7 @@ namespace kwo170n {
 
         public override string Wq(string[] args) {
             if (args.Length != 2) {
-                throw EkS.f(StringTools.FA(this), "Two parameters are required.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Two parameters are required.", new object[0]);
             }
             // The extra arguments hand the formatter the suffix plus the texts to return for a
             // match and a miss, which yields the documented 1 or 0.
@@ -216,10 +216,10 @@ namespace kwo170n {
         public override string Wq(string[] args) {
             // One or two arguments are accepted; the second is optional.
             if (args.Length < 1) {
-                throw EkS.f(StringTools.FA(this), "At least one parameter is required.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "At least one parameter is required.", new object[0]);
             }
             if (args.Length > 2) {
-                throw EkS.f(StringTools.FA(this), "You must set two parameters.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "You must set two parameters.", new object[0]);
             }
             string startDate = args[0];
             string monthsText = "";
@@ -230,13 +230,13 @@ namespace kwo170n {
             // A null or empty start_date is rejected before parsing so the caller gets the same
             // date error as for unparseable text.
             if (startDate == null || aR.h<string>(startDate, 'ǀ', 'ƥ') <= 0) {
-                throw EkS.f(StringTools.FA(this), "The value for start_date is not a valid date.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "The value for start_date is not a valid date.", new object[0]);
             }
             EHa date;
             try {
                 date = EHa.f(startDate);
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "The value for start_date is not a valid date.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "The value for start_date is not a valid date.", new object[0]);
             }
             try {
                 // An absent, null or empty month_to_add leaves the offset at zero, giving the end
@@ -245,7 +245,7 @@ namespace kwo170n {
                     monthsToAdd = aR.h<string>(monthsText, '\u0095', 'ó');
                 }
             } catch (Exception) {
-                throw EkS.f(StringTools.FA(this), "The value for month_to_add must be an integer.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "The value for month_to_add must be an integer.", new object[0]);
             }
             // Moving forward one extra month, then stepping back a day from the first of that
             // month, lands on the last day of the target month whatever its length. Example:
@@ -277,7 +277,7 @@ namespace kwo170n {
 
         public override string Wq(string[] args) {
             if (args.Length != 1) {
-                throw EkS.f("EXP", "You must set one parameter.", new object[0]);
+                throw SqlFunctionMessages.f("EXP", "You must set one parameter.", new object[0]);
             }
             // The input is read as a single-precision float, so large or very precise inputs lose
             // digits before the exponential is taken.
@@ -302,7 +302,7 @@ namespace kwo170n {
 
         public override string Wq(string[] args) {
             if (args.Length < 1) {
-                throw EkS.f("EXPR", "You must set one parameter.", new object[0]);
+                throw SqlFunctionMessages.f("EXPR", "You must set one parameter.", new object[0]);
             }
             string text = args[0];
             EHk expression = null;
@@ -346,7 +346,7 @@ namespace kwo170n {
 
         public override string Wq(string[] args) {
             if (args.Length != 1) {
-                throw EkS.f("FLOOR", "You must set one parameter.", new object[0]);
+                throw SqlFunctionMessages.f("FLOOR", "You must set one parameter.", new object[0]);
             }
             double[] value = new double[1];
             if (!Enn.w(args[0], value)) {
@@ -371,7 +371,7 @@ namespace kwo170n {
             // A null argument array is rejected along with a wrong count, unlike the other
             // functions here, which would fail on the length check.
             if (args == null || args.Length != 2) {
-                throw EkS.f(StringTools.FA(this), "Two parameters are required.", new object[0]);
+                throw SqlFunctionMessages.f(StringTools.FA(this), "Two parameters are required.", new object[0]);
             }
             string value = args[0];
             string format = args[1];
