@@ -36,7 +36,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void TanFormatterTakesThePipedValueAsItsArgument()
     {
-      string result = new kwo170n.EEE().lW(new[] { "1" }, new string[0]);
+      string result = new kwo170n.TanFormatter().lW(new[] { "1" }, new string[0]);
       Assert.Equal(Math.Tan(1), double.Parse(result), 6);
     }
 

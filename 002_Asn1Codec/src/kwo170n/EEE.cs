@@ -5,7 +5,7 @@ namespace kwo170n {
     /// <summary>
     /// TAN: only the first argument is read and any extra ones are ignored.
     /// </summary>
-    public class EEE : TemplateFunctionBase, iw {
+    public class TanFormatter : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             if (args.Length < 1) {
                 throw SqlFunctionMessages.f("TAN", "You must set one parameter.", new object[0]);

@@ -5,7 +5,7 @@ namespace kwo170n {
     /// TOSTRING returns its first argument unchanged, or an empty string when there are no
     /// arguments.
     /// </summary>
-    public class EEF : TemplateFunctionBase, iw {
+    public class ToStringFormatter : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             string val;
             if (args != null && args.Length > 0) {

@@ -5,7 +5,7 @@ namespace kwo170n {
     /// UPPER keeps null as null; ToUpper uses the current culture, so the result can depend on
     /// locale.
     /// </summary>
-    public class EES : TemplateFunctionBase, iw {
+    public class UpperFormatter : TemplateFunctionBase, iw {
         public override string Wq(string[] args) {
             if (args.Length != 1) {
                 throw SqlFunctionMessages.f("upper", "You must set one parameter.", new object[0]);

@@ -5,7 +5,7 @@ namespace kwo170n {
     /// XML_EXTRACT: args[0] is the XML and all further arguments are passed to the shared flattenxml formatter as
     /// options.
     /// </summary>
-    public class EEv : TemplateFunctionBase, iw {
+    public class XmlExtractFormatter : TemplateFunctionBase, iw {
         private static MelmeTro.Formatters.flattenxml flattenFormatter = new MelmeTro.Formatters.flattenxml();
         public override string Wq(string[] args) {
             if (args.Length < 2) {

@@ -1843,7 +1843,7 @@ namespace kwo170n {
         /// another type, fails at this point and is not wrapped.
         /// </summary>
         public string Cu(object key) {
-            return ((RaY)Eku.S<System.Collections.Hashtable, object>(this.state.f.K(), key, 'ɞ', 616)).m();
+            return ((RaY)Log10Formatter.S<System.Collections.Hashtable, object>(this.state.f.K(), key, 'ɞ', 616)).m();
         }
         /// <summary>
         /// Only the setter is wrapped in the CodedException catch. The lookup and cast before it still fail
@@ -1851,17 +1851,17 @@ namespace kwo170n {
         /// </summary>
         public void O(object key, string value) {
             try {
-                ((RaY)Eku.S<System.Collections.Hashtable, object>(this.state.f.K(), key, 'ʖ', 672)).Q(value);
+                ((RaY)Log10Formatter.S<System.Collections.Hashtable, object>(this.state.f.K(), key, 'ʖ', 672)).Q(value);
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }
         }
         public string Co(object key) {
-            return ((RaY)Eku.S<System.Collections.Hashtable, object>(this.state.f.K(), key, 'Χ', 913)).N();
+            return ((RaY)Log10Formatter.S<System.Collections.Hashtable, object>(this.state.f.K(), key, 'Χ', 913)).N();
         }
         public void L(object key, string value) {
             try {
-                ((RaY)Eku.S<System.Collections.Hashtable, object>(this.state.f.K(), key, '^', 104)).J(value);
+                ((RaY)Log10Formatter.S<System.Collections.Hashtable, object>(this.state.f.K(), key, '^', 104)).J(value);
             } catch (CodedException ex) {
                 throw new FpB(ex);
             }

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    public partial class Eku
+    public partial class Log10Formatter
     {
         internal static object S<T0, T1>(T0 table, T1 key, int k1, int k2) where T0 : System.Collections.Hashtable
         {

@@ -4,7 +4,7 @@ namespace kwo170n {
 /// <summary>
 /// LOG10 function; it needs at least one numeric argument and ignores any extra ones.
 /// </summary>
-public partial class Eku : TemplateFunctionBase, iw {
+public partial class Log10Formatter : TemplateFunctionBase, iw {
     public string Iq() {
     string getinfo = "<mirorel:info title='LOG10 ( float_expression )' desc='Returns the base-10 logarithm of the specified float expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='float_expression' desc='The expression of type float.' required='true' /><output desc='The base 10 logarithm of the specified float expression.' xs:type='double'/></mirorel:info>";
         return getinfo;

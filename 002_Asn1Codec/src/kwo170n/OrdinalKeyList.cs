@@ -27,8 +27,8 @@ namespace kwo170n
 
         public override int Compare(string key0, string key1)
         {
-            int num = (int)Eku.S<Hashtable, object>(this.order, key0, 'ɪ', 604);
-            int num2 = (int)Eku.S<Hashtable, object>(this.order, key1, 'Ǖ', 483);
+            int num = (int)Log10Formatter.S<Hashtable, object>(this.order, key0, 'ɪ', 604);
+            int num2 = (int)Log10Formatter.S<Hashtable, object>(this.order, key1, 'Ǖ', 483);
             int result;
             if (num > num2)
             {

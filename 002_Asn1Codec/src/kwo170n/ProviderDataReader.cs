@@ -195,7 +195,7 @@ namespace kwo170n
 			if(kwo170n.OrdinalKeyList.b<object,System.Collections.Hashtable>(state.Ordinals, key as string, 727,
 			                                                      '\u02d3'))
 			{
-				return(int)kwo170n.Eku.S<System.Collections.Hashtable,object>(state.Ordinals, key as string,
+				return(int)kwo170n.Log10Formatter.S<System.Collections.Hashtable,object>(state.Ordinals, key as string,
 				'\u0262', 596);
 			}
 			else

@@ -1045,7 +1045,7 @@ namespace kwo170n {
                 Yd.w<object>(cache, 685, 666);
                 try {
                   if (OrdinalKeyList.b<object, Hashtable>(bundleCache, path, 654, 'ʊ')) {
-                    CachedBundle cached = (CachedBundle)Eku.S<Hashtable, object>(bundleCache, path, 'Ɍ', 634);
+                    CachedBundle cached = (CachedBundle)Log10Formatter.S<Hashtable, object>(bundleCache, path, 'Ɍ', 634);
                     if (cached.Stamp == bundleFile.N()) {
                       bundle = cached.Store;
                     }

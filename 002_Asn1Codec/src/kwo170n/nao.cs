@@ -465,7 +465,7 @@ namespace kwo170n
 				formatterTypes.Add("MELMETRO.FORMATTERS.LEFT", typeof(EkM));
 				formatterTypes.Add("MELMETRO.FORMATTERS.LEN", typeof(EkC));
 				formatterTypes.Add("MELMETRO.FORMATTERS.LOG", typeof(Eki));
-				formatterTypes.Add("MELMETRO.FORMATTERS.LOG10", typeof(Eku));
+				formatterTypes.Add("MELMETRO.FORMATTERS.LOG10", typeof(Log10Formatter));
 				formatterTypes.Add("MELMETRO.FORMATTERS.LOWER", typeof(EkZ));
 				formatterTypes.Add("MELMETRO.FORMATTERS.LTRIM", typeof(Enk));
 				formatterTypes.Add("MELMETRO.FORMATTERS.MONTH2", typeof(EnE));
@@ -495,13 +495,13 @@ namespace kwo170n
 				formatterTypes.Add("MELMETRO.FORMATTERS.SUBSTRING2", typeof(EEk));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SYSDATETIME", typeof(EEn));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SYSUTCDATETIME", typeof(EkH));
-				formatterTypes.Add("MELMETRO.FORMATTERS.TAN", typeof(EEE));
+				formatterTypes.Add("MELMETRO.FORMATTERS.TAN", typeof(TanFormatter));
 				formatterTypes.Add("MELMETRO.FORMATTERS.TIMEFROMPARTS", typeof(EER));
 				formatterTypes.Add("MELMETRO.FORMATTERS.TRIM2", typeof(EEg));
-				formatterTypes.Add("MELMETRO.FORMATTERS.TOSTRING", typeof(EEF));
+				formatterTypes.Add("MELMETRO.FORMATTERS.TOSTRING", typeof(ToStringFormatter));
 				formatterTypes.Add("MELMETRO.FORMATTERS.UNICODE", typeof(EEd));
-				formatterTypes.Add("MELMETRO.FORMATTERS.UPPER", typeof(EES));
-				formatterTypes.Add("MELMETRO.FORMATTERS.XML_EXTRACT", typeof(EEv));
+				formatterTypes.Add("MELMETRO.FORMATTERS.UPPER", typeof(UpperFormatter));
+				formatterTypes.Add("MELMETRO.FORMATTERS.XML_EXTRACT", typeof(XmlExtractFormatter));
 				formatterTypes.Add("MELMETRO.FORMATTERS.YEAR2", typeof(EEL));
 
             }
