@@ -88,7 +88,7 @@ namespace MelmeTro
         /// </example>
         /// </summary>
         /// <param name="exp">an expression to construct.</param>
-        /// <exception cref="EHd">EHd is thrown if an
+        /// <exception cref="ExpressionEvaluationException">ExpressionEvaluationException is thrown if an
         /// exception occurs while constructing the expression.</exception>
         public static Expr Query(string exp)
         {
@@ -107,7 +107,7 @@ namespace MelmeTro
         /// </summary>
         /// <param name="exp">an expression to construct.</param>
         /// <param name="nConstructorFlags">the parse control flags.</param>
-        /// <exception cref="EHd">throws if an
+        /// <exception cref="ExpressionEvaluationException">throws if an
         /// exception occurs while constructing the expression.</exception>
         public static Expr Query(string exp, int nConstructorFlags)
         {
@@ -175,7 +175,7 @@ namespace MelmeTro
                             }
                             break;
                         default:
-                            throw new EHd(tokenizer.P(), "Unknown token: " + sToken + ".");
+                            throw new ExpressionEvaluationException(tokenizer.P(), "Unknown token: " + sToken + ".");
                     }
                     nPrevTokenKind = tokenizer.C();
                 }
@@ -187,7 +187,7 @@ namespace MelmeTro
                     OpStackProcessCompute(valStack, nOp, nConstructorFlags);
                 }
             }
-            catch (EHd ee)
+            catch (ExpressionEvaluationException ee)
             {
                 if (ee.y() == -1)
                 {
@@ -197,13 +197,13 @@ namespace MelmeTro
             }
             catch (Exception ex)
             {
-                throw new EHd(tokenizer.P(), StringTools.FK(ex));
+                throw new ExpressionEvaluationException(tokenizer.P(), StringTools.FK(ex));
             }
             // A well-formed expression leaves exactly one value, for example "5 4" leaves two and
             // fails.
             if (valStack.x() != 1)
             {
-                throw new EHd(-1, "Invalid expression");
+                throw new ExpressionEvaluationException(-1, "Invalid expression");
             }
             // A parse error inside the main loop gets the tokenizer position if it has none (-1).
             // Any other exception is wrapped with that position.
@@ -225,7 +225,7 @@ namespace MelmeTro
 			// not an equal string produced elsewhere.
 			if (ReferenceEquals(objResult, ERROR_RESULT))
             {
-                    throw new EHd(GetStartIndex(), "Unable to evaluate the expr. Index: " + this.GetStartIndex() + ".");
+                    throw new ExpressionEvaluationException(GetStartIndex(), "Unable to evaluate the expr. Index: " + this.GetStartIndex() + ".");
             }
 
             // With CF_NONE set, a non-numeric result is returned as text. Otherwise it becomes NaN
@@ -385,7 +385,7 @@ namespace MelmeTro
             }
             else
             {
-                throw new EHd(-1, "Cannot parse operator: " + op + ".");
+                throw new ExpressionEvaluationException(-1, "Cannot parse operator: " + op + ".");
             }
             return nTokenKind;
         }
@@ -445,7 +445,7 @@ namespace MelmeTro
                 case LOP_LOG_OR:
                     return "||";
                 default:
-                    throw new EHd(-1, "Unknown operator index.");
+                    throw new ExpressionEvaluationException(-1, "Unknown operator index.");
             }
         }
 
@@ -453,7 +453,7 @@ namespace MelmeTro
         {
             if (opStack.x() < 1)
             {
-                throw new EHd(-1, "Missing operands for " + Stringr(op) + ".");
+                throw new ExpressionEvaluationException(-1, "Missing operands for " + Stringr(op) + ".");
             }
             Expr rhs = (Expr)opStack.C();
             // Unary operators take one operand. For binary ones the right operand is popped first,
@@ -466,7 +466,7 @@ namespace MelmeTro
             {
                 if (opStack.x() < 1)
                 {
-                    throw new EHd(-1, "Missing operands for " + Stringr(op) + ".");
+                    throw new ExpressionEvaluationException(-1, "Missing operands for " + Stringr(op) + ".");
                 }
                 Expr lhs = (Expr)opStack.C();
                 opStack.y(new EHF(op, rhs, lhs, nCF));
@@ -522,7 +522,7 @@ namespace MelmeTro
 					MelmeTro.FeedOps.Range.L<string>("Failed:[calc:" + sExpr + ", expected:" + sExpect + ", result:" + result + "]...", 131, '\u009B');
 				}
             }
-            catch (EHd ee)
+            catch (ExpressionEvaluationException ee)
             {
                 System.Console.WriteLine("Failed:" + StringTools.FK(ee));
             }
@@ -578,7 +578,7 @@ namespace MelmeTro
             }
             // Every failure path, including conversion exceptions and out-of-range indexes, ends
             // in this error with the token's start position.
-            throw new EHd(this.m_nSeekIndex, "Unable to convert the value [" + this.m_sExpr + "] to a double.");
+            throw new ExpressionEvaluationException(this.m_nSeekIndex, "Unable to convert the value [" + this.m_sExpr + "] to a double.");
         }
 
         public override int GetStartIndex()

@@ -7,16 +7,16 @@ namespace kwo170n
 	/// Exception carrying a numeric error code; y() reads it and P() can replace it after
 	/// construction, for instance before rethrowing.
 	/// </summary>
-	internal class EHd : Exception
+	internal class ExpressionEvaluationException : Exception
 	{
 		private int code;
 
-		public EHd(int errorCode)
+		public ExpressionEvaluationException(int errorCode)
 		{
 			code = errorCode;
 		}
 
-		public EHd(int errorCode, string message)
+		public ExpressionEvaluationException(int errorCode, string message)
 			: base(message)
 		{
 			code = errorCode;

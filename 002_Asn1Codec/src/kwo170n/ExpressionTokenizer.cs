@@ -234,7 +234,7 @@ namespace kwo170n
 									{
 										// A lone "=" is rejected, and the reported position is
 										// one-based.
-										throw new EHd(this.position + 1, "Unknown operator.");
+										throw new ExpressionEvaluationException(this.position + 1, "Unknown operator.");
 									}
 									break;
 								case '!':
@@ -331,7 +331,7 @@ namespace kwo170n
 					token = tokenizer.GetToken();
 				}
 			}
-			catch (EHd ex)
+			catch (ExpressionEvaluationException ex)
 			{
 				Debug.WriteLine(ex.Message);
 			}

@@ -327,7 +327,7 @@ namespace kwo170n {
             object result;
             try {
                 result = expression.J(arguments);
-            } catch (EHd ex) {
+            } catch (ExpressionEvaluationException ex) {
                 throw new ua("EXPR", StringTools.FK((Exception) ex));
             }
             // A result that is not a string comes back as null rather than raising an error.
