@@ -12,10 +12,10 @@ namespace kwo170n {
             }
 
             double[] dArray = new double[1];
-            if (!Enn.w(args[0], dArray)) {
-                // Enn.D is called when the argument does not parse; dArray[0] is then still 0 if
+            if (!SqlFunctionHelpers.w(args[0], dArray)) {
+                // SqlFunctionHelpers.D is called when the argument does not parse; dArray[0] is then still 0 if
                 // that call returns.
-                Enn.D("TAN", args[0]);
+                SqlFunctionHelpers.D("TAN", args[0]);
             }
 
             return "" + System.Math.Tan(dArray[0]);

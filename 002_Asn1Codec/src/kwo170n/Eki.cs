@@ -18,16 +18,16 @@ public class Eki : TemplateFunctionBase, iw {
 
         var val = new double[1];
 
-        // Enn.D always throws, so a value that fails to parse never reaches the arithmetic below.
-        if (!Enn.w(args[0], val)) {
-            Enn.D("LOG", args[0]);
+        // SqlFunctionHelpers.D always throws, so a value that fails to parse never reaches the arithmetic below.
+        if (!SqlFunctionHelpers.w(args[0], val)) {
+            SqlFunctionHelpers.D("LOG", args[0]);
         }
         double num = val[0];
 
         double base_ = Math.E;
         if (args.Length > 1) {
-            if (!Enn.w(args[1], val)) {
-                Enn.D("LOG", args[1]);
+            if (!SqlFunctionHelpers.w(args[1], val)) {
+                SqlFunctionHelpers.D("LOG", args[1]);
             }
             base_ = val[0];
         }

@@ -17,8 +17,8 @@ public partial class Log10Formatter : TemplateFunctionBase, iw {
 
         var val = new double[1];
 
-        if (!Enn.w(args[0], val)) {
-            Enn.D("LOG10", args[0]);
+        if (!SqlFunctionHelpers.w(args[0], val)) {
+            SqlFunctionHelpers.D("LOG10", args[0]);
         }
 
         // Math.Log10 gives the base-10 logarithm directly, so LOG10(1000) returns "3".

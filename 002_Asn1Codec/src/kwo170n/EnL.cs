@@ -10,18 +10,18 @@ public class EnL : TemplateFunctionBase, iw {
 
     public override string Wq(string[] args) {
         if (args.Length == 0) {
-            return "" + Enn.r();
+            return "" + SqlFunctionHelpers.r();
         } else {
             int[] vals = new int[1];
-            if (!Enn.Q(args[0], vals)) {
-                // Enn.a always throws, so an unparsable seed never reaches P.
-                Enn.a("RAND", args[0]);
+            if (!SqlFunctionHelpers.Q(args[0], vals)) {
+                // SqlFunctionHelpers.a always throws, so an unparsable seed never reaches P.
+                SqlFunctionHelpers.a("RAND", args[0]);
             }
             int seed = vals[0];
 
             // Because Random is rebuilt with the seed on each call, RAND(n) always returns the
             // same value for the same n.
-            return "" + Enn.P(seed);
+            return "" + SqlFunctionHelpers.P(seed);
 
         }
         

@@ -17,14 +17,14 @@ public class End : TemplateFunctionBase, iw {
 
         var val = new double[1];
 
-        if (!Enn.w(args[0], val)) {
-            Enn.D("POWER", args[0]);
+        if (!SqlFunctionHelpers.w(args[0], val)) {
+            SqlFunctionHelpers.D("POWER", args[0]);
         }
 
         // The base is copied out before val is reused to parse the exponent.
         double num = val[0];
-        if (!Enn.w(args[1], val)) {
-            Enn.D("POWER", args[1]);
+        if (!SqlFunctionHelpers.w(args[1], val)) {
+            SqlFunctionHelpers.D("POWER", args[1]);
         }
         double exponent = val[0];
 

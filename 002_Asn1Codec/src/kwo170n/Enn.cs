@@ -5,7 +5,7 @@ namespace kwo170n {
     /// Helpers shared by the SQL functions for parsing numbers, rounding, converting angles and
     /// raising parse errors.
     /// </summary>
-    internal class Enn
+    internal class SqlFunctionHelpers
     {
         /// <summary>
         /// Parses a string to a double value.

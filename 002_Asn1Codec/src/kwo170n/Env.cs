@@ -14,15 +14,15 @@ public class Env : TemplateFunctionBase, iw {
         }
 
         var val = new double[1];
-        if (!Enn.w(args[0], val)) {
-            Enn.D("RADIANS", args[0]);
+        if (!SqlFunctionHelpers.w(args[0], val)) {
+            SqlFunctionHelpers.D("RADIANS", args[0]);
         }
 
         double degree = val[0];
 
 
-        // Enn.r with a double argument converts degrees to radians; 180 gives about 3.14159.
-        string ret = "" + Enn.r(degree);
+        // SqlFunctionHelpers.r with a double argument converts degrees to radians; 180 gives about 3.14159.
+        string ret = "" + SqlFunctionHelpers.r(degree);
         return ret;
         
     }

@@ -179,10 +179,10 @@ namespace kwo170n {
             double[] value = new double[1];
             // Parsing writes into the one-element array; on failure the error helper is called
             // with the function name and the raw text.
-            if (!Enn.w(args[0], value)) {
-                Enn.D("DEGREES", args[0]);
+            if (!SqlFunctionHelpers.w(args[0], value)) {
+                SqlFunctionHelpers.D("DEGREES", args[0]);
             }
-            return Ega.K<object, object>("", (object) Enn.i(value[0]), 'ͽ', '̂');
+            return Ega.K<object, object>("", (object) SqlFunctionHelpers.i(value[0]), 'ͽ', '̂');
         }
 
         internal static Calendar G<T0>(T0 culture, int key1, char key2)
@@ -282,8 +282,8 @@ namespace kwo170n {
             // The input is read as a single-precision float, so large or very precise inputs lose
             // digits before the exponential is taken.
             float[] value = new float[1];
-            if (!Enn.C(args[0], value)) {
-                Enn.K("EXP", args[0]);
+            if (!SqlFunctionHelpers.C(args[0], value)) {
+                SqlFunctionHelpers.K("EXP", args[0]);
             }
             // The exponential is computed as e raised to the parsed value, so EXP(0) is 1 and
             // EXP(1) is about 2.718281828459045.
@@ -349,10 +349,10 @@ namespace kwo170n {
                 throw SqlFunctionMessages.f("FLOOR", "You must set one parameter.", new object[0]);
             }
             double[] value = new double[1];
-            if (!Enn.w(args[0], value)) {
-                Enn.D("FLOOR", args[0]);
+            if (!SqlFunctionHelpers.w(args[0], value)) {
+                SqlFunctionHelpers.D("FLOOR", args[0]);
             }
-            return Ega.K<object, object>("", (object) Enn.Q(RCS.F(value[0], '͉', 804)), 'Õ', 'ª');
+            return Ega.K<object, object>("", (object) SqlFunctionHelpers.Q(RCS.F(value[0], '͉', 804)), 'Õ', 'ª');
         }
 
         internal static Assembly f<T0>(T0 path, short key1, char key2)
