@@ -37,12 +37,12 @@ namespace kwo170n
 
             if (Locate(handler, xpaths))
             {
-                var lastPath = (xpaths as T<Epi>).x(
-                    (xpaths as T<Epi>).x() - 1);
-                if ((lastPath as Epi).L == Epi.h)
+                var lastPath = (xpaths as T<XPathStep>).x(
+                    (xpaths as T<XPathStep>).x() - 1);
+                if ((lastPath as XPathStep).L == XPathStep.h)
                 {
                     return handler.n(
-                        ((Epi)lastPath).dzx);
+                        ((XPathStep)lastPath).dzx);
                 }
                 return handler.a();
             }
@@ -73,7 +73,7 @@ namespace kwo170n
 
         // Private method used by w(EpM, String)
         // and Q(EpM, String)
-        private static bool Locate(EpM handler, T<Epi> pathCollection)
+        private static bool Locate(EpM handler, T<XPathStep> pathCollection)
         {
             if (handler == null)
             {
@@ -92,7 +92,7 @@ namespace kwo170n
             for (var i = 0; i < pathCollection.x(); ++i)
             {
                 var p = pathCollection.x(i);
-                if ((p as Epi).L == 1)
+                if ((p as XPathStep).L == 1)
                 {
                     if (i == (pathCollection.x() - 1))
                     {
@@ -102,7 +102,7 @@ namespace kwo170n
                         "@Attribute should at end of xpath");
                 }
 
-                IEnumerable n = (p as Epi).dzx;
+                IEnumerable n = (p as XPathStep).dzx;
                 if ((string)n == "..")
                 {
                     builder = new EF();
@@ -117,12 +117,12 @@ namespace kwo170n
                 }
                 else if ((string)n != ".")
                 {
-                    if ((p as Epi).T != null
-                        && (p as Epi).T.x() > 0)
+                    if ((p as XPathStep).T != null
+                        && (p as XPathStep).T.x() > 0)
                     {
                         n = ResolveProbe(handler,
                             nXk.Y<object>(builder, 373, 'ĸ'),
-                            (Epi)p);
+                            (XPathStep)p);
                         if (StringTools.jd((string)n))
                         {
                             return false;
@@ -148,7 +148,7 @@ namespace kwo170n
         // the probe strings are taken from p.T.
         private static string ResolveProbe(EpM handler,
             string newPath, // The xpath before the probe.
-            Epi p) // The xnode with the probe.
+            XPathStep p) // The xnode with the probe.
         {
             if (handler == null)
             {
@@ -156,7 +156,7 @@ namespace kwo170n
                     "XPath handler must be set");
             }
 
-            if (p == null || p.L != Epi.G)
+            if (p == null || p.L != XPathStep.G)
             {
                 throw new ua("XPathHelper",
                     "Node must be element type");
@@ -165,13 +165,13 @@ namespace kwo170n
             if (p.T == null
                 || p.T.x() <= 0)
             {
-                return (p as Epi).dzx;
+                return (p as XPathStep).dzx;
             }
 
             if (!handler.v(
                 TwoPartConcatProxy.B<string, string>(
                     newPath,
-                    (p as Epi).dzx, 'ª', 186)))
+                    (p as XPathStep).dzx, 'ª', 186)))
             {
                 return null;
             }
@@ -213,7 +213,7 @@ namespace kwo170n
                 if (StringEqualsProxy.Q<string, string>(
                     (string)first, (string)second, 98, 88))
                 {
-                    return (p as Epi).dzx;
+                    return (p as XPathStep).dzx;
                 }
 
                 try
@@ -221,7 +221,7 @@ namespace kwo170n
                     for (var j2 = 1; ; ++j2)
                     {
                         object newpath = new object[4];
-                        ((object[])newpath)[0] = (p as Epi).dzx as string;
+                        ((object[])newpath)[0] = (p as XPathStep).dzx as string;
                         ((object[])newpath)[1] = "[";
                         ((object[])newpath)[2] = j2;
                         ((object[])newpath)[3] = "]";
@@ -313,16 +313,16 @@ namespace kwo170n
 
         // Private method used by w(...) and Q(...)
         // to split a xpath string into a set of single nodes.
-        private static T<Epi> Split(string xpath)
+        private static T<XPathStep> Split(string xpath)
         {
             if (StringTools.jd(xpath))
             {
                 return null;
             }
 
-            var returnValue = new T<Epi>();
+            var returnValue = new T<XPathStep>();
             var sigmentBuilder = new EF();
-            var currentPath = new Epi();
+            var currentPath = new XPathStep();
             for (var i = 0; i < ((string)xpath).Length; ++i)
             {
                 var c = RBg.m<string>(xpath, i, 'ƺ', 'ƶ');
@@ -331,7 +331,7 @@ namespace kwo170n
                     case '/':
                         currentPath.dzx = nXk.Y<object>(sigmentBuilder as EF, 961, 'Ό');
                         returnValue.Add(currentPath);
-                        currentPath = new Epi();
+                        currentPath = new XPathStep();
                         ((EF)sigmentBuilder).j(0);
                         break;
                     case '[':
@@ -381,7 +381,7 @@ namespace kwo170n
                         }
                         break;
                     case '@':
-                        (currentPath as Epi).L = 1;
+                        (currentPath as XPathStep).L = 1;
                         break;
                     default:
                         sigmentBuilder.l(c);

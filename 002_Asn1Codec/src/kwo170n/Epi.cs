@@ -8,7 +8,7 @@ namespace kwo170n
 	/// <summary>
 	/// A single node of a parsed xpath.
 	/// </summary>
-	internal sealed class Epi
+	internal sealed class XPathStep
 	{
         /**
          * Constants that used to representing the type of a key.
@@ -19,7 +19,7 @@ namespace kwo170n
 		/// <summary>
 		/// The type of the key.
 		/// </summary>
-        public int L = Epi.G;
+        public int L = XPathStep.G;
 
 		/// <summary>
 		/// The value of the key.
