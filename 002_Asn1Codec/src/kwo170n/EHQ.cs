@@ -4,7 +4,7 @@ namespace kwo170n
 	/// The language messages are shown in, and the localized messages and exceptions built from a
 	/// message provider.
 	/// </summary>
-	internal static class EHQ
+	internal static class MessageLocalizer
 	{
 		public static string DefaultLanguage = "en";
 

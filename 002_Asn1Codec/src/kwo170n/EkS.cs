@@ -137,7 +137,7 @@ namespace kwo170n
 			object value_1 = def;
                         object local;
                         System.IConvertible cast;
-                        bool cgr = !StringEqualsProxy.Q<string, string>(key, EHQ.y, 784, 810);
+                        bool cgr = !StringEqualsProxy.Q<string, string>(key, MessageLocalizer.y, 784, 810);
                         
                         if (!cgr)
                         {
@@ -156,14 +156,14 @@ namespace kwo170n
 
 		public static string i(string key, params object[] values)
 		{
-			System.IConvertible r = EHQ.S(doo, key, values);
+			System.IConvertible r = MessageLocalizer.S(doo, key, values);
 			
 			return (r as string);
 		}
 
 		public static ua f(string key, string innerExceptionMessage, params object[] values)
 		{
-			System.Exception r = EHQ.r(doo, key, innerExceptionMessage, values);
+			System.Exception r = MessageLocalizer.r(doo, key, innerExceptionMessage, values);
 			
 			return (r as ua);
 		}

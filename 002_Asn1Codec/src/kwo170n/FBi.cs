@@ -121,7 +121,7 @@ namespace kwo170n
         public string GetLocalizedString(string b, string e)
         {
             object result = e;
-            bool flag = StringEqualsProxy.Q<string, string>(b, EHQ.y, 631, 589);
+            bool flag = StringEqualsProxy.Q<string, string>(b, MessageLocalizer.y, 631, 589);
             if (flag)
             {
                 object obj = this.translations.e(e);
@@ -136,7 +136,7 @@ namespace kwo170n
 
         public static string f(string b, params object[] e)
         {
-            return EHQ.S(DataProviderErrors.instance, b, e) as string;
+            return MessageLocalizer.S(DataProviderErrors.instance, b, e) as string;
         }
 
         public static DbException f(int b, string e, params object[] h)

@@ -724,7 +724,7 @@ namespace kwo170n {
 		public string GetLocalizedString(string language, string text)
 		{
 			string result = text;
-			bool flag = StringEqualsProxy.Q <string, string>(language, EHQ.y, 472, 482);
+			bool flag = StringEqualsProxy.Q <string, string>(language, MessageLocalizer.y, 472, 482);
 			if (flag)
 			{
 				string translated = localized.e(text) as string;
@@ -739,13 +739,13 @@ namespace kwo170n {
 
 		public static string Q(string format, params object[] args)
 		{
-			object result = EHQ.S(T, format, args);
+			object result = MessageLocalizer.S(T, format, args);
 			return result as string;
 		}
 
 		public static ua y(string code, string message, params object[] args)
 		{
-			object result = EHQ.r(T, code, message, args);
+			object result = MessageLocalizer.r(T, code, message, args);
 			return result as ua;
 		}
 

@@ -7,7 +7,7 @@ namespace kwo170n
 	{
 		internal static string E(string format, object[] args)
 		{
-			return EHQ.S(null, format, args);
+			return MessageLocalizer.S(null, format, args);
 		}
 	}
 }

@@ -7,12 +7,12 @@ namespace kwo170n
 	{
 		internal static string f(string format, object[] args)
 		{
-			return EHQ.S(null, format, args);
+			return MessageLocalizer.S(null, format, args);
 		}
 
 		internal static ua T(string code, string format, object[] args)
 		{
-			return EHQ.r(null, code, format, args);
+			return MessageLocalizer.r(null, code, format, args);
 		}
 	}
 }
