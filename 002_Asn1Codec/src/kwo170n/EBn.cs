@@ -5,7 +5,7 @@ namespace kwo170n
 	/// <summary>
 	/// Number and flag parsing of input texts, as Asn1Codec.InputDescriptorBase reads its inputs.
 	/// </summary>
-	internal static class EBn
+	internal static class InputValueParser
 	{
 		/// <summary>
 		/// A text that is not a number throws a FormatException.

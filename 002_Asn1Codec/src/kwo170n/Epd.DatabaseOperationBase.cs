@@ -191,17 +191,17 @@ namespace kwo170n {
             // A missing or empty value falls back to the default. Unlike GetInt and GetBool, a
             // non-string value is cast to String here, so a non-string object would throw
             // InvalidCastException instead of falling back.
-            return (value != null) && (String) value != "" ? EBn.P((String) value) : defaultValue;
+            return (value != null) && (String) value != "" ? InputValueParser.P((String) value) : defaultValue;
         }
         protected internal int GetInt(IOperationContext input, String name, int defaultValue) {
             Object value = input.Rx(name);
             // Only a non-empty string is parsed; null, empty or any non-string value gives the
             // default.
-            return (value is String) && (String) value != "" ? EBn.y((String) value) : defaultValue;
+            return (value is String) && (String) value != "" ? InputValueParser.y((String) value) : defaultValue;
         }
         protected internal bool GetBool(IOperationContext input, String name, bool defaultValue) {
             Object value = input.Rx(name);
-            return (value is String) && (String) value != "" ? EBn.a((String) value) : defaultValue;
+            return (value is String) && (String) value != "" ? InputValueParser.a((String) value) : defaultValue;
         }
         protected internal String GetAccessConnectionString(IOperationContext input) {
             // Null and empty database both give a null connection string, so callers must handle

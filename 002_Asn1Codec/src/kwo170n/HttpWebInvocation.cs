@@ -545,7 +545,7 @@ namespace kwo170n
 			}
 			else 
 			{
-				followRedirects = EBn.a( 
+				followRedirects = InputValueParser.a( 
 				_activeParams.Rx("followredirects") ); 
 			}				
 

@@ -370,7 +370,7 @@ namespace kwo170n {
 				fgf.lV("ssl:subject", certInfo.w);
 				fgf.lV("ssl:serialnum", certInfo.j);
 			}
-			flag = (StringTools.jd(fgf.Rx("")) || !EBn.a(fgf.Rx(""))) || fge == null;
+			flag = (StringTools.jd(fgf.Rx("")) || !InputValueParser.a(fgf.Rx(""))) || fge == null;
 			if (!flag)
 			{
 				for (int index = 0; index < fge.R(); index++)
@@ -583,7 +583,7 @@ namespace kwo170n {
 				bool flag = !StringTools.jd(fgf.Rx("showlog"));
 				if (flag)
 				{
-					flag = EBn.a(fgf.Rx("showlog"));
+					flag = InputValueParser.a(fgf.Rx("showlog"));
 					if (flag)
 					{
 						fgf.lV("log#", message);

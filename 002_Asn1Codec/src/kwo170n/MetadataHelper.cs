@@ -222,7 +222,7 @@ namespace kwo170n
 
 			// Explicit nullable text overrides the default, which treats required columns as not
 			// nullable.
-			bool isNullable = nullableText != null ? EBn.a(nullableText) : !isRequired;
+			bool isNullable = nullableText != null ? InputValueParser.a(nullableText) : !isRequired;
 
 			bool isKey;
 			if (isKeyText != null)

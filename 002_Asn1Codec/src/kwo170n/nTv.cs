@@ -228,7 +228,7 @@ namespace kwo170n
 				{
 					try
 					{
-						maxPrecision = EBn.y(setting as string);
+						maxPrecision = InputValueParser.y(setting as string);
 					}
 					catch (System.Exception)
 					{
@@ -672,8 +672,8 @@ namespace kwo170n
 				{
 					try
 					{
-						int scale = EBn.y(m);
-						int size =  EBn.y(h);
+						int scale = InputValueParser.y(m);
+						int size =  InputValueParser.y(h);
 
 						if (scale > size)
 						{
