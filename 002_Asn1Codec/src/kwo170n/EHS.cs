@@ -5,7 +5,7 @@ namespace kwo170n
 	/// refer to. Fragments are plain strings meant to be joined into larger descriptors, so each
 	/// one should stay well-formed by itself.
 	/// </summary>
-	internal class EHS
+	internal class ConnectionDescriptorFragments
 	{
 		public const string u = "<ns prefix='ssl' name='http://www.melmetro.com/ns?ssl/' />";
 
@@ -192,7 +192,7 @@ namespace kwo170n
 		/// <summary>
 		/// Private constructor: the class only holds constants and static helpers.
 		/// </summary>
-		private EHS()
+		private ConnectionDescriptorFragments()
 		{
 		}
 

@@ -609,7 +609,7 @@ internal sealed class IPInfoEngine : RdS
 			EndRequest(request, error);
 			return;
 		}
-		System.Net.IPAddress[] addList = (System.Net.IPAddress[])EHS.T<System.Net.IPHostEntry>(hEntries, 'ƈ', 488);
+		System.Net.IPAddress[] addList = (System.Net.IPAddress[])ConnectionDescriptorFragments.T<System.Net.IPHostEntry>(hEntries, 'ƈ', 488);
 		string resolvedName = (string)ESR.F<System.Net.IPHostEntry>(hEntries, 547, 614);
 		string firstAddress = "";
 		System.Text.StringBuilder sb = new System.Text.StringBuilder();

@@ -280,14 +280,14 @@ namespace kwo170n
                         // first entry.
                         bool notParsed = !ContentEncryptionAlgorithmIdentifier.u<string>(SE.V<string>(localHost, 99, 83), ref address, 'Σ', 'Γ');
                         IPHostEntry hostEntry = notParsed ? (IPHostEntry)nnv.K<string>(localHost, '̜', '̌') : null;
-                        if (hostEntry != null && EHS.T<IPHostEntry>(hostEntry, 'ʥ', 709).Length > 0)
+                        if (hostEntry != null && ConnectionDescriptorFragments.T<IPHostEntry>(hostEntry, 'ʥ', 709).Length > 0)
                         {
-                            address = EHS.T<IPHostEntry>(hostEntry, 'ʭ', 717)[0];
-                            for (int index = 0; index < EHS.T<IPHostEntry>(hostEntry, 'ĉ', 361).Length; index++)
+                            address = ConnectionDescriptorFragments.T<IPHostEntry>(hostEntry, 'ʭ', 717)[0];
+                            for (int index = 0; index < ConnectionDescriptorFragments.T<IPHostEntry>(hostEntry, 'ĉ', 361).Length; index++)
                             {
-                                if (pC.r<IPAddress>(EHS.T<IPHostEntry>(hostEntry, '\u0093', 243)[index], 356, 259) == (bC() ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork))
+                                if (pC.r<IPAddress>(ConnectionDescriptorFragments.T<IPHostEntry>(hostEntry, '\u0093', 243)[index], 356, 259) == (bC() ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork))
                                 {
-                                    address = EHS.T<IPHostEntry>(hostEntry, '\u000B', 107)[index];
+                                    address = ConnectionDescriptorFragments.T<IPHostEntry>(hostEntry, '\u000B', 107)[index];
                                     break;
                                 }
                             }

@@ -1024,12 +1024,12 @@ namespace kwo170n
         try
         {
           IPHostEntry iphostEntry = (IPHostEntry) nXw.W<IAsyncResult>(ab, 861, 868);
-          this.gsi = EHS.T<IPHostEntry>(iphostEntry, 'Ļ', 347)[0];
-          for (int index = 0; index < EHS.T<IPHostEntry>(iphostEntry, 'Ͷ', 790).Length; ++index)
+          this.gsi = ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'Ļ', 347)[0];
+          for (int index = 0; index < ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'Ͷ', 790).Length; ++index)
           {
-            if ((int) pC.r<IPAddress>(EHS.T<IPHostEntry>(iphostEntry, 'ɼ', 540)[index], 544, 583) == (this.gry ? 23 : 2))
+            if ((int) pC.r<IPAddress>(ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ɼ', 540)[index], 544, 583) == (this.gry ? 23 : 2))
             {
-              this.gsi = EHS.T<IPHostEntry>(iphostEntry, '7', 87)[index];
+              this.gsi = ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, '7', 87)[index];
               break;
             }
           }
@@ -1168,11 +1168,11 @@ namespace kwo170n
         try
         {
           IPHostEntry iphostEntry = (IPHostEntry) nXw.W<IAsyncResult>(ab, 143, 182);
-          for (int index = 0; index < EHS.T<IPHostEntry>(iphostEntry, 'ǂ', 418).Length; ++index)
+          for (int index = 0; index < ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ǂ', 418).Length; ++index)
           {
-            if ((int) pC.r<IPAddress>(EHS.T<IPHostEntry>(iphostEntry, 'ˉ', 681)[index], 883, 788) == (this.gry ? 23 : 2))
+            if ((int) pC.r<IPAddress>(ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ˉ', 681)[index], 883, 788) == (this.gry ? 23 : 2))
             {
-              this.gsk = EHS.T<IPHostEntry>(iphostEntry, 'ì', 140)[index];
+              this.gsk = ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ì', 140)[index];
               break;
             }
           }
