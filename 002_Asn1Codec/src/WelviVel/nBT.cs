@@ -9,7 +9,7 @@ namespace WelviVel
     /// Holds table descriptions looked up by position or by table name; invalid lookups raise ua
     /// through tG and td rather than returning null.
     /// </summary>
-    public class nBT : npT<ESQ>
+    public class nBT : npT<TableDescription>
     {
         /// <summary>
         /// Column index that o treats specially; every other index is accepted unconditionally.
@@ -19,7 +19,7 @@ namespace WelviVel
         /// <summary>
         /// Initializes a new instance of the <see cref="nBT" /> class.
         /// </summary>
-        public nBT(ESQ[] tables) :
+        public nBT(TableDescription[] tables) :
                 base(tables)
         {
         }
@@ -28,25 +28,25 @@ namespace WelviVel
         /// Initializes a new instance of the <see cref="nBT" /> class.
         /// </summary>
         public nBT() :
-                base(new ESQ[0])
+                base(new TableDescription[0])
         {
         }
 
         /// <summary>
         /// Gets the item at the specified index.
         /// </summary>
-        public ESQ y(int index)
+        public TableDescription y(int index)
         {
-            // The as cast yields null rather than throwing if the stored item is not an ESQ.
-            return P(index) as ESQ;
+            // The as cast yields null rather than throwing if the stored item is not an TableDescription.
+            return P(index) as TableDescription;
         }
 
         /// <summary>
         /// Gets the item associated with the specified table name.
         /// </summary>
-        public ESQ P(string tableName)
+        public TableDescription P(string tableName)
         {
-            return X(tableName) as ESQ;
+            return X(tableName) as TableDescription;
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace WelviVel
         }
 
         /// <summary>
-        /// Gets the 'CatalogName' value for the specified <see cref="ESQ" />.
+        /// Gets the 'CatalogName' value for the specified <see cref="TableDescription" />.
         /// </summary>
         public string L(string tableName)
         {
@@ -74,7 +74,7 @@ namespace WelviVel
         }
 
         /// <summary>
-        /// Gets the 'SchemaName' value for the specified <see cref="ESQ" />.
+        /// Gets the 'SchemaName' value for the specified <see cref="TableDescription" />.
         /// </summary>
         public string m(string tableName)
         {
@@ -90,7 +90,7 @@ namespace WelviVel
         }
 
         /// <summary>
-        /// Gets the 'TableName' value for the specified <see cref="ESQ" />.
+        /// Gets the 'TableName' value for the specified <see cref="TableDescription" />.
         /// </summary>
         public string yx(string tableName)
         {
@@ -128,7 +128,7 @@ namespace WelviVel
         }
 
         /// <summary>
-        /// Find the index of a <see cref="ESQ" /> in the 
+        /// Find the index of a <see cref="TableDescription" /> in the 
         /// collection by its catalog, schema and table name. Returns -1 if not found.
         /// </summary>
         public int a(string catalogName, string schemaName, string tableName)
@@ -136,7 +136,7 @@ namespace WelviVel
             // Builds a probe that carries only the three name parts, since eo compares nothing
             // else.
             int count = y();
-            ESQ item = new ESQ(catalogName, schemaName, tableName, null, null, null, false, null);
+            TableDescription item = new TableDescription(catalogName, schemaName, tableName, null, null, null, false, null);
             for (int i = 0; i < count; i++)
             {
                 // An entry that throws while being read or compared is skipped, so the search goes
@@ -184,7 +184,7 @@ namespace WelviVel
         /// Orders by catalog, then schema, then table name, stopping at the first part that
         /// differs.
         /// </summary>
-        public override int eo(ESQ x, ESQ y)
+        public override int eo(TableDescription x, TableDescription y)
         {
             if (x != null && y != null)
             {
@@ -202,7 +202,7 @@ namespace WelviVel
             return 0;
         }
 
-        protected internal override string tj(ESQ value)
+        protected internal override string tj(TableDescription value)
         {
             return value.C();
         }
@@ -211,7 +211,7 @@ namespace WelviVel
         /// Unrecognized names fall back to the table name, so this never returns null for a valid
         /// value.
         /// </summary>
-        protected internal override string ed(ESQ value, string name)
+        protected internal override string ed(TableDescription value, string name)
         {
             if (StringTools.Fb("CatalogName", name))
             {
@@ -232,7 +232,7 @@ namespace WelviVel
         /// For column F the value is accepted only when the table's a() flag is false; val and
         /// xsdType are not inspected.
         /// </summary>
-        protected internal override bool o(ESQ table, int columnIndex, string val, string xsdType)
+        protected internal override bool o(TableDescription table, int columnIndex, string val, string xsdType)
         {
 
             if (columnIndex == F)

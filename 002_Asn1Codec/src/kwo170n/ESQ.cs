@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// Selection record; equality uses only the first three strings, the flag and map are ignored.
     /// </summary>
-    public sealed class ESQ {
+    public sealed class TableDescription {
         public readonly string k;
         public readonly string n;
         public readonly string dsp;
@@ -15,7 +15,7 @@ namespace kwo170n {
         public readonly nk dsr;
         public readonly string d = "OTHER:";
 
-        public ESQ(string selection, string marketName, string categoryCode, string rollCover, string freeBet, string runnerListBook, bool presunzione, nk selectionBody) {
+        public TableDescription(string selection, string marketName, string categoryCode, string rollCover, string freeBet, string runnerListBook, bool presunzione, nk selectionBody) {
             this.k = selection;
             this.n = marketName;
             this.dsp = categoryCode;
@@ -103,18 +103,18 @@ namespace kwo170n {
             return (string[])keys.p(typeof(string));
         }
 
-        public ESQ g() {
-            object res = new ESQ(k, n, dsp, R, F, dsq, i, dsr);
-            return (res as ESQ);
+        public TableDescription g() {
+            object res = new TableDescription(k, n, dsp, R, F, dsq, i, dsr);
+            return (res as TableDescription);
         }
 
         /// <summary>
-        /// Null strings are equal only to null; any non-ESQ argument gives false. GetHashCode is
+        /// Null strings are equal only to null; any non-TableDescription argument gives false. GetHashCode is
         /// not overridden here, so hashing does not follow this equality.
         /// </summary>
         public override bool Equals(object Obj) {
-            if (Obj is ESQ) {
-                ESQ thisObj = ((ESQ)Obj);
+            if (Obj is TableDescription) {
+                TableDescription thisObj = ((TableDescription)Obj);
                 return StringsEqual(w(), thisObj.w()) && StringsEqual(Q(), thisObj.Q()) && StringsEqual(C(), thisObj.C());
             } else {
                 return false;

@@ -6,7 +6,7 @@ namespace kwo170n {
     /// Record with a kind code, texts, five ints, a flag and a private property map copied on
     /// construction.
     /// </summary>
-    public sealed class ESY {
+    public sealed class ProcedureParameterDescription {
         /// <summary>
         /// These constants match possible values of the kind field F; T is zero, which the
         /// constructor does not reject.
@@ -34,7 +34,7 @@ namespace kwo170n {
 
         public const int T = 0;
 
-        public ESY(int kind, string text1, string text2, string text3, string text4, string text5, int value1, int value2, int value3, int value4, int value5, bool flag, string text6, string text7, nk properties) {
+        public ProcedureParameterDescription(int kind, string text1, string text2, string text3, string text4, string text5, int value1, int value2, int value3, int value4, int value5, bool flag, string text6, string text7, nk properties) {
             F = kind;
             dsi = text1;
             dsj = text2;
@@ -161,9 +161,9 @@ namespace kwo170n {
         /// <summary>
         /// Copying through the constructor copies the map, so the clone holds its own map.
         /// </summary>
-        public ESY bv() {
-            object res = new ESY(F, dsi, dsj, dsk, dsl, t, B, G, O, E, S, K, dsm, dsn, dso);
-            return (res as ESY);
+        public ProcedureParameterDescription bv() {
+            object res = new ProcedureParameterDescription(F, dsi, dsj, dsk, dsl, t, B, G, O, E, S, K, dsm, dsn, dso);
+            return (res as ProcedureParameterDescription);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace kwo170n {
     /// Holds five strings and a private copy of a property map; the map is filled once in the
     /// constructor and handed out only as copies.
     /// </summary>
-    public sealed class ESw {
+    public sealed class ProcedureDescription {
         public readonly string t;
         public readonly string v;
         public readonly string P;
@@ -13,7 +13,7 @@ namespace kwo170n {
         public readonly string w;
         public readonly nk dsg;
 
-        public ESw(string first, string second, string third, string fourth, string fifth, nk properties) {
+        public ProcedureDescription(string first, string second, string third, string fourth, string fifth, nk properties) {
             this.t = first;
             this.v = second;
             this.P = third;
@@ -96,9 +96,9 @@ namespace kwo170n {
         /// The clone copies the map again through the constructor, so clone and original never
         /// share a map.
         /// </summary>
-        public ESw E() {
-            object res = new ESw(t, v, P, U, w, dsg);
-            return res as ESw;
+        public ProcedureDescription E() {
+            object res = new ProcedureDescription(t, v, P, U, w, dsg);
+            return res as ProcedureDescription;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace kwo170n
         /// </summary>
         internal sealed class Entry
         {
-            internal ESY[] Items;
+            internal ProcedureParameterDescription[] Items;
             internal npZ Owner;
         }
     }

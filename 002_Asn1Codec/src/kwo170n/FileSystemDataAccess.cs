@@ -155,14 +155,14 @@ namespace kwo170n
       return this._connection.K != null ? (ESj[])this._connection.K.GetSchemas(catalog) : new ESj[0];
     }
 
-    public ESQ[] GetTables(String catalog, String schema, String table)
+    public TableDescription[] GetTables(String catalog, String schema, String table)
     {
-      return this._connection.K != null ? (ESQ[])this._connection.K.GetTables(catalog, schema, table) : new ESQ[0];
+      return this._connection.K != null ? (TableDescription[])this._connection.K.GetTables(catalog, schema, table) : new TableDescription[0];
     }
 
-    public ESQ[] GetViews(String catalog, String schema, String table)
+    public TableDescription[] GetViews(String catalog, String schema, String table)
     {
-      return this._connection.K != null ? (ESQ[])this._connection.K.GetViews(catalog, schema, table) : new ESQ[0];
+      return this._connection.K != null ? (TableDescription[])this._connection.K.GetViews(catalog, schema, table) : new TableDescription[0];
     }
 
     public ColumnDescription[] GetColumns(String catalog, String schema, String table)
@@ -178,14 +178,14 @@ namespace kwo170n
       return this._connection.K != null ? (ESv[])this._connection.K.GetIndexes(catalog, schema, table) : new ESv[0];
     }
 
-    public ESw[] GetProcedures(String catalog, String schema, String table)
+    public ProcedureDescription[] GetProcedures(String catalog, String schema, String table)
     {
-      return this._connection.K != null ? this._connection.K.GetProcedures(catalog, schema, table) as ESw[] : new ESw[0];
+      return this._connection.K != null ? this._connection.K.GetProcedures(catalog, schema, table) as ProcedureDescription[] : new ProcedureDescription[0];
     }
 
-    public ESY[] GetProcedureParameters(String catalog, String schema, String table)
+    public ProcedureParameterDescription[] GetProcedureParameters(String catalog, String schema, String table)
     {
-      return this._connection.K != null ? this._connection.K.GetProcedureParameters(catalog, schema, table) as ESY[] : new ESY[0];
+      return this._connection.K != null ? this._connection.K.GetProcedureParameters(catalog, schema, table) as ProcedureParameterDescription[] : new ProcedureParameterDescription[0];
     }
 
     public IResultCursor PrepareQuery(ESa theQuery)

@@ -158,7 +158,7 @@ namespace kwo170n
 		/// Creates Table information
 		/// </summary>
 		/// <returns>Information</returns>
-		public static ESQ CreateTable(string catalogName, string schemaName, string objectName, nYR objectType, string isUpdatable, string description, bool flag)
+		public static TableDescription CreateTable(string catalogName, string schemaName, string objectName, nYR objectType, string isUpdatable, string description, bool flag)
 		{
 			string tableType;
 			if (objectType == nYR.l)
@@ -168,7 +168,7 @@ namespace kwo170n
 			else
 				tableType = "STORED_PROCEDURE";
 
-			return new ESQ(catalogName, schemaName, objectName, tableType, isUpdatable, description, flag, null);
+			return new TableDescription(catalogName, schemaName, objectName, tableType, isUpdatable, description, flag, null);
 		}
 
 		/// <summary>
@@ -252,21 +252,21 @@ namespace kwo170n
 		/// Create Procedure information
 		/// </summary>
 		/// <returns>Procedure</returns>
-		public static ESw CreateProcedure(string catalogName, string schemaName, string procedureName, string shortDescription, string description)
+		public static ProcedureDescription CreateProcedure(string catalogName, string schemaName, string procedureName, string shortDescription, string description)
 		{
 			IScriptItem kv = (IScriptItem)nBk.y();
 			kv.xz("CatalogName", catalogName);
 			kv.xz("SchemaName", schemaName);
 			kv.xz("ProcedureName", procedureName);
 			kv.xz("Description", description);
-			return new ESw(catalogName, schemaName, procedureName, shortDescription, description, null);
+			return new ProcedureDescription(catalogName, schemaName, procedureName, shortDescription, description, null);
 		}
 
 		/// <summary>
 		/// Create Procedure Parameter with all Parameters
 		/// </summary>
 		/// <returns>Procedure Parameters</returns>
-		public static ESY CreateParameter(string catalogName, string schemaName, string procedureName, string columnName, string direction, string dataType, string length, string precisionText, string description, int ordinalPosition, nk dataObject)
+		public static ProcedureParameterDescription CreateParameter(string catalogName, string schemaName, string procedureName, string columnName, string direction, string dataType, string length, string precisionText, string description, int ordinalPosition, nk dataObject)
 		{
 			// Direction codes: 1 for IN or INPUT, 4 for OUT or OUTPUT, 2 for INOUT, 0 for null or
 			// anything else.
@@ -295,7 +295,7 @@ namespace kwo170n
 			int num = ordinalPosition;
 
 			string[] nameParts = new string[] { "[", catalogName, "][", schemaName, "][", procedureName, "][@", columnName, "]" };
-			return new ESY(num, EkR.f(nameParts, 'ş', 377), catalogName, schemaName, procedureName, columnName, directionValue, type, defaultScale, precision, size, true, nSY.ep(type, dataType), description, dataObject);
+			return new ProcedureParameterDescription(num, EkR.f(nameParts, 'ş', 377), catalogName, schemaName, procedureName, columnName, directionValue, type, defaultScale, precision, size, true, nSY.ep(type, dataType), description, dataObject);
 		}
 
 		/// <summary>
@@ -758,9 +758,9 @@ namespace kwo170n
 		/// Each element is copied with its own clone call, so the new array shares no entries with
 		/// the input; a null array throws.
 		/// </summary>
-		internal static ESY[] CloneParameters(ESY[] parameters)
+		internal static ProcedureParameterDescription[] CloneParameters(ProcedureParameterDescription[] parameters)
 		{
-			var copies = new ESY[parameters.Length];
+			var copies = new ProcedureParameterDescription[parameters.Length];
 			for (int i = 0; i < parameters.Length; i++)
 				copies[i] = parameters[i].bv();
 

@@ -451,20 +451,20 @@ namespace kwo170n {
         }
     }
 
-    public class nBd : npT<ESw>
+    public class nBd : npT<ProcedureDescription>
     {
-        public nBd(ESw[] b) : base(b)
+        public nBd(ProcedureDescription[] b) : base(b)
         {
         }
 
-        public ESw v(int b)
+        public ProcedureDescription v(int b)
         {
-            return base.P(b) as ESw;
+            return base.P(b) as ProcedureDescription;
         }
 
-        public ESw g(string b)
+        public ProcedureDescription g(string b)
         {
-            return base.X(b) as ESw;
+            return base.X(b) as ProcedureDescription;
         }
 
         public string S(int b)
@@ -540,7 +540,7 @@ namespace kwo170n {
         /// <summary>
         /// Any column name other than CatalogName or SchemaName resolves to the procedure name.
         /// </summary>
-        protected internal override string ed(ESw b, string c)
+        protected internal override string ed(ProcedureDescription b, string c)
         {
             string value;
             if (StringTools.Fb("CatalogName", c))
@@ -566,7 +566,7 @@ namespace kwo170n {
         /// Procedures are ordered by catalog, then schema, then procedure name; if either side is
         /// null they compare as equal.
         /// </summary>
-        public override int eo(ESw b, ESw c)
+        public override int eo(ProcedureDescription b, ProcedureDescription c)
         {
             int result;
             if (b == null || c == null)
@@ -589,7 +589,7 @@ namespace kwo170n {
             return result;
         }
 
-        protected internal override string tj(ESw b)
+        protected internal override string tj(ProcedureDescription b)
         {
             return b.B() as string;
         }
@@ -611,24 +611,24 @@ namespace kwo170n {
         }
     }
 
-    public class nBS : npT<ESY>
+    public class nBS : npT<ProcedureParameterDescription>
     {
         public nBS()
-            : base(new ESY[0])
+            : base(new ProcedureParameterDescription[0])
         {
         }
 
-        public nBS(ESY[] b)
+        public nBS(ProcedureParameterDescription[] b)
             : base(b)
         {
         }
 
-        public ESY m(int b)
+        public ProcedureParameterDescription m(int b)
         {
             return base.P(b);
         }
 
-        public ESY g(string b)
+        public ProcedureParameterDescription g(string b)
         {
             return base.X(b);
         }
@@ -786,7 +786,7 @@ namespace kwo170n {
         /// <summary>
         /// Parameters are ordered only by column name; a null on either side counts as equal.
         /// </summary>
-        public override int eo(ESY b, ESY c)
+        public override int eo(ProcedureParameterDescription b, ProcedureParameterDescription c)
         {
             int result;
             if (b == null || c == null)
@@ -803,7 +803,7 @@ namespace kwo170n {
         /// <summary>
         /// Unknown column names fall back to the procedure name, the same as ProcedureName.
         /// </summary>
-        protected internal override string ed(ESY b, string c)
+        protected internal override string ed(ProcedureParameterDescription b, string c)
         {
             string value;
             if (StringTools.Fb("CatalogName", c))
@@ -829,7 +829,7 @@ namespace kwo170n {
             return value;
         }
 
-        protected internal override string tj(ESY b)
+        protected internal override string tj(ProcedureParameterDescription b)
         {
             return b.P() as string;
         }

@@ -17,17 +17,17 @@ namespace kwo170n
 		/// <summary>
 		/// Object descriptions keyed by name, refilled by Q and read by J.
 		/// </summary>
-		public nn<string, ESQ> j;
+		public nn<string, TableDescription> j;
 
 		/// <summary>
 		/// Second set of object descriptions, refilled by i and read by v.
 		/// </summary>
-		public nn<string, ESQ> t;
+		public nn<string, TableDescription> t;
 
 		/// <summary>
 		/// Column descriptions keyed by name, refilled by L and read by O.
 		/// </summary>
-		public nn<string, ESw> o;
+		public nn<string, ProcedureDescription> o;
 
 		private EX.G cacheState;
 
@@ -57,9 +57,9 @@ namespace kwo170n
 			this.cacheState.T = 1;
 			this.secondState = 1;
 			this.thirdState = 1;
-			this.j = new nn<string, ESQ>();
-			this.t = new nn<string, ESQ>();
-			this.o = new nn<string, ESw>();
+			this.j = new nn<string, TableDescription>();
+			this.t = new nn<string, TableDescription>();
+			this.o = new nn<string, ProcedureDescription>();
 			base.e = new nn<string, string>();
 			this.K = new nn<string, string>();
 			this.cacheState.d = new nn<string, string>();
@@ -103,7 +103,7 @@ namespace kwo170n
 			this.cacheState.T = (name == null) ? 3 : 2;
 		}
 
-		public void Q(string name, ESQ[] items)
+		public void Q(string name, TableDescription[] items)
 		{
 			// Stamping the load time first means that even an empty batch makes this cache count
 			// as fresh.
@@ -145,7 +145,7 @@ namespace kwo170n
 		/// Returns null when the caller must query the source, and a list, possibly empty, when the
 		/// cache can answer.
 		/// </summary>
-		public ng<ESQ> J(string name, int timeout)
+		public ng<TableDescription> J(string name, int timeout)
 		{
 			if (this.IsExpired(this.cacheState.B, timeout))
 			{
@@ -160,7 +160,7 @@ namespace kwo170n
 					return null;
 				}
 				a enumerator = (a)this.j.c();
-				ng<ESQ> list = new ng<ESQ>();
+				ng<TableDescription> list = new ng<TableDescription>();
 				while (enumerator.l())
 				{
 					string key = (string)enumerator.A();
@@ -175,11 +175,11 @@ namespace kwo170n
 				{
 					// A name known to be absent gives an empty list, so the source is not asked
 					// again.
-					return new ng<ESQ>();
+					return new ng<TableDescription>();
 				}
 				if (OrdinalKeyList.b<object, Hashtable>(this.j, name, 282, '\u011E'))
 				{
-					ng<ESQ> list = new ng<ESQ>();
+					ng<TableDescription> list = new ng<TableDescription>();
 					list.Add(this.j.e(name));
 					return list;
 				}
@@ -189,7 +189,7 @@ namespace kwo170n
 				{
 					return null;
 				}
-				return new ng<ESQ>();
+				return new ng<TableDescription>();
 			}
 		}
 
@@ -201,7 +201,7 @@ namespace kwo170n
 		/// <summary>
 		/// Works like Q but for the second cache and its own negative set K.
 		/// </summary>
-		public void i(string name, ESQ[] items)
+		public void i(string name, TableDescription[] items)
 		{
 			this.cacheState.x = E.T();
 			int index = 0;
@@ -235,7 +235,7 @@ namespace kwo170n
 		/// <summary>
 		/// Works like J but for the second cache and secondState.
 		/// </summary>
-		public ng<ESQ> v(string name, int timeout)
+		public ng<TableDescription> v(string name, int timeout)
 		{
 			if (this.IsExpired(this.cacheState.x, timeout))
 			{
@@ -248,7 +248,7 @@ namespace kwo170n
 					return null;
 				}
 				a enumerator = (a)this.t.c();
-				ng<ESQ> list = new ng<ESQ>();
+				ng<TableDescription> list = new ng<TableDescription>();
 				while (enumerator.l())
 				{
 					string key = (string)enumerator.A();
@@ -261,11 +261,11 @@ namespace kwo170n
 				name = ResultColumn.F<string>(name, 738, '\u02DF');
 				if (OrdinalKeyList.b<object, Hashtable>(this.K, name, 935, '\u03A3'))
 				{
-					return new ng<ESQ>();
+					return new ng<TableDescription>();
 				}
 				if (OrdinalKeyList.b<object, Hashtable>(this.t, name, 579, '\u0247'))
 				{
-					ng<ESQ> list = new ng<ESQ>();
+					ng<TableDescription> list = new ng<TableDescription>();
 					list.Add(this.t.e(name));
 					return list;
 				}
@@ -273,7 +273,7 @@ namespace kwo170n
 				{
 					return null;
 				}
-				return new ng<ESQ>();
+				return new ng<TableDescription>();
 			}
 		}
 
@@ -286,7 +286,7 @@ namespace kwo170n
 		/// Works like Q but for columns, which are keyed by B() and use the negative set
 		/// cacheState.d.
 		/// </summary>
-		public void L(string name, ESw[] items)
+		public void L(string name, ProcedureDescription[] items)
 		{
 			this.cacheState.L = E.T();
 			int index = 0;
@@ -320,7 +320,7 @@ namespace kwo170n
 		/// <summary>
 		/// Works like J but for the column cache and thirdState.
 		/// </summary>
-		public ng<ESw> O(string name, int timeout)
+		public ng<ProcedureDescription> O(string name, int timeout)
 		{
 			if (this.IsExpired(this.cacheState.L, timeout))
 			{
@@ -333,7 +333,7 @@ namespace kwo170n
 					return null;
 				}
 				a enumerator = (a)this.o.c();
-				ng<ESw> list = new ng<ESw>();
+				ng<ProcedureDescription> list = new ng<ProcedureDescription>();
 				while (enumerator.l())
 				{
 					string key = (string)enumerator.A();
@@ -346,11 +346,11 @@ namespace kwo170n
 				name = ResultColumn.F<string>(name, 792, '\u0325');
 				if (OrdinalKeyList.b<object, Hashtable>(this.cacheState.d, name, 824, '\u033C'))
 				{
-					return new ng<ESw>();
+					return new ng<ProcedureDescription>();
 				}
 				if (OrdinalKeyList.b<object, Hashtable>(this.o, name, 56, '<'))
 				{
-					ng<ESw> list = new ng<ESw>();
+					ng<ProcedureDescription> list = new ng<ProcedureDescription>();
 					list.Add(this.o.e(name));
 					return list;
 				}
@@ -358,7 +358,7 @@ namespace kwo170n
 				{
 					return null;
 				}
-				return new ng<ESw>();
+				return new ng<ProcedureDescription>();
 			}
 		}
 

@@ -2,7 +2,7 @@ namespace kwo170n
 {
   public interface ESL
   {
-    ESY[] GetOutputParameters();
+    ProcedureParameterDescription[] GetOutputParameters();
     object GetOutputValue(string name, int index);
     object GetReturnValue(int index);
   }

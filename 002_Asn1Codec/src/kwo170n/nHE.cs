@@ -114,17 +114,17 @@ namespace kwo170n {
         /// Reads from the separate detail map. That map is never pruned by a(int), so expired
         /// entries stay until they are overwritten, and only this maxAge check hides them.
         /// </summary>
-        public ESY[] f(string name, int maxAge)
+        public ProcedureParameterDescription[] f(string name, int maxAge)
         {
             nHn entry = detailCache.e(ResultColumn.F<string>(name, 190, '\u0083'));
             if (entry == null || entry.u(maxAge))
             {
                 return null;
             }
-            return (ESY[])entry.x;
+            return (ProcedureParameterDescription[])entry.x;
         }
 
-        public void y(string name, ESY[] values)
+        public void y(string name, ProcedureParameterDescription[] values)
         {
             nHn entry = new nHn();
             entry.x = values;
@@ -290,13 +290,13 @@ namespace kwo170n {
         /// and schema, defaulting from the provider, and stored one at a time. Otherwise the whole
         /// array goes under one schema.
         /// </summary>
-        public void y(string catalogName, string schemaName, string tableName, ESQ[] tables)
+        public void y(string catalogName, string schemaName, string tableName, TableDescription[] tables)
         {
             if (catalogName == null || schemaName == null)
             {
                 for (int i = 0; i < tables.Length; i++)
                 {
-                    ESQ table = tables[i];
+                    TableDescription table = tables[i];
                     string itemCatalog = catalogName == null ? table.w() : catalogName;
                     string itemSchema = schemaName == null ? table.Q() : schemaName;
                     if (itemCatalog == null)
@@ -342,7 +342,7 @@ namespace kwo170n {
                         // ones are added. For a null table name the clear runs once per item, so
                         // each item replaces the previous one.
                         schema.L(tableName);
-                        schema.i(tableName, new ESQ[] { table });
+                        schema.i(tableName, new TableDescription[] { table });
                     }
                 }
             }
@@ -379,10 +379,10 @@ namespace kwo170n {
         /// when the tree or catalog is marked complete. Any stale level gives null instead of a
         /// partial list.
         /// </summary>
-        public ESQ[] N(string catalogName, string schemaName, string tableName, int maxAge)
+        public TableDescription[] N(string catalogName, string schemaName, string tableName, int maxAge)
         {
             bool found = true;
-            ng<ESQ> result = new ng<ESQ>();
+            ng<TableDescription> result = new ng<TableDescription>();
             if (catalogName == null)
             {
                 lock (state.h)
@@ -421,7 +421,7 @@ namespace kwo170n {
                                     found = false;
                                     break;
                                 }
-                                ng<ESQ> items = schema.v(tableName, maxAge);
+                                ng<TableDescription> items = schema.v(tableName, maxAge);
                                 if (items != null)
                                 {
                                     result.N(items);
@@ -442,7 +442,7 @@ namespace kwo170n {
                                 found = false;
                                 break;
                             }
-                            ng<ESQ> items = schema.v(tableName, maxAge);
+                            ng<TableDescription> items = schema.v(tableName, maxAge);
                             if (items == null)
                             {
                                 found = false;
@@ -479,7 +479,7 @@ namespace kwo170n {
                                 found = false;
                                 break;
                             }
-                            ng<ESQ> items = schema.v(tableName, maxAge);
+                            ng<TableDescription> items = schema.v(tableName, maxAge);
                             if (items != null)
                             {
                                 result.N(items);
@@ -497,7 +497,7 @@ namespace kwo170n {
                         {
                             return null;
                         }
-                        ng<ESQ> items = schema.v(tableName, maxAge);
+                        ng<TableDescription> items = schema.v(tableName, maxAge);
                         if (items == null)
                         {
                             return null;
@@ -515,13 +515,13 @@ namespace kwo170n {
         /// Stores views with the same filing, defaulting and completeness marking as table storage.
         /// Only the per-schema calls differ.
         /// </summary>
-        public void h(string catalogName, string schemaName, string viewName, ESQ[] views)
+        public void h(string catalogName, string schemaName, string viewName, TableDescription[] views)
         {
             if (catalogName == null || schemaName == null)
             {
                 for (int i = 0; i < views.Length; i++)
                 {
-                    ESQ view = views[i];
+                    TableDescription view = views[i];
                     string itemCatalog = catalogName == null ? view.w() : catalogName;
                     string itemSchema = schemaName == null ? view.Q() : schemaName;
                     if (itemCatalog == null)
@@ -557,7 +557,7 @@ namespace kwo170n {
                     lock (schema)
                     {
                         schema.B(viewName);
-                        schema.Q(viewName, new ESQ[] { view });
+                        schema.Q(viewName, new TableDescription[] { view });
                     }
                 }
             }
@@ -593,10 +593,10 @@ namespace kwo170n {
         /// Reads views with the same rules as the table read: a widened search needs completeness
         /// marks at each level, and any stale level gives null.
         /// </summary>
-        public ESQ[] q(string catalogName, string schemaName, string viewName, int maxAge)
+        public TableDescription[] q(string catalogName, string schemaName, string viewName, int maxAge)
         {
             bool found = true;
-            ng<ESQ> result = new ng<ESQ>();
+            ng<TableDescription> result = new ng<TableDescription>();
             if (catalogName == null)
             {
                 lock (state.h)
@@ -630,7 +630,7 @@ namespace kwo170n {
                                     found = false;
                                     break;
                                 }
-                                ng<ESQ> items = schema.J(viewName, maxAge);
+                                ng<TableDescription> items = schema.J(viewName, maxAge);
                                 if (items != null)
                                 {
                                     result.N(items);
@@ -649,7 +649,7 @@ namespace kwo170n {
                                 found = false;
                                 break;
                             }
-                            ng<ESQ> items = schema.J(viewName, maxAge);
+                            ng<TableDescription> items = schema.J(viewName, maxAge);
                             if (items == null)
                             {
                                 found = false;
@@ -684,7 +684,7 @@ namespace kwo170n {
                                 found = false;
                                 break;
                             }
-                            ng<ESQ> items = schema.J(viewName, maxAge);
+                            ng<TableDescription> items = schema.J(viewName, maxAge);
                             if (items != null)
                             {
                                 result.N(items);
@@ -702,7 +702,7 @@ namespace kwo170n {
                         {
                             return null;
                         }
-                        ng<ESQ> items = schema.J(viewName, maxAge);
+                        ng<TableDescription> items = schema.J(viewName, maxAge);
                         if (items == null)
                         {
                             return null;
@@ -717,13 +717,13 @@ namespace kwo170n {
         /// <summary>
         /// Stores procedures with the same filing and defaulting as tables and views.
         /// </summary>
-        public void a(string catalogName, string schemaName, string procedureName, ESw[] procedures)
+        public void a(string catalogName, string schemaName, string procedureName, ProcedureDescription[] procedures)
         {
             if (catalogName == null || schemaName == null)
             {
                 for (int i = 0; i < procedures.Length; i++)
                 {
-                    ESw procedure = procedures[i];
+                    ProcedureDescription procedure = procedures[i];
                     string itemCatalog = catalogName == null ? procedure.a() : catalogName;
                     string itemSchema = schemaName == null ? procedure.m() : schemaName;
                     if (itemCatalog == null)
@@ -761,7 +761,7 @@ namespace kwo170n {
                         // Clears procedures cached under this name before adding, so a store
                         // replaces rather than merges.
                         schema.u(procedureName);
-                        schema.L(procedureName, new ESw[] { procedure });
+                        schema.L(procedureName, new ProcedureDescription[] { procedure });
                     }
                 }
             }
@@ -796,10 +796,10 @@ namespace kwo170n {
         /// <summary>
         /// Reads procedures under the same completeness and staleness rules as tables and views.
         /// </summary>
-        public ESw[] X(string catalogName, string schemaName, string procedureName, int maxAge)
+        public ProcedureDescription[] X(string catalogName, string schemaName, string procedureName, int maxAge)
         {
             bool found = true;
-            ng<ESw> result = new ng<ESw>();
+            ng<ProcedureDescription> result = new ng<ProcedureDescription>();
             if (catalogName == null)
             {
                 lock (state.h)
@@ -833,7 +833,7 @@ namespace kwo170n {
                                     found = false;
                                     break;
                                 }
-                                ng<ESw> items = schema.O(procedureName, maxAge);
+                                ng<ProcedureDescription> items = schema.O(procedureName, maxAge);
                                 if (items != null)
                                 {
                                     result.N(items);
@@ -852,7 +852,7 @@ namespace kwo170n {
                                 found = false;
                                 break;
                             }
-                            ng<ESw> items = schema.O(procedureName, maxAge);
+                            ng<ProcedureDescription> items = schema.O(procedureName, maxAge);
                             if (items == null)
                             {
                                 found = false;
@@ -887,7 +887,7 @@ namespace kwo170n {
                                 found = false;
                                 break;
                             }
-                            ng<ESw> items = schema.O(procedureName, maxAge);
+                            ng<ProcedureDescription> items = schema.O(procedureName, maxAge);
                             if (items != null)
                             {
                                 result.N(items);
@@ -905,7 +905,7 @@ namespace kwo170n {
                         {
                             return null;
                         }
-                        ng<ESw> items = schema.O(procedureName, maxAge);
+                        ng<ProcedureDescription> items = schema.O(procedureName, maxAge);
                         if (items == null)
                         {
                             return null;

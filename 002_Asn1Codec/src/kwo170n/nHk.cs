@@ -697,26 +697,26 @@ namespace kwo170n
             return schemas as ESj[];
         }
 
-        public void T(string catalog, string schema, string filter, ESQ[] tables, nYR type)
+        public void T(string catalog, string schema, string filter, TableDescription[] tables, nYR type)
         {
             SaveTables(cacheKey, catalog, schema, filter, tables, type, settings.e);
         }
 
-        public void Q(string catalog, string schema, string filter, ESw[] procedures)
+        public void Q(string catalog, string schema, string filter, ProcedureDescription[] procedures)
         {
             SaveProcedures(cacheKey, catalog, schema, filter, procedures, settings.e);
         }
 
-        public ESQ[] r(ESj schema, string filter, nYR type)
+        public TableDescription[] r(ESj schema, string filter, nYR type)
         {
             object items = LoadTables(cacheKey, schema, filter, type, settings.e);
-            return items as ESQ[];
+            return items as TableDescription[];
         }
 
-        public ESw[] D(ESj schema, string filter)
+        public ProcedureDescription[] D(ESj schema, string filter)
         {
             object procedures = LoadProcedures(schema, filter, cacheKey, settings.e);
-            return procedures as ESw[];
+            return procedures as ProcedureDescription[];
         }
 
         public void O(StatementTable table, ColumnDescription[] columns)
@@ -729,7 +729,7 @@ namespace kwo170n
             SaveIndexes(cacheKey, table, indexes, settings.e);
         }
 
-        public void C(StatementTable procedure, ESY[] parameters)
+        public void C(StatementTable procedure, ProcedureParameterDescription[] parameters)
         {
             SaveParameters(cacheKey, procedure, parameters, settings.e);
         }
@@ -746,10 +746,10 @@ namespace kwo170n
             return (items as ESv[]);
         }
 
-        public ESY[] T(StatementTable procedure)
+        public ProcedureParameterDescription[] T(StatementTable procedure)
         {
             object items = LoadParameters(cacheKey, procedure, settings.e);
-            return (items as ESY[]);
+            return (items as ProcedureParameterDescription[]);
         }
 
         public nwF y()
@@ -1357,7 +1357,7 @@ namespace kwo170n
             return items as ESj[];
         }
 
-        private void SaveTables(string key, string catalog, string schema, string filter, ESQ[] tables, nYR type, int duration)
+        private void SaveTables(string key, string catalog, string schema, string filter, TableDescription[] tables, nYR type, int duration)
         {
             if (tables == null)
             {
@@ -1400,7 +1400,7 @@ namespace kwo170n
             }
         }
 
-        private void SaveProcedures(string key, string catalog, string schema, string filter, ESw[] procedures, int duration)
+        private void SaveProcedures(string key, string catalog, string schema, string filter, ProcedureDescription[] procedures, int duration)
         {
             if (procedures == null)
             {
@@ -1462,7 +1462,7 @@ namespace kwo170n
             connection.et(string.Concat(new object[] { "Caching ", indexes.Length, " indexes of the table ", table.f(), "." }), 5);
         }
 
-        private void SaveParameters(string key, StatementTable procedure, ESY[] parameters, int duration)
+        private void SaveParameters(string key, StatementTable procedure, ProcedureParameterDescription[] parameters, int duration)
         {
             // procedure is dereferenced before any null check, so a null procedure throws here.
             string procedureName = procedure.L();
@@ -1484,7 +1484,7 @@ namespace kwo170n
             connection.et(string.Concat(new object[] { "Caching ", parameters.Length, " parameters of the procedure ", procedureName, "." }), 5);
         }
 
-        private ESQ[] LoadTables(string key, ESj schema, string filter, nYR type, int duration)
+        private TableDescription[] LoadTables(string key, ESj schema, string filter, nYR type, int duration)
         {
             if (schema == null)
             {
@@ -1522,17 +1522,17 @@ namespace kwo170n
                 }
             }
 
-            if (items as ESQ[] != null)
+            if (items as TableDescription[] != null)
             {
-                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESQ[]) items).Length, " cached table of ",
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((TableDescription[]) items).Length, " cached table of ",
                     schema.m() == null ? "NULL" : schema.m(), ".",
                     schema.r() == null ? "NULL" : schema.r() }, 'ľ', 282), 2);
             }
 
-            return items as ESQ[];
+            return items as TableDescription[];
         }
 
-        private ESw[] LoadProcedures(ESj schema, string filter, string key, int duration)
+        private ProcedureDescription[] LoadProcedures(ESj schema, string filter, string key, int duration)
         {
             if (schema == null)
             {
@@ -1553,14 +1553,14 @@ namespace kwo170n
                 items = dds.X(schema.m(), schema.r(), filter, DefaultCacheDuration);
             }
 
-            if (items as ESw[] != null)
+            if (items as ProcedureDescription[] != null)
             {
-                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESw[]) items).Length, " cached procedure of ",
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ProcedureDescription[]) items).Length, " cached procedure of ",
                     schema.m() == null ? "NULL" : schema.m(), ".",
                     schema.r() == null ? "NULL" : schema.r() }, 'Ś', 382), 2);
             }
 
-            return items as ESw[];
+            return items as ProcedureDescription[];
         }
 
         private ColumnDescription[] LoadColumns(string key, StatementTable table, int duration)
@@ -1612,7 +1612,7 @@ namespace kwo170n
             return indexes as ESv[];
         }
 
-        private ESY[] LoadParameters(string key, StatementTable procedure, int duration)
+        private ProcedureParameterDescription[] LoadParameters(string key, StatementTable procedure, int duration)
         {
             string procedureName = procedure.L();
 
@@ -1630,13 +1630,13 @@ namespace kwo170n
 
             }
 
-            if (items as ESY[] != null)
+            if (items as ProcedureParameterDescription[] != null)
             {
-                items = nwZ.D((ESY[]) items);
-                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESY[]) items).Length, " cached parameters of the procedure ", procedureName, "." }, 'đ', 309), 5);
+                items = nwZ.D((ProcedureParameterDescription[]) items);
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ProcedureParameterDescription[]) items).Length, " cached parameters of the procedure ", procedureName, "." }, 'đ', 309), 5);
             }
 
-            return items as ESY[];
+            return items as ProcedureParameterDescription[];
         }
 
         private void RefreshSchemaCaches(int duration)

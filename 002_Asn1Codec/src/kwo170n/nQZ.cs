@@ -207,20 +207,20 @@ return schemas.p(typeof(ESj)) as ESj[];
 /// A null from GetTableViews means the script is absent, which is not the same as an empty result;
 /// only then is the lower provider asked.
 /// </summary>
-public override ESQ[] GetTables(string catalog,string schema,string table){
-ESQ[] tables=GetTableViews(catalog,schema,table,nYR.l);
+public override TableDescription[] GetTables(string catalog,string schema,string table){
+TableDescription[] tables=GetTableViews(catalog,schema,table,nYR.l);
 if(tables==null){
 if(this.Y!=null){tables=this.Y.GetTables(catalog,schema,table);}
-else{tables=new ESQ[0];}
+else{tables=new TableDescription[0];}
 }
 return tables;
 }// GetTables
 
-public override ESQ[] GetViews(string catalog,string schema,string table){
-ESQ[] views=GetTableViews(catalog,schema,table,nYR.K);
+public override TableDescription[] GetViews(string catalog,string schema,string table){
+TableDescription[] views=GetTableViews(catalog,schema,table,nYR.K);
 if(views==null){
 if(this.Y!=null){views=this.Y.GetViews(catalog,schema,table);}
-else{views=new ESQ[0];}
+else{views=new TableDescription[0];}
 }
 return views;
 }// GetViews
@@ -314,8 +314,8 @@ return indexes.p(typeof(ESv)) as ESv[];
 /// Script procedures come first and the lower provider's are appended after them, with no duplicate
 /// check; a missing script does not throw.
 /// </summary>
-public override ESw[] GetProcedures(string catalog,string schema,string procedure){
-ng<ESw> procedures=new ng<ESw>();
+public override ProcedureDescription[] GetProcedures(string catalog,string schema,string procedure){
+ng<ProcedureDescription> procedures=new ng<ProcedureDescription>();
 string scriptName="sys_sps.rsd";// StoreProcedure script file.
 if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
 string scriptPath=StringTools.T(j.mR(),scriptName);
@@ -340,7 +340,7 @@ bool catalogMatches=catalog==null||catalogName==null||Ek.p(catalog,catalogName);
 bool schemaMatches=schema==null||schemaName==null||Ek.p(schema,schemaName);
 if(catalogMatches&&schemaMatches){
 nk specificValues=GetSpecificValues(row);
-procedures.Add(new ESw(base.f(catalogName),this.v(schemaName),procedureName,procedureType,description,specificValues));
+procedures.Add(new ProcedureDescription(base.f(catalogName),this.v(schemaName),procedureName,procedureType,description,specificValues));
 }
 }
 }finally{
@@ -348,19 +348,19 @@ if(enumerator!=null){((IDisposable)enumerator).Dispose();}
 }
 }
 if(this.Y!=null){
-ESw[] lowerProcedures=this.Y.GetProcedures(catalog,schema,procedure) as ESw[];
+ProcedureDescription[] lowerProcedures=this.Y.GetProcedures(catalog,schema,procedure) as ProcedureDescription[];
 if(lowerProcedures!=null){
 for(int index=0;index<lowerProcedures.Length;index++){procedures.Add(lowerProcedures[index]);}
 }
 }
-return procedures.p(typeof(ESw)) as ESw[];
+return procedures.p(typeof(ProcedureDescription)) as ProcedureDescription[];
 }// GetProcedures
 
 /// <summary>
 /// Parameters come from the same sys_sps.rsd script as the procedure list; rows with an empty
 /// ProcedureName are skipped, and those rows do not use up an ordinal.
 /// </summary>
-public override ESY[] GetProcedureParameters(string catalog,string schema,string procedure){
+public override ProcedureParameterDescription[] GetProcedureParameters(string catalog,string schema,string procedure){
 string scriptName="sys_sps.rsd";// StoreProcedure script file.
 Array result;
 if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
@@ -373,7 +373,7 @@ if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
 ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;
 int ordinal=0;
-ng<ESY> procedureParameters=new ng<ESY>();
+ng<ProcedureParameterDescription> procedureParameters=new ng<ProcedureParameterDescription>();
 nS<IScriptItem> enumerator=rows.x();
 try{
 while(enumerator.MoveNext()){
@@ -397,13 +397,13 @@ procedureParameters.Add(nwZ.x(base.f(catalogName),this.v(schemaName),procedureNa
 }finally{
 if(enumerator!=null){((IDisposable)enumerator).Dispose();}
 }
-result=procedureParameters.p(typeof(ESY));
+result=procedureParameters.p(typeof(ProcedureParameterDescription));
 }else if(this.Y!=null){
 result=this.Y.GetProcedureParameters(catalog,schema,procedure);
 }else{
-result=new ESY[0];
+result=new ProcedureParameterDescription[0];
 }
-return result as ESY[];
+return result as ProcedureParameterDescription[];
 }// GetProcedureParameters
 
 /// <summary>
@@ -608,19 +608,19 @@ columns=null;
 return columns;
 }// GetColumns
 
-private ESQ[] GetTableViews(string catalog,string schema,string table,nYR kind){
+private TableDescription[] GetTableViews(string catalog,string schema,string table,nYR kind){
 string scriptName;
 string tableType;
 if(kind==nYR.K){scriptName="sys_views.rsd";tableType="VIEW";}
 else{scriptName="sys_tables.rsd";tableType="TABLE";}
-ESQ[] result;
+TableDescription[] result;
 if(StringTools.Kj(StringTools.T(j.mR(),scriptName))||this.a().B(scriptName)){
 string scriptPath=StringTools.T(j.mR(),scriptName);
 nk parameters=new nk();
 if(catalog!=null){parameters.R("CatalogName",catalog);}
 if(schema!=null){parameters.R("SchemaName",schema);}
 if(table!=null){parameters.R("TableName",table);}
-ng<ESQ> tables=new ng<ESQ>();
+ng<TableDescription> tables=new ng<TableDescription>();
 ng<IScriptItem> rows=this.C(null,null,0,scriptPath,parameters,0,nTF.H) as ng<IScriptItem>;
 nk deletedUnsupported=new nk();
 // Tables named in the RR setting are marked with SupportGetDeleted false even when their row says
@@ -649,13 +649,13 @@ string key=StringTools.Kb(tableName);
 if(OrdinalKeyList.b<object,Hashtable>(deletedUnsupported,key,457,'Ǎ')){supportGetDeleted=false;}
 }
 specificValues.R(Http2ConnectionState.T<string>("SupportGetDeleted",506,'ǝ'),supportGetDeleted?"true":"false");
-tables.Add(new ESQ(base.f(catalogName),this.v(schemaName),tableName,tableType,null,description,isHidden,specificValues));
+tables.Add(new TableDescription(base.f(catalogName),this.v(schemaName),tableName,tableType,null,description,isHidden,specificValues));
 }
 }
 }finally{
 if(enumerator!=null){((IDisposable)enumerator).Dispose();}
 }
-result=tables.p(typeof(ESQ)) as ESQ[];
+result=tables.p(typeof(TableDescription)) as TableDescription[];
 }else{
 result=null;
 }
@@ -951,18 +951,18 @@ nTv.dfp.ob();
 /// <summary>Creates the schema files for all tables and views.</summary>
 /// <param name="schema">SchemaName.</param>
 private void GetSchemaFiles(string catalog,string schema){
-ESQ[] tables=new ESQ[0];
-ESQ[] views=new ESQ[0];
+TableDescription[] tables=new TableDescription[0];
+TableDescription[] views=new TableDescription[0];
 try{tables=j.GetTables(catalog,schema,null);}
 catch(Exception ex){j.et(StringTools.FK(ex),0);}
 try{views=j.GetViews(catalog,schema,null);}
 catch(Exception ex){j.et(StringTools.FK(ex),0);}
 for(int index=0;index<tables.Length;index++){
-ESQ tableInfo=tables[index];
+TableDescription tableInfo=tables[index];
 if(StringTools.Fg("TABLE",tableInfo.N())){GetSchemaFile(tableInfo.w(),tableInfo.Q(),tableInfo.C());}
 }
 for(int index=0;index<views.Length;index++){
-ESQ viewInfo=views[index];
+TableDescription viewInfo=views[index];
 if(StringTools.Fg("VIEW",viewInfo.N())){GetSchemaFile(viewInfo.w(),viewInfo.Q(),viewInfo.C());}
 }
 }// GetSchemaFiles

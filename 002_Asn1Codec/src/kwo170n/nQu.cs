@@ -86,13 +86,13 @@ throw ProviderMessages.T("ConnectionException", "Invalid object name '{0}'.", ne
 return schemas;
 }
 
-public override ESQ[] GetTables(string catalog,string schema,string tablename) {
-ESQ[] result = this.GetTablesOrViews(catalog,schema,tablename,nYR.l);
+public override TableDescription[] GetTables(string catalog,string schema,string tablename) {
+TableDescription[] result = this.GetTablesOrViews(catalog,schema,tablename,nYR.l);
 return result;
 }
 
-public override ESQ[] GetViews(string catalog,string schema,string viewname) {
-ESQ[] result = this.GetTablesOrViews(catalog,schema,viewname,nYR.K);
+public override TableDescription[] GetViews(string catalog,string schema,string viewname) {
+TableDescription[] result = this.GetTablesOrViews(catalog,schema,viewname,nYR.K);
 return result;
 }
 
@@ -146,8 +146,8 @@ return new ESv[0];
 }
 }
 
-public override ESw[] GetProcedures(string catalog ,string schema ,string procName) {
-ng<ESw> procs = new ng<ESw>();
+public override ProcedureDescription[] GetProcedures(string catalog ,string schema ,string procName) {
+ng<ProcedureDescription> procs = new ng<ProcedureDescription>();
 ng<IScriptItem> cache_schemas = this.GetSchemaItems(nYR.f, null);
 ESj[] catalogsandschemas = this.GetCatalogsAndSchemas(catalog,schema);
 foreach (ESj cs in catalogsandschemas) {
@@ -173,7 +173,7 @@ properties.R("Properties", item.YY("Properties"));
 bool r = catalog == null || btcat == null || Ek.p(catalog, btcat);
 bool s = schema == null || btschm == null || Ek.p(schema, btschm);
 if (r && s) {
-procs.Add(new ESw(btcat, btschm, tableName, "PROCEDURE", desc, properties));
+procs.Add(new ProcedureDescription(btcat, btschm, tableName, "PROCEDURE", desc, properties));
 }
 }
 }
@@ -183,18 +183,18 @@ procs.Add(new ESw(btcat, btschm, tableName, "PROCEDURE", desc, properties));
 // after them; nothing here removes duplicates across the two sources.
 if (this.Y != null) {
 object procs2 = this.Y.GetProcedures(catalog,schema,procName);
-if (procs2 is ESw[]) {
- ESw[] procs3 = (ESw[]) procs2;
-foreach (ESw proc3 in procs3) {
+if (procs2 is ProcedureDescription[]) {
+ ProcedureDescription[] procs3 = (ProcedureDescription[]) procs2;
+foreach (ProcedureDescription proc3 in procs3) {
 procs.Add(proc3);
 }
 }
 }
- return (ESw[]) procs.p(typeof(ESw));
+ return (ProcedureDescription[]) procs.p(typeof(ProcedureDescription));
 
 }
 
-public override ESY[] GetProcedureParameters(string catalog,string schema,string procName) {
+public override ProcedureParameterDescription[] GetProcedureParameters(string catalog,string schema,string procName) {
 ng<IScriptItem> cache_schemas = this.GetSchemaItems(nYR.f, null);
 ng<string> tableNames = new ng<string>();
 using (nS<IScriptItem> items = cache_schemas.x()) {
@@ -220,7 +220,7 @@ schemaInfos = (ng<IScriptItem>) this.a(procName);
 catch (Exception) {
 schemaInfos = new ng<IScriptItem>();
 }
-ng<ESY> cparams = new ng<ESY>();
+ng<ProcedureParameterDescription> cparams = new ng<ProcedureParameterDescription>();
 string currentTable = procName;
 int ordinal = 0;
 using (nS<IScriptItem> items2 = schemaInfos.x()) {
@@ -277,13 +277,13 @@ cparams.Add(nwZ.x(catalog, schema, currentTable, name, direction, dtype, colSize
 // The driver is asked only when the scripts gave no parameters, so script parameters always take
 // precedence over driver parameters.
 if (cparams.h() > 0) {
-return (ESY[]) cparams.p(typeof(ESY));
+return (ProcedureParameterDescription[]) cparams.p(typeof(ProcedureParameterDescription));
 }
 else {
 if (this.Y != null) {
  return this.Y.GetProcedureParameters(catalog,schema,procName);
 }
-return new ESY[]{};
+return new ProcedureParameterDescription[]{};
 }
 }
 
@@ -643,11 +643,11 @@ private string NormalizeName(string s) {
 return Http2ConnectionState.T<string>(s, 529, 'Ⱥ');
 }
 
-private ESQ[] GetTablesOrViews(string catalog,string schema,string tablename,nYR methodtype) {
-ng<ESQ> tables = new ng<ESQ>();
+private TableDescription[] GetTablesOrViews(string catalog,string schema,string tablename,nYR methodtype) {
+ng<TableDescription> tables = new ng<TableDescription>();
 ESj[] catalogsandschemas = this.GetCatalogsAndSchemas(catalog,schema);
 
-nn<string, ESQ> sresult = new nn<string, ESQ>();
+nn<string, TableDescription> sresult = new nn<string, TableDescription>();
 // For tables, view keys are recorded first, so a driver table sharing a name with a local view is
 // not added a second time.
 if (methodtype == nYR.l) {
@@ -667,7 +667,7 @@ if (StringTools.jd(btschm)) {
 btschm = tschm;
 }
 string tableName = item.YY("TableName");
-ESQ content = new ESQ(btcat,btschm,tableName,null,null,null,false,null);
+TableDescription content = new TableDescription(btcat,btschm,tableName,null,null,null,false,null);
 sresult.t(nQu.GetTableKey(content), content);
 }
 }
@@ -701,7 +701,7 @@ bool r = catalog == null || btcat == null || Ek.p(catalog, btcat);
 bool s = schema == null || btschm == null || Ek.p(schema, btschm);
 if (r && s) {
 string schemaName = (methodtype == nYR.l) ?  "TABLE" : "VIEW";
-ESQ content = new ESQ(btcat,btschm,tableName,schemaName,ecat,desc,hidden,remheaders);
+TableDescription content = new TableDescription(btcat,btschm,tableName,schemaName,ecat,desc,hidden,remheaders);
 tables.Add(content);
 sresult.t(nQu.GetTableKey(content), content);
 }
@@ -709,7 +709,7 @@ sresult.t(nQu.GetTableKey(content), content);
 }
 }
 if (this.Y != null) {
-ESQ[] tables2;
+TableDescription[] tables2;
 if (methodtype == nYR.K) {
 tables2 = this.Y.GetViews(catalog,schema,tablename);
 }
@@ -717,7 +717,7 @@ else {
 tables2 = this.Y.GetTables(catalog,schema,tablename);
 }
 if (null != tables2) {
-foreach (ESQ table2 in tables2) {
+foreach (TableDescription table2 in tables2) {
 // A driver item is added only when no local item has the same lower-cased key.
 if (OrdinalKeyList.b<object, Hashtable>(sresult,nQu.GetTableKey(table2),37,'!')==false) {
 tables.Add(table2);
@@ -726,14 +726,14 @@ sresult.t(nQu.GetTableKey(table2),table2);
 }
 }
 }
-return (ESQ[]) tables.p(typeof(ESQ));
+return (TableDescription[]) tables.p(typeof(TableDescription));
 }
 
 /// <summary>
 /// The key is catalog.schema.name in lower case, so "Cat.Dbo.T" and "cat.dbo.t" are the same key;
 /// InternalTableName is used in place of the name when it is set.
 /// </summary>
-private static string GetTableKey(ESQ tab) {
+private static string GetTableKey(TableDescription tab) {
 EF tablerepr = new EF();
 if (!StringTools.jd(tab.w())) {
 tablerepr.l(TwoPartConcatProxy.B<string, string>(tab.w(), ".", 'ɝ', 589));

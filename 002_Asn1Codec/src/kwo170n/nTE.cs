@@ -178,7 +178,7 @@ namespace kwo170n
 			return (ESj[])(object)result;
 		}
 
-		public ESQ[] GetTables(string strCatalog, string strSchema, string strTableName)
+		public TableDescription[] GetTables(string strCatalog, string strSchema, string strTableName)
 		{
 			object result;
 			bool flag = this.state.X == null;
@@ -189,13 +189,13 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESQ[0];
+				result = new TableDescription[0];
 			}
 
-			return (ESQ[])result;
+			return (TableDescription[])result;
 		}
 
-		public ESQ[] GetViews(string strCatalog, string strSchema, string strTableName)
+		public TableDescription[] GetViews(string strCatalog, string strSchema, string strTableName)
 		{
 			System.Array result;
 			bool flag = this.state.X == null;
@@ -206,10 +206,10 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESQ[0];
+				result = new TableDescription[0];
 			}
 
-			return (object)result as ESQ[];
+			return (object)result as TableDescription[];
 		}
 
 		/// <summary>
@@ -227,7 +227,7 @@ namespace kwo170n
 			return indexes as ESv[];
 		}
 
-		public ESw[] GetProcedures(string strCatalog, string strSchema, string strTableName)
+		public ProcedureDescription[] GetProcedures(string strCatalog, string strSchema, string strTableName)
 		{
 			object result;
 			bool flag = this.state.X == null;
@@ -238,13 +238,13 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESw[0];
+				result = new ProcedureDescription[0];
 			}
 
-			return result as ESw[];
+			return result as ProcedureDescription[];
 		}
 
-		public ESY[] GetProcedureParameters(string strCatalog, string strSchema, string strProcName)
+		public ProcedureParameterDescription[] GetProcedureParameters(string strCatalog, string strSchema, string strProcName)
 		{
 			System.Array result;
 			bool flag = this.state.X == null;
@@ -255,10 +255,10 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESY[0];
+				result = new ProcedureParameterDescription[0];
 			}
 
-			return (object)result as ESY[];
+			return (object)result as ProcedureParameterDescription[];
 		}
 
 		/// <summary>

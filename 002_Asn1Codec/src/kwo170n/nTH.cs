@@ -302,16 +302,16 @@ namespace kwo170n
             return (ESj[])((base.Y == null) ? new ESj[0] : base.Y.GetSchemas(h));
         }
 
-        public override ESQ[] GetTables(string h, string s, string ab)
+        public override TableDescription[] GetTables(string h, string s, string ab)
         {
             this.i(nTF.H);
             try
             {
                 if (base.Y != null)
                 {
-                    return (ESQ[])base.Y.GetTables(h, s, ab);
+                    return (TableDescription[])base.Y.GetTables(h, s, ab);
                 }
-                return new ESQ[0];
+                return new TableDescription[0];
             }
             catch (EHp eHp)
             {
@@ -324,19 +324,19 @@ namespace kwo170n
             }
         }
 
-        public override ESQ[] GetViews(string h, string s, string ab)
+        public override TableDescription[] GetViews(string h, string s, string ab)
         {
             this.i(nTF.H);
-            ESQ[] result;
+            TableDescription[] result;
             try
             {
                 if (base.Y != null)
                 {
-                    result = (ESQ[])base.Y.GetViews(h, s, ab);
+                    result = (TableDescription[])base.Y.GetViews(h, s, ab);
                 }
                 else
                 {
-                    result = new ESQ[0];
+                    result = new TableDescription[0];
                 }
             }
             catch (EHp eHp)
@@ -398,16 +398,16 @@ namespace kwo170n
             }
         }
 
-        public override ESw[] GetProcedures(string h, string s, string ab)
+        public override ProcedureDescription[] GetProcedures(string h, string s, string ab)
         {
             this.i(nTF.H);
             try
             {
                 if (base.Y != null)
                 {
-                    return (ESw[])base.Y.GetProcedures(h, s, ab);
+                    return (ProcedureDescription[])base.Y.GetProcedures(h, s, ab);
                 }
-                return new ESw[0];
+                return new ProcedureDescription[0];
             }
             catch (EHp eHp)
             {
@@ -420,16 +420,16 @@ namespace kwo170n
             }
         }
 
-        public override ESY[] GetProcedureParameters(string h, string s, string ab)
+        public override ProcedureParameterDescription[] GetProcedureParameters(string h, string s, string ab)
         {
             this.i(nTF.H);
             try
             {
                 if (base.Y != null)
                 {
-                    return (ESY[])base.Y.GetProcedureParameters(h, s, ab);
+                    return (ProcedureParameterDescription[])base.Y.GetProcedureParameters(h, s, ab);
                 }
-                return new ESY[0];
+                return new ProcedureParameterDescription[0];
             }
             catch (EHp eHp)
             {

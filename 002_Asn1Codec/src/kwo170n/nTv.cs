@@ -18,12 +18,12 @@ namespace kwo170n
 		public abstract void Reset();
 		public abstract string[]  		GetCatalogs();
 		public abstract ESj[]  GetSchemas(string p0);
-		public abstract ESQ[]  GetTables(string p0, string p1, string p2);
-		public abstract ESQ[]  GetViews(string p0, string p1, string p2);
+		public abstract TableDescription[]  GetTables(string p0, string p1, string p2);
+		public abstract TableDescription[]  GetViews(string p0, string p1, string p2);
 		public abstract ColumnDescription[]   	GetColumns(string p0, string p1, string p2);
 		public abstract ESv[] GetIndexes(string p0, string p1, string p2);
-		public abstract ESw[]  GetProcedures(string p0, string p1, string p2);
-		public abstract ESY[] GetProcedureParameters(string p0, string p1, string p2);
+		public abstract ProcedureDescription[]  GetProcedures(string p0, string p1, string p2);
+		public abstract ProcedureParameterDescription[] GetProcedureParameters(string p0, string p1, string p2);
 		public abstract IResultCursor ExecuteQuery(ESa p0, StatementParameterList p1, int p2);
 		public abstract void TestConnection();
 		public abstract void Connect();

@@ -137,7 +137,7 @@ namespace kwo170n
 			}
 			return (ESj[])result;
 		}
-		public ESQ[] GetTables(string b, string c, string e)
+		public TableDescription[] GetTables(string b, string c, string e)
 		{
 			object result;
 			if (this.Q != null)
@@ -146,11 +146,11 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESQ[0];
+				result = new TableDescription[0];
 			}
-			return (result as ESQ[]);
+			return (result as TableDescription[]);
 		}
-		public ESQ[] GetViews(string b, string c, string e)
+		public TableDescription[] GetViews(string b, string c, string e)
 		{
 			object result;
 			if (this.Q != null)
@@ -159,9 +159,9 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESQ[0];
+				result = new TableDescription[0];
 			}
-			return (ESQ[])result;
+			return (TableDescription[])result;
 		}
 		public ColumnDescription[] GetColumns(string b, string c, string e)
 		{
@@ -189,7 +189,7 @@ namespace kwo170n
 			}
 			return result as ESv[];
 		}
-		public ESw[] GetProcedures(string b, string c, string e)
+		public ProcedureDescription[] GetProcedures(string b, string c, string e)
 		{
 			object result;
 			if (this.Q != null)
@@ -198,11 +198,11 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESw[0];
+				result = new ProcedureDescription[0];
 			}
-			return result as ESw[];
+			return result as ProcedureDescription[];
 		}
-		public ESY[] GetProcedureParameters(string b, string c, string e)
+		public ProcedureParameterDescription[] GetProcedureParameters(string b, string c, string e)
 		{
 			object result;
 			if (this.Q != null)
@@ -211,9 +211,9 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESY[0];
+				result = new ProcedureParameterDescription[0];
 			}
-			return (ESY[])result;
+			return (ProcedureParameterDescription[])result;
 		}
 		public IResultCursor PrepareQuery(ESa b)
 		{

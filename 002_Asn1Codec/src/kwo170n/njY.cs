@@ -514,7 +514,7 @@ namespace kwo170n
 			// statement.
 			ICopyable declaredProc = cmd.N() == EgZ.B ? new StatementTable(cmd.C()) : cmd.Q().nk();
 
-			ESY[] procDsParms = new ESY[] { };
+			ProcedureParameterDescription[] procDsParms = new ProcedureParameterDescription[] { };
 
 			try
 			{
@@ -527,8 +527,8 @@ namespace kwo170n
 			}
 
 
-			ng<ESY> DsParams = new ng<ESY>();
-			foreach (ESY param in procDsParms)
+			ng<ProcedureParameterDescription> DsParams = new ng<ProcedureParameterDescription>();
+			foreach (ProcedureParameterDescription param in procDsParms)
 			{
 				// Only parameters of kind 1 or 2 are kept, so their positions line up with the
 				// request values by index.

@@ -32,10 +32,10 @@ namespace kwo170n
         #region Abstract Methods, To be implemented by Data Provider Implementations
         public abstract string[] GetCatalogs();
         public abstract ESj[] GetSchemas(string catalog);
-        public abstract ESQ[] GetTables(string catalog, string schema, string table);
-        public abstract ESQ[] GetViews(string catalog, string schema, string view);
-        public abstract ESw[] GetProcedures(string catalog, string schema, string procedureNamePattern);
-        public abstract ESY[] GetProcedureParameters(string catalog, string schema, string procedureName);
+        public abstract TableDescription[] GetTables(string catalog, string schema, string table);
+        public abstract TableDescription[] GetViews(string catalog, string schema, string view);
+        public abstract ProcedureDescription[] GetProcedures(string catalog, string schema, string procedureNamePattern);
+        public abstract ProcedureParameterDescription[] GetProcedureParameters(string catalog, string schema, string procedureName);
         public abstract IResultCursor PrepareQuery(ESa query);
         public abstract IResultCursor ExecuteQuery(ESa query, StatementParameterList parameters, int option);
         public abstract void TestConnection();
@@ -261,7 +261,7 @@ namespace kwo170n
 
         private void GenerateSchemaFile(string catalog, string schema)
         {
-            ESQ[] tables = null;
+            TableDescription[] tables = null;
             
             try
             {

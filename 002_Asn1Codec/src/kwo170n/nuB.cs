@@ -830,7 +830,7 @@ namespace kwo170n
 			{
 				return false;
 			}
-			ESQ info = nLj.T(connection, table.y(), table.v(), table.f(), true, false) as ESQ;
+			TableDescription info = nLj.T(connection, table.y(), table.v(), table.f(), true, false) as TableDescription;
 			// When the table info is missing, or has no SupportGetDeleted value, deletes are
 			// assumed to be supported.
 			if (info == null || StringTools.jd(info.w("SupportGetDeleted")))

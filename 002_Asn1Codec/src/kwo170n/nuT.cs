@@ -143,15 +143,15 @@ namespace kwo170n
             return result;
         }
 
-        public ESQ[] GetTables(string catalog, string schema, string table)
+        public TableDescription[] GetTables(string catalog, string schema, string table)
         {
-            ESQ[] result = new ESQ[0];
+            TableDescription[] result = new TableDescription[0];
             return result;
         }
 
-        public ESQ[] GetViews(string catalog, string schema, string view)
+        public TableDescription[] GetViews(string catalog, string schema, string view)
         {
-            ESQ[] result = new ESQ[0];
+            TableDescription[] result = new TableDescription[0];
             return result;
         }
 
@@ -167,15 +167,15 @@ namespace kwo170n
             return result;
         }
 
-        public ESw[] GetProcedures(string catalog, string schema, string procedure)
+        public ProcedureDescription[] GetProcedures(string catalog, string schema, string procedure)
         {
-            ESw[] result = new ESw[0];
+            ProcedureDescription[] result = new ProcedureDescription[0];
             return result;
         }
 
-        public ESY[] GetProcedureParameters(string catalog, string schema, string procedure)
+        public ProcedureParameterDescription[] GetProcedureParameters(string catalog, string schema, string procedure)
         {
-            ESY[] result = new ESY[0];
+            ProcedureParameterDescription[] result = new ProcedureParameterDescription[0];
             return result;
         }
 

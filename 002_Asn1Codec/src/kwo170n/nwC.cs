@@ -357,7 +357,7 @@ namespace kwo170n {
             ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBT)tables).y(); ++i) {
                 IScriptItem row = (IScriptItem)nBk.y();
-                ESQ item = (ESQ)((nBT)tables).y(i);
+                TableDescription item = (TableDescription)((nBT)tables).y(i);
                 row.xz("CatalogName", item.w());
                 row.xz("SchemaName", item.Q());
                 row.xz("TableName", item.C());
@@ -475,7 +475,7 @@ namespace kwo170n {
             ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBT)views).y(); ++i) {
                 IScriptItem row = (IScriptItem)nBk.y();
-                ESQ item = (ESQ)((nBT)views).y(i);
+                TableDescription item = (TableDescription)((nBT)views).y(i);
                 row.xz("CatalogName", item.w());
                 row.xz("SchemaName", item.Q());
                 row.xz("TableName", item.C());
@@ -507,11 +507,11 @@ namespace kwo170n {
                 ((nBT)items).P();
             }
             // The provider's list may hold the same item twice; each item is emitted once.
-            ng<ESQ> added = new ng<ESQ>();
+            ng<TableDescription> added = new ng<TableDescription>();
             ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBT)items).y(); ++i) {
                 IScriptItem row = (IScriptItem)nBk.y();
-                ESQ item = (ESQ)((nBT)items).y(i);
+                TableDescription item = (TableDescription)((nBT)items).y(i);
                 if (added.Contains(item) == false) {
                     row.xz("CatalogName", item.w());
                     row.xz("SchemaName", item.Q());
@@ -743,7 +743,7 @@ namespace kwo170n {
             ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBd)procedures).y(); ++i) {
                 IScriptItem row = (IScriptItem)nBk.y();
-                ESw item = (ESw)((nBd)procedures).v(i);
+                ProcedureDescription item = (ProcedureDescription)((nBd)procedures).v(i);
                 row.xz("CatalogName", item.a());
                 row.xz("SchemaName", item.m());
                 row.xz("ProcedureName", item.B());
@@ -775,7 +775,7 @@ namespace kwo170n {
             ng<IScriptItem> rows = new ng<IScriptItem>();
             for (int i = 0; i < ((nBS)procedureParameters).y(); ++i) {
                 IScriptItem row = (IScriptItem)nBk.y();
-                ESY item = (ESY)((nBS)procedureParameters).m(i);
+                ProcedureParameterDescription item = (ProcedureParameterDescription)((nBS)procedureParameters).m(i);
                 row.xz("CatalogName", item.u());
                 row.xz("SchemaName", item.v());
                 row.xz("ProcedureName", item.Q());
@@ -1550,7 +1550,7 @@ namespace kwo170n {
         /// <summary>
         /// Ensures that 'IsUpdateable' defaults to false for views and to true otherwise.
         /// </summary>
-        private static String GetIsUpdateable(ESQ table, String tableType) {
+        private static String GetIsUpdateable(TableDescription table, String tableType) {
             if (StringTools.jd(tableType)) {
                 tableType = table.N();
             }

@@ -55,7 +55,7 @@ namespace kwo170n
 
 		public override p Uj(object v)
 		{
-			ESY r = (ESY)v;
+			ProcedureParameterDescription r = (ProcedureParameterDescription)v;
 			var c = new p();
 			c.Add(r.m());
 			c.Add(r.N());
@@ -94,7 +94,7 @@ namespace kwo170n
 			string dataTypeName = L(handle, DataTypeNameColumn.Ordinal, null);
 			string description = L(handle, DescriptionColumn.Ordinal, null);
 			nk extraInfo = (nk)v(L(handle, ExtraInfoColumn.Ordinal, null));
-			var result = new ESY(ordinal, id, catalogName, schemaName, procedureName, parameterName, paramType, dataType, columnSize, precision, scale, isNullable, dataTypeName, description, extraInfo);
+			var result = new ProcedureParameterDescription(ordinal, id, catalogName, schemaName, procedureName, parameterName, paramType, dataType, columnSize, precision, scale, isNullable, dataTypeName, description, extraInfo);
 			return result;
 		}
 	}

@@ -118,14 +118,14 @@ namespace kwo170n
 		/// mask is given, so later cached reads for the same catalog and schema return every cached
 		/// row, whatever the mask.
 		/// </summary>
-		public ESQ[] GetTables(string catalogName, string schemaName, string mask)
+		public TableDescription[] GetTables(string catalogName, string schemaName, string mask)
 		{
 			var connection = (nHk)dataSource.f.mE();
 			// GetHandle returns null when opening fails. ExecuteReader then reports a miss and
 			// CreateBuiltInTable does nothing, so the lookup still works without a cache.
 			var handle = GetHandle(connection.wF(), connection.ww());
 
-			ESQ[] result = null;
+			TableDescription[] result = null;
 			try
 			{
 				var sysQuery = new nww();
@@ -146,9 +146,9 @@ namespace kwo170n
 				{
 					result = next.GetTables(catalogName, schemaName, mask);
 					if (string.IsNullOrEmpty(mask))
-						CreateBuiltInTable(handle, "sys_tables", sysQuery, result as ESQ[]);
+						CreateBuiltInTable(handle, "sys_tables", sysQuery, result as TableDescription[]);
 				}
-				return result as ESQ[];
+				return result as TableDescription[];
 			}
 			finally
 			{
@@ -161,12 +161,12 @@ namespace kwo170n
 		}
 
 
-		public ESQ[] GetViews(string catalogName, string schemaName, string mask)
+		public TableDescription[] GetViews(string catalogName, string schemaName, string mask)
 		{
 			var connection = (nHk)dataSource.f.mE();
 			var handle = GetHandle(connection.wF(), connection.ww());
 
-			ESQ[] result = null;
+			TableDescription[] result = null;
 			try
 			{
 				var sysQuery = new nww();
@@ -186,7 +186,7 @@ namespace kwo170n
 					if (string.IsNullOrEmpty(mask))
 						CreateBuiltInTable(handle, "sys_views", sysQuery, result);
 				}
-				return result as ESQ[];
+				return result as TableDescription[];
 			}
 			finally
 			{
@@ -239,12 +239,12 @@ namespace kwo170n
 			return result;
 		}
 
-		public ESw[] GetProcedures(string catalogName, string schemaName, string mask)
+		public ProcedureDescription[] GetProcedures(string catalogName, string schemaName, string mask)
 		{
 			var connection = (nHk)dataSource.f.mE();
 			var handle = GetHandle(connection.wF(), connection.ww());
 
-			ESw[] result = null;
+			ProcedureDescription[] result = null;
 			try
 			{
 				var sysQuery = new nwa();
@@ -262,9 +262,9 @@ namespace kwo170n
 				{
 					result = next.GetProcedures(catalogName, schemaName, mask);
 					if (string.IsNullOrEmpty(mask))
-						CreateBuiltInTable(handle, "sys_sps", sysQuery, result as ESw[]);
+						CreateBuiltInTable(handle, "sys_sps", sysQuery, result as ProcedureDescription[]);
 				}
-				return result as ESw[];
+				return result as ProcedureDescription[];
 			}
 			finally
 			{
@@ -275,12 +275,12 @@ namespace kwo170n
 			}
 		}
 
-		public ESY[] GetProcedureParameters(string catalogName, string schemaName, string name)
+		public ProcedureParameterDescription[] GetProcedureParameters(string catalogName, string schemaName, string name)
 		{
 			var connection = (nHk)dataSource.f.mE();
 			var handle = GetHandle(connection.wF(), connection.ww());
 
-			ESY[] result = null;
+			ProcedureParameterDescription[] result = null;
 			try
 			{
 				var sysQuery = new nwQ();
@@ -299,9 +299,9 @@ namespace kwo170n
 				if (result == null)
 				{
 					result = next.GetProcedureParameters(catalogName, schemaName, name);
-					CreateBuiltInTable(handle, "sys_spparams", sysQuery, result as ESY[]);
+					CreateBuiltInTable(handle, "sys_spparams", sysQuery, result as ProcedureParameterDescription[]);
 				}
-				return result as ESY[];
+				return result as ProcedureParameterDescription[];
 			}
 			finally
 			{
@@ -432,23 +432,23 @@ namespace kwo170n
 			return false;
 		}
 
-		ESQ[] ReadTables(nug handle, nwj query)
+		TableDescription[] ReadTables(nug handle, nwj query)
 		{
 			try
 			{
-				ng<ESQ> resultSet = new ng<ESQ>();
+				ng<TableDescription> resultSet = new ng<TableDescription>();
 				while (handle.ur())
 				{
 					object values = query.Ub(handle);
-					resultSet.Add(values as ESQ);
+					resultSet.Add(values as TableDescription);
 				}
 
 				// Zero rows read as null rather than an empty array, which callers treat as a
 				// cache miss.
 				if (resultSet.h() > 0)
 				{
-					System.Array result = resultSet.p(typeof(ESQ));
-					return result as ESQ[];
+					System.Array result = resultSet.p(typeof(TableDescription));
+					return result as TableDescription[];
 				}
 				return null;
 			}
@@ -481,20 +481,20 @@ namespace kwo170n
 			}
 		}
 
-		ESw[] ReadProcedures(nug handle, nwj query)
+		ProcedureDescription[] ReadProcedures(nug handle, nwj query)
 		{
 			try
 			{
-				ng<ESw> resultSet = new ng<ESw>();
+				ng<ProcedureDescription> resultSet = new ng<ProcedureDescription>();
 				while (handle.ur())
 				{
 					object values = query.Ub(handle);
-					resultSet.Add((ESw) values);
+					resultSet.Add((ProcedureDescription) values);
 				}
 
 				if (resultSet.h() > 0)
 				{
-					ESw[] result = resultSet.p(typeof(ESw)) as ESw[];
+					ProcedureDescription[] result = resultSet.p(typeof(ProcedureDescription)) as ProcedureDescription[];
 					return result;
 				}
 				return null;
@@ -505,20 +505,20 @@ namespace kwo170n
 			}
 		}
 
-		ESY[] ReadProcedureParameters(nug handle, nwj query)
+		ProcedureParameterDescription[] ReadProcedureParameters(nug handle, nwj query)
 		{
 			try
 			{
-				ng<ESY> resultSet = new ng<ESY>();
+				ng<ProcedureParameterDescription> resultSet = new ng<ProcedureParameterDescription>();
 				while (handle.ur())
 				{
 					object values = query.Ub(handle);
-					resultSet.Add((ESY) values);
+					resultSet.Add((ProcedureParameterDescription) values);
 				}
 
 				if (resultSet.h() > 0)
 				{
-					ESY[] result = resultSet.p(typeof(ESY)) as ESY[];
+					ProcedureParameterDescription[] result = resultSet.p(typeof(ProcedureParameterDescription)) as ProcedureParameterDescription[];
 					return result;
 				}
 				return null;
