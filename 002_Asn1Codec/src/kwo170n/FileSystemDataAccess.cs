@@ -67,9 +67,9 @@ namespace kwo170n
       return this.m_Parent;
     }
 
-    public ESg GetDbOption()
+    public DatabaseOptions GetDbOption()
     {
-      return (ESg)this._connection.H.mS();
+      return (DatabaseOptions)this._connection.H.mS();
     }
 
     public void SetConnection(IConnectionInfo connection)

@@ -497,7 +497,7 @@ namespace kwo170n
 namespace kwo170n
 {
 
-	public sealed class ESg
+	public sealed class DatabaseOptions
 	{
 
 		public bool	sepByColumn;
@@ -516,7 +516,7 @@ namespace kwo170n
 		/// absent or holds a value of another type; primary keys default to an empty array and the
 		/// open type to an empty string.
 		/// </summary>
-		public ESg(OptionSet hashtable)
+		public DatabaseOptions(OptionSet hashtable)
 		{
 			sepByColumn	= hashtable.GetBool(OptionKey.RV, false);
 			indexInfo			= hashtable.GetBool(OptionKey.Rp, false);
@@ -712,9 +712,9 @@ namespace kwo170n
 			return GetInt(key);
 		}
 
-		public ESg ToIndexInfo()
+		public DatabaseOptions ToIndexInfo()
 		{
-			return new ESg(this);
+			return new DatabaseOptions(this);
 		}
 
 		public void Clear()

@@ -382,7 +382,7 @@ namespace kwo170n
 			options.a(OptionKey.RV, (object)true);
 			options.a(OptionKey.QI, (object)true);
 			object settings = options.v();
-			njF visitor = new njF(query, filter, settings as ESg);
+			njF visitor = new njF(query, filter, settings as DatabaseOptions);
 			visitor.O(query);
 			return query;
 		}

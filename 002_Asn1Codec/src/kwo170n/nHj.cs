@@ -25,7 +25,7 @@ namespace kwo170n
 
 		protected internal ColumnDescription[] dej;
 
-		protected internal ESg e;
+		protected internal DatabaseOptions e;
 
 		protected internal npZ dek;
 

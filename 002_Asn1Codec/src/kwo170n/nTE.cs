@@ -30,9 +30,9 @@ namespace kwo170n
 			this.state.X = (nvp)next;
 		}
 
-		public ESg GetDbOption()
+		public DatabaseOptions GetDbOption()
 		{
-			return this.state.v.mS() as ESg;
+			return this.state.v.mS() as DatabaseOptions;
 		}
 
 		public void SetParent(IObjectTreeNode nvHVarinitParent)

@@ -82,8 +82,8 @@ namespace kwo170n
 			}
 		}
 
-		public ESg GetDbOption() {
-			return j.mS() as ESg;
+		public DatabaseOptions GetDbOption() {
+			return j.mS() as DatabaseOptions;
 		}
 
 		public nvp GetNext()

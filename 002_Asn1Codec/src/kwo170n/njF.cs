@@ -8,9 +8,9 @@ namespace kwo170n
 	/// </summary>
 	internal class njF : nvg
 	{
-		private ESg dbOption;
+		private DatabaseOptions dbOption;
 		private CloneableList<EFR> functions;
-		public njF(EFX b, nHp c, ESg h)
+		public njF(EFX b, nHp c, DatabaseOptions h)
 		{
 			this.A = c;
 			this.dbOption = h;

@@ -42,10 +42,10 @@ namespace kwo170n
 				this.Q.SetConnection(b);
 			}
 		}
-		public ESg GetDbOption()
+		public DatabaseOptions GetDbOption()
 		{
 			object option = this.i.mS();
-			return (ESg)option;
+			return (DatabaseOptions)option;
 		}
 		public bool GetAutoCommit()
 		{

@@ -163,7 +163,7 @@ namespace kwo170n
         ///  Do not override.
         /// </summary>
         /// <returns> null</returns>
-        public ESg GetDbOption() { return null; }
+        public DatabaseOptions GetDbOption() { return null; }
 
         /// <summary>
         ///  Default implementation of SetAutoCommit(boolean).

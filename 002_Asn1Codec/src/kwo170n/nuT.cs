@@ -69,7 +69,7 @@ namespace kwo170n
             this.state.h = name;
         }
 
-        public ESg GetDbOption()
+        public DatabaseOptions GetDbOption()
         {
             object result;
             if (this.state.i == null)
@@ -80,7 +80,7 @@ namespace kwo170n
             {
                 result = this.state.i.mS();
             }
-            return (ESg)result;
+            return (DatabaseOptions)result;
         }
 
         public void SetConnection(IConnectionInfo connection)
@@ -205,7 +205,7 @@ namespace kwo170n
                 OptionSet options = new OptionSet();
                 options.a(OptionKey.Rs, true);
                 options.a(OptionKey.RV, true);
-                ESg dbOptions = (ESg)options.v();
+                DatabaseOptions dbOptions = (DatabaseOptions)options.v();
                 try
                 {
                     EFX normalized = (EFX)query.nY();

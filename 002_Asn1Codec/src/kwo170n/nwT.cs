@@ -38,9 +38,9 @@ namespace kwo170n
 			return (IObjectTreeNode)this.dataSource.l;
 		}
 
-		public ESg GetDbOption()
+		public DatabaseOptions GetDbOption()
 		{
-			return this.dataSource.f.mS() as ESg;
+			return this.dataSource.f.mS() as DatabaseOptions;
 		}
 
 		public void SetConnection(IConnectionInfo connection)

@@ -331,7 +331,7 @@ namespace kwo170n
         protected internal override ColumnDescription[] h(ETd.gL schemaChangesStack, StatementTable output_outputtable, ColumnDescription[] schema_columns, niS operations)
         {
             object config=this.Q.GetDbOption();
-            object operation=StringTools.Kr((config as ESg).W);
+            object operation=StringTools.Kr((config as DatabaseOptions).W);
             // A missing option string allows every operation; otherwise each of CREATE, DROP and
             // ALTER must be matched in it.
             bool shouldCreeate=(operation as string)==null||FRH.f<string, string>((string)operation,"CREATE",319,'Š');
