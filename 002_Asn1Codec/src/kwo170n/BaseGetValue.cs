@@ -236,13 +236,13 @@ namespace kwo170n
 		private Tu.aat mOrder;
 
 		/// <summary>
-		/// The sort expression, the ERk value, its flag and the star marker are all fixed at
+		/// The sort expression, the OrderDirection value, its flag and the star marker are all fixed at
 		/// construction.
 		/// </summary>
-		public EFB(SqlExpressionNode pOne, ERk pTwo, bool pThree, bool pStar)
+		public EFB(SqlExpressionNode pOne, OrderDirection pTwo, bool pThree, bool pStar)
 		{
 			mExpression = pOne;
-			mOrder.M = (ERk)pTwo;
+			mOrder.M = (OrderDirection)pTwo;
 			mOrder.h = (bool)pThree;
 			mIsStar = pStar;
 		}
@@ -262,10 +262,10 @@ namespace kwo170n
 			return tFrom as string;
 		}
 
-		public ERk D()
+		public OrderDirection D()
 		{
-			ERk tOrder = mOrder.M;
-			return (ERk)tOrder;
+			OrderDirection tOrder = mOrder.M;
+			return (OrderDirection)tOrder;
 		}
 
 		public SqlExpressionNode v()

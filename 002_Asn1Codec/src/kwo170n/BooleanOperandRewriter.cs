@@ -18,7 +18,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    left = new ERX(left as SqlExpressionNode, EEw.P, "PREDICT TRUE", (SqlExpressionNode) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
+                    left = new ERX(left as SqlExpressionNode, PredicateOperator.P, "PREDICT TRUE", (SqlExpressionNode) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
                 }
                 object right = binary.X();
                 if ((SqlExpressionNode) right is ERQ)
@@ -27,7 +27,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    right = new ERX((SqlExpressionNode) right, EEw.P, "PREDICT TRUE", (SqlExpressionNode) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
+                    right = new ERX((SqlExpressionNode) right, PredicateOperator.P, "PREDICT TRUE", (SqlExpressionNode) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE")));
                 }
                 // A new connective is built only if either side was wrapped or rewritten.
                 if (left != (object) binary.v() || right != (object) binary.X())
@@ -42,7 +42,7 @@ namespace kwo170n
                 // NOT over a condition is left unchanged and its operand is not rewritten further.
                 if (!((SqlExpressionNode) operand is ERQ))
                 {
-                    return new ERC(new ERX(operand as SqlExpressionNode, EEw.P, "PREDICT TRUE", (SqlExpressionNode) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE"))));
+                    return new ERC(new ERX(operand as SqlExpressionNode, PredicateOperator.P, "PREDICT TRUE", (SqlExpressionNode) new EgM(new SqlLiteral(SqlLiteralKind.F, "TRUE"))));
                 }
             }
             else

@@ -9,7 +9,7 @@ namespace kwo170n
         private readonly bool isOuter;
         private ESM.F state = new ESM.F();
 
-        public EFL(EEO joinType, StatementTable table, ERQ condition, bool flag, bool isOuter)
+        public EFL(JoinKind joinType, StatementTable table, ERQ condition, bool flag, bool isOuter)
         {
             state.R = joinType;
             this.table = table;
@@ -18,17 +18,17 @@ namespace kwo170n
             this.isOuter = isOuter;
         }
 
-        public EFL(EEO joinType, StatementTable table, ERQ condition, bool flag)
+        public EFL(JoinKind joinType, StatementTable table, ERQ condition, bool flag)
         : this(joinType, table, condition, flag, false)
         {
         }
 
-        public EFL(EEO joinType, StatementTable table, ERQ condition)
+        public EFL(JoinKind joinType, StatementTable table, ERQ condition)
         : this(joinType, table, condition, false, false)
         {
         }
 
-        public EEO T()
+        public JoinKind T()
         {
             return state.R;
         }
@@ -39,38 +39,38 @@ namespace kwo170n
         /// </summary>
         public string f()
         {
-            if (state.R == EEO.m)
+            if (state.R == JoinKind.m)
             {
                 return isOuter ? "LEFT OUTER JOIN" : "LEFT JOIN";
             }
 
-            if (state.R == EEO.W)
+            if (state.R == JoinKind.W)
             {
                 return isOuter ? "RIGHT OUTER JOIN" : "RIGHT JOIN";
             }
 
-            if (state.R == EEO.r)
+            if (state.R == JoinKind.r)
             {
                 return isOuter ? "FULL OUTER JOIN" : "FULL JOIN";
             }
 
-            if (state.R == EEO.a)
+            if (state.R == JoinKind.a)
             {
                 return "INNER JOIN";
             }
 
-            if (state.R == EEO.o)
+            if (state.R == JoinKind.o)
             {
                 return "CROSS JOIN";
             }
 
-            if (state.R == EEO.i)
+            if (state.R == JoinKind.i)
             {
                 return "NATURAL JOIN";
             }
 
-            // EEO.t is the comma form of a join.
-            if (state.R == EEO.t)
+            // JoinKind.t is the comma form of a join.
+            if (state.R == JoinKind.t)
             {
                 return ",";
             }

@@ -130,7 +130,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Further conditions are ANDed with the existing one using EFT.t.
+        /// Further conditions are ANDed with the existing one using BooleanOperator.t.
         /// </summary>
         public override void Wb(ERQ condition)
         {
@@ -140,7 +140,7 @@ namespace kwo170n
             }
             else
             {
-                state.O = new ERB(state.O, EFT.t, condition);
+                state.O = new ERB(state.O, BooleanOperator.t, condition);
             }
         }
 

@@ -9,11 +9,11 @@ namespace kwo170n
     /// </summary>
     public sealed class ERB: ERQ
     {
-        private readonly EFT operation;
+        private readonly BooleanOperator operation;
         private readonly SqlExpressionNode left;
         private readonly SqlExpressionNode right;
 
-        public ERB(SqlExpressionNode leftNode, EFT with, SqlExpressionNode rightNode)
+        public ERB(SqlExpressionNode leftNode, BooleanOperator with, SqlExpressionNode rightNode)
         {
             this.left = leftNode;
             this.operation = with;
@@ -35,22 +35,22 @@ namespace kwo170n
                 }
                 else if (this.right.np())
                 {
-                    if (operation == EFT.t)
+                    if (operation == BooleanOperator.t)
                     {
                         result = IsConstantFalse(this.right);
                     }
-                    else if (operation == EFT.M)
+                    else if (operation == BooleanOperator.M)
                     {
                         result = IsConstantTrue(this.right);
                     }
                 }                
                 else if (this.left.np())
                 {
-                    if (operation == EFT.t)
+                    if (operation == BooleanOperator.t)
                     {
                         result = IsConstantFalse(this.left);
                     }
-                    else if (operation == EFT.M)
+                    else if (operation == BooleanOperator.M)
                     {
                         result = IsConstantTrue(this.left);
                     }
@@ -74,7 +74,7 @@ namespace kwo170n
             
             trueValue = new SqlLiteral(SqlLiteralKind.F, "TRUE");
             falseValue = new SqlLiteral(SqlLiteralKind.F, "FALSE");
-            if (operation == EFT.t)
+            if (operation == BooleanOperator.t)
             {
                 if(this.left.np() && IsConstantFalse(this.left) == true ||
                     this.right.np() && IsConstantFalse(this.right) == true)
@@ -88,7 +88,7 @@ namespace kwo170n
                 }
                 return SqlLiteral.L();
             }
-            else if (operation == EFT.M)
+            else if (operation == BooleanOperator.M)
             {
                 if(this.left.np() && IsConstantTrue(this.left) == true ||
                     this.right.np() && IsConstantTrue(this.right) == true)
@@ -135,9 +135,9 @@ namespace kwo170n
             return this.right as SqlExpressionNode;
         }
 
-        public EFT T()
+        public BooleanOperator T()
         {
-            EFT result = operation;
+            BooleanOperator result = operation;
             return result;
         }
 

@@ -14,7 +14,7 @@ namespace kwo170n {
     public class ERX : ERQ {
         public const string e = "PREDICT TRUE";
 
-        private readonly EEw _operator;
+        private readonly PredicateOperator _operator;
         private readonly SqlExpressionNode _escapeExpr;
         private dL.t _terms = new dL.t();
 
@@ -25,7 +25,7 @@ namespace kwo170n {
         /// <param name="oper">Operator.</param>
         /// <param name="oterm">additional operator term.</param>
         /// <param name="rightExpr">Right expression.</param>
-        public ERX(SqlExpressionNode leftExpr, EEw oper, string oterm, SqlExpressionNode rightExpr) :
+        public ERX(SqlExpressionNode leftExpr, PredicateOperator oper, string oterm, SqlExpressionNode rightExpr) :
             this(leftExpr, oper, oterm, rightExpr, null) {
         }
 
@@ -36,12 +36,12 @@ namespace kwo170n {
         /// <param name="leftExpr">Left expression.</param>
         /// <param name="oper">Operator.</param>
         /// <param name="rightExpr">Right expression.</param>
-        public ERX(SqlExpressionNode leftExpr, EEw oper, SqlExpressionNode rightExpr) :
+        public ERX(SqlExpressionNode leftExpr, PredicateOperator oper, SqlExpressionNode rightExpr) :
             this(leftExpr, oper, null, rightExpr) {
         }
 
         public ERX(SqlExpressionNode leftExpr, string oterm, SqlExpressionNode rightExpr) :
-            this(leftExpr, EEw.r, oterm, rightExpr) {
+            this(leftExpr, PredicateOperator.r, oterm, rightExpr) {
         }
 
         
@@ -53,7 +53,7 @@ namespace kwo170n {
         /// <param name="oterm">additional operator term.</param>
         /// <param name="rightExpr">Right expression.</param>
         /// <param name="escapeExpr">escape expr for bcp</param>
-        public ERX(SqlExpressionNode leftExpr, EEw oper, string oterm, SqlExpressionNode rightExpr, SqlExpressionNode escapeExpr) {
+        public ERX(SqlExpressionNode leftExpr, PredicateOperator oper, string oterm, SqlExpressionNode rightExpr, SqlExpressionNode escapeExpr) {
           _terms.i = leftExpr;
           this._operator = oper;
           _terms.Q = oterm;
@@ -68,7 +68,7 @@ namespace kwo170n {
         /// <param name="rightExpr">Right expression.</param>
         /// <param name="escapeExpr">escape expr for bcp</param>
         public ERX(SqlExpressionNode leftExpr, SqlExpressionNode rightExpr, SqlExpressionNode escapeExpr)
-            : this(leftExpr, EEw.B, null, rightExpr, escapeExpr) {
+            : this(leftExpr, PredicateOperator.B, null, rightExpr, escapeExpr) {
         }
 
         
@@ -93,7 +93,7 @@ namespace kwo170n {
                     return true;
                 }
             }
-            else if (EEw.t == this._operator) {
+            else if (PredicateOperator.t == this._operator) {
                 return true;
             }
             return false;
@@ -122,18 +122,18 @@ namespace kwo170n {
                 falsehood = new SqlLiteral(SqlLiteralKind.F, "FALSE");
                 // The constant-false operator is checked before any operand is touched, because
                 // np() lets it through even when both operands are null.
-                if (EEw.t == this._operator) {
+                if (PredicateOperator.t == this._operator) {
                     return (SqlLiteral)falsehood;
                 }
                 // IS and IS NOT branch on the type of the right side: a null literal tests the
                 // left value for null, a boolean compares truth with it, and any other type gives FALSE.
-                if(EEw.P == this._operator || EEw.k == this._operator) {
+                if(PredicateOperator.P == this._operator || PredicateOperator.k == this._operator) {
                     //IS and IS NOT operators
                     try {
                         rightType = _terms.p.nn().J();
                         if (rightType == SqlLiteralKind.y) {
                             leftValue = _terms.i.nn().v();
-                            if (EEw.k == this._operator) {
+                            if (PredicateOperator.k == this._operator) {
                                 return (leftValue != null) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                             }
                             else {
@@ -148,7 +148,7 @@ namespace kwo170n {
                             if (!object.ReferenceEquals(leftValue, SqlLiteral.L())) {
                                 isTrue = _terms.i.nn().S(false); //nostrict as booleans can be intp or boolean
                             }
-                            if (EEw.k == this._operator) {
+                            if (PredicateOperator.k == this._operator) {
                                 return (isTrue != _terms.p.nn().S(false)) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                             }
                             else {
@@ -171,22 +171,22 @@ namespace kwo170n {
                 catch (Exception) {
                     return (SqlLiteral)falsehood;
                 }
-                if (this._operator == EEw.W) {
+                if (this._operator == PredicateOperator.W) {
                     return (left == right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
-                else if (this._operator == EEw.Y) {
+                else if (this._operator == PredicateOperator.Y) {
                     return (left >= right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
-                else if (this._operator == EEw.F) {
+                else if (this._operator == PredicateOperator.F) {
                     return (left > right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
-                else if (this._operator == EEw.j) {
+                else if (this._operator == PredicateOperator.j) {
                     return (left <= right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
-                else if (this._operator == EEw.e) {
+                else if (this._operator == PredicateOperator.e) {
                     return (left < right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
-                else if (this._operator == EEw.M) {
+                else if (this._operator == PredicateOperator.M) {
                     return (left != right) ? (SqlLiteral)truth : (SqlLiteral)falsehood;
                 }
                 // LIKE, IN, NOT IN, CONTAINS and custom operators are not evaluated here and
@@ -286,8 +286,8 @@ namespace kwo170n {
         /// <summary>
         /// Gets the operator.
         /// </summary>
-        /// <returns>One of the <c>EEw</c> values</returns>
-        public EEw a() {
+        /// <returns>One of the <c>PredicateOperator</c> values</returns>
+        public PredicateOperator a() {
             return (this._operator);
         }
 
@@ -308,50 +308,50 @@ namespace kwo170n {
         }
         
         /// <summary>
-        /// Gives the operator's SQL text; for the custom operator EEw.r this is the stored extra
+        /// Gives the operator's SQL text; for the custom operator PredicateOperator.r this is the stored extra
         /// term, and any operator without a mapping gives null.
         /// </summary>
         public string WJ() {
-            if (this._operator == EEw.W) {
+            if (this._operator == PredicateOperator.W) {
                 return "=";
             }
-            else if (this._operator == EEw.Y) {
+            else if (this._operator == PredicateOperator.Y) {
                 return ">=";
             }
-            else if (this._operator == EEw.F) {
+            else if (this._operator == PredicateOperator.F) {
                 return ">";
             }
-            else if (this._operator == EEw.j) {
+            else if (this._operator == PredicateOperator.j) {
                 return "<=";
             }
-            else if (this._operator == EEw.e) {
+            else if (this._operator == PredicateOperator.e) {
                 return "<";
             }
-            else if (this._operator == EEw.M) {
+            else if (this._operator == PredicateOperator.M) {
                 return "!=";
             }
-            else if (this._operator == EEw.B) {
+            else if (this._operator == PredicateOperator.B) {
                 return "LIKE";
             }
-            else if (this._operator == EEw.k) {
+            else if (this._operator == PredicateOperator.k) {
                 return "IS NOT";
             }
-            else if (this._operator == EEw.P) {
+            else if (this._operator == PredicateOperator.P) {
                 return "IS";
             }
-            else if (this._operator == EEw.t) {
+            else if (this._operator == PredicateOperator.t) {
                 return "FALSE";
             }
-            else if (this._operator == EEw.X) {
+            else if (this._operator == PredicateOperator.X) {
                 return "IN";
             }
-            else if (this._operator == EEw.D) {
+            else if (this._operator == PredicateOperator.D) {
                 return "NOT IN";
             }
-            else if (this._operator == EEw.r) {
+            else if (this._operator == PredicateOperator.r) {
                 return _terms.Q as string;
             }
-            else if (this._operator == EEw.h) {
+            else if (this._operator == PredicateOperator.h) {
                 return "CONTAINS";
             }
             else {
@@ -376,46 +376,46 @@ namespace kwo170n {
         }
 
         /// <summary>
-        /// Gets the <c>EEw</c> operator from the given string parse token.
+        /// Gets the <c>PredicateOperator</c> operator from the given string parse token.
         /// </summary>
         /// <param name="strval">String parse token.</param>
-        /// <returns>Equivalent <c>EEw</c> operator.</returns>
-        public static EEw u(string strval) {
-            // Several spellings map to one operator, for example "==" and "<=>" both give EEw.W,
-            // and "<>" and "!=" both give EEw.M.
+        /// <returns>Equivalent <c>PredicateOperator</c> operator.</returns>
+        public static PredicateOperator u(string strval) {
+            // Several spellings map to one operator, for example "==" and "<=>" both give PredicateOperator.W,
+            // and "<>" and "!=" both give PredicateOperator.M.
             if ("=" == strval) {
-                return EEw.W;
+                return PredicateOperator.W;
             }
             else if (">" == strval) {
-                return EEw.F;
+                return PredicateOperator.F;
             }
             else if (">=" == strval) {
-                return EEw.Y;
+                return PredicateOperator.Y;
             }
             else if ("<" == strval) {
-                return EEw.e;
+                return PredicateOperator.e;
             }
             else if ("<=" == strval) {
-                return EEw.j;
+                return PredicateOperator.j;
             }
             else if ("==" == strval) {
-                return EEw.W;
+                return PredicateOperator.W;
             }
             else if ("!=" == strval) {
-                return EEw.M;
+                return PredicateOperator.M;
             }
             else if ("<>" == strval) {
-                return EEw.M;
+                return PredicateOperator.M;
             }
             else if ("<=>" == strval) {
-                return EEw.W;
+                return PredicateOperator.W;
             }
             else if (StringTools.Fg("CONTAINS", strval)) {
-                return EEw.h;
+                return PredicateOperator.h;
             }
             else {
-                // Callers get EEw.S for any token not listed here and must check for it.
-                return (EEw.S); //unknown!
+                // Callers get PredicateOperator.S for any token not listed here and must check for it.
+                return (PredicateOperator.S); //unknown!
             }
         }
 
@@ -442,7 +442,7 @@ namespace kwo170n {
         /// <param name="leftExpr">Left expression.</param>
         /// 
         /// <param name="rightRegexExpr">Right side regular expression.</param>
-        public ERM(SqlExpressionNode leftExpr, EFC rightRegexExpr, bool beggining, EEw oper)
+        public ERM(SqlExpressionNode leftExpr, EFC rightRegexExpr, bool beggining, PredicateOperator oper)
             : base(leftExpr, oper, new EgR(rightRegexExpr)) {
             this._regex = rightRegexExpr;
             this._matchBeginning = beggining;

@@ -28,7 +28,7 @@ namespace kwo170n {
 		if (this.T == null) {
           this.T = whereExpression;
 		} else {
-			this.T = new ERB(this.T, EFT.t, whereExpression);
+			this.T = new ERB(this.T, BooleanOperator.t, whereExpression);
 		}	
 	}
     /// <summary>

@@ -7,7 +7,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class F
 		{
-			internal EEO R;
+			internal JoinKind R;
 
 			internal ERQ dsy;
 

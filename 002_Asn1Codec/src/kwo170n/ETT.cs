@@ -57,14 +57,14 @@ namespace kwo170n
                 EgM iRightExp = new EgM(String.Concat("@p", (i + 1)));
 
                 // The first column starts the expression; each later one is chained to it with
-                // EFT.t.
+                // BooleanOperator.t.
                 if (whereExpression as ERQ == null)
                 {
-                    whereExpression = new ERX((SqlExpressionNode)(idbLeftExp as EFg), EEw.W, iRightExp);
+                    whereExpression = new ERX((SqlExpressionNode)(idbLeftExp as EFg), PredicateOperator.W, iRightExp);
                 }
                 else
                 {
-                    whereExpression = new ERB((ERQ)whereExpression, EFT.t, new ERX((SqlExpressionNode)(EFg)idbLeftExp, EEw.W, iRightExp));
+                    whereExpression = new ERB((ERQ)whereExpression, BooleanOperator.t, new ERX((SqlExpressionNode)(EFg)idbLeftExp, PredicateOperator.W, iRightExp));
                 }
             }
 

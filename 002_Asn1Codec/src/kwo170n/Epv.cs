@@ -2331,7 +2331,7 @@ namespace kwo170n
 
 				if (Edd.m(condition.J()) == false)
 				{
-					if (condition.a() == EEw.P || condition.a() == EEw.k)
+					if (condition.a() == PredicateOperator.P || condition.a() == PredicateOperator.k)
 					{
 						return true;
 					}

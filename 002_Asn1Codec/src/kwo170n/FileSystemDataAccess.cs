@@ -565,9 +565,9 @@ namespace kwo170n
       if (e is ERB)
       {
         ERB binary = (ERB)e;
-        if (binary.T() == EFT.t)
+        if (binary.T() == BooleanOperator.t)
           return this.Matches(c, binary.v()) && this.Matches(c, binary.X());
-        if (binary.T() == EFT.M)
+        if (binary.T() == BooleanOperator.M)
           return this.Matches(c, binary.v()) || this.Matches(c, binary.X());
       }
       else if (e is ERX)

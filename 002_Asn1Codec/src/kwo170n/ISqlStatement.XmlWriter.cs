@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  public enum ERk
+  public enum OrderDirection
   {
     r = 0,
     C = 1,

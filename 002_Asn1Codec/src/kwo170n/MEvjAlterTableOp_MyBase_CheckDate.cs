@@ -109,7 +109,7 @@ namespace kwo170n {
         }
         public override void Prepare(ICompilationResult result) {
             if (IsOrderBy()) {
-                // One mask entry per order column: -1 when its direction matches ERk.C, otherwise
+                // One mask entry per order column: -1 when its direction matches OrderDirection.C, otherwise
                 // 1. For example, two columns with only the first matching give {-1, 1}.
                 var mask = new int[j.v()];
                 var position = 0;
@@ -117,7 +117,7 @@ namespace kwo170n {
                 try {
                     while (items.MoveNext()) {
                         var item = (object)items.i;
-                        mask[position++] = EwT.t<object, object>((object)(item as EFB).D(), (object)ERk.C, 539, 550) ? -1 : 1;
+                        mask[position++] = EwT.t<object, object>((object)(item as EFB).D(), (object)OrderDirection.C, 539, 550) ? -1 : 1;
                     }
                 }
                 finally {

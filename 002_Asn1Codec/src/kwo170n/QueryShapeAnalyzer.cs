@@ -266,7 +266,7 @@ namespace kwo170n
             {
                 var logical = (ERB)condition;
                 // A logical node of this operator is accepted without checking either side.
-                if (EFT.M == logical.T()) return true;
+                if (BooleanOperator.M == logical.T()) return true;
                 valid = IsColumnComparison((ERQ)logical.v());
                 if (valid) valid = IsColumnComparison((ERQ)logical.X());
             }
@@ -297,7 +297,7 @@ namespace kwo170n
                 var logical = (ERB)condition;
                 // Only this operator is searched, and only its column comparisons; the second side
                 // is tried only when the first did not link.
-                if (EFT.t == logical.T())
+                if (BooleanOperator.t == logical.T())
                 {
                     var first = logical.v();
                     var second = logical.X();

@@ -42,7 +42,7 @@ namespace kwo170n
   /// The members run contiguously from 0 to 14. Casting an int outside that range yields an unnamed
   /// value rather than an error.
   /// </summary>
-  public enum EEw
+  public enum PredicateOperator
   {
     S = 0,
     W = 1,

@@ -26,7 +26,7 @@ namespace kwo170n
     W = 21,
   }
 
-  public enum EEO
+  public enum JoinKind
   {
     m = 0,
     W = 1,

@@ -10,7 +10,7 @@ namespace kwo170n
     e = 5,
   }
 
-  public enum EFT
+  public enum BooleanOperator
   {
     j = 0,
     t = 1,

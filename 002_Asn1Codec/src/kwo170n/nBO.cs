@@ -20,45 +20,45 @@ namespace kwo170n
 
 		private const int KindTemporal = 4;
 
-		public bool i(object left, object right, EEw operation)
+		public bool i(object left, object right, PredicateOperator operation)
 		{
 			bool result;
 			switch (operation)
 			{
-				case EEw.W:
+				case PredicateOperator.W:
 					result = AreEqual(left, right);
 					break;
-				case EEw.M:
+				case PredicateOperator.M:
 					result = !AreEqual(left, right);
 					break;
-				case EEw.F:
+				case PredicateOperator.F:
 					result = IsGreater(left, right, false);
 					break;
-				case EEw.Y:
+				case PredicateOperator.Y:
 					result = IsGreater(left, right, true);
 					break;
-				case EEw.e:
+				case PredicateOperator.e:
 					result = IsLess(left, right, false);
 					break;
-				case EEw.j:
+				case PredicateOperator.j:
 					result = IsLess(left, right, true);
 					break;
-				case EEw.X:
+				case PredicateOperator.X:
 					result = IsIn(left, right);
 					break;
-				case EEw.D:
+				case PredicateOperator.D:
 					result = !IsIn(left, right);
 					break;
-				case EEw.h:
+				case PredicateOperator.h:
 					result = Contains(left, right);
 					break;
-				case EEw.B:
+				case PredicateOperator.B:
 					result = IsLike(left, right);
 					break;
-				case EEw.P:
+				case PredicateOperator.P:
 					result = MatchesBoolean(left, right);
 					break;
-				case EEw.k:
+				case PredicateOperator.k:
 					result = !MatchesBoolean(left, right);
 					break;
 				default:

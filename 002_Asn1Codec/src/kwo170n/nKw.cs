@@ -456,10 +456,10 @@ namespace kwo170n {
 				AppendCondition(expressionAnd.v(), sqlBuilder, pInfo, sortAttributeList, pInfoIsFunction);
 				sqlBuilder.l(" ");
 				switch (expressionAnd.T()) {
-					case EFT.t:
+					case BooleanOperator.t:
 						sqlBuilder.l("AND ");
 						break;
-					case EFT.M:
+					case BooleanOperator.M:
 						sqlBuilder.l("OR ");
 						break;
 				}
@@ -527,10 +527,10 @@ namespace kwo170n {
 				AppendTypedCondition(expressionAnd.v(), sqlBuilder, pInfo, sortAttributeList, metaData);
 				sqlBuilder.l(" ");
 				switch (expressionAnd.T()) {
-					case EFT.t:
+					case BooleanOperator.t:
 						sqlBuilder.l("AND ");
 						break;
-					case EFT.M:
+					case BooleanOperator.M:
 						sqlBuilder.l("OR ");
 						break;
 				}

@@ -581,7 +581,7 @@ namespace kwo170n
            columns.Add(new Egi());
            builder.xL(columns);
            builder.xD(new StatementTable(table.y(), table.v(), W));
-           ERX criteria = new ERX(new EFg("TableName"), EEw.W, new EgM(SqlLiteralKind.k, tableName));
+           ERX criteria = new ERX(new EFg("TableName"), PredicateOperator.W, new EgM(SqlLiteralKind.k, tableName));
            builder.xO(criteria);
            object query = builder.L();
            return query as string;

@@ -251,19 +251,19 @@ namespace kwo170n
 		{
 			switch (join.T())
 			{
-				case EEO.m:
+				case JoinKind.m:
 					return W;
-				case EEO.W:
+				case JoinKind.W:
 					return a;
-				case EEO.r:
+				case JoinKind.r:
 					return j;
-				case EEO.a:
+				case JoinKind.a:
 					return o;
-				case EEO.o:
+				case JoinKind.o:
 					return R;
-				case EEO.i:
+				case JoinKind.i:
 					return L;
-				case EEO.t:
+				case JoinKind.t:
 					return I;
 			}
 

@@ -362,11 +362,11 @@ namespace kwo170n
 				{
 					if (inclusive)
 					{
-						fromCondition = new ERX((SqlExpressionNode)new EFg(checkColumn), EEw.Y, (SqlExpressionNode)new EgM("@p1"));
+						fromCondition = new ERX((SqlExpressionNode)new EFg(checkColumn), PredicateOperator.Y, (SqlExpressionNode)new EgM("@p1"));
 					}
 					else
 					{
-						fromCondition = new ERX((SqlExpressionNode)new EFg(checkColumn), EEw.F, (SqlExpressionNode)new EgM("@p1"));
+						fromCondition = new ERX((SqlExpressionNode)new EFg(checkColumn), PredicateOperator.F, (SqlExpressionNode)new EgM("@p1"));
 					}
 					parameters.Add(new StatementParameter("@p1", 6, convertToGmt ? (object)from.L() : from));
 				}
@@ -381,14 +381,14 @@ namespace kwo170n
 						{
 							text = "@p1";
 						}
-						toCondition = new ERX((SqlExpressionNode)new EFg(checkColumn), EEw.j, (SqlExpressionNode)new EgM(text));
+						toCondition = new ERX((SqlExpressionNode)new EFg(checkColumn), PredicateOperator.j, (SqlExpressionNode)new EgM(text));
 						parameters.Add(new StatementParameter(text, 6, convertToGmt ? (object)to.L() : to));
 					}
 				}
 			}
 			if (fromCondition != null && toCondition != null)
 			{
-				select.Wj(new ERB(fromCondition, EFT.t, toCondition));
+				select.Wj(new ERB(fromCondition, BooleanOperator.t, toCondition));
 			}
 			else if (fromCondition != null)
 			{
@@ -912,7 +912,7 @@ namespace kwo170n
 		{
 			EFd deleted = new EFd((njv)null);
 			deleted.Wh(sourceTable);
-			ERX condition = new ERX((SqlExpressionNode)new EFg(column), EEw.Y, (SqlExpressionNode)new EgM(new SqlLiteral(SqlLiteralKind.P, nXk.Y<object>(since, 746, 'ʧ'))));
+			ERX condition = new ERX((SqlExpressionNode)new EFg(column), PredicateOperator.Y, (SqlExpressionNode)new EgM(new SqlLiteral(SqlLiteralKind.P, nXk.Y<object>(since, 746, 'ʧ'))));
 			deleted.Wj(condition);
 			nTw builder = nTw.P() as nTw;
 			ERg statement = new ERg((njv)null);

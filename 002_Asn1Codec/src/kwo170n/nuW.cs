@@ -212,16 +212,16 @@ namespace kwo170n
                 // modified column, the read is unbounded.
                 if (from != null && to != null)
                 {
-                    ERX lowerBound = new ERX(new EFg(modifiedColumn), EEw.Y, new EgM("@1"));
-                    ERX upperBound = new ERX(new EFg(modifiedColumn), EEw.j, new EgM("@2"));
+                    ERX lowerBound = new ERX(new EFg(modifiedColumn), PredicateOperator.Y, new EgM("@1"));
+                    ERX upperBound = new ERX(new EFg(modifiedColumn), PredicateOperator.j, new EgM("@2"));
                     // Any existing filter is kept and ANDed with the range rather than replaced.
                     if (query.nU() == null)
                     {
-                        query.Wj(new ERB(lowerBound, EFT.t, upperBound));
+                        query.Wj(new ERB(lowerBound, BooleanOperator.t, upperBound));
                     }
                     else
                     {
-                        query.Wj(new ERB(query.nU(), EFT.t, new ERB(lowerBound, EFT.t, upperBound)));
+                        query.Wj(new ERB(query.nU(), BooleanOperator.t, new ERB(lowerBound, BooleanOperator.t, upperBound)));
                     }
                     // With the GMT setting on, the bounds are converted with L() before binding so
                     // they are compared in the same form as the stored values.
@@ -537,14 +537,14 @@ namespace kwo170n
             for (int index = 0; index < keys.v(); index++)
             {
                 ERj column = keys.u(index);
-                ERX condition = new ERX(column, EEw.W, new EgM(Ega.K<object, object>("@p", index, '͌', '̳')));
+                ERX condition = new ERX(column, PredicateOperator.W, new EgM(Ega.K<object, object>("@p", index, '͌', '̳')));
                 if (filter == null)
                 {
                     filter = condition;
                 }
                 else
                 {
-                    filter = new ERB(filter, EFT.t, condition);
+                    filter = new ERB(filter, BooleanOperator.t, condition);
                 }
             }
             return filter;
