@@ -81,7 +81,7 @@ namespace kwo170n
         {
             // Without an owner or owner.T there is nothing to evaluate, so the empty result from
             // SqlLiteral.L() is returned.
-            ERY owner = (ERY)a();
+            BoundColumnInfo owner = (BoundColumnInfo)a();
             if (owner == null || owner.T == null)
             {
                 return (SqlLiteral)SqlLiteral.L();

@@ -3,7 +3,7 @@ namespace kwo170n
     internal partial class EQv
     {
         /// <summary>
-        /// A column, held by ERY.
+        /// A column, held by BoundColumnInfo.
         /// </summary>
         internal sealed class R
         {

@@ -2,7 +2,7 @@ namespace kwo170n
 {
     public abstract class SqlExpressionNode: ICopyable
     {
-        internal ERY R;
+        internal BoundColumnInfo R;
         internal SqlLiteral x;
         public abstract bool np();
         public abstract SqlLiteral nn();

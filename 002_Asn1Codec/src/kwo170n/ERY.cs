@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-    public class ERY
+    public class BoundColumnInfo
     {
         public string t = "";
 
@@ -14,7 +14,7 @@ namespace kwo170n
         /// <summary>
         /// The ColumnDescription given here is held in holder and can be replaced later through Q.
         /// </summary>
-        public ERY(ColumnDescription value)
+        public BoundColumnInfo(ColumnDescription value)
         {
             holder.G = value as ColumnDescription;
         }

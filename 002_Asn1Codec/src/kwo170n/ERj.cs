@@ -117,12 +117,12 @@ namespace kwo170n
             return result;
         }
 
-        public ERY a()
+        public BoundColumnInfo a()
         {
-            return R as ERY;
+            return R as BoundColumnInfo;
         }
 
-        public void K(ERY value)
+        public void K(BoundColumnInfo value)
         {
             this.R = value;
         }

@@ -42,10 +42,10 @@ public class nLk : nvi
 		object source = column.a();
 		int type;
 		object constant;
-		bool missing = source as ERY == null || (source as ERY).y() == null;
+		bool missing = source as BoundColumnInfo == null || (source as BoundColumnInfo).y() == null;
 		if (!missing)
 		{
-			type = (source as ERY).y().m();
+			type = (source as BoundColumnInfo).y().m();
 			// -99 means unknown, so the next sources are tried.
 			if (type != -99)
 			{
@@ -62,10 +62,10 @@ public class nLk : nvi
 		if (!missing)
 		{
 			source = ((EFg)expression).a();
-			missing = !(source is ERY) || (source as ERY).y() == null;
+			missing = !(source is BoundColumnInfo) || (source as BoundColumnInfo).y() == null;
 			if (!missing)
 			{
-				return (source as ERY).y().m();
+				return (source as BoundColumnInfo).y().m();
 			}
 		}
 		return tx();
@@ -117,10 +117,10 @@ internal sealed class SumFunction : nLk
 		object source = column.a();
 		int type;
 		object constant;
-		bool missing = source as ERY == null || (source as ERY).y() == null;
+		bool missing = source as BoundColumnInfo == null || (source as BoundColumnInfo).y() == null;
 		if (!missing)
 		{
-			type = (source as ERY).y().m();
+			type = (source as BoundColumnInfo).y().m();
 			if (type != -99)
 			{
 				return type;
@@ -137,10 +137,10 @@ internal sealed class SumFunction : nLk
 		if (!missing)
 		{
 			source = ((ERj)expression).a();
-			missing = source as ERY == null || (source as ERY).y() == null;
+			missing = source as BoundColumnInfo == null || (source as BoundColumnInfo).y() == null;
 			if (!missing)
 			{
-				type = (source as ERY).y().m();
+				type = (source as BoundColumnInfo).y().m();
 				switch (type)
 				{
 				// Same widening as SumAccumulator.GetResultType; both must change together.

@@ -213,7 +213,7 @@ protected internal IResultCursor StoreInCache(nuT cache, IResultCursor data)
 			// Cache column i takes its type from metadata column i, so the select list and the
 			// result metadata must have the same order and count.
 			ERj column = (ERj)cacheStatement.a().nt().u(i);
-			column.K(new ERY(metadata[i]));
+			column.K(new BoundColumnInfo(metadata[i]));
 		}
 
 		bool isProtected = cache.N().b;

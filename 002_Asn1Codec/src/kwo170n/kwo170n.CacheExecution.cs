@@ -28,7 +28,7 @@ namespace kwo170n
 		private static ERj CreateColumn(string name, int dataType, int size)
 		{
 			EFg column = new EFg(name);
-			ERY columnInfo = new ERY(new ColumnDescription(name, dataType, size));
+			BoundColumnInfo columnInfo = new BoundColumnInfo(new ColumnDescription(name, dataType, size));
 			columnInfo.f = name;
 			column.K(columnInfo);
 			return column;

@@ -130,14 +130,14 @@ namespace kwo170n
 			{
 				// Columns the bridge does not know get a standalone reference built from their own
 				// name and table.
-				exprColumn.K(new ERY(new ColumnDescription(column, exprColumn.P())));
+				exprColumn.K(new BoundColumnInfo(new ColumnDescription(column, exprColumn.P())));
 			}
 		}
 
-		private ERY CreateColumnReference(string column, string table, npw bridge)
+		private BoundColumnInfo CreateColumnReference(string column, string table, npw bridge)
 		{
 			ColumnDescription bridgeColumn = (ColumnDescription)bridge.u(column, table);
-			ERY result = new ERY(bridgeColumn);
+			BoundColumnInfo result = new BoundColumnInfo(bridgeColumn);
 			result.f = bridgeColumn.r();
 			return result;
 		}

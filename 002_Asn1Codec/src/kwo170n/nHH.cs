@@ -361,7 +361,7 @@ namespace kwo170n
 				}
 				else
 				{
-					((ERj)item).K(new ERY(new ColumnDescription(column.a(), column.L(), column.i(), column.f(), column.v(), column.y(), ((ERj)item).f(), ((ERj)item).P(), column.m(), column.Q(), column.O(), column.X(), column.ab(), column.aa(), column.aL(), column.ah(), column.ai(), column.aW(), column.af(), column.av(), column.ae(), column.ay(), column.an())));
+					((ERj)item).K(new BoundColumnInfo(new ColumnDescription(column.a(), column.L(), column.i(), column.f(), column.v(), column.y(), ((ERj)item).f(), ((ERj)item).P(), column.m(), column.Q(), column.O(), column.X(), column.ab(), column.aa(), column.aL(), column.ah(), column.ai(), column.aW(), column.af(), column.av(), column.ae(), column.ay(), column.an())));
 				}
 				index++;
 			}

@@ -92,7 +92,7 @@ namespace kwo170n
             object value = null;
             var pj = t.nt().u(col);
             object obj = ((ERj) pj).a();
-            if (obj is ERY && R != null && Q != -1)
+            if (obj is BoundColumnInfo && R != null && Q != -1)
             {
                 // An entry index of -1 means the column has no direct result column. The value is
                 // then computed by one of the branches below, or null is returned when neither
@@ -107,7 +107,7 @@ namespace kwo170n
                         // is used when it has one, otherwise the raw value is returned.
                         if (targetType == -99)
                         {
-                            object columnType = ((ERY) obj).y();
+                            object columnType = ((BoundColumnInfo) obj).y();
                             if (columnType != null)
                                 value = R.GetValue(index, (columnType as ColumnDescription).m());
                             else
@@ -121,25 +121,25 @@ namespace kwo170n
                         throw new ua("WrapperResultSet", vk.L(e));
                     }
                 }
-                else if (((ERY) obj).T != null && ((ERY) obj).j)
+                else if (((BoundColumnInfo) obj).T != null && ((BoundColumnInfo) obj).j)
                 {
                     object columnType;
                     if (targetType == -99)
                     {
-                        columnType = ((ERY) obj).y();
+                        columnType = ((BoundColumnInfo) obj).y();
                         if (columnType != null)
                         {
                             targetType = (columnType as ColumnDescription).m();
                         }
                     }
-                    object converter = ((ERY) obj).T.kc();
+                    object converter = ((BoundColumnInfo) obj).T.kc();
                     int type;
                     if (converter != null)
                     {
                         type = (converter as nvO).tx();
                         if (converter is nvi && ((nvi) converter).tR())
                         {
-                            columnType = ((ERY) obj).y();
+                            columnType = ((BoundColumnInfo) obj).y();
                             if (columnType as ColumnDescription != null)
                             {
                                 type = (columnType as ColumnDescription).m();
@@ -150,7 +150,7 @@ namespace kwo170n
                         type = 16;
                     try
                     {
-                        value = (((ERY) obj).T).kU(R);
+                        value = (((BoundColumnInfo) obj).T).kU(R);
                     }
                     catch (Exception e)
                     {
@@ -158,7 +158,7 @@ namespace kwo170n
                     }
                     try
                     {
-                        object db = ((ERY) obj).y();
+                        object db = ((BoundColumnInfo) obj).y();
                         // Conversion happens only when a type was requested and it differs from
                         // what the computation produced. The value is converted to a string first
                         // and then parsed into the target type using the column's length.
@@ -185,10 +185,10 @@ namespace kwo170n
                         throw;
                     }
                 }
-                else if (((ERY) obj).w != null && ((ERY) obj).dpk)
+                else if (((BoundColumnInfo) obj).w != null && ((BoundColumnInfo) obj).dpk)
                 {
-                    value = ((ERY) obj).w.T(null);
-                    object db = ((ERY) obj).y();
+                    value = ((BoundColumnInfo) obj).w.T(null);
+                    object db = ((BoundColumnInfo) obj).y();
                     if (targetType == -1 || targetType == -99)
                     {
                         targetType = (db as ColumnDescription).m();
@@ -460,8 +460,8 @@ namespace kwo170n
 
                 string tableName = null, columnName = ((ERj) pj).f();
 
-                if (target is ERY && ((ERY) target).y() != null)
-                    tableName = (((ERY) target).y()).v("InternalTableName") as string;
+                if (target is BoundColumnInfo && ((BoundColumnInfo) target).y() != null)
+                    tableName = (((BoundColumnInfo) target).y()).v("InternalTableName") as string;
 
                 var name = ((ERj) pj).f();
 
@@ -471,7 +471,7 @@ namespace kwo170n
                     {
                         // Computed columns are left unmapped on purpose, so ReadValue evaluates
                         // them instead of reading a same-named result column.
-                        if ((ERY) target != null && ((ERY) target).j && ((ERY) target).T != null)
+                        if ((BoundColumnInfo) target != null && ((BoundColumnInfo) target).j && ((BoundColumnInfo) target).T != null)
                         {
                             found = null;
                         }
@@ -516,7 +516,7 @@ namespace kwo170n
                     {
                         // Columns whose converter reports false from tI() are left unmapped, which
                         // sends them to the computed path in ReadValue.
-                        if ((ERY) target != null && ((ERY) target).T != null && ((ERY) target).T.kc() != null && !((ERY) target).T.kc().tI())
+                        if ((BoundColumnInfo) target != null && ((BoundColumnInfo) target).T != null && ((BoundColumnInfo) target).T.kc() != null && !((BoundColumnInfo) target).T.kc().tI())
                         {
                             found = null;
                         }

@@ -63,12 +63,12 @@ namespace kwo170n
 			}
 			// Missing column info is created on demand so the flag has somewhere to live.
 			Object info = e.a();
-			if ((info as ERY) == null)
+			if ((info as BoundColumnInfo) == null)
 			{
-				info = new ERY(new ColumnDescription(((e).f()), e.P(), -99, 0));
-				e.K(info as ERY);
+				info = new BoundColumnInfo(new ColumnDescription(((e).f()), e.P(), -99, 0));
+				e.K(info as BoundColumnInfo);
 			}
-			Object column = (info as ERY).y();
+			Object column = (info as BoundColumnInfo).y();
 			System.Collections.Hashtable properties = (column as ColumnDescription).an();
 			if ((properties as nk) == null)
 			{
@@ -77,7 +77,7 @@ namespace kwo170n
 				properties = new nk();
 			}
 			(properties as nk).R("IsPseudoColumn", "true");
-			(info as ERY).Q(new ColumnDescription((ColumnDescription)column, properties as nk));
+			(info as BoundColumnInfo).Q(new ColumnDescription((ColumnDescription)column, properties as nk));
 			
 		}
 
@@ -88,19 +88,19 @@ namespace kwo170n
 				return;
 			}
 			Object info = e.a();
-			if ((ERY)info == null)
+			if ((BoundColumnInfo)info == null)
 			{
-				info = new ERY(new ColumnDescription(((ERj)e).f(), e.P(), -99, 0));
-				e.K((ERY)info);
+				info = new BoundColumnInfo(new ColumnDescription(((ERj)e).f(), e.P(), -99, 0));
+				e.K((BoundColumnInfo)info);
 			}
-			Object column = ((ERY)info).y();
+			Object column = ((BoundColumnInfo)info).y();
 			System.Collections.Hashtable properties = ((ColumnDescription)column).an();
 			if ((properties as nk) == null)
 			{
 				properties = new nk();
 			}
 			(properties as nk).R("IsPseudoColumn", "true");
-			(info as ERY).Q(new ColumnDescription((ColumnDescription)column, properties as nk));
+			(info as BoundColumnInfo).Q(new ColumnDescription((ColumnDescription)column, properties as nk));
 			
 		}
 

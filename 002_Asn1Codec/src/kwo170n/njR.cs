@@ -412,7 +412,7 @@ namespace kwo170n
 				// Each metadata column becomes a field bound to its own catalog, schema and table,
 				// and keeps the metadata for later lookup.
 				ERj field = new EFg(new StatementTable(column.i(), column.f(), column.y()), column.P(), column.r());
-				field.K(new ERY(column));
+				field.K(new BoundColumnInfo(column));
 				((CloneableList<ERj>)columns).Add(field);
 			}
 			EFZ select = new EFZ((njv)null);
