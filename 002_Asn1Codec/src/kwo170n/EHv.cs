@@ -8,7 +8,7 @@ namespace kwo170n
 	/// Most-recently-used cache. Index 0 holds the newest entry; keys and values live in two
 	/// parallel lists locked on keys, so every change must touch both lists at the same index.
 	/// </summary>
-	internal class EHv<TKey, TValue>
+	internal class MruCache<TKey, TValue>
 	{
 		private int capacity;
 
@@ -16,7 +16,7 @@ namespace kwo170n
 
 		private T<TValue> values;
 
-		public EHv()
+		public MruCache()
 			: this(20)
 		{
 		}
@@ -24,7 +24,7 @@ namespace kwo170n
 		/// <summary>
 		/// size becomes the capacity, 20 by default; zero or negative is not checked.
 		/// </summary>
-		public EHv(int size)
+		public MruCache(int size)
 		{
 			capacity = size;
 			keys = new T<TKey>(size);
