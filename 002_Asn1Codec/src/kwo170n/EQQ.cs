@@ -13,9 +13,9 @@ using System.Xml.Serialization;
 
 namespace kwo170n
 {
-    internal sealed class EQQ
+    internal sealed class HmacCalculator
     {
-        public EQQ()
+        public HmacCalculator()
         {
         }
 

@@ -836,8 +836,8 @@ namespace kwo170n
                     {
                         AddOauthParameter("oauth_signature",
                         StringTools.uF(
-                            EQQ.K(EnR.Q<string>("SHA1", ERR_HMAC_SIGNATURE_NOT_AVAILABLE, 793),
-                                EQQ.w(EnR.Q<string>("SHA1", 143, 176), hmac_key),
+                            HmacCalculator.K(EnR.Q<string>("SHA1", ERR_HMAC_SIGNATURE_NOT_AVAILABLE, 793),
+                                HmacCalculator.w(EnR.Q<string>("SHA1", 143, 176), hmac_key),
                                 bdFormPayload)));
                     }
                     catch (Exception)

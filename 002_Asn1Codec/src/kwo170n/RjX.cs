@@ -8,7 +8,7 @@ namespace kwo170n
 	/// </summary>
 	internal sealed class RjX
 	{
-		private EQQ.i buffer;
+		private HmacCalculator.i buffer;
 		public RjX(byte[] data)
 		{
 			object empty = new byte[0];
