@@ -10,7 +10,7 @@ namespace kwo170n {
     /// Base for client-side handlers; every hook is an empty virtual, so subclasses override only
     /// the events they need and the rest are ignored.
     /// </summary>
-    abstract partial class ClientEventHandlerBase : Eak {
+    abstract partial class ClientEventHandlerBase : IClientConnectionEvents {
 
 
         public virtual void OnConnected(string host, int port, string description) {

@@ -65,7 +65,7 @@ namespace kwo170n
 		private FvC.alk events;
 
 		public EYp()
-			: this((Eak)null)
+			: this((IClientConnectionEvents)null)
 		{
 		}
 
@@ -73,7 +73,7 @@ namespace kwo170n
 		/// The listener goes into events before the client is built. RLE receives this object as
 		/// its callback target, so it can raise events while it is being configured.
 		/// </summary>
-		public EYp(Eak listener)
+		public EYp(IClientConnectionEvents listener)
 		{
 			events = new FvC.alk();
 			client = null;
@@ -124,7 +124,7 @@ namespace kwo170n
 		/// Replaces or clears the event target at any time. Passing null makes every forwarder at
 		/// the end of the class do nothing.
 		/// </summary>
-		public void u(Eak listener)
+		public void u(IClientConnectionEvents listener)
 		{
 			events.i = listener;
 		}

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Events of a client connection: connect, data, errors, log, progress, status and close.
 	/// </summary>
-	internal interface Eak
+	internal interface IClientConnectionEvents
 	{
 		void OnClosed(int code);
 

@@ -344,7 +344,7 @@ namespace kwo170n
 
         internal sealed class alk
 		{
-            internal Eak i;
+            internal IClientConnectionEvents i;
 
             internal alk()
             {
