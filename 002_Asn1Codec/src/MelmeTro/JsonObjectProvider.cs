@@ -175,7 +175,7 @@ namespace MelmeTro {
                         continue;
                     }
 
-                    if (EMd.V<string>(segment, '/', '\u0082', 207) >= 0) {
+                    if (StringIndexOfProxy.V<string>(segment, '/', '\u0082', 207) >= 0) {
                         segment = jO.G<string, string, string>(segment, "/", "\\/", 481, 'Ǿ');
                     }
 
@@ -184,7 +184,7 @@ namespace MelmeTro {
                     int[] indexes = new int[] {-1};
                     // A '[' at position 0 is not read as a predicate, because the check needs a
                     // result greater than 0.
-                    if (EMd.V<string>(segment, '[', 'ȯ', 610) > 0) {
+                    if (StringIndexOfProxy.V<string>(segment, '[', 'ȯ', 610) > 0) {
                         indexes = ParseIndexes(segment);
                     }
 
@@ -363,14 +363,14 @@ namespace MelmeTro {
                     continue;
                 }
 
-                if (EMd.V<string>(segment, '/', 'Ï', 130) >= 0) {
+                if (StringIndexOfProxy.V<string>(segment, '/', 'Ï', 130) >= 0) {
                     segment = jO.G<string, string, string>(segment, "/", "\\/", 154, '\u0085');
                 }
 
                 bool isLastXPath = pathIndex == xPaths.Length - 1;
                 string nodeName = GetPathNode(segment);
                 int[] indexes = new int[] {-1};
-                if (EMd.V<string>(segment, '[', 'ñ', 188) > 0) {
+                if (StringIndexOfProxy.V<string>(segment, '[', 'ñ', 188) > 0) {
                     indexes = ParseIndexes(segment);
                 }
 
@@ -618,14 +618,14 @@ namespace MelmeTro {
 
         private int[] ParseIndexes(string xPath) {
             int[] indexes;
-            if (EMd.V<string>(xPath, ']', 'Ŧ', 299) > 0) {
+            if (StringIndexOfProxy.V<string>(xPath, ']', 'Ŧ', 299) > 0) {
                 // Multiple predicates such as "a[1][2]" each give one index, outer first. A
                 // predicate that does not parse as an integer raises ua with the whole path.
                 string[] xPathIndexes = (string[])StringTools.Kf(xPath, true, ']');
                 indexes = new int[xPathIndexes.Length];
                 for (int i = 0; i < xPathIndexes.Length; i++) {
                     try {
-                        int bracketIndex = EMd.V<string>(xPathIndexes[i], '[', 'Q', 28);
+                        int bracketIndex = StringIndexOfProxy.V<string>(xPathIndexes[i], '[', 'Q', 28);
                         indexes[i] = StringTools.Kn(RjB.m<string>(xPathIndexes[i], bracketIndex + 1, 12, 63));
                     } catch (Exception) {
                         throw new ua("JsonWriter Error", TwoPartConcatProxy.B<string, string>("Illegal XPath, predicate only supports indicies. XPath=", xPath, 'z', 106));
@@ -641,7 +641,7 @@ namespace MelmeTro {
 
         private string GetPathNode(string xPath) {
             // The name is the text before the first '['. A segment without one is returned whole.
-            int indexBracket = EMd.V<string>(xPath, '[', 'Ȭ', 609);
+            int indexBracket = StringIndexOfProxy.V<string>(xPath, '[', 'Ȭ', 609);
             if (indexBracket >= 0) {
                 return Ek.M(xPath, 0, indexBracket);
             }

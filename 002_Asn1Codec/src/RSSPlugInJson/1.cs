@@ -361,11 +361,11 @@ namespace RSSPlugInJson
             string result = null;
             string name = parts[level];
             string index = "";
-            if (EMd.V<string>(name, '[', 'ș', 596) >= 0)
+            if (StringIndexOfProxy.V<string>(name, '[', 'ș', 596) >= 0)
             {
                 try
                 {
-                    index = SE.V<string>(Http2ConnectionState.T<string>(Ek.M(name, EMd.V<string>(name, '[', 'ƍ', 448) + 1, EMd.V<string>(name, ']', 'ƍ', 448)), 443, 'Ɯ'), 46, 30);
+                    index = SE.V<string>(Http2ConnectionState.T<string>(Ek.M(name, StringIndexOfProxy.V<string>(name, '[', 'ƍ', 448) + 1, StringIndexOfProxy.V<string>(name, ']', 'ƍ', 448)), 443, 'Ɯ'), 46, 30);
                     // Spaces are stripped from "last()" forms, and only "last()" followed by a
                     // minus sign is accepted, as in "last()-1".
                     if (Fwa.K<string, string>(index, "last()", 'ƍ', 462))
@@ -376,7 +376,7 @@ namespace RSSPlugInJson
                             throw new ua("JSON_EXTRACT", "Invalid index value specified.");
                         }
                     }
-                    name = Ek.M(name, 0, EMd.V<string>(name, '[', 'Ì', 129));
+                    name = Ek.M(name, 0, StringIndexOfProxy.V<string>(name, '[', 'Ì', 129));
                 }
                 catch (System.Exception)
                 {

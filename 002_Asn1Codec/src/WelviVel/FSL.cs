@@ -46,7 +46,7 @@ namespace WelviVel
             {
                 if (ApiParameter.a())
                 {
-                    return Ega.K<object, object>("", this.O(), '}', '\u0002');
+                    return ConcatProxy.K<object, object>("", this.O(), '}', '\u0002');
                 }
                 // A write to writetoprogressevent takes a boolean and passes it to m(bool).
                 this.m(ApiParameter.B());
@@ -56,7 +56,7 @@ namespace WelviVel
             {
                 if (ApiParameter.a())
                 {
-                    return Ega.K<object, object>("", this.state.b, '\u01D8', '\u01A7');
+                    return ConcatProxy.K<object, object>("", this.state.b, '\u01D8', '\u01A7');
                 }
                 this.state.b = ApiParameter.yx();
                 return "";
@@ -65,7 +65,7 @@ namespace WelviVel
             {
                 if (ApiParameter.a())
                 {
-                    return Ega.K<object, object>("", this.W, '\u039E', '\u03E1');
+                    return ConcatProxy.K<object, object>("", this.W, '\u039E', '\u03E1');
                 }
                 this.W = ApiParameter.B();
                 return "";
@@ -159,7 +159,7 @@ namespace WelviVel
             // "out/" stays as it is.
             if (!(StringEqualsProxy.Q<string, string>(directory, "", 288, 282) || FSL.EndsWithSeparator(directory)))
             {
-                this.state.p = Ega.K<object, object>(this.state.p, FRk.izw, '\u013C', '\u0143');
+                this.state.p = ConcatProxy.K<object, object>(this.state.p, FRk.izw, '\u013C', '\u0143');
             }
         }
 

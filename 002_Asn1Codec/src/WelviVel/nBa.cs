@@ -79,7 +79,7 @@ namespace WelviVel
                     // first assignment becomes @_2.
                     int index = D.h();
                     assignments.l("[").l(QuoteIdentifier(Q(after.A))).l("]").l("=").l("@_").l((object)index);
-                    D.Add(new nBY(Ega.K<object, object>("_", index, 'Ŋ', 'ĵ'), Q(after.e)));
+                    D.Add(new nBY(ConcatProxy.K<object, object>("_", index, 'Ŋ', 'ĵ'), Q(after.e)));
                 }
             }
             finally
@@ -92,7 +92,7 @@ namespace WelviVel
                 nBY first = S.Get(0);
                 int index = D.h();
                 assignments.l("[").l(QuoteIdentifier(Q(first.A))).l("]").l("=").l("@_").l((object)index);
-                D.Add(new nBY(Ega.K<object, object>("_", index, 'Ŋ', 'ĵ'), Q(first.e)));
+                D.Add(new nBY(ConcatProxy.K<object, object>("_", index, 'Ŋ', 'ĵ'), Q(first.e)));
             }
             EF sql = new EF();
             sql.l("UPDATE ").l("[").l(QuoteIdentifier(n)).l("]").l(" SET ").l(assignments).l(" WHERE ").l(where);
@@ -117,7 +117,7 @@ namespace WelviVel
                     int index = D.h();
                     columns.l("[").l(QuoteIdentifier(Q(item.A))).l("]");
                     values.l("@_").l((object)index);
-                    D.Add(new nBY(Ega.K<object, object>("_", index, 'Ë', '´'), Q(item.e)));
+                    D.Add(new nBY(ConcatProxy.K<object, object>("_", index, 'Ë', '´'), Q(item.e)));
                 }
             }
             finally
@@ -172,7 +172,7 @@ namespace WelviVel
                     columns.l("[").l(QuoteIdentifier(Q(item.A))).l("]");
                     int index = D.h();
                     values.l("@_").l((object)index);
-                    D.Add(new nBY(Ega.K<object, object>("_", index, 'I', '6'), Q(item.e)));
+                    D.Add(new nBY(ConcatProxy.K<object, object>("_", index, 'I', '6'), Q(item.e)));
                 }
             }
             finally
@@ -210,7 +210,7 @@ namespace WelviVel
                     }
                     int index = D.h();
                     conditions.l("[").l(QuoteIdentifier(Q(item.A))).l("]").l("=").l("@_").l((object)index);
-                    D.Add(new nBY(Ega.K<object, object>("_", index, 'ȟ', 'ɠ'), Q(item.e)));
+                    D.Add(new nBY(ConcatProxy.K<object, object>("_", index, 'ȟ', 'ɠ'), Q(item.e)));
                 }
             }
             finally

@@ -243,7 +243,7 @@ namespace WelviVel
         /// </summary>
         private static string StripPrefix(string name)
         {
-            var idx = EMd.V<string>(name, ':', 'Ɋ', 519);
+            var idx = StringIndexOfProxy.V<string>(name, ':', 'Ɋ', 519);
             if (idx > -1)
             {
                 return Ek.n(name, idx + 1);

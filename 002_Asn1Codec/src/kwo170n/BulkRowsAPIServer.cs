@@ -130,7 +130,7 @@ namespace kwo170n
 					columnList.l(QuoteName(entry, columnName));
 					// Parameter names come from the current parameter count, so the first column
 					// gets 0, the second 1, and so on; the count must be read before Add.
-					string parameterName = Ega.K<object, object>(parameters.v(), "", '͆', '̹');
+					string parameterName = ConcatProxy.K<object, object>(parameters.v(), "", '͆', '̹');
 					valueList.l(TwoPartConcatProxy.B("@", parameterName, '̹', 809));
 					int type = column.m();
 					// Columns whose type name matches "null" are converted as text (type 16), but
@@ -198,7 +198,7 @@ namespace kwo170n
 								setList.l(", ");
 							}
 							setList.l(QuoteName(entry, key));
-							string parameterName = Ega.K<object, object>(parameters.v(), "", 'ű', 'Ď');
+							string parameterName = ConcatProxy.K<object, object>(parameters.v(), "", 'ű', 'Ď');
 							setList.l(TwoPartConcatProxy.B("= @", parameterName, 'Ǝ', 414));
 							var value = ConvertValue(values.YY(key), column.m(), 0);
 							parameters.Add(new StatementParameter(parameterName, column.m(), value));
@@ -207,7 +207,7 @@ namespace kwo170n
 				}
 				// The key parameter is added last, so its number is one past the SET parameters;
 				// with two SET columns it is 2.
-				string keyParameterName = Ega.K<object, object>(parameters.v(), "", 'ű', 'Ď');
+				string keyParameterName = ConcatProxy.K<object, object>(parameters.v(), "", 'ű', 'Ď');
 				parameters.Add(new StatementParameter(keyParameterName, 16, keyValue));
 				string sql = EkR.f(new string[] { "UPDATE ", QuoteName(entry, entry.Name), " SET ", nXk.Y<object>(setList, 269, 'ŀ'), " WHERE ", QuoteName(entry, keyName), " = @", keyParameterName }, 'ɇ', 609);
 				EFX query = EFX.m(sql);

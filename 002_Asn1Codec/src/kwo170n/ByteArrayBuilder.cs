@@ -10,7 +10,7 @@ namespace kwo170n {
             this.notifyOnGrow = b;
         }
         internal ByteArrayBuilder() {
-            this.encoding = Edj.h<System.Text.Encoding>(TextByteUtil.u(), 564, 537);
+            this.encoding = EncodingWebNameProxy.h<System.Text.Encoding>(TextByteUtil.u(), 564, 537);
             state.e = new Byte[256];
             this.fixedSize = -1;
         }
@@ -19,7 +19,7 @@ namespace kwo170n {
         internal ByteArrayBuilder(Byte[] data): this(data, 0, data.Length) {
         }
         internal ByteArrayBuilder(Byte[] data, int offset, int count) {
-            this.encoding = Edj.h<System.Text.Encoding>(TextByteUtil.u(), 586, 615);
+            this.encoding = EncodingWebNameProxy.h<System.Text.Encoding>(TextByteUtil.u(), 586, 615);
             state.e = new Byte[256];
             this.fixedSize = -1;
             this.a(data, offset, count);
@@ -29,7 +29,7 @@ namespace kwo170n {
         /// array they have.
         /// </summary>
         internal ByteArrayBuilder(int size) {
-            this.encoding = Edj.h<System.Text.Encoding>(TextByteUtil.u(), 112, 93);
+            this.encoding = EncodingWebNameProxy.h<System.Text.Encoding>(TextByteUtil.u(), 112, 93);
             state.e = new Byte[size];
             this.fixedSize = size;
         }

@@ -179,8 +179,8 @@ namespace kwo170n
                 // way.
                 definition.R = column.r() == null ? column.P() : column.r();
                 definition.p = Egp.r(column.m());
-                definition.v = Ega.K<object, object>("", (object)column.Q(), '\u001C', 'c');
-                definition.n = Ega.K<object, object>("", (object)column.X(), 'Ŧ', 'ę');
+                definition.v = ConcatProxy.K<object, object>("", (object)column.Q(), '\u001C', 'c');
+                definition.n = ConcatProxy.K<object, object>("", (object)column.X(), 'Ŧ', 'ę');
                 definition.K = column.ai();
                 definition.H = column.af();
                 definition.c = false;
@@ -309,7 +309,7 @@ namespace kwo170n
                     }
                     if (Logger != null)
                     {
-                        Logger.q(RealDbDataAccess.VERBOSITY_WARNING, "", "Column {0} size ({1}) does not match the column size found in the cache ({2}).", new string[] { change.Source.r(), Ega.K<object, object>((object)change.Source.Q(), "", '\u0096', 'é'), Ega.K<object, object>((object)change.Cached.Q(), "", 'Ķ', 'ŉ') });
+                        Logger.q(RealDbDataAccess.VERBOSITY_WARNING, "", "Column {0} size ({1}) does not match the column size found in the cache ({2}).", new string[] { change.Source.r(), ConcatProxy.K<object, object>((object)change.Source.Q(), "", '\u0096', 'é'), ConcatProxy.K<object, object>((object)change.Cached.Q(), "", 'Ķ', 'ŉ') });
                     }
                     try
                     {
@@ -366,8 +366,8 @@ namespace kwo170n
             ColumnDeclaration definition = new ColumnDeclaration();
             definition.R = column.r() == null ? column.P() : column.r();
             definition.p = Egp.r(column.m());
-            definition.v = Ega.K<object, object>("", (object)column.Q(), '\u001A', 'e');
-            definition.n = Ega.K<object, object>("", (object)column.X(), '̯', '͐');
+            definition.v = ConcatProxy.K<object, object>("", (object)column.Q(), '\u001A', 'e');
+            definition.n = ConcatProxy.K<object, object>("", (object)column.X(), '̯', '͐');
             definition.K = column.ai();
             definition.H = column.af();
             definition.c = false;
@@ -409,7 +409,7 @@ namespace kwo170n
             EF sql = new EF();
             sql.l("ALTER TABLE ").l(table.J('[', ']'));
             sql.l(" ALTER COLUMN [").l(oldColumn.P()).l("] ");
-            sql.l(newColumn.ab()).l("(").l(Ega.K<object, object>("", (object)newColumn.Q(), 'ͪ', '̕')).l(", ").l(Ega.K<object, object>("", (object)newColumn.X(), 'ƥ', 'ǚ')).l(")");
+            sql.l(newColumn.ab()).l("(").l(ConcatProxy.K<object, object>("", (object)newColumn.Q(), 'ͪ', '̕')).l(", ").l(ConcatProxy.K<object, object>("", (object)newColumn.X(), 'ƥ', 'ǚ')).l(")");
             ESa query = new ESa(EFX.m(nXk.Y<object>(sql, 469, 'Ƙ')), 1);
             LogQuery(Logger, 4, query.y(), null);
             object result = null;
@@ -564,7 +564,7 @@ namespace kwo170n
                             text.l(",");
                         }
                         // The index counts from 1 and advances for every parameter, named or not.
-                        object name = parameter.S() == null ? Ega.K<object, object>("p", (object)index, 'Η', 'Ϩ') : parameter.S();
+                        object name = parameter.S() == null ? ConcatProxy.K<object, object>("p", (object)index, 'Η', 'Ϩ') : parameter.S();
                         // The as cast gives null for any non-string value, so such parameters are
                         // also shown as 'NULL'.
                         string value = parameter.a() as string;

@@ -13,14 +13,14 @@ namespace kwo170n
 			object result;
 			if (c[0] == null)
 			{
-				result = Ega.K<object, object>("", (object)'\0', '\u000B', 't');
+				result = ConcatProxy.K<object, object>("", (object)'\0', '\u000B', 't');
 			}
 			else
 			{
 				int key = nvi.b.T(c[0], -1);
 				if (key >= 0 && key <= 255)
 				{
-					result = Ega.K<object, object>("", (object)(char)key, 'ǔ', 'ƫ');
+					result = ConcatProxy.K<object, object>("", (object)(char)key, 'ǔ', 'ƫ');
 				}
 				else
 				{

@@ -260,7 +260,7 @@ namespace kwo170n {
             // Throws if the name is not a known column, so the index lookup that follows only runs
             // for names that exist.
             CsvUtil.CheckColumn(name, columnNames);
-            return EuL.w<object, ArrayList>(columnNames, name, 595, 'ȝ');
+            return ListIndexOfProxy.w<object, ArrayList>(columnNames, name, 595, 'ȝ');
         }
 
         private p BuildColumnNames(p data) {
@@ -283,17 +283,17 @@ namespace kwo170n {
                         string header = (string)((p)data.c(HeaderRowCount() - 1)).c(column);
                         // An empty header cell falls back to a generic name based on the 1-based
                         // position, for example "c3" for the third column.
-                        name = CsvUtil.IsEmpty(header) ? Ega.K<object, object>("c", (object)(column + 1), 'ʨ', '˗') : header;
+                        name = CsvUtil.IsEmpty(header) ? ConcatProxy.K<object, object>("c", (object)(column + 1), 'ʨ', '˗') : header;
                         name = Http2ConnectionState.T<string>((string)name, 516, 'ȣ');
                     } else {
-                        name = Ega.K<object, object>("c", (object)(column + 1), 'φ', 'ι');
+                        name = ConcatProxy.K<object, object>("c", (object)(column + 1), 'φ', 'ι');
                     }
 
 
                     // When a name repeats, the running count is appended to make it unique. For
                     // example, headers a, a, a become a, a1, a2.
                     if (OrdinalKeyList.b<object, Hashtable>(counts, (string)name, 598, 'ɒ')) {
-                        ListAddProxy.R<object, ArrayList>(names, Ega.K<object, object>((string)name, counts.K((string)name), 'Ć', 'Ź'), 224, 131);
+                        ListAddProxy.R<object, ArrayList>(names, ConcatProxy.K<object, object>((string)name, counts.K((string)name), 'Ć', 'Ź'), 224, 131);
                         counts.R((string)name, CsvUtil.ToInt(counts.K((string)name)) + 1);
                     } else {
                         ListAddProxy.R<object, ArrayList>(names, (string)name, 190, 221);
@@ -382,8 +382,8 @@ namespace kwo170n {
             int width = -1;
 
             // As with the multi-character parser, this makes sure the last line is terminated.
-            if (!data.EndsWith(Ega.K<object, object>("", (object)lineSeparator, 'X', '\''))) {
-                data = Ega.K<object, object>(data, (object)lineSeparator, '\u0094', 'ë');
+            if (!data.EndsWith(ConcatProxy.K<object, object>("", (object)lineSeparator, 'X', '\''))) {
+                data = ConcatProxy.K<object, object>(data, (object)lineSeparator, '\u0094', 'ë');
             }
 
             for (int position = 0; position < aR.h<string>(data, 'ϛ', 'ξ'); position++) {

@@ -99,25 +99,25 @@ namespace kwo170n
 			switch (num)
 			{
 			case 0:
-				return Ega.K<object, object>("", (object)((EHa)obj).ys(), 'ȹ', 'Ɇ');
+				return ConcatProxy.K<object, object>("", (object)((EHa)obj).ys(), 'ȹ', 'Ɇ');
 			case 1:
-				return Ega.K<object, object>("", (object)((((EHa)obj).yP() - 1) / 3 + 1), '\u0005', 'z');
+				return ConcatProxy.K<object, object>("", (object)((((EHa)obj).yP() - 1) / 3 + 1), '\u0005', 'z');
 			case 2:
 				return ((EHa)obj).lv("MMMM");
 			case 3:
-				return Ega.K<object, object>("", (object)((EHa)obj).yW(), 'Χ', 'Ϙ');
+				return ConcatProxy.K<object, object>("", (object)((EHa)obj).yW(), 'Χ', 'Ϙ');
 			case 4:
-				return Ega.K<object, object>("", (object)((EHa)obj).yn(), 'Ϡ', 'Ο');
+				return ConcatProxy.K<object, object>("", (object)((EHa)obj).yn(), 'Ϡ', 'Ο');
 			case 5:
-				return Ega.K<object, object>("", (object)LengthPrefixedChannel.Q<Calendar>(new GregorianCalendar(), ((EHa)obj).yI(), CalendarWeekRule.FirstDay, DayOfWeek.Sunday, '\0', 57), '˙', 'ʦ');
+				return ConcatProxy.K<object, object>("", (object)LengthPrefixedChannel.Q<Calendar>(new GregorianCalendar(), ((EHa)obj).yI(), CalendarWeekRule.FirstDay, DayOfWeek.Sunday, '\0', 57), '˙', 'ʦ');
 			case 6:
 				return ((EHa)obj).lv("dddd");
 			case 7:
-				return Ega.K<object, object>("", (object)((EHa)obj).yj(), 'Ę', 'ŧ');
+				return ConcatProxy.K<object, object>("", (object)((EHa)obj).yj(), 'Ę', 'ŧ');
 			case 8:
-				return Ega.K<object, object>("", (object)((EHa)obj).yo(), 'ί', 'ϐ');
+				return ConcatProxy.K<object, object>("", (object)((EHa)obj).yo(), 'ί', 'ϐ');
 			case 9:
-				return Ega.K<object, object>("", (object)((EHa)obj).yR(), 'Ȭ', 'ɓ');
+				return ConcatProxy.K<object, object>("", (object)((EHa)obj).yR(), 'Ȭ', 'ɓ');
 			case 10:
 				return "" + ((EHa)obj).yL();
 			case 11:

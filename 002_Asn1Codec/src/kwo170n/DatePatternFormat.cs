@@ -49,19 +49,19 @@ namespace kwo170n {
             for (position = 0; position < formatHolder.F.Length; ++position) {
                 switch (RBg.m<string>(formatHolder.F, position, 'ġ', 'ĭ')) {
                     case 'y':
-                        year = year * 10 + aR.h<string>(Ega.K<object, object>("", (object)RBg.m<string>(c, position, '=', '1'), '\u0087', 'ø'), 'Ɗ', 'Ǭ');
+                        year = year * 10 + aR.h<string>(ConcatProxy.K<object, object>("", (object)RBg.m<string>(c, position, '=', '1'), '\u0087', 'ø'), 'Ɗ', 'Ǭ');
                         break;
                     case 'M':
-                        month = month * 10 + aR.h<string>(Ega.K<object, object>("", (object)RBg.m<string>(c, position, 'δ', 'θ'), 'Ŷ', 'ĉ'), 'Ȧ', 'ɀ');
+                        month = month * 10 + aR.h<string>(ConcatProxy.K<object, object>("", (object)RBg.m<string>(c, position, 'δ', 'θ'), 'Ŷ', 'ĉ'), 'Ȧ', 'ɀ');
                         break;
                     case 'd':
-                        day = day * 10 + aR.h<string>(Ega.K<object, object>("", (object)RBg.m<string>(c, position, '\u0334', '\u0338'), 'ĭ', 'Œ'), 'ʠ', 'ˆ');
+                        day = day * 10 + aR.h<string>(ConcatProxy.K<object, object>("", (object)RBg.m<string>(c, position, '\u0334', '\u0338'), 'ĭ', 'Œ'), 'ʠ', 'ˆ');
                         break;
                     case 'H':
-                        hour = hour * 10 + aR.h<string>(Ega.K<object, object>("", (object)RBg.m<string>(c, position, 'Ň', 'ŋ'), 'Ί', 'ϵ'), '½', 'Û');
+                        hour = hour * 10 + aR.h<string>(ConcatProxy.K<object, object>("", (object)RBg.m<string>(c, position, 'Ň', 'ŋ'), 'Ί', 'ϵ'), '½', 'Û');
                         break;
                     case 'm':
-                        minute = minute * 10 + aR.h<string>(Ega.K<object, object>("", (object)RBg.m<string>(c, position, 'p', '|'), '\u0005', 'z'), 'ʩ', 'ˏ');
+                        minute = minute * 10 + aR.h<string>(ConcatProxy.K<object, object>("", (object)RBg.m<string>(c, position, 'p', '|'), '\u0005', 'z'), 'ʩ', 'ˏ');
                         break;
                     case 's':
                         // A non-digit at a digit position makes int.Parse throw a FormatException.

@@ -98,7 +98,7 @@ namespace kwo170n
             {
             }
 
-            return new SqlLiteral(SqlLiteralKind.k, Ega.K<object, object>(text, "", '̌', 'ͳ'));
+            return new SqlLiteral(SqlLiteralKind.k, ConcatProxy.K<object, object>(text, "", '̌', 'ͳ'));
         }
 
         public override object nY()
@@ -220,7 +220,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    result = Ega.K<object, object>(result as string, RBg.m<string>(name, index, 'ȅ', 'ȉ'), 'ʫ', '˔');
+                    result = ConcatProxy.K<object, object>(result as string, RBg.m<string>(name, index, 'ȅ', 'ȉ'), 'ʫ', '˔');
                 }
             }
 

@@ -86,7 +86,7 @@ namespace kwo170n
 			TValue result;
 			try
 			{
-				int num = EuL.w<object, ArrayList>(keys, (object)key, 709, '\u028B');
+				int num = ListIndexOfProxy.w<object, ArrayList>(keys, (object)key, 709, '\u028B');
 				if (num < 0)
 				{
 					throw new ua("LRUCache", "Invalid key.");
@@ -113,7 +113,7 @@ namespace kwo170n
 				// An existing key is removed first so it is re-added at the front without a
 				// duplicate; otherwise, when full, the last and least recent entry is dropped.
 				// With capacity 2 holding [b, a], adding c leaves [c, b].
-				int num = EuL.w<object, ArrayList>(keys, (object)key, 128, '\u00CE');
+				int num = ListIndexOfProxy.w<object, ArrayList>(keys, (object)key, 128, '\u00CE');
 				if (num >= 0)
 				{
 					keys.k(num);

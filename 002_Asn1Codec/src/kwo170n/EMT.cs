@@ -146,7 +146,7 @@ namespace kwo170n
             {
                 return ProvRsaFull;
             }
-            int separator = EMd.V<string>(csp, ':', 'ì', 161);
+            int separator = StringIndexOfProxy.V<string>(csp, ':', 'ì', 161);
             // Require separator > 0 so that a name beginning with ':' is not treated as having a
             // type suffix.
             if (separator > 0)

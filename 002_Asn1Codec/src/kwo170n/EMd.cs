@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static partial class EMd
+	internal static partial class StringIndexOfProxy
 	{
 		internal static int V<T0>(T0 text, char value, int key, int check)
 		{

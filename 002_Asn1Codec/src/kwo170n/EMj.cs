@@ -279,24 +279,24 @@ namespace kwo170n
             switch (RMp.R<OperatingSystem>(REB.T(173, '\u0092'), 921, 949))
             {
                 case PlatformID.WinCE:
-                    EMj.frc = new EMj.WW(EMd.D);
-                    EMj.frd = new EMj.WL(EMd.u);
-                    EMj.fre = new EMj.Ws(EMd.r);
-                    EMj.T = new EMj.WF(EMd.u);
+                    EMj.frc = new EMj.WW(StringIndexOfProxy.D);
+                    EMj.frd = new EMj.WL(StringIndexOfProxy.u);
+                    EMj.fre = new EMj.Ws(StringIndexOfProxy.r);
+                    EMj.T = new EMj.WF(StringIndexOfProxy.u);
                     break;
                 case PlatformID.Win32Windows:
-                    EMj.frc = new EMj.WW(EMd.v);
-                    EMj.frd = new EMj.WL(EMd.L);
-                    EMj.fre = new EMj.Ws(EMd.Q);
-                    EMj.T = new EMj.WF(EMd.L);
+                    EMj.frc = new EMj.WW(StringIndexOfProxy.v);
+                    EMj.frd = new EMj.WL(StringIndexOfProxy.L);
+                    EMj.fre = new EMj.Ws(StringIndexOfProxy.Q);
+                    EMj.T = new EMj.WF(StringIndexOfProxy.L);
                     break;
                 case PlatformID.Win32NT:
                 // Any platform not listed, including future values, uses the NT bindings.
                 default:
-                    EMj.frc = new EMj.WW(EMd.S);
-                    EMj.frd = new EMj.WL(EMd.P);
-                    EMj.fre = new EMj.Ws(EMd.i);
-                    EMj.T = new EMj.WF(EMd.P);
+                    EMj.frc = new EMj.WW(StringIndexOfProxy.S);
+                    EMj.frd = new EMj.WL(StringIndexOfProxy.P);
+                    EMj.fre = new EMj.Ws(StringIndexOfProxy.i);
+                    EMj.T = new EMj.WF(StringIndexOfProxy.P);
                     break;
             }
             // The platform is queried a second time. Only WinCE gets different key and provider
@@ -304,118 +304,118 @@ namespace kwo170n
             PlatformID platformID2 = RMp.R<OperatingSystem>(REB.T(800, '\u031F'), 736, 716);
             if (platformID2 == PlatformID.WinCE)
             {
-                EMj.frf = new EMj.WM(EMd.D);
-                EMj.G = new EMj.WZ(EMd.r);
-                EMj.frg = new EMj.LK(EMd.f);
-                EMj.frh = new EMj.LH(EMd.X);
-                EMj.fri = new EMj.Lc(EMd.y);
-                EMj.frj = new EMj.LY(EMd.C);
-                EMj.frk = new EMj.LO(EMd.Q);
-                EMj.frl = new EMj.Lb(EMd.j);
-                EMj.frm = new EMj.LV(EMd.F);
+                EMj.frf = new EMj.WM(StringIndexOfProxy.D);
+                EMj.G = new EMj.WZ(StringIndexOfProxy.r);
+                EMj.frg = new EMj.LK(StringIndexOfProxy.f);
+                EMj.frh = new EMj.LH(StringIndexOfProxy.X);
+                EMj.fri = new EMj.Lc(StringIndexOfProxy.y);
+                EMj.frj = new EMj.LY(StringIndexOfProxy.C);
+                EMj.frk = new EMj.LO(StringIndexOfProxy.Q);
+                EMj.frl = new EMj.Lb(StringIndexOfProxy.j);
+                EMj.frm = new EMj.LV(StringIndexOfProxy.F);
             }
             else
             {
                 // Non-CE binding of the acquire/release pair used by EMT. EMT calls frf and G
                 // without null checks, so both must be set here.
-                EMj.frf = new EMj.WM(EMd.r);
-                EMj.G = new EMj.WZ(EMd.i);
-                EMj.frg = new EMj.LK(EMd.y);
-                EMj.frh = new EMj.LH(EMd.T);
-                EMj.fri = new EMj.Lc(EMd.B);
-                EMj.frj = new EMj.LY(EMd.m);
-                EMj.frk = new EMj.LO(EMd.w);
-                EMj.frl = new EMj.Lb(EMd.K);
-                EMj.frm = new EMj.LV(EMd.u);
+                EMj.frf = new EMj.WM(StringIndexOfProxy.r);
+                EMj.G = new EMj.WZ(StringIndexOfProxy.i);
+                EMj.frg = new EMj.LK(StringIndexOfProxy.y);
+                EMj.frh = new EMj.LH(StringIndexOfProxy.T);
+                EMj.fri = new EMj.Lc(StringIndexOfProxy.B);
+                EMj.frj = new EMj.LY(StringIndexOfProxy.m);
+                EMj.frk = new EMj.LO(StringIndexOfProxy.w);
+                EMj.frl = new EMj.Lb(StringIndexOfProxy.K);
+                EMj.frm = new EMj.LV(StringIndexOfProxy.u);
             }
         }
 
         /// <summary>
-        /// The members below forward to EMd unchanged. Pointer arguments are converted through XT.b
+        /// The members below forward to StringIndexOfProxy unchanged. Pointer arguments are converted through XT.b
         /// before the call.
         /// </summary>
         public static bool a(IntPtr handle, int value)
         {
-            return EMd.Q(handle, value);
+            return StringIndexOfProxy.Q(handle, value);
         }
 
         public static IntPtr y(int kind, byte[] data, int option)
         {
-            return EMd.N(kind, data, option);
+            return StringIndexOfProxy.N(kind, data, option);
         }
 
         public static bool L(int kind, int option, byte[] input, int inputOffset, int inputLength, byte[] output, ref int outputLength)
         {
-            return EMd.h(kind, option, input, inputOffset, inputLength, output, ref outputLength);
+            return StringIndexOfProxy.h(kind, option, input, inputOffset, inputLength, output, ref outputLength);
         }
 
         public static unsafe bool u(IntPtr handle, IntPtr target, int length)
         {
             // Passing null as the last argument uses the callee's default for that parameter.
-            return EMd.tM(handle, (ECd*)XT.b(target, 1004, 932), length, null);
+            return StringIndexOfProxy.tM(handle, (ECd*)XT.b(target, 1004, 932), length, null);
         }
 
         public static bool C(IntPtr handle)
         {
-            return EMd.L(handle);
+            return StringIndexOfProxy.L(handle);
         }
 
         public static unsafe IntPtr Q(IntPtr handle)
         {
-            return EEu.A((void*)EMd.y((ECd*)XT.b(handle, 247, 191)), 467, 'ǚ');
+            return EEu.A((void*)StringIndexOfProxy.y((ECd*)XT.b(handle, 247, 191)), 467, 'ǚ');
         }
 
         public static bool O(int kind, IntPtr first, IntPtr second, EMj.Wr callback)
         {
-            return EMd.E(kind, first, second, callback);
+            return StringIndexOfProxy.E(kind, first, second, callback);
         }
 
         public static unsafe IntPtr V(IntPtr handle, int kind, int length, int flags, IntPtr first, IntPtr second)
         {
-            return EEu.A((void*)EMd.d(handle, kind, length, flags, first, (ECd*)XT.b(second, 704, 648)), 693, 'ʼ');
+            return EEu.A((void*)StringIndexOfProxy.d(handle, kind, length, flags, first, (ECd*)XT.b(second, 704, 648)), 693, 'ʼ');
         }
 
         public static void N(IntPtr handle)
         {
-            EMd.m(handle);
+            StringIndexOfProxy.m(handle);
         }
 
         public static unsafe int i(IntPtr handle)
         {
-            return EMd.N((ECd*)XT.b(handle, 598, 542));
+            return StringIndexOfProxy.N((ECd*)XT.b(handle, 598, 542));
         }
 
         public static unsafe bool i(IntPtr handle, int property, IntPtr buffer, ref int length)
         {
-            return EMd.tj((ECd*)XT.b(handle, 199, 143), property, buffer, ref length);
+            return StringIndexOfProxy.tj((ECd*)XT.b(handle, 199, 143), property, buffer, ref length);
         }
 
         public static IntPtr P(int kind, int flags, IntPtr handle, int option, string name)
         {
-            return EMd.S(kind, flags, handle, option, name);
+            return StringIndexOfProxy.S(kind, flags, handle, option, name);
         }
 
         public static bool L(IntPtr handle, uint first, uint second, char[] result)
         {
-            return EMd.tu(handle, first, second, result);
+            return StringIndexOfProxy.tu(handle, first, second, result);
         }
 
         public static unsafe bool y(IntPtr handle, int flags, ref IntPtr result, ref int keySpec, ref bool mustFree)
         {
             // mustFree reports whether the caller owns the returned handle and must release it.
-            return EMd.Y((ECd*)XT.b(handle, 264, 320), flags, null, ref result, ref keySpec, ref mustFree);
+            return StringIndexOfProxy.Y((ECd*)XT.b(handle, 264, 320), flags, null, ref result, ref keySpec, ref mustFree);
         }
 
         public static string B(uint id, byte[] data, int mode)
         {
-            return (string)EMd.K(id, data, mode);
+            return (string)StringIndexOfProxy.K(id, data, mode);
         }
 
         public static unsafe bool D(IntPtr handle, ECw value, string name, uint flags)
         {
             // The pointer refers to the local copy of value, so it is valid only for the duration
             // of this call.
-            return EMd.J(handle, (void*)(&value), name, null, flags);
+            return StringIndexOfProxy.J(handle, (void*)(&value), name, null, flags);
         }
     }
 }

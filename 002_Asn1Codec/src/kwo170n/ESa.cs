@@ -85,7 +85,7 @@ namespace kwo170n {
                 runnerCounter++;
                 // The id comes from the count read before the increment, e.g. a count of 5 gives
                 // an id built from 5 and leaves 6.
-                nextId = Ega.K<object, object>(currentCount, "", 'Ϲ', 'Ά') as string;
+                nextId = ConcatProxy.K<object, object>(currentCount, "", 'Ϲ', 'Ά') as string;
             }
             return nextId;
         }

@@ -95,7 +95,7 @@ namespace kwo170n
 			{
 				name=Http2ConnectionState.T<string>(name, 152, '¿');
 			}
-			int columnIndex = EuL.w<object,System.Collections.ArrayList>(this.state.x, name, 927, 'ϑ');
+			int columnIndex = ListIndexOfProxy.w<object,System.Collections.ArrayList>(this.state.x, name, 927, 'ϑ');
 			if(columnIndex!=-1)
 			{
 				result=columnIndex;

@@ -132,7 +132,7 @@ namespace kwo170n
 									string text;
 									if (value != null)
 									{
-										text = Ega.K<object, object>(value, "", '͓', '̬');
+										text = ConcatProxy.K<object, object>(value, "", '͓', '̬');
 									}
 									else
 									{
@@ -345,7 +345,7 @@ namespace kwo170n
 				ColumnDescription column = c[i];
 				DbParameter parameter = FaY.v<DbCommand>(command, 74, '/') as DbParameter;
 				nuO.D<string, DbParameter>(parameter, column.r(), 485, 451);
-				FaB.K<string, DbParameter>(parameter, new EgM(Ega.K<object, object>("@p", (object)(i + 1), '6', 'I')).S((EEi)rebuildOptions), 699, 754);
+				FaB.K<string, DbParameter>(parameter, new EgM(ConcatProxy.K<object, object>("@p", (object)(i + 1), '6', 'I')).S((EEi)rebuildOptions), 699, 754);
 				nvX.v<DbParameterCollection, object>(nCn.b<DbCommand>(command, 890, 895), parameter, 663, 677);
 				e.Columns.Add(new DataColumn(column.r(), typeof(object)));
 			}

@@ -2844,7 +2844,7 @@ namespace kwo170n {
         public static byte[] D (string hex, bool option, int length)
         {
             if ((aR.h<string> (hex, 'ɚ', 'ȿ') & 1) != 0)
-                hex = Ega.K<object, object> ('0', hex, 'Ⱥ', 'Ʌ');
+                hex = ConcatProxy.K<object, object> ('0', hex, 'Ⱥ', 'Ʌ');
             int index1 = 0;
             int num1 = aR.h<string> (hex, 'ñ', '\u0094') >> 1;
             byte[] array;

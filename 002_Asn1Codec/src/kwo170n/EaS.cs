@@ -1510,21 +1510,21 @@ namespace kwo170n {
 					T<string> expectedParams = new T<string>();
 					string expectedBase = expectedUrl;
 					string submittedBase = url;
-					if (EMd.V<string>(expectedUrl, '?', 'Ƙ', 469) > 0 && aR.h<string>(expectedUrl, '^', ';') > EMd.V<string>(expectedUrl, '?', 'ȋ', 582)) {
-						string query = Ek.n(expectedUrl, EMd.V<string>(expectedUrl, '?', 'ʈ', 709) + 1);
+					if (StringIndexOfProxy.V<string>(expectedUrl, '?', 'Ƙ', 469) > 0 && aR.h<string>(expectedUrl, '^', ';') > StringIndexOfProxy.V<string>(expectedUrl, '?', 'ȋ', 582)) {
+						string query = Ek.n(expectedUrl, StringIndexOfProxy.V<string>(expectedUrl, '?', 'ʈ', 709) + 1);
 						expectedParams = (T<string>) StringTools.un(StringTools.RY(query,"&"));
 						for (int j = 0; j < expectedParams.x(); j++) {
 							expectedParams.q(StringTools.jY((string) MM.E<System.Collections.ArrayList>(expectedParams, j, 891, 885)), j);
 						}
-						expectedBase = Ek.M(expectedUrl, 0, EMd.V<string>(expectedUrl, '?', '͋', 774));
+						expectedBase = Ek.M(expectedUrl, 0, StringIndexOfProxy.V<string>(expectedUrl, '?', '͋', 774));
 					}
-					if (EMd.V<string>(submittedBase, '?', '~', 51) > 0 && aR.h<string>(submittedBase, 'Ί', 'ϯ') > EMd.V<string>(submittedBase, '?', '0', 125)) {
-						string query = Ek.n(submittedBase, EMd.V<string>(submittedBase, '?', 'ƞ', 467) + 1);
+					if (StringIndexOfProxy.V<string>(submittedBase, '?', '~', 51) > 0 && aR.h<string>(submittedBase, 'Ί', 'ϯ') > StringIndexOfProxy.V<string>(submittedBase, '?', '0', 125)) {
+						string query = Ek.n(submittedBase, StringIndexOfProxy.V<string>(submittedBase, '?', 'ƞ', 467) + 1);
 						submittedParams = (T<string>) StringTools.un(StringTools.RY(query,"&"));
 						for (int j = 0; j < submittedParams.x(); j++) {
 							submittedParams.q(StringTools.jY((string) MM.E<System.Collections.ArrayList>(submittedParams, j, 337, 351)), j);
 						}
-						submittedBase = Ek.M(submittedBase, 0, EMd.V<string>(submittedBase, '?', 'Χ', 1002));
+						submittedBase = Ek.M(submittedBase, 0, StringIndexOfProxy.V<string>(submittedBase, '?', 'Χ', 1002));
 					}
 					if (!StringEqualsProxy.Q<string, string>(StringTools.jY(submittedBase), StringTools.jY(expectedBase), 621, 599)) {
 						throw new Asn1Codec.LocalizedException("The submitted url does not match the expected url.\r\nSubmitted " + url + ".\r\nExpected " + expectedUrl + ".");

@@ -161,7 +161,7 @@ namespace kwo170n
 		/// </summary>
 		public static string f(string path, bool keepQuotedBrackets)
 		{
-			if (EMd.V<string>(path, '$', '\u0239', 628) != 0)
+			if (StringIndexOfProxy.V<string>(path, '$', '\u0239', 628) != 0)
 			{
 				return path;
 			}

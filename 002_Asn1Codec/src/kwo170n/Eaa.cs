@@ -244,7 +244,7 @@ namespace kwo170n
 					{
 						output.l("[");
 					}
-					else if ((this.S() == Eaa.D && (StringTools.jd(this.u()) || EMd.V<string>(this.u(), '{', '\u0332', 895) != 0)) || hasChildren)
+					else if ((this.S() == Eaa.D && (StringTools.jd(this.u()) || StringIndexOfProxy.V<string>(this.u(), '{', '\u0332', 895) != 0)) || hasChildren)
 					{
 						output.l("{");
 					}

@@ -48,7 +48,7 @@ namespace kwo170n
             CloneableList<StatementTable> rootTableList = new CloneableList<StatementTable>();
 
             // Prepare the visitor.
-            EgQ rootTableVisitor = new EgQ(rootTableList, new Ega());
+            EgQ rootTableVisitor = new EgQ(rootTableList, new ConcatProxy());
 
             // Checks the root table's own relation before collecting its tables, so a broken
             // condition or join is reported under the table relation subsystem first.
@@ -73,7 +73,7 @@ namespace kwo170n
 
                 // Collect the physical tables of the subquery.
                 CloneableList<StatementTable> subQueryList = new CloneableList<StatementTable>();
-                EgQ subQueryVisitor = new EgQ(subQueryList, new Ega());
+                EgQ subQueryVisitor = new EgQ(subQueryList, new ConcatProxy());
                 // The cast has no type check; a subquery that is not an EFL would give null and
                 // fail on the next call.
                 EFL subPhysicalTable = subQuery as EFL;

@@ -115,17 +115,17 @@ internal sealed class ElGamalCrypt : ComponentCore {
   protected internal override string dx(RTZ property) {
     if (property.y("CloseInputStreamAfterProcessing")) {
       if (property.a()) {
-        return Ega.K<object, object>("", closeInputStreamAfterProcessing, '̌', 'ͳ') as string;
+        return ConcatProxy.K<object, object>("", closeInputStreamAfterProcessing, '̌', 'ͳ') as string;
       }
       closeInputStreamAfterProcessing = property.B();
     } else if (property.y("KeySize")) {
       if (property.a()) {
-        return Ega.K<object, object>("", keySize, 'Ì', '³') as string;
+        return ConcatProxy.K<object, object>("", keySize, 'Ì', '³') as string;
       }
       keySize = property.yx();
     } else if (property.y("CloseOutputStreamAfterProcessing")) {
       if (property.a()) {
-        return Ega.K<object, object>("", closeOutputStreamAfterProcessing, 'ȹ', 'Ɇ') as string;
+        return ConcatProxy.K<object, object>("", closeOutputStreamAfterProcessing, 'ȹ', 'Ɇ') as string;
       }
       closeOutputStreamAfterProcessing = property.B();
     } else if (property.y("ExchangeAlgorithm")) {

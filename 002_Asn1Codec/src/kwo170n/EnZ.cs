@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	internal static class EnZ
+	internal static class StreamPositionProxy
 	{
 		internal static long A<T0>(T0 stream, int key, int check) where T0 : System.IO.Stream
 		{

@@ -1422,7 +1422,7 @@ namespace kwo170n
             {
                 if (pvp.a())
                 {
-                    pVal = Ega.K<object, object>("", VR(), '\u0179', '\u0106');
+                    pVal = ConcatProxy.K<object, object>("", VR(), '\u0179', '\u0106');
                 }
                 else
                 {

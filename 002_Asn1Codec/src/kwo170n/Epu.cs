@@ -318,7 +318,7 @@ namespace kwo170n
 
             for (; j < length; j++)
             {
-                returnValue = Ega.K<object, object>((string)returnValue, (object)padding, 'ˍ', 'ʲ');
+                returnValue = ConcatProxy.K<object, object>((string)returnValue, (object)padding, 'ˍ', 'ʲ');
             }
 
             return returnValue as string;

@@ -104,8 +104,8 @@ internal sealed class ExportSelectStatement : StreamingSelectStatement
 			ColumnDescription column = columns[s];
 			ColumnDeclaration definition = new ColumnDeclaration();
 			definition.R = column.r();
-			definition.v = Ega.K<object, object>("", column.Q(), 'ɗ', 'Ȩ');
-			definition.n = Ega.K<object, object>("", column.X(), '˥', 'ʚ');
+			definition.v = ConcatProxy.K<object, object>("", column.Q(), 'ɗ', 'Ȩ');
+			definition.n = ConcatProxy.K<object, object>("", column.X(), '˥', 'ʚ');
 			definition.p = TwoPartConcatProxy.B<string, string>("", column.ab(), 'ȅ', 533);
 			definition.H = column.af();
 

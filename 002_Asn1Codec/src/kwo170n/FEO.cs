@@ -328,7 +328,7 @@ namespace kwo170n
 				@as = !ac.a();
 				if (!@as)
 				{
-					ar = Ega.K<object, object>("", (object)settings.j, 'N', '1');
+					ar = ConcatProxy.K<object, object>("", (object)settings.j, 'N', '1');
 					return ar as string;
 				}
 				FEO az = this;
@@ -343,7 +343,7 @@ namespace kwo170n
 					@as = !ac.a();
 					if (!@as)
 					{
-						ar = Ega.K<object, object>("", (object)dsaSubKeyLength, 'ɤ', 'ț');
+						ar = ConcatProxy.K<object, object>("", (object)dsaSubKeyLength, 'ɤ', 'ț');
 						return ar as string;
 					}
 					dsaSubKeyLength = ac.yx();
@@ -356,7 +356,7 @@ namespace kwo170n
 						@as = !ac.a();
 						if (!@as)
 						{
-							ar = Ega.K<object, object>("", (object)keyUsage, 'u', '\n');
+							ar = ConcatProxy.K<object, object>("", (object)keyUsage, 'u', '\n');
 							return ar as string;
 						}
 						keyUsage = ac.yx();
@@ -408,7 +408,7 @@ namespace kwo170n
 										@as = !ac.a();
 										if (!@as)
 										{
-											ar = Ega.K<object, object>("", (object)G, 'ˎ', 'ʱ');
+											ar = ConcatProxy.K<object, object>("", (object)G, 'ˎ', 'ʱ');
 											return ar as string;
 										}
 										G = ac.yx();
@@ -432,7 +432,7 @@ namespace kwo170n
 											@as = !ac.a();
 											if (!@as)
 											{
-												ar = Ega.K<object, object>("", (object)base.n, 'ȓ', 'ɬ');
+												ar = ConcatProxy.K<object, object>("", (object)base.n, 'ȓ', 'ɬ');
 												return ar as string;
 											}
 											base.n = ac.B();
@@ -484,7 +484,7 @@ namespace kwo170n
 															@as = !ac.a();
 															if (!@as)
 															{
-																ar = Ega.K<object, object>("", (object)FgL.jds, 'Ć', 'Ź');
+																ar = ConcatProxy.K<object, object>("", (object)FgL.jds, 'Ć', 'Ź');
 																return ar as string;
 															}
 															// Only 8 is kept as given. Any other value,
@@ -526,7 +526,7 @@ namespace kwo170n
 																@as = !ac.a();
 																if (!@as)
 																{
-																	ar = Ega.K<object, object>("", (object)this.d, 'Ǖ', 'ƪ');
+																	ar = ConcatProxy.K<object, object>("", (object)this.d, 'Ǖ', 'ƪ');
 																	return ar as string;
 																}
 																this.d = ac.yx();
@@ -583,7 +583,7 @@ namespace kwo170n
 																				@as = !ac.a();
 																				if (!@as)
 																				{
-																					ar = Ega.K<object, object>("", (object)settings.O, '¥', 'Ú');
+																					ar = ConcatProxy.K<object, object>("", (object)settings.O, '¥', 'Ú');
 																					return ar as string;
 																				}
 																				FEO ay = this;
@@ -609,7 +609,7 @@ namespace kwo170n
 																						// RevocationCode reads back from the current key but
 																						// writes go to the setting. A written value may not
 																						// show on read until a key applies it.
-																						ar = Ega.K<object, object>("", (object)this.Q().qu(), '£', 'Ü');
+																						ar = ConcatProxy.K<object, object>("", (object)this.Q().qu(), '£', 'Ü');
 																						return ar as string;
 																					}
 																					FEO bg = this;
@@ -640,7 +640,7 @@ namespace kwo170n
 																							@as = !ac.a();
 																							if (!@as)
 																							{
-																								ar = Ega.K<object, object>("", (object)FgL.K(), 'ɂ', 'Ƚ');
+																								ar = ConcatProxy.K<object, object>("", (object)FgL.K(), 'ɂ', 'Ƚ');
 																								return ar as string;
 																							}
 																							FgL.Q(ac.B());

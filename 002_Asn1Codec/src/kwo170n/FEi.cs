@@ -311,28 +311,28 @@ namespace kwo170n
 				if (config.a()) {return FgL.T();}
 				FgL.i(config.C());
 			} else if (config.y("KeyIdLength")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", FgL.jds, 'Ė', 'ũ');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", FgL.jds, 'Ė', 'ũ');}
 				FgL.jds = config.yx() == 8 ? 8 : 4;
 			} else if (config.y("CloseInputStreamAfterProcess")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", base.t, 'ˋ', 'ʴ');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", base.t, 'ˋ', 'ʴ');}
 				base.t = config.B();
 			} else if (config.y("CloseOutputStreamAfterProcess")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", settings.F, 'Ɩ', 'ǩ');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", settings.F, 'Ɩ', 'ǩ');}
 				settings.F = config.B();
 			} else if (config.y("RequireValidSignature")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", settings.L, '˂', 'ʽ');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", settings.L, '˂', 'ʽ');}
 				settings.L = config.B();
 			} else if (config.y("")) {
 				if (config.a()) {return m();}
 				v(config.C());
 			} else if (config.y("LogLevel")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", logLevel, 'ď', 'Ű');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", logLevel, 'ď', 'Ű');}
 				logLevel = config.yx();
 			} else if (config.y("CompressionLevel")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", df, 'ǡ', 'ƞ');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", df, 'ǡ', 'ƞ');}
 				df = config.yx();
 			} else if (config.y("UseMemoryMode")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", base.B, 'Ȗ', 'ɩ');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", base.B, 'Ȗ', 'ɩ');}
 				base.B = config.B();
 			} else if (config.y("PublicKeyringFile")) {
 				if (config.a()) {return base.X.i();}
@@ -341,34 +341,34 @@ namespace kwo170n
 				if (config.a()) {return secretKeyringFile.i();}
 				secretKeyringFile.m(config.C());
 			} else if (config.y("AutoSelectDSASignatureHashAlgorithm") || config.y("EnsureValidDSASignatureHashAlgorithm")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", autoSelectSignatureHash, '2', 'M');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", autoSelectSignatureHash, '2', 'M');}
 				autoSelectSignatureHash = config.B();
 			} else if (config.y("PGPZipDir")) {
 				if (config.a()) {return base.m.i();}
 				base.m.m(config.C());
 			} else if (config.y("ReadFromProgressEvent")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", base.V, '̲', '͍');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", base.V, '̲', '͍');}
 				base.V = config.B();
 			} else if (config.y("WriteToProgressEvent")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", base.Q, '\u0093', 'ì');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", base.Q, '\u0093', 'ì');}
 				base.Q = config.B();
 			} else if (config.y("ProgressEventThreshold")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", this.dd, '\u0379', '̆');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", this.dd, '\u0379', '̆');}
 				this.dd = config.yx();
 			} else if (config.y("AllowEmptyInput")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", base.a, '͟', '̠');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", base.a, '͟', '̠');}
 				base.a = config.B();
 			} else if (config.y("UseFipsCompliantAlgorithms")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", FgL.K(), 'V', ')');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", FgL.K(), 'V', ')');}
 				FgL.Q(config.B());
 			} else if (config.y("RecursiveDecryptMode")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", this.dX, ']', '"');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", this.dX, ']', '"');}
 				this.dX = config.yx();
 			} else if (config.y("SplitHeaders")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", settings.n, '̿', '̀');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", settings.n, '̿', '̀');}
 				settings.n = config.B();
 			} else if (config.y("AllowOldPacketType")) {
-				if (config.a()) {return (string)Ega.K<object, object>("", yF(), 'ǳ', 'ƌ');}
+				if (config.a()) {return (string)ConcatProxy.K<object, object>("", yF(), 'ǳ', 'ƌ');}
 				r(config.B());
 			} else if (config.y("Filename")) {
 				if (config.a()) {return string.Concat("", base.d.i());}

@@ -387,7 +387,7 @@ namespace kwo170n
 							// 64-bit block, and is written in front of the ciphertext so unlocking
 							// can read it back.
 							FgL.a((GrowableByteBuffer)iv, FgL.a(cipher as SymmetricAlgorithm) / 8);
-							object transform = EnB.C<SymmetricAlgorithm>(cipher as SymmetricAlgorithm, (key as GrowableByteBuffer).w(), (iv as GrowableByteBuffer).w(), 'Κ', 1019);
+							object transform = CreateEncryptorProxy.C<SymmetricAlgorithm>(cipher as SymmetricAlgorithm, (key as GrowableByteBuffer).w(), (iv as GrowableByteBuffer).w(), 'Κ', 1019);
 							object encrypted = new GrowableByteBuffer();
 							(encrypted as GrowableByteBuffer).SR(((ICryptoTransform)transform).TransformFinalBlock((data as GrowableByteBuffer).w(), 0, ((GrowableByteBuffer)data).O()));
 							(data as GrowableByteBuffer).D();

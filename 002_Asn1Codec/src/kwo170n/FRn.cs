@@ -168,19 +168,19 @@ namespace kwo170n
 
 			mask = 0;
 			value = ResultColumn.F<string>(value, 428, 'Ƒ');
-			if (EMd.V<string>(value, 'H', 'Ί', 967) != -1)
+			if (StringIndexOfProxy.V<string>(value, 'H', 'Ί', 967) != -1)
 			{
 				mask |= 0x2;
 			}
-			if (EMd.V<string>(value, 'S', '¤', 233) != -1)
+			if (StringIndexOfProxy.V<string>(value, 'S', '¤', 233) != -1)
 			{
 				mask |= 0x4;
 			}
-			if (EMd.V<string>(value, 'A', 'ǁ', 396) != -1)
+			if (StringIndexOfProxy.V<string>(value, 'A', 'ǁ', 396) != -1)
 			{
 				mask |= 0x20;
 			}
-			if (EMd.V<string>(value, 'R', '̡', 876) != -1)
+			if (StringIndexOfProxy.V<string>(value, 'R', '̡', 876) != -1)
 			{
 				mask |= 0x1;
 			}
@@ -311,7 +311,7 @@ namespace kwo170n
 			{
 				if (property.a())
 				{
-					result = Ega.K<object, object>("", bA(), '̠', '͟');
+					result = ConcatProxy.K<object, object>("", bA(), '̠', '͟');
 				}
 				else
 				{
@@ -323,7 +323,7 @@ namespace kwo170n
 			{
 				if (property.a())
 				{
-					result = Ega.K<object, object>("", B(), 'ɠ', 'ȟ');
+					result = ConcatProxy.K<object, object>("", B(), 'ɠ', 'ȟ');
 				}
 				else
 				{
@@ -716,7 +716,7 @@ namespace kwo170n
 				// them.
 				if (isDirectory && !yW(name))
 				{
-					name = Ega.K<object, object>(name, '/', 'ʞ', 'ˡ');
+					name = ConcatProxy.K<object, object>(name, '/', 'ʞ', 'ˡ');
 				}
 
 				((FSj)i.i(i.v() - 1)).S(name);
@@ -823,7 +823,7 @@ namespace kwo170n
 				last = RBg.m<string>(directory, aR.h<string>(directory, 'ɪ', 'ȏ') - 1, 'ı', 'Ľ');
 				if (!(last == FRk.izw || last == '/'))
 				{
-					fullName = Ega.K<object, object>(fullName, FRk.izw, '`', '\u001F');
+					fullName = ConcatProxy.K<object, object>(fullName, FRk.izw, '`', '\u001F');
 				}
 
 				fullName = TwoPartConcatProxy.B<string, string>(fullName, names[index], 'Þ', 206);
@@ -974,7 +974,7 @@ namespace kwo170n
 							directory = new RMM(FQ(pattern)).H();
 							if (!yW(directory))
 							{
-								directory = Ega.K<object, object>(directory, FRk.izw, 'ɣ', 'Ȝ');
+								directory = ConcatProxy.K<object, object>(directory, FRk.izw, 'ɣ', 'Ȝ');
 							}
 							pattern = TwoPartConcatProxy.B<string, string>(directory, FX(pattern), 'ɱ', 609);
 						}
@@ -991,7 +991,7 @@ namespace kwo170n
 							directory = new RMM(FQ(path)).H();
 							if (!yW(directory))
 							{
-								directory = Ega.K<object, object>(directory, FRk.izw, '͝', '̢');
+								directory = ConcatProxy.K<object, object>(directory, FRk.izw, '͝', '̢');
 							}
 							path = TwoPartConcatProxy.B<string, string>(directory, FX(path), 'Ą', 276);
 						}

@@ -187,7 +187,7 @@ internal const int l=1;
 		{
 			if (setting.a())
 			{
-				return (string)(object)Ega.K<object, object>("", (object)this.O(), '?', '@');
+				return (string)(object)ConcatProxy.K<object, object>("", (object)this.O(), '?', '@');
 			}
 			m(setting.B());
 		}
@@ -203,13 +203,13 @@ internal const int l=1;
 		{
 			if (setting.y("FileDecompressedSize") && setting.a())
 			{
-				return (string)(object)Ega.K<object, object>((object)X(), "", '\u038A', '\u03F5');
+				return (string)(object)ConcatProxy.K<object, object>((object)X(), "", '\u038A', '\u03F5');
 			}
 			if (setting.y("SuggestCompressedName"))
 			{
 				if (setting.a())
 				{
-					return (string)(object)Ega.K<object, object>("", (object)suggestCompressedName, '\u01C8', '\u01B7');
+					return (string)(object)ConcatProxy.K<object, object>("", (object)suggestCompressedName, '\u01C8', '\u01B7');
 				}
 				suggestCompressedName = setting.B();
 			}

@@ -728,7 +728,7 @@ internal sealed class FdS : IContentSink
 		{
 			if (i == 0)
 			{
-				list = Ega.K<object, object>(list, names.r(i), 'Ϗ', 'ΰ');
+				list = ConcatProxy.K<object, object>(list, names.r(i), 'Ϗ', 'ΰ');
 			}
 			else
 			{
@@ -770,7 +770,7 @@ internal sealed class FdS : IContentSink
 				if (!(aR.h<string>(micalg[0], 'ƾ', 'Ǜ') > 0 && aR.h<string>(boundaryValue[0], 'ň', 'ĭ') > 0))
 				{
 					string value = header.v();
-					int separator = EMd.V<string>(value, ';', 'Ί', 967);
+					int separator = StringIndexOfProxy.V<string>(value, ';', 'Ί', 967);
 					if (separator > 0)
 					{
 						ObjectVector parameters = (ObjectVector)RLw.E(SE.V<string>(TextByteUtil.BI(value, separator + 1), 533, 549));

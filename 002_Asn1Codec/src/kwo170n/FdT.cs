@@ -256,7 +256,7 @@ namespace kwo170n
                 flag = !ab.a();
                 if (!flag)
                 {
-                    obj = Ega.K<object, object>("", this.W, 'æ', '\u0099');
+                    obj = ConcatProxy.K<object, object>("", this.W, 'æ', '\u0099');
                 }
                 else
                 {
@@ -272,7 +272,7 @@ namespace kwo170n
                     flag = !ab.a();
                     if (!flag)
                     {
-                        obj = Ega.K<object, object>("", this.e, '˃', 'ʼ');
+                        obj = ConcatProxy.K<object, object>("", this.e, '˃', 'ʼ');
                     }
                     else
                     {
@@ -288,7 +288,7 @@ namespace kwo170n
                         flag = !ab.a();
                         if (!flag)
                         {
-                            obj = Ega.K<object, object>("", this.jgl, 'ɧ', 'Ș');
+                            obj = ConcatProxy.K<object, object>("", this.jgl, 'ɧ', 'Ș');
                         }
                         else
                         {
@@ -336,7 +336,7 @@ namespace kwo170n
                                     flag = !ab.a();
                                     if (!flag)
                                     {
-                                        obj = Ega.K<object, object>("", this.jgb, '\u009D', 'â');
+                                        obj = ConcatProxy.K<object, object>("", this.jgb, '\u009D', 'â');
                                     }
                                     else
                                     {
@@ -356,7 +356,7 @@ namespace kwo170n
                                         flag = !ab.a();
                                         if (!flag)
                                         {
-                                            obj = Ega.K<object, object>("", this.jgh, 'ʜ', 'ˣ');
+                                            obj = ConcatProxy.K<object, object>("", this.jgh, 'ʜ', 'ˣ');
                                         }
                                         else
                                         {
@@ -372,7 +372,7 @@ namespace kwo170n
                                             flag = !ab.a();
                                             if (!flag)
                                             {
-                                                obj = Ega.K<object, object>("", this.jgg, 'ƛ', 'Ǥ');
+                                                obj = ConcatProxy.K<object, object>("", this.jgg, 'ƛ', 'Ǥ');
                                             }
                                             else
                                             {
@@ -387,14 +387,14 @@ namespace kwo170n
                                             flag = !ab.y("InputMessageSigned") || !ab.a();
                                             if (!flag)
                                             {
-                                                obj = Ega.K<object, object>("", this.tw(), 'Ǜ', 'Ƥ');
+                                                obj = ConcatProxy.K<object, object>("", this.tw(), 'Ǜ', 'Ƥ');
                                             }
                                             else
                                             {
                                                 flag = !ab.y("InputMessageEncrypted") || !ab.a();
                                                 if (!flag)
                                                 {
-                                                    obj = Ega.K<object, object>("", this.tJ(), 'ͺ', '̅');
+                                                    obj = ConcatProxy.K<object, object>("", this.tJ(), 'ͺ', '̅');
                                                 }
                                                 else
                                                 {
@@ -404,7 +404,7 @@ namespace kwo170n
                                                         flag = !ab.a();
                                                         if (!flag)
                                                         {
-                                                            obj = Ega.K<object, object>("", this.jgi, 'ɻ', 'Ȅ');
+                                                            obj = ConcatProxy.K<object, object>("", this.jgi, 'ɻ', 'Ȅ');
                                                         }
                                                         else
                                                         {
@@ -459,7 +459,7 @@ namespace kwo170n
                                                                             this.jgj = ab.B();
                                                                             return "";
                                                                         }
-                                                                        return (string)Ega.K<object, object>("", this.jgj, 'Ȏ', 'ɱ');
+                                                                        return (string)ConcatProxy.K<object, object>("", this.jgj, 'Ȏ', 'ɱ');
                                                                     }
                                                                     flag = !ab.y("UsePSS");
                                                                     if (!flag)
@@ -470,7 +470,7 @@ namespace kwo170n
                                                                             this.m = ab.B();
                                                                             return "";
                                                                         }
-                                                                        return (string)Ega.K<object, object>("", this.m, 'ɬ', 'ȓ');
+                                                                        return (string)ConcatProxy.K<object, object>("", this.m, 'ɬ', 'ȓ');
                                                                     }
                                                                     flag = !ab.y("RequireOAEP");
                                                                     if (!flag)
@@ -481,7 +481,7 @@ namespace kwo170n
                                                                             this.U = ab.B();
                                                                             return "";
                                                                         }
-                                                                        return (string)Ega.K<object, object>("", this.U, '\u008E', 'ñ');
+                                                                        return (string)ConcatProxy.K<object, object>("", this.U, '\u008E', 'ñ');
                                                                     }
                                                                     flag = !ab.y("RequirePSS");
                                                                     if (!flag)
@@ -492,7 +492,7 @@ namespace kwo170n
                                                                             this.jgk = ab.B();
                                                                             return "";
                                                                         }
-                                                                        return (string)Ega.K<object, object>("", this.jgk, '\u0016', 'i');
+                                                                        return (string)ConcatProxy.K<object, object>("", this.jgk, '\u0016', 'i');
                                                                     }
                                                                     flag = !ab.y("CheckRSADigestInfo");
                                                                     if (!flag)
@@ -503,7 +503,7 @@ namespace kwo170n
                                                                             this.jgm = ab.B();
                                                                             return "";
                                                                         }
-                                                                        return (string)Ega.K<object, object>("", this.jgm, 'ş', 'Ġ');
+                                                                        return (string)ConcatProxy.K<object, object>("", this.jgm, 'ş', 'Ġ');
                                                                     }
                                                                     flag = !ab.y("WrapDigestInfo");
                                                                     if (!flag)
@@ -511,7 +511,7 @@ namespace kwo170n
                                                                         flag = !ab.a();
                                                                         if (!flag)
                                                                         {
-                                                                            return (string)Ega.K<object, object>("", this.O(), '\u0093', 'ì');
+                                                                            return (string)ConcatProxy.K<object, object>("", this.O(), '\u0093', 'ì');
                                                                         }
                                                                         this.ff(ab.B());
                                                                         return "";
@@ -522,7 +522,7 @@ namespace kwo170n
                                                                         flag = !ab.a();
                                                                         if (!flag)
                                                                         {
-                                                                            return (string)Ega.K<object, object>("", this.settings.dit, 'Ɠ', 'Ǭ');
+                                                                            return (string)ConcatProxy.K<object, object>("", this.settings.dit, 'Ɠ', 'Ǭ');
                                                                         }
                                                                         this.settings.dit = ab.B();
                                                                         return "";
@@ -533,7 +533,7 @@ namespace kwo170n
                                                                         flag = !ab.a();
                                                                         if (!flag)
                                                                         {
-                                                                            return (string)Ega.K<object, object>("", this.closeOutputStream, 'ϗ', 'Ψ');
+                                                                            return (string)ConcatProxy.K<object, object>("", this.closeOutputStream, 'ϗ', 'Ψ');
                                                                         }
                                                                         this.closeOutputStream = ab.B();
                                                                         return "";
@@ -559,7 +559,7 @@ namespace kwo170n
                                                                         flag = !ab.a();
                                                                         if (!flag)
                                                                         {
-                                                                            return (string)Ega.K<object, object>("", !base.u(), 'μ', 'σ');
+                                                                            return (string)ConcatProxy.K<object, object>("", !base.u(), 'μ', 'σ');
                                                                         }
                                                                         // UseCryptoAPI is the inverse of the internal API
                                                                         // flag, so setting it true turns the internal API

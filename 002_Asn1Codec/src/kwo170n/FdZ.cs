@@ -17,7 +17,7 @@ namespace kwo170n
 		{
 			this.t = EZd.yU("aes");
 			EZd.a(this.t, CipherMode.ECB);
-			this.A = EnB.C<SymmetricAlgorithm>(this.t, key, new byte[this.i], '\u031B', 890);
+			this.A = CreateEncryptorProxy.C<SymmetricAlgorithm>(this.t, key, new byte[this.i], '\u031B', 890);
 			for (int index = 1; index < this.jhr.Length; index++)
 			{
 				this.jhr[index] = 0;

@@ -944,11 +944,11 @@ namespace kwo170n
             }
             if (TextByteUtil.ca(W))
             {
-                W = Edj.h<Encoding>(TextByteUtil.u(), 744, 709);
+                W = EncodingWebNameProxy.h<Encoding>(TextByteUtil.u(), 744, 709);
             }
             if (TextByteUtil.ca(H))
             {
-                H = Edj.h<Encoding>(TextByteUtil.u(), 646, 683);
+                H = EncodingWebNameProxy.h<Encoding>(TextByteUtil.u(), 646, 683);
             }
             if (TextByteUtil.Be(W, H))
             {

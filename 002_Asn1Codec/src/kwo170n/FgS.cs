@@ -152,7 +152,7 @@ namespace kwo170n {
 				this.state.L.SN(randomPrefix);
 				// Unlike the plain packet, this transform is not re-created after the prefix; the
 				// prefix and data run through one continuous CFB stream.
-				this.state.h = EnB.C<SymmetricAlgorithm>(algorithm, key, new byte[base.a], 'Ε', 1012);
+				this.state.h = CreateEncryptorProxy.C<SymmetricAlgorithm>(algorithm, key, new byte[base.a], 'Ε', 1012);
 				this.A = FgL.B(2);
 			} catch (CryptographicException ex) {
 				throw new CodedException(ex, 130, FgL.pH(130));

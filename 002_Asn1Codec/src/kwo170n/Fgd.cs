@@ -134,11 +134,11 @@ namespace kwo170n {
 				randomPrefix.T(randomPrefix.O() - 1, randomPrefix.Sp(randomPrefix.O() - 3));
 				randomPrefix.T(randomPrefix.O() - 2, randomPrefix.Sp(randomPrefix.O() - 4));
 				this.prefix.SN(randomPrefix);
-				this.transform = EnB.C<SymmetricAlgorithm>(algorithm, key, new byte[this.cipherSettings.A], 'z', 27);
+				this.transform = CreateEncryptorProxy.C<SymmetricAlgorithm>(algorithm, key, new byte[this.cipherSettings.A], 'z', 27);
 				base.r.SR(this.transform.TransformFinalBlock(this.prefix.w(), 0, this.prefix.O()));
 				// Switches to the transform keyed from the encrypted prefix at offset 2, mirroring
 				// the decrypt side.
-				this.transform = EnB.C<SymmetricAlgorithm>(algorithm, key, TextByteUtil.S(base.r.w(), 2, this.cipherSettings.A), 'Þ', 191);
+				this.transform = CreateEncryptorProxy.C<SymmetricAlgorithm>(algorithm, key, TextByteUtil.S(base.r.w(), 2, this.cipherSettings.A), 'Þ', 191);
 			} catch (Exception ex) {
 				throw new CodedException(ex, 130, FgL.pH(130));
 			}

@@ -115,7 +115,7 @@ namespace kwo170n
             
             
             ((GrowableByteBuffer)buf).m("XmlElementId:");
-            ((GrowableByteBuffer)buf).S(Ega.K<object,object>((object)privFld.R,"",'ȓ','ɬ'));
+            ((GrowableByteBuffer)buf).S(ConcatProxy.K<object,object>((object)privFld.R,"",'ȓ','ɬ'));
             
             ((GrowableByteBuffer)buf).S(" UsedNS:");
             ((GrowableByteBuffer)buf).S(nXk.Y<object>(m_aul,88,'\u0015'));

@@ -97,7 +97,7 @@ namespace kwo170n
 			}
 			this.YU(null, 0, 0);
 			ListAddProxy.R<object, ArrayList>(this.f, label, 898, 993);
-			this.l.Add(EnZ.A<Stream>(this.output.f.F, 697, 720));
+			this.l.Add(StreamPositionProxy.A<Stream>(this.output.f.F, 697, 720));
 		}
 
 		public bool zh(string label)
@@ -106,7 +106,7 @@ namespace kwo170n
 			if (this.mirror == null && this.output.f != null && RZS.T<Stream>(this.output.f.F, 4, '6'))
 			{
 				this.YU(null, 0, 0);
-				this.t = EnZ.A<Stream>(this.output.f.F, 221, 180);
+				this.t = StreamPositionProxy.A<Stream>(this.output.f.F, 221, 180);
 				for (int index = this.f.v() - 1; index >= 0; index--)
 				{
 					if (StringEqualsProxy.Q<string, string>((string)this.f.r(index), label, 48, 10))

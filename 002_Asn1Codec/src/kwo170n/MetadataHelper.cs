@@ -544,7 +544,7 @@ namespace kwo170n
 					var column = new PseudoColumn();
 					// A leading or embedded "-" marks a value-only column and is stripped from the
 					// stored name, e.g. "-Id" becomes "Id" of type value.
-					column.ColumnName = EMd.V<string>(col, '-', '\u001E', 83) > -1 ? jO.G<string, string, string>(col, "-", "", 138, '\u0095') : col;
+					column.ColumnName = StringIndexOfProxy.V<string>(col, '-', '\u001E', 83) > -1 ? jO.G<string, string, string>(col, "-", "", 138, '\u0095') : col;
 					column.ColumnType = columnType;
 					// The key before "=" is kept as Value; GetPseudoColumnsForTable matches it
 					// against the table name or "*".

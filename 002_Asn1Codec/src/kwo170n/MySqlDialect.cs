@@ -173,7 +173,7 @@ namespace kwo170n
         {
             // Doubling is only done when the identifier is non-empty and holds a backtick; "a`b"
             // becomes `a``b`.
-            bool tf = (StringTools.jd(identifier) || (EMd.V<string>(identifier, '`', '\u02FF', 690) == -1));
+            bool tf = (StringTools.jd(identifier) || (StringIndexOfProxy.V<string>(identifier, '`', '\u02FF', 690) == -1));
             if (tf == false)
             {
                 identifier = StringTools.Kx(identifier,"`","``");

@@ -679,10 +679,10 @@ namespace kwo170n
             sb.l(EQB.K(scheme));
 
             url = Ek.n(url, pos);
-            pos = EMd.V<string>(url, '/', 'Ą', 329);
+            pos = StringIndexOfProxy.V<string>(url, '/', 'Ą', 329);
             if (pos < 0)
             {
-                pos = EMd.V<string>(url, '?', 'ȟ', 594);
+                pos = StringIndexOfProxy.V<string>(url, '?', 'ȟ', 594);
             }
             if (pos < 0)
             {
@@ -699,7 +699,7 @@ namespace kwo170n
             url = pos < aR.h<string>(url, 'Ȕ', 'ɱ') ? Ek.n(url, pos) : "";
 
             // Drop the default port
-            pos = EMd.V<string>(host, ':', '˸', 693);
+            pos = StringIndexOfProxy.V<string>(host, ':', '˸', 693);
             // A default port is dropped so the base string matches the one the server builds. For
             // example "example.com:80" over http becomes "example.com", while ":8080" is kept.
             if (pos > 0)
@@ -715,7 +715,7 @@ namespace kwo170n
             string query = "";
             if (aR.h<string>(url, 'ű', 'Ĕ') > 0)
             {
-                pos = EMd.V<string>(url, '?', 'ɚ', 535);
+                pos = StringIndexOfProxy.V<string>(url, '?', 'ɚ', 535);
                 if (pos < 0)
                 {
                     sb.l(EQB.K(url));
@@ -805,7 +805,7 @@ namespace kwo170n
             AddOauthParameter("oauth_version", OAuthVersion);
             AddOauthParameter("oauth_signature_method", SignatureMethodText);
             AddOauthParameter("oauth_consumer_key", ConsumerKey);
-            AddOauthParameter("oauth_timestamp", Ega.K<object, object>("", (object)Timestamp, '0', 'O'));
+            AddOauthParameter("oauth_timestamp", ConcatProxy.K<object, object>("", (object)Timestamp, '0', 'O'));
             // Each call adds a fresh nonce and timestamp only when none is already in the list, so
             // reusing the instance without clearing the parameters resends the old ones.
             AddOauthParameter("oauth_nonce", StringTools.S());
@@ -1000,7 +1000,7 @@ namespace kwo170n
                 {
                     pair.Clear();
                     string item = (string)parsedresponseBody.c(i);
-                    int eq = EMd.V<string>(item, '=', 'ǡ', 428);
+                    int eq = StringIndexOfProxy.V<string>(item, '=', 'ǡ', 428);
 
                     // An item split at its first "=" needs at least one character on each side.
                     // "a=" and "=a" are both kept whole as a name with an empty value, and an
@@ -1375,7 +1375,7 @@ namespace kwo170n
             if (ad_o.g == OAUTH_TOKENPLACEMENT_URL && !StringTools.jd(url))
             {
                 sb.l(url);
-                sb.l(EMd.V<string>(url, '?', 'Υ', 1000) < 0 ? '?' : '&');
+                sb.l(StringIndexOfProxy.V<string>(url, '?', 'Υ', 1000) < 0 ? '?' : '&');
             }
 
             if (_oauthversion == OAUTH_VERSION_1)
@@ -1460,7 +1460,7 @@ namespace kwo170n
 
             EF sb = new EF();
             sb.l(url);
-            sb.l(EMd.V<string>(url, '?', 'Y', 20) < 0 ? '?' : '&');
+            sb.l(StringIndexOfProxy.V<string>(url, '?', 'Y', 20) < 0 ? '?' : '&');
 
             // Caller pairs replace the standard OAuth parameters entirely. additionalHTTPheaders
             // must not be null.
@@ -1476,7 +1476,7 @@ namespace kwo170n
                     {
                         value = ad_o.O;
                     }
-                    sb.l(Ega.K<object, object>(name, "=", 'Ɗ', 'ǵ'));
+                    sb.l(ConcatProxy.K<object, object>(name, "=", 'Ɗ', 'ǵ'));
                     sb.l(EQB.K(value));
                     sb.l('&');
                 }

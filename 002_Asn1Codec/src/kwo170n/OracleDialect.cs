@@ -226,14 +226,14 @@ namespace kwo170n
                     // Offset only: skip the first w rows and return the rest.
                     if (limit.w() > 0)
                     {
-                        object condition = Ega.K<object,object>("> ", (object)limit.w(), 'd', '\u001B');
+                        object condition = ConcatProxy.K<object,object>("> ", (object)limit.w(), 'd', '\u001B');
                         template = StringTools.RO((string)template, new string[2] { (m as nTw).qf(selectStmt.Q()), (string)condition });
                         return (string)template;
                     }
                     // Count only: the first v rows.
                     if (limit.v() > 0)
                     {
-                        object condition = Ega.K<object,object>("<= ", (object)limit.v(), '\u030F', '\u0370');
+                        object condition = ConcatProxy.K<object,object>("<= ", (object)limit.v(), '\u030F', '\u0370');
                         template = StringTools.RO((string)template, new string[2] { (m as nTw).qf(selectStmt.Q()), (string)condition });
                     }
                     return (string)template;

@@ -294,7 +294,7 @@ namespace kwo170n
                     if (known.bC(index) == 4)
                     {
                         string name = (string)known.P(index);
-                        columns.Add(nwZ.A(known.S(index), known.N(index), known.K(index), name, Ega.K<object, object>(known.bm(index), "", 'N', '1'), known.bS(index), nwZ.T(known.r(index)), false, true, null, "", "", "", false, null, false));
+                        columns.Add(nwZ.A(known.S(index), known.N(index), known.K(index), name, ConcatProxy.K<object, object>(known.bm(index), "", 'N', '1'), known.bS(index), nwZ.T(known.r(index)), false, true, null, "", "", "", false, null, false));
                         names.Add(name);
                     }
                 }

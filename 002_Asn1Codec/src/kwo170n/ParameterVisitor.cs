@@ -13,7 +13,7 @@ namespace kwo170n
                     {
                         // Named after the current count plus one, so the first unnamed parameter
                         // becomes "@1".
-                        string name = Ega.K<object, object>("@", this.dbg.m().v() + 1, '\u0360', '\u031F');
+                        string name = ConcatProxy.K<object, object>("@", this.dbg.m().v() + 1, '\u0360', '\u031F');
                         EgM numbered = new EgM(name, parameter.nn());
                         this.dbg.m().Add(numbered);
                         return numbered;

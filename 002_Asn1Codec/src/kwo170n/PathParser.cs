@@ -63,7 +63,7 @@ namespace kwo170n
       if (MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "['", 476, 406) >= 0 && MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "']", 321, 267) > 0)
         return true;
 
-      int dot = EMd.V<string>(path, '.', '/', 98);
+      int dot = StringIndexOfProxy.V<string>(path, '.', '/', 98);
       // Rejects a dot at the start or end, a doubled dot, or a dot followed by '/'.
       if (dot <= 0 || aR.h<string>(path, 'Ł', 'Ĥ') <= dot + 1 || RBg.m<string>(path, dot + 1, '͒', '͞') == '.' || path[dot + 1] == '/')
         return false;

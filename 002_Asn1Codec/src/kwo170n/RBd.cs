@@ -26,7 +26,7 @@ namespace kwo170n
          // The IV is copied into a fresh array so the transform never holds the caller's array.
          object ivCopy = new byte[iv.Length];
          nFj.x<Array, Array>(iv, 0, (byte[]) ivCopy, 0, iv.Length, 969, 921);
-         transform = EnB.C<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, key, (byte[]) ivCopy, 'ΐ', 1009);
+         transform = CreateEncryptorProxy.C<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, key, (byte[]) ivCopy, 'ΐ', 1009);
          // One TransformFinalBlock call handles the whole array, padding included; an empty input
          // still yields one padded block.
          object result = ((ICryptoTransform)transform).TransformFinalBlock(data, 0, data.Length);
@@ -56,7 +56,7 @@ namespace kwo170n
          nCX.R<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, PaddingMode.PKCS7, '\u0090', 227);
          object ivCopy = new byte[iv.Length];
          nFj.x<Array, Array>(iv, 0, (byte[]) ivCopy, 0, iv.Length, 109, 61);
-         transform = EnB.C<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, key, (byte[]) ivCopy, 'Ç', 166);
+         transform = CreateEncryptorProxy.C<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, key, (byte[]) ivCopy, 'Ç', 166);
          // Buffers hold 1000 blocks; with 3DES's 8-byte blocks that is 8000 bytes each way.
          object inputBuffer = new byte[((ICryptoTransform)(object)transform).InputBlockSize * 1000];
          object outputBuffer = new byte[((ICryptoTransform)(object)transform).OutputBlockSize
@@ -166,7 +166,7 @@ namespace kwo170n
          nCX.R<SymmetricAlgorithm>((SymmetricAlgorithm) algorithm, PaddingMode.PKCS7, 'Ċ', 377);
          object ivCopy = new byte[iv.Length];
          nFj.x<Array, Array>(iv, 0, (byte[]) (object) ivCopy, 0, iv.Length, 778, 858);
-         transform = EnB.C<SymmetricAlgorithm>(algorithm as SymmetricAlgorithm, key,
+         transform = CreateEncryptorProxy.C<SymmetricAlgorithm>(algorithm as SymmetricAlgorithm, key,
                (byte[]) (object) ivCopy, '˸', 665);
          int blockSize = ((ICryptoTransform)(object)transform).InputBlockSize;
          return blockSize;

@@ -192,7 +192,7 @@ namespace kwo170n {
     protected override internal String dx(RTZ property) {
       if (property.y("CertValidityTime")) {
         if (property.a()) {
-          return Ega.K<object, object>(
+          return ConcatProxy.K<object, object>(
             "",
             yx(),
             'Λ',
@@ -201,7 +201,7 @@ namespace kwo170n {
         m(property.yx());
       } else if (property.y("CertValidityOffset")) {
         if (property.a()) {
-          return Ega.K<object, object>(
+          return ConcatProxy.K<object, object>(
             "",
             validityOffset,
             's',
@@ -210,7 +210,7 @@ namespace kwo170n {
         validityOffset = property.yx();
       } else if (property.y("CertKeyLength")) {
         if (property.a()) {
-          return Ega.K<object, object>(
+          return ConcatProxy.K<object, object>(
             "",
             yy(),
             'Ɍ',
@@ -224,7 +224,7 @@ namespace kwo170n {
         this.gg(property.C());
       } else if (property.y("CertKeyType")) {
         if (property.a()) {
-          return Ega.K<object, object>(
+          return ConcatProxy.K<object, object>(
             "",
             yk(),
             'Ǒ',
@@ -252,7 +252,7 @@ namespace kwo170n {
         state.d = property.C();
       } else if (property.y("ImportCertAction")) {
         if (property.a()) {
-          return Ega.K<object, object>(
+          return ConcatProxy.K<object, object>(
             "",
             importAction,
             'ϳ',
@@ -266,7 +266,7 @@ namespace kwo170n {
         gq(property.C());
       } else if (property.y("ReplaceKey")) {
         if (property.a()) {
-          return Ega.K<object, object>(
+          return ConcatProxy.K<object, object>(
             "",
             state.E,
             'Ɇ',
@@ -275,7 +275,7 @@ namespace kwo170n {
         state.E = property.B();
       } else if (property.y("KeyFormat")) {
         if (property.a()) {
-          return Ega.K<object, object>(
+          return ConcatProxy.K<object, object>(
             "",
             RSv.ak,
             'Â',
@@ -290,7 +290,7 @@ namespace kwo170n {
       } else if (property.y("CertUsageFlags")) {
         if (property.a()) {
           return certificate == null ? "0" :
-            Ega.K<object, object>(
+            ConcatProxy.K<object, object>(
               "",
               certificate.Aw(),
               '̠',
@@ -332,7 +332,7 @@ namespace kwo170n {
           }
         }
       } else if (property.y("CertIsGenerated") && property.a()) {
-        return Ega.K<object, object>("",
+        return ConcatProxy.K<object, object>("",
           certificate != null && certificate.An(),
           'X',
           '\'');
@@ -655,7 +655,7 @@ namespace kwo170n {
         }
 
         byte[] algorithmId =
-          TextByteUtil.HP(Ega.K<object, object>(RSv.fE(yP()), '\0', 'ʦ', '˙'));
+          TextByteUtil.HP(ConcatProxy.K<object, object>(RSv.fE(yP()), '\0', 'ʦ', '˙'));
         int size = 2000;
         byte[] encoded = new byte[size];
         try {

@@ -555,7 +555,7 @@ namespace kwo170n
       else if (parse.y("OverrideFilename"))
       {
         if (parse.a())
-          ret = Ega.K<object, object>("", (object)this.Z(), '˾', 'ʁ');
+          ret = ConcatProxy.K<object, object>("", (object)this.Z(), '˾', 'ʁ');
         else
           this.O(parse.B());
       }
@@ -571,7 +571,7 @@ namespace kwo170n
       else if (parse.y("MessageTextEncoding"))
       {
         if (parse.a())
-          ret = Ega.K<object, object>("", (object)m_iMessageTextEncoding, 'Ƙ', 'ǧ');
+          ret = ConcatProxy.K<object, object>("", (object)m_iMessageTextEncoding, 'Ƙ', 'ǧ');
         else
           m_iMessageTextEncoding = parse.yx();
       }
@@ -590,7 +590,7 @@ namespace kwo170n
       else if (parse.y("UseTempFile"))
       {
         if (parse.a())
-          ret = Ega.K<object, object>("", (object)this.g(), '͵', '̊');
+          ret = ConcatProxy.K<object, object>("", (object)this.g(), '͵', '̊');
         else
           this.E(parse.B());
       }
@@ -599,7 +599,7 @@ namespace kwo170n
         i = parse.y();
 
         if (parse.a())
-          ret = Ega.K<object, object>("", (object)((RLn)m_oAttachments.r(i)).m(), ';', 'D');
+          ret = ConcatProxy.K<object, object>("", (object)((RLn)m_oAttachments.r(i)).m(), ';', 'D');
         else
           ((RLn)m_oAttachments.r(i)).Q(parse.yx());
       }
@@ -1192,19 +1192,19 @@ namespace kwo170n
     {
       if (TextByteUtil.Be(sEntity, "lt"))
       {
-        result[0] = Ega.K<object, object>("", (object)LT_CHAR, 'ſ', 'Ā');
+        result[0] = ConcatProxy.K<object, object>("", (object)LT_CHAR, 'ſ', 'Ā');
       }
       else if (TextByteUtil.Be(sEntity, "gt"))
       {
-        result[0] = Ega.K<object, object>("", (object)GT_CHAR, '\u0002', '}');
+        result[0] = ConcatProxy.K<object, object>("", (object)GT_CHAR, '\u0002', '}');
       }
       else if (TextByteUtil.Be(sEntity, "amp"))
       {
-        result[0] = Ega.K<object, object>("", (object)AMP_CHAR, '»', 'Ä');
+        result[0] = ConcatProxy.K<object, object>("", (object)AMP_CHAR, '»', 'Ä');
       }
       else if (TextByteUtil.Be(sEntity, "nbsp"))
       {
-        result[0] = Ega.K<object, object>("", (object)NBSP_CHAR, 'ʷ', 'ˈ');
+        result[0] = ConcatProxy.K<object, object>("", (object)NBSP_CHAR, 'ʷ', 'ˈ');
       }
       else if (TextByteUtil.Be(sEntity, "quot"))
       {
@@ -1253,7 +1253,7 @@ namespace kwo170n
           /* Test for quote. */
           char quote = MelmeTro.OdataOps.DeleteTable.t<string, string>(attrValue, "\"", 752, 698) > 0 ? '\'' : '"';
 
-          m_data.v.Fz(Ega.K<object, object>("=", (object)quote, 'Ĭ', 'œ'));
+          m_data.v.Fz(ConcatProxy.K<object, object>("=", (object)quote, 'Ĭ', 'œ'));
 
           if (isImg && !isAbsolute && TextByteUtil.Be(attrName, "SRC"))
           {

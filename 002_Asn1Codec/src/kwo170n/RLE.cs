@@ -219,7 +219,7 @@ namespace kwo170n
 			{
 				if (config.a())
 				{
-					return Ega.K<object, object>("", settings.J, 'Ƌ', 'Ǵ');
+					return ConcatProxy.K<object, object>("", settings.J, 'Ƌ', 'Ǵ');
 				}
 				settings.J = config.B();
 			}
@@ -227,7 +227,7 @@ namespace kwo170n
 			{
 				if (config.a())
 				{
-					return Ega.K<object, object>("", Sz(), 'ĳ', 'Ō');
+					return ConcatProxy.K<object, object>("", Sz(), 'ĳ', 'Ō');
 				}
 				eZ(config.yx());
 			}
@@ -235,7 +235,7 @@ namespace kwo170n
 			{
 				if (config.a())
 				{
-					return Ega.K<object, object>("", SI(), 'Ȍ', 'ɳ');
+					return ConcatProxy.K<object, object>("", SI(), 'Ȍ', 'ɳ');
 				}
 				eQ(config.B());
 			}
@@ -251,7 +251,7 @@ namespace kwo170n
 			{
 				if (config.a())
 				{
-					return Ega.K<object, object>("", base.F, 'ʞ', 'ˡ');
+					return ConcatProxy.K<object, object>("", base.F, 'ʞ', 'ˡ');
 				}
 				base.F = config.B();
 			}
@@ -259,7 +259,7 @@ namespace kwo170n
 			{
 				if (config.a())
 				{
-					return Ega.K<object, object>("", settings.T, 'ɪ', 'ȕ');
+					return ConcatProxy.K<object, object>("", settings.T, 'ɪ', 'ȕ');
 				}
 				settings.T = config.B();
 			}
@@ -267,7 +267,7 @@ namespace kwo170n
 			{
 				if (config.a())
 				{
-					return Ega.K<object, object>("", settings.B, 'ξ', 'ρ');
+					return ConcatProxy.K<object, object>("", settings.B, 'ξ', 'ρ');
 				}
 				settings.B = config.B();
 			}
@@ -291,7 +291,7 @@ namespace kwo170n
 			{
 				if (config.a())
 				{
-					return Ega.K<object, object>("", foldHeaders, 'x', '\u0007');
+					return ConcatProxy.K<object, object>("", foldHeaders, 'x', '\u0007');
 				}
 				foldHeaders = config.B();
 			}
@@ -644,8 +644,8 @@ namespace kwo170n
 
 		private string ExtractAddress(string address)
 		{
-			int start = EMd.V<string>(address, '<', 'ȣ', 622) + 1;
-			int end = EMd.V<string>(address, '>', 'Υ', 1000);
+			int start = StringIndexOfProxy.V<string>(address, '<', 'ȣ', 622) + 1;
+			int end = StringIndexOfProxy.V<string>(address, '>', 'Υ', 1000);
 			if (end == -1)
 			{
 				end = aR.h<string>(address, 'ψ', 'έ');

@@ -63,7 +63,7 @@ namespace kwo170n
             {
                 if (property.a())
                 {
-                    return Ega.K<object, object>("", this.T(), 'ƹ', 'ǆ') as string;
+                    return ConcatProxy.K<object, object>("", this.T(), 'ƹ', 'ǆ') as string;
                 }
 
                 Q(property.B());
@@ -85,7 +85,7 @@ namespace kwo170n
             {
                 if (property.a())
                 {
-                    return Ega.K<object, object>("", F, 'ͨ', '̗') as string;
+                    return ConcatProxy.K<object, object>("", F, 'ͨ', '̗') as string;
                 }
 
                 F = property.B();

@@ -102,7 +102,7 @@ namespace kwo170n
 				flag = setting.a();
 				if (flag)
 				{
-					result = Ega.K<object, object>("", this.message.D, '\u019A', '\u01E5');
+					result = ConcatProxy.K<object, object>("", this.message.D, '\u019A', '\u01E5');
 					return result;
 				}
 				this.message.D = setting.yx();
@@ -115,7 +115,7 @@ namespace kwo170n
 					flag = setting.a();
 					if (flag)
 					{
-						result = Ega.K<object, object>("", this.J(), '\u032D', '\u0352');
+						result = ConcatProxy.K<object, object>("", this.J(), '\u032D', '\u0352');
 						return result;
 					}
 					this.w(setting.B());
@@ -145,7 +145,7 @@ namespace kwo170n
 							flag = setting.a();
 							if (flag)
 							{
-								result = Ega.K<object, object>("", ((RLn)this.message.h.r(index)).m(), '\u03A8', '\u03D7');
+								result = ConcatProxy.K<object, object>("", ((RLn)this.message.h.r(index)).m(), '\u03A8', '\u03D7');
 								return result;
 							}
 							((RLn)this.message.h.r(index)).Q(setting.yx());

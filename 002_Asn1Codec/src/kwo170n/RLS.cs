@@ -417,17 +417,17 @@ namespace kwo170n {
         protected internal override string dx(RTZ setting) {
             if (setting.y("BlockConnectOnPASV") || setting.y("ConnectDIFirst")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", GetConnectDataFirst(), 'ǔ', 'ƫ');
+                    return ConcatProxy.K<object, object>("", GetConnectDataFirst(), 'ǔ', 'ƫ');
                 }
                 SetConnectDataFirst(setting.B());
             } else if (setting.y("MultilineBanner")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", multilineBanner, 'Ȼ', 'Ʉ');
+                    return ConcatProxy.K<object, object>("", multilineBanner, 'Ȼ', 'Ʉ');
                 }
                 multilineBanner = setting.B();
             } else if (setting.y("FTPProxyType")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", yz, 'ɭ', 'Ȓ');
+                    return ConcatProxy.K<object, object>("", yz, 'ɭ', 'Ȓ');
                 }
                 yz = setting.yx();
             } else if (setting.y("FTPProxyUser")) {
@@ -447,7 +447,7 @@ namespace kwo170n {
                 state.D.u(setting.m());
             } else if (setting.y("UseRemoteHostAddressForPassive")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", state.I, '*', 'U');
+                    return ConcatProxy.K<object, object>("", state.I, '*', 'U');
                 }
                 state.I = setting.B();
             } else if (setting.y("ActiveModePORTAddress")) {
@@ -457,17 +457,17 @@ namespace kwo170n {
                 base.yP = setting.C();
             } else if (setting.y("MaxDirEntries")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", maxDirEntries, 'ĭ', 'Œ');
+                    return ConcatProxy.K<object, object>("", maxDirEntries, 'ĭ', 'Œ');
                 }
                 maxDirEntries = setting.yx();
             } else if (setting.y("UseClearChannel") || setting.y("UseClearCommandChannel")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", this.O(), 'Ί', 'ϵ');
+                    return ConcatProxy.K<object, object>("", this.O(), 'Ί', 'ϵ');
                 }
                 this.O(setting.B());
             } else if (setting.y("UseClearDataChannel")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", this.g(), 'ȥ', 'ɚ');
+                    return ConcatProxy.K<object, object>("", this.g(), 'ȥ', 'ɚ');
                 }
                 this.a(setting.B());
             } else if (setting.y("IgnorableErrors")) {
@@ -477,51 +477,51 @@ namespace kwo170n {
                 ignorableErrors = TextByteUtil.Bv(setting.C(), ",");
             } else if (setting.y("IgnoreDISSLHandshakeErrors")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", false, '¹', 'Æ');
+                    return ConcatProxy.K<object, object>("", false, '¹', 'Æ');
                 }
             } else if (setting.y("StopSSLBeforeDisconnecting")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", stopSslBeforeDisconnecting, 'd', '\u001B');
+                    return ConcatProxy.K<object, object>("", stopSslBeforeDisconnecting, 'd', '\u001B');
                 }
                 stopSslBeforeDisconnecting = setting.B();
             } else if (setting.y("")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", u(), 'ğ', 'Š');
+                    return ConcatProxy.K<object, object>("", u(), 'ğ', 'Š');
                 }
                 this.C(setting.B());
             } else if (setting.y("DisconnectDIWhenSSLComplete")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", X(), '˼', 'ʃ');
+                    return ConcatProxy.K<object, object>("", X(), '˼', 'ʃ');
                 }
                 this.T(setting.B());
             } else if (setting.y("ReuseSSLSessionInDI")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", w(), '\u001A', 'e');
+                    return ConcatProxy.K<object, object>("", w(), '\u001A', 'e');
                 }
                 S(setting.B());
             } else if (setting.y("ReusePISSLSessionInDI")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", this.Q(), 'ʪ', '˕');
+                    return ConcatProxy.K<object, object>("", this.Q(), 'ʪ', '˕');
                 }
                 X(setting.B());
             } else if (setting.y("UseProtWhenImplicit")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", state.P, 'ͮ', '̑');
+                    return ConcatProxy.K<object, object>("", state.P, 'ͮ', '̑');
                 }
                 state.P = setting.B();
             } else if (setting.y("UseEPSV")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", useEpsv, '\u0380', 'Ͽ');
+                    return ConcatProxy.K<object, object>("", useEpsv, '\u0380', 'Ͽ');
                 }
                 useEpsv = setting.B();
             } else if (setting.y("UseEPRT")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", useEprt, 'j', '\u0015');
+                    return ConcatProxy.K<object, object>("", useEprt, 'j', '\u0015');
                 }
                 useEprt = setting.B();
             } else if (setting.y("SingleLineCommandResponse")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", state.x, 'v', '\t');
+                    return ConcatProxy.K<object, object>("", state.x, 'v', '\t');
                 }
                 state.x = setting.B();
             } else if (setting.y("DirEntryFormat")) {
@@ -546,17 +546,17 @@ namespace kwo170n {
                 checkTotalEntry = setting.B();
             } else if (setting.y("SynchronizeDIEvents")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", synchronizeDataEvents, 'ô', '\u008B');
+                    return ConcatProxy.K<object, object>("", synchronizeDataEvents, 'ô', '\u008B');
                 }
                 synchronizeDataEvents = setting.B();
             } else if (setting.y("CalculatePercentDone")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", vt(), '\n', 'u');
+                    return ConcatProxy.K<object, object>("", vt(), '\n', 'u');
                 }
                 wD(setting.B());
             } else if (setting.y("PreserveFileTime")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", this.vg(), 'Ⱥ', 'Ʌ');
+                    return ConcatProxy.K<object, object>("", this.vg(), 'Ⱥ', 'Ʌ');
                 }
                 wU(setting.B());
             } else if (setting.y("FileTimeFormat")) {
@@ -566,42 +566,42 @@ namespace kwo170n {
                 fileTimeFormat = setting.C();
             } else if (setting.y("UseModeZ")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", nv(), 'ˎ', 'ʱ');
+                    return ConcatProxy.K<object, object>("", nv(), 'ˎ', 'ʱ');
                 }
                 we(setting.B());
             } else if (setting.y("ModeZCompressionLevel")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", nO(), '\r', 'r');
+                    return ConcatProxy.K<object, object>("", nO(), '\r', 'r');
                 }
                 wq(setting.yx());
             } else if (setting.y("DILinger")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", state.D.gj(), 'Ʌ', 'Ⱥ');
+                    return ConcatProxy.K<object, object>("", state.D.gj(), 'Ʌ', 'Ⱥ');
                 }
                 state.D.Fv(setting.B());
             } else if (setting.y("DILingerTime")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", state.D.gU(), '5', 'J');
+                    return ConcatProxy.K<object, object>("", state.D.gU(), '5', 'J');
                 }
                 state.D.FC(setting.yx());
             } else if (setting.y("DIMaxLineLength")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", state.D.gg(), 'Ϥ', 'Λ');
+                    return ConcatProxy.K<object, object>("", state.D.gg(), 'Ϥ', 'Λ');
                 }
                 state.D.FG(setting.yx());
             } else if (setting.y("RealTimeUpload")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", state.D.E(), 'ă', 'ż');
+                    return ConcatProxy.K<object, object>("", state.D.E(), 'ă', 'ż');
                 }
                 state.D.u(setting.B());
             } else if (setting.y("RealTimeUploadAgeLimit")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", state.D.r(), 'ɰ', 'ȏ');
+                    return ConcatProxy.K<object, object>("", state.D.r(), 'ɰ', 'ȏ');
                 }
                 state.D.a(setting.yx());
             } else if (setting.y("MaxTransferRate")) {
                 if (setting.a()) {
-                    return Ega.K<object, object>("", state.D.gh(), 'ͷ', '̈');
+                    return ConcatProxy.K<object, object>("", state.D.gh(), 'ͷ', '̈');
                 }
                 state.D.je(setting.yy());
             } else if (setting.y("AppendToLocalFile")) {
@@ -965,7 +965,7 @@ namespace kwo170n {
         }
         private string FormatFileTime(string value) {
             int milliseconds = 0;
-            int dot = EMd.V<string>(value, '.', 'd', 41);
+            int dot = StringIndexOfProxy.V<string>(value, '.', 'd', 41);
             if (dot > 0) {
                 string fraction = TextByteUtil.BI(value, dot + 1);
                 try {
@@ -1485,7 +1485,7 @@ namespace kwo170n {
                         }
                         if (useModeZ) {
                             SendCommand("MODE", "Z");
-                            SendCommand("OPTS MODE Z LEVEL", Ega.K<object, object>("", kP, 'Ǐ', 'ư'));
+                            SendCommand("OPTS MODE Z LEVEL", ConcatProxy.K<object, object>("", kP, 'Ǐ', 'ư'));
                         }
                         if (aR.h<string>(base.yk, 'Ė', 'ų') != 0) {
                             if (StringEqualsProxy.Q<string, string>(base.yk, "..", 869, 863)) {
@@ -1670,7 +1670,7 @@ namespace kwo170n {
                         SendCommand("MODE", "S");
                         break;
                     case ActionModeZLevel:
-                        SendCommand("OPTS MODE Z LEVEL", Ega.K<object, object>("", kP, 'ȁ', 'ɾ'));
+                        SendCommand("OPTS MODE Z LEVEL", ConcatProxy.K<object, object>("", kP, 'ȁ', 'ɾ'));
                         break;
                     case ActionCommand:
                         if (base.e != null && aR.h<string>(base.e, '\u0016', 's') > 0) {

@@ -78,7 +78,7 @@ namespace kwo170n {
 				RssElement child = GetChild(n);
 				if(StringEqualsProxy.Q<string, string>(child.GetName(), path, 477, 487)) count++;
 			}
-			return (string)(object)Ega.K<object, object>("", count, 'h', '\u0017');
+			return (string)(object)ConcatProxy.K<object, object>("", count, 'h', '\u0017');
 		}
 
 		public string GetValue(string path) {

@@ -376,7 +376,7 @@ namespace kwo170n
                         continue;
                     }
 
-                    annotationIndex = EMd.V<string>(propertyName, '@', '͆', 779);
+                    annotationIndex = StringIndexOfProxy.V<string>(propertyName, '@', '͆', 779);
                     if (annotationIndex > 0)
                     {
                         if (StringEqualsProxy.Q<string, string>(TextByteUtil.BI(propertyName, annotationIndex), "@odata.type", 945, 907))

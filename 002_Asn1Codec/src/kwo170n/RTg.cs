@@ -374,8 +374,8 @@ namespace kwo170n
 					url = jO.G(url, "&", "^&", 280, 'ć');
 				}
 				command = RvB.J(command, " ", url, '˼', 714);
-				url = RjB.m(command, EMd.V(command, ' ', ';', 118), 927, 940);
-				command = command.Substring(0, EMd.V(command, ' ', 'Π', 1005));
+				url = RjB.m(command, StringIndexOfProxy.V(command, ' ', ';', 118), 927, 940);
+				command = command.Substring(0, StringIndexOfProxy.V(command, ' ', 'Π', 1005));
 				Process.Start(command, url);
 			}
 			catch (IOException ex)
@@ -1371,7 +1371,7 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", base.tM, 'ǂ', 'ƽ') as string;
+					return ConcatProxy.K<object, object>("", base.tM, 'ǂ', 'ƽ') as string;
 				}
 				base.tM = property.yx();
 			}
@@ -1387,7 +1387,7 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.reuseWebServer, '˩', 'ʖ') as string;
+					return ConcatProxy.K<object, object>("", this.reuseWebServer, '˩', 'ʖ') as string;
 				}
 				this.reuseWebServer = property.B();
 			}
@@ -1419,7 +1419,7 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", base.tP, 'ś', 'Ĥ') as string;
+					return ConcatProxy.K<object, object>("", base.tP, 'ś', 'Ĥ') as string;
 				}
 				base.tP = property.yx();
 			}
@@ -1427,7 +1427,7 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.browserResponseTimeout, 'Ŵ', 'ċ') as string;
+					return ConcatProxy.K<object, object>("", this.browserResponseTimeout, 'Ŵ', 'ċ') as string;
 				}
 				this.browserResponseTimeout = property.yx();
 			}
@@ -1451,28 +1451,28 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.settings.C.v(), 'Î', '±') as string;
+					return ConcatProxy.K<object, object>("", this.settings.C.v(), 'Î', '±') as string;
 				}
 			}
 			else if (property.y("TokenInfoFieldName"))
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.settings.C.r(property.y()), 'Ó', '¬') as string;
+					return ConcatProxy.K<object, object>("", this.settings.C.r(property.y()), 'Ó', '¬') as string;
 				}
 			}
 			else if (property.y("TokenInfoFieldValue"))
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.settings.g.r(property.y()), '\x98', 'ç') as string;
+					return ConcatProxy.K<object, object>("", this.settings.g.r(property.y()), '\x98', 'ç') as string;
 				}
 			}
 			else if (property.y("WebServerUseSSL"))
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.webServerUseSsl, 'Ȕ', 'ɫ') as string;
+					return ConcatProxy.K<object, object>("", this.webServerUseSsl, 'Ȕ', 'ɫ') as string;
 				}
 				this.webServerUseSsl = property.B();
 			}
@@ -1480,7 +1480,7 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.webServerCertStoreType, 'Ì', '³') as string;
+					return ConcatProxy.K<object, object>("", this.webServerCertStoreType, 'Ì', '³') as string;
 				}
 				this.webServerCertStoreType = property.yx();
 			}
@@ -1512,7 +1512,7 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.settings.f, '·', 'È') as string;
+					return ConcatProxy.K<object, object>("", this.settings.f, '·', 'È') as string;
 				}
 				this.settings.f = property.yx();
 			}
@@ -1576,7 +1576,7 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.jwtValidityTime, 'Ⱥ', 'Ʌ') as string;
+					return ConcatProxy.K<object, object>("", this.jwtValidityTime, 'Ⱥ', 'Ʌ') as string;
 				}
 				this.jwtValidityTime = property.yx();
 			}
@@ -1592,7 +1592,7 @@ namespace kwo170n
 			{
 				if (!property.a())
 				{
-					return Ega.K<object, object>("", this.settings.K.r(), 'Â', '½') as string;
+					return ConcatProxy.K<object, object>("", this.settings.K.r(), 'Â', '½') as string;
 				}
 				int num = property.yx();
 				this.settings.K.u(num);

@@ -202,7 +202,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    value = Ega.K<object, object>("", Mw(), 'Ŗ', 'ĩ');
+                    value = ConcatProxy.K<object, object>("", Mw(), 'Ŗ', 'ĩ');
                     return (string)value;
                 }
                 KE(setting.yx());
@@ -211,7 +211,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    value = Ega.K<object, object>("", articleInfoLimit, 'Ȁ', 'ɿ');
+                    value = ConcatProxy.K<object, object>("", articleInfoLimit, 'Ȁ', 'ɿ');
                     return (string)value;
                 }
                 this.articleInfoLimit = setting.yx();
@@ -220,7 +220,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    value = Ega.K<object, object>("", groupInfoLimit, 'ˋ', 'ʴ');
+                    value = ConcatProxy.K<object, object>("", groupInfoLimit, 'ˋ', 'ʴ');
                     return (string)value;
                 }
                 this.groupInfoLimit = setting.yx();
@@ -229,7 +229,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    value = Ega.K<object, object>("", headerLimit, 'k', '\u0014');
+                    value = ConcatProxy.K<object, object>("", headerLimit, 'k', '\u0014');
                     return (string)value;
                 }
                 this.headerLimit = setting.yx();

@@ -401,7 +401,7 @@ return (string)result;
       if (!known) 
            ListAddProxy.R((ObjectVector)this.context.V.T(),
        new Rag(value, name), 553, 586);
-      int position = EuL.w(this.context.E, name, 963, '\x38d');
+      int position = ListIndexOfProxy.w(this.context.E, name, 963, '\x38d');
       if (position < 0)
        {
         this.context.E.u(name);
@@ -413,7 +413,7 @@ return (string)result;
 
  public override void hp(string name)
     {
-      int position = EuL.w(this.context.E, name, 654, 'ˀ');
+      int position = ListIndexOfProxy.w(this.context.E, name, 654, 'ˀ');
       if (position > -1)
        {
        this.context.E.je(position);

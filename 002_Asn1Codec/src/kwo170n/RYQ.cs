@@ -267,7 +267,7 @@ namespace kwo170n
             {
                 if (option.a())
                 {
-                    return Ega.K<object, object>("", (object)this.f(), 'Ι', 'Ϧ');
+                    return ConcatProxy.K<object, object>("", (object)this.f(), 'Ι', 'Ϧ');
                 }
 
                 this.B(option.B());
@@ -276,7 +276,7 @@ namespace kwo170n
             {
                 if (option.a())
                 {
-                    return Ega.K<object, object>("", (object)this.X(), '̟', '͠');
+                    return ConcatProxy.K<object, object>("", (object)this.X(), '̟', '͠');
                 }
 
                 this.a(option.B());
@@ -285,7 +285,7 @@ namespace kwo170n
             {
                 if (option.a())
                 {
-                    return Ega.K<object, object>("", (object)this.bf(), 'ˠ', 'ʟ');
+                    return ConcatProxy.K<object, object>("", (object)this.bf(), 'ˠ', 'ʟ');
                 }
 
                 this.Du(option.B());
@@ -294,7 +294,7 @@ namespace kwo170n
             {
                 if (option.a())
                 {
-                    return Ega.K<object, object>("", (object)this.state.h, 'Τ', 'ϛ');
+                    return ConcatProxy.K<object, object>("", (object)this.state.h, 'Τ', 'ϛ');
                 }
 
                 this.state.h = option.B();
@@ -303,7 +303,7 @@ namespace kwo170n
             {
                 if (option.a())
                 {
-                    return Ega.K<object, object>("", (object)this.resolveXPathOnSet, '¿', 'À');
+                    return ConcatProxy.K<object, object>("", (object)this.resolveXPathOnSet, '¿', 'À');
                 }
 
                 this.resolveXPathOnSet = option.B();
@@ -321,7 +321,7 @@ namespace kwo170n
             {
                 if (option.a())
                 {
-                    return Ega.K<object, object>("", (object)this.preserveWhitespace, 'ǚ', 'ƥ');
+                    return ConcatProxy.K<object, object>("", (object)this.preserveWhitespace, 'ǚ', 'ƥ');
                 }
 
                 this.preserveWhitespace = option.B();
@@ -330,20 +330,20 @@ namespace kwo170n
             {
                 if (option.a())
                 {
-                    return Ega.K<object, object>("", (object)this.state.R, 'ʈ', '˷');
+                    return ConcatProxy.K<object, object>("", (object)this.state.R, 'ʈ', '˷');
                 }
 
                 this.state.R = option.B();
             }
             else if (option.y("HasXPath") && !option.a())
             {
-                return Ega.K<object, object>("", (object)this.Xy(option.C()), 'ʼ', '˃');
+                return ConcatProxy.K<object, object>("", (object)this.Xy(option.C()), 'ʼ', '˃');
             }
             else if (option.y("CheckPendingException"))
             {
                 if (option.a())
                 {
-                    return Ega.K<object, object>("", (object)this.checkPendingException, 'Ȟ', 'ɡ');
+                    return ConcatProxy.K<object, object>("", (object)this.checkPendingException, 'Ȟ', 'ɡ');
                 }
 
                 this.checkPendingException = option.B();
@@ -352,7 +352,7 @@ namespace kwo170n
             {
                 if (option.a())
                 {
-                    return Ega.K<object, object>("", (object)this.Ym(), '\u008F', 'ð');
+                    return ConcatProxy.K<object, object>("", (object)this.Ym(), '\u008F', 'ð');
                 }
 
                 this.Dp(option.B());
@@ -2115,7 +2115,7 @@ namespace kwo170n
 
         private Rad CreateElement(string qualifiedName)
         {
-            int colon = EMd.V<string>(qualifiedName, ':', '̇', 842);
+            int colon = StringIndexOfProxy.V<string>(qualifiedName, ':', '̇', 842);
             string localName;
             string prefix;
             if (colon > 0)
@@ -2184,7 +2184,7 @@ namespace kwo170n
 
         private string LocalName(string qualifiedName)
         {
-            int colon = EMd.V<string>(qualifiedName, ':', '~', 51);
+            int colon = StringIndexOfProxy.V<string>(qualifiedName, ':', '~', 51);
             if (colon > 0)
             {
                 return TextByteUtil.BI(qualifiedName, colon + 1);
@@ -2236,7 +2236,7 @@ namespace kwo170n
             string localName = qualifiedName;
             string uri = "";
             string prefix = "";
-            int colon = EMd.V<string>(qualifiedName, ':', '̱', 892);
+            int colon = StringIndexOfProxy.V<string>(qualifiedName, ':', '̱', 892);
             if (colon > 0)
             {
                 prefix = TextByteUtil.Sk(qualifiedName, 0, colon);

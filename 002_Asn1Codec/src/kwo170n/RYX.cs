@@ -358,7 +358,7 @@ namespace kwo170n
 			{
 				if (parameter.a())
 				{
-					return Ega.K<object, object>("", state.A, '\u0095', 'ê');
+					return ConcatProxy.K<object, object>("", state.A, '\u0095', 'ê');
 				}
 				state.A = parameter.yx();
 			}
@@ -366,7 +366,7 @@ namespace kwo170n
 			{
 				if (parameter.a())
 				{
-					return Ega.K<object, object>("", state.j, 'ȓ', 'ɬ');
+					return ConcatProxy.K<object, object>("", state.j, 'ȓ', 'ɬ');
 				}
 				state.j = parameter.yx();
 			}
@@ -382,7 +382,7 @@ namespace kwo170n
 			{
 				if (parameter.a())
 				{
-					return Ega.K<object, object>("", state.q, 'ƒ', 'ǭ');
+					return ConcatProxy.K<object, object>("", state.q, 'ƒ', 'ǭ');
 				}
 				state.q = parameter.B();
 			}
@@ -417,7 +417,7 @@ namespace kwo170n
 			// it before the response is checked makes every handshake fail.
 			state.v = TextByteUtil.L(EZd.yR(16));
 			request.Fz(TwoPartConcatProxy.B<string, string>("Sec-WebSocket-Key: ", state.v, '»', 171)).Fz("\r\n");
-			request.Fz(Ega.K<object, object>("Sec-WebSocket-Version: ", WebSocketVersion, 'λ', 'τ')).Fz("\r\n");
+			request.Fz(ConcatProxy.K<object, object>("Sec-WebSocket-Version: ", WebSocketVersion, 'λ', 'τ')).Fz("\r\n");
 			if (!IsNullOrEmpty(subProtocol))
 			{
 				request.Fz(TwoPartConcatProxy.B<string, string>("Sec-WebSocket-Protocol: ", subProtocol, 'w', 103)).Fz("\r\n");

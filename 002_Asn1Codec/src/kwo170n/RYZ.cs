@@ -415,7 +415,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.f(), 'Ⱦ', 'Ɂ');
+                    return (string)ConcatProxy.K<object, object>("", parser.f(), 'Ⱦ', 'Ɂ');
                 }
                 parser.B(setting.B());
                 return "";
@@ -424,7 +424,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.X(), '\u001D', 'b');
+                    return (string)ConcatProxy.K<object, object>("", parser.X(), '\u001D', 'b');
                 }
                 parser.a(setting.B());
                 return "";
@@ -433,7 +433,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.bf(), 'ɋ', 'ȴ');
+                    return (string)ConcatProxy.K<object, object>("", parser.bf(), 'ɋ', 'ȴ');
                 }
                 parser.Du(setting.B());
                 return "";
@@ -446,7 +446,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.i(), 'Ï', '°');
+                    return (string)ConcatProxy.K<object, object>("", parser.i(), 'Ï', '°');
                 }
                 parser.w(setting.B());
                 return "";
@@ -464,7 +464,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.E(), 'ɽ', 'Ȃ');
+                    return (string)ConcatProxy.K<object, object>("", parser.E(), 'ɽ', 'Ȃ');
                 }
                 parser.D(setting.B());
                 return "";
@@ -475,7 +475,7 @@ namespace kwo170n
             }
             if (setting.y("HasXPath") && !setting.a())
             {
-                return (string)Ega.K<object, object>("", parser.Xy(setting.C()), 'ŏ', 'İ');
+                return (string)ConcatProxy.K<object, object>("", parser.Xy(setting.C()), 'ŏ', 'İ');
             }
             if (setting.y("CheckPendingException"))
             {
@@ -485,7 +485,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.Ym(), '\u000C', 's');
+                    return (string)ConcatProxy.K<object, object>("", parser.Ym(), '\u000C', 's');
                 }
                 parser.Dp(setting.B());
                 return "";
@@ -494,7 +494,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.Yf(), '\'', 'X');
+                    return (string)ConcatProxy.K<object, object>("", parser.Yf(), '\'', 'X');
                 }
                 parser.DG(setting.B());
                 return "";
@@ -507,7 +507,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", data.h, 'ɧ', 'Ș');
+                    return (string)ConcatProxy.K<object, object>("", data.h, 'ɧ', 'Ș');
                 }
                 data.h = setting.B();
                 return "";
@@ -516,7 +516,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", closeOutputStream, 'Ǖ', 'ƪ');
+                    return (string)ConcatProxy.K<object, object>("", closeOutputStream, 'Ǖ', 'ƪ');
                 }
                 closeOutputStream = setting.B();
                 return "";
@@ -525,7 +525,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", data.t.v(), '̹', '͆');
+                    return (string)ConcatProxy.K<object, object>("", data.t.v(), '̹', '͆');
                 }
                 data.t.g(RBg.m<string>(setting.C(), 0, 'Ϥ', 'Ϩ'));
                 return "";
@@ -570,7 +570,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.pE(), 'À', '¿');
+                    return (string)ConcatProxy.K<object, object>("", parser.pE(), 'À', '¿');
                 }
                 return "";
             }
@@ -578,7 +578,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.O(), '̏', 'Ͱ');
+                    return (string)ConcatProxy.K<object, object>("", parser.O(), '̏', 'Ͱ');
                 }
                 parser.C(setting.B());
                 return "";
@@ -587,7 +587,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.r(), 'Ɨ', 'Ǩ');
+                    return (string)ConcatProxy.K<object, object>("", parser.r(), 'Ɨ', 'Ǩ');
                 }
                 parser.f(setting.B());
                 return "";
@@ -596,7 +596,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", parser.w(), 'ų', 'Č');
+                    return (string)ConcatProxy.K<object, object>("", parser.w(), 'ų', 'Č');
                 }
                 parser.H(setting.B());
                 return "";

@@ -152,7 +152,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)this.closeStreamAfterTransfer, '\u03D9', '\u03A6');
+					return ConcatProxy.K<object, object>("", (object)this.closeStreamAfterTransfer, '\u03D9', '\u03A6');
 				}
 				this.closeStreamAfterTransfer = setting.B();
 				return "";
@@ -163,7 +163,7 @@ namespace kwo170n
 				{
 					if (setting.a())
 					{
-						return Ega.K<object, object>("", (object)this.g(), '\u018C', '\u01F3');
+						return ConcatProxy.K<object, object>("", (object)this.g(), '\u018C', '\u01F3');
 					}
 					else
 					{
@@ -176,7 +176,7 @@ namespace kwo170n
 					{
 						if (setting.a())
 						{
-							return Ega.K<object, object>("", (object)this.Fw(), '\u0199', '\u01E6');
+							return ConcatProxy.K<object, object>("", (object)this.Fw(), '\u0199', '\u01E6');
 						}
 						else
 						{
@@ -189,7 +189,7 @@ namespace kwo170n
 						{
 							if (setting.a())
 							{
-								return Ega.K<object, object>("", (object)this.FF(), '\u0337', '\u0348');
+								return ConcatProxy.K<object, object>("", (object)this.FF(), '\u0337', '\u0348');
 							}
 							else
 							{
@@ -202,7 +202,7 @@ namespace kwo170n
 							{
 								if (setting.a())
 								{
-									return Ega.K<object, object>("", (object)this.FR(), 'V', ')');
+									return ConcatProxy.K<object, object>("", (object)this.FR(), 'V', ')');
 								}
 								else
 								{
@@ -611,7 +611,7 @@ namespace kwo170n
 			// Option name and value are each written as a zero-terminated ASCII string, for
 			// example "blksize\0" followed by "1024\0".
 			this.state.x[this.z++] = 0;
-			bytes = TextByteUtil.HP(Ega.K<object, object>((object)value, "", '\u0311', '\u036E'));
+			bytes = TextByteUtil.HP(ConcatProxy.K<object, object>((object)value, "", '\u0311', '\u036E'));
 			RMO.y(bytes, 0, this.state.x, this.z, bytes.Length);
 			this.z = this.z + bytes.Length;
 			this.state.x[this.z++] = 0;

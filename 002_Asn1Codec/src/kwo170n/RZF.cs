@@ -33,7 +33,7 @@ namespace kwo170n
 			{
 				if (request.a())
 				{
-					return Ega.K<object, object>("", (object)this.YQ(), 'α', 'ώ');
+					return ConcatProxy.K<object, object>("", (object)this.YQ(), 'α', 'ώ');
 				}
 				this.HV(request.yx());
 				return "";

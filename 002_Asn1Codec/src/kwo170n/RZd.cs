@@ -310,7 +310,7 @@ namespace kwo170n
 			string result;
 			if (request.y("HashSize") && request.a())
 			{
-				result = Ega.K<object, object>("", (object)this.B(), 'ͅ', '̺');
+				result = ConcatProxy.K<object, object>("", (object)this.B(), 'ͅ', '̺');
 			}
 			else
 			{
@@ -318,7 +318,7 @@ namespace kwo170n
 				{
 					if (request.a())
 					{
-						return Ega.K<object, object>("", (object)this.sha3Version, '4', 'K');
+						return ConcatProxy.K<object, object>("", (object)this.sha3Version, '4', 'K');
 					}
 					this.sha3Version = request.yx();
 				}
@@ -326,7 +326,7 @@ namespace kwo170n
 				{
 					if (request.a())
 					{
-						return Ega.K<object, object>("", (object)this.closeInputAfterProcessing, '̺', 'ͅ');
+						return ConcatProxy.K<object, object>("", (object)this.closeInputAfterProcessing, '̺', 'ͅ');
 					}
 					this.closeInputAfterProcessing = request.B();
 				}

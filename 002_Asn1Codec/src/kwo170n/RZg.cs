@@ -222,7 +222,7 @@ namespace kwo170n
 			{
 				if (request.a())
 				{
-					return Ega.K<object, object>("", (object)this.settings.i, '͇', '̸');
+					return ConcatProxy.K<object, object>("", (object)this.settings.i, '͇', '̸');
 				}
 				this.settings.i = request.yx();
 			}

@@ -135,14 +135,14 @@ namespace kwo170n
             if (option.y("SerializationMethod"))
             {
                 if (option.a())
-                    result = Ega.K<object, object>("", state.D, 'ȟ', 'ɠ');
+                    result = ConcatProxy.K<object, object>("", state.D, 'ȟ', 'ɠ');
                 else
                     state.D = option.yx();
             }
             else if (option.y("StrictValidation"))
             {
                 if (option.a())
-                    result = Ega.K<object, object>("", strictValidation, '̫', '͔');
+                    result = ConcatProxy.K<object, object>("", strictValidation, '̫', '͔');
                 else
                     strictValidation = option.B();
             }
@@ -153,21 +153,21 @@ namespace kwo170n
             else if (option.y("CloseInputStreamAfterProcess"))
             {
                 if (option.a())
-                    result = Ega.K<object, object>("", state.R, 'Ǻ', 'ƅ');
+                    result = ConcatProxy.K<object, object>("", state.R, 'Ǻ', 'ƅ');
                 else
                     state.R = option.B();
             }
             else if (option.y("CloseOutputStreamAfterProcess"))
             {
                 if (option.a())
-                    result = Ega.K<object, object>("", closeOutputAfterProcess, '͒', '̭');
+                    result = ConcatProxy.K<object, object>("", closeOutputAfterProcess, '͒', '̭');
                 else
                     closeOutputAfterProcess = option.B();
             }
             else if (option.y("KeyEncoding"))
             {
                 if (option.a())
-                    result = Ega.K<object, object>("", state.p, 'ō', 'Ĳ');
+                    result = ConcatProxy.K<object, object>("", state.p, 'ō', 'Ĳ');
                 else
                     state.p = option.yx();
             }

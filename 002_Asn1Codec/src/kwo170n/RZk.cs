@@ -462,7 +462,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = Ega.K<object, object>("", closeInputAfterProcessing, 'Ŀ', 'ŀ');
+					result = ConcatProxy.K<object, object>("", closeInputAfterProcessing, 'Ŀ', 'ŀ');
 				}
 				else
 				{
@@ -485,7 +485,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = Ega.K<object, object>("", this.Z(), 'ǃ', 'Ƽ');
+					result = ConcatProxy.K<object, object>("", this.Z(), 'ǃ', 'Ƽ');
 				}
 				else
 				{
@@ -599,7 +599,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = Ega.K<object, object>("", ggd, 'ʖ', '˩');
+					result = ConcatProxy.K<object, object>("", ggd, 'ʖ', '˩');
 				}
 				else
 				{
@@ -612,7 +612,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = Ega.K<object, object>("", usePlainSignature, 'Ĝ', 'ţ');
+					result = ConcatProxy.K<object, object>("", usePlainSignature, 'Ĝ', 'ţ');
 				}
 				else
 				{
@@ -653,7 +653,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = Ega.K<object, object>("", lu(), '̖', 'ͩ');
+					result = ConcatProxy.K<object, object>("", lu(), '̖', 'ͩ');
 				}
 				else
 				{
@@ -664,7 +664,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = Ega.K<object, object>("", lQ(), 'ǅ', 'ƺ');
+					result = ConcatProxy.K<object, object>("", lQ(), 'ǅ', 'ƺ');
 				}
 				else
 				{
@@ -675,7 +675,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = Ega.K<object, object>("", lg(), 'Ǔ', 'Ƭ');
+					result = ConcatProxy.K<object, object>("", lg(), 'Ǔ', 'Ƭ');
 				}
 				else
 				{

@@ -229,7 +229,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return (string)Ega.K<object, object>("", m_state.y, 'Ö', '©');
+					return (string)ConcatProxy.K<object, object>("", m_state.y, 'Ö', '©');
 				}
 				m_state.y = setting.yx();
 			}
@@ -237,7 +237,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return (string)Ega.K<object, object>("", m_pbes2Count, 'Ȩ', 'ɗ');
+					return (string)ConcatProxy.K<object, object>("", m_pbes2Count, 'Ȩ', 'ɗ');
 				}
 				m_pbes2Count = setting.yx();
 			}
@@ -245,7 +245,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return (string)Ega.K<object, object>("", m_saltLength, '\u007F', '\0');
+					return (string)ConcatProxy.K<object, object>("", m_saltLength, '\u007F', '\0');
 				}
 				m_saltLength = setting.yx();
 			}
@@ -253,7 +253,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return (string)Ega.K<object, object>("", m_state.j, 'Ϻ', '΅');
+					return (string)ConcatProxy.K<object, object>("", m_state.j, 'Ϻ', '΅');
 				}
 				m_state.j = setting.B();
 			}
@@ -261,7 +261,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return (string)Ega.K<object, object>("", m_state.l, '\u001C', 'c');
+					return (string)ConcatProxy.K<object, object>("", m_state.l, '\u001C', 'c');
 				}
 				m_state.l = setting.B();
 			}
@@ -269,7 +269,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return (string)Ega.K<object, object>("", this.Q(), '%', 'Z');
+					return (string)ConcatProxy.K<object, object>("", this.Q(), '%', 'Z');
 				}
 				m(setting.yx());
 			}
@@ -293,7 +293,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return (string)Ega.K<object, object>("", m_strictValidation, '\u0013', 'l');
+					return (string)ConcatProxy.K<object, object>("", m_strictValidation, '\u0013', 'l');
 				}
 				m_strictValidation = setting.B();
 			}
@@ -301,7 +301,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return (string)Ega.K<object, object>("", base.D, 'ő', 'Į');
+					return (string)ConcatProxy.K<object, object>("", base.D, 'ő', 'Į');
 				}
 				base.D = setting.yx();
 			}

@@ -132,7 +132,7 @@ namespace kwo170n
 				bool flag2 = ab.a();
 				if (flag2)
 				{
-					result = Ega.K<object, object>("", this.f(), 'γ', 'ό');
+					result = ConcatProxy.K<object, object>("", this.f(), 'γ', 'ό');
 					return result;
 				}
 				this.v(ab.B());
@@ -145,7 +145,7 @@ namespace kwo170n
 					bool flag4 = ab.a();
 					if (flag4)
 					{
-						result = Ega.K<object, object>("", this.v(), '˙', 'ʦ');
+						result = ConcatProxy.K<object, object>("", this.v(), '˙', 'ʦ');
 						return result;
 					}
 					this.g(RBg.m<string>(ab.C(), 0, 'ȿ', 'ȳ'));
@@ -377,7 +377,7 @@ namespace kwo170n
 			prefix[0] = "";
 			localName[0] = name;
 			bool flag = false;
-			int num = EMd.V<string>(name, ':', 'ǘ', 405);
+			int num = StringIndexOfProxy.V<string>(name, ':', 'ǘ', 405);
 			bool flag2 = num > 0;
 			if (flag2)
 			{

@@ -1214,7 +1214,7 @@ namespace kwo170n
             Rnu rnu = new Rnu();
             nSM.R<SymmetricAlgorithm>(rnu, keySize, 981, 958);
             nCX.R<SymmetricAlgorithm>(rnu, PaddingMode.PKCS7, 'Ɉ', 571);
-            disposable = EnB.C<SymmetricAlgorithm>(rnu, key, iv, 'ȟ', 638);
+            disposable = CreateEncryptorProxy.C<SymmetricAlgorithm>(rnu, key, iv, 'ȟ', 638);
             // PKCS7 padding applies, so the output is always a whole number of blocks. Empty input
             // still gives one full block of padding.
             object result = ((ICryptoTransform)disposable).TransformFinalBlock(data, 0, data.Length);
@@ -1247,7 +1247,7 @@ namespace kwo170n
             Rnu rnu = new Rnu();
             nSM.R<SymmetricAlgorithm>(rnu, keySize, 595, 568);
             nCX.R<SymmetricAlgorithm>(rnu, PaddingMode.PKCS7, 'Ê', 185);
-            obj = EnB.C<SymmetricAlgorithm>(rnu, key, iv, 'Ͼ', 927);
+            obj = CreateEncryptorProxy.C<SymmetricAlgorithm>(rnu, key, iv, 'Ͼ', 927);
             // The buffers are sized as a whole number of cipher blocks (1000 blocks each), so
             // every full buffer passed to TransformBlock is block aligned.
             byte[] array = new byte[((ICryptoTransform)obj).InputBlockSize * 1000];
@@ -1353,7 +1353,7 @@ namespace kwo170n
             Rnu rnu = new Rnu();
             nSM.R<SymmetricAlgorithm>(rnu, keySize, 357, 270);
             nCX.R<SymmetricAlgorithm>(rnu, PaddingMode.PKCS7, 'ƀ', 499);
-            disposable = EnB.C<SymmetricAlgorithm>(rnu, key, iv, 'Ʌ', 548);
+            disposable = CreateEncryptorProxy.C<SymmetricAlgorithm>(rnu, key, iv, 'Ʌ', 548);
             // This returns only the transform's input block size. No data is processed.
             int result = ((ICryptoTransform)disposable).InputBlockSize;
             return result;

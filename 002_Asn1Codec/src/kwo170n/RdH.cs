@@ -601,7 +601,7 @@ namespace kwo170n
                         System.IO.Stream stream = (System.IO.Stream) this.t.F;
                         // Size is the remaining length, meaning the stream length minus its
                         // current position. A stream already read 100 bytes into 1000 reports 900.
-                        size = AtomDocument.r<System.IO.Stream>(stream, '\u01F8', 472) - EnZ.A<System.IO.Stream>(stream, 693, 732);
+                        size = AtomDocument.r<System.IO.Stream>(stream, '\u01F8', 472) - StreamPositionProxy.A<System.IO.Stream>(stream, 693, 732);
                         return size;
                     }
                     catch(System.IO.IOException)

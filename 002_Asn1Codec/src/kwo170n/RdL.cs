@@ -610,7 +610,7 @@ namespace kwo170n
             }
             else if (ab.y("ShareLocalPort"))
             {
-                if (ab.a()) return Ega.K<object, object>("", ghv.hR(), '˼', 'ʃ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ghv.hR(), '˼', 'ʃ');
                 ghv.bY(ab.B());
             }
             else if (ab.y("LocalHost"))
@@ -620,7 +620,7 @@ namespace kwo170n
             }
             else if (ab.y("LocalPort"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bq(), 'į', 'Ő');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bq(), 'į', 'Ő');
                 @do(ab.yx());
             }
             else if (ab.y("FirewallData"))
@@ -630,53 +630,53 @@ namespace kwo170n
             }
             else if (ab.y("FirewallListener"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bh(), 'ȥ', 'ɚ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bh(), 'ȥ', 'ɚ');
                 Wv(ab.B());
             }
             else if (ab.y("SingleLineMode"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bV(), '˭', 'ʒ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bV(), '˭', 'ʒ');
                 WN(ab.B());
             }
             else if (ab.y("TcpNoDelay"))
             {
-                if (ab.a()) return Ega.K<object, object>("", ge(), 'ͷ', '̈');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ge(), 'ͷ', '̈');
                 this.jS(ab.B());
             }
             else if (ab.y("InBufferSize"))
             {
-                if (ab.a()) return Ega.K<object, object>("", this.gw(), 'Ĉ', 'ŷ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", this.gw(), 'Ĉ', 'ŷ');
                 dq(ab.yx());
             }
             else if (ab.y("OutBufferSize"))
             {
-                if (ab.a()) return Ega.K<object, object>("", gV(), '¦', 'Ù');
+                if (ab.a()) return ConcatProxy.K<object, object>("", gV(), '¦', 'Ù');
                 dG(ab.yx());
             }
             else if (ab.y("MaxLineLength"))
             {
-                if (ab.a()) return Ega.K<object, object>("", this.gg(), '̀', '̿');
+                if (ab.a()) return ConcatProxy.K<object, object>("", this.gg(), '̀', '̿');
                 FG(ab.yx());
             }
             else if (ab.y("UseHTTPPolicyFileMethod"))
             {
-                if (ab.a()) return Ega.K<object, object>("", this.gF(), '̏', 'Ͱ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", this.gF(), '̏', 'Ͱ');
                 FA(ab.B());
             }
             else if (ab.y("hf13FireConnectionStatusFromMainThread"))
             {
-                if (ab.a()) return Ega.K<object, object>("", state.Y, 'ǝ', 'Ƣ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", state.Y, 'ǝ', 'Ƣ');
                 state.Y = ab.B();
             }
             else if (ab.y("HF12FireFromMasterThread"))
             {
-                if (ab.a()) return Ega.K<object, object>("", u(), 'Ê', 'µ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", u(), 'Ê', 'µ');
                 f(ab.B());
             }
             else if (ab.y("UseIPv6"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bC(), '͕', '̪');
-                if (StringEqualsProxy.Q<string, string>(SE.V<string>(ab.C(), 239, 223), Ega.K<object, object>(2, "", '\u0379', '̆'), 850, 872))
+                if (ab.a()) return ConcatProxy.K<object, object>("", bC(), '͕', '̪');
+                if (StringEqualsProxy.Q<string, string>(SE.V<string>(ab.C(), 239, 223), ConcatProxy.K<object, object>(2, "", '\u0379', '̆'), 850, 872))
                 {
                     WL(ab.yx());
                 }
@@ -687,12 +687,12 @@ namespace kwo170n
             }
             else if (ab.y("MaxTransferRate"))
             {
-                if (ab.a()) return Ega.K<object, object>("", gh(), 'ų', 'Č');
+                if (ab.a()) return ConcatProxy.K<object, object>("", gh(), 'ų', 'Č');
                 je(ab.yy());
             }
             else if (ab.y("RaiseProxyReadErrors"))
             {
-                if (ab.a()) return Ega.K<object, object>("", gip, 'ȹ', 'Ɇ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", gip, 'ȹ', 'Ɇ');
                 gip = ab.B();
             }
             else if (ab.y("RecvBufferSize"))
@@ -700,38 +700,38 @@ namespace kwo170n
                 RHC channel = (object)ghv as RHC;
                 if (channel != null)
                 {
-                    if (ab.a()) return Ega.K<object, object>("", channel.K(), '\u0012', 'm');
+                    if (ab.a()) return ConcatProxy.K<object, object>("", channel.K(), '\u0012', 'm');
                     channel.v(ab.yx());
                 }
             }
             else if (ab.y("IgnoreResetErrors"))
             {
-                if (ab.a()) return Ega.K<object, object>("", ghv.hU(), 'ʠ', '˟');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ghv.hU(), 'ʠ', '˟');
                 ghv.bU(ab.B());
             }
             else if (ab.y("MustUseThreadPool"))
             {
-                if (ab.a()) return Ega.K<object, object>("", ghv.hk(), 'Y', '&');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ghv.hk(), 'Y', '&');
                 ghv.bk(ab.B());
             }
             else if (ab.y("Blocking"))
             {
-                if (ab.a()) return Ega.K<object, object>("", ghv.Ml(), 'Ŋ', 'ĵ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ghv.Ml(), 'Ŋ', 'ĵ');
                 ghv.bF(ab.B());
             }
             else if (ab.y("ForceDisconnectOnSSLExpiredContext"))
             {
-                if (ab.a()) return Ega.K<object, object>("", N(), 'ĵ', 'Ŋ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", N(), 'ĵ', 'Ŋ');
                 r(ab.B());
             }
             else if (ab.y("CertChainFlags"))
             {
-                if (ab.a()) return Ega.K<object, object>("", hv, '²', 'Í');
+                if (ab.a()) return ConcatProxy.K<object, object>("", hv, '²', 'Í');
                 hv = ab.yx();
             }
             else if (ab.y("GracefullyShutDownSSL"))
             {
-                if (ab.a()) return Ega.K<object, object>("", ghv.hb(), 'M', '2');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ghv.hb(), 'M', '2');
                 ghv.bG(ab.B());
             }
             else if (ab.y("SSLAlgorithmList"))
@@ -741,7 +741,7 @@ namespace kwo170n
             }
             else if (ab.y("SSLSecurityFlags"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bY(), '\u034F', '̰');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bY(), '\u034F', '̰');
                 dt(ab.yx());
             }
             else if (ab.y("CurrentNTLMUser") && ab.a())
@@ -760,12 +760,12 @@ namespace kwo170n
             }
             else if (ab.y("AllowWeakDHKeys"))
             {
-                if (ab.a()) return Ega.K<object, object>("", state.t, 'ɖ', 'ȩ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", state.t, 'ɖ', 'ȩ');
                 state.t = ab.B();
             }
             else if (ab.y("SSLIncludeCertChain"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bP(), 'ϋ', 'δ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bP(), 'ϋ', 'δ');
                 this.YS(ab.B());
             }
             else if (ab.y("SSLEnabledCipherSuites"))
@@ -775,7 +775,7 @@ namespace kwo170n
             }
             else if (ab.y("ReuseSSLSession"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bD(), '͙', '̦');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bD(), '͙', '̦');
                 this.YB(ab.B());
             }
             else if (ab.y("SSLProvider"))
@@ -785,49 +785,49 @@ namespace kwo170n
             }
             else if (ab.y("SSLCipherStrength"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bI(), 'Ç', '¸');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bI(), 'Ç', '¸');
                 this.dY(ab.yx());
             }
             else if (ab.y("SSLEnabledProtocols"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bR(), 'ʲ', 'ˍ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bR(), 'ʲ', 'ˍ');
                 this.dk(ab.yx());
             }
             else if (ab.y("SSLClientMode"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bt(), 'ŕ', 'Ī');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bt(), 'ŕ', 'Ī');
                 Yr(ab.B());
             }
             else if (ab.y("UseDefaultCredentials"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bU(), 'G', '8');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bU(), 'G', '8');
                 this.Yi(ab.B());
             }
             else if (ab.y("AcceptAnyServerCert"))
             {
-                if (ab.a()) return Ega.K<object, object>("", mF(), '̐', 'ͯ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", mF(), '̐', 'ͯ');
                 this.Yv(ab.B());
             }
             else if (ab.y("SSLEnableRenegotiation"))
             {
-                if (ab.a()) return Ega.K<object, object>("", mA(), '˯', 'ʐ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", mA(), '˯', 'ʐ');
                 this.YL(ab.B());
             }
             else if (ab.y("ExtendedProtection"))
             {
-                if (ab.a()) return Ega.K<object, object>("", ghy, 'ˌ', 'ʳ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ghy, 'ˌ', 'ʳ');
                 ghy = ab.B();
             }
             else if (ab.y("FirewallAutoDetect"))
             {
                 if (ghz == null) ghz = new RLg();
-                if (ab.a()) return Ega.K<object, object>("", ghz.S(), 'ģ', 'Ŝ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ghz.S(), 'ģ', 'Ŝ');
                 ghz.w(ab.B());
             }
             else if (ab.y("FirewallType"))
             {
                 if (ghz == null) ghz = new RLg();
-                if (ab.a()) return Ega.K<object, object>("", ghz.m(), 'Ŵ', 'ċ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ghz.m(), 'Ŵ', 'ċ');
                 ghz.v(ab.yx());
             }
             else if (ab.y("FirewallHost"))
@@ -839,7 +839,7 @@ namespace kwo170n
             else if (ab.y("FirewallPort"))
             {
                 if (ghz == null) ghz = new RLg();
-                if (ab.a()) return Ega.K<object, object>("", ghz.y(), 'ŗ', 'Ĩ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", ghz.y(), 'ŗ', 'Ĩ');
                 ghz.S(ab.yx());
             }
             else if (ab.y("FirewallUser"))
@@ -862,12 +862,12 @@ namespace kwo170n
             }
             else if (ab.y("CloseStreamAfterTransfer"))
             {
-                if (ab.a()) return Ega.K<object, object>("", gic, '\u0083', 'ü');
+                if (ab.a()) return ConcatProxy.K<object, object>("", gic, '\u0083', 'ü');
                 gic = ab.B();
             }
             else if (ab.y("UseSystemSSPI"))
             {
-                if (ab.a()) return Ega.K<object, object>("", U, 'Ǔ', 'Ƭ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", U, 'Ǔ', 'Ƭ');
                 U = ab.B();
             }
             else if (ab.y("KerberosSPN"))
@@ -877,37 +877,37 @@ namespace kwo170n
             }
             else if (ab.y("TCPKeepAlive"))
             {
-                if (ab.a()) return Ega.K<object, object>("", this.gS(), '˙', 'ʦ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", this.gS(), '˙', 'ʦ');
                 jW(ab.B());
             }
             else if (ab.y("KeepAliveTime"))
             {
-                if (ab.a()) return Ega.K<object, object>("", this.gX(), 'ʼ', '˃');
+                if (ab.a()) return ConcatProxy.K<object, object>("", this.gX(), 'ʼ', '˃');
                 this.jY(ab.yx());
             }
             else if (ab.y("KeepAliveInterval"))
             {
-                if (ab.a()) return Ega.K<object, object>("", gN(), 'ɛ', 'Ȥ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", gN(), 'ɛ', 'Ȥ');
                 this.jF(ab.yx());
             }
             else if (ab.y("LingerTime"))
             {
-                if (ab.a()) return Ega.K<object, object>("", gU(), '±', 'Î');
+                if (ab.a()) return ConcatProxy.K<object, object>("", gU(), '±', 'Î');
                 this.FC(ab.yx());
             }
             else if (ab.y("Linger"))
             {
-                if (ab.a()) return Ega.K<object, object>("", this.gj(), '\u001D', 'b');
+                if (ab.a()) return ConcatProxy.K<object, object>("", this.gj(), '\u001D', 'b');
                 this.Fv(ab.B());
             }
             else if (ab.y("NoLMResponseNTLMv1"))
             {
-                if (ab.a()) return Ega.K<object, object>("", noLmResponse, 'Ψ', 'ϗ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", noLmResponse, 'Ψ', 'ϗ');
                 noLmResponse = ab.B();
             }
             else if (ab.y("UseNTLMV2"))
             {
-                if (ab.a()) return Ega.K<object, object>("", bF(), 'ń', 'Ļ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", bF(), 'ń', 'Ļ');
                 WD(ab.B());
             }
             else if ((ab.y("KerberosLog") || ab.y("NegotiateLog")) && ab.a())
@@ -921,7 +921,7 @@ namespace kwo170n
             }
             else if (ab.y("ConnectionTimeout"))
             {
-                if (ab.a()) return Ega.K<object, object>("", connectionTimeout, 'Ŗ', 'ĩ');
+                if (ab.a()) return ConcatProxy.K<object, object>("", connectionTimeout, 'Ŗ', 'ĩ');
                 connectionTimeout = ab.yx();
             }
             else if (ab.y("CACertFilePaths"))
@@ -3278,7 +3278,7 @@ namespace kwo170n
             }
             catch (Exception)
             {
-                reason = Ega.K<object, object>(ab[1], ": <not known>", 'º', 'Å');
+                reason = ConcatProxy.K<object, object>(ab[1], ": <not known>", 'º', 'Å');
             }
             throw new CodedException(xx, "Firewall error. " + reason + ".");
         }
@@ -3422,7 +3422,7 @@ namespace kwo170n
             switch (ab)
             {
                 case 1:
-                    prefix = Ega.K<object, object>(ac & 255, ".", 'ʉ', '˶');
+                    prefix = ConcatProxy.K<object, object>(ac & 255, ".", 'ʉ', '˶');
                     remaining = 5;
                     break;
                 case 3:
@@ -3546,7 +3546,7 @@ namespace kwo170n
                         }
                         catch (Exception)
                         {
-                            reason = Ega.K<object, object>(ab[1], ": Unassigned", 'ɧ', 'Ș');
+                            reason = ConcatProxy.K<object, object>(ab[1], ": Unassigned", 'ɧ', 'Ș');
                         }
                         throw new CodedException(xx, RvB.J<string, string, string>("Firewall error.", reason, ".", '«', 157));
                     }

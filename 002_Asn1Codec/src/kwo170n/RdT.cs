@@ -232,7 +232,7 @@ namespace kwo170n
 			//
 			if (request.y("MaxEntries")) {
 				if (request.a()) {
-					return Ega.K<object, object>("", state.j, 'ː', 'ʯ') as String;
+					return ConcatProxy.K<object, object>("", state.j, 'ː', 'ʯ') as String;
 				}
 				state.j = request.yx();
 				return "";

@@ -1835,7 +1835,7 @@ namespace kwo170n
 
 		internal static void g(GrowableByteBuffer builder, string prefix, string name, int value, string attributes)
 		{
-			T(builder, prefix, name, Ega.K<object, object>("", value, 'ö', '\u0089'), attributes);
+			T(builder, prefix, name, ConcatProxy.K<object, object>("", value, 'ö', '\u0089'), attributes);
 		}
 
 		internal static void T(GrowableByteBuffer builder, string prefix, string name, string value)
@@ -1880,7 +1880,7 @@ namespace kwo170n
 
 		internal static void X(GrowableByteBuffer builder, string name, int value, string attributes)
 		{
-			r(builder, name, Ega.K<object, object>("", value, 'Ȼ', 'Ʉ'), attributes);
+			r(builder, name, ConcatProxy.K<object, object>("", value, 'Ȼ', 'Ʉ'), attributes);
 		}
 
 		/// <summary>
@@ -1976,7 +1976,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					result = Ega.K<object, object>("", KQ(), 'ġ', 'Ş');
+					result = ConcatProxy.K<object, object>("", KQ(), 'ġ', 'Ş');
 				}
 				else
 				{

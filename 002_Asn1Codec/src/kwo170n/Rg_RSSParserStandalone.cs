@@ -321,7 +321,7 @@ namespace kwo170n
             {
                 if (tcfgV.a())
                 {
-                    return Ega.K<object, object>("", K(), 'ļ', 'Ń');
+                    return ConcatProxy.K<object, object>("", K(), 'ļ', 'Ń');
                 }
                 this.g(tcfgV.yx());
             }
@@ -333,7 +333,7 @@ namespace kwo170n
             {
                 if (tcfgV.a())
                 {
-                    return Ega.K<object, object>("", m_state.k, 'Đ', 'ů');
+                    return ConcatProxy.K<object, object>("", m_state.k, 'Đ', 'ů');
                 }
                 m_state.k = tcfgV.yx();
             }
@@ -360,7 +360,7 @@ namespace kwo170n
             {
                 if (tcfgV.a())
                 {
-                    return Ega.K<object, object>("", gli, 'Ǚ', 'Ʀ');
+                    return ConcatProxy.K<object, object>("", gli, 'Ǚ', 'Ʀ');
                 }
                 gli = tcfgV.B();
             }

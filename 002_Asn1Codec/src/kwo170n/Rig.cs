@@ -221,7 +221,7 @@ namespace kwo170n
 
             if (property.a())
             {
-                return Ega.K<object, object>("", timeoutUnit == 1, 'ɹ', 'Ȇ');
+                return ConcatProxy.K<object, object>("", timeoutUnit == 1, 'ɹ', 'Ȇ');
             }
 
             // Only the HopTimeoutInMilliseconds property is handled here. A true value makes
@@ -429,7 +429,7 @@ namespace kwo170n
                             tK();
                         }
 
-                        string message = Ega.K<object, object>("Hop ", currentHop, 'ˠ', 'ʟ');
+                        string message = ConcatProxy.K<object, object>("Hop ", currentHop, 'ˠ', 'ʟ');
                         if (state.e[currentHop] == 4)
                         {
                             hop.a(-1);

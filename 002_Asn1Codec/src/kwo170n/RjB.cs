@@ -84,7 +84,7 @@ namespace kwo170n
 					flag = !setting.a();
 					if (!flag)
 					{
-						result = Ega.K<object, object>("", this.K.bf(), '˹', 'ʆ');
+						result = ConcatProxy.K<object, object>("", this.K.bf(), '˹', 'ʆ');
 						return (string) result;
 					}
 					this.K.Du(setting.B());
@@ -123,7 +123,7 @@ namespace kwo170n
 								flag = !setting.a();
 								if (!flag)
 								{
-									result = Ega.K<object, object>("", this.L(), '̾', '́');
+									result = ConcatProxy.K<object, object>("", this.L(), '̾', '́');
 									return (string) result;
 								}
 								this.r(setting.yx());

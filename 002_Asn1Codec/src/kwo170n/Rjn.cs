@@ -189,7 +189,7 @@ internal sealed class Rjn : TextByteUtil {
           column = Fold(output, Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(b.B()), column, maxLength);
           // The whitespace character starts the next word, so folding places it at the head of the
           // continuation line.
-          b = new Riw(Ega.K<object, object>((object)v, "", '¸', 'Ç'));
+          b = new Riw(ConcatProxy.K<object, object>((object)v, "", '¸', 'Ç'));
         } else {
           b.Fz(v);
         }
@@ -299,7 +299,7 @@ internal sealed class Rjn : TextByteUtil {
       if (v == ' ' || v == '\t') {
         // Whitespace (do RFC2047 fold for long lines)
         buf = TwoPartConcatProxy.B<string, string>(buf, next, 't', 100);
-        next = Ega.K<object, object>((object)v, "", '̳', '͌');
+        next = ConcatProxy.K<object, object>((object)v, "", '̳', '͌');
         prev = "";
       } else if (v == '"') {
         // Looks at the last character of next to tell whether this quote is escaped.
@@ -322,7 +322,7 @@ internal sealed class Rjn : TextByteUtil {
           next = "";
         } else {
           // Escaped quote.
-          next = Ega.K<object, object>(next, (object)v, 'ˇ', 'ʸ');
+          next = ConcatProxy.K<object, object>(next, (object)v, 'ˇ', 'ʸ');
         }
       } else {
         string c2 = CharsetOf(v);

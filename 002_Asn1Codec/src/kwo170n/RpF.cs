@@ -62,7 +62,7 @@ internal sealed class RpF : Rdp, RHZ
 			{ 
 				if (property.a()) 
 				{
-					return Ega.K<object, object>("", parser.S(), 'ź', 'ą') as string;
+					return ConcatProxy.K<object, object>("", parser.S(), 'ź', 'ą') as string;
 				} 
 				else
 				{
@@ -73,7 +73,7 @@ internal sealed class RpF : Rdp, RHZ
 			{ 
 				if (property.a()) 
 				{
-					return Ega.K<object, object>("", f(), 'Π', 'ϟ') as string;
+					return ConcatProxy.K<object, object>("", f(), 'Π', 'ϟ') as string;
 				} 
 				else
 				{
@@ -86,7 +86,7 @@ internal sealed class RpF : Rdp, RHZ
 				{
 					// ReturnRawString is stored inverted in the parser, so both the getter and the
 					// setter negate the value.
-					return Ega.K<object, object>("", !parser.H(), 'Ē', 'ŭ') as string;
+					return ConcatProxy.K<object, object>("", !parser.H(), 'Ē', 'ŭ') as string;
 				} 
 				else
 				{
@@ -108,7 +108,7 @@ internal sealed class RpF : Rdp, RHZ
 			{ 
 				if (property.a()) 
 				{
-					return Ega.K<object, object>("", parser.X(), 'Έ', 'Ϸ') as string;
+					return ConcatProxy.K<object, object>("", parser.X(), 'Έ', 'Ϸ') as string;
 				} 
 				else
 				{
@@ -119,7 +119,7 @@ internal sealed class RpF : Rdp, RHZ
 			{ 
 				if (property.a()) 
 				{
-					return Ega.K<object, object>("", parser.D(), 'Κ', 'ϥ') as string;
+					return ConcatProxy.K<object, object>("", parser.D(), 'Κ', 'ϥ') as string;
 				} 
 				else
 				{
@@ -130,7 +130,7 @@ internal sealed class RpF : Rdp, RHZ
 			{ 
 				if (property.a()) 
 				{
-					return Ega.K<object, object>("", parser.u(), '\u008F', 'ð') as string;
+					return ConcatProxy.K<object, object>("", parser.u(), '\u008F', 'ð') as string;
 				} 
 				else
 				{
@@ -141,7 +141,7 @@ internal sealed class RpF : Rdp, RHZ
 			{ 
 				if (property.a()) 
 				{
-					return Ega.K<object, object>("", parser.a(), 'y', '\u0006') as string;
+					return ConcatProxy.K<object, object>("", parser.a(), 'y', '\u0006') as string;
 				} 
 				else
 				{
@@ -152,7 +152,7 @@ internal sealed class RpF : Rdp, RHZ
 			{ 
 				if (property.a()) 
 				{
-					return Ega.K<object, object>("", parser.v(), 'ƣ', 'ǜ') as string;
+					return ConcatProxy.K<object, object>("", parser.v(), 'ƣ', 'ǜ') as string;
 				} 
 				else
 				{
@@ -163,7 +163,7 @@ internal sealed class RpF : Rdp, RHZ
 			{ 
 				if (property.a()) 
 				{
-					return Ega.K<object, object>("", parser.E(), 'ƞ', 'ǡ') as string;
+					return ConcatProxy.K<object, object>("", parser.E(), 'ƞ', 'ǡ') as string;
 				} 
 				else
 				{

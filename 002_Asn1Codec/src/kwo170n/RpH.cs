@@ -473,7 +473,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    return Ega.K<object, object>("", ignoreUnidentifiedPackets, 'ȭ', 'ɒ');
+                    return ConcatProxy.K<object, object>("", ignoreUnidentifiedPackets, 'ȭ', 'ɒ');
                 }
             }
             else if (ab.y("RequestControls"))
@@ -506,7 +506,7 @@ namespace kwo170n
                 }
                 else
                 {
-                    return Ega.K<object, object>("", maxAttributes, 'ɒ', 'ȭ');
+                    return ConcatProxy.K<object, object>("", maxAttributes, 'ɒ', 'ȭ');
                 }
             }
             else if (ab.y("AuthMechanism") || ab.y("AuthScheme"))
@@ -517,14 +517,14 @@ namespace kwo170n
                 }
                 else
                 {
-                    return Ega.K<object, object>("", base.r(), 'Á', '¾');
+                    return ConcatProxy.K<object, object>("", base.r(), 'Á', '¾');
                 }
             }
             else if (ab.y("FriendlyGUID"))
             {
                 if (ab.a())
                 {
-                    return Ega.K<object, object>("", uA(), 'ə', 'Ȧ');
+                    return ConcatProxy.K<object, object>("", uA(), 'ə', 'Ȧ');
                 }
                 Dv(ab.B());
             }
@@ -532,7 +532,7 @@ namespace kwo170n
             {
                 if (ab.a())
                 {
-                    return Ega.K<object, object>("", uD(), 'Ň', 'ĸ');
+                    return ConcatProxy.K<object, object>("", uD(), 'Ň', 'ĸ');
                 }
                 Dq(ab.B());
             }
@@ -568,7 +568,7 @@ namespace kwo170n
             {
                 if (ab.a())
                 {
-                    return Ega.K<object, object>("", ldapState.r, 'Ǟ', 'ơ');
+                    return ConcatProxy.K<object, object>("", ldapState.r, 'Ǟ', 'ơ');
                 }
                 ldapState.r = ab.B();
             }
@@ -936,7 +936,7 @@ namespace kwo170n
                     // has since been overwritten by returned entries.
                     if (ldapState.H)
                     {
-                        AppendLog("size", Ega.K<object, object>(pO, "", 'Ώ', 'ϰ'), log);
+                        AppendLog("size", ConcatProxy.K<object, object>(pO, "", 'Ώ', 'ϰ'), log);
                         AppendLog("pageCookie", FormatBerDump(pageCookie), log);
                         for (int index = 0; index < ldapState.m.v(); index++)
                         {
@@ -953,7 +953,7 @@ namespace kwo170n
                         // the later page requests.
                         if (pO > 0)
                         {
-                            AppendLog("size", Ega.K<object, object>(pO, "", 'Ϟ', 'Ρ'), log);
+                            AppendLog("size", ConcatProxy.K<object, object>(pO, "", 'Ϟ', 'Ρ'), log);
                             RXH.a<ArrayList>(ldapState.m, 584, 564);
                             for (int index = 0; index < w(); index++)
                             {
@@ -1011,7 +1011,7 @@ namespace kwo170n
                     break;
                 case 9:
                     LogOperation("abandonRequest", nz - 1, log);
-                    AppendLog("abandonMessageId", Ega.K<object, object>(abandonMessageId, "", 'ǣ', 'Ɯ'), log);
+                    AppendLog("abandonMessageId", ConcatProxy.K<object, object>(abandonMessageId, "", 'ǣ', 'Ɯ'), log);
                     operation.f(abandonMessageId, AbandonRequestTag);
                     break;
                 case 10:
@@ -1305,7 +1305,7 @@ namespace kwo170n
                     {
                         inName = false;
                     }
-                    result = Ega.K<object, object>(result, current, 'ƽ', 'ǂ');
+                    result = ConcatProxy.K<object, object>(result, current, 'ƽ', 'ǂ');
                 }
                 else if (inQuotes)
                 {
@@ -1313,14 +1313,14 @@ namespace kwo170n
                     {
                         inQuotes = false;
                     }
-                    result = Ega.K<object, object>(result, current, 'Ƽ', 'ǃ');
+                    result = ConcatProxy.K<object, object>(result, current, 'Ƽ', 'ǃ');
                 }
                 else
                 {
                     if (current == '"')
                     {
                         inQuotes = true;
-                        result = Ega.K<object, object>(result, current, '̑', 'ͮ');
+                        result = ConcatProxy.K<object, object>(result, current, '̑', 'ͮ');
                     }
                     else
                     {
@@ -1328,7 +1328,7 @@ namespace kwo170n
                         {
                             break;
                         }
-                        result = Ega.K<object, object>(result, current, 'Γ', 'Ϭ');
+                        result = ConcatProxy.K<object, object>(result, current, 'Γ', 'Ϭ');
                     }
                 }
             }

@@ -253,7 +253,7 @@ namespace kwo170n
                 int indexClose = 0;
                 string xpathIdx = "";
 
-                if ((indexOpen = EMd.V<string>(nextNodeName, '[', 'Ȍ', 577)) > -1) {
+                if ((indexOpen = StringIndexOfProxy.V<string>(nextNodeName, '[', 'Ȍ', 577)) > -1) {
                     indexClose = SY.n<string>(nextNodeName, ']', indexOpen, 418, 493);
                     xpathIdx = SE.V<string>(TextByteUtil.Sk(nextNodeName, indexOpen + 1, indexClose), 770, 818);
                     nextNodeName = SE.V<string>(TextByteUtil.Sk(nextNodeName, 0, indexOpen), 467, 483);
@@ -301,7 +301,7 @@ namespace kwo170n
                     else if (Fwa.K<string, string>(xpathIdx, "last()", 'ŉ', 266)) {
                         // last
                         int idxDash = 0;
-                        if ((indexOpen = EMd.V<string>(xpathIdx, '-', 'Ȥ', 617)) > -1) {
+                        if ((indexOpen = StringIndexOfProxy.V<string>(xpathIdx, '-', 'Ȥ', 617)) > -1) {
                             string offset = SE.V<string>(TextByteUtil.BI(xpathIdx, indexOpen + 1), 499, 451);
                             if (IsNumber(offset)) {
                                 idxDash = ParseNumber(offset);

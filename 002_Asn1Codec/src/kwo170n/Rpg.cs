@@ -151,7 +151,7 @@ namespace kwo170n
             if (jnVar.y("CacheContent"))
             {
                 if (!jnVar.a())
-                    return Ega.K<object, object>("", S(), 'ʟ', 'ˠ') as string;
+                    return ConcatProxy.K<object, object>("", S(), 'ʟ', 'ˠ') as string;
                 // The CacheContent setting updates the flag and returns an empty string; a
                 // non-boolean value returns an error message instead.
                 P(jnVar.B());

@@ -553,7 +553,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)settings.t, 'δ', 'ϋ');
+					return ConcatProxy.K<object, object>("", (object)settings.t, 'δ', 'ϋ');
 				}
 				settings.t = setting.B();
 			}
@@ -561,7 +561,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)settings.n, 'Đ', 'ů');
+					return ConcatProxy.K<object, object>("", (object)settings.n, 'Đ', 'ů');
 				}
 				settings.n = setting.B();
 			}
@@ -569,7 +569,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)Z(), '~', '\u0001');
+					return ConcatProxy.K<object, object>("", (object)Z(), '~', '\u0001');
 				}
 				i(setting.yx());
 			}
@@ -577,7 +577,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)pr(), 'Đ', 'ů');
+					return ConcatProxy.K<object, object>("", (object)pr(), 'Đ', 'ů');
 				}
 				u(setting.yx());
 			}
@@ -585,7 +585,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)YC(), 'ζ', 'ω');
+					return ConcatProxy.K<object, object>("", (object)YC(), 'ζ', 'ω');
 				}
 				Hc(setting.B());
 			}
@@ -593,7 +593,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)YH(), 'Ġ', 'ş');
+					return ConcatProxy.K<object, object>("", (object)YH(), 'Ġ', 'ş');
 				}
 				HY(setting.B());
 			}
@@ -601,7 +601,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)base.Hi, 'Ư', 'ǐ');
+					return ConcatProxy.K<object, object>("", (object)base.Hi, 'Ư', 'ǐ');
 				}
 				He(setting.yx());
 			}
@@ -609,7 +609,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)settings.e, '̹', '͆');
+					return ConcatProxy.K<object, object>("", (object)settings.e, '̹', '͆');
 				}
 				settings.e = setting.yx();
 			}
@@ -637,7 +637,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)f(), 'Υ', 'Ϛ');
+					return ConcatProxy.K<object, object>("", (object)f(), 'Υ', 'Ϛ');
 				}
 				J(setting.yx());
 			}
@@ -653,7 +653,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)base.Hr, 'è', '\u0097');
+					return ConcatProxy.K<object, object>("", (object)base.Hr, 'è', '\u0097');
 				}
 				base.Hr = setting.yx();
 			}
@@ -677,7 +677,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)authTagLength, 'ɐ', 'ȯ');
+					return ConcatProxy.K<object, object>("", (object)authTagLength, 'ɐ', 'ȯ');
 				}
 				authTagLength = setting.yx();
 			}
@@ -685,7 +685,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)YZ(), 'ǹ', 'Ɔ');
+					return ConcatProxy.K<object, object>("", (object)YZ(), 'ǹ', 'Ɔ');
 				}
 				Hg(setting.yy());
 			}
@@ -693,7 +693,7 @@ namespace kwo170n
 			{
 				if (setting.a())
 				{
-					return Ega.K<object, object>("", (object)ivLength, 'ƨ', 'Ǘ');
+					return ConcatProxy.K<object, object>("", (object)ivLength, 'ƨ', 'Ǘ');
 				}
 				ivLength = setting.yx();
 			}

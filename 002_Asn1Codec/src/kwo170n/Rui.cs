@@ -160,7 +160,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", keySize, 'Σ', 'Ϝ');
+                    return (string)ConcatProxy.K<object, object>("", keySize, 'Σ', 'Ϝ');
                 }
                 keySize = setting.yx();
             }
@@ -175,7 +175,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", closeInputStreamAfterProcessing, 'ͭ', '̒');
+                    return (string)ConcatProxy.K<object, object>("", closeInputStreamAfterProcessing, 'ͭ', '̒');
                 }
                 closeInputStreamAfterProcessing = setting.B();
             }
@@ -183,7 +183,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", keys.o.S(), '͔', '̫');
+                    return (string)ConcatProxy.K<object, object>("", keys.o.S(), '͔', '̫');
                 }
                 // KeyFormat is applied to both the key and the signer key so that the two always
                 // share one format.
@@ -208,7 +208,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return (string)Ega.K<object, object>("", hashSignatureFormat, ':', 'E');
+                    return (string)ConcatProxy.K<object, object>("", hashSignatureFormat, ':', 'E');
                 }
                 hashSignatureFormat = setting.yx();
             }

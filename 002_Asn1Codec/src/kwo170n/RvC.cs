@@ -566,17 +566,17 @@ namespace kwo170n
                 }
                 // Opcode occupies bits 11..14 (mask 0x7800).
                 this.Log("\t\topcode = ").Log(OpcodeToString((flags & 30720) >> 11));
-                this.Log(", id = ").Log(Ega.K<object, object>("", id, 'Ɛ', 'ǯ'));
+                this.Log(", id = ").Log(ConcatProxy.K<object, object>("", id, 'Ɛ', 'ǯ'));
                 this.Log(", rcode = ").Log(ResponseCodeToString(this.statusCode)).Log("\r\n");
                 this.Log("\t\theader flags: ").Log(HeaderFlagsToString(flags)).Log("\r\n");
                 int questionCount = (response[offset++] & 255) * ByteBase + (response[offset++] & 255);
                 int answerCount = (response[offset++] & 255) * ByteBase + (response[offset++] & 255);
                 int authorityCount = (response[offset++] & 255) * ByteBase + (response[offset++] & 255);
                 int additionalCount = (response[offset++] & 255) * ByteBase + (response[offset++] & 255);
-                this.Log("\t\tquestions = ").Log(Ega.K<object, object>("", questionCount, 'Ȇ', 'ɹ'));
-                this.Log(", answers = ").Log(Ega.K<object, object>("", answerCount, 'ʢ', '˝'));
-                this.Log(", authority records = ").Log(Ega.K<object, object>("", authorityCount, 'Ƞ', 'ɟ'));
-                this.Log(", additional = ").Log(Ega.K<object, object>("", additionalCount, '͔', '̫')).Log("\r\n").Log("\r\n");
+                this.Log("\t\tquestions = ").Log(ConcatProxy.K<object, object>("", questionCount, 'Ȇ', 'ɹ'));
+                this.Log(", answers = ").Log(ConcatProxy.K<object, object>("", answerCount, 'ʢ', '˝'));
+                this.Log(", authority records = ").Log(ConcatProxy.K<object, object>("", authorityCount, 'Ƞ', 'ɟ'));
+                this.Log(", additional = ").Log(ConcatProxy.K<object, object>("", additionalCount, '͔', '̫')).Log("\r\n").Log("\r\n");
                 this.responseBuffer.N(response, response.Length);
                 for (int i = 0; i < questionCount; i++)
                 {
@@ -812,7 +812,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return Ega.K<object, object>("", this.connectionMode, 'r', '\r');
+                    return ConcatProxy.K<object, object>("", this.connectionMode, 'r', '\r');
                 }
                 this.connectionMode = setting.yx();
             }
@@ -820,7 +820,7 @@ namespace kwo170n
             {
                 if (setting.a())
                 {
-                    return Ega.K<object, object>("", this.useDnsApi, 'ȳ', 'Ɍ');
+                    return ConcatProxy.K<object, object>("", this.useDnsApi, 'ȳ', 'Ɍ');
                 }
                 this.useDnsApi = setting.B();
             }
@@ -848,7 +848,7 @@ namespace kwo170n
         {
             this.Log("\t->\t").Log(record.i()).Log("\r\n");
             this.Log("\t\ttype\t= ").Log(TwoPartConcatProxy.B<string, string>("", record.B(), 'S', 67)).Log("\r\n");
-            this.Log("\t\tttl\t= ").Log(Ega.K<object, object>("", record.K(), '¿', 'À')).Log("\r\n");
+            this.Log("\t\tttl\t= ").Log(ConcatProxy.K<object, object>("", record.K(), '¿', 'À')).Log("\r\n");
             for (int i = 0; i < record.D(); i++)
             {
                 record.O(i);

@@ -148,7 +148,7 @@ namespace kwo170n
           str1 = "";
         }
         else
-          str1 = Ega.K<object, object>("", (object) this.O(), 'Â', '½');
+          str1 = ConcatProxy.K<object, object>("", (object) this.O(), 'Â', '½');
       }
       else if (ab.y("InBufferSize"))
       {
@@ -158,7 +158,7 @@ namespace kwo170n
           str1 = "";
         }
         else
-          str1 = Ega.K<object, object>("", (object) this.H(), 'Ǜ', 'Ƥ');
+          str1 = ConcatProxy.K<object, object>("", (object) this.H(), 'Ǜ', 'Ƥ');
       }
       else if (ab.y("OutBufferSize"))
       {
@@ -168,7 +168,7 @@ namespace kwo170n
           str1 = "";
         }
         else
-          str1 = Ega.K<object, object>("", (object) this.r(), 'Œ', 'ĭ');
+          str1 = ConcatProxy.K<object, object>("", (object) this.r(), 'Œ', 'ĭ');
       }
       else if (ab.y("AbsoluteTimeout"))
       {
@@ -178,7 +178,7 @@ namespace kwo170n
           str1 = "";
         }
         else
-          str1 = Ega.K<object, object>("", (object) base.N(), 'ɡ', 'Ȟ');
+          str1 = ConcatProxy.K<object, object>("", (object) base.N(), 'ɡ', 'Ȟ');
       }
       else if (ab.y("TimeToLive"))
       {
@@ -188,7 +188,7 @@ namespace kwo170n
           str1 = "";
         }
         else
-          str1 = Ega.K<object, object>("", (object) this.sR(), 'ģ', 'Ŝ');
+          str1 = ConcatProxy.K<object, object>("", (object) this.sR(), 'ģ', 'Ŝ');
       }
       else if (ab.y("QOSFlags"))
       {
@@ -198,7 +198,7 @@ namespace kwo170n
           str1 = "";
         }
         else
-          str1 = Ega.K<object, object>("", (object) this.B(), '̤', '͛');
+          str1 = ConcatProxy.K<object, object>("", (object) this.B(), '̤', '͛');
       }
       else if (ab.y("ShareLocalPort"))
       {
@@ -208,7 +208,7 @@ namespace kwo170n
           str1 = "";
         }
         else
-          str1 = Ega.K<object, object>("", (object) this.g(), 'ř', 'Ħ');
+          str1 = ConcatProxy.K<object, object>("", (object) this.g(), 'ř', 'Ħ');
       }
       else if (ab.y("SocketHandle"))
       {
@@ -218,17 +218,17 @@ namespace kwo170n
           str1 = "";
         }
         else
-          str1 = Ega.K<object, object>("", this.T(), '˩', 'ʖ');
+          str1 = ConcatProxy.K<object, object>("", this.T(), '˩', 'ʖ');
       }
       else if (ab.y("UseIPv6"))
       {
         if (ab.a())
         {
-          str1 = Ega.K<object, object>("", (object) this.gry, '\\', '#');
+          str1 = ConcatProxy.K<object, object>("", (object) this.gry, '\\', '#');
         }
         else
         {
-          if (StringEqualsProxy.Q<string, string>(SE.V<string>(ab.C(), 759, 711), Ega.K<object, object>((object) 2, "", 'E', ':'), 311, 269))
+          if (StringEqualsProxy.Q<string, string>(SE.V<string>(ab.C(), 759, 711), ConcatProxy.K<object, object>((object) 2, "", 'E', ':'), 311, 269))
           {
             this.gry = true;
             this.grz = 2;
@@ -245,7 +245,7 @@ namespace kwo170n
       {
         if (ab.a())
         {
-          str1 = Ega.K<object, object>("", (object) this.gsd, '\u000E', 'q');
+          str1 = ConcatProxy.K<object, object>("", (object) this.gsd, '\u000E', 'q');
         }
         else
         {
@@ -287,7 +287,7 @@ namespace kwo170n
       {
         if (ab.a())
         {
-          str1 = Ega.K<object, object>("", (object) this.gse, 'Ø', '§');
+          str1 = ConcatProxy.K<object, object>("", (object) this.gse, 'Ø', '§');
         }
         else
         {
@@ -309,7 +309,7 @@ namespace kwo170n
       {
         if (ab.a())
         {
-          str1 = Ega.K<object, object>("", (object) this.BB(), 'î', '\u0091');
+          str1 = ConcatProxy.K<object, object>("", (object) this.BB(), 'î', '\u0091');
         }
         else
         {
@@ -320,7 +320,7 @@ namespace kwo170n
       else if (ab.y("AddressFamily"))
       {
         if (ab.a())
-          str1 = Ega.K<object, object>("", (object) (int) this.state.y, 'Ή', '϶');
+          str1 = ConcatProxy.K<object, object>("", (object) (int) this.state.y, 'Ή', '϶');
         else
         {
           this.state.y = (AddressFamily) ab.yx();

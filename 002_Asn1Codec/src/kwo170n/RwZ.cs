@@ -978,7 +978,7 @@ namespace kwo170n
 				af = q.m();
 				break;
 				default:
-				throw new CodedException(Ega.K<object, object>("Invalid sizeBytes=", (object)z, '°', 'Ï'));
+				throw new CodedException(ConcatProxy.K<object, object>("Invalid sizeBytes=", (object)z, '°', 'Ï'));
 			}
 			goto L1;
 			L0: ;
@@ -1007,7 +1007,7 @@ namespace kwo170n
 				break;
 				default:
 				ae += ab;
-				throw new CodedException(Ega.K<object, object>("Invalid intSize=", (object)ab, 'Ɓ', 'Ǿ'));
+				throw new CodedException(ConcatProxy.K<object, object>("Invalid intSize=", (object)ab, 'Ɓ', 'Ǿ'));
 			}
 			L1: ;
 			bool ao = ae < af;
@@ -1041,7 +1041,7 @@ namespace kwo170n
 				al = q.m();
 				break;
 				default:
-				throw new CodedException(Ega.K<object, object>("Invalid sizeBytes=", (object)z, 'ǳ', 'ƌ'));
+				throw new CodedException(ConcatProxy.K<object, object>("Invalid sizeBytes=", (object)z, 'ǳ', 'ƌ'));
 			}
 			ah += z;
 			goto L1;
@@ -1069,7 +1069,7 @@ namespace kwo170n
 				ListAddProxy.R<object, System.Collections.ArrayList>(ae, (object)am, 378, 281);
 				break;
 				default:
-				throw new CodedException(Ega.K<object, object>("Invalid typeSize=", (object)ab, 'ϴ', '\u038B'));
+				throw new CodedException(ConcatProxy.K<object, object>("Invalid typeSize=", (object)ab, 'ϴ', '\u038B'));
 			}
 			ah += ab;
 			ao = 0;
@@ -1089,7 +1089,7 @@ namespace kwo170n
 				ao = q.m();
 				break;
 				default:
-				throw new CodedException(Ega.K<object, object>("Invalid itemLenSize=", (object)ac, 'ʿ', 'ˀ'));
+				throw new CodedException(ConcatProxy.K<object, object>("Invalid itemLenSize=", (object)ac, 'ʿ', 'ˀ'));
 			}
 			ah += ac;
 			aq = q.uh(ao);
@@ -1194,7 +1194,7 @@ namespace kwo170n
 			hzf = Asn1Codec.PemEncodingHelper.DecodeAsciiText(((Rvp)@as).uh(((Rvp)@as).P()));
 			goto L8;
 			L7: ;
-			N(47, Ega.K<object, object>("Unsupported extension: ", (object)af, 'ŝ', 'Ģ'));
+			N(47, ConcatProxy.K<object, object>("Unsupported extension: ", (object)af, 'ŝ', 'Ģ'));
 			L8: ;
 			ae++;
 			L9: ;
@@ -1446,7 +1446,7 @@ namespace kwo170n
 						}
 						L2: ;
 						az = ((byte[])(object)at)[((object)at as byte[]).Length - ax - 1];
-						Pa(Ega.K<object, object>("Data realContentType:", (object)az, 'Ɖ', 'Ƕ'));
+						Pa(ConcatProxy.K<object, object>("Data realContentType:", (object)az, 'Ɖ', 'Ƕ'));
 						at = TextByteUtil.S((byte[])(object)at, 0, ((byte[])(object)at).Length - ax - 1);
 						((Rvp)z).uP(az);
 					}
@@ -1920,7 +1920,7 @@ namespace kwo170n
 				X(q, ac);
 				break;
 				default:
-				ff(Ega.K<object, object>("Unexpected Handshake message: ", (object)ab, 'ω', 'ζ'));
+				ff(ConcatProxy.K<object, object>("Unexpected Handshake message: ", (object)ab, 'ω', 'ζ'));
 				break;
 			}
 		}
@@ -2045,7 +2045,7 @@ namespace kwo170n
 			ax = aq;
 			if (!ax)
 			{
-				N(50, Ega.K<object, object>("Cannot find a matching group id in HELLO_RETRY_REQUEST, the selected groupid is: ", (object)ah, 'ʍ', '˲'));
+				N(50, ConcatProxy.K<object, object>("Cannot find a matching group id in HELLO_RETRY_REQUEST, the selected groupid is: ", (object)ah, 'ʍ', '˲'));
 			}
 			hzm.M.hxu = ah;
 			Sb();
@@ -2429,7 +2429,7 @@ namespace kwo170n
 					throw new CodedException(278, "Could not agree on a cipher suite");
 				}
 				ff(Pl(ab));
-				ff(Ega.K<object, object>("Selected Cipher Suite: ", by as RwO, 'ɟ', 'Ƞ'));
+				ff(ConcatProxy.K<object, object>("Selected Cipher Suite: ", by as RwO, 'ɟ', 'Ƞ'));
 				ci = !Sc() || RwM.E(ab) || hzi;
 				if (!ci)
 				{
@@ -2761,7 +2761,7 @@ namespace kwo170n
 				throw new CodedException(278, "Could not agree on a cipher suite");
 			}
 			ff(Pl(z));
-			ff(Ega.K<object, object>("Selected Cipher Suite: ", al as RwO, 'g', '\u0018'));
+			ff(ConcatProxy.K<object, object>("Selected Cipher Suite: ", al as RwO, 'g', '\u0018'));
 			am = q.uh(ac);
 			am = De();
 			ao = q.uh(ae);
@@ -3119,7 +3119,7 @@ namespace kwo170n
 							bo = bb;
 							if (!bo)
 							{
-								N(50, Ega.K<object, object>("Cannot find a matching group id in HELLO_RETRY_REQUEST, the selected groupid is: ", (object)bc, 'Ś', 'ĥ'));
+								N(50, ConcatProxy.K<object, object>("Cannot find a matching group id in HELLO_RETRY_REQUEST, the selected groupid is: ", (object)bc, 'Ś', 'ĥ'));
 							}
 							hzm.M.hxu = bc;
 						}
@@ -3739,7 +3739,7 @@ namespace kwo170n
 			}
 			else
 			{
-				throw new CodedException(Ega.K<object, object>("Unsupported curve type: ", (object)ae, 'ą', 'ź'));
+				throw new CodedException(ConcatProxy.K<object, object>("Unsupported curve type: ", (object)ae, 'ą', 'ź'));
 			}
 			am = q.g();
 			ao = am - ac;
@@ -5400,7 +5400,7 @@ namespace kwo170n
 			catch (System.Exception bd)
 			{
 				aq = bd;
-				this.T(I, Ega.K<object, object>("Error verifying certificate chain: ", (object)aq as System.Exception, 'ι', 'φ'));
+				this.T(I, ConcatProxy.K<object, object>("Error verifying certificate chain: ", (object)aq as System.Exception, 'ι', 'φ'));
 				ab = RwX.hws;
 				ac = "Error verifying certificate chain.";
 			}
@@ -6198,11 +6198,11 @@ namespace kwo170n
 				ah = z[af] >= 32 && !(z[af] > 126);
 				if (!ah)
 				{
-					ae = Ega.K<object, object>((string)(object)ae, (object)'.', 'ő', 'Į');
+					ae = ConcatProxy.K<object, object>((string)(object)ae, (object)'.', 'ő', 'Į');
 				}
 				else
 				{
-					ae = Ega.K<object, object>((string)(object)ae, (object)(char)z[af], 'Đ', 'ů');
+					ae = ConcatProxy.K<object, object>((string)(object)ae, (object)(char)z[af], 'Đ', 'ů');
 				}
 				ah = !((af + 1) % 16 == 0);
 				if (!ah)

@@ -78,7 +78,7 @@ namespace kwo170n {
             return result;
         }
         public override void RW(string name) {
-            if (EMd.V<string>(name, ':', 'Ú', 151) > -1) {
+            if (StringIndexOfProxy.V<string>(name, ':', 'Ú', 151) > -1) {
                 throw new ua("clearAttr", "The Settings item only supports delete one attribute at one time.");
             }
             IFeedElement request = this.h.m();
@@ -310,7 +310,7 @@ namespace kwo170n {
                 for (int i = 0; i < names.R(); i++) {
                     this.state.q.l("<Attr>").l("<Name");
                     string attributeName = (string)names.c(i);
-                    int colon = EMd.V<string>(attributeName, ':', '-', 96);
+                    int colon = StringIndexOfProxy.V<string>(attributeName, ':', '-', 96);
                     if (colon > 0) {
                         string prefix = Ek.M(attributeName, 0, colon);
                         string namespaceUri = item.Rn(prefix);
@@ -392,7 +392,7 @@ namespace kwo170n {
                 try {
                     Epk address = new Epk(((nki)request).Rj());
                     string name = CO.bu(address.P());
-                    int dot = EMd.V<string>(name, '.', '4', 121);
+                    int dot = StringIndexOfProxy.V<string>(name, '.', '4', 121);
                     if (dot > 0) {
                         name = Ek.M(name, 0, dot);
                     }
@@ -459,7 +459,7 @@ namespace kwo170n {
                     }
                     if (!multiple || count > 0) {
                         string maxOccurs = "1";
-                        if (EMd.V<string>(columnName, '#', 'Α', 988) > 0) {
+                        if (StringIndexOfProxy.V<string>(columnName, '#', 'Α', 988) > 0) {
                             columnName = Ek.M(columnName, 0, aR.h<string>(columnName, 'ǃ', 'Ʀ') - 1);
                             maxOccurs = "unbounded";
                         }
@@ -487,7 +487,7 @@ namespace kwo170n {
                 }
                 if (!multiple || count > 0) {
                     string maxOccurs = "1";
-                    if (EMd.V<string>(columnName, '#', '\u001F', 82) > 0) {
+                    if (StringIndexOfProxy.V<string>(columnName, '#', '\u001F', 82) > 0) {
                         columnName = Ek.M(columnName, 0, aR.h<string>(columnName, 'Ą', 'š') - 1);
                         maxOccurs = "unbounded";
                     }

@@ -879,7 +879,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", BI(), '͚', '̥');
+                    return ConcatProxy.K<object, object>("", BI(), '͚', '̥');
                 }
                 HD(setting.c());
                 return "";
@@ -888,7 +888,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", Be(), 'Ɋ', 'ȵ');
+                    return ConcatProxy.K<object, object>("", Be(), 'Ɋ', 'ȵ');
                 }
                 this.Hu(setting.c());
                 return "";
@@ -897,7 +897,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", BW(), 'Q', '.');
+                    return ConcatProxy.K<object, object>("", BW(), 'Q', '.');
                 }
                 HP(setting.c());
                 return "";
@@ -906,7 +906,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", this.BM(), 'ƥ', 'ǚ');
+                    return ConcatProxy.K<object, object>("", this.BM(), 'ƥ', 'ǚ');
                 }
                 Hr(setting.c());
                 return "";
@@ -915,7 +915,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", Bq(), 'È', '·');
+                    return ConcatProxy.K<object, object>("", Bq(), 'È', '·');
                 }
                 this.Hn(setting.c());
                 return "";
@@ -924,7 +924,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", this.BY(), '½', 'Â');
+                    return ConcatProxy.K<object, object>("", this.BY(), '½', 'Â');
                 }
                 Ht(setting.c());
                 return "";
@@ -933,7 +933,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", state.d, 'ȭ', 'ɒ');
+                    return ConcatProxy.K<object, object>("", state.d, 'ȭ', 'ɒ');
                 }
                 state.d = setting.c();
                 return "";
@@ -942,7 +942,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", BJ(), '+', 'T');
+                    return ConcatProxy.K<object, object>("", BJ(), '+', 'T');
                 }
                 this.Ha(setting.c());
                 return "";
@@ -951,7 +951,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", BA(), '̤', '͛');
+                    return ConcatProxy.K<object, object>("", BA(), '̤', '͛');
                 }
                 Hx(setting.c());
                 return "";
@@ -960,7 +960,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", this.BO(), 'ώ', 'α');
+                    return ConcatProxy.K<object, object>("", this.BO(), 'ώ', 'α');
                 }
                 this.HL(setting.c());
                 return "";
@@ -969,7 +969,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", this.Bp(), '˿', 'ʀ');
+                    return ConcatProxy.K<object, object>("", this.Bp(), '˿', 'ʀ');
                 }
                 HW(setting.c());
                 return "";
@@ -986,7 +986,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", this.K(), 'ʷ', 'ˈ');
+                    return ConcatProxy.K<object, object>("", this.K(), 'ʷ', 'ˈ');
                 }
                 r(setting.c());
                 return "";
@@ -995,7 +995,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", this.g(), 'ǯ', 'Ɛ');
+                    return ConcatProxy.K<object, object>("", this.g(), 'ǯ', 'Ɛ');
                 }
                 this.L(setting.c());
                 return "";
@@ -1004,7 +1004,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", H(), 'Ø', '§');
+                    return ConcatProxy.K<object, object>("", H(), 'Ø', '§');
                 }
                 this.Z(setting.a());
                 return "";
@@ -1013,7 +1013,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", N(), 'ń', 'Ļ');
+                    return ConcatProxy.K<object, object>("", N(), 'ń', 'Ļ');
                 }
                 D(setting.a());
                 return "";
@@ -1022,7 +1022,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", this.C(), 'B', '=');
+                    return ConcatProxy.K<object, object>("", this.C(), 'B', '=');
                 }
                 u(setting.a());
                 return "";
@@ -1031,7 +1031,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", state.r, 'Ɖ', 'Ƕ');
+                    return ConcatProxy.K<object, object>("", state.r, 'Ɖ', 'Ƕ');
                 }
                 state.r = setting.a();
                 return "";
@@ -1042,11 +1042,11 @@ namespace kwo170n
             }
             if (setting.r("MessageInSourceAddressTON") && setting.i())
             {
-                return Ega.K<object, object>("", gis, 'ϧ', 'Θ');
+                return ConcatProxy.K<object, object>("", gis, 'ϧ', 'Θ');
             }
             if (setting.r("MessageInSourceAddressNPI") && setting.i())
             {
-                return Ega.K<object, object>("", messageInSourceNpi, 'Ȼ', 'Ʉ');
+                return ConcatProxy.K<object, object>("", messageInSourceNpi, 'Ȼ', 'Ʉ');
             }
             if (setting.r("MessageInSourceAddress") && setting.i())
             {
@@ -1054,11 +1054,11 @@ namespace kwo170n
             }
             if (setting.r("MessageInDestinationAddressTON") && setting.i())
             {
-                return Ega.K<object, object>("", messageInDestinationTon, 'Ŵ', 'ċ');
+                return ConcatProxy.K<object, object>("", messageInDestinationTon, 'Ŵ', 'ċ');
             }
             if (setting.r("MessageInDestinationAddressNPI") && setting.i())
             {
-                return Ega.K<object, object>("", state.U, 'σ', 'μ');
+                return ConcatProxy.K<object, object>("", state.U, 'σ', 'μ');
             }
             if (setting.r("MessageInDestinationAddress") && setting.i())
             {
@@ -1066,15 +1066,15 @@ namespace kwo170n
             }
             if (setting.r("MessageInESMClass") && setting.i())
             {
-                return Ega.K<object, object>("", state.t, 'Ÿ', 'ć');
+                return ConcatProxy.K<object, object>("", state.t, 'Ÿ', 'ć');
             }
             if (setting.r("MessageInProtID") && setting.i())
             {
-                return Ega.K<object, object>("", state.c, '\u00AD', 'Ò');
+                return ConcatProxy.K<object, object>("", state.c, '\u00AD', 'Ò');
             }
             if (setting.r("MessageInPriority") && setting.i())
             {
-                return Ega.K<object, object>("", messageInPriority, '˘', 'ʧ');
+                return ConcatProxy.K<object, object>("", messageInPriority, '˘', 'ʧ');
             }
             if (setting.r("messageInScheduledDelivery") && setting.i())
             {
@@ -1086,19 +1086,19 @@ namespace kwo170n
             }
             if (setting.r("MessageInRegisteredDelivery") && setting.i())
             {
-                return Ega.K<object, object>("", messageInRegisteredDelivery, 'Ϩ', 'Η');
+                return ConcatProxy.K<object, object>("", messageInRegisteredDelivery, 'Ϩ', 'Η');
             }
             if (setting.r("MessageInReplaceIfPresent") && setting.i())
             {
-                return Ega.K<object, object>("", messageInReplaceIfPresent, 'Ɔ', 'ǹ');
+                return ConcatProxy.K<object, object>("", messageInReplaceIfPresent, 'Ɔ', 'ǹ');
             }
             if (setting.r("MessageInDataCoding") && setting.i())
             {
-                return Ega.K<object, object>("", messageInDataCoding, 'ϩ', 'Ζ');
+                return ConcatProxy.K<object, object>("", messageInDataCoding, 'ϩ', 'Ζ');
             }
             if (setting.r("MessageInSMDefaultMsgId") && setting.i())
             {
-                return Ega.K<object, object>("", state.s, 'ȹ', 'Ɇ');
+                return ConcatProxy.K<object, object>("", state.s, 'ȹ', 'Ɇ');
             }
             if (setting.r("MessageInMessage") && setting.i())
             {
@@ -1125,7 +1125,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", state.k, 'ɇ', 'ȸ');
+                    return ConcatProxy.K<object, object>("", state.k, 'ɇ', 'ȸ');
                 }
                 state.k = setting.a();
                 return "";
@@ -1138,7 +1138,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", splitMessageMethod, 'ʠ', '˟');
+                    return ConcatProxy.K<object, object>("", splitMessageMethod, 'ʠ', '˟');
                 }
                 splitMessageMethod = setting.c();
                 return "";
@@ -1155,7 +1155,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", git, 'Ÿ', 'ć');
+                    return ConcatProxy.K<object, object>("", git, 'Ÿ', 'ć');
                 }
                 git = setting.a();
                 return "";
@@ -1164,7 +1164,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", wh, 'ū', 'Ĕ');
+                    return ConcatProxy.K<object, object>("", wh, 'ū', 'Ĕ');
                 }
                 wh = setting.c();
                 return "";
@@ -1182,7 +1182,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", this.wT, 'ʾ', 'ˁ');
+                    return ConcatProxy.K<object, object>("", this.wT, 'ʾ', 'ˁ');
                 }
                 this.wT = setting.c();
                 return "";
@@ -1191,7 +1191,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", this.wa, '^', '!');
+                    return ConcatProxy.K<object, object>("", this.wa, '^', '!');
                 }
                 this.wa = setting.c();
                 return "";
@@ -1200,7 +1200,7 @@ namespace kwo170n
             {
                 if (setting.i())
                 {
-                    return Ega.K<object, object>("", cimdMaxLength, 'Ó', '¬');
+                    return ConcatProxy.K<object, object>("", cimdMaxLength, 'Ó', '¬');
                 }
                 cimdMaxLength = setting.c();
                 return "";
@@ -1471,7 +1471,7 @@ namespace kwo170n
                 byte[] code = K(RBg.m<string>(text, position, 'ͷ', 'ͻ'));
                 if (code == null || code.Length == 0)
                 {
-                    throw new OpmlException(Ega.K<object, object>("Can not encode char in 7 bits:", RBg.m<string>(text, position, '=', '1'), 'ȗ', 'ɨ'));
+                    throw new OpmlException(ConcatProxy.K<object, object>("Can not encode char in 7 bits:", RBg.m<string>(text, position, '=', '1'), 'ȗ', 'ɨ'));
                 }
                 septets.Append(code);
             }
@@ -1486,7 +1486,7 @@ namespace kwo170n
                     byte current = septets.w()[index];
                     byte shifted = (byte)(current << bits & 255);
                     byte value = (byte)((shifted | carry << 8 - bits >> 8 - bits) & 255);
-                    packed.S(Ega.K<object, object>((char)value, "", 'ͅ', '̺'));
+                    packed.S(ConcatProxy.K<object, object>((char)value, "", 'ͅ', '̺'));
                     carry = (byte)(current >> 8 - bits & 255);
                     bits--;
                     index++;
@@ -1507,7 +1507,7 @@ namespace kwo170n
                     byte low = (byte)(current >> position & 255);
                     byte high = (byte)(next << 7 - position & 255);
                     byte value = (byte)((low | high) & 255);
-                    packed.S(Ega.K<object, object>((char)value, "", 'ͷ', '̈'));
+                    packed.S(ConcatProxy.K<object, object>((char)value, "", 'ͷ', '̈'));
                 }
             }
             return packed.w();
@@ -1870,7 +1870,7 @@ namespace kwo170n
             {
                 int sequence = this.wu;
                 u(command, 0, state.y);
-                return Ega.K<object, object>("", sequence, 'Ɠ', 'Ǭ');
+                return ConcatProxy.K<object, object>("", sequence, 'Ɠ', 'Ǭ');
             }
             CimdWriter response = u(command, state.y);
             if (response.GetWrittenLength() == 0)
@@ -2519,7 +2519,7 @@ namespace kwo170n
             {
                 int packetNumber = request.GetSequenceNumber();
                 SendPacket(request);
-                return Ega.K<object, object>("", packetNumber, '\u0007', 'x');
+                return ConcatProxy.K<object, object>("", packetNumber, '\u0007', 'x');
             }
             CimdMessage response = Exchange(request, false);
             CheckResponse(response, false);

@@ -413,7 +413,7 @@ namespace kwo170n
             bool v22 = ((StringTools.jd(identifier) != true));
             if (v22)
             {
-                v22 = !(EMd.V<string>(identifier, '[', '\u0189', 452) == -1 && EMd.V<string>(identifier, ']', '\u029A', 727) == -1);
+                v22 = !(StringIndexOfProxy.V<string>(identifier, '[', '\u0189', 452) == -1 && StringIndexOfProxy.V<string>(identifier, ']', '\u029A', 727) == -1);
                 if (v22)
                 {
                     identifier = StringTools.Kx(identifier,"\"","\"\"");

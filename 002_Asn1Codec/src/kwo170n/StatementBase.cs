@@ -98,7 +98,7 @@ namespace kwo170n
 							text.l(", ");
 						}
 						// An unnamed parameter is logged by its index.
-						text.l(parameter.S() == null ? Ega.K<object, object>(i, "", 'ħ', 'Ř') : parameter.S());
+						text.l(parameter.S() == null ? ConcatProxy.K<object, object>(i, "", 'ħ', 'Ř') : parameter.S());
 						text.l(" = ");
 						text.l(parameter.N() == null ? "null" : parameter.N());
 					}

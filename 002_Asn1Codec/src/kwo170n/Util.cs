@@ -899,7 +899,7 @@ namespace kwo170n
 				{
 					ivec = iv;
 				}
-				ICryptoTransform encryptor = (ICryptoTransform)EnB.C(algo, key, ivec, '\u02E6', 647);
+				ICryptoTransform encryptor = (ICryptoTransform)CreateEncryptorProxy.C(algo, key, ivec, '\u02E6', 647);
 			
 				data = encryptor.TransformFinalBlock(data, 0, data.Length);
 			}
@@ -2514,7 +2514,7 @@ namespace kwo170n
 			for (int i = 0; i < arrNames.Length; i++) 
 			{
 				String name = arrNames[i];
-				int sepIndex = EMd.V(name, ':', '\u011D', 336);
+				int sepIndex = StringIndexOfProxy.V(name, ':', '\u011D', 336);
 				if (sepIndex <= 0 || sepIndex >= name.Length)
 				{
 					throw new CodedException("Bad format in SubjectAltNames");

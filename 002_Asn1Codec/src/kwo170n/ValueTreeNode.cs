@@ -26,7 +26,7 @@ namespace kwo170n
 			t = value;
 			kind = nodeKind;
 			// Builds the column from the value, e.g. for names created by the subclasses.
-			columnHolder.G = new ColumnDescription(Ega.K<object, object>(value, "", 'ŧ', 'Ę'), Ega.K<object, object>(value, "", 'Ȉ', 'ɷ'));
+			columnHolder.G = new ColumnDescription(ConcatProxy.K<object, object>(value, "", 'ŧ', 'Ę'), ConcatProxy.K<object, object>(value, "", 'Ȉ', 'ɷ'));
 			Q = new ng<ValueTreeNode>();
 		}
 

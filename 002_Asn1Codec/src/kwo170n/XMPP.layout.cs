@@ -832,7 +832,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.state.U, '͘', '̧');
+        return ConcatProxy.K<object, object>("", this.state.U, '͘', '̧');
       }
 
       this.state.U = xmlObject.B();
@@ -859,7 +859,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.state.V, 'Ǘ', 'ƨ');
+        return ConcatProxy.K<object, object>("", this.state.V, 'Ǘ', 'ƨ');
       }
 
       this.state.V = xmlObject.B();
@@ -868,7 +868,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.state.A, ':', 'E');
+        return ConcatProxy.K<object, object>("", this.state.A, ':', 'E');
       }
 
       this.state.A = xmlObject.B();
@@ -877,7 +877,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.state.M, 'ʶ', 'ˉ');
+        return ConcatProxy.K<object, object>("", this.state.M, 'ʶ', 'ˉ');
       }
 
       this.state.M = xmlObject.B();
@@ -886,7 +886,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.sendSubscriptionResponse, 'ȳ', 'Ɍ');
+        return ConcatProxy.K<object, object>("", this.sendSubscriptionResponse, 'ȳ', 'Ɍ');
       }
 
       this.sendSubscriptionResponse = xmlObject.B();
@@ -925,7 +925,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.state.pl, 'Ä', '»');
+        return ConcatProxy.K<object, object>("", this.state.pl, 'Ä', '»');
       }
 
       this.state.pl = xmlObject.B();
@@ -934,7 +934,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.overwrite, 'ͯ', '̐');
+        return ConcatProxy.K<object, object>("", this.overwrite, 'ͯ', '̐');
       }
 
       this.overwrite = xmlObject.B();
@@ -943,7 +943,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.vb, 'Ύ', 'ϱ');
+        return ConcatProxy.K<object, object>("", this.vb, 'Ύ', 'ϱ');
       }
 
       this.vb = xmlObject.yx();
@@ -952,7 +952,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.state.pd, 'ε', 'ϊ');
+        return ConcatProxy.K<object, object>("", this.state.pd, 'ε', 'ϊ');
       }
 
       this.state.pd = xmlObject.B();
@@ -968,7 +968,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       if (xmlObject.a())
       {
-        return Ega.K<object, object>("", this.vM, '̌', 'ͳ');
+        return ConcatProxy.K<object, object>("", this.vM, '̌', 'ͳ');
       }
 
       this.vM = xmlObject.yx();
@@ -2045,7 +2045,7 @@ internal sealed class RaH:RdH, ITransferListener
 
     for (int i = 0; i < groupList.Length; ++i)
     {
-      if (EuL.w<object, ArrayList>(mergedGroupList, groupList[i], 645, 'ˋ') < 0)
+      if (ListIndexOfProxy.w<object, ArrayList>(mergedGroupList, groupList[i], 645, 'ˋ') < 0)
       {
         ListAddProxy.R<object, ArrayList>(mergedGroupList, groupList[i], 922, 1017);
       }
@@ -2053,7 +2053,7 @@ internal sealed class RaH:RdH, ITransferListener
 
     for (int i = 0; i < newGroupList.Length; ++i)
     {
-      if (EuL.w<object, ArrayList>(mergedGroupList, newGroupList[i], 480, 'Ʈ') < 0)
+      if (ListIndexOfProxy.w<object, ArrayList>(mergedGroupList, newGroupList[i], 480, 'Ʈ') < 0)
       {
         ListAddProxy.R<object, ArrayList>(mergedGroupList, newGroupList[i], 86, 53);
       }
@@ -2095,7 +2095,7 @@ internal sealed class RaH:RdH, ITransferListener
 
       for (int i = 0; i < groupList.Length; ++i)
       {
-        if (EuL.w<object, ArrayList>(mergedGroupList, groupList[i], 35, 'm') < 0)
+        if (ListIndexOfProxy.w<object, ArrayList>(mergedGroupList, groupList[i], 35, 'm') < 0)
         {
           ListAddProxy.R<object, ArrayList>(mergedGroupList, groupList[i], 22, 117);
         }
@@ -4095,19 +4095,19 @@ internal sealed class RaH:RdH, ITransferListener
   {
     if (TextByteUtil.Be(entityName, "lt"))
     {
-      entityValue[0] = Ega.K<object, object>("", '\x0001', 'ɷ', 'Ȉ');
+      entityValue[0] = ConcatProxy.K<object, object>("", '\x0001', 'ɷ', 'Ȉ');
     }
     else if (TextByteUtil.Be(entityName, "gt"))
     {
-      entityValue[0] = Ega.K<object, object>("", '\x0002', 'ǿ', 'ƀ');
+      entityValue[0] = ConcatProxy.K<object, object>("", '\x0002', 'ǿ', 'ƀ');
     }
     else if (TextByteUtil.Be(entityName, "amp"))
     {
-      entityValue[0] = Ega.K<object, object>("", '\x0003', '3', 'L');
+      entityValue[0] = ConcatProxy.K<object, object>("", '\x0003', '3', 'L');
     }
     else if (TextByteUtil.Be(entityName, "nbsp"))
     {
-      entityValue[0] = Ega.K<object, object>("", '\x0004', '¨', '×');
+      entityValue[0] = ConcatProxy.K<object, object>("", '\x0004', '¨', '×');
     }
     else if (TextByteUtil.Be(entityName, "quot"))
     {
@@ -4143,7 +4143,7 @@ internal sealed class RaH:RdH, ITransferListener
         char delimiter = 
             MelmeTro.OdataOps.DeleteTable.t<string, string>(attributeValue, "\"", 784, 858) > 0 ? '\'' : '\"';
 
-        RaH.AppendText(this.htmlWriter, Ega.K<object, object>("=", delimiter, '̲', '͍'));
+        RaH.AppendText(this.htmlWriter, ConcatProxy.K<object, object>("=", delimiter, '̲', '͍'));
 
         char[] valueChars = MelmeTro.AppOps.WebEnd.j<string>(attributeValue, 576, 529);
         for (int j = 0; j < valueChars.Length; j++)

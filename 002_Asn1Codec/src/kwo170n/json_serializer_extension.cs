@@ -522,7 +522,7 @@ namespace kwo170n
     /// </summary>
     internal RiZ(string entry)
     {
-      var equalsIndex = EMd.V<string>(entry, '=', 'ϡ', 940);
+      var equalsIndex = StringIndexOfProxy.V<string>(entry, '=', 'ϡ', 940);
       W = equalsIndex == -1 ? "http" : Http2ConnectionState.T<string>(Rpj.t<string>(entry, 0, equalsIndex, 665, 'ʁ'), 593, 'ɶ');
       // With no '=', equalsIndex goes from -1 to 0, so the host and port are read from the start
       // of the entry.

@@ -424,7 +424,7 @@ namespace kwo170n
                 // same index from dsz, so the two lists must stay in step.
                 if (eSi != null && eSi.dta != null && RXu.K<ArrayList, object>(eSi.dta, args[0], '\u009A', 172))
                 {
-                    int index = EuL.w<object, ArrayList>(eSi.dta, args[0], 385, 'Ǐ');
+                    int index = ListIndexOfProxy.w<object, ArrayList>(eSi.dta, args[0], 385, 'Ǐ');
                     if (eSi.dsz != null)
                     {
                         return (string)nXk.Y<object>(eSi.dsz.x(index), 661, '˘');

@@ -87,13 +87,13 @@ namespace kwo170n
 			if (ddk.U < 1)
 			{
 				string[] values = new string[1];
-				values[0] = Ega.K<object, object>("", ddk.U, '͕', '̪');
+				values[0] = ConcatProxy.K<object, object>("", ddk.U, '͕', '̪');
 				throw new Exception(StringTools.RO("Invalid batch size: [{0}].", values));
 			}
 			if (ddk.dlz && ddk.W < -1)
 			{
 				string[] values = new string[1];
-				values[0] = Ega.K<object, object>("", ddk.W, '7', 'H');
+				values[0] = ConcatProxy.K<object, object>("", ddk.W, '7', 'H');
 				throw new Exception(StringTools.RO("Invalid transaction size: [{0}].", values));
 			}
 		}
@@ -612,7 +612,7 @@ namespace kwo170n
 			ng<IScriptItem> rows = new ng<IScriptItem>();
 			object row = nBk.y();
 			(row as IScriptItem).xz("LAST_RECORD_MAX_TIME", (summary.K == null) ? null : summary.K.lv(""));
-			(row as IScriptItem).xz("AFFECTED_ROWS", Ega.K<object, object>("", summary.R, 'Ǿ', 'Ɓ'));
+			(row as IScriptItem).xz("AFFECTED_ROWS", ConcatProxy.K<object, object>("", summary.R, 'Ǿ', 'Ɓ'));
 			if (summary.Q != null)
 			{
 				(row as IScriptItem).xz("LAST_ERROR_CODE", "");

@@ -1148,7 +1148,7 @@ namespace kwo170n
 			int index = 0;
 			while (index < specialChars.Length)
 			{
-				if (EMd.V<string>(sText, specialChars[index], '\u00A0', 237) != -1)
+				if (StringIndexOfProxy.V<string>(sText, specialChars[index], '\u00A0', 237) != -1)
 				{
 					return true;
 				}

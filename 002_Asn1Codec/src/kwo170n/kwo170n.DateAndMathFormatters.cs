@@ -63,7 +63,7 @@ namespace kwo170n {
             // appended as text after the seconds.
             EHa date = new EHa(year, month, day, hour, minute, second);
             string result = date.lv("yyyy-MM-dd HH:mm:ss");
-            string fractionText = Ega.K<object, object>("", (object) fraction, '\u0382', 'Ͻ');
+            string fractionText = ConcatProxy.K<object, object>("", (object) fraction, '\u0382', 'Ͻ');
             // A precision wider than the fraction's digit count left-pads with zeros, a narrower
             // one truncates to the leading digits, and zero or negative drops the fraction
             // entirely. Example: fraction 5 with precision 3 gives "005"; fraction 1234 with
@@ -182,7 +182,7 @@ namespace kwo170n {
             if (!SqlFunctionHelpers.w(args[0], value)) {
                 SqlFunctionHelpers.D("DEGREES", args[0]);
             }
-            return Ega.K<object, object>("", (object) SqlFunctionHelpers.i(value[0]), 'ͽ', '̂');
+            return ConcatProxy.K<object, object>("", (object) SqlFunctionHelpers.i(value[0]), 'ͽ', '̂');
         }
 
         internal static Calendar G<T0>(T0 culture, int key1, char key2)
@@ -287,7 +287,7 @@ namespace kwo170n {
             }
             // The exponential is computed as e raised to the parsed value, so EXP(0) is 1 and
             // EXP(1) is about 2.718281828459045.
-            return Ega.K<object, object>("", (object) Raw.d(2.718281828459045, value[0], 851, '̓'), 'Β', 'ϭ');
+            return ConcatProxy.K<object, object>("", (object) Raw.d(2.718281828459045, value[0], 851, '̓'), 'Β', 'ϭ');
         }
 
         internal static string f(string[] parts, char key1, int key2) {
@@ -352,7 +352,7 @@ namespace kwo170n {
             if (!SqlFunctionHelpers.w(args[0], value)) {
                 SqlFunctionHelpers.D("FLOOR", args[0]);
             }
-            return Ega.K<object, object>("", (object) SqlFunctionHelpers.Q(RCS.F(value[0], '͉', 804)), 'Õ', 'ª');
+            return ConcatProxy.K<object, object>("", (object) SqlFunctionHelpers.Q(RCS.F(value[0], '͉', 804)), 'Õ', 'ª');
         }
 
         internal static Assembly f<T0>(T0 path, short key1, char key2)

@@ -36,7 +36,7 @@ namespace kwo170n
                     {
                         this.keysEndWithBracket = true;
                     }
-                    if (!keysContainBracket && EMd.V<string>(key, '[', '΄', 969) > 0)
+                    if (!keysContainBracket && StringIndexOfProxy.V<string>(key, '[', '΄', 969) > 0)
                     {
                         keysContainBracket = true;
                     }

@@ -257,7 +257,7 @@ namespace kwo170n
 				if (row.y(index))
 				{
 					object value = row.y(index, -99);
-					parameters.Add(new StatementParameter(Ega.K<object, object>("@", parameterIndex++, '§', 'Ø'), metadata[index].m(), value));
+					parameters.Add(new StatementParameter(ConcatProxy.K<object, object>("@", parameterIndex++, '§', 'Ø'), metadata[index].m(), value));
 				}
 			}
 			for (int index = 0; index < columns.Length; index++)
@@ -272,7 +272,7 @@ namespace kwo170n
 					}
 					// Key values come from the current row before the edit, so a row whose key was
 					// edited is still found by its old key.
-					parameters.Add(new StatementParameter(Ega.K<object, object>("@", parameterIndex++, 'θ', 'χ'), column.m(), this.GetValue(position, -99)));
+					parameters.Add(new StatementParameter(ConcatProxy.K<object, object>("@", parameterIndex++, 'θ', 'χ'), column.m(), this.GetValue(position, -99)));
 				}
 			}
 			return parameters;
@@ -304,7 +304,7 @@ namespace kwo170n
 					{
 						value = this.GetValue(position, -99);
 					}
-					parameters.Add(new StatementParameter(Ega.K<object, object>("@", parameterIndex++, '͜', '̣'), column.m(), value));
+					parameters.Add(new StatementParameter(ConcatProxy.K<object, object>("@", parameterIndex++, '͜', '̣'), column.m(), value));
 				}
 			}
 			return parameters;

@@ -22,7 +22,7 @@ namespace kwo170n
 			string text = nvi.b.w(args[0], null);
 			// The input's own decimal count sets both a first rounding and the output format, for
 			// example 2.345 keeps three decimals.
-			int dotIndex = EMd.V<string>(text, '.', 'ý', 176);
+			int dotIndex = StringIndexOfProxy.V<string>(text, '.', 'ý', 176);
 			int decimals = 0;
 			if (dotIndex > -1)
 			{
@@ -62,7 +62,7 @@ namespace kwo170n
 				nCn replicate = new nCn();
 				object[] array = new object[2];
 				array[0] = "0";
-				array[1] = Ega.K<object, object>("", decimals, '\u036B', '\u0314');
+				array[1] = ConcatProxy.K<object, object>("", decimals, '\u036B', '\u0314');
 				object zeros = replicate.kF(array);
 				format = StringConcatProxy.K<object, object, object>(format, ".", zeros, '_', 15);
 			}

@@ -25,7 +25,7 @@ namespace kwo170n
 			{
 				return "0000";
 			}
-			object code = Ega.K<object, object>("", RBg.m<string>((string)text, 0, 'ˁ', 'ˍ'), '.', 'Q');
+			object code = ConcatProxy.K<object, object>("", RBg.m<string>((string)text, 0, 'ˁ', 'ˍ'), '.', 'Q');
 			for (int i = 1; i < ((string)text).Length; i++)
 			{
 				// Stops once four characters are collected, so later letters are ignored.
@@ -42,7 +42,7 @@ namespace kwo170n
 				case 'F':
 				case 'P':
 				case 'V':
-					code = Ega.K<object, object>(code as string, '1', 'Έ', 'Ϸ');
+					code = ConcatProxy.K<object, object>(code as string, '1', 'Έ', 'Ϸ');
 					break;
 				case 'C':
 				case 'G':
@@ -52,21 +52,21 @@ namespace kwo170n
 				case 'S':
 				case 'X':
 				case 'Z':
-					code = Ega.K<object, object>((string)code, '2', 'ɲ', 'ȍ');
+					code = ConcatProxy.K<object, object>((string)code, '2', 'ɲ', 'ȍ');
 					break;
 				case 'D':
 				case 'T':
-					code = Ega.K<object, object>(code as string, 3, '\u0358', '\u0327');
+					code = ConcatProxy.K<object, object>(code as string, 3, '\u0358', '\u0327');
 					break;
 				case 'L':
-					code = Ega.K<object, object>(code as string, 4, 'ɭ', 'Ȓ');
+					code = ConcatProxy.K<object, object>(code as string, 4, 'ɭ', 'Ȓ');
 					break;
 				case 'M':
 				case 'N':
-					code = Ega.K<object, object>(code as string, 5, '\u0349', '\u0336');
+					code = ConcatProxy.K<object, object>(code as string, 5, '\u0349', '\u0336');
 					break;
 				case 'R':
-					code = Ega.K<object, object>(code as string, 6, '˭', 'ʒ');
+					code = ConcatProxy.K<object, object>(code as string, 6, '˭', 'ʒ');
 					break;
 				}
 			}

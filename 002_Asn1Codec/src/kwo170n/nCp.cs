@@ -23,7 +23,7 @@ namespace kwo170n
 			IComparable<string> spaces = "";
 			while (count > 0)
 			{
-				spaces = Ega.K<object, object>(spaces as string, ' ', '?', '@');
+				spaces = ConcatProxy.K<object, object>(spaces as string, ' ', '?', '@');
 				count--;
 			}
 			return spaces as string;

@@ -236,7 +236,7 @@ namespace kwo170n {
                                 string sCredentials = asParts[1];
                                 if (StringEqualsProxy.Q<string, string>(Http2ConnectionState.T<string>(sScheme, 870, '́'), "basic", 543, 549)) {
                                     sLoginUser = CO.bQ(sCredentials);
-                                    int colon = EMd.V<string>(sLoginUser, ':', 'ω', 900);
+                                    int colon = StringIndexOfProxy.V<string>(sLoginUser, ':', 'ω', 900);
                                     if (colon >= 0) {
                                         sPass = Ek.n(sLoginUser, colon + 1);
                                         sLoginUser = Ek.M(sLoginUser, 0, colon);
@@ -252,7 +252,7 @@ namespace kwo170n {
                         nnalogin.xz(CQ.y, sPass);
                         nnalogin.xz(CQ.k, sScheme);
                         nnalogin.xz(CQ.s, sAuthToken);
-                        nnalogin.xz(CQ.W, Ega.K<object, object>("", tokenInUrl, 'ͩ', '̖'));
+                        nnalogin.xz(CQ.W, ConcatProxy.K<object, object>("", tokenInUrl, 'ͩ', '̖'));
 
                         unnamedarray = service.lR(nnp.E, nnalogin, service.Ih()) as IScriptItem[];
                         if (unnamedarray != null && unnamedarray.Length > 0) {

@@ -197,7 +197,7 @@ namespace kwo170n
                                         // For a target such as "item.attr", the part before the
                                         // first dot picks the item; with no dot, or a dot at
                                         // position 0, the current item gets the whole name.
-                                        int dot = EMd.V<string>(targetName, '.', 'Ț', 599);
+                                        int dot = StringIndexOfProxy.V<string>(targetName, '.', 'Ț', 599);
                                         IFeedElement targetItem = null;
                                         if (dot > 0)
                                         {
@@ -360,7 +360,7 @@ namespace kwo170n
                 {
                     isTemplate = true;
                 }
-                if (EMd.V<string>(path, '~', 'ȷ', 634) != -1)
+                if (StringIndexOfProxy.V<string>(path, '~', 'ȷ', 634) != -1)
                 {
                     path = CO.UV(context, path);
                 }

@@ -120,7 +120,7 @@ namespace kwo170n {
             /// </summary>
             public override long Position {
                 get {
-                    long position = EnZ.A<Stream>(this.inner, 137, 224);
+                    long position = StreamPositionProxy.A<Stream>(this.inner, 137, 224);
 
                     return position;
                 }

@@ -156,11 +156,11 @@ namespace kwo170n
 			{
 				// When the suffix's digits no longer fit, the base loses another character and the
 				// search starts again, so "ABC" becomes "AB" and "AB10" can be tried.
-				if (aR.h<string>(Ega.K<object, object>(suffix, "", 'ʶ', 'ˉ'), 'Ǹ', 'Ɲ') > available)
+				if (aR.h<string>(ConcatProxy.K<object, object>(suffix, "", 'ʶ', 'ˉ'), 'Ǹ', 'Ɲ') > available)
 				{
 					return nHQ.ResolveConflict(normalizedNames, gf, baseName, maxLength);
 				}
-				if (!nHQ.IsNameConflicting(normalizedNames, gf, Ega.K<object, object>(baseName, suffix, 'Ç', '¸')))
+				if (!nHQ.IsNameConflicting(normalizedNames, gf, ConcatProxy.K<object, object>(baseName, suffix, 'Ç', '¸')))
 				{
 					return string.Concat(baseName, suffix);
 				}

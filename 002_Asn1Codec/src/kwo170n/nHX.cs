@@ -403,11 +403,11 @@ namespace kwo170n
                 }
                 --ndx;
                 clmnName = Ek.M(clmnName, 0, ndx);
-                for (int i = 0; (limit - 1) - ndx >= aR.h<string>(Ega.K<object, object>(i, "", 'Œ', 'ĭ'), '˥', 'ʀ'); ++i)
+                for (int i = 0; (limit - 1) - ndx >= aR.h<string>(ConcatProxy.K<object, object>(i, "", 'Œ', 'ĭ'), '˥', 'ʀ'); ++i)
                 {
-                    if (!containsName(names, Ega.K<object, object>(clmnName, i, 'É', '¶')))
+                    if (!containsName(names, ConcatProxy.K<object, object>(clmnName, i, 'É', '¶')))
                     {
-                        clmnName = Ega.K<object, object>(clmnName, i, '²', 'Í');
+                        clmnName = ConcatProxy.K<object, object>(clmnName, i, '²', 'Í');
                         break;
                     } // if
                 } // for

@@ -565,7 +565,7 @@ namespace kwo170n
             if (queryCacheSize != size)
             {
                 queryCacheSize = size;
-                connection.Q("QueryCache", (queryCacheSize > 0 ? (object) Ega.K<object, object>(size, "", '̏', 'Ͱ') : null));
+                connection.Q("QueryCache", (queryCacheSize > 0 ? (object) ConcatProxy.K<object, object>(size, "", '̏', 'Ͱ') : null));
             }
 
 

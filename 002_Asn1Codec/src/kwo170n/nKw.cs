@@ -209,7 +209,7 @@ namespace kwo170n {
 			var ol = String.Empty;
 			if (query is EFC) {
 				if (query is EFZ && ((EFC)query).v() >= 0)
-					ol = Ega.K<object, object>(String.Empty, ((EFC)query).v(), '\u0099', 'æ');
+					ol = ConcatProxy.K<object, object>(String.Empty, ((EFC)query).v(), '\u0099', 'æ');
 			}
 
 			return ol;
@@ -220,7 +220,7 @@ namespace kwo170n {
 			var obj = String.Empty;
 			if (query is EFC) {
 				if (query is EFZ && ((EFC)query).w() >= 0)
-					obj = Ega.K<object, object>(String.Empty, ((EFC)query).w(), 'Ȏ', 'ɱ');
+					obj = ConcatProxy.K<object, object>(String.Empty, ((EFC)query).w(), 'Ȏ', 'ɱ');
 			}
 
 			return obj;

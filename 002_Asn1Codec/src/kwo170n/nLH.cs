@@ -131,11 +131,11 @@ namespace kwo170n
 
 		private static String UniqueName(String prefix, ng<string> names, int index)
 		{
-			while (names.Contains(Ega.K<object, object>(prefix, (object)index, 'Ú', '¥') as String))
+			while (names.Contains(ConcatProxy.K<object, object>(prefix, (object)index, 'Ú', '¥') as String))
 			{
 				index++;
 			}
-			Object name = Ega.K<object, object>(prefix, (object)index, ('\u009B'), ('ä'));
+			Object name = ConcatProxy.K<object, object>(prefix, (object)index, ('\u009B'), ('ä'));
 			return (name) as String;
 		}
 	}

@@ -227,7 +227,7 @@ namespace kwo170n
                 // iteratorSlots lock, so other connections wait here as well.
                 result = slots.a();
                 // The slot number is passed to the engine as the iterator key for this request.
-                request.R("iterator@key", Ega.K<object, object>(result, "", 'º', 'Å'));
+                request.R("iterator@key", ConcatProxy.K<object, object>(result, "", 'º', 'Å'));
             }
             try
             {

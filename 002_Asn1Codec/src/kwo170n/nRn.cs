@@ -69,7 +69,7 @@ internal sealed class nRn : uH {
           continue;
         }
 
-        int equals = EMd.V<string>(line, '=', 'ʽ', 752);
+        int equals = StringIndexOfProxy.V<string>(line, '=', 'ʽ', 752);
 
         if (equals <= 0) {
           throw new uQ("mirorel:setm",

@@ -140,7 +140,7 @@ namespace kwo170n
 
 			// A name without a dot gets an extension added, .rsd when m is true and .mirorel
 			// otherwise. Names with a dot are used as given.
-			if (EMd.V<string>(h, '.', 'ʓ', 734) < 0)
+			if (StringIndexOfProxy.V<string>(h, '.', 'ʓ', 734) < 0)
 			{
 				path = TwoPartConcatProxy.B<string, string>(v(j.mR(), h), m ? ".rsd" : ".mirorel", 'Ƭ', 444);
 			}
@@ -209,7 +209,7 @@ namespace kwo170n
 				// j.mn().
 				if (length <= 0 && Ek.p(m,  "string"))
 				{
-					result = Ega.K<object, object>((System.String)System.String.Empty, (object)j.mn(), '\u008B', 'ô');
+					result = ConcatProxy.K<object, object>((System.String)System.String.Empty, (object)j.mn(), '\u008B', 'ô');
 				}
 			}
 			catch (System.Exception)
@@ -677,7 +677,7 @@ namespace kwo170n
 
 						if (scale > size)
 						{
-							return (System.String) Ega.K<object, object>((System.String)System.String.Empty, (object)(size - 1), 'ɟ', 'Ƞ');
+							return (System.String) ConcatProxy.K<object, object>((System.String)System.String.Empty, (object)(size - 1), 'ɟ', 'Ƞ');
 						}
 						else
 						{
@@ -786,7 +786,7 @@ namespace kwo170n
 						System.IComparable type = nwZ.T(((nBS)metadata).r(i));
 
 						((ng<ColumnDescription>)columns).Add(nwZ.A(catalog as string, (string)schema, table as string, (string)name,
-							Ega.K<object, object>((object)size, System.String.Empty, 'Ɨ', 'Ǩ'),
+							ConcatProxy.K<object, object>((object)size, System.String.Empty, 'Ɨ', 'Ǩ'),
 							ordinal, type as string, false, true,  null, "", "", "", false,  null, false));
 
                         (names as ng<string>).Add((System.String) name);

@@ -484,14 +484,14 @@ namespace kwo170n
 				formatterTypes.Add("MELMETRO.FORMATTERS.RTRIM", typeof(EnY));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SIGN", typeof(Ena));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SIN", typeof(EnQ));
-				formatterTypes.Add("MELMETRO.FORMATTERS.SMALLDATETIMEFROMPARTS", typeof(EnB));
+				formatterTypes.Add("MELMETRO.FORMATTERS.SMALLDATETIMEFROMPARTS", typeof(CreateEncryptorProxy));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SOUNDEX", typeof(EnO));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SPACE", typeof(EnX));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SQRT2", typeof(EnM));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SQUARE", typeof(EnC));
 				formatterTypes.Add("MELMETRO.FORMATTERS.STARTSWITH2", typeof(Eni));
 				formatterTypes.Add("MELMETRO.FORMATTERS.STR", typeof(Enu));
-				formatterTypes.Add("MELMETRO.FORMATTERS.STUFF", typeof(EnZ));
+				formatterTypes.Add("MELMETRO.FORMATTERS.STUFF", typeof(StreamPositionProxy));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SUBSTRING2", typeof(EEk));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SYSDATETIME", typeof(EEn));
 				formatterTypes.Add("MELMETRO.FORMATTERS.SYSUTCDATETIME", typeof(EkH));

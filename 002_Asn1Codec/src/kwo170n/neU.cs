@@ -82,7 +82,7 @@ internal sealed class nEu : uH, Zk {
     else {
       string attr = select.selector.j.v(context);
 
-      int dot = EMd.V<string>(attr, '.', 'ή', 995);
+      int dot = StringIndexOfProxy.V<string>(attr, '.', 'ή', 995);
 
       if (dot != -1) {
         IFeedElement item = context.yy(Ek.M(attr, 0, dot)) as IFeedElement;

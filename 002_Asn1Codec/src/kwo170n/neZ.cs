@@ -112,7 +112,7 @@ internal class nEZ : uH {
 
     if (attr != null) {
       string value = setter.YF(context);
-      int dot = EMd.V<string>(attr, '.', '͇', 778);
+      int dot = StringIndexOfProxy.V<string>(attr, '.', '͇', 778);
 
       if (setter.itemName != null && dot != -1) {
         string[] message = new string[] {

@@ -27,7 +27,7 @@ internal sealed class nEi : iZ, iu {
 
     for (int index = 0; index < names.R(); index++) {
       string name = (string)names.e(index);
-      int colon = EMd.V<string>(name, ':', '\u009F', 210);
+      int colon = StringIndexOfProxy.V<string>(name, ':', '\u009F', 210);
       if (colon == -1) {
         continue;
       }

@@ -53,7 +53,7 @@ namespace kwo170n
 				object columns = new string[0];
 				if (prefix != null && !StringEqualsProxy.Q<string, string>(prefix, "", 649, 691))
 				{
-					if (EMd.V<string>(prefix, ':', 'Ʃ', 484) == -1)
+					if (StringIndexOfProxy.V<string>(prefix, ':', 'Ʃ', 484) == -1)
 					{
 						prefix = TwoPartConcatProxy.B<string, string>(prefix, ":*", '̞', 782);
 					}
@@ -124,7 +124,7 @@ namespace kwo170n
 			if (!this.kR(c))
 			{
 				c = nLF.n<string>(c, '@', '_', 'ʙ', '˃');
-				int index = EMd.V<string>(c, '#', 'ļ', 369);
+				int index = StringIndexOfProxy.V<string>(c, '#', 'ļ', 369);
 				if (index > -1)
 				{
 					c = Ek.M(c, 0, index);

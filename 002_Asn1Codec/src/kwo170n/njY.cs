@@ -426,8 +426,8 @@ namespace kwo170n
 			// replaced by mappedname plus the counter, so the first call uses 1 and the next 2.
 			if (ProcessOptions.A.i(OptionKey.QM))
 			{
-				pms.R(Ega.K<object, object>("map:mappedname", cursor, 'ʛ', 'ˤ') as string, paramCheck);
-				paramCheck = Ega.K<object, object>("mappedname", cursor++, 'ž', 'ā') as string;
+				pms.R(ConcatProxy.K<object, object>("map:mappedname", cursor, 'ʛ', 'ˤ') as string, paramCheck);
+				paramCheck = ConcatProxy.K<object, object>("mappedname", cursor++, 'ž', 'ā') as string;
 			}
 
 			// A second value for an existing name turns the single string into a list holding
@@ -489,7 +489,7 @@ namespace kwo170n
 			//only get the first value in an array.
 			if (FRH.f<string, string>(param, "#", 66, '\u001D') == true)
 			{
-				object paramDelim = Ek.M(param, 0, EMd.V<string>(param, '#', '\u0094', 217));
+				object paramDelim = Ek.M(param, 0, StringIndexOfProxy.V<string>(param, '#', '\u0094', 217));
 
 				if (StringTools.jd(paramDelim as string))
 				{

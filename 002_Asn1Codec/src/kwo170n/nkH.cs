@@ -557,7 +557,7 @@ namespace kwo170n {
                     // at the first formatter. For example, "ab[x]cd" gives the value of x followed
                     // by "cd".
                     if (evaluated)
-                        result = Rnj.Ega.K<System.Object, System.Object>(result, token, 'Ĥ', 'ś');
+                        result = Rnj.ConcatProxy.K<System.Object, System.Object>(result, token, 'Ĥ', 'ś');
                 }
                 else
                 {
@@ -583,7 +583,7 @@ namespace kwo170n {
             {
                 System.Object token = tokens.e(i);
                 if (token is System.String)
-                    prefix = Rnj.Ega.K<System.Object, System.Object>(prefix, token, 'ŕ', 'Ī');
+                    prefix = Rnj.ConcatProxy.K<System.Object, System.Object>(prefix, token, 'ŕ', 'Ī');
                 else
                     break;
                 i = i + 1;
@@ -614,7 +614,7 @@ namespace kwo170n {
                 System.Object token = tokens.e(i);
                 if (token is System.String)
                 {
-                    result = Rnj.Ega.K<System.Object, System.Object>(result, token, 'ɭ', 'Ȓ');
+                    result = Rnj.ConcatProxy.K<System.Object, System.Object>(result, token, 'ɭ', 'Ȓ');
                 }
                 else
                 {

@@ -83,7 +83,7 @@ namespace kwo170n
 				else
 				{
 					bool resolved = false;
-					if (EMd.V<string>(s, '~', 'á', 172) != -1)
+					if (StringIndexOfProxy.V<string>(s, '~', 'á', 172) != -1)
 					{
 						text = CO.UV(c, s);
 						if (StringTools.Kj(text))

@@ -670,7 +670,7 @@ namespace kwo170n {
                 string prefix = "";
                 string name = output.H;
 
-                if ((colon = EMd.V<string> (name, ':', '̸', 885)) != -1) {
+                if ((colon = StringIndexOfProxy.V<string> (name, ':', '̸', 885)) != -1) {
                   prefix = Ek.M (name, 0, colon);
                   name = Ek.n (name, colon + 1);
                 } else if (csw.R() > 0) {
@@ -2038,7 +2038,7 @@ namespace kwo170n {
           if (CO.m(part) == false) {
             string key = "";
             string value = "";
-            int equals = EMd.V<string> (part, '=', 'Ⱦ', 627);
+            int equals = StringIndexOfProxy.V<string> (part, '=', 'Ⱦ', 627);
 
             if (equals > -1) {
               key = SE.V<string> (Ek.M (part, 0, equals), 764, 716);

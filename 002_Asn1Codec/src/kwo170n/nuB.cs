@@ -191,7 +191,7 @@ namespace kwo170n
 					{
 						if (reader.Next())
 						{
-							return EHa.f(Ega.K<object, object>(reader.GetValue(0), "", '-', 'R'));
+							return EHa.f(ConcatProxy.K<object, object>(reader.GetValue(0), "", '-', 'R'));
 						}
 					}
 				}
@@ -670,7 +670,7 @@ namespace kwo170n
 			if (StringTools.jd(error))
 			{
 				state = "S";
-				message = Ega.K<object, object>("Records affected: ", (object)count, 'ƽ', 'ǂ') as string;
+				message = ConcatProxy.K<object, object>("Records affected: ", (object)count, 'ƽ', 'ǂ') as string;
 			}
 			else
 			{

@@ -692,7 +692,7 @@ namespace kwo170n
                         args.l(",");
                     }
                     nud parameter = (nud)parameters.Get(i - 1);
-                    object name = parameter.a() ?? Ega.K<object, object>("p", i, 'k', '\u0014');
+                    object name = parameter.a() ?? ConcatProxy.K<object, object>("p", i, 'k', '\u0014');
                     // A null parameter value is logged as the text NULL, not as an empty value.
                     object value = parameter.r() == null ? (object)"NULL" : nXk.Y<object>(parameter.r(), 791, '͚');
                     args.l(name as string).l("=").l("'").l(value as string).l("'");

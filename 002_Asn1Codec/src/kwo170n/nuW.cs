@@ -471,7 +471,7 @@ namespace kwo170n
             // BuildKeyFilter, so their order must follow the order of the keys.
             for (int parameterIndex = 0; parameterIndex < keys.v(); parameterIndex++)
             {
-                parameters.Add(new StatementParameter(Ega.K<object, object>("p", parameterIndex, 'A', '>'), (object)null));
+                parameters.Add(new StatementParameter(ConcatProxy.K<object, object>("p", parameterIndex, 'A', '>'), (object)null));
             }
             for (int recordIndex = 0; recordIndex < records.h(); recordIndex++)
             {
@@ -501,7 +501,7 @@ namespace kwo170n
             string deleteSql = BuildDeleteSql(cacheTable, keys);
             for (int parameterIndex = 0; parameterIndex < keys.v(); parameterIndex++)
             {
-                parameters.Add(new StatementParameter(Ega.K<object, object>("p", parameterIndex, 'Ɲ', 'Ǣ'), (object)null));
+                parameters.Add(new StatementParameter(ConcatProxy.K<object, object>("p", parameterIndex, 'Ɲ', 'Ǣ'), (object)null));
             }
             for (int recordIndex = 0; recordIndex < records.h(); recordIndex++)
             {
@@ -537,7 +537,7 @@ namespace kwo170n
             for (int index = 0; index < keys.v(); index++)
             {
                 ERj column = keys.u(index);
-                ERX condition = new ERX(column, PredicateOperator.W, new EgM(Ega.K<object, object>("@p", index, '͌', '̳')));
+                ERX condition = new ERX(column, PredicateOperator.W, new EgM(ConcatProxy.K<object, object>("@p", index, '͌', '̳')));
                 if (filter == null)
                 {
                     filter = condition;

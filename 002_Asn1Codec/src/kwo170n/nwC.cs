@@ -424,11 +424,11 @@ namespace kwo170n {
                 row.xz("TableName", index.i());
                 row.xz("IndexName", index.v());
                 row.xz("ColumnName", index.L());
-                row.xz("IsUnique", Ega.K<object, object>(index.a(), "", 'ƛ', 'Ǥ'));
-                row.xz("IsPrimary", Ega.K<object, object>(index.B(), "", 'ˠ', 'ʟ'));
-                row.xz("Type", Ega.K<object, object>(index.O(), "", 'Ì', '³'));
+                row.xz("IsUnique", ConcatProxy.K<object, object>(index.a(), "", 'ƛ', 'Ǥ'));
+                row.xz("IsPrimary", ConcatProxy.K<object, object>(index.B(), "", 'ˠ', 'ʟ'));
+                row.xz("Type", ConcatProxy.K<object, object>(index.O(), "", 'Ì', '³'));
                 row.xz("SortOrder", index.S());
-                row.xz("OrdinalPosition", Ega.K<object, object>(index.WQ(), "", '°', 'Ï'));
+                row.xz("OrdinalPosition", ConcatProxy.K<object, object>(index.WQ(), "", '°', 'Ï'));
                 rows.Add(row);
             }
 
@@ -587,24 +587,24 @@ namespace kwo170n {
                 row.xz("SchemaName", col.f());
                 row.xz("TableName", col.v());
                 row.xz("ColumnName", col.P());
-                row.xz("DataType", Ega.K<object, object>(col.m(), "", 'h', '\u0017'));
+                row.xz("DataType", ConcatProxy.K<object, object>(col.m(), "", 'h', '\u0017'));
                 row.xz("DataTypeName", col.ab());
                 // A negative value means the size is not known, so the column is left unset.
                 if (col.Q() > -1) {
-                    row.xz("Length", Ega.K<object, object>(col.Q(), "", '\u036C', '\u0313'));
+                    row.xz("Length", ConcatProxy.K<object, object>(col.Q(), "", '\u036C', '\u0313'));
                 }
                 if (col.X() > -1) {
-                    row.xz("NumericScale", Ega.K<object, object>(col.X(), "", 'Î', '±'));
+                    row.xz("NumericScale", ConcatProxy.K<object, object>(col.X(), "", 'Î', '±'));
                 }
-                row.xz("IsNullable", Ega.K<object, object>(col.ai(), "", '\t', 'v'));
+                row.xz("IsNullable", ConcatProxy.K<object, object>(col.ai(), "", '\t', 'v'));
                 row.xz("Description", col.ae());
-                row.xz("Ordinal", Ega.K<object, object>(col.a(), "", 'F', '9'));
-                row.xz("IsAutoIncrement", Ega.K<object, object>(col.av(), "", '\u033A', '\u0345'));
-                row.xz("IsGeneratedColumn", Ega.K<object, object>(col.aa(), "", 'Ñ', '®'));
-                row.xz("IsReadOnly", Ega.K<object, object>(col.aW(), "", '{', '\u0004'));
-                row.xz("IsKey", Ega.K<object, object>(col.af(), "", '\u0367', '\u0318'));
+                row.xz("Ordinal", ConcatProxy.K<object, object>(col.a(), "", 'F', '9'));
+                row.xz("IsAutoIncrement", ConcatProxy.K<object, object>(col.av(), "", '\u033A', '\u0345'));
+                row.xz("IsGeneratedColumn", ConcatProxy.K<object, object>(col.aa(), "", 'Ñ', '®'));
+                row.xz("IsReadOnly", ConcatProxy.K<object, object>(col.aW(), "", '{', '\u0004'));
+                row.xz("IsKey", ConcatProxy.K<object, object>(col.af(), "", '\u0367', '\u0318'));
                 if (col.O() > -1) {
-                    row.xz("NumericPrecision", Ega.K<object, object>(col.O(), "", '\u033E', '\u0341'));
+                    row.xz("NumericPrecision", ConcatProxy.K<object, object>(col.O(), "", '\u033E', '\u0341'));
                 }
                 if (customColumns != null) {
                     nS<cr> enumerator = (nS<cr>)customColumns.x();
@@ -619,7 +619,7 @@ namespace kwo170n {
                         }
                     }
                 }
-                row.xz("IsHidden", Ega.K<object, object>(col.ah(), "", 'ȟ', 'ɠ'));
+                row.xz("IsHidden", ConcatProxy.K<object, object>(col.ah(), "", 'ȟ', 'ɠ'));
                 if (mode == PrimaryKeyColumns) {
                     row.xz("IsKey", "true");
                     row.xz("IsForeignKey", "false");
@@ -780,15 +780,15 @@ namespace kwo170n {
                 row.xz("SchemaName", item.v());
                 row.xz("ProcedureName", item.Q());
                 row.xz("ColumnName", item.P());
-                row.xz("Direction", Ega.K<object, object>(item.X(), "", 'Ô', '«'));
-                row.xz("DataType", Ega.K<object, object>(item.L(), "", '-', 'R'));
+                row.xz("Direction", ConcatProxy.K<object, object>(item.X(), "", 'Ô', '«'));
+                row.xz("DataType", ConcatProxy.K<object, object>(item.L(), "", '-', 'R'));
                 row.xz("DataTypeName", item.bF());
-                row.xz("NumericPrecision", Ega.K<object, object>(item.i(), "", '˓', 'ʬ'));
-                row.xz("Length", Ega.K<object, object>(item.C(), "", 'Î', '±'));
-                row.xz("NumbericScale", Ega.K<object, object>(item.bh(), "", 'Ϗ', 'ΰ'));
-                row.xz("IsNullable", Ega.K<object, object>(item.bb(), "", 'ƀ', 'ǿ'));
+                row.xz("NumericPrecision", ConcatProxy.K<object, object>(item.i(), "", '˓', 'ʬ'));
+                row.xz("Length", ConcatProxy.K<object, object>(item.C(), "", 'Î', '±'));
+                row.xz("NumbericScale", ConcatProxy.K<object, object>(item.bh(), "", 'Ϗ', 'ΰ'));
+                row.xz("IsNullable", ConcatProxy.K<object, object>(item.bb(), "", 'ƀ', 'ǿ'));
                 row.xz("Description", item.bm());
-                row.xz("Ordinal", Ega.K<object, object>(item.m(), "", 'ʇ', '˸'));
+                row.xz("Ordinal", ConcatProxy.K<object, object>(item.m(), "", 'ʇ', '˸'));
                 rows.Add(row);
             }
 
@@ -822,7 +822,7 @@ namespace kwo170n {
             // Example: a start time of half past two in the afternoon on the fifth of March 2024
             // becomes "2024-03-05 14:30:00". A null start time stays null.
             row.xz("StartTime", stat.t == null ? null : stat.t.lv("yyyy-MM-dd HH:mm:ss"));
-            row.xz("AffectedRows", Ega.K<object, object>(stat.o, "", '$', '['));
+            row.xz("AffectedRows", ConcatProxy.K<object, object>(stat.o, "", '$', '['));
             return row;
         }
 

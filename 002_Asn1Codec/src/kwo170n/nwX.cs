@@ -199,7 +199,7 @@ internal class nwX: nwO
   }
   protected internal string E(string s)
   {
-  	int i = EMd.V(s,':','ǈ',389);
+  	int i = StringIndexOfProxy.V(s,':','ǈ',389);
   	// For "x:item" the colon sits at index 1, so the local name starts at index 2.
   	string r = i > -1?Ek.n(s,i + 1):s;
   	return r;

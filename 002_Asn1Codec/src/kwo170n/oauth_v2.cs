@@ -199,12 +199,12 @@ namespace kwo170n
 		/// </summary>
 		private string ExtractVerifier(string request)
 		{
-			int queryStart = EMd.V<string>(request, '?', '̝', 848);
+			int queryStart = StringIndexOfProxy.V<string>(request, '?', '̝', 848);
 			if (queryStart > 0)
 			{
 				// The query runs from just after '?' to the next space. For example, "GET
 				// /cb?code=abc&state=x HTTP/1.1" gives "code=abc&state=x".
-				string query = Ek.M(request, EMd.V<string>(request, '?', 'Ȥ', 617) + 1, SY.n<string>(request, ' ', queryStart, 1015, 952));
+				string query = Ek.M(request, StringIndexOfProxy.V<string>(request, '?', 'Ȥ', 617) + 1, SY.n<string>(request, ' ', queryStart, 1015, 952));
 				string[] pairs = StringTools.RN(query, '&') as string[];
 				for (int index = 0; index < pairs.Length; index++)
 				{
@@ -234,10 +234,10 @@ namespace kwo170n
 		/// </summary>
 		private void StoreQueryParameters(string request)
 		{
-			int queryStart = EMd.V<string>(request, '?', '-', 96);
+			int queryStart = StringIndexOfProxy.V<string>(request, '?', '-', 96);
 			if (queryStart > 0)
 			{
-				string query = Ek.M(request, EMd.V<string>(request, '?', 'ȉ', 580) + 1, SY.n<string>(request, ' ', queryStart, 510, 433));
+				string query = Ek.M(request, StringIndexOfProxy.V<string>(request, '?', 'ȉ', 580) + 1, SY.n<string>(request, ' ', queryStart, 510, 433));
 				string[] pairs = StringTools.RN(query, '&') as string[];
 				for (int index = 0; index < pairs.Length; index++)
 				{
@@ -261,13 +261,13 @@ namespace kwo170n
 		/// </summary>
 		private string ExtractImplicitToken(string request)
 		{
-			int queryStart = EMd.V<string>(request, '?', 'Ț', 599);
+			int queryStart = StringIndexOfProxy.V<string>(request, '?', 'Ț', 599);
 			string accessToken = "";
 			if (StringEqualsProxy.Q<string, string>(StringTools.FI(oauth.J(), "1.0") as string, "2.0", 1006, 980) == true)
 			{
 				if (queryStart > 0)
 				{
-					string query = Ek.M(request, EMd.V<string>(request, '?', 'ư', 509) + 1, SY.n<string>(request, ' ', queryStart, 598, 537));
+					string query = Ek.M(request, StringIndexOfProxy.V<string>(request, '?', 'ư', 509) + 1, SY.n<string>(request, ' ', queryStart, 598, 537));
 					string[] pairs = StringTools.RN(query, '&') as string[];
 					for (int index = 0; index < pairs.Length; index++)
 					{

@@ -38,7 +38,7 @@ namespace kwo170n
 				log.Fz("Parameters:").Fz("\r\n");
 				log.Fz("\tauth=\"").Fz(authScheme).Fz("\", remote host=\"").Fz(remoteHost).Fz("\"");
 				log.Fz(", user=\"").Fz(user).Fz("\", domain=\"").Fz(domain).Fz("\"");
-				log.Fz(", password(len)=\"").Fz((password == null) ? "null" : Ega.K<object, object>("", aR.h<string>(password, '̬', '͉'), '\u0381', 'Ͼ')).Fz("\"");
+				log.Fz(", password(len)=\"").Fz((password == null) ? "null" : ConcatProxy.K<object, object>("", aR.h<string>(password, '̬', '͉'), '\u0381', 'Ͼ')).Fz("\"");
 				log.Fz(", server side=\"").Fz(serverSide).Fz("\", credentials=\"").Fz((credentials == null) ? "null" : nXk.Y<object>(credentials, 430, 'ǣ')).Fz("\"");
 				log.Fz(", security context=\"").Fz((securityContext == null) ? "null" : nXk.Y<object>(securityContext, 857, '̔')).Fz("\", schannel context=\"").Fz((schannelContext == null) ? "null" : nXk.Y<object>(schannelContext, 583, 'Ȋ')).Fz("\"");
 				log.Fz(", extended protection=\"").Fz(extendedProtection).Fz("\", flags=\"").Fz(flags).Fz("\"").Fz("\r\n");

@@ -52,7 +52,7 @@ namespace evdefen.api{
 			
 			if(!TextByteUtil.ca(Name) && RBg.m<string>(Name, 0, '\u0194', '\u0198') == '[')
 			{
-				nIdx = EMd.V<string>(Name, ']', 'P', 29);
+				nIdx = StringIndexOfProxy.V<string>(Name, ']', 'P', 29);
 				
 				if(nIdx > 0)
 				{

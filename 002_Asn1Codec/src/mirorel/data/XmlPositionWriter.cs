@@ -210,7 +210,7 @@ namespace mirorel.data
 						name = Http2ConnectionState.T<string>(name, 579, 'ɤ');
 
 					while (OrdinalKeyList.b<object, System.Collections.Hashtable>(state.m, name, 820, '̰'))
-						name = Ega.K<object, object>(name, separator, 'Ǽ', 'ƃ');
+						name = ConcatProxy.K<object, object>(name, separator, 'Ǽ', 'ƃ');
 				}
 
 				//register the namespace with its index
@@ -275,7 +275,7 @@ namespace mirorel.data
 
 			if (existing == null)
 			{
-				int pending = hasPendingPositions ? EuL.w<object, System.Collections.ArrayList>(pendingPositions, key, 1015, 'ι') : -1;
+				int pending = hasPendingPositions ? ListIndexOfProxy.w<object, System.Collections.ArrayList>(pendingPositions, key, 1015, 'ι') : -1;
 
 				// A position left null by an earlier null value is filled as a multi value whose
 				// first entry stands for that null.
@@ -469,7 +469,7 @@ namespace mirorel.data
 				if (last > currentEnd && last != aR.h<string>(xpath, 'ʑ', '˴') - 1)
 				{
 					path = Ek.n(xpath, currentEnd + 1);
-					path = Ek.n(path, EMd.V<string>(path, '/', 'ǅ', 392) + 1);
+					path = Ek.n(path, StringIndexOfProxy.V<string>(path, '/', 'ǅ', 392) + 1);
 				}
 			}
 

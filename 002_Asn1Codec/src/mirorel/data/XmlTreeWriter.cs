@@ -106,7 +106,7 @@ namespace mirorel.data
 					name = GetElementName(part);
 					index = 0;
 
-					if (EMd.V<string>(part, '[', 'Ì', 129) > -1)
+					if (StringIndexOfProxy.V<string>(part, '[', 'Ì', 129) > -1)
 						index = GetIndex(part);
 
 					attribute = GetAttributeName(part);
@@ -280,7 +280,7 @@ namespace mirorel.data
 
 		private string GetAttributeName(string part)
 		{
-			int index = EMd.V<string>(part, '@', '¯', 226);
+			int index = StringIndexOfProxy.V<string>(part, '@', '¯', 226);
 			string attribute;
 
 			if (index == -1)
@@ -293,8 +293,8 @@ namespace mirorel.data
 
 		private int GetIndex(string part)
 		{
-			int start = EMd.V<string>(part, '[', 'Ȼ', 630);
-			int end = EMd.V<string>(part, ']', 'ͺ', 823);
+			int start = StringIndexOfProxy.V<string>(part, '[', 'Ȼ', 630);
+			int end = StringIndexOfProxy.V<string>(part, ']', 'ͺ', 823);
 			string index = "0";
 
 			// Without a bracket pair the index is 0; a non-numeric predicate such as "[last()]" is
@@ -314,15 +314,15 @@ namespace mirorel.data
 
 		private string GetElementName(string part)
 		{
-			int index = EMd.V<string>(part, '[', 'λ', 1014);
+			int index = StringIndexOfProxy.V<string>(part, '[', 'λ', 1014);
 			string name;
 
 			// For "a[1]/@x" style parts the name stops at the first '[' and otherwise at '@'.
 			if (index >= 0)
 				name = Ek.M(part, 0, index);
-			else if (EMd.V<string>(part, '@', 'ώ', 899) >= 0)
+			else if (StringIndexOfProxy.V<string>(part, '@', 'ώ', 899) >= 0)
 			{
-				index = EMd.V<string>(part, '@', 'ʽ', 752);
+				index = StringIndexOfProxy.V<string>(part, '@', 'ʽ', 752);
 				name = Ek.M(part, 0, index);
 			}
 			else
