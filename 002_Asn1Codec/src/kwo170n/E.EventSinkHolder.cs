@@ -7,7 +7,7 @@ namespace kwo170n
 		/// </summary>
 		internal sealed class A
 		{
-			internal EaE Q;
+			internal IXmppEvents Q;
 
 			internal Asn1Codec.XmppConnection f;
 		}

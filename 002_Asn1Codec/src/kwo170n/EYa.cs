@@ -3,7 +3,7 @@ namespace kwo170n
     /// <summary>
     /// The events a component raises to its listener; MimeEvents is the adapter with empty bodies.
     /// </summary>
-    internal interface EYa
+    internal interface IMimeEvents
     {
         void ek(string name, int index, string value);
         void ol(int index);

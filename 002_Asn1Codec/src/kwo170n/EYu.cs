@@ -3,7 +3,7 @@ namespace kwo170n
     /// <summary>
     /// The events a component raises to its listener; Pop3Events is the adapter with empty bodies.
     /// </summary>
-    internal interface EYu
+    internal interface IPop3Events
     {
         void eb(string b, int c, string e);
         void es(int b, string c, int e);

@@ -5,7 +5,7 @@ namespace kwo170n
 {
 	/// <summary>
 	/// Adapter over the Rjv component: every setter and operation catches CodedException and rethrows it
-	/// wrapped in FpB. Component callbacks are passed on to the EYu listener when one is set.
+	/// wrapped in FpB. Component callbacks are passed on to the IPop3Events listener when one is set.
 	/// </summary>
 	internal class EYv : EYS, Ewa, IDisposable
 	{
@@ -29,16 +29,16 @@ namespace kwo170n
 		public const int s = 2;
 		public const int o = 3;
 
-		private EYu listener;
+		private IPop3Events listener;
 		private ELi.B holder;
 
 		/// <summary>
 		/// Creates the adapter with no listener. Events are dropped until y() sets one.
 		/// </summary>
-		public EYv() : this((EYu)null)
+		public EYv() : this((IPop3Events)null)
 		{
 		}
-		public EYv(EYu listener)
+		public EYv(IPop3Events listener)
 		{
 			this.holder = new ELi.B();
 			this.holder.Q = null;
@@ -81,7 +81,7 @@ namespace kwo170n
 		/// <summary>
 		/// Replaces the event listener. Passing null stops all forwarding.
 		/// </summary>
-		public void y(EYu value)
+		public void y(IPop3Events value)
 		{
 			this.listener = value;
 		}

@@ -33,13 +33,13 @@ namespace kwo170n {
         /// With this constructor no listener is set, so events raised before J is called are
         /// dropped.
         /// </summary>
-        public EYw() : this((EaE)null) {
+        public EYw() : this((IXmppEvents)null) {
         }
         /// <summary>
         /// The sink may be null. Every event forwarder checks Q before use, so a null sink only
         /// means events are ignored.
         /// </summary>
-        public EYw(EaE sink) {
+        public EYw(IXmppEvents sink) {
             this.state = new E.A();
             // f is cleared before the try block so that a failed creation leaves a known null, not
             // a stale reference.
@@ -89,7 +89,7 @@ namespace kwo170n {
         /// The listener can be replaced or cleared at any time. Forwarders read Q on each event, so
         /// the change applies to the next event raised.
         /// </summary>
-        public void J(EaE sink) {
+        public void J(IXmppEvents sink) {
             this.state.Q = sink;
         }
         public string S() {

@@ -3,7 +3,7 @@ namespace kwo170n
     /// <summary>
     /// The events a component raises to its listener; XmppEvents is the adapter with empty bodies.
     /// </summary>
-    internal interface EaE
+    internal interface IXmppEvents
     {
         void oG(int b);
         void Rb(int b, string c);

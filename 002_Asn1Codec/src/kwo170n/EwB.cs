@@ -1,7 +1,7 @@
 namespace kwo170n
 {
     /// <summary>
-    /// Wraps one RLB client and passes its callbacks to an optional EYa listener. CodedException failures from
+    /// Wraps one RLB client and passes its callbacks to an optional IMimeEvents listener. CodedException failures from
     /// setters and actions are rethrown as FpB with the original as the inner exception. Plain
     /// getters and the list helpers let whatever they throw pass through unchanged.
     /// </summary>
@@ -47,13 +47,13 @@ namespace kwo170n
         }
 
         private RLB client = null;
-        private EYa listener = null;
+        private IMimeEvents listener = null;
 
         /// <summary>
         /// The listener is stored before the client is created, so it is already in place when the
         /// client exists.
         /// </summary>
-        public EwB(EYa events)
+        public EwB(IMimeEvents events)
         {
             listener = events;
             // Any CodedException thrown while the client is created or seeded is discarded, so this
@@ -105,7 +105,7 @@ namespace kwo170n
         /// <summary>
         /// Replaces the listener. Passing null silences all forwarded events.
         /// </summary>
-        public void i(EYa events)
+        public void i(IMimeEvents events)
         {
             listener = events;
         }

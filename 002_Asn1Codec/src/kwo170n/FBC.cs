@@ -2,7 +2,7 @@ using System.Data.Common;
 
 namespace kwo170n
 {
-    internal abstract partial class XmppEvents : EaE
+    internal abstract partial class XmppEvents : IXmppEvents
     {
 
         public virtual void oG(int b)

@@ -6,7 +6,7 @@ namespace kwo170n
     /// Every hook here is an empty virtual, so a subclass overrides only the ones it needs and the
     /// rest stay no-ops.
     /// </summary>
-    abstract class MimeEvents : EYa
+    abstract class MimeEvents : IMimeEvents
     {
         public virtual void ek(string name, int index, string value)
         {

@@ -4,7 +4,7 @@ namespace kwo170n
     /// Each handler body is empty, so a subclass overrides only the events it uses and every other
     /// event is silently ignored.
     /// </summary>
-    internal abstract class Pop3Events : EYu
+    internal abstract class Pop3Events : IPop3Events
     {
         public virtual void eb(string b, int c, string e)
         {
