@@ -15,7 +15,7 @@ namespace kwo170n
     /// Callback receiver whose members all do nothing except F, which sets a flag in the caller's
     /// array.
     /// </summary>
-    sealed internal class EQa : EYO, EYB
+    sealed internal class EQa : EYO, IHttpTransferEvents
     {
         public void Rc(int code, string text)
         {

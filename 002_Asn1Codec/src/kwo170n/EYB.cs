@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Events of an HTTP transfer, as Ead, EQa, HttpTransferEvents and Wn receive them.
 	/// </summary>
-	internal interface EYB
+	internal interface IHttpTransferEvents
 	{
 		void F(byte[] result, string vers, string httpMessage, string msg, bool[] retry);
 

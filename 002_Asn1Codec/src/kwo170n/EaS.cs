@@ -98,7 +98,7 @@ namespace kwo170n {
 						pooledConnection = pooledConnections.e(poolKey);
 						pooledConnection.Q();
 						state.G = pooledConnection.f;
-						state.G.Q((EYB) eventHandler);
+						state.G.Q((IHttpTransferEvents) eventHandler);
 						if (config != null)
 							ConfigurePooled(config);
 					} else {
@@ -1857,7 +1857,7 @@ namespace kwo170n {
 			}
 		}
 
-		internal sealed class Wn : EYO, EYB {
+		internal sealed class Wn : EYO, IHttpTransferEvents {
 			private EpS.y owner = new EpS.y();
 
 			public Wn(EaS ht) {
@@ -1973,7 +1973,7 @@ namespace kwo170n {
 				Notify();
 			}
 
-			// EYB overrides
+			// IHttpTransferEvents overrides
 			private void Notify() {}
 			public void eW(int a, string b, string c) {}
 		}

@@ -19,7 +19,7 @@ namespace kwo170n
 
 		private Rdp m_WrappedObject = null;
 
-		private EYB m_DelegatingData = null;
+		private IHttpTransferEvents m_DelegatingData = null;
 
 		public const int fch = 0;
 
@@ -42,7 +42,7 @@ namespace kwo170n
 		public const int Y = 2;
 
 
-		public EwM(EYB delegatingData)
+		public EwM(IHttpTransferEvents delegatingData)
 		{
 			m_DelegatingData = delegatingData;
       try
@@ -77,7 +77,7 @@ namespace kwo170n
 			m_WrappedObject = null;
 		}
 		}
-		public void Q(EYB delegatingData)
+		public void Q(IHttpTransferEvents delegatingData)
 		{
 			m_DelegatingData = delegatingData;
 		}

@@ -7,7 +7,7 @@ namespace kwo170n
     /// <summary>
     /// Every hook is an empty virtual, so skipping an override leaves that call a no-op.
     /// </summary>
-    internal abstract class HttpTransferEvents : EYB
+    internal abstract class HttpTransferEvents : IHttpTransferEvents
     {
         public virtual void Rc(int index, string value)
         {

@@ -19,7 +19,7 @@ namespace kwo170n
     /// forwarded to the listener in state.U when one is set, and status, headers and cookies are
     /// also captured here.
     /// </summary>
-    internal class Ead : Eag, EYO, EYB
+    internal class Ead : Eag, EYO, IHttpTransferEvents
     {
         public const int t = 0;
         public const int fet = 1;
