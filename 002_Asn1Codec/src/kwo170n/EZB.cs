@@ -3,7 +3,7 @@ namespace kwo170n
     /// <summary>
     /// Plain field holder passed through EZQ.Go and EZQ.Gq.
     /// </summary>
-    internal sealed class EZB
+    internal sealed class EcKeyParameters
     {
         public int K;
         public byte[] j = null;
@@ -13,7 +13,7 @@ namespace kwo170n
         public byte[] x = null;
         public byte[] P = null;
 
-        public EZB()
+        public EcKeyParameters()
         {
         }
     }

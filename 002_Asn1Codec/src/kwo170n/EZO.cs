@@ -339,7 +339,7 @@ namespace kwo170n
 			base.F  =  value;
 		}
 
-		public override EZB Go(bool includePrivate)
+		public override EcKeyParameters Go(bool includePrivate)
 		{
 			if (fz == 3 || fz == 4)
 			{
@@ -353,7 +353,7 @@ namespace kwo170n
 				}
 				else
 				{
-					EZB generated  =  new EZB();
+					EcKeyParameters generated  =  new EcKeyParameters();
 					generated.K  =  fz;
 					GenerateKeyPair(generated);
 					publicX  =  generated.t;
@@ -362,7 +362,7 @@ namespace kwo170n
 					curve  =  generated.R;
 				}
 			}
-			EZB parameters  =  new EZB();
+			EcKeyParameters parameters  =  new EcKeyParameters();
 			parameters.K  =  fz;
 			parameters.t  =  publicX;
 			parameters.M  =  publicY;
@@ -373,7 +373,7 @@ namespace kwo170n
 			return parameters;
 		}
 
-		public override void Gq(EZB parameters)
+		public override void Gq(EcKeyParameters parameters)
 		{
 			if (fz == 3 || fz == 4)
 			{
@@ -404,7 +404,7 @@ namespace kwo170n
 			}
 		}
 
-		public EZB FM(bool includePrivate)
+		public EcKeyParameters FM(bool includePrivate)
 		{
 			if (fz != 3 && fz != 4)
 			{
@@ -430,7 +430,7 @@ namespace kwo170n
 					EZX.C(settings.l, settings.g);
 				}
 			}
-			EZB parameters  =  new EZB();
+			EcKeyParameters parameters  =  new EcKeyParameters();
 			parameters.x  =  settings.l;
 			if (includePrivate)
 			{
@@ -439,7 +439,7 @@ namespace kwo170n
 			return parameters;
 		}
 
-		public void Fu(EZB parameters)
+		public void Fu(EcKeyParameters parameters)
 		{
 			if (!EZX.y(parameters.x, parameters.P, settings.i))
 			{
@@ -527,7 +527,7 @@ namespace kwo170n
 			return this.VerifyHashManaged(hash, signature);
 		}
 
-		public byte[] y(EZB otherKey, int kdf, byte[] label, byte[] seed, byte[] hmacKey)
+		public byte[] y(EcKeyParameters otherKey, int kdf, byte[] label, byte[] seed, byte[] hmacKey)
 		{
 			if (base.x)
 			{
@@ -545,7 +545,7 @@ namespace kwo170n
 			return this.DeriveKeyManaged(otherKey, kdf, label, seed, hmacKey);
 		}
 
-		public byte[] U(EZB otherKey, byte[] algorithmId, byte[] partyUInfo, byte[] partyVInfo, byte[] suppPubInfo, byte[] suppPrivInfo)
+		public byte[] U(EcKeyParameters otherKey, byte[] algorithmId, byte[] partyUInfo, byte[] partyVInfo, byte[] suppPubInfo, byte[] suppPrivInfo)
 		{
 			if (base.x)
 			{
@@ -584,7 +584,7 @@ namespace kwo170n
 			}
 		}
 
-		private void CheckAgreementKeys(EZB otherKey)
+		private void CheckAgreementKeys(EcKeyParameters otherKey)
 		{
 			if (publicX == null || publicY == null)
 			{
@@ -604,7 +604,7 @@ namespace kwo170n
 			}
 		}
 
-		private byte[] DeriveKeyCng(EZB otherKey, string kdfName, int kdf, byte[] label, byte[] seed, byte[] hmacKey)
+		private byte[] DeriveKeyCng(EcKeyParameters otherKey, string kdfName, int kdf, byte[] label, byte[] seed, byte[] hmacKey)
 		{
 			CheckAgreementKeys(otherKey);
 			if (FRC.F<string, string>(kdfName, R, 130, 187) && !(label != null && seed != null && seed.Length != 0 && label.Length != 0))
@@ -722,7 +722,7 @@ namespace kwo170n
 			return derived;
 		}
 
-		private byte[] DeriveConcatKeyCng(EZB otherKey, byte[] algorithmId, byte[] partyUInfo, byte[] partyVInfo, byte[] suppPubInfo, byte[] suppPrivInfo)
+		private byte[] DeriveConcatKeyCng(EcKeyParameters otherKey, byte[] algorithmId, byte[] partyUInfo, byte[] partyVInfo, byte[] suppPubInfo, byte[] suppPrivInfo)
 		{
 			CheckAgreementKeys(otherKey);
 			if (!(algorithmId != null && algorithmId.Length > 0))
@@ -836,7 +836,7 @@ namespace kwo170n
 			return derived;
 		}
 
-		private IntPtr CreateSecretAgreement(EZB otherKey)
+		private IntPtr CreateSecretAgreement(EcKeyParameters otherKey)
 		{
 			IntPtr secret  =  IntPtr.Zero;
 			IntPtr privateKey  =  IntPtr.Zero;
@@ -1196,7 +1196,7 @@ namespace kwo170n
 			}
 		}
 
-		private static void GenerateKeyPair(EZB parameters)
+		private static void GenerateKeyPair(EcKeyParameters parameters)
 		{
 			if (parameters.R == null)
 			{
@@ -1474,7 +1474,7 @@ namespace kwo170n
 			return Rnv.yk(temp, signatureR);
 		}
 
-		private byte[] DeriveKeyManaged(EZB otherKey, int kdf, byte[] label, byte[] seed, byte[] hmacKey)
+		private byte[] DeriveKeyManaged(EcKeyParameters otherKey, int kdf, byte[] label, byte[] seed, byte[] hmacKey)
 		{
 			if (kdf == 12)
 			{
@@ -1523,7 +1523,7 @@ namespace kwo170n
 			return derived;
 		}
 
-		private byte[] DeriveConcatKeyManaged(EZB otherKey, byte[] algorithmId, byte[] partyUInfo, byte[] partyVInfo, byte[] suppPubInfo, byte[] suppPrivInfo)
+		private byte[] DeriveConcatKeyManaged(EcKeyParameters otherKey, byte[] algorithmId, byte[] partyUInfo, byte[] partyVInfo, byte[] suppPubInfo, byte[] suppPrivInfo)
 		{
 			this.EnsureCurve();
 			this.ValidateKey();
@@ -1600,7 +1600,7 @@ namespace kwo170n
 			return RRR.C(secret, labelAndSeed, length);
 		}
 
-		public static byte[] P(byte[] privateKeyBytes, EZB otherKey, bool useCofactor)
+		public static byte[] P(byte[] privateKeyBytes, EcKeyParameters otherKey, bool useCofactor)
 		{
 			if (otherKey.R == null)
 			{
@@ -1705,12 +1705,12 @@ namespace kwo170n
 			{
 				throw new CryptographicException("ECC key not set.");
 			}
-			EZB ephemeral  =  new EZB();
+			EcKeyParameters ephemeral  =  new EcKeyParameters();
 			ephemeral.K  =  fz;
 			GenerateKeyPair(ephemeral);
 			EZM ephemeralCurve  =  ephemeral.R;
 			base.r  =  EZM.w(ephemeral.t, ephemeral.M, ephemeralCurve, false, false);
-			EZB recipient  =  new EZB();
+			EcKeyParameters recipient  =  new EcKeyParameters();
 			recipient.t  =  publicX;
 			recipient.M  =  publicY;
 			recipient.K  =  fz;
@@ -1915,7 +1915,7 @@ namespace kwo170n
 					byte[] senderY  =  new byte[half];
 					nFj.x<Array, Array>(base.r, 1, senderX, 0, half, 841, 793);
 					nFj.x<Array, Array>(base.r, 1 + half, senderY, 0, half, 304, 352);
-					EZB sender  =  new EZB();
+					EcKeyParameters sender  =  new EcKeyParameters();
 					sender.t  =  senderX;
 					sender.M  =  senderY;
 					sender.K  =  fz;
@@ -2027,7 +2027,7 @@ namespace kwo170n
 			return result;
 		}
 
-		private void InitializeCipher(byte[] privateKey, EZB otherKey, byte[] ephemeralKey, bool encrypt)
+		private void InitializeCipher(byte[] privateKey, EcKeyParameters otherKey, byte[] ephemeralKey, bool encrypt)
 		{
 			HashAlgorithm kdfHash;
 			if (settings.cxr == 0)

@@ -17,8 +17,8 @@ namespace kwo170n
         internal bool U;
         internal byte[] F;
 
-        public abstract EZB Go(bool includePrivateParameters);
-        public abstract void Gq(EZB parameters);
+        public abstract EcKeyParameters Go(bool includePrivateParameters);
+        public abstract void Gq(EcKeyParameters parameters);
 
         /// <summary>
         /// Defaults to the only name Create(string) accepts.

@@ -130,7 +130,7 @@ namespace kwo170n
             else if (algorithm is RkQ rkq)
                 rkq.Gb((RkB)parameters);
             else if (algorithm is EZO ecdsa)
-                ecdsa.Gq((EZB)parameters);
+                ecdsa.Gq((EcKeyParameters)parameters);
             else
                 throw new CryptographicException("Invalid asymmetric algorithm");
         }
@@ -382,7 +382,7 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// Picks the signer from the runtime type of key: RSAParameters, DSAParameters or EZB.
+        /// Picks the signer from the runtime type of key: RSAParameters, DSAParameters or EcKeyParameters.
         /// Anything else throws.
         /// </summary>
         public static byte[] Y(object key, byte[] hash, string hashAlgorithm, bool usePss, string mgfAlgorithm, int saltLength, bool rawSignature, bool includeAlgorithm)
@@ -426,11 +426,11 @@ namespace kwo170n
                 return t.X(hash, hashAlgorithm);
             }
 
-            if (key is EZB)
+            if (key is EcKeyParameters)
             {
                 var o = yo("ECDSA");
                 var t = (EZO)o;
-                t.Gq((EZB)key);
+                t.Gq((EcKeyParameters)key);
 
                 if (rawSignature)
                     t.E(false);
@@ -472,7 +472,7 @@ namespace kwo170n
 
         /// <summary>
         /// Any CryptographicException during import or checking is reported as a false result. When
-        /// key is neither RSAParameters nor EZB, it is cast to DSAParameters, and a key of any
+        /// key is neither RSAParameters nor EcKeyParameters, it is cast to DSAParameters, and a key of any
         /// other type throws InvalidCastException.
         /// </summary>
         public static bool v(object key, byte[] signature, byte[] hash, string hashAlgorithm, bool usePss, string mgfAlgorithm, int saltLength, bool includeAlgorithm)
@@ -494,10 +494,10 @@ namespace kwo170n
                     return t.k(hash, hashAlgorithm, signature, usePss, mgfAlgorithm, saltLength, includeAlgorithm);
                 }
 
-                if (key is EZB)
+                if (key is EcKeyParameters)
                 {
                     var o = (EZO)EZd.yo("ECDSA");
-                    o.Gq((EZB)key);
+                    o.Gq((EcKeyParameters)key);
                     return o.w(hash, signature);
                 }
 

@@ -141,14 +141,14 @@ internal sealed class EccKey : RdE {
     }
   }
 
-  public void FromParameters(EZB parameters) {
+  public void FromParameters(EcKeyParameters parameters) {
     SetX(parameters.t);
     SetY(parameters.M);
     SetPrivateKey(parameters.j);
     SetCurve(parameters.K);
   }
 
-  public void ToParameters(ref EZB parameters) {
+  public void ToParameters(ref EcKeyParameters parameters) {
     // Only non-empty fields are copied, so fields the key does not hold keep whatever the caller
     // already put in parameters.
     if (privateKey.O() > 0) {

@@ -536,8 +536,8 @@ namespace kwo170n
     public static RZn C(RSS privKey)
     {
       RZn rsa = new RZn();
-      // With "as", a result that is not an EZB becomes null and is passed on to S as null.
-      rsa.S(RZk.km(privKey) as EZB);
+      // With "as", a result that is not an EcKeyParameters becomes null and is passed on to S as null.
+      rsa.S(RZk.km(privKey) as EcKeyParameters);
       return rsa;
     }
   }

@@ -220,7 +220,7 @@ namespace kwo170n
 			}
 			try
 			{
-				EZB key = provider.Go(true) as EZB;
+				EcKeyParameters key = provider.Go(true) as EcKeyParameters;
 				// The private-key slot is filled only when the exported key carries private
 				// material; signer and recipient slots always receive the public part.
 				if (key.j != null && key.j.Length > 0)
@@ -705,7 +705,7 @@ namespace kwo170n
 			ApplyCurve();
 			try
 			{
-				EZB key = provider.Go(true) as EZB;
+				EcKeyParameters key = provider.Go(true) as EcKeyParameters;
 				state.o.S(key);
 			}
 			catch (CryptographicException ex)
@@ -738,7 +738,7 @@ namespace kwo170n
 		public void Kp()
 		{
 			CheckFips(false);
-			EZB key = new EZB();
+			EcKeyParameters key = new EcKeyParameters();
 			LoadKey();
 			Array secret;
 			// Key agreement needs both our private key, loaded above, and the recipient's public
@@ -784,12 +784,12 @@ namespace kwo170n
 		/// Any failure while extracting the key becomes error 121, and the underlying cause is
 		/// discarded.
 		/// </summary>
-		public static EZB km(RSS certificate)
+		public static EcKeyParameters km(RSS certificate)
 		{
-			EZB key;
+			EcKeyParameters key;
 			try
 			{
-				key = (EZB)RSv.Q(certificate);
+				key = (EcKeyParameters)RSv.Q(certificate);
 			}
 			catch (Exception)
 			{
@@ -835,7 +835,7 @@ namespace kwo170n
 			{
 				throw new CodedException(102, "No Key specified.");
 			}
-			EZB key = new EZB();
+			EcKeyParameters key = new EcKeyParameters();
 			if (hasCertificate && state.o.L())
 			{
 				key = km(state.U);
@@ -868,7 +868,7 @@ namespace kwo170n
 			{
 				throw new CodedException(102, "No SignerKey specified.");
 			}
-			EZB key = new EZB();
+			EcKeyParameters key = new EcKeyParameters();
 			if (useRecipient)
 			{
 				state.r.a(ref key);
@@ -1103,7 +1103,7 @@ namespace kwo170n
 			{
 				throw new CodedException(102, "No recipientKey specified.");
 			}
-			EZB key = new EZB();
+			EcKeyParameters key = new EcKeyParameters();
 			// Encryption needs only the recipient's public key. The ECIES settings below must be
 			// pushed before FZ, because the provider reads them at encryption time.
 			state.r.a(ref key);

@@ -59,7 +59,7 @@ namespace kwo170n
 		/// <summary>
 		/// Same layout as the overload above, taken from a key holding coordinates and their size.
 		/// </summary>
-		public static void K(EZB key, Rvp writer)
+		public static void K(EcKeyParameters key, Rvp writer)
 		{
 			if (key == null)
 			{

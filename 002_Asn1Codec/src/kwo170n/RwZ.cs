@@ -2544,7 +2544,7 @@ namespace kwo170n
 						ci = !((RwO)by).fc();
 						if (!ci)
 						{
-							ch = Rwi.v(((EZB)RSv.Q(hyy)).K);
+							ch = Rwi.v(((EcKeyParameters)RSv.Q(hyy)).K);
 						}
 						else
 						{
@@ -2637,7 +2637,7 @@ namespace kwo170n
 				ar = !(ah == 3);
 				if (!ar)
 				{
-					ao = ((EZB)RSv.Q(q)).K;
+					ao = ((EcKeyParameters)RSv.Q(q)).K;
 					al = 0;
 					goto L6;
 					L5: ;
@@ -3497,9 +3497,9 @@ namespace kwo170n
 			{
 				ax = RwC.D();
 				ay = (Rwi)(object)(RwC)ax;
-				az = (EZB)RSv.Q(hzm.M.hxm);
-				((object)ay as Rwi).D((az as EZB).K);
-				((object)ay as Rwi).K(((EZB)az).t, (az as EZB).M);
+				az = (EcKeyParameters)RSv.Q(hzm.M.hxm);
+				((object)ay as Rwi).D((az as EcKeyParameters).K);
+				((object)ay as Rwi).K(((EcKeyParameters)az).t, (az as EcKeyParameters).M);
 				hzm.M.j = ax as RwC;
 			}
 			ba = hzm.j && !hzi;
@@ -4051,8 +4051,8 @@ namespace kwo170n
 			af = hzm.M.hxp.i.Q() != 14 && !(hzm.M.hxp.i.Q() == 13);
 			if (!af)
 			{
-				ac = (EZB)RSv.Q(hyy);
-				((Rwi)(object)hzm.M.j).S(ac as EZB);
+				ac = (EcKeyParameters)RSv.Q(hyy);
+				((Rwi)(object)hzm.M.j).S(ac as EcKeyParameters);
 			}
 			ae = hzm.M.j.MG();
 			Pf((object)ae as byte[]);

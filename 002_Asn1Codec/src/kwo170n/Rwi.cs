@@ -45,7 +45,7 @@ namespace kwo170n
             (generator as EZO).Fh(this.peerKey.K); // named curve
 			localKey = ((EZO)generator).Go(true);
 		}
-		public void S(EZB key)
+		public void S(EcKeyParameters key)
         {
 			localKey = key;
         }
@@ -76,7 +76,7 @@ namespace kwo170n
         {
 			
 			// Creates the peer key lazily so the curve can be set before any peer point arrives.
-			if (peerKey == null) peerKey = new EZB();
+			if (peerKey == null) peerKey = new EcKeyParameters();
 			peerKey.K = curve;
 			return;
         }
@@ -172,8 +172,8 @@ namespace kwo170n
                     throw new CodedException("Unknown TLS ECC curve id.");
             }
         }
-        private EZB localKey = null;
-        private EZB peerKey = null;
+        private EcKeyParameters localKey = null;
+        private EcKeyParameters peerKey = null;
 
 		
 

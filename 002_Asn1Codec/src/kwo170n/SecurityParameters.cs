@@ -631,9 +631,9 @@ namespace kwo170n
 			return result;
 		}
 
-		private EZB GetEcKey(RSS certificate)
+		private EcKeyParameters GetEcKey(RSS certificate)
 		{
-			return (EZB)RSv.Q(certificate);
+			return (EcKeyParameters)RSv.Q(certificate);
 		}
 
 		private byte[] ToUnsignedBytes(Asn1Codec.BigNumber value)

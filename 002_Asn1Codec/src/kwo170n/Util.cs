@@ -460,7 +460,7 @@ namespace kwo170n
 				return null;
 			}
 
-			EZB keyec = new EZB();
+			EcKeyParameters keyec = new EcKeyParameters();
 			Object param = null;
 			int curve = -1;
 
@@ -1158,7 +1158,7 @@ namespace kwo170n
 				keyAlgorithm = "1.2.840.10040.4.1";
 				signatureOID = "1.2.840.10040.4.3";
 			}
-			else if (oKey is EZB)
+			else if (oKey is EcKeyParameters)
 			{
 				keyAlgorithm = "1.2.840.10045.2.1";
 				signatureOID = "1.2.840.10045.4.3.2";
@@ -1223,7 +1223,7 @@ namespace kwo170n
 			}
 			else if (StringEqualsProxy.Q(keyAlgorithm, "1.2.840.10045.2.1", 473, 483))
 			{
-				EZB ecKeyEncodingParameters = (EZB)oKey;
+				EcKeyParameters ecKeyEncodingParameters = (EcKeyParameters)oKey;
 				if (ecKeyEncodingParameters.t == null || ecKeyEncodingParameters.M == null)
 				{
 					throw new CodedException("No EC public key.");
@@ -1312,7 +1312,7 @@ namespace kwo170n
 			else if (StringEqualsProxy.Q(keyAlgorithm, "1.2.840.10045.2.1", 596, 622))
 			{
 				certificate.T.x.R = signatureOID;
-				EZB ecPKey = (EZB)oKey;
+				EcKeyParameters ecPKey = (EcKeyParameters)oKey;
 				byte[] sigBytes = (byte[])EZd.P(ecPKey, certificate.Q.u(), getECHashAlg(signatureOID));
 
 				RMj sig = new RMj();
@@ -1357,7 +1357,7 @@ namespace kwo170n
 			}
 			else if (caCert.Dv() == 3)
 			{
-				EZB ecKey = (EZB)getKeyEC(caCert);
+				EcKeyParameters ecKey = (EcKeyParameters)getKeyEC(caCert);
 				ByteArrayBuilder s = new ByteArrayBuilder(req.f.t, 1, req.f.t.Length - 1);
 
 				result = EZd.L(ecKey, s.D(), req.Q.u(), getECHashAlg(req.T.x.R));
