@@ -77,14 +77,14 @@ namespace kwo170n
             return counter;
         }
 
-        public override EuY cl(byte[] key, byte[] nonce, byte[] associatedData)
+        public override IAuthenticatedCryptoTransform cl(byte[] key, byte[] nonce, byte[] associatedData)
         {
             // The encryptor takes the current tag size and builds its own tag.
             var transform = new EZn.FV(key, nonce, associatedData, g(), state.G);
             return transform;
         }
 
-        public override EuY lR(byte[] key, byte[] nonce, byte[] associatedData, byte[] tag)
+        public override IAuthenticatedCryptoTransform lR(byte[] key, byte[] nonce, byte[] associatedData, byte[] tag)
         {
             // The decryptor always uses a 16-byte tag and checks it against the expected tag
             // passed in.
@@ -92,7 +92,7 @@ namespace kwo170n
             return transform;
         }
 
-        internal sealed partial class FV : Euv, EuY, System.Security.Cryptography.ICryptoTransform, System.IDisposable
+        internal sealed partial class FV : Euv, IAuthenticatedCryptoTransform, System.Security.Cryptography.ICryptoTransform, System.IDisposable
         {
             internal FV(byte[] key, byte[] nonce, byte[] associatedData, int tagSize, long counter) : base(nonce, 16, 16, System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.None)
             {
@@ -147,7 +147,7 @@ namespace kwo170n
             }
         }
 
-        internal sealed class Fe : EuH, EuY, System.Security.Cryptography.ICryptoTransform, System.IDisposable
+        internal sealed class Fe : EuH, IAuthenticatedCryptoTransform, System.Security.Cryptography.ICryptoTransform, System.IDisposable
         {
             private RnY cipher = new RnY();
 

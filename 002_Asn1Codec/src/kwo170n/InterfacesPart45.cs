@@ -64,7 +64,7 @@ internal interface EpM
 /// Implementers must supply every ICryptoTransform member as well as dd and Gc. Whoever creates an
 /// instance is responsible for disposing it.
 /// </summary>
-internal interface EuY : ICryptoTransform, IDisposable
+internal interface IAuthenticatedCryptoTransform : ICryptoTransform, IDisposable
 {
 	byte[] dd();
 

@@ -1222,7 +1222,7 @@ namespace kwo170n
 						throw new CodedException(128, "No AuthTag found!");
 					}
 					processLength -= tagLength;
-					((EuY)cryptoTransform).Gc(pendingBuffer.vQ(processLength));
+					((IAuthenticatedCryptoTransform)cryptoTransform).Gc(pendingBuffer.vQ(processLength));
 				}
 				try
 				{
@@ -1242,7 +1242,7 @@ namespace kwo170n
 				if (aead && encrypt)
 				{
 					authTag.D();
-					byte[] tag = ((EuY)cryptoTransform).dd();
+					byte[] tag = ((IAuthenticatedCryptoTransform)cryptoTransform).dd();
 					if (includeAuthTag)
 					{
 						resultBuffer.O(tag);
