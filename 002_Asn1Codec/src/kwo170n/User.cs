@@ -90,7 +90,7 @@ namespace kwo170n
     /// <param name="table">Storage Table</param>
     public static void CreateTable(IOperationContext sender, String table)
     {
-      ELS storage = ELw.C(sender, table) as ELS;
+      ISettingsStorage storage = ELw.C(sender, table) as ISettingsStorage;
       // check the storage type
       if (IsDbStorage(storage))
       {
@@ -154,7 +154,7 @@ namespace kwo170n
     /// <param name="user">The user.</param>
     public static void Create(IOperationContext sender, User user)
     {
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       // lock the storage
       try
       {
@@ -205,7 +205,7 @@ namespace kwo170n
     /// <param name="user">User.</param>
     public static void Delete(IOperationContext sender, User user)
     {
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       // lock
       try
       {
@@ -233,7 +233,7 @@ namespace kwo170n
       } // End of finally
     } // End of Function
 
-    private static bool IsDbStorage(ELS obj)
+    private static bool IsDbStorage(ISettingsStorage obj)
     {
       // Database storage is recognised only by its type. Every other storage is handled as a
       // settings file.
@@ -252,7 +252,7 @@ namespace kwo170n
       // The rename path is taken only when a new name is set and differs from the current one.
       // Both the SQL and the file branch below depend on this flag.
       bool bname = !StringTools.jd(newUserName) && !StringTools.Fg(userName, newUserName);
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       // lock storage
       try
       {
@@ -418,7 +418,7 @@ namespace kwo170n
     /// </summary>
     /// <param name="sender">The Storage object.</param>
     /// <returns>Collection.</returns>
-    public static T<User> Select(ELS sender)
+    public static T<User> Select(ISettingsStorage sender)
     {
       // This overload reads only settings files. A null storage is rejected with the same message
       // as database storage.
@@ -522,7 +522,7 @@ namespace kwo170n
     /// <returns>Collection.</returns>
     public static T<User> SelectGroup(IOperationContext sender)
     {
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       // selection
       T<User> collection;
       try
@@ -564,7 +564,7 @@ namespace kwo170n
 
     public static User Find(IOperationContext sender, String username)
     {
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       // lock user storage
       try
       {
@@ -614,7 +614,7 @@ namespace kwo170n
 
     public static int GetCount(IOperationContext sender, String condition, StatementParameterList arguments)
     {
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       // selection
       int value = -1;
       EpH result = null;
@@ -666,7 +666,7 @@ namespace kwo170n
     /// <returns>New Instance of User.</returns>
     public static User FindByToken(IOperationContext sender, String token)
     {
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       // lock user storage
       try
       {

@@ -88,7 +88,7 @@ namespace kwo170n
     {
       // This overload passes a null table name, unlike the other methods, which pass the storage's
       // own table.
-      ELS storage = ELw.C(sender, (string)null) as ELS;
+      ISettingsStorage storage = ELw.C(sender, (string)null) as ISettingsStorage;
       try
       {
         // lock
@@ -146,7 +146,7 @@ namespace kwo170n
     /// <param name="connection">The user connection.</param>
     public static void Create(IOperationContext sender, UserConnection connection)
     {
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       try
       {
         // lock
@@ -179,7 +179,7 @@ namespace kwo170n
     /// <param name="conn">The user connection.</param>
     public static void Delete(IOperationContext sender, UserConnection conn)
     {
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       try
       {
         // lock
@@ -204,7 +204,7 @@ namespace kwo170n
       } // End of finally
     } // End of Function
 
-    private static bool IsDbStorage(ELS obj)
+    private static bool IsDbStorage(ISettingsStorage obj)
     {
       return obj is ELL;
     }
@@ -225,7 +225,7 @@ namespace kwo170n
       bool bname = newUserName != null && !StringTools.Fg(userName, newUserName);
       // check
       bool bconn = newConnName != null && !StringTools.Fg(connName, newConnName);
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       try
       {
         storage.on();
@@ -286,7 +286,7 @@ namespace kwo170n
     /// <param name="connName">The connection name.</param>
     public static UserConnection Find(IOperationContext sender, String userName, String connName)
     {
-      ELS storage = ELw.C(sender, ELw.v(sender)) as ELS;
+      ISettingsStorage storage = ELw.C(sender, ELw.v(sender)) as ISettingsStorage;
       EpH result = null;
       try
       {

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-  public interface ELS
+  public interface ISettingsStorage
   {
     long op();
     void on();

@@ -32,7 +32,7 @@ namespace kwo170n
         public int[] j = null;
         public int[] t = null;
     }
-    internal sealed class ELv : ELS
+    internal sealed class ELv : ISettingsStorage
     {
         private string filePath;
         private nFO.J options;
@@ -178,7 +178,7 @@ namespace kwo170n
             }
         }
     }
-    public class ELL : ELS
+    public class ELL : ISettingsStorage
     {
         private string connectionString;
         private string providerName;
@@ -425,7 +425,7 @@ namespace kwo170n
             return TwoPartConcatProxy.B<string, string>("@", name, '̃', 787);
         }
     }
-    internal sealed class ELH : ELS
+    internal sealed class ELH : ISettingsStorage
     {
         private nn<string, string> externalSettings = null;
         public ELH(IOperationContext context) : base()
