@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Receives the events Rpk raises: errors and the texts of the parts it reads.
 	/// </summary>
-	internal interface EYF
+	internal interface IJsonReaderEvents
 	{
 		void Ij(int code, string message);
 

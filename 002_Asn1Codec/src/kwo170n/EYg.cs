@@ -8,7 +8,7 @@ using System.Data.SqlTypes;
 
 namespace kwo170n
 {
-    internal class EYg: EYF, IDisposable
+    internal class EYg: IJsonReaderEvents, IDisposable
     {
         public const int t = 0;
         public const int fct = 1;
@@ -28,7 +28,7 @@ namespace kwo170n
       this.sink.i = b;
       try
       {
-        this.inner = new Rpk((ESR) this, (EYF) this);
+        this.inner = new Rpk((ESR) this, (IJsonReaderEvents) this);
         this.inner.f(true);
         this.inner.w("");
         this.inner.J("");

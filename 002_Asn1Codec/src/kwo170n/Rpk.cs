@@ -35,14 +35,14 @@ namespace kwo170n
             this.validate = true;
             this.state.K = new JsonWriterState();
 
-            // The sink is optional; when it is not an EYF it stays null and every event raiser
+            // The sink is optional; when it is not an IJsonReaderEvents it stays null and every event raiser
             // below becomes a no-op.
-            if (!(eventSink is EYF))
+            if (!(eventSink is IJsonReaderEvents))
             {
             }
             else
             {
-                this.eventSink = (EYF)eventSink;
+                this.eventSink = (IJsonReaderEvents)eventSink;
             }
 
             // The reader must exist before WB runs, because WB resets it through state.F.i().
@@ -1123,7 +1123,7 @@ namespace kwo170n
         private StreamWrapperBase inputStream;
         private StreamWrapperBase outputStream;
         private bool validate;
-        private EYF eventSink;
+        private IJsonReaderEvents eventSink;
         private aa.u state;
         private const int TokenStartObject = 0;
         private const int TokenEndObject = 1;
