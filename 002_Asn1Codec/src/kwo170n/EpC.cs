@@ -15,7 +15,7 @@ namespace kwo170n
         /// <param name="handler">The handler to use for the xpath query.</param>
         /// <param name="xpath">The path to the node to get its value.</param>
         /// <returns>The node value.</returns>
-        public static String w(EpM handler, string xpath)
+        public static String w(IXPathQueryHandler handler, string xpath)
         {
             if (handler == null)
             {
@@ -55,7 +55,7 @@ namespace kwo170n
         /// <param name="handler">The handler to use for the xpath query.</param>
         /// <param name="xpath">the path to the node to test.</param>
         /// <returns>Returns true if the node exist, returns false otherwise.</returns>
-        public static bool Q(EpM handler, string xpath)
+        public static bool Q(IXPathQueryHandler handler, string xpath)
         {
             if (handler == null)
             {
@@ -71,9 +71,9 @@ namespace kwo170n
             return Locate(handler, Split(xpath));
         }
 
-        // Private method used by w(EpM, String)
-        // and Q(EpM, String)
-        private static bool Locate(EpM handler, T<XPathStep> pathCollection)
+        // Private method used by w(IXPathQueryHandler, String)
+        // and Q(IXPathQueryHandler, String)
+        private static bool Locate(IXPathQueryHandler handler, T<XPathStep> pathCollection)
         {
             if (handler == null)
             {
@@ -146,7 +146,7 @@ namespace kwo170n
         // Private method used by w(...) and Q(...)
         // to test conditional probe in a single xpath node.
         // the probe strings are taken from p.T.
-        private static string ResolveProbe(EpM handler,
+        private static string ResolveProbe(IXPathQueryHandler handler,
             string newPath, // The xpath before the probe.
             XPathStep p) // The xnode with the probe.
         {

@@ -45,7 +45,7 @@ internal enum EjM
 }
 
 
-internal interface EpM
+internal interface IXPathQueryHandler
 {
 	string b();
 
