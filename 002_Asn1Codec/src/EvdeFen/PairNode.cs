@@ -5,13 +5,13 @@ namespace EvdeFen {
 	/// <summary>
 	/// Query element holding two values, returned as given by GetFirst and GetSecond.
 	/// </summary>
-	public sealed class PairNode : EEp
+	public sealed class PairNode : ColumnAlterClause
 	{
 		private readonly EvdeFen.Sql.SqlColumn first;
 		private EvdeFen.Sql.SqlColumn second;
 
 		public PairNode(EvdeFen.Sql.SqlColumn first, EvdeFen.Sql.SqlColumn second)
-			: base(ERn.E, new CloneableList<ColumnDeclaration>(), false, false, false)
+			: base(AlterTableActionKind.E, new CloneableList<ColumnDeclaration>(), false, false, false)
 		{
 			this.first = first;
 			this.second = second;

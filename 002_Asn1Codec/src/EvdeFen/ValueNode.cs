@@ -5,10 +5,10 @@ namespace EvdeFen {
 	/// <summary>
 	/// Query element holding one value fixed at construction.
 	/// </summary>
-	public sealed class ValueNode : EEp {
+	public sealed class ValueNode : ColumnAlterClause {
 		private readonly StatementTable value;
 
-		public ValueNode(StatementTable value) : base(ERn.l, new CloneableList<ColumnDeclaration>(), false, false, false) {
+		public ValueNode(StatementTable value) : base(AlterTableActionKind.l, new CloneableList<ColumnDeclaration>(), false, false, false) {
 			this.value = value;
 		}
 

@@ -374,8 +374,8 @@ namespace kwo170n
             definition.d = column.av() ? "AutoIncrement" : "";
             CloneableList<ColumnDeclaration> definitions = new CloneableList<ColumnDeclaration>();
             definitions.Add(definition);
-            EET addClause = new EET(definitions, false, false);
-            ERR statement = new ERR(false, (EEp)addClause);
+            AddColumnClause addClause = new AddColumnClause(definitions, false, false);
+            ERR statement = new ERR(false, (ColumnAlterClause)addClause);
             statement.Wh(table);
             nTw dialect = nTw.K("Sqlite") as nTw;
             ESa query = new ESa(EFX.m(dialect.qf(statement)), 1);
@@ -474,8 +474,8 @@ namespace kwo170n
             CloneableList<ColumnDeclaration> definitions = new CloneableList<ColumnDeclaration>();
             definitions.Add(definition);
             definition.R = columnName;
-            EEY dropClause = new EEY(definitions, false);
-            ERR statement = new ERR(false, (EEp)dropClause);
+            DropColumnClause dropClause = new DropColumnClause(definitions, false);
+            ERR statement = new ERR(false, (ColumnAlterClause)dropClause);
             statement.Wh(table);
             nTw dialect = nTw.K("Sqlite") as nTw;
             ESa query = new ESa(EFX.m(dialect.qf(statement)), 1);

@@ -39,16 +39,16 @@ namespace kwo170n
 		/// For add, alter and drop actions, exactly one column definition is required, and any
 		/// other count throws. Other action kinds fall through to the base dialect.
 		/// </summary>
-		public override string UY(EEH b)
+		public override string UY(AlterTableClause b)
 		{
-			bool flag = b is EEp;
+			bool flag = b is ColumnAlterClause;
 			string result;
 			if (flag)
 			{
-				object obj = (EEp)b;
-				object obj2 = ((EEp)obj).K();
-				ERn obj3 = ((EEp)obj).S();
-				flag = (obj3 == ERn.y);
+				object obj = (ColumnAlterClause)b;
+				object obj2 = ((ColumnAlterClause)obj).K();
+				AlterTableActionKind obj3 = ((ColumnAlterClause)obj).S();
+				flag = (obj3 == AlterTableActionKind.y);
 				if (flag)
 				{
 					flag = (((CloneableList<ColumnDeclaration>)obj2).v() != 1);
@@ -63,7 +63,7 @@ namespace kwo170n
 				}
 				else
 				{
-					flag = (obj3 == ERn.u);
+					flag = (obj3 == AlterTableActionKind.u);
 					if (flag)
 					{
 						flag = ((CloneableList<ColumnDeclaration>)obj2).v() != 1;
@@ -80,7 +80,7 @@ namespace kwo170n
 					}
 					else
 					{
-						flag = (obj3 == ERn.B);
+						flag = (obj3 == AlterTableActionKind.B);
 						if (flag)
 						{
 							object obj7 = new EF();
@@ -96,10 +96,10 @@ namespace kwo170n
 						}
 						else
 						{
-							flag = (obj3 == ERn.E);
+							flag = (obj3 == AlterTableActionKind.E);
 							if (flag)
 							{
-								object obj9 = (EEu)(EEp)obj;
+								object obj9 = (EEu)(ColumnAlterClause)obj;
 								object obj10 = new EF();
 								((EF)obj10).l(" RENAME COLUMN");
 								((EF)obj10).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((EEu)obj9).S().f(), DB2Dialect.identifierStyle)));
@@ -126,7 +126,7 @@ namespace kwo170n
 		/// "ALTER col SET DATA TYPE t", and any other ALTER goes to the base parser. For ALTER,
 		/// only the first type argument is kept.
 		/// </summary>
-		public override EEH UR(EgS b)
+		public override AlterTableClause UR(EgS b)
 		{
 			object obj = b.g();
 			bool flag = EwT.t<object, object>((Egd)obj, "ADD", 766, 707);
@@ -135,7 +135,7 @@ namespace kwo170n
 				object obj2 = new CloneableList<ColumnDeclaration>();
 				b.S();
 				((CloneableList<ColumnDeclaration>)obj2).Add(this.Uk(b));
-				return new EET((CloneableList<ColumnDeclaration>)obj2, false, false);
+				return new AddColumnClause((CloneableList<ColumnDeclaration>)obj2, false, false);
 			}
 			flag = EwT.t<object, object>((Egd)obj, "ALTER", 858, 871);
 			if (flag)
@@ -169,7 +169,7 @@ namespace kwo170n
 							((ColumnDeclaration)obj4).n = ((ParsedTypeName)obj5).Ud()[1];
 						}
 						((CloneableList<ColumnDeclaration>)obj3).Add((ColumnDeclaration)obj4);
-						return new EEj((CloneableList<ColumnDeclaration>)obj3);
+						return new AlterColumnClause((CloneableList<ColumnDeclaration>)obj3);
 					}
 				}
 				return base.UR(b);
@@ -183,7 +183,7 @@ namespace kwo170n
 				object obj7 = new ColumnDeclaration();
 				((ColumnDeclaration)obj7).R = nTB.es((Egd)obj, this);
 				((CloneableList<ColumnDeclaration>)obj6).Add((ColumnDeclaration)obj7);
-				return new EEY((CloneableList<ColumnDeclaration>)obj6, false);
+				return new DropColumnClause((CloneableList<ColumnDeclaration>)obj6, false);
 			}
 			flag = EwT.t<object, object>((Egd)obj, "RENAME", 662, 683);
 			if (!flag)

@@ -1,6 +1,6 @@
 namespace kwo170n
 {
-	public abstract partial class EEH
+	public abstract partial class AlterTableClause
 	{
 		/// <summary>
 		/// The security handle, its use count and whether it is still valid, held by EOZ.

@@ -1,8 +1,8 @@
 namespace kwo170n {
 	/// <summary>
-	/// Empty abstract root for EEp and its subclasses.
+	/// Empty abstract root for ColumnAlterClause and its subclasses.
 	/// </summary>
-	public abstract partial class EEH {
-		protected EEH() { }
+	public abstract partial class AlterTableClause {
+		protected AlterTableClause() { }
 	}
 }

@@ -1,8 +1,8 @@
 namespace kwo170n {
-    public sealed class EEY : EEp {
+    public sealed class DropColumnClause : ColumnAlterClause {
         /// <summary>
         /// The all flag is always true; only distinctRow varies.
         /// </summary>
-        public EEY(CloneableList<ColumnDeclaration> defines, bool distinctRow) : base(ERn.B, defines, false, true, distinctRow) {}
+        public DropColumnClause(CloneableList<ColumnDeclaration> defines, bool distinctRow) : base(AlterTableActionKind.B, defines, false, true, distinctRow) {}
     }
 }

@@ -1,8 +1,8 @@
 namespace kwo170n {
-    public sealed class EEj : EEp {
+    public sealed class AlterColumnClause : ColumnAlterClause {
         /// <summary>
         /// Kind u with every flag false.
         /// </summary>
-        public EEj(CloneableList<ColumnDeclaration> defines) : base(ERn.u, defines, false, false, false) { }
+        public AlterColumnClause(CloneableList<ColumnDeclaration> defines) : base(AlterTableActionKind.u, defines, false, false, false) { }
     }
 }

@@ -2,8 +2,8 @@ namespace kwo170n {
     /// <summary>
     /// Holds the kind, definition list and three flags; subclasses fix the kind and some flags.
     /// </summary>
-    public abstract class EEp : EEH {
-        protected readonly ERn dor;
+    public abstract class ColumnAlterClause : AlterTableClause {
+        protected readonly AlterTableActionKind dor;
         protected readonly bool i;
         protected readonly bool l;
         protected readonly bool j;
@@ -15,7 +15,7 @@ namespace kwo170n {
         /// <summary>
         /// Argument order is distinct, all, distinctRow; subclasses must pass them in this order.
         /// </summary>
-        protected EEp(ERn kind, CloneableList<ColumnDeclaration> define, bool distinct, bool all, bool distinctRow) {
+        protected ColumnAlterClause(AlterTableActionKind kind, CloneableList<ColumnDeclaration> define, bool distinct, bool all, bool distinctRow) {
             this.dor = kind;
             this.M = define;
             this.i = distinct;
@@ -26,7 +26,7 @@ namespace kwo170n {
         /// <summary>
         /// Starts with an empty definition list and all flags false.
         /// </summary>
-        protected EEp(ERn kind) : this(kind, new CloneableList<ColumnDeclaration>(), false, false, false) { }
+        protected ColumnAlterClause(AlterTableActionKind kind) : this(kind, new CloneableList<ColumnDeclaration>(), false, false, false) { }
 
         public CloneableList<ColumnDeclaration> K() {
             return M as CloneableList<ColumnDeclaration>;
@@ -44,7 +44,7 @@ namespace kwo170n {
             return this.l;
         }
 
-        public ERn S() {
+        public AlterTableActionKind S() {
             return this.dor;
         }
 

@@ -6,13 +6,13 @@ namespace kwo170n
 {
 	internal sealed class EOZ : object
 	{
-		private EEH.K state;
+		private AlterTableClause.K state;
 		private string key;
 		private DateTime expiresAt;
 		private object syncRoot;
 		public EOZ(string keyPart1, string keyPart2, string keyPart3, Eii handle)
 		{
-			this.state = new EEH.K();
+			this.state = new AlterTableClause.K();
 			this.syncRoot = new object();
 			this.key = EOZ.i(keyPart1, keyPart2, keyPart3);
 			DateTime now;

@@ -10,7 +10,7 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     protected StatementTable dpb;
     protected njv doz = null;
     protected string dpa = null;
-    internal EEp A = null;
+    internal ColumnAlterClause A = null;
     internal bool y = false;
     internal bool n = false;
     internal bool U = false;

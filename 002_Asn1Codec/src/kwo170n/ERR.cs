@@ -8,7 +8,7 @@ using System.Collections;
 public class ERR : ERE {
 	private bool isReplace = false;
 	public ERR(njv schema) : base(schema) {    }
-	public ERR(bool isReplace, EEp sourceExpr) : base(null) {
+	public ERR(bool isReplace, ColumnAlterClause sourceExpr) : base(null) {
 	    this.isReplace = isReplace;
 	    this.A = sourceExpr;
 	}
@@ -37,10 +37,10 @@ public class ERR : ERE {
 	public bool T() {
 		return this.isReplace;
 	}
-	public EEp N() {
+	public ColumnAlterClause N() {
 		return this.A;
 	}
-	public void N(EEp action) {
+	public void N(ColumnAlterClause action) {
 		this.A = action;
 	}
 	public override object nY() {
@@ -57,7 +57,7 @@ public class ERR : ERE {
 	    this.isReplace = alter.isReplace;
 	    this.A = alter.A;
 	}
-	private EEp ParseAlterAction(EgS stream) {
+	private ColumnAlterClause ParseAlterAction(EgS stream) {
 		bool ifExists = false;
 		bool ifNotExists = false;
 		bool hasColumnKeyword = false;
@@ -91,7 +91,7 @@ public class ERR : ERE {
 				    subparts.Add(column as ColumnDeclaration);
 				}
 			}
-			return new EET(subparts,hasColumnKeyword,ifNotExists);
+			return new AddColumnClause(subparts,hasColumnKeyword,ifNotExists);
 		} else if (stream.g().Equals("DROP")) {
 			stream.S();
 			stream.u("COLUMN");
@@ -110,7 +110,7 @@ public class ERR : ERE {
 				column.R = currColumn.f();
 				subparts.Add(column as ColumnDeclaration);
 			}
-			return new EEY(subparts, ifExists);
+			return new DropColumnClause(subparts, ifExists);
 		} else if (stream.g().Equals("ALTER")) {
 			stream.S();
 			stream.u("COLUMN");
@@ -118,7 +118,7 @@ public class ERR : ERE {
 			ColumnDeclaration column = Edd.Po(stream, this.doz);
 			subparts.Add(column as ColumnDeclaration);
 	
-			return new EEj(subparts);
+			return new AlterColumnClause(subparts);
 		} else if (stream.g().Equals("RENAME")) {
 			// RENAME COLUMN old TO new renames a column. Plain RENAME TO new renames the table.
 			stream.S();

@@ -29,7 +29,7 @@ public class ERd : ERE {
     /// </summary>
     private void ParseParameters(EgS stream) {
 	while (true) {
-		EEH param = Edd.N(stream, this);
+		AlterTableClause param = Edd.N(stream, this);
 		if (!Edd.m(param as SqlExpressionNode)) {
 			if (param is EgM) {
 				this.dpc.Add(param as EgM);

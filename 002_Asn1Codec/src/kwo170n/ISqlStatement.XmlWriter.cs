@@ -6,7 +6,7 @@ namespace kwo170n
     C = 1,
   }
 
-  public enum ERn
+  public enum AlterTableActionKind
   {
     y = 0,
     u = 1,

@@ -20,13 +20,13 @@ namespace kwo170n
         private int childCount;
         private string name;
         private int position;
-        private EEH.x links;
+        private AlterTableClause.x links;
         #endregion
 
         #region Methods
 
         public RpR() {
-            links = new EEH.x();
+            links = new AlterTableClause.x();
             hcs = new Riw();
             childCount = 0;
             name = "";
@@ -40,7 +40,7 @@ namespace kwo170n
         }
 
         public RpR(RpR parent, string n, int sIdx) {
-            links = new EEH.x();
+            links = new AlterTableClause.x();
             hcs = new Riw();
             childCount = 0;
             name = "";

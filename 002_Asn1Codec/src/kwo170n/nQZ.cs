@@ -764,16 +764,16 @@ ERR alterTable=(ERR)(object)((EFX)query).FV();
 nk parameters=new nk();
 parameters.R("table",alterTable.E());
 parameters.R("query",((EFX)query).C());
-EEp alteration=(EEp)(object)alterTable.N();
-ERn alterOption=alteration.S();
+ColumnAlterClause alteration=(ColumnAlterClause)(object)alterTable.N();
+AlterTableActionKind alterOption=alteration.S();
 switch(alterOption){
-case ERn.y: parameters.R("alteroption","ADD COLUMN");break;
-case ERn.u: parameters.R("alteroption","ALTER COLUMN");break;
-case ERn.B: parameters.R("alteroption","DROP COLUMN");break;
+case AlterTableActionKind.y: parameters.R("alteroption","ADD COLUMN");break;
+case AlterTableActionKind.u: parameters.R("alteroption","ALTER COLUMN");break;
+case AlterTableActionKind.B: parameters.R("alteroption","DROP COLUMN");break;
 }
 // For DROP COLUMN the column's mirorel data type is not resolved, so a null entry is sent and its
 // failure cannot occur there.
-SpecifyColumns(parameters,alteration.K(),alteration.S()==ERn.B);
+SpecifyColumns(parameters,alteration.K(),alteration.S()==AlterTableActionKind.B);
 bool supported=false;
 string[] operations=ProcessOptions.A.i(OptionKey.RR,new string[]{"FULL"}) as string[];
 for(int index=0;index<operations.Length;index++){
