@@ -70,21 +70,21 @@ namespace kwo170n {
 		/// <summary>
 		/// Null when this schema is too old, so the caller reloads it.
 		/// </summary>
-		internal ng<ESj> v(int seconds) {
+		internal ng<SchemaDescription> v(int seconds) {
 			if (this.w(seconds)) {
 				return null;
 			}
-			object obj = new ng<ESj>();
+			object obj = new ng<SchemaDescription>();
 			for (int i = 0; i < this.G.h(); i++) {
-				(obj as ng<ESj>).Add(this.G.Get(i).T());
+				(obj as ng<SchemaDescription>).Add(this.G.Get(i).T());
 			}
-			return obj as ng<ESj>;
+			return obj as ng<SchemaDescription>;
 		}
 
 		/// <summary>
 		/// Full replacement of the table list marks it as loaded (state 3).
 		/// </summary>
-		public void u(ESj[] tables) {
+		public void u(SchemaDescription[] tables) {
 			this.G.Clear();
 			this.A = 3;
 			for (int i = 0; i < tables.Length; i++) {
@@ -94,7 +94,7 @@ namespace kwo170n {
 
 		public SchemaCacheNode Q(string name) {
 			int num = -1;
-			object obj = new SchemaCacheNode(new ESj(base.f, name, null), base.ded);
+			object obj = new SchemaCacheNode(new SchemaDescription(base.f, name, null), base.ded);
 			// The entry is built before a null name falls back to the connection's schema name, so
 			// only the lookup uses that name.
 			if (name == null) {

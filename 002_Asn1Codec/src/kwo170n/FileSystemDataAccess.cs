@@ -150,9 +150,9 @@ namespace kwo170n
       return this._connection.K != null ? this._connection.K.GetCatalogs() as String[] : new String[0];
     }
 
-    public ESj[] GetSchemas(String catalog)
+    public SchemaDescription[] GetSchemas(String catalog)
     {
-      return this._connection.K != null ? (ESj[])this._connection.K.GetSchemas(catalog) : new ESj[0];
+      return this._connection.K != null ? (SchemaDescription[])this._connection.K.GetSchemas(catalog) : new SchemaDescription[0];
     }
 
     public TableDescription[] GetTables(String catalog, String schema, String table)

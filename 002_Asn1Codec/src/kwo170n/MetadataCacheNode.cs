@@ -26,7 +26,7 @@ namespace kwo170n {
 
 		internal string f;
 
-		internal ESj j;
+		internal SchemaDescription j;
 
 		internal nn<string, string> e;
 

@@ -785,9 +785,9 @@ namespace kwo170n
 			return copies;
 		}
 
-		internal static ESj[] CloneForeignKeys(ESj[] fkeys)
+		internal static SchemaDescription[] CloneForeignKeys(SchemaDescription[] fkeys)
 		{
-			var copies = new ESj[fkeys.Length];
+			var copies = new SchemaDescription[fkeys.Length];
 			for (int i = 0; i < fkeys.Length; i++)
 				copies[i] = fkeys[i].X();
 

@@ -35,7 +35,7 @@ namespace kwo170n
 		/// Load times start at zero, so each cache counts as loaded at time zero and expires once
 		/// the first timeout has passed.
 		/// </summary>
-		public SchemaCacheNode(ESj metadata, IConnectionInfo settings) : base(settings)
+		public SchemaCacheNode(SchemaDescription metadata, IConnectionInfo settings) : base(settings)
 		{
 			this.cacheState = new EX.G();
 			this.cacheState.B = 0L;
@@ -91,9 +91,9 @@ namespace kwo170n
 			}
 		}
 
-		public ESj T()
+		public SchemaDescription T()
 		{
-			return base.j as ESj;
+			return base.j as SchemaDescription;
 		}
 
 		public void B(string name)

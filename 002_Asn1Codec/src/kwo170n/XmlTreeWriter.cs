@@ -27,7 +27,7 @@ namespace kwo170n
 			{
 				// The writer is released even if writing fails, so the text reaches the
 				// StringWriter before it is read.
-				ESj.b<XmlWriter>(writer, 0, 'q');
+				SchemaDescription.b<XmlWriter>(writer, 0, 'q');
 			}
 			return (string)nXk.Y<object>(output, 964, 'Ή');
 		}

@@ -1125,7 +1125,7 @@ namespace kwo170n
 namespace kwo170n
 {
 
-	public sealed class ESj
+	public sealed class SchemaDescription
 	{
 		public readonly string instructionFor;
 		public readonly string header;
@@ -1134,7 +1134,7 @@ namespace kwo170n
 		/// The header map is copied key by key into a new map; a null map leaves the properties
 		/// empty.
 		/// </summary>
-		public ESj(string instructionFor, string header, nk h)
+		public SchemaDescription(string instructionFor, string header, nk h)
 		{
 			this.instructionFor		= instructionFor;
 			this.header			= header;
@@ -1214,9 +1214,9 @@ namespace kwo170n
 		/// The constructor copies the property map, so the copy does not share it with this
 		/// instance.
 		/// </summary>
-		public ESj Copy()
+		public SchemaDescription Copy()
 		{
-			return new ESj(instructionFor, header, properties);
+			return new SchemaDescription(instructionFor, header, properties);
 		}
 	}
 }

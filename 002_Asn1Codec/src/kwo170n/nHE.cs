@@ -161,7 +161,7 @@ namespace kwo170n {
         /// is filed under its own catalog, falling back to the provider's default catalog and
         /// schema when an item names none.
         /// </summary>
-        public void E(string catalogName, ESj[] items)
+        public void E(string catalogName, SchemaDescription[] items)
         {
             if (catalogName == null)
             {
@@ -174,7 +174,7 @@ namespace kwo170n {
                 }
                 for (int i = 0; i < items.Length; i++)
                 {
-                    ESj item = items[i];
+                    SchemaDescription item = items[i];
                     string itemCatalog = item.m();
                     if (itemCatalog == null)
                     {
@@ -234,9 +234,9 @@ namespace kwo170n {
         /// and only when the tree holds the full catalog set. Any stale catalog makes the whole
         /// answer null rather than partial.
         /// </summary>
-        public ESj[] a(string catalogName, int maxAge)
+        public SchemaDescription[] a(string catalogName, int maxAge)
         {
-            ng<ESj> result = new ng<ESj>();
+            ng<SchemaDescription> result = new ng<SchemaDescription>();
             if (catalogName == null)
             {
                 lock (state.h)
@@ -253,7 +253,7 @@ namespace kwo170n {
                         for (int i = 0; i < names.Length; i++)
                         {
                             CatalogCacheNode catalog = state.h.Q(names[i]) as CatalogCacheNode;
-                            ng<ESj> schemas = catalog.v(maxAge);
+                            ng<SchemaDescription> schemas = catalog.v(maxAge);
                             if (schemas == null)
                             {
                                 return null;
@@ -272,7 +272,7 @@ namespace kwo170n {
                 }
                 lock (catalog)
                 {
-                    ng<ESj> schemas = catalog.v(maxAge);
+                    ng<SchemaDescription> schemas = catalog.v(maxAge);
                     if (schemas == null)
                     {
                         return null;

@@ -686,15 +686,15 @@ namespace kwo170n
             return (string[])catalogs;
         }
 
-        public void w(string catalog, ESj[] schemas)
+        public void w(string catalog, SchemaDescription[] schemas)
         {
             SaveSchemas(cacheKey, catalog, schemas, settings.e);
         }
 
-        public ESj[] a(string catalog)
+        public SchemaDescription[] a(string catalog)
         {
             object schemas = LoadSchemas(cacheKey, catalog, settings.e);
-            return schemas as ESj[];
+            return schemas as SchemaDescription[];
         }
 
         public void T(string catalog, string schema, string filter, TableDescription[] tables, nYR type)
@@ -707,13 +707,13 @@ namespace kwo170n
             SaveProcedures(cacheKey, catalog, schema, filter, procedures, settings.e);
         }
 
-        public TableDescription[] r(ESj schema, string filter, nYR type)
+        public TableDescription[] r(SchemaDescription schema, string filter, nYR type)
         {
             object items = LoadTables(cacheKey, schema, filter, type, settings.e);
             return items as TableDescription[];
         }
 
-        public ProcedureDescription[] D(ESj schema, string filter)
+        public ProcedureDescription[] D(SchemaDescription schema, string filter)
         {
             object procedures = LoadProcedures(schema, filter, cacheKey, settings.e);
             return procedures as ProcedureDescription[];
@@ -1313,7 +1313,7 @@ namespace kwo170n
 	        return (label) as string;
 	    }
 
-        private void SaveSchemas(string key, string catalog, ESj[] schemas, int duration)
+        private void SaveSchemas(string key, string catalog, SchemaDescription[] schemas, int duration)
         {
             if (schemas == null || schemas.Length == 0 || catalog == null ||
                 aR.h<string>(catalog, 'ǘ', 'ƽ') == 0)
@@ -1334,7 +1334,7 @@ namespace kwo170n
             connection.et(SystemCertificateStore.B(new object[] { "Caching ", schemas.Length, " schemas of the catalog ", CatalogLabel(catalog), "." }, '\u008A', 174), 2);
         }
 
-        private ESj[] LoadSchemas(string key, string catalog, int duration)
+        private SchemaDescription[] LoadSchemas(string key, string catalog, int duration)
         {
             object items;
 
@@ -1348,13 +1348,13 @@ namespace kwo170n
                 items = dds.a(catalog, DefaultCacheDuration);
             }
 
-            if (items as ESj[] != null)
+            if (items as SchemaDescription[] != null)
             {
-                items = nwZ.bA((ESj[]) items);
-                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((ESj[]) items).Length, " cached schema of the catalog ", CatalogLabel(catalog), "." }, '\u000B', 47), 2);
+                items = nwZ.bA((SchemaDescription[]) items);
+                connection.et(SystemCertificateStore.B(new object[] { "Retrieved ", ((SchemaDescription[]) items).Length, " cached schema of the catalog ", CatalogLabel(catalog), "." }, '\u000B', 47), 2);
             }
 
-            return items as ESj[];
+            return items as SchemaDescription[];
         }
 
         private void SaveTables(string key, string catalog, string schema, string filter, TableDescription[] tables, nYR type, int duration)
@@ -1484,7 +1484,7 @@ namespace kwo170n
             connection.et(string.Concat(new object[] { "Caching ", parameters.Length, " parameters of the procedure ", procedureName, "." }), 5);
         }
 
-        private TableDescription[] LoadTables(string key, ESj schema, string filter, nYR type, int duration)
+        private TableDescription[] LoadTables(string key, SchemaDescription schema, string filter, nYR type, int duration)
         {
             if (schema == null)
             {
@@ -1532,7 +1532,7 @@ namespace kwo170n
             return items as TableDescription[];
         }
 
-        private ProcedureDescription[] LoadProcedures(ESj schema, string filter, string key, int duration)
+        private ProcedureDescription[] LoadProcedures(SchemaDescription schema, string filter, string key, int duration)
         {
             if (schema == null)
             {

@@ -171,10 +171,10 @@ return catalogs.p(typeof(string)) as string[];
 /// Same merge order and missing-script rule as GetCatalogs; a null catalog is left out of the
 /// script parameters rather than sent as null.
 /// </summary>
-public override ESj[] GetSchemas(string catalog){
-ng<ESj> schemas=new ng<ESj>();
+public override SchemaDescription[] GetSchemas(string catalog){
+ng<SchemaDescription> schemas=new ng<SchemaDescription>();
 if(this.Y!=null){
-ESj[] lowerSchemas=this.Y.GetSchemas(catalog) as ESj[];
+SchemaDescription[] lowerSchemas=this.Y.GetSchemas(catalog) as SchemaDescription[];
 if(lowerSchemas!=null){
 for(int index=0;index<lowerSchemas.Length;index++){schemas.Add(lowerSchemas[index]);}
 }
@@ -191,7 +191,7 @@ try{
 while(enumerator.MoveNext()){
 IScriptItem row=enumerator.i;
 nk specificValues=GetSpecificValues(row);
-schemas.Add(new ESj(row.YY("BaseCatalogName"),row.YY("BaseSchemaName"),specificValues));
+schemas.Add(new SchemaDescription(row.YY("BaseCatalogName"),row.YY("BaseSchemaName"),specificValues));
 }
 }finally{
 if(enumerator!=null){((IDisposable)enumerator).Dispose();}
@@ -200,7 +200,7 @@ if(enumerator!=null){((IDisposable)enumerator).Dispose();}
 }else{
 throw ProviderMessages.T("ConnectionException","Invalid object name '{0}'.",new object[]{scriptName});
 }
-return schemas.p(typeof(ESj)) as ESj[];
+return schemas.p(typeof(SchemaDescription)) as SchemaDescription[];
 }// GetSchemas
 
 /// <summary>

@@ -75,8 +75,8 @@ throw ProviderMessages.T("ConnectionException", "Invalid object name '{0}'.", ne
 return catalogs;
 }
 
-public override ESj[]  GetSchemas(string catalog) {
-ESj[] schemas;
+public override SchemaDescription[]  GetSchemas(string catalog) {
+SchemaDescription[] schemas;
 if (this.Y != null) {
 schemas = this.Y.GetSchemas(catalog);
 }
@@ -149,8 +149,8 @@ return new ESv[0];
 public override ProcedureDescription[] GetProcedures(string catalog ,string schema ,string procName) {
 ng<ProcedureDescription> procs = new ng<ProcedureDescription>();
 ng<IScriptItem> cache_schemas = this.GetSchemaItems(nYR.f, null);
-ESj[] catalogsandschemas = this.GetCatalogsAndSchemas(catalog,schema);
-foreach (ESj cs in catalogsandschemas) {
+SchemaDescription[] catalogsandschemas = this.GetCatalogsAndSchemas(catalog,schema);
+foreach (SchemaDescription cs in catalogsandschemas) {
 string tcat = cs.m();
 string tschm = cs.r();
 using (nS<IScriptItem> items = cache_schemas.x()) {
@@ -645,14 +645,14 @@ return Http2ConnectionState.T<string>(s, 529, 'Ⱥ');
 
 private TableDescription[] GetTablesOrViews(string catalog,string schema,string tablename,nYR methodtype) {
 ng<TableDescription> tables = new ng<TableDescription>();
-ESj[] catalogsandschemas = this.GetCatalogsAndSchemas(catalog,schema);
+SchemaDescription[] catalogsandschemas = this.GetCatalogsAndSchemas(catalog,schema);
 
 nn<string, TableDescription> sresult = new nn<string, TableDescription>();
 // For tables, view keys are recorded first, so a driver table sharing a name with a local view is
 // not added a second time.
 if (methodtype == nYR.l) {
 ng<IScriptItem> table_cache_schemas = this.GetSchemaItems(nYR.K, null);
-foreach (ESj cs in catalogsandschemas) {
+foreach (SchemaDescription cs in catalogsandschemas) {
 string tcat = cs.m();
 string tschm = cs.r();
 using (nS<IScriptItem> items = table_cache_schemas.x()) {
@@ -674,7 +674,7 @@ sresult.t(nQu.GetTableKey(content), content);
 }
 }
 ng<IScriptItem> cache_schemas = this.GetSchemaItems(methodtype, null);
-foreach (ESj cs in catalogsandschemas) {
+foreach (SchemaDescription cs in catalogsandschemas) {
 string tcat = cs.m();
 string tschm = cs.r();
 using (nS<IScriptItem> items = cache_schemas.x()) {
@@ -796,8 +796,8 @@ return nYR.K;
 }
 throw ProviderMessages.T("ConnectionException", "Invalid method {0} found in the script.", new object[] { method });
 }
-private ESj[] GetCatalogsAndSchemas(string catalog,string schema) {
-ng<ESj> catalogsandschemas = new ng<ESj>();
+private SchemaDescription[] GetCatalogsAndSchemas(string catalog,string schema) {
+ng<SchemaDescription> catalogsandschemas = new ng<SchemaDescription>();
 
 string currentCatalog = j.GetCatalogName();
 string currentSchema = j.GetSchemaName();
@@ -814,12 +814,12 @@ if (!(catalog == null || StringTools.Fb(catalog, tcatalog))) {
 continue;
 }
 }
-ESj[] schemas = j.B(tcatalog) as ESj[];
+SchemaDescription[] schemas = j.B(tcatalog) as SchemaDescription[];
 for(int i=0; schemas != null && i<schemas.Length; i++) {
-ESj schem = schemas[i];
+SchemaDescription schem = schemas[i];
 // A schema returned without a catalog takes the catalog it was listed under.
 if (schem.m() == null) {
-schem = new ESj(tcatalog,schem.r(),schem.a());
+schem = new SchemaDescription(tcatalog,schem.r(),schem.a());
 }
 catalogsandschemas.Add(schem);
 }
@@ -832,17 +832,17 @@ foreach (string tcatalog in catalogs) {
 if (catalog != null && !StringTools.Fb(catalog, tcatalog)) {
 continue;
 }
-catalogsandschemas.Add(new ESj(tcatalog,currentSchema,null));
+catalogsandschemas.Add(new SchemaDescription(tcatalog,currentSchema,null));
 }
 }
 }
 else if (ProcessOptions.A.i(OptionKey.QR)) {
 string tcatalog = currentCatalog;
-ESj[] schemas = j.B(currentCatalog) as ESj[];
+SchemaDescription[] schemas = j.B(currentCatalog) as SchemaDescription[];
  for (int i = 0; schemas != null && i < schemas.Length; i++) {
-ESj schem = schemas[i];
+SchemaDescription schem = schemas[i];
 if (schem.m() == null) {
-schem = new ESj(tcatalog,schem.r(),schem.a());
+schem = new SchemaDescription(tcatalog,schem.r(),schem.a());
 }
 if (schema != null && !StringTools.Fb(schema, schem.r())) {
 continue;
@@ -851,10 +851,10 @@ catalogsandschemas.Add(schem);
 }
 }
 else {
-catalogsandschemas.Add(new ESj(currentCatalog,currentSchema,null));
+catalogsandschemas.Add(new SchemaDescription(currentCatalog,currentSchema,null));
 }
 
-return (ESj[]) catalogsandschemas.m();
+return (SchemaDescription[]) catalogsandschemas.m();
 }
 private ng<IScriptItem> GetEmbeddedSchemas(string fname) {
 nk headers = new nk();

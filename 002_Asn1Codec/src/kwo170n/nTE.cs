@@ -161,7 +161,7 @@ namespace kwo170n
 			return (string[])(object)result;
 		}
 
-		public ESj[] GetSchemas(string strCatalog)
+		public SchemaDescription[] GetSchemas(string strCatalog)
 		{
 			System.Array result;
 			bool flag = this.state.X == null;
@@ -172,10 +172,10 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESj[0];
+				result = new SchemaDescription[0];
 			}
 
-			return (ESj[])(object)result;
+			return (SchemaDescription[])(object)result;
 		}
 
 		public TableDescription[] GetTables(string strCatalog, string strSchema, string strTableName)

@@ -297,9 +297,9 @@ namespace kwo170n
             return (string[])((base.Y == null) ? new string[0] : base.Y.GetCatalogs());
         }
 
-        public override ESj[] GetSchemas(string h)
+        public override SchemaDescription[] GetSchemas(string h)
         {
-            return (ESj[])((base.Y == null) ? new ESj[0] : base.Y.GetSchemas(h));
+            return (SchemaDescription[])((base.Y == null) ? new SchemaDescription[0] : base.Y.GetSchemas(h));
         }
 
         public override TableDescription[] GetTables(string h, string s, string ab)

@@ -17,7 +17,7 @@ namespace kwo170n
 		public abstract void SetIsolationLevel(int p0);
 		public abstract void Reset();
 		public abstract string[]  		GetCatalogs();
-		public abstract ESj[]  GetSchemas(string p0);
+		public abstract SchemaDescription[]  GetSchemas(string p0);
 		public abstract TableDescription[]  GetTables(string p0, string p1, string p2);
 		public abstract TableDescription[]  GetViews(string p0, string p1, string p2);
 		public abstract ColumnDescription[]   	GetColumns(string p0, string p1, string p2);

@@ -124,7 +124,7 @@ namespace kwo170n
 			}
 			return (string[])result;
 		}
-		public ESj[] GetSchemas(string b)
+		public SchemaDescription[] GetSchemas(string b)
 		{
 			object result;
 			if (this.Q != null)
@@ -133,9 +133,9 @@ namespace kwo170n
 			}
 			else
 			{
-				result = new ESj[0];
+				result = new SchemaDescription[0];
 			}
-			return (ESj[])result;
+			return (SchemaDescription[])result;
 		}
 		public TableDescription[] GetTables(string b, string c, string e)
 		{

@@ -31,7 +31,7 @@ namespace kwo170n
 
         #region Abstract Methods, To be implemented by Data Provider Implementations
         public abstract string[] GetCatalogs();
-        public abstract ESj[] GetSchemas(string catalog);
+        public abstract SchemaDescription[] GetSchemas(string catalog);
         public abstract TableDescription[] GetTables(string catalog, string schema, string table);
         public abstract TableDescription[] GetViews(string catalog, string schema, string view);
         public abstract ProcedureDescription[] GetProcedures(string catalog, string schema, string procedureNamePattern);
@@ -131,8 +131,8 @@ namespace kwo170n
                         // walked. Otherwise only the connection's own catalog and schema are used.
                         if (ProcessOptions.A.f(OptionKey.QR, false))
                         {
-                            ESj[] schemas = GetSchemas(state.r.GetCatalogName());
-                            foreach (ESj schema in schemas)
+                            SchemaDescription[] schemas = GetSchemas(state.r.GetCatalogName());
+                            foreach (SchemaDescription schema in schemas)
                             {
                                 GenerateSchemaFile(schema.m(), schema.r());
                             }

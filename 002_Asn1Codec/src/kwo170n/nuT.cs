@@ -137,9 +137,9 @@ namespace kwo170n
             return result;
         }
 
-        public ESj[] GetSchemas(string catalog)
+        public SchemaDescription[] GetSchemas(string catalog)
         {
-            ESj[] result = new ESj[0];
+            SchemaDescription[] result = new SchemaDescription[0];
             return result;
         }
 

@@ -325,10 +325,10 @@ namespace kwo170n {
             }
 
             ng<IScriptItem> rows = new ng<IScriptItem>();
-            ESj[] items = (ESj[])schemas;
+            SchemaDescription[] items = (SchemaDescription[])schemas;
             if (items != null) {
                 for (int i = 0; i < items.Length; ++i) {
-                    ESj item = items[i];
+                    SchemaDescription item = items[i];
                     IScriptItem row = (IScriptItem)nBk.y();
                     row.xz("CatalogName", item.m());
                     row.xz("SchemaName", item.r());

@@ -105,11 +105,11 @@ namespace kwo170n
 			return new string[0];
 		}
 
-		public ESj[] GetSchemas(string catalogName)
+		public SchemaDescription[] GetSchemas(string catalogName)
 		{
 			if (next != null)
-				return next.GetSchemas(catalogName) as ESj[];
-			return new ESj[0];
+				return next.GetSchemas(catalogName) as SchemaDescription[];
+			return new SchemaDescription[0];
 		}
 
 		/// <summary>
