@@ -14,7 +14,7 @@ namespace kwo170n
         {
             internal IResultCursor T;
             internal ColumnDescription[] B;
-            internal ESO[] x;
+            internal RowValues[] x;
         }
         
 

@@ -5,14 +5,14 @@ namespace kwo170n {
     /// Event data carrying the connection and result items; F and E are fixed, the other fields can
     /// be set after creation.
     /// </summary>
-    public sealed partial class ESB : System.EventArgs {
+    public sealed partial class RowTransformEventArgs : System.EventArgs {
         public readonly EFX F;
         public readonly ColumnDescription[] E;
-        public ESO i;
+        public RowValues i;
         public ColumnDescription[] b;
-        public ESO[] S;
+        public RowValues[] S;
 
-        public ESB(EFX conn, ColumnDescription[] blobs) {
+        public RowTransformEventArgs(EFX conn, ColumnDescription[] blobs) {
             F = conn;
             this.E = blobs;
         }

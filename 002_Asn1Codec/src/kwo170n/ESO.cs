@@ -2,10 +2,10 @@ namespace kwo170n {
     /// <summary>
     /// Wraps an array of results; the array is stored as given, not copied.
     /// </summary>
-    public sealed class ESO {
+    public sealed class RowValues {
         public object[] l;
 
-        public ESO(object[] results) {
+        public RowValues(object[] results) {
             l = results;
         }
     }

@@ -29,7 +29,7 @@ namespace kwo170n
         }
 
         internal virtual void Yo(object obj, int index) {
-            ESB.y<object, ArrayList>(this, index, obj, 'R', '%');
+            RowTransformEventArgs.y<object, ArrayList>(this, index, obj, 'R', '%');
         }
         
         internal virtual void u(object x) {

@@ -632,13 +632,13 @@ namespace kwo170n
 
 		private nSk transformer;
 
-		private ESB buffer;
+		private RowTransformEventArgs buffer;
 
 		private object[] rowValues;
 
 		private int pendingIndex;
 
-		private ESO currentRow;
+		private RowValues currentRow;
 
 		private EMB.t cursor = new EMB.t();
 
@@ -647,7 +647,7 @@ namespace kwo170n
 			this.target = target;
 			this.transformer = transformer;
 			this.cursor.T = reader;
-			this.buffer = new ESB(this.target, this.cursor.T.GetMetadata());
+			this.buffer = new RowTransformEventArgs(this.target, this.cursor.T.GetMetadata());
 			this.rowValues = new object[this.cursor.T.GetMetadata().Length];
 		}
 
@@ -676,7 +676,7 @@ namespace kwo170n
 			}
 			if (this.buffer.i == null)
 			{
-				this.buffer.i = new ESO(this.ReadValues());
+				this.buffer.i = new RowValues(this.ReadValues());
 			}
 			else
 			{
@@ -693,7 +693,7 @@ namespace kwo170n
 				return this.Next();
 			}
 			object rows = this.buffer.S;
-			cursor.x = (ESO[])rows;
+			cursor.x = (RowValues[])rows;
 			this.pendingIndex = 0;
 			this.currentRow = cursor.x[0];
 			return true;
@@ -803,7 +803,7 @@ namespace kwo170n
 			w.R.Add(second);
 		}
 
-		public void kY(ESB metadata)
+		public void kY(RowTransformEventArgs metadata)
 		{
 			if (w.R == null)
 			{
@@ -814,7 +814,7 @@ namespace kwo170n
 				return;
 			}
 			ColumnDescription[] columns = null;
-			ESB current = new ESB(metadata.F, metadata.E);
+			RowTransformEventArgs current = new RowTransformEventArgs(metadata.F, metadata.E);
 			nS<nSk> enumerator = (nS<nSk>)(object)w.R.x();
 			try
 			{
@@ -825,11 +825,11 @@ namespace kwo170n
 					if (current.b != null)
 					{
 						columns = current.b;
-						current = new ESB(metadata.F, columns);
+						current = new RowTransformEventArgs(metadata.F, columns);
 					}
 					else
 					{
-						current = new ESB(metadata.F, current.E);
+						current = new RowTransformEventArgs(metadata.F, current.E);
 					}
 				}
 			}
@@ -843,7 +843,7 @@ namespace kwo170n
 			metadata.b = columns;
 		}
 
-		public void kk(ESB row)
+		public void kk(RowTransformEventArgs row)
 		{
 			if (w.R == null)
 			{
@@ -905,7 +905,7 @@ namespace kwo170n
 			this.settings.o = enabled;
 		}
 
-		public void kY(ESB metadata)
+		public void kY(RowTransformEventArgs metadata)
 		{
 			if (this.maxNameLength > 0 || this.settings.o)
 			{
@@ -928,7 +928,7 @@ namespace kwo170n
 			}
 		}
 
-		public void kk(ESB row)
+		public void kk(RowTransformEventArgs row)
 		{
 		}
 	}
