@@ -70,7 +70,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void JsonStreamMakesAnItemOfEachObjectUnderItsPath()
     {
-      // JsonStream (pbg93090_internal_by_category.cs) on the built JSON parser JsonWriter3, its
+      // JsonStream (JsonStream.cs) on the built JSON parser JsonWriter3, its
       // rows laid out by XmlPathWriter: nested names join with a dot, a missing value stays empty.
       var sink = new ItemSink();
       var stream = new Asn1Codec.JsonStream(new MIRORELEngine().GetContext());
