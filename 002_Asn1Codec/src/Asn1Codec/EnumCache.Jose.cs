@@ -16,10 +16,10 @@ namespace Asn1Codec
 		/// <summary>HashAlgorithmWrapper's hash algorithm names.</summary>
 		internal static Dictionary<string, int> lkb;
 
-		/// <summary>BlockCipher's cipher mode names (XWX.cs).</summary>
+		/// <summary>BlockCipher's cipher mode names (BlockCipher.cs).</summary>
 		internal static Dictionary<string, int> TA;
 
-		/// <summary>SymmetricCipher2's cipher mode names (XWX.cs).</summary>
+		/// <summary>SymmetricCipher2's cipher mode names (BlockCipher.cs).</summary>
 		internal static Dictionary<string, int> ljv;
 
 		/// <summary>SymmetricCipher5's cipher mode names.</summary>
