@@ -12,7 +12,7 @@ namespace MelmeTro.Tests
   public class CompressionStreamTests
   {
     /// <summary>The listener: M takes compressed output, U inflated output.</summary>
-    private sealed class Sink : XTe
+    private sealed class Sink : ICodecOutputListener
     {
       public readonly MemoryStream Deflated = new MemoryStream(), Inflated = new MemoryStream();
       public void M(byte[] data) { Deflated.Write(data, 0, data.Length); }

@@ -528,11 +528,11 @@ namespace Ciphers
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "blowfish", 835, 829))
             {
-                algorithm = new Asn1Codec.XC();
+                algorithm = new Asn1Codec.BlowfishCipherAlgorithm();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "twofish", 169, 215))
             {
-                algorithm = new Asn1Codec.Pe();
+                algorithm = new Asn1Codec.TwofishEngineAlgorithm();
             }
             else if (ObjectStack.AreStringsEqual<string, string>(key, "idea", 660, 746))
             {

@@ -855,7 +855,7 @@ namespace Asn1Codec
 							// The deflater and its memory stream are created lazily on the first
 							// call and reused, so one DeflateCodec holds a single continuous
 							// deflate stream across calls.
-							this.deflaterHolder.Context = new XbD((StreamAdapter)(Stream)this.output);
+							this.deflaterHolder.Context = new ZlibOutputStream((StreamAdapter)(Stream)this.output);
 							this.deflaterHolder.Context.SetRawMode(true);
 							// The level is read only when the deflater is created; calling
 							// SetCompressionLevel after the first CompressRange has no effect on

@@ -36,7 +36,7 @@ namespace Asn1Codec
 
     internal sealed partial class BlowfishEncryptor
     {
-        /// <summary>The P-array and the four S-boxes (the second in k.q) XC.w fills.</summary>
+        /// <summary>The P-array and the four S-boxes (the second in k.q) BlowfishCipherAlgorithm.w fills.</summary>
         private uint[] P;
         private uint[] f;
         private SBoxHolder k = new SBoxHolder();

@@ -764,14 +764,14 @@ namespace Asn1Codec
 			this.k.q = new uint[256];
 			this.N = new uint[256];
 			this.J = new uint[256];
-			XC.w(key, this.P, this.f, this.k.q, this.N, this.J);
+			BlowfishCipherAlgorithm.w(key, this.P, this.f, this.k.q, this.N, this.J);
 			this.ato = true;
 			this.atp = true;
 		}
 
 		protected override void I()
 		{
-			XC.v(this.ats, this.P, this.f, this.k.q, this.N, this.J);
+			BlowfishCipherAlgorithm.v(this.ats, this.P, this.f, this.k.q, this.N, this.J);
 		}
 	}
 }

@@ -434,12 +434,12 @@ namespace Asn1Codec
             G = new uint[256];
             j = new uint[256];
             i = new uint[256];
-            XC.w(key, S, O, G, j, i);
+            BlowfishCipherAlgorithm.w(key, S, O, G, j, i);
             ato = true;
             atp = true;
         }
         protected override void I() {
-            XC.v(ats, S, O, G, j, i);
+            BlowfishCipherAlgorithm.v(ats, S, O, G, j, i);
         }
     }
 
@@ -451,15 +451,15 @@ namespace Asn1Codec
             V.m = new uint[256];
             p = new uint[256];
             l = new uint[256];
-            XC.w(key, V.F, V.h, V.m, p, l);
+            BlowfishCipherAlgorithm.w(key, V.F, V.h, V.m, p, l);
             ato = true;
             atp = true;
         }
         protected override void C() {
             if (atu == System.Security.Cryptography.CipherMode.CFB || atu == System.Security.Cryptography.CipherMode.OFB) {
-                XC.v(ats, V.F, V.h, V.m, p, l);
+                BlowfishCipherAlgorithm.v(ats, V.F, V.h, V.m, p, l);
             } else {
-                XC.DecryptBlock(ats, V.F, V.h, V.m, p, l);
+                BlowfishCipherAlgorithm.DecryptBlock(ats, V.F, V.h, V.m, p, l);
             }
         }
     }
@@ -637,7 +637,7 @@ namespace Asn1Codec
 
     internal sealed partial class BlowfishTransform
     {
-        /// <summary>The P-array and the four S-boxes XC.w fills.</summary>
+        /// <summary>The P-array and the four S-boxes BlowfishCipherAlgorithm.w fills.</summary>
         private new uint[] S;
         private uint[] O;
         private new uint[] G;

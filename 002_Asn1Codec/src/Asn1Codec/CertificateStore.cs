@@ -764,7 +764,7 @@ namespace Asn1Codec
                     HashDigestField.InitializeHash<HashAlgorithm>(hash, 329, '\u0114');
                     MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(hash, countSalt, 0, countSalt.Length, 609, 531);
                     byte[] saltHash = CryptoHelper.GetHashValue(hash);
-                    XC.BcryptHash(passphraseHash, saltHash, output);
+                    BlowfishCipherAlgorithm.BcryptHash(passphraseHash, saltHash, output);
                     ArrayCopier.Copy<Array, Array>(output, 0, hashState, 0, hashState.Length, '\u02DA', 726);
                     // Round 1 is the bcrypt hash computed before this loop, so `rounds` counts
                     // every round, including that first one. Each further round hashes the
@@ -774,7 +774,7 @@ namespace Asn1Codec
                         HashDigestField.InitializeHash<HashAlgorithm>(hash, 888, '\u0325');
                         MelmeTro.Formatters.nchar.TransformFinal<HashAlgorithm>(hash, hashState, 0, hashState.Length, 494, 412);
                         byte[] stateHash = CryptoHelper.GetHashValue(hash);
-                        XC.BcryptHash(passphraseHash, stateHash, hashState);
+                        BlowfishCipherAlgorithm.BcryptHash(passphraseHash, stateHash, hashState);
                         for (int i = 0; i < 32; i++)
                         {
                             output[i] ^= hashState[i];

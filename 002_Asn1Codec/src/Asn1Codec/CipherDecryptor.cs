@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 namespace Asn1Codec
 {
     /// <summary>
-    /// Blowfish decryption with XC's routines; CFB and OFB decryption run the forward cipher.
+    /// Blowfish decryption with BlowfishCipherAlgorithm's routines; CFB and OFB decryption run the forward cipher.
     /// </summary>
     internal sealed partial class CipherDecryptor : DecryptModeBase
     {
@@ -18,7 +18,7 @@ namespace Asn1Codec
         /// </summary>
         internal CipherDecryptor(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding) : base(iv, 8, 8, mode, padding)
         {
-            XC.w(key, p, s0, s1, s2, s3);
+            BlowfishCipherAlgorithm.w(key, p, s0, s1, s2, s3);
             this.ato = true;
             this.atp = true;
         }
@@ -27,10 +27,10 @@ namespace Asn1Codec
         {
             if (this.atu == CipherMode.CFB || this.atu == CipherMode.OFB)
             {
-                XC.v(this.ats, p, s0, s1, s2, s3);
+                BlowfishCipherAlgorithm.v(this.ats, p, s0, s1, s2, s3);
                 return;
             }
-            XC.DecryptBlock(this.ats, p, s0, s1, s2, s3);
+            BlowfishCipherAlgorithm.DecryptBlock(this.ats, p, s0, s1, s2, s3);
         }
     }
 }

@@ -23,14 +23,14 @@ namespace Asn1Codec {
 		private OperationIterator.ResumeState settings;
 
 		/// <summary>
-		/// The listener is kept only when the source is an XTe. Any other source leaves it null,
+		/// The listener is kept only when the source is an ICodecOutputListener. Any other source leaves it null,
 		/// and output is then only captured.
 		/// </summary>
 		public CodecStream(Object source, Object owner) : base(owner) {
 			bool notListener;
 			this.settings.Data = null;
 			this.entryName = "";
-			settings.Source = source as XTe;
+			settings.Source = source as ICodecOutputListener;
 			settings.Buffer = null;
 			compressor = null;
 			this.jtr = null;
@@ -39,9 +39,9 @@ namespace Asn1Codec {
 			settings.Builder = new ByteBuilder();
 			settings.Count = 4;
 			settings.Done = false;
-			notListener = !(source is XTe);
+			notListener = !(source is ICodecOutputListener);
 			if (!notListener) {
-				(this).settings.Source = ((XTe) source) as XTe;
+				(this).settings.Source = ((ICodecOutputListener) source) as ICodecOutputListener;
 			}
 		}
 
@@ -169,7 +169,7 @@ namespace Asn1Codec {
 			}
 			else if (mode == CodecStream.ModeLoad)
 			{
-				writer = new XbD((StreamAdapter)output);
+				writer = new ZlibOutputStream((StreamAdapter)output);
 			}
 			else if (mode == CodecStream.ModeStore)
 			{

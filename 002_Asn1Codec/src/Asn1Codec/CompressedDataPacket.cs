@@ -90,7 +90,7 @@ namespace Asn1Codec
 					stream = (StreamAdapter)new ReadOnlyStreamAdapter(new ZlibInputStream(new ForwardingReadStream((StreamAdapter)stream)));
 					break;
 				case 3:
-					stream = new IStreamFinalizer((StreamAdapter)stream, new XTk(), 4096, 0, false);
+					stream = new IStreamFinalizer((StreamAdapter)stream, new Bzip2Decoder(), 4096, 0, false);
 					break;
 				}
 				int count;
@@ -128,8 +128,8 @@ namespace Asn1Codec
 					((EncryptionStreamBase)obj2).SetCompressionLevel(this.Level);
 					break;
 				case 2:
-					obj2 = new XbD((StreamAdapter)(StreamBuffer)obj);
-					((XbD)obj2).d(this.Level);
+					obj2 = new ZlibOutputStream((StreamAdapter)(StreamBuffer)obj);
+					((ZlibOutputStream)obj2).d(this.Level);
 					break;
 				case 3:
 					obj2 = new HeaderedOutputStream((StreamBuffer)obj, 4096, null);
@@ -171,7 +171,7 @@ namespace Asn1Codec
 						Decompressor = new ReadOnlyStreamAdapter(new ZlibInputStream(new ForwardingReadStream((CompressedDataReader)reader)));
 						break;
 					case 3:
-						Decompressor = new IStreamFinalizer((CompressedDataReader)reader, new XTk(), 4096, 0, false);
+						Decompressor = new IStreamFinalizer((CompressedDataReader)reader, new Bzip2Decoder(), 4096, 0, false);
 						break;
 					case 0:
 						Decompressor = (CompressedDataReader)reader;
@@ -212,8 +212,8 @@ namespace Asn1Codec
 						((EncryptionStreamBase)Compressor).SetCompressionLevel(this.Level);
 						break;
 					case 2:
-						Compressor = new XbD((StreamAdapter)(writer as CompressedDataWriter));
-						((XbD)Compressor).d(this.Level);
+						Compressor = new ZlibOutputStream((StreamAdapter)(writer as CompressedDataWriter));
+						((ZlibOutputStream)Compressor).d(this.Level);
 						break;
 					case 3:
 						Compressor = new HeaderedOutputStream(writer as CompressedDataWriter, 4096, null);

@@ -30,8 +30,8 @@ namespace Asn1Codec
             buffers.parameters = new ByteBuffer6();
             Port = 4;
             closeUnderlying = false;
-            if (p is XTe)
-                buffers.source = (XTe)p;
+            if (p is ICodecOutputListener)
+                buffers.source = (ICodecOutputListener)p;
         }
         public int GetThreadUICulture() {
             return Port;

@@ -4,7 +4,7 @@ using Org.BouncyCastle.Utilities.Bzip2;
 namespace Asn1Codec
 {
 	/// <summary>
-	/// The bzip2 encoder (zip method 12, OpenPGP compression algorithm 3; XTk decodes), on
+	/// The bzip2 encoder (zip method 12, OpenPGP compression algorithm 3; Bzip2Decoder decodes), on
 	/// BouncyCastle's CBZip2OutputStream: the compressed bytes, from the "BZh" signature on, go to
 	/// the output and to the callback, either of which may be null. The block size is bzip2's
 	/// (1 to 9, times 100 000 bytes).

@@ -301,7 +301,7 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
             return new TripleDesCore();
         }
 
-        // "des" builds BlowfishRounds, while "blowfish" builds XC. These are separate branches.
+        // "des" builds BlowfishRounds, while "blowfish" builds BlowfishCipherAlgorithm. These are separate branches.
         if (key == "des")
         {
             return new BlowfishRounds();
@@ -319,12 +319,12 @@ internal sealed partial class DefaultCryptoProvider2 : CryptoProviderBase2
 
         if (key == "blowfish")
         {
-            return new XC();
+            return new BlowfishCipherAlgorithm();
         }
 
         if (key == "twofish")
         {
-            return new Pe();
+            return new TwofishEngineAlgorithm();
         }
 
         if (key == "idea")

@@ -126,10 +126,10 @@ namespace Asn1Codec {
     internal bool TrySetAccessed(long ticks) {
       try {
         if (this.IsPathValid()) {
-          XTk.X<FileSystemInfo>(new DirectoryInfo(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, '¿', 147)), new DateTime(PathUtil.TimeToTicks(ticks)), 'Ɩ', 'Ɨ');
+          Bzip2Decoder.X<FileSystemInfo>(new DirectoryInfo(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, '¿', 147)), new DateTime(PathUtil.TimeToTicks(ticks)), 'Ɩ', 'Ɨ');
         }
         else {
-          XTk.X<FileSystemInfo>(fileInfo, new DateTime(PathUtil.TimeToTicks(ticks)), 'Þ', 'Ü');
+          Bzip2Decoder.X<FileSystemInfo>(fileInfo, new DateTime(PathUtil.TimeToTicks(ticks)), 'Þ', 'Ü');
         }
 
         return true;

@@ -1,7 +1,7 @@
 namespace Asn1Codec {
     internal sealed partial class HmacRipemd160 {
         internal sealed class DateContext {
-            internal XbD Context;
+            internal ZlibOutputStream Context;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Asn1Codec
     /// </summary>
     internal sealed class IStreamFinalizer : StreamAdapter
     {
-        internal IStreamFinalizer(StreamAdapter input, XTk decoder, int bufferSize, int offset, bool verifyCrc)
+        internal IStreamFinalizer(StreamAdapter input, Bzip2Decoder decoder, int bufferSize, int offset, bool verifyCrc)
             : base(decoder.Open(input))
         {
         }

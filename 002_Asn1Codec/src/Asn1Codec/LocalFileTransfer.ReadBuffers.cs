@@ -5,7 +5,7 @@ namespace Asn1Codec
 		internal sealed class ReadBuffers
 		{
 			internal byte[] buffer;
-			internal XTe source;
+			internal ICodecOutputListener source;
 			internal ContextState logger;
 			internal OutputStream connection;
 			internal InflaterStream session;

@@ -8,7 +8,7 @@ namespace Asn1Codec
 		internal struct ResumeState
 		{
 			internal byte[] Data;
-			internal XTe Source;
+			internal ICodecOutputListener Source;
 			internal StreamBuffer Buffer;
 			internal ByteBuilder Builder;
 			internal int Count;

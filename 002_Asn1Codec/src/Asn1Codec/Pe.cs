@@ -7,9 +7,9 @@ namespace Asn1Codec
     /// <summary>
     /// Twofish: 128-bit block, keys of 128, 192 or 256 bits.
     /// </summary>
-    internal sealed class Pe : EngineCipherAlgorithm
+    internal sealed class TwofishEngineAlgorithm : EngineCipherAlgorithm
     {
-        public Pe()
+        public TwofishEngineAlgorithm()
         {
             LegalKeySizesValue = new KeySizes[] { new KeySizes(128, 256, 64) };
             LegalBlockSizesValue = new KeySizes[] { new KeySizes(128, 128, 0) };

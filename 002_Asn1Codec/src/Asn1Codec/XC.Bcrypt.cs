@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-    internal sealed partial class XC
+    internal sealed partial class BlowfishCipherAlgorithm
     {
         /// <summary>
         /// The bcrypt hash of bcrypt_pbkdf (OpenSSH keys): the expensive key schedule over the

@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// 256-word S-boxes, which start from the hexadecimal digits of pi. Words are read
     /// big-endian from the 8-byte block.
     /// </summary>
-    internal sealed partial class XC : CipherAlgorithm
+    internal sealed partial class BlowfishCipherAlgorithm : CipherAlgorithm
     {
         private static readonly uint[] InitialP = new uint[]
         {

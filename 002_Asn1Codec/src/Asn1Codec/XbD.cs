@@ -5,12 +5,12 @@ namespace Asn1Codec
     /// 0x78 0x9C before the first data, the raw deflate body, then the Adler-32 of the input, high
     /// byte first. The StreamAdapter counterpart of ZlibFormatStream.
     /// </summary>
-    internal sealed class XbD : EncryptionStreamBase
+    internal sealed class ZlibOutputStream : EncryptionStreamBase
     {
         private Adler32Checksum2 checksum = new Adler32Checksum2();
         private bool rawMode;
 
-        public XbD(StreamAdapter output) : base(output)
+        public ZlibOutputStream(StreamAdapter output) : base(output)
         {
         }
 

@@ -1154,7 +1154,7 @@ namespace Asn1Codec
                     result = new InflaterStream(input as StreamAdapter, new Ciphers.PpmdDecoder((entry as ZipEntry).GetCompressedSize()), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 case 12:
-                    result = new IStreamFinalizer(input as StreamAdapter, new XTk(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
+                    result = new IStreamFinalizer(input as StreamAdapter, new Bzip2Decoder(), 4096, (int)(((ZipEntry) entry).GetLocalHeaderOffset() & unchecked((long) 0xffffffff)), verifyCrc);
                     break;
                 default:
                     throw new OpmlException(199, "Unsupported compression method");
