@@ -4,7 +4,7 @@ namespace Asn1Codec
 	/// The key material an SSH cipher or MAC takes, by its SSH algorithm name (the names
 	/// SshAlgorithms offers): the session derives that many bytes of IV and key (RFC 4253 7.2).
 	/// </summary>
-	internal static class Qgo
+	internal static class SshKeyLengths
 	{
 		/// <summary>The IV length in bytes of the cipher (0 for a stream cipher or none).</summary>
 		internal static int Y(string cipherName)

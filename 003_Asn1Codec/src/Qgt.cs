@@ -6,7 +6,7 @@ namespace Asn1Codec
 	/// encodings named by the codec's encoding names, UUENCODE ... SHA256HASH, the keyed one (HMAC) taking the
 	/// password as its key): all on 002's text codec TextCodec2, as 003 TextCodec3's BytesToText/TextToBytes.
 	/// </summary>
-	internal static class Qgt
+	internal static class SshTextEncodings
 	{
 		private static readonly string[] FormatNames = { "UUENCODE", "BASE_64", "QP", "URL", "JIS", "YENCODE", "MD5HASH", "SHA1HASH", "HEX", "HTML", "HMAC", "UTF8", "UTF7", "BASE_32", "BASE_64URL", "SHA256HASH" };
 

@@ -922,27 +922,27 @@ namespace Asn1Codec
 
         public byte[] EncodeKeyBytes(byte[] data, string format)
         {
-            return Qgt.m(data, format);
+            return SshTextEncodings.m(data, format);
         }
 
         public string EncodeKeyText(byte[] data, string format)
         {
-            return Qgt.X(data, format);
+            return SshTextEncodings.X(data, format);
         }
 
         public byte[] EncodeKeyWithPassword(byte[] data, string format, string password)
         {
-            return Qgt.P(data, format, password);
+            return SshTextEncodings.P(data, format, password);
         }
 
         public string DecodeBytesToString(byte[] data)
         {
-            return Qgt.O(data);
+            return SshTextEncodings.O(data);
         }
 
         public byte[] EncodeStringToBytes(string text)
         {
-            return Qgt.j(text);
+            return SshTextEncodings.j(text);
         }
 
         public void SendRawMessage(string channelId, int messageType, byte[] payload)
@@ -1883,17 +1883,17 @@ namespace Asn1Codec
 
         protected internal void DeriveAllKeys()
         {
-            this.ClientIv = this.DeriveKey('A', Qgo.Y(this.ClientCipherName));
-            this.ClientKey = this.DeriveKey('C', Qgo.Q(this.ClientCipherName));
+            this.ClientIv = this.DeriveKey('A', SshKeyLengths.Y(this.ClientCipherName));
+            this.ClientKey = this.DeriveKey('C', SshKeyLengths.Q(this.ClientCipherName));
             if (!this.IsGcmCipher(this.ClientCipherName))
             {
-                this.ClientMacKey = this.DeriveKey('E', Qgo.O(this.ClientMacName, this.bugCompatibleHmac));
+                this.ClientMacKey = this.DeriveKey('E', SshKeyLengths.O(this.ClientMacName, this.bugCompatibleHmac));
             }
-            this.ServerIv = this.DeriveKey('B', Qgo.Y(this.ServerCipherName));
-            this.ServerKey = this.DeriveKey('D', Qgo.Q(this.ServerCipherName));
+            this.ServerIv = this.DeriveKey('B', SshKeyLengths.Y(this.ServerCipherName));
+            this.ServerKey = this.DeriveKey('D', SshKeyLengths.Q(this.ServerCipherName));
             if (!this.IsGcmCipher(this.ServerCipherName))
             {
-                this.ServerMacKey = this.DeriveKey('F', Qgo.O(this.ServerMacName, this.bugCompatibleHmac));
+                this.ServerMacKey = this.DeriveKey('F', SshKeyLengths.O(this.ServerMacName, this.bugCompatibleHmac));
             }
         }
 

@@ -86,7 +86,7 @@ namespace Ciphers {
 			DateTime time = response.LastModified;
 			response.Close();
 			time = AesKeyDeriver.ToLocalTimeValue(ref time, '\u03FB', '\u03A4');
-			long num = YxS.E(time.Ticks);
+			long num = EpochMilliseconds.E(time.Ticks);
 			return num;
 		}
 		// The members of 002's FileService, as in StreamFileService.

@@ -535,7 +535,7 @@ namespace Ciphers
 			if (HttpContext.Current != null)
 			{
 				string text = (string)StringUtil.ComputeFileHash(context, file, "" + lastModified);
-				DateTime modified = new DateTime(YxS.p(lastModified));
+				DateTime modified = new DateTime(EpochMilliseconds.p(lastModified));
 				DateTime dateTime = FeedHelpers.ToUtcOrDefault(ref modified, 822, '̰');
 				CombinedHashAlgorithm.c<HttpResponse, string, string>(HttpContext.Current.Response, "Last-Modified", UshortKeyEncryptor.FormatValue<string>(ref dateTime, "R", 203, 148), 'Α', 'Ͼ');
 				CombinedHashAlgorithm.c<HttpResponse, string, string>(HttpContext.Current.Response, "Etag", text, 'ʌ', 'ˣ');

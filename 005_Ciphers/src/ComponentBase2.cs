@@ -170,7 +170,7 @@ namespace Ciphers
                 this.ThrowError(0x7d, "Component is busy.");
             }
             this.ResetState();
-            this.InputStream = new YQI(data);
+            this.InputStream = new ByteArrayReadStream(data);
             this.ArchiveName = "";
         }
 
@@ -541,10 +541,10 @@ namespace Ciphers
             }
             try
             {
-                // The input is flushed except for GzipInputStream and jN. A CodecException 0x7f
+                // The input is flushed except for GzipInputStream and Bzip2DecoderStream. A CodecException 0x7f
                 // from this flush is treated as a checksum mismatch, and any other code is
                 // rethrown.
-                if (!(stream is GzipInputStream) && !(stream is jN))
+                if (!(stream is GzipInputStream) && !(stream is Bzip2DecoderStream))
                 {
                     stream.Flush();
                 }

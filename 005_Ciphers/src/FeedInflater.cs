@@ -3,14 +3,14 @@ using MelmeTro.FeedOps;
 namespace Ciphers
 {
     /// <summary>
-    /// Decodes input through a jN reader over the buffered input instead of the Huffman decoder,
+    /// Decodes input through a Bzip2DecoderStream reader over the buffered input instead of the Huffman decoder,
     /// taking one decoded byte at a time.
     /// </summary>
     internal sealed class FeedInflater : Inflater
     {
         protected internal const int StateInit = 1;
         protected internal const int StateFinished = 14;
-        private jN reader = null;
+        private Bzip2DecoderStream reader = null;
         internal static byte[] sharedBuffer;
         private FeedOp.ProxyPair pair;
 
@@ -38,7 +38,7 @@ namespace Ciphers
                         }
                         StreamWrapper e = new ReaderAdapter(bitInput, pair.Context);
                         pair.Tag = (e as ReaderAdapter);
-                        reader = new jN((StreamWrapper) pair.Tag);
+                        reader = new Bzip2DecoderStream((StreamWrapper) pair.Tag);
                         reader.K();
                         state = StateInit;
                         break;

@@ -91,7 +91,7 @@ namespace Ciphers
       if (this.LastModifiedSeconds == 0)
       {
         System.DateTime datetime = OaepParameters.GetTimestamp(276, 348);
-        this.SetModifiedTime(YxS.E(TimeAttributeValue.GetTicks(ref datetime, 681, 758)));
+        this.SetModifiedTime(EpochMilliseconds.E(TimeAttributeValue.GetTicks(ref datetime, 681, 758)));
       }
       // The time is written as 32 bits, so only the low 32 bits of the seconds survive.
       this.EncodeRun((int) (this.LastModifiedSeconds & 4294967295L));

@@ -354,7 +354,7 @@ namespace Ciphers {
 					if (fromFront) {
 						item = PublicEcKeyReader.DequeueItem(queue, '&', 123);
 					} else {
-						item = jN.DequeueLast(queue, '\u030C', 894);
+						item = Bzip2DecoderStream.DequeueLast(queue, '\u030C', 894);
 					}
 					// Each successful read restarts the timeout window and wakes a producer
 					// blocked on a full queue.

@@ -1695,7 +1695,7 @@ namespace Ciphers
                                     || this.IsValidationEnabled(attribute.MaxDepth))
                                     && (IsSafeInput(value) == false)))
                         {
-                            throw YYa.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
+                            throw OperationInfoErrors.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
                         }
                     }
                     result.kf(state.Owner, value);
@@ -1738,7 +1738,7 @@ namespace Ciphers
                                             || this.IsValidationEnabled(attribute.MaxDepth))
                                             && (IsSafeInput(value) == false)))
                                 {
-                                    throw YYa.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
+                                    throw OperationInfoErrors.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
                                 }
                             }
                         }
@@ -1795,7 +1795,7 @@ namespace Ciphers
                 ParseState state = StringUtil.ParseRoute(name) as ParseState;
                 if ((state == null))
                 {
-                    throw YYa.x("mirorel:info_check", "The inputs could not be processed. An invalid attribute name \'{0}\' was used.", new object[] { attribute.Separator });
+                    throw OperationInfoErrors.x("mirorel:info_check", "The inputs could not be processed. An invalid attribute name \'{0}\' was used.", new object[] { attribute.Separator });
                 }
                 if (((state.IsClosed == false)
                             && (state.IsOpen == false)))
@@ -1826,21 +1826,21 @@ namespace Ciphers
                             }
                             if ((valueIndex == attribute.Attributes.GetCount()))
                             {
-                                throw YYa.x("mirorel:info_check", "The operation {0} expects one of the following as a value for the attribute {1}\'. The eligible values are: {2}.", new object[] { GetDisplayName(), attribute.Separator, allowed });
+                                throw OperationInfoErrors.x("mirorel:info_check", "The operation {0} expects one of the following as a value for the attribute {1}\'. The eligible values are: {2}.", new object[] { GetDisplayName(), attribute.Separator, allowed });
                             }
                         }
                         if (((this.IsValidationEnabled(ValidateMode)
                                     || this.IsValidationEnabled(attribute.MaxDepth))
                                     && (IsSafeInput(value) == false)))
                         {
-                            throw YYa.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
+                            throw OperationInfoErrors.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
                         }
                     }
                     else
                     {
                         if ((count > 1))
                         {
-                            throw YYa.x("mirorel:info_check", "The operation {0} expects a single value for the attribute {1}. More than one value was provided.", new object[] { GetDisplayName(), attribute.Separator });
+                            throw OperationInfoErrors.x("mirorel:info_check", "The operation {0} expects a single value for the attribute {1}. More than one value was provided.", new object[] { GetDisplayName(), attribute.Separator });
                         }
                     }
                     if (((found == false)
@@ -1867,7 +1867,7 @@ namespace Ciphers
                     if (((attribute.Verbose == true)
                                 && (found == false)))
                     {
-                        throw YYa.x("mirorel:info_check", "The attribute {0} is required by {1}.", new object[] { attribute.Separator, GetDisplayName() });
+                        throw OperationInfoErrors.x("mirorel:info_check", "The attribute {0} is required by {1}.", new object[] { attribute.Separator, GetDisplayName() });
                     }
                     if ((found == true))
                     {
@@ -1883,7 +1883,7 @@ namespace Ciphers
                                     && ((values == null)
                                     || (values.GetCount() == 0))))
                         {
-                            throw YYa.x("mirorel:info_check", "The attribute {0} is required by {1}.", new object[] { attribute.Separator, GetDisplayName() });
+                            throw OperationInfoErrors.x("mirorel:info_check", "The attribute {0} is required by {1}.", new object[] { attribute.Separator, GetDisplayName() });
                         }
                         if ((values != null))
                         {
@@ -1909,14 +1909,14 @@ namespace Ciphers
                                     }
                                     if ((valueIndex == attribute.Attributes.GetCount()))
                                     {
-                                        throw YYa.x("mirorel:info_check", "The operation {0} expects one of the following as a value for the attribute {1}. The eligible values are: {2}.", new object[] { GetDisplayName(), attribute.Separator, allowed });
+                                        throw OperationInfoErrors.x("mirorel:info_check", "The operation {0} expects one of the following as a value for the attribute {1}. The eligible values are: {2}.", new object[] { GetDisplayName(), attribute.Separator, allowed });
                                     }
                                 }
                                 if (((this.IsValidationEnabled(ValidateMode)
                                             || this.IsValidationEnabled(attribute.MaxDepth))
                                             && (IsSafeInput(value) == false)))
                                 {
-                                    throw YYa.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
+                                    throw OperationInfoErrors.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
                                 }
                             }
                         }
@@ -1928,7 +1928,7 @@ namespace Ciphers
                         if (((attribute.Verbose == true)
                                     && (matches.GetCount() == 0)))
                         {
-                            throw YYa.x("mirorel:info_check", "At least one attribute matching {0} is required to call the operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
+                            throw OperationInfoErrors.x("mirorel:info_check", "At least one attribute matching {0} is required to call the operation {1}.", new object[] { attribute.Separator, GetDisplayName() });
                         }
                         for (int matchIndex = 0; (matchIndex < matches.GetCount()); matchIndex = (matchIndex + 1))
                         {
@@ -1954,14 +1954,14 @@ namespace Ciphers
                                         }
                                         if ((valueIndex == attribute.Attributes.GetCount()))
                                         {
-                                            throw YYa.x("mirorel:info_check", "The operation {0} expects one of the following as a value for the attribute {1}. The eligible values are: {2}.", new object[] { GetDisplayName(), attribute.Separator, allowed });
+                                            throw OperationInfoErrors.x("mirorel:info_check", "The operation {0} expects one of the following as a value for the attribute {1}. The eligible values are: {2}.", new object[] { GetDisplayName(), attribute.Separator, allowed });
                                         }
                                     }
                                     if (((this.IsValidationEnabled(ValidateMode)
                                                 || this.IsValidationEnabled(attribute.MaxDepth))
                                                 && (IsSafeInput(value) == false)))
                                     {
-                                        throw YYa.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { matchName, GetDisplayName() });
+                                        throw OperationInfoErrors.x("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { matchName, GetDisplayName() });
                                     }
                                 }
                             }

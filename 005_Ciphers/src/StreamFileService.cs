@@ -139,7 +139,7 @@ namespace Ciphers {
 			// The HEAD response time is converted to local time before its ticks are passed on.
 			result = result.ToLocalTime();
 
-			return YxS.E(result.Ticks);
+			return EpochMilliseconds.E(result.Ticks);
 		}
 
 		// The members of 002's FileService, which the file operations call through

@@ -480,7 +480,7 @@ namespace Ciphers {
             StreamWrapper s;
             if (record.Data != null && record.Data.Length > 0) {
                 if (record.Info == null)
-                    record.Info = new YQI(record.Data);
+                    record.Info = new ByteArrayReadStream(record.Data);
                 s = record.Info;
             } else {
                 s = GetStream();

@@ -646,7 +646,7 @@ namespace Ciphers {
 								if (AtomFeedWriter3.GetStringLength<string>(options.t, 'ͺ', 774) > 0) {
 									input = new FileReader(options.t);
 								} else {
-									input = new YQI(encodedData);
+									input = new ByteArrayReadStream(encodedData);
 								}
 								echoEnabled = true;
 							}
@@ -731,7 +731,7 @@ namespace Ciphers {
 										throw new CodecException(4, Pbkdf2.JoinStrings<string, string, string>("Cannot open file \"", commandText, "\".", 'ȣ', 'ȫ'));
 									}
 								} else {
-									input = new YQI(decodedData);
+									input = new ByteArrayReadStream(decodedData);
 								}
 								echoEnabled = true;
 							}
@@ -1512,7 +1512,7 @@ namespace Ciphers {
 
 		public static byte[] ConvertBytes(byte[] data, int offset, int count) {
 			ExecBuffer target = new ExecBuffer();
-			YQI source = new YQI(data, offset, count);
+			ByteArrayReadStream source = new ByteArrayReadStream(data, offset, count);
 			byte[] result;
 			try {
 				ConvertStream(source, target, null);
@@ -1719,7 +1719,7 @@ namespace Ciphers {
 			bool streaming = true;
 			if (text != null) {
 				streaming = false;
-				source = new YQI(EncodingUtilities.EncodeUtf8(text));
+				source = new ByteArrayReadStream(EncodingUtilities.EncodeUtf8(text));
 			}
 			while (true) {
 				if (streaming) {
@@ -1745,7 +1745,7 @@ namespace Ciphers {
 						while (pending.U() % 4 != 0) {
 							pending.D(61);
 						}
-						YQI encodedSource = new YQI(pending.B());
+						ByteArrayReadStream encodedSource = new ByteArrayReadStream(pending.B());
 						decoded.H();
 						this.DecodeBase64Stream(encodedSource, decoded, false);
 						byte[] bytes = decoded.p();
@@ -1853,7 +1853,7 @@ namespace Ciphers {
 			if (pending == null || pending.U() <= 0) {
 				return Asn1Codec.SessionBase.EmptyBytes;
 			}
-			YQI source = new YQI(pending.B());
+			ByteArrayReadStream source = new ByteArrayReadStream(pending.B());
 			ExecBuffer target = new ExecBuffer();
 			target.Write((int)markers[0]);
 			this.EncodeBase64(source, target, false, false, false);

@@ -5,13 +5,13 @@ namespace Ciphers
 	/// <summary>
 	/// A stream that reads from a byte array.
 	/// </summary>
-	internal sealed partial class YQI : StreamWrapper
+	internal sealed partial class ByteArrayReadStream : StreamWrapper
 	{
-		public YQI(byte[] data) : base(new MemoryStream(data, false))
+		public ByteArrayReadStream(byte[] data) : base(new MemoryStream(data, false))
 		{
 		}
 
-		public YQI(byte[] data, int offset, int count) : base(new MemoryStream(data, offset, count, false))
+		public ByteArrayReadStream(byte[] data, int offset, int count) : base(new MemoryStream(data, offset, count, false))
 		{
 		}
 

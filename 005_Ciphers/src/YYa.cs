@@ -4,7 +4,7 @@ namespace Ciphers
 	/// Builds the MIRORELException the operation info checks throw: the code, and the message with
 	/// its arguments filled in.
 	/// </summary>
-	internal static class YYa
+	internal static class OperationInfoErrors
 	{
 		internal static MelmeTro.MIRORELException x(string code, string format, object[] args)
 		{

@@ -3,7 +3,7 @@ namespace Ciphers
 	/// <summary>
 	/// Converts between DateTime ticks and milliseconds since 1970-01-01.
 	/// </summary>
-	internal static class YxS
+	internal static class EpochMilliseconds
 	{
 		private const long EpochTicks = 621355968000000000L;
 

@@ -763,7 +763,7 @@ namespace Ciphers
 			}
 
 			ZipEntryMetadata record = this.WriteEntry(((TarEntry) this.Entries.ItemAt(index)).GetGroupName(), ((TarEntry) this.Entries.ItemAt(index)).GetLinkTarget(), attributes, ((TarEntry) this.Entries.ItemAt(index)).GetUserName(),
-			               ((TarEntry) this.Entries.ItemAt(index)).GetOrCreateStream(), YxS.E(((TarEntry) this.Entries.ItemAt(index)).GetGroupLength()), writer, ((TarEntry) this.Entries.ItemAt(index)).GetFlags(),
+			               ((TarEntry) this.Entries.ItemAt(index)).GetOrCreateStream(), EpochMilliseconds.E(((TarEntry) this.Entries.ItemAt(index)).GetGroupLength()), writer, ((TarEntry) this.Entries.ItemAt(index)).GetFlags(),
 			               entryPassword, ((TarEntry) this.Entries.Get(index)).IsBusy(), ((TarEntry) this.Entries.Get(index)).GetExitCode(), ((TarEntry) this.Entries.Get(index)).GetLocalName(),
 			               ((TarEntry) this.Entries.Get(index)).GetExtraData());
 			if (!this.Aborted)
@@ -866,7 +866,7 @@ namespace Ciphers
 							if (entry.GetGroupLength() == 0L)
 							{
 								long now = ArrayUtil.R();
-								now = YxS.p(now);
+								now = EpochMilliseconds.p(now);
 								entry.SetGroupLength(now);
 							}
 						}
@@ -978,7 +978,7 @@ namespace Ciphers
 							TarEntry entry = (TarEntry) this.Entries.ItemAt(i);
 							int attributes = entry.GetMode();
 							this.WriteEntry(entry.GetGroupName(), entry.GetLinkTarget(), attributes, "", entry.GetOrCreateStream(),
-							       YxS.E(entry.GetGroupLength()), (ISession) (ZipArchiveFile) this.archiveWriter, entry.GetFlags(), entry.GetNote(), entry.IsBusy(),
+							       EpochMilliseconds.E(entry.GetGroupLength()), (ISession) (ZipArchiveFile) this.archiveWriter, entry.GetFlags(), entry.GetNote(), entry.IsBusy(),
 							       entry.GetExitCode(), entry.GetLocalName(), entry.GetExtraData());
 							if (!this.Aborted)
 							{
@@ -1334,7 +1334,7 @@ namespace Ciphers
 			{
 				ZipEntryMetadata record = archive.GetEntry(i);
 				this.AddEntry();
-				((TarEntry) this.Entries.ItemAt(i)).SetGroupLength(YxS.p(record.GetLastModifiedTicks()));
+				((TarEntry) this.Entries.ItemAt(i)).SetGroupLength(EpochMilliseconds.p(record.GetLastModifiedTicks()));
 				((TarEntry) this.Entries.ItemAt(i)).SetGroupName(this.b(record.GetFileName()).Replace('\u00A0', 'á'));
 				((TarEntry) this.Entries.ItemAt(i)).SetLinkTarget(((ComponentBase2) this).NormalizeSeparators(record.GetFileName()).Replace('\u00A0', 'á'));
 				((TarEntry) this.Entries.ItemAt(i)).SetSize(record.GetCrc32());

@@ -840,7 +840,7 @@ namespace Ciphers
 				}
 				else
 				{
-					replacement = archive.t(item.GetGroupName(), item.GetLinkTarget(), item.GetMode(), item.GetUserName(), item.GetOrCreateStream(), YxS.E(item.GetGroupLength()), session, item.GetFlags(), item.GetNote(), item.IsBusy(), item.GetExitCode(), item.GetLocalName(), item.GetExtraData());
+					replacement = archive.t(item.GetGroupName(), item.GetLinkTarget(), item.GetMode(), item.GetUserName(), item.GetOrCreateStream(), EpochMilliseconds.E(item.GetGroupLength()), session, item.GetFlags(), item.GetNote(), item.IsBusy(), item.GetExitCode(), item.GetLocalName(), item.GetExtraData());
 					((TarEntry)archive.Entries.Get(index)).SetModifiedTime(replacement.GetStreamOffset());
 				}
 				if (!archive.bht)
@@ -1004,7 +1004,7 @@ namespace Ciphers
 			entry.SetStreamOffset(source.U());
 			entry.SetCompressedSize(source.sM());
 			entry.SetCrc32(source.w());
-			entry.SetLastModifiedTicks(YxS.E(source.H()));
+			entry.SetLastModifiedTicks(EpochMilliseconds.E(source.H()));
 			entry.SetFileName(source.Y());
 			entry.SetInternalFlags(source.R());
 			entry.SetComment(source.F());
@@ -1016,7 +1016,7 @@ namespace Ciphers
 		{
 			if (inheritPermissions)
 			{
-				YQI.W<string, string>(source.GetPathOrDefault(), target.GetPathOrDefault(), true, 'Ξ', 897);
+				ByteArrayReadStream.W<string, string>(source.GetPathOrDefault(), target.GetPathOrDefault(), true, 'Ξ', 897);
 				EncryptedContentCodec.DeleteFile<string>(source.GetPathOrDefault(), 172, 175);
 			}
 			else

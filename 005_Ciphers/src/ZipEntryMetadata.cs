@@ -521,7 +521,7 @@ namespace Ciphers
 			}
 			else
 			{
-				DateTime d = new DateTime(YxS.p(data.Total));
+				DateTime d = new DateTime(EpochMilliseconds.p(data.Total));
 				// Years before 1980 cannot be packed and give 0. Packing is year-1980 in bits
 				// 25-31, month 21-24, day 16-20, hour 11-15, minute 5-10, seconds/2 in 0-4.
 				result = ((SignerInfoSequence.ReadYear(ref d, 322, '\u0114') < 1980) ? 0 : (((SignerInfoSequence.ReadYear(ref d, 228, '\u00B2') - 1980 & 0x7F) << 25) | (FrameDecoder.GetMonth(ref d, 54, 'B') << 21) | (NameValueAttribute.ExtractDay(ref d, 614, 537) << BitShiftSixteen) | (ChaCha20Algorithm.ExtractSecond(ref d, '\u00A3', '\u00B2') << 11) | (d.Minute << 5) | (d.Second >> 1)));
@@ -536,7 +536,7 @@ namespace Ciphers
 		{
 			data.Count = 0;
 			DateTime now = OaepParameters.GetTimestamp(870, 814);
-			data.Total = YxS.E(TimeAttributeValue.GetTicks(ref now, 528, 591));
+			data.Total = EpochMilliseconds.E(TimeAttributeValue.GetTicks(ref now, 528, 591));
 		}
 
 		public void SetLastModifiedTicks(long value)
@@ -574,7 +574,7 @@ namespace Ciphers
 			try
 			{
 				DateTime time = new DateTime(year, month, day, hour, minute, second);
-				return YxS.E(TimeAttributeValue.GetTicks(ref time, 537, 582));
+				return EpochMilliseconds.E(TimeAttributeValue.GetTicks(ref time, 537, 582));
 			}
 			catch
 			{

@@ -5,7 +5,7 @@ using System;
 
 namespace Ciphers
 {
-	internal sealed partial class jN
+	internal sealed partial class Bzip2DecoderStream
 	{
 		/// <summary>Takes the item at the back of the queue (the newest) instead of the front.</summary>
 		internal static object DequeueLast<T0>(T0 queue, char key1, short key2) where T0 : Queue

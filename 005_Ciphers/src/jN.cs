@@ -9,12 +9,12 @@ namespace Ciphers
 	/// The bzip2 decoder the feed inflater reads through (zip method 12): K() begins at the "BZh"
 	/// signature of the input, m() gives the next decoded byte, -1 at the end.
 	/// </summary>
-	internal sealed partial class jN : StreamWrapper
+	internal sealed partial class Bzip2DecoderStream : StreamWrapper
 	{
 		private readonly StreamWrapper input;
 		private Stream decoder;
 
-		internal jN(StreamWrapper input) : base((Stream)null)
+		internal Bzip2DecoderStream(StreamWrapper input) : base((Stream)null)
 		{
 			this.input = input;
 		}

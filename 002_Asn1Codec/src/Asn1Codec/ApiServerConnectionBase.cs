@@ -1356,9 +1356,9 @@ namespace Asn1Codec {
         }
 
         public EvdeFen.Sql.IQueryEvaluation GetQueryEvaluation() {
-            object evaluation = SDq.tN((EvdeFen.Sql.IQueryEvaluation)ConfigReader.i.GetConfigAsObject(EvdeFen.Sql.DbOptions.QueryEvaluation));
+            object evaluation = DefaultQueryEvaluation.tN((EvdeFen.Sql.IQueryEvaluation)ConfigReader.i.GetConfigAsObject(EvdeFen.Sql.DbOptions.QueryEvaluation));
             if ((EvdeFen.Sql.IQueryEvaluation)evaluation == null) {
-                evaluation = new SDq();
+                evaluation = new DefaultQueryEvaluation();
             }
             ((EvdeFen.Sql.IQueryEvaluation)evaluation).SetConnection(this);
             return evaluation as EvdeFen.Sql.IQueryEvaluation;

@@ -8,7 +8,7 @@ namespace Asn1Codec {
     /// (k1 &lt; k2 &lt; k3; k2 = k3 = 0 for a trinomial) to and from its terms, and the y of a
     /// compressed point (prime and binary field) on BouncyCastle's curves.
     /// </summary>
-    internal static class Cii {
+    internal static class EcFieldHelper {
         /// <summary>Splits the polynomial into its degree and middle terms.</summary>
         internal static void g(BigNumber2 poly, int[] m, int[] k1, int[] k2, int[] k3) {
             BcInteger value = EcPointMath.ToInteger(poly);

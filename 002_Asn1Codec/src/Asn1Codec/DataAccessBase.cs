@@ -474,7 +474,7 @@ namespace Asn1Codec {
       }
       // With a slicer set, a query that splits into one or more subqueries runs as a chain; an
       // empty or non-array result runs the query unsliced.
-      SDg slicer = (SDg)AppConfig.ConfigReader.GetConfigAsObject(DbOptions.QuerySlicer);
+      IQuerySlicer slicer = (IQuerySlicer)AppConfig.ConfigReader.GetConfigAsObject(DbOptions.QuerySlicer);
       object reader;
       if (slicer == null) {
         reader = this.CreateIterator(query, parameters, maxRows, context, schemaFile, properties);

@@ -439,7 +439,7 @@ namespace Asn1Codec
                 int[] term1 = new int[] { polyTerm1 };
                 int[] term2 = new int[] { polyTerm2 };
                 int[] term3 = new int[] { polyTerm3 };
-                Cii.g(poly, bits, term1, term2, term3);
+                EcFieldHelper.g(poly, bits, term1, term2, term3);
                 curveState.Offset = bits[0];
                 polyTerm1 = term1[0];
                 polyTerm2 = term2[0];
@@ -495,9 +495,9 @@ namespace Asn1Codec
         void BuildPolynomial()
         {
             BigNumber2 poly = new BigNumber2();
-            Cii.v(poly, curveState.Offset, polyTerm1, polyTerm2, polyTerm3);
+            EcFieldHelper.v(poly, curveState.Offset, polyTerm1, polyTerm2, polyTerm3);
             int l = (BigNumber2.BitLength(poly) + 7) / 8;
-            EncodedPoint = Cii.K(poly, l);
+            EncodedPoint = EcFieldHelper.K(poly, l);
         }
         public static int GetCurveFromOid(byte[] oid)
         {
@@ -1053,7 +1053,7 @@ namespace Asn1Codec
                     BigNumber2.FromBytes(x, pointX);
                     BigNumber2.FromBytes(y, pointY);
                     BigNumber2.FromBytes(curve.EncodedPoint, poly);
-                    tag = Cii.qt(pointX, pointY, poly, curve.FieldType);
+                    tag = EcFieldHelper.qt(pointX, pointY, poly, curve.FieldType);
                 }
                 else
                 {
@@ -1154,9 +1154,9 @@ namespace Asn1Codec
                     byte[] xBytes = new byte[nLen];
                     Array.Copy(data, 1, xBytes, 0, size);
                     LoadFieldElement(xBytes, prime, ref pointX);
-                    if (Cii.q(tag - 0x02, pointX, a, b, prime, curve.FieldType, ref pointY))
+                    if (EcFieldHelper.q(tag - 0x02, pointX, a, b, prime, curve.FieldType, ref pointY))
                     {
-                        yOut[0] = Cii.K(pointY, size);
+                        yOut[0] = EcFieldHelper.K(pointY, size);
                         xOut[0] = new byte[size];
                         Array.Copy(xBytes, 0, xOut[0], 0, size);
                         return true;
@@ -1179,9 +1179,9 @@ namespace Asn1Codec
                     byte[] xBytes = new byte[size];
                     Array.Copy(data, 1, xBytes, 0, size);
                     LoadFieldElement(xBytes, poly, ref pointX);
-                    if (Cii.b(tag - 0x02, pointX, a, b, poly, curve.FieldType, ref pointY))
+                    if (EcFieldHelper.b(tag - 0x02, pointX, a, b, poly, curve.FieldType, ref pointY))
                     {
-                        yOut[0] = Cii.K(pointY, size);
+                        yOut[0] = EcFieldHelper.K(pointY, size);
                         xOut[0] = new byte[size];
                         System.Array.Copy(xBytes, 0, xOut[0], 0, size);
                         return true;

@@ -98,7 +98,7 @@ namespace Asn1Codec {
 
         internal static ECCurve BinaryCurve(BigNumber2 a, BigNumber2 b, BigNumber2 poly) {
             int[] m = new int[1], k1 = new int[1], k2 = new int[1], k3 = new int[1];
-            Cii.g(poly, m, k1, k2, k3);
+            EcFieldHelper.g(poly, m, k1, k2, k3);
             return new F2mCurve(m[0], k1[0], k2[0], k3[0], (a == null) ? BcInteger.Zero : ToInteger(a), (b == null) ? BcInteger.One : ToInteger(b), null, null);
         }
 

@@ -7,7 +7,7 @@ namespace Asn1Codec
     /// after another in its place (DataAccessBase); with none, or none returned, the query runs
     /// itself. 006's twin is IQueryRewriter.
     /// </summary>
-    internal interface SDg
+    internal interface IQuerySlicer
     {
         SQLQuery[] T(ApiServerConnectionBase connection, SQLQuery query);
     }

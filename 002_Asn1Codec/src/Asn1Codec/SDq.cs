@@ -7,7 +7,7 @@ namespace Asn1Codec
   /// twin is QueryEvaluation): it answers with the capability criterion the options give
   /// (DbOptions.SQLCapabilityCriteria), how much of a query the data source evaluates itself.
   /// </summary>
-  internal sealed class SDq : IQueryEvaluation
+  internal sealed class DefaultQueryEvaluation : IQueryEvaluation
   {
     private IDataConnection connection;
 

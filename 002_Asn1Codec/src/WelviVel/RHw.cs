@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 namespace WelviVel
 {
-	sealed partial class RHw
+	sealed partial class ImapTokenizer
 	{
 		public const string y = "\r\n";
 		const char OpenParen = '(';
@@ -14,10 +14,10 @@ namespace WelviVel
 		const char Quote = '"';
 		const char Backslash = '\\';
 		int limit;
-		internal RHw(string text) : this(text, false) { }
+		internal ImapTokenizer(string text) : this(text, false) { }
 		EdY.SharedText source = new EdY.SharedText();
 		int position = 0;
-		internal RHw(string text, bool stripParens)
+		internal ImapTokenizer(string text, bool stripParens)
 		{
 			this.source.F = text;
 			limit = text.Length;

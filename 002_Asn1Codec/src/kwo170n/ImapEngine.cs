@@ -987,7 +987,7 @@ namespace kwo170n {
         }
 
         private string FindParameter(string parameters, string name) {
-            RHw tokenizer = new RHw(parameters, true);
+            ImapTokenizer tokenizer = new ImapTokenizer(parameters, true);
             while (tokenizer.D()) {
                 string key = tokenizer.i();
                 if (!tokenizer.D()) return "";
@@ -1002,18 +1002,18 @@ namespace kwo170n {
         private string ReadMultipartSubtype(string body) {
             string token = null;
             Riw result = new Riw();
-            RHw tokenizer = new RHw(body, true);
+            ImapTokenizer tokenizer = new ImapTokenizer(body, true);
             while (tokenizer.D() && (token == null || token.StartsWith("("))) {
                 token = tokenizer.P(false);
             }
             if (token != null) {
-                RHw.S(token, 0, result);
+                ImapTokenizer.S(token, 0, result);
             }
             return result.B();
         }
 
         private void ParseSelectResponse() {
-            RHw tokenizer = new RHw(base.b);
+            ImapTokenizer tokenizer = new ImapTokenizer(base.b);
             tokenizer.i();
             string first = tokenizer.i();
             string second = tokenizer.i();
@@ -1035,7 +1035,7 @@ namespace kwo170n {
 
         private void ParseListResponse() {
             if (TryHandleMailboxStatus()) return;
-            RHw tokenizer = new RHw(base.b);
+            ImapTokenizer tokenizer = new ImapTokenizer(base.b);
             tokenizer.i();
             tokenizer.i();
             string flags = tokenizer.i();
@@ -1100,7 +1100,7 @@ namespace kwo170n {
         }
 
         private RpQ ParseAddress(string address) {
-            RHw tokenizer = new RHw(address, true);
+            ImapTokenizer tokenizer = new ImapTokenizer(address, true);
             string name = DecodeHeaderValue(tokenizer.i());
             tokenizer.i();
             string mailbox = tokenizer.i() + "@" + tokenizer.i();
@@ -1110,7 +1110,7 @@ namespace kwo170n {
         private string ParseAddressListString(string list) {
             list = NilToEmpty(list);
             if (!(list.Length > 0 && list != "()")) return "";
-            RHw tokenizer = new RHw(list, true);
+            ImapTokenizer tokenizer = new ImapTokenizer(list, true);
             string item = tokenizer.P(false);
             Riw result = new Riw(ParseAddress(item).y());
             while ((item = tokenizer.P(false)).Length > 0) {
@@ -1123,7 +1123,7 @@ namespace kwo170n {
             ObjectVector result = new ObjectVector();
             list = NilToEmpty(list);
             if (!(list.Length > 0 && list != "()")) return result;
-            RHw tokenizer = new RHw(list, true);
+            ImapTokenizer tokenizer = new ImapTokenizer(list, true);
             string item = tokenizer.P(false);
             result.u(ParseAddress(item));
             while ((item = tokenizer.P(false)).Length > 0) {
@@ -1133,7 +1133,7 @@ namespace kwo170n {
         }
 
         private void ParseEnvelope(string envelope) {
-            RHw tokenizer = new RHw(envelope, true);
+            ImapTokenizer tokenizer = new ImapTokenizer(envelope, true);
             messageDate = NilToEmpty(tokenizer.i());
             gjt = DecodeHeaderValue(tokenizer.i());
             settings.jec = ParseAddressListString(tokenizer.P(false));
@@ -1166,7 +1166,7 @@ namespace kwo170n {
         }
 
         private bool TryHandleMailboxStatus(string extraKeywords) {
-            RHw tokenizer = new RHw(base.b);
+            ImapTokenizer tokenizer = new ImapTokenizer(base.b);
             tokenizer.i();
             string value = tokenizer.i();
             string keyword = tokenizer.i();
@@ -1188,7 +1188,7 @@ namespace kwo170n {
         }
 
         private void ParseBodyStructure(string structure) {
-            RHw tokenizer = new RHw(structure, true);
+            ImapTokenizer tokenizer = new ImapTokenizer(structure, true);
             settings.F.Clear();
             string token = tokenizer.P(false);
             if (token.StartsWith("(")) {
@@ -1213,7 +1213,7 @@ namespace kwo170n {
         }
 
         private void ParseBodyPart(string part, string id, string multipartSubtype) {
-            RHw tokenizer = new RHw(part, true);
+            ImapTokenizer tokenizer = new ImapTokenizer(part, true);
             string token = tokenizer.P(false);
             if (token.StartsWith("(")) {
                 string subtype = ReadMultipartSubtype(part);
@@ -1266,7 +1266,7 @@ namespace kwo170n {
                     string dispositionName = "";
                     for (int pass = 0; pass < 2; pass++) {
                         bool extended = pass == 1;
-                        RHw dispositionTokens = new RHw(disposition, true);
+                        ImapTokenizer dispositionTokens = new ImapTokenizer(disposition, true);
                         while (dispositionTokens.D() && dispositionName.Length == 0) {
                             dispositionName = FindParameter(dispositionTokens.i(), "FILENAME" + (extended ? "*" : ""));
                         }
@@ -1316,11 +1316,11 @@ namespace kwo170n {
         private void ParseFetchResponse(string response) {
             if (TryHandleMailboxStatus()) return;
             fV = response;
-            RHw tokenizer = new RHw(response);
+            ImapTokenizer tokenizer = new ImapTokenizer(response);
             tokenizer.i();
             string id = tokenizer.i();
             tokenizer.i();
-            RHw items = new RHw(tokenizer.P(false), true);
+            ImapTokenizer items = new ImapTokenizer(tokenizer.P(false), true);
             if (Pn == ActionFetchPartHeaders) {
                 ParsePartMimeHeaders(items);
             } else {
@@ -1329,7 +1329,7 @@ namespace kwo170n {
             }
         }
 
-        private void ParsePartMimeHeaders(RHw items) {
+        private void ParsePartMimeHeaders(ImapTokenizer items) {
             string item;
             while ((item = items.i()).Length > 0) {
                 string value = items.P(false);
@@ -1355,11 +1355,11 @@ namespace kwo170n {
 
         private void ParseMimeHeadersResponse() {
             settings.I.Clear();
-            RHw response = new RHw(base.b);
+            ImapTokenizer response = new ImapTokenizer(base.b);
             response.i();
             response.i();
             response.i();
-            RHw items = new RHw(response.P(false), true);
+            ImapTokenizer items = new ImapTokenizer(response.P(false), true);
             string item;
             while ((item = items.i()).Length > 0) {
                 if (item.StartsWith("BODY")) {
@@ -1371,7 +1371,7 @@ namespace kwo170n {
             }
         }
 
-        private void ParseMessageInfo(string id, RHw items) {
+        private void ParseMessageInfo(string id, ImapTokenizer items) {
             messageId = id;
             gjt = "";
             messageContentType = "";
@@ -1423,11 +1423,11 @@ namespace kwo170n {
         private void ParseHeadersResponse() {
             if (TryHandleMailboxStatus()) return;
             settings.I.Clear();
-            RHw tokenizer = new RHw(base.b);
+            ImapTokenizer tokenizer = new ImapTokenizer(base.b);
             tokenizer.i();
             tokenizer.i();
             tokenizer.i();
-            tokenizer = new RHw(tokenizer.P(false), true);
+            tokenizer = new ImapTokenizer(tokenizer.P(false), true);
             string item;
             while ((item = tokenizer.i().ToUpper()).Length > 0) {
                 string value = tokenizer.P(false);
@@ -1575,7 +1575,7 @@ namespace kwo170n {
                         depth--;
                     }
                 }
-                RHw tokenizer = new RHw(base.b);
+                ImapTokenizer tokenizer = new ImapTokenizer(base.b);
                 string rest = tokenizer.w();
                 if (depth == 0) {
                     if (TextByteUtil.ca(rest)) return;
@@ -1624,7 +1624,7 @@ namespace kwo170n {
 
         private void ParseAclResponse() {
             if (TryHandleMailboxStatus()) return;
-            RHw tokenizer = new RHw(base.b);
+            ImapTokenizer tokenizer = new ImapTokenizer(base.b);
             tokenizer.i();
             tokenizer.i();
             string mailbox = DecodeMailboxName(tokenizer.i());
@@ -1863,7 +1863,7 @@ namespace kwo170n {
                         }
                         switch (base.A) {
                             case AuthUserPassword:
-                                SendCommand("LOGIN", RHw.T(fo, true), RHw.T(password, false));
+                                SendCommand("LOGIN", ImapTokenizer.T(fo, true), ImapTokenizer.T(password, false));
                                 break;
                             case AuthCramMd5: {
                                 SendCommand("AUTHENTICATE CRAM-MD5");
@@ -1994,7 +1994,7 @@ namespace kwo170n {
                             messageSize = 0L;
                             settings.I.Clear();
                             settings.M.Clear();
-                            RHw results = new RHw(fb);
+                            ImapTokenizer results = new ImapTokenizer(fb);
                             results.i();
                             results.i();
                             while ((id = results.i()).Length > 0) {
@@ -2003,7 +2003,7 @@ namespace kwo170n {
                             }
                             messageId = "";
                         } else {
-                            RHw results = new RHw(fb);
+                            ImapTokenizer results = new ImapTokenizer(fb);
                             results.i();
                             results.i();
                             responseContext = ContextSearchFetch;
@@ -2215,7 +2215,7 @@ namespace kwo170n {
         }
 
         private string EncodeMailboxName(string name) {
-            name = RHw.T(name, true);
+            name = ImapTokenizer.T(name, true);
             if (utf7MailboxNames) {
                 try {
                     name = mailboxNameCodec.nX(name);

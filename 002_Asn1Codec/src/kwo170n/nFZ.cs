@@ -35,7 +35,7 @@ namespace kwo170n {
             }
 
             public override int EndRead(System.IAsyncResult asyncResult) {
-                int bytesRead = RHw.f<System.IAsyncResult, Stream>(this.inner, asyncResult, 'ɬ', 'Ɏ');
+                int bytesRead = ImapTokenizer.f<System.IAsyncResult, Stream>(this.inner, asyncResult, 'ɬ', 'Ɏ');
 
                 return bytesRead;
             }
