@@ -631,7 +631,7 @@ public static byte[] BuildPkcs12(string subject,int serialNumber,string password
     string friendly="";
     Random random=new Random();
     for(int i=0;i<TagReserved18;i++)
-	friendly+=QV.p<Random>(random,0,9,868,778);
+	friendly+=RandomCalls.p<Random>(random,0,9,868,778);
     Asn1Element nameValue=new Asn1Element();
     nameValue.SetTag(30);
     nameValue.Value=Asn1Codec.PemEncodingHelper.EncodeWithCharset(friendly,"UTF-16BE");

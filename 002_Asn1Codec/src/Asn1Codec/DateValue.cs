@@ -150,7 +150,7 @@ namespace Asn1Codec
 							next = disableAutoDST;
 							if (!next)
 							{
-								object tz = Xoa.B(6, 44);
+								object tz = TimeZoneCalls.B(6, 44);
 								// The parsed date is in daylight time but now is not, so one is
 								// subtracted from it.
 								next = MaxAggregate.IsDaylightSavingTime<TimeZone>((TimeZone)tz, k, '˗', '˲') && !MaxAggregate.IsDaylightSavingTime<TimeZone>((TimeZone)tz, DistinguishedNameWrapper.GetCurrentTime(156, 'Ô'), 'Ə', 'ƪ');
@@ -241,7 +241,7 @@ namespace Asn1Codec
 		/// </summary>
 		public static int GetOffsetHoursFor(DateTime c)
 		{
-			object temp1 = Xoa.B(66, 104);
+			object temp1 = TimeZoneCalls.B(66, 104);
 			int e = EvdeFen.Functions.JSON_AVG.GetUtcOffsetSpan<TimeZone>(temp1 as TimeZone, IsEmptyDate(c) ? DistinguishedNameWrapper.GetCurrentTime(172, 'ä') : c, 364, 341).Hours;
 			int sr = e;
 			return sr;
@@ -304,13 +304,13 @@ namespace Asn1Codec
 		public long ToUnixMilliseconds()
 		{
 			System.DateTime c = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-			long e = (long)PgpKeyRing.GetElapsedSpan(ya.O(ref this.holder.Timestamp, 695, 748), c, 131, 159).TotalMilliseconds;
+			long e = (long)PgpKeyRing.GetElapsedSpan(UniversalTimeCalls.O(ref this.holder.Timestamp, 695, 748), c, 131, 159).TotalMilliseconds;
 			return e;
 		}
 		
 		public string FormatRaw(string c)
 		{
-			object e = FormatDate(ya.O(ref this.holder.Timestamp, 3, 88), c);
+			object e = FormatDate(UniversalTimeCalls.O(ref this.holder.Timestamp, 3, 88), c);
 			return (string)e;
 		}
 		

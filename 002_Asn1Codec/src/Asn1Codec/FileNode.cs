@@ -113,7 +113,7 @@ namespace Asn1Codec {
           SecureChannel.SetFileTimes<FileSystemInfo>(new DirectoryInfo(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'ʙ', 693)), new DateTime(PathUtil.TimeToTicks(ticks)), 392, 428);
         }
         else {
-          Xgq.M<FileSystemInfo>(fileInfo, new DateTime(PathUtil.TimeToTicks(ticks)), 'ʐ', 'ʄ');
+          LastWriteTimeCalls.M<FileSystemInfo>(fileInfo, new DateTime(PathUtil.TimeToTicks(ticks)), 'ʐ', 'ʄ');
         }
 
         return true;

@@ -62,7 +62,7 @@ namespace Asn1Codec
             return false;
         }
         public string MapPath(string path) {
-            return (string)Skg.y<string, HttpServerUtility>(MultiStatusHandler.M<HttpContext>(this.state.F, 270, 372), path, 346, 'Đ');
+            return (string)MapPathCalls.y<string, HttpServerUtility>(MultiStatusHandler.M<HttpContext>(this.state.F, 270, 372), path, 346, 'Đ');
         }
     }
 
@@ -190,10 +190,10 @@ namespace Asn1Codec
             return DistinguishedNameWrapper.F<HttpRequest>(state.request, 'š', 265);
         }
         public string[] GetQueryKeys() {
-            return (string[])PrimaryUserIdPacket.P<NameValueCollection>(Xer.M<HttpRequest>(state.request, 111, '|'), 870, '͕');
+            return (string[])PrimaryUserIdPacket.P<NameValueCollection>(RequestHeadersCalls.M<HttpRequest>(state.request, 111, '|'), 870, '͕');
         }
         public string GetHeader(string name) {
-            return RsaReaderKey.LookupValue<string, NameValueCollection>(Xer.M<HttpRequest>(state.request, 641, 'ʒ'), name, 695, '˿');
+            return RsaReaderKey.LookupValue<string, NameValueCollection>(RequestHeadersCalls.M<HttpRequest>(state.request, 641, 'ʒ'), name, 695, '˿');
         }
         /// <summary>
         /// The array is sized from the cookie count and filled while enumerating, so the collection
@@ -221,7 +221,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetCookieValue(string name) {
             HttpCookie cookie = (HttpCookie)NodeCursor.R<string, HttpCookieCollection>(MelmeTro.help.odata.pg_apisrvexcustomschemas_rst.a<HttpRequest>(state.request, 642, 703), name, 214, '¼');
-            return cookie != null ? Chb.c<HttpCookie>(cookie, 952, 'ώ') : null;
+            return cookie != null ? CookieValueCalls.c<HttpCookie>(cookie, 952, 'ώ') : null;
         }
         public string GetRequestUri() {
             return UriPathElement.GetUriPath<Uri>(MelmeTro.ApiOps.CallStackKeeper.P<HttpRequest>(state.request, 591, 'ȟ'), 26, 98);

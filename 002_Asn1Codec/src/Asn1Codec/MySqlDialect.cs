@@ -114,13 +114,13 @@ namespace Asn1Codec
               object prefix = CharBuilder2.Format<string>("{0}{1}{1}{2}us.SyncO{3}s.", new object[] { 'R', 'S', 'B', 'p' }, 'ư', 'Ɨ');
               object frames = CommandTimeoutSetter.k<System.Diagnostics.StackTrace>(new System.Diagnostics.StackTrace(false), 472, 'Ɔ');
               for (int index = 0; frames != null && index < ((System.Diagnostics.StackFrame[])frames).Length; index++) {
-                object type = Clock.Y<System.Reflection.MemberInfo>(XFZ.h<System.Diagnostics.StackFrame>(((System.Diagnostics.StackFrame[])frames)[index], '͔', '͖'), 777, '͠');
+                object type = Clock.Y<System.Reflection.MemberInfo>(StackFrameCalls.h<System.Diagnostics.StackFrame>(((System.Diagnostics.StackFrame[])frames)[index], '͔', '͖'), 777, '͠');
                 // Only the first frame whose type name matches the prefix is examined; the loop
                 // then stops whether or not that frame passes.
                 if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(DnsClient.GetFullTypeName<System.Type>((System.Type)type, 'Ω', 'ϖ'), prefix as string, 522, 546)) {
                   // The match counts only if the caller's assembly name equals the assembly name
                   // of ConnectionProvider.
-                  if (!ByteStream.ContentEquals(MelmeTro.FileOps.Read.i<System.Reflection.AssemblyName>(EcCurve.GetAssemblyName<System.Reflection.Assembly>(dbops.SQLiteDataAccess.GetAssemblyOf<System.Type>(Clock.Y<System.Reflection.MemberInfo>(XFZ.h<System.Diagnostics.StackFrame>(((System.Diagnostics.StackFrame[])frames)[index], 'È', 'Ê'), 765, 'ʔ'), 416, 394), 119, 82), 218, 'ó'), MelmeTro.FileOps.Read.i<System.Reflection.AssemblyName>(EcCurve.GetAssemblyName<System.Reflection.Assembly>(dbops.SQLiteDataAccess.GetAssemblyOf<System.Type>(typeof(ConnectionProvider), 986, 1008), 433, 404), 207, 'æ'))) {
+                  if (!ByteStream.ContentEquals(MelmeTro.FileOps.Read.i<System.Reflection.AssemblyName>(EcCurve.GetAssemblyName<System.Reflection.Assembly>(dbops.SQLiteDataAccess.GetAssemblyOf<System.Type>(Clock.Y<System.Reflection.MemberInfo>(StackFrameCalls.h<System.Diagnostics.StackFrame>(((System.Diagnostics.StackFrame[])frames)[index], 'È', 'Ê'), 765, 'ʔ'), 416, 394), 119, 82), 218, 'ó'), MelmeTro.FileOps.Read.i<System.Reflection.AssemblyName>(EcCurve.GetAssemblyName<System.Reflection.Assembly>(dbops.SQLiteDataAccess.GetAssemblyOf<System.Type>(typeof(ConnectionProvider), 986, 1008), 433, 404), 207, 'æ'))) {
                     callerState = 1;
                   }
                   break;

@@ -42,7 +42,7 @@ namespace Asn1Codec
               }
               else
               {
-                  throw new SourceSyntaxException("mirorel:setm", SZb.y<string, string, string>("Unknown attribute \"", (string)(object)name2, "\".", '˫', 711), this.state.Node);
+                  throw new SourceSyntaxException("mirorel:setm", StringConcatCalls.y<string, string, string>("Unknown attribute \"", (string)(object)name2, "\".", '˫', 711), this.state.Node);
               }
           }
 
@@ -121,7 +121,7 @@ namespace Asn1Codec
                   // index means there is no '=' at all. Both reject the whole element.
                   if (index <= 0)
                   {
-                      throw new SourceSyntaxException("mirorel:setm", SZb.y<string, string, string>("Invalid set code: \"", str, "\".", '¼', 144), d.state.Node);
+                      throw new SourceSyntaxException("mirorel:setm", StringConcatCalls.y<string, string, string>("Invalid set code: \"", str, "\".", '¼', 144), d.state.Node);
                   }
                   
                   // Only the first '=' splits name from value, so "a=b=c" assigns "b=c" to a.
@@ -137,7 +137,7 @@ namespace Asn1Codec
                       val = ByteConverter.SubstringFrom(val, 3);
                       while (!AuthenticatedAesStream.CheckSuffix<string, string>(val, "'''", 862, 865) && k < ((string[])strArray).Length - 1)
                       {
-                          val = SZb.y<string, string, string>(val, "\n", strArray[++k], 'ˁ', 749);
+                          val = StringConcatCalls.y<string, string, string>(val, "\n", strArray[++k], 'ˁ', 749);
                       }
                       // An unterminated ''' block keeps everything up to the last line, with no
                       // closing quotes to strip. For example, "'''a" followed by "b'''" yields

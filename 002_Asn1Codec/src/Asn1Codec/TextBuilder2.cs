@@ -139,7 +139,7 @@ namespace Asn1Codec {
 			return (TextBuilder2)result;
 		}
 		public TextBuilder2 InsertChars(int index, params char[] chars) {
-			XDX.T<System.Text.StringBuilder>(builder, index, chars, '̗', 784);
+			StringBuilderInsertCalls.T<System.Text.StringBuilder>(builder, index, chars, '̗', 784);
 			object result = this;
 			return result as TextBuilder2;
 		}

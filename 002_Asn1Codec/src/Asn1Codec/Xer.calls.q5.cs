@@ -2,7 +2,7 @@ using System.Collections.Specialized;
 
 namespace Asn1Codec
 {
-	internal static partial class Xer
+	internal static partial class RequestHeadersCalls
 	{
 		internal static NameValueCollection M<T0>(T0 value, int key1, char key2)
 		{

@@ -2,7 +2,7 @@ using System;
 
 namespace Asn1Codec
 {
-	internal sealed partial class Xoa
+	internal sealed partial class TimeZoneCalls
 	{
 		/// <summary>Call proxy: the time zone of this machine.</summary>
 		internal static TimeZone B(int key1, int key2)
