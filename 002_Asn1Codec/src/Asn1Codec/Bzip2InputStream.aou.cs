@@ -6,13 +6,13 @@ namespace Asn1Codec
 		/// Plain field holder with a no-argument constructor; HeaderParser keeps its position in
 		/// the line it splits in one.
 		/// </summary>
-		internal sealed class aou
+		internal sealed class HeaderLineCursor
 		{
 			internal int M;
 			internal int x;
 			internal char[] u;
 
-			internal aou()
+			internal HeaderLineCursor()
 			{
 			}
 		}

@@ -101,7 +101,7 @@ namespace Asn1Codec
 
 		private byte[] pendingData;
 
-		private RevocationKeyPacket.aod options;
+		private RevocationKeyPacket.EcAlgorithmSettings options;
 
 		public static string KdfNameHash = "HASH";
 
@@ -309,7 +309,7 @@ namespace Asn1Codec
 
 		public EcUtilities()
 		{
-			options = new RevocationKeyPacket.aod();
+			options = new RevocationKeyPacket.EcAlgorithmSettings();
 			privateKey = null;
 			base.PublicPoint = null;
 			base.PrivateBytes = null;

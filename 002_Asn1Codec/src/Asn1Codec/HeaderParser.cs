@@ -11,7 +11,7 @@ namespace Asn1Codec
         private int length;
         private string value;
         private string name;
-        private Bzip2InputStream.aou cursor;
+        private Bzip2InputStream.HeaderLineCursor cursor;
 
         /// <summary>
         /// All entries belonging to this group are removed first, iterating backwards so removals
@@ -50,7 +50,7 @@ namespace Asn1Codec
 
         internal HeaderParser(string line)
         {
-            cursor = new Bzip2InputStream.aou();
+            cursor = new Bzip2InputStream.HeaderLineCursor();
             cursor.M = 0; cursor.x = 0; length = 0; cursor.u = null;
             value = ""; name = "";
             cursor.u = (char[])CharArrays.i<string>(line, 'Ġ', 'ō'); length = cursor.u.Length;

@@ -17,14 +17,14 @@ namespace Asn1Codec
     /// session and identity without touching System.Web directly.
     /// </summary>
     internal sealed partial class HttpContextAdapter : WebContext {
-        private DoubleTryParser.aar state;
+        private DoubleTryParser.HttpContextHolder state;
 
         /// <summary>
         /// The context is captured once here, so an instance belongs to the request that was
         /// current when it was built and must not be reused across requests.
         /// </summary>
         public HttpContextAdapter() {
-            this.state = new DoubleTryParser.aar();
+            this.state = new DoubleTryParser.HttpContextHolder();
             this.state.F = CertificateSequence.GetHttpContext('ǹ', 464);
         }
         internal HttpContext GetContext() {

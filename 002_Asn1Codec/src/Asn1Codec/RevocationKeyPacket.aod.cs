@@ -8,7 +8,7 @@ namespace Asn1Codec
 		/// Settings of an elliptic-curve algorithm: J raw (r || s) signatures rather than DER,
 		/// P the HMAC algorithm index, y the cipher padding, i the KDF shared info.
 		/// </summary>
-		internal sealed class aod
+		internal sealed class EcAlgorithmSettings
 		{
 			internal bool J;
 

@@ -3,7 +3,7 @@ namespace Asn1Codec
     internal static partial class XPg
     {
         /// <summary>What an XPathTreeBuilder builds: its paths (Y) and the JSON element tree (B).</summary>
-        internal struct anv
+        internal struct XPathTreeState
         {
             internal ObjectStack2 Y;
             internal JsonElement B;
