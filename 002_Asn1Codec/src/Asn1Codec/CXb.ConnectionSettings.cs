@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal sealed partial class CXb
+	internal sealed partial class SecureServerHolders
 	{
 		/// <summary>SecureServer's settings: J whether it listens, y the connection timeout, f the allowed clients ("*" all).</summary>
 		internal sealed class ConnectionSettings

@@ -27,7 +27,7 @@ namespace Asn1Codec
     {
         #region Private Fields
         private ByteBuffer3 publicPart;
-        private SZl.KeyBuffers buffers;
+        private KeyBufferHolders.KeyBuffers buffers;
 
         #endregion
 
@@ -37,7 +37,7 @@ namespace Asn1Codec
         /// </summary>
         public EcKeyMaterial()
         {
-            buffers = new SZl.KeyBuffers();
+            buffers = new KeyBufferHolders.KeyBuffers();
             buffers.F = new ByteBuffer3();
 
             publicPart = new ByteBuffer3();
@@ -58,7 +58,7 @@ namespace Asn1Codec
         /// </summary>
         public EcKeyMaterial(byte[] x, byte[] y)
         {
-            buffers = new SZl.KeyBuffers();
+            buffers = new KeyBufferHolders.KeyBuffers();
             buffers.F = new ByteBuffer3();
 
 
@@ -85,7 +85,7 @@ namespace Asn1Codec
         /// </summary>
         public EcKeyMaterial(byte[] x, byte[] y, int curveId)
         {
-            buffers = new SZl.KeyBuffers();
+            buffers = new KeyBufferHolders.KeyBuffers();
             buffers.F = new ByteBuffer3();
 
 
@@ -115,7 +115,7 @@ namespace Asn1Codec
         /// </summary>
         public EcKeyMaterial(byte[] x, byte[] y, byte[] d)
         {
-            buffers = new SZl.KeyBuffers();
+            buffers = new KeyBufferHolders.KeyBuffers();
             buffers.F = new ByteBuffer3();
 
 
@@ -143,7 +143,7 @@ namespace Asn1Codec
         /// </summary>
         public EcKeyMaterial(byte[] x, byte[] y, byte[] d, int curveId)
         {
-            buffers = new SZl.KeyBuffers();
+            buffers = new KeyBufferHolders.KeyBuffers();
             buffers.F = new ByteBuffer3();
 
 

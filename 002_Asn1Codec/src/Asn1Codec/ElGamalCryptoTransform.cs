@@ -36,7 +36,7 @@ namespace Asn1Codec
         bool ownsOutput;
         bool closeOutputAfterProcessing;
 
-        Xeh.s state;
+        ElGamalTransformHolders.s state;
 
         #endregion
 
@@ -47,7 +47,7 @@ namespace Asn1Codec
         public ElGamalCryptoTransform(Object owner, Object context) : base(context)
         {
 
-            state = new Xeh.s();
+            state = new ElGamalTransformHolders.s();
             // One key holds the public key used for encryption. The other is the recipient key
             // used for decryption.
             state.kgm = new ElGamalKeyMaterial();

@@ -7,10 +7,10 @@ namespace Asn1Codec
     public class FormulaRegistry : FormulaLookup {
         private ApiServerConnectionBase connection;
         private TypedHashtable<string, EvdeFen.Sql.SqlValue> constants;
-        private XlV.FormulaStore store;
+        private FormulaRegistryHolders.FormulaStore store;
 
         public FormulaRegistry(ApiServerConnectionBase connection) {
-            store = new XlV.FormulaStore();
+            store = new FormulaRegistryHolders.FormulaStore();
             store.o = new TypedHashtable<string, EvdeFen.Sql.IFormula>();
             constants = new TypedHashtable<string, EvdeFen.Sql.SqlValue>();
             this.connection = connection;

@@ -52,7 +52,7 @@ namespace Asn1Codec
         private string certIssuer = "";
         private string certSubject = "";
         private TypedStack<string> errorCodePaths;
-        private Xor.RequestState state = new Xor.RequestState();
+        private HttpRequestHolders.RequestState state = new HttpRequestHolders.RequestState();
 
         public HttpRequest2() : this((MIRORELItem)null) {
         }

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal sealed partial class Pa
+	internal sealed partial class Rc4GeneratorHolders
 	{
 		/// <summary>
 		/// Rc4Generator's state: F is the 256-entry permutation, q holds the two indexes i and j.

@@ -14,7 +14,7 @@ namespace Asn1Codec
 
 		private ByteBuffer3 attributeValue;
 
-		private XgT.SegmentStore segment;
+		private PathSegmentHolders.SegmentStore segment;
 
 		public PathSegment2()
 		{

@@ -5,11 +5,11 @@ namespace Asn1Codec
 {
 	internal sealed partial class Rc4Generator : RandomNumberGenerator
 	{
-		private Pa.RcState state;
+		private Rc4GeneratorHolders.RcState state;
 		
 		public Rc4Generator()
 		{
-			state = new Pa.RcState();
+			state = new Rc4GeneratorHolders.RcState();
 			state.F = new int[256];
 			state.q = new int[2];
 			state.q[0] = state.q[1] = 0;

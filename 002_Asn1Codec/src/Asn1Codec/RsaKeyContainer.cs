@@ -36,11 +36,11 @@ namespace Asn1Codec
 
 		private ByteBuffer3 exportBuffer;
 
-		private SZl.KeyBuffers buffers;
+		private KeyBufferHolders.KeyBuffers buffers;
 
 		public RsaKeyContainer()
 		{
-			this.buffers = new SZl.KeyBuffers();
+			this.buffers = new KeyBufferHolders.KeyBuffers();
 			object exponentBuffer = new ByteBuffer3();
 			this.buffers.F = (ByteBuffer3)exponentBuffer;
 			object modulusBuffer = new ByteBuffer3();
@@ -592,7 +592,7 @@ namespace Asn1Codec
 			// MemberwiseClone is shallow, so the clone gets its own buffers below, and the key
 			// parts are then copied into them.
 			RsaKeyContainer copy = (RsaKeyContainer)this.MemberwiseClone();
-			copy.buffers = new SZl.KeyBuffers();
+			copy.buffers = new KeyBufferHolders.KeyBuffers();
 			copy.buffers.F = new ByteBuffer3();
 			copy.buffers.d = new ByteBuffer3();
 			copy.buffers.H = new ByteBuffer3();

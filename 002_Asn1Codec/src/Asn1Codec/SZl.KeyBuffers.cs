@@ -1,7 +1,7 @@
 namespace Asn1Codec
 {
 	/// <summary>Holder of the key buffers the ECC and RSA key containers share: four part buffers and the format/curve selector.</summary>
-	internal static class SZl
+	internal static class KeyBufferHolders
 	{
 		internal sealed class KeyBuffers
 		{

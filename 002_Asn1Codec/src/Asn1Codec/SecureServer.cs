@@ -28,14 +28,14 @@ namespace Asn1Codec
 
 		private byte[] hostKey = SessionBase.EmptyBytes;
 		private int maxLineLength = 2048;
-		private CXb.ConnectionSettings n;
+		private SecureServerHolders.ConnectionSettings n;
 		 private IPackageSink packageSink = null;
 
 		 internal OAuthClient protocolHandler = null;
 
 		 public SecureServer(object q, object h):base(q, h)
 		{
-			n = new CXb.ConnectionSettings();
+			n = new SecureServerHolders.ConnectionSettings();
 			n.J = false;
 			MaxConnections = 0;
 			n.y = 0;

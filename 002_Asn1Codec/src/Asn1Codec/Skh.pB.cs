@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal static partial class Skh
+	internal static partial class SoapResponseWriterHolders
 	{
 		/// <summary>What a SOAP response writer holds: the namespace declaration, the operation it answers and the error to report.</summary>
 		internal sealed class ErrorContext

@@ -22,11 +22,11 @@ namespace Asn1Codec
 		private ObjectHashtable prefixes ;
 		public FeedElement request ;
 
-		private Skh.ErrorContext state ;
+		private SoapResponseWriterHolders.ErrorContext state ;
 
 		public SoapResponseWriter()
 		{
-			state = new Skh.ErrorContext();
+			state = new SoapResponseWriterHolders.ErrorContext();
 			items = new ObjectStack2();
 			buffer = new TextBuilder();
 			object record = new XmlNamespaceDeclaration();

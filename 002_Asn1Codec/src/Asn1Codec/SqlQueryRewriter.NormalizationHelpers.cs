@@ -443,7 +443,7 @@ namespace Asn1Codec {
 		}
 		#endregion
 
-		private Xom.ErrorState configuration = new Xom.ErrorState();
+		private SqlQueryRewriterHolders.ErrorState configuration = new SqlQueryRewriterHolders.ErrorState();
 
 		public SqlQueryRewriter() {
 		}

@@ -8,7 +8,7 @@ namespace Asn1Codec
     /// </summary>
     internal sealed partial class StringPair : KeyBase
     {
-        private XNa.StringPairState state;
+        private StringPairHolders.StringPairState state;
 
         /// <summary>Basic constructor</summary>
         public StringPair()

@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal static class XNa
+    internal static class StringPairHolders
     {
         /// <summary>StringPair's two values and count.</summary>
         internal struct StringPairState

@@ -5,7 +5,7 @@ namespace Asn1Codec
 {
 	public partial class XPathTreeBuilder
 	{
-		private XPg.XPathTreeState tree;
+		private XPathTreeBuilderHolders.XPathTreeState tree;
 		protected internal bool EscapeValues = false;
 		protected internal bool CreateRows = false;
 		protected internal bool IncludeAttributes = true;

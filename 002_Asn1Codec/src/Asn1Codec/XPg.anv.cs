@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-    internal static partial class XPg
+    internal static partial class XPathTreeBuilderHolders
     {
         /// <summary>What an XPathTreeBuilder builds: its paths (Y) and the JSON element tree (B).</summary>
         internal struct XPathTreeState

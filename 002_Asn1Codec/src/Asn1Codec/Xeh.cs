@@ -1,7 +1,7 @@
 namespace Asn1Codec
 {
     /// <summary>Holders of the ElGamal transform (ElGamalCryptoTransform).</summary>
-    internal static class Xeh
+    internal static class ElGamalTransformHolders
     {
         /// <summary>Its keys (kgm encrypts, X decrypts), result and output-file buffers, streams and close flag.</summary>
         internal sealed class s

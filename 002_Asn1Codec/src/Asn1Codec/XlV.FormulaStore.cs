@@ -1,10 +1,10 @@
 namespace Asn1Codec
 {
 	/// <summary>
-	/// The state of FormulaRegistry, a nested type of XlV (whose other members are defined
+	/// The state of FormulaRegistry, a nested type of FormulaRegistryHolders (whose other members are defined
 	/// nowhere): the formulas by column alias and the function source that overrides the setting.
 	/// </summary>
-	internal partial class XlV
+	internal partial class FormulaRegistryHolders
 	{
 		internal sealed class FormulaStore
 		{

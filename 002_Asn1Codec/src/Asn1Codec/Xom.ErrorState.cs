@@ -1,6 +1,6 @@
 namespace Asn1Codec
 {
-	internal static partial class Xom
+	internal static partial class SqlQueryRewriterHolders
 	{
 		/// <summary>
 		/// Holds the error a step left behind (an Exception), for a later look.

@@ -1,11 +1,11 @@
 namespace Asn1Codec
 {
 	/// <summary>
-	/// The state of HttpRequest2, a nested type of Xor (whose other members are defined nowhere):
+	/// The state of HttpRequest2, a nested type of HttpRequestHolders (whose other members are defined nowhere):
 	/// the last response, the request headers and boundary, the log and test-file settings and the
 	/// error-path rules.
 	/// </summary>
-	internal partial class Xor
+	internal partial class HttpRequestHolders
 	{
 		internal sealed class RequestState
 		{
