@@ -43,13 +43,13 @@ namespace Asn1Codec {
         private XmlParser parser;
         protected internal bool parseResponse;
 
-        private zt.ClientContext context;
+        private SoapClientHolders.ClientContext context;
 
         // 
         // Creates a new instance of the class.
         // 
         public SoapClient(object owner, object config) : base(owner, config) {
-            context = new zt.ClientContext();
+            context = new SoapClientHolders.ClientContext();
             this.context.Q = OperationReset;
             paramStyle = 1;
             this.encodingStyle = Soap11EncodingStyle;

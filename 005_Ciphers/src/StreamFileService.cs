@@ -284,7 +284,7 @@ namespace Ciphers {
 			private string _host;
 			private string _bucket;
 			private string _secretKey;
-			private class _VMD {
+			private class StreamFileOptionValues {
 				public string AccessKeyFC;
 				public bool AWSDefaultName;
 				public string ContentType;
@@ -292,7 +292,7 @@ namespace Ciphers {
 				public int Port;
 				public string QueryString;
 			}
-			private readonly _VMD _vMD = new _VMD();
+			private readonly StreamFileOptionValues _vMD = new StreamFileOptionValues();
 
 			public StreamFileOptions(string url) {
 				_vMD.Path = "";

@@ -204,7 +204,7 @@ namespace Asn1Codec
 		}
 	}
 
-	internal static class SkW
+	internal static class RcpSessionHolders
 	{
 		/// <summary>An rcp session's remote file name, its protocol (0 rexec, 1 rsh) and its event listener.</summary>
 		internal struct SessionSettings

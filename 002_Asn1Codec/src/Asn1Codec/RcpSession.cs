@@ -22,7 +22,7 @@ namespace Asn1Codec
         private const int ProtocolRexec = 0;
         private const int ProtocolRsh = 1;
         private ByteBuilder stderrBuffer;
-        private SkW.SessionSettings settings;
+        private RcpSessionHolders.SessionSettings settings;
 
         /// <summary>
         /// A first argument that implements IGroupSink receives the connection, status and close

@@ -363,7 +363,7 @@ namespace Asn1Codec
 			}
 			return new EcKeyFactory.EcPrivateKey((EcPrivateKeyParameters)spec);
 		}
-		private sealed class EcPublicKey : EcPublicKeyData, IPublicKey2, IEncodable, yJ
+		private sealed class EcPublicKey : EcPublicKeyData, IPublicKey2, IEncodable, IEcDomainProvider
 		{
 			byte[] IEncodable.GetEncoded() { return this.uR(); }
 			byte[] PublicKeyBase.GetEncoded() { return this.uR(); }
@@ -454,7 +454,7 @@ namespace Asn1Codec
 				return result;
 			}
 		}
-		private sealed class EcPrivateKey : EcPrivateKeyData, IPrivateKey, IEncodable, yJ
+		private sealed class EcPrivateKey : EcPrivateKeyData, IPrivateKey, IEncodable, IEcDomainProvider
 		{
 			byte[] IEncodable.GetEncoded() { return this.uR(); }
 			byte[] PublicKeyBase.GetEncoded() { return this.uR(); }
@@ -520,7 +520,7 @@ namespace Asn1Codec
 	}
 
 	/// <summary>An EC key of the key factory: its domain parameters.</summary>
-	internal interface yJ {
+	internal interface IEcDomainProvider {
 		DateDifference yy();
 	}
 
@@ -529,11 +529,11 @@ namespace Asn1Codec
 		int yI();
 	}
 
-	internal interface EcPublicKeyData : IPublicKey2, PublicKeyBase, yJ {
+	internal interface EcPublicKeyData : IPublicKey2, PublicKeyBase, IEcDomainProvider {
 		AffinePoint yX();
 	}
 
-	internal interface EcPrivateKeyData : PrivateKeyBase, PublicKeyBase, yJ {
+	internal interface EcPrivateKeyData : PrivateKeyBase, PublicKeyBase, IEcDomainProvider {
 		BigNumber ym();
 	}
 }
