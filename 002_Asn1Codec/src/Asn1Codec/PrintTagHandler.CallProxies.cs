@@ -1,4 +1,6 @@
 using System.IO;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 
 namespace Asn1Codec
 {
@@ -8,6 +10,12 @@ namespace Asn1Codec
 		internal static bool ResolveFlag<T0>(T0 path, int key1, int key2) where T0 : class
 		{
 			return Path.IsPathRooted((string)(object)path);
+		}
+
+		/// <summary>Call proxy: the encoded value's bytes.</summary>
+		internal static byte[] GetRawData<T0>(T0 data, int key1, int key2) where T0 : AsnEncodedData
+		{
+			return data.RawData;
 		}
 	}
 }

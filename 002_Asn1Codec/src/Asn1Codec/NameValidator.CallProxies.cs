@@ -2,12 +2,16 @@ using System.IO;
 
 namespace Asn1Codec
 {
-	/// <summary>
-	/// Call proxies on a path. The keyed forms pick their test from the two keys: an empty text,
-	/// an existing folder or an existing file.
-	/// </summary>
-	internal sealed partial class NameValidator
-	{
+    /// <summary>
+    /// Call proxies on a path. The keyed forms pick their test from the two keys: an empty text,
+    /// an existing folder or an existing file.
+    /// </summary>
+    internal sealed partial class NameValidator
+    {
+        internal static bool IsNullOrEmpty<T0>(T0 text, int key1, int key2) where T0 : class {
+            return string.IsNullOrEmpty((string)(object)text);
+        }
+
 		internal static bool N(string path)
 		{
 			return Directory.Exists(path);
@@ -32,5 +36,5 @@ namespace Asn1Codec
 					return false;
 			}
 		}
-	}
+    }
 }
