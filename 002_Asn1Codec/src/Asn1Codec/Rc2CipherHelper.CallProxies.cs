@@ -10,5 +10,10 @@ namespace Asn1Codec
 		{
 			algorithm.Key = key;
 		}
+
+		internal static ConnectionStringSettingsCollection GetConnectionStrings(char seed, short check)
+		{
+			return ConfigurationManager.ConnectionStrings;
+		}
 	}
 }

@@ -1,9 +1,0 @@
-namespace Asn1Codec
-{
-    internal sealed partial class RsaEncryptedKey
-    {
-        internal static System.Globalization.CultureInfo s(int key1, char key2) {
-            return System.Globalization.CultureInfo.InvariantCulture;
-        }
-    }
-}
