@@ -1,9 +1,0 @@
-namespace Asn1Codec
-{
-    internal sealed partial class SqliteAdoDialect
-    {
-        internal static string[] SplitByChars<T0>(T0 text, char[] separators, int key1, int key2) where T0 : class {
-            return ((string)(object)text).Split(separators);
-        }
-    }
-}
