@@ -7,5 +7,11 @@ namespace Asn1Codec
 		{
 			return System.Security.Cryptography.HashAlgorithm.Create((string)(object)name);
 		}
+
+		/// <summary>Call proxy: sets the length of a string builder.</summary>
+		internal static void F<T0>(T0 builder, int length, int key1, int key2) where T0 : class
+		{
+			((System.Text.StringBuilder)(object)builder).Length = length;
+		}
 	}
 }

@@ -1,3 +1,6 @@
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+
 namespace Asn1Codec
 {
     internal sealed partial class ValueHelper
@@ -10,5 +13,11 @@ namespace Asn1Codec
         internal static int MeasureStringLength(string text) {
             return text.Length;
         }
+
+		/// <summary>Call proxy: the extension enumerator's current extension.</summary>
+		internal static X509Extension A<T0>(T0 enumerator, int key1, char key2)
+		{
+			return ((X509ExtensionEnumerator)(object)enumerator).Current;
+		}
     }
 }
