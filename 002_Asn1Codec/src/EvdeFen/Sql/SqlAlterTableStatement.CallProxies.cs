@@ -13,5 +13,11 @@ namespace EvdeFen.Sql
 		{
 			return command.ExecuteNonQuery();
 		}
+
+		/// <summary>Call proxy: reread the state of a file or folder.</summary>
+		internal static void Refresh<T0>(T0 info, int key1, int key2) where T0 : System.IO.FileSystemInfo
+		{
+			info.Refresh();
+		}
 	}
 }

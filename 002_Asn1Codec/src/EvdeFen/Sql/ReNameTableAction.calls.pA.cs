@@ -1,9 +1,0 @@
-namespace EvdeFen.Sql
-{
-    public partial class ReNameTableAction
-    {
-        internal static string ToTableName<T0>(T0 path, int key1, int key2) where T0 : class {
-            return System.IO.Path.GetDirectoryName((string)(object)path);
-        }
-    }
-}
