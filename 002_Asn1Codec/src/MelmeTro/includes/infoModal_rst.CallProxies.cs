@@ -6,5 +6,9 @@ namespace MelmeTro.includes
         internal static string GetPathPart<T0>(object value, int key1, int key2) {
             return (key1 ^ key2) == 56 ? System.IO.Path.GetFileName((string)value) : ((string)value).ToLower();
         }
+
+        internal static string GetPathPart(object value, int key1, int key2) {
+            return GetPathPart<string>(value, key1, key2);
+        }
     }
 }

@@ -9,5 +9,9 @@ namespace MelmeTro.help.odata
         internal static string NormalizeValue(object value, int key1, int key2) {
             return ((string)value).Trim();
         }
+
+        internal static string NormalizeValue(object value) {
+            return ((string)value).Trim();
+        }
     }
 }
