@@ -1,7 +1,13 @@
 using System;
 
-namespace MelmeTro.help.odata {
-    internal sealed partial class pg_publishlogs_rst {
+namespace MelmeTro.help.odata
+{
+    internal sealed partial class pg_publishlogs_rst
+    {
+        internal static System.Collections.Specialized.NameValueCollection GetCookieValues<T0>(object cookie, int key1, int key2) {
+            return ((System.Web.HttpCookie)cookie).Values;
+        }
+
         /// <summary>
         /// The last two parameters are never used, and the call is passed straight through with the
         /// handle and result by reference.
