@@ -9,5 +9,11 @@ namespace Asn1Codec
         {
             Array.Copy(source, sourceIndex, destination, destinationIndex, length);
         }
+
+        /// <summary>Copies count bytes from source at sourceIndex to target at targetIndex.</summary>
+        internal static void CopyBlock(byte[] source, int sourceIndex, byte[] target, int targetIndex, int count)
+        {
+            System.Array.Copy(source, sourceIndex, target, targetIndex, count);
+        }
     }
 }

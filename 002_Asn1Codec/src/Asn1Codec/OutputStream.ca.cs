@@ -1,7 +1,0 @@
-namespace Asn1Codec
-{
-    public partial class OutputStream
-    {
-        public void A(byte[] buffer, int offset, int count) { this.Write(buffer, offset, count); }
-    }
-}
