@@ -10,5 +10,9 @@ namespace MelmeTro.includes
         internal static string GetPathPart(object value, int key1, int key2) {
             return GetPathPart<string>(value, key1, key2);
         }
+
+        internal static string GetPathPart(object value) {
+            return ((string)value).ToLower();
+        }
     }
 }
