@@ -140,8 +140,8 @@ namespace Asn1Codec {
         RebuildAliasedColumns(select.GetColumns());
       } else if (statement is SqlSelectUnionStatement) {
         SqlSelectUnionStatement union = (SqlSelectUnionStatement)statement;
-        NormalizeSelectColumns((SqlQueryStatement)union.GetLeft());
-        NormalizeSelectColumns((SqlQueryStatement)union.GetRight());
+        NormalizeSelectColumns(union.GetLeft());
+        NormalizeSelectColumns(union.GetRight());
       }
       return statement;
     }

@@ -200,24 +200,24 @@ namespace Asn1Codec {
         protected internal override int ReadContent(byte[] c, int d) {
             if (this.ReadByte(c, d) == 160) {
                 BerReader obj0 = new BerReader();
-                ((BerReader)obj0).SetTagNumber(160);
-                d = ((BerReader)obj0).ReadFrom(c, d);
+                obj0.SetTagNumber(160);
+                d = obj0.ReadFrom(c, d);
                 this.Algorithm = new SubjectPublicKeyCoder();
-                this.Algorithm.ReadComplete(((BerReader)obj0).content);
+                this.Algorithm.ReadComplete(obj0.content);
             }
             if (this.ReadByte(c, d) == 161) {
                 BerReader obj1 = new BerReader();
-                ((BerReader)obj1).SetTagNumber(161);
-                d = ((BerReader)obj1).ReadFrom(c, d);
+                obj1.SetTagNumber(161);
+                d = obj1.ReadFrom(c, d);
                 this.Curve = new MaskGenAlgorithm();
-                this.Curve.ReadComplete(((BerReader)obj1).content);
+                this.Curve.ReadComplete(obj1.content);
             }
             if (this.ReadByte(c, d) == 162) {
                 BerReader obj2 = new BerReader();
-                ((BerReader)obj2).SetTagNumber(162);
-                d = ((BerReader)obj2).ReadFrom(c, d);
+                obj2.SetTagNumber(162);
+                d = obj2.ReadFrom(c, d);
                 this.Digest = new SubjectPublicKeyCoder();
-                this.Digest.ReadComplete(((BerReader)obj2).content);
+                this.Digest.ReadComplete(obj2.content);
             }
             this.complete = true;
             return d;

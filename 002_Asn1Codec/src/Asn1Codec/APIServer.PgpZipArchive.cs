@@ -72,26 +72,26 @@ namespace Asn1Codec {
         public int GetCompressionLevel() { return processor.GetProcessingFlags(); }
         public void SetCompressionLevel(int value) { try { processor.SetProcessingFlags(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         public bool IsStreamingEnabled() { return processor.IsWindowsPlatform(); }
-        public void SetStreamingEnabled(bool value) { try { processor.SetClearSigned(value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public string GetArchiveName() { return (string) processor.GetSyncRoot(); }
-        public void SetArchiveName(string value) { try { processor.ParseNumber(value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public void SetStreamingEnabled(bool value) { try { processor.SetClearSigned(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetArchiveName() { return processor.GetSyncRoot(); }
+        public void SetArchiveName(string value) { try { processor.ParseNumber(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         public bool IsReadOnly() { return processor.GetTimeout2(); }
-        public void SetReadOnly(bool value) { try { processor.BooleanToDigit(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public string GetArchiveComment() { return processor.GetSymmetricAlgorithm() as string; }
-        public void SetEncryptionAlgorithm(string value) { try { processor.SetSymmetricAlgorithm(value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public string GetHashAlgorithm() { return processor.GetTempFile() as string; }
-        public void SetPassword(string value) { try { processor.SetTempFile(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public byte[] GetEncryptionKey() { return (byte[]) processor.GetInputMessage(); }
-        public void SetEncryptionKey(byte[] value) { try { processor.SetInputMessage(value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public void SetReadOnly(bool value) { try { processor.BooleanToDigit(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetArchiveComment() { return processor.GetSymmetricAlgorithm(); }
+        public void SetEncryptionAlgorithm(string value) { try { processor.SetSymmetricAlgorithm(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetHashAlgorithm() { return processor.GetTempFile(); }
+        public void SetPassword(string value) { try { processor.SetTempFile(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public byte[] GetEncryptionKey() { return processor.GetInputMessage(); }
+        public void SetEncryptionKey(byte[] value) { try { processor.SetInputMessage(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// Only the part of buff chosen by offset and len is stored, not the whole array.
         /// </summary>
-        public void SetEncryptionKeyRange(byte[] buff, int offset, int len) { try { processor.SetInputMessage(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public void SetEncryptionKeyRange(byte[] buff, int offset, int len) { try { processor.SetInputMessage(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// The string is encoded with the processor's current charset. Changing the charset later
         /// does not re-encode a stored message.
         /// </summary>
-        public void SetPasswordFromText(string str) { try { processor.SetInputMessage(TextBytes.Encode(str, processor.GetCharset())); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException)e); } }
+        public void SetPasswordFromText(string str) { try { processor.SetInputMessage(TextBytes.Encode(str, processor.GetCharset())); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// Index-based members take a zero-based position in the signing-key list. Removing an
         /// entry moves the later entries down one position.
@@ -123,34 +123,34 @@ namespace Asn1Codec {
         /// Decoding uses the processor's current charset. This matches the charset that the Text
         /// setters for messages encode with.
         /// </summary>
-        public string GetEntryText(int id) { try { return (string)TextBytes.Decode(((PgpKey2) FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '\u008C', 233)).ExportPublicBlock(), processor.GetCharset()); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public void SetEntryBytes(int id, byte[] value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʌ', 745)).LoadBytes((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 984, 927) : (byte[])null); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException)e as OpmlException); } }
-        public void SetEntryRange(int id, byte[] buff, int offset, int len) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '͓', 822)).LoadBytes(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
+        public string GetEntryText(int id) { try { return TextBytes.Decode(((PgpKey2) FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '\u008C', 233)).ExportPublicBlock(), processor.GetCharset()); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public void SetEntryBytes(int id, byte[] value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʌ', 745)).LoadBytes((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 984, 927) : (byte[])null); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException)e); } }
+        public void SetEntryRange(int id, byte[] buff, int offset, int len) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '͓', 822)).LoadBytes(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// The text is converted with BufferHelper.FromString, not with the processor charset that
         /// GetEntryText decodes with. A round trip can therefore differ for characters outside the
         /// common range of the two.
         /// </summary>
-        public void SetEntryText(int id, string str) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ĥ', 320)).LoadBytes(BufferHelper.FromString(str)); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public string GetEntryDisplay(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ȷ', 594)).GetFingerprint() as string; }
-        public string GetEntryValue(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ϓ', 950)).GetKeyIdentity() as string; }
-        public string GetEntryTag(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʹ', 732)).GetKeyId() as string; }
-        public string GetEntrySource(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '̊', 879)).GetRevokerList(); }
-        public string GetEntryAlias(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '\u000F', 106)).GetKeyIdText() as string; }
-        public void SetEntryAlias(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'Ȟ', 635)).SetUserIdText(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public string GetEntryLabel(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ǧ', 386)).GetOwnerTrust() as string; }
-        public string GetEntryKey(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʟ', 762)).GetVersion() as string; }
+        public void SetEntryText(int id, string str) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ĥ', 320)).LoadBytes(BufferHelper.FromString(str)); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetEntryDisplay(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ȷ', 594)).GetFingerprint(); }
+        public string GetEntryValue(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ϓ', 950)).GetKeyIdentity(); }
+        public string GetEntryTag(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʹ', 732)).GetKeyId(); }
+        public string GetEntrySource(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '̊', 879)).GetRevokerList(); }
+        public string GetEntryAlias(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '\u000F', 106)).GetKeyIdText(); }
+        public void SetEntryAlias(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'Ȟ', 635)).SetUserIdText(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetEntryLabel(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ǧ', 386)).GetOwnerTrust(); }
+        public string GetEntryKey(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʟ', 762)).GetVersion(); }
         public int GetEntryWeight(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '7', 82)).GetCreationDays(); }
         public bool IsEntryActive(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʕ', 752)).IsExpired(); }
-        public string GetEntryRemark(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʨ', 717)).GetKeyFingerprint(); }
+        public string GetEntryRemark(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ʨ', 717)).GetKeyFingerprint(); }
         public bool IsEntryLocked(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '̽', 856)).HasSecretKey(); }
-        public string GetEntryCode(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ŕ', 304)).GetCreationTime() as string; }
+        public string GetEntryCode(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ŕ', 304)).GetCreationTime(); }
         public int GetEntryRank(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ŵ', 272)).GetKeyFlags(); }
-        public string GetEntryNote(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ͳ', 790)).GetUserIdInfo() as string; }
+        public string GetEntryNote(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, 'ͳ', 790)).GetUserIdInfo(); }
         /// <summary>
         /// Each call passes the value to AddSignature on the key.
         /// </summary>
-        public void SetEntryNote(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '@', 37)).AddSignature(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
+        public void SetEntryNote(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetSigningKeys(), id, '@', 37)).AddSignature(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// The packet list holds TextAccumulator items, so the name/value accessors below cast to
         /// that type instead of PgpKey2.
@@ -167,21 +167,21 @@ namespace Asn1Codec {
         public void AddDirectoryDefault() { EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(processor.GetPacketList(), new TextAccumulator(), 991, 'ω'); }
         public void AddDirectory(string Name, string value) { EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(processor.GetPacketList(), new TextAccumulator(Name, value), 28, '\n'); }
         public int GetDirectoryCount() { return ColumnVisitor.CountItems<ArrayList>(processor.GetPacketList(), 'Ƙ', 'Ƿ'); }
-        public string GetDirectoryName(int id) { return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(processor.GetPacketList(), id, '\u001C', 121)).GetName() as string; }
-        public void SetDirectoryName(int id, string value) { try { ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(processor.GetPacketList(), id, 'ʣ', 710)).SetName(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException)e); } }
-        public string GetDirectoryPath(int id) { return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(processor.GetPacketList(), id, 'Ϯ', 907)).GetValue() as string; }
-        public void SetDirectoryPath(int id, string value) { try { ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(processor.GetPacketList(), id, '̽', 856)).SetValue(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public string GetCommentText() { return processor.GetOutputFile() as string; }
-        public void SetExtractFolder(string value) { try { processor.SetOutputFile(value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public byte[] GetExtractedBytes() { return processor.GetOutputMessage() as byte[]; }
-        public void SetExtractBytes(byte[] value) { try { processor.SetOutputMessage(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
+        public string GetDirectoryName(int id) { return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(processor.GetPacketList(), id, '\u001C', 121)).GetName(); }
+        public void SetDirectoryName(int id, string value) { try { ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(processor.GetPacketList(), id, 'ʣ', 710)).SetName(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetDirectoryPath(int id) { return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(processor.GetPacketList(), id, 'Ϯ', 907)).GetValue(); }
+        public void SetDirectoryPath(int id, string value) { try { ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(processor.GetPacketList(), id, '̽', 856)).SetValue(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetCommentText() { return processor.GetOutputFile(); }
+        public void SetExtractFolder(string value) { try { processor.SetOutputFile(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public byte[] GetExtractedBytes() { return processor.GetOutputMessage(); }
+        public void SetExtractBytes(byte[] value) { try { processor.SetOutputMessage(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// Same slicing rule as SetEncryptionKeyRange, applied to the output message.
         /// </summary>
         public void SetExtractRange(byte[] buff, int offset, int len) { try { processor.SetOutputMessage(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
         public void SetExtractText(string str) { try { processor.SetOutputMessage(TextBytes.Encode(str, processor.GetCharset())); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
         public bool IsExtractReady() { return processor.GetOverwrite(); }
-        public void SetExtractReady(bool value) { try { processor.SetOverwrite(value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public void SetExtractReady(bool value) { try { processor.SetOverwrite(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
 
 
 
@@ -200,28 +200,28 @@ namespace Asn1Codec {
         public void AddSelectionWithPaths(string value, string Column, string auxInf1, string auxInf2) { EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(processor.GetEncryptionKeys(), new PgpKey2(value, Column, auxInf1, auxInf2), 551, 'ȱ'); }
         public void AddSelectionBytesNamed(byte[] value, string Column) { processor.GetEncryptionKeys().Add(new PgpKey2((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 818, 885) : (byte[])null, Column)); }
         public int GetSelectionCount() { return ColumnVisitor.CountItems<ArrayList>(processor.GetEncryptionKeys(), 'k', '\u0004'); }
-        public string GetSelectionName(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ǯ', 394)).GetUserIdText() as string; }
-        public byte[] GetSelectionBytes(int id) { return (byte[]) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ŵ', 272)).ExportPublicBlock(); }
-        public string GetSelectionText(int id) { try { return TextBytes.Decode(((PgpKey2) FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ά', 969)).ExportPublicBlock(), processor.GetCharset()) as string; } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public void SetSelectionBytes(int id, byte[] value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'N', 43)).LoadBytes((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 7, 64) : (byte[])null); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException)e as OpmlException); } }
-        public void SetSelectionRange(int id, byte[] buff, int offset, int len) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ʊ', 468)).LoadBytes(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public void SetSelectionText(int id, string str) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '\u009F', 250)).LoadBytes(BufferHelper.FromString(str)); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public string GetSelectionDisplay(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ô', 145)).GetFingerprint(); }
-        public string GetSelectionValue(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ƥ', 449)).GetKeyIdentity(); }
-        public string GetSelectionTag(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ż', 281)).GetKeyId() as string; }
-        public string GetSelectionSource(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ʕ', 752)).GetRevokerList() as string; }
-        public string GetSelectionAlias(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ǥ', 385)).GetKeyIdText(); }
-        public void SetSelectionAlias(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '˪', 655)).SetUserIdText(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public string GetSelectionLabel(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ǲ', 407)).GetOwnerTrust() as string; }
-        public string GetSelectionKey(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '\u00A0', 197)).GetVersion() as string; }
+        public string GetSelectionName(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ǯ', 394)).GetUserIdText(); }
+        public byte[] GetSelectionBytes(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ŵ', 272)).ExportPublicBlock(); }
+        public string GetSelectionText(int id) { try { return TextBytes.Decode(((PgpKey2) FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ά', 969)).ExportPublicBlock(), processor.GetCharset()); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public void SetSelectionBytes(int id, byte[] value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'N', 43)).LoadBytes((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 7, 64) : (byte[])null); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException)e); } }
+        public void SetSelectionRange(int id, byte[] buff, int offset, int len) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ʊ', 468)).LoadBytes(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public void SetSelectionText(int id, string str) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '\u009F', 250)).LoadBytes(BufferHelper.FromString(str)); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetSelectionDisplay(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ô', 145)).GetFingerprint(); }
+        public string GetSelectionValue(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ƥ', 449)).GetKeyIdentity(); }
+        public string GetSelectionTag(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ż', 281)).GetKeyId(); }
+        public string GetSelectionSource(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ʕ', 752)).GetRevokerList(); }
+        public string GetSelectionAlias(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ǥ', 385)).GetKeyIdText(); }
+        public void SetSelectionAlias(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '˪', 655)).SetUserIdText(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetSelectionLabel(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ǲ', 407)).GetOwnerTrust(); }
+        public string GetSelectionKey(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '\u00A0', 197)).GetVersion(); }
         public int GetSelectionWeight(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ɫ', 526)).GetCreationDays(); }
         public bool IsSelectionActive(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ʔ', 753)).IsExpired(); }
-        public string GetSelectionRemark(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'μ', 985)).GetKeyFingerprint() as string; }
+        public string GetSelectionRemark(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'μ', 985)).GetKeyFingerprint(); }
         public bool IsSelectionLocked(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '¿', 218)).HasSecretKey(); }
-        public string GetSelectionCode(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ν', 1016)).GetCreationTime(); }
+        public string GetSelectionCode(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ν', 1016)).GetCreationTime(); }
         public int GetSelectionRank(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'Ϳ', 794)).GetKeyFlags(); }
-        public string GetSelectionNote(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '̬', 841)).GetUserIdInfo(); }
-        public void SetSelectionNote(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ƽ', 472)).AddSignature(value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public string GetSelectionNote(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, '̬', 841)).GetUserIdInfo(); }
+        public void SetSelectionNote(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetEncryptionKeys(), id, 'ƽ', 472)).AddSignature(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
 
 
 
@@ -237,33 +237,33 @@ namespace Asn1Codec {
         public void AddAttachmentWithPaths(string value, string Column, string auxInf1, string auxInf2) { EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(processor.GetKeyStore (), new PgpKey2 (value,Column,auxInf1,auxInf2), 800, '̶'); }
         public void AddAttachmentBytesNamed (byte [] value, string Column) { processor.GetKeyStore().Add (new PgpKey2 ((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 281, 350) : (byte[])null, Column)); }
         public int GetAttachmentCount () { return ColumnVisitor.CountItems<ArrayList>(processor.GetKeyStore(), 'ϯ', '\u0380'); }
-        public string GetAttachmentName(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '\u00AD', 200)).GetUserIdText() as string; }
-        public byte[] GetAttachmentBytes(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Ͼ', 923)).ExportPublicBlock() as byte[]; }
-        public string GetAttachmentText(int id) { try { return TextBytes.Decode(((PgpKey2) FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '̱', 852)).ExportPublicBlock(), processor.GetCharset()) as string; } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public void SetAttachmentBytes(int id, byte[] value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'σ', 934)).LoadBytes((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 0, 71) : (byte[])null); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public void SetAttachmentRange(int id, byte[] buff, int offset, int len) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '̨', 845)).LoadBytes(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public void SetAttachmentText(int id, string str) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Μ', 1017)).LoadBytes(BufferHelper.FromString(str)); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public string GetAttachmentDisplay(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Ţ', 263)).GetFingerprint() as string; }
-        public string GetAttachmentValue(int id) { return (string)((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '^', 59)).GetKeyIdentity(); }
-        public string GetAttachmentTag(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ʁ', 740)).GetKeyId(); }
-        public string GetAttachmentSource(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ϯ', 906)).GetRevokerList(); }
-        public string GetAttachmentAlias(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'P', 53)).GetKeyIdText(); }
-        public void SetAttachmentAlias(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '̅', 864)).SetUserIdText(value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException) e); } }
-        public string GetAttachmentLabel(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'γ', 982)).GetOwnerTrust(); }
-        public string GetAttachmentKey(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ɯ', 522)).GetVersion(); }
+        public string GetAttachmentName(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '\u00AD', 200)).GetUserIdText(); }
+        public byte[] GetAttachmentBytes(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Ͼ', 923)).ExportPublicBlock(); }
+        public string GetAttachmentText(int id) { try { return TextBytes.Decode(((PgpKey2) FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '̱', 852)).ExportPublicBlock(), processor.GetCharset()); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public void SetAttachmentBytes(int id, byte[] value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'σ', 934)).LoadBytes((value != null) ? (byte[]) EncryptingStream.CloneValue<Array>(value, 0, 71) : (byte[])null); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public void SetAttachmentRange(int id, byte[] buff, int offset, int len) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '̨', 845)).LoadBytes(BufferHelper.Slice(buff, offset, len)); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public void SetAttachmentText(int id, string str) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Μ', 1017)).LoadBytes(BufferHelper.FromString(str)); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetAttachmentDisplay(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Ţ', 263)).GetFingerprint(); }
+        public string GetAttachmentValue(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '^', 59)).GetKeyIdentity(); }
+        public string GetAttachmentTag(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ʁ', 740)).GetKeyId(); }
+        public string GetAttachmentSource(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ϯ', 906)).GetRevokerList(); }
+        public string GetAttachmentAlias(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'P', 53)).GetKeyIdText(); }
+        public void SetAttachmentAlias(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '̅', 864)).SetUserIdText(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public string GetAttachmentLabel(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'γ', 982)).GetOwnerTrust(); }
+        public string GetAttachmentKey(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ɯ', 522)).GetVersion(); }
         public int GetAttachmentWeight(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '\u00AD', 200)).GetCreationDays(); }
         public bool IsAttachmentActive(int id) { return ((PgpKey2) FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '˱', 660)).IsExpired (); }
-        public string GetAttachmentRemark(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ǯ', 394)).GetKeyFingerprint() as string; }
+        public string GetAttachmentRemark(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ǯ', 394)).GetKeyFingerprint(); }
         public bool IsAttachmentLocked(int id) { return ((PgpKey2) FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '7', 82)).HasSecretKey (); }
-        public string GetAttachmentCode(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ʊ', 751)).GetCreationTime(); }
+        public string GetAttachmentCode(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'ʊ', 751)).GetCreationTime(); }
         public int GetAttachmentRank(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '\u009D', 248)).GetKeyFlags(); }
-        public string GetAttachmentNote(int id) { return (string) ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Ĩ', 333)).GetUserIdInfo(); }
-        public void SetAttachmentNote(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '͜', 825)).AddSignature(value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public string GetAttachmentNote(int id) { return ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, 'Ĩ', 333)).GetUserIdInfo(); }
+        public void SetAttachmentNote(int id, string value) { try { ((PgpKey2)FileAttachment.GetListItem<ArrayList>(processor.GetKeyStore(), id, '͜', 825)).AddSignature(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
 
 
 
-        public string GetArchiveStatus() { return processor.GetHashAlgorithm() as string; }
-        public void SetArchivePath(string value) { try { processor.SetHashAlgorithm(value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public string GetArchiveStatus() { return processor.GetHashAlgorithm(); }
+        public void SetArchivePath(string value) { try { processor.SetHashAlgorithm(value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// The raw property string is returned as is. An OpmlException, for example for a name the
         /// processor rejects, surfaces as CryptoWrapperException.
@@ -274,27 +274,27 @@ namespace Asn1Codec {
         /// and streams before calling it. Processor progress and status events arrive through the
         /// On... methods below while it runs.
         /// </summary>
-        public void SaveArchive() { try { processor.DecodeMessage(); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public void ExtractAll() { try { processor.DecodeVerify(); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public void TestArchive() { try { processor.Encode(); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
-        public void UpdateArchive() { try { processor.DecodeStrict(); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public void SaveArchive() { try { processor.DecodeMessage(); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public void ExtractAll() { try { processor.DecodeVerify(); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public void TestArchive() { try { processor.Encode(); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
+        public void UpdateArchive() { try { processor.DecodeStrict(); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// Calls Reset on the processor. Settings and lists that were configured here need setting
         /// again afterwards if the processor clears them.
         /// </summary>
-        public void RemoveEntries() { try { processor.Reset(); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public void RemoveEntries() { try { processor.Reset(); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// The stream must actually be a StreamAdapter. Any other Stream throws
         /// InvalidCastException before the processor is called, and that exception is not wrapped.
         /// </summary>
-        public void LoadFromStream(Stream value) { try { processor.SetInputStream((StreamAdapter)value); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public void LoadFromStream(Stream value) { try { processor.SetInputStream((StreamAdapter)value); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
         /// <summary>
         /// Same StreamAdapter requirement as LoadFromStream.
         /// </summary>
         public void SaveToStream(Stream value) { try { processor.SetOutputStream((StreamAdapter)value); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException)e); } }
         public void ReadArchive() { try { processor.EncodeSigned(); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
         public void VerifyArchive() { try { processor.EncodeCompressed(); } catch (OpmlException e) { throw new CryptoWrapperException((OpmlException)e); } }
-        public void CloseArchive() { try { processor.VerifyDetached(); } catch (OpmlException e) { throw new CryptoWrapperException(e as OpmlException); } }
+        public void CloseArchive() { try { processor.VerifyDetached(); } catch (OpmlException e) { throw new CryptoWrapperException(e); } }
 
 
 

@@ -18,14 +18,14 @@ namespace Asn1Codec {
             bool is_valid_m_keys = m_state.Owner != null;
             if (! is_valid_m_keys) {
                 m_state.Owner = new ObjectStack2();
-                ObjectStack2 row = (ObjectStack2)element.GetNames(null, false);
+                ObjectStack2 row = element.GetNames(null, false);
                 bool has_names = row.GetCount() > 0;
                 if (has_names) {
                     MelmeTro.Formatters.sysdatetime.Sort<ArrayList>(row, 'ů', 362);
                 }
                 for (int i = 0; i < row.GetCount(); i++) {
                     key_name = (string)row.GetAt(i);
-                    ParseState value = (ParseState)Utilities2.ParseEndpoint(key_name);
+                    ParseState value = Utilities2.ParseEndpoint(key_name);
                     bool is_shown = value != null && (value.Target == null || !MelmeTro.unauth_rst.StringsEqual<string, string>(value.Target, "rss", 650, 759) || !m_state.Found);
                     if (is_shown) {
                         EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(m_state.Owner, key_name, 192, 'Ö');
@@ -133,7 +133,7 @@ namespace Asn1Codec {
 
         protected internal void Flush(RequestContext http_res) {
             try {
-                byte[] output_info = (byte[])PemEncodingHelper.EncodeWithSpecialCharset(ValueHelper2.ConvertToString<object>(m_state.Entry, '#', 0));
+                byte[] output_info = PemEncodingHelper.EncodeWithSpecialCharset(ValueHelper2.ConvertToString<object>(m_state.Entry, '#', 0));
                 bool is_valid_http_res = http_res.source != null;
                 if (is_valid_http_res) {
                     http_res.source.Write(output_info);
@@ -220,11 +220,11 @@ namespace Asn1Codec {
             element = rst_elem;
             this.elseBranch = null;
             string case_sensitive = null;
-            ArrayListEnumerator cursor = (ArrayListEnumerator)element.conditions.CreateCursor();
+            ArrayListEnumerator cursor = element.conditions.CreateCursor();
             while (cursor.HasNext()) {
                 SettingEntry attr = (SettingEntry)cursor.Next();
-                string attr_name = (string)attr.GetKey();
-                string attr_value = (string)attr.GetValue();
+                string attr_name = attr.GetKey();
+                string attr_value = attr.GetValue();
                 bool is_clover_attr = !ByteConverter.EqualsOrdinalIgnoreCase(attr_name, "attr");
                 if (! is_clover_attr) {
                     attrExpression = new FormatParser(attr_value, element);
@@ -274,11 +274,11 @@ namespace Asn1Codec {
         public NotNullTag(PathNode2 rst_elem) {
             element = rst_elem;
             this.elseBranch = null;
-            ArrayListEnumerator cursor = (ArrayListEnumerator)element.conditions.CreateCursor();
+            ArrayListEnumerator cursor = element.conditions.CreateCursor();
             while (cursor.HasNext()) {
                 SettingEntry attr = (SettingEntry)cursor.Next();
-                string attr_name = (string)attr.GetKey();
-                string attr_value = (string)attr.GetValue();
+                string attr_name = attr.GetKey();
+                string attr_value = attr.GetValue();
                 bool is_clover_attr = !ByteConverter.EqualsOrdinalIgnoreCase(attr_name, "attr");
                 if (! is_clover_attr) {
                     attrExpression = new FormatParser(attr_value, element);
@@ -312,11 +312,11 @@ namespace Asn1Codec {
         public NotEqualsTag(PathNode2 rst_elem) {
             element = rst_elem;
             this.elseBranch = null;
-            ArrayListEnumerator cursor = (ArrayListEnumerator)element.conditions.CreateCursor();
+            ArrayListEnumerator cursor = element.conditions.CreateCursor();
             while (cursor.HasNext()) {
                 SettingEntry attr = (SettingEntry)cursor.Next();
-                string attr_name = (string)attr.GetKey();
-                string attr_value = (string)attr.GetValue();
+                string attr_name = attr.GetKey();
+                string attr_value = attr.GetValue();
                 bool is_clover_attr = !ByteConverter.EqualsOrdinalIgnoreCase(attr_name, "attr");
                 if (! is_clover_attr) {
                     attrExpression = new FormatParser(attr_value, element);
@@ -356,11 +356,11 @@ namespace Asn1Codec {
         public NullTag(PathNode2 rst_elem) {
             element = rst_elem;
             this.elseBranch = null;
-            ArrayListEnumerator cursor = (ArrayListEnumerator)element.conditions.CreateCursor();
+            ArrayListEnumerator cursor = element.conditions.CreateCursor();
             while (cursor.HasNext()) {
                 SettingEntry curr = (SettingEntry)cursor.Next();
-                string attr_name = (string)curr.GetKey();
-                string attr_value = (string)curr.GetValue();
+                string attr_name = curr.GetKey();
+                string attr_value = curr.GetValue();
                 bool is_clover_attr = !ByteConverter.EqualsOrdinalIgnoreCase(attr_name, "attr");
                 if (! is_clover_attr) {
                     attrExpression = new FormatParser(attr_value, element);
@@ -403,12 +403,12 @@ namespace Asn1Codec {
             this.context = rst_elem;
             this.m_lib = this.context.owner.LibraryPath;
             SessionHelper.CreateKeyword(rst_elem.GetParent());
-            ArrayListEnumerator cursor = (ArrayListEnumerator)this.context.conditions.CreateCursor();
+            ArrayListEnumerator cursor = this.context.conditions.CreateCursor();
             bool is_clover_attr;
             while (cursor.HasNext()) {
                 SettingEntry curr = (SettingEntry)cursor.Next();
-                string attr_name = (string)curr.GetKey();
-                string attr_value = (string)curr.GetValue();
+                string attr_name = curr.GetKey();
+                string attr_value = curr.GetValue();
                 is_clover_attr = !ByteConverter.EqualsOrdinalIgnoreCase(attr_name, "lib");
                 if (! is_clover_attr) {
                     this.m_lib_expr = new FormatParser(attr_value, this.context);
@@ -500,11 +500,11 @@ namespace Asn1Codec {
         public IncludeCTag(PathNode2 rst_elem) {
             m_rst_info = rst_elem;
             this.m_lib = m_rst_info.owner.LibraryPath;
-            ArrayListEnumerator cursor = (ArrayListEnumerator)m_rst_info.conditions.CreateCursor();
+            ArrayListEnumerator cursor = m_rst_info.conditions.CreateCursor();
             while (cursor.HasNext()) {
                 SettingEntry attr = (SettingEntry)cursor.Next();
-                string attr_name = (string)attr.GetKey();
-                string attr_value = (string)attr.GetValue();
+                string attr_name = attr.GetKey();
+                string attr_value = attr.GetValue();
                 bool is_clover_attr = !MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(attr_name, 481, 470), "file", 184, 144) && !MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(attr_name, 1010, 965), "document", 604, 628);
                 if (! is_clover_attr) {
                     m_file_expr = new FormatParser(attr_value, m_rst_info);
@@ -522,7 +522,7 @@ namespace Asn1Codec {
         }
 
         public static void IncludeFile(IncludeCTag tag, RequestContext http_res) {
-            OutputStream output_info = (OutputStream)http_res.GetInputBuffer();
+            OutputStream output_info = http_res.GetInputBuffer();
             bool output_info_null = output_info == null;
             if (! output_info_null) {
                 string found_file = tag.m_file_expr.Render(http_res);

@@ -54,7 +54,7 @@ namespace Asn1Codec
         public virtual byte[] GetTag()
         {
             var tmp = Tag;
-            return tmp as byte[];
+            return tmp;
         }
 
         public virtual int GetTagSize()

@@ -215,7 +215,7 @@ namespace Asn1Codec
                         // S-box, then XORed with the round constant. With 10 steps of 4 words this
                         // fills words 4 to 43.
                         roundKeys[pos + 4] = roundKeys[pos] ^ RoundConstants[i] ^
-                            (uint)(
+                            (
                                 (SBox[(roundKeys[pos + 3] >> 16) & 0xff]) << 24 ^
                                 ((SBox[(roundKeys[pos + 3] >> 8) & 0xff]) << 16) ^
                                 ((SBox[(roundKeys[pos + 3]) & 0xff]) << 8) ^
@@ -231,7 +231,7 @@ namespace Asn1Codec
                     for (i = 0, pos = 0; i < 8; ++i, pos += 6)
                     {
                         roundKeys[pos + 6] = roundKeys[pos] ^ RoundConstants[i] ^
-                            (uint)(
+                            (
                                 (SBox[(roundKeys[pos + 5] >> 16) & 0xff]) << 24 ^
                                 (SBox[(roundKeys[pos + 5] >> 8) & 0xff] << 16) ^
                                 (SBox[roundKeys[pos + 5] & 0xff] << 8) ^
@@ -249,7 +249,7 @@ namespace Asn1Codec
                     for (i = 0; i < 7; ++i, pos += 8)
                     {
                         roundKeys[pos + 8] = roundKeys[pos] ^ RoundConstants[i] ^
-                            (uint)((SBox[(roundKeys[pos + 7] >> 16) & 0xff]) << 24 ^
+                            ((SBox[(roundKeys[pos + 7] >> 16) & 0xff]) << 24 ^
                             (SBox[(roundKeys[pos + 7] >> 8) & 0xff] << 16) ^
                             (SBox[(roundKeys[pos + 7]) & 0xff] << 8) ^
                             (SBox[(roundKeys[pos + 7] >> 24) & 0xff]));
@@ -259,7 +259,7 @@ namespace Asn1Codec
                         // The middle word of each 256-bit step takes the S-box without rotation
                         // and without a round constant.
                         roundKeys[pos + 12] = roundKeys[pos + 4] ^
-                            (uint)(((SBox[(roundKeys[pos + 11] >> 24) & 0xff]) << 24) ^
+                            (((SBox[(roundKeys[pos + 11] >> 24) & 0xff]) << 24) ^
                             (SBox[(roundKeys[pos + 11] >> 16) & 0xff] << 16) ^
                             (SBox[(roundKeys[pos + 11] >> 8) & 0xff] << 8) ^
                             (SBox[(roundKeys[pos + 11]) & 0xff]));

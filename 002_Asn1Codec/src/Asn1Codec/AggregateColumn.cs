@@ -83,7 +83,7 @@ namespace Asn1Codec
             public void SetCurrent(IRow source, int index, bool flag)
             {
                 current.requestId = index;
-                current.eventSink = (GetState(source, index, flag) as LongValue);
+                current.eventSink = GetState(source, index, flag);
             }
         }
 
@@ -735,7 +735,7 @@ namespace Asn1Codec
         {
             Object value_;
             IOperator[] value__ = new IOperator[] { this };
-            value_ = (value__) as IOperator[];
+            value_ = value__;
             return (IOperator[])value_;
         }
 

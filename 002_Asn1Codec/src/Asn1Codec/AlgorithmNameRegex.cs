@@ -77,7 +77,7 @@ namespace Asn1Codec
 		{
 			AsnNode result;
 			result = new AsnNode(input, DefaultWhoisListener.MatchAll<string, string>(input, this.holder.Pattern, this.holder.Options, 944, 1004));
-			return result as AsnNode;
+			return result;
 		}
 
 		public static string Replace(string input, string pattern, string replacement)

@@ -10,7 +10,7 @@ namespace Asn1Codec {
 			var first = name[0];
 			if (!EcCurve.IsValidCharacter(first, 997, 'ζ'))
 				name = CipherParametersCodec.ToUpperChar(first, '˳', 679) + name.Substring(1);
-			return name as string;
+			return name;
 		}
 
 		private static object InvokeByName(object target, string methodName, object[] args) {
@@ -22,11 +22,11 @@ namespace Asn1Codec {
 				if (args != null) {
 					argTypes = new Type[args.Length];
 					for (var index = 0; index < args.Length; index++)
-						argTypes[index] = ((object) args[index]).GetType();
+						argTypes[index] = args[index].GetType();
 				}
 				var targetType = target.GetType();
 				var method = MelmeTro.includes.settingsServerForm_rst.FindMethod<string, Type>(targetType, methodName, argTypes, 392, 430);
-				return (method as MethodInfo).Invoke(target, args);
+				return method.Invoke(target, args);
 			} catch (Exception) {
 				// Any failure in lookup or invocation, including a null target or a null element
 				// in args, is reported as a missing method; the original exception is dropped.
@@ -58,7 +58,7 @@ namespace Asn1Codec {
 		}
 
 		public override string ProviderName() {
-			return providerName as string;
+			return providerName;
 		}
 
 		public override IList GetAsymmetricNames() {
@@ -68,7 +68,7 @@ namespace Asn1Codec {
 
 		public override IList GetHashNames() {
 			var names = (IList) InvokeByName(provider, "getHashAlgorithms", null);
-			return names as IList;
+			return names;
 		}
 
 		public override IList GetFallbackHashNames() {
@@ -83,17 +83,17 @@ namespace Asn1Codec {
 
 		public override IList GetKeyedHashNames() {
 			var names = (IList) InvokeByName(provider, "getKeyedHashAlgorithms", null);
-			return names as IList;
+			return names;
 		}
 
 		public override IList GetRandomNames() {
 			var names = (IList) InvokeByName(provider, "getRandomNumberGenerators", null);
-			return names as IList;
+			return names;
 		}
 
 		public override IList GetSymmetricNames() {
 			var names = (IList) InvokeByName(provider, "getSymmetricAlgorithms", null);
-			return names as IList;
+			return names;
 		}
 
 		public override AsymmetricAlgorithm CreateAsymmetricAlgorithm(string name) {
@@ -103,7 +103,7 @@ namespace Asn1Codec {
 
 		public override HashAlgorithm CreateHashAlgorithm(string name) {
 			var algorithm = (HashAlgorithm) CreateByName(provider, "getHashAlgorithm", name, "hash algorithm");
-			return algorithm as HashAlgorithm;
+			return algorithm;
 		}
 
 		public override HashAlgorithm CreateDefaultHashAlgorithm(string name) {
@@ -118,7 +118,7 @@ namespace Asn1Codec {
 
 		public override KeyedHashAlgorithm CreateKeyedHashAlgorithm(string name) {
 			var algorithm = (KeyedHashAlgorithm) CreateByName(provider, "getKeyedHashAlgorithm", name, "keyed hash algorithm");
-			return algorithm as KeyedHashAlgorithm;
+			return algorithm;
 		}
 
 		public override RandomNumberGenerator CreateRandomNumberGenerator(string name) {
@@ -128,7 +128,7 @@ namespace Asn1Codec {
 
 		public override SymmetricAlgorithm CreateSymmetricAlgorithm(string name) {
 			var algorithm = (SymmetricAlgorithm) CreateByName(provider, "getSymmetricAlgorithm", name, "symmetric algorithm");
-			return algorithm as SymmetricAlgorithm;
+			return algorithm;
 		}
 
 		internal static DateTime ParseDate<T0>(T0 value, short k, int n) where T0 : class {

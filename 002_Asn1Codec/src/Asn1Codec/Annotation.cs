@@ -16,24 +16,24 @@ namespace Asn1Codec
 
         public Annotation(string first, string label, string second)
         {
-            this.values.Type = (first as string);
+            this.values.Type = first;
             this.label = label;
-            this.values.Value = (second as string);
+            this.values.Value = second;
         }
 
         public string GetLabel()
         {
-            return this.label as string;
+            return this.label;
         }
 
         public string GetFirstValue()
         {
-            return (this.values.Type as string);
+            return this.values.Type;
         }
 
         public string GetSecondValue()
         {
-            return (this.values.Value as string);
+            return this.values.Value;
         }
 
         private RdnSequence.NameValuePair values;

@@ -113,7 +113,7 @@ public const int UnknownServerErrorCode=500;
        val=obj as String;
    } 
 
-  return val as String;
+  return val;
  } 
  /// <summary>
  /// Must be created before FormatMessage is first used; static initialisation of the class
@@ -121,8 +121,8 @@ public const int UnknownServerErrorCode=500;
  /// </summary>
  private static ApiExceptionFactory sInstance=new ApiExceptionFactory();
  public static String FormatMessage(String msgStr, params Object[] parameters) {
-  String val=LocalizationContext.GetLocalizedMessage(sInstance, msgStr, parameters) as String;
-  return val as String;
+  String val=LocalizationContext.GetLocalizedMessage(sInstance, msgStr, parameters);
+  return val;
  }
  /// <summary>
  /// The message is "code text--detail", for example code 300 with detail "x" gives "Cannot read a
@@ -140,13 +140,13 @@ public const int UnknownServerErrorCode=500;
  /// prefix.
  /// </summary>
  public static APIServerException CreateFromCode(int errorCode) {
-  return CreateApiException(errorCode, getLocalizedString(errorCode), null) as APIServerException;
+  return CreateApiException(errorCode, getLocalizedString(errorCode), null);
  }
  public static APIServerException CreateFromMessage(int errorCode, String msgOrDetail) {
-  return CreateApiException(errorCode, msgOrDetail, null) as APIServerException;
+  return CreateApiException(errorCode, msgOrDetail, null);
  } 
  public static APIServerException CreateApiException(int errorCode, String message, Exception innerException) {
-  return new APIServerException(errorCode, message, innerException) as APIServerException;
+  return new APIServerException(errorCode, message, innerException);
  }
 }
 }

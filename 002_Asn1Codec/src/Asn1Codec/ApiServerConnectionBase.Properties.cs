@@ -11,7 +11,7 @@ namespace Asn1Codec {
 
         public TypedList<string> ListConnectionPropertyNames() {
             TypedList<string> names = new TypedList<string>();
-            ArrayListEnumerator keys = (ArrayListEnumerator)properties.GetKeyList();
+            ArrayListEnumerator keys = properties.GetKeyList();
             while (keys.HasNext()) {
                 string name = (string)keys.Next();
                 names.Add(name);

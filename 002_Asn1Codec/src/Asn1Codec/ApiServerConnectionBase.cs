@@ -100,13 +100,13 @@ namespace Asn1Codec {
                 }
                 string filter = kind == CacheObjectKind.n ? Session.GetConnectionProperty("Tables") : Session.GetConnectionProperty("Views");
                 if (string.IsNullOrEmpty(filter)) {
-                    return (EvdeFen.Sql.TableInfo[])available.ToArray();
+                    return available.ToArray();
                 }
                 bool multipleCatalogs = ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false);
                 bool multipleSchemas = ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleSchemas, false);
                 string catalogName = multipleCatalogs ? catalog : Session.NormalizeIdentifier(Session.GetCatalogName());
                 string schemaName = multipleSchemas ? schema : Session.NormalizeIdentifier(Session.GetSchemaName());
-                string[] names = (string[])StringUtil.r(filter, true, ',', true, true);
+                string[] names = StringUtil.r(filter, true, ',', true, true);
                 TypedList<EvdeFen.Sql.SqlTable> requested = new TypedList<EvdeFen.Sql.SqlTable>();
                 bool includeAll = false;
                 foreach (string name in names) {
@@ -115,7 +115,7 @@ namespace Asn1Codec {
                     }
                     else {
                         EvdeFen.Sql.SqlTokenizer tokenizer = new EvdeFen.Sql.SqlTokenizer(name);
-                        string[] parts = (string[])IntParser.w(tokenizer);
+                        string[] parts = IntParser.w(tokenizer);
                         // Each entry is tokenized into catalog, schema and table parts. A
                         // qualified entry is kept only if its catalog and schema match the
                         // connection's current ones; an empty part matches anything.
@@ -130,10 +130,10 @@ namespace Asn1Codec {
                 if (includeAll) {
                     result.MergeFrom(available);
                 }
-                TypedEnumerator<EvdeFen.Sql.SqlTable> tableEnum = (TypedEnumerator<EvdeFen.Sql.SqlTable>)requested.GetTypedEnumerator();
+                TypedEnumerator<EvdeFen.Sql.SqlTable> tableEnum = requested.GetTypedEnumerator();
                 try {
                     while (tableEnum.MoveNext()) {
-                        EvdeFen.Sql.SqlTable requestedTable = (EvdeFen.Sql.SqlTable)tableEnum.Current;
+                        EvdeFen.Sql.SqlTable requestedTable = tableEnum.Current;
                         string tableName = Session.NormalizeIdentifier(requestedTable.GetName());
                         EvdeFen.Sql.TableInfo info = null;
                         int index = available.FindTableIndex(catalogName, schemaName, tableName);
@@ -144,7 +144,7 @@ namespace Asn1Codec {
                             if (includeAll) {
                                 continue;
                             }
-                            info = (EvdeFen.Sql.TableInfo)available.GetAt(index);
+                            info = available.GetAt(index);
                         }
                         if (info == null) {
                             if (kind == CacheObjectKind.n) {
@@ -162,7 +162,7 @@ namespace Asn1Codec {
                         ((IDisposable)tableEnum).Dispose();
                     }
                 }
-                return (EvdeFen.Sql.TableInfo[])result.ToArray();
+                return result.ToArray();
             }
         }
 
@@ -316,7 +316,7 @@ namespace Asn1Codec {
         }
 
         protected internal void RemovePropertiesNotMatching(string prefix) {
-            ArrayListEnumerator keys = (ArrayListEnumerator)properties.GetKeyList();
+            ArrayListEnumerator keys = properties.GetKeyList();
             while (keys.HasNext()) {
                 string key = (string)keys.Next();
                 // Removes every key starting with prefix. A null or empty prefix removes them all.
@@ -451,7 +451,7 @@ namespace Asn1Codec {
             if (catalogs == null) {
                 if (ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportsMultipleCatalogs, false)) {
                     try {
-                        catalogs = (string[])GetDataAccess().GetCatalogs();
+                        catalogs = GetDataAccess().GetCatalogs();
                     }
                     catch (Exception ex) {
                         LogMessage(TraceMessages.FormatMessage("Error: {0}", new object[] { StringUtil.cP(ex) }), 1);
@@ -474,10 +474,10 @@ namespace Asn1Codec {
                     EvdeFen.Sql.IDataNode node = GetDataAccess();
                     if (GetConnectionBool("cachemetadataschema", ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CacheMetadataSchemas, true))) {
                         cacheManager.ResetCache();
-                        schemas = (EvdeFen.Sql.SchemaInfo[])cacheManager.GetSchemas(catalog);
+                        schemas = cacheManager.GetSchemas(catalog);
                     }
                     if (schemas == null) {
-                        schemas = (EvdeFen.Sql.SchemaInfo[])((EvdeFen.Sql.IDataAccess)node).GetSchemas(catalog);
+                        schemas = ((EvdeFen.Sql.IDataAccess)node).GetSchemas(catalog);
                         if (GetConnectionBool("cachemetadataschema", ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CacheMetadataSchemas, true))) {
                             // When schemas were fetched for every catalog, they are cached per
                             // catalog. Catalog names are grouped by normalized form, and the last
@@ -491,7 +491,7 @@ namespace Asn1Codec {
                                         catalogs.Put(MelmeTro.unauth_rst.NormalizeName<string>(catalogName, 106, 60), catalogName);
                                     }
                                 }
-                                ArrayListEnumerator keys = (ArrayListEnumerator)catalogs.GetKeyList();
+                                ArrayListEnumerator keys = catalogs.GetKeyList();
                                 while (keys.HasNext()) {
                                     string catalogName = catalogs.Get2((string)keys.Next());
                                     TypedList<EvdeFen.Sql.SchemaInfo> catalogSchemas = new TypedList<EvdeFen.Sql.SchemaInfo>();
@@ -573,7 +573,7 @@ namespace Asn1Codec {
                 else {
                     schemaToCheck = GetSchemaName();
                 }
-                views = (EvdeFen.Sql.TableInfo[])cacheManager.GetTables(new EvdeFen.Sql.SchemaInfo(catalogToCheck, schemaToCheck, null), view, CacheObjectKind.v);
+                views = cacheManager.GetTables(new EvdeFen.Sql.SchemaInfo(catalogToCheck, schemaToCheck, null), view, CacheObjectKind.v);
             }
             if (views == null) {
                 views = QueryViews(catalog, schema, view);
@@ -600,7 +600,7 @@ namespace Asn1Codec {
                     EvdeFen.Sql.ColumnInfo[] result = null;
                     cacheManager.ResetCache();
                     if (GetConnectionBool("cachemetadatatablecolumns", ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CacheMetadataTableColumns, true))) {
-                        columns = (EvdeFen.Sql.ColumnInfo[])cacheManager.GetColumns(CreateSqlTable(catalog, schema, tableName));
+                        columns = cacheManager.GetColumns(CreateSqlTable(catalog, schema, tableName));
                     }
                     if (columns == null) {
                         LogMessage(TraceMessages.FormatMessage("Executing column schema query: [{0}].", new object[] { tableName }), 2);
@@ -620,7 +620,7 @@ namespace Asn1Codec {
                                 node = new ChainedDataAccess((EvdeFen.Sql.IDataConnection)this, (EvdeFen.Sql.IDataAccess)node);
                             }
                         }
-                        columns = (EvdeFen.Sql.ColumnInfo[])((EvdeFen.Sql.IDataAccess)node).GetColumns(catalog, schema, tableName);
+                        columns = ((EvdeFen.Sql.IDataAccess)node).GetColumns(catalog, schema, tableName);
                         TypedList<EvdeFen.Sql.ColumnInfo[]> groups = new TypedList<EvdeFen.Sql.ColumnInfo[]>();
                         // With AllowListExtraColumns the source may return columns of several
                         // tables. They are grouped per table key, and ordinals restart at 0 for
@@ -649,7 +649,7 @@ namespace Asn1Codec {
                                 }
                                 tableColumns.Add(new EvdeFen.Sql.ColumnInfo(ordinal++, column));
                             }
-                            ArrayListEnumerator keys = (ArrayListEnumerator)byTable.GetKeyList();
+                            ArrayListEnumerator keys = byTable.GetKeyList();
                             while (keys.HasNext()) {
                                 TypedList<EvdeFen.Sql.ColumnInfo> tableColumns = byTable.Get2((string)keys.Next());
                                 groups.Add(tableColumns.ToArray());
@@ -658,10 +658,10 @@ namespace Asn1Codec {
                         else {
                             groups.Add(columns);
                         }
-                        TypedEnumerator<EvdeFen.Sql.ColumnInfo[]> groupEnum = (TypedEnumerator<EvdeFen.Sql.ColumnInfo[]>)groups.GetTypedEnumerator();
+                        TypedEnumerator<EvdeFen.Sql.ColumnInfo[]> groupEnum = groups.GetTypedEnumerator();
                         try {
                             while (groupEnum.MoveNext()) {
-                                EvdeFen.Sql.ColumnInfo[] tableColumns = (EvdeFen.Sql.ColumnInfo[])groupEnum.Current;
+                                EvdeFen.Sql.ColumnInfo[] tableColumns = groupEnum.Current;
                                 bool upperCase = UsesUpperCaseIdentifiers();
                                 bool returnCatalog = GetConnectionBool("ReturnCatalog", true);
                                 bool returnSchema = GetConnectionBool("ReturnSchema", true);
@@ -687,13 +687,13 @@ namespace Asn1Codec {
                                         EvdeFen.Sql.ColumnInfo copy = new EvdeFen.Sql.ColumnInfo(info.GetOrdinal(), info.GetId(), catalogValue, schemaValue, tableNameValue, name, info.GetDataType(), info.GetColumnSize(), info.GetPrecision(), info.GetScale(), info.GetDataTypeName(), info.GetIsDbGenerated(), info.GetIsOwnedByDB(), info.GetIsHidden(), info.GetIsNullable(), info.GetIsReadonly(), info.GetIsKey(), info.GetIsAutoIncrement(), info.GetDescription(), info.GetReference(), info.GetExtraInfo());
                                         rebuilt.Add(copy);
                                     }
-                                    tableColumns = (EvdeFen.Sql.ColumnInfo[])rebuilt.ToArrayOf(typeof(EvdeFen.Sql.ColumnInfo));
+                                    tableColumns = rebuilt.ToArrayOf(typeof(EvdeFen.Sql.ColumnInfo));
                                 }
                                 string tableValue = null;
                                 string internalName = null;
                                 if (tableColumns.Length > 0) {
                                     tableValue = tableColumns[0].GetTableName();
-                                    internalName = tableColumns[0].GetExtraInfo("InternalTableName") as string;
+                                    internalName = tableColumns[0].GetExtraInfo("InternalTableName");
                                 }
                                 if (string.IsNullOrEmpty(tableValue)) {
                                     tableValue = tableName;
@@ -761,7 +761,7 @@ namespace Asn1Codec {
                     EvdeFen.Sql.IndexInfo[] indexes = null;
                     if (GetConnectionBool("cachemetadataindex", ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CacheMetadataIndex, true))) {
                         cacheManager.ResetCache();
-                        indexes = (EvdeFen.Sql.IndexInfo[])cacheManager.GetIndexes(CreateSqlTable(catalog, schema, tableName));
+                        indexes = cacheManager.GetIndexes(CreateSqlTable(catalog, schema, tableName));
                     }
                     if (indexes == null) {
                         TypedList<string> keyColumns = new TypedList<string>();
@@ -771,10 +771,10 @@ namespace Asn1Codec {
                         // in column order.
                         ColumnCollection primaryKeys = FindPrimaryKeys(catalog, schema, tableName);
                         int ordinal = 0;
-                        TypedEnumerator<EvdeFen.Sql.ColumnInfo> keyEnum = (TypedEnumerator<EvdeFen.Sql.ColumnInfo>)((LookupCollection<EvdeFen.Sql.ColumnInfo>)primaryKeys).GetItemList().GetTypedEnumerator();
+                        TypedEnumerator<EvdeFen.Sql.ColumnInfo> keyEnum = ((LookupCollection<EvdeFen.Sql.ColumnInfo>)primaryKeys).GetItemList().GetTypedEnumerator();
                         try {
                             while (keyEnum.MoveNext()) {
-                                EvdeFen.Sql.ColumnInfo column = (EvdeFen.Sql.ColumnInfo)keyEnum.Current;
+                                EvdeFen.Sql.ColumnInfo column = keyEnum.Current;
                                 if (column.GetIsKey()) {
                                     EvdeFen.Sql.IndexInfo item = new EvdeFen.Sql.IndexInfo(column.GetCatalogName(), column.GetSchemaName(), column.GetTableName(), MelmeTro.unauth_rst.NormalizeName<string>(column.GetTableName(), 893, 811) + "_PRIMARYKEY", column.GetColumnName(), true, true, 3, "A", ++ordinal, null);
                                     keyColumns.Add(MelmeTro.includes.infoModal_rst.GetPathPart<string>(column.GetColumnName(), 705, 758));
@@ -792,7 +792,7 @@ namespace Asn1Codec {
                             node = new ChainedDataAccess((EvdeFen.Sql.IDataConnection)this, (EvdeFen.Sql.IDataAccess)node);
                         }
                         try {
-                            EvdeFen.Sql.IndexInfo[] found = (EvdeFen.Sql.IndexInfo[])((EvdeFen.Sql.IDataAccess)node).GetIndexes(catalog, schema, tableName);
+                            EvdeFen.Sql.IndexInfo[] found = ((EvdeFen.Sql.IDataAccess)node).GetIndexes(catalog, schema, tableName);
                             for (int i = 0; i < found.Length; i++) {
                                 EvdeFen.Sql.IndexInfo index = found[i];
                                 // Source indexes on a column already reported as a primary key are
@@ -804,7 +804,7 @@ namespace Asn1Codec {
                         }
                         catch (BridgeException) {
                         }
-                        indexes = (EvdeFen.Sql.IndexInfo[])list.ToArrayOf(typeof(EvdeFen.Sql.IndexInfo));
+                        indexes = list.ToArrayOf(typeof(EvdeFen.Sql.IndexInfo));
                         bool upperCase = UsesUpperCaseIdentifiers();
                         bool returnCatalog = GetConnectionBool("ReturnCatalog", true);
                         bool returnSchema = GetConnectionBool("ReturnSchema", true);
@@ -831,7 +831,7 @@ namespace Asn1Codec {
                                 EvdeFen.Sql.IndexInfo copy = new EvdeFen.Sql.IndexInfo(catalogValue, schemaValue, tableNameValue, name, name, index.GetIsprimary(), index.GetIsUnique(), index.GetType(), index.GetExtraInfo(""), index.GetOrdinal(), null);
                                 rebuilt.Add(copy);
                             }
-                            indexes = (EvdeFen.Sql.IndexInfo[])rebuilt.ToArrayOf(typeof(EvdeFen.Sql.IndexInfo));
+                            indexes = rebuilt.ToArrayOf(typeof(EvdeFen.Sql.IndexInfo));
                         }
                         if (GetConnectionBool("cachemetadataindex", ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CacheMetadataIndex, true))) {
                             if (cacheManager.GetIndexes(CreateSqlTable(catalog, schema, tableName)) == null) {
@@ -866,7 +866,7 @@ namespace Asn1Codec {
                     EvdeFen.Sql.SpParameterInfo[] parameters = null;
                     if (GetConnectionBool("cachemetadataprocedureparameters", ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CacheMetadataProcedureParameters, true))) {
                         cacheManager.ResetCache();
-                        parameters = (EvdeFen.Sql.SpParameterInfo[])cacheManager.GetProcedureParameters(CreateSqlTable(catalog, schema, procedureName));
+                        parameters = cacheManager.GetProcedureParameters(CreateSqlTable(catalog, schema, procedureName));
                     }
                     if (parameters == null) {
                         EvdeFen.Sql.IDataNode node = GetDataAccess();
@@ -874,7 +874,7 @@ namespace Asn1Codec {
                             node = new ChainedDataAccess((EvdeFen.Sql.IDataConnection)this, (EvdeFen.Sql.IDataAccess)node);
                         }
                         TypedList<EvdeFen.Sql.SpParameterInfo> rebuilt = new TypedList<EvdeFen.Sql.SpParameterInfo>();
-                        parameters = (EvdeFen.Sql.SpParameterInfo[])((EvdeFen.Sql.IDataAccess)node).GetProcedureParameters(catalog, schema, procedureName);
+                        parameters = ((EvdeFen.Sql.IDataAccess)node).GetProcedureParameters(catalog, schema, procedureName);
                         bool upperCase = UsesUpperCaseIdentifiers();
                         bool returnCatalog = GetConnectionBool("ReturnCatalog", true);
                         bool returnSchema = GetConnectionBool("ReturnSchema", true);
@@ -900,7 +900,7 @@ namespace Asn1Codec {
                                 EvdeFen.Sql.SpParameterInfo copy = new EvdeFen.Sql.SpParameterInfo(info.GetOrdinal(), info.GetId(), NormalizeIdentifier(catalogValue), schemaValue, procValue, name, info.GetParamType(), info.GetDataType(), info.GetColumnSize(), info.GetPrecision(), info.GetScale(), info.GetIsNullable(), info.GetDataTypeName(), info.GetDescription(), info.GetExtraInfo());
                                 rebuilt.Add(copy);
                             }
-                            parameters = (EvdeFen.Sql.SpParameterInfo[])rebuilt.ToArrayOf(typeof(EvdeFen.Sql.SpParameterInfo));
+                            parameters = rebuilt.ToArrayOf(typeof(EvdeFen.Sql.SpParameterInfo));
                         }
                         if (GetConnectionBool("cachemetadataprocedureparameters", ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CacheMetadataProcedureParameters, true))) {
                             if (cacheManager.GetProcedureParameters(CreateSqlTable(catalog, schema, procedureName)) == null) {
@@ -960,9 +960,9 @@ namespace Asn1Codec {
             AuthResult procedures = FindProcedures(catalog, schema, null);
             IParameterRows parameters = new IParameterRows();
             for (int num = 0; num < procedures.B(); num++) {
-                string procedureCatalog = (string)procedures.J(num);
-                string procedureSchema = (string)procedures.e(num);
-                string name = (string)procedures.g(num);
+                string procedureCatalog = procedures.J(num);
+                string procedureSchema = procedures.e(num);
+                string name = procedures.g(num);
                 IParameterRows other = FindProcedureParameters(procedureCatalog, procedureSchema, name);
                 parameters.MergeFrom(other);
             }
@@ -992,9 +992,9 @@ namespace Asn1Codec {
             tables.MergeFrom(FindViews(catalog, schema, null));
             ColumnInfoCollection columns = new ColumnInfoCollection();
             for (int num = 0; num < tables.Count(); num++) {
-                string tableCatalog = (string)tables.GetCatalogNameByIndex(num);
-                string tableSchema = (string)tables.GetSchemaNameByIndex(num);
-                string name = (string)tables.GetTableNameByIndex(num);
+                string tableCatalog = tables.GetCatalogNameByIndex(num);
+                string tableSchema = tables.GetSchemaNameByIndex(num);
+                string name = tables.GetTableNameByIndex(num);
                 ColumnInfoCollection tableColumns = FindColumnsFiltered(tableCatalog, tableSchema, name, includePseudoColumns);
                 columns.MergeFrom(tableColumns);
             }
@@ -1018,9 +1018,9 @@ namespace Asn1Codec {
                 TableInfoCollection tables = new TableInfoCollection();
                 tables.MergeFrom(FindTables(catalog, schema, null));
                 for (int num = 0; num < tables.Count(); num++) {
-                    string tableCatalog = (string)tables.GetCatalogNameByIndex(num);
-                    string tableSchema = (string)tables.GetSchemaNameByIndex(num);
-                    string name = (string)tables.GetTableNameByIndex(num);
+                    string tableCatalog = tables.GetCatalogNameByIndex(num);
+                    string tableSchema = tables.GetSchemaNameByIndex(num);
+                    string name = tables.GetTableNameByIndex(num);
                     IndexInfoCollection tableIndexes = FindIndexes(tableCatalog, tableSchema, name);
                     indexes.MergeFrom(tableIndexes);
                 }
@@ -1033,9 +1033,9 @@ namespace Asn1Codec {
             ColumnInfoCollection columns = FindColumns(catalog, schema, table);
             TypedList<EvdeFen.Sql.ColumnInfo> list = new TypedList<EvdeFen.Sql.ColumnInfo>();
             for (int i = 0; i < columns.Count(); i++) {
-                EvdeFen.Sql.ColumnInfo column = (EvdeFen.Sql.ColumnInfo)columns.ColumnAt(i);
+                EvdeFen.Sql.ColumnInfo column = columns.ColumnAt(i);
                 bool isKey = column.GetIsKey();
-                string reference = (string)column.GetReference();
+                string reference = column.GetReference();
                 bool hasReference = !string.IsNullOrEmpty(reference);
                 // A reference must look like "Table.Column", for example "Orders.Id". A reference
                 // with no dot throws.
@@ -1048,7 +1048,7 @@ namespace Asn1Codec {
                     list.Add(column);
                 }
             }
-            return new ColumnCollection((EvdeFen.Sql.ColumnInfo[])list.ToArrayOf(typeof(EvdeFen.Sql.ColumnInfo)));
+            return new ColumnCollection(list.ToArrayOf(typeof(EvdeFen.Sql.ColumnInfo)));
         }
 
         public BulkRowsStore GetQueryBuilder() {
@@ -1302,7 +1302,7 @@ namespace Asn1Codec {
                 dataAccess = new SqlDataAccess(this, null);
             }
             else {
-                Type targetType = GetSettings().GetTargetType() as Type;
+                Type targetType = GetSettings().GetTargetType();
                 if (targetType != null) {
                     // A target type from the settings replaces the one in the options and keeps
                     // the option type.
@@ -1521,8 +1521,8 @@ namespace Asn1Codec {
         }
 
         internal void LoadSettingsFrom(string settingsText) {
-            ObjectHashtable settings = (ObjectHashtable)ParameterBinder.Y(settingsText);
-            ArrayListEnumerator keys = (ArrayListEnumerator)settings.GetKeyList();
+            ObjectHashtable settings = ParameterBinder.Y(settingsText);
+            ArrayListEnumerator keys = settings.GetKeyList();
             while (keys.HasNext()) {
                 string key = (string)keys.Next();
                 StoreConnectionProperty(key, (string)settings.Get(key));
@@ -1530,7 +1530,7 @@ namespace Asn1Codec {
         }
 
         internal string GetConnectionTag() {
-            string tag = (string)context.ConnectionText;
+            string tag = context.ConnectionText;
             return tag;
         }
 
@@ -1542,7 +1542,7 @@ namespace Asn1Codec {
         public string BuildConnectionString(bool cacheKeyOnly, bool encodeValues) {
             TextBuilder builder = new TextBuilder();
             ArrayList keys = new ObjectStack2();
-            ArrayListEnumerator keyEnum = (ArrayListEnumerator)properties.GetKeyList();
+            ArrayListEnumerator keyEnum = properties.GetKeyList();
             while (keyEnum.HasNext()) {
                 string key = (string)keyEnum.Next();
                 keys.Add(key);
@@ -1619,11 +1619,11 @@ namespace Asn1Codec {
                     schemaToCheck = GetSchemaName();
                 }
                 EvdeFen.Sql.SchemaInfo schemaInfo = new EvdeFen.Sql.SchemaInfo(catalogToCheck, schemaToCheck, null);
-                cachedTables = (EvdeFen.Sql.TableInfo[])cacheManager.GetTables(schemaInfo, table, CacheObjectKind.n);
+                cachedTables = cacheManager.GetTables(schemaInfo, table, CacheObjectKind.n);
                 if (cachedTables != null) {
                     tables = new TableInfoCollection(cachedTables);
                 }
-                cachedViews = (EvdeFen.Sql.TableInfo[])cacheManager.GetTables(schemaInfo, table, CacheObjectKind.v);
+                cachedViews = cacheManager.GetTables(schemaInfo, table, CacheObjectKind.v);
                 if (cachedViews != null) {
                     views = new TableInfoCollection(cachedViews);
                 }
@@ -1641,7 +1641,7 @@ namespace Asn1Codec {
             if (!fromCache) {
                 TypedList<EvdeFen.Sql.SchemaInfo> schemas = GetSchemaList(catalog, schema);
                 for (int i = 0; i < schemas.GetCount(); i++) {
-                    EvdeFen.Sql.SchemaInfo schemaInfo = (EvdeFen.Sql.SchemaInfo)schemas.Get(i);
+                    EvdeFen.Sql.SchemaInfo schemaInfo = schemas.Get(i);
                     try {
                         EvdeFen.Sql.TableInfo[] foundTables = null;
                         // Only the kind that missed the cache is queried, and only that kind is
@@ -1705,16 +1705,16 @@ namespace Asn1Codec {
                 else {
                     schemaToCheck = GetSchemaName();
                 }
-                tables = (EvdeFen.Sql.TableInfo[])cacheManager.GetTables(new EvdeFen.Sql.SchemaInfo(catalogToCheck, schemaToCheck, null), table, type);
+                tables = cacheManager.GetTables(new EvdeFen.Sql.SchemaInfo(catalogToCheck, schemaToCheck, null), table, type);
             }
             if (tables == null) {
                 TypedList<EvdeFen.Sql.SchemaInfo> schemas = GetSchemaList(catalog, schema);
                 TableInfoCollection collected = new TableInfoCollection();
                 try {
-                    TypedEnumerator<EvdeFen.Sql.SchemaInfo> schemaEnum = (TypedEnumerator<EvdeFen.Sql.SchemaInfo>)schemas.GetTypedEnumerator();
+                    TypedEnumerator<EvdeFen.Sql.SchemaInfo> schemaEnum = schemas.GetTypedEnumerator();
                     try {
                         while (schemaEnum.MoveNext()) {
-                            EvdeFen.Sql.SchemaInfo schemaInfo = (EvdeFen.Sql.SchemaInfo)schemaEnum.Current;
+                            EvdeFen.Sql.SchemaInfo schemaInfo = schemaEnum.Current;
                             if (type == CacheObjectKind.v) {
                                 collected.MergeFrom(new TableInfoCollection(QueryViews(schemaInfo.GetCatalogName(), schemaInfo.GetSchemaName(), table)));
                             }
@@ -1728,7 +1728,7 @@ namespace Asn1Codec {
                             ((IDisposable)schemaEnum).Dispose();
                         }
                     }
-                    tables = (EvdeFen.Sql.TableInfo[])collected.ToArray();
+                    tables = collected.ToArray();
                 }
                 catch (Exception ex) {
                     throw new MelmeTro.MIRORELException("ConnectionException", MimeCodecException.GetExceptionText(ex));
@@ -1752,7 +1752,7 @@ namespace Asn1Codec {
                         }
                         filtered.Add(info);
                     }
-                    tables = (EvdeFen.Sql.TableInfo[])filtered.ToArrayOf(typeof(EvdeFen.Sql.TableInfo));
+                    tables = filtered.ToArrayOf(typeof(EvdeFen.Sql.TableInfo));
                 }
             }
             TableInfoCollection result = new TableInfoCollection(tables);
@@ -1781,7 +1781,7 @@ namespace Asn1Codec {
                             visible.Add(column);
                         }
                     }
-                    columns = (EvdeFen.Sql.ColumnInfo[])visible.ToArrayOf(typeof(EvdeFen.Sql.ColumnInfo));
+                    columns = visible.ToArrayOf(typeof(EvdeFen.Sql.ColumnInfo));
                 }
             }
             catch (Exception ex) {
@@ -1813,7 +1813,7 @@ namespace Asn1Codec {
                         matching.Add(procedure);
                     }
                 }
-                procedures = (EvdeFen.Sql.SpInfo[])matching.ToArrayOf(typeof(EvdeFen.Sql.SpInfo));
+                procedures = matching.ToArrayOf(typeof(EvdeFen.Sql.SpInfo));
             }
             AuthResult result = new AuthResult(procedures);
             if (ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SortProcedures, true)) {
@@ -1838,7 +1838,7 @@ namespace Asn1Codec {
 
         protected internal virtual EvdeFen.Sql.DbOption GetDbOption() {
             if (context.DbOption == null) {
-                context.DbOption = ConfigReader.i.Build() as EvdeFen.Sql.DbOption;
+                context.DbOption = ConfigReader.i.Build();
             }
             EvdeFen.Sql.DbOption option = context.DbOption;
             return option;
@@ -1875,7 +1875,7 @@ namespace Asn1Codec {
         internal void ValidateLocation() {
             string location = GetLocation();
             if (!string.IsNullOrEmpty(location)) {
-                string parent = (string)StringUtil.Ru(location);
+                string parent = StringUtil.Ru(location);
                 if (!StringUtil.P(parent)) {
                     throw ErrorFactory2.Y("ConnectionException", "The file or the folder provided in the connection string does not exist. Location: {0}", new object[] { location });
                 }
@@ -2000,11 +2000,11 @@ namespace Asn1Codec {
                         }
                         StoreConnectionProperty("verbosity", StringUtil.RG(level));
                     }
-                    LogChannel channel = (LogChannel)LogChannel.Acquire(logFile, verbosity, GetMaxLogFileSize());
+                    LogChannel channel = LogChannel.Acquire(logFile, verbosity, GetMaxLogFileSize());
                     if (logSource != null) {
                         channel.SetSink(logSource);
                     }
-                    string key = (string)channel.GetKey();
+                    string key = channel.GetKey();
                     logger = new ConnectionLogger(key, verbosity);
                 }
             }
@@ -2100,10 +2100,10 @@ namespace Asn1Codec {
                 return;
             }
             TypedList<MelmeTro.MIRORELItem> items = ReadConnectionItems();
-            TypedEnumerator<MelmeTro.MIRORELItem> itemEnum = (TypedEnumerator<MelmeTro.MIRORELItem>)items.GetTypedEnumerator();
+            TypedEnumerator<MelmeTro.MIRORELItem> itemEnum = items.GetTypedEnumerator();
             try {
                 while (itemEnum.MoveNext()) {
-                    MelmeTro.MIRORELItem item = (MelmeTro.MIRORELItem)itemEnum.Current;
+                    MelmeTro.MIRORELItem item = itemEnum.Current;
                     string name = item.GetAttr("info:name");
                     if (name != null) {
                         name = StringUtil.gR(MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 126, 73), "\\s+", "");
@@ -2133,10 +2133,10 @@ namespace Asn1Codec {
             }
             TypedList<MelmeTro.MIRORELItem> remainingItems = new TypedList<MelmeTro.MIRORELItem>();
             if (connectItems is TypedList<MelmeTro.MIRORELItem>) {
-                TypedEnumerator<MelmeTro.MIRORELItem> itemEnum = (TypedEnumerator<MelmeTro.MIRORELItem>)((TypedList<MelmeTro.MIRORELItem>)connectItems).GetTypedEnumerator();
+                TypedEnumerator<MelmeTro.MIRORELItem> itemEnum = ((TypedList<MelmeTro.MIRORELItem>)connectItems).GetTypedEnumerator();
                 try {
                     while (itemEnum.MoveNext()) {
-                        MelmeTro.MIRORELItem item = (MelmeTro.MIRORELItem)itemEnum.Current;
+                        MelmeTro.MIRORELItem item = itemEnum.Current;
                         string type = item.GetAttr("info:type");
                         // SUMMARY items describe the source itself and are not properties, so they
                         // are left out.
@@ -2233,12 +2233,12 @@ namespace Asn1Codec {
 
         private ColumnInfoCollection MergeAllColumns(TypedHashtable<string, ColumnInfoCollection> tables) {
             ColumnInfoCollection all = new ColumnInfoCollection();
-            ArrayListEnumerator keys = (ArrayListEnumerator)tables.GetKeyList();
+            ArrayListEnumerator keys = tables.GetKeyList();
             while (keys.HasNext()) {
                 string key = keys.Next().ToString();
                 ColumnInfoCollection tableColumns = tables.Get2(key);
                 for (int i = 0; i < tableColumns.Count(); i++) {
-                    EvdeFen.Sql.ColumnInfo column = (EvdeFen.Sql.ColumnInfo)tableColumns.ColumnAt(i);
+                    EvdeFen.Sql.ColumnInfo column = tableColumns.ColumnAt(i);
                     // Two tables that expose the same column name and alias make an unqualified
                     // wildcard ambiguous, so this throws instead of picking one.
                     if (!all.HasColumn(column.GetColumnName(), column.GetColumnAlias())) {
@@ -2256,7 +2256,7 @@ namespace Asn1Codec {
 
         private ColumnInfoCollection ResolveStatementColumns(EvdeFen.Sql.SqlStatement statement, TypedHashtable<string, ColumnInfoCollection> tables) {
             ColumnInfoCollection columns = new ColumnInfoCollection();
-            EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlColumn> columnEnum = (EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlColumn>)statement.GetColumns().GetEnumerator();
+            EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlColumn> columnEnum = statement.GetColumns().GetEnumerator();
             try {
                 while (columnEnum.MoveNext()) {
                     EvdeFen.Sql.SqlColumn column = (EvdeFen.Sql.SqlColumn)(object)columnEnum.Current;
@@ -2314,7 +2314,7 @@ namespace Asn1Codec {
             // WITH clause queries are resolved first and stored under their names, so later
             // references to a CTE find its columns in the map.
             if (statement.GetWithClause() != null) {
-                EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlTable> withEnum = (EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlTable>)statement.GetWithClause().GetEnumerator();
+                EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlTable> withEnum = statement.GetWithClause().GetEnumerator();
                 try {
                     while (withEnum.MoveNext()) {
                         EvdeFen.Sql.SqlTable target = (EvdeFen.Sql.SqlTable)(object)withEnum.Current;
@@ -2345,7 +2345,7 @@ namespace Asn1Codec {
                 hasMultipleSources = true;
             }
             if (joins != null) {
-                EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlJoin> joinEnum = (EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlJoin>)((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlJoin>)joins).GetEnumerator();
+                EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlJoin> joinEnum = ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlJoin>)joins).GetEnumerator();
                 try {
                     while (joinEnum.MoveNext()) {
                         EvdeFen.Sql.SqlJoin join = (EvdeFen.Sql.SqlJoin)(object)joinEnum.Current;
@@ -2361,7 +2361,7 @@ namespace Asn1Codec {
                 }
             }
             if (tableRefs is EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>) {
-                EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlTable> tableEnum = (EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlTable>)((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)tableRefs).GetEnumerator();
+                EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlTable> tableEnum = ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)tableRefs).GetEnumerator();
                 try {
                     while (tableEnum.MoveNext()) {
                         EvdeFen.Sql.SqlTable element = (EvdeFen.Sql.SqlTable)(object)tableEnum.Current;
@@ -2402,7 +2402,7 @@ namespace Asn1Codec {
                 // including a CTE, is not queried again.
                 if (!MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(tables, virtualTableName, 227, 220)) {
                     string pseudoColumns = GetConnectionProperty("PseudoColumns");
-                    ColumnInfoCollection columns = FindColumnsFiltered(table.GetCatalog(), table.GetSchema(), table.GetName(), true).FilterColumns(table.GetName(), false, pseudoColumns) as ColumnInfoCollection;
+                    ColumnInfoCollection columns = FindColumnsFiltered(table.GetCatalog(), table.GetSchema(), table.GetName(), true).FilterColumns(table.GetName(), false, pseudoColumns);
                     if (hasMultipleSources) {
                         columns = ToPlainColumns(columns);
                     }
@@ -2423,7 +2423,7 @@ namespace Asn1Codec {
                 }
                 node = new TableFilterProxy((EvdeFen.Sql.IDataAccess)node, this);
                 TypedList<EvdeFen.Sql.TableInfo> tables = new TypedList<EvdeFen.Sql.TableInfo>();
-                EvdeFen.Sql.TableInfo[] info = (EvdeFen.Sql.TableInfo[])((EvdeFen.Sql.IDataAccess)node).GetTables(catalog, schema, tableName);
+                EvdeFen.Sql.TableInfo[] info = ((EvdeFen.Sql.IDataAccess)node).GetTables(catalog, schema, tableName);
                 bool upperCase = UsesUpperCaseIdentifiers();
                 bool returnCatalog = GetConnectionBool("ReturnCatalog", true);
                 bool returnSchema = GetConnectionBool("ReturnSchema", true);
@@ -2447,7 +2447,7 @@ namespace Asn1Codec {
                         EvdeFen.Sql.TableInfo copy = new EvdeFen.Sql.TableInfo(catalogValue, schemaValue, name, item.GetTableType(), item.GetProperties(), item.GetRemark(), item.GetIsHidden(), item.GetExtraInfo());
                         tables.Add(copy);
                     }
-                    info = (EvdeFen.Sql.TableInfo[])tables.ToArrayOf(typeof(EvdeFen.Sql.TableInfo));
+                    info = tables.ToArrayOf(typeof(EvdeFen.Sql.TableInfo));
                 }
                 long end = Clock.F();
                 message.Append(" ").Append(TraceMessages.FormatMessage("Success: {0} results ({1} ms).", new object[] { info.Length, end - start }));
@@ -2473,7 +2473,7 @@ namespace Asn1Codec {
                 node = new TableFilterProxy((EvdeFen.Sql.IDataAccess)node, this);
                 TypedList<EvdeFen.Sql.TableInfo> tables = new TypedList<EvdeFen.Sql.TableInfo>();
                 EvdeFen.Sql.TableInfo[] info = null;
-                info = (EvdeFen.Sql.TableInfo[])((EvdeFen.Sql.IDataAccess)node).GetViews(catalog, schema, tableName);
+                info = ((EvdeFen.Sql.IDataAccess)node).GetViews(catalog, schema, tableName);
                 bool upperCase = UsesUpperCaseIdentifiers();
                 bool returnCatalog = GetConnectionBool("ReturnCatalog", true);
                 bool returnSchema = GetConnectionBool("ReturnSchema", true);
@@ -2497,7 +2497,7 @@ namespace Asn1Codec {
                         EvdeFen.Sql.TableInfo copy = new EvdeFen.Sql.TableInfo(catalogValue, schemaValue, name, item.GetTableType(), item.GetProperties(), item.GetRemark(), item.GetIsHidden(), item.GetExtraInfo());
                         tables.Add(copy);
                     }
-                    info = (EvdeFen.Sql.TableInfo[])tables.ToArrayOf(typeof(EvdeFen.Sql.TableInfo));
+                    info = tables.ToArrayOf(typeof(EvdeFen.Sql.TableInfo));
                 }
                 long end = Clock.F();
                 message.Append(" ").Append(TraceMessages.FormatMessage("Success: {0} results ({1} ms).", new object[] { info.Length, end - start }));
@@ -2534,14 +2534,14 @@ namespace Asn1Codec {
                     else {
                         schemaToCheck = GetSchemaName();
                     }
-                    info = (EvdeFen.Sql.SpInfo[])cacheManager.GetProcedures(new EvdeFen.Sql.SchemaInfo(catalogToCheck, schemaToCheck, null), procedureName);
+                    info = cacheManager.GetProcedures(new EvdeFen.Sql.SchemaInfo(catalogToCheck, schemaToCheck, null), procedureName);
                 }
                 if (info == null) {
                     if (GetConnectionBool("cachemetadata", false)) {
                         node = new ChainedDataAccess((EvdeFen.Sql.IDataConnection)this, (EvdeFen.Sql.IDataAccess)node);
                     }
                     TypedList<EvdeFen.Sql.SpInfo> procedures = new TypedList<EvdeFen.Sql.SpInfo>();
-                    info = (EvdeFen.Sql.SpInfo[])((EvdeFen.Sql.IDataAccess)node).GetProcedures(catalog, schema, procedureName);
+                    info = ((EvdeFen.Sql.IDataAccess)node).GetProcedures(catalog, schema, procedureName);
                     bool upperCase = UsesUpperCaseIdentifiers();
                     bool returnCatalog = GetConnectionBool("ReturnCatalog", true);
                     bool returnSchema = GetConnectionBool("ReturnSchema", true);
@@ -2565,7 +2565,7 @@ namespace Asn1Codec {
                             EvdeFen.Sql.SpInfo copy = new EvdeFen.Sql.SpInfo(catalogValue, schemaValue, name, item.GetProcedureType(), item.GetDescription(), item.GetExtraInfo());
                             procedures.Add(copy);
                         }
-                        info = (EvdeFen.Sql.SpInfo[])procedures.ToArrayOf(typeof(EvdeFen.Sql.SpInfo));
+                        info = procedures.ToArrayOf(typeof(EvdeFen.Sql.SpInfo));
                     }
                     if (GetConnectionBool("cachemetadataprocedures", ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.CacheMetadataProcedures, true))) {
                         // An empty result is cached as an empty array, so a procedure that is not
@@ -2677,7 +2677,7 @@ namespace Asn1Codec {
             CacheConfig config;
             try {
                 // An unparsable connection string gives default cache settings, not an error.
-                config = CacheConfig.ParseConfig(GetConnectionString(false)) as CacheConfig;
+                config = CacheConfig.ParseConfig(GetConnectionString(false));
             }
             catch (Exception) {
                 config = new CacheConfig();
@@ -2694,7 +2694,7 @@ namespace Asn1Codec {
             TypedList<EvdeFen.Sql.ColumnInfo> list = new TypedList<EvdeFen.Sql.ColumnInfo>();
             if (source != null) {
                 for (int num = 0; num < source.Count(); num++) {
-                    EvdeFen.Sql.ColumnInfo k = (EvdeFen.Sql.ColumnInfo)source.GetAt(num);
+                    EvdeFen.Sql.ColumnInfo k = source.GetAt(num);
                     EvdeFen.Sql.ColumnInfo p = new EvdeFen.Sql.ColumnInfo(
                             num,
                             k.GetId(),

@@ -379,8 +379,8 @@ namespace Asn1Codec {
                 last.SetRecordType(flags);
             }
             if (isDirectory && recurse) {
-                FileNode copy = (FileNode)node.Clone();
-                string[] children = copy.GetChildNames() as string[];
+                FileNode copy = node.Clone();
+                string[] children = copy.GetChildNames();
                 if (children == null) {
                     return;
                 }
@@ -408,8 +408,8 @@ namespace Asn1Codec {
             if (directory == "") {
                 directory = ".";
             }
-            FileNode folder = (FileNode)new FileNode(directory).Clone();
-            string[] names = folder.GetChildNames() as string[];
+            FileNode folder = new FileNode(directory).Clone();
+            string[] names = folder.GetChildNames();
             if (names == null) {
                 return;
             }

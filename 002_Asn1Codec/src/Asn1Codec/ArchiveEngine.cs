@@ -1170,7 +1170,7 @@ namespace Asn1Codec
 				returnValue = BufferHelper.o(file, 0, 1);
 			else if (slash == -1)
 				returnValue = "";
-			else if (slash > 1 && (file as string)[slash - 1] == ':')
+			else if (slash > 1 && file[slash - 1] == ':')
 				returnValue = BufferHelper.o(file, 0, slash + 1); // handle drive without / after it
 			else
 				returnValue = BufferHelper.o(file, 0, slash);

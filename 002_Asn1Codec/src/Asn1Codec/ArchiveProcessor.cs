@@ -38,7 +38,7 @@ namespace Asn1Codec
 			mode = 0;
 			entryState.Stream = null;
 			archiveData = null;
-			entryState.Buffer = (byte[])SessionBase.EmptyBytes;
+			entryState.Buffer = SessionBase.EmptyBytes;
 			entryState.IsFinal = false;
 			fileComment = "";
 			fileName = "";
@@ -134,7 +134,7 @@ namespace Asn1Codec
 		{
 			if (entryState.Buffer == null)
 			{
-				return (byte[])SessionBase.EmptyBytes;
+				return SessionBase.EmptyBytes;
 			}
 			return entryState.Buffer;
 		}
@@ -748,7 +748,7 @@ namespace Asn1Codec
 			mode = 0;
 			entryState.Stream = null;
 			archiveData = null;
-			entryState.Buffer = (byte[])SessionBase.EmptyBytes;
+			entryState.Buffer = SessionBase.EmptyBytes;
 			fileComment = "";
 			sourcePath = "";
 			fileName = "";

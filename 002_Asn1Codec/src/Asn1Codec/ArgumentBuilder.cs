@@ -43,9 +43,9 @@ namespace Asn1Codec
             // A space is placed only between arguments, so the first one has no leading space.
             if (ValueHelper.MeasureStringLength<string>(this.pair.Value, 435, 422) > 0)
             {
-                this.pair.Value = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.pair.Value, " ", 488, '\u01D1') as string;
+                this.pair.Value = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.pair.Value, " ", 488, '\u01D1');
             }
-            this.pair.Value = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.pair.Value, name, 338, '\u016B') as string;
+            this.pair.Value = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.pair.Value, name, 338, '\u016B');
         }
 
         public void AppendOptionalArgument(string id, bool isGlobal)
@@ -53,9 +53,9 @@ namespace Asn1Codec
             // Without isGlobal the id is joined straight onto the previous text with no space.
             if (ValueHelper.MeasureStringLength<string>(this.pair.Value, 975, 986) > 0 && isGlobal)
             {
-                this.pair.Value = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.pair.Value, " ", 782, '\u0337') as string;
+                this.pair.Value = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.pair.Value, " ", 782, '\u0337');
             }
-            this.pair.Value = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.pair.Value, id, 316, '\u0105') as string;
+            this.pair.Value = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.pair.Value, id, 316, '\u0105');
         }
 
         public bool ContainsArgument(string searchString)

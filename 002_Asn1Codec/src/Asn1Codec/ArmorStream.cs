@@ -127,7 +127,7 @@ namespace Asn1Codec
 			textBuffer = new byte[1572864];
 			Reset();
 			
-			string version = (string)CryptoHelper4.Y();
+			string version = CryptoHelper4.Y();
 			if (!BufferHelper.IsNullOrEmpty(version))
 			{
 				headerKeys.P("Version");
@@ -169,7 +169,7 @@ namespace Asn1Codec
 		/// </summary>
 		public string GetHeaderKey(int index)
 		{
-			return (string)headerKeys.J(index);
+			return headerKeys.J(index);
 		}
 
 		/// <summary>
@@ -187,7 +187,7 @@ namespace Asn1Codec
 		/// </summary>
 		public string GetHeaderValue(int index)
 		{
-			return (string)context.archive.J(index);
+			return context.archive.J(index);
 		}
 
 		/// <summary>

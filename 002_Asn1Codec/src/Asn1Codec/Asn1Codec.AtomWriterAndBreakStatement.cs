@@ -36,7 +36,7 @@ namespace Asn1Codec {
 			namespaces.Put("x",@"xmlns:x=""http://www.melmetro.com/ns?BeldeVio/v2/anonymous/""");
 			namespaces.Put("dc",@"xmlns:dc=""http://purl.org/dc/elements/1.1/""");
 			if(c != null && state.handle == null)
-				state.handle = (FeedElement)(c.GetCurrentItem());
+				state.handle = c.GetCurrentItem();
 			if(state.handle != null){
 				state.handle.SetAttribute("rss:generator", Utilities2.XmlEscape(GeneratorName));
 				object p = state.handle.GetAttributeTable();
@@ -75,7 +75,7 @@ namespace Asn1Codec {
 				if( (colon = (ns.IndexOf(':'))) != -1){
 					string p = ByteConverter.Substring(ns, 0, colon);
 					if(!p.Equals("rss") && this.namespaces.Get(p) == null){
-						string uri = (string)c.LookupAttribute(p);
+						string uri = c.LookupAttribute(p);
 						if(uri != null){
 							declaration.BuildDeclaration(p, uri);
 							this.namespaces.Put(p, declaration.Declaration);
@@ -134,7 +134,7 @@ namespace Asn1Codec {
 			an = an + IdentifierFormatter.GetExceptionMessage(e, 'ɰ', 630);
 			if(!state.flag){
 				if(c != null && state.handle == null)
-					state.handle = c.GetCurrentItem() as FeedElement;
+					state.handle = c.GetCurrentItem();
 				if(state.handle != null){
 					state.handle.SetAttribute("rss:title", "Error code: " + IdentifierFormatter.GetExceptionMessage(e, '̉', 783));
 					state.handle.SetAttribute("rss:description", "Error : " + IdentifierFormatter.GetExceptionMessage(e, '˴', 754));
@@ -148,7 +148,7 @@ namespace Asn1Codec {
 		}
 		public void SetResponseHeaders(RequestContext c){
 			if(state.handle == null)
-				state.handle = c.GetCurrentItem() as FeedElement;
+				state.handle = c.GetCurrentItem();
 			if(c.output.Formats.GetCount() > 0){
 				object keyword = (KeywordBase)(c.output.Formats.ReadAt(0));
 				if((KeywordBase)keyword != null){
@@ -156,7 +156,7 @@ namespace Asn1Codec {
 				}
 			}else{
 				object opName = state.handle.ResolveValue("_opname", false);
-				if((object)opName as string != null){
+				if(opName as string != null){
 					this.operation = (OperationInfo)c.output.Operations.Get((string)opName);
 				}
 			}			

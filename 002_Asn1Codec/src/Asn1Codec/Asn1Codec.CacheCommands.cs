@@ -60,7 +60,7 @@ namespace Asn1Codec
     /// <returns>List of modified tables.</returns>
     public TypedHashtable<string, SqlTable> GetTables()
     {
-      return O as TypedHashtable<string, SqlTable>;
+      return O;
     }
 
     /// <summary>
@@ -79,7 +79,7 @@ namespace Asn1Codec
         name = TrimName(table.GetName());
         if (!StringUtil.ru(name, table.GetName()))
         {
-          string key = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(table.GetName(), 971, 1020);
+          string key = MelmeTro.includes.infoModal_rst.GetPathPart<string>(table.GetName(), 971, 1020);
           if (!O.ContainsKey(key))
           {
             O.Put(key,
@@ -150,19 +150,19 @@ namespace Asn1Codec
         // In global mode an aliased column is looked up by its alias, matching the keys added in
         // BuildRenamedColumns.
         string name = (column).HasAlias() && isGlobal ? column.GetAlias() : column.GetColumnName();
-        string tb_name = (string)StringUtil.Rl(column.GetTableName());
+        string tb_name = StringUtil.Rl(column.GetTableName());
         // An unqualified column is looked up under the statement's own table.
         if (StringUtil.aR(tb_name))
         {
-          tb_name = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(_statement.GetTableName(), 752, 711);
+          tb_name = MelmeTro.includes.infoModal_rst.GetPathPart<string>(_statement.GetTableName(), 752, 711);
         }
 
         if (renamedColumns.ContainsKey(tb_name))
         {
-          TypedHashtable<string, string> cols = (TypedHashtable<string, string>)renamedColumns.Get2(tb_name);
+          TypedHashtable<string, string> cols = renamedColumns.Get2(tb_name);
           if (cols.ContainsKey(name))
           {
-            name = (string)cols.Get2(name);
+            name = cols.Get2(name);
           }
         }
 
@@ -222,11 +222,11 @@ namespace Asn1Codec
       TypedHashtable<string, TypedHashtable<string, string>> table_renamed_columns = new TypedHashtable<string, TypedHashtable<string, string>>();
       if (columns != null && columns.GetCount() > 0)
       {
-        ArrayListEnumerator keys = (ArrayListEnumerator)columns.GetKeyList();
+        ArrayListEnumerator keys = columns.GetKeyList();
         while (keys.HasNext())
         {
           string table_name = (string)keys.Next();
-          ColumnInfoCollection col = (ColumnInfoCollection)columns.Get2(table_name);
+          ColumnInfoCollection col = columns.Get2(table_name);
 
           // Short names must be unique only within one table, so each table gets its own used
           // list.
@@ -235,7 +235,7 @@ namespace Asn1Codec
           table_renamed_columns.Put(table_name, l1);
           for (int i = 0; i < col.B(); i++)
           {
-            EvdeFen.Sql.ColumnInfo cinfo = (EvdeFen.Sql.ColumnInfo)col.ColumnAt(i);
+            EvdeFen.Sql.ColumnInfo cinfo = col.ColumnAt(i);
             string name = ShortenName(used, cinfo.GetColumnName(), maxColumnLength, X);
             used.Add(name);
             l1.Put(cinfo.GetColumnName(), name);
@@ -254,11 +254,11 @@ namespace Asn1Codec
 
           if (StringUtil.aR(table_name))
           {
-            table_name = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(statement.GetTableName(), 789, 802);
+            table_name = MelmeTro.includes.infoModal_rst.GetPathPart<string>(statement.GetTableName(), 789, 802);
           }
           else
           {
-            table_name = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(table_name, 135, 176);
+            table_name = MelmeTro.includes.infoModal_rst.GetPathPart<string>(table_name, 135, 176);
           }
 
           TypedList<string> used;
@@ -268,8 +268,8 @@ namespace Asn1Codec
           // table.
           if (t_sel_columns.ContainsKey(table_name))
           {
-            used = (TypedList<string>)t_sel_columns.Get2(table_name);
-            l1 = (TypedHashtable<string, string>)table_renamed_columns.Get2(table_name);
+            used = t_sel_columns.Get2(table_name);
+            l1 = table_renamed_columns.Get2(table_name);
           }
           else
           {
@@ -277,7 +277,7 @@ namespace Asn1Codec
             t_sel_columns.Put(table_name, used);
             if (table_renamed_columns.ContainsKey(table_name))
             {
-              l1 = (TypedHashtable<string, string>)table_renamed_columns.Get2(table_name);
+              l1 = table_renamed_columns.Get2(table_name);
             }
             else
             {
@@ -488,7 +488,7 @@ namespace Asn1Codec
       catch (Exception e)
       {
         connection.CloseConnection();
-        throw SqlErrors.AsComException((Exception)e);
+        throw SqlErrors.AsComException(e);
       }
 
       return reader as IDataReader;
@@ -516,7 +516,7 @@ namespace Asn1Codec
       catch (Exception e)
       {
         connection.CloseConnection();
-        throw SqlErrors.AsComException((Exception)e);
+        throw SqlErrors.AsComException(e);
       }
 
       return result as IResultSet;
@@ -565,7 +565,7 @@ namespace Asn1Codec
           || (parser as SqlParser).GetCache().GetCacheStatement()
               is SqlGetDeletedStatement);
 
-      V = (SqlCacheManager)ConnectionContext.GetSchemaCache();
+      V = ConnectionContext.GetSchemaCache();
 
       // A connection assigned with AssignConnection takes precedence over the cache manager's
       // shared access.
@@ -635,7 +635,7 @@ namespace Asn1Codec
       else
       {
         throw ErrorFactory2.Y("CacheStatement", "Unsupported cache query: {0}",
-          new object[] { BaseDataStatement.CreateBuilder().Build(((SqlCacheStatement)global_statement).GetCacheStatement()) });
+          new object[] { BaseDataStatement.CreateBuilder().Build(global_statement.GetCacheStatement()) });
       }
 
       return result as IResultSet;
@@ -673,7 +673,7 @@ namespace Asn1Codec
         set = new EmptyResultSet(rowsAffected);
       }
 
-      return set as IResultSet;
+      return set;
     }
 
     private string EnsureCacheName()
@@ -711,7 +711,7 @@ namespace Asn1Codec
       // cache provider and connection string.
       if (ConnectionContext.GetConnectionBool("autocache", false))
       {
-        connection = (CacheDataAccess)(una as SqlCacheManager).cacheAccess;
+        connection = (una as SqlCacheManager).cacheAccess;
       }
       else
       {
@@ -778,7 +778,7 @@ namespace Asn1Codec
         throw SqlErrors.AsComException((Exception)_x2);
       }
 
-      return txn_statement as IResultSet;
+      return txn_statement;
     }
   }
 
@@ -854,7 +854,7 @@ namespace Asn1Codec
           ConnectionContext.LogMessage(
             "Cache failed: " + StringUtil.cP(ex) + ".", 0);
 
-          throw SqlErrors.AsComException((Exception)ex);
+          throw SqlErrors.AsComException(ex);
         }
       }
       finally

@@ -244,12 +244,12 @@ namespace Asn1Codec
         {
             // The read methods have no try/catch, so an OpmlException from the certificate
             // accessors reaches the caller unwrapped.
-            return (System.String)this.keystore.GetCertificate().Wc();
+            return this.keystore.GetCertificate().Wc();
         }
 
         public System.Byte[] ReadBytes()
         {
-            return (System.Byte[])this.keystore.GetCertificate().P();
+            return this.keystore.GetCertificate().P();
         }
 
         public void WriteRaw(System.Byte[] ex)
@@ -295,12 +295,12 @@ namespace Asn1Codec
 
         public System.String ReadChars()
         {
-            return (System.String)this.keystore.GetCertificate().Wo();
+            return this.keystore.GetCertificate().Wo();
         }
 
         public System.String ReadCharSequence()
         {
-            return (System.String)this.keystore.GetCertificate().WB();
+            return this.keystore.GetCertificate().WB();
         }
 
         public void WriteLabel(System.String ex)
@@ -317,37 +317,37 @@ namespace Asn1Codec
 
         public System.String ReadEnumerableText()
         {
-            return (System.String)this.keystore.GetCertificate().Tg();
+            return this.keystore.GetCertificate().Tg();
         }
 
         public System.String ReadObjectText()
         {
-            return (System.String)this.keystore.GetCertificate().WP();
+            return this.keystore.GetCertificate().WP();
         }
 
         public System.String ReadEquatableText()
         {
-            return (System.String)this.keystore.GetCertificate().TQ();
+            return this.keystore.GetCertificate().TQ();
         }
 
         public System.Boolean HasData()
         {
-            return (System.Boolean)this.keystore.GetCertificate().Wz();
+            return this.keystore.GetCertificate().Wz();
         }
 
         public System.String ReadKeyText()
         {
-            return (System.String)this.keystore.GetCertificate().WF();
+            return this.keystore.GetCertificate().WF();
         }
 
         public System.String ReadCloneableText()
         {
-            return (System.String)this.keystore.GetCertificate().TW();
+            return this.keystore.GetCertificate().TW();
         }
 
         public System.String ReadComparableText()
         {
-            return (System.String)this.keystore.GetCertificate().TB();
+            return this.keystore.GetCertificate().TB();
         }
 
         public void WriteTag(System.String ex)
@@ -364,22 +364,22 @@ namespace Asn1Codec
 
         public System.Int32 ReadCount()
         {
-            return (System.Int32)this.keystore.GetCertificate().Tm();
+            return this.keystore.GetCertificate().Tm();
         }
 
         public System.String ReadSortableName()
         {
-            return (System.String)this.keystore.GetCertificate().Ta();
+            return this.keystore.GetCertificate().Ta();
         }
 
         public System.String ReadIdentity()
         {
-            return (System.String)this.keystore.GetCertificate().Tc();
+            return this.keystore.GetCertificate().Tc();
         }
 
         public System.Byte[] ReadBlob()
         {
-            return (System.Byte[])this.keystore.GetCertificate().c();
+            return this.keystore.GetCertificate().c();
         }
 
         public void WriteBlob(System.Byte[] ex)
@@ -420,7 +420,7 @@ namespace Asn1Codec
 
         public System.String ReadTextValue()
         {
-            return (System.String)this.keystore.GetCertificate().o();
+            return this.keystore.GetCertificate().o();
         }
 
         public void WriteIdentity(System.String ex)
@@ -437,7 +437,7 @@ namespace Asn1Codec
 
         public System.Int32 ReadEnumIndex()
         {
-            return (System.Int32)this.keystore.GetCertificate().r();
+            return this.keystore.GetCertificate().r();
         }
 
         /// <summary>
@@ -525,7 +525,7 @@ namespace Asn1Codec
                 // The input is normalized by the library call before matching, so the cases below
                 // compare against its result rather than the raw text. A null result falls through
                 // to the invalid-value exception.
-                System.String eof = MelmeTro.unauth_rst.NormalizeName<System.String>(ex, 168, 254) as System.String;
+                System.String eof = MelmeTro.unauth_rst.NormalizeName<System.String>(ex, 168, 254);
                 if (eof != null)
                 {
                     switch (eof)
@@ -580,7 +580,7 @@ namespace Asn1Codec
 
         public System.String ReadFormatName()
         {
-            return (System.String)this.keystore.GetCertificate().Wx();
+            return this.keystore.GetCertificate().Wx();
         }
 
         public void WriteFormat(System.String ex)
@@ -597,27 +597,27 @@ namespace Asn1Codec
 
         public System.String ReadTextList()
         {
-            return (System.String)this.keystore.GetCertificate().WT();
+            return this.keystore.GetCertificate().WT();
         }
 
         public System.String ReadSignature()
         {
-            return (System.String)this.keystore.GetCertificate().TE();
+            return this.keystore.GetCertificate().TE();
         }
 
         public System.String ReadIssuer()
         {
-            return (System.String)this.keystore.GetCertificate().TD();
+            return this.keystore.GetCertificate().TD();
         }
 
         public System.String ReadDisplayName()
         {
-            return (System.String)this.keystore.GetCertificate().To();
+            return this.keystore.GetCertificate().To();
         }
 
         public System.String ReadSerialText()
         {
-            return (System.String)this.keystore.GetCertificate().Tr();
+            return this.keystore.GetCertificate().Tr();
         }
 
         public void WriteTitle(System.String ex)
@@ -634,7 +634,7 @@ namespace Asn1Codec
 
         public System.Int32 ReadFlags()
         {
-            return (System.Int32)this.keystore.GetCertificate().TH();
+            return this.keystore.GetCertificate().TH();
         }
 
         public void WriteFlags(System.Int32 ex)
@@ -651,14 +651,14 @@ namespace Asn1Codec
 
         public System.String ReadLabel()
         {
-            return (System.String)this.keystore.GetCertificate().Tu();
+            return this.keystore.GetCertificate().Tu();
         }
 
         public void RemoveItem(System.Int32 ex)
         {
             // The index goes straight to the list, so an index out of range raises the list's own
             // exception, not a CryptoWrapperException, because there is no catch here.
-            this.keystore.IsSecurityBypassed().RemoveAt((System.Int32)ex);
+            this.keystore.IsSecurityBypassed().RemoveAt(ex);
         }
 
         public void ClearItems()
@@ -675,7 +675,7 @@ namespace Asn1Codec
 
         public System.Int32 CountItems()
         {
-            return (System.Int32)this.keystore.IsSecurityBypassed().Count;
+            return this.keystore.IsSecurityBypassed().Count;
         }
 
         public System.Boolean GetItemFlag(System.Int32 ex)
@@ -687,12 +687,12 @@ namespace Asn1Codec
 
         public System.String GetItemName(System.Int32 ex)
         {
-            return (System.String)((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetDivFlag();
+            return ((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetDivFlag();
         }
 
         public System.Byte[] GetItemData(System.Int32 ex)
         {
-            return (System.Byte[])((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetContent();
+            return ((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetContent();
         }
 
         public System.String GetItemText(System.Int32 ex)
@@ -701,7 +701,7 @@ namespace Asn1Codec
             {
                 // The item bytes are decoded with the manager's current charset, so changing the
                 // charset changes the text read back for bytes that are already stored.
-                return (System.String)TextBytes.B(((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetContent(), this.keystore.GetCharset());
+                return TextBytes.B(((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetContent(), this.keystore.GetCharset());
             }
             catch (OpmlException ex1)
             {
@@ -756,7 +756,7 @@ namespace Asn1Codec
 
         public System.String ReadStoredName()
         {
-            return (System.String)this.keystore.GetStoreName();
+            return this.keystore.GetStoreName();
         }
 
         public void WriteNamed(System.String ex)
@@ -920,7 +920,7 @@ namespace Asn1Codec
         {
             try
             {
-                return (System.String)this.keystore.QueryProperty((System.String)ex);
+                return this.keystore.QueryProperty((System.String)ex);
             }
             catch (OpmlException ex1)
             {
@@ -993,7 +993,7 @@ namespace Asn1Codec
         {
             try
             {
-                return (System.String)this.keystore.CreateCertificateRequest(ex, exx);
+                return this.keystore.CreateCertificateRequest(ex, exx);
             }
             catch (OpmlException ex1)
             {
@@ -1041,7 +1041,7 @@ namespace Asn1Codec
         {
             try
             {
-                return (System.String)this.keystore.EnumerateCurrentUserStores();
+                return this.keystore.EnumerateCurrentUserStores();
             }
             catch (OpmlException ex)
             {
@@ -1053,7 +1053,7 @@ namespace Asn1Codec
         {
             try
             {
-                return (System.String)this.keystore.ReadProviderInfo();
+                return this.keystore.ReadProviderInfo();
             }
             catch (OpmlException ex)
             {
@@ -1065,7 +1065,7 @@ namespace Asn1Codec
         {
             try
             {
-                return (System.String)this.keystore.EnumerateLocalMachineStores();
+                return this.keystore.EnumerateLocalMachineStores();
             }
             catch (OpmlException ex)
             {
@@ -1077,7 +1077,7 @@ namespace Asn1Codec
         {
             try
             {
-                return (System.String)this.keystore.SerializeCertificateChain();
+                return this.keystore.SerializeCertificateChain();
             }
             catch (OpmlException ex)
             {
@@ -1101,7 +1101,7 @@ namespace Asn1Codec
         {
             try
             {
-                return (System.String)this.keystore.ReadCertificateFromPath(ex);
+                return this.keystore.ReadCertificateFromPath(ex);
             }
             catch (OpmlException ex1)
             {
@@ -1139,7 +1139,7 @@ namespace Asn1Codec
         {
             try
             {
-                return (System.String)this.keystore.BuildCertificateChain();
+                return this.keystore.BuildCertificateChain();
             }
             catch (OpmlException ex)
             {
@@ -1151,7 +1151,7 @@ namespace Asn1Codec
         {
             try
             {
-                return (System.String)this.keystore.EncodeCertificateData(ex, exx);
+                return this.keystore.EncodeCertificateData(ex, exx);
             }
             catch (OpmlException ex1)
             {

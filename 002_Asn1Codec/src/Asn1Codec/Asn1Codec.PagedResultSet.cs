@@ -490,7 +490,7 @@ namespace Asn1Codec {
       {
         return null;
       }
-      return (MelmeTro.MIRORELItem)Items.Get(RowIndex);
+      return Items.Get(RowIndex);
     }
 
     protected internal override void CopyStateTo(ResultSetBase paramCResultSet)
@@ -778,7 +778,7 @@ namespace Asn1Codec {
       for (int i = 0; i < Statement.GetColumns().Size(); i++)
       {
         ColumnSlot mapping = new ColumnSlot();
-        EvdeFen.Sql.SqlColumnMeta columnMeta = (EvdeFen.Sql.SqlColumnMeta)Statement.GetColumns().Get(i).GetMetadata();
+        EvdeFen.Sql.SqlColumnMeta columnMeta = Statement.GetColumns().Get(i).GetMetadata();
 
         System.IComparable iPropEntry;
 

@@ -238,10 +238,10 @@ namespace Asn1Codec {
             this.validity = 1;
         }
         public UserIdPacket GetPackets() {
-            return (UserIdPacket)this.userId;
+            return this.userId;
         }
         public string GetPassword() {
-            return (string)this.userId.GetLength();
+            return this.userId.GetLength();
         }
         public int GetKeyVersion() {
             return PacketFactory.IsEmptyPacket(this.storage.D) ? 0 : this.storage.D.KeyExpirationTime();
@@ -376,15 +376,15 @@ namespace Asn1Codec {
             this.storage.C.l();
             // Only the first 8 bytes (KeyIdLength) are hex-encoded. The shared buffer C is cleared
             // first, so earlier results are not kept.
-            CryptoHelper4.AppendEncodedData(((SignaturePacket)this.GetSubkey(p)).IsComplete(), 8,
+            CryptoHelper4.AppendEncodedData(this.GetSubkey(p).IsComplete(), 8,
                   this.storage.C);
-            return (string)this.storage.C.o();
+            return this.storage.C.o();
         }
         public string GetUserIdAt(int p) {
             if (p < 0 || p >= this.storage.J.v()) {
                 throw new OpmlException(508, "Invalid index, should not happen!");
             }
-            return (string)this.storage.J.J(p);
+            return this.storage.J.J(p);
         }
         public void SetUserIdAt(int p, string z) {
             if (p < 0 || p >= this.storage.J.v()) {
@@ -396,13 +396,13 @@ namespace Asn1Codec {
             return ((SignaturePacket)this.GetSubkey(p)).CreationTime();
         }
         public int GetSubkeyUsage(int p) {
-            return ((SignaturePacket)this.GetSubkey(p)).SignatureType();
+            return this.GetSubkey(p).SignatureType();
         }
         public int GetSubkeyAlgorithm(int p) {
-            return ((SignaturePacket)this.GetSubkey(p)).PublicKeyAlgorithm();
+            return this.GetSubkey(p).PublicKeyAlgorithm();
         }
         public int GetSubkeyVersion(int p) {
-            return ((SignaturePacket)this.GetSubkey(p)).IsCritical();
+            return this.GetSubkey(p).IsCritical();
         }
         public void VerifyUserId(PublicKeyPacket p) {
             // States 2 and 4 are final, so later calls do nothing. On failure the method throws
@@ -505,14 +505,14 @@ namespace Asn1Codec {
             ByteBuffer3 p = new ByteBuffer3();
             this.keyPacket.WriteKeyId(p);
             CryptoHelper4.AppendEncodedData(p.r(), p.Q(), this.keyIdBuffer);
-            return (string)this.keyIdBuffer.o();
+            return this.keyIdBuffer.o();
         }
         public string GetFingerprintString() {
             this.state.O.l();
             ByteBuffer3 p = new ByteBuffer3();
             this.keyPacket.ComputeFingerprint(p);
             CryptoHelper4.AppendEncodedData(p.r(), p.Q(), this.state.O);
-            return (string)this.state.O.o();
+            return this.state.O.o();
         }
         public int GetSubkeyVersion() {
             return this.keyPacket.GetAlgorithm();
@@ -680,7 +680,7 @@ namespace Asn1Codec {
             return (SignaturePacket)this.revocation.Payload;
         }
         public PublicKeyPacket GetRevocationSignature() {
-            return (PublicKeyPacket)this.revocation.Header;
+            return this.revocation.Header;
         }
         public long GetRoot() {
             return PacketFactory.IsEmptyPacket(this.revocation.Payload)
@@ -705,7 +705,7 @@ namespace Asn1Codec {
             ByteBuffer3 p;
             (p = new ByteBuffer3()).F(this.revocation.Payload.RevocationKey());
             CryptoHelper4.AppendEncodedData(p.r(), p.Q(), this.revocationKeyBuffer);
-            return (string)this.revocationKeyBuffer.o();
+            return this.revocationKeyBuffer.o();
         }
         public int GetRevocationState() {
             return this.revocation.Length;
@@ -718,7 +718,7 @@ namespace Asn1Codec {
             // The first 8 bytes, the issuer key ID length, are hex-encoded.
             CryptoHelper4.AppendEncodedData(this.revocation.Payload.IsComplete(), 8,
                   this.fingerprintBuffer);
-            return (string)this.fingerprintBuffer.o();
+            return this.fingerprintBuffer.o();
         }
         public int GetRevocationLength() {
             return this.revocation.Payload.RevocationReasonCode();

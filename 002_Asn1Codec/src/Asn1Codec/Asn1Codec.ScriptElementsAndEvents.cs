@@ -11,7 +11,7 @@ internal sealed class JsonWriter4
             if (needsSeparator) this.builder.Append(',');
             this.builder.Append('{');
             needsSeparator = false;
-            return (JsonWriter4)this;
+            return this;
         }
         public JsonWriter4 EndObject()
         {
@@ -26,32 +26,32 @@ internal sealed class JsonWriter4
             if (needsSeparator) this.builder.Append(',');
             this.builder.Append('[');
             needsSeparator = false;
-            return (JsonWriter4)this;
+            return this;
         }
         public JsonWriter4 EndArray()
         {
             this.builder.Append(']');
             needsSeparator = true;
-            return (JsonWriter4)this;
+            return this;
         }
         public JsonWriter4 WriteValue(string c)
         {
-            return this.AppendValue(c, true) as JsonWriter4;
+            return this.AppendValue(c, true);
         }
         public JsonWriter4 AppendValue(string c, bool d)
         {
             if (needsSeparator) this.builder.Append(',');
             this.builder.Append(d ? StringUtil.ae(c) : c);
             needsSeparator = true;
-            return this as JsonWriter4;
+            return this;
         }
         public JsonWriter4 WriteProperty(string c, string d)
         {
-            return this.WritePropertyValue(c, d, true) as JsonWriter4;
+            return this.WritePropertyValue(c, d, true);
         }
         public JsonWriter4 WritePropertyValue(string c, string d, bool f)
         {
-            return (JsonWriter4)this.WriteName(c).WriteString(d, f);
+            return this.WriteName(c).WriteString(d, f);
         }
         /// <summary>
         /// The name clears the separator flag so the value that follows is written right after the
@@ -63,7 +63,7 @@ internal sealed class JsonWriter4
             needsSeparator = false;
             this.builder.Append(StringUtil.ae(c));
             this.builder.Append(':');
-            return this as JsonWriter4;
+            return this;
         }
         /// <summary>
         /// No comma logic here: this is meant to follow WriteName directly. A null value is written
@@ -77,7 +77,7 @@ internal sealed class JsonWriter4
                 this.builder.Append(d ? Quote(c) : c);
             }
             needsSeparator = true;
-            return (JsonWriter4)this;
+            return this;
         }
         public JsonWriter4 WriteRaw(string c)
         {
@@ -97,11 +97,11 @@ internal sealed class JsonWriter4
         {
             needsSeparator = false;
             this.builder.SetLength(0);
-            return (JsonWriter4)this;
+            return this;
         }
         public override string ToString()
         {
-            return ValueHelper2.ConvertToString<object>(this.builder, 'ɥ', 582) as string;
+            return ValueHelper2.ConvertToString<object>(this.builder, 'ɥ', 582);
         }
         /// <summary>
         /// Null becomes the bare null literal and an empty string becomes two quote characters;
@@ -150,8 +150,8 @@ internal sealed class ThrowElement : ElementBase
             // Find out the attributes and keep a reference.
             for(object e = node.conditions.CreateCursor(); (e as ArrayListEnumerator).HasNext(); d++) {
                 SettingEntry f = (SettingEntry)(e as ArrayListEnumerator).Next();
-                System.IConvertible h = (f as SettingEntry).GetKey() as System.IConvertible;
-                System.Collections.IEnumerable j = (f as SettingEntry).GetValue() as System.Collections.IEnumerable;
+                System.IConvertible h = f.GetKey() as System.IConvertible;
+                System.Collections.IEnumerable j = f.GetValue() as System.Collections.IEnumerable;
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>((string)h, "code", 906, 1015)) {
                     this.parts.First = new FormatParser(j as string, this.node);
                 } else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(h as string, "desc", 766, 726) || MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((object)h as string, "mes", 509, 469)) {
@@ -279,7 +279,7 @@ internal sealed class ThrowElement : ElementBase
             }
             catch (MelmeTro.MIRORELException j)
             {
-                HandleCatch(j as MelmeTro.MIRORELException, c);
+                HandleCatch(j, c);
             }
             catch (System.Exception k)
             {
@@ -774,8 +774,8 @@ internal sealed class EventWorker
                     if (!(StringUtil.aR(MirorelRequestHandler.LogOperation) || MelmeTro.unauth_rst.StringsEqual<string , string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>((c as QueuedEvent).scriptName, 565, 514), MelmeTro.includes.infoModal_rst.GetPathPart<string>(MirorelRequestHandler.LogOperation, 507, 460), 333, 304))) {
                         FeedElement o = new FeedElement();
                         o.SetAttributeValue("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", (c as QueuedEvent).scriptName, ".\n", MimeCodecException.GetExceptionText(n as System.Exception), 'X', 113));
-                        (o as FeedElement).SetAttributeValue("script", (c as QueuedEvent).scriptName);
-                        (o as FeedElement).SetAttributeValue("type", "error");
+                        o.SetAttributeValue("script", (c as QueuedEvent).scriptName);
+                        o.SetAttributeValue("type", "error");
                         o.SetAttributeValue("timestamp", DiagnosticLogger.GetTimestamp());
                         // The error report goes back onto this same queue as an ordinary event for
                         // the logging script, with no callback, arguments or options.
@@ -845,7 +845,7 @@ internal sealed class EventDispatcher
                 if(d == null || ValueHelper.MeasureStringLength<string>(d, 540, 521) < 1 || this.owner == null) { return; }
                 QueuedEvent k = new QueuedEvent(d, e, f, h, j);
                 lock (this.queue) {
-                    EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(this.queue, k as QueuedEvent, 169, '¿');
+                    EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(this.queue, k, 169, '¿');
                     // Start a Background process.
                     if (this.thread == null || !ThreadState.a<System.Threading.Thread>(this.thread, 796, 'ͷ')) {
                         this.thread = new System.Threading.Thread(new System.Threading.ThreadStart(this.worker.ProcessQueue));
@@ -860,12 +860,12 @@ internal sealed class EventDispatcher
                 if (!(StringUtil.aR(MirorelRequestHandler.LogOperation) || MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(d, 181, 130), MelmeTro.includes.infoModal_rst.GetPathPart<string>(MirorelRequestHandler.LogOperation, 610, 597), 244, 137))) {
                     FeedElement p = new FeedElement();
                     p.SetAttributeValue("message", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Exception caused when trying to execute the event ", d, ".\n", MimeCodecException.GetExceptionText((System.Exception)n), '˦', 719));
-                    (p as FeedElement).SetAttributeValue("script", d);
-                    (p as FeedElement).SetAttributeValue("type", "error");
-                    (p as FeedElement).SetAttributeValue("timestamp", DiagnosticLogger.GetTimestamp());
+                    p.SetAttributeValue("script", d);
+                    p.SetAttributeValue("type", "error");
+                    p.SetAttributeValue("timestamp", DiagnosticLogger.GetTimestamp());
                     // This recursive Post is bounded: if it fails again, the script name is now
                     // the logging script and the guard above stops further reports.
-                    this.Post(MirorelRequestHandler.LogOperation, p as FeedElement, f);
+                    this.Post(MirorelRequestHandler.LogOperation, p, f);
                 }
             }
         }

@@ -225,7 +225,7 @@ namespace Asn1Codec
 		
 		{
 
-            string io = parameters.ExtraBitsValue.GetTimeout2() as string;
+            string io = parameters.ExtraBitsValue.GetTimeout2();
             
 
 			return io;
@@ -257,7 +257,7 @@ namespace Asn1Codec
 		
 		{
 
-			byte[] result = parameters.ExtraBitsValue.GetKeyMaterial() as byte[];
+			byte[] result = parameters.ExtraBitsValue.GetKeyMaterial();
 
 			return result;
 		}
@@ -396,7 +396,7 @@ namespace Asn1Codec
 		
 		{
 			// The input file name goes through GetSalt/SetSalt.
-			string result = parameters.ExtraBitsValue.GetSalt() as string;
+			string result = parameters.ExtraBitsValue.GetSalt();
 
 			return result;
 		}
@@ -413,7 +413,7 @@ namespace Asn1Codec
 
 		
 		{
-			return parameters.ExtraBitsValue.GetOutputFileName() as string;
+			return parameters.ExtraBitsValue.GetOutputFileName();
 	    }
 		public void SetOutputFile(string value)
 		{
@@ -505,7 +505,7 @@ namespace Asn1Codec
 				}
 				// The numeric arguments differ from those in SetBlockModeText. Accepted forms are
 				// whatever NormalizeName returns for these arguments.
-				switch((string)MelmeTro.unauth_rst.NormalizeName(value, 865, 823))
+				switch(MelmeTro.unauth_rst.NormalizeName(value, 865, 823))
 				{
 					
 					
@@ -597,7 +597,7 @@ namespace Asn1Codec
 		public byte[] EncryptBytes(byte[] input, bool final)
 		{
 			try {
-				byte[ ] result = parameters.ExtraBitsValue.EncryptBytes(input, final) as byte[];
+				byte[ ] result = parameters.ExtraBitsValue.EncryptBytes(input, final);
 				return result; 
 			}
 			catch(OpmlException ex){

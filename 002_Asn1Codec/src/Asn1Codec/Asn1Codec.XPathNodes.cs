@@ -51,11 +51,11 @@ this.text = String.@Empty;
 } // XPathNode
 public string GetFullName()
 {
-return this.identity.FullName as string;
+return this.identity.FullName;
 } // GetFullName
 public string GetLocalName()
 {
-return this.identity.LocalName as string;
+return this.identity.LocalName;
 } // GetLocalName
 public void SetLocalName(string localName)
 {
@@ -63,7 +63,7 @@ this.GetWritableIdentity().LocalName = localName;
 } // SetLocalName
 public string GetPrefix()
 {
-return this.identity.Prefix as string;
+return this.identity.Prefix;
 } // GetPrefix
 public void SetPrefix(string prefix)
 {
@@ -71,11 +71,11 @@ this.GetWritableIdentity().SetPrefixAndFullName(prefix);
 } // SetPrefix
 public string ComputeQualifiedName()
 {
-return (string)this.identity.BuildQualifiedName();
+return this.identity.BuildQualifiedName();
 } // ComputeQualifiedName
 public string GetNamespace()
 {
-return this.identity.NamespaceUri as string;
+return this.identity.NamespaceUri;
 } // GetNamespace
 public void SetNamespace(string namespaceUri)
 {
@@ -88,7 +88,7 @@ if (links.Primary != null)
 {
 path = links.Primary.GetFullPath();
 }
-return MessageFormatter.Concat(path, @"/", this.GetFullName(), 'N', 98) as string;
+return MessageFormatter.Concat(path, @"/", this.GetFullName(), 'N', 98);
 } // GetFullPath
 public int ChildCount()
 {
@@ -96,23 +96,23 @@ return links.Count;
 } // ChildCount
 public XPathNode GetFirstChild()
 {
-return this.firstChild as XPathNode;
+return this.firstChild;
 } // GetFirstChild
 public XPathNode GetLastChild()
 {
-return this.lastChild as XPathNode;
+return this.lastChild;
 } // GetLastChild
 public XPathNode GetNextSibling()
 {
-return links.Tertiary as XPathNode;
+return links.Tertiary;
 } // GetNextSibling
 public XPathNode GetPreviousSibling()
 {
-return links.Secondary as XPathNode;
+return links.Secondary;
 } // GetPreviousSibling
 public XPathNode GetParent()
 {
-return (XPathNode)links.Primary;
+return links.Primary;
 } // GetParent
 internal NodeIdentity GetWritableIdentity()
 {
@@ -121,7 +121,7 @@ if (this.identity == null || !this.ownsIdentity)
 this.identity = new NodeIdentity(this.identity);
 this.ownsIdentity = true;
 }
-return this.identity as NodeIdentity;
+return this.identity;
 } // GetWritableIdentity
 public void ResetIdentity(string prefix, string namespaceUri, string localName)
 {
@@ -137,12 +137,12 @@ public EntryList BuildChildIndex()
 if (this.childIndex == null)
 {
 this.childIndex = new EntryList(links.Count);
-for (XPathNode node = this.firstChild; node != null; node = node.links.Tertiary as XPathNode)
+for (XPathNode node = this.firstChild; node != null; node = node.links.Tertiary)
 {
 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(this.childIndex, node, 964, 'ϒ');
 }
 }
-return (EntryList)this.childIndex;
+return this.childIndex;
 } // BuildChildIndex
 public int GetSiblingCount(string name)
 {
@@ -158,25 +158,25 @@ public string ResolvePrefix(string prefix)
 for (int index = 0; index < children.GetCount(); index++)
 {
 NamespaceDeclaration declaration = (NamespaceDeclaration)children.PeekItem(index);
-if (MelmeTro.unauth_rst.StringsEqual(declaration.GetPrefixName() as string, prefix, 337, 300) || MelmeTro.unauth_rst.StringsEqual(declaration.GetNamespaceUri() as string, prefix, 178, 207))
+if (MelmeTro.unauth_rst.StringsEqual(declaration.GetPrefixName(), prefix, 337, 300) || MelmeTro.unauth_rst.StringsEqual(declaration.GetNamespaceUri(), prefix, 178, 207))
 {
-return declaration.GetNamespaceUri() as string;
+return declaration.GetNamespaceUri();
 } // if
 } // for
 return (links.Primary != null) ? links.Primary.ResolvePrefix(prefix) : String.@Empty;
 } // ResolvePrefix
 public XPathNode SelectNode(string path)
 {
-return this.SelectNodeByPath(new StringTokenizer(path, "/")) as XPathNode;
+return this.SelectNodeByPath(new StringTokenizer(path, "/"));
 } // SelectNode
 public XPathNode SelectNodeByPath(StringTokenizer path)
 {
-return this.ResolvePath(path, false) as XPathNode;
+return this.ResolvePath(path, false);
 } // SelectNodeByPath
 public XPathNode ResolvePath(StringTokenizer path, bool matchSelf)
 {
 XPathNode node = null;
-string step = (string)path.NextToken();
+string step = path.NextToken();
 if (MelmeTro.unauth_rst.StringsEqual(step, @".", 170, 215))
 {
 node = this;
@@ -193,21 +193,21 @@ string predicate = String.@Empty;
 if ((index = StringIndexer.Find(step, @"[", 234, 154)) > -1)
 {
 end = XmlNamespaceDeclaration.E(step, @"]", index, 768, 888);
-predicate = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, index + 1, end), 439, 'Ǖ') as string;
-step = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, index), 945, 'ϓ') as string;
+predicate = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, index + 1, end), 439, 'Ǖ');
+step = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, index), 945, 'ϓ');
 }
 if ((index = StringIndexer.Find(step, @":", 630, 518)) != -1)
 {
-string namespaceUri = this.ResolvePrefix(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, index), 619, 'ȉ') as string);
+string namespaceUri = this.ResolvePrefix(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, index), 619, 'ȉ'));
 if (ValueHelper.MeasureStringLength(namespaceUri, 660, 641) == 0)
 {
 return null;
 }
 if (!AuthenticatedAesStream.CheckSuffix(namespaceUri, @"/", 188, 131))
 {
-namespaceUri = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespaceUri, @"/", 610, 'ɛ') as string;
+namespaceUri = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespaceUri, @"/", 610, 'ɛ');
 }
-step = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespaceUri, MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(step, index + 1), 143, 'í') as string, 4, '=') as string;
+step = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespaceUri, MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(step, index + 1), 143, 'í') as string, 4, '=');
 }
 if (matchSelf && ValueHelper.MeasureStringLength(step, 260, 273) > 0 && !this.IsMatch(step))
 {
@@ -230,7 +230,7 @@ node = (XPathNode)BuildChildIndex().PeekItem(ordinal - 1);
 }
 else
 {
-for (node = this.firstChild; node != null; node = node.links.Tertiary as XPathNode)
+for (node = this.firstChild; node != null; node = node.links.Tertiary)
 {
 if (node.IsMatch(step))
 {
@@ -259,7 +259,7 @@ string attributeName = String.@Empty;
 string attributeValue = String.@Empty;
 if ((index = XmlNamespaceDeclaration.E(predicate, @"=", 1, 367, 279)) > 1)
 {
-attributeName = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(predicate, 1, index), 178, 'Ð') as string;
+attributeName = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(predicate, 1, index), 178, 'Ð');
 index++;
 end = ValueHelper.MeasureStringLength(predicate, 566, 547) - 1;
 char quote = ColumnVisitor.ReadCharAt(predicate, end, 'ț', 'ɴ');
@@ -278,15 +278,15 @@ while (ColumnVisitor.ReadCharAt(predicate, end, 'Ȣ', 'ɍ') == quote)
 end--;
 }
 }
-attributeValue = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(predicate, index, end + 1), 325, 'ħ') as string;
+attributeValue = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(predicate, index, end + 1), 325, 'ħ');
 }
 else
 {
-attributeName = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(predicate, 1), 8, 'j') as string;
+attributeName = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(predicate, 1), 8, 'j');
 }
 if (!matchSelf)
 {
-for (node = this.firstChild; node != null; node = node.links.Tertiary as XPathNode)
+for (node = this.firstChild; node != null; node = node.links.Tertiary)
 {
 if (node.IsMatch(step))
 {
@@ -312,7 +312,7 @@ if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>
 end = 0;
 if ((index = StringIndexer.Find(predicate, @"-", 997, 917)) > -1)
 {
-string offsetText = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(predicate, index + 1), 444, 'Ǟ') as string;
+string offsetText = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(predicate, index + 1), 444, 'Ǟ');
 if (IsNumeric(offsetText))
 {
 end = ParseNumber(offsetText);
@@ -322,7 +322,7 @@ else
 return null;
 } // if
 } // if
-for (node = this.lastChild; node != null; node = node.links.Secondary as XPathNode)
+for (node = this.lastChild; node != null; node = node.links.Secondary)
 {
 if (node.IsMatch(step))
 {
@@ -345,7 +345,7 @@ else
 {
 if (!matchSelf)
 {
-for (node = this.firstChild; node != null; node = node.links.Tertiary as XPathNode)
+for (node = this.firstChild; node != null; node = node.links.Tertiary)
 {
 if (node.IsMatch(step))
 {
@@ -374,7 +374,7 @@ if (ValueHelper.MeasureStringLength(name, 990, 971) == 0 || MelmeTro.unauth_rst.
 {
 return true;
 }
-return (bool)this.identity.MatchesName(name);
+return this.identity.MatchesName(name);
 } // IsMatch
 private static bool IsNumeric(string value)
 {
@@ -408,11 +408,11 @@ name = BufferHelper.Substring2(name, colon + 1);
 for (int index = 0; index < attributes.GetCount(); index++)
 {
 NamedValue attribute = (NamedValue)attributes.GetItem(index);
-if (ValueHelper.MeasureStringLength(prefix, 469, 448) > 0 && !MelmeTro.unauth_rst.StringsEqual(attribute.ContributorUri() as string, prefix, 538, 615))
+if (ValueHelper.MeasureStringLength(prefix, 469, 448) > 0 && !MelmeTro.unauth_rst.StringsEqual(attribute.ContributorUri(), prefix, 538, 615))
 {
 continue;
 }
-if (MelmeTro.unauth_rst.StringsEqual(attribute.GetName() as string, name, 169, 212) && MelmeTro.unauth_rst.StringsEqual(attribute.GetValue() as string, value, 80, 45))
+if (MelmeTro.unauth_rst.StringsEqual(attribute.GetName(), name, 169, 212) && MelmeTro.unauth_rst.StringsEqual(attribute.GetValue(), value, 80, 45))
 {
 return true;
 }
@@ -421,7 +421,7 @@ return false;
 } // HasAttribute
 public void AppendChild(XPathNode node)
 {
-node.links.Primary = this as XPathNode;
+node.links.Primary = this;
 this.InsertAfter(this.lastChild, node);
 } // AppendChild
 private void InsertAfter(XPathNode anchor, XPathNode node)
@@ -433,9 +433,9 @@ this.InsertFirst(node);
 }
 else
 {
-XPathNode next = anchor.links.Tertiary as XPathNode;
-anchor.links.Tertiary = node as XPathNode;
-node.links.Secondary = anchor as XPathNode;
+XPathNode next = anchor.links.Tertiary;
+anchor.links.Tertiary = node;
+node.links.Secondary = anchor;
 node.links.Tertiary = next;
 if (next == null)
 {
@@ -452,22 +452,22 @@ private void InsertFirst(XPathNode node)
 {
 if (this.firstChild == null)
 {
-this.lastChild = this.firstChild = node as XPathNode;
+this.lastChild = this.firstChild = node;
 node.links.Tertiary = null as XPathNode;
 node.links.Secondary = null as XPathNode;
 }
 else
 {
-node.links.Tertiary = (XPathNode)this.firstChild;
+node.links.Tertiary = this.firstChild;
 node.links.Secondary = null as XPathNode;
-this.firstChild.links.Secondary = node as XPathNode;
+this.firstChild.links.Secondary = node;
 this.firstChild = node;
 }
 this.childIndex = null;
 } // InsertFirst
 public void RemoveChild(string path)
 {
-XPathNode node = this.SelectNode(path) as XPathNode;
+XPathNode node = this.SelectNode(path);
 if (node != null)
 {
 this.RemoveNode(node);
@@ -480,15 +480,15 @@ if ((object)node.links.Primary != (object)this)
 return;
 }
 links.Count = links.Count - 1;
-XPathNode previous = node.links.Secondary as XPathNode;
-XPathNode next = node.links.Tertiary as XPathNode;
+XPathNode previous = node.links.Secondary;
+XPathNode next = node.links.Tertiary;
 if (previous == null)
 {
 this.firstChild = next;
 }
 else
 {
-previous.links.Tertiary = next as XPathNode;
+previous.links.Tertiary = next;
 }
 if (next == null)
 {
@@ -496,7 +496,7 @@ this.lastChild = previous;
 }
 else
 {
-next.links.Secondary = previous as XPathNode;
+next.links.Secondary = previous;
 }
 this.childIndex = null;
 } // RemoveNode
@@ -511,7 +511,7 @@ this.childIndex = null;
 } // RemoveAt
 public XPathNode FindChild(string name)
 {
-for (XPathNode node = this.firstChild; node != null; node = node.links.Tertiary as XPathNode)
+for (XPathNode node = this.firstChild; node != null; node = node.links.Tertiary)
 {
 if (node.IsMatch(name))
 {
@@ -525,13 +525,13 @@ public XPathNode GetChildAt(int index)
 XPathNode node = this.firstChild;
 while (index-- > 0 && node != null)
 {
-node = node.links.Tertiary as XPathNode;
+node = node.links.Tertiary;
 }
 return node;
 } // GetChildAt
 public void InsertAt(XPathNode node, int index)
 {
-node.links.Primary = this as XPathNode;
+node.links.Primary = this;
 XPathNode anchor = index > 0 ? this.GetChildAt(index - 1) : null;
 this.InsertAfter(anchor, node);
 } // InsertAt
@@ -541,7 +541,7 @@ this.InsertAt(node, index);
 } // InsertChildAt
 public string GetText6()
 {
-return ValueHelper2.ConvertToString<object>(this.text, 'ʰ', 659) as string;
+return ValueHelper2.ConvertToString<object>(this.text, 'ʰ', 659);
 } // GetText6
 public void SetText(string text)
 {
@@ -549,7 +549,7 @@ this.text = text;
 } // SetText
 public override object Clone()
 {
-return this.MemberwiseClone() as object;
+return this.MemberwiseClone();
 } // Clone
 /// <summary>A node that XmlParser built (PathNode2) and its subtree as nodes of this tree: the same names, attributes, namespaces, text and inner span.</summary>
 internal static XPathNode FromParsed(PathNode2 parsed, XPathNode parent)
@@ -603,11 +603,11 @@ this.declaration.Value = prefix;
 } // NamespaceDeclaration
 public string GetNamespaceUri()
 {
-return declaration.Type as string;
+return declaration.Type;
 } // GetNamespaceUri
 public string GetPrefixName()
 {
-return declaration.Value as string;
+return declaration.Value;
 } // GetPrefixName
 public bool IsDefault()
 {
@@ -619,7 +619,7 @@ this.declaration.Type = namespaceUri;
 } // SetNamespaceUri
 public void SetPrefixName(string prefix)
 {
-this.declaration.Value = prefix as string;
+this.declaration.Value = prefix;
 } // SetPrefixName
 public void SetDefault(bool isDefault)
 {
@@ -651,10 +651,10 @@ TextBuilder2 builder = new TextBuilder2();
 builder.Append(@"");
 if (!MelmeTro.unauth_rst.StringsEqual(declaration.Value, @"xmlns", 766, 643))
 {
-builder.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(@":", declaration.Value, 524, 'ȵ') as string);
+builder.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(@":", declaration.Value, 524, 'ȵ'));
 }
-builder.Append(MessageFormatter.Concat(@"=""", (string)declaration.Type, @"""", 'ɘ', 628) as string);
-return builder.ToText() as string;
+builder.Append(MessageFormatter.Concat(@"=""", (string)declaration.Type, @"""", 'ɘ', 628));
+return builder.ToText();
 } // ToString
 public override object Clone()
 {
@@ -711,14 +711,14 @@ this.FullName = other.FullName;
 } // NodeIdentity
 public string BuildQualifiedName()
 {
-return this.LocalName + ((ValueHelper.MeasureStringLength(this.LocalName, 376, 365) > 0 && !AuthenticatedAesStream.CheckSuffix(this.LocalName, @"/", 891, 836)) ? (MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(@"/", this.NamespaceUri, 773, '̼') as string) : ((string)this.NamespaceUri));
+return this.LocalName + ((ValueHelper.MeasureStringLength(this.LocalName, 376, 365) > 0 && !AuthenticatedAesStream.CheckSuffix(this.LocalName, @"/", 891, 836)) ? MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(@"/", this.NamespaceUri, 773, '̼') : this.NamespaceUri);
 } // BuildQualifiedName
 public void SetPrefixAndFullName(string prefix)
 {
 this.Prefix = prefix;
-if (ValueHelper.MeasureStringLength((string)this.Prefix, 526, 539) > 0)
+if (ValueHelper.MeasureStringLength(this.Prefix, 526, 539) > 0)
 {
-this.FullName = MessageFormatter.Concat((string)this.Prefix, (string)@":", this.NamespaceUri, 'Ϡ', 972) as string;
+this.FullName = MessageFormatter.Concat((string)this.Prefix, (string)@":", this.NamespaceUri, 'Ϡ', 972);
 }
 else
 {
@@ -732,7 +732,7 @@ this.SetPrefixAndFullName(this.Prefix);
 } // SetNamespaceUriValue
 public bool MatchesName(string name)
 {
-return (BufferHelper.EqualsOrdinal(this.FullName, name) || BufferHelper.EqualsOrdinal(this.NamespaceUri, name) || BufferHelper.EqualsOrdinal(name, (string)this.BuildQualifiedName()));
+return (BufferHelper.EqualsOrdinal(this.FullName, name) || BufferHelper.EqualsOrdinal(this.NamespaceUri, name) || BufferHelper.EqualsOrdinal(name, this.BuildQualifiedName()));
 } // MatchesName
 } // end of class NodeIdentity
 }
@@ -745,7 +745,7 @@ private int pendingScopes;
 private CastFunction.ColumnBuffer scopes;
 public List<NamespaceDeclaration> GetCurrentScope()
 {
-return (List<NamespaceDeclaration>)this.scopes.Columns;
+return this.scopes.Columns;
 } // GetCurrentScope
 public void ClearAll()
 {
@@ -796,7 +796,7 @@ if (!emptied && count > 0)
 count = count - 1;
 this.scopes.Groups.RemoveAt(count);
 }
-this.scopes.Columns = (count > 0) ? ((List<NamespaceDeclaration>)this.scopes.Groups[count - 1]) : ((List<NamespaceDeclaration>)null);
+this.scopes.Columns = (count > 0) ? this.scopes.Groups[count - 1] : ((List<NamespaceDeclaration>)null);
 } // ExitScope
 public NamespaceDeclaration FindDeclaration(string prefix)
 {
@@ -812,7 +812,7 @@ if (scope != null)
 for (int item = 0; item < scope.Count; item++)
 {
 NamespaceDeclaration declaration = scope[item];
-if (MelmeTro.unauth_rst.StringsEqual(prefix, declaration.GetPrefixName() as string, 495, 402))
+if (MelmeTro.unauth_rst.StringsEqual(prefix, declaration.GetPrefixName(), 495, 402))
 {
 return declaration;
 }
@@ -823,7 +823,7 @@ return null;
 } // FindDeclaration
 public NamespaceScopeStack()
 {
-this.scopes.Groups = (List<List<NamespaceDeclaration>>)new List<List<NamespaceDeclaration>>() as List<List<NamespaceDeclaration>>;
+this.scopes.Groups = (List<List<NamespaceDeclaration>>)new List<List<NamespaceDeclaration>>();
 this.pendingScopes = 0;
 } // NamespaceScopeStack
 } // end of class NamespaceScopeStack
@@ -860,7 +860,7 @@ for (StringInternPool.Entry entry = this.state.Buffers[hash & this.state.Count];
 {
 if (entry.Hash == hash && SegmentEquals(entry.Text, buffer, start, end))
 {
-return entry.Text as string;
+return entry.Text;
 }
 }
 return this.Add(SenderBase.Extract(buffer, start, length, 613, 'Ȣ'), hash);
@@ -868,7 +868,7 @@ return this.Add(SenderBase.Extract(buffer, start, length, 613, 'Ȣ'), hash);
 private string Add(string text, int hash)
 {
 int slot = hash & this.state.Count;
-StringInternPool.Entry entry = new StringInternPool.Entry(text, hash, this.state.Buffers[slot] as StringInternPool.Entry);
+StringInternPool.Entry entry = new StringInternPool.Entry(text, hash, this.state.Buffers[slot]);
 this.state.Buffers[slot] = entry;
 int previous = this.state.Position;
 this.state.Position = previous + 1;

@@ -32,9 +32,9 @@ internal sealed partial class Tokenizer: ArrayListEnumerator
         offset = 0;
         isClosed = false;
         if (text == null) text = ""; 
-        state.Prefix = text as string; 
+        state.Prefix = text; 
         state.Position = ValueHelper.MeasureStringLength(text, 566, 547); 
-        state.Suffix = delimiters as string; 
+        state.Suffix = delimiters; 
         // When returnDelimiters is true, delimiter skipping is turned off and each delimiter comes
         // back from ReadToken as a one-char token.
         hasCurrent = returnDelimiters; 
@@ -94,12 +94,12 @@ internal sealed partial class Tokenizer: ArrayListEnumerator
         if (offset >= state.Position) throw new System.Exception(); 
         int start = offset; 
         offset = ScanToken(offset); 
-        return Annotation.SliceText(state.Prefix, start, offset-start, 104, '2') as string; 
+        return Annotation.SliceText(state.Prefix, start, offset-start, 104, '2'); 
     } 
     internal string ReadWithDelimiters(string delimiters) 
     { 
         // The new delimiter set stays in force for all later reads, not just this one.
-        state.Suffix = delimiters as string; 
+        state.Suffix = delimiters; 
         isClosed = true; 
         UpdateMaxDelimiter(); 
         return ReadToken(); 
@@ -145,14 +145,14 @@ internal sealed class IpAddressHelper {
     internal static System.Net.IPAddress GetAddress(string host) { 
         // A null or empty host falls through to the local host name, so GetAddress never resolves
         // an empty string.
-        if ((host != null) && (ValueHelper.MeasureStringLength(host, 990, 971) != 0)) return Resolve(host, false) as System.Net.IPAddress; 
-        return Resolve(MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(1, '!'), false) as System.Net.IPAddress; 
+        if ((host != null) && (ValueHelper.MeasureStringLength(host, 990, 971) != 0)) return Resolve(host, false); 
+        return Resolve(MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(1, '!'), false); 
     } 
     internal static System.Net.IPAddress GetRequiredAddress(string host) { 
         // Unlike GetAddress, an empty host here is an error rather than a request for the local
         // machine.
         if (ValueHelper.MeasureStringLength(host, 547, 566) == 0) throw new HostUnknownException(); 
-        return Resolve(host, false) as System.Net.IPAddress; 
+        return Resolve(host, false); 
     } 
     private static System.Net.IPAddress Resolve(string host, bool preferIPv6) { 
         System.Net.IPAddress parsed = null; 
@@ -163,15 +163,15 @@ internal sealed class IpAddressHelper {
         if (parsed == null && addresses.Length > 0) { 
             // Family 23 is InterNetworkV6 and 2 is InterNetwork; the first address of the wanted
             // family wins, otherwise the first address of any family.
-            foreach (System.Net.IPAddress address in addresses) if ((int)MelmeTro.Formatters.SingleValueFormatter.GetAddressFamily(address, 'ʋ', '˺') == (preferIPv6 ? 23 : 2)) return address as System.Net.IPAddress; 
-            return addresses[0] as System.Net.IPAddress; 
+            foreach (System.Net.IPAddress address in addresses) if ((int)MelmeTro.Formatters.SingleValueFormatter.GetAddressFamily(address, 'ʋ', '˺') == (preferIPv6 ? 23 : 2)) return address; 
+            return addresses[0]; 
         } else { 
             // A name that resolves to no addresses raises HostUnknownException.
             throw new HostUnknownException();
         } 
     } 
     internal static System.Net.IPAddress GetLocalAddress() { 
-        return GetAddress("") as System.Net.IPAddress; 
+        return GetAddress(""); 
     } 
     /// <summary>
     /// The value is written least significant byte first; for example 0x0100007F gives the bytes 7F
@@ -228,17 +228,17 @@ internal sealed class LocalAddressFinder {
                 // loopback check.
                 global::AddressWriter.l((address as System.Net.IPAddress), HashComputer.ReadInt32At(entry, 24, 842, '͛'), 87, 'g'); 
                 // The IPv6 loopback is left out of the list; there is no matching check for IPv4.
-                if (MelmeTro.MIRORELDataCollection.ValuesEqual((System.Net.IPAddress)System.Net.IPAddress.IPv6Loopback, (address as System.Net.IPAddress), 530, 621)) continue; 
+                if (MelmeTro.MIRORELDataCollection.ValuesEqual(System.Net.IPAddress.IPv6Loopback, (address as System.Net.IPAddress), 530, 621)) continue; 
             } else { 
                 object bytes = new byte[4]; 
                 for (int i = 0; i < (bytes as byte[]).Length; i++) (bytes as byte[])[i] = DnsRecordProxy.ReadMarshalByte(entry, 4 + i, 927, 997); 
                 address = new System.Net.IPAddress((byte[])bytes); 
             } 
-            (result as System.Collections.ArrayList).Add((address as System.Net.IPAddress)); 
+            result.Add((address as System.Net.IPAddress)); 
         } 
         // The buffer is freed only on this path, so an exception above leaves it allocated.
         System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer); 
-        return result as System.Collections.ArrayList; 
+        return result; 
     }
 
 } 
@@ -265,19 +265,19 @@ internal sealed class DateFormatter {
             // Fields build up in base 10, so "yyyy" against "2024" gives 2*1000 + 0*100 + 2*10 +
             // 4.
             case 'y':
-                year = year * 10 + IntParser.A((ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, '{', '\u0014') as object), 709, 649) as string), 'Ͼ', 961); 
+                year = year * 10 + IntParser.A(ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, '{', '\u0014') as object), 709, 649), 'Ͼ', 961); 
                 continue;
                 case 'M':
-                month = month * 10 + IntParser.A((ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, '̷', '͘') as object), 489, 421) as string), '϶', 969); 
+                month = month * 10 + IntParser.A(ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, '̷', '͘') as object), 489, 421), '϶', 969); 
                 continue;
                 case 'd':
-                day = day * 10 + IntParser.A((ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, 'ɧ', 'Ȉ') as object), 618, 550) as string), '˯', 720); 
+                day = day * 10 + IntParser.A(ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, 'ɧ', 'Ȉ') as object), 618, 550), '˯', 720); 
                 continue;
                 case 'H':
-                hour = hour * 10 + IntParser.A((ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, 'ę', 'Ŷ') as object), 334, 258) as string), '̙', 806); 
+                hour = hour * 10 + IntParser.A(ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, 'ę', 'Ŷ') as object), 334, 258), '̙', 806); 
                 continue;
                 case 'm':
-                minute = minute * 10 + IntParser.A((ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, 'W', '8') as object), 967, 907) as string), 'ȍ', 562); 
+                minute = minute * 10 + IntParser.A(ColumnVisitor.ConcatToString(("") as object, (ColumnVisitor.ReadCharAt(value, index, 'W', '8') as object), 967, 907), 'ȍ', 562); 
                 continue;
                 case 's':
                 second = second * 10 + int.Parse(("") + value[index]); 
@@ -418,7 +418,7 @@ public class TypedHashtable<Z, So> : System.Collections.Hashtable {
     
     public System.Collections.ICollection GetKeys() { 
         System.Collections.ICollection keys = base.Keys; 
-        return (System.Collections.ICollection)keys; 
+        return keys; 
     } 
     
     public ArrayListEnumerator GetKeyList() { 

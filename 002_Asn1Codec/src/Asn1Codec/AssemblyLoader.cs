@@ -182,7 +182,7 @@ namespace Asn1Codec {
             if (logger != null)
                logger.LogMessage("verbose", "Reporting assembly " + current.a.FullName);
          }
-         return (IEnumerable<OperationResult>)state.Writer.l();
+         return state.Writer.l();
       }
 
       public OperationResult GetAssembly(string name)

@@ -27,7 +27,7 @@ namespace Asn1Codec
             object x6 = 0;
             this.data.Y = (int)x6;
             object O = "";
-            this.data.V = ((object)O as string);
+            this.data.V = (O as string);
             object x5 = 0;
             this.data.M = (int)x5;
             object x3 = "";
@@ -52,22 +52,22 @@ namespace Asn1Codec
 
         public string GetPassword()
         {
-            return this.data.s as string;
+            return this.data.s;
         }
 
         public string GetDivFlag()
         {
-            return this.data.X as string;
+            return this.data.X;
         }
 
         public void SetNameValue(string value)
         {
-            this.data.X = (value as string);
+            this.data.X = value;
         }
 
         public string GetRoleName()
         {
-            return this.roleName as string;
+            return this.roleName;
         }
 
         public void SetRoleName(string value)
@@ -87,12 +87,12 @@ namespace Asn1Codec
 
         public string ContributorUri()
         {
-            return this.data.V as string;
+            return this.data.V;
         }
 
         public void SetTypeValue(string value)
         {
-            this.data.V = (value as string);
+            this.data.V = value;
         }
 
         public int GetOnDeleteAction()
@@ -107,17 +107,17 @@ namespace Asn1Codec
 
         public string GetRelationshipValue()
         {
-            return ResolveRelativeName(base.alias) as string;
+            return ResolveRelativeName(base.alias);
         }
 
         public string GetToRole()
         {
-            return this.data.a as string;
+            return this.data.a;
         }
 
         public string GetFromRoleName()
         {
-            return this.fromRoleName as string;
+            return this.fromRoleName;
         }
 
         public void SetFromRoleName(string value)
@@ -127,7 +127,7 @@ namespace Asn1Codec
 
         public string GetToRoleName()
         {
-            return namespaceName as string;
+            return namespaceName;
         }
 
         public void SetToRoleName(string value)
@@ -147,7 +147,7 @@ namespace Asn1Codec
 
         public string GetReferenceName()
         {
-            return baseName as string;
+            return baseName;
         }
 
         public void SetReferenceName(string value)
@@ -167,7 +167,7 @@ namespace Asn1Codec
 
         public string GetPartnerName()
         {
-            return base.label as string;
+            return base.label;
         }
 
         public int GetConstraintCount()
@@ -221,7 +221,7 @@ namespace Asn1Codec
 
         public string GetTypeName()
         {
-            return this.data.b as string;
+            return this.data.b;
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace Asn1Codec
 
         public string GetRelationship()
         {
-            return base.alias as string;
+            return base.alias;
         }
 
         public override object Clone()

@@ -704,7 +704,7 @@ namespace Asn1Codec
                 else
                     output.Append("<item");
 
-                ArrayListEnumerator keys = namespaces.GetKeyList() as ArrayListEnumerator;
+                ArrayListEnumerator keys = namespaces.GetKeyList();
                 while (keys.HasNext()) 
                 {
                     string nsDeclaration = (string)namespaces.Get((string)keys.Next());
@@ -726,7 +726,7 @@ namespace Asn1Codec
                     output.Append("</item>");
             }
 
-            return ValueHelper2.ConvertToString<object>(output, '\u01D5', 502) as string;
+            return ValueHelper2.ConvertToString<object>(output, '\u01D5', 502);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Asn1Codec
 
 		public XPathNode GetRoot()
 		{
-			return this.R as XPathNode;
+			return this.R;
 		}
 
 		protected internal NamedValue FindAttribute(EntryList p, string ac)
@@ -62,8 +62,8 @@ namespace Asn1Codec
 
 		protected internal string ReadValue(string p)
 		{
-			string[] array = BufferHelper.hh(p, "/") as string[];
-			XPathNode node = this.R as XPathNode;
+			string[] array = BufferHelper.hh(p, "/");
+			XPathNode node = this.R;
 			string text = "";
 			for (int i = 0; i < array.Length; i++)
 			{
@@ -83,7 +83,7 @@ namespace Asn1Codec
 							StringTokenizer tokenizer = new StringTokenizer(text2, "/");
 							if (tokenizer.HasMoreTokens() && node != null)
 							{
-								node = node.ResolvePath(tokenizer, false) as XPathNode;
+								node = node.ResolvePath(tokenizer, false);
 							}
 						}
 					}
@@ -133,7 +133,7 @@ namespace Asn1Codec
 		public string AuthorName()
 		{
 			string text = this.ReadValue(AtomFeed.AuthorNamePath);
-			return text as string;
+			return text;
 		}
 
 		public string AuthorUri()
@@ -181,7 +181,7 @@ namespace Asn1Codec
 		public string ContributorUri()
 		{
 			string text = this.ReadValue(AtomFeed.ContributorUriPath);
-			return text as string;
+			return text;
 		}
 
 		public string Generator()
@@ -247,7 +247,7 @@ namespace Asn1Codec
 		public string Rights()
 		{
 			string text = this.ReadValue(AtomFeed.RightsPath);
-			return text as string;
+			return text;
 		}
 
 		public int RightsTypeKind()
@@ -283,7 +283,7 @@ namespace Asn1Codec
 		public string Updated()
 		{
 			string text = this.ReadValue(AtomFeed.UpdatedPath);
-			return text as string;
+			return text;
 		}
 
 		public void SetAuthorEmail(string p)
@@ -468,8 +468,8 @@ namespace Asn1Codec
 			}
 			else
 			{
-				string[] array = BufferHelper.hh(p, "/") as string[];
-				XPathNode node = this.R as XPathNode;
+				string[] array = BufferHelper.hh(p, "/");
+				XPathNode node = this.R;
 				string text = "";
 				for (int i = 0; i < array.Length; i++)
 				{
@@ -518,8 +518,8 @@ namespace Asn1Codec
 
 		private void RemoveValue(string p)
 		{
-			string[] array = BufferHelper.hh(p, "/") as string[];
-			XPathNode node = this.R as XPathNode;
+			string[] array = BufferHelper.hh(p, "/");
+			XPathNode node = this.R;
 			string text = "";
 			for (int i = 0; i < array.Length; i++)
 			{
@@ -558,7 +558,7 @@ namespace Asn1Codec
 					break;
 				}
 				XPathNode obj = node;
-				node = node.GetParent() as XPathNode;
+				node = node.GetParent();
 				node.RemoveNode(obj);
 				num2--;
 			}
@@ -575,7 +575,7 @@ namespace Asn1Codec
 				bool flag2 = false;
 				for (int i = 0; i < ac.ChildCount(); i++)
 				{
-					XPathNode cyJ = ac.GetChildAt(i) as XPathNode;
+					XPathNode cyJ = ac.GetChildAt(i);
 					bool flag3 = cyJ.IsMatch(text);
 					if (flag3)
 					{
@@ -620,7 +620,7 @@ namespace Asn1Codec
 		{
 			for (int i = 0; i < p.ChildCount(); i++)
 			{
-				XPathNode obj = p.GetChildAt(i) as XPathNode;
+				XPathNode obj = p.GetChildAt(i);
 				bool flag = (object)p == (object)this.R && !af && BufferHelper.EqualsOrdinal(AtomFeed.EntryElementName, obj.GetFullName());
 				if (!flag)
 				{

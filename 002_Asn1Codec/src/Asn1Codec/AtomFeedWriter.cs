@@ -71,7 +71,7 @@ namespace Asn1Codec
 		}
 
 		protected internal String GetKey()
-		{	return (String)QP();
+		{	return QP();
 		}
 
 		public override void ResetState()
@@ -131,7 +131,7 @@ namespace Asn1Codec
 		}
 
 		public EntryList GetEntries()
-		{	return (EntryList)fields.primary;
+		{	return fields.primary;
 		}
 
 		public int GetEntryCount()
@@ -139,7 +139,7 @@ namespace Asn1Codec
 		}
 
 		public AtomFeed GetState()
-		{	return gnv as AtomFeed;
+		{	return gnv;
 		}
 
 		public void SetState(AtomFeed state)
@@ -160,7 +160,7 @@ namespace Asn1Codec
 		}
 
 		protected internal String GetTextContent()
-		{	return (String)fD();
+		{	return fD();
 		}
 
 		public EntryList GetEntryList()
@@ -238,7 +238,7 @@ namespace Asn1Codec
 			if(!String.IsNullOrEmpty(slug))
 			{	((StringBuilder)headers).Append("Slug: "+slug+"\r\n");
 			}
-			iA((String)((StringBuilder)headers).ToString());
+			iA(((StringBuilder)headers).ToString());
 		}
 
 		public String ResolvePropertyPath(String path)
@@ -337,7 +337,7 @@ namespace Asn1Codec
 				return;
 			}
 			if(!String.IsNullOrEmpty(filePath) && new FileNode(filePath).IsAccessible())
-			{	extension=(String)MelmeTro.includes.infoModal_rst.GetPathPart(BufferHelper.Substring2(filePath,filePath.LastIndexOf('.') + 1),658,677);
+			{	extension=MelmeTro.includes.infoModal_rst.GetPathPart(BufferHelper.Substring2(filePath,filePath.LastIndexOf('.') + 1),658,677);
 				if(String.Equals(extension,"htm"))
 				{	hs("text/html");
 				}else if(String.Equals(extension,"txt"))

@@ -225,8 +225,8 @@ namespace Asn1Codec
 				// to the target list.
 				node.SetKeyTable(source.GetKeyTable());
 				node.SetValues(source.GetValues());
-				ObjectStack2 target = (ObjectStack2)node.GetValueList();
-				ObjectStack2 values = source.GetValueList() as ObjectStack2;
+				ObjectStack2 target = node.GetValueList();
+				ObjectStack2 values = source.GetValueList();
 				// Copying a vector item onto one that shares the same value list would add its
 				// entries to itself, so that case is skipped.
 				if (target != values)
@@ -359,7 +359,7 @@ namespace Asn1Codec
 
 		public string[] ListAttrs(string attrPrefix)
 		{
-			ObjectStack2 list = (ObjectStack2)node.SelectItems(attrPrefix, rawValues);
+			ObjectStack2 list = node.SelectItems(attrPrefix, rawValues);
 
 			string[] names = new string[list.GetCount()];
 			for (int j = 0; j < list.GetCount(); j++)

@@ -67,7 +67,7 @@ namespace Asn1Codec
 			{
 				dc.WriteBytes(this.Payload);
 			}
-			return dc.ToArray() as byte[];
+			return dc.ToArray();
 		}
 
 		internal static bool UpdateControlState<T0>(T0 c, short d, short e) where T0 : System.Windows.Forms.Control

@@ -22,8 +22,8 @@ namespace Asn1Codec {
 
                if ("basic".Equals(((string) auth).ToLower())) l3File.SocketHandle = 0;
                else if ("digest".Equals(((string) auth).ToLower())) l3File.SocketHandle = 1;
-               else if ("ntlm".Equals(((string) auth as string).ToLower())) l3File.SocketHandle = 4;
-               ((RequestContext) ((OperationContext) ownerContext).GetSource()).RegisterHandler(l3File);
+               else if ("ntlm".Equals(((string) auth).ToLower())) l3File.SocketHandle = 4;
+               ((OperationContext) ownerContext).GetSource().RegisterHandler(l3File);
             }
          }
 

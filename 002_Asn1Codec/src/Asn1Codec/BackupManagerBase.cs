@@ -57,7 +57,7 @@ namespace Asn1Codec
     protected internal static EvdeFen.Sql.SqlTable MakeBackupTable(EvdeFen.Sql.SqlTable table)
     {
       // The backup stays in the same catalog and schema, with a fixed suffix on the name.
-      return (EvdeFen.Sql.SqlTable)new EvdeFen.Sql.SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName() + "(evdefen_backup_table)");
+      return new EvdeFen.Sql.SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName() + "(evdefen_backup_table)");
     }
   }
 }

@@ -193,7 +193,7 @@ namespace Asn1Codec
                     TextBuilder sb = new TextBuilder();
                     for(int i= 0 ; i < Parameters.Size() ; i++)
                     {
-                        QueryParameter qp = (QueryParameter) Parameters.Get(i);
+                        QueryParameter qp = Parameters.Get(i);
 
                         if(i != 0)
                         {
@@ -210,7 +210,7 @@ namespace Asn1Codec
             }
 
             // get the data access
-            IDataAccess dac = ConnectionContext.GetDataAccess() as IDataAccess;
+            IDataAccess dac = ConnectionContext.GetDataAccess();
             dac.SetParent(this);
 
             try
@@ -249,7 +249,7 @@ namespace Asn1Codec
                     }
                 }
 
-                return ResultSet as IResultSet;
+                return ResultSet;
             }
             catch (Exception exc)
             {
@@ -336,7 +336,7 @@ namespace Asn1Codec
         /// <returns></returns>
         public ApiServerConnectionBase GetContext()
         {
-            return ConnectionContext as ApiServerConnectionBase;
+            return ConnectionContext;
         }
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace Asn1Codec
         /// <returns></returns>
         public SqlParser GetQuery()
         {
-            return Parser as SqlParser;
+            return Parser;
         }
 
         /// <summary>
@@ -391,7 +391,7 @@ namespace Asn1Codec
         /// <returns></returns>
         public QueryParameterCollection GetCommandParameters()
         {
-            return (QueryParameterCollection)Parameters;
+            return Parameters;
         }
 
         /// <summary>
@@ -556,7 +556,7 @@ namespace Asn1Codec
         /// <returns></returns>
         public SQLQuery GetPreparedQuery()
         {
-            return PreparedQuery as SQLQuery;
+            return PreparedQuery;
         }
 
         /// <summary>
@@ -575,7 +575,7 @@ namespace Asn1Codec
                     mPackager = (BinaryDataHandler)Activator.CreateInstance((Type)binaryDataFunction);
                 }
             }
-            return mPackager as BinaryDataHandler;
+            return mPackager;
         }
 
         /// <summary>
@@ -612,7 +612,7 @@ namespace Asn1Codec
                     SqlTable t = (SqlTable)p.GetStatement().GetTable();
                     if (t != null)
                     {
-                        t = (SqlTable)t.Resolve();
+                        t = t.Resolve();
                     }
                     content = t;
                 }
@@ -637,10 +637,10 @@ namespace Asn1Codec
         /// <returns></returns>
         public IDataAccess CreateDataContextChain(DataAccessOptions options)
         {                
-            IDataAccess dac = (IDataAccess)ConnectionContext.CreateDataAccess(options);
+            IDataAccess dac = ConnectionContext.CreateDataAccess(options);
             dac.SetParent(this);
 
-            return dac as IDataAccess;
+            return dac;
         }
 
         /// <summary>
@@ -827,7 +827,7 @@ namespace Asn1Codec
                 ColumnMap = ConnectionContext.CollectStatementColumns(Parser.GetStatement());
             }
 
-            return (TypedHashtable<string, ColumnInfoCollection>)ColumnMap;
+            return ColumnMap;
         }
 
         /// <summary>

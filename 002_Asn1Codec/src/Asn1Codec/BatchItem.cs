@@ -26,7 +26,7 @@ namespace Asn1Codec
 
         public SqlParser GetParser()
         {
-            return (SqlParser)state.Parser;
+            return state.Parser;
         }
 
         /// <summary>

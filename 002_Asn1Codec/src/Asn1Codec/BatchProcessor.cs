@@ -115,12 +115,12 @@ namespace Asn1Codec {
 
 		void Prepare(bool createAdapter) {
 			logger = cache.Logger;
-			state.Key = (ConnectionProvider) cache.GetConnection().GetDialect();
+			state.Key = cache.GetConnection().GetDialect();
 			state.Path = cache.GetConnection().GetConnectionString();
 			state.Label = cache.GetConnection().GetParameterPrefix();
 			state.Mode = cache.GetOptions().UpdateBatchSize;
 			timeout = cache.GetOptions().CommandTimeout;
-			state.Connection = (DbConnection) state.Key.CreateConnection2(state.Path);
+			state.Connection = state.Key.CreateConnection2(state.Path);
 			BatchSize = cache.GetOptions().BatchSize;
 			state.Connection.Open();
 			MergeSupported = CheckMergeSupport();
@@ -573,7 +573,7 @@ namespace Asn1Codec {
 				TypedHashtable<string, string> existingKeys = LoadExistingKeys();
 				string grabRowset = "SELECT " + state.Source + " FROM " + cache.GetConnection().GetTableName(TempTable);
 
-				con = (DbConnection) state.Key.CreateConnection2(state.Path);
+				con = state.Key.CreateConnection2(state.Path);
 				con.Open();
 
 				DbCommand selectCommand = con.CreateCommand();

@@ -26,7 +26,7 @@ namespace Asn1Codec
         {
             if (context.Zone == null)
             {
-                context.Zone = (FeedElement)c.GetCurrentItem();
+                context.Zone = c.GetCurrentItem();
             }
             if (String.IsNullOrWhiteSpace(context.Zone.Y("odata:title")))
             {
@@ -52,7 +52,7 @@ namespace Asn1Codec
             }
             else
             {
-                string opName = context.Zone.nt("_opname", false) as string;
+                string opName = context.Zone.nt("_opname", false);
                 if (opName != null)
                 {
                     context.Sorter = (OperationInfo)c.output.Operations.Get(opName);
@@ -65,13 +65,13 @@ namespace Asn1Codec
             string connectionSettingsKey = "odataconnectionsettingsid";
             string applicationIdKey = "targetapplicationid";
             string authModeKey = "authmode";
-            WebContext web = (WebContext)ContextHolder.J();
+            WebContext web = ContextHolder.J();
             string token = web.GetRequest().GetFormValue(AuthFieldNames.EvdeFenAuthToken);
             if (token == null)
             {
                 token = web.GetRequest().GetHeader(AuthFieldNames.MelmeTroAuthToken);
             }
-            if (token as string == null)
+            if (token == null)
             {
                 token = web.GetRequest().GetFormValue("@" + AuthFieldNames.AuthToken);
             }
@@ -458,7 +458,7 @@ namespace Asn1Codec
             this.builder.Append("            <Method Name=\"Delete").Append(context.Label).Append("\" DefaultDisplayName=\"Delete ").Append(context.Label).Append("\" IsStatic=\"false\">\r\n");
             this.builder.Append("              <Properties>\r\n");
             string keyPredicate = "";
-            ArrayListEnumerator keys = (ArrayListEnumerator)context.Unit.GetKeyList();
+            ArrayListEnumerator keys = context.Unit.GetKeyList();
             while (keys.HasNext())
             {
                 string name = (string)keys.Next();
@@ -486,7 +486,7 @@ namespace Asn1Codec
             this.builder.Append("                </AccessControlEntry>\r\n");
             this.builder.Append("              </AccessControlList>\r\n");
             this.builder.Append("              <Parameters>\r\n");
-            keys = (ArrayListEnumerator)context.Unit.GetKeyList();
+            keys = context.Unit.GetKeyList();
             while (keys.HasNext())
             {
                 string name = (string)keys.Next();
@@ -533,7 +533,7 @@ namespace Asn1Codec
             this.builder.Append("            <Method Name=\"Update").Append(context.Label).Append("\" DefaultDisplayName=\"Update ").Append(context.Label).Append("\" IsStatic=\"false\">\r\n");
             this.builder.Append("              <Properties>\r\n");
             string keyPredicate = "";
-            ArrayListEnumerator keys = (ArrayListEnumerator)context.Unit.GetKeyList();
+            ArrayListEnumerator keys = context.Unit.GetKeyList();
             while (keys.HasNext())
             {
                 string name = (string)keys.Next();
@@ -582,7 +582,7 @@ namespace Asn1Codec
         {
             this.builder.Append("            <Method Name=\"ReadSpecific").Append(context.Label).Append("\" DefaultDisplayName=\"Read Specific ").Append(context.Label).Append("\" IsStatic=\"false\">\r\n");
             string keyPredicate = "";
-            ArrayListEnumerator keys = (ArrayListEnumerator)context.Unit.GetKeyList();
+            ArrayListEnumerator keys = context.Unit.GetKeyList();
             while (keys.HasNext())
             {
                 string name = (string)keys.Next();
@@ -611,7 +611,7 @@ namespace Asn1Codec
             this.builder.Append("                </AccessControlEntry>\r\n");
             this.builder.Append("              </AccessControlList>\r\n");
             this.builder.Append("              <Parameters>\r\n");
-            keys = (ArrayListEnumerator)context.Unit.GetKeyList();
+            keys = context.Unit.GetKeyList();
             while (keys.HasNext())
             {
                 string name = (string)keys.Next();
@@ -674,7 +674,7 @@ namespace Asn1Codec
             string createName = "Create" + context.Label;
             string fieldFlag = "CreatorField";
             this.builder.Append("          <Identifiers>\r\n");
-            ArrayListEnumerator keys = (ArrayListEnumerator)context.Unit.GetKeyList();
+            ArrayListEnumerator keys = context.Unit.GetKeyList();
             while (keys.HasNext())
             {
                 string name = (string)keys.Next();

@@ -625,7 +625,7 @@ namespace Asn1Codec {
 			{
 				throw new MimeCodecException(BerStream.DecodingError, "Error decoding.");
 			}
-			return (int)(array[0] & byte.MaxValue) + "." + (int)(array[1] & byte.MaxValue) + "." + (int)(array[2] & byte.MaxValue) + "." + (int)(array[3] & byte.MaxValue);
+			return (array[0] & byte.MaxValue) + "." + (array[1] & byte.MaxValue) + "." + (array[2] & byte.MaxValue) + "." + (array[3] & byte.MaxValue);
 		}
 
 		/// <summary>
@@ -821,7 +821,7 @@ namespace Asn1Codec {
 			{
 				throw new MimeCodecException(BerStream.EndOfData, "No more data.");
 			}
-			return (int)(this.Buffer[this.Position] & byte.MaxValue);
+			return (this.Buffer[this.Position] & byte.MaxValue);
 		}
 
 		internal int GetPosition()
@@ -836,7 +836,7 @@ namespace Asn1Codec {
 			{
 				throw new MimeCodecException(BerStream.EndOfData, "No more data.");
 			}
-			return (int)(this.Buffer[this.Position++] & byte.MaxValue);
+			return (this.Buffer[this.Position++] & byte.MaxValue);
 		}
 
 		/// <summary>
@@ -1287,7 +1287,7 @@ namespace Asn1Codec {
 					stream.u((int)(value & num4));
 				}
 			}
-			byte[] encoded = (byte[])stream.O();
+			byte[] encoded = stream.O();
 			try
 			{
 				BerStream.WriteTagAndLength(this.scan.Node, tag, encoded.Length);
@@ -1357,7 +1357,7 @@ namespace Asn1Codec {
 				stream.u(num | 128);
 				for (int i = num; i > 0; i--)
 				{
-					stream.u((int)(length >> 8 * i - 8 & BerStream.ByteMask));
+					stream.u((length >> 8 * i - 8 & BerStream.ByteMask));
 				}
 			}
 		}

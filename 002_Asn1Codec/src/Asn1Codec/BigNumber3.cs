@@ -10,8 +10,8 @@ namespace Asn1Codec
     internal sealed class BigNumber3
     {
         public static short MaxWords = (short)(768);
-        public static string TooLargeMessage = (string)("Number too large");
-        public static string DivideByZeroMessage = (string)("Division by zero");
+        public static string TooLargeMessage = "Number too large";
+        public static string DivideByZeroMessage = "Division by zero";
         public int Length = 0;
         public uint[] Words;
         public bool IsPositive = true;
@@ -50,7 +50,7 @@ namespace Asn1Codec
         {
             if (count >= MaxWords)
                 throw new System.Security.Cryptography.CryptographicException(TooLargeMessage);
-            System.Security.Cryptography.RandomNumberGenerator rng = CryptoHelper3.CreateRandomNumberGenerator("RNG") as System.Security.Cryptography.RandomNumberGenerator;
+            System.Security.Cryptography.RandomNumberGenerator rng = CryptoHelper3.CreateRandomNumberGenerator("RNG");
             // The 4-byte buffer is reused for every word.
             Object buffer = new byte[4];
             for (int i = 0; i < count; i++)
@@ -119,9 +119,9 @@ namespace Asn1Codec
             if (!(value.Length <= MaxWords && (bit >> 5) < MaxWords))
                 throw new System.Security.Cryptography.CryptographicException(TooLargeMessage);
             if (set)
-                value.Words[(bit >> 5)] = value.Words[(bit >> 5)] | (uint)(((uint)1) << ((((bit) & 31))));
+                value.Words[(bit >> 5)] = value.Words[(bit >> 5)] | (((uint)1) << ((((bit) & 31))));
             else
-                value.Words[(bit >> 5)] = value.Words[(bit >> 5)] & ~(uint)(((uint)1) << (((bit) & 31)));
+                value.Words[(bit >> 5)] = value.Words[(bit >> 5)] & ~(((uint)1) << (((bit) & 31)));
             if ((bit >> 5) >= value.Length)
                 value.Length = ((bit >> 5) + 1);
         }
@@ -137,8 +137,8 @@ namespace Asn1Codec
             // a zeroed word. The MaxWords check keeps that index inside the array.
             value.Words[value.Length] = 0;
             for (int i = value.Length; i >= 1; i--)
-                value.Words[i] = (((uint)(value.Words[i]) << 1) | (uint)((value.Words[i - 1]) >> 31));
-            value.Words[0] = ((uint)(value.Words[0]) << 1);
+                value.Words[i] = ((value.Words[i] << 1) | ((value.Words[i - 1]) >> 31));
+            value.Words[0] = (value.Words[0] << 1);
             if (value.Words[value.Length] != 0)
             {
                 value.Length++;
@@ -165,10 +165,10 @@ namespace Asn1Codec
                 // The spill word above the old top is computed first, and the loop runs from high
                 // to low. This lets the shift work in place without overwriting words still to be
                 // read. Example: bits = 40 gives wordShift 1 and bitShift 8.
-                value.Words[value.Length + wordShift] = ((uint)(value.Words[value.Length - 1]) >> (32 - bitShift));
+                value.Words[value.Length + wordShift] = (value.Words[value.Length - 1] >> (32 - bitShift));
                 for (int i = value.Length - 1; i >= 1; i--)
-                    value.Words[i + wordShift] = (((value.Words[i]) << bitShift) | ((uint)((value.Words[i - 1]) >> (32 - bitShift))));
-                value.Words[wordShift] = (uint)((value.Words[0]) << bitShift);
+                    value.Words[i + wordShift] = (((value.Words[i]) << bitShift) | ((value.Words[i - 1]) >> (32 - bitShift)));
+                value.Words[wordShift] = ((value.Words[0]) << bitShift);
                 for (int i = wordShift - 1; i >= 0; i--)
                     value.Words[i] = 0;
                 if (value.Words[value.Length + wordShift] != 0)
@@ -184,7 +184,7 @@ namespace Asn1Codec
         /// </summary>
         public static void ShiftLeftInto(BigNumber3 value, int bits, BigNumber3 result)
         {
-            int wordShift = (int)(bits >> 5);
+            int wordShift = (bits >> 5);
             int bitShift = bits % 32;
             if (wordShift + value.Length + 1 > MaxWords)
                 throw new System.Security.Cryptography.CryptographicException(TooLargeMessage);
@@ -276,7 +276,7 @@ namespace Asn1Codec
                 }
                 if (i < value.Length)
                 {
-                    result.Words[i] = (uint)(value.Words[i] + 1);
+                    result.Words[i] = (value.Words[i] + 1);
                     for (i++; i < value.Length; i++)
                         result.Words[i] = value.Words[i];
                 }
@@ -722,7 +722,7 @@ namespace Asn1Codec
             {
                 result.Length = value.Length;
             }
-            int maxUsed = (int)result.Length - 1;
+            int maxUsed = result.Length - 1;
             while (maxUsed > 0 && result.Words[maxUsed] == 0)
                 maxUsed--;
             result.Length = maxUsed + 1;
@@ -755,8 +755,8 @@ namespace Asn1Codec
             int x1 = modulus.Length;
             // factor = 2^32 minus the low word of the coefficient returned by DivRem, with
             // wraparound. A coefficient of 0 gives 0.
-            uint factor = ((uint)0xFFFFFFFF) - (uint)(((BigNumber3[])next)[0].Words[0]) + 1;
-            (radix as BigNumber3).Length = (int)(x1 + 1);
+            uint factor = 0xFFFFFFFF - ((BigNumber3[])next)[0].Words[0] + 1;
+            (radix as BigNumber3).Length = (x1 + 1);
             (radix as BigNumber3).Words[((BigNumber3)radix).Length - 1] = (uint)(1);
             for (int i = 0; i < x1; i++)
                 (radix as BigNumber3).Words[i] = (uint)(0);
@@ -769,7 +769,7 @@ namespace Asn1Codec
             Remainder(((BigNumber3[])next)[0], modulus, ref work);
             for (int i = work.Length; i < x1; i++)
                 work.Words[i] = (uint)(0);
-            work.Length = (int)(x1);
+            work.Length = x1;
             CopyFrom(ref ((BigNumber3[])current)[0], work);
             // GetBit is 1-based, so this scans exponent bits BitLength-1 down to 1. Each step
             // squares into next and then either multiplies back into current or swaps so the

@@ -235,7 +235,7 @@ namespace Asn1Codec {
             }
             catch (Asn1Codec.OpmlException ex) {
                 Asn1Codec.OpmlException error = ex;
-                throw new Asn1Codec.CryptoWrapperException(error as Asn1Codec.OpmlException);
+                throw new Asn1Codec.CryptoWrapperException(error);
             }
         }
 
@@ -261,7 +261,7 @@ namespace Asn1Codec {
             }
             catch (Asn1Codec.OpmlException ex) {
                 Asn1Codec.OpmlException error = ex;
-                throw new Asn1Codec.CryptoWrapperException(error as Asn1Codec.OpmlException);
+                throw new Asn1Codec.CryptoWrapperException(error);
             }
         }
         
@@ -277,7 +277,7 @@ namespace Asn1Codec {
             }
             catch (Asn1Codec.OpmlException ex) {
                 Asn1Codec.OpmlException error = ex;
-                throw new Asn1Codec.CryptoWrapperException(error as Asn1Codec.OpmlException);
+                throw new Asn1Codec.CryptoWrapperException(error);
             }
         }
 
@@ -290,7 +290,7 @@ namespace Asn1Codec {
             }
             catch (Asn1Codec.OpmlException ex) {
                 Asn1Codec.OpmlException error = ex;
-                throw new Asn1Codec.CryptoWrapperException(error as Asn1Codec.OpmlException);
+                throw new Asn1Codec.CryptoWrapperException(error);
             }
         }
 
@@ -349,7 +349,7 @@ namespace Asn1Codec {
 
         public bool IsReady() {
             bool ready = this.cipher.GetOverwrite();
-            return (bool)(ready);
+            return ready;
         }
 
         /// <summary>
@@ -385,7 +385,7 @@ namespace Asn1Codec {
         
         public bool IsFlagged() {
             bool flagged = this.cipher.GetBufferedMode();
-            return (bool)(flagged);
+            return flagged;
         }
 
         /// <summary>

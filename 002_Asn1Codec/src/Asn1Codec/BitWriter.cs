@@ -53,7 +53,7 @@ namespace Asn1Codec
 
         public void WriteBits(int e, int f)
         {
-            BitAccum |= (int) e << PendingBits;
+            BitAccum |= e << PendingBits;
             PendingBits += f;
             if (PendingBits >= 16)
             {

@@ -154,7 +154,7 @@ namespace Asn1Codec {
                 dictsdf["GCM"]=6;
                 dictsdf["8CFB"]=7;
             EnumCache.TA=dictsdf;}
-            Dictionary<string, int> dict = EnumCache.TA as Dictionary<string, int>;
+            Dictionary<string, int> dict = EnumCache.TA;
             int _enumval;
             // Unknown names miss the table and reach the throw after the if-blocks, so any name
             // outside the eight listed ends in CryptoWrapperException.
@@ -675,17 +675,17 @@ namespace Asn1Codec {
           if (enumVal is string) {
             if (EnumCache.ljv==null) {
                 Dictionary<string, int> dictsdf = new Dictionary<string, int>(7);
-                dictsdf["CBC"]=(int)0;
-                dictsdf["ECB"]=(int)1;
-                dictsdf["OFB"]=(int)2;
-                dictsdf["CFB"]=(int)3;
-                dictsdf["CTS"]=(int)4;
-                dictsdf["8OFB"]=(int)5;
+                dictsdf["CBC"]=0;
+                dictsdf["ECB"]=1;
+                dictsdf["OFB"]=2;
+                dictsdf["CFB"]=3;
+                dictsdf["CTS"]=4;
+                dictsdf["8OFB"]=5;
                 // Value 6 here is only a slot in this lookup table; the switch below turns slot 6
                 // into Mode8Cfb, whose code is 7, because this engine has no mode with code 6.
-                dictsdf["8CFB"]=(int)6;
+                dictsdf["8CFB"]=6;
             EnumCache.ljv=dictsdf;}
-            Dictionary<string, int> dict = EnumCache.ljv as Dictionary<string, int>;
+            Dictionary<string, int> dict = EnumCache.ljv;
             int _enumval;
             if (dict.TryGetValue(enumVal as string, out _enumval)) {
               switch (_enumval) {

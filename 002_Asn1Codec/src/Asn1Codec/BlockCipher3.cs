@@ -1071,7 +1071,7 @@ namespace Asn1Codec {
 		/// Gets the header text.
 		/// <returns>Returns the header text.</returns>
 		public string GetHeaderText() {
-			string j = this.state.Session.GetOutputFileName() as string;
+			string j = this.state.Session.GetOutputFileName();
 			return j;
 		} // string
 

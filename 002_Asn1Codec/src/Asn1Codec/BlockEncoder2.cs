@@ -43,7 +43,7 @@ namespace Asn1Codec {
 					{
 						// When finishing without a prior active call, the box is created here with
 						// the caller's count, which may be zero.
-						this.wrapper.Content = new ContentBox((StreamAdapter) null, blockSize, (IArchive) this, count) as ContentBox;
+						this.wrapper.Content = new ContentBox((StreamAdapter) null, blockSize, (IArchive) this, count);
 					}
 					this.wrapper.Content.Finish();
 					state = 2;

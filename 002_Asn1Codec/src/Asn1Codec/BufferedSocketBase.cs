@@ -207,7 +207,7 @@ namespace Asn1Codec
 			ItemForwarder.EnterLock<object>(ac = SyncRoot, 'ȓ', 635);
 			try
 			{
-				return (byte [])base.PendingBytes;
+				return base.PendingBytes;
 			}
 			finally
 			{
@@ -883,7 +883,7 @@ namespace Asn1Codec
 								if (base.PendingBytes.Length != 0)
 								{
 									aj = false;
-									af = FindPattern((byte[])base.PendingBytes, ref aj);
+									af = FindPattern(base.PendingBytes, ref aj);
 									if (af != null)
 									{
 										dataStart = (scanPos);
@@ -1076,7 +1076,7 @@ namespace Asn1Codec
 		
 		public IStreamReader GetReader()
 		{
-			return activeHandler as IStreamReader;
+			return activeHandler;
 		}
 		
 		public void SetFlagP(bool ac)

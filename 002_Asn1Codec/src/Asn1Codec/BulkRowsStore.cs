@@ -58,7 +58,7 @@ namespace Asn1Codec
             try
             {
                 l = new TypedList<MIRORELItem>();
-                var meta = rs.GetMetadata() as ColumnInfo[];
+                var meta = rs.GetMetadata();
                 while (rs.Next())
                 {
                     MIRORELItem r = RowFactory.i();
@@ -96,7 +96,7 @@ namespace Asn1Codec
                     rs.Close();
                 }
             }
-            return l.ToArray() as MIRORELItem[];
+            return l.ToArray();
         }
 
         public void InsertRow(string tableName, MIRORELItem row)
@@ -106,8 +106,7 @@ namespace Asn1Codec
             ColumnInfo[] colss;
             try
             {
-                colss = table.Connection.GetColumns(null, null, table.TableName)
-                        as ColumnInfo[];
+                colss = table.Connection.GetColumns(null, null, table.TableName);
             }
             catch (Exception ex)
             {
@@ -131,12 +130,12 @@ namespace Asn1Codec
                     }
 
                     var q = p.GetColumnName();
-                    columns.Append(QuoteName(table, q as string));
+                    columns.Append(QuoteName(table, q));
 
                     // The parameter name comes from the current collection size, so each column
                     // gets a distinct name in order.
                     var r = ColumnVisitor.ConcatToString(o.Size(), String.Empty, 303, 355);
-                    values.Append("@" + r as string);
+                    values.Append("@" + r);
 
                     var ddt = p.GetDataType();
                     if (unauth_rst.StringsEqual("null", p.GetDataTypeName(), 704, 702))
@@ -147,7 +146,7 @@ namespace Asn1Codec
                     }
                     var valueFromColumn = ToSqlValue(row.GetAttr(q as string), ddt, 0);
                     o.Add(new QueryParameter(
-                        r as string, p.GetDataType(), valueFromColumn));
+                        r, p.GetDataType(), valueFromColumn));
                 }
                 var ss = String.Concat(
                     "INSERT INTO ",
@@ -193,8 +192,7 @@ namespace Asn1Codec
             ColumnInfo[] colss;
             try
             {
-                colss = table.Connection.GetColumns(null, null, table.TableName)
-                    as ColumnInfo[];
+                colss = table.Connection.GetColumns(null, null, table.TableName);
             }
             catch (Exception e)
             {
@@ -211,28 +209,28 @@ namespace Asn1Codec
                 {
                     foreach (var s1 in row.ListAttrs())
                     {
-                        if (StringUtil.ru(p.GetColumnName(), (string)s1))
+                        if (StringUtil.ru(p.GetColumnName(), s1))
                         {
                             if (setClause.Length > 0)
                             {
                                 setClause.Append(", ");
                             }
-                            setClause.Append(QuoteName(table, (string)s1));
+                            setClause.Append(QuoteName(table, s1));
                             var r = ColumnVisitor.ConcatToString(q.Size(), String.Empty, 556, 608);
-                            setClause.Append("= @" + r as string);
+                            setClause.Append("= @" + r);
                             var valueFromColumn = ToSqlValue(
-                                row.GetAttr((string)s1) as string,
+                                row.GetAttr((string)s1),
                                 p.GetDataType(),
                                 0);
                             q.Add(new QueryParameter(
-                                r as string,
+                                r,
                                 p.GetDataType(),
                                 valueFromColumn));
                         }
                     }
                 }
                 // Named after all SET parameters, so it cannot collide with them.
-                var keyParameter = ColumnVisitor.ConcatToString(q.Size(), String.Empty, 556, 608) as string;
+                var keyParameter = ColumnVisitor.ConcatToString(q.Size(), String.Empty, 556, 608);
                 // The key is always bound as a string; a null key becomes an empty string, so it
                 // only matches rows whose key is empty.
                 q.Add(new QueryParameter(keyParameter, 16, keyValue ?? String.Empty));
@@ -354,7 +352,7 @@ namespace Asn1Codec
                 }
             }
 
-            ColumnInfo[] m = l.ToArrayOf(typeof(ColumnInfo)) as ColumnInfo[];
+            ColumnInfo[] m = l.ToArrayOf(typeof(ColumnInfo));
 
             // Uses CREATE TABLE IF NOT EXISTS, so calling this again keeps an existing results
             // table and its rows.
@@ -370,7 +368,7 @@ namespace Asn1Codec
             var table = ResolveTable(tableName);
             try
             {
-                var cols = (table.Connection.GetColumns(null, null, table.TableName) as ColumnInfo[]);
+                var cols = table.Connection.GetColumns(null, null, table.TableName);
                 if (null != cols && cols.Length > 0)
                 {
                     return true;
@@ -436,7 +434,7 @@ namespace Asn1Codec
             {
                 s = tableName;
             }
-            return new TableHandle(t as IDataAccess, tableName, s as string);
+            return new TableHandle(t as IDataAccess, tableName, s);
         }
 
         static string QuoteName(TableHandle table, string name)

@@ -371,7 +371,7 @@ namespace Asn1Codec {
 			if (end >= Limit) {
 				throw new OpmlException(0, "Could not find null terminator for string.");
 			}
-			string result = BufferHelper.DecodeRange(Data, Position, end - Position) as string;
+			string result = BufferHelper.DecodeRange(Data, Position, end - Position);
 			// Skips the terminator byte as well, so the next read starts after it.
 			Position = end + 1;
 			return result;
@@ -420,7 +420,7 @@ namespace Asn1Codec {
 			return BufferHelper.DecodeString(ReadPrefixedBytes(), encoding) as string;
 		}
 		public string ReadDefaultString() {
-			return BufferHelper.DecodeDefault(ReadPrefixedBytes()) as string;
+			return BufferHelper.DecodeDefault(ReadPrefixedBytes());
 		}
 		public virtual byte[] ReadPrefixedBytes() {
 			// The 4-byte length is consumed first. If the payload check then fails, the cursor has

@@ -18,7 +18,7 @@ namespace Asn1Codec
         {
             // The text charset defaults to the name obtained from the default encoding;
             // SetEncoding can change it afterwards.
-            this.state.f = GenericCaster.i<Encoding>(PemEncodingHelper.GetDefaultEncoding(), 'ğ', 381) as string;
+            this.state.f = GenericCaster.i<Encoding>(PemEncodingHelper.GetDefaultEncoding(), 'ğ', 381);
             this.state.J = false;
             this.buffer = new byte[256];
             // A fixedCapacity of -1 means no fixed starting capacity, so Clear keeps whatever
@@ -36,7 +36,7 @@ namespace Asn1Codec
 
         internal ByteBuffer6(byte[] data, int offset, int count)
         {
-            this.state.f = GenericCaster.i<Encoding>(PemEncodingHelper.GetDefaultEncoding(), 'Α', 1011) as string;
+            this.state.f = GenericCaster.i<Encoding>(PemEncodingHelper.GetDefaultEncoding(), 'Α', 1011);
             this.state.J = false;
             this.buffer = new byte[256];
             this.fixedCapacity = -1;
@@ -45,7 +45,7 @@ namespace Asn1Codec
 
         internal ByteBuffer6(int capacity)
         {
-            this.state.f = GenericCaster.i<Encoding>(PemEncodingHelper.GetDefaultEncoding(), 'Ǹ', 410) as string;
+            this.state.f = GenericCaster.i<Encoding>(PemEncodingHelper.GetDefaultEncoding(), 'Ǹ', 410);
             this.state.J = false;
             this.buffer = new byte[capacity];
             // Remembers the starting capacity so that Clear can go back to an array of exactly
@@ -601,19 +601,19 @@ namespace Asn1Codec
         {
             // Decodes with the default encoding and ignores the charset set by SetEncoding, unlike
             // DecodeAll.
-            string result = PemEncodingHelper.DecodeRangeDefault(this.buffer, 0, this.state.y) as string;
+            string result = PemEncodingHelper.DecodeRangeDefault(this.buffer, 0, this.state.y);
             return result;
         }
 
         public string GetTextRange(int start, int end)
         {
-            string result = PemEncodingHelper.DecodeRangeWithCharset(this.buffer, start, end - start, this.state.f) as string;
+            string result = PemEncodingHelper.DecodeRangeWithCharset(this.buffer, start, end - start, this.state.f);
             return result;
         }
 
         public string DecodeAll()
         {
-            string result = PemEncodingHelper.DecodeRangeWithCharset(this.buffer, 0, this.state.y, this.state.f) as string;
+            string result = PemEncodingHelper.DecodeRangeWithCharset(this.buffer, 0, this.state.y, this.state.f);
             return result;
         }
 

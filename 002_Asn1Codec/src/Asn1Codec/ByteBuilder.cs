@@ -81,7 +81,7 @@ namespace Asn1Codec
 		}
 		internal ByteBuilder Assign(byte[] data)
 		{
-			return this.AssignPrefix(data, data.Length) as ByteBuilder;
+			return this.AssignPrefix(data, data.Length);
 		}
 		internal ByteBuilder AssignText(string text)
 		{
@@ -93,7 +93,7 @@ namespace Asn1Codec
 		/// </summary>
 		internal ByteBuilder Put(byte[] data)
 		{
-			return ((this.length == 0) ? this.Assign(data) : this.Append(data)) as ByteBuilder;
+			return ((this.length == 0) ? this.Assign(data) : this.Append(data));
 		}
 		internal ByteBuilder PutSegment(byte[] data, int offset, int count)
 		{
@@ -106,7 +106,7 @@ namespace Asn1Codec
 		}
 		internal ByteBuilder AppendText(string text)
 		{
-			return this.Append(BufferHelper.hs(text, this.encodingName)) as ByteBuilder;
+			return this.Append(BufferHelper.hs(text, this.encodingName));
 		}
 		internal ByteBuilder Append(byte[] data)
 		{
@@ -129,19 +129,19 @@ namespace Asn1Codec
 		}
 		internal ByteBuilder AppendInt(int value)
 		{
-			return this.Append(BufferHelper.UM(value)) as ByteBuilder;
+			return this.Append(BufferHelper.UM(value));
 		}
 		internal ByteBuilder AppendIntPair(int value, int size)
 		{
-			return this.Append(BufferHelper.F(value, size)) as ByteBuilder;
+			return this.Append(BufferHelper.F(value, size));
 		}
 		internal ByteBuilder AppendLong(long value)
 		{
-			return this.Append(BufferHelper.hE(value, 8)) as ByteBuilder;
+			return this.Append(BufferHelper.hE(value, 8));
 		}
 		private ByteBuilder AppendUInt(uint value)
 		{
-			return this.Append(BufferHelper.UM((int)value)) as ByteBuilder;
+			return this.Append(BufferHelper.UM((int)value));
 		}
 		internal ByteBuilder AppendByte(byte value)
 		{
@@ -455,7 +455,7 @@ namespace Asn1Codec
 		}
 		public string SubstringText(int start, int end)
 		{
-			return BufferHelper.r(this.chunk.data, start, end - start, this.encodingName) as string;
+			return BufferHelper.r(this.chunk.data, start, end - start, this.encodingName);
 		}
 		public string ToText()
 		{

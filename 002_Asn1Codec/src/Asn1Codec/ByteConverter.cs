@@ -122,7 +122,7 @@ namespace Asn1Codec
          */
         internal static string UnfoldHeaderLines(string s, string key)
         {
-            string text = MelmeTro.includes.infoModal_rst.GetPathPart<string>(s, 765, 714) as string;
+            string text = MelmeTro.includes.infoModal_rst.GetPathPart<string>(s, 765, 714);
             string begin = key + ": ";
             int start = MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(text, begin, 34, 10)
                 ? 0 : text.IndexOf(EnvironmentConstants.NewLine + begin) + 2;
@@ -224,7 +224,7 @@ namespace Asn1Codec
         {
             int aInt;
 
-            aInt = int.Parse(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(s, 433, 'Ǔ') as string);
+            aInt = int.Parse(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(s, 433, 'Ǔ'));
 
             return aInt;
         }
@@ -296,7 +296,7 @@ namespace Asn1Codec
             string aStr;
             try
             {
-                aStr = MelmeTro.unauth_rst.NormalizeName<string>(FormatIntValue(inInt), 820, 866) as string;
+                aStr = MelmeTro.unauth_rst.NormalizeName<string>(FormatIntValue(inInt), 820, 866);
                 if (aStr.Length > 2)
                     return Substring(aStr, 0, 2);
                 if (aStr.Length < 2)
@@ -558,7 +558,7 @@ namespace Asn1Codec
         public static string SwapFirstChar(string s)
         {
             string first = Substring(s, 0, 1);
-            return (MelmeTro.unauth_rst.NormalizeName<string>(first, 811, 893) as string) + SubstringFrom(s, 1);
+            return MelmeTro.unauth_rst.NormalizeName<string>(first, 811, 893) + SubstringFrom(s, 1);
         }
         public static long ParseLongTail(string s)
         {

@@ -1229,7 +1229,7 @@ namespace Asn1Codec
 		
 		public ObjectStack2 GetHeaderList()
 		{
-			return (ObjectStack2) responseState.State;
+			return responseState.State;
 		}
 		
 		public byte[] GetBodyBytes()
@@ -1245,7 +1245,7 @@ namespace Asn1Codec
 		{
 			TextBuilder body = new TextBuilder();
 			
-			ArrayListEnumerator keys = (ArrayListEnumerator) values.GetKeyList();
+			ArrayListEnumerator keys = values.GetKeyList();
 			
 			while (keys.HasNext())
 			{

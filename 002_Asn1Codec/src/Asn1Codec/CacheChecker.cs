@@ -141,8 +141,8 @@ namespace Asn1Codec {
                     sourceKeys.Add(new EvdeFen.Sql.SqlGeneralColumn(referencedName));
                 }
                 else {
-                    cacheKeys = ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)(keyColumns));
-                    sourceKeys = ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)(keyColumns));
+                    cacheKeys = keyColumns;
+                    sourceKeys = keyColumns;
                 }
                 EvdeFen.Sql.SqlStatement sourceQuery = this.BuildSourceQuery(statement, sourceKeys, timestampColumn);
                 EvdeFen.Sql.SqlStatement cacheQuery = this.BuildCacheQuery(statement, cacheKeys, timestampColumn);
@@ -270,7 +270,7 @@ namespace Asn1Codec {
             }
             // Clones the key list before appending the timestamp, so the shared key collection is
             // not changed. cacheKeys and sourceKeys may be the same object.
-            EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> columns = ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)(keyColumns.Clone()));
+            EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> columns = keyColumns.Clone();
             if (!StringUtil.aR(timestampColumn)) {
                 columns.Add(new EvdeFen.Sql.SqlGeneralColumn(timestampColumn));
             }
@@ -282,7 +282,7 @@ namespace Asn1Codec {
         private EvdeFen.Sql.SqlStatement BuildCacheQuery(EvdeFen.Sql.SqlCheckCacheStatement statement, EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> keyColumns, string timestampColumn) {
             EvdeFen.Sql.ISqlCloneable query = new EvdeFen.Sql.SqlSelectStatement(null);
             ((query as SqlSelectStatement) as SqlStatement).SetTable(statement.GetTable());
-            EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> columns = ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)(keyColumns.Clone()));
+            EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> columns = keyColumns.Clone();
             if (!StringUtil.aR(timestampColumn)) {
                 columns.Add(new EvdeFen.Sql.SqlGeneralColumn(timestampColumn));
             }
@@ -368,10 +368,10 @@ namespace Asn1Codec {
             int count = 0;
             while (((ArrayListEnumerator)(sourceKeys)).HasNext()) {
                 string key = ((string)(((ArrayListEnumerator)(sourceKeys)).Next()));
-                object sourceRecord = sourceRecords.Get2(((string)(key)));
+                object sourceRecord = sourceRecords.Get2(key);
                 if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(cacheRecords, key, 881, 846)) {
                     if (hasTimestamp) {
-                        object cacheRecord = cacheRecords.Get2(((string)(key)));
+                        object cacheRecord = cacheRecords.Get2(key);
                         if ((((CacheRecord)(cacheRecord)).Checksum.CompareTo(((CacheRecord)(sourceRecord)).Checksum) != 0)) {
                             // The source record is stored, so the repair step uses the source's
                             // key values.
@@ -380,7 +380,7 @@ namespace Asn1Codec {
                             count++;
                         }
                     }
-                    cacheRecords.RemoveAndReturn(((string)(key)));
+                    cacheRecords.RemoveAndReturn(key);
                 }
                 else {
                     this.LogRecord("Record from source with [{0}] = \'{1}\' could not be found in the cache.", keyColumns, ((CacheRecord)(sourceRecord)), 4);
@@ -392,7 +392,7 @@ namespace Asn1Codec {
                 object cacheKeys = cacheRecords.GetKeyList();
                 while (((ArrayListEnumerator)(cacheKeys)).HasNext()) {
                     string key = ((string)(((ArrayListEnumerator)(cacheKeys)).Next()));
-                    object cacheRecord = cacheRecords.Get2(((string)(key)));
+                    object cacheRecord = cacheRecords.Get2(key);
                     this.deletedRecords.Add(((CacheRecord)(cacheRecord)));
                     this.LogRecord(CacheChecker.MissingInSourceMessage, keyColumns, ((CacheRecord)(cacheRecord)), 4);
                     count++;
@@ -420,8 +420,8 @@ namespace Asn1Codec {
             ((cacheStatement as EvdeFen.Sql.SqlCacheStatement) as EvdeFen.Sql.SqlStatement).SetTable(cacheTable);
             ((cacheStatement as EvdeFen.Sql.SqlCacheStatement)).SetCacheStatement((select as EvdeFen.Sql.SqlSelectStatement));
             EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
-            ((builder as EvdeFen.Sql.SqlBuilder)).SetStatement((cacheStatement as EvdeFen.Sql.SqlCacheStatement));
-            System.IComparable<string> sql = ((builder as EvdeFen.Sql.SqlBuilder) as EvdeFen.Sql.SqlBuilder).Build();
+            (builder).SetStatement((cacheStatement as EvdeFen.Sql.SqlCacheStatement));
+            System.IComparable<string> sql = (builder as EvdeFen.Sql.SqlBuilder).Build();
             object result = (sql as string);
             return ((string)(result));
         }
@@ -437,8 +437,8 @@ namespace Asn1Codec {
             ((delete as EvdeFen.Sql.SqlDeleteStatement) as SqlStatement).SetTable(table);
             (delete as EvdeFen.Sql.SqlDeleteStatement).SetCriteria(this.BuildKeyCriteria(keyColumns));
             EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
-            ((builder as EvdeFen.Sql.SqlBuilder)).SetStatement((delete as EvdeFen.Sql.SqlDeleteStatement));
-            System.IComparable<string> sql = ((builder as EvdeFen.Sql.SqlBuilder) as EvdeFen.Sql.SqlBuilder).Build();
+            (builder).SetStatement((delete as EvdeFen.Sql.SqlDeleteStatement));
+            System.IComparable<string> sql = (builder as EvdeFen.Sql.SqlBuilder).Build();
             object result = (sql as string);
             return ((string)(result));
         }
@@ -466,7 +466,7 @@ namespace Asn1Codec {
             for (recordIndex = 0; (recordIndex < records.GetCount()); recordIndex++) {
                 record = records.Get(recordIndex);
                 for (parameterIndex = 0; (parameterIndex < ((EvdeFen.Sql.QueryParameterCollection)(parameters)).Size()); parameterIndex++) {
-                    ((EvdeFen.Sql.QueryParameterCollection)(parameters)).Get(parameterIndex).SetValue((record as CacheRecord).Values[parameterIndex]);
+                    ((EvdeFen.Sql.QueryParameterCollection)(parameters)).Get(parameterIndex).SetValue(record.Values[parameterIndex]);
                 }
                 statementNode = new CacheStatementFactory().CreateStatement(this.connection, 1, ((string)(sql)));
                 resultSet = ((BaseDataStatement)(statementNode)).ExecuteQuery2(((EvdeFen.Sql.QueryParameterCollection)(parameters)));
@@ -504,7 +504,7 @@ namespace Asn1Codec {
             for (recordIndex = 0; (recordIndex < records.GetCount()); recordIndex++) {
                 record = records.Get(recordIndex);
                 for (parameterIndex = 0; (parameterIndex < (parameters as EvdeFen.Sql.QueryParameterCollection).Size()); parameterIndex++) {
-                    ((EvdeFen.Sql.QueryParameterCollection)(parameters)).Get(parameterIndex).SetValue((record as CacheRecord).Values[parameterIndex]);
+                    ((EvdeFen.Sql.QueryParameterCollection)(parameters)).Get(parameterIndex).SetValue(record.Values[parameterIndex]);
                 }
                 statementNode = new CacheStatementFactory().CreateStatement(this.connection, 1, ((string)(sql)));
                 resultSet = ((BaseDataStatement)(statementNode)).ExecuteQuery2(parameters as EvdeFen.Sql.QueryParameterCollection);

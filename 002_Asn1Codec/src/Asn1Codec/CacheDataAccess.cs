@@ -96,7 +96,7 @@ namespace Asn1Codec
             {
                 throw ErrorFactory2.Y("CacheException", "The connection string to the cache was not configured. Set this with the CacheConnection property.", new object[0]);
             }
-            context.parser = (QueryConnection)(new QueryConnection(driver, connectionString, dbType, config, providerName));
+            context.parser = (new QueryConnection(driver, connectionString, dbType, config, providerName));
             // ApplyOptions must come after context.parser is set, because it sets the identifier
             // and date options on the parser's dialect.
             ApplyOptions(config);
@@ -723,8 +723,8 @@ namespace Asn1Codec
                 }
             }
             context.parser.ExecuteReader();
-            reader = (IDataReader)context.parser.GetReader();
-            return (IDataReader)reader;
+            reader = context.parser.GetReader();
+            return reader;
         }
 
         public virtual int ExecuteNonQuery(string query, QueryParameterCollection parameters)
@@ -1691,7 +1691,7 @@ namespace Asn1Codec
                 (statementText as TextBuilder).Append(" TYPE");
             }
             (statementText as TextBuilder).Append(" ");
-            (statementText as TextBuilder).Append(((string)typeName));
+            (statementText as TextBuilder).Append(typeName);
             object lockObject;
             ItemForwarder.EnterLock<object>(lockObject = schemaLock, '\u009B', 243);
             try

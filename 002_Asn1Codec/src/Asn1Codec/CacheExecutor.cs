@@ -338,7 +338,7 @@ public class CacheExecutor : BaseDataStatement {
 	private String AcquireCacheKey() {
 		string key;
 		if (StringUtil.aR(BatchSettings.Label)) {
-			key = (String) ResultCacheManager.GetCachedKey(this, FlexDate.Empty());
+			key = ResultCacheManager.GetCachedKey(this, FlexDate.Empty());
 			ResultCacheManager.SetFlag(key, true);
 		}
 		else {

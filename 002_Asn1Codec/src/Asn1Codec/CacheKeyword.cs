@@ -224,7 +224,7 @@ namespace Asn1Codec
 					try {
 						string dep = null;
 						if (dependency != null) {
-							dep = (string) dependency.Render(x);
+							dep = dependency.Render(x);
 						}
 						CacheWriteStream writer = new CacheWriteStream(key, (int) DurationMinutes, priority, dep);
 						TeeCacheStream tee = new TeeCacheStream(x.GetBuffer(), writer, x);
@@ -253,11 +253,11 @@ namespace Asn1Codec
 			} else {
 				bool gM = false;
 				if (updateInd != null) {
-					gM = ByteConverter.EqualsOrdinalIgnoreCase((string) (updateInd.Render(x)), "true");
+					gM = ByteConverter.EqualsOrdinalIgnoreCase(updateInd.Render(x), "true");
 				}
 
-				pU = (string) file.Render(x);
-				cachedFile = (string) (Utilities2.ResolveAppPath(x, pU));
+				pU = file.Render(x);
+				cachedFile = Utilities2.ResolveAppPath(x, pU);
 
 				MIRORELFileService dc = (MIRORELFileService) x.GetService("file.service");
 				long ln = 0;
@@ -282,7 +282,7 @@ namespace Asn1Codec
 				// Example: a file written at T with a 10 minute duration stays fresh until T +
 				// 600000.
 				if ((vG == true) && (dependency != null)) {
-					string an = (string) dependency.Render(x);
+					string an = dependency.Render(x);
 					if (string.Equals(an, "", StringComparison.OrdinalIgnoreCase) == false) {
 						// get last mod time from possibly multiple files/dirs
 						gy = getDependencyModDate(an, dc);
@@ -359,7 +359,7 @@ namespace Asn1Codec
 			long lastModAbsolute = 0;
 			// The dependency is a comma separated list; the newest modification time among all
 			// entries wins, and any entry that cannot be read fails the whole request.
-			ObjectStack2 d3 = (ObjectStack2) Utilities2.SplitWords(deps, ",");
+			ObjectStack2 d3 = Utilities2.SplitWords(deps, ",");
 
 			for (int i = 0; i < d3.GetCount(); ++i) {
 				string dep = (string) d3.GetAt(i);
@@ -467,7 +467,7 @@ namespace Asn1Codec
 			bool ps = true;
 			if (HttpContext.Current != null) {
 				// must do etags first.
-				string gT = (string) Utilities2.ComputeEtag(x, f, "" + file_last_modified);
+				string gT = Utilities2.ComputeEtag(x, f, "" + file_last_modified);
 
 				// Convert Date to HTTP format (ensure it's in GMT)
 				System.DateTime mR = new System.DateTime(PathUtil.X(file_last_modified)).ToUniversalTime();
@@ -526,7 +526,7 @@ namespace Asn1Codec
 					cacheStream.CloseCache();
 				}
 			} catch(System.Exception lH) {
-				x.config.LogException("Could not write to the cache.", ((System.Exception) (lH)));
+				x.config.LogException("Could not write to the cache.", lH);
 				}
 		}
 

@@ -40,7 +40,7 @@ namespace Asn1Codec
       {
           lock (instances)
           {
-              return instances.Get2(name) as CacheManager;
+              return instances.Get2(name);
           }
       }
 
@@ -56,7 +56,7 @@ namespace Asn1Codec
           {
               if (uiInputBox_rst.HasKey<Hashtable, object>(instances, name, 378, 325))
               {
-                  return instances.Get2(name) as CacheManager;
+                  return instances.Get2(name);
               }
               var manager = new CacheManager();
               instances.Put(name, manager);
@@ -87,12 +87,12 @@ namespace Asn1Codec
           lock (syncRoot)
           {
               var keys = entries.GetKeyList();
-              for (; (keys as ArrayListEnumerator).HasNext(); )
+              for (; keys.HasNext(); )
               {
-                  (names as TypedList<string>).Add((string) (keys as ArrayListEnumerator).Next());
+                  (names as TypedList<string>).Add((string) keys.Next());
               }
           }
-          return (string[]) (names as TypedList<string>).ToArrayOf(typeof(string));
+          return (names as TypedList<string>).ToArrayOf(typeof(string));
       }
 
       public CacheEntry4 GetEntry(string tableName)
@@ -100,13 +100,13 @@ namespace Asn1Codec
           lock (syncRoot)
           {
               var entry = entries.Get2(infoModal_rst.GetPathPart<string>(tableName, 252, 203));
-              return entry as CacheEntry4;
+              return entry;
           }
       }
 
       public IResultSet ExecuteCached(BaseDataStatement statement)
       {
-          return ExecuteInternal(0, statement) as IResultSet;
+          return ExecuteInternal(0, statement);
       }
 
       /// <summary>
@@ -140,9 +140,9 @@ namespace Asn1Codec
               var functions = statement.GetContext().GetDbOption().GetServerSideFunctions();
               foreach (var function in functions)
               {
-                  var columns = (select as SqlQueryStatement).GetColumns(function, null);
+                  var columns = select.GetColumns(function, null);
                   if (columns is SqlCollection<SqlColumn> &&
-                      (columns as SqlCollection<SqlColumn>).Size() > 0)
+                      columns.Size() > 0)
                   {
                       return true;
                   }
@@ -286,7 +286,7 @@ namespace Asn1Codec
               if (mode == 1)
               {
                   var tableName = argument as string;
-                  DropTable(tableName as string);
+                  DropTable(tableName);
                   return null;
               }
               return QueryCache(mode, argument);
@@ -300,10 +300,10 @@ namespace Asn1Codec
       private object QueryCache(int mode, object argument)
       {
           var statement = (BaseDataStatement) argument;
-          var query = (statement as BaseDataStatement).GetQuery();
+          var query = statement.GetQuery();
           string tableName = query.GetSelect().GetTableName();
           object connection = statement.GetContext();
-          if (!EnsureCached(statement as BaseDataStatement, mode))
+          if (!EnsureCached(statement, mode))
           {
               return null;
           }
@@ -312,26 +312,26 @@ namespace Asn1Codec
               dataAccess.OpenConnection();
               string sql = SqlBuilder.CreateBuilder("Sqlite").Build(query.GetStatement());
               var reader = dataAccess.ExecuteReader(sql, (System.Data.CommandBehavior) statement.GetBehavior(),
-                  (statement as BaseDataStatement).GetCommandParameters());
+                  statement.GetCommandParameters());
               TypedList<MIRORELItem> rows;
               try
               {
                   rows = SqlCacheManager.ReadRecords(reader, connection as ApiServerConnectionBase);
-                  var visitor = new CacheSchemaManager(connection as ApiServerConnectionBase, reader, tableName as string);
-                  query.GetStatement().Accept((CacheSchemaManager) visitor);
+                  var visitor = new CacheSchemaManager(connection as ApiServerConnectionBase, reader, tableName);
+                  query.GetStatement().Accept(visitor);
               }
               finally
               {
                   reader.Close();
               }
-              if (rows as TypedList<MIRORELItem> != null)
+              if (rows != null)
               {
-                  return new PagedResultSet(rows as TypedList<MIRORELItem>, (query as SqlParser).GetStatement(), connection as ApiServerConnectionBase, statement);
+                  return new PagedResultSet(rows, query.GetStatement(), connection as ApiServerConnectionBase, statement);
               }
           }
           catch (Exception)
           {
-              DropTable((string) tableName);
+              DropTable(tableName);
           }
           finally
           {
@@ -358,7 +358,7 @@ namespace Asn1Codec
               try
               {
                   var sql = MessageFormatter.FormatMessage<string, string, string>("DROP TABLE [", EscapeIdentifier(tableName), "]", 'ǭ', 449);
-                  dataAccess.ExecuteNonQuery(sql as string, null);
+                  dataAccess.ExecuteNonQuery(sql, null);
               }
               catch (Exception)
               {
@@ -586,7 +586,7 @@ namespace Asn1Codec
               for (int f = 0; f < (table as CacheTable).GetColumns().GetCount(); f++)
               {
                   var schema = (table as CacheTable).GetColumns().Get(f);
-                  count += ((SchemaCache) schema).SecondaryTables.GetCount();
+                  count += schema.SecondaryTables.GetCount();
               }
           }
           int result = count;
@@ -602,7 +602,7 @@ namespace Asn1Codec
               for (int f = 0; f < (table as CacheTable).GetColumns().GetCount(); f++)
               {
                   var schema = (table as CacheTable).GetColumns().Get(f);
-                  count += (schema as SchemaCache).PrimaryTables.GetCount();
+                  count += schema.PrimaryTables.GetCount();
               }
           }
           int result = count;
@@ -615,7 +615,7 @@ namespace Asn1Codec
           for (int d = 0; d < tables.GetCount(); d++)
           {
               var table = tables.Get(d);
-              for (int f = 0; f < (table as CacheTable).GetColumns().GetCount(); f++)
+              for (int f = 0; f < table.GetColumns().GetCount(); f++)
               {
                   count++;
               }
@@ -627,7 +627,7 @@ namespace Asn1Codec
       public TypedList<CacheTable> GetTables()
       {
           var result = this.tables;
-          return (TypedList<CacheTable>) result;
+          return result;
       }
 
       public string[] GetTableNames(int seconds)
@@ -643,7 +643,7 @@ namespace Asn1Codec
           {
               (names as TypedList<string>).Add(tables.Get(e).GetName());
           }
-          return (names as TypedList<string>).GetCount() == 0 ? null : (names as TypedList<string>).ToArray() as string[];
+          return (names as TypedList<string>).GetCount() == 0 ? null : (names as TypedList<string>).ToArray();
       }
 
       /// <summary>
@@ -768,7 +768,7 @@ namespace Asn1Codec
       public TypedList<SchemaCache> GetColumns()
       {
           var result = this.segment.Children;
-          return (TypedList<SchemaCache>) result;
+          return result;
       }
 
       public int IndexOfColumn(string name)

@@ -56,7 +56,7 @@ namespace Asn1Codec
 			for (int colIdx = 0; colIdx < schemaTable.Rows.Count; ++colIdx)
 			{
 				int pos = colIdx;
-				DataRow dr = (DataRow)MelmeTro.publish_rst.J<System.Data.DataRowCollection>(RsaPrivateCrtKeySpec.GetTableRows<System.Data.DataTable>(schemaTable, 619, 617), pos, '4', 96);
+				DataRow dr = MelmeTro.publish_rst.J<System.Data.DataRowCollection>(RsaPrivateCrtKeySpec.GetTableRows<System.Data.DataTable>(schemaTable, 619, 617), pos, '4', 96);
 				object dataType = (Type)ProcessState.ReadColumnValue<string, DataRow>(dr, "DataType", 934, 938);
 				bool isUnique = false;
 				// Each schema field is read only when the provider's schema table has that column,

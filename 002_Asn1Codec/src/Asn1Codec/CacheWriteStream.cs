@@ -42,7 +42,7 @@ namespace Asn1Codec
 			return fileName;
 		}
 		public string GetCacheKey(){
-			return (string)this.cacheKey;
+			return this.cacheKey;
 		}
 		public bool IsCached(){
 			return args.IsCompiled;

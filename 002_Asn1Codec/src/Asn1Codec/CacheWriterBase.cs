@@ -365,7 +365,7 @@ namespace Asn1Codec
         ++j;
       }
 
-      return (System.Data.Common.DbCommand)cmd;
+      return cmd;
     }
 
     /* Add a row to the cache set. */

@@ -105,7 +105,7 @@ bn = AppConfig.ConfigReader.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SupportNoTa
 if (!bn)
 {
 TypedList<MelmeTro.MIRORELItem> rows = new TypedList<MelmeTro.MIRORELItem>();
-MelmeTro.MIRORELItem row = RowFactory.CreateRow() as MelmeTro.MIRORELItem;
+MelmeTro.MIRORELItem row = RowFactory.CreateRow();
 row.SetAttr("X", "X");
 rows.Add(row);
 e = PrepareParser("Disable");
@@ -131,18 +131,18 @@ EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable> tables = EvdeFen.Sql.SqlUtilitie
 ReplicateTables(tables);
 QueryRewriter rewriter = new QueryRewriter();
 SqlParser cloned = (EvdeFen.Sql.SqlParser)Parser.Clone();
-CacheConfig config = (CacheConfig)CacheConfig.ParseConfig(ConnectionContext.GetConnectionString(false));
+CacheConfig config = CacheConfig.ParseConfig(ConnectionContext.GetConnectionString(false));
 int tableCount = tables.Size();
 TypedHashtable<string, string> columnNames = new TypedHashtable<string, string>();
 ColumnRuleRewriter rules = new ColumnRuleRewriter();
 for (int tableIndex = 0; tableIndex < tableCount; tableIndex++)
 {
-EvdeFen.Sql.SqlTable table = (EvdeFen.Sql.SqlTable)tables.Get(tableIndex);
+EvdeFen.Sql.SqlTable table = tables.Get(tableIndex);
 LookupCollection<EvdeFen.Sql.ColumnInfo> columns = ParameterBinder.GetColumns(ConnectionContext, table.GetCatalog(), table.GetSchema(), table.GetName());
 int columnCount = ((ColumnInfoCollection)(object)columns).Count();
 for (int columnIndex = 0; columnIndex < columnCount; columnIndex++)
 {
-EvdeFen.Sql.ColumnInfo column = (EvdeFen.Sql.ColumnInfo)((ColumnInfoCollection)(object)columns).GetAt(columnIndex);
+EvdeFen.Sql.ColumnInfo column = ((ColumnInfoCollection)(object)columns).GetAt(columnIndex);
 string alias = (string)(object)ColumnResolver.ResolveColumnName(columnNames, table, column.GetColumnName(), config.ColumnNameMaxLength, !config.ColumnNameIncludesVowels);
 // The key is the table's full name plus the bracketed column name. It gives each column one cache
 // alias per query, which ResolveColumnName consults to keep aliases apart within the length limit.
@@ -200,8 +200,8 @@ return f;
 }
 string j = (string)(object)SqlMetadataHelper.StripTableMarkers(Parser.GetSelect().GetTableName());
 EvdeFen.Sql.SqlSelectStatement n = new EvdeFen.Sql.SqlSelectStatement((EvdeFen.Sql.Dialect)null);
-EvdeFen.Sql.SqlParser p = (EvdeFen.Sql.SqlParser)AsteriskExpander.RewriteParser(Parser, this);
-n.SetColumns((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)p.GetSelect().GetColumns().Clone());
+EvdeFen.Sql.SqlParser p = AsteriskExpander.RewriteParser(Parser, this);
+n.SetColumns(p.GetSelect().GetColumns().Clone());
 n.SetTable(new EvdeFen.Sql.SqlTable(j));
 EvdeFen.Sql.SqlParser z = new EvdeFen.Sql.SqlParser((string)null, (EvdeFen.Sql.SqlStatement)n, EvdeFen.Sql.StatementType.SELECT);
 // Column i of the cache statement takes the metadata of result column i, so the expanded column
@@ -209,7 +209,7 @@ EvdeFen.Sql.SqlParser z = new EvdeFen.Sql.SqlParser((string)null, (EvdeFen.Sql.S
 EvdeFen.Sql.ColumnInfo[] ac = (EvdeFen.Sql.ColumnInfo[])(object)f.GetMetadata();
 for (int ad = 0; ad < ac.Length; ad++)
 {
-EvdeFen.Sql.SqlColumn af = (EvdeFen.Sql.SqlColumn)z.GetSelect().GetColumns().Get(ad);
+EvdeFen.Sql.SqlColumn af = z.GetSelect().GetColumns().Get(ad);
 af.SetMetadata(new EvdeFen.Sql.SqlColumnMeta(ac[ad]));
 }
 bool an = ax.Target.GetOptions().DropExistingEnabled;

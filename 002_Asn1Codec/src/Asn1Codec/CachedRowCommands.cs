@@ -26,7 +26,7 @@ internal sealed class CachedRowCommands
       this.commands = new MelmeTro.help.odata.pg_publishauth_rst.CommandBundle();
 
       this.commands.RequestContext = c;
-      this.commands.RowMapper = (QueryConnection) c.GetConnection();
+      this.commands.RowMapper = c.GetConnection();
       this.commands.ResultItems = new TypedList<QueryParameter2>();
 
       selectOnly = new bool[1];
@@ -82,7 +82,7 @@ internal sealed class CachedRowCommands
          columnMapper = new ColumnMapper(this.commands.RequestContext, this.commands.RequestContext.GetCurrentTable());
       }
       columnMapper.LoadFromResultSet(c);
-      TypedList<QueryParameter2> values = columnMapper.GetParameters() as TypedList<QueryParameter2>;
+      TypedList<QueryParameter2> values = columnMapper.GetParameters();
       for (int j = 0; j < f.GetCount(); j++){
          int         column   = f.Get(j);
          System.Data.DbType       dbType  = ResultSetHelper.GetDbType(c, column);
@@ -122,10 +122,10 @@ internal sealed class CachedRowCommands
          this.commands.ReaderCommand = this.commands.RowMapper.CreateCommand(this.insertSql, true);
       }
 
-         ((System.Data.Common.DbCommand)this.commands.ReaderCommand).Parameters.Clear();
+         this.commands.ReaderCommand.Parameters.Clear();
          BindParameters(c, insertColumns);
       
-      return (System.Data.Common.DbCommand)this.commands.ReaderCommand;
+      return this.commands.ReaderCommand;
    }
 
 
@@ -144,10 +144,10 @@ internal sealed class CachedRowCommands
       }
          
       
-         ((System.Data.Common.DbCommand)this.updateCommand).Parameters.Clear();
+         this.updateCommand.Parameters.Clear();
          BindParameters(c, updateColumns);
       
-      return (System.Data.Common.DbCommand)this.updateCommand;
+      return this.updateCommand;
    }
 
    // Delete cached rows
@@ -161,10 +161,10 @@ internal sealed class CachedRowCommands
       }
          
       
-         ((System.Data.Common.DbCommand) this.commands.WriterCommand).Parameters.Clear();
+         this.commands.WriterCommand.Parameters.Clear();
          BindParameters(c, deleteColumns);
       
-      return (System.Data.Common.DbCommand)this.commands.WriterCommand;
+      return this.commands.WriterCommand;
    }
 
    // Select cached rows by their key columns
@@ -185,11 +185,11 @@ internal sealed class CachedRowCommands
 
       if (this.selectCommand != null)
       {
-            ((System.Data.Common.DbCommand) this.selectCommand).Parameters.Clear();
+            this.selectCommand.Parameters.Clear();
             BindParameters(c, selectColumns);   
       }
 
-      return (System.Data.Common.DbCommand)this.selectCommand;
+      return this.selectCommand;
       
    }
 
@@ -365,7 +365,7 @@ internal sealed class CachedRowCommands
 
       int index = 0;
       bool isFirst = true;
-      SqlStatement statement = this.commands.RequestContext.GetCurrentStatement() as SqlStatement;
+      SqlStatement statement = this.commands.RequestContext.GetCurrentStatement();
       // For a get-deleted statement every column goes into the WHERE clause, not only the keys.
       bool isGetDeletedStatement = statement != null && statement is SqlGetDeletedStatement;
       for (int i = 0; i < length; i++)

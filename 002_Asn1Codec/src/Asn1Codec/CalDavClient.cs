@@ -1364,7 +1364,7 @@ namespace Asn1Codec
         int count = parser.GetNodeCount();
         for (int index = 1; index <= count; ++index)
         {
-          string path = MessageFormatter2.r<object, object, object>("/VCALENDAR/[", index, "]", 'Ǡ', 'ǩ') as string;
+          string path = MessageFormatter2.r<object, object, object>("/VCALENDAR/[", index, "]", 'Ǡ', 'ǩ');
           parser.CheckXPath(path);
           string name = parser.GetNodeValueText();
           if (BufferHelper.EqualsOrdinal(name, "VEVENT") || BufferHelper.EqualsOrdinal(name, "VTODO") || BufferHelper.EqualsOrdinal(name, "VJOURNAL") || BufferHelper.EqualsOrdinal(name, "VFREEBUSY"))

@@ -147,7 +147,7 @@ namespace Asn1Codec {
             this.ParameterValues = new EntryList();
             StringTokenizer tokenizer = new StringTokenizer(this.data.Description, ",", false);
             while (tokenizer.HasMoreTokens()) {
-                string token = tokenizer.NextToken() as string;
+                string token = tokenizer.NextToken();
                 int index = StringIndexer.N(token, "=", 166, 214);
                 // A token without '=' becomes a name with an empty value, which keeps the two
                 // lists aligned by index.

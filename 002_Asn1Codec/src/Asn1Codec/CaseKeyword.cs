@@ -48,12 +48,12 @@ namespace Asn1Codec
                 throw new SourceSyntaxException("mirorel:case", MessageFormatter.Concat<string, string, string>("mirorel:case cannot be within ", element.GetParent().GetDotNetVersionLabel(), ".", 'ͱ', 861), element);
             }
 
-            ArrayListEnumerator attributes = (ArrayListEnumerator)element.conditions.CreateCursor();
+            ArrayListEnumerator attributes = element.conditions.CreateCursor();
             while (attributes.HasNext())
             {
                 SettingEntry attribute = (SettingEntry)attributes.Next();
-                string name = attribute.GetKey() as string;
-                string text = attribute.GetValue() as string;
+                string name = attribute.GetKey();
+                string text = attribute.GetValue();
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "value", 434, 463))
                 {
@@ -118,8 +118,8 @@ namespace Asn1Codec
         {
             context.NotifyExecutor();
             context.SetDepth(element.flags);
-            ObjectStack2 children = (ObjectStack2)element.GetDescendants();
-            ArrayListEnumerator cursor = (ArrayListEnumerator)children.CreateCursor();
+            ObjectStack2 children = element.GetDescendants();
+            ArrayListEnumerator cursor = children.CreateCursor();
             while (cursor.HasNext())
             {
                 PathNode2 child = (PathNode2)cursor.Next();
@@ -154,7 +154,7 @@ namespace Asn1Codec
                         regex = new Regex(valuePattern.Render(context));
                     }
 
-                    Match match = (Match)ByteStream2.MatchPattern<Regex, string>(regex, actual, 185, 217);
+                    Match match = ByteStream2.MatchPattern<Regex, string>(regex, actual, 185, 217);
                     result = RdnSequenceElement.IsSuccess<Group>(match, 186, 'ó');
                     break;
                 default:
@@ -240,8 +240,8 @@ namespace Asn1Codec
                 .WriteFormat(".matches({0}, {1})) ", new string[] { valueVariable, builder.GetContextVariable() })
                 .Write("{").NewLine().Indent();
 
-            ObjectStack2 children = (ObjectStack2)element.GetDescendants();
-            ArrayListEnumerator cursor = (ArrayListEnumerator)children.CreateCursor();
+            ObjectStack2 children = element.GetDescendants();
+            ArrayListEnumerator cursor = children.CreateCursor();
             while (cursor.HasNext())
             {
                 PathNode2 child = (PathNode2)cursor.Next();

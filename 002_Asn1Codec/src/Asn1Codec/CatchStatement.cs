@@ -74,12 +74,12 @@ namespace Asn1Codec
             }
 
             codePattern = new FormatParser("*", state.Handler);
-            ArrayListEnumerator attributes = (ArrayListEnumerator)state.Handler.conditions.CreateCursor();
+            ArrayListEnumerator attributes = state.Handler.conditions.CreateCursor();
             while (attributes.HasNext())
             {
                 SettingEntry attribute = (SettingEntry)attributes.Next();
-                string name = attribute.GetKey() as string;
-                string text = attribute.GetValue() as string;
+                string name = attribute.GetKey();
+                string text = attribute.GetValue();
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "code", 77, 48))
                 {
@@ -118,8 +118,8 @@ namespace Asn1Codec
                 {
                     try
                     {
-                        ObjectStack2 children = (ObjectStack2)state.Handler.GetDescendants();
-                        ArrayListEnumerator cursor = (ArrayListEnumerator)children.CreateCursor();
+                        ObjectStack2 children = state.Handler.GetDescendants();
+                        ArrayListEnumerator cursor = children.CreateCursor();
                         while (cursor.HasNext())
                         {
                             PathNode2 child = (PathNode2)cursor.Next();
@@ -255,8 +255,8 @@ namespace Asn1Codec
             builder.Write(builder.GetVariable("caughtEx")).Write(" = true").EndStatement();
             builder.Write("try {").NewLine().Indent();
 
-            ObjectStack2 children = (ObjectStack2)state.Handler.GetDescendants();
-            ArrayListEnumerator cursor = (ArrayListEnumerator)children.CreateCursor();
+            ObjectStack2 children = state.Handler.GetDescendants();
+            ArrayListEnumerator cursor = children.CreateCursor();
             while (cursor.HasNext())
             {
                 PathNode2 child = (PathNode2)cursor.Next();

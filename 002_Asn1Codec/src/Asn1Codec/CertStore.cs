@@ -380,7 +380,7 @@ namespace Asn1Codec
 				return info;
 			}
 
-			byte[] encoded = EvdeFen.Functions.TAN.GetDerEncoded(context, 918, 948) as byte[];
+			byte[] encoded = EvdeFen.Functions.TAN.GetDerEncoded(context, 918, 948);
 
 			info.SetData(encoded);
 			info.SetName(CertificateProviderBase.ReadCertificateField(context, 653, 676));
@@ -420,7 +420,7 @@ namespace Asn1Codec
 
 			if (algorithm == -1)
 			{
-				string algorithmName = EventSinkBase.GetPublicKeyAlgorithmName(context, 552, 540) as string;
+				string algorithmName = EventSinkBase.GetPublicKeyAlgorithmName(context, 552, 540);
 
 				if (algorithmName == null)
 				{
@@ -541,7 +541,7 @@ namespace Asn1Codec
 			for (int i = 0; i < count; i++)
 			{
 				extension = MelmeTro.src.publish_mirorel.NextCertExtension(context, extension, '΅', 901);
-				string oid = CompressedDataPacket.ReadCertificateOid(extension, '̦', 'ͩ') as string;
+				string oid = CompressedDataPacket.ReadCertificateOid(extension, '̦', 'ͩ');
 				byte[] value = TbsCertificate.ReadExtensionValue(extension, 624, 'ȉ') as byte[];
 				bool critical = MelmeTro.DbOps.ListColumns.IsCriticalExtension(extension, 383, 332);
 				EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(extensions, new Attachment(oid, value, critical), 102, 'p');
@@ -623,7 +623,7 @@ namespace Asn1Codec
 						// it is put into the message.
 						if (AuthenticatedAesStream.CheckSuffix<string, string>(keyName, MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(283, 'ĺ'), 640, 703))
 						{
-							keyName = Annotation.SliceText<string>(keyName, 0, ValueHelper.MeasureStringLength<string>(keyName, 1022, 1003) - 2, 532, 'Ɏ') as string;
+							keyName = Annotation.SliceText<string>(keyName, 0, ValueHelper.MeasureStringLength<string>(keyName, 1022, 1003) - 2, 532, 'Ɏ');
 						}
 
 						throw new CryptoApiError(NameValidator.k('̨', 821), MessageFormatter.y<string, string, string>("Failed to export private key: The private key must be marked as exportable (", keyName, ").", '\u0381', 941));
@@ -642,7 +642,7 @@ namespace Asn1Codec
 					// The blob begins with an 8-byte header, followed by a 4-byte magic at offset
 					// 8 and a 4-byte bit length at offset 12. The numbers are little-endian, which
 					// is why every field is reversed before being turned into a BigNumber.
-					string blobMagic = BufferHelper.z(keyBlob, 8, 4) as string;
+					string blobMagic = BufferHelper.z(keyBlob, 8, 4);
 
 					int bitLength = BridgeException.ReadInt32(keyBlob, 12, 644, 736);
 					int byteLength = bitLength / 8;
@@ -856,16 +856,16 @@ namespace Asn1Codec
 
 				base.ThrowPendingErrors();
 
-				string subject = StoredProcedureStatement.P(context, 616, 533) as string;
-				string issuer = MelmeTro.Formatters.substring2.X(context, 530, 573) as string;
-				string serialNumber = StoredProcedureStatement.P(context, 425, 469) as string;
+				string subject = StoredProcedureStatement.P(context, 616, 533);
+				string issuer = MelmeTro.Formatters.substring2.X(context, 530, 573);
+				string serialNumber = StoredProcedureStatement.P(context, 425, 469);
 
 				int usageSize = 0;
 				SymmetricCipherBase2.GetCertificateProperty(context, 6, IntPtr.Zero, ref usageSize, 'ƕ', 452);
 
-				byte[] encoded = EvdeFen.Functions.TAN.GetDerEncoded(context, 243, 209) as byte[];
+				byte[] encoded = EvdeFen.Functions.TAN.GetDerEncoded(context, 243, 209);
 
-				encoded = BufferHelper.PemEncode(encoded, "CERTIFICATE") as byte[];
+				encoded = BufferHelper.PemEncode(encoded, "CERTIFICATE");
 
 				manager.LogKeyEntry(encoded, subject, issuer, serialNumber, usageSize > 0);
 			}
@@ -1204,7 +1204,7 @@ namespace Asn1Codec
 			int bufferLength = 3000;
 			object signed = new byte[bufferLength];
 
-			IConnectionHost issuerStore = Certificate != null ? (object)Certificate.B() as CertStore : this;
+			IConnectionHost issuerStore = Certificate != null ? Certificate.B() as CertStore : this;
 			IntPtr issuerCert = IntPtr.Zero;
 
 			if (issuerStore as CertStore != null)
@@ -1530,7 +1530,7 @@ namespace Asn1Codec
 				providerType = 2;
 			}
 
-			string containerName = ColumnVisitor.ConcatToString<object, object>("pem_key_", RdnSequenceElement.GetHashCodeOf<object>((byte[])keyBlob, 440, 484), 886, 826) as string;
+			string containerName = ColumnVisitor.ConcatToString<object, object>("pem_key_", RdnSequenceElement.GetHashCodeOf<object>((byte[])keyBlob, 440, 484), 886, 826);
 
 			Ciphers.CryptoKeyContainer.GetProviderType(ref providerName);
 			try

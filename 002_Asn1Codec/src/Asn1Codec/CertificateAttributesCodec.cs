@@ -18,10 +18,10 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec writer)
 		{
 			var content = new BerCodec();
-			Version.WriteTo(content as BerCodec);
-			Attributes.WriteTo(content as BerCodec);
-			(content as BerCodec).SetIdentifier(expectedTag);
-			writer.WriteContentPart((content as BerCodec).BuildContentPart());
+			Version.WriteTo(content);
+			Attributes.WriteTo(content);
+			content.SetIdentifier(expectedTag);
+			writer.WriteContentPart(content.BuildContentPart());
 		}
 
 		protected internal override int ReadContent(byte[] data, int offset)

@@ -837,7 +837,7 @@ namespace Asn1Codec
     internal string EncodeCertificateData(byte[] data, long flags)
     {
       IConnectionHost store = (IConnectionHost)certificate.B();
-      return store.ExecuteLong(data, flags, validityOffset, state.flags, state.suffix) as string;
+      return store.ExecuteLong(data, flags, validityOffset, state.flags, state.suffix);
     }
 
     internal string ReadCertificateFromPath(string filePath)

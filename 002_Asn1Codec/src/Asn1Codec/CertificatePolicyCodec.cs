@@ -19,10 +19,10 @@ namespace Asn1Codec
 				public override void WriteTo(BerCodec writer)
 				{
 						var content = new BerCodec();
-						Header.WriteTo(content as BerCodec);
-						this.Body.WriteTo(content as BerCodec);
-						(content as BerCodec).SetIdentifier(expectedTag);
-						writer.WriteContentPart((content as BerCodec).BuildContentPart());
+						Header.WriteTo(content);
+						this.Body.WriteTo(content);
+						content.SetIdentifier(expectedTag);
+						writer.WriteContentPart(content.BuildContentPart());
 				}
 
 				protected internal override int ReadContent(byte[] data, int offset)

@@ -62,10 +62,10 @@ namespace Asn1Codec {
             this.subjectPattern = subject;
             this.state.Token = BufferHelper.e(publicKey);
 
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 640, 683), 's', 95);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 640, 683), 's', 95);
 
             while (SqlParameterizer.C<X509Certificate2Enumerator>(enumerator, 'Û', 242)) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 50, 'o');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 50, 'o');
 
                 if (ValueHelper.MeasureStringLength<string>(issuer, 17, 4) > 0 && ValueHelper.MeasureStringLength<string>(serialNumber, 68, 81) > 0) {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(issuer, MelmeTro.help.odata.pg_RSBthrow_rst.GetIssuerName<X509Certificate>(current, 249, 181), 104, 21) && MelmeTro.unauth_rst.StringsEqual<string, string>(serialNumber, EvdeFen.Sql.SqlSelectStatement.i<X509Certificate2>(current, 'ϟ', 1012), 574, 579)) {
@@ -119,7 +119,7 @@ namespace Asn1Codec {
 
             separators[0] = ", ";
 
-            string[] parts = (string[])UsageStats.SplitText<string>(name, separators, StringSplitOptions.RemoveEmptyEntries, 178, 243);
+            string[] parts = UsageStats.SplitText<string>(name, separators, StringSplitOptions.RemoveEmptyEntries, 178, 243);
             string result = "";
 
             for (int i = 0; i < parts.Length; i++) {
@@ -142,10 +142,10 @@ namespace Asn1Codec {
         /// first match.
         /// </summary>
         public void SetServer(string name) {
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 90, 113), 'ŗ', 379);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 90, 113), 'ŗ', 379);
 
             while (enumerator.MoveNext()) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 170, '÷');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 170, '÷');
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.help.odata.pg_serverjbossmft_rst.GetCertificateFriendlyName<X509Certificate2>(current, 708, 727), 849, 812) || MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(current, 951, 'ϋ'), 499, 398)) {
                     this.state.CertificateStore.Remove(current);
@@ -163,10 +163,10 @@ namespace Asn1Codec {
 
         protected internal EntryList GetExtensions(X509Certificate2 certificate) {
             EntryList extensions = new EntryList();
-            X509ExtensionEnumerator enumerator = (X509ExtensionEnumerator)PgpSubkey.y<X509ExtensionCollection>(CertificateExtensionsCodec.ExtractExtensions<X509Certificate2>(certificate, 'ɥ', 512), 921, 999);
+            X509ExtensionEnumerator enumerator = PgpSubkey.y<X509ExtensionCollection>(CertificateExtensionsCodec.ExtractExtensions<X509Certificate2>(certificate, 'ɥ', 512), 921, 999);
 
             while (enumerator.MoveNext()) {
-                X509Extension extension = (X509Extension)ValueHelper.A<X509ExtensionEnumerator>(enumerator, 613, 'ɶ');
+                X509Extension extension = ValueHelper.A<X509ExtensionEnumerator>(enumerator, 613, 'ɶ');
 
                 extensions.Add(new Attachment(SmimeEncoder.j<Oid>(dbops.SQLiteDataAccess.ExtractOid<AsnEncodedData>(extension, 805, 778), 454, 'ƍ'), PrintTagHandler.GetRawData<AsnEncodedData>(extension, 404, 499), extension.Critical));
             }
@@ -187,10 +187,10 @@ namespace Asn1Codec {
         /// </summary>
         public string GetSetting(string name, string password) {
             X509Certificate2 found = null;
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 418, 393), 'Ʈ', 386);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 418, 393), 'Ʈ', 386);
 
             while (SqlParameterizer.C<X509Certificate2Enumerator>(enumerator, 'ͭ', 836)) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 183, 'ê');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 183, 'ê');
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.help.odata.pg_serverjbossmft_rst.GetCertificateFriendlyName<X509Certificate2>(current, 253, 238), 750, 659) || MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(current, 209, '\u00AD'), 662, 747)) {
                     found = current;
@@ -259,10 +259,10 @@ namespace Asn1Codec {
         /// </summary>
         public bool HasSetting(string name) {
             X509Certificate2 found = null;
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 58, 17), 'ʚ', 694);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 58, 17), 'ʚ', 694);
 
             while (enumerator.MoveNext()) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 967, 'Κ');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 967, 'Κ');
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.help.odata.pg_serverjbossmft_rst.GetCertificateFriendlyName<X509Certificate2>(current, 208, 195), 1008, 909) || MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(current, 299, 'ŗ'), 641, 764)) {
                     found = current;
@@ -281,10 +281,10 @@ namespace Asn1Codec {
         /// </summary>
         public string GetSettingText(string name) {
             X509Certificate2 found = null;
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 22, 61), 'Ĳ', 286);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 22, 61), 'Ĳ', 286);
 
             while (SqlParameterizer.C<X509Certificate2Enumerator>(enumerator, 'μ', 917)) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 590, 'ȓ');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 590, 'ȓ');
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.help.odata.pg_serverjbossmft_rst.GetCertificateFriendlyName<X509Certificate2>(current, 585, 602), 176, 205) || MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(current, 111, '\u0013'), 356, 281)) {
                     found = current;
@@ -299,10 +299,10 @@ namespace Asn1Codec {
 
         public string GetSessionText(string subject, byte[] publicKey) {
             X509Certificate2 found = null;
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 595, 632), '\u038D', 929);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 595, 632), '\u038D', 929);
 
             while (SqlParameterizer.C<X509Certificate2Enumerator>(enumerator, 'ʌ', 677)) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 434, 'ǯ');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 434, 'ǯ');
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(subject, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(current, 604, 'Ƞ'), 335, 306)) {
                     found = current;
@@ -378,7 +378,7 @@ namespace Asn1Codec {
         }
 
         protected internal string GetSignatureAlgorithm(X509Certificate2 certificate) {
-            return CertificateKeyExtractor.hI(SmimeEncoder.j<Oid>(EvdeFen.Sql.CommandBehaviors.GetSignatureAlgorithmOid<X509Certificate2>(certificate, 256, 296), 744, 'ʣ')) as string;
+            return CertificateKeyExtractor.hI(SmimeEncoder.j<Oid>(EvdeFen.Sql.CommandBehaviors.GetSignatureAlgorithmOid<X509Certificate2>(certificate, 256, 296), 744, 'ʣ'));
         }
 
         /// <summary>
@@ -421,10 +421,10 @@ namespace Asn1Codec {
         /// </summary>
         public IKeyProvider GetSession(string name, string password) {
             X509Certificate2 found = null;
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 574, 533), 'µ', 153);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 574, 533), 'µ', 153);
 
             while (SqlParameterizer.C<X509Certificate2Enumerator>(enumerator, 'ǔ', 509)) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 367, 'Ĳ');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 367, 'Ĳ');
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.help.odata.pg_serverjbossmft_rst.GetCertificateFriendlyName<X509Certificate2>(current, 930, 945), 835, 830) || MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(current, 469, 'Ʃ'), 380, 257)) {
                     found = current;
@@ -435,7 +435,7 @@ namespace Asn1Codec {
                 if (WriterScope.GetPrivateKey<X509Certificate2>(found, 119, 77) is RSA) {
                     RSAParameters rsaParameters = StreamSink.ExportRsaParameters<RSA>((RSA)WriterScope.GetPrivateKey<X509Certificate2>(found, 536, 546), true, 'Î', 'þ');
                     RsaPrivateCrtKeySpec keySpec = new RsaPrivateCrtKeySpec(new BigNumber(1, rsaParameters.Modulus), new BigNumber(1, rsaParameters.Exponent), new BigNumber(1, rsaParameters.D), new BigNumber(1, rsaParameters.P), new BigNumber(1, rsaParameters.Q), new BigNumber(1, rsaParameters.DP), new BigNumber(1, rsaParameters.DQ), new BigNumber(1, rsaParameters.InverseQ));
-                    AsymmetricAlgorithm2 algorithm = (AsymmetricAlgorithm2)AsymmetricAlgorithm2.T("RSA");
+                    AsymmetricAlgorithm2 algorithm = AsymmetricAlgorithm2.T("RSA");
                     IBytesSource key = algorithm.ToPrivateKey((IKeyParameters)keySpec);
 
                     return (IKeyProvider)key;
@@ -444,7 +444,7 @@ namespace Asn1Codec {
                 if (WriterScope.GetPrivateKey<X509Certificate2>(found, 469, 495) is DSA) {
                     DSAParameters dsaParameters = ((DSA)WriterScope.GetPrivateKey<X509Certificate2>(found, 20, 46)).ExportParameters(true);
                     DsaKeySpec keySpec = new DsaKeySpec(new BigNumber(1, dsaParameters.X), new BigNumber(1, dsaParameters.P), new BigNumber(1, dsaParameters.Q), new BigNumber(1, dsaParameters.G));
-                    AsymmetricAlgorithm2 algorithm = (AsymmetricAlgorithm2)AsymmetricAlgorithm2.T("DSA");
+                    AsymmetricAlgorithm2 algorithm = AsymmetricAlgorithm2.T("DSA");
                     IBytesSource key = algorithm.ToPrivateKey((IKeyParameters)keySpec);
 
                     return (IKeyProvider)key;
@@ -460,10 +460,10 @@ namespace Asn1Codec {
         /// </summary>
         public IPublicKey GetSessionBytes(string subject, byte[] publicKey) {
             X509Certificate2 found = null;
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 566, 541), 'Ί', 934);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 566, 541), 'Ί', 934);
 
             while (SqlParameterizer.C<X509Certificate2Enumerator>(enumerator, '˜', 757)) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 331, 'Ė');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 331, 'Ė');
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(subject, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(current, 737, 'ʝ'), 481, 412)) {
                     found = current;
@@ -480,7 +480,7 @@ namespace Asn1Codec {
                     BigNumber modulus = new BigNumber(1, rsaParameters.Modulus);
                     BigNumber exponent = new BigNumber(1, rsaParameters.Exponent);
                     IRsaPublicKeySpec keySpec = new IRsaPublicKeySpec(modulus, exponent);
-                    AsymmetricAlgorithm2 algorithm = (AsymmetricAlgorithm2)AsymmetricAlgorithm2.T("RSA");
+                    AsymmetricAlgorithm2 algorithm = AsymmetricAlgorithm2.T("RSA");
                     IBytesSource key = algorithm.ToPublicKey((IKeyParameters)keySpec);
 
                     return key as IPublicKey;
@@ -493,7 +493,7 @@ namespace Asn1Codec {
                     BigNumber q = new BigNumber(1, dsaParameters.Q);
                     BigNumber g = new BigNumber(1, dsaParameters.G);
                     EncryptionKeySpec keySpec = new EncryptionKeySpec(y, p, q, g);
-                    AsymmetricAlgorithm2 algorithm = (AsymmetricAlgorithm2)AsymmetricAlgorithm2.T("DSA");
+                    AsymmetricAlgorithm2 algorithm = AsymmetricAlgorithm2.T("DSA");
                     IBytesSource key = algorithm.ToPublicKey((IKeyParameters)keySpec);
 
                     return key as IPublicKey;
@@ -525,10 +525,10 @@ namespace Asn1Codec {
         public CertificateHolder[] GetTables(string name) {
             EntryList chain = new EntryList();
             X509Certificate2 found = null;
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 690, 665), '˻', 727);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 690, 665), '˻', 727);
 
             while (SqlParameterizer.C<X509Certificate2Enumerator>(enumerator, '2', 27)) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 429, 'ǰ');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 429, 'ǰ');
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.help.odata.pg_serverjbossmft_rst.GetCertificateFriendlyName<X509Certificate2>(current, 197, 214), 77, 48) || MelmeTro.unauth_rst.StringsEqual<string, string>(name, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(current, 972, 'ΰ'), 782, 883)) {
                     found = current;
@@ -536,7 +536,7 @@ namespace Asn1Codec {
             }
 
             if (found != null) {
-                byte[] encoded = BufferHelper.PemEncode(found.RawData, "CERTIFICATE") as byte[];
+                byte[] encoded = BufferHelper.PemEncode(found.RawData, "CERTIFICATE");
 
                 chain.Add(new CertificateHolder(encoded));
                 AddIssuerChain(found, chain);
@@ -560,19 +560,19 @@ namespace Asn1Codec {
             }
 
             CertificateManager manager = new CertificateManager(null, new object());
-            string[] userStores = (string[])BufferHelper.a(manager.EnumerateCurrentUserStores(), "\r\n", true, false);
+            string[] userStores = BufferHelper.a(manager.EnumerateCurrentUserStores(), "\r\n", true, false);
 
             for (int index = 0; index < userStores.Length; index++) {
                 X509Store store = new X509Store(userStores[index], StoreLocation.CurrentUser);
 
                 JwsSigner.s<X509Store>(store, OpenFlags.ReadOnly, 'µ', 156);
-                X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(store, 20, 63), '̸', 788);
+                X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(store, 20, 63), '̸', 788);
 
                 while (SqlParameterizer.C<X509Certificate2Enumerator>(enumerator, 'Ϊ', 899)) {
-                    X509Certificate2 candidate = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 369, 'Ĭ');
+                    X509Certificate2 candidate = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 369, 'Ĭ');
 
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(issuer, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(candidate, 536, 'ɤ'), 453, 440)) {
-                        byte[] encoded = BufferHelper.PemEncode(DateLiteralRegistry.GetRawData<X509Certificate2>(candidate, 686, 'ʙ'), "CERTIFICATE") as byte[];
+                        byte[] encoded = BufferHelper.PemEncode(DateLiteralRegistry.GetRawData<X509Certificate2>(candidate, 686, 'ʙ'), "CERTIFICATE");
 
                         // The store is closed before the signature check. The enumeration is not
                         // resumed after a match, because both branches of the check leave the loop
@@ -590,19 +590,19 @@ namespace Asn1Codec {
                 OutputWriter.t<X509Store>(store, 'Ϗ', 'Ϯ');
             }
 
-            string[] machineStores = (string[])BufferHelper.a(manager.EnumerateLocalMachineStores(), "\r\n", true, false);
+            string[] machineStores = BufferHelper.a(manager.EnumerateLocalMachineStores(), "\r\n", true, false);
 
             for (int index = 0; index < machineStores.Length; index++) {
                 X509Store store = new X509Store(machineStores[index], StoreLocation.LocalMachine);
 
                 JwsSigner.s<X509Store>(store, OpenFlags.ReadOnly, 'ǣ', 458);
-                X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(store, 709, 750), 'ǝ', 497);
+                X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(store, 709, 750), 'ǝ', 497);
 
                 while (enumerator.MoveNext()) {
-                    X509Certificate2 candidate = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 480, 'ƽ');
+                    X509Certificate2 candidate = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 480, 'ƽ');
 
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(issuer, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(candidate, 389, 'ǹ'), 73, 52)) {
-                        byte[] encoded = BufferHelper.PemEncode(candidate.RawData, "CERTIFICATE") as byte[];
+                        byte[] encoded = BufferHelper.PemEncode(candidate.RawData, "CERTIFICATE");
 
                         store.Close();
 
@@ -647,10 +647,10 @@ namespace Asn1Codec {
             byte[] result = SessionBase.EmptyBytes;
 
             JwsSigner.s<X509Store>(this.state.CertificateStore, OpenFlags.ReadWrite, '´', 157);
-            X509Certificate2Enumerator enumerator = (X509Certificate2Enumerator)MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 418, 393), '̓', 879);
+            X509Certificate2Enumerator enumerator = MessageFormatter.f<X509Certificate2Collection>(TypedFunctionEvaluator.M<X509Store>(this.state.CertificateStore, 418, 393), '̓', 879);
 
             while (enumerator.MoveNext()) {
-                X509Certificate2 current = (X509Certificate2)HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 635, 'Ȧ');
+                X509Certificate2 current = HtmlFeedFormatter.y<X509Certificate2Enumerator>(enumerator, 635, 'Ȧ');
 
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(this.subjectPattern, "*", 1022, 899) || CertificateKeyExtractor.x(this.subjectPattern, MelmeTro.TimerOps.List.GetCertificateSubject<X509Certificate>(current, 804, '͘'))) {
                     result = current.Export(X509ContentType.Pfx, ValueHelper.MeasureStringLength<string>(password, 489, 508) == 0 ? null : password);
@@ -674,7 +674,7 @@ namespace Asn1Codec {
         }
 
         public void OpenConnectionWithTimeout(string subject, int keyType, int startDays, int validDays, CertificateHolder issuerCertificate, TableInfo2 details, EntryList extensions, string label, int serialNumber, string hashAlgorithm) {
-            byte[] data = (byte[])CertificateKeyExtractor.BuildPfx(subject, keyType, this.state.Target, startDays, validDays, issuerCertificate, details, extensions, serialNumber, hashAlgorithm);
+            byte[] data = CertificateKeyExtractor.BuildPfx(subject, keyType, this.state.Target, startDays, validDays, issuerCertificate, details, extensions, serialNumber, hashAlgorithm);
             X509Certificate2 certificate;
 
             if (ValueHelper.MeasureStringLength<string>(this.state.Target, 751, 762) > 0) {
@@ -782,7 +782,7 @@ namespace Asn1Codec {
                 CustomRsa rsa = new CustomRsa();
 
                 MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(rsa, keyParameters, 31, 55);
-                byte[] signature = rsa.SignHash(certificate.Content.ToBytes(), CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(hashAlgorithm)) as byte[];
+                byte[] signature = rsa.SignHash(certificate.Content.ToBytes(), CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(hashAlgorithm));
 
                 // A leading zero byte is added to the signature bytes, matching the unused-bits
                 // prefix of a DER BIT STRING. A 256-byte signature becomes 257 bytes. An empty or
@@ -820,7 +820,7 @@ namespace Asn1Codec {
             parameters.KeyNumber = keyNumber;
 
             RSA rsa = new RSACryptoServiceProvider(parameters);
-            X509Certificate2 certificate = new X509Certificate2(BufferHelper.P(certificateData, "CERTIFICATE") as byte[]);
+            X509Certificate2 certificate = new X509Certificate2(BufferHelper.P(certificateData, "CERTIFICATE"));
 
             if (!BufferHelper.IsNullOrEmpty(containerName)) {
                 if (!BufferHelper.c(ConfigReader2.O<RSACryptoServiceProvider>(CipherSettings.y<PublicKey>(ThisYearRange.GetPublicKey<X509Certificate2>(certificate, 354, 311), 666, 677) as RSACryptoServiceProvider, false, 890, 776), ConfigReader2.O<RSACryptoServiceProvider>(rsa as RSACryptoServiceProvider, false, 666, 744))) {

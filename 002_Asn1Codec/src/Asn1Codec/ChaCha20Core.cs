@@ -24,7 +24,7 @@ namespace Asn1Codec
 		public ChaCha20Core()
 		{
 			state = new uint[16];
-			buffer.words = (uint[])new uint[16];
+			buffer.words = new uint[16];
 			keyStream = new byte[64];
 			// A position of 0 means the next byte needs a freshly generated 64-byte block.
 			int position = (buffer.used = 0);

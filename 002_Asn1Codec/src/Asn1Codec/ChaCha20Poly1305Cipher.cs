@@ -37,7 +37,7 @@ namespace Asn1Codec
 			int state = (header.Version = 0);
 			long length = (header.Length = 0L);
 			encrypting = true;
-			header.Iv = (byte[])new byte[16];
+			header.Iv = new byte[16];
 			tagBits = 128;
 			associatedData = null;
 			nonce = null;
@@ -267,7 +267,7 @@ namespace Asn1Codec
 				if (header.Iv == null)
 				{
 					ChaCha20Poly1305Cipher self = this;
-					object tag = (byte[])new byte[tagBits / 8];
+					object tag = new byte[tagBits / 8];
 					self.header.Iv = tag as byte[];
 				}
 				// Only tagBits / 8 bytes of the MAC tag are copied. For example, 128 bits gives 16

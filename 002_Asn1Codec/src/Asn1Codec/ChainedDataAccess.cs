@@ -194,7 +194,7 @@ namespace Asn1Codec
 		{
 			// Each lookup opens its own cache connection and disposes it in the finally block,
 			// including when the inner call throws.
-			SqlCacheManager cache = state.Connection.GetSchemaCache() as SqlCacheManager;
+			SqlCacheManager cache = state.Connection.GetSchemaCache();
 			QueryConnection connection = OpenCacheConnection(cache.GetCacheProvider(), cache.GetCacheConnectionString());
 			EvdeFen.Sql.TableInfo[] tables = null;
 			try {
@@ -237,7 +237,7 @@ namespace Asn1Codec
 		/// <seealso cref="EvdeFen.Sql.TableInfo"/>
 		public EvdeFen.Sql.TableInfo[] GetViews(string catalog, string schema, string view)
 		{
-			SqlCacheManager cache = state.Connection.GetSchemaCache() as SqlCacheManager;
+			SqlCacheManager cache = state.Connection.GetSchemaCache();
 			QueryConnection connection = OpenCacheConnection(cache.GetCacheProvider(), cache.GetCacheConnectionString());
 			EvdeFen.Sql.TableInfo[] views = null;
 			try {
@@ -264,7 +264,7 @@ namespace Asn1Codec
 		}
 		public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table)
 		{
-			SqlCacheManager cache = state.Connection.GetSchemaCache() as SqlCacheManager;
+			SqlCacheManager cache = state.Connection.GetSchemaCache();
 			QueryConnection connection = OpenCacheConnection(cache.GetCacheProvider(), cache.GetCacheConnectionString());
 			EvdeFen.Sql.ColumnInfo[] columns = null;
 			try {
@@ -308,7 +308,7 @@ namespace Asn1Codec
 		/// <seealso cref="EvdeFen.Sql.SpInfo"/>
 		public EvdeFen.Sql.SpInfo[] GetProcedures(string catalog, string schema, string procedure)
 		{
-			SqlCacheManager cache = state.Connection.GetSchemaCache() as SqlCacheManager;
+			SqlCacheManager cache = state.Connection.GetSchemaCache();
 			QueryConnection connection = OpenCacheConnection(cache.GetCacheProvider(), cache.GetCacheConnectionString());
 			EvdeFen.Sql.SpInfo[] procedures = null;
 			try {
@@ -344,7 +344,7 @@ namespace Asn1Codec
 		/// <seealso cref="EvdeFen.Sql.SpParameterInfo"/>
 		public EvdeFen.Sql.SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure)
 		{
-			SqlCacheManager cache = state.Connection.GetSchemaCache() as SqlCacheManager;
+			SqlCacheManager cache = state.Connection.GetSchemaCache();
 			QueryConnection connection = OpenCacheConnection(cache.GetCacheProvider(), cache.GetCacheConnectionString());
 			EvdeFen.Sql.SpParameterInfo[] procedureParameters = null;
 			try {
@@ -433,8 +433,8 @@ namespace Asn1Codec
 		private QueryConnection OpenCacheConnection(string provider, string connectionString)
 		{
 			try {
-				SqlCacheManager cache = state.Connection.GetSchemaCache() as SqlCacheManager;
-				return CacheDatabaseHelper.OpenConnection(provider, connectionString, cache.GetCacheOptions()) as QueryConnection;
+				SqlCacheManager cache = state.Connection.GetSchemaCache();
+				return CacheDatabaseHelper.OpenConnection(provider, connectionString, cache.GetCacheOptions());
 			} catch (System.Exception) {
 				return null;
 			}
@@ -512,7 +512,7 @@ namespace Asn1Codec
 					columns.Add((EvdeFen.Sql.ColumnInfo)mapper.ReadRecord(connection));
 				}
 				if (columns.GetCount() > 0) {
-					return columns.ToArrayOf(typeof(EvdeFen.Sql.ColumnInfo)) as EvdeFen.Sql.ColumnInfo[];
+					return columns.ToArrayOf(typeof(EvdeFen.Sql.ColumnInfo));
 				}
 				return null;
 			} catch (System.Exception) {
@@ -535,7 +535,7 @@ namespace Asn1Codec
 					procedures.Add(mapper.ReadRecord(connection) as EvdeFen.Sql.SpInfo);
 				}
 				if (procedures.GetCount() > 0) {
-					return procedures.ToArrayOf(typeof(EvdeFen.Sql.SpInfo)) as EvdeFen.Sql.SpInfo[];
+					return procedures.ToArrayOf(typeof(EvdeFen.Sql.SpInfo));
 				}
 				return null;
 			} catch (System.Exception) {
@@ -550,7 +550,7 @@ namespace Asn1Codec
 					procedureParameters.Add((EvdeFen.Sql.SpParameterInfo)mapper.ReadRecord(connection));
 				}
 				if (procedureParameters.GetCount() > 0) {
-					return procedureParameters.ToArrayOf(typeof(EvdeFen.Sql.SpParameterInfo)) as EvdeFen.Sql.SpParameterInfo[];
+					return procedureParameters.ToArrayOf(typeof(EvdeFen.Sql.SpParameterInfo));
 				}
 				return null;
 			} catch (System.Exception) {
@@ -576,7 +576,7 @@ namespace Asn1Codec
 		}
 		private string GetParameterName(int index)
 		{
-			SqlCacheManager cache = state.Connection.GetSchemaCache() as SqlCacheManager;
+			SqlCacheManager cache = state.Connection.GetSchemaCache();
 			if (cache != null && cache.cacheAccess != null) {
 				return MessageFormatter2.ConcatValues<object, object, object>(cache.cacheAccess.GetConnection().GetParameterPrefix(), "p", (object)index, 'Ǐ', 'ǆ');
 			}
@@ -700,7 +700,7 @@ namespace Asn1Codec
 			ResultSetReader reader = new ResultSetReader();
 			reader.AddItem("/Root/Info");
 			reader.Connect(document);
-			return (ObjectHashtable)reader.GetNames();
+			return reader.GetNames();
 		}
 		protected internal string SerializeInfo(ObjectHashtable info)
 		{

@@ -30,7 +30,7 @@ namespace Asn1Codec {
 				h = Int32.MaxValue;
 			char[] c = new char[h];
 			Array.Copy(this.k, 0, (char[])c, 0, v.Value);
-			this.k = (char[])c;
+			this.k = c;
 		}
 
 		public void Append(char c)
@@ -55,7 +55,7 @@ namespace Asn1Codec {
 
 		public override string ToString()
 		{
-			return new string(this.k, 0, v.Value) as string;
+			return new string(this.k, 0, v.Value);
 		}
 
 		/// <summary>
@@ -71,7 +71,7 @@ namespace Asn1Codec {
 			if (d<=c)
 				return "";
 			else
-				return new string(this.k, c, d - c) as string;
+				return new string(this.k, c, d - c);
 		}
 
 		internal sealed class ParseState

@@ -10,7 +10,7 @@ namespace Asn1Codec {
 			CacheChecker checker;
 			object result;
 			checker = new CacheChecker(this.ConnectionContext);
-			result = checker.Execute((SqlCheckCacheStatement)this.Parser.GetCheckCache());
+			result = checker.Execute(this.Parser.GetCheckCache());
 			return (IResultSet)result;
 		}
 	}

@@ -34,12 +34,12 @@ namespace Asn1Codec
             element = node;
             elseBranch = null;
 
-            ArrayListEnumerator attributes = (ArrayListEnumerator)element.conditions.CreateCursor();
+            ArrayListEnumerator attributes = element.conditions.CreateCursor();
             while (attributes.HasNext())
             {
                 SettingEntry attribute = (SettingEntry)attributes.Next();
-                string name = attribute.GetKey() as string;
-                string text = attribute.GetValue() as string;
+                string name = attribute.GetKey();
+                string text = attribute.GetValue();
 
                 if (ByteConverter.EqualsOrdinalIgnoreCase(name, "attr"))
                 {

@@ -148,7 +148,7 @@ namespace Asn1Codec
 		}
 		public string GetTimeout2()
 		{
-			return (string)state.Condition.o();
+			return state.Condition.o();
 		}
 		public void SetInputFileName(string value)
 		{
@@ -158,7 +158,7 @@ namespace Asn1Codec
 		}
 		public string GetOutputFileName()
 		{
-			return (string)state.Limit.o();
+			return state.Limit.o();
 		}
 		public void SetOutputFileName(string value)
 		{
@@ -184,7 +184,7 @@ namespace Asn1Codec
 		}
 		public string GetHashAlgorithm()
 		{
-			return (string)state.Result.o();
+			return state.Result.o();
 		}
 		public void SetHashAlgorithm(string value)
 		{
@@ -263,7 +263,7 @@ namespace Asn1Codec
 			{
 				if (property.i())
 				{
-					return ColumnVisitor.ConcatToString<object, object>("", state.HasAlias, 955, 1015) as string;
+					return ColumnVisitor.ConcatToString<object, object>("", state.HasAlias, 955, 1015);
 				}
 				this.state.HasAlias = property.a();
 			}
@@ -271,7 +271,7 @@ namespace Asn1Codec
 			{
 				if (property.i())
 				{
-					return ColumnVisitor.ConcatToString<object, object>("", saltLength, 790, 858) as string;
+					return ColumnVisitor.ConcatToString<object, object>("", saltLength, 790, 858);
 				}
 				saltLength = property.c();
 			}
@@ -279,7 +279,7 @@ namespace Asn1Codec
 			{
 				if (property.i())
 				{
-					return ColumnVisitor.ConcatToString<object, object>("", state.Flags, 909, 961) as string;
+					return ColumnVisitor.ConcatToString<object, object>("", state.Flags, 909, 961);
 				}
 				this.state.Flags = property.c();
 			}
@@ -297,7 +297,7 @@ namespace Asn1Codec
 				{
 					if (property.i())
 					{
-						return ColumnVisitor.ConcatToString<object, object>("", closeInputAfterProcessing, 853, 793) as string;
+						return ColumnVisitor.ConcatToString<object, object>("", closeInputAfterProcessing, 853, 793);
 					}
 					closeInputAfterProcessing = property.a();
 				}
@@ -305,7 +305,7 @@ namespace Asn1Codec
 				{
 					if (property.i())
 					{
-						return ColumnVisitor.ConcatToString<object, object>("", closeOutputAfterProcessing, 363, 295) as string;
+						return ColumnVisitor.ConcatToString<object, object>("", closeOutputAfterProcessing, 363, 295);
 					}
 					closeOutputAfterProcessing = property.a();
 				}
@@ -313,7 +313,7 @@ namespace Asn1Codec
 				{
 					if (property.i())
 					{
-						return ColumnVisitor.ConcatToString<object, object>("", state.LeftOperand.KeySize(), 303, 355) as string;
+						return ColumnVisitor.ConcatToString<object, object>("", state.LeftOperand.KeySize(), 303, 355);
 					}
 					// The same value goes to all three key containers, so each of them reads it as
 					// one setting.
@@ -339,7 +339,7 @@ namespace Asn1Codec
 				{
 					if (property.i())
 					{
-						return smalldatetimefromparts.ConcatPair<string, string>("", GetHashAlgorithm(), 949, 'Ό') as string;
+						return smalldatetimefromparts.ConcatPair<string, string>("", GetHashAlgorithm(), 949, 'Ό');
 					}
 					this.SetHashAlgorithm(property.K());
 				}
@@ -347,7 +347,7 @@ namespace Asn1Codec
 				{
 					if (property.i())
 					{
-						return smalldatetimefromparts.ConcatPair<string, string>("", GetOaepParams(), 456, 'Ǳ') as string;
+						return smalldatetimefromparts.ConcatPair<string, string>("", GetOaepParams(), 456, 'Ǳ');
 					}
 					this.SetOaepParams(property.K());
 				}
@@ -762,7 +762,7 @@ namespace Asn1Codec
 			this.OpenStreams();
 			try
 			{
-				HashAlgorithm hashAlgorithm = (HashAlgorithm)CryptoHelper.CreateHashAlgorithm((string)tmp);
+				HashAlgorithm hashAlgorithm = CryptoHelper.CreateHashAlgorithm((string)tmp);
 
 				do
 				{
@@ -989,7 +989,7 @@ namespace Asn1Codec
 			RSAParameters temp;
 			if (this.algorithm is RSACryptoServiceProvider)
 			{
-				temp = (RSAParameters)StreamSink.ExportRsaParameters<RSA>((RSACryptoServiceProvider)this.algorithm, includePrivate, '̪', '̚');
+				temp = StreamSink.ExportRsaParameters<RSA>((RSACryptoServiceProvider)this.algorithm, includePrivate, '̪', '̚');
 			}
 			else
 			{

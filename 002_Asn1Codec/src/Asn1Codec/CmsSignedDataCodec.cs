@@ -62,16 +62,16 @@ namespace Asn1Codec
 			if (Extensions.IsEmptyAllowed() == true)
 			{
 				Extensions.SetTagNumber(0xa0);
-				Extensions.WriteTo(content as BerCodec);
+				Extensions.WriteTo(content);
 			}
 			if (KeyUsage.IsEmptyAllowed() == true)
 			{
 				KeyUsage.SetTagNumber(0xa1);
-				KeyUsage.WriteTo(content as BerCodec);
+				KeyUsage.WriteTo(content);
 			}
-			SignerInfos.WriteTo(content as BerCodec);
-			(content as BerCodec).SetIdentifier(expectedTag);
-			writer.WriteContentPart((content as BerCodec).BuildContentPart());
+			SignerInfos.WriteTo(content);
+			content.SetIdentifier(expectedTag);
+			writer.WriteContentPart(content.BuildContentPart());
 		}
 
 		/// <summary>

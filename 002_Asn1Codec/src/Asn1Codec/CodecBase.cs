@@ -95,7 +95,7 @@ namespace Asn1Codec
         internal int ReadByte() {
             int d;
             if (InputPos < InputEnd)
-                d = (int)(Input[InputPos++] & 255);
+                d = (Input[InputPos++] & 255);
             else
                 d = -1;
             return d;

@@ -229,7 +229,7 @@ namespace Asn1Codec
     {
       {
         // Reads the name through GetName. SetAttachmentName writes it through SetName.
-        return (string) ((AttachmentRecord) FileAttachment.GetListItem<ArrayList>(this.flf.bba.SendSoml(), index, '̝', 888)).GetName();
+        return ((AttachmentRecord) FileAttachment.GetListItem<ArrayList>(this.flf.bba.SendSoml(), index, '̝', 888)).GetName();
       }
     }
 
@@ -296,7 +296,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -373,7 +373,7 @@ namespace Asn1Codec
     public string GetBcc()
     {
       // Bcc is read from the builder's Cc-address slot. SetBcc writes that same slot.
-      return this.flf.bba.GetCcAddress() as string;
+      return this.flf.bba.GetCcAddress();
     }
 
     public void SetBcc(string value)
@@ -393,7 +393,7 @@ namespace Asn1Codec
     {
       {
         // Cc is held in the builder's Cc list, separate from the Bcc slot.
-        return (string) this.flf.bba.GetCcList();
+        return this.flf.bba.GetCcList();
       }
     }
 
@@ -448,7 +448,7 @@ namespace Asn1Codec
     public string GetDeliveryNotificationTo()
     {
       // The delivery-notification address is the builder's return-receipt value.
-      return this.flf.bba.GetReturnReceipt() as string;
+      return this.flf.bba.GetReturnReceipt();
     }
 
     public void SetDeliveryNotificationTo(string value)
@@ -543,7 +543,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -556,7 +556,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -605,7 +605,7 @@ namespace Asn1Codec
 
     public string GetFirewallHost()
     {
-      return this.flf.bba.GetFirewallSettings().GetHost() as string;
+      return this.flf.bba.GetFirewallSettings().GetHost();
     }
 
     public void SetFirewallHost(string value)
@@ -617,13 +617,13 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetFirewallPassword()
     {
-      return this.flf.bba.GetFirewallSettings().GetPassword2() as string;
+      return this.flf.bba.GetFirewallSettings().GetPassword2();
     }
 
     public void SetFirewallPassword(string value)
@@ -654,14 +654,14 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetFirewallUser()
     {
       {
-        return (string) this.flf.bba.GetFirewallSettings().GetUser();
+        return this.flf.bba.GetFirewallSettings().GetUser();
       }
     }
 
@@ -674,14 +674,14 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetFrom()
     {
       {
-        return (string) this.flf.bba.GetSenderAddress();
+        return this.flf.bba.GetSenderAddress();
       }
     }
 
@@ -694,7 +694,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -702,7 +702,7 @@ namespace Asn1Codec
     {
       {
         // The HTML file name is read back through GetHtmlSource.
-        return (string) this.flf.bba.GetHtmlSource();
+        return this.flf.bba.GetHtmlSource();
       }
     }
 
@@ -771,7 +771,7 @@ namespace Asn1Codec
       {
         // The image bytes are decoded with the builder's current charset, so changing the charset
         // changes the text returned for the same bytes.
-        return TextBytes.B(((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'Ϲ', 924)).GetBuffer(), this.flf.bba.GetCharset()) as string;
+        return TextBytes.B(((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'Ϲ', 924)).GetBuffer(), this.flf.bba.GetCharset());
       }
       catch (OpmlException ex)
       {
@@ -802,7 +802,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -822,7 +822,7 @@ namespace Asn1Codec
     public string GetImageFile(int index)
     {
       {
-        return (string) ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, '˗', 690)).ReadText();
+        return ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, '˗', 690)).ReadText();
       }
     }
 
@@ -835,14 +835,14 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetImageId(int index)
     {
       {
-        return (string) ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'ȸ', 605)).ContributorUri();
+        return ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'ȸ', 605)).ContributorUri();
       }
     }
 
@@ -862,7 +862,7 @@ namespace Asn1Codec
     public string GetImageType(int index)
     {
       // This getter has no try/catch, unlike the setters, so a failure here is not wrapped.
-      return ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'ο', 986)).ReadString() as string;
+      return ((EncodedBuffer) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetImages(), index, 'ο', 986)).ReadString();
     }
 
     public void SetImageType(int index, string value)
@@ -874,7 +874,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -922,7 +922,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -975,7 +975,7 @@ namespace Asn1Codec
 
     public string GetLocalHost()
     {
-      return this.flf.bba.GetLocalHost() as string;
+      return this.flf.bba.GetLocalHost();
     }
 
     public void SetLocalHost(string value)
@@ -1015,7 +1015,7 @@ namespace Asn1Codec
     public string GetMailServer()
     {
       // The mail server name is read back through GetServerResponse.
-      return this.flf.bba.GetServerResponse() as string;
+      return this.flf.bba.GetServerResponse();
     }
 
     public void SetMailServer(string value)
@@ -1036,7 +1036,7 @@ namespace Asn1Codec
     public string GetMessageDate()
     {
       // The message date is read through the builder's GetMessageId.
-      return this.flf.bba.GetMessageId() as string;
+      return this.flf.bba.GetMessageId();
     }
 
     public void SetMessageDate(string value)
@@ -1050,13 +1050,13 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetMessageHtml()
     {
-      return this.flf.bba.GetHtmlText() as string;
+      return this.flf.bba.GetHtmlText();
     }
 
     public void SetMessageHtml(string value)
@@ -1070,7 +1070,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1078,7 +1078,7 @@ namespace Asn1Codec
     {
       // The message id is read through the builder's GetReplyTo. This is not the Reply-To address
       // used by GetReplyTo on this class.
-      return this.flf.bba.GetReplyTo() as string;
+      return this.flf.bba.GetReplyTo();
     }
 
     public void SetMessageId(string value)
@@ -1138,7 +1138,7 @@ namespace Asn1Codec
     {
       {
         // The address is kept in the recipient's operator field and written through SetOperator.
-        return ((FilterCondition2) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetRecipientList(), index, 'ϡ', 900)).GetOperator() as string;
+        return ((FilterCondition2) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetRecipientList(), index, 'ϡ', 900)).GetOperator();
       }
     }
 
@@ -1151,14 +1151,14 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetRecipientName(int index)
     {
       {
-        return (string) ((FilterCondition2) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetRecipientList(), index, 'ɏ', 554)).GetText4();
+        return ((FilterCondition2) FileAttachment.GetListItem<ArrayList>(this.flf.bba.GetRecipientList(), index, 'ɏ', 554)).GetText4();
       }
     }
 
@@ -1192,7 +1192,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1240,7 +1240,7 @@ namespace Asn1Codec
     public string GetOtherHeaders()
     {
       {
-        return (string) this.flf.bba.GetBody();
+        return this.flf.bba.GetBody();
       }
     }
 
@@ -1280,7 +1280,7 @@ namespace Asn1Codec
 
     public string GetPassword()
     {
-      return this.flf.bba.GetPassword() as string;
+      return this.flf.bba.GetPassword();
     }
 
     public void SetPassword(string value)
@@ -1339,7 +1339,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1385,7 +1385,7 @@ namespace Asn1Codec
     public string GetReadReceiptTo()
     {
       // The read-receipt address is the builder's Disposition-To value.
-      return this.flf.bba.GetDispositionTo() as string;
+      return this.flf.bba.GetDispositionTo();
     }
 
     public void SetReadReceiptTo(string value)
@@ -1397,13 +1397,13 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetReplyTo()
     {
-      return this.flf.bba.GetReplyToAddress() as string;
+      return this.flf.bba.GetReplyToAddress();
     }
 
     public void SetReplyTo(string value)
@@ -1565,7 +1565,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1578,7 +1578,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1591,7 +1591,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1606,7 +1606,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1619,7 +1619,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1649,7 +1649,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1662,7 +1662,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1675,7 +1675,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1688,7 +1688,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1701,7 +1701,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1729,18 +1729,18 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetCertEncoded()
     {
-      return (string) this.flf.bba.GetClientCertificate().Wc();
+      return this.flf.bba.GetClientCertificate().Wc();
     }
 
     public byte[] GetCertEncodedBytes()
     {
-      return (byte[]) this.flf.bba.GetClientCertificate().P();
+      return this.flf.bba.GetClientCertificate().P();
     }
 
     public void SetCertEncoded(byte[] value)
@@ -1753,7 +1753,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1767,7 +1767,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1781,21 +1781,21 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetCertEffectiveDate()
     {
       {
-        return (string) this.flf.bba.GetClientCertificate().Wo();
+        return this.flf.bba.GetClientCertificate().Wo();
       }
     }
 
     public string GetCertExtendedKeyUsage()
     {
       {
-        return (string) this.flf.bba.GetClientCertificate().WB();
+        return this.flf.bba.GetClientCertificate().WB();
       }
     }
 
@@ -1814,17 +1814,17 @@ namespace Asn1Codec
 
     public string GetCertFingerprint()
     {
-      return this.flf.bba.GetClientCertificate().Tg() as string;
+      return this.flf.bba.GetClientCertificate().Tg();
     }
 
     public string GetCertIssuer()
     {
-      return this.flf.bba.GetClientCertificate().WP() as string;
+      return this.flf.bba.GetClientCertificate().WP();
     }
 
     public string GetCertPrivateKey()
     {
-      return this.flf.bba.GetClientCertificate().TQ() as string;
+      return this.flf.bba.GetClientCertificate().TQ();
     }
 
     public bool IsCertPrivateKeyAvailable()
@@ -1835,19 +1835,19 @@ namespace Asn1Codec
     public string GetCertPrivateKeyContainer()
     {
       {
-        return (string) this.flf.bba.GetClientCertificate().WF();
+        return this.flf.bba.GetClientCertificate().WF();
       }
     }
 
     public string GetCertPublicKey()
     {
-      return this.flf.bba.GetClientCertificate().TW() as string;
+      return this.flf.bba.GetClientCertificate().TW();
     }
 
     public string GetCertPublicKeyAlgorithm()
     {
       {
-        return (string) this.flf.bba.GetClientCertificate().TB();
+        return this.flf.bba.GetClientCertificate().TB();
       }
     }
 
@@ -1860,7 +1860,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -1873,18 +1873,18 @@ namespace Asn1Codec
     public string GetCertSerialNumber()
     {
       {
-        return this.flf.bba.GetClientCertificate().Ta() as string;
+        return this.flf.bba.GetClientCertificate().Ta();
       }
     }
 
     public string GetCertSignatureAlgorithm()
     {
-      return this.flf.bba.GetClientCertificate().Tc() as string;
+      return this.flf.bba.GetClientCertificate().Tc();
     }
 
     public byte[] GetCertStore()
     {
-      return this.flf.bba.GetClientCertificate().c() as byte[];
+      return this.flf.bba.GetClientCertificate().c();
     }
 
     public void SetCertStore(byte[] value)
@@ -1930,7 +1930,7 @@ namespace Asn1Codec
     public string GetCertStorePassword()
     {
       {
-        return (string) this.flf.bba.GetClientCertificate().o();
+        return this.flf.bba.GetClientCertificate().o();
       }
     }
 
@@ -2002,7 +2002,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2017,7 +2017,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2077,7 +2077,7 @@ namespace Asn1Codec
     public string GetCertSubject()
     {
       {
-        return (string) this.flf.bba.GetClientCertificate().Wx();
+        return this.flf.bba.GetClientCertificate().Wx();
       }
     }
 
@@ -2096,29 +2096,29 @@ namespace Asn1Codec
 
     public string GetCertSubjectAltNames()
     {
-      return this.flf.bba.GetClientCertificate().WT() as string;
+      return this.flf.bba.GetClientCertificate().WT();
     }
 
     public string GetCertThumbprintMD5()
     {
-      return this.flf.bba.GetClientCertificate().TE() as string;
+      return this.flf.bba.GetClientCertificate().TE();
     }
 
     public string GetCertThumbprintSHA1()
     {
-      return this.flf.bba.GetClientCertificate().TD() as string;
+      return this.flf.bba.GetClientCertificate().TD();
     }
 
     public string GetCertThumbprintSHA256()
     {
       {
-        return (string) this.flf.bba.GetClientCertificate().To();
+        return this.flf.bba.GetClientCertificate().To();
       }
     }
 
     public string GetCertUsage()
     {
-      return this.flf.bba.GetClientCertificate().Tr() as string;
+      return this.flf.bba.GetClientCertificate().Tr();
     }
 
     public void SetCertUsage(string value)
@@ -2154,7 +2154,7 @@ namespace Asn1Codec
 
     public string GetCertVersion()
     {
-      return this.flf.bba.GetClientCertificate().Tu() as string;
+      return this.flf.bba.GetClientCertificate().Tu();
     }
 
     public void ClearSslCert()
@@ -2168,7 +2168,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2194,7 +2194,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2220,7 +2220,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2235,7 +2235,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2248,7 +2248,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2274,7 +2274,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2326,7 +2326,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2353,18 +2353,18 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetSslCertEncoded()
     {
-      return this.flf.bba.GetOwner().Wc() as string;
+      return this.flf.bba.GetOwner().Wc();
     }
 
     public byte[] GetSslCertEncodedBytes()
     {
-      return this.flf.bba.GetOwner().P() as byte[];
+      return this.flf.bba.GetOwner().P();
     }
 
     public void SetSslCertEncoded(byte[] value)
@@ -2408,12 +2408,12 @@ namespace Asn1Codec
 
     public string GetSslCertEffectiveDate()
     {
-      return this.flf.bba.GetOwner().Wo() as string;
+      return this.flf.bba.GetOwner().Wo();
     }
 
     public string GetSslCertExtendedKeyUsage()
     {
-      return this.flf.bba.GetOwner().WB() as string;
+      return this.flf.bba.GetOwner().WB();
     }
 
     public void SetSslCertExtendedKeyUsage(string value)
@@ -2431,17 +2431,17 @@ namespace Asn1Codec
 
     public string GetSslCertFingerprint()
     {
-      return this.flf.bba.GetOwner().Tg() as string;
+      return this.flf.bba.GetOwner().Tg();
     }
 
     public string GetSslCertIssuer()
     {
-      return this.flf.bba.GetOwner().WP() as string;
+      return this.flf.bba.GetOwner().WP();
     }
 
     public string GetSslCertPrivateKey()
     {
-      return this.flf.bba.GetOwner().TQ() as string;
+      return this.flf.bba.GetOwner().TQ();
     }
 
     public bool IsSslCertPrivateKeyAvailable()
@@ -2451,17 +2451,17 @@ namespace Asn1Codec
 
     public string GetSslCertPrivateKeyContainer()
     {
-      return this.flf.bba.GetOwner().WF() as string;
+      return this.flf.bba.GetOwner().WF();
     }
 
     public string GetSslCertPublicKey()
     {
-      return this.flf.bba.GetOwner().TW() as string;
+      return this.flf.bba.GetOwner().TW();
     }
 
     public string GetSslCertPublicKeyAlgorithm()
     {
-      return this.flf.bba.GetOwner().TB() as string;
+      return this.flf.bba.GetOwner().TB();
     }
 
     public void SetSslCertPublicKeyAlgorithm(string value)
@@ -2485,17 +2485,17 @@ namespace Asn1Codec
 
     public string GetSslCertSerialNumber()
     {
-      return this.flf.bba.GetOwner().Ta() as string;
+      return this.flf.bba.GetOwner().Ta();
     }
 
     public string GetSslCertSignatureAlgorithm()
     {
-      return this.flf.bba.GetOwner().Tc() as string;
+      return this.flf.bba.GetOwner().Tc();
     }
 
     public byte[] GetSslCertStore()
     {
-      return this.flf.bba.GetOwner().c() as byte[];
+      return this.flf.bba.GetOwner().c();
     }
 
     public void SetSslCertStore(byte[] value)
@@ -2520,7 +2520,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2539,7 +2539,7 @@ namespace Asn1Codec
 
     public string GetSslCertStorePassword()
     {
-      return this.flf.bba.GetOwner().o() as string;
+      return this.flf.bba.GetOwner().o();
     }
 
     public void SetSslCertStorePassword(string value)
@@ -2551,7 +2551,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2624,7 +2624,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2680,7 +2680,7 @@ namespace Asn1Codec
 
     public string GetSslCertSubject()
     {
-      return this.flf.bba.GetOwner().Wx() as string;
+      return this.flf.bba.GetOwner().Wx();
     }
 
     public void SetSslCertSubject(string value)
@@ -2698,27 +2698,27 @@ namespace Asn1Codec
 
     public string GetSslCertSubjectAltNames()
     {
-      return this.flf.bba.GetOwner().WT() as string;
+      return this.flf.bba.GetOwner().WT();
     }
 
     public string GetSslCertThumbprintMD5()
     {
-      return this.flf.bba.GetOwner().TE() as string;
+      return this.flf.bba.GetOwner().TE();
     }
 
     public string GetSslCertThumbprintSHA1()
     {
-      return this.flf.bba.GetOwner().TD() as string;
+      return this.flf.bba.GetOwner().TD();
     }
 
     public string GetSslCertThumbprintSHA256()
     {
-      return this.flf.bba.GetOwner().To() as string;
+      return this.flf.bba.GetOwner().To();
     }
 
     public string GetSslCertUsage()
     {
-      return this.flf.bba.GetOwner().Tr() as string;
+      return this.flf.bba.GetOwner().Tr();
     }
 
     public void SetSslCertUsage(string value)
@@ -2730,7 +2730,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2755,7 +2755,7 @@ namespace Asn1Codec
 
     public string GetSslCertVersion()
     {
-      return (string) this.flf.bba.GetOwner().Tu();
+      return this.flf.bba.GetOwner().Tu();
     }
 
     public bool IsSslEnabled()
@@ -2773,19 +2773,19 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetSslServerCertEncoded()
     {
       // Server-certificate members all act on the holder returned by GetCachedSslCertificate.
-      return this.flf.bba.GetCachedSslCertificate().Wc() as string;
+      return this.flf.bba.GetCachedSslCertificate().Wc();
     }
 
     public byte[] GetSslServerCertEncodedBytes()
     {
-      return (byte[]) this.flf.bba.GetCachedSslCertificate().P();
+      return this.flf.bba.GetCachedSslCertificate().P();
     }
 
     public void SetSslServerCertEncoded(byte[] value)
@@ -2799,7 +2799,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2825,18 +2825,18 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetSslServerCertEffectiveDate()
     {
-      return this.flf.bba.GetCachedSslCertificate().Wo() as string;
+      return this.flf.bba.GetCachedSslCertificate().Wo();
     }
 
     public string GetSslServerCertExtendedKeyUsage()
     {
-      return this.flf.bba.GetCachedSslCertificate().WB() as string;
+      return this.flf.bba.GetCachedSslCertificate().WB();
     }
 
     public void SetSslServerCertExtendedKeyUsage(string value)
@@ -2848,23 +2848,23 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetSslServerCertFingerprint()
     {
-      return this.flf.bba.GetCachedSslCertificate().Tg() as string;
+      return this.flf.bba.GetCachedSslCertificate().Tg();
     }
 
     public string GetSslServerCertIssuer()
     {
-      return this.flf.bba.GetCachedSslCertificate().WP() as string;
+      return this.flf.bba.GetCachedSslCertificate().WP();
     }
 
     public string GetSslServerCertPrivateKey()
     {
-      return this.flf.bba.GetCachedSslCertificate().TQ() as string;
+      return this.flf.bba.GetCachedSslCertificate().TQ();
     }
 
     public bool IsSslServerCertPrivateKeyAvailable()
@@ -2874,17 +2874,17 @@ namespace Asn1Codec
 
     public string GetSslServerCertPrivateKeyContainer()
     {
-      return this.flf.bba.GetCachedSslCertificate().WF() as string;
+      return this.flf.bba.GetCachedSslCertificate().WF();
     }
 
     public string GetSslServerCertPublicKey()
     {
-      return this.flf.bba.GetCachedSslCertificate().TW() as string;
+      return this.flf.bba.GetCachedSslCertificate().TW();
     }
 
     public string GetSslServerCertPublicKeyAlgorithm()
     {
-      return this.flf.bba.GetCachedSslCertificate().TB() as string;
+      return this.flf.bba.GetCachedSslCertificate().TB();
     }
 
     public void SetSslServerCertPublicKeyAlgorithm(string value)
@@ -2896,7 +2896,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2908,17 +2908,17 @@ namespace Asn1Codec
 
     public string GetSslServerCertSerialNumber()
     {
-      return this.flf.bba.GetCachedSslCertificate().Ta() as string;
+      return this.flf.bba.GetCachedSslCertificate().Ta();
     }
 
     public string GetSslServerCertSignatureAlgorithm()
     {
-      return this.flf.bba.GetCachedSslCertificate().Tc() as string;
+      return this.flf.bba.GetCachedSslCertificate().Tc();
     }
 
     public byte[] GetSslServerCertStore()
     {
-      return this.flf.bba.GetCachedSslCertificate().c() as byte[];
+      return this.flf.bba.GetCachedSslCertificate().c();
     }
 
     public void SetSslServerCertStore(byte[] value)
@@ -2931,7 +2931,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2944,7 +2944,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -2957,13 +2957,13 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetSslServerCertStorePassword()
     {
-      return this.flf.bba.GetCachedSslCertificate().o() as string;
+      return this.flf.bba.GetCachedSslCertificate().o();
     }
 
     public void SetSslServerCertStorePassword(string value)
@@ -2975,7 +2975,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3035,7 +3035,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3048,7 +3048,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3099,14 +3099,14 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetSslServerCertSubject()
     {
       {
-        return (string) this.flf.bba.GetCachedSslCertificate().Wx();
+        return this.flf.bba.GetCachedSslCertificate().Wx();
       }
     }
 
@@ -3125,30 +3125,30 @@ namespace Asn1Codec
 
     public string GetSslServerCertSubjectAltNames()
     {
-      return this.flf.bba.GetCachedSslCertificate().WT() as string;
+      return this.flf.bba.GetCachedSslCertificate().WT();
     }
 
     public string GetSslServerCertThumbprintMD5()
     {
-      return this.flf.bba.GetCachedSslCertificate().TE() as string;
+      return this.flf.bba.GetCachedSslCertificate().TE();
     }
 
     public string GetSslServerCertThumbprintSHA1()
     {
-      return this.flf.bba.GetCachedSslCertificate().TD() as string;
+      return this.flf.bba.GetCachedSslCertificate().TD();
     }
 
     public string GetSslServerCertThumbprintSHA256()
     {
       {
-        return (string) this.flf.bba.GetCachedSslCertificate().To();
+        return this.flf.bba.GetCachedSslCertificate().To();
       }
     }
 
     public string GetSslServerCertUsage()
     {
       {
-        return (string) this.flf.bba.GetCachedSslCertificate().Tr();
+        return this.flf.bba.GetCachedSslCertificate().Tr();
       }
     }
 
@@ -3161,7 +3161,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3180,14 +3180,14 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetSslServerCertVersion()
     {
       {
-        return (string) this.flf.bba.GetCachedSslCertificate().Tu();
+        return this.flf.bba.GetCachedSslCertificate().Tu();
       }
     }
 
@@ -3221,7 +3221,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3274,14 +3274,14 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetSubject()
     {
       {
-        return (string) this.flf.bba.GetSubject();
+        return this.flf.bba.GetSubject();
       }
     }
 
@@ -3294,7 +3294,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3314,14 +3314,14 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
     public string GetUser()
     {
       {
-        return (string) this.flf.bba.GetUserName();
+        return this.flf.bba.GetUserName();
       }
     }
 
@@ -3364,7 +3364,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3379,7 +3379,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3420,7 +3420,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3434,7 +3434,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3449,7 +3449,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3464,7 +3464,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException(error as OpmlException);
+        throw new AgentWrapperException(error);
       }
     }
 
@@ -3492,7 +3492,7 @@ namespace Asn1Codec
       catch (OpmlException ex)
       {
         OpmlException error = ex;
-        throw new AgentWrapperException((OpmlException) error);
+        throw new AgentWrapperException(error);
       }
     }
 

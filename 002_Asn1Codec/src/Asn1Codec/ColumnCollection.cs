@@ -23,7 +23,7 @@ namespace Asn1Codec
 		public bool HasValueAt(int index)
 		{
 			// A column has a reference when its reference text is neither null nor empty.
-			bool variRetVar = !StringUtil.IsNullOrEmpty(((EvdeFen.Sql.ColumnInfo)this.GetAt(index)).GetReference());
+			bool variRetVar = !StringUtil.IsNullOrEmpty(this.GetAt(index).GetReference());
 			return variRetVar;
 		}
 
@@ -36,7 +36,7 @@ namespace Asn1Codec
 		{
 			bool variRetVar;
 
-			variRetVar = !StringUtil.IsNullOrEmpty(((EvdeFen.Sql.ColumnInfo)GetByKey(columnName)).GetReference());
+			variRetVar = !StringUtil.IsNullOrEmpty(GetByKey(columnName).GetReference());
 
 			return variRetVar;
 		}

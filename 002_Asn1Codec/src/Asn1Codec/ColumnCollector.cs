@@ -65,9 +65,9 @@ namespace Asn1Codec
             // table has a join.
             if (join is SqlJoin)
             {
-                GetColumns(collector, ((SqlJoin)join).GetCondition());
-                GetColumns(collector, ((SqlJoin)join).GetTable());
-                GetColumns(collector, ((SqlColumn)((SqlTable)table).GetTableValueFunction()));
+                GetColumns(collector, join.GetCondition());
+                GetColumns(collector, join.GetTable());
+                GetColumns(collector, ((SqlColumn)table.GetTableValueFunction()));
             }
         }
 
@@ -84,8 +84,8 @@ namespace Asn1Codec
             {
                 var select = (SqlSelectUnionStatement) node;
 
-                GetColumns(collector, ((SqlSelectUnionStatement) select).GetLeft());
-                GetColumns(collector, ((SqlSelectUnionStatement) select).GetRight());
+                GetColumns(collector, select.GetLeft());
+                GetColumns(collector, select.GetRight());
             }
             else if (node is SqlSelectStatement)
             {
@@ -93,17 +93,17 @@ namespace Asn1Codec
 
                 // Order is select list, then criteria, then tables, which sets the order of the
                 // returned list.
-                foreach (SqlColumn column in ((SqlSelectStatement) select).GetColumns())
+                foreach (SqlColumn column in select.GetColumns())
                 {
                     GetColumns(collector, column);
                 }
 
                 // get columns from criteria
-                GetColumns(collector, ((SqlSelectStatement) select).GetCriteria());
+                GetColumns(collector, select.GetCriteria());
 
-                foreach (SqlTable table in ((SqlSelectStatement) select).GetTables())
+                foreach (SqlTable table in select.GetTables())
                 {
-                    GetColumns(collector, (SqlTable)table);
+                    GetColumns(collector, table);
                 }
             }
         }
@@ -157,25 +157,25 @@ namespace Asn1Codec
             if (node is SqlCondition)
             {
                 var cond = (SqlCondition) node;
-                GetColumns(collector, ((SqlCondition) cond).GetLeft());
-                GetColumns(collector, ((SqlCondition) cond).GetRight());
+                GetColumns(collector, cond.GetLeft());
+                GetColumns(collector, cond.GetRight());
             }
             else if (node is SqlConditionNot)
             {
                 var cond = (SqlConditionNot) node;
-                GetColumns(collector, ((SqlConditionNot) cond).GetCondition());
+                GetColumns(collector, cond.GetCondition());
             }
             else if (node is SqlConditionExists)
             {
                 var cond = (SqlConditionExists) node;
-                GetColumns(collector, ((SqlConditionExists) cond).GetSubQuery());
+                GetColumns(collector, cond.GetSubQuery());
             }
             else if (node is SqlConditionInSelect)
             {
                 var cond = (SqlConditionInSelect) node;
-                GetColumns(collector, ((SqlConditionInSelect) cond).GetLeft());
+                GetColumns(collector, cond.GetLeft());
 
-                var value = ((SqlConditionInSelect) cond).GetRight();
+                var value = cond.GetRight();
                 if (value != null)
                 {
                     // The right side of an IN-select is its subquery.
@@ -192,11 +192,11 @@ namespace Asn1Codec
                     GetColumns(collector, ((SqlCriteria) cond).GetLeft());
 
                     // For the PREDICT TRUE operator the right side is not walked.
-                    if (!StringUtil.ru("PREDICT TRUE", ((SqlCriteria) cond).GetCustomOp()))
-                        GetColumns(collector, ((SqlCriteria) cond).GetRight());
+                    if (!StringUtil.ru("PREDICT TRUE", cond.GetCustomOp()))
+                        GetColumns(collector, cond.GetRight());
                 }
 
-                GetColumns(collector, ((SqlCriteria) cond).GetEscape());
+                GetColumns(collector, cond.GetEscape());
             }
         }
     }

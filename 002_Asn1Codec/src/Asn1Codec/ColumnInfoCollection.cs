@@ -387,7 +387,7 @@ namespace Asn1Codec {
 				args = new object[2];
 				((object[])(object) args)[0] = name;
 				((object[])(object) args)[1] = TableNameAt(0);
-				throw new MelmeTro.MIRORELException(code, ErrorFactory2.a(format, (object[]) (object) args as object[]));
+				throw new MelmeTro.MIRORELException(code, ErrorFactory2.a(format, (object[]) (object) args));
 			}
 			string errorCode = "SqlException";
 			string message = "Invalid column name '{0}'.";

@@ -12,7 +12,7 @@ namespace Asn1Codec
 		{
 			public string GetDisplayName()
 			{
-				return this.info.D as string;
+				return this.info.D;
 			}
 
 			public void SetDisplayName(string displayName)
@@ -32,7 +32,7 @@ namespace Asn1Codec
 
 			public string GetName()
 			{
-				return this.info.y as string;
+				return this.info.y;
 			}
 
 			public void SetName(string name)

@@ -209,7 +209,7 @@ namespace Asn1Codec
 
     private void CompleteMetadata(SqlColumn c, ColumnInfoCollection schema)
     {
-      SqlColumnMeta meta = c.GetMetadata() as SqlColumnMeta;
+      SqlColumnMeta meta = c.GetMetadata();
       // An empty string stands in for a missing name, so later comparisons never see null.
       meta.OriginalName = meta.GetInfo().GetColumnName();
       if (StringUtil.IsNullOrEmpty(meta.OriginalName))
@@ -268,12 +268,12 @@ namespace Asn1Codec
     {
       string columnName = col.GetColumnName();
       string tableAlias = (string) null;
-      SqlTable table = col.GetTable() as SqlTable;
+      SqlTable table = col.GetTable();
       if (table != null)
         tableAlias = table.GetAlias();
       if (schema != null && schema.ContainsKey(columnName))
       {
-        ColumnInfo info = schema.ColumnByName(columnName) as ColumnInfo;
+        ColumnInfo info = schema.ColumnByName(columnName);
         col.SetMetadata(new SqlColumnMeta(new ColumnInfo(ordinal, info.GetTableName(), tableAlias, info.GetColumnName(), col.GetAlias(), info)));
       }
       else
@@ -290,7 +290,7 @@ namespace Asn1Codec
         tableName = resolvedTable.GetValidName();
       string key = infoModal_rst.GetPathPart<string>(tableName, 723, 740);
       string tableAlias = (string) null;
-      SqlTable table = col.GetTable() as SqlTable;
+      SqlTable table = col.GetTable();
       if (table != null)
         tableAlias = table.GetAlias();
       // If the table has no schema, this returns without setting metadata. Visit then reports the
@@ -301,7 +301,7 @@ namespace Asn1Codec
       string colName = col.GetColumnName();
       if (obj is ColumnInfoCollection schema && schema.ContainsKey(colName))
       {
-        ColumnInfo info = schema.ColumnByName(colName) as ColumnInfo;
+        ColumnInfo info = schema.ColumnByName(colName);
         ColumnInfo resolved;
         if (this.state.Content != null && this.state.Content.IsJoinQuery())
           resolved = new ColumnInfo(info.GetOrdinal(), info.GetId(), info.GetCatalogName(), info.GetSchemaName(), info.GetTableName(), tableAlias, info.GetColumnName(), col.GetAlias(), info.GetDataType(), info.GetColumnSize(), info.GetPrecision(), info.GetScale(), info.GetDataTypeName(), info.GetIsDbGenerated(), info.GetIsOwnedByDB(), info.GetIsHidden(), true, info.GetIsReadonly(), info.GetIsKey(), info.GetIsAutoIncrement(), info.GetDescription(), info.GetReference(), info.GetExtraInfo());
@@ -336,7 +336,7 @@ namespace Asn1Codec
         if (function is CastFunction)
         {
           SqlFormulaColumn formulaColumn = (SqlFormulaColumn) c;
-          SqlCollection<SqlExpression> parameters = formulaColumn.GetParameters() as SqlCollection<SqlExpression>;
+          SqlCollection<SqlExpression> parameters = formulaColumn.GetParameters();
           // The array is sized to the parameter count, and only slots 1 to 3 are filled. Slot 0,
           // the value being cast, is left null, so the target type, precision and scale come from
           // the later arguments alone.
@@ -375,7 +375,7 @@ namespace Asn1Codec
         }
         else if (function is EXPR)
         {
-          SqlCollection<SqlExpression> parameters = ((SqlFormulaColumn) c).GetParameters() as SqlCollection<SqlExpression>;
+          SqlCollection<SqlExpression> parameters = ((SqlFormulaColumn) c).GetParameters();
           if (parameters != null)
           {
             // EXPR with exactly three arguments carries its operator as a literal string in the
@@ -420,7 +420,7 @@ namespace Asn1Codec
             SqlColumnMeta columnMeta = new SqlColumnMeta(schema.ColumnByName(key.GetAlias()));
             key.SetMetadata(columnMeta);
           }
-          SqlCollection<SqlExpression> parameters = key.GetParameters() as SqlCollection<SqlExpression>;
+          SqlCollection<SqlExpression> parameters = key.GetParameters();
           if (parameters.Size() > 0)
           {
             SqlExpression paramX = parameters.Get(0);
@@ -450,7 +450,7 @@ namespace Asn1Codec
           typeName = columnInfo == null || columnInfo.GetDataType() == -99 ? "DATA_TYPE_NOT_SPECIFIED" : SqlMetadataHelper.TypeNameFromCode(columnInfo.GetDataType());
         else
           typeName = SqlMetadataHelper.TypeNameFromCode(kColType);
-        ColumnInfo generatedInfo = (ColumnInfo) SqlMetadataHelper.CreateColumnInfoFull("", "", "", c.GetColumnName(), columnSize, -1, typeName, isKey, true, (string) null, smalldatetimefromparts.ConcatPair<string, string>("This column is automatically generated and maps to the formula ", function.GetName(), 721, '\u02E8'), (string) null, scale, false, (string) null, false);
+        ColumnInfo generatedInfo = SqlMetadataHelper.CreateColumnInfoFull("", "", "", c.GetColumnName(), columnSize, -1, typeName, isKey, true, (string) null, smalldatetimefromparts.ConcatPair<string, string>("This column is automatically generated and maps to the formula ", function.GetName(), 721, '\u02E8'), (string) null, scale, false, (string) null, false);
         string alias = c.GetAlias();
         ColumnInfo aliasedInfo = new ColumnInfo(ordinal, (string) null, (string) null, generatedInfo.GetColumnName(), alias, generatedInfo);
         // Extra properties such as InternalTableName are attached last, so the generated info

@@ -24,7 +24,7 @@ namespace Asn1Codec
                 {
                     var tableAlias = general.GetTable().GetAlias();
 
-                    System.IComparable<string> key = StringUtil.RJ((string)tableAlias);
+                    System.IComparable<string> key = StringUtil.RJ(tableAlias);
 
                     // Columns whose alias is missing from the map are left untouched.
                     if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(tableColumns, key as string, 647, 696))
@@ -224,12 +224,12 @@ namespace Asn1Codec
             var left = originalExpression.GetLeft();
             var right = originalExpression.GetRight();
 
-            var newLeft = Rewrite(left as SqlExpression);
-            var newRight = Rewrite((SqlExpression)right);
+            var newLeft = Rewrite(left);
+            var newRight = Rewrite(right);
 
             // The operation is rebuilt only when an operand changed, so untouched operations keep
             // their reference.
-            if (newLeft != (left as SqlExpression) || newRight != (SqlExpression)right)
+            if (newLeft != left || newRight != right)
             {
                 expression = new SqlOperationExpression(originalExpression.GetOperator(), newLeft, newRight);
             }
@@ -261,12 +261,12 @@ namespace Asn1Codec
                 SqlCondition condition = (SqlCondition)node;
 
                 var left = condition.GetLeft();
-                var newLeft = Rewrite((SqlExpression)left);
+                var newLeft = Rewrite(left);
 
                 var right = condition.GetRight();
-                var newRight = Rewrite((SqlExpression)right);
+                var newRight = Rewrite(right);
 
-                if (newLeft != (left as SqlExpression) || newRight != (right as SqlExpression))
+                if (newLeft != left || newRight != right)
                 {
                     result = new SqlCondition(newLeft
                                        , condition.GetLogicOp()
@@ -278,12 +278,12 @@ namespace Asn1Codec
                 SqlCriteria criteria = (SqlCriteria)node;
 
                 var left = criteria.GetLeft();
-                var newLeft = Rewrite(left as SqlExpression);
+                var newLeft = Rewrite(left);
 
                 var right = criteria.GetRight();
-                var newRight = Rewrite(right as SqlExpression);
+                var newRight = Rewrite(right);
 
-                if (newLeft != (left as SqlExpression) || newRight != (right as SqlExpression))
+                if (newLeft != left || newRight != right)
                 {
                     result = new SqlCriteria(newLeft
                                       , criteria.GetOperator()
@@ -298,9 +298,9 @@ namespace Asn1Codec
 
                 var inner = Rewrite(notNode.GetCondition());
 
-                if ((SqlExpression)inner != notNode.GetCondition())
+                if (inner != notNode.GetCondition())
                 {
-                    result = new SqlConditionNot((SqlExpression)inner);
+                    result = new SqlConditionNot(inner);
                 }
             }
 
@@ -348,11 +348,11 @@ namespace Asn1Codec
                 {
                     // A non-condition operand always gets a new criteria node, so any AND/OR node
                     // with such an operand is rebuilt.
-                    newLeft = new SqlCriteria(left as SqlExpression
+                    newLeft = new SqlCriteria(left
                                       , ComparisonType.IS
                                       , "PREDICT TRUE"
                                       , (SqlExpression)
-                                        new SqlValueExpression(new SqlValue(SqlValueType.BOOLEAN, "TRUE") as SqlValue));
+                                        new SqlValueExpression(new SqlValue(SqlValueType.BOOLEAN, "TRUE")));
                 }
 
                 var right = condition.GetRight();
@@ -363,11 +363,11 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    newRight = new SqlCriteria((SqlExpression)right
+                    newRight = new SqlCriteria(right
                                       , ComparisonType.IS
                                       , "PREDICT TRUE"
                                       , (SqlExpression)
-                                        new SqlValueExpression(new SqlValue(SqlValueType.BOOLEAN, "TRUE") as SqlValue));
+                                        new SqlValueExpression(new SqlValue(SqlValueType.BOOLEAN, "TRUE")));
                 }
 
                 if (newLeft != condition.GetLeft() || newRight != condition.GetRight())
@@ -386,11 +386,11 @@ namespace Asn1Codec
                 // A NOT over a condition node is descended into and rebuilt only when its operand changes.
                 if (!(inner is SqlConditionNode))
                 {
-                    result = new SqlConditionNot(new SqlCriteria(inner as SqlExpression
+                    result = new SqlConditionNot(new SqlCriteria(inner
                                                                , ComparisonType.IS
                                                                , "PREDICT TRUE"
                                                                , (SqlExpression)
-                                                                 new SqlValueExpression(new SqlValue(SqlValueType.BOOLEAN, "TRUE") as SqlValue)));
+                                                                 new SqlValueExpression(new SqlValue(SqlValueType.BOOLEAN, "TRUE"))));
                 }
                 else
                 {

@@ -166,7 +166,7 @@ namespace Asn1Codec
 					foreach (SqlExpression parameter in formula.GetParameters())
 					{
 						rewriter.TryRewrite(parameter);
-						SqlExpression rewritten = (SqlExpression)rewriter.GetRewritten();
+						SqlExpression rewritten = rewriter.GetRewritten();
 						parameters.Add(rewritten);
 					}
 					result = new SqlFormulaColumn(source.GetColumnName(), reference.GetAlias(), parameters);
@@ -300,7 +300,7 @@ namespace Asn1Codec
 		protected internal override SqlColumn Rewrite(SqlOperationColumn column)
 		{
 			SqlExpression expression = (SqlOperationExpression)column.GetExpr();
-			SqlFormulaColumn sqlFormulaColumn = (SqlFormulaColumn)this.Rewrite((SqlExpression)expression);
+			SqlFormulaColumn sqlFormulaColumn = (SqlFormulaColumn)this.Rewrite(expression);
 			SqlExpression sqlExpression = new SqlFormulaColumn(sqlFormulaColumn.GetColumnName(), column.GetAlias(), sqlFormulaColumn.GetParameters(), sqlFormulaColumn.GetOverClause());
 			return (SqlColumn)sqlExpression;
 		}
@@ -424,7 +424,7 @@ namespace Asn1Codec
 				}
 				builder.Append(StringUtil.cP(ex));
 			}
-			return ValueHelper2.ConvertToString<object>(builder, 'ʆ', 677) as string;
+			return ValueHelper2.ConvertToString<object>(builder, 'ʆ', 677);
 		}
 
 		internal static Process StartProcess<T0>(T0 fileName, int e, short f) where T0 : class

@@ -55,7 +55,7 @@ namespace Asn1Codec {
             foreach (ColumnRule rule in (ColumnRule[])array) {
                 column = rule.RewriteColumn(column);
             }
-            return (SqlColumn)base.Visit(column);
+            return base.Visit(column);
         }
 
         private ColumnRule[] GetMatchingRules(int kind, SqlColumn column) {
@@ -65,7 +65,7 @@ namespace Asn1Codec {
             // statement.
             ISqlElement resolvedTable = _statement.GetResolvedTable(column.GetTable() == null ? null : column.GetTable().GetName());
             for (int i = 0; i < count; i++) {
-                ColumnRule rule = (ColumnRule)rules.Items.Get(i);
+                ColumnRule rule = rules.Items.Get(i);
                 // If the qualifier resolves to a table, the rule is tested against that table's
                 // catalog, schema and name. Otherwise it is tested with null table parts. A rule
                 // that names a catalog, schema or table can only match in that null case if
@@ -76,7 +76,7 @@ namespace Asn1Codec {
                     matches.Add(rule);
                 }
             }
-            return (ColumnRule[])matches.ToArrayOf(typeof(ColumnRule));
+            return matches.ToArrayOf(typeof(ColumnRule));
         }
 
         private int GetClauseKind(SqlColumn column) {
@@ -165,8 +165,8 @@ namespace Asn1Codec {
                 this.catalog = catalog;
                 this.schema = schema;
                 this.table = table;
-                this.column.Type = (string)columnName;
-                this.column.Value = (string)newName;
+                this.column.Type = columnName;
+                this.column.Value = newName;
             }
 
             protected internal override bool MatchesColumn(int kind, string catalog, string schema, string table, string column) {
@@ -196,7 +196,7 @@ namespace Asn1Codec {
                         c = new SqlGeneralColumn(c.GetTable(), column.Value, c.GetValueExpr());
                     }
                 }
-                return (SqlColumn)c;
+                return c;
             }
         }
     }

@@ -30,7 +30,7 @@ namespace Asn1Codec
         //======================== Properties ================//
         public virtual string GetText()
         {
-            return (string)text;
+            return text;
         }
         public virtual void SetText(string value)
         {
@@ -374,7 +374,7 @@ namespace Asn1Codec
         {
             ordinal = t;
 
-            entry.Key = n as string;
+            entry.Key = n;
             entry.Value = d;
 
             size = dt;
@@ -419,7 +419,7 @@ namespace Asn1Codec
             { //it is typed value
                 string str = (string)entry.Value;
 
-                return (string)str;
+                return str;
             }
             catch (Exception)
             {
@@ -646,7 +646,7 @@ namespace Asn1Codec
         }
         public string GetCommandText()
         {
-            return (string)commandText;
+            return commandText;
         }
         public void SetCommandText(string value)
         {
@@ -681,7 +681,7 @@ namespace Asn1Codec
 
         protected virtual string ResolveCommandText()
         {
-            return (string)commandText;
+            return commandText;
         }
 
         // 101 and 5 are mapped explicitly; any other value is cast straight to CommandType, so
@@ -899,22 +899,22 @@ namespace Asn1Codec
 
         protected internal virtual string GetDateTimeFormat()
         {
-            return (string)("yyyy-MM-dd HH:mm:ss.SSS");
+            return "yyyy-MM-dd HH:mm:ss.SSS";
         }
 
         protected internal virtual string GetUsDateTimeFormat()
         {
-            return (string)("MM/dd/yyyy HH:mm:ss");
+            return ("MM/dd/yyyy HH:mm:ss");
         }
 
         protected internal virtual string GetDateFormat()
         {
-            return (string)("yyyy-MM-dd");
+            return "yyyy-MM-dd";
         }
 
         protected internal virtual string GetTimeFormat()
         {
-            return (string)("HH:mm:ss");
+            return "HH:mm:ss";
         }
         //======================= Internal ======================//
 
@@ -979,10 +979,10 @@ namespace Asn1Codec
         {
             if (StringUtil.aR(input))
             {
-                return (string)input;
+                return input;
             }
 
-            string t = (string)GetConnection().GetQueryText();
+            string t = GetConnection().GetQueryText();
             if (!StringUtil.aR(t))
             {
                 try
@@ -1003,7 +1003,7 @@ namespace Asn1Codec
                 }
             }
 
-            return (string)input;
+            return input;
         }
 
         private static string ResultSetMarker = "(Result Set)";
@@ -1042,7 +1042,7 @@ namespace Asn1Codec
 
         public string GetQueryText()
         {
-            return (string)queryText;
+            return queryText;
         }
         public void SetQueryText(string value)
         {
@@ -1050,7 +1050,7 @@ namespace Asn1Codec
         }
         public string GetDescription()
         {
-            return (string)description;
+            return description;
         }
         public void SetDescription(string value)
         {
@@ -1058,7 +1058,7 @@ namespace Asn1Codec
         }
         public string GetTitle()
         {
-            return (string)title;
+            return title;
         }
         public void SetTitle(string value)
         {
@@ -1066,11 +1066,11 @@ namespace Asn1Codec
         }
         public string GetSchemaName()
         {
-            return (string)info.y;
+            return info.y;
         }
         public void SetSchemaName(string value)
         {
-            info.y = (string)value;
+            info.y = value;
         }
         public int GetNestingLevel()
         {
@@ -1143,11 +1143,11 @@ namespace Asn1Codec
         }
         public bool GetSkipValidation()
         {
-            return (bool)skipValidation;
+            return skipValidation;
         }
         public char[] GetQuotePair()
         {
-            return (char[])quotePair;
+            return quotePair;
         }
 
         public void SetQuotePair(char[] value)
@@ -1157,7 +1157,7 @@ namespace Asn1Codec
 
         public string GetDelimiter()
         {
-            return (string)delimiter;
+            return delimiter;
         }
         public void SetDelimiter(string value)
         {
@@ -1171,7 +1171,7 @@ namespace Asn1Codec
 
         public bool IsUnrestricted()
         {
-            return (bool)isUnrestricted;
+            return isUnrestricted;
         }
 
         //================================= Method ====================================//
@@ -1182,9 +1182,9 @@ namespace Asn1Codec
             // skipped, or when unrestricted is on. Null or empty names throw before any quoting.
             object input_copy = input;
 
-            if (IsValidIdentifier((string)input) || isUnrestricted)
+            if (IsValidIdentifier(input) || isUnrestricted)
             {
-                input_copy = WrapWithQuotes((string)input, (char[])quotePair);
+                input_copy = WrapWithQuotes(input, quotePair);
             }
 
             return input_copy as string;
@@ -1196,9 +1196,9 @@ namespace Asn1Codec
         /// </summary>
         public virtual string WrapName(string input)
         {
-            object input_copy = input as string;
+            object input_copy = input;
 
-            if (IsValidIdentifier((string)input))
+            if (IsValidIdentifier(input))
             {
 
                 input_copy = quotePair[0] + (input_copy as string) + quotePair[1];
@@ -1212,7 +1212,7 @@ namespace Asn1Codec
         /// </summary>
         protected internal virtual bool IsValidIdentifier(string input)
         {
-            if (input == null || (input as string).Length == 0)
+            if (input == null || input.Length == 0)
             {
                 throw new LocalizedException("identifier: Identifier name not specified in query.");
             }
@@ -1245,7 +1245,7 @@ namespace Asn1Codec
 
         public virtual string NormalizeName(string input)
         {
-            return (string)input;
+            return input;
         }
 
         public IdentifierFormatter()

@@ -172,8 +172,8 @@ namespace Asn1Codec
 					return false;
 				}
 
-				FlexDate lv = Converter.GetValueAsMIRORELDateTime(lhs, null) as FlexDate;
-				FlexDate rv = Converter.GetValueAsMIRORELDateTime(rhs, null) as FlexDate;
+				FlexDate lv = Converter.GetValueAsMIRORELDateTime(lhs, null);
+				FlexDate rv = Converter.GetValueAsMIRORELDateTime(rhs, null);
 
 				if (lv == null || rv == null)
 				{
@@ -246,9 +246,9 @@ namespace Asn1Codec
 			}
 			else if (precedence == CompareDate)
 			{
-				FlexDate l = Converter.GetValueAsMIRORELDateTime(lhs, null) as FlexDate;
+				FlexDate l = Converter.GetValueAsMIRORELDateTime(lhs, null);
 
-				FlexDate r = Converter.GetValueAsMIRORELDateTime(rhs, null) as FlexDate;
+				FlexDate r = Converter.GetValueAsMIRORELDateTime(rhs, null);
 				if (l == null || r == null)
 				{
 					return false;
@@ -316,9 +316,9 @@ namespace Asn1Codec
 			else if (precedence == CompareDate)
 			{
 
-				FlexDate l = Converter.GetValueAsMIRORELDateTime(lhs, null) as FlexDate;
+				FlexDate l = Converter.GetValueAsMIRORELDateTime(lhs, null);
 
-				FlexDate r = Converter.GetValueAsMIRORELDateTime(rhs, null) as FlexDate;
+				FlexDate r = Converter.GetValueAsMIRORELDateTime(rhs, null);
 
 				if (l == null || r == null)
 				{

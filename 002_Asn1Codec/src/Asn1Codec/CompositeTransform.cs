@@ -16,10 +16,10 @@ internal sealed class CompositeTransform : ConnectionSettings2 {
 		}
 		Array columns = null;
 		Object step = new TransformEventArgs(args.Query, args.Columns);
-		TypedEnumerator<ConnectionSettings2> enumerator = (TypedEnumerator<ConnectionSettings2>) transforms.GetTypedEnumerator();
+		TypedEnumerator<ConnectionSettings2> enumerator = transforms.GetTypedEnumerator();
 		try {
 			while (enumerator.MoveNext()) {
-				ConnectionSettings2 item = (ConnectionSettings2) enumerator.Current;
+				ConnectionSettings2 item = enumerator.Current;
 				item.TransformColumns(step as TransformEventArgs);
 				if ((step as TransformEventArgs).TransformedColumns != null) {
 					columns = (step as TransformEventArgs).TransformedColumns;

@@ -91,7 +91,7 @@ namespace Asn1Codec
                 catch (System.IO.IOException) {
                 }
             }
-            System.IO.Stream af = new ReadOnlyStreamAdapter((InflaterStream)ad);
+            System.IO.Stream af = new ReadOnlyStreamAdapter(ad);
             return af;
         }
         private OutputStream CreateDeflater(System.IO.Stream p) {
@@ -133,7 +133,7 @@ namespace Asn1Codec
                     buffers.connection.Close();
                     buffers.connection = null;
                 }
-                byte[] ac = (byte[])buffers.logger.O();
+                byte[] ac = buffers.logger.O();
                 DeliverDeflated(ac);
                 if (p)
                     buffers.logger = null;
@@ -268,7 +268,7 @@ namespace Asn1Codec
             }
         }
         public byte[] GetOutput() {
-            return (byte[])buffers.parameters.ToArray();
+            return buffers.parameters.ToArray();
         }
         public void AttachCurrentThread() {
             try {

@@ -69,7 +69,7 @@ namespace Asn1Codec
   }
 
     public string GetAccept() {
-      return td.fE() as string;
+      return td.fE();
     }
 
     public void SetAccept(string InValue) {
@@ -87,7 +87,7 @@ namespace Asn1Codec
     }
 
     public string GetAttachedFile() {
-      return td.GetSyncRoot() as string;
+      return td.GetSyncRoot();
     }
 
     public void SetAttachedFile(string InValue) {
@@ -96,7 +96,7 @@ namespace Asn1Codec
     }
 
     public string GetAuthorization() {
-      return td.fr() as string;
+      return td.fr();
     }
 
     public void SetAuthorization(string InValue) {
@@ -137,7 +137,7 @@ namespace Asn1Codec
         if (InValue == null) {
           throw new OpmlException("The Enum string value can't be null.");
         }
-        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 540, 586) as string;
+        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 540, 586);
         switch (name) {
           case "BASIC": SetAuthSchemeIndex(0); return;
           case "DIGEST": SetAuthSchemeIndex(1); return;
@@ -163,7 +163,7 @@ namespace Asn1Codec
     }
 
     public string GetContentType() {
-      return td.fD() as string;
+      return td.fD();
     }
 
     public void SetContentType(string InValue) {
@@ -196,7 +196,7 @@ namespace Asn1Codec
     }
 
     public string GetCookieDomain(int index) {
-      return ((Cookie)FileAttachment.GetListItem<ArrayList>(td.QU(), index, '\u0084', 225)).GetDomain() as string;
+      return ((Cookie)FileAttachment.GetListItem<ArrayList>(td.QU(), index, '\u0084', 225)).GetDomain();
     }
 
     public string GetCookieExpires(int index) {
@@ -204,7 +204,7 @@ namespace Asn1Codec
     }
 
     public string GetCookieName(int index) {
-      return ((Cookie)FileAttachment.GetListItem<ArrayList>(td.QU(), index, 'Ľ', 344)).GetDivFlag() as string;
+      return ((Cookie)FileAttachment.GetListItem<ArrayList>(td.QU(), index, 'Ľ', 344)).GetDivFlag();
     }
 
     public void SetCookieName(int index, string InValue) {
@@ -213,7 +213,7 @@ namespace Asn1Codec
     }
 
     public string GetCookiePath(int index) {
-      return ((Cookie)FileAttachment.GetListItem<ArrayList>(td.QU(), index, 'ʗ', 754)).GetPath() as string;
+      return ((Cookie)FileAttachment.GetListItem<ArrayList>(td.QU(), index, 'ʗ', 754)).GetPath();
     }
 
     public bool IsCookieSecure(int index) {
@@ -221,7 +221,7 @@ namespace Asn1Codec
     }
 
     public string GetCookieValue(int index) {
-      return ((Cookie)FileAttachment.GetListItem<ArrayList>(td.QU(), index, 'ț', 638)).GetValue() as string;
+      return ((Cookie)FileAttachment.GetListItem<ArrayList>(td.QU(), index, 'ț', 638)).GetValue();
     }
 
     public void SetCookieValue(int index, string InValue) {
@@ -282,7 +282,7 @@ namespace Asn1Codec
         if (InValue == null) {
           throw new OpmlException("The Enum string value can't be null.");
         }
-        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 964, 914) as string;
+        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 964, 914);
         if (name != null) {
           if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "NONE", 537, 615)) { SetProxyTypeIndex(0); return; }
           if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "TUNNEL", 936, 982)) { SetProxyTypeIndex(1); return; }
@@ -296,7 +296,7 @@ namespace Asn1Codec
     }
 
     public string GetFirewallHost() {
-      return td.GetFirewallSettings().GetHost() as string;
+      return td.GetFirewallSettings().GetHost();
     }
 
     public void SetFirewallHost(string InValue) {
@@ -305,7 +305,7 @@ namespace Asn1Codec
     }
 
     public string GetFirewallPassword() {
-      return td.GetFirewallSettings().GetPassword2() as string;
+      return td.GetFirewallSettings().GetPassword2();
     }
 
     public void SetFirewallPassword(string InValue) {
@@ -323,7 +323,7 @@ namespace Asn1Codec
     }
 
     public string GetFirewallUser() {
-      return td.GetFirewallSettings().GetUser() as string;
+      return td.GetFirewallSettings().GetUser();
     }
 
     public void SetFirewallUser(string InValue) {
@@ -364,7 +364,7 @@ namespace Asn1Codec
         if (InValue == null) {
           throw new OpmlException("The Enum string value can't be null.");
         }
-        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 397, 475) as string;
+        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 397, 475);
         if (name != null) {
           if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "NEVER", 382, 256)) { SetProxyAutoModeIndex(0); return; }
           if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "ALWAYS", 568, 582)) { SetProxyAutoModeIndex(1); return; }
@@ -377,7 +377,7 @@ namespace Asn1Codec
     }
 
     public string GetFrom() {
-      return td.fl() as string;
+      return td.fl();
     }
 
     public void SetFrom(string InValue) {
@@ -386,7 +386,7 @@ namespace Asn1Codec
     }
 
     public string GetHttpMethod() {
-      return td.Qa() as string;
+      return td.Qa();
     }
 
     public void SetHttpMethod(string InValue) {
@@ -395,7 +395,7 @@ namespace Asn1Codec
     }
 
     public string GetHttpVersion() {
-      return td.QN() as string;
+      return td.QN();
     }
 
     public void SetHttpVersion(string InValue) {
@@ -408,7 +408,7 @@ namespace Asn1Codec
     }
 
     public string GetIfModifiedSince() {
-      return td.fY() as string;
+      return td.fY();
     }
 
     public void SetIfModifiedSince(string InValue) {
@@ -417,7 +417,7 @@ namespace Asn1Codec
     }
 
     public string GetLocalFile() {
-      return ((FileTransferClient)td).GetRecordFile() as string;
+      return ((FileTransferClient)td).GetRecordFile();
     }
 
     public void SetLocalFile(string InValue) {
@@ -426,7 +426,7 @@ namespace Asn1Codec
     }
 
     public string GetLocalHost() {
-      return td.GetLocalHost() as string;
+      return td.GetLocalHost();
     }
 
     public void SetLocalHost(string InValue) {
@@ -435,7 +435,7 @@ namespace Asn1Codec
     }
 
     public string GetOtherHeaders() {
-      return td.QP() as string;
+      return td.QP();
     }
 
     public void SetOtherHeaders(string InValue) {
@@ -448,7 +448,7 @@ namespace Asn1Codec
     }
 
     public string GetParsedHeaderField(int index) {
-      return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(td.Qi(), index, 'Ĵ', 337)).GetName() as string;
+      return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(td.Qi(), index, 'Ĵ', 337)).GetName();
     }
 
     public void SetParsedHeaderField(int index, string InValue) {
@@ -457,7 +457,7 @@ namespace Asn1Codec
     }
 
     public string GetParsedHeaderValue(int index) {
-      return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(td.Qi(), index, '˥', 640)).GetValue() as string;
+      return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(td.Qi(), index, '˥', 640)).GetValue();
     }
 
     public void SetParsedHeaderValue(int index, string InValue) {
@@ -466,7 +466,7 @@ namespace Asn1Codec
     }
 
     public string GetPassword() {
-      return td.fc() as string;
+      return td.fc();
     }
 
     public void SetPassword(string InValue) {
@@ -475,7 +475,7 @@ namespace Asn1Codec
     }
 
     public byte[] GetPostData() {
-      return td.fi() as byte[];
+      return td.fi();
     }
 
     public void SetPostData(byte[] InValue) {
@@ -494,7 +494,7 @@ namespace Asn1Codec
     }
 
     public string GetPragma() {
-      return td.fz() as string;
+      return td.fz();
     }
 
     public void SetPragma(string InValue) {
@@ -558,7 +558,7 @@ namespace Asn1Codec
         if (InValue == null) {
           throw new OpmlException("The Enum string value can't be null.");
         }
-        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 606, 520) as string;
+        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 606, 520);
         switch (name) {
           case "BASIC": SetProxyAuthSchemeIndex(0); return;
           case "DIGEST": SetProxyAuthSchemeIndex(1); return;
@@ -583,7 +583,7 @@ namespace Asn1Codec
     }
 
     public string GetProxyPassword() {
-      return td.fW().GetPassword3() as string;
+      return td.fW().GetPassword3();
     }
 
     public void SetProxyPassword(string InValue) {
@@ -601,7 +601,7 @@ namespace Asn1Codec
     }
 
     public string GetProxyServer() {
-      return td.fW().GetHostName() as string;
+      return td.fW().GetHostName();
     }
 
     public void SetProxyServer(string InValue) {
@@ -639,7 +639,7 @@ namespace Asn1Codec
         if (InValue == null) {
           throw new OpmlException("The Enum string value can't be null.");
         }
-        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 189, 235) as string;
+        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 189, 235);
         if (name != null) {
           if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "AUTOMATIC", 7, 121)) { SetAutoLogonModeIndex(0); return; }
           if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "ALWAYS", 33, 95)) { SetAutoLogonModeIndex(1); return; }
@@ -653,7 +653,7 @@ namespace Asn1Codec
     }
 
     public string GetProxyUser() {
-      return td.fW().GetUserName() as string;
+      return td.fW().GetUserName();
     }
 
     public void SetProxyUser(string InValue) {
@@ -671,7 +671,7 @@ namespace Asn1Codec
     }
 
     public string GetRange() {
-      return td.fb() as string;
+      return td.fb();
     }
 
     public void SetRange(string InValue) {
@@ -759,11 +759,11 @@ namespace Asn1Codec
     }
 
     public string GetCertEffectiveDate() {
-      return td.GetClientCertificate().Wc() as string;
+      return td.GetClientCertificate().Wc();
     }
 
     public byte[] GetCertEncoded() {
-      return td.GetClientCertificate().P() as byte[];
+      return td.GetClientCertificate().P();
     }
 
     public void SetCertEncoded(byte[] InValue) {
@@ -786,7 +786,7 @@ namespace Asn1Codec
     }
 
     public string GetCertExtendedKeyUsage() {
-      return td.GetClientCertificate().WB() as string;
+      return td.GetClientCertificate().WB();
     }
 
     public void SetCertExtendedKeyUsage(string InValue) {
@@ -795,15 +795,15 @@ namespace Asn1Codec
     }
 
     public string GetCertFingerprint() {
-      return td.GetClientCertificate().Tg() as string;
+      return td.GetClientCertificate().Tg();
     }
 
     public string GetCertFingerprintSha1() {
-      return td.GetClientCertificate().WP() as string;
+      return td.GetClientCertificate().WP();
     }
 
     public string GetCertFingerprintSha256() {
-      return td.GetClientCertificate().TQ() as string;
+      return td.GetClientCertificate().TQ();
     }
 
     public bool IsCertPrivateKeyAvailable() {
@@ -811,15 +811,15 @@ namespace Asn1Codec
     }
 
     public string GetCertPrivateKeyContainer() {
-      return td.GetClientCertificate().WF() as string;
+      return td.GetClientCertificate().WF();
     }
 
     public string GetCertPublicKey() {
-      return td.GetClientCertificate().TW() as string;
+      return td.GetClientCertificate().TW();
     }
 
     public string GetCertPublicKeyAlgorithm() {
-      return td.GetClientCertificate().TB() as string;
+      return td.GetClientCertificate().TB();
     }
 
     public void SetCertPublicKeyAlgorithm(string InValue) {
@@ -832,15 +832,15 @@ namespace Asn1Codec
     }
 
     public string GetCertSerialNumber() {
-      return td.GetClientCertificate().Ta() as string;
+      return td.GetClientCertificate().Ta();
     }
 
     public string GetCertSignatureAlgorithm() {
-      return td.GetClientCertificate().Tc() as string;
+      return td.GetClientCertificate().Tc();
     }
 
     public byte[] GetCertStore() {
-      return td.GetClientCertificate().c() as byte[];
+      return td.GetClientCertificate().c();
     }
 
     public void SetCertStore(byte[] InValue) {
@@ -859,7 +859,7 @@ namespace Asn1Codec
     }
 
     public string GetCertStorePassword() {
-      return td.GetClientCertificate().o() as string;
+      return td.GetClientCertificate().o();
     }
 
     public void SetCertStorePassword(string InValue) {
@@ -911,7 +911,7 @@ namespace Asn1Codec
         if (InValue == null) {
           throw new OpmlException("The Enum string value can't be null.");
         }
-        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 182, 224) as string;
+        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 182, 224);
         switch (name) {
           case "USER": SetCertStoreTypeIndex(0); return;
           case "MACHINE": SetCertStoreTypeIndex(1); return;
@@ -939,7 +939,7 @@ namespace Asn1Codec
     }
 
     public string GetCertSubject() {
-      return td.GetClientCertificate().Wx() as string;
+      return td.GetClientCertificate().Wx();
     }
 
     public void SetCertSubject(string InValue) {
@@ -948,23 +948,23 @@ namespace Asn1Codec
     }
 
     public string GetCertSubjectAltNames() {
-      return td.GetClientCertificate().WT() as string;
+      return td.GetClientCertificate().WT();
     }
 
     public string GetCertThumbprintMd5() {
-      return td.GetClientCertificate().TE() as string;
+      return td.GetClientCertificate().TE();
     }
 
     public string GetCertThumbprintSha1() {
-      return td.GetClientCertificate().TD() as string;
+      return td.GetClientCertificate().TD();
     }
 
     public string GetCertThumbprintSha256() {
-      return td.GetClientCertificate().To() as string;
+      return td.GetClientCertificate().To();
     }
 
     public string GetCertUsage() {
-      return td.GetClientCertificate().Tr() as string;
+      return td.GetClientCertificate().Tr();
     }
 
     public void SetCertUsage(string InValue) {
@@ -982,7 +982,7 @@ namespace Asn1Codec
     }
 
     public string GetCertVersion() {
-      return td.GetClientCertificate().Tu() as string;
+      return td.GetClientCertificate().Tu();
     }
 
     # endregion
@@ -1065,11 +1065,11 @@ namespace Asn1Codec
     }
 
     public string GetCachedCertEffectiveDate() {
-      return td.GetOwner().Wc() as string;
+      return td.GetOwner().Wc();
     }
 
     public byte[] GetCachedCertEncoded() {
-      return td.GetOwner().P() as byte[];
+      return td.GetOwner().P();
     }
 
     public void SetCachedCertEncoded(byte[] InValue) {
@@ -1092,7 +1092,7 @@ namespace Asn1Codec
     }
 
     public string GetCachedCertExtendedKeyUsage() {
-      return td.GetOwner().WB() as string;
+      return td.GetOwner().WB();
     }
 
     public void SetCachedCertExtendedKeyUsage(string InValue) {
@@ -1101,15 +1101,15 @@ namespace Asn1Codec
     }
 
     public string GetCachedCertFingerprint() {
-      return td.GetOwner().Tg() as string;
+      return td.GetOwner().Tg();
     }
 
     public string GetCachedCertFingerprintSha1() {
-      return td.GetOwner().WP() as string;
+      return td.GetOwner().WP();
     }
 
     public string GetCachedCertFingerprintSha256() {
-      return td.GetOwner().TQ() as string;
+      return td.GetOwner().TQ();
     }
 
     public bool IsCachedCertPrivateKeyAvailable() {
@@ -1117,15 +1117,15 @@ namespace Asn1Codec
     }
 
     public string GetCachedCertPrivateKeyContainer() {
-      return td.GetOwner().WF() as string;
+      return td.GetOwner().WF();
     }
 
     public string GetCachedCertPublicKey() {
-      return td.GetOwner().TW() as string;
+      return td.GetOwner().TW();
     }
 
     public string GetCachedCertPublicKeyAlgorithm() {
-      return td.GetOwner().TB() as string;
+      return td.GetOwner().TB();
     }
 
     public void SetCachedCertPublicKeyAlgorithm(string InValue) {
@@ -1138,15 +1138,15 @@ namespace Asn1Codec
     }
 
     public string GetCachedCertSerialNumber() {
-      return td.GetOwner().Ta() as string;
+      return td.GetOwner().Ta();
     }
 
     public string GetCachedCertSignatureAlgorithm() {
-      return td.GetOwner().Tc() as string;
+      return td.GetOwner().Tc();
     }
 
     public byte[] GetCachedCertStore() {
-      return td.GetOwner().c() as byte[];
+      return td.GetOwner().c();
     }
 
     public void SetCachedCertStore(byte[] InValue) {
@@ -1165,7 +1165,7 @@ namespace Asn1Codec
     }
 
     public string GetCachedCertStorePassword() {
-      return td.GetOwner().o() as string;
+      return td.GetOwner().o();
     }
 
     public void SetCachedCertStorePassword(string InValue) {
@@ -1217,7 +1217,7 @@ namespace Asn1Codec
         if (InValue == null) {
           throw new OpmlException("The Enum string value can't be null.");
         }
-        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 69, 19) as string;
+        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 69, 19);
         switch (name) {
           case "USER": SetCachedCertStoreTypeIndex(0); return;
           case "MACHINE": SetCachedCertStoreTypeIndex(1); return;
@@ -1245,7 +1245,7 @@ namespace Asn1Codec
     }
 
     public string GetCachedCertSubject() {
-      return td.GetOwner().Wx() as string;
+      return td.GetOwner().Wx();
     }
 
     public void SetCachedCertSubject(string InValue) {
@@ -1254,23 +1254,23 @@ namespace Asn1Codec
     }
 
     public string GetCachedCertSubjectAltNames() {
-      return td.GetOwner().WT() as string;
+      return td.GetOwner().WT();
     }
 
     public string GetCachedCertThumbprintMd5() {
-      return td.GetOwner().TE() as string;
+      return td.GetOwner().TE();
     }
 
     public string GetCachedCertThumbprintSha1() {
-      return td.GetOwner().TD() as string;
+      return td.GetOwner().TD();
     }
 
     public string GetCachedCertThumbprintSha256() {
-      return td.GetOwner().To() as string;
+      return td.GetOwner().To();
     }
 
     public string GetCachedCertUsage() {
-      return td.GetOwner().Tr() as string;
+      return td.GetOwner().Tr();
     }
 
     public void SetCachedCertUsage(string InValue) {
@@ -1288,7 +1288,7 @@ namespace Asn1Codec
     }
 
     public string GetCachedCertVersion() {
-      return td.GetOwner().Tu() as string;
+      return td.GetOwner().Tu();
     }
 
     # endregion
@@ -1296,11 +1296,11 @@ namespace Asn1Codec
     # region Server certificate
 
     public string GetServerCertEffectiveDate() {
-      return td.GetCachedSslCertificate().Wc() as string;
+      return td.GetCachedSslCertificate().Wc();
     }
 
     public byte[] GetServerCertEncoded() {
-      return td.GetCachedSslCertificate().P() as byte[];
+      return td.GetCachedSslCertificate().P();
     }
 
     public void SetServerCertEncoded(byte[] InValue) {
@@ -1323,7 +1323,7 @@ namespace Asn1Codec
     }
 
     public string GetServerCertExtendedKeyUsage() {
-      return td.GetCachedSslCertificate().WB() as string;
+      return td.GetCachedSslCertificate().WB();
     }
 
     public void SetServerCertExtendedKeyUsage(string InValue) {
@@ -1332,15 +1332,15 @@ namespace Asn1Codec
     }
 
     public string GetServerCertFingerprint() {
-      return td.GetCachedSslCertificate().Tg() as string;
+      return td.GetCachedSslCertificate().Tg();
     }
 
     public string GetServerCertFingerprintSha1() {
-      return td.GetCachedSslCertificate().WP() as string;
+      return td.GetCachedSslCertificate().WP();
     }
 
     public string GetServerCertFingerprintSha256() {
-      return td.GetCachedSslCertificate().TQ() as string;
+      return td.GetCachedSslCertificate().TQ();
     }
 
     public bool IsServerCertPrivateKeyAvailable() {
@@ -1348,15 +1348,15 @@ namespace Asn1Codec
     }
 
     public string GetServerCertPrivateKeyContainer() {
-      return td.GetCachedSslCertificate().WF() as string;
+      return td.GetCachedSslCertificate().WF();
     }
 
     public string GetServerCertPublicKey() {
-      return td.GetCachedSslCertificate().TW() as string;
+      return td.GetCachedSslCertificate().TW();
     }
 
     public string GetServerCertPublicKeyAlgorithm() {
-      return td.GetCachedSslCertificate().TB() as string;
+      return td.GetCachedSslCertificate().TB();
     }
 
     public void SetServerCertPublicKeyAlgorithm(string InValue) {
@@ -1369,15 +1369,15 @@ namespace Asn1Codec
     }
 
     public string GetServerCertSerialNumber() {
-      return td.GetCachedSslCertificate().Ta() as string;
+      return td.GetCachedSslCertificate().Ta();
     }
 
     public string GetServerCertSignatureAlgorithm() {
-      return td.GetCachedSslCertificate().Tc() as string;
+      return td.GetCachedSslCertificate().Tc();
     }
 
     public byte[] GetServerCertStore() {
-      return td.GetCachedSslCertificate().c() as byte[];
+      return td.GetCachedSslCertificate().c();
     }
 
     public void SetServerCertStore(byte[] InValue) {
@@ -1396,7 +1396,7 @@ namespace Asn1Codec
     }
 
     public string GetServerCertStorePassword() {
-      return td.GetCachedSslCertificate().o() as string;
+      return td.GetCachedSslCertificate().o();
     }
 
     public void SetServerCertStorePassword(string InValue) {
@@ -1448,7 +1448,7 @@ namespace Asn1Codec
         if (InValue == null) {
           throw new OpmlException("The Enum string value can't be null.");
         }
-        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 192, 150) as string;
+        string name = MelmeTro.unauth_rst.NormalizeName<string>(InValue, 192, 150);
         switch (name) {
           case "USER": SetServerCertStoreTypeIndex(0); return;
           case "MACHINE": SetServerCertStoreTypeIndex(1); return;
@@ -1476,7 +1476,7 @@ namespace Asn1Codec
     }
 
     public string GetServerCertSubject() {
-      return td.GetCachedSslCertificate().Wx() as string;
+      return td.GetCachedSslCertificate().Wx();
     }
 
     public void SetServerCertSubject(string InValue) {
@@ -1485,23 +1485,23 @@ namespace Asn1Codec
     }
 
     public string GetServerCertSubjectAltNames() {
-      return td.GetCachedSslCertificate().WT() as string;
+      return td.GetCachedSslCertificate().WT();
     }
 
     public string GetServerCertThumbprintMd5() {
-      return td.GetCachedSslCertificate().TE() as string;
+      return td.GetCachedSslCertificate().TE();
     }
 
     public string GetServerCertThumbprintSha1() {
-      return td.GetCachedSslCertificate().TD() as string;
+      return td.GetCachedSslCertificate().TD();
     }
 
     public string GetServerCertThumbprintSha256() {
-      return td.GetCachedSslCertificate().To() as string;
+      return td.GetCachedSslCertificate().To();
     }
 
     public string GetServerCertUsage() {
-      return td.GetCachedSslCertificate().Tr() as string;
+      return td.GetCachedSslCertificate().Tr();
     }
 
     public void SetServerCertUsage(string InValue) {
@@ -1519,7 +1519,7 @@ namespace Asn1Codec
     }
 
     public string GetServerCertVersion() {
-      return td.GetCachedSslCertificate().Tu() as string;
+      return td.GetCachedSslCertificate().Tu();
     }
 
     # endregion
@@ -1527,7 +1527,7 @@ namespace Asn1Codec
     # region Transfer and URL
 
     public string GetStatusLine() {
-      return td.Qf() as string;
+      return td.Qf();
     }
 
     public int GetTimeout() {
@@ -1540,7 +1540,7 @@ namespace Asn1Codec
     }
 
     public byte[] GetTransferredData() {
-      return td.Qo() as byte[];
+      return td.Qo();
     }
 
     public long GetTransferredDataLimit() {
@@ -1553,11 +1553,11 @@ namespace Asn1Codec
     }
 
     public string GetTransferredHeaders() {
-      return td.QS() as string;
+      return td.QS();
     }
 
     public string GetUrl() {
-      return td.fQ() as string;
+      return td.fQ();
     }
 
     public void SetUrl(string InValue) {
@@ -1566,7 +1566,7 @@ namespace Asn1Codec
     }
 
     public string GetUrlPath() {
-      return td.fU() as string;
+      return td.fU();
     }
 
     public void SetUrlPath(string InValue) {
@@ -1584,7 +1584,7 @@ namespace Asn1Codec
     }
 
     public string GetUrlScheme() {
-      return td.fN() as string;
+      return td.fN();
     }
 
     public void SetUrlScheme(string InValue) {
@@ -1593,7 +1593,7 @@ namespace Asn1Codec
     }
 
     public string GetUrlServer() {
-      return td.fJ() as string;
+      return td.fJ();
     }
 
     public void SetUrlServer(string InValue) {
@@ -1602,7 +1602,7 @@ namespace Asn1Codec
     }
 
     public string GetUser() {
-      return td.fm() as string;
+      return td.fm();
     }
 
     public void SetUser(string InValue) {
@@ -1621,7 +1621,7 @@ namespace Asn1Codec
 
     public string Config(string setting) {
       try {
-        return td.w(setting) as string;
+        return td.w(setting);
       } catch (OpmlException err) {
         throw new AgentWrapperException(err);
       }

@@ -13,7 +13,7 @@ namespace Asn1Codec
 		{
 			string rest = GetDataSourceUri();
 			string poAuthUser = GetTitle();
-			string pwd = (string)GetSchemaName();
+			string pwd = GetSchemaName();
 
 			return string.IsNullOrEmpty(poAuthUser) ? rest : string.Concat(new string[]{rest, ";User ID=", poAuthUser, ";Password=", pwd, ";"});
 		}

@@ -29,7 +29,7 @@ namespace Asn1Codec
 			} else if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "_defaultlocation", 731, 678)) {
 				// With no Location property set, the full path of the settings path is used
 				// instead.
-				value = this.connection.GetConnectionProperty((string)"Location");
+				value = this.connection.GetConnectionProperty("Location");
 				if ((string)value == null || global::Asn1Codec.ValueHelper.MeasureStringLength<string>(value as string, 0, 21) <= 0) {
 					try {
 						value = new global::Asn1Codec.FileItem(this.connection.GetSettingsPath()).GetFullName();
@@ -60,7 +60,7 @@ namespace Asn1Codec
 		public string[] GetPropertyNames()
 		{
 			object names = this.connection.ListConnectionPropertyNames();
-			((TypedList<string>)names).Add((string)"connectionobject");
+			((TypedList<string>)names).Add("connectionobject");
 			System.Array array = (names as TypedList<string>).ToArrayOf(typeof(string));
 			return (object)array as string[];
 		}

@@ -251,7 +251,7 @@ namespace Asn1Codec
 				ItemAttributes2 attributes = null;
 				try
 				{
-					attributes = (ItemAttributes2)assembly.Xs( );
+					attributes = assembly.Xs( );
 					// SortedList.Add throws on a duplicate key. A second assembly with the same
 					// lower-cased Owner is logged and skipped along with all of its types.
 					Assemblies.Add( attributes.Owner.ToLower( ), attributes );

@@ -60,7 +60,7 @@ namespace Asn1Codec {
     			data.Name = string.Concat(new object[] {data.Name, "\n  ##### Item ", data.Length, "#####\n"});
 					for (int i = 0; i < names.Length; i++){
 							string columnName = names[i];
-							if (((ParseState) Utilities2.ParseEndpoint(columnName)) == null)
+							if (Utilities2.ParseEndpoint(columnName) == null)
 								continue;
 
 							data.Name = data.Name + "\n" + qFormat(columnName) + " : " + joinValues(item.FindValues(columnName, true));

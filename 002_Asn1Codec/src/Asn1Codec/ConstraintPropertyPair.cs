@@ -17,12 +17,12 @@ namespace Asn1Codec
 
         public string GetPassword()
         {
-            return this.propertyName as string;
+            return this.propertyName;
         }
 
         public string GetReferencedName()
         {
-            return this.referencedName as string;
+            return this.referencedName;
         }
 
         public override object Clone()

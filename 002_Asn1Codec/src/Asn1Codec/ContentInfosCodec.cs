@@ -34,9 +34,9 @@ namespace Asn1Codec
 					num++;
 				}
 
-				((BerCodec)Yumm).SetIdentifier(expectedTag);
+				Yumm.SetIdentifier(expectedTag);
 
-				chew.WriteContentPart(((BerCodec)Yumm).BuildContentPart());
+				chew.WriteContentPart(Yumm.BuildContentPart());
 			}
 		}
 		/// <summary>

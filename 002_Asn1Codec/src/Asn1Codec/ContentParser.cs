@@ -287,7 +287,7 @@ namespace Asn1Codec
 			{
 				if (StringIndexer.IndexOf<string, string>(fa(), "json", 352, 272) < 0)
 				{
-					string message = MessageFormatter.FormatMessage<string, string, string>("Server returned unexpected content type \"", fa(), "\".", '\u00C1', 237) as string;
+					string message = MessageFormatter.FormatMessage<string, string, string>("Server returned unexpected content type \"", fa(), "\".", '\u00C1', 237);
 					throw new OpmlException(10232, message);
 				}
 			}
@@ -310,7 +310,7 @@ namespace Asn1Codec
 				if (reader.CheckPathExists(pendingName))
 				{
 					reader.ValidatePath(pendingName);
-					throw new OpmlException(0, reader.GetNodeValueText() as string);
+					throw new OpmlException(0, reader.GetNodeValueText());
 				}
 			}
 		}

@@ -132,7 +132,7 @@ namespace Asn1Codec
 
         public override string ToString()
         {
-            return MessageFormatter.y<string, string, string>(this.name, "=", value, 'ϑ', 1021) as string;
+            return MessageFormatter.y<string, string, string>(this.name, "=", value, 'ϑ', 1021);
         }
 
         /// <summary>

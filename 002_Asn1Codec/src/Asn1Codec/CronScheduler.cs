@@ -330,10 +330,10 @@ public class CronScheduler {
         (calendar as CronMoment).AddSeconds(-(calendar as CronMoment).Second());
         (calendar as CronMoment).AddMinutes(1);
 
-        calendar = AdjustMonth((CronMoment)calendar, (CronExpression)cronExpression, true);
-        calendar = AdjustDay((CronMoment)calendar, (CronExpression)cronExpression, true);
-        calendar = AdjustHour((CronMoment)calendar, (CronExpression)cronExpression, true);
-        calendar = AdjustMinute((CronMoment)calendar, (CronExpression)cronExpression);
+        calendar = AdjustMonth((CronMoment)calendar, cronExpression, true);
+        calendar = AdjustDay((CronMoment)calendar, cronExpression, true);
+        calendar = AdjustHour((CronMoment)calendar, cronExpression, true);
+        calendar = AdjustMinute((CronMoment)calendar, cronExpression);
 
         return (CronMoment)calendar;
     }

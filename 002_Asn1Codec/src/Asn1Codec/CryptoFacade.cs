@@ -430,7 +430,7 @@ namespace Asn1Codec
 				}
 				// The value is normalized before lookup. A null result, or a name that is not in
 				// the map, falls through to the "invalid" exception below.
-				string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 318, 360) as string;
+				string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 318, 360);
 				if (name != null)
 				{
 					// The map is built lazily on first use and cached statically for every
@@ -547,7 +547,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 161, 247) as string;
+				string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 161, 247);
 				if (name != null)
 				{
 					// This map is cached separately from the key store map because it is built
@@ -1204,7 +1204,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 600, 526) as string;
+				string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 600, 526);
 				if (name != null)
 				{
 					if (EnumCache.PaddingModes == null)
@@ -1743,7 +1743,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 650, 732) as string;
+				string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 650, 732);
 				if (name != null)
 				{
 					if (EnumCache.BlockCodeTypes == null)
@@ -2060,7 +2060,7 @@ namespace Asn1Codec
 		public string ReadNamedValue(string name)
 		{
 			try {
-				return processor.QueryProperty(name) as string;
+				return processor.QueryProperty(name);
 			} catch (OpmlException e) { throw new CryptoWrapperException(e); }
 		}
 		/// <summary>

@@ -57,7 +57,7 @@ namespace Asn1Codec
 
         public static byte[] GetInitializationVector(SymmetricAlgorithm algorithm)
         {
-            return SymmetricKeyField.GetCipherParameter<SymmetricAlgorithm>(algorithm, 344, 359) as byte[];
+            return SymmetricKeyField.GetCipherParameter<SymmetricAlgorithm>(algorithm, 344, 359);
         }
 
         public static void SetKey(SymmetricAlgorithm algorithm, byte[] key)
@@ -72,7 +72,7 @@ namespace Asn1Codec
 
         public static byte[] GetKey(SymmetricAlgorithm algorithm)
         {
-            return SymmetricKeyField.GetCipherParameter<SymmetricAlgorithm>(algorithm, 1021, 957) as byte[];
+            return SymmetricKeyField.GetCipherParameter<SymmetricAlgorithm>(algorithm, 1021, 957);
         }
 
         public static void SetBlockSize(SymmetricAlgorithm algorithm, int size)
@@ -228,7 +228,7 @@ namespace Asn1Codec
 
         public static byte[] GetHashValue(HashAlgorithm algorithm)
         {
-            return (byte[])CacheEntry3.ComputeHash<HashAlgorithm>(algorithm, 'ɐ', 563);
+            return CacheEntry3.ComputeHash<HashAlgorithm>(algorithm, 'ɐ', 563);
         }
 
         public static void SetHmacKey(KeyedHashAlgorithm algorithm, byte[] key)
@@ -248,7 +248,7 @@ namespace Asn1Codec
 
         public static Type GetAesProviderType()
         {
-            return (Type)MelmeTro.BeldeVio.ReadItem.Y<string>("System.Security.Cryptography.AesCryptoServiceProvider, System.Core, Version=3.5.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089", 318, 'ŉ');
+            return MelmeTro.BeldeVio.ReadItem.Y<string>("System.Security.Cryptography.AesCryptoServiceProvider, System.Core, Version=3.5.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089", 318, 'ŉ');
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace Asn1Codec
             object match = CryptoHelper.algorithmNamePattern.Match(name);
             if ((match as AsnNode).i())
             {
-                return CryptoProviderBase2.GetDefaultProvider().CreateSymmetricAlgorithm((match as AsnNode).F(1)) as SymmetricAlgorithm;
+                return CryptoProviderBase2.GetDefaultProvider().CreateSymmetricAlgorithm((match as AsnNode).F(1));
             }
             throw new CryptographicException(StringFormatter.FormatMessage<string, string, string>("Symmetric algorithm \"", name, "\" is not supported.", ';', 23));
         }
@@ -271,14 +271,14 @@ namespace Asn1Codec
             object match = CryptoHelper.algorithmNamePattern.Match(name);
             if ((match as AsnNode).i())
             {
-                return CryptoProviderBase2.CreateProvider(fipsMode).CreateSymmetricAlgorithm((match as AsnNode).F(1)) as SymmetricAlgorithm;
+                return CryptoProviderBase2.CreateProvider(fipsMode).CreateSymmetricAlgorithm((match as AsnNode).F(1));
             }
             throw new CryptographicException(StringFormatter.FormatMessage<string, string, string>("Symmetric algorithm \"", name, "\" is not supported.", '&', 10));
         }
 
         public static RandomNumberGenerator CreateRandomNumberGenerator(string name)
         {
-            return (RandomNumberGenerator)CryptoProviderBase2.GetDefaultProvider().CreateRandomNumberGenerator(name);
+            return CryptoProviderBase2.GetDefaultProvider().CreateRandomNumberGenerator(name);
         }
 
         /// <summary>
@@ -300,17 +300,17 @@ namespace Asn1Codec
 
         public static HashAlgorithm CreateHashAlgorithm(string name)
         {
-            return (HashAlgorithm)CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(name);
+            return CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(name);
         }
 
         public static HashAlgorithm CreateHashProvider(string name)
         {
-            return (HashAlgorithm)CryptoProviderBase2.GetDefaultProvider().CreateDefaultHashAlgorithm(name);
+            return CryptoProviderBase2.GetDefaultProvider().CreateDefaultHashAlgorithm(name);
         }
 
         public static byte[] ComputeHashRange(string hashName, byte[] data, int offset, int count)
         {
-            return MelmeTro.AppOps.GetAPIRequestLogs.ComputeHashBytes<HashAlgorithm>(CryptoHelper.CreateHashAlgorithm(hashName), data, offset, count, 580, 606) as byte[];
+            return MelmeTro.AppOps.GetAPIRequestLogs.ComputeHashBytes<HashAlgorithm>(CryptoHelper.CreateHashAlgorithm(hashName), data, offset, count, 580, 606);
         }
 
         public static byte[] ComputeHash(string hashName, byte[] data)
@@ -320,17 +320,17 @@ namespace Asn1Codec
 
         public static KeyedHashAlgorithm CreateKeyedHashAlgorithm(string name)
         {
-            return (KeyedHashAlgorithm)CryptoProviderBase2.GetDefaultProvider().CreateKeyedHashAlgorithm(name);
+            return CryptoProviderBase2.GetDefaultProvider().CreateKeyedHashAlgorithm(name);
         }
 
         public static KeyedHashAlgorithm CreateKeyedHashAlgorithmChecked(string name, bool fipsMode)
         {
-            return CryptoProviderBase2.CreateProvider(fipsMode).CreateKeyedHashAlgorithm(name) as KeyedHashAlgorithm;
+            return CryptoProviderBase2.CreateProvider(fipsMode).CreateKeyedHashAlgorithm(name);
         }
 
         public static AsymmetricAlgorithm CreateAsymmetricAlgorithm(string name)
         {
-            return (AsymmetricAlgorithm)CryptoProviderBase2.GetDefaultProvider().CreateAsymmetricAlgorithm(name);
+            return CryptoProviderBase2.GetDefaultProvider().CreateAsymmetricAlgorithm(name);
         }
 
         public static byte[] GenerateRandomBytes(int count)
@@ -480,7 +480,7 @@ namespace Asn1Codec
             try
             {
                 HashAlgorithm hashAlgorithm = CryptoHelper.CreateHashAlgorithm(hashName);
-                byte[] hash = (byte[])ReplaySocket.ComputeKeyedHash<HashAlgorithm>(hashAlgorithm, data, 786, 792);
+                byte[] hash = ReplaySocket.ComputeKeyedHash<HashAlgorithm>(hashAlgorithm, data, 786, 792);
                 result = CryptoHelper.VerifySignature(keyParameters, signature, hash, hashName);
             }
             catch (CryptographicException)
@@ -617,11 +617,11 @@ namespace Asn1Codec
                 {
                     RSACryptoServiceProvider rsaProvider = (RSACryptoServiceProvider)algorithm;
                     MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(rsaProvider, (RSAParameters)keyParameters, 466, 506);
-                    return MariaDbDialect.v<RSACryptoServiceProvider>(rsaProvider, data, useOaep, 'Ń', 359) as byte[];
+                    return MariaDbDialect.v<RSACryptoServiceProvider>(rsaProvider, data, useOaep, 'Ń', 359);
                 }
                 CustomRsa paddedRsa = (CustomRsa)algorithm;
                 MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<RSA>(paddedRsa, (RSAParameters)keyParameters, 190, 150);
-                return paddedRsa.DecryptSelected(data, useOaep, label, hashAlgorithm, mgfHashName) as byte[];
+                return paddedRsa.DecryptSelected(data, useOaep, label, hashAlgorithm, mgfHashName);
             }
             else
             {
@@ -949,7 +949,7 @@ namespace Asn1Codec
             {
                 return false;
             }
-            int length = (int)(encoded[position++] & byte.MaxValue);
+            int length = (encoded[position++] & byte.MaxValue);
             // Long form: the low seven bits give how many length bytes follow. More than four
             // cannot fit in an int.
             if ((length & 128) > 0)
@@ -965,7 +965,7 @@ namespace Asn1Codec
                     {
                         return false;
                     }
-                    sequenceLength = (sequenceLength << 8 | ((int)(encoded[position++] & byte.MaxValue)));
+                    sequenceLength = (sequenceLength << 8 | (encoded[position++] & byte.MaxValue));
                 }
             }
             else
@@ -1001,7 +1001,7 @@ namespace Asn1Codec
             {
                 return false;
             }
-            length = (int)(encoded[position++] & byte.MaxValue);
+            length = (encoded[position++] & byte.MaxValue);
             if (position + length > total)
             {
                 return false;

@@ -263,7 +263,7 @@ namespace Asn1Codec
           object result;
           result = null;
           result = new byte[(cipherBytes as byte[]).Length + iv.Length];
-          DecryptingStream.k<System.Array, System.Array>((byte[])iv, 0, (byte[])result, 0, iv.Length, 162, 177);
+          DecryptingStream.k<System.Array, System.Array>(iv, 0, (byte[])result, 0, iv.Length, 162, 177);
 
           Buffer.BlockCopy((Array)(cipherBytes as byte[]), 0, (Array)(byte[])result, iv.Length, ((byte[])cipherBytes).Length);
 
@@ -297,7 +297,7 @@ namespace Asn1Codec
           DsaParametersKey2.ConfigurePadding<SymmetricAlgorithm>(rijndael as RijndaelManaged, PaddingMode.PKCS7, '˷', 661);
 
           object plainBytes;
-          plainBytes = DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>((Rijndael)rijndael, 709, 'ʴ').TransformFinalBlock(cipherBytes, 16, cipherBytes.Length - 16);
+          plainBytes = DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>(rijndael, 709, 'ʴ').TransformFinalBlock(cipherBytes, 16, cipherBytes.Length - 16);
 
           return SelectEncoding('ˌ', 'ʵ').GetString((byte[])plainBytes);
 
@@ -330,7 +330,7 @@ namespace Asn1Codec
           object protectedBytes;
           protectedBytes = KeyDeriver.ProtectWithScope(plainBytes as byte[], (byte[])keyBytes, (localMachine ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser), 302, 'Ű');
 
-          return Convert.ToBase64String((byte[])protectedBytes) as string;
+          return Convert.ToBase64String((byte[])protectedBytes);
         }
         catch (Exception ex)
         {
@@ -360,7 +360,7 @@ namespace Asn1Codec
           object plainBytes;
           plainBytes = NamespaceXmlWriter.UnprotectBytes(cipherBytes as byte[], (byte[])keyBytes, (localMachine ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser), 570, 636);
 
-          return SelectEncoding('ƻ', 'ǂ').GetString((byte[])plainBytes) as string;
+          return SelectEncoding('ƻ', 'ǂ').GetString((byte[])plainBytes);
         }
         catch (Exception ex)
         {
@@ -423,7 +423,7 @@ namespace Asn1Codec
         Clock.c(outerKey as byte[], 0, outerData as byte[], 0, HmacBlockSize);
         Clock.c(innerHash as byte[], 0, (byte[])outerData, HmacBlockSize, ((byte[])innerHash).Length);
 
-        return ReplaySocket.ComputeKeyedHash<HashAlgorithm>(algorithm, (byte[])outerData, 448, 458) as byte[];
+        return ReplaySocket.ComputeKeyedHash<HashAlgorithm>(algorithm, (byte[])outerData, 448, 458);
       }
     }
 

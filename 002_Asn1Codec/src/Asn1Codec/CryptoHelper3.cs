@@ -296,7 +296,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			} else {
 				object z = ( (s as System.Security.Cryptography.AsymmetricAlgorithm) as CustomRsa );
 				global::MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<System.Security.Cryptography.RSA>(( (z as CustomRsa) ), (System.Security.Cryptography.RSAParameters) c, 613, 589);
-				return (byte[]) (z as CustomRsa).SignHashWithOptions(d, e, j, l, p);
+				return (z as CustomRsa).SignHashWithOptions(d, e, j, l, p);
 			}
 		} else if (( (c is System.Security.Cryptography.DSAParameters) )) {
 			System.IDisposable s = CreateAsymmetricAlgorithm("DSA");
@@ -307,13 +307,13 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			} else {
 				object ad = ( (s as System.Security.Cryptography.AsymmetricAlgorithm) as ManagedDsa2 );
 				(( (ad as ManagedDsa2) )).ImportParameters((System.Security.Cryptography.DSAParameters) c);
-				return (byte[]) (( (ad as ManagedDsa2) )).SignHashWithAlgorithm(d, e);
+				return (( (ad as ManagedDsa2) )).SignHashWithAlgorithm(d, e);
 			}
 		} else if (( (c is KeyMaterial2) )) {
 			System.IDisposable s = CreateAsymmetricAlgorithm("ECC");
 			object af = ( (s as System.Security.Cryptography.AsymmetricAlgorithm) as EcUtilities );
 			(( (af as EcUtilities) )).ImportKeyParameters((KeyMaterial2) c);
-			return (byte[]) (( (af as EcUtilities) )).SignHash(d);
+			return (( (af as EcUtilities) )).SignHash(d);
 		} else {
 			// An unsupported key type is rejected here; a null c throws NullReferenceException
 			// from ToString instead.
@@ -358,7 +358,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			} else if (( (c is KeyMaterial2) )) {
 				object v = CreateAsymmetricAlgorithm("ECC");
 				object ad = ( (v as System.Security.Cryptography.AsymmetricAlgorithm) as EcUtilities );
-				((EcUtilities) ( (ad as EcUtilities) )).ImportKeyParameters((KeyMaterial2) c);
+				( (ad as EcUtilities) ).ImportKeyParameters((KeyMaterial2) c);
 				return (( (ad as EcUtilities) )).VerifyHash(e, d);
 			} else {
 				object v = CreateAsymmetricAlgorithm("DSA");
@@ -368,7 +368,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 					return global::execmodel.UnionStatement.V<System.Security.Cryptography.DSACryptoServiceProvider, string>(( (af as System.Security.Cryptography.DSACryptoServiceProvider) ), e, j, d, 776, 875);
 				} else {
 					object aj = ( (v as System.Security.Cryptography.AsymmetricAlgorithm) as ManagedDsa2 );
-					((ManagedDsa2) ( (aj as ManagedDsa2) )).ImportParameters((System.Security.Cryptography.DSAParameters) c);
+					( (aj as ManagedDsa2) ).ImportParameters((System.Security.Cryptography.DSAParameters) c);
 					return (( (aj as ManagedDsa2) )).VerifyHashWithAlgorithm(e, j, d);
 				}
 			}
@@ -392,7 +392,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			} else {
 				object s = ( (l as System.Security.Cryptography.AsymmetricAlgorithm) as CustomRsa );
 				global::MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<System.Security.Cryptography.RSA>(( (s as CustomRsa) ), (System.Security.Cryptography.RSAParameters) c, 579, 619);
-				return (byte[]) (( (s as CustomRsa) )).EncryptData(d, e);
+				return (( (s as CustomRsa) )).EncryptData(d, e);
 			}
 		} else if (( (c is System.Security.Cryptography.DSAParameters) )) {
 			j = "DSA";
@@ -415,7 +415,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			} else {
 				object s = ( (l as System.Security.Cryptography.AsymmetricAlgorithm) as CustomRsa );
 				global::MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<System.Security.Cryptography.RSA>(( (s as CustomRsa) ), (System.Security.Cryptography.RSAParameters) c, 663, 703);
-				return (byte[]) (( (s as CustomRsa) )).DecryptData(d, e);
+				return (( (s as CustomRsa) )).DecryptData(d, e);
 			}
 		} else if (( (c is System.Security.Cryptography.DSAParameters) )) {
 			j = "DSA";
@@ -452,9 +452,9 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			object d = new byte[c.Length + 1];
 			Clock.c(c, 0, ( (d) as byte[] ), 1, c.Length);
 			((byte[]) ( (d) as byte[] ))[0] = 0;
-			c = (byte[]) ( (d) as byte[] );
+			c = ( (d) as byte[] );
 		}
-		return (byte[]) ( c );
+		return c;
 	}	
 	
 	public static int GetMinKeySize(System.Security.Cryptography.KeySizes c) {
@@ -611,7 +611,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			return null;
 		}
 		SieveRootSearch s = new SieveRootSearch(c, d, j);
-		for (c = (s as SieveRootSearch).Next(); c != null; c = ((SieveRootSearch) s).Next()) {
+		for (c = s.Next(); c != null; c = s.Next()) {
 			if (c.gp(20)) {
 				return c;
 			}

@@ -303,7 +303,7 @@ namespace Asn1Codec
 
 		public static string GetProductName()
 		{
-			return CryptoHelper4.productName.o() as string;
+			return CryptoHelper4.productName.o();
 		}
 
 		public static void SetProductName(string f)
@@ -322,7 +322,7 @@ namespace Asn1Codec
 			{
 				CryptoHelper4.hashPreferences.B(PgpConstants.HashPreferences, 8);
 			}
-			return CryptoHelper4.hashPreferences.r() as byte[];
+			return CryptoHelper4.hashPreferences.r();
 		}
 
 		public static int GetKeyBufferLength()
@@ -343,7 +343,7 @@ namespace Asn1Codec
 			{
 				CryptoHelper4.cipherPreferences.B(PgpConstants.CipherPreferences, 7);
 			}
-			return CryptoHelper4.cipherPreferences.r() as byte[];
+			return CryptoHelper4.cipherPreferences.r();
 		}
 
 		public static int IvBufferLength()
@@ -363,7 +363,7 @@ namespace Asn1Codec
 			{
 				CryptoHelper4.compressionPreferences.B(PgpConstants.CompressionPreferences, 4);
 			}
-			return CryptoHelper4.compressionPreferences.r() as byte[];
+			return CryptoHelper4.compressionPreferences.r();
 		}
 
 		public static int TrailerBufferLength()
@@ -392,7 +392,7 @@ namespace Asn1Codec
 			ByteBuffer3 buffer = new ByteBuffer3();
 			buffer.x(f);
 			CryptoHelper4.TrimBufferToRetainLimit(buffer);
-			return buffer.o() as string;
+			return buffer.o();
 		}
 
 		public static void TrimBufferToRetainLimit(ByteBuffer3 f)
@@ -475,7 +475,7 @@ namespace Asn1Codec
 			HashAlgorithm result;
 			try
 			{
-				result = (CryptoHelper.CreateHashAlgorithm(CryptoHelper4.GetHashAlgorithmName(f)) as HashAlgorithm);
+				result = CryptoHelper.CreateHashAlgorithm(CryptoHelper4.GetHashAlgorithmName(f));
 			}
 			catch (CryptographicException ex)
 			{
@@ -722,7 +722,7 @@ namespace Asn1Codec
 				// The size passed comes from GetSymmetricKeySize, which is 0 for ids it does not
 				// list.
 				CryptoHelper.SetBlockSize(symmetricAlgorithm, CryptoHelper4.GetSymmetricKeySize(f));
-				result = (symmetricAlgorithm as SymmetricAlgorithm);
+				result = symmetricAlgorithm;
 			}
 			catch (CryptographicException ex)
 			{
@@ -774,7 +774,7 @@ namespace Asn1Codec
 				bool flag2 = f == 17;
 				if (flag2)
 				{
-					AsymmetricAlgorithm asymmetricAlgorithm2 = CryptoHelper.CreateAsymmetricAlgorithm("DSA") as AsymmetricAlgorithm;
+					AsymmetricAlgorithm asymmetricAlgorithm2 = CryptoHelper.CreateAsymmetricAlgorithm("DSA");
 					MelmeTro.includes.config_rst.SetKeySize<AsymmetricAlgorithm>(asymmetricAlgorithm2 as DSA, j, '\r', 27);
 					DSAParameters dSAParameters = ((DSA)asymmetricAlgorithm2).ExportParameters(true);
 					result = dSAParameters;
@@ -790,9 +790,9 @@ namespace Asn1Codec
 						{
 							throw new OpmlException(109, "ElGamal is not a FIPS compliant algorithm.");
 						}
-						AsymmetricAlgorithm asymmetricAlgorithm3 = CryptoHelper.CreateAsymmetricAlgorithm("ElGamal") as AsymmetricAlgorithm;
+						AsymmetricAlgorithm asymmetricAlgorithm3 = CryptoHelper.CreateAsymmetricAlgorithm("ElGamal");
 						MelmeTro.includes.config_rst.SetKeySize<AsymmetricAlgorithm>(asymmetricAlgorithm3 as AsymmetricKeyBase2, j, 'Ξ', 904);
-						ElGamalParameters result2 = ((AsymmetricKeyBase2)asymmetricAlgorithm3).ExportKeyParts(true) as ElGamalParameters;
+						ElGamalParameters result2 = ((AsymmetricKeyBase2)asymmetricAlgorithm3).ExportKeyParts(true);
 						result = result2;
 					}
 					else
@@ -810,7 +810,7 @@ namespace Asn1Codec
 
 		public static byte[] ToByteArray(BigNumber f)
 		{
-			return CryptoHelper.GetUnsignedBytes(f) as byte[];
+			return CryptoHelper.GetUnsignedBytes(f);
 		}
 
 		public static void AppendInt(ByteBuffer3 f, int j)
@@ -2222,7 +2222,7 @@ namespace Asn1Codec
 				result = "";
 				return result;
 			}
-			result = buffer.o() as string;
+			result = buffer.o();
 			return result;
 		}
 	}

@@ -1355,7 +1355,7 @@ namespace Asn1Codec
 				if (!skip)
 				{
 					authTag.l();
-					tag = (byte[])((IBlockTransform)(object)CryptoTransform).GetBlock();
+					tag = ((IBlockTransform)(object)CryptoTransform).GetBlock();
 					skip = !ReadCompleted;
 					if (!skip)
 					{

@@ -68,7 +68,7 @@ namespace Asn1Codec
                     {
                         if (first == false)
                         {
-                            this.format.Label = (string)ColumnVisitor.ConcatToString<object, object>(this.format.Label, this.format.Symbol, 477, 401);
+                            this.format.Label = ColumnVisitor.ConcatToString<object, object>(this.format.Label, this.format.Symbol, 477, 401);
                         }
                         else
                         {
@@ -84,11 +84,11 @@ namespace Asn1Codec
                             if (MelmeTro.unauth_rst.StringsEqual<string, string>(caption, "ID", 267, 374)
                                 || MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(caption, "ID_", 523, 547))
                             {
-                                caption = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(caption, 1012, 963);
+                                caption = MelmeTro.includes.infoModal_rst.GetPathPart<string>(caption, 1012, 963);
                             }
                         }
 
-                        this.format.Label = (string)MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.format.Label, this.EscapeValue(caption), 979, 'Ϫ');
+                        this.format.Label = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(this.format.Label, this.EscapeValue(caption), 979, 'Ϫ');
                     }
                 }
 
@@ -111,13 +111,13 @@ namespace Asn1Codec
 
         private string GetColumnValue(FeedElement entry, string column)
         {
-            string type = (string)ToEdmType(column);
+            string type = ToEdmType(column);
 
             string value = this.JoinValues(entry.nE(column, true));
 
             if (Utilities2.IsEmpty(type) == false && Utilities2.IsEmpty(value) == false)
             {
-                value = (string)ODataFeedWriter.FormatValue(value, type, this.ODataVersion);
+                value = ODataFeedWriter.FormatValue(value, type, this.ODataVersion);
             }
 
             return this.EscapeValue(value);
@@ -140,7 +140,7 @@ namespace Asn1Codec
 
             if (hasSeparator == true || hasQuote == true)
             {
-                result = (string)MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, "\"", 334, 'ŷ');
+                result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, "\"", 334, 'ŷ');
             }
             for (int i = 0; i < ValueHelper.MeasureStringLength<string>(value, 351, 330); i++)
             {
@@ -148,7 +148,7 @@ namespace Asn1Codec
 
                 if (current == '"')
                 {
-                    result = (string)MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, "\"\"", 805, '̜');
+                    result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, "\"\"", 805, '̜');
                 }
                 else if (current == '\r' || current == '\n')
                 {
@@ -156,7 +156,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    result = (string)ColumnVisitor.ConcatToString<object, object>(result, current, 654, 706);
+                    result = ColumnVisitor.ConcatToString<object, object>(result, current, 654, 706);
                 }
             }
 
@@ -221,9 +221,9 @@ namespace Asn1Codec
                     {
                         if (i != 0)
                         {
-                            result = (string)MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, " ", 308, 'č');
+                            result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, " ", 308, 'č');
                         }
-                        result = (string)MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, (string)values.GetAt(i), 1009, 'ψ');
+                        result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(result, (string)values.GetAt(i), 1009, 'ψ');
                     }
                 }
             }
@@ -236,7 +236,7 @@ namespace Asn1Codec
             {
                 this.buffer.Append(this.rowDelimiter);
             }
-            this.buffer.Append(this.EscapeValue((string)MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("mirorel:ecode:: ", QuotedPrintableDecoder.e<MelmeTro.MIRORELException>(error, 'Ϙ', 911), 269, 'Ĵ')));
+            this.buffer.Append(this.EscapeValue(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("mirorel:ecode:: ", QuotedPrintableDecoder.e<MelmeTro.MIRORELException>(error, 'Ϙ', 911), 269, 'Ĵ')));
             this.buffer.Append(this.format.Symbol);
             this.buffer.Append(this.EscapeValue("mirorel:emessage:: " + IdentifierFormatter.GetExceptionMessage<MelmeTro.MIRORELException>(error, '͡', 871)));
             this.Flush(context);

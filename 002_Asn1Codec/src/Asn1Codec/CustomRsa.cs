@@ -275,13 +275,13 @@ namespace Asn1Codec
             }
             byte[] maskedData = new byte[keyLength - hashLength - 1];
             Clock.c(block, hashLength + 1, maskedData, 0, keyLength - hashLength - 1);
-            byte[] seedMask = (byte[])generator.DeriveBytesFromSeed(maskedData, hashLength);
+            byte[] seedMask = generator.DeriveBytesFromSeed(maskedData, hashLength);
             byte[] seed = new byte[hashLength];
             for (int index = 0; index < hashLength; index++)
             {
                 seed[index] = (byte)(block[index + 1] ^ seedMask[index]);
             }
-            byte[] dataMask = (byte[])generator.DeriveBytesFromSeed(seed, maskedData.Length);
+            byte[] dataMask = generator.DeriveBytesFromSeed(seed, maskedData.Length);
             for (int index = 0; index < maskedData.Length; index++)
             {
                 maskedData[index] ^= dataMask[index];
@@ -523,12 +523,12 @@ namespace Asn1Codec
                 }
             }
             byte[] seed = CryptoHelper3.GetRandomBytes(rng, hashLength);
-            byte[] dataMask = (byte[])generator.DeriveBytesFromSeed(seed, dataBlock.Length);
+            byte[] dataMask = generator.DeriveBytesFromSeed(seed, dataBlock.Length);
             for (int index = 0; index < dataBlock.Length; index++)
             {
                 dataBlock[index] ^= dataMask[index];
             }
-            byte[] seedMask = (byte[])generator.DeriveBytesFromSeed(dataBlock, hashLength);
+            byte[] seedMask = generator.DeriveBytesFromSeed(dataBlock, hashLength);
             for (int index = 0; index < hashLength; index++)
             {
                 seed[index] ^= seedMask[index];
@@ -808,7 +808,7 @@ namespace Asn1Codec
             catch (Exception)
             {
             }
-            byte[] mask = (byte[])generator.DeriveBytesFromSeed(digest, maskedLength);
+            byte[] mask = generator.DeriveBytesFromSeed(digest, maskedLength);
             byte[] dataBlock = new byte[maskedLength];
             dataBlock[maskedLength - saltLength - 1] = 1;
             Clock.c(salt, 0, dataBlock, maskedLength - saltLength, saltLength);
@@ -969,7 +969,7 @@ namespace Asn1Codec
             catch (Exception)
             {
             }
-            byte[] mask = (byte[])generator.DeriveBytesFromSeed(digest, maskedLength);
+            byte[] mask = generator.DeriveBytesFromSeed(digest, maskedLength);
             byte[] dataBlock = new byte[maskedLength];
             for (int index = 0; index < maskedLength; index++)
             {

@@ -224,7 +224,7 @@ namespace Asn1Codec {
       // rather than data rows.
       properties.Put("@info", "1");
 
-      return this.ExecuteCore(null, null, 0, this.ResolveFilePath(file, isScript), properties, 1, LookupMode.x) as TypedList<MelmeTro.MIRORELItem>;
+      return this.ExecuteCore(null, null, 0, this.ResolveFilePath(file, isScript), properties, 1, LookupMode.x);
     }
 
     /// <summary>
@@ -236,7 +236,7 @@ namespace Asn1Codec {
       ObjectHashtable properties = new ObjectHashtable();
       properties.Put("@info", "1");
 
-      return this.ExecuteCore(null, null, 0, file, properties, 1, LookupMode.x) as TypedList<MelmeTro.MIRORELItem>;
+      return this.ExecuteCore(null, null, 0, file, properties, 1, LookupMode.x);
     }
 
     /// <summary>
@@ -256,8 +256,8 @@ namespace Asn1Codec {
 
 
     public IQueryEvaluationResult CanExecute(SQLQuery query) {
-      IQueryEvaluation evaluation = this.connection.GetQueryEvaluation() as IQueryEvaluation;
-      return (IQueryEvaluationResult)evaluation.CanExecute(query);
+      IQueryEvaluation evaluation = this.connection.GetQueryEvaluation();
+      return evaluation.CanExecute(query);
     }
 
     public IDataConnection GetConnection() {
@@ -297,7 +297,7 @@ namespace Asn1Codec {
           file = CombinePath(this.connection.GetSchemaPath(), file) + ".mirorel";
         }
       }
-      return file as string;
+      return file;
     }
 
     /// <summary>
@@ -376,7 +376,7 @@ namespace Asn1Codec {
         }
       }
 
-      return size as string;
+      return size;
     }
 
 
@@ -395,7 +395,7 @@ namespace Asn1Codec {
         if (setting != null && !"".Equals(setting)) {
           setting = setting.ToLower();
           try {
-            string[] types = StringUtil.Fx(setting, ',') as string[];
+            string[] types = StringUtil.Fx(setting, ',');
             for (int i = 0; i < types.Length; i++) {
               this.ignoredTypes.Add(types[i]);
             }
@@ -415,7 +415,7 @@ namespace Asn1Codec {
       if (type == null) {
         type = "string";
       }
-      return type as string;
+      return type;
     }
 
     /// <summary>
@@ -488,7 +488,7 @@ namespace Asn1Codec {
       }
 
       IResultSet resultSet = this.BuildResultSet(statement, query.GetQuery(), commandType, maxRows, (IItemReader)reader);
-      return (IResultSet)resultSet;
+      return resultSet;
     }
 
     protected internal ResultSetBase BuildResultSet(BaseDataStatement statement, SqlParser parser, int commandType, int maxRows, IItemReader reader) {
@@ -497,7 +497,7 @@ namespace Asn1Codec {
         table = parser.GetStatement().GetTable();
       } else if (commandType == StoredProcedureKind) {
         SqlTokenizer tokenizer = new SqlTokenizer(parser.GetOriginal());
-        string[] tokens = (string[])IntParser.w(tokenizer);
+        string[] tokens = IntParser.w(tokenizer);
         if (tokens.Length >= 3)
           table = new SqlTable(tokens[2]);
       }
@@ -766,7 +766,7 @@ namespace Asn1Codec {
       } else {
         this.engineHolder.l.Reset();
       }
-      return (MelmeTro.MIRORELEngine)this.engineHolder.l;
+      return this.engineHolder.l;
     }
 
     private PrimeField2.v engineHolder = new PrimeField2.v();
@@ -812,7 +812,7 @@ namespace Asn1Codec {
         if (maxThreads <= 0) {
           maxThreads = 1;
         }
-        if (!(maxThreads == 1) && (StringUtil.aR(this.connection.GetConnectionProperty("HTTPTestFile") as string))) {
+        if (!(maxThreads == 1) && (StringUtil.aR(this.connection.GetConnectionProperty("HTTPTestFile")))) {
           return new ThreadedPagedQuery(this, this.connection, this.FindStatement(), query, parameters, maxRows, schemaFile, context, LookupMode.b, properties);
         } else {
           return new SequentialPagedQuery(this, this.connection, this.FindStatement(), query, parameters, maxRows, schemaFile, context, LookupMode.b, properties);
@@ -862,11 +862,11 @@ namespace Asn1Codec {
         if (parameterRows.Uc(i) == 4) {
           string parameterCatalog = (string)parameterRows.e(i);
           string parameterSchema = (string)parameterRows.a(i);
-          string parameterTable = (string)parameterRows.Y(i);
-          string parameterName = (string)parameterRows.x(i);
+          string parameterTable = parameterRows.Y(i);
+          string parameterName = parameterRows.x(i);
           int precision = parameterRows.Ut(i);
           int position = parameterRows.UY(i);
-          string typeName = SqlMetadataHelper.TypeNameFromCode(parameterRows.F(i)) as string;
+          string typeName = SqlMetadataHelper.TypeNameFromCode(parameterRows.F(i));
 
           columns.Add(SqlMetadataHelper.CreateColumnInfoFull(parameterCatalog, parameterSchema, parameterTable, parameterName, precision + "", position, typeName, false, true, null, "", "", "", false, null, false));
           names.Add(parameterName);
@@ -902,11 +902,11 @@ namespace Asn1Codec {
       } else {
         //each attribute of the items becomes a column in the schema,
         //in the order in which it was first encountered
-        TypedEnumerator<MelmeTro.MIRORELItem> enumerator = (TypedEnumerator<MelmeTro.MIRORELItem>)items.GetTypedEnumerator();
+        TypedEnumerator<MelmeTro.MIRORELItem> enumerator = items.GetTypedEnumerator();
         try {
           while (enumerator.MoveNext()) {
             MelmeTro.MIRORELItem item = enumerator.Current;
-            string[] attrs = (string[])item.ListAttrs();
+            string[] attrs = item.ListAttrs();
             for (int i = 0; i < attrs.Length; i++) {
               //the attribute name is the "column name"
               string attr = attrs[i];
@@ -959,7 +959,7 @@ namespace Asn1Codec {
     /// Checks whether string is in list, ignoring case
     /// </summary>
     private bool ContainsIgnoreCase(TypedList<string> list, string value) {
-      TypedEnumerator<string> enumerator = (TypedEnumerator<string>)list.GetTypedEnumerator();
+      TypedEnumerator<string> enumerator = list.GetTypedEnumerator();
       try {
         while (enumerator.MoveNext()) {
           string item = enumerator.Current;

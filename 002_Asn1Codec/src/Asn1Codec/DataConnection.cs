@@ -106,7 +106,7 @@ namespace Asn1Codec
 			catch(OpmlException e) { throw new AgentWrapperException(e); }
 		}
 
-		public String GetHost() { return (string)__rst.fr(); }
+		public String GetHost() { return __rst.fr(); }
 
 		public void SetServer(String value)
 		{
@@ -247,7 +247,7 @@ namespace Asn1Codec
 		
 		public String GetParameterType(int index)
 		{
-			String rv = (string)((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ː', 693)).GetDivFlag();
+			String rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ː', 693)).GetDivFlag();
 			return rv;
 		}
 		
@@ -260,7 +260,7 @@ namespace Asn1Codec
 		
 		public String GetParameterSource(int index)
 		{
-			String rv = (string)((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, '/', 74)).GetPath();
+			String rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, '/', 74)).GetPath();
 			return rv;
 		}
 		
@@ -516,7 +516,7 @@ namespace Asn1Codec
 		
 		public String GetCertificateName()
 		{
-			String rv = (string)__rst.GetLocalHost();
+			String rv = __rst.GetLocalHost();
 			return rv;
 		}
 		
@@ -646,7 +646,7 @@ namespace Asn1Codec
 		
 		public String GetCookieValue(int index)
 		{
-			String rv = (string)((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'ǅ', 416)).ContributorUri();
+			String rv = ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'ǅ', 416)).ContributorUri();
 			return rv;
 		}
 		
@@ -691,7 +691,7 @@ namespace Asn1Codec
 		
 		public String GetAttributeName(int index)
 		{
-			String rv = (string)((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, 'Ȼ', 606)).GetName();
+			String rv = ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, 'Ȼ', 606)).GetName();
 			return rv;
 		}
 		
@@ -1132,7 +1132,7 @@ namespace Asn1Codec
 		
 		public byte[] GetServerCertificateData()
 		{
-			byte[] rv = (byte[])__rst.GetClientCertificate().P();
+			byte[] rv = __rst.GetClientCertificate().P();
 			return rv;
 		}
 		
@@ -1202,13 +1202,13 @@ namespace Asn1Codec
 		
 		public String GetServerCertificateStore()
 		{
-			String rv = (string)__rst.GetClientCertificate().WF();
+			String rv = __rst.GetClientCertificate().WF();
 			return rv;
 		}
 		
 		public String GetServerCertificateUsage()
 		{
-			String rv = (string)__rst.GetClientCertificate().TW();
+			String rv = __rst.GetClientCertificate().TW();
 			return rv;
 		}
 		
@@ -1239,13 +1239,13 @@ namespace Asn1Codec
 		
 		public String GetServerCertificateAlgorithm()
 		{
-			String rv = (string)__rst.GetClientCertificate().Tc();
+			String rv = __rst.GetClientCertificate().Tc();
 			return rv;
 		}
 		
 		public byte[] GetServerCertificateKey()
 		{
-			byte[] rv = (byte[])__rst.GetClientCertificate().c();
+			byte[] rv = __rst.GetClientCertificate().c();
 			return rv;
 		}
 		
@@ -1272,7 +1272,7 @@ namespace Asn1Codec
 		
 		public String GetServerCertificatePassword()
 		{
-			String rv = (string)__rst.GetClientCertificate().o();
+			String rv = __rst.GetClientCertificate().o();
 			return rv;
 		}
 		
@@ -1337,7 +1337,7 @@ namespace Asn1Codec
 
 		public String GetKeyStoreLocation()
 		{
-			String rv = (string)__rst.GetClientCertificate().Wx();
+			String rv = __rst.GetClientCertificate().Wx();
 			return rv;
 		}
 		
@@ -1362,7 +1362,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreData()
 		{
-			String rv = (string)__rst.GetClientCertificate().TD();
+			String rv = __rst.GetClientCertificate().TD();
 			return rv;
 		}
 		
@@ -1374,7 +1374,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreOwner()
 		{
-			String rv = (string)__rst.GetClientCertificate().Tr();
+			String rv = __rst.GetClientCertificate().Tr();
 			return rv;
 		}
 		
@@ -1517,7 +1517,7 @@ namespace Asn1Codec
 		
 		public byte[] GetKeyStoreDataBytes()
 		{
-			byte[] rv = (byte[])__rst.GetOwner().P();
+			byte[] rv = __rst.GetOwner().P();
 			return rv;
 		}
 		
@@ -1587,7 +1587,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStorePath()
 		{
-			String rv = (string)__rst.GetOwner().WF();
+			String rv = __rst.GetOwner().WF();
 			return rv;
 		}
 		
@@ -1599,7 +1599,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreSecret()
 		{
-			String rv = (string)__rst.GetOwner().TB();
+			String rv = __rst.GetOwner().TB();
 			return rv;
 		}
 		
@@ -1630,7 +1630,7 @@ namespace Asn1Codec
 		
 		public byte[] GetKeyStoreKey()
 		{
-			byte[] rv = (byte[])__rst.GetOwner().c();
+			byte[] rv = __rst.GetOwner().c();
 			return rv;
 		}
 		
@@ -1722,7 +1722,7 @@ namespace Asn1Codec
 
 		public String GetKeyStoreProvider()
 		{
-			String rv = (string)__rst.GetOwner().Wx();
+			String rv = __rst.GetOwner().Wx();
 			return rv;
 		}
 		
@@ -1759,7 +1759,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreLabel()
 		{
-			String rv = (string)__rst.GetOwner().Tr();
+			String rv = __rst.GetOwner().Tr();
 			return rv;
 		}
 		
@@ -1785,7 +1785,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreTitle()
 		{
-			String rv = (string)__rst.GetOwner().Tu();
+			String rv = __rst.GetOwner().Tu();
 			return rv;
 		}
 		
@@ -1797,7 +1797,7 @@ namespace Asn1Codec
 		
 		public byte[] GetKeyStoreBlob()
 		{
-			byte[] rv = (byte[])__rst.GetCachedSslCertificate().P();
+			byte[] rv = __rst.GetCachedSslCertificate().P();
 			return rv;
 		}
 		
@@ -1910,7 +1910,7 @@ namespace Asn1Codec
 		
 		public byte[] GetKeyStoreBytesValue()
 		{
-			byte[] rv = (byte[])__rst.GetCachedSslCertificate().c();
+			byte[] rv = __rst.GetCachedSslCertificate().c();
 			return rv;
 		}
 		
@@ -2021,7 +2021,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreVersion()
 		{
-			String rv = (string)__rst.GetCachedSslCertificate().TE();
+			String rv = __rst.GetCachedSslCertificate().TE();
 			return rv;
 		}
 		
@@ -2039,7 +2039,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreBuild()
 		{
-			String rv = (string)__rst.GetCachedSslCertificate().Tr();
+			String rv = __rst.GetCachedSslCertificate().Tr();
 			return rv;
 		}
 		
@@ -2090,7 +2090,7 @@ namespace Asn1Codec
 		
 		public byte[] GetKeyStorePayload()
 		{
-			byte[] rv = (byte[])__rst.Qo();
+			byte[] rv = __rst.Qo();
 			return rv;
 		}
 		
@@ -2109,7 +2109,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreCaption()
 		{
-			String rv = (string)__rst.QS();
+			String rv = __rst.QS();
 			return rv;
 		}
 		
@@ -2245,13 +2245,13 @@ namespace Asn1Codec
 		
 		public String GetItemData(int index)
 		{
-			String rv = (string)((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, '̭', 840)).GetText6();
+			String rv = ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, '̭', 840)).GetText6();
 			return rv;
 		}
 		
 		public String GetRequestBody()
 		{
-			String rv = (string)__rst.GetNodeName();
+			String rv = __rst.GetNodeName();
 			return rv;
 		}
 		
@@ -2282,7 +2282,7 @@ namespace Asn1Codec
 		
 		public String GetResponseBody()
 		{
-			String rv = (string)__rst.GetNodeValue();
+			String rv = __rst.GetNodeValue();
 			return rv;
 		}
 		

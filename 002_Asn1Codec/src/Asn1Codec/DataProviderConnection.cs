@@ -95,7 +95,7 @@ namespace Asn1Codec {
         /// Returns the client's access token.
         /// </summary>
         public string GetUser () {
-            return (string) holder.t.GetAccessToken ();
+            return holder.t.GetAccessToken ();
         }
         /// <summary>
         /// Writes the client's access token.
@@ -112,7 +112,7 @@ namespace Asn1Codec {
         /// Returns the client's authorization code.
         /// </summary>
         public string GetServer () {
-            return (string) holder.t.GetAuthorizationCode ();
+            return holder.t.GetAuthorizationCode ();
         }
         public void SetServer (string value) {
             try {
@@ -126,7 +126,7 @@ namespace Asn1Codec {
         /// Returns the client's scope.
         /// </summary>
         public string GetDatabase () {
-            return (string) holder.t.GetScope ();
+            return holder.t.GetScope ();
         }
         public void SetDatabase (string value) {
             try {
@@ -140,7 +140,7 @@ namespace Asn1Codec {
         /// Returns the client's client id.
         /// </summary>
         public string GetSchema () {
-            return (string) holder.t.GetClientId ();
+            return holder.t.GetClientId ();
         }
         public void SetSchema (string value) {
             try {
@@ -380,7 +380,7 @@ namespace Asn1Codec {
         /// Extra is the Cookie's value. SetHeaderExtra writes the same field.
         /// </summary>
         public string GetHeaderExtra (int index) {
-            return ((Cookie) FileAttachment.GetListItem<ArrayList> (holder.t.QU (), index, '\u0179', 284)).GetValue () as string;
+            return ((Cookie) FileAttachment.GetListItem<ArrayList> (holder.t.QU (), index, '\u0179', 284)).GetValue ();
         }
         public void SetHeaderExtra (int index, string value) {
             try {
@@ -501,7 +501,7 @@ namespace Asn1Codec {
         /// The proxy server is the host of the oo() settings.
         /// </summary>
         public string GetProxyServer () {
-            return holder.t.GetFirewallSettings ().GetHost () as string;
+            return holder.t.GetFirewallSettings ().GetHost ();
         }
         public void SetProxyServer (string value) {
             try {
@@ -515,7 +515,7 @@ namespace Asn1Codec {
         /// Reads GetPassword2 from the oo() settings, while SetProxyUser writes SetPassword.
         /// </summary>
         public string GetProxyUser () {
-            return holder.t.GetFirewallSettings ().GetPassword2 () as string;
+            return holder.t.GetFirewallSettings ().GetPassword2 ();
         }
         public void SetProxyUser (string value) {
             try {
@@ -543,7 +543,7 @@ namespace Asn1Codec {
         /// Reads GetUser from the oo() settings, while SetProxyPassword writes SetUser.
         /// </summary>
         public string GetProxyPassword () {
-            return holder.t.GetFirewallSettings ().GetUser () as string;
+            return holder.t.GetFirewallSettings ().GetUser ();
         }
         public void SetProxyPassword (string value) {
             try {
@@ -629,7 +629,7 @@ namespace Asn1Codec {
         /// RV reads the value and Oq writes it.
         /// </summary>
         public string GetFirewallServer () {
-            return holder.t.GetLocalHost () as string;
+            return holder.t.GetLocalHost ();
         }
         public void SetFirewallServer (string value) {
             try {
@@ -643,7 +643,7 @@ namespace Asn1Codec {
         /// QP reads the value and iA writes it.
         /// </summary>
         public string GetFirewallUser () {
-            return (string) holder.t.QP ();
+            return holder.t.QP ();
         }
         public void SetFirewallUser (string value) {
             try {
@@ -875,7 +875,7 @@ namespace Asn1Codec {
         /// Reads GetPassword3 and writes SetPassword on the fW() object.
         /// </summary>
         public string GetAuthDomain () {
-            return holder.t.fW ().GetPassword3 () as string;
+            return holder.t.fW ().GetPassword3 ();
         }
         public void SetAuthDomain (string value) {
             try {
@@ -903,7 +903,7 @@ namespace Asn1Codec {
         /// The realm is the fW() host name.
         /// </summary>
         public string GetAuthRealm () {
-            return holder.t.fW ().GetHostName () as string;
+            return holder.t.fW ().GetHostName ();
         }
         public void SetAuthRealm (string value) {
             try {
@@ -989,7 +989,7 @@ namespace Asn1Codec {
         /// The certificate is the fW() user name.
         /// </summary>
         public string GetSslCertificate () {
-            return holder.t.fW ().GetUserName () as string;
+            return holder.t.fW ().GetUserName ();
         }
         public void SetSslCertificate (string value) {
             try {
@@ -1003,7 +1003,7 @@ namespace Asn1Codec {
         /// Returns the client's refresh token.
         /// </summary>
         public string GetSslCertificateBody () {
-            return holder.t.GetRefreshToken () as string;
+            return holder.t.GetRefreshToken ();
         }
         public void SetSslCertificateBody (string value) {
             try {
@@ -1017,7 +1017,7 @@ namespace Asn1Codec {
         /// Returns the client's redirect URI.
         /// </summary>
         public string GetSslKey () {
-            return holder.t.GetRedirectUri () as string;
+            return holder.t.GetRedirectUri ();
         }
         public void SetSslKey (string value) {
             try {
@@ -1031,7 +1031,7 @@ namespace Asn1Codec {
         /// Returns the client's server auth URL.
         /// </summary>
         public string GetSslKeyBody () {
-            return holder.t.GetServerAuthUrl () as string;
+            return holder.t.GetServerAuthUrl ();
         }
         public void SetSslKeyBody (string value) {
             try {
@@ -1045,7 +1045,7 @@ namespace Asn1Codec {
         /// Returns the client's server token URL.
         /// </summary>
         public string GetSslPassword () {
-            return (string) holder.t.GetServerTokenUrl ();
+            return holder.t.GetServerTokenUrl ();
         }
         public void SetSslPassword (string value) {
             try {
@@ -1188,10 +1188,10 @@ namespace Asn1Codec {
         /// and so on). The three groups of accessors below differ only in which object they use.
         /// </summary>
         public string GetSshKeyFingerprint () {
-            return (string) holder.t.GetClientCertificate ().Wc ();
+            return holder.t.GetClientCertificate ().Wc ();
         }
         public byte[] GetSshKeyBytes () {
-            return (byte[]) holder.t.GetClientCertificate ().P ();
+            return holder.t.GetClientCertificate ().P ();
         }
         /// <summary>
         /// A null value reaches K as null. The Range and Text variants go through BufferHelper
@@ -1225,10 +1225,10 @@ namespace Asn1Codec {
             }
         }
         public string GetSshKeyAlgorithm () {
-            return holder.t.GetClientCertificate ().Wo () as string;
+            return holder.t.GetClientCertificate ().Wo ();
         }
         public string GetSshKeyComment () {
-            return (string) holder.t.GetClientCertificate ().WB ();
+            return holder.t.GetClientCertificate ().WB ();
         }
         public void SetSshKeyPath (string value) {
             try {
@@ -1239,25 +1239,25 @@ namespace Asn1Codec {
             }
         }
         public string GetSshKeyPassphrase () {
-            return (string) holder.t.GetClientCertificate ().Tg ();
+            return holder.t.GetClientCertificate ().Tg ();
         }
         public string GetSshKeyHost () {
-            return (string) holder.t.GetClientCertificate ().WP ();
+            return holder.t.GetClientCertificate ().WP ();
         }
         public string GetSshKeyUser () {
-            return holder.t.GetClientCertificate ().TQ () as string;
+            return holder.t.GetClientCertificate ().TQ ();
         }
         public bool IsSshKeyEncrypted () {
             return holder.t.GetClientCertificate ().Wz ();
         }
         public string GetSshKeyFormat () {
-            return holder.t.GetClientCertificate ().WF () as string;
+            return holder.t.GetClientCertificate ().WF ();
         }
         public string GetSshKeyPublic () {
-            return holder.t.GetClientCertificate ().TW () as string;
+            return holder.t.GetClientCertificate ().TW ();
         }
         public string GetSshKeyPrivate () {
-            return holder.t.GetClientCertificate ().TB () as string;
+            return holder.t.GetClientCertificate ().TB ();
         }
         public void SetSshKeyPublic (string value) {
             try {
@@ -1271,13 +1271,13 @@ namespace Asn1Codec {
             return holder.t.GetClientCertificate ().Tm ();
         }
         public string GetSshKeyDescription () {
-            return (string) holder.t.GetClientCertificate ().Ta ();
+            return holder.t.GetClientCertificate ().Ta ();
         }
         public string GetSshKeyLabel () {
-            return holder.t.GetClientCertificate ().Tc () as string;
+            return holder.t.GetClientCertificate ().Tc ();
         }
         public byte[] GetSshKeyData () {
-            return (byte[]) holder.t.GetClientCertificate ().c ();
+            return holder.t.GetClientCertificate ().c ();
         }
         public void SetSshKeyData (byte[] value) {
             try {
@@ -1304,7 +1304,7 @@ namespace Asn1Codec {
             }
         }
         public string GetSshKeyHash () {
-            return (string) holder.t.GetClientCertificate ().o ();
+            return holder.t.GetClientCertificate ().o ();
         }
         public void SetSshKeyHash (string value) {
             try {
@@ -1546,19 +1546,19 @@ namespace Asn1Codec {
             }
         }
         public string GetKeyStorePassword () {
-            return holder.t.GetClientCertificate ().WT () as string;
+            return holder.t.GetClientCertificate ().WT ();
         }
         public string GetKeyStoreAlias () {
-            return holder.t.GetClientCertificate ().TE () as string;
+            return holder.t.GetClientCertificate ().TE ();
         }
         public string GetKeyStoreSecret () {
-            return (string) holder.t.GetClientCertificate ().TD ();
+            return holder.t.GetClientCertificate ().TD ();
         }
         public string GetKeyStoreSubject () {
-            return holder.t.GetClientCertificate ().To () as string;
+            return holder.t.GetClientCertificate ().To ();
         }
         public string GetKeyStoreThumbprint () {
-            return (string) holder.t.GetClientCertificate ().Tr ();
+            return holder.t.GetClientCertificate ().Tr ();
         }
         public void SetKeyStoreSubject (string value) {
             try {
@@ -1580,7 +1580,7 @@ namespace Asn1Codec {
             }
         }
         public string GetKeyStoreExtra () {
-            return holder.t.GetClientCertificate ().Tu () as string;
+            return holder.t.GetClientCertificate ().Tu ();
         }
         /// <summary>
         /// All client-certificate methods go through the client's single OC setter. This one passes
@@ -1716,7 +1716,7 @@ namespace Asn1Codec {
             return (string) holder.t.GetOwner ().Wc ();
         }
         public byte[] GetCertificateBytes () {
-            return (byte[]) holder.t.GetOwner ().P ();
+            return holder.t.GetOwner ().P ();
         }
         public void SetCertificateBytes (byte[] value) {
             try {
@@ -1743,10 +1743,10 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateAlgorithm () {
-            return (string) holder.t.GetOwner ().Wo ();
+            return holder.t.GetOwner ().Wo ();
         }
         public string GetCertificateComment () {
-            return holder.t.GetOwner ().WB () as string;
+            return holder.t.GetOwner ().WB ();
         }
         public void SetCertificatePath (string value) {
             try {
@@ -1757,25 +1757,25 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificatePassphrase () {
-            return (string) holder.t.GetOwner ().Tg ();
+            return holder.t.GetOwner ().Tg ();
         }
         public string GetCertificateHost () {
-            return (string) holder.t.GetOwner ().WP ();
+            return holder.t.GetOwner ().WP ();
         }
         public string GetCertificateUser () {
-            return (string) holder.t.GetOwner ().TQ ();
+            return holder.t.GetOwner ().TQ ();
         }
         public bool IsCertificateEncrypted () {
             return holder.t.GetOwner ().Wz ();
         }
         public string GetCertificateFormat () {
-            return holder.t.GetOwner ().WF () as string;
+            return holder.t.GetOwner ().WF ();
         }
         public string GetCertificatePublic () {
-            return (string) holder.t.GetOwner ().TW ();
+            return holder.t.GetOwner ().TW ();
         }
         public string GetCertificatePrivate () {
-            return (string) holder.t.GetOwner ().TB ();
+            return holder.t.GetOwner ().TB ();
         }
         public void SetCertificatePublic (string value) {
             try {
@@ -1789,13 +1789,13 @@ namespace Asn1Codec {
             return holder.t.GetOwner ().Tm ();
         }
         public string GetCertificateDescription () {
-            return (string) holder.t.GetOwner ().Ta ();
+            return holder.t.GetOwner ().Ta ();
         }
         public string GetCertificateLabel () {
-            return holder.t.GetOwner ().Tc () as string;
+            return holder.t.GetOwner ().Tc ();
         }
         public byte[] GetCertificateData () {
-            return (byte[]) holder.t.GetOwner ().c ();
+            return holder.t.GetOwner ().c ();
         }
         public void SetCertificateData (byte[] value) {
             try {
@@ -1822,7 +1822,7 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateHash () {
-            return (string) holder.t.GetOwner ().o ();
+            return holder.t.GetOwner ().o ();
         }
         public void SetCertificateHash (string value) {
             try {
@@ -2058,19 +2058,19 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateStorePassword () {
-            return holder.t.GetOwner ().WT () as string;
+            return holder.t.GetOwner ().WT ();
         }
         public string GetCertificateStoreAlias () {
-            return (string) holder.t.GetOwner ().TE ();
+            return holder.t.GetOwner ().TE ();
         }
         public string GetCertificateStoreSecret () {
-            return (string) holder.t.GetOwner ().TD ();
+            return holder.t.GetOwner ().TD ();
         }
         public string GetCertificateStoreSubject () {
-            return (string) holder.t.GetOwner ().To ();
+            return holder.t.GetOwner ().To ();
         }
         public string GetCertificateStoreThumbprint () {
-            return holder.t.GetOwner ().Tr () as string;
+            return holder.t.GetOwner ().Tr ();
         }
         public void SetCertificateStoreSubject (string value) {
             try {
@@ -2092,16 +2092,16 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateStoreExtra () {
-            return holder.t.GetOwner ().Tu () as string;
+            return holder.t.GetOwner ().Tu ();
         }
         /// <summary>
         /// Same accessor set again, but reading from BF().
         /// </summary>
         public string GetCertificateStoreRaw () {
-            return (string) holder.t.GetCachedSslCertificate ().Wc ();
+            return holder.t.GetCachedSslCertificate ().Wc ();
         }
         public byte[] GetCertificateStoreRawBytes () {
-            return holder.t.GetCachedSslCertificate ().P () as byte[];
+            return holder.t.GetCachedSslCertificate ().P ();
         }
         public void SetCertificateStoreRawBytes (byte[] value) {
             try {
@@ -2128,10 +2128,10 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateStoreRawHash () {
-            return holder.t.GetCachedSslCertificate ().Wo () as string;
+            return holder.t.GetCachedSslCertificate ().Wo ();
         }
         public string GetCertificateStoreRawAlgorithm () {
-            return holder.t.GetCachedSslCertificate ().WB () as string;
+            return holder.t.GetCachedSslCertificate ().WB ();
         }
         public void SetCertificateStoreRawAlgorithmText (string value) {
             try {
@@ -2142,25 +2142,25 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateStoreRawComment () {
-            return holder.t.GetCachedSslCertificate ().Tg () as string;
+            return holder.t.GetCachedSslCertificate ().Tg ();
         }
         public string GetCertificateStoreRawPath () {
-            return (string) holder.t.GetCachedSslCertificate ().WP ();
+            return holder.t.GetCachedSslCertificate ().WP ();
         }
         public string GetCertificateStoreRawPassphrase () {
-            return holder.t.GetCachedSslCertificate ().TQ () as string;
+            return holder.t.GetCachedSslCertificate ().TQ ();
         }
         public bool IsCertificateStoreRawEncrypted () {
             return holder.t.GetCachedSslCertificate ().Wz ();
         }
         public string GetCertificateStoreRawFormat () {
-            return holder.t.GetCachedSslCertificate ().WF () as string;
+            return holder.t.GetCachedSslCertificate ().WF ();
         }
         public string GetCertificateStoreRawPublic () {
-            return holder.t.GetCachedSslCertificate ().TW () as string;
+            return holder.t.GetCachedSslCertificate ().TW ();
         }
         public string GetCertificateStoreRawPrivate () {
-            return holder.t.GetCachedSslCertificate ().TB () as string;
+            return holder.t.GetCachedSslCertificate ().TB ();
         }
         public void SetCertificateStoreRawPublic (string value) {
             try {
@@ -2174,13 +2174,13 @@ namespace Asn1Codec {
             return holder.t.GetCachedSslCertificate ().Tm ();
         }
         public string GetCertificateStoreRawDescription () {
-            return (string) holder.t.GetCachedSslCertificate ().Ta ();
+            return holder.t.GetCachedSslCertificate ().Ta ();
         }
         public string GetCertificateStoreRawLabel () {
-            return holder.t.GetCachedSslCertificate ().Tc () as string;
+            return holder.t.GetCachedSslCertificate ().Tc ();
         }
         public byte[] GetCertificateStoreRawData () {
-            return (byte[]) holder.t.GetCachedSslCertificate ().c ();
+            return holder.t.GetCachedSslCertificate ().c ();
         }
         public void SetCertificateStoreRawDataBytes (byte[] value) {
             try {
@@ -2207,7 +2207,7 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateStoreRawHashValue () {
-            return holder.t.GetCachedSslCertificate ().o () as string;
+            return holder.t.GetCachedSslCertificate ().o ();
         }
         public void SetCertificateStoreRawHashValue (string value) {
             try {
@@ -2446,16 +2446,16 @@ namespace Asn1Codec {
             return (string) (object) holder.t.GetCachedSslCertificate ().WT ();
         }
         public string GetCertificateStoreRawAlias () {
-            return holder.t.GetCachedSslCertificate ().TE () as string;
+            return holder.t.GetCachedSslCertificate ().TE ();
         }
         public string GetCertificateStoreRawSecret () {
-            return holder.t.GetCachedSslCertificate ().TD () as string;
+            return holder.t.GetCachedSslCertificate ().TD ();
         }
         public string GetCertificateStoreRawSubject () {
-            return (string) holder.t.GetCachedSslCertificate ().To ();
+            return holder.t.GetCachedSslCertificate ().To ();
         }
         public string GetCertificateStoreRawThumbprint () {
-            return (string) holder.t.GetCachedSslCertificate ().Tr ();
+            return holder.t.GetCachedSslCertificate ().Tr ();
         }
         public void SetCertificateStoreRawSubject (string value) {
             try {
@@ -2477,7 +2477,7 @@ namespace Asn1Codec {
             }
         }
         public string GetCertificateStoreRawExtra () {
-            return holder.t.GetCachedSslCertificate ().Tu () as string;
+            return holder.t.GetCachedSslCertificate ().Tu ();
         }
         /// <summary>
         /// The client is cast to ScriptSession. If the client is not one, this throws
@@ -2498,10 +2498,10 @@ namespace Asn1Codec {
             }
         }
         public byte[] GetConnectionData () {
-            return holder.t.Qo () as byte[];
+            return holder.t.Qo ();
         }
         public string GetConnectionName () {
-            return holder.t.QS () as string;
+            return holder.t.QS ();
         }
         /// <summary>
         /// Both strings are passed to the client's U method.

@@ -82,7 +82,7 @@ public partial class DatabaseConnection : ConnectionWrapperBase, IDisposable
 
     public string GetName()
     {
-        return (string)session.GetLocalFileName();
+        return session.GetLocalFileName();
     }
 
     public void ConnectTo(string target)
@@ -99,7 +99,7 @@ public partial class DatabaseConnection : ConnectionWrapperBase, IDisposable
 
     public string GetVersion()
     {
-        return (string)session.GetLocalHost();
+        return session.GetLocalHost();
     }
 
     public void SetName(string name)
@@ -136,7 +136,7 @@ public partial class DatabaseConnection : ConnectionWrapperBase, IDisposable
 
     public string GetCatalog()
     {
-        return session.GetThreadUICulture() as string;
+        return session.GetThreadUICulture();
     }
 
     public void SetCatalog(string catalog)
@@ -187,7 +187,7 @@ public partial class DatabaseConnection : ConnectionWrapperBase, IDisposable
 
     public string GetUser()
     {
-        return session.IsActive() as string;
+        return session.IsActive();
     }
 
     public void SetUser(string user)
@@ -226,7 +226,7 @@ public partial class DatabaseConnection : ConnectionWrapperBase, IDisposable
     {
         try
         {
-            return session.QueryProperty(command) as string;
+            return session.QueryProperty(command);
         }
         catch (OpmlException ex)
         {

@@ -53,7 +53,7 @@ namespace Asn1Codec
 
 		public static string FormatNow(string DateTimeFormat)
 		{
-			return (new DateTimeValue().Get(DateTimeFormat)) as string;
+			return new DateTimeValue().Get(DateTimeFormat);
 		}
 
 		internal static System.DateTime ParseDate(string aString)
@@ -183,12 +183,12 @@ namespace Asn1Codec
 
 		public override string ToString()
 		{
-			return Get("MM/dd/yyyy HH:mm:ss") as string;
+			return Get("MM/dd/yyyy HH:mm:ss");
 		}
 
 		public string Get(string DateTimeFormat)
 		{
-			return FormatDateCompactOffset(GetDateTime(), DateTimeFormat) as string;
+			return FormatDateCompactOffset(GetDateTime(), DateTimeFormat);
 		}
 
 		public System.DateTime GetDateTime()
@@ -206,7 +206,7 @@ namespace Asn1Codec
 
 		public string FormatWith(string DateTimeFormat)
 		{
-			return FormatDateCompactOffset(holder.Timestamp.ToUniversalTime(), DateTimeFormat) as string;
+			return FormatDateCompactOffset(holder.Timestamp.ToUniversalTime(), DateTimeFormat);
 		}
 
 		public int GetOffsetHours()
@@ -219,7 +219,7 @@ namespace Asn1Codec
 		{
 			int num = GetOffsetHours();
 			object obj = (num > 0) ? ("" + num) : ("" + -num);
-			object obj2 = ((num > -10) ? ((num >= 0) ? ((num >= 10) ? ("+" + (string)obj + ":00") : ("+0" + (string)obj + ":00")) : ("-0" + (string)obj + ":00")) : ("-" + (string)obj + ":00")) as string;
+			object obj2 = ((num > -10) ? ((num >= 0) ? ((num >= 10) ? ("+" + (string)obj + ":00") : ("+0" + (string)obj + ":00")) : ("-0" + (string)obj + ":00")) : ("-" + (string)obj + ":00"));
 			return (string)obj2;
 		}
 
@@ -417,7 +417,7 @@ namespace Asn1Codec
 	{
 		public static string DeriveKeyText(EmptyByteArrays source)
 		{
-			return (DeriveKey(source, 6)) as string;
+			return DeriveKey(source, 6);
 		}
 
 		public static string DeriveKey(EmptyByteArrays source, int length)
@@ -485,7 +485,7 @@ namespace Asn1Codec
 
 		public byte[] GetData()
 		{
-			return HeaderBytesField as byte[];
+			return HeaderBytesField;
 		}
 
 		public bool HasEncryption()

@@ -333,14 +333,14 @@ namespace Asn1Codec
 			bool k = c > -10;
 			if (!k)
 			{
-				j = MessageFormatter.y<string, string, string>("-", (string)(e as string), ":00", 'W', 123);
+				j = MessageFormatter.y<string, string, string>("-", (e as string), ":00", 'W', 123);
 			}
 			else
 			{
 				k = c >= 0;
 				if (!k)
 				{
-					j = MessageFormatter.y<string, string, string>("-0", (string)(e as string), ":00", '̜', 816);
+					j = MessageFormatter.y<string, string, string>("-0", (e as string), ":00", '̜', 816);
 				}
 				else
 				{

@@ -39,23 +39,23 @@ namespace Asn1Codec
 			base.r = owner;
 			// The source text is kept in a holder, so setters and getters go through Payload
 			// rather than a field.
-			this.sourceHolder.Payload = (string)sourceText;
+			this.sourceHolder.Payload = sourceText;
 		}
 
 		public string GetSourceText()
 		{
-			string result = (string)this.sourceHolder.Payload;
+			string result = this.sourceHolder.Payload;
 			return result;
 		}
 
 		public string GetHref()
 		{
-			return base.H as string;
+			return base.H;
 		}
 
 		public string GetName()
 		{
-			string result = (string)base.M;
+			string result = base.M;
 			return result;
 		}
 
@@ -67,12 +67,12 @@ namespace Asn1Codec
 
 		public string GetLanguage()
 		{
-			return this.language as string;
+			return this.language;
 		}
 
 		public string GetOwner()
 		{
-			return base.r as string;
+			return base.r;
 		}
 
 		public void SetSourceText(string value)

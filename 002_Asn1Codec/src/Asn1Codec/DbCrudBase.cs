@@ -783,7 +783,7 @@ namespace Asn1Codec {
 			ObjectStack2 parameters = new ObjectStack2();
 			string where = BuildWhereClause(settings.W, columnMap, null, parameters);
 			TextBuilder sets = new TextBuilder();
-			ArrayListEnumerator names = (ArrayListEnumerator)values.GetKeyList();
+			ArrayListEnumerator names = values.GetKeyList();
 			while (names.HasNext())
 			{
 				string name = (string)names.Next();
@@ -904,7 +904,7 @@ namespace Asn1Codec {
 			tableName = settings.g.QuoteName(tableName);
 			TextBuilder columns = new TextBuilder();
 			TextBuilder values = new TextBuilder();
-			ArrayListEnumerator names = (ArrayListEnumerator)settings.W.GetKeyList();
+			ArrayListEnumerator names = settings.W.GetKeyList();
 			while (names.HasNext())
 			{
 				string name = (string)names.Next();
@@ -1196,7 +1196,7 @@ namespace Asn1Codec {
 			}
 
 			TextBuilder criteria = new TextBuilder();
-			ArrayListEnumerator names = (ArrayListEnumerator)rec.GetKeyList();
+			ArrayListEnumerator names = rec.GetKeyList();
 			while (names.HasNext())
 			{
 				string name = (string)names.Next();
@@ -1254,7 +1254,7 @@ namespace Asn1Codec {
 			}
 			try
 			{
-				SqlStatement statement = SqlParser.Parse("SELECT * FROM t WHERE " + column + " " + operat + " " + placeholder).GetStatement() as SqlStatement;
+				SqlStatement statement = SqlParser.Parse("SELECT * FROM t WHERE " + column + " " + operat + " " + placeholder).GetStatement();
 				if (statement == null)
 				{
 					return false;
@@ -1384,7 +1384,7 @@ namespace Asn1Codec {
 			long skip = rowLimit;
 			long max = rowOffset;
 
-			DataNode records = sql.ExecuteReader3() as DataNode;
+			DataNode records = sql.ExecuteReader3();
 			// Without an output context, or with change tracking off, the reader is handed back
 			// unread and still open, so the caller owns closing it.
 			if (!(rbfOut != null && settings.D))
@@ -1433,7 +1433,7 @@ namespace Asn1Codec {
 							if (sql.GetCommandType() == 4)
 							{
 								rbfOut.SetOutput("sp:isreturnitem", "false");
-								string parameterName = records.GetText() as string;
+								string parameterName = records.GetText();
 								if (parameterName != null)
 								{
 									rbfOut.SetOutput("sp:parametername", parameterName);

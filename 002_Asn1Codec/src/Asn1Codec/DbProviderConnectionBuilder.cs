@@ -62,7 +62,7 @@ namespace Asn1Codec
       }
 
       PropertyInfo[] properties =
-        (PropertyInfo[])connBuilder.GetType().GetProperties();
+        connBuilder.GetType().GetProperties();
       if (properties != null && properties.Length > 0)
       {
         // Keys reported by the builder itself; a reflected property is kept only when its display
@@ -133,7 +133,7 @@ namespace Asn1Codec
           object[] attributes = prop.GetCustomAttributes(true);
           if (attributes != null && ((object[])attributes).Length > 0)
           {
-            foreach (object attribute in (object[])attributes)
+            foreach (object attribute in attributes)
             {
               if (attribute is DisplayNameAttribute)
               {
@@ -225,7 +225,7 @@ namespace Asn1Codec
           server - string	[Required.] The host:port combination of the server to which you want to connect. For example:
           myServerAddress:6789
           */
-          String val = (String)inProps.Get2("server");
+          String val = inProps.Get2("server");
 
           if (!StringUtil.IsNullOrEmpty(val))
           {
@@ -248,7 +248,7 @@ namespace Asn1Codec
           host - string A connection URL. For example:
           (DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL=TCP)(HOST=XXX.XXX.XXX.XXX)(PORT=XXXX)))(CONNECT_DATA=(SERVICE_NAME=XXXX)))
           */
-          String val = (String)inProps.Get2("host");
+          String val = inProps.Get2("host");
 
           if (!StringUtil.IsNullOrEmpty(val))
           {

@@ -108,7 +108,7 @@ namespace Asn1Codec
             for (int i = 0; i < WindowSize; i++)
             {
                 // Masking with MaxChunk maps -1 to MaxChunk, which stands for an empty entry.
-                int head = (int)(HashHead[i] & MaxChunk);
+                int head = (HashHead[i] & MaxChunk);
                 if (head != MaxChunk)
                 {
                     if (head < offset)
@@ -123,7 +123,7 @@ namespace Asn1Codec
             }
             for (int i = offset; i < Step; i++)
             {
-                int previous = (int)(PrevChain[i] & MaxChunk);
+                int previous = (PrevChain[i] & MaxChunk);
                 if (previous != MaxChunk && previous >= offset)
                 {
                     PrevChain[i - offset] = (short)(previous - offset);
@@ -142,7 +142,7 @@ namespace Asn1Codec
         private void FindLongestMatch(int hash, int lookahead)
         {
             int remaining = ChainLimit;
-            int candidate = (int)(HashHead[hash] & MaxChunk);
+            int candidate = (HashHead[hash] & MaxChunk);
             int current = this.Step + lookahead;
             while (candidate != MaxChunk && candidate >= current - 32768 && remaining-- > 0)
             {
@@ -171,7 +171,7 @@ namespace Asn1Codec
                     PrevChain[candidate] = -1;
                     break;
                 }
-                candidate = (int)(PrevChain[candidate] & MaxChunk);
+                candidate = (PrevChain[candidate] & MaxChunk);
             }
         }
 
@@ -206,7 +206,7 @@ namespace Asn1Codec
                         if (previousLength < this.BestMatchLength)
                         {
                             InsertHash(Window[Step], Window[Step + 1], Window[Step + 2], Step);
-                            result = this.BlockEncoder.AddLiteral((int)(Window[Step++] & 255));
+                            result = this.BlockEncoder.AddLiteral((Window[Step++] & 255));
                             if (result)
                             {
                                 return true;
@@ -240,7 +240,7 @@ namespace Asn1Codec
                     int previous = (int)HashHead[hash];
                     HashHead[hash] = (short)Step;
                     PrevChain[Step] = (short)previous;
-                    result = this.BlockEncoder.AddLiteral((int)(Window[Step++] & 255));
+                    result = this.BlockEncoder.AddLiteral((Window[Step++] & 255));
                 }
                 if (result)
                 {
@@ -293,7 +293,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    flag = this.BlockEncoder.AddLiteral((int)(Window[Step++] & 255));
+                    flag = this.BlockEncoder.AddLiteral((Window[Step++] & 255));
                 }
                 if (flag)
                 {
@@ -302,7 +302,7 @@ namespace Asn1Codec
             }
             while (Step < this.Level)
             {
-                flag = this.BlockEncoder.AddLiteral((int)(Window[Step++] & 255));
+                flag = this.BlockEncoder.AddLiteral((Window[Step++] & 255));
                 if (flag)
                 {
                     break;

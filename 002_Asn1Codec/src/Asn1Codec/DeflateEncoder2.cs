@@ -171,7 +171,7 @@ namespace Asn1Codec
             {
                 if (this.distances[i] == 0)
                 {
-                    this.LiteralLengthTree.WriteSymbol((int)(this.literals[i] & byte.MaxValue));
+                    this.LiteralLengthTree.WriteSymbol((this.literals[i] & byte.MaxValue));
                 }
                 else
                 {

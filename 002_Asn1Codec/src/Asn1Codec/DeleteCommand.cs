@@ -56,10 +56,10 @@ namespace Asn1Codec
             // name.
             var tempTable = builder.BuildTable(new SqlTable(Table.GetCatalog(), Table.GetSchema(), MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(Table.GetName(), "#TEMP", 534, 'ȯ')));
 
-            text.Append("DELETE FROM ").Append(target as string)
+            text.Append("DELETE FROM ").Append(target)
               .Append(" WHERE EXISTS")
               .Append(" (SELECT ").Append(columnStr)
-              .Append(" FROM ").Append(tempTable as string)
+              .Append(" FROM ").Append(tempTable)
               .Append(")");
 
             return text.ToString();

@@ -22,22 +22,22 @@ namespace Asn1Codec
         /// </summary>
         public DelimitedFileDataAccess(EvdeFen.Sql.IDataAccess next)
         {
-            this.cursor.Access = next as EvdeFen.Sql.IDataAccess;
+            this.cursor.Access = next;
         }
         
         public EvdeFen.Sql.DbOption GetDbOption()
         {
-            return this.cursor.Provider.GetDbOption() as EvdeFen.Sql.DbOption;
+            return this.cursor.Provider.GetDbOption();
         }
         
         public void SetParent(EvdeFen.Sql.IDataNode parent)
         {
-            this.cursor.Node = parent as EvdeFen.Sql.IDataNode;
+            this.cursor.Node = parent;
         }
 
         public EvdeFen.Sql.IDataNode GetParent()
         {
-            return this.cursor.Node as EvdeFen.Sql.IDataNode;
+            return this.cursor.Node;
         }
 
         public void SetConnection(EvdeFen.Sql.IDataConnection connection)
@@ -101,20 +101,20 @@ namespace Asn1Codec
         public EvdeFen.Sql.SchemaInfo[] GetSchemas(String catalog)
         {
             if (this.cursor.Access != null)
-                return this.cursor.Access.GetSchemas(catalog) as EvdeFen.Sql.SchemaInfo[];
+                return this.cursor.Access.GetSchemas(catalog);
             else
                 return new EvdeFen.Sql.SchemaInfo[0];
         }
         
         public EvdeFen.Sql.TableInfo[] GetTables(String catalog, String schema, String table)
         {
-            return this.cursor.Access != null ? this.cursor.Access.GetTables(catalog, schema, table) as EvdeFen.Sql.TableInfo[] : new EvdeFen.Sql.TableInfo[0];
+            return this.cursor.Access != null ? this.cursor.Access.GetTables(catalog, schema, table) : new EvdeFen.Sql.TableInfo[0];
         }
         
         public EvdeFen.Sql.TableInfo[] GetViews(String catalog, String schema, String view)
         {
             if (this.cursor.Access != null)
-                return this.cursor.Access.GetViews(catalog, schema, view) as EvdeFen.Sql.TableInfo[];
+                return this.cursor.Access.GetViews(catalog, schema, view);
             else
                return new EvdeFen.Sql.TableInfo[0];
         }
@@ -129,18 +129,18 @@ namespace Asn1Codec
         
         public EvdeFen.Sql.IndexInfo[] GetIndexes(String catalog, String schema, String table)
         {
-            return new EvdeFen.Sql.IndexInfo[0] as EvdeFen.Sql.IndexInfo[];
+            return new EvdeFen.Sql.IndexInfo[0];
         }
         
         public EvdeFen.Sql.SpInfo[] GetProcedures(String catalog, String schema, String procedure)
         {
-            return this.cursor.Access != null ? this.cursor.Access.GetProcedures(catalog, schema, procedure) as EvdeFen.Sql.SpInfo[] : new EvdeFen.Sql.SpInfo[0];
+            return this.cursor.Access != null ? this.cursor.Access.GetProcedures(catalog, schema, procedure) : new EvdeFen.Sql.SpInfo[0];
         }
         
         public EvdeFen.Sql.SpParameterInfo[] GetProcedureParameters(String catalog, String schema, String procedure)
         {
             if (this.cursor.Access != null)
-                return this.cursor.Access.GetProcedureParameters(catalog, schema, procedure) as EvdeFen.Sql.SpParameterInfo[];
+                return this.cursor.Access.GetProcedureParameters(catalog, schema, procedure);
             else
                 return new EvdeFen.Sql.SpParameterInfo[0];
         }
@@ -163,10 +163,10 @@ namespace Asn1Codec
             // A query stashed by PrepareQuery takes precedence over the one passed here, so a
             // prepared insert is written with the parameters of this call.
             var q = this.pendingQuery == null ? query.GetQuery() : this.pendingQuery.GetQuery();
-            if ((q as EvdeFen.Sql.SqlParser).GetCreateTable() != null)
-                this.WriteHeader((q as EvdeFen.Sql.SqlParser).GetCreateTable());
+            if (q.GetCreateTable() != null)
+                this.WriteHeader(q.GetCreateTable());
             else
-                if ((q as EvdeFen.Sql.SqlParser).GetInsert() != null)
+                if (q.GetInsert() != null)
                     if (this.pendingQuery != null)
                         this.WriteRow(parameters);
             // Every statement reports an empty result set, whether or not a line was written.
@@ -187,11 +187,11 @@ namespace Asn1Codec
             // file even though the writer opens in append mode.
             lock (syncRoot)
             {
-                var file = new FileItem(path as string) as FileItem;
+                var file = new FileItem(path as string);
                 if (file.IsAccessible())
                     file.TryRemove();
             }
-            this.OpenWriter(path as string);
+            this.OpenWriter(path);
             // The delimiter defaults to a comma; the words "tab", "semicolon" and "comma" are
             // matched ignoring case, and any other value is used as given, e.g. "|" stays "|".
             var delimiter = this.cursor.Provider.GetConnectionProperty("delimiter");
@@ -206,7 +206,7 @@ namespace Asn1Codec
                 delimiter = ";";
             if (ByteConverter.EqualsOrdinalIgnoreCase(delimiter, "comma"))
                 delimiter = ",";
-            this.fieldDelimiter = delimiter as string;
+            this.fieldDelimiter = delimiter;
         }
         
         public void Disconnect()
@@ -239,14 +239,14 @@ namespace Asn1Codec
         /// </summary>
         private void WriteHeader(EvdeFen.Sql.SqlCreateTableStatement statement)
         {
-            var columns = statement.GetColumnDefinitions() as EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumnDefinition>; 
+            var columns = statement.GetColumnDefinitions(); 
             var names = new ObjectStack2();
             for (var i = 0; i < columns.Size(); i++)
                 names.Add(columns.Get(i).ColumnName);
             var rows = new ObjectStack2();
-            rows.Add(names as ObjectStack2);
+            rows.Add(names);
             var line = StringUtil.Join(rows, this.fieldDelimiter, false);
-            this.WriteLine(line as string, false);
+            this.WriteLine(line, false);
         }
         
         /// <summary>
@@ -259,9 +259,9 @@ namespace Asn1Codec
             for (var i = 0; i < parameters.Size(); i++)
                 values.Add(parameters.Get(i).GetOriginalValue());
             var rows = new ObjectStack2();
-            rows.Add(values as ObjectStack2);
+            rows.Add(values);
             var line = StringUtil.Join(rows, this.fieldDelimiter, false);
-            this.WriteLine(line as string, false);
+            this.WriteLine(line, false);
             return 1;
         }
         

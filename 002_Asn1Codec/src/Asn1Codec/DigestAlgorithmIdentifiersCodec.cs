@@ -26,10 +26,10 @@ namespace Asn1Codec
 								{
 										throw new OpmlException(222, "Type validation error in DigestAlgorithmIdentifiers.");
 								}
-								((AlgorithmIdentifierCodec)Items.PeekItem(index)).WriteTo(content as BerCodec);
+								((AlgorithmIdentifierCodec)Items.PeekItem(index)).WriteTo(content);
 						}
-						(content as BerCodec).SetIdentifier(expectedTag);
-						writer.WriteContentPart((content as BerCodec).BuildContentPart());
+						content.SetIdentifier(expectedTag);
+						writer.WriteContentPart(content.BuildContentPart());
 				}
 
 				protected internal override BerReader CreateItem()

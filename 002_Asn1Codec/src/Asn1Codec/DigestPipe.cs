@@ -117,7 +117,7 @@ namespace Asn1Codec
 			{
 				System.Object ad = (NamespaceXmlWriter) Processors.PeekItem(i);
 				this.ReportWarning(this.FormatWithIndex("Input for processor {0}:", i));
-				this.ReportWarning((string)((NamespaceXmlWriter) ad).IsRunningOnMono());
+				this.ReportWarning(((NamespaceXmlWriter) ad).IsRunningOnMono());
 				((NamespaceXmlWriter) ad).GetLength("");
 			}
 			
@@ -126,7 +126,7 @@ namespace Asn1Codec
 			this.ReportError(R.DigestLog.GetValue());
 			
 			this.ReportWarning("The digest value of the pipe:");
-			this.ReportWarning((string) Output.GetValue());
+			this.ReportWarning(Output.GetValue());
 			// The hashed text is dropped after logging so the next run's log starts empty.
 			R.DigestLog.Clear();
 		}

@@ -167,10 +167,10 @@ namespace Asn1Codec
                 while (rs != null && rs.Next())
                 {
                     object row = RowFactory.i();
-                    foreach (ColumnInfo column in (rs.GetMetadata() as ColumnInfo[]))
+                    foreach (ColumnInfo column in rs.GetMetadata())
                     {
-                        object value = rs.GetValue((column as ColumnInfo).GetOrdinal());
-                        object name = (column as ColumnInfo).GetColumnName();
+                        object value = rs.GetValue(column.GetOrdinal());
+                        object name = column.GetColumnName();
                         string text = null;
                         bool isNull = value == null;
                         if (!isNull)

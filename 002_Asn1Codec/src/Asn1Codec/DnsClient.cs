@@ -143,7 +143,7 @@ namespace Asn1Codec
 		
 		public EntryList IsAbsoluteTimeout()
 		{
-			return ((EntryList)(base.Records[Length]));
+			return base.Records[Length];
 		}
 		
 		public string GetRecordValue(int index, string field)

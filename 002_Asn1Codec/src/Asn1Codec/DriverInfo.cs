@@ -1388,7 +1388,7 @@ namespace Asn1Codec
 
         public static ICollection<DriverInfo> GetDriversByType(int type)
         {
-            return GetDriverCache(type).GetValueCollection() as ICollection<DriverInfo>;
+            return GetDriverCache(type).GetValueCollection();
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace Asn1Codec
 
 		public byte[] GetG()
 		{
-			return (byte[]) this.ReadBuffer(ixj.P);
+			return this.ReadBuffer(ixj.P);
 		}
 		public void SetG(byte[] value)
 		{
@@ -73,7 +73,7 @@ namespace Asn1Codec
 
 		public byte[] ContributorUri()
 		{
-			return (byte[]) this.ReadBuffer(primeP);
+			return this.ReadBuffer(primeP);
 		}
 		public void SetP(byte[] value)
 		{
@@ -86,7 +86,7 @@ namespace Asn1Codec
 
 		public byte[] GetPassword()
 		{
-			return (byte[]) this.ReadBuffer(subprimeQ);
+			return this.ReadBuffer(subprimeQ);
 		}
 		public void SetQ(byte[] value)
 		{
@@ -99,7 +99,7 @@ namespace Asn1Codec
 
 		public byte[] GetX()
 		{
-			return (byte[]) this.ReadBuffer(privateX);
+			return this.ReadBuffer(privateX);
 		}
 		public void SetX(byte[] value)
 		{
@@ -112,7 +112,7 @@ namespace Asn1Codec
 
 		public byte[] GetY()
 		{
-			return (byte[]) this.ReadBuffer(ixj.f);
+			return this.ReadBuffer(ixj.f);
 		}
 		public void SetY(byte[] value)
 		{
@@ -199,15 +199,15 @@ namespace Asn1Codec
 			
 			if (_KeyType == 0)
 			{
-				this.ExportStored(true, (ByteBuffer3) ixj.Q);
+				this.ExportStored(true, ixj.Q);
 			}
 			else if (_KeyType == 2)
 			{
-				this.ExportRaw(true, (ByteBuffer3) ixj.Q);
+				this.ExportRaw(true, ixj.Q);
 			}
 			else 
 			{
-				this.ExportBlob(true, (ByteBuffer3) ixj.Q);
+				this.ExportBlob(true, ixj.Q);
 			}
 			
 			return ixj.Q.o();
@@ -254,8 +254,8 @@ namespace Asn1Codec
 			// was set.
 			SignatureCryptoHelper.TrimLeadingZeros(primeP);
 			SignatureCryptoHelper.TrimLeadingZeros(subprimeQ);
-			SignatureCryptoHelper.TrimLeadingZeros((ByteBuffer3)ixj.P);
-			SignatureCryptoHelper.TrimLeadingZeros((ByteBuffer3)ixj.f);
+			SignatureCryptoHelper.TrimLeadingZeros(ixj.P);
+			SignatureCryptoHelper.TrimLeadingZeros(ixj.f);
 			SignatureCryptoHelper.TrimLeadingZeros(privateX);
 		}
 		public void ExportParameters(ref System.Security.Cryptography.DSAParameters dsaParameters)
@@ -295,17 +295,17 @@ namespace Asn1Codec
 		{
 			primeP.l();
 			subprimeQ.l();
-			((ByteBuffer3)ixj.P).l();
-			((ByteBuffer3)ixj.f).l();
+			ixj.P.l();
+			ixj.f.l();
 			privateX.l();
 			exportBuffer.l();
-			((ByteBuffer3)ixj.Q).l();
+			ixj.Q.l();
 		}
 
 		public bool IsEmpty()
 		{
 			return (primeP.Q() <= 0 && subprimeQ.Q() <= 0
-			&& ((ByteBuffer3)ixj.P).Q() <= 0 && ((ByteBuffer3)ixj.f).Q() <= 0
+			&& ixj.P.Q() <= 0 && ixj.f.Q() <= 0
 			&& privateX.Q() <= 0);
 		}
 		public bool HasPublicKeyOnly()
@@ -337,7 +337,7 @@ namespace Asn1Codec
 
 		private byte[] ReadBuffer(ByteBuffer3 buffer)
 		{
-			return (byte[]) buffer.r();
+			return buffer.r();
 		}
 		private void AssignBuffer(ByteBuffer3 buffer, byte[] value, int offset, int length)
 		{
@@ -395,7 +395,7 @@ namespace Asn1Codec
 		public void DecodeAndImport(string key, bool toPrivate)
 		{
 			System.Security.Cryptography.DSAParameters  dsaParameters  = 
-			(System.Security.Cryptography.DSAParameters) CertificateKeyExtractor.U((CertificateHolder) new CertificateHolder(17,
+			(System.Security.Cryptography.DSAParameters) CertificateKeyExtractor.U(new CertificateHolder(17,
 			key, "", "*"));
 			this.ImportParameters(dsaParameters , toPrivate);
 		}
@@ -455,7 +455,7 @@ namespace Asn1Codec
 		}
 		public static System.Security.Cryptography.DSAParameters DecodeParameters(string key)
 		{
-			return (System.Security.Cryptography.DSAParameters) CertificateKeyExtractor.U((CertificateHolder) new
+			return (System.Security.Cryptography.DSAParameters) CertificateKeyExtractor.U(new
 			CertificateHolder(7, key, "", "*"));
 		}
 	}

@@ -124,7 +124,7 @@ namespace Asn1Codec
 
         public DsaKeyData GetKey()
         {
-            return (this.state.First as DsaKeyData);
+            return this.state.First;
         }
 
         public void SetKey(DsaKeyData value)
@@ -134,7 +134,7 @@ namespace Asn1Codec
 
         public DsaKeyData IsSecurityBypassed()
         {
-            return (this.state.Second as DsaKeyData);
+            return this.state.Second;
         }
 
         public void SetSignerKey(DsaKeyData value)
@@ -149,7 +149,7 @@ namespace Asn1Codec
 
         public CertificateHolder GetCertificate()
         {
-            return (this.state.Begin as CertificateHolder);
+            return this.state.Begin;
         }
 
         public void SetSignerCertificate(CertificateHolder value)
@@ -159,7 +159,7 @@ namespace Asn1Codec
 
         public CertificateHolder GetSyncRoot()
         {
-            return (this.state.End as CertificateHolder);
+            return this.state.End;
         }
 
         /// <summary>
@@ -528,7 +528,7 @@ namespace Asn1Codec
             {
                 try
                 {
-                    HashAlgorithm hash = CryptoHelper.CreateHashAlgorithm(hashName) as HashAlgorithm;
+                    HashAlgorithm hash = CryptoHelper.CreateHashAlgorithm(hashName);
                     do
                     {
                         read = this.InputSource3.Read(buffer);

@@ -161,7 +161,7 @@ namespace Asn1Codec {
             }
 
             if (Session != null) {
-                foreach (string header in (string[])Session.GetRequest().GetAllHeaderNames()) {
+                foreach (string header in Session.GetRequest().GetAllHeaderNames()) {
                     // A header is listed only if it matches both the caller's pattern and this
                     // item's NameFilter.
                     if (WildcardMatcher.MatchPattern(header, pattern) && WildcardMatcher.MatchPattern(header, this.NameFilter)) {

@@ -98,7 +98,7 @@ namespace Asn1Codec
                 f.WriteSymbol((int)this.Symbols[i]);
                 if (this.Symbols[i] > 15)
                 {
-                    e.WriteBits(this.ExtraBits[i], (int)this.SymbolKinds[i]);
+                    e.WriteBits(this.ExtraBits[i], this.SymbolKinds[i]);
                 }
             }
         }

@@ -240,7 +240,7 @@ namespace Asn1Codec
 				}
 				result = (object)name as String;
 			}
-			return (object)result as String;
+			return result as String;
 		}
 
 		/// <summary>
@@ -280,7 +280,7 @@ namespace Asn1Codec
 			{
 				bytes = value.v();
 			}
-			return (object)bytes as byte[];
+			return bytes as byte[];
 		}
 
 		sealed internal class QueryState

@@ -2046,13 +2046,13 @@ namespace Asn1Codec
 			SymmetricAlgorithm cipher;
 			if (WindowSize == 0)
 			{
-				cipher = (SymmetricAlgorithm)SessionAdapter.CreateSymmetricAlgorithm<string>("3DES", '˥', 722);
+				cipher = SessionAdapter.CreateSymmetricAlgorithm<string>("3DES", '˥', 722);
 				CryptoHelper3.SetCipherMode(cipher, CipherMode.CBC);
 				CryptoHelper3.SetFeedbackSize(cipher, 192);
 			}
 			else
 			{
-				cipher = (SymmetricAlgorithm)SessionAdapter.CreateSymmetricAlgorithm<string>("AES", 'ƚ', 429);
+				cipher = SessionAdapter.CreateSymmetricAlgorithm<string>("AES", 'ƚ', 429);
 				CryptoHelper3.SetCipherMode(cipher, CipherMode.CBC);
 				if (WindowSize == 1)
 				{

@@ -21,7 +21,7 @@ namespace Asn1Codec
 
         public string GetSummary()
         {
-            return this.attributeText as string;
+            return this.attributeText;
         }
 
         public bool GetPassword()
@@ -31,7 +31,7 @@ namespace Asn1Codec
 
         public string GetTypeName()
         {
-            return (description as string);
+            return description;
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace Asn1Codec
 
         public string GetEdmName()
         {
-            return this.edmName as string;
+            return this.edmName;
         }
 
         public void SetEdmName(string name)
@@ -41,7 +41,7 @@ namespace Asn1Codec
 
         public string ContributorUri()
         {
-            return this.aliasName as string;
+            return this.aliasName;
         }
 
         public void SetAlias(string alias)
@@ -51,7 +51,7 @@ namespace Asn1Codec
 
         public string GetPassword()
         {
-            return (this.parts.First as string);
+            return this.parts.First;
         }
 
         /// <summary>
@@ -59,18 +59,18 @@ namespace Asn1Codec
         /// </summary>
         public void SetDefault(string value)
         {
-            this.parts.First = (value as string);
+            this.parts.First = value;
             this.isNullDefault = ODataRequestClient.IsNullOrEmpty(value);
         }
 
         public string GetFacetValue()
         {
-            return (this.parts.Second as string);
+            return this.parts.Second;
         }
 
         internal void SetFacetValue(string value)
         {
-            this.parts.Second = (value as string);
+            this.parts.Second = value;
         }
 
         public bool HasValue()
@@ -92,12 +92,12 @@ namespace Asn1Codec
 
         public string GetTypeText()
         {
-            return this.parts.Label as string;
+            return this.parts.Label;
         }
 
         public void SetTypeText(string value)
         {
-            this.parts.Label = (value as string);
+            this.parts.Label = value;
         }
 
         /// <summary>

@@ -306,7 +306,7 @@ namespace Asn1Codec
                 algorithm.Reset();
                 // Asks for parameters that include the private part. These replace the current
                 // public key container.
-                ElGamalParameters parameters = (ElGamalParameters)algorithm.GetParameters(true, false);
+                ElGamalParameters parameters = algorithm.GetParameters(true, false);
 
                 state.kgm.ImportParams(parameters);
             }

@@ -18,7 +18,7 @@ namespace Asn1Codec
 		}
 		public string ReadText()
 		{
-			return (string)this.GetTitle();
+			return this.GetTitle();
 		}
 		public void SetText(string p)
 		{
@@ -26,7 +26,7 @@ namespace Asn1Codec
 		}
 		public string ReadString()
 		{
-			return base.GetPassword() as string;
+			return base.GetPassword();
 		}
 		/// <summary>
 		/// This writes the source name; the title is set through SetText.

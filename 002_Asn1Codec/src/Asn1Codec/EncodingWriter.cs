@@ -90,7 +90,7 @@ public void SetListener(IListener value)
 
 public byte[] GetBytes()
 {
-	byte[] b_ret = (byte[])(holder.node.GetInputBytes());
+	byte[] b_ret = holder.node.GetInputBytes();
 	return b_ret;
 }
 
@@ -182,7 +182,7 @@ public void WriteBufferRange(byte[] value, Int32 offset, Int32 count)
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 }
 
@@ -194,7 +194,7 @@ public void WriteEncodedBuffer(string value)
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 }
 
@@ -212,7 +212,7 @@ public void SetFolder(string value)
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 }
 
@@ -238,7 +238,7 @@ public void SetPath(string value)
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 }
 
@@ -281,7 +281,7 @@ public string GetEncodingName()
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 	return s_ret;
 }
@@ -294,7 +294,7 @@ public void SetEncoding(Int32 value)
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 }
 
@@ -365,7 +365,7 @@ public void SetFlag(Boolean value)
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 }
 
@@ -383,7 +383,7 @@ public void SetTimeout(Int32 value)
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 }
 
@@ -397,7 +397,7 @@ public string Transform(string headerFieldName)
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 	return s_ret;
 }
@@ -446,7 +446,7 @@ public void Close()
 	}
 	catch(OpmlException ex)
 	{
-		throw new AgentWrapperException(ex as OpmlException);
+		throw new AgentWrapperException(ex);
 	}
 }
 

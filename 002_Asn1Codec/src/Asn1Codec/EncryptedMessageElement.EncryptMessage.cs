@@ -7,7 +7,7 @@ if(!x)
 {
 return p;
 }
-return nsoftware.Sys.Internal.Public.SystemNTLM.EncryptMessage((nsoftware.Sys.Internal.Public.SecHandle)d,n,p,t) as byte[];
+return nsoftware.Sys.Internal.Public.SystemNTLM.EncryptMessage((nsoftware.Sys.Internal.Public.SecHandle)d,n,p,t);
 }
 }
 }

@@ -18,7 +18,7 @@ namespace Asn1Codec
 
         public string GetEntityType()
         {
-            return this.entityType as string;
+            return this.entityType;
         }
 
         public override object Clone()

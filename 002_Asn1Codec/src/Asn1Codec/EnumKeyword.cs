@@ -31,8 +31,8 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
           // the parse with a syntax error that names the tag.
           for (object cursor = node.conditions.CreateCursor(); ((ArrayListEnumerator)cursor).HasNext(); ) {
                SettingEntry setting = (SettingEntry)((ArrayListEnumerator)cursor).Next();
-               string name = setting.GetKey() as string;
-               string value = setting.GetValue() as string;
+               string name = setting.GetKey();
+               string value = setting.GetValue();
                if (ByteConverter.EqualsOrdinalIgnoreCase(name, "item")) {
                     item = new FormatParser(value, node);
                } else if (ByteConverter.EqualsOrdinalIgnoreCase(name, "attr") || ByteConverter.EqualsOrdinalIgnoreCase(name, "prefix")) {
@@ -112,7 +112,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
           string[] values = (string[])SqliteAdoDialect.SplitByChars<string>(text, CharArrays.ToCharArray<string>(sep, 'Α', 'ϼ'), 'ô', 135);
           keyword.enumItem.AssignAttribute(CountKey, ColumnVisitor.ConcatToString<object, object>("", values.Length, 332, 256));
           for (int index = 0; index < values.Length; index++) {
-               string value = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(values[index], 487, 'ƅ') as string;
+               string value = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(values[index], 487, 'ƅ');
                // Entries that are empty after normalizing are skipped, but count still reports the
                // raw number of pieces and the index keeps the entry's original 1-based position.
                // For "a,,b" the count is 3 and b gets index 3.
@@ -212,23 +212,23 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                     if (dot == ValueHelper.MeasureStringLength<string>(attr, 754, 743)) {
                          throw new SourceSyntaxException("mirorel:enum", "The attr parameter should not end in '.'", keyword.node);
                     }
-                    source = context.TryFindItem(ByteConverter.Substring(attr, 0, dot)) as FeedElement;
-                    attr = MelmeTro.includes.infoModal_rst.GetPathPart<string>(ByteConverter.SubstringFrom(attr, dot + 1), 340, 355) as string;
+                    source = context.TryFindItem(ByteConverter.Substring(attr, 0, dot));
+                    attr = MelmeTro.includes.infoModal_rst.GetPathPart<string>(ByteConverter.SubstringFrom(attr, dot + 1), 340, 355);
                }
           }
           if (keyword.item != null) {
                string itemName = keyword.item.Render(context);
                // The name "_" refers to the current result item rather than a named item.
                if (MelmeTro.unauth_rst.StringsEqual<string, string>(itemName, "_", 638, 515)) {
-                    source = context.PeekResultItem() as FeedElement;
+                    source = context.PeekResultItem();
                } else {
-                    source = context.TryFindItem(itemName) as FeedElement;
+                    source = context.TryFindItem(itemName);
                }
                if (source == null) {
                     throw new SourceSyntaxException("mirorel:enum", MessageFormatter.Concat<string, string, string>("The item ", keyword.item.Render(context), " does not exist.", 'ƞ', 434), keyword.node);
                }
           } else if (source == null) {
-               source = context.PeekResultItem() as FeedElement;
+               source = context.PeekResultItem();
           }
           if (keyword.state.Target != null) {
                ns = keyword.state.Target.Render(context);
@@ -247,7 +247,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                } else if (keyword.list != null) {
                     EnumerateList(keyword, context);
                } else {
-                    if (keyword.recurse != null && MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(keyword.recurse.Render(context), 289, 278) as string, "false", 28, 97)) {
+                    if (keyword.recurse != null && MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(keyword.recurse.Render(context), 289, 278), "false", 28, 97)) {
                          recursive = false;
                     }
                     // An attr ending in "#", or one with no trailing "*", names one attribute and
@@ -259,7 +259,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                               // "name".
                               attr = ByteConverter.Substring(attr, 0, ValueHelper.MeasureStringLength<string>(attr, 957, 936) - 1);
                          }
-                         ParseState parsed = Utilities2.ParseEndpointWith(attr, source.HasFlag()) as ParseState;
+                         ParseState parsed = Utilities2.ParseEndpointWith(attr, source.HasFlag());
                          if (parsed != null) {
                               ObjectStack2 values = source.FindValues(parsed.Label, true);
                               if (values != null) {
@@ -298,7 +298,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
                                    continue;
                               }
                               position++;
-                              ParseState parsed = Utilities2.ParseEndpointWith(name, source.HasFlag()) as ParseState;
+                              ParseState parsed = Utilities2.ParseEndpointWith(name, source.HasFlag());
                               if (parsed != null) {
                                    ObjectStack2 values = source.FindValues(parsed.Label, true);
                                    if (values != null) {
@@ -354,7 +354,7 @@ internal sealed class EnumKeyword : ElementBase, IConditional {
           if (state.Left != null) {
                state.Left(context);
           } else if (node != null) {
-               for (object cursor = ((ObjectStack2)node.GetDescendants()).CreateCursor(); ((ArrayListEnumerator)cursor).HasNext(); ) {
+               for (object cursor = node.GetDescendants().CreateCursor(); ((ArrayListEnumerator)cursor).HasNext(); ) {
                     PathNode2 child = (PathNode2)((ArrayListEnumerator)cursor).Next();
                     ElementBase element = child.tag as ElementBase;
                     if (element != null) {
@@ -515,7 +515,7 @@ internal sealed partial class DynamicTempItem : FeedElement {
           // The only valid index is 1, since a property holds a single value; any other index
           // throws.
           if (index == 1) {
-               return this.Source.GetProperty(name) as string;
+               return this.Source.GetProperty(name);
           } else {
                throw new MelmeTro.MIRORELException("mirorel:item", ParameterHandlerBase.ConcatStrings<string, string, string, string>("Invalid index, there is only a single value for the attribute ", name, " in item ", TempName, 'Ø', 241));
           }
@@ -530,7 +530,7 @@ internal sealed partial class DynamicTempItem : FeedElement {
      }
 
      public override string ResolveValue (string name, bool recursive) {
-          string value = this.Source.GetProperty(name) as string;
+          string value = this.Source.GetProperty(name);
           return value;
      }
 
@@ -640,7 +640,7 @@ internal sealed class ServerFeatureFlags {
      /// Desktop Server".
      /// </summary>
      internal static bool IsDesktopServer () {
-          WebContext context = (WebContext)ContextHolder.GetCurrent();
+          WebContext context = ContextHolder.GetCurrent();
           if (context != null && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(context.GetRequest().GetServerVariable("SERVER_SOFTWARE"), "MelmeTro Desktop Server", 592, 632)) {
                return true;
           } else {

@@ -232,22 +232,22 @@ namespace Asn1Codec
 
 		public string GetThreadCulture()
 		{
-			return (string)this.settings.Comment;
+			return this.settings.Comment;
 		}
 
 		public void SetThreadCulture(string value)
 		{
-			this.settings.Comment = (string)value;
+			this.settings.Comment = value;
 		}
 
 		public string GetThreadUICulture()
 		{
-			return (string)this.settings.Name;
+			return this.settings.Name;
 		}
 
 		public void SetThreadUICulture(string value)
 		{
-			this.settings.Name = (string)value;
+			this.settings.Name = value;
 		}
 
 		/// <summary>
@@ -399,7 +399,7 @@ namespace Asn1Codec
 
 		public string GetRecordFile()
 		{
-			return (string)this.recordFile;
+			return this.recordFile;
 		}
 
 		/// <summary>
@@ -500,7 +500,7 @@ namespace Asn1Codec
 		private object GetHttpContext()
 		{
 			Version version = BufferWriter.G(905, 999);
-			string typeName = (string)ColumnLookup.a(new object[]
+			string typeName = ColumnLookup.a(new object[]
 			{
 				"System.Web.HttpContext, System.Web, Version=",
 				ResponseListenerBase.s<Version>(version, 927, 'Φ'),
@@ -508,10 +508,10 @@ namespace Asn1Codec
 				Sha224Hash.Y<Version>(version, 591, 'ɲ'),
 				".0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a"
 			}, 'Ī', 291);
-			Type type = MelmeTro.BeldeVio.ReadItem.Y<string>(typeName, 95, '(') as Type;
+			Type type = MelmeTro.BeldeVio.ReadItem.Y<string>(typeName, 95, '(');
 			if (type != null)
 			{
-				PropertyInfo property = dbops.SQLiteDataAccess.SqliteModifier.FindPropertyByName<Type, string>(type, "Current", 38, 'V') as PropertyInfo;
+				PropertyInfo property = dbops.SQLiteDataAccess.SqliteModifier.FindPropertyByName<Type, string>(type, "Current", 38, 'V');
 				if (property != null)
 				{
 					return property.GetValue(null, null);
@@ -742,7 +742,7 @@ namespace Asn1Codec
 				if (!printable)
 				{
 					int value = data[index];
-					string escaped = (string)ColumnLookup.a(new object[]
+					string escaped = ColumnLookup.a(new object[]
 					{
 						"\\",
 						value >> 6 & 7,

@@ -182,7 +182,7 @@ namespace Asn1Codec
 			}
 			else if (IsConstant() == true && IsNumber(flag) == false)
 			{
-				return (string)ValueHelper2.ConvertToString<object>(flag, '|', 95);
+				return ValueHelper2.ConvertToString<object>(flag, '|', 95);
 			}
 			else
 			{
@@ -378,7 +378,7 @@ namespace Asn1Codec
 			Expression lhs = (Expression)sss.Pop();
 			if (cmd == UnaryMinus || cmd == Not || cmd == BitwiseNot)
 			{
-				sss.Push(new UnaryExpression(cmd, lhs as Expression, idx));
+				sss.Push(new UnaryExpression(cmd, lhs, idx));
 				return;
 			}
 			if (sss.Count() < FirstToken)
@@ -386,7 +386,7 @@ namespace Asn1Codec
 				throw new SqlFunctions.ExpressionException(-1, "Missing operands for " + OperatorText(cmd) + ".");
 			}
 			Expression rhs = (Expression)sss.Pop();
-			sss.Push(new BinaryExpression(cmd, lhs as Expression, rhs as Expression, idx));
+			sss.Push(new BinaryExpression(cmd, lhs, rhs, idx));
 		}
 		protected internal static bool IsNumber(object arg)
 		{

@@ -28,14 +28,14 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec writer)
 		{
 			var content = new BerCodec();
-			this.Header.WriteTo(content as BerCodec);
+			this.Header.WriteTo(content);
 			if (Flags.IsEmptyAllowed() == true)
 			{
-				Flags.WriteTo(content as BerCodec);
+				Flags.WriteTo(content);
 			}
-			Body.WriteTo(content as BerCodec);
-			(content as BerCodec).SetIdentifier(expectedTag);
-			writer.WriteContentPart((content as BerCodec).BuildContentPart());
+			Body.WriteTo(content);
+			content.SetIdentifier(expectedTag);
+			writer.WriteContentPart(content.BuildContentPart());
 		}
 
 		protected internal override int ReadContent(byte[] data, int offset)

@@ -22,10 +22,10 @@ namespace Asn1Codec
 								{
 										throw new OpmlException(222, "Type validation error in Extensions.");
 								}
-								((ExtensionListCodec)Items.PeekItem(index)).WriteTo(content as BerCodec);
+								((ExtensionListCodec)Items.PeekItem(index)).WriteTo(content);
 						}
-						(content as BerCodec).SetIdentifier(expectedTag);
-						writer.WriteContentPart((content as BerCodec).BuildContentPart());
+						content.SetIdentifier(expectedTag);
+						writer.WriteContentPart(content.BuildContentPart());
 				}
 
 				protected internal override BerReader CreateItem()

@@ -108,7 +108,7 @@ namespace Asn1Codec
 			// are lowered again.
 			if (item.h_store != null)
 			{
-				ArrayListEnumerator ki = (ArrayListEnumerator) Utilities2.GetBridge(item.h_store);
+				ArrayListEnumerator ki = Utilities2.GetBridge(item.h_store);
 				string k;
 				while (ki.HasNext())
 				{
@@ -322,7 +322,7 @@ namespace Asn1Codec
 			ObjectHashtable attr;
 			if (options.IsEnabled)
 			{
-				attr = options.State.GetAttributeTable() as ObjectHashtable;
+				attr = options.State.GetAttributeTable();
 			}
 			else
 			{
@@ -424,7 +424,7 @@ namespace Asn1Codec
 			// cannot be parsed yields null. Vector items use the name literally.
 			if (options.IsEnabled)
 			{
-				state = Utilities2.ParseEndpointWith(attrName, options.State.IsCaseSensitive()) as ParseState;
+				state = Utilities2.ParseEndpointWith(attrName, options.State.IsCaseSensitive());
 			}
 			else
 			{
@@ -534,7 +534,7 @@ namespace Asn1Codec
 			likelyIsAttr = options.IsEnabled ? options.State.IsCaseSensitive() : keyValuesVector.IsCaseSensitive(); 
 			if (options.IsEnabled)
 			{
-				ParseState eobj = Utilities2.ParseEndpointWith(attrName, likelyIsAttr) as ParseState;
+				ParseState eobj = Utilities2.ParseEndpointWith(attrName, likelyIsAttr);
 				// Count forms and positioned forms are rejected here because the index is given
 				// separately.
 				if (!(eobj != null && !eobj.IsRequired && !eobj.IsReadOnly))
@@ -629,7 +629,7 @@ namespace Asn1Codec
 			bool likelyIsAttr = options.IsEnabled ? options.State.IsCaseSensitive() : keyValuesVector.IsCaseSensitive(); 
 			if (options.IsEnabled)
 			{
-				ParseState eobj = Utilities2.ParseEndpointWith(attrName, likelyIsAttr) as ParseState;
+				ParseState eobj = Utilities2.ParseEndpointWith(attrName, likelyIsAttr);
 				if (!(eobj != null && !eobj.IsReadOnly))
 				{
 					throw new MIRORELException("mirorel:item", "Invalid attribute name: '" + attrName + "'.");
@@ -831,7 +831,7 @@ namespace Asn1Codec
 			}
 			hash = new ObjectHashtable();
 			useHash = options.IsEnabled ? options.State.IsCaseSensitive() : keyValuesVector.IsCaseSensitive(); 
-			eobj = Utilities2.ParseEndpointWith(value, useHash) as ParseState;
+			eobj = Utilities2.ParseEndpointWith(value, useHash);
 			if (eobj == null)
 			{
 				rval = new ObjectStack2();
@@ -842,7 +842,7 @@ namespace Asn1Codec
 				tempVec = new ObjectStack2();
 				// The keys come from the hashtable, so each appears once. No order is imposed
 				// here.
-				ki = (ArrayListEnumerator) Utilities2.GetBridge(hash);
+				ki = Utilities2.GetBridge(hash);
 				while (ki.HasNext())
 				{
 					tempVec.Add(ki.Next());
@@ -894,7 +894,7 @@ namespace Asn1Codec
 		{
 			if (options.IsEnabled)
 			{
-				ParseState eobj = Utilities2.ParseEndpointWith(attrName, options.State.IsCaseSensitive()) as ParseState; 
+				ParseState eobj = Utilities2.ParseEndpointWith(attrName, options.State.IsCaseSensitive()); 
 				if (!(eobj != null && !eobj.IsRequired && !eobj.IsReadOnly))
 				{
 					throw new MIRORELException("mirorel:item", "Invalid attribute name: '" + attrName + "'.");
@@ -1058,7 +1058,7 @@ namespace Asn1Codec
 			{
 				throw new MIRORELException("mirorelHashItem", "Getting key index is not applicable for a hashtable based item.");
 			}
-			return keyValuesVector.GetAttributes() as ObjectHashtable;
+			return keyValuesVector.GetAttributes();
 		}
 
 		public void SetKeyTable(ObjectHashtable table)
@@ -1081,7 +1081,7 @@ namespace Asn1Codec
 			{
 				throw new MIRORELException("mirorelHashItem", "Getting values is not applicable for a hashtable based item.");
 			}
-			return keyValuesVector.GetItems() as ObjectStack2;
+			return keyValuesVector.GetItems();
 		}
 
 		public void SetValues(ObjectStack2 values)

@@ -46,13 +46,13 @@ namespace Asn1Codec
 				var s = f.GetInput("http_headers", k);
 				var v = new ConnectionSettings7();
 				v.Domain = (string) n;
-				v.ContentType = (string) o;
-				(v as ConnectionSettings7).Password = f.GetInput("feed", k);
-				(v as ConnectionSettings7).ProxyServer = (object) q as string;
+				v.ContentType = o;
+				v.Password = f.GetInput("feed", k);
+				v.ProxyServer = (object) q as string;
 				v.UserName = (object) s as string;
 				// An auth value other than basic, digest or ntlm leaves SocketHandle unset and
 				// does not raise an error.
-				if((string) p != null)
+				if(p != null)
 				{
 					if((p.ToLower() == "basic".ToLower()))
 					{
@@ -60,9 +60,9 @@ namespace Asn1Codec
 					}
 					else if((p.ToLower() == "digest".ToLower()))
 					{
-						(v as ConnectionSettings7).SocketHandle = 1;
+						v.SocketHandle = 1;
 					}
-					else if((p as string).ToLower() == "ntlm".ToLower())
+					else if(p.ToLower() == "ntlm".ToLower())
 					{
 						v.SocketHandle = 4;
 					}
@@ -82,25 +82,25 @@ namespace Asn1Codec
 			if(f.GetInput("proxy_server") != null)
 			{
 				var n = j.GetOutputSettings();
-				(k).Domain = (n as SessionOptions).Origin;
-				(k).Name = (n as SessionOptions).TimeZone;
-				(k).Title = (n as SessionOptions).ApiVersion;
-				(k).Folder = (n as SessionOptions).Culture;
-				(k).Uri = (n as SessionOptions).Referer;
-				(k).Format = (n as SessionOptions).Scope;
-				(k).Template = (n as SessionOptions).Realm;
-				(k).Locale = (n as SessionOptions).Region;
-				(n as SessionOptions).Origin = f.GetInput("proxy_server");
-				(n as SessionOptions).TimeZone = f.GetInput("proxy_user");
-				(n as SessionOptions).ApiVersion = f.GetInput("proxy_password");
-				(n as SessionOptions).Culture = f.GetInput("proxy_port");
-				(n as SessionOptions).Referer = f.GetInput("proxy_type");
-				(n as SessionOptions).Scope = f.GetInput("proxy_auto");
-				(n as SessionOptions).Realm = f.GetInput("proxy_authscheme");
-				(n as SessionOptions).Region = f.GetInput("proxy_ssl");
+				(k).Domain = n.Origin;
+				(k).Name = n.TimeZone;
+				(k).Title = n.ApiVersion;
+				(k).Folder = n.Culture;
+				(k).Uri = n.Referer;
+				(k).Format = n.Scope;
+				(k).Template = n.Realm;
+				(k).Locale = n.Region;
+				n.Origin = f.GetInput("proxy_server");
+				n.TimeZone = f.GetInput("proxy_user");
+				n.ApiVersion = f.GetInput("proxy_password");
+				n.Culture = f.GetInput("proxy_port");
+				n.Referer = f.GetInput("proxy_type");
+				n.Scope = f.GetInput("proxy_auto");
+				n.Realm = f.GetInput("proxy_authscheme");
+				n.Region = f.GetInput("proxy_ssl");
 				// The caller must pass this value to RestoreProxySettings, normally in a finally
 				// block, or the proxy values stay on the shared settings after the operation ends.
-				return (RequestSettings) k;
+				return k;
 			}
 			return null;
 		}
@@ -114,16 +114,16 @@ namespace Asn1Codec
 			{
 				return;
 			}
-			var k = ((OperationContext)f).GetSource() as RequestContext;
+			var k = ((OperationContext)f).GetSource();
 			var n = k.GetOutputSettings();
-			(n as SessionOptions).Origin = (j).Domain;
-			(n as SessionOptions).TimeZone = (j).Name;
-			(n as SessionOptions).ApiVersion = (j).Title;
-			(n as SessionOptions).Culture = (j).Folder;
-			(n as SessionOptions).Scope = (j).Format;
-			(n as SessionOptions).Realm = (j).Template;
-			(n as SessionOptions).Region = (j).Locale;
-			(n as SessionOptions).Referer = (j).Uri;
+			n.Origin = (j).Domain;
+			n.TimeZone = (j).Name;
+			n.ApiVersion = (j).Title;
+			n.Culture = (j).Folder;
+			n.Scope = (j).Format;
+			n.Realm = (j).Template;
+			n.Region = (j).Locale;
+			n.Referer = (j).Uri;
 		}
 		internal static void QueueWorker(CallbackBase2 f)
 		{
@@ -138,16 +138,16 @@ namespace Asn1Codec
 			var j = (CallbackBase2) f;
 			try
 			{
-				(j as CallbackBase2).ownerContext = CreateSubContext((j as CallbackBase2).context, j as CallbackBase2);
-				(j as CallbackBase2).ExecuteCall();
+				j.ownerContext = CreateSubContext(j.context, j);
+				j.ExecuteCall();
 			}
 			catch(Exception k)
 			{
-				(j as CallbackBase2).error = (Exception) (object) k;
+				j.error = (Exception) (object) k;
 			}
 			finally
 			{
-				(j as CallbackBase2).completed.Set();
+				j.completed.Set();
 			}
 		}
 		/// <summary>
@@ -160,7 +160,7 @@ namespace Asn1Codec
 			{
 				j[k] = f[k].completed;
 			}
-			WaitHandle.WaitAll(j as WaitHandle[]);
+			WaitHandle.WaitAll(j);
 		}
 		/// <summary>
 		/// Each worker gets its own cloned context whose items go to the callback. This keeps
@@ -171,8 +171,8 @@ namespace Asn1Codec
 			var k = ((OperationContext)f).GetSource();
 			var n = k.CloneContext(new CacheItemSink(j), null, null);
 			var o = k.GetOrAddItem("_input");
-			(o as FeedElement).MergeChildren(k.PeekResultItem(), true);
-			var p = new OperationContext(n as RequestContext);
+			o.MergeChildren(k.PeekResultItem(), true);
+			var p = new OperationContext(n);
 			return p;
 		}
 	}

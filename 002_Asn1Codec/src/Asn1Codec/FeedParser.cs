@@ -130,7 +130,7 @@ namespace Asn1Codec
 
 		public void ProcessEntries(FeedElement tbl, PathNode2 nd)
 		{
-			ObjectStack2 nodes = (ObjectStack2)nd.GetDescendants();
+			ObjectStack2 nodes = nd.GetDescendants();
 			int iX = 0;
 			while(iX < nodes.GetCount())
 			{
@@ -153,7 +153,7 @@ namespace Asn1Codec
 				XmlParser tos = new XmlParser(null, new object());
 				tos.SetBuildDomFlag(true);
 				tos.AppendName(s);
-				PathNode2 hn = (PathNode2) tos.FindNode("/");
+				PathNode2 hn = tos.FindNode("/");
 
 				// A bare "entry" root switches the parser to Atom mode before the walk, so child
 				// names get the "atom:" prefix.
@@ -259,7 +259,7 @@ namespace Asn1Codec
 					i++;
 				}
 
-				ObjectStack2 nodes = (ObjectStack2)nd.GetDescendants();
+				ObjectStack2 nodes = nd.GetDescendants();
 				if(nodes.GetCount() > 0 && bWalkChildren)
 				{
 					int iX = 0;
@@ -304,7 +304,7 @@ namespace Asn1Codec
 		public void OnElement(string strS, string strName, string strValue, bool value)
 		{
 			PathNode2 c = hndHelper.rootNode;
-			FeedElement op = (FeedElement)_parms.Context.PeekSource();
+			FeedElement op = _parms.Context.PeekSource();
 			string tn = c.GetNamespaceValue();
 			string cx = c.GetText();
 			// The atom namespace is added to every record before its fields.
@@ -318,7 +318,7 @@ namespace Asn1Codec
 	                // handler still counts toward the limit.
 	                _cnt++;
 
-					ObjectStack2 nodes = (ObjectStack2)c.GetDescendants();
+					ObjectStack2 nodes = c.GetDescendants();
 
 					int iX = 0;
 					while(iX < nodes.GetCount())
@@ -360,7 +360,7 @@ namespace Asn1Codec
             }
             else if(c.GetParent() != null && MelmeTro.unauth_rst.StringsEqual<string, string>(c.GetParent().GetNamespaceValue(), _parms.Label, 125, 0)) 
             {
-                FeedElement item = (FeedElement)_parms.Context.PeekItem();
+                FeedElement item = _parms.Context.PeekItem();
 
                 if(c.GetDotNetVersionLabel().Equals("info")) {
                     Namespace_Atom_Operation_Info(item, c);
@@ -390,7 +390,7 @@ namespace Asn1Codec
                 iX++;
             }
 
-			ObjectStack2 nodes = (ObjectStack2)nd.GetDescendants();
+			ObjectStack2 nodes = nd.GetDescendants();
 
 			int iX2 = 0;
 			while(iX2 < nodes.GetCount())
@@ -411,7 +411,7 @@ namespace Asn1Codec
                     this.Namespace_Atom_Operation_Info_Attribs("xs:type", nData.conditions, "string", nh, thekey);
                     this.Namespace_Atom_Operation_Info_Attribs("key", nData.conditions, "false", nh, thekey);
 
-                    ArrayListEnumerator hashIT = (ArrayListEnumerator)nh.GetKeyList();
+                    ArrayListEnumerator hashIT = nh.GetKeyList();
                     while(hashIT.HasNext())
                     {
                         string key = (string)hashIT.Next();

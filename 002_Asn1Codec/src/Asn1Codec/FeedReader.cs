@@ -49,7 +49,7 @@ namespace Asn1Codec{
 					} else if (((String)auth).Equals("digest")) {
 						a.SocketHandle=1;
 					}
-					((RequestContext)((OperationContext)ownerContext).GetSource()).RegisterHandler(a);
+					((OperationContext)ownerContext).GetSource().RegisterHandler(a);
 				}
 			}
 

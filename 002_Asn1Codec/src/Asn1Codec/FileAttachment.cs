@@ -35,7 +35,7 @@ namespace Asn1Codec{
       return "";
     }
     public string GetPassword(){
-      return (string)base.GetSourceText();
+      return base.GetSourceText();
     }
     public StreamAdapter GetContentStream(){
       // Returns null while bytes are loaded, so callers can tell a byte source from a

@@ -37,7 +37,7 @@ namespace Asn1Codec {
                 object rfServ;
 
                 rfServ = c.GetService("file.service");
-                file = (OutputStream)((MIRORELFileService)rfServ).Open((string)location, "r", false);
+                file = (OutputStream)((MIRORELFileService)rfServ).Open(location, "r", false);
 
                 parser = new FeedParser(c);
 

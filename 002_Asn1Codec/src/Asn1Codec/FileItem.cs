@@ -149,7 +149,7 @@ namespace Asn1Codec
 		}
 	
 		private static String GetDefaultPath() {
-			return (String) MelmeTro.help.odata.pg_serverjbossmft_rst.CreateTempFilePath(111, 124);
+			return MelmeTro.help.odata.pg_serverjbossmft_rst.CreateTempFilePath(111, 124);
 		}
 	
 		internal static FileItem CreateDefault(String host, String fname) {
@@ -218,7 +218,7 @@ namespace Asn1Codec
 			// the constructor.
 			if (probe.File == null)
 				throw probe.NotFoundError;
-			return (String)SqlSelectStatement.GetFullPath<FileSystemInfo>(probe.File, 'œ', 383);
+			return SqlSelectStatement.GetFullPath<FileSystemInfo>(probe.File, 'œ', 383);
 		}
 	
 		// Return a File object by using the method GetPath

@@ -37,7 +37,7 @@ namespace Asn1Codec
 			}
 			if (ResponseState.FindCharIndex<string>(d, 'f', 'ɇ', 'ɻ') >= 0)
 			{
-				CreateDir(new FileItem(this.ResolvePath(c)).GetFullName() as string);
+				CreateDir(new FileItem(this.ResolvePath(c)).GetFullName());
 			}
 			Stream stream = (Stream)((object)CharClassifier.J<string>(this.ResolvePath(c), fileMode, fileAccess, share, '̸', 843));
 			if (e && ResponseState.FindCharIndex<string>(d, 'w', '\u0086', 'º') >= 0)
@@ -164,7 +164,7 @@ namespace Asn1Codec
 				return;
 			}
 
-			string text = d2.GetFullName() as string;
+			string text = d2.GetFullName();
 
 			bool flag = false;
 

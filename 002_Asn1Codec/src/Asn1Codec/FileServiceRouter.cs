@@ -26,7 +26,7 @@ namespace Asn1Codec
 
         public Stream Open(string strSource, string strMode, bool bFlag)
         {
-            return ((MIRORELFileService) this.agreed(strSource)).Open(strSource, strMode, bFlag);
+            return this.agreed(strSource).Open(strSource, strMode, bFlag);
         }
 
         public Stream OpenWrite(string strSource, string strOutMode, bool bFlag)
@@ -67,7 +67,7 @@ namespace Asn1Codec
 
         public void CreateDir(string strPath)
         {
-            ((MIRORELFileService) this.agreed(strPath)).CreateDir(strPath);
+            this.agreed(strPath).CreateDir(strPath);
         }
 
         public void ReplaceFile(string strSource, string strData)

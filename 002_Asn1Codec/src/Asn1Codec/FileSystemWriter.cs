@@ -38,12 +38,12 @@ namespace Asn1Codec
             object stream = null;
             try
             {
-                string path = StringUtil.P(this.Y, relPath) as string;
+                string path = StringUtil.P(this.Y, relPath);
                 StringUtil.RR(path);
 
                 // The existing file at this path is deleted before the new stream is opened, so
                 // any earlier copy is replaced rather than appended to.
-                string filePath = StringUtil.P(path, fileName) as string;
+                string filePath = StringUtil.P(path, fileName);
                 StringUtil.RY(filePath);
 
                 stream = new FileAccessor(filePath);
@@ -75,7 +75,7 @@ namespace Asn1Codec
         {
             try
             {
-                object folderPath = StringUtil.P(this.Y, directory) as string;
+                object folderPath = StringUtil.P(this.Y, directory);
                 // When the folder does not exist, nothing is deleted and no error is raised.
                 if (StringUtil.RB(folderPath as string))
                 {
@@ -86,9 +86,9 @@ namespace Asn1Codec
                         {
                             // Empty entries in the match list are skipped, so only named files are
                             // deleted.
-                            if (!StringUtil.aR(rel as string))
+                            if (!StringUtil.aR(rel))
                             {
-                                StringUtil.RY(rel as string);
+                                StringUtil.RY(rel);
                             }
                         }
                     }

@@ -198,7 +198,7 @@ internal class FileTransferClient:ProxySocket
       header+"\n\r\n":
       header+"\r\n\r\n";
     int index=text.IndexOf("\r\n\r\n");
-    return (string)BufferHelper.o(text, 0, index+2);
+    return BufferHelper.o(text, 0, index+2);
   }
   internal byte[] EncodeSignature(byte[] data, string prefix, string key)
   {
@@ -213,7 +213,7 @@ internal class FileTransferClient:ProxySocket
     // every byte takes the same width.
     for(int i=0;i<digest.Length;i++)
     {
-      string part=MelmeTro.includes.infoModal_rst.GetPathPart<string>(BufferHelper.Uq(digest[i]&255), 522, 573) as string;
+      string part=MelmeTro.includes.infoModal_rst.GetPathPart<string>(BufferHelper.Uq(digest[i]&255), 522, 573);
       hex=hex+((part.Length==1)?"0"+part:part);
     }
     // The codec is reused. Its output is the encoding of prefix, a space and the digest text.
@@ -480,7 +480,7 @@ internal class FileTransferClient:ProxySocket
   {
     int index=-1;
     int length=0;
-    byte[] terminator=(byte[])this.GetSendPayload();
+    byte[] terminator=this.GetSendPayload();
     // An empty terminator means no reply can ever be split out, so the result is false.
     if(terminator.Length>0)
     {
@@ -489,7 +489,7 @@ internal class FileTransferClient:ProxySocket
     }
     if(index!=-1&&extract)
     {
-      byte[] data=(byte[])this.Buffer.GetBuffer();
+      byte[] data=this.Buffer.GetBuffer();
       this.ResponseText=this.DecodeText(data, 0, index);
       // Removes the reply text together with its terminator, so the next reply starts at index 0.
       this.Buffer.RemoveRange(0, index+length);
@@ -543,7 +543,7 @@ internal class FileTransferClient:ProxySocket
   }
   protected internal virtual string DecodeText(byte[] data, int offset, int count)
   {
-    return (string)BufferHelper.GF(data, offset, count);
+    return BufferHelper.GF(data, offset, count);
   }
   public override void RaiseDataReceived(byte[] data, bool isEnd)
   {

@@ -31,7 +31,7 @@ namespace Asn1Codec
                 string key = infoModal_rst.GetPathPart<string>(tableName, 118, 65);
                 if (uiInputBox_rst.HasKey<Hashtable, object>(ColumnMap, key, 574, 513))
                 {
-                    tableInfo = ColumnMap.Get2(key) as ColumnInfoCollection;
+                    tableInfo = ColumnMap.Get2(key);
                 }
             }
 
@@ -44,7 +44,7 @@ namespace Asn1Codec
                 // Only the first cached row is used; its key values drive the narrowing query.
                 if (data is TypedList<MIRORELItem> && data.GetCount() > 0)
                 {
-                    MIRORELItem ret = (MIRORELItem)data.Get(0);
+                    MIRORELItem ret = data.Get(0);
 
                     if (tableInfo != null && Parser.GetSelect().GetColumns().Size() > 0)
                     {
@@ -68,10 +68,10 @@ namespace Asn1Codec
                             // The flag is cleared before rebuilding so the rebuilt statement reads
                             // the real table rather than the cache again.
                             statement.SetFromLast(false);
-                            ((SqlBuilder)builder).SetStatement(statement);
-                            ((SqlBuilder)builder).SetCriteria(tree.GetSelect().GetCriteria());
+                            builder.SetStatement(statement);
+                            builder.SetCriteria(tree.GetSelect().GetCriteria());
 
-                            ReplaceParser(SqlParser.Parse(((SqlBuilder)builder).Build()));
+                            ReplaceParser(SqlParser.Parse(builder.Build()));
                         }
                     }
                     else
@@ -110,7 +110,7 @@ namespace Asn1Codec
 
             var query = this.GetParser();
 
-            var result = new PagedResultSet(collector, ((SqlParser) query).GetStatement(), ConnectionContext, this);
+            var result = new PagedResultSet(collector, query.GetStatement(), ConnectionContext, this);
 
             return result;
         }
@@ -122,7 +122,7 @@ namespace Asn1Codec
         private TypedList<MIRORELItem> GetOut()
         {
             string tableName = Table == null ? null : Table.GetName();
-            var session = ConnectionContext.GetActiveSession() as ResultSetWrapper;
+            var session = ConnectionContext.GetActiveSession();
             TypedList<MIRORELItem> collection;
 
             if (session != null)
@@ -130,9 +130,9 @@ namespace Asn1Codec
                 // A named table selects that table's last results; otherwise every cached item of
                 // the session is used.
                 if (Table != null && !(StringUtil.aR(tableName)))
-                    collection = (TypedList<MIRORELItem>) session.GetLastResults(tableName);
+                    collection = session.GetLastResults(tableName);
                 else
-                    collection = (TypedList<MIRORELItem>) session.GetItems();
+                    collection = session.GetItems();
             }
             else
             {
@@ -163,7 +163,7 @@ namespace Asn1Codec
 
                     stmt.Append("[").Append(EscapeIdentifier(key)).Append("] = ");
 
-                    type = ParameterBinder.U(tableInfo.DataTypeNameAt(i)) as Type;
+                    type = ParameterBinder.U(tableInfo.DataTypeNameAt(i));
 
                     string value = item.GetAttr(key);
                     long number;

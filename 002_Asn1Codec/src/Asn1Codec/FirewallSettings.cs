@@ -62,7 +62,7 @@ namespace Asn1Codec{
     }
     
     public string GetPassword2(){
-      return base.Y as string;
+      return base.Y;
     }
     
     public int GetRoot(){
@@ -74,7 +74,7 @@ namespace Asn1Codec{
     }
     
     public string GetUser(){
-      return (string)this.V;
+      return this.V;
     }
     
     public bool IsConnected(){

@@ -26,8 +26,8 @@ namespace Asn1Codec
         public void EmitChildren(RequestContext http_res) {
             http_res.NotifyExecutor();
             http_res.SetDepth(m_rst_info.flags);
-            ObjectStack2 templates = (ObjectStack2)m_rst_info.GetDescendants();
-            ArrayListEnumerator cursor = (ArrayListEnumerator)templates.CreateCursor();
+            ObjectStack2 templates = m_rst_info.GetDescendants();
+            ArrayListEnumerator cursor = templates.CreateCursor();
             while (cursor.HasNext()) {
                 PathNode2 curr_formatter = (PathNode2)cursor.Next();
                 ElementBase part = curr_formatter.tag as ElementBase;
@@ -50,8 +50,8 @@ namespace Asn1Codec
 
         private void WriteCode(DefaultCodeBuilder writer) {
             writer.WriteComment("mirorel:first").NewLine();
-            ObjectStack2 templates = (ObjectStack2)m_rst_info.GetDescendants();
-            ArrayListEnumerator cursor = (ArrayListEnumerator)templates.CreateCursor();
+            ObjectStack2 templates = m_rst_info.GetDescendants();
+            ArrayListEnumerator cursor = templates.CreateCursor();
             while (cursor.HasNext()) {
                 PathNode2 curr_formatter = (PathNode2)cursor.Next();
                 ElementBase part = curr_formatter.tag as ElementBase;

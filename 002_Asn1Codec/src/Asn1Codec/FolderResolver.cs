@@ -44,14 +44,14 @@ namespace Asn1Codec
             }
 
             // Matching uses the normalized path, but the remainder is cut from the original path.
-            var tokens = MelmeTro.unauth_rst.NormalizeName<string>(path, 206, 152) as string;
+            var tokens = MelmeTro.unauth_rst.NormalizeName<string>(path, 206, 152);
 
             object enumerator = folders.GetTypedEnumerator();
             try
             {
                 while (((TypedEnumerator<FolderPlaceholder>)enumerator).MoveNext())
                 {
-                    var folder = ((TypedEnumerator<FolderPlaceholder>)enumerator).Current as FolderPlaceholder;
+                    var folder = ((TypedEnumerator<FolderPlaceholder>)enumerator).Current;
                     if (!MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(tokens, folder.Placeholder, 869, 845))
                     {
                         continue;

@@ -23,7 +23,7 @@ namespace Asn1Codec
         private SoapInputParser.CultureCache cultureCache = new SoapInputParser.CultureCache();
         public string GetName()
         {
-            return this.name as String;
+            return this.name;
         }
         
         public void SetName(string value)
@@ -33,12 +33,12 @@ namespace Asn1Codec
         
         public System.Type GetTargetType()
         {
-            return this.targetType as System.Type;
+            return this.targetType;
         }
         
         public void SetTargetType(System.Type value)
         {
-            this.targetType = value as System.Type;
+            this.targetType = value;
         }
         
         /// <summary>
@@ -46,12 +46,12 @@ namespace Asn1Codec
         /// </summary>
         public System.Globalization.CultureInfo GetCulture()
         {
-            return this.culture != null ? this.culture as System.Globalization.CultureInfo : ReflectionResolver.GetCurrentCulture() as System.Globalization.CultureInfo;
+            return this.culture != null ? this.culture : ReflectionResolver.GetCurrentCulture() as System.Globalization.CultureInfo;
         }
         
         public void SetCulture(System.Globalization.CultureInfo value)
         {
-            this.culture = value as System.Globalization.CultureInfo;
+            this.culture = value;
         }
         
         private System.Globalization.CultureInfo culture;
@@ -61,12 +61,12 @@ namespace Asn1Codec
         /// </summary>
         public System.Globalization.CultureInfo GetFormatProvider()
         {
-            return this.cultureCache.Culture != null ? this.cultureCache.Culture as System.Globalization.CultureInfo : RsaEncryptedKey.GetDefaultFormatProvider() as System.Globalization.CultureInfo;
+            return this.cultureCache.Culture != null ? this.cultureCache.Culture : RsaEncryptedKey.GetDefaultFormatProvider() as System.Globalization.CultureInfo;
         }
         
         public void SetFormatProvider(System.Globalization.CultureInfo value)
         {
-            this.cultureCache.Culture = value as System.Globalization.CultureInfo;
+            this.cultureCache.Culture = value;
         }
     }
 }

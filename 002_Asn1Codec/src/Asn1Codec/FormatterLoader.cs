@@ -206,7 +206,7 @@ namespace Asn1Codec
 					throw new MIRORELException("mirorel:load_function", "The function type '" + typeName + "' could not be found.");
 				}
 				
-				MethodInfo method = (type as TypeBinding).FindMethod(functionName, argTypes) as MethodInfo;
+				MethodInfo method = (type as TypeBinding).FindMethod(functionName, argTypes);
 				if (method == null)
 				{
 					throw new MIRORELException("mirorel:load_function", "The function '" + functionName + "' could not be found.");

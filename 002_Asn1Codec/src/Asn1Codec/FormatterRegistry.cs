@@ -109,7 +109,7 @@ public class FormatterRegistry
         }
 
         // ContainsKey is checked before Get2, so a known name never falls through to FormatterRegistry2.
-        return (Type)(n.ContainsKey(s) ? n.Get2(s) : SqlFunctions.FormatterRegistry2.GetFormatterType(s));
+        return (n.ContainsKey(s) ? n.Get2(s) : SqlFunctions.FormatterRegistry2.GetFormatterType(s));
     }
     
     /// <summary>

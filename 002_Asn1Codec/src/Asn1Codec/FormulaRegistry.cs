@@ -23,7 +23,7 @@ namespace Asn1Codec
         /// </summary>
         public EvdeFen.Sql.IFormula FindFormula(string name)
         {
-            string key = MelmeTro.unauth_rst.NormalizeName<string>(name, 710, 656) as string;
+            string key = MelmeTro.unauth_rst.NormalizeName<string>(name, 710, 656);
             object formula;
             if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(store.o, key, 379, 324)) {
                 formula = store.o.Get2(key);
@@ -39,7 +39,7 @@ namespace Asn1Codec
         /// </summary>
         public EvdeFen.Sql.SqlValue FindValue(string name)
         {
-            string key = MelmeTro.unauth_rst.NormalizeName<string>(name, 855, 769) as string;
+            string key = MelmeTro.unauth_rst.NormalizeName<string>(name, 855, 769);
             object value;
             if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(constants, key, 319, 256)) {
                 value = constants.Get2(key);
@@ -115,7 +115,7 @@ namespace Asn1Codec
                     // cache.
                     if (column is EvdeFen.Sql.SqlFormulaColumn || column is EvdeFen.Sql.SqlOperationColumn) {
                         if (!StringUtil.aR(tableName)) {
-                            string key = MelmeTro.includes.infoModal_rst.GetPathPart<string>(tableName, 909, 954) as string;
+                            string key = MelmeTro.includes.infoModal_rst.GetPathPart<string>(tableName, 909, 954);
                             if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(tables, key, 479, 480)) {
                                 tableInfo = tables.Get2(key);
                             } else {

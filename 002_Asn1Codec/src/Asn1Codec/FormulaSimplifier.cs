@@ -32,7 +32,7 @@ namespace Asn1Codec
                     if (parameter == null)
                         continue;
 
-                    result = HasOperation(parameter as SqlExpression);
+                    result = HasOperation(parameter);
 
                     if (result)
                         break;
@@ -59,7 +59,7 @@ namespace Asn1Codec
                 var left = criteria.GetLeft();
                 var right = criteria.GetRight();
 
-                if (HasOperation(left as SqlExpression) || HasOperation(right as SqlExpression))
+                if (HasOperation(left) || HasOperation(right))
                     result = true;
             }
             else if (node is SqlCondition)
@@ -89,25 +89,25 @@ namespace Asn1Codec
 
                 var left = criteria.GetLeft();
 
-                if (HasOperation(left as SqlExpression))
+                if (HasOperation(left))
                 {
                     OperationExpressionRewriter rewriter = new OperationExpressionRewriter();
-                    rewriter.TryRewrite(left as SqlExpression);
+                    rewriter.TryRewrite(left);
                     left = rewriter.GetRewritten();
                 }
 
                 var right = criteria.GetRight();
 
-                if (HasOperation(right as SqlExpression))
+                if (HasOperation(right))
                 {
                     OperationExpressionRewriter rewriter = new OperationExpressionRewriter();
-                    rewriter.TryRewrite((SqlExpression)right);
+                    rewriter.TryRewrite(right);
                     right = rewriter.GetRewritten();
                 }
 
                 // Operator, custom operator and escape are copied over, so only the operands
                 // differ from the input.
-                result = new SqlCriteria(left as SqlExpression, criteria.GetOperator(), criteria.GetCustomOp(), (SqlExpression)right, criteria.GetEscape());
+                result = new SqlCriteria(left, criteria.GetOperator(), criteria.GetCustomOp(), right, criteria.GetEscape());
             }
             else if (node is SqlCondition)
             {
@@ -121,21 +121,21 @@ namespace Asn1Codec
                 {
                     if (ConditionHasOperation((SqlConditionNode)(left as SqlExpression)))
                     {
-                        left = RewriteCondition((SqlConditionNode)(left as SqlExpression));
+                        left = RewriteCondition((SqlConditionNode)left);
                     }
                 }
 
                 var right = condition.GetRight();
 
-                if ((right as SqlExpression) is SqlConditionNode)
+                if (right is SqlConditionNode)
                 {
-                    if (ConditionHasOperation((SqlConditionNode)(right as SqlExpression)))
+                    if (ConditionHasOperation((SqlConditionNode)right))
                     {
-                        right = RewriteCondition((SqlConditionNode)(right as SqlExpression));
+                        right = RewriteCondition((SqlConditionNode)right);
                     }
                 }
 
-                result = new SqlCondition(left as SqlExpression, condition.GetLogicOp(), (SqlExpression)right);
+                result = new SqlCondition(left, condition.GetLogicOp(), right);
             }
 
             return (SqlConditionNode)result;
@@ -270,14 +270,14 @@ namespace Asn1Codec
                             // The new aggregate shares the old parameter collection, so Set
                             // changes the original aggregate's argument too.
                             aggregate = new SqlFormulaColumn("MAX", aggregate.GetAlias(), aggregate.GetParameters());
-                            aggregate.GetParameters().Set(0, (SqlExpression)inner);
+                            aggregate.GetParameters().Set(0, inner);
                         }
                         else if (StringUtil.ru("MAX", aggregate.GetColumnName()))
                         {
                             aggregate = new SqlFormulaColumn("MIN", aggregate.GetAlias(), aggregate.GetParameters());
-                            aggregate.GetParameters().Set(0, (SqlExpression)inner);
+                            aggregate.GetParameters().Set(0, inner);
                         }
-                        else aggregate.GetParameters().Set(0, (SqlExpression)inner);
+                        else aggregate.GetParameters().Set(0, inner);
 
                         // The NEGATE's parameter collection now holds the aggregate, giving
                         // NEGATE(MAX(x)) for MIN(NEGATE(x)).

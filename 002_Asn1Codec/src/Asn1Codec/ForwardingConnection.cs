@@ -106,7 +106,7 @@ namespace Asn1Codec
         {
             if(next != null)
             {
-                return next.GetCatalogs() as string[];
+                return next.GetCatalogs();
             } else {
                 throw ErrorFactory2.Y("ConnectionException", "Invalid object name '{0}'.", new object[] { "Catalog" });
             }
@@ -271,7 +271,7 @@ namespace Asn1Codec
                 }
             }
 
-            return (SpInfo[])procedures.ToArrayOf(typeof(SpInfo));
+            return procedures.ToArrayOf(typeof(SpInfo));
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace Asn1Codec
             SpParameterInfo[] result;
             if(parameters.GetCount() > 0)
             {
-                result = (SpParameterInfo[])parameters.ToArrayOf(typeof(SpParameterInfo));
+                result = parameters.ToArrayOf(typeof(SpParameterInfo));
             } else if(next != null) {
                 result = next.GetProcedureParameters(catalog, schema, procedure);
             } else {
@@ -416,7 +416,7 @@ namespace Asn1Codec
         /// </summary>
         public override IResultSet ExecuteQuery(SQLQuery query, QueryParameterCollection parameters, int options)
         {
-            SqlParser parser = query.GetQuery() as SqlParser;
+            SqlParser parser = query.GetQuery();
             CheckUpdatable(parser);
             // Parameters are bound into the parsed statement unless the alpha option is set.
             // Datetime values then use the configured source format, by default ISO-8601 with
@@ -507,7 +507,7 @@ namespace Asn1Codec
                 {
                     SqlCommandExecutor executor = new SqlCommandExecutor(connection);
                     Hashtable inputs = executor.BuildParameters(parser, commandType, parameters);
-                    return base.ExecuteQueryInternal(query, parameters, options, filePath, inputs as ObjectHashtable) as IResultSet;
+                    return base.ExecuteQueryInternal(query, parameters, options, filePath, inputs as ObjectHashtable);
                 }
             }
 
@@ -731,7 +731,7 @@ namespace Asn1Codec
                 columns.Add(column);
             }
 
-            return (ColumnInfo[])columns.ToArrayOf(typeof(ColumnInfo));
+            return columns.ToArrayOf(typeof(ColumnInfo));
         }
 
         private ScriptDocument LoadScript(string path)
@@ -750,7 +750,7 @@ namespace Asn1Codec
         {
             MelmeTro.MIRORELItem info = RowFactory.i();
             ScriptDocument document = LoadScript(path);
-            OperationInfo operation = document.RootKeyWord.GetInfo() as OperationInfo;
+            OperationInfo operation = document.RootKeyWord.GetInfo();
             if(operation != null)
             {
                 info.SetAttr("mirorel:methods", operation.methods);
@@ -758,7 +758,7 @@ namespace Asn1Codec
                 info.SetAttr("mirorel:description", operation.description);
                 if(operation.otherAttributes != null && operation.otherAttributes.GetCount() > 0)
                 {
-                    ArrayListEnumerator keys = operation.otherAttributes.GetKeyList() as ArrayListEnumerator;
+                    ArrayListEnumerator keys = operation.otherAttributes.GetKeyList();
                     while(keys.HasNext())
                     {
                         string key = (string)keys.Next();
@@ -771,7 +771,7 @@ namespace Asn1Codec
             {
                 for(int i = 0; i < document.RootElement.GetChildTotal(); i++)
                 {
-                    PathNode2 node = document.RootElement.GetChildAt(i) as PathNode2;
+                    PathNode2 node = document.RootElement.GetChildAt(i);
                     if(node == null || !(node.tag is KeywordBase))
                     {
                         continue;
@@ -779,7 +779,7 @@ namespace Asn1Codec
 
                     for(int k = 0; k < node.GetChildTotal(); k++)
                     {
-                        PathNode2 child = node.GetChildAt(k) as PathNode2;
+                        PathNode2 child = node.GetChildAt(k);
                         if(child == null || !(child.tag is SetElement))
                         {
                             continue;
@@ -787,7 +787,7 @@ namespace Asn1Codec
 
                         string attribute = null;
                         string value = null;
-                        IEnumerator conditions = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(child.conditions, '\u032E', 809) as IEnumerator;
+                        IEnumerator conditions = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(child.conditions, '\u032E', 809);
                         try
                         {
                             while(conditions.MoveNext())
@@ -842,7 +842,7 @@ namespace Asn1Codec
             if(directory != null && !MelmeTro.unauth_rst.StringsEqual<string, string>(directory, "", 114, 15))
             {
                 DirectoryInfo directoryInfo = new DirectoryInfo(directory);
-                FileInfo[] fileInfos = BreakOutsideLoopException.K<string, DirectoryInfo>(directoryInfo, "*.*", '\u03D4', 953) as FileInfo[];
+                FileInfo[] fileInfos = BreakOutsideLoopException.K<string, DirectoryInfo>(directoryInfo, "*.*", '\u03D4', 953);
                 for(int i = 0; i < fileInfos.Length; i++)
                 {
                     FileInfo file = fileInfos[i];
@@ -865,7 +865,7 @@ namespace Asn1Codec
                         MelmeTro.MIRORELItem item = enumerator.Current;
                         string fullPath = item.GetAttr("mirorel:fullpath");
                         ScriptDocument document = LoadScript(fullPath);
-                        OperationInfo operation = document.RootKeyWord.GetInfo() as OperationInfo;
+                        OperationInfo operation = document.RootKeyWord.GetInfo();
                         if(operation != null)
                         {
                             item.SetAttr("mirorel:methods", operation.methods);
@@ -873,7 +873,7 @@ namespace Asn1Codec
                             item.SetAttr("mirorel:description", operation.description);
                             if(operation.otherAttributes != null && operation.otherAttributes.GetCount() > 0)
                             {
-                                ArrayListEnumerator keys = operation.otherAttributes.GetKeyList() as ArrayListEnumerator;
+                                ArrayListEnumerator keys = operation.otherAttributes.GetKeyList();
                                 while(keys.HasNext())
                                 {
                                     string key = (string)keys.Next();
@@ -1022,7 +1022,7 @@ namespace Asn1Codec
                 }
             }
 
-            return (TableInfo[])tables.ToArrayOf(typeof(TableInfo));
+            return tables.ToArrayOf(typeof(TableInfo));
         }
 
         /// <summary>
@@ -1043,7 +1043,7 @@ namespace Asn1Codec
                 key.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(table.GetSchemaName(), ".", 302, '\u0117'));
             }
 
-            string tableName = table.GetExtraInfo("InternalTableName") as string;
+            string tableName = table.GetExtraInfo("InternalTableName");
             if(tableName == null)
             {
                 tableName = table.GetTableName();
@@ -1107,7 +1107,7 @@ namespace Asn1Codec
                     throw ErrorFactory2.Y("ConnectionException", "Invalid method {0} found in the script.", new object[] { methods });
                 }
             } else {
-                string[] parts = StringUtil.gy(methods, true, ", ") as string[];
+                string[] parts = StringUtil.gy(methods, true, ", ");
                 for(int i = 0; i < parts.Length; i++)
                 {
                     EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(methodList, MelmeTro.unauth_rst.NormalizeName<string>(parts[i], 849, 775), 181, '\u00A3');
@@ -1142,7 +1142,7 @@ namespace Asn1Codec
             string schemaName = connection.GetSchemaName();
             if(ConfigReader.i.GetConfigAsBoolean(DbOptions.SupportsMultipleCatalogs) && ConfigReader.i.GetConfigAsBoolean(DbOptions.SupportsMultipleSchemas))
             {
-                string[] catalogNames = connection.B() as string[];
+                string[] catalogNames = connection.B();
                 int count = catalogNames == null ? 1 : catalogNames.Length;
                 for(int i = 0; i < count; i++)
                 {
@@ -1156,7 +1156,7 @@ namespace Asn1Codec
                         }
                     }
 
-                    SchemaInfo[] catalogSchemas = connection.x(currentCatalog) as SchemaInfo[];
+                    SchemaInfo[] catalogSchemas = connection.x(currentCatalog);
                     for(int k = 0; catalogSchemas != null && k < catalogSchemas.Length; k++)
                     {
                         SchemaInfo info = catalogSchemas[k];
@@ -1169,7 +1169,7 @@ namespace Asn1Codec
                     }
                 }
             } else if(ConfigReader.i.GetConfigAsBoolean(DbOptions.SupportsMultipleCatalogs)) {
-                string[] catalogNames = connection.B() as string[];
+                string[] catalogNames = connection.B();
                 if(catalogNames != null && catalogNames.Length > 0)
                 {
                     for(int i = 0; i < catalogNames.Length; i++)
@@ -1181,7 +1181,7 @@ namespace Asn1Codec
                     }
                 }
             } else if(ConfigReader.i.GetConfigAsBoolean(DbOptions.SupportsMultipleSchemas)) {
-                SchemaInfo[] catalogSchemas = connection.x(catalogName) as SchemaInfo[];
+                SchemaInfo[] catalogSchemas = connection.x(catalogName);
                 for(int k = 0; catalogSchemas != null && k < catalogSchemas.Length; k++)
                 {
                     SchemaInfo info = catalogSchemas[k];
@@ -1199,7 +1199,7 @@ namespace Asn1Codec
                 schemas.Add(new SchemaInfo(catalogName, schemaName, null));
             }
 
-            return (SchemaInfo[])schemas.ToArray();
+            return schemas.ToArray();
         }
 
         private TypedList<MelmeTro.MIRORELItem> GetEmbeddedInfoItems(string name)
@@ -1219,7 +1219,7 @@ namespace Asn1Codec
                     continue;
                 }
 
-                TypedList<MelmeTro.MIRORELItem> results = this.ExecuteCore(null, null, 0, embeddedName, inputs, 1, LookupMode.x) as TypedList<MelmeTro.MIRORELItem>;
+                TypedList<MelmeTro.MIRORELItem> results = this.ExecuteCore(null, null, 0, embeddedName, inputs, 1, LookupMode.x);
                 MelmeTro.MIRORELItem info;
                 if(results.GetCount() > 0)
                 {

@@ -110,7 +110,7 @@ namespace Asn1Codec
 			}
 
 			buffer.SetInt24At(0, header.ByteBuffer == null ? 0 : header.ByteBuffer.Length);
-			return buffer.ToArray() as byte[];
+			return buffer.ToArray();
 		}
 
 		public virtual void Deserialize(byte[] data)

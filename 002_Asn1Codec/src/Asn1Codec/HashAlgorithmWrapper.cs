@@ -83,7 +83,7 @@ namespace Asn1Codec
 			// The listener slot is cleared first and then set. A null or non-matching listener
 			// therefore leaves the slot null and events are dropped.
 			listenerState.Entity = empty as EntitySetOwner;
-			listenerState.Entity = listener as EntitySetOwner;
+			listenerState.Entity = listener;
 			try
 			{
 				// The wrapper is passed twice, so the transform reports its events back through

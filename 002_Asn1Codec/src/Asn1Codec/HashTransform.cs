@@ -196,7 +196,7 @@ namespace Asn1Codec
             }
             catch (IOException ex)
             {
-                throw new OpmlException(104, (string)MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 31, '&'));
+                throw new OpmlException(104, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 31, '&'));
             }
             finally
             {
@@ -313,13 +313,13 @@ namespace Asn1Codec
         {
             if (reader.r("HashSize") && reader.i())
             {
-                return (string)ColumnVisitor.ConcatToString<object, object>("", (object)this.ThrowPendingErrors(), SessionBase.ReadErrorCode, 337);
+                return ColumnVisitor.ConcatToString<object, object>("", (object)this.ThrowPendingErrors(), SessionBase.ReadErrorCode, 337);
             }
             else if (reader.r("SHA3Version"))
             {
                 if (reader.i())
                 {
-                    return (string)ColumnVisitor.ConcatToString<object, object>("", (object)this.ProcessedCount, 390, 458);
+                    return ColumnVisitor.ConcatToString<object, object>("", (object)this.ProcessedCount, 390, 458);
                 }
                 else
                 {
@@ -330,7 +330,7 @@ namespace Asn1Codec
             {
                 if (reader.i())
                 {
-                    return (string)ColumnVisitor.ConcatToString<object, object>("", (object)this.context.IsReady, HmacSha224, 64);
+                    return ColumnVisitor.ConcatToString<object, object>("", (object)this.context.IsReady, HmacSha224, 64);
                 }
                 else
                 {
@@ -485,49 +485,49 @@ namespace Asn1Codec
                         break;
                     case 10:
                         {
-                            this.context.hasher = (KeyedHashAlgorithm)CryptoHelper.CreateKeyedHashAlgorithm("hmacmd5");
+                            this.context.hasher = CryptoHelper.CreateKeyedHashAlgorithm("hmacmd5");
                             this.context.Depth = 1;
                         }
 
                         break;
                     case 16:
                         {
-                            this.context.hasher = (KeyedHashAlgorithm)CryptoHelper.CreateKeyedHashAlgorithm("hmacripemd160");
+                            this.context.hasher = CryptoHelper.CreateKeyedHashAlgorithm("hmacripemd160");
                             this.context.Depth = 1;
                         }
 
                         break;
                     case 11:
                         {
-                            this.context.hasher = CryptoHelper.CreateKeyedHashAlgorithm("hmacsha1") as KeyedHashAlgorithm;
+                            this.context.hasher = CryptoHelper.CreateKeyedHashAlgorithm("hmacsha1");
                             this.context.Depth = 1;
                         }
 
                         break;
                     case 13:
                         {
-                            this.context.hasher = (KeyedHashAlgorithm)CryptoHelper.CreateKeyedHashAlgorithm("hmacsha256");
+                            this.context.hasher = CryptoHelper.CreateKeyedHashAlgorithm("hmacsha256");
                             this.context.Depth = 1;
                         }
 
                         break;
                     case 14:
                         {
-                            this.context.hasher = (KeyedHashAlgorithm)CryptoHelper.CreateKeyedHashAlgorithm("hmacsha384");
+                            this.context.hasher = CryptoHelper.CreateKeyedHashAlgorithm("hmacsha384");
                             this.context.Depth = 1;
                         }
 
                         break;
                     case 15:
                         {
-                            this.context.hasher = (KeyedHashAlgorithm)CryptoHelper.CreateKeyedHashAlgorithm("hmacsha512");
+                            this.context.hasher = CryptoHelper.CreateKeyedHashAlgorithm("hmacsha512");
                             this.context.Depth = 1;
                         }
 
                         break;
                     case 12:
                         {
-                            this.context.hasher = CryptoHelper.CreateKeyedHashAlgorithm("hmacsha224") as KeyedHashAlgorithm;
+                            this.context.hasher = CryptoHelper.CreateKeyedHashAlgorithm("hmacsha224");
                             this.context.Depth = 1;
                         }
 
@@ -597,7 +597,7 @@ namespace Asn1Codec
                     }
                     catch (FileNotFoundException ex)
                     {
-                        throw new OpmlException(305, (string)MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 382, '\u0147'));
+                        throw new OpmlException(305, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("An I/O exception has occurred: ", OpmlException.GetErrorText(ex), 382, '\u0147'));
                     }
                 }
                 else

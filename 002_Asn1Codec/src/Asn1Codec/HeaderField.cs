@@ -31,7 +31,7 @@ namespace Asn1Codec
 
 		public string GetValue()
 		{
-			return (string)this.valueHolder.Payload;
+			return this.valueHolder.Payload;
 		}
 
 		public void SetValue(string str_Value)

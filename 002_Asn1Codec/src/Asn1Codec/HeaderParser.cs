@@ -53,7 +53,7 @@ namespace Asn1Codec
             cursor = new Bzip2InputStream.HeaderLineCursor();
             cursor.M = 0; cursor.x = 0; length = 0; cursor.u = null;
             value = ""; name = "";
-            cursor.u = (char[])CharArrays.i<string>(line, 'Ġ', 'ō'); length = cursor.u.Length;
+            cursor.u = CharArrays.i<string>(line, 'Ġ', 'ō'); length = cursor.u.Length;
         }
 
         /// <summary>

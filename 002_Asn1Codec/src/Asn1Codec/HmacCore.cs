@@ -35,7 +35,7 @@ namespace Asn1Codec
 			Clock.c(outer, 0, outerInput as byte[], 0, HmacCore.BlockSize);
 			Clock.c(innerHash as byte[], 0, outerInput as byte[], HmacCore.BlockSize, (innerHash as byte[]).Length);
 			object result = ReplaySocket.ComputeKeyedHash<HashAlgorithm>(algorithm, outerInput as byte[], 248, 242);
-			return (object)result as byte[];
+			return result as byte[];
 		}
 
         internal static byte[] NormalizeKey(HashAlgorithm algorithm, byte[] key)
@@ -50,8 +50,8 @@ namespace Asn1Codec
 			}
 			padded = new Byte[HmacCore.BlockSize];
 			Clock.c(key, 0, padded as byte[], 0, MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(HmacCore.BlockSize, key.Length, 639, 'Ƀ'));
-			result = (object)padded as byte[];
-			return (object)result as byte[];
+			result = padded as byte[];
+			return result as byte[];
 		}
 
 		public HmacCore()

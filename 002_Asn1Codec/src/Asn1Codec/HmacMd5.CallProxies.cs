@@ -21,7 +21,7 @@ namespace Asn1Codec
 				{
 					if (packets[i].BufferType == 1 && packets[i].cbBuffer > 0)
 					{
-						NativeMethods.CopyMemory(start + end, (byte*)packets[i].pvBuffer, packets[i].cbBuffer);
+						NativeMethods.CopyMemory(start + end, packets[i].pvBuffer, packets[i].cbBuffer);
 						end += packets[i].cbBuffer;
 					}
 				}
@@ -31,7 +31,7 @@ namespace Asn1Codec
 					if (packets[i].BufferType == 5 && packets[i].cbBuffer > 0)
 					{
 						extra = packets[i].cbBuffer;
-						NativeMethods.CopyMemory(start + end, (byte*)packets[i].pvBuffer, extra);
+						NativeMethods.CopyMemory(start + end, packets[i].pvBuffer, extra);
 					}
 				}
 				offset = end;

@@ -24,20 +24,20 @@ namespace Asn1Codec {
         }
         private string target;
         public string GetAddress() {
-            return (string)state.Name;
+            return state.Name;
         }
         public string GetTarget() {
             return target;
         }
         private int hopIndex;
         public int GetLatency() {
-            return (int)state.Position;
+            return state.Position;
         }
         public int GetHopIndex() {
             return hopIndex;
         }
         public string GetHostName() {
-            return (string)state.Alias;
+            return state.Alias;
         }
         public void SetAddress(string value) {
             state.Name = value;

@@ -30,7 +30,7 @@ namespace Asn1Codec
 			{
 				IComparable result = (IComparable)c.GetAttr(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(((object)array as string[])[i], "#1", 54, '\u000F'));
 
-				object text2 = (string)text;
+				object text2 = text;
 				text = MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
 				{
 					(string)text2,

@@ -79,14 +79,14 @@ namespace Asn1Codec
         /// text.
         /// </summary>
         private void CollectValuelessKeys() {
-            string query = MelmeTro.help.odata.CalviLia_p_SSLServerCert_rst.GetUriPart<Uri>(MelmeTro.ApiOps.CallStackKeeper.P<HttpRequest>(state.request, 781, '͝'), 963, 958) as string;
+            string query = MelmeTro.help.odata.CalviLia_p_SSLServerCert_rst.GetUriPart<Uri>(MelmeTro.ApiOps.CallStackKeeper.P<HttpRequest>(state.request, 781, '͝'), 963, 958);
             // An empty query leaves the list empty, so lookups fall through to the other
             // collections.
             if (NameValidator.N<string>(query, 625, 'ɋ')) {
                 return;
             }
             // Drops the leading '?' before splitting the query into pairs.
-            query = SyncStatusTable.SubstringFrom<string>(query, 1, 728, 725) as string;
+            query = SyncStatusTable.SubstringFrom<string>(query, 1, 728, 725);
             string[] pairs = (string[])SqliteAdoDialect.SplitByChars<string>(query, new char[] { '&' }, 'ώ', 957);
             for (int i = 0; i < pairs.Length; i++) {
                 string[] parts = (string[])SqliteAdoDialect.SplitByChars<string>(pairs[i], new char[] { '=' }, 'Ŗ', 293);
@@ -125,7 +125,7 @@ namespace Asn1Codec
                 + TextHelper.GetCount<NameObjectCollectionBase>(EvdeFen.Functions.ABS.P<HttpRequest>(state.request, 49, '\u0004'), 'ǳ', 394);
             string[] keys = new string[count];
             int index = 0;
-            IEnumerator enumerator = (IEnumerator)MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(state.items, 'ψ', 975);
+            IEnumerator enumerator = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(state.items, 'ψ', 975);
             try {
                 while (enumerator.MoveNext()) {
                     keys[index++] = (string)enumerator.Current;
@@ -165,7 +165,7 @@ namespace Asn1Codec
             List<string> values = new List<string>();
             string[] result;
             if (RsaReaderKey.LookupValue<string, NameValueCollection>(EvdeFen.Functions.ABS.P<HttpRequest>(state.request, 311, 'Ă'), name, 960, 'Έ') != null) {
-                result = MirorelCallKeyword.GetQueryValues<NameValueCollection, string>(EvdeFen.Functions.ABS.P<HttpRequest>(state.request, 537, 'Ȭ'), name, 256, 349) as string[];
+                result = MirorelCallKeyword.GetQueryValues<NameValueCollection, string>(EvdeFen.Functions.ABS.P<HttpRequest>(state.request, 537, 'Ȭ'), name, 256, 349);
             } else {
                 if (ResultSetAdapter.ProbeState<ArrayList, object>(state.items, name, 655, 682)) {
                     values.Add("");
@@ -257,7 +257,7 @@ namespace Asn1Codec
             return CacheChecker.F<HttpRequest>(state.request, '\u0091', 138);
         }
         public string GetFormValue(string name) {
-            return (string)EvdeFen.ADO.ADODataAdapterImpl.Q<string, HttpRequest>(state.request, name, 532, 637);
+            return EvdeFen.ADO.ADODataAdapterImpl.Q<string, HttpRequest>(state.request, name, 532, 637);
         }
         public string[] GetServerVariableNames() {
             return (string[])PrimaryUserIdPacket.P<NameValueCollection>(EvdeFen.Functions.ABS.P<HttpRequest>(state.request, 496, 'ǅ'), 888, '͋');

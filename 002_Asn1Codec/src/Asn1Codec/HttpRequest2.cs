@@ -1114,7 +1114,7 @@ namespace Asn1Codec
 
                     if (state.g != null && state.g.GetCount() > 0) {
                         TextBuilder headers = new TextBuilder();
-                        ArrayListEnumerator keys = (ArrayListEnumerator)state.g.GetKeyList();
+                        ArrayListEnumerator keys = state.g.GetKeyList();
                         while (keys.HasNext())
                         {
                             string key = (string)keys.Next();
@@ -1821,7 +1821,7 @@ namespace Asn1Codec
 
                     if (testValidateURL.IndexOf('?') > 0 && testValidateURL.Length > testValidateURL.IndexOf('?')) {
                         string query = ByteConverter.SubstringFrom(testValidateURL, testValidateURL.IndexOf('?') + 1);
-                        TypedStack<string> rawExpected = (TypedStack<string>)StringUtil.ce(StringUtil.FA(query, "&"));
+                        TypedStack<string> rawExpected = StringUtil.ce(StringUtil.FA(query, "&"));
                         for (int i = 0; i < rawExpected.GetCount(); i++) {
                             expectedParams.Add(StringUtil.ac((string)rawExpected[i]));
                         }
@@ -1830,7 +1830,7 @@ namespace Asn1Codec
 
                     if (submittedUrl.IndexOf('?') > 0 && submittedUrl.Length > submittedUrl.IndexOf('?')) {
                         string query = ByteConverter.SubstringFrom(submittedUrl, submittedUrl.IndexOf('?') + 1);
-                        TypedStack<string> rawSubmitted = (TypedStack<string>)StringUtil.ce(StringUtil.FA(query, "&"));
+                        TypedStack<string> rawSubmitted = StringUtil.ce(StringUtil.FA(query, "&"));
                         for (int i = 0; i < rawSubmitted.GetCount(); i++) {
                             submittedParams.Add(StringUtil.ac((string)rawSubmitted[i]));
                         }
@@ -2191,7 +2191,7 @@ namespace Asn1Codec
 
         private string getPostFieldData(ObjectHashtable fields) {
             TextBuilder chars = new TextBuilder();
-            ArrayListEnumerator keys = (ArrayListEnumerator)fields.GetKeyList();
+            ArrayListEnumerator keys = fields.GetKeyList();
             while (keys.HasNext()) {
                 string fieldName = (string)keys.Next();
 
@@ -2250,7 +2250,7 @@ namespace Asn1Codec
 
         private static string HashTable2String(ObjectHashtable param) {
             TextBuilder postQuery = new TextBuilder();
-            ArrayListEnumerator keys = (ArrayListEnumerator)param.GetKeyList();
+            ArrayListEnumerator keys = param.GetKeyList();
             while (keys.HasNext()) {
                 string fieldName = (string)keys.Next();
                 object fieldValue = param.Get(fieldName);

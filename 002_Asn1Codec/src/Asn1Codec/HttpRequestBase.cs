@@ -165,7 +165,7 @@ public abstract class HttpRequestBase : IDocumentStore
 		string query;
 		TextBuilder builder;
 		builder = new TextBuilder();
-		keys = (ArrayListEnumerator) values.GetKeyList();
+		keys = values.GetKeyList();
 		while (keys.HasNext())
 		{
 			string key;
@@ -178,7 +178,7 @@ public abstract class HttpRequestBase : IDocumentStore
 			builder.Append("=");
 			builder.Append(StringUtil.aa((string) values.Get(key)));
 		}
-		query = (string) ValueHelper2.ConvertToString<object>(builder, 'ˇ', 740);
+		query = ValueHelper2.ConvertToString<object>(builder, 'ˇ', 740);
 		return query;
 	}
 
@@ -206,7 +206,7 @@ public abstract class HttpRequestBase : IDocumentStore
 		KerberosSpn = context.GetInput("kerberosspn");
 		KerberosRealm = context.GetInput("kerberosrealm");
 		KerberosKdc = context.GetInput("kerberoskdc");
-		cookieNames = RequestContext.GetInputItem().ListAttrs("cookie:*") as string[];
+		cookieNames = RequestContext.GetInputItem().ListAttrs("cookie:*");
 		if (cookieNames != null)
 		{
 			index = 0;

@@ -84,7 +84,7 @@ namespace Asn1Codec
             if (h < 0)
             {
                 f[(int)this.MaxBits] += (short)(h / 2);
-                f[(int)(this.MaxBits - 1)] -= (short)(h / 2);
+                f[(this.MaxBits - 1)] -= (short)(h / 2);
             }
             try
             {
@@ -115,8 +115,8 @@ namespace Asn1Codec
         {
             int num = 0;
             int num2 = 0;
-            int num3 = (int)(this.MaxBits + 100 - 1);
-            while (num3 >= (int)(this.MaxBits + 1))
+            int num3 = (this.MaxBits + 100 - 1);
+            while (num3 >= (this.MaxBits + 1))
             {
                 if (num2 % 2 != 0)
                 {
@@ -202,11 +202,11 @@ namespace Asn1Codec
         private void AssignSingleCode()
         {
             int e = 0;
-            while (e < (int)this.Frequencies.Length && this.Frequencies[e] == 0)
+            while (e < this.Frequencies.Length && this.Frequencies[e] == 0)
             {
                 e++;
             }
-            if (e != (int)this.Frequencies.Length)
+            if (e != this.Frequencies.Length)
             {
                 this.CodeLengths[e] = 1;
             }

@@ -100,7 +100,7 @@ sealed internal partial class IConfigReader
 
     public string GetText()
     {
-        return (settings.Text) as string;
+        return settings.Text;
     }
 
     public Boolean IsFlagOnly()
@@ -115,17 +115,17 @@ sealed internal partial class IConfigReader
 
     public string GetKey()
     {
-        return (key as string);
+        return key;
     }
 
     public string GetValue()
     {
-        return (value as string);
+        return value;
     }
 
     public string GetValueAsText()
     {
-        return (value as string);
+        return value;
     }
 
     public Boolean ParseBool()

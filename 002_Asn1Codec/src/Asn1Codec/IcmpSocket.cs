@@ -409,15 +409,15 @@ namespace Asn1Codec {
 					if (bl)
 					{
 						IPEndPoint ep = (IPEndPoint) CombinedHashAlgorithm.GetLocalEndPoint<Socket>(socket, '\u001F', 33);
-						addressBytes = (byte[]) BlockAccessor.ReadAddressBytes<IPAddress>(InflaterStream.GetEndpointAddress<IPEndPoint>(ep, 957, 903), '˧', 675);
+						addressBytes = BlockAccessor.ReadAddressBytes<IPAddress>(InflaterStream.GetEndpointAddress<IPEndPoint>(ep, 957, 903), '˧', 675);
 					}
 					else
 					{
-						addressBytes = (byte[]) BlockAccessor.ReadAddressBytes<IPAddress>(localAddress, 'Ē', 342);
+						addressBytes = BlockAccessor.ReadAddressBytes<IPAddress>(localAddress, 'Ē', 342);
 					}
 
 					ArrayCopier.s<Array, Array>(addressBytes, 0, chSourceEndpoint, 0, addressBytes.Length, '±', 189);
-					addressBytes = (byte[]) BlockAccessor.ReadAddressBytes<IPAddress>(remoteAddress, 'È', 140);
+					addressBytes = BlockAccessor.ReadAddressBytes<IPAddress>(remoteAddress, 'È', 140);
 					ArrayCopier.s<Array, Array>(addressBytes, 0, chSourceEndpoint, 16, addressBytes.Length, 'χ', 971);
 
 					BufferHelper.GJ(headerBytes.Length, chSourceEndpoint, 32);
@@ -711,17 +711,17 @@ namespace Asn1Codec {
 				ArrayCopier.s<Array, Array>(IntStack.ToBytes(0, 43, 100), 0, packet, 2, 2, 'ā', 269);
 
 				byte[] pseudoHeader = new byte[40];
-				byte[] addressBytes = (byte[]) BlockAccessor.ReadAddressBytes<IPAddress>(SchemaDataAccess.ParseIpAddress<string>(source, 13, 'o'), 'ť', 289);
+				byte[] addressBytes = BlockAccessor.ReadAddressBytes<IPAddress>(SchemaDataAccess.ParseIpAddress<string>(source, 13, 'o'), 'ť', 289);
 				ArrayCopier.s<Array, Array>(addressBytes, 0, pseudoHeader, 0, addressBytes.Length, '͌', 832);
 
 				bl = CombinedHashAlgorithm.GetLocalEndPoint<Socket>(socket, 'ϐ', 1006) != null;
 				if (bl)
 				{
 					IPEndPoint ep = (IPEndPoint) CombinedHashAlgorithm.GetLocalEndPoint<Socket>(socket, 'ʣ', 669);
-					addressBytes = (byte[]) BlockAccessor.ReadAddressBytes<IPAddress>(InflaterStream.GetEndpointAddress<IPEndPoint>(ep, 314, 256), 'ϟ', 923);
+					addressBytes = BlockAccessor.ReadAddressBytes<IPAddress>(InflaterStream.GetEndpointAddress<IPEndPoint>(ep, 314, 256), 'ϟ', 923);
 				}
 				else
-				addressBytes = (byte[]) BlockAccessor.ReadAddressBytes<IPAddress>(localAddress, '϶', 946);
+				addressBytes = BlockAccessor.ReadAddressBytes<IPAddress>(localAddress, '϶', 946);
 
 				ArrayCopier.s<Array, Array>(addressBytes, 0, pseudoHeader, 16, addressBytes.Length, '̫', 807);
 

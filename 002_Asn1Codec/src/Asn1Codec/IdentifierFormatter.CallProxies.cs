@@ -4,7 +4,7 @@ namespace Asn1Codec
 	{
 		internal static string GetExceptionMessage<T0>(T0 exception, char seed, int key) where T0 : MelmeTro.MIRORELException
 		{
-		    return exception.GetMessage() as string;
+		    return exception.GetMessage();
 		}
 	}
 }

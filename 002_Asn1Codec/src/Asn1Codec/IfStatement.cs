@@ -66,12 +66,12 @@ namespace Asn1Codec
             element = node;
             elseBranch = null;
 
-            ArrayListEnumerator attributes = (ArrayListEnumerator)element.conditions.CreateCursor();
+            ArrayListEnumerator attributes = element.conditions.CreateCursor();
             while (attributes.HasNext())
             {
                 SettingEntry attribute = (SettingEntry)attributes.Next();
-                string name = attribute.GetKey() as string;
-                string text = attribute.GetValue() as string;
+                string name = attribute.GetKey();
+                string text = attribute.GetValue();
 
                 if (ByteConverter.EqualsOrdinalIgnoreCase(name, "attr"))
                 {
@@ -184,8 +184,8 @@ namespace Asn1Codec
 
             if (Evaluate(context))
             {
-                ObjectStack2 children = (ObjectStack2)element.GetDescendants();
-                ArrayListEnumerator cursor = (ArrayListEnumerator)children.CreateCursor();
+                ObjectStack2 children = element.GetDescendants();
+                ArrayListEnumerator cursor = children.CreateCursor();
                 while (cursor.HasNext())
                 {
                     PathNode2 child = (PathNode2)cursor.Next();
@@ -462,8 +462,8 @@ namespace Asn1Codec
 
             EmitHeader(builder);
 
-            ObjectStack2 children = (ObjectStack2)element.GetDescendants();
-            ArrayListEnumerator cursor = (ArrayListEnumerator)children.CreateCursor();
+            ObjectStack2 children = element.GetDescendants();
+            ArrayListEnumerator cursor = children.CreateCursor();
             while (cursor.HasNext())
             {
                 PathNode2 child = (PathNode2)cursor.Next();

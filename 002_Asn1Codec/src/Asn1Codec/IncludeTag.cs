@@ -16,12 +16,12 @@ namespace Asn1Codec {
             IEnumerable attributes = node.owner.emptyText;
             state.kjj = attributes as string;
 
-            ArrayListEnumerator iter = (ArrayListEnumerator)node.conditions.CreateCursor();
+            ArrayListEnumerator iter = node.conditions.CreateCursor();
             var resolvelocal = false;
             while (iter.HasNext()) {
                 var current = (SettingEntry)iter.Next();
-                var key = current.GetKey() as string;
-                var value = current.GetValue() as string;
+                var key = current.GetKey();
+                var value = current.GetValue();
                 if (MelmeTro.includes.infoModal_rst.GetPathPart<string>(key, 1023, 968).StartsWith("file")
                     || MelmeTro.includes.infoModal_rst.GetPathPart<string>(key, 121, 78).StartsWith("document")) {
                     state.S = new FormatParser(value, node);
@@ -150,12 +150,12 @@ namespace Asn1Codec {
                     }
 
                     string colLan = cname;
-                    string colScheme = Utilities2.ToMirorelName(cname) as string;
+                    string colScheme = Utilities2.ToMirorelName(cname);
 
                     if (scriptProcess != null) {
-                        ProfileEntry p = (ProfileEntry)Utilities2.ResolveFile(scriptProcess, cname);
-                        colScheme = p.Value as string;
-                        colLan = p.Name as string;
+                        ProfileEntry p = Utilities2.ResolveFile(scriptProcess, cname);
+                        colScheme = p.Value;
+                        colLan = p.Name;
                     }
 
                     // A forced compile uses the working directory as the scheme, overriding both
@@ -165,7 +165,7 @@ namespace Asn1Codec {
                     }
 
                     try {
-                        var s = Utilities2.ResolveFullPath(cname) as string;
+                        var s = Utilities2.ResolveFullPath(cname);
                         if (Utilities2.IsEmpty(s)) {
                             s = cname;
                         }

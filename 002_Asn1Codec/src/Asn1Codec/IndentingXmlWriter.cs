@@ -456,7 +456,7 @@ namespace Asn1Codec {
     /// </summary>
     NamespaceDeclaration FindNamespace(string ac, string ad, bool af) {
       for (int ag = 0; ag < base.ProcessDescriptor.Count(); ag++) {
-        NamespaceDeclaration ap = (NamespaceDeclaration)((NamedValueSet)base.ProcessDescriptor.PeekAt(ag)).FindItem(ac);
+        NamespaceDeclaration ap = ((NamedValueSet)base.ProcessDescriptor.PeekAt(ag)).FindItem(ac);
         if (ap != null) {
           if (ap.MatchesUri(ad)) {
             return ap;

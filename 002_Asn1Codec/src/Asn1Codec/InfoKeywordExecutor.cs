@@ -28,7 +28,7 @@ namespace Asn1Codec
 
             TypedHashtable<string, string> @others = new();
             SessionHelper.CreateKeyword(pending.Handler.GetParent());
-            ArrayListEnumerator extensions2 = (ArrayListEnumerator)pending.Handler.conditions.CreateCursor();
+            ArrayListEnumerator extensions2 = pending.Handler.conditions.CreateCursor();
             while (extensions2.HasNext())
             {
                 SettingEntry ext = (SettingEntry)extensions2.Next();
@@ -100,18 +100,18 @@ namespace Asn1Codec
                 TextBuilder cs = new TextBuilder();
                 // Values are escaped, so a value containing a quote or angle bracket keeps the
                 // markup built here well formed.
-                _ = cs.Append("<mirorel:info description=\"").Append(Utilities2.XmlEscape(@desc as string));
+                _ = cs.Append("<mirorel:info description=\"").Append(Utilities2.XmlEscape(@desc));
                 _ = cs.Append("\" keywords=\"").Append(Utilities2.XmlEscape(@keywords));
-                _ = cs.Append("\" title=\"").Append(Utilities2.XmlEscape(@title as string));
-                _ = cs.Append("\" treatas=\"").Append(Utilities2.XmlEscape(@treatas as string));
+                _ = cs.Append("\" title=\"").Append(Utilities2.XmlEscape(@title));
+                _ = cs.Append("\" treatas=\"").Append(Utilities2.XmlEscape(@treatas));
                 _ = cs.Append("\" url=\"").Append(Utilities2.XmlEscape(@url));
-                _ = cs.Append("\" properties=\"").Append(Utilities2.XmlEscape(@properties as string));
+                _ = cs.Append("\" properties=\"").Append(Utilities2.XmlEscape(@properties));
                 _ = cs.Append("\" compileoptions=\"").Append(Utilities2.XmlEscape(@compileoptions));
                 _ = cs.Append("\" connection=\"").Append(Utilities2.XmlEscape(@connection));
-                _ = cs.Append("\" restrictuser=\"").Append(Utilities2.XmlEscape(@restrictuser as string));
+                _ = cs.Append("\" restrictuser=\"").Append(Utilities2.XmlEscape(@restrictuser));
                 _ = cs.Append("\" restrictrole=\"").Append(Utilities2.XmlEscape(@restrictrole));
 
-                ArrayListEnumerator it = (ArrayListEnumerator)others.GetKeyList();
+                ArrayListEnumerator it = others.GetKeyList();
                 while (it.HasNext())
                 {
                     string attr = (string)it.Next();
@@ -129,7 +129,7 @@ namespace Asn1Codec
 
                 _ = cs.Append(">");
                 System.Collections.ArrayList children = pending.Handler.GetDescendants();
-                ArrayListEnumerator iterator = (ArrayListEnumerator)((ObjectStack2)(object)children).CreateCursor();
+                ArrayListEnumerator iterator = ((ObjectStack2)(object)children).CreateCursor();
                 while (iterator.HasNext())
                 {
                     PathNode2 child = (PathNode2)iterator.Next();

@@ -331,7 +331,7 @@ namespace Asn1Codec {
                 catch (System.IO.FileNotFoundException e) { throw new LocalizedException(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot open file: ", StringUtil.cP(e), 650, 'ʳ')); }
             }
             else {
-				os = (OutputStream) StringUtil.K(context, fileName, true);
+				os = StringUtil.K(context, fileName, true);
 			}
             try
             {
@@ -428,7 +428,7 @@ namespace Asn1Codec {
 				try { input = new LockHandle(path); } 
 				catch (System.IO.FileNotFoundException e) { throw new LocalizedException(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot open file: ", StringUtil.cP(e), 833, '\u0378')); }
             } else {
-				input = (OutputStream) StringUtil.h(context, path);
+				input = StringUtil.h(context, path);
 			}
             try {
                 return ReadStream(input as OutputStream);
@@ -456,7 +456,7 @@ namespace Asn1Codec {
 			// The new IniFile already holds the default section, which collects every line before
 			// the first header.
 			IniFile ini = new IniFile();
-			string text = StringUtil.Fz(StringUtil.B(input), "utf-8") as string;
+			string text = StringUtil.Fz(StringUtil.B(input), "utf-8");
 			// Splitting on "\n" only; a trailing "\r" from CRLF files is removed by the per-line
 			// call below.
 			string[] lines = StringUtil.gy(text, false, "\n") as string[];
@@ -574,7 +574,7 @@ namespace Asn1Codec {
             if (strval == null)
             {
                 // A null input gives the text of an empty builder rather than null.
-                result = (string) ValueHelper2.ConvertToString<object>(v, 'Ŧ', 325);
+                result = ValueHelper2.ConvertToString<object>(v, 'Ŧ', 325);
             }
             else
             {

@@ -235,7 +235,7 @@ namespace Asn1Codec
 				// header line.
 				text.Append(StringUtil.ebs);	// EOL
 			}
-			return (string) ValueHelper2.ConvertToString<object>(text, 'Ñ', 242);
+			return ValueHelper2.ConvertToString<object>(text, 'Ñ', 242);
 		}
 
 		/// <summary>

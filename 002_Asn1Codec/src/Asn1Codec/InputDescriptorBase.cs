@@ -312,11 +312,11 @@ namespace Asn1Codec
 		{
 			if (!StringUtil.aR(context.GetInput("provider")))
 			{
-				return (string)StringUtil.aI(context.GetInput("provider"));
+				return StringUtil.aI(context.GetInput("provider"));
 			}
 			else
 			{
-				return (string)StringUtil.aI(context.GetInput("driver"));
+				return StringUtil.aI(context.GetInput("driver"));
 			}
 		}
 
@@ -328,7 +328,7 @@ namespace Asn1Codec
 
 		protected internal string GetUser(MelmeTro.MIRORELContext context)
 		{
-			return (string)context.GetInput("user");
+			return context.GetInput("user");
 		}
 
 		protected internal string GetPassword(MelmeTro.MIRORELContext context)
@@ -345,24 +345,24 @@ namespace Asn1Codec
 
 		protected internal string GetTransactionId(MelmeTro.MIRORELContext context)
 		{
-			string s = (string)context.GetInput("transactionid");
+			string s = context.GetInput("transactionid");
 			return s;
 		}
 
 		protected internal string GetTransactionAction(MelmeTro.MIRORELContext context)
 		{
-			string s = (string)context.GetInput("transactionaction");
+			string s = context.GetInput("transactionaction");
 			return s;
 		}
 
 		protected internal string GetFeed(MelmeTro.MIRORELContext context)
 		{
-			return (string)context.GetInput("feed");
+			return context.GetInput("feed");
 		}
 
 		protected internal string GetBlobOutPath(MelmeTro.MIRORELContext context)
 		{
-			return (string)context.GetInput("bloboutpath");
+			return context.GetInput("bloboutpath");
 		}
 
 		protected internal int GetReturnValueType(int dbType, MelmeTro.MIRORELContext context)
@@ -436,12 +436,12 @@ namespace Asn1Codec
 
 		protected internal string GetTableName(MelmeTro.MIRORELContext context)
 		{
-			return (string)StringUtil.aI(context.GetInput(InputDescriptorBase.TableName));
+			return StringUtil.aI(context.GetInput(InputDescriptorBase.TableName));
 		}
 
 		protected internal string GetSchemaName(MelmeTro.MIRORELContext context)
 		{
-			string schema = (string)context.GetInput(InputDescriptorBase.SchemaName);
+			string schema = context.GetInput(InputDescriptorBase.SchemaName);
 			return schema;
 		}
 
@@ -537,7 +537,7 @@ namespace Asn1Codec
 					typeMap.Put(key.ToLower(), typeCode);
 				}
 			}
-			return typeMap as ObjectHashtable;
+			return typeMap;
 		}
 
 		private ObjectHashtable BuildValueMap(int dbType, string prefix, MelmeTro.MIRORELContext context)
@@ -558,13 +558,13 @@ namespace Asn1Codec
 						string value = (string)attributes.Get(key);
 						if ( StringUtil.aR(value) )
 						{
-							value = (string)StringUtil.RG(dbType);
+							value = StringUtil.RG(dbType);
 						}
 						valueMap.Put(key, value);
 					}
 				}
 			}
-			return valueMap as ObjectHashtable;
+			return valueMap;
 		}
 
 		/// <summary>
@@ -624,7 +624,7 @@ namespace Asn1Codec
 
 		protected internal ObjectHashtable GetOperatorMap(MelmeTro.MIRORELContext context)
 		{
-			object map = (ObjectHashtable)this.BuildNamedMap(context, "op", true);
+			object map = this.BuildNamedMap(context, "op", true);
 			return map as ObjectHashtable;
 		}
 
@@ -655,15 +655,15 @@ namespace Asn1Codec
 					// before the name is lower-cased.
 					if ( idn )
 					{
-						(map as ObjectHashtable).Put(((string)StringUtil.aI(attrName)).ToLower(), (string)StringUtil.aI((string)attrValue));
+						map.Put(StringUtil.aI(attrName).ToLower(), StringUtil.aI((string)attrValue));
 					}
 					else
 					{
-						(map as ObjectHashtable).Put(((string)attrName).ToLower(), (string)attrValue);
+						map.Put(attrName.ToLower(), (string)attrValue);
 					}
 				}
 			}
-			return map as ObjectHashtable;
+			return map;
 		}
 
 		protected internal string[] GetParamValues(MelmeTro.MIRORELContext context)
@@ -684,11 +684,11 @@ namespace Asn1Codec
 		{
 			string[] typeNames = this.GetIndexedAttributes(context, "paramtype");
 			int[] typeCodes = new int[((string[])typeNames).Length];
-			for (int i = 0; i < ((string[])typeNames).Length; i++)
+			for (int i = 0; i < typeNames.Length; i++)
 			{
-				typeCodes[i] = this.GetParamTypeCode(dbType, ((string[])typeNames)[i]);
+				typeCodes[i] = this.GetParamTypeCode(dbType, typeNames[i]);
 			}
-			return typeCodes as int[];
+			return typeCodes;
 		}
 
 		/// <summary>
@@ -703,7 +703,7 @@ namespace Asn1Codec
 			{
 				values[i] = context.GetInputItem().GetAttr(prefix, i);
 			}
-			return values as string[];
+			return values;
 		}
 
 		/// <summary>
@@ -722,8 +722,8 @@ namespace Asn1Codec
 				return new string[]{};
 			}
 			string[] parts = ((string)input).Split(',');
-			string[] trimmed = new string[((string[])parts).Length];
-			for(int i=0;i<((string[])parts).Length;i++)
+			string[] trimmed = new string[parts.Length];
+			for(int i=0;i<parts.Length;i++)
 			{
 				trimmed[i] = parts[i].Trim();
 			}

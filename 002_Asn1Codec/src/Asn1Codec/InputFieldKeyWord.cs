@@ -5,9 +5,9 @@ namespace Asn1Codec
 		FeedElement ResponseWriter3.Parse(RequestContext c, HttpRequestWrapper d) { return this.PopulateInput(c, d); }
 		public FeedElement PopulateInput(RequestContext c, HttpRequestWrapper d)
 		{
-			FeedElement data = (FeedElement)c.GetOrAddItem("_input");
+			FeedElement data = c.GetOrAddItem("_input");
 			data.ys("*");
-			string[] variable = (string[])d.GetAllKeys();
+			string[] variable = d.GetAllKeys();
 			for (int i = 0; i < variable.Length; i++)
 			{
 				string name = variable[i];
@@ -16,7 +16,7 @@ namespace Asn1Codec
 				{
 					continue;
 				}
-				string[] strArray = (string[])d.GetValues(name);
+				string[] strArray = d.GetValues(name);
 				flag = !(strArray.Length == 0);
 				if (!flag)
 				{

@@ -18,8 +18,8 @@ namespace Asn1Codec {
 			if (count == capacity) {
 				capacity *= 2;
 				int[] e = new int[capacity];
-				Array.Copy(items, 0, (int[])e, 0, count);
-				items = (int[]) e;
+				Array.Copy(items, 0, e, 0, count);
+				items = e;
 			}
 		}
 
@@ -36,7 +36,7 @@ namespace Asn1Codec {
 			byte[] j = null;
 			if (((e ^ f) - 79) == 0)
 				j = System.BitConverter.GetBytes(d);
-			return (byte[]) j;
+			return j;
 		}
 	}
 }

@@ -17,10 +17,10 @@ namespace Asn1Codec
 				public override void WriteTo(BerCodec writer)
 				{
 						var content = new BerCodec();
-						this.Header.WriteTo(content as BerCodec);
-						this.Name.WriteTo(content as BerCodec);
-						(content as BerCodec).SetIdentifier(expectedTag);
-						writer.WriteContentPart((content as BerCodec).BuildContentPart());
+						this.Header.WriteTo(content);
+						this.Name.WriteTo(content);
+						content.SetIdentifier(expectedTag);
+						writer.WriteContentPart(content.BuildContentPart());
 				}
 
 				protected internal override int ReadContent(byte[] data, int offset)

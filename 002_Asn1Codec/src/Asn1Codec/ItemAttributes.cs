@@ -30,7 +30,7 @@ internal sealed class ItemAttributes
         // Copy everything.
         ItemAttributes copy = new ItemAttributes(orig.IsCaseSensitive());
 
-        ArrayListEnumerator keys = (ArrayListEnumerator)Utilities2.GetBridge(orig.attributes);
+        ArrayListEnumerator keys = Utilities2.GetBridge(orig.attributes);
 
         while (keys.HasNext()) {
             string name = (string)keys.Next();
@@ -51,7 +51,7 @@ internal sealed class ItemAttributes
             return;
         }
 
-        ArrayListEnumerator keys = (ArrayListEnumerator)Utilities2.GetBridge(item.attributes);
+        ArrayListEnumerator keys = Utilities2.GetBridge(item.attributes);
 
         while (keys.HasNext())
         {
@@ -111,7 +111,7 @@ internal sealed class ItemAttributes
         {
             prefixHolder.State = new ObjectStack2();
         }
-        return prefixHolder.State as ObjectStack2;
+        return prefixHolder.State;
     }
 
     public void SetValueList(ObjectStack2 db)
@@ -124,7 +124,7 @@ internal sealed class ItemAttributes
     /// </summary>
     public void ExportMatchingAttributes(ParseState filter, ObjectHashtable target, bool silent)
     {
-        ArrayListEnumerator keys = (ArrayListEnumerator)Utilities2.GetBridge(attributes);
+        ArrayListEnumerator keys = Utilities2.GetBridge(attributes);
         while (keys.HasNext())
         {
             bool matchnamespace = false;
@@ -246,7 +246,7 @@ internal sealed class ItemAttributes
     /// </summary>
     public bool SetAttributeValue(string name, string value, bool strict)
     {
-        ParseState parsed = (ParseState)Utilities2.ParseEndpointWith(name, caseSensitive);
+        ParseState parsed = Utilities2.ParseEndpointWith(name, caseSensitive);
         if (parsed == null)
         {
             if (!strict)
@@ -390,7 +390,7 @@ internal sealed class ItemAttributes
             return;
         }
 
-        ParseState parsed = (ParseState)Utilities2.ParseEndpointWith(name, caseSensitive);
+        ParseState parsed = Utilities2.ParseEndpointWith(name, caseSensitive);
         if (parsed == null)
         {
             throw new MIRORELException("mirorel:item", (string)(object)MessageFormatter.FormatMessage<string, string, string>("Invalid attribute name: '", name, "'.", 'Ɠ', 447));
@@ -461,7 +461,7 @@ internal sealed class ItemAttributes
     public override string ToString()
     {
         TextBuilder builder = new TextBuilder();
-        ArrayListEnumerator keys = (ArrayListEnumerator)Utilities2.GetBridge(attributes);
+        ArrayListEnumerator keys = Utilities2.GetBridge(attributes);
         while (keys.HasNext())
         {
             string name = (string)keys.Next();

@@ -38,12 +38,12 @@ namespace Asn1Codec
 
 		public string GetTitle()
 		{
-			return this.Title as string;
+			return this.Title;
 		}
 
 		public string GetLabel()
 		{
-			return this.Label as string;
+			return this.Label;
 		}
 
 		public bool IsHiddenItem()
@@ -60,7 +60,7 @@ namespace Asn1Codec
 
 		public string GetKind()
 		{
-			return this.Kind as string;
+			return this.Kind;
 		}
 
 		/// <summary>

@@ -293,7 +293,7 @@ namespace Asn1Codec {
      AddHeaderParameter(ptr as EntryList, "x5t#S256", this.x5tS256.o(), 2);
     }
     if (izn.Q.Q() > 0) {
-     AddHeaderParameter(ptr as EntryList, "x5c", (string) izn.Q.o(), 2);
+     AddHeaderParameter(ptr as EntryList, "x5c", izn.Q.o(), 2);
     }
     if (this.iv.Q() > 0) {
      // The IV and tag are binary, so they are encoded to text before going into the header; the

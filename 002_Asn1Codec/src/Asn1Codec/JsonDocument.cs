@@ -153,7 +153,7 @@ namespace Asn1Codec
                 }
             }
             ObjectHashtable result = new ObjectHashtable(capacity);
-            ArrayListEnumerator keys = (ArrayListEnumerator)source.GetKeyList();
+            ArrayListEnumerator keys = source.GetKeyList();
             while (keys.HasNext())
             {
                 string key = (string)keys.Next();

@@ -117,22 +117,22 @@ namespace Asn1Codec
 
                 // Names other than these four keep their text after the "fn " prefix, and the
                 // column is still rebuilt below with that same name.
-                if ("UCASE".Equals(functionName as string))
+                if ("UCASE".Equals(functionName))
                 {
                     functionName = "UPPER";
                 }
-                else if ("LCASE".Equals((string)functionName))
+                else if ("LCASE".Equals(functionName))
                 {
                     functionName = "LOWER";
                 }
-                else if ("TIMESTAMPADD".Equals(functionName as string))
+                else if ("TIMESTAMPADD".Equals(functionName))
                 {
                     functionName = "DATEADD";
                     // The date functions also need their first argument, the interval keyword,
                     // rewritten to a native date part.
                     SetPartArguments(parms);
                 }
-                else if ("TIMESTAMPDIFF".Equals(functionName as string))
+                else if ("TIMESTAMPDIFF".Equals(functionName))
                 {
                     functionName = "DATEDIFF";
                     SetPartArguments(parms);
@@ -140,16 +140,16 @@ namespace Asn1Codec
 
                 // Rebuilding keeps the alias, the parameters (possibly rewritten in place) and the
                 // OVER clause, so only the name changes.
-                if (!"".Equals(functionName as string))
+                if (!"".Equals(functionName))
                 {
-                    column = new SqlFormulaColumn((string)functionName, column.GetAlias(), parms as SqlCollection<SqlExpression>, ((SqlFormulaColumn)column).GetOverClause());
+                    column = new SqlFormulaColumn(functionName, column.GetAlias(), parms, ((SqlFormulaColumn)column).GetOverClause());
                 }
             }
 
             // The base visit runs after the rewrite, so it sees the rebuilt column and not the
             // original.
             var cstReloc = base.Visit(column);
-            return cstReloc as EvdeFen.Sql.SqlColumn;
+            return cstReloc;
         }
 
         protected override EvdeFen.Sql.SqlConditionNode Visit(SqlConditionNode node)
@@ -162,7 +162,7 @@ namespace Asn1Codec
             }
 
             var cstReloc = base.Visit(node);
-            return cstReloc as EvdeFen.Sql.SqlConditionNode;
+            return cstReloc;
         }
 
         protected internal virtual EvdeFen.Sql.SqlConditionNode RewriteDateLiteralCriteria(SqlCriteria criteria)
@@ -190,17 +190,17 @@ namespace Asn1Codec
                 {
                     if (left is SqlExpression && left is SqlFormulaColumn)
                     {
-                        var leftHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)(left as SqlExpression), DataContext);
+                        var leftHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)left, DataContext);
                         if (leftHandler != null)
                         {
-                            firstValue = (leftHandler as DateLiteralHandler).GetEnd();
+                            firstValue = leftHandler.GetEnd();
                             leftIsLiteral = true;
                         }
                     }
 
                     if (right is SqlExpression && right is SqlFormulaColumn)
                     {
-                        var rightHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)(right as SqlExpression), DataContext);
+                        var rightHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)right, DataContext);
                         if (rightHandler != null)
                         {
                             secondValue = rightHandler.GetStart();
@@ -212,11 +212,11 @@ namespace Asn1Codec
                     {
                         // With the literal on the left the operator becomes SMALLER_EQUAL, so a
                         // value equal to the range end still passes.
-                        result = new SqlCriteria(firstValue as SqlExpression, ComparisonType.SMALLER_EQUAL, criteria.GetCustomOp(), (SqlExpression)right, criteria.GetEscape());
+                        result = new SqlCriteria(firstValue as SqlExpression, ComparisonType.SMALLER_EQUAL, criteria.GetCustomOp(), right, criteria.GetEscape());
                     }
                     else if (!leftIsLiteral && rightIsLiteral)
                     {
-                        result = new SqlCriteria(left as SqlExpression, operatorType, criteria.GetCustomOp(), secondValue as SqlExpression, criteria.GetEscape());
+                        result = new SqlCriteria(left, operatorType, criteria.GetCustomOp(), secondValue as SqlExpression, criteria.GetEscape());
                     }
                     else if (leftIsLiteral && rightIsLiteral)
                     {
@@ -227,31 +227,31 @@ namespace Asn1Codec
                 {
                     if (left is SqlExpression && left is SqlFormulaColumn)
                     {
-                        var leftHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)(left as SqlExpression), DataContext);
+                        var leftHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)left, DataContext);
                         if (leftHandler != null)
                         {
-                            firstValue = (leftHandler as DateLiteralHandler).GetStart();
+                            firstValue = leftHandler.GetStart();
                             leftIsLiteral = true;
                         }
                     }
 
                     if (right is SqlExpression && right is SqlFormulaColumn)
                     {
-                        var rightHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)(right as SqlExpression), DataContext);
+                        var rightHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)right, DataContext);
                         if (rightHandler != null)
                         {
-                            secondValue = (rightHandler as DateLiteralHandler).GetEnd();
+                            secondValue = rightHandler.GetEnd();
                             rightIsLiteral = true;
                         }
                     }
 
                     if (leftIsLiteral && !rightIsLiteral)
                     {
-                        result = new SqlCriteria(firstValue as SqlExpression, operatorType, criteria.GetCustomOp(), (SqlExpression)right, criteria.GetEscape());
+                        result = new SqlCriteria(firstValue as SqlExpression, operatorType, criteria.GetCustomOp(), right, criteria.GetEscape());
                     }
                     else if (!leftIsLiteral && rightIsLiteral)
                     {
-                        result = new SqlCriteria(left as SqlExpression, ComparisonType.BIGGER_EQUAL, criteria.GetCustomOp(), secondValue as SqlExpression, criteria.GetEscape());
+                        result = new SqlCriteria(left, ComparisonType.BIGGER_EQUAL, criteria.GetCustomOp(), secondValue as SqlExpression, criteria.GetEscape());
                     }
                     else if (leftIsLiteral && rightIsLiteral)
                     {
@@ -262,11 +262,11 @@ namespace Asn1Codec
                 {
                     if (left is SqlExpression && left is SqlFormulaColumn)
                     {
-                        var leftHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)(SqlExpression)left, DataContext);
+                        var leftHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)left, DataContext);
                         if (leftHandler != null)
                         {
                             firstValue = leftHandler.GetStart();
-                            secondValue = (leftHandler as DateLiteralHandler).GetEnd();
+                            secondValue = leftHandler.GetEnd();
                             leftIsLiteral = true;
                         }
                     }
@@ -275,11 +275,11 @@ namespace Asn1Codec
                     // side's, but that case throws below anyway.
                     if (right is SqlExpression && right is SqlFormulaColumn)
                     {
-                        var rightHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)(right as SqlExpression), DataContext);
+                        var rightHandler = DateLiteralRegistry.FindHandler((SqlFormulaColumn)right, DataContext);
                         if (rightHandler != null)
                         {
-                            firstValue = (rightHandler as DateLiteralHandler).GetStart();
-                            secondValue = (rightHandler as DateLiteralHandler).GetEnd();
+                            firstValue = rightHandler.GetStart();
+                            secondValue = rightHandler.GetEnd();
                             rightIsLiteral = true;
                         }
                     }
@@ -288,15 +288,15 @@ namespace Asn1Codec
                     {
                         // The range is built on the non-literal side whichever side the literal
                         // was on, so the column always ends up on the left of the new criteria.
-                        var lowerCriteria = new SqlCriteria((SqlExpression)right, ComparisonType.BIGGER_EQUAL, criteria.GetCustomOp(), (SqlExpression)firstValue, criteria.GetEscape());
-                        var upperCriteria = new SqlCriteria(right as SqlExpression, ComparisonType.SMALLER, criteria.GetCustomOp(), secondValue as SqlExpression, criteria.GetEscape());
-                        result = new SqlCondition(lowerCriteria as SqlCriteria, SqlLogicalOperator.And, (SqlCriteria)upperCriteria);
+                        var lowerCriteria = new SqlCriteria(right, ComparisonType.BIGGER_EQUAL, criteria.GetCustomOp(), (SqlExpression)firstValue, criteria.GetEscape());
+                        var upperCriteria = new SqlCriteria(right, ComparisonType.SMALLER, criteria.GetCustomOp(), secondValue as SqlExpression, criteria.GetEscape());
+                        result = new SqlCondition(lowerCriteria, SqlLogicalOperator.And, upperCriteria);
                     }
                     else if (!leftIsLiteral && rightIsLiteral)
                     {
-                        var lowerCriteria = new SqlCriteria((SqlExpression)left, ComparisonType.BIGGER_EQUAL, criteria.GetCustomOp(), firstValue as SqlExpression, criteria.GetEscape());
-                        var upperCriteria = new SqlCriteria((SqlExpression)left, ComparisonType.SMALLER, criteria.GetCustomOp(), secondValue as SqlExpression, criteria.GetEscape());
-                        result = new SqlCondition(lowerCriteria as SqlCriteria, SqlLogicalOperator.And, upperCriteria as SqlCriteria);
+                        var lowerCriteria = new SqlCriteria(left, ComparisonType.BIGGER_EQUAL, criteria.GetCustomOp(), firstValue as SqlExpression, criteria.GetEscape());
+                        var upperCriteria = new SqlCriteria(left, ComparisonType.SMALLER, criteria.GetCustomOp(), secondValue as SqlExpression, criteria.GetEscape());
+                        result = new SqlCondition(lowerCriteria, SqlLogicalOperator.And, upperCriteria);
                     }
                     else if (leftIsLiteral && rightIsLiteral)
                     {
@@ -314,7 +314,7 @@ namespace Asn1Codec
             }
 
             var cstReloc = criteria as EvdeFen.Sql.SqlConditionNode;
-            return cstReloc as EvdeFen.Sql.SqlConditionNode;
+            return cstReloc;
         }
 
         /// <summary>
@@ -338,39 +338,39 @@ namespace Asn1Codec
 
                 string datePart = "";
 
-                if ("SQL_TSI_FRAC_SECOND".Equals((string)intervalName))
+                if ("SQL_TSI_FRAC_SECOND".Equals(intervalName))
                 {
                     datePart = "microsecond";
                 }
-                else if ("SQL_TSI_SECOND".Equals((string)intervalName))
+                else if ("SQL_TSI_SECOND".Equals(intervalName))
                 {
                     datePart = "second";
                 }
-                else if ("SQL_TSI_MINUTE".Equals((string)intervalName))
+                else if ("SQL_TSI_MINUTE".Equals(intervalName))
                 {
                     datePart = "minute";
                 }
-                else if ("SQL_TSI_HOUR".Equals((string)intervalName))
+                else if ("SQL_TSI_HOUR".Equals(intervalName))
                 {
                     datePart = "hour";
                 }
-                else if ("SQL_TSI_DAY".Equals((string)intervalName))
+                else if ("SQL_TSI_DAY".Equals(intervalName))
                 {
                     datePart = "day";
                 }
-                else if ("SQL_TSI_WEEK".Equals((string)intervalName))
+                else if ("SQL_TSI_WEEK".Equals(intervalName))
                 {
                     datePart = "week";
                 }
-                else if ("SQL_TSI_MONTH".Equals((string)intervalName))
+                else if ("SQL_TSI_MONTH".Equals(intervalName))
                 {
                     datePart = "month";
                 }
-                else if ("SQL_TSI_QUARTER".Equals((string)intervalName))
+                else if ("SQL_TSI_QUARTER".Equals(intervalName))
                 {
                     datePart = "quarter";
                 }
-                else if ("SQL_TSI_YEAR".Equals((string)intervalName))
+                else if ("SQL_TSI_YEAR".Equals(intervalName))
                 {
                     datePart = "year";
                 }
@@ -453,23 +453,23 @@ namespace Asn1Codec
                     {
                         handler = (DateLiteralHandler)Activator.CreateInstance(handler.GetType(), new object[] { connection });
                         var parameters = column.GetParameters();
-                        if (((SqlCollection<SqlExpression>)parameters).Size() > 0)
+                        if (parameters.Size() > 0)
                         {
-                            var value = (parameters as SqlCollection<SqlExpression>).Get(0).Evaluate();
+                            var value = parameters.Get(0).Evaluate();
                             // A parameter is accepted only when there is exactly one and it is a
                             // positive INT; zero, a negative value, a non-integer or a second
                             // argument throws. For example, a literal called with the single
                             // argument 7 passes this check.
-                            if (((SqlCollection<SqlExpression>)parameters).Size() == 1 && ((SqlValue)value).GetValueType() == EvdeFen.Sql.SqlValueType.INT && ((SqlValue)value).GetValueAsInt(0) > 0)
+                            if (parameters.Size() == 1 && value.GetValueType() == EvdeFen.Sql.SqlValueType.INT && value.GetValueAsInt(0) > 0)
                             {
-                                (handler as DateLiteralHandler).SetDayOffset(((SqlValue)value).GetValueAsInt(1));
+                                handler.SetDayOffset(value.GetValueAsInt(1));
                             }
                             else
                             {
                                 throw new Exception(string.Format(ErrorFactory3.N("Invalid parameter in literal '{0}'", new object[0]), column.GetColumnName()));
                             }
                         }
-                        return (DateLiteralHandler)handler;
+                        return handler;
                     }
                 }
             }
@@ -539,8 +539,8 @@ namespace Asn1Codec
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
             // The connection's SQL dialect formats the date, so the literal text matches what the
             // target database expects.
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date as FlexDate));
-            return cstReloc as SqlValueExpression;
+            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
+            return cstReloc;
         }
 
         public override SqlValueExpression GetEnd()
@@ -550,8 +550,8 @@ namespace Asn1Codec
             // rewrite.
             date.AddYears(1);
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date as FlexDate));
-            return cstReloc as SqlValueExpression;
+            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
+            return cstReloc;
         }
     }
 
@@ -575,16 +575,16 @@ namespace Asn1Codec
             var date = new FlexDate();
             date.AddYears(-1);
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date as FlexDate));
-            return cstReloc as EvdeFen.Sql.SqlValueExpression;
+            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
+            return cstReloc;
         }
 
         public override EvdeFen.Sql.SqlValueExpression GetEnd()
         {
             var date = new FlexDate();
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date as FlexDate));
-            return cstReloc as EvdeFen.Sql.SqlValueExpression;
+            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
+            return cstReloc;
         }
     }
 
@@ -607,8 +607,8 @@ namespace Asn1Codec
             var date = new FlexDate();
             date.AddYears(1);
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date as FlexDate));
-            return cstReloc as EvdeFen.Sql.SqlValueExpression;
+            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
+            return cstReloc;
         }
 
         public override EvdeFen.Sql.SqlValueExpression GetEnd()
@@ -616,8 +616,8 @@ namespace Asn1Codec
             var date = new FlexDate();
             date.AddYears(2);
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date as FlexDate));
-            return cstReloc as EvdeFen.Sql.SqlValueExpression;
+            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
+            return cstReloc;
         }
     }
 }

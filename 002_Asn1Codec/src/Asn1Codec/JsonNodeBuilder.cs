@@ -57,7 +57,7 @@ namespace Asn1Codec {
     public void EndNode() {
       if (this.entry.info.GetAttachedNode() != null)  {
         var parent = this.entry.info.GetAttachedNode();
-        this.entry.info = (parent as JsonItem);
+        this.entry.info = parent;
       } else {
         this.isOpen = true;
       }
@@ -82,7 +82,7 @@ namespace Asn1Codec {
     public void PopNode() {
       if (this.entry.info.GetAttachedNode() != null) {
         var parent = this.entry.info.GetAttachedNode();
-        this.entry.info = (parent as JsonItem);
+        this.entry.info = parent;
       } else {
         this.isOpen = true;
       }

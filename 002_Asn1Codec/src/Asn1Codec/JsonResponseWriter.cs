@@ -17,7 +17,7 @@ namespace Asn1Codec {
 
     private void WriteProperties(FeedElement node)
     {
-      var names = node.nH(null, false) as ObjectStack2;
+      var names = node.nH(null, false);
       if (names.GetCount() > 0)
       {
         MelmeTro.Formatters.sysdatetime.M<System.Collections.ArrayList>(names, '̋', 782);
@@ -37,7 +37,7 @@ namespace Asn1Codec {
         }
         written = true;
         output.Append(string.Format("\"{0}\":", this.Escape(name)));
-        var values = node.nE(name, true) as ObjectStack2;
+        var values = node.nE(name, true);
         if (values.GetCount() == 1)
         {
           output.Append(string.Format("\"{0}\"", this.Escape((string)values.GetAt(0))));
@@ -85,7 +85,7 @@ namespace Asn1Codec {
         var data = PemEncodingHelper.EncodeWithSpecialCharset(ValueHelper2.ConvertToString<object>(this.output, '˻', 728));
         if (request.source != null)
         {
-          request.source.u(data as byte[]);
+          request.source.u(data);
           request.source.X();
         }
         this.output.SetLength(0);

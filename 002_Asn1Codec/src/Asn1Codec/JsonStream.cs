@@ -286,7 +286,7 @@ namespace Asn1Codec {
 		/// </summary>
 		private void FlushItems() {
 			while (ItemBuilder.HasPendingNodes()) {
-				MelmeTro.MIRORELItem item = (MelmeTro.MIRORELItem)Context.GetOutputItem();
+				MelmeTro.MIRORELItem item = Context.GetOutputItem();
 				item.UseVectorItem(true);
 				item.SetValues((ArrayList)ItemBuilder.PopNodes());
 				item.SetKeyIndex((Hashtable)ItemBuilder.GetLookup());
@@ -331,7 +331,7 @@ namespace Asn1Codec {
 		public override void SetElementMap(ObjectHashtable map) {
 			base.SetElementMap(map);
 			if (HasMapEntries) {
-				ArrayListEnumerator keys = (ArrayListEnumerator)ElementMap.GetKeyList();
+				ArrayListEnumerator keys = ElementMap.GetKeyList();
 				while (keys.HasNext()) {
 					string key = (string)keys.Next();
 					// The flags tell EmitValue which extra lookups to run. A key ending in "]"
@@ -615,7 +615,7 @@ namespace Asn1Codec {
 			ItemBuilder.SetSkipEmpty(true);
 		}
 		public override TypedHashtable<string, string> GetFlattenedMap() {
-			return ItemBuilder.GetAttributes() as TypedHashtable<string, string>;
+			return ItemBuilder.GetAttributes();
 		}
 		public void SetFlattenDepth(int depth) {
 			FlattenDepth = depth;

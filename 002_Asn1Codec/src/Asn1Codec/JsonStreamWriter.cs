@@ -168,7 +168,7 @@ namespace Asn1Codec {
 		}
 
 		public EntryList GetThreadUICulture() {
-			var retValue = this.EventDispatcher.GetCurrentNodeValue() as EntryList;
+			var retValue = this.EventDispatcher.GetCurrentNodeValue();
 			return retValue;
 		}
 
@@ -353,7 +353,7 @@ namespace Asn1Codec {
 
 		public string GetCurrentName() {
 			string retValue = this.EventDispatcher.GetStoredText();
-			return retValue as string;
+			return retValue;
 		}
 
 		public void AppendText(string value) {

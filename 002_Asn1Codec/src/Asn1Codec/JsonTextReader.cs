@@ -532,7 +532,7 @@ namespace Asn1Codec
 		/// </summary>
 		public PathNode3 FindNode(string path)
 		{
-			return ResolveNode(path, false) as PathNode3;
+			return ResolveNode(path, false);
 		}
 
 		/// <param name="isAttribute">True if the XPath refers to attribute data.</param>
@@ -627,7 +627,7 @@ namespace Asn1Codec
 
 		public StringStack2 GetStack()
 		{
-			return tokenStack as StringStack2;
+			return tokenStack;
 		}
 
 		/// <summary>

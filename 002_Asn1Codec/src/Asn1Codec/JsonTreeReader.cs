@@ -229,7 +229,7 @@ namespace Asn1Codec
             {
                 if (config.i())
                 {
-                    return ColumnVisitor.ConcatToString<object, object>("", this.IsNormalizing(), 394, 454) as string;
+                    return ColumnVisitor.ConcatToString<object, object>("", this.IsNormalizing(), 394, 454);
                 }
 
                 this.SetNormalizeText(config.a());

@@ -44,7 +44,7 @@ namespace Asn1Codec {
       return this.state.Items.ReadAt(state.Position).GetName();
     }
     public string GetTopValue() {
-      return (ValueHelper2.ConvertToString<object>(this.state.Items.ReadAt(state.Position), 'λ', 920) as string);
+      return ValueHelper2.ConvertToString<object>(this.state.Items.ReadAt(state.Position), 'λ', 920);
     }
     public void BeginAll(string name) {
       for (int index = 0; index <= state.Position; index++) {

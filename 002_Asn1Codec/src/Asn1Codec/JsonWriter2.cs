@@ -21,7 +21,7 @@ namespace Asn1Codec
 
         public byte[] GetBytes()
         {
-            return BufferHelper.UL(this.buffer.o()) as byte[];
+            return BufferHelper.UL(this.buffer.o());
         }
 
         public void StartObject()
@@ -194,7 +194,7 @@ namespace Asn1Codec
                     name = name.Substring(1);
                 }
             }
-            string[] array = BufferHelper.hh(name, "/") as string[];
+            string[] array = BufferHelper.hh(name, "/");
             int n = 0;
             // Counts how many leading segments match the current path; only the segments after
             // that point change.

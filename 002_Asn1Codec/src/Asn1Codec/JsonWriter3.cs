@@ -126,7 +126,7 @@ namespace Asn1Codec
 
 		public string GetText()
 		{
-			return (string)entry.Key.GetFilePath();
+			return entry.Key.GetFilePath();
 		}
 
 		public void SetValue(string Path)
@@ -143,7 +143,7 @@ namespace Asn1Codec
 
 		public string GetPrefix()
 		{
-			return entry.Key.AreEventsSynchronized() as string;
+			return entry.Key.AreEventsSynchronized();
 		}
 
 		public void SetPrefix(string Schema)
@@ -160,7 +160,7 @@ namespace Asn1Codec
 
 		public string GetNamespace()
 		{
-			return entry.Key.IsMasterThreadEnabled() as string;
+			return entry.Key.IsMasterThreadEnabled();
 		}
 
 		public void SetNamespace(string IterationPath)
@@ -247,7 +247,7 @@ namespace Asn1Codec
 
 		public string GetItemValue(int Index)
 		{
-			return ((PathNode)FileAttachment.GetListItem<global::System.Collections.ArrayList>(entry.Key.GetThreadUICulture(), Index, 'ǌ', 425)).GetName() as string;
+			return ((PathNode)FileAttachment.GetListItem<global::System.Collections.ArrayList>(entry.Key.GetThreadUICulture(), Index, 'ǌ', 425)).GetName();
 		}
 
 		/// <summary>
@@ -306,7 +306,7 @@ namespace Asn1Codec
 
 		public string GetCurrentName()
 		{
-			return (string)entry.Key.GetError();
+			return entry.Key.GetError();
 		}
 
 		public void SetCurrentName(string RuntimeValue)
@@ -345,7 +345,7 @@ namespace Asn1Codec
 					4 => "BOOL", 
 					5 => "NULL", 
 					_ => throw new OpmlException("The Enum value '" + GetDepth() + "' is invalid."), 
-				} as string;
+				};
 			}
 			catch (OpmlException X)
 			{
@@ -355,7 +355,7 @@ namespace Asn1Codec
 
 		public string GetLastName()
 		{
-			return entry.Key.GetInputPath() as string;
+			return entry.Key.GetInputPath();
 		}
 
 		public void SetLastName(string RuntimeValue)
@@ -372,12 +372,12 @@ namespace Asn1Codec
 
 		public string GetLastValue()
 		{
-			return entry.Key.GetTextValue() as string;
+			return entry.Key.GetTextValue();
 		}
 
 		public string GetRootName()
 		{
-			return entry.Key.GetCurrentName() as string;
+			return entry.Key.GetCurrentName();
 		}
 
 		public void SetRootName(string RuntimeValue)
@@ -394,12 +394,12 @@ namespace Asn1Codec
 
 		public string GetLocalName()
 		{
-			return entry.Key.GetLastText() as string;
+			return entry.Key.GetLastText();
 		}
 
 		public string GetQualifiedName()
 		{
-			return entry.Key.GetLastError() as string;
+			return entry.Key.GetLastError();
 		}
 
 		public void SetQualifiedName(string RuntimeValue)
@@ -418,7 +418,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				return (string)((SessionBase)entry.Key).QueryProperty(sExpression);
+				return ((SessionBase)entry.Key).QueryProperty(sExpression);
 			}
 			catch (OpmlException X)
 			{
@@ -478,7 +478,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				return entry.Key.GetTokenAt(index) as string;
+				return entry.Key.GetTokenAt(index);
 			}
 			catch (OpmlException X)
 			{

@@ -19,7 +19,7 @@ namespace Asn1Codec
 			base.output.Append("[");
 			if (columns.Done)
 			{
-				var names = record.nH(null, false) as ObjectStack2;
+				var names = record.nH(null, false);
 				for (var index = 0; index < names.GetCount(); index++)
 				{
 					if (ResultSetAdapter.ProbeState<System.Collections.ArrayList, object>(columns.Items, names.ReadAt(index), 115, 86))
@@ -63,7 +63,7 @@ namespace Asn1Codec
 				for (var index = 0; index < fields.GetCount(); index++)
 				{
 					var field = (CompileOptions)fields.ReadAt(index);
-					var name = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(field.Separator, 560, 519);
+					var name = MelmeTro.includes.infoModal_rst.GetPathPart<string>(field.Separator, 560, 519);
 					if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "*", 872, 789))
 					{
 						this.columns.Done = true;
@@ -79,7 +79,7 @@ namespace Asn1Codec
 				if (this.dataSource.yp().GetCount() > 0)
 				{
 					var node = (FeedElement)this.dataSource.yp().GetAt(0);
-					var types = node.P("prov:*@type") as ObjectStack2;
+					var types = node.P("prov:*@type");
 					if (types.GetCount() > 0)
 					{
 						TableInfoCollection.ClearList<System.Collections.ArrayList>(columns.Items, 242, 213);
@@ -115,7 +115,7 @@ namespace Asn1Codec
 			}
 			else
 			{
-				string operationName = (string)this.dataSource.nt("_opname", false);
+				string operationName = this.dataSource.nt("_opname", false);
 				if (operationName != null)
 				{
 					this.metadata = (OperationInfo)request.output.Operations.Get(operationName);

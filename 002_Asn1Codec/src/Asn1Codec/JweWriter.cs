@@ -177,7 +177,7 @@ namespace Asn1Codec
 
         public EntryList GetHeaderList()
         {
-            return this.state.Decoder as EntryList;
+            return this.state.Decoder;
         }
 
         public void SetRecipientCertificate(CertificateHolder ac)
@@ -187,7 +187,7 @@ namespace Asn1Codec
 
         public CertificateHolder GetRecipientCertificate()
         {
-            return this.certificate as CertificateHolder;
+            return this.certificate;
         }
 
         public void Reset()
@@ -217,12 +217,12 @@ namespace Asn1Codec
 
         public void SetInputStream(StreamAdapter ac)
         {
-            this.state.ReadHandler = (ac as StreamAdapter);
+            this.state.ReadHandler = ac;
         }
 
         public void SetOutputStream(StreamAdapter ac)
         {
-            this.state.WriteHandler = (ac as StreamAdapter);
+            this.state.WriteHandler = ac;
         }
 
         protected internal override string ApplyConfigProperty(IConfigReader ac)
@@ -396,7 +396,7 @@ namespace Asn1Codec
                     catch (FileNotFoundException ex3)
                     {
                         this.CloseStreams();
-                        throw new OpmlException(306, "An I/O exception has occurred: " + OpmlException.GetErrorText((FileNotFoundException)ex3));
+                        throw new OpmlException(306, "An I/O exception has occurred: " + OpmlException.GetErrorText(ex3));
                     }
                     catch
                     {
@@ -1067,7 +1067,7 @@ namespace Asn1Codec
                 SignatureCryptoHelper.AppendInt(xbT, ad.Header.GetKeyLength());
             }
             ContentCipher xlV = new ContentCipher();
-            return (byte[])xlV.Decrypt(xbT.ToArray(), ad);
+            return xlV.Decrypt(xbT.ToArray(), ad);
         }
 
         private static void DeriveEcdhKey(EcKeyMaterial ac, EcKeyMaterial ad, BufferSet af, ByteBuffer3 aj)
@@ -1134,7 +1134,7 @@ namespace Asn1Codec
             xlh.SetKeyStore(ac);
             xlh.SetRecipientKeyStore(ad);
             xlh.WrapKey();
-            byte[] array5 = (byte[])xlh.GetOutputBuffer();
+            byte[] array5 = xlh.GetOutputBuffer();
             aj.SetData(array5, num);
         }
 
@@ -1143,7 +1143,7 @@ namespace Asn1Codec
             EcKeyMaterial result = null;
             try
             {
-                result = (EcKeyMaterial)TokenUtilities.CreatePayload(ac);
+                result = TokenUtilities.CreatePayload(ac);
             }
             catch (OpmlException)
             {
@@ -1163,7 +1163,7 @@ namespace Asn1Codec
             SecureMessageProcessor xlh = new SecureMessageProcessor(null, new object());
             xlh.SetCurveIndex(xlN.GetCurveSize());
             xlh.GenerateKeyPair();
-            EcKeyMaterial t = xlh.GetKeyStore() as EcKeyMaterial;
+            EcKeyMaterial t = xlh.GetKeyStore();
             EcKeyMaterial xlN2 = new EcKeyMaterial();
             xlN2.CopyFrom(t);
             ByteBuffer3 xbT = new ByteBuffer3();
@@ -1232,7 +1232,7 @@ namespace Asn1Codec
                 }
             }
             ContentCipher xlV = new ContentCipher();
-            return (byte[])xlV.Decrypt(xbT2.ToArray(), ad);
+            return xlV.Decrypt(xbT2.ToArray(), ad);
         }
 
         private static void EncryptDirect(byte[] ac, byte[] ad, BufferSet af)
@@ -1244,7 +1244,7 @@ namespace Asn1Codec
         private static byte[] DecryptDirect(byte[] ac, BufferSet ad)
         {
             ContentCipher xlV = new ContentCipher();
-            return (byte[])xlV.Decrypt(ac, ad);
+            return xlV.Decrypt(ac, ad);
         }
 
         private static void EncryptAesKeyWrap(byte[] ac, byte[] ad, BufferSet af)
@@ -1338,7 +1338,7 @@ namespace Asn1Codec
                 }
             }
             ContentCipher xlV = new ContentCipher();
-            return (byte[])xlV.Decrypt(xbT.ToArray(), ad);
+            return xlV.Decrypt(xbT.ToArray(), ad);
         }
 
         private static void ValidateKeySize(byte[] ac, BufferSet ad)
@@ -1418,7 +1418,7 @@ namespace Asn1Codec
                 throw new OpmlException(ex, 115, "Error decrypting: Failed to unwrap key with AESKeyWrap");
             }
             ContentCipher xlV = new ContentCipher();
-            return (byte[])xlV.Decrypt(array2 as byte[], ad);
+            return xlV.Decrypt(array2 as byte[], ad);
         }
 
         private static void DerivePbes2Key(string ac, byte[] ad, int af, BufferSet aj, ByteBuffer3 an)
@@ -1451,7 +1451,7 @@ namespace Asn1Codec
                     num3 = 256;
                 }
             }
-            byte[] array = BufferHelper.GetUtf8Bytes(ac) as byte[];
+            byte[] array = BufferHelper.GetUtf8Bytes(ac);
             try
             {
                 Pbkdf2KeyDerivation obj2 = new Pbkdf2KeyDerivation();

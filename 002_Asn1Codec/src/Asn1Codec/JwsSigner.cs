@@ -64,7 +64,7 @@ namespace Asn1Codec
 
 		public string IsSecurityBypassed()
 		{
-			return this.inputFile.o() as string;
+			return this.inputFile.o();
 		}
 
 		public void SetCompact(string value)
@@ -74,7 +74,7 @@ namespace Asn1Codec
 
 		public string GetOutputFile()
 		{
-			return state.Rows.o() as string;
+			return state.Rows.o();
 		}
 
 		public void ToCharSequence(string value)
@@ -84,12 +84,12 @@ namespace Asn1Codec
 
 		public byte[] GetOutputBuffer()
 		{
-			return (byte[])state.Columns.r();
+			return state.Columns.r();
 		}
 
 		public string GetHeaderValue()
 		{
-			return (string)state.Source.Header.GetKeyId();
+			return state.Source.Header.GetKeyId();
 		}
 
 		public void SetHeaderValue(string value)
@@ -110,7 +110,7 @@ namespace Asn1Codec
 
 		public byte[] GetTimeout2()
 		{
-			return (byte[])key.i();
+			return key.i();
 		}
 
 		public void SetKey(byte[] value)
@@ -662,7 +662,7 @@ namespace Asn1Codec
 			{
 				ByteBuffer3 name = new ByteBuffer3();
 				name.x(json.GetError());
-				string value = json.GetLastError() as string;
+				string value = json.GetLastError();
 				int type = json.GetNestingLevel();
 				// Every member is recorded and reported to the listener, whether or not it is a
 				// known name.

@@ -57,7 +57,7 @@ namespace Asn1Codec
       state = new HtmlFeedFormatter.FeedState();
       this.state.Source = null;
       this.state.Template = null;
-      this.state.Template = ((baseobj) as IEventSink2);
+      this.state.Template = baseobj;
       // Sets known defaults: algorithm 0 (HS256), empty compact text, payload, key and header, and
       // overwrite off.
       try
@@ -91,7 +91,7 @@ namespace Asn1Codec
 
     public void SetEventSink(IEventSink2 value)
     {
-      this.state.Template = (value) as IEventSink2;
+      this.state.Template = value;
     }
 
     public int GetAlgorithmCode()
@@ -197,7 +197,7 @@ namespace Asn1Codec
           // and the last assignment wins; both tables hold the same contents.
           if (EnumCache.Tf == null)
           {
-            var dictionary = new System.Collections.Generic.Dictionary<string, int>((int)(13))
+            var dictionary = new System.Collections.Generic.Dictionary<string, int>(13)
             {
                 {"HS256", 0},
                 {"HS384", 1},
@@ -491,13 +491,13 @@ namespace Asn1Codec
 
     public string GetStringResult()
     {
-      string r = this.state.Source.GetCertificate().Wc() as string;
+      string r = this.state.Source.GetCertificate().Wc();
       return r;
     }
 
     public byte[] GetBytesResult()
     {
-      byte[] c = (byte[]) this.state.Source.GetCertificate().P();
+      byte[] c = this.state.Source.GetCertificate().P();
       return c;
     }
 
@@ -550,13 +550,13 @@ namespace Asn1Codec
 
     public string GetResultChars()
     {
-      string o = (string) this.state.Source.GetCertificate().Wo();
+      string o = this.state.Source.GetCertificate().Wo();
       return o;
     }
 
     public string GetResultObject()
     {
-      string P = this.state.Source.GetCertificate().WB() as string;
+      string P = this.state.Source.GetCertificate().WB();
       return P;
     }
 
@@ -575,19 +575,19 @@ namespace Asn1Codec
 
     public string GetResultName()
     {
-      string v = this.state.Source.GetCertificate().Tg() as string;
+      string v = this.state.Source.GetCertificate().Tg();
       return v;
     }
 
     public string GetResultCopy()
     {
-      string a = (string) this.state.Source.GetCertificate().WP();
+      string a = this.state.Source.GetCertificate().WP();
       return a;
     }
 
     public string GetResultValue()
     {
-      string d = (string) this.state.Source.GetCertificate().TQ();
+      string d = this.state.Source.GetCertificate().TQ();
       return d;
     }
 
@@ -599,19 +599,19 @@ namespace Asn1Codec
 
     public string GetResultLabel()
     {
-      string S = this.state.Source.GetCertificate().WF() as string;
+      string S = this.state.Source.GetCertificate().WF();
       return S;
     }
 
     public string GetResultEnumerable()
     {
-      string g = (string) this.state.Source.GetCertificate().TW();
+      string g = this.state.Source.GetCertificate().TW();
       return g;
     }
 
     public string GetResultTextValue()
     {
-      string nK = this.state.Source.GetCertificate().TB() as string;
+      string nK = this.state.Source.GetCertificate().TB();
       return nK;
     }
 
@@ -636,19 +636,19 @@ namespace Asn1Codec
 
     public string GetResultTag()
     {
-      string nY = (string) this.state.Source.GetCertificate().Ta();
+      string nY = this.state.Source.GetCertificate().Ta();
       return nY;
     }
 
     public string GetResultAlias()
     {
-      string ni = this.state.Source.GetCertificate().Tc() as string;
+      string ni = this.state.Source.GetCertificate().Tc();
       return ni;
     }
 
     public byte[] GetResultBuffer()
     {
-      byte[] nr = (byte[]) this.state.Source.GetCertificate().c();
+      byte[] nr = this.state.Source.GetCertificate().c();
       return nr;
     }
 
@@ -696,7 +696,7 @@ namespace Asn1Codec
 
     public string GetResultComparable()
     {
-      string nc = this.state.Source.GetCertificate().o() as string;
+      string nc = this.state.Source.GetCertificate().o();
       return nc;
     }
 
@@ -823,7 +823,7 @@ namespace Asn1Codec
         {
           if (EnumCache.Tz == null)
           {
-            var dictionary = new System.Collections.Generic.Dictionary<string, int>((int)(18))
+            var dictionary = new System.Collections.Generic.Dictionary<string, int>(18)
             {
                 {"USER", 0},
                 {"MACHINE", 1},
@@ -937,7 +937,7 @@ namespace Asn1Codec
 
     public string GetStoreValue()
     {
-      string nv = this.state.Source.GetCertificate().Wx() as string;
+      string nv = this.state.Source.GetCertificate().Wx();
       return nv;
     }
 
@@ -956,31 +956,31 @@ namespace Asn1Codec
 
     public string GetStoreEnumerable()
     {
-      string na = this.state.Source.GetCertificate().WT() as string;
+      string na = this.state.Source.GetCertificate().WT();
       return na;
     }
 
     public string GetStoreText()
     {
-      string nd = (string) this.state.Source.GetCertificate().TE();
+      string nd = this.state.Source.GetCertificate().TE();
       return nd;
     }
 
     public string GetStoreObject()
     {
-      string nw = this.state.Source.GetCertificate().TD() as string;
+      string nw = this.state.Source.GetCertificate().TD();
       return nw;
     }
 
     public string GetStoreComparable()
     {
-      string nS = this.state.Source.GetCertificate().To() as string;
+      string nS = this.state.Source.GetCertificate().To();
       return nS;
     }
 
     public string GetStoreData()
     {
-      string ng = (string) this.state.Source.GetCertificate().Tr();
+      string ng = this.state.Source.GetCertificate().Tr();
       return ng;
     }
 
@@ -1018,7 +1018,7 @@ namespace Asn1Codec
 
     public string GetStoreLabel()
     {
-      string kn = this.state.Source.GetCertificate().Tu() as string;
+      string kn = this.state.Source.GetCertificate().Tu();
       return kn;
     }
 
@@ -1086,7 +1086,7 @@ namespace Asn1Codec
 
     public string GetListItemValue(int Index)
     {
-      string sr = ((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, '\u0016', 115)).GetRoot() as string;
+      string sr = ((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, '\u0016', 115)).GetRoot();
       return sr;
     }
 
@@ -1105,7 +1105,7 @@ namespace Asn1Codec
 
     public string GetListItemText(int Index)
     {
-      string sU = (string)((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, 'Ų', 279)).GetSecondValue();
+      string sU = ((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, 'Ų', 279)).GetSecondValue();
       return sU;
     }
 
@@ -1124,7 +1124,7 @@ namespace Asn1Codec
 
     public string GetDataValue()
     {
-      string ky = (string) this.state.Source.IsSecurityBypassed();
+      string ky = this.state.Source.IsSecurityBypassed();
       return ky;
     }
 
@@ -1143,7 +1143,7 @@ namespace Asn1Codec
 
     public byte[] GetDataBytes()
     {
-      byte[] kl = (byte[]) this.state.Source.IsWindowsPlatform();
+      byte[] kl = this.state.Source.IsWindowsPlatform();
       return kl;
     }
 
@@ -1192,7 +1192,7 @@ namespace Asn1Codec
 
     public byte[] GetDataBuffer()
     {
-      byte[] kb = ((this.state.Source.GetTimeout2()) as byte[]);
+      byte[] kb = this.state.Source.GetTimeout2();
       return kb;
     }
 
@@ -1241,7 +1241,7 @@ namespace Asn1Codec
 
     public string GetDataString()
     {
-      string ki = (string) this.state.Source.GetHeaderValue();
+      string ki = this.state.Source.GetHeaderValue();
       return ki;
     }
 
@@ -1260,7 +1260,7 @@ namespace Asn1Codec
 
     public string GetDataName()
     {
-      string kx = this.state.Source.GetOutputFile() as string;
+      string kx = this.state.Source.GetOutputFile();
       return kx;
     }
 
@@ -1279,7 +1279,7 @@ namespace Asn1Codec
 
     public byte[] GetDataObject()
     {
-      byte[] kh = ((this.state.Source.GetOutputBuffer()) as byte[]);
+      byte[] kh = this.state.Source.GetOutputBuffer();
       return kh;
     }
 
@@ -1321,7 +1321,7 @@ namespace Asn1Codec
 
       try
       {
-        sy = this.state.Source.QueryProperty(Keyname) as string;
+        sy = this.state.Source.QueryProperty(Keyname);
       }
       catch (OpmlException ex1)
       {

@@ -83,7 +83,7 @@ namespace Asn1Codec
 
 		public static string ContributorUri()
 		{
-			return MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(492, 'Ǎ') as string;
+			return MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(492, 'Ǎ');
 		}
 
 		public static string GetPassword()

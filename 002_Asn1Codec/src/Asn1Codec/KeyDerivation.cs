@@ -88,7 +88,7 @@ namespace Asn1Codec
 				}
 				Clock.c(array3, 0, array, 0 + num * i, num5);
 			}
-			return array as byte[];
+			return array;
 		}
 
 		internal static void StopTimerSafely<T0>(T0 c, char e, int f) where T0 : System.Timers.Timer

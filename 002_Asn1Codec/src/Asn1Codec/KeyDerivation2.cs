@@ -13,13 +13,13 @@ namespace Asn1Codec
 		public static byte[] DeriveWithKeyedHash(byte[] secret, byte[] seed, int length)
 		{
 			HmacSha2562 hmac = new HmacSha2562(secret);
-			return KeyDerivation2.Expand(hmac, seed, length) as byte[];
+			return KeyDerivation2.Expand(hmac, seed, length);
 		}
 
 		public static byte[] DeriveWithHmac(byte[] secret, byte[] seed, int length)
 		{
 			HmacSha3842 hmac = new HmacSha3842(secret);
-			return KeyDerivation2.Expand(hmac, seed, length) as byte[];
+			return KeyDerivation2.Expand(hmac, seed, length);
 		}
 
 		public static byte[] DeriveXorSplit(byte[] secret, byte[] seed, int length)

@@ -37,7 +37,7 @@ namespace Asn1Codec
 		}
 		private byte[] ComputeHmac(byte[] d, byte[] e)
 		{
-			byte[] Y = (byte[])ConnectionOptions6.V<HashAlgorithm>(new HmacSha1(d), e, '\u001F', '4');
+			byte[] Y = ConnectionOptions6.V<HashAlgorithm>(new HmacSha1(d), e, '\u001F', '4');
 			return Y;
 		}
 		private byte[] ComputeBlock(byte[] d, byte[] e, int f)

@@ -114,7 +114,7 @@ namespace Asn1Codec
 			{
 				((ByteBuffer3) aw).Truncate(ax);
 				((ByteBuffer3) aw).Append(this.FormatWithIndex("/[{0}]", at + 1));
-				ad.CheckXPath((string) ((ByteBuffer3) aw).GetValue());
+				ad.CheckXPath(((ByteBuffer3) aw).GetValue());
 				az = ad.FindAttribute("Algorithm");
 				bc = new ByteBuffer3();
 				this.MapNameToCanonicalUri((string) az, (ByteBuffer3) bc);
@@ -124,7 +124,7 @@ namespace Asn1Codec
 					TransformAlgorithms.Append(",");
 				}
 				
-				TransformAlgorithms.Append((string) ((ByteBuffer3) bc).GetValue());
+				TransformAlgorithms.Append(((ByteBuffer3) bc).GetValue());
 			}
 			
 			//test signature verification certificate on request
@@ -147,7 +147,7 @@ namespace Asn1Codec
 					//try to load the certificate and test its usage
 					try 
 					{
-						an.SetEncoded(BufferHelper.FromString((string)((ByteBuffer3) bd).GetValue()));
+						an.SetEncoded(BufferHelper.FromString(((ByteBuffer3) bd).GetValue()));
 						an.SetStoreType(17);
 						an.SetSubject("*");
 					}
@@ -279,8 +279,8 @@ namespace Asn1Codec
 				if (((ByteBuffer3) an).Size() > 0) 
 				{
 					ac.Append(((ByteBuffer3) af).GetValue());
-					ac.Append((string)((ByteBuffer3) an).GetValue());
-					ac.Append((string)((ByteBuffer3) aj).GetValue());
+					ac.Append(((ByteBuffer3) an).GetValue());
+					ac.Append(((ByteBuffer3) aj).GetValue());
 				}
 			}
 		}

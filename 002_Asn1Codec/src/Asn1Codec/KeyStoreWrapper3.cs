@@ -284,7 +284,7 @@ namespace Asn1Codec
         {
             try
             {
-               this.processor.IsPreserveWhitespace().K((Byte[])BufferHelper.F(data, offset, length));
+               this.processor.IsPreserveWhitespace().K(BufferHelper.F(data, offset, length));
             }
             catch (OpmlException e)
             {
@@ -456,7 +456,7 @@ namespace Asn1Codec
         {
             try
             {
-               this.processor.IsPreserveWhitespace().c((Byte[])BufferHelper.F(data, offset, length));
+               this.processor.IsPreserveWhitespace().c(BufferHelper.F(data, offset, length));
             }
             catch (OpmlException e)
             {
@@ -1225,7 +1225,7 @@ namespace Asn1Codec
         {
             try
             {
-               this.processor.GetWriter().K((Byte[])BufferHelper.F(data, offset, length));
+               this.processor.GetWriter().K(BufferHelper.F(data, offset, length));
             }
             catch (OpmlException e)
             {
@@ -1397,7 +1397,7 @@ namespace Asn1Codec
         {
             try
             {
-               this.processor.GetWriter().c((Byte[])BufferHelper.F(data, offset, length));
+               this.processor.GetWriter().c(BufferHelper.F(data, offset, length));
             }
             catch (OpmlException e)
             {
@@ -1700,7 +1700,7 @@ namespace Asn1Codec
         {
             try
             {
-               this.processor.SetDigestBytes((Byte[])BufferHelper.F(data, offset, length));
+               this.processor.SetDigestBytes(BufferHelper.F(data, offset, length));
             }
             catch (OpmlException e)
             {
@@ -1713,7 +1713,7 @@ namespace Asn1Codec
         {
             try
             {
-               this.processor.SetDigestBytes((Byte[])TextBytes.F(value, ((TextProcessorBase)this.processor).GetCharset()));
+               this.processor.SetDigestBytes(TextBytes.F(value, ((TextProcessorBase)this.processor).GetCharset()));
             }
             catch (OpmlException e)
             {

@@ -51,7 +51,7 @@ namespace Asn1Codec
 
 		public PgpKey2 GetCurrentKey()
 		{
-			return this.currentKey as PgpKey2;
+			return this.currentKey;
 		}
 
 		public void SetCurrentKey(PgpKey2 key)
@@ -64,7 +64,7 @@ namespace Asn1Codec
 
 		public string GetError()
 		{
-			return (string)this.Outbox.o();
+			return this.Outbox.o();
 		}
 
 		public void LoadKeyring(string path)
@@ -89,7 +89,7 @@ namespace Asn1Codec
 
 		public string GetKeyList()
 		{
-			return (string)this.RunCommand(0, null);
+			return this.RunCommand(0, null);
 		}
 
 		public void SelectKeyCommand(string path)
@@ -197,12 +197,12 @@ namespace Asn1Codec
 
 		public string ListSignaturesCommand()
 		{
-			return this.RunCommand(11, null) as string;
+			return this.RunCommand(11, null);
 		}
 
 		public string IsWindowsPlatform()
 		{
-			return (string)this.RunCommand(12, null);
+			return this.RunCommand(12, null);
 		}
 
 		public bool IsPassphraseValid(string passphrase)
@@ -217,7 +217,7 @@ namespace Asn1Codec
 
 		public string RevokeKeyCommand(string keyId)
 		{
-			return (string)this.RunCommand(KeyringCommandHandler.RevokeKeyOp, new object[]
+			return this.RunCommand(KeyringCommandHandler.RevokeKeyOp, new object[]
 			{
 				keyId
 			});
@@ -865,7 +865,7 @@ namespace Asn1Codec
 			this.Route(this.currentKey, true, true);
 			this.currentKey.UpdateUserIds();
 			this.Disconnect("Finished signature listing");
-			return (string)this.Header.o();
+			return this.Header.o();
 		}
 
 		private string DoListSubkeys()
@@ -880,7 +880,7 @@ namespace Asn1Codec
 			this.Route(this.currentKey, true, true);
 			this.currentKey.ListSignatures();
 			this.Disconnect("Finished subkey listing");
-			return (string)this.Header.o();
+			return this.Header.o();
 		}
 
 		private string DoVerifyPassphrase(string passphrase)
@@ -895,7 +895,7 @@ namespace Asn1Codec
 			this.Route(this.currentKey, true, true);
 			text = (this.currentKey.TryPassphrase(passphrase) ? "TRUE" : "");
 			this.Disconnect("Finished verify passphrase");
-			return text as string;
+			return text;
 		}
 
 		private string DoRevokeKey(string keyId)
@@ -1133,7 +1133,7 @@ namespace Asn1Codec
 
 		public override PgpKey2 FindEndpoint(string userId)
 		{
-			return (PgpKey2)this.Session.FindKey(userId);
+			return this.Session.FindKey(userId);
 		}
 
 		/// <summary>

@@ -118,7 +118,7 @@ namespace Asn1Codec
 
         public EntryList GetDivFlag()
         {
-            return context.Encoder as EntryList;
+            return context.Encoder;
         }
 
         public void SetListener(SenderBase listener)
@@ -426,7 +426,7 @@ namespace Asn1Codec
             PgpKey2 key;
             try
             {
-                key = PgpKey2.CreateNewKey(userId, password, keyFlags, CryptoHelper4.GetHashAlgorithmId(signatureAlgorithm), CryptoHelper4.GetSymmetricAlgorithmId(symmetricAlgorithm), CryptoHelper4.GetPublicKeyAlgorithmId(publicKeyAlgorithm), keyLength, subKeyLength, validityTime, legacyRsa) as PgpKey2;
+                key = PgpKey2.CreateNewKey(userId, password, keyFlags, CryptoHelper4.GetHashAlgorithmId(signatureAlgorithm), CryptoHelper4.GetSymmetricAlgorithmId(symmetricAlgorithm), CryptoHelper4.GetPublicKeyAlgorithmId(publicKeyAlgorithm), keyLength, subKeyLength, validityTime, legacyRsa);
                 LogInfo("The key is created");
                 NotifyKey(key, true, true);
                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(context.Encoder, key, 1015, 'ϡ');

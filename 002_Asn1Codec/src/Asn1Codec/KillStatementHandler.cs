@@ -8,7 +8,7 @@ namespace Asn1Codec {
 	}
 
 	protected internal EvdeFen.Sql.IResultSet WrapResultSet (EvdeFen.Sql.IResultSet resultSet) {
-		return ((EvdeFen.Sql.IResultSet) resultSet);
+		return resultSet;
 	}
 
 	/// <summary>
@@ -17,7 +17,7 @@ namespace Asn1Codec {
 	/// </summary>
 	protected internal override EvdeFen.Sql.IResultSet CreateResultSet () {
 		EvdeFen.Sql.SqlStatement statement = Parser.GetKill ();
-		object queryId = ((EvdeFen.Sql.SqlKillStatement) (statement as EvdeFen.Sql.SqlKillStatement)).GetQueryId ();
+		object queryId = (statement as EvdeFen.Sql.SqlKillStatement).GetQueryId ();
 
 		if (!StringUtil.IsNullOrEmpty ((queryId as String)))
 			ResultCacheManager.SetFlag ((string) queryId, false);

@@ -911,7 +911,7 @@ namespace Asn1Codec
                 case 3:
                 case 6:
                 {
-                    string spn = this.GetKerberosSpn() as string;
+                    string spn = this.GetKerberosSpn();
                     if ((spn == null) || (spn.Length == 0))
                     {
                         spn = "LDAP/" + this.GetRemoteHost();
@@ -1491,7 +1491,7 @@ namespace Asn1Codec
             this.attributes = new EntryList();
             for (int i = 0; ; i++)
             {
-                BerCodec attribute = (BerCodec)entry.TryReadTagged(i, 0x1bf);
+                BerCodec attribute = entry.TryReadTagged(i, 0x1bf);
                 if (attribute == null)
                 {
                     return;
@@ -1514,7 +1514,7 @@ namespace Asn1Codec
                 int j = 1;
                 while (true)
                 {
-                    byte[] value = values.TryReadBytes(j++, 0x1bf) as byte[];
+                    byte[] value = values.TryReadBytes(j++, 0x1bf);
                     if (value == null)
                     {
                         break;
@@ -1738,7 +1738,7 @@ namespace Asn1Codec
 
         public string GetLdapHost()
         {
-            return (this.GetRemoteHost() as string);
+            return this.GetRemoteHost();
         }
 
         public void Connect(string host)
@@ -1776,7 +1776,7 @@ namespace Asn1Codec
                 {
                     codec.SetOutputBytes(BufferHelper.ToAsciiBytes(tokenizer.NextToken()));
                     codec.RunOperation(1);
-                    value = (byte[])codec.GetInputBytes();
+                    value = codec.GetInputBytes();
                 }
                 names.AddItem(BufferHelper.ToAsciiBytes(name));
                 values.AddItem(value);
@@ -1798,7 +1798,7 @@ namespace Asn1Codec
                 }
                 text.Append(BufferHelper.Uk((byte[])names.GetItem(i)));
                 text.Append(' ');
-                byte[] encoded = (byte[])codec.GetOutputBytes();
+                byte[] encoded = codec.GetOutputBytes();
                 // "-" stands for an empty value, so the output still reads as name/value pairs
                 // that ReadAttributeLists can take back.
                 string encodedText = (encoded.Length > 0) ? BufferHelper.Uk(encoded) : "-";
@@ -2148,7 +2148,7 @@ namespace Asn1Codec
                     {
                         return;
                     }
-                    BerCodec message = (BerCodec)this.state.crcInfo.TryReadNested();
+                    BerCodec message = this.state.crcInfo.TryReadNested();
                     int messageId = message.ReadTaggedInt(0);
                     // When IgnoreUnidentifiedPackets is on and a request is being awaited, a
                     // message whose id differs from the awaited one, or one that arrives after the

@@ -353,7 +353,7 @@ namespace Asn1Codec
                     throw new OpmlException("The Enum string value can't be null.");
                 }
 
-                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 299, 381) as string;
+                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 299, 381);
                 // If normalizing gives null, no comparison is made and the value is reported as
                 // invalid.
                 if (normalized != null)
@@ -570,7 +570,7 @@ namespace Asn1Codec
                     throw new OpmlException("The Enum string value can't be null.");
                 }
 
-                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 170, 252) as string;
+                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 170, 252);
                 if (normalized != null)
                 {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(normalized, "NONE", 245, 139))
@@ -894,7 +894,7 @@ namespace Asn1Codec
                     throw new OpmlException("The Enum string value can't be null.");
                 }
 
-                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 1001, 959) as string;
+                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 1001, 959);
                 if (normalized != null)
                 {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(normalized, "NEVER", 408, 486))
@@ -1010,7 +1010,7 @@ namespace Asn1Codec
                     throw new OpmlException("The Enum string value can't be null.");
                 }
 
-                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 79, 25) as string;
+                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 79, 25);
                 if (normalized != null)
                 {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(normalized, "BASE_OBJECT", 99, 29))
@@ -1663,7 +1663,7 @@ namespace Asn1Codec
                     throw new OpmlException("The Enum string value can't be null.");
                 }
 
-                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 590, 536) as string;
+                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 590, 536);
                 if (normalized != null)
                 {
                     // The name map is built once, on first use, and kept in EnumCache for later
@@ -2911,7 +2911,7 @@ namespace Asn1Codec
                     throw new OpmlException("The Enum string value can't be null.");
                 }
 
-                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 500, 418) as string;
+                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 500, 418);
                 if (normalized != null)
                 {
                     if (EnumCache.ServerCertStoreTypes == null)
@@ -3168,7 +3168,7 @@ namespace Asn1Codec
                     throw new OpmlException("The Enum string value can't be null.");
                 }
 
-                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 195, 149) as string;
+                string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value, 195, 149);
                 if (normalized != null)
                 {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>(normalized, "AUTOMATIC", 906, 1012))

@@ -5,20 +5,20 @@ namespace Asn1Codec {
 
     public static string FormatMessage(string key, params object[] args) {
       var text = LocalizationContext.GetLocalizedMessage(LocalizedMessages.Instance, key, args);
-      return ((string)text);
+      return text;
     }
 
     public static MIRORELException CreateException(string code, string key, params object[] args) {
       var exception = LocalizationContext.CreateException(LocalizedMessages.Instance, code, key, args);
-      return ((MIRORELException)exception);
+      return exception;
     }
 
     public string GetLocalizedString(string language, string text) {
       var result = text;
       if (MelmeTro.unauth_rst.StringsEqual<string, string>(language, LocalizationContext.FallbackLanguage, 145, 236)) {
         var translated = this.table.Values.Get2(text);
-        if ((translated as string) != null) {
-          result = (translated as string);
+        if (translated != null) {
+          result = translated;
         }
       }
       return result;

@@ -35,7 +35,7 @@ namespace Asn1Codec
 			state.Length = 0;
 			flusher = null;
 			flushThread = null;
-			state.IsResolved = path != null && ((string)MelmeTro.unauth_rst.NormalizeName<string>(path, 494, 440)).StartsWith("SINKEVENT://");
+			state.IsResolved = path != null && MelmeTro.unauth_rst.NormalizeName<string>(path, 494, 440).StartsWith("SINKEVENT://");
 		}
 		
 		public void SetSink(ILogSource sink)
@@ -75,7 +75,7 @@ namespace Asn1Codec
 				}
 				if ((target != null) && (target.Length > 0))
 				{
-					string key = (string)MelmeTro.unauth_rst.NormalizeName<string>(target, 164, 242);
+					string key = MelmeTro.unauth_rst.NormalizeName<string>(target, 164, 242);
 					if (channels.ContainsKey(key) == true)
 					{
 						channel = (LogChannel)channels.Get(key);
@@ -116,7 +116,7 @@ namespace Asn1Codec
 				}
 				if ((target != null) && (target.Length > 0))
 				{
-					string key = (string)MelmeTro.unauth_rst.NormalizeName<string>(target, 852, 770);
+					string key = MelmeTro.unauth_rst.NormalizeName<string>(target, 852, 770);
 					if (channels.ContainsKey(key) == true)
 					{
 						channel = (LogChannel)channels.Get(key);
@@ -193,7 +193,7 @@ namespace Asn1Codec
 				if ((stamp == true) && (null == state.Source))
 				{
 					DateTime now = DistinguishedNameWrapper.GetCurrentTime(836, '\u030C');
-					string timestamp = (string)CertificateStoreManager.FormatTimestamp<string>(ref now, DateFormat, 760, '\u02C8');
+					string timestamp = CertificateStoreManager.FormatTimestamp<string>(ref now, DateFormat, 760, '\u02C8');
 					int index = 0;
 					// Leading CR, LF and tab characters stay ahead of the timestamp, so a message
 					// starting with a blank line still yields "\n<time>\t<level>\t<rest>".
@@ -215,7 +215,7 @@ namespace Asn1Codec
 				}
 				if (null != state.Source)
 				{
-					state.Source.Log((string)ValueHelper2.ConvertToString<object>(line, '\u00ED', 206), level);
+					state.Source.Log(ValueHelper2.ConvertToString<object>(line, '\u00ED', 206), level);
 				}
 				if (state.IsResolved == false)
 				{

@@ -18,7 +18,7 @@ namespace Asn1Codec
     }
     public long ReadCount()
     {
-      long count = (long)base.IntegerValue;
+      long count = base.IntegerValue;
 
       return count;
     }

@@ -189,7 +189,7 @@ namespace Asn1Codec {
 		public int IndexOfKey (String c) {
 			BuildIndex ();
 			String f = (c) != null ? MelmeTro.unauth_rst.NormalizeName<string> (c, 799, 841) : "".ToLower ();
-			if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object> (keyIndex, (object) (f as string), 413, 418))
+			if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object> (keyIndex, (object) f, 413, 418))
 				return keyIndex.Get2 (f);
 			else {
 				ThrowKeyNotFound (c);
@@ -274,8 +274,8 @@ namespace Asn1Codec {
 						i++;
 						String f = GetKey (c);
 						if (!StringUtil.IsNullOrEmpty (f)) {
-							String j = MelmeTro.unauth_rst.NormalizeName<string> ((f as string), 364, 314);
-							keyIndex.Put (j as string, i);
+							String j = MelmeTro.unauth_rst.NormalizeName<string> (f, 364, 314);
+							keyIndex.Put (j, i);
 						}
 					}
 				} finally {

@@ -45,7 +45,7 @@ namespace Asn1Codec {
 			base.k = new byte[0];
 			this.pendingReceives = new Queue(1);
 			this.tickCount = 0;
-			this.state.items = (ArrayList)reader.ReadChunks();
+			this.state.items = reader.ReadChunks();
 			// Overwrites the false set above, so the mismatch behaviour comes only from this
 			// argument.
 			this.state.isDone = throwOnMismatch;

@@ -23,7 +23,7 @@ namespace Asn1Codec
 			string value = null;
 			string ns = null;
 			string copyFrom = null;
-			ArrayListEnumerator attributes = (ArrayListEnumerator)ownerNode.conditions.CreateCursor();
+			ArrayListEnumerator attributes = ownerNode.conditions.CreateCursor();
 			while (attributes.HasNext())
 			{
 				SettingEntry attribute = (SettingEntry)attributes.Next();
@@ -91,9 +91,9 @@ namespace Asn1Codec
 		{
 			FeedElement target = null;
 			if (set.mItem != null)
-				target = context.CreateNamedItem(set.mItem.Render(context)) as FeedElement;
+				target = context.CreateNamedItem(set.mItem.Render(context));
 			else
-				target = context.PeekSource() as FeedElement;
+				target = context.PeekSource();
 
 			string attr = null;
 			if (set.mAttr != null)
@@ -110,7 +110,7 @@ namespace Asn1Codec
 				}
 				if (dotIndex != -1)
 				{
-					FeedElement item = context.CreateNamedItem(ByteConverter.Substring(attr, 0, dotIndex)) as FeedElement;
+					FeedElement item = context.CreateNamedItem(ByteConverter.Substring(attr, 0, dotIndex));
 					item.SetAttribute(ByteConverter.SubstringFrom(attr, dotIndex + 1), value);
 				}
 				else
@@ -127,7 +127,7 @@ namespace Asn1Codec
 
 			if (set.mCopyFrom != null)
 			{
-				FeedElement source = context.FindItem(set.mCopyFrom.Render(context)) as FeedElement;
+				FeedElement source = context.FindItem(set.mCopyFrom.Render(context));
 				if (source == null)
 				{
 					throw new SourceSyntaxException(set.GetElementName(), "The item " + set.mCopyFrom.Render(context) + " does not exist.", set.ownerNode);

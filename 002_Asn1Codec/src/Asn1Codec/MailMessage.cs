@@ -163,12 +163,12 @@ namespace Asn1Codec{
           this.tempFile=FileNode.CreateFromArgs("ipw", "tmp");
           this.mime.SetCurrentPartBytes(BufferHelper.Ux(this.tempFile.GetRawPath()));
           this.mime.RunAction(3);
-          this.boundary=this.mime.GetCurrentPartValue() as string;
+          this.boundary=this.mime.GetCurrentPartValue();
           SetMessageFile("\r\nThis is a message encoded in MIME format.\r\n\r\n");
           ((FileTransferClient)this).SetTls12SignatureAlgorithms(this.tempFile.GetRawPath());
         } else {
           this.mime.ExportToBuffer();
-          this.boundary=this.mime.GetCurrentPartValue() as string;
+          this.boundary=this.mime.GetCurrentPartValue();
           SetMessageFile(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("\r\nThis is a message encoded in MIME format.\r\n\r\n", BufferHelper.hT(this.mime.GetCurrentPartBytes(), Settings.S()), 692, 'ʍ'));
         }
       }else{
@@ -240,7 +240,7 @@ namespace Asn1Codec{
       }
     }
     public EntryList IsMasterThreadEnabled(){
-      return this.spareHeaders as EntryList;
+      return this.spareHeaders;
     }
     public int GetThreadCulture(){
       return this.spareHeaders.GetCount();

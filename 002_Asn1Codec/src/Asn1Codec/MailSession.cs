@@ -210,7 +210,7 @@ namespace Asn1Codec
               }
               // The normalized form is what gets compared. If NormalizeName returns null, no case
               // matches and execution falls to the throw below.
-              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 869, 819) as System.String;
+              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 869, 819);
               switch (name)
               {
               case "USER_PASSWORD":
@@ -455,7 +455,7 @@ namespace Asn1Codec
                   throw new OpmlException("The Enum string value can't be null.");
               }
               // NormalizeName can return null, which the following check handles.
-              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 572, 618) as System.String;
+              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 572, 618);
               if (name != null)
               {
                   if (MelmeTro.unauth_rst.StringsEqual<System.String, System.String>(name, "NONE", 883, 781))
@@ -665,7 +665,7 @@ namespace Asn1Codec
               {
                   throw new OpmlException("The Enum string value can't be null.");
               }
-              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 530, 580) as System.String;
+              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 530, 580);
               if (name != null)
               {
                   if (MelmeTro.unauth_rst.StringsEqual<System.String, System.String>(name, "UNSPECIFIED", 760, 646))
@@ -1167,7 +1167,7 @@ namespace Asn1Codec
               {
                   throw new OpmlException("The Enum string value can't be null.");
               }
-              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 892, 810) as System.String;
+              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 892, 810);
               if (name != null)
               {
                   if (MelmeTro.unauth_rst.StringsEqual<System.String, System.String>(name, "UNSPECIFIED", 114, 12))
@@ -1343,7 +1343,7 @@ namespace Asn1Codec
               {
                   throw new OpmlException("The Enum string value can't be null.");
               }
-              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 132, 210) as System.String;
+              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 132, 210);
               if (name != null)
               {
                   if (MelmeTro.unauth_rst.StringsEqual<System.String, System.String>(name, "UNSPECIFIED", 968, 950))
@@ -1879,7 +1879,7 @@ namespace Asn1Codec
               {
                   throw new OpmlException("The Enum string value can't be null.");
               }
-              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 16, 70) as System.String;
+              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 16, 70);
               switch (name)
               {
               case "USER":
@@ -2515,7 +2515,7 @@ namespace Asn1Codec
               {
                   throw new OpmlException("The Enum string value can't be null.");
               }
-              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 502, 416) as System.String;
+              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 502, 416);
               switch (name)
               {
               case "USER":
@@ -2979,7 +2979,7 @@ namespace Asn1Codec
               {
                   throw new OpmlException("The Enum string value can't be null.");
               }
-              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 258, 340) as System.String;
+              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 258, 340);
               switch (name)
               {
               case "USER":
@@ -3186,7 +3186,7 @@ namespace Asn1Codec
               {
                   throw new OpmlException("The Enum string value can't be null.");
               }
-              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 670, 712) as System.String;
+              System.String name = MelmeTro.unauth_rst.NormalizeName<System.String>(value, 670, 712);
               if (name != null)
               {
                   if (MelmeTro.unauth_rst.StringsEqual<System.String, System.String>(name, "AUTOMATIC", 669, 739))

@@ -456,7 +456,7 @@ namespace Asn1Codec
 		private static bool IsAsn1Signature(byte[] signature)
 		{
 			int num;
-			return signature != null && signature.Length >= 6 && (signature[num = 0] == 48 && ++num + (int)(signature[num++] & 255) <= signature.Length && signature[num++] == 2 && (num += (int)(signature[num] & 255) + 1) < signature.Length && signature[num++] == 2 && num + (int)(signature[num] & 255) < signature.Length);
+			return signature != null && signature.Length >= 6 && (signature[num = 0] == 48 && ++num + (signature[num++] & 255) <= signature.Length && signature[num++] == 2 && (num += (signature[num] & 255) + 1) < signature.Length && signature[num++] == 2 && num + (signature[num] & 255) < signature.Length);
 		}
 
 		internal static byte[] ToAsn1Integer(byte[] value)

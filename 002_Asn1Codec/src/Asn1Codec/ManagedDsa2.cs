@@ -355,7 +355,7 @@ namespace Asn1Codec
 		}
 		public byte[] SignStream(Stream c)
 		{
-			byte[] result = SignHash(hashAlgorithm.ComputeHash((Stream)c));
+			byte[] result = SignHash(hashAlgorithm.ComputeHash(c));
 			return result;
 		}
 		public byte[] SignData(byte[] c)

@@ -37,8 +37,8 @@ internal sealed class MapDirective : ElementBase
     while (((ArrayListEnumerator) cursor).HasNext())
     {
       SettingEntry entry = (SettingEntry) ((ArrayListEnumerator) cursor).Next();
-      string name = entry.GetKey() as string;
-      string text = entry.GetValue() as string;
+      string name = entry.GetKey();
+      string text = entry.GetValue();
       // "from" or any name starting with "in" sets the input; "to" or any name starting with "out"
       // sets the target; anything else besides "map" is rejected.
       if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "from", 418, 479) || MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(name, "in", 213, 253))

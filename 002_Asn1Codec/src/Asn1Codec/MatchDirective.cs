@@ -30,8 +30,8 @@ internal sealed class MatchDirective : ElementBase, IConditional
     while (((ArrayListEnumerator) cursor).HasNext())
     {
       SettingEntry entry = (SettingEntry) ((ArrayListEnumerator) cursor).Next();
-      string name = entry.GetKey() as string;
-      string text = entry.GetValue() as string;
+      string name = entry.GetKey();
+      string text = entry.GetValue();
       // Attribute names are matched ignoring case, but the type value itself is compared as
       // written.
       if (ByteConverter.EqualsOrdinalIgnoreCase(name, "pattern"))
@@ -63,7 +63,7 @@ internal sealed class MatchDirective : ElementBase, IConditional
     if (MatchDirective.IsMatch(this, c))
     {
       // Children without an element handler are skipped.
-      object cursor = ((ObjectStack2) this.element.GetDescendants()).CreateCursor();
+      object cursor = this.element.GetDescendants().CreateCursor();
       while (((ArrayListEnumerator) cursor).HasNext())
       {
         ElementBase child = ((PathNode2) ((ArrayListEnumerator) cursor).Next()).tag as ElementBase;
@@ -155,7 +155,7 @@ internal sealed class MatchDirective : ElementBase, IConditional
       (object) this.value
     }).Write(", ");
     c.WriteContextVariable().Write(")) {").NewLine().Indent();
-    object cursor = ((ObjectStack2) this.element.GetDescendants()).CreateCursor();
+    object cursor = this.element.GetDescendants().CreateCursor();
     while (((ArrayListEnumerator) cursor).HasNext())
     {
       ElementBase child = ((PathNode2) ((ArrayListEnumerator) cursor).Next()).tag as ElementBase;

@@ -176,7 +176,7 @@ namespace Asn1Codec
 
             uint index, padLen;
 
-            index = (uint)(this.buffers.Schedule[0] >> 3) & 0x3F;
+            index = (this.buffers.Schedule[0] >> 3) & 0x3F;
             // With index 60 the pad is 60 bytes. 60 + 60 = 120, which is 56 into the next block.
             // With index 56, 64 bytes are needed.
             padLen = (index < 56) ? (56 - index) : (120 - index);

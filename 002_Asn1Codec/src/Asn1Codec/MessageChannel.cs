@@ -124,7 +124,7 @@ namespace Asn1Codec {
         }
 
         public byte[] ReadBytes() {
-            return slot.R.GetCurrentKey().ExportPublicBlock() as byte[];
+            return slot.R.GetCurrentKey().ExportPublicBlock();
         }
 
         public void WriteBytes(byte[] val) {
@@ -145,23 +145,23 @@ namespace Asn1Codec {
         }
 
         public string ReadLine() {
-            return (string)slot.R.GetCurrentKey().GetFingerprint();
+            return slot.R.GetCurrentKey().GetFingerprint();
         }
 
         public string ReadValue() {
-            return slot.R.GetCurrentKey().GetKeyIdentity() as string;
+            return slot.R.GetCurrentKey().GetKeyIdentity();
         }
 
         public string ReadSequence() {
-            return (string)slot.R.GetCurrentKey().GetKeyId();
+            return slot.R.GetCurrentKey().GetKeyId();
         }
 
         public string ReadScalar() {
-            return slot.R.GetCurrentKey().GetRevokerList() as string;
+            return slot.R.GetCurrentKey().GetRevokerList();
         }
 
         public string ReadKey() {
-            return (string)slot.R.GetCurrentKey().GetKeyIdText();
+            return slot.R.GetCurrentKey().GetKeyIdText();
         }
 
         public void WriteLine(string text) {
@@ -170,11 +170,11 @@ namespace Asn1Codec {
         }
 
         public string ReadList() {
-            return (string)slot.R.GetCurrentKey().GetOwnerTrust();
+            return slot.R.GetCurrentKey().GetOwnerTrust();
         }
 
         public string ReadPayload() {
-            return (string)slot.R.GetCurrentKey().GetVersion();
+            return slot.R.GetCurrentKey().GetVersion();
         }
 
         public int ReadCount() {
@@ -187,7 +187,7 @@ namespace Asn1Codec {
         }
 
         public string ReadName() {
-            return (string)slot.R.GetCurrentKey().GetKeyFingerprint();
+            return slot.R.GetCurrentKey().GetKeyFingerprint();
         }
 
         public bool IsConnected() {
@@ -196,7 +196,7 @@ namespace Asn1Codec {
         }
 
         public string ReadHeader() {
-            return (string)slot.R.GetCurrentKey().GetCreationTime();
+            return slot.R.GetCurrentKey().GetCreationTime();
         }
 
         public int ReadStatus() {
@@ -204,7 +204,7 @@ namespace Asn1Codec {
         }
 
         public string ReadTail() {
-            return (string)slot.R.GetCurrentKey().GetUserIdInfo();
+            return slot.R.GetCurrentKey().GetUserIdInfo();
         }
 
         public void Emit(string signature) {
@@ -215,7 +215,7 @@ namespace Asn1Codec {
         public string ReadRaw() {
             // This is not wrapped, so an OpmlException thrown while reading the error text is not
             // converted.
-            return (string)slot.R.GetError();
+            return slot.R.GetError();
         }
 
         public void Register(string value) {
@@ -240,7 +240,7 @@ namespace Asn1Codec {
         }
 
         public string Query(string value) {
-            try { return (string)slot.R.QueryProperty(value); }
+            try { return slot.R.QueryProperty(value); }
             catch (OpmlException x) { throw new CryptoWrapperException(x); }
         }
 
@@ -276,12 +276,12 @@ namespace Asn1Codec {
         }
 
         public string ReadAll() {
-            try { return (string)slot.R.GetKeyList(); }
+            try { return slot.R.GetKeyList(); }
             catch (OpmlException x) { throw new CryptoWrapperException(x); }
         }
 
         public string ReadValueAll() {
-            try { return (string)slot.R.ListSignaturesCommand(); }
+            try { return slot.R.ListSignaturesCommand(); }
             catch (OpmlException x) { throw new CryptoWrapperException(x); }
         }
 

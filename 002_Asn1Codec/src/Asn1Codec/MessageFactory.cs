@@ -128,8 +128,8 @@ namespace Asn1Codec {
 	    return result as string;
 	  }
 
-      public static string GetMessage(string key, params object[] args) { return (string)LocalizationContext.GetLocalizedMessage(Instance, key, args); }
-      public static MIRORELException CreateException(string function, string message, params object[] args) { return LocalizationContext.CreateException(Instance, function, message, args) as MIRORELException; }
+      public static string GetMessage(string key, params object[] args) { return LocalizationContext.GetLocalizedMessage(Instance, key, args); }
+      public static MIRORELException CreateException(string function, string message, params object[] args) { return LocalizationContext.CreateException(Instance, function, message, args); }
 
       public static MessageFactory Instance = new MessageFactory(); 
 

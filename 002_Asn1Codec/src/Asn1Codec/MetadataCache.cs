@@ -28,7 +28,7 @@ namespace Asn1Codec {
 		/// </summary>
 		private void ClearCacheItems(TypedHashtable<string, TimeoutGuard> cache, int pid) {
 			// The key list is read before any removal, and entries are removed while walking it.
-			ArrayListEnumerator iter = (ArrayListEnumerator)cache.GetKeyList();
+			ArrayListEnumerator iter = cache.GetKeyList();
 			while (iter.HasNext()) {
 				string key = (string)iter.Next();
 				TimeoutGuard ci = cache.Get2(key);
@@ -158,7 +158,7 @@ namespace Asn1Codec {
 				list = _metadataCache.catalogAccessor.GetTableNames(pid);
 			}
 
-			return list as string[];
+			return list;
 		}
 
 		/// <summary>
@@ -239,7 +239,7 @@ namespace Asn1Codec {
 							return null;
 						for (int ct = 0; ct < list.Length; ct++) {
 							var catalogCacheObj = _metadataCache.catalogAccessor.FindTable(list[ct]);
-							CacheTable catalogCache = catalogCacheObj as CacheTable;
+							CacheTable catalogCache = catalogCacheObj;
 							Object subres = catalogCache.GetSchemas(pid);
 							if (subres == null)
 								return null;
@@ -456,7 +456,7 @@ namespace Asn1Codec {
 					}
 				}
 			}
-			return isCached ? res.ToArray() as TableInfo[] : null;
+			return isCached ? res.ToArray() : null;
 		}
 
 		/// <summary>
@@ -466,8 +466,8 @@ namespace Asn1Codec {
 			if ((catalog == null) || (schema == null)) {
 				for (int ct = 0; ct < tableList.Length; ct++) {
 					var info = tableList[ct];
-					var cat = catalog == null ? (tableList[ct] as TableInfo).GetCatalogName() : catalog;
-					var sch = schema == null ? (tableList[ct] as TableInfo).GetSchemaName() : schema;
+					var cat = catalog == null ? tableList[ct].GetCatalogName() : catalog;
+					var sch = schema == null ? tableList[ct].GetSchemaName() : schema;
 					if (cat == null) {
 						cat = _metadataCache.conn.GetCatalogName();
 					}
@@ -478,16 +478,16 @@ namespace Asn1Codec {
 					lock (_metadataCache.catalogAccessor) {
 						_metadataCache.catalogAccessor.UpdateStatus(catalog);
 					}
-					catalogCacheObj = _metadataCache.catalogAccessor.FindTable(cat as string);
+					catalogCacheObj = _metadataCache.catalogAccessor.FindTable(cat);
 
 					if (catalogCacheObj == null) {
 						lock (_metadataCache.catalogAccessor) {
 							_metadataCache.catalogAccessor.UpdateStatus(catalog);
-							catalogCacheObj = _metadataCache.catalogAccessor.AddOrReplaceTable(cat as string);
+							catalogCacheObj = _metadataCache.catalogAccessor.AddOrReplaceTable(cat);
 						}
 					}
 
-					Object schemaCacheObj = (catalogCacheObj as CacheTable).FindColumn(sch as string);
+					Object schemaCacheObj = (catalogCacheObj as CacheTable).FindColumn(sch);
 					if (schemaCacheObj == null) {
 						CacheTable catalogCache = (CacheTable)(catalogCacheObj);
 						lock (catalogCache) {
@@ -634,7 +634,7 @@ namespace Asn1Codec {
 					}
 				}
 			}
-			return isCached ? res.ToArray() as TableInfo[] : null;
+			return isCached ? res.ToArray() : null;
 		}
 
 		/// <summary>
@@ -647,31 +647,31 @@ namespace Asn1Codec {
 					Object info = spList[ct];
 					var cat = catalog == null ? (info as SpInfo).GetCatalogName() : catalog;
 					var sch = schema == null ? (info as SpInfo).GetSchemaName() : schema;
-					if (cat as string == null) {
+					if (cat == null) {
 						cat = _metadataCache.conn.GetCatalogName();
 					}
-					if (sch as string == null) {
+					if (sch == null) {
 						sch = _metadataCache.conn.GetSchemaName();
 					}
 					Object catalogCacheObj = null;
 					lock (_metadataCache.catalogAccessor) {
 						_metadataCache.catalogAccessor.UpdateStatus(catalog);
 					}
-					catalogCacheObj = _metadataCache.catalogAccessor.FindTable(cat as string);
+					catalogCacheObj = _metadataCache.catalogAccessor.FindTable(cat);
 
 					if (!(catalogCacheObj is CacheTable)) {
 						lock (_metadataCache.catalogAccessor) {
 							_metadataCache.catalogAccessor.UpdateStatus(catalog);
-							catalogCacheObj = _metadataCache.catalogAccessor.AddOrReplaceTable(cat as string);
+							catalogCacheObj = _metadataCache.catalogAccessor.AddOrReplaceTable(cat);
 						}
 					}
 
-					Object schemaCacheObj = (catalogCacheObj as CacheTable).FindColumn(sch as string);
+					Object schemaCacheObj = (catalogCacheObj as CacheTable).FindColumn(sch);
 					if (schemaCacheObj == null) {
 						CacheTable catalogCache = (CacheTable)(catalogCacheObj);
 						lock (catalogCache) {
 							(catalogCacheObj as CacheTable).SetState(schema);
-							schemaCacheObj = (catalogCacheObj as CacheTable).AddColumn(sch as string);
+							schemaCacheObj = (catalogCacheObj as CacheTable).AddColumn(sch);
 						}
 					} else {
 						CacheTable catalogCache = catalogCacheObj as CacheTable;
@@ -814,7 +814,7 @@ namespace Asn1Codec {
 					}
 				}
 			}
-			return isCached ? res.ToArray() as SpInfo[] : null;
+			return isCached ? res.ToArray() : null;
 		}
 
 		/// <summary>
@@ -830,7 +830,7 @@ namespace Asn1Codec {
 			StringBuilder resb = new StringBuilder();
 			resb.Append("\n").Append("Table Columns accumulated: " + _metadataCache.TableColumnCache.GetCount() + ", Details: ");
 
-			ArrayListEnumerator iter = (ArrayListEnumerator)_metadataCache.TableColumnCache.GetKeyList();
+			ArrayListEnumerator iter = _metadataCache.TableColumnCache.GetKeyList();
 			while (iter.HasNext()) {
 				string key = (string)iter.Next();
 				TimeoutGuard ci = _metadataCache.TableColumnCache.Get2(key);

@@ -129,7 +129,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
     else
       columns = new ColumnInfoCollection(new ColumnInfo[0]);
 
-    return (ColumnInfo[])columns.GetItemList();
+    return columns.GetItemList();
   }
 
   /// <summary>
@@ -141,14 +141,14 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// <param name="limit">The maximum number of rows to return in the result set.</param>
   public override EvdeFen.Sql.IResultSet ExecuteQuery(SQLQuery statement, QueryParameterCollection parameters, int limit)
   {
-    SqlParser sql = (SqlParser)statement.GetQuery();
+    SqlParser sql = statement.GetQuery();
 
     // Only SELECT is accepted, and anything else fails with status 400 before any criteria is
     // touched.
     if (sql.GetSelect() == null)
       throw SqlErrors.CreateExceptionWithDetail(400, ErrorFactory2.Format("Only SELECT queries can be executed on metadata tables.", new object[0]));
 
-    SqlQueryStatement select = (SqlQueryStatement)sql.GetSelect();
+    SqlQueryStatement select = sql.GetSelect();
 
     string catalogName = GetParameter(select, "CatalogName", parameters);
     // Passing true removes the SchemaName, TableName and ColumnName parts from the criteria, so
@@ -279,7 +279,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
         // Settings metadata is built fresh for each query, so copying session values into it does
         // not change later queries.
         PropertyCollection conlist = ProviderSettings.BuildSettingsMetadata();
-        TypedList<string> list = (TypedList<string>)ActiveSession.ListConnectionPropertyNames();
+        TypedList<string> list = ActiveSession.ListConnectionPropertyNames();
 
         for (int i = 0; i < conlist.Count(); i++)
         {
@@ -380,7 +380,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
     // Column metadata is resolved against the fixed definitions from GetColumns before the result
     // set is built. This resolution only runs when the statement names a table.
     TypedHashtable<string, ColumnInfoCollection> tmap = new TypedHashtable<string, ColumnInfoCollection>();
-    SqlTable tbl = (SqlTable)select.GetTable();
+    SqlTable tbl = select.GetTable();
 
     if (tbl != null && !StringUtil.IsNullOrEmpty(tbl.GetName()))
     {
@@ -475,7 +475,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// </summary>
   private TypedList<MelmeTro.MIRORELItem> GetSysTableRows(string catalog, string schema, string table)
   {
-    TableInfoCollection tables = (TableInfoCollection)ActiveSession.FindTables(catalog, schema, table);
+    TableInfoCollection tables = ActiveSession.FindTables(catalog, schema, table);
 
     // The stored schema and table filters are applied after FindTables, on top of any name passed
     // to the finder.
@@ -509,7 +509,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   {
     // Rows come from the items of the session's active result, not from a query. With no active
     // result, or with no items, the table is empty.
-    ResultSetWrapper active = (ResultSetWrapper)ActiveSession.GetActiveSession();
+    ResultSetWrapper active = ActiveSession.GetActiveSession();
     TypedList<MelmeTro.MIRORELItem> rows = new TypedList<MelmeTro.MIRORELItem>();
 
     if (active != null)
@@ -544,7 +544,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// </summary>
   private TypedList<MelmeTro.MIRORELItem> GetSysIndexesRows(string catalog, string schema, string table)
   {
-    IndexInfoCollection indexes = (IndexInfoCollection)ActiveSession.FindIndexes(catalog, schema, table);
+    IndexInfoCollection indexes = ActiveSession.FindIndexes(catalog, schema, table);
 
     // The same stored filters narrow the indexes.
     if (ProviderName != null)
@@ -612,7 +612,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// </summary>
   private TypedList<MelmeTro.MIRORELItem> GetSysViewsRows(string catalog, string schema, string table)
   {
-    TableInfoCollection views = (TableInfoCollection)ActiveSession.FindViews(catalog, schema, table);
+    TableInfoCollection views = ActiveSession.FindViews(catalog, schema, table);
 
     if (ProviderName != null)
       views.Filter(5, ProviderName, "SchemaName");
@@ -643,7 +643,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// </summary>
   private TypedList<MelmeTro.MIRORELItem> GetSysTablesViewsRows(string catalog, string schema, string table)
   {
-    TableInfoCollection tables = (TableInfoCollection)ActiveSession.FindAllTables(catalog, schema, table);
+    TableInfoCollection tables = ActiveSession.FindAllTables(catalog, schema, table);
 
     if (ProviderName != null)
       tables.Filter(5, ProviderName, "SchemaName");
@@ -692,7 +692,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
     ColumnInfoCollection columns;
 
     if (mode < 2)
-      columns = (ColumnInfoCollection)ActiveSession.FindColumns(catalog, schema, table);
+      columns = ActiveSession.FindColumns(catalog, schema, table);
     else
       columns = (ColumnInfoCollection)ActiveSession.FindPrimaryKeys(catalog, schema, table);
 
@@ -855,7 +855,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
               if (right is SqlGeneralColumn)
               {
                 SqlGeneralColumn refCol = (SqlGeneralColumn)right;
-                SqlTable refTbl = refCol.GetTable() as SqlTable;
+                SqlTable refTbl = refCol.GetTable();
 
                 // A referenced column without a table cannot be described, so it is rejected with
                 // the same error as a parse failure.
@@ -870,7 +870,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
             }
             else if (expr is SqlGeneralColumn)
             {
-              SqlTable refTbl = ((SqlGeneralColumn)expr).GetTable() as SqlTable;
+              SqlTable refTbl = ((SqlGeneralColumn)expr).GetTable();
 
               if (refTbl == null)
                 throw new MelmeTro.MIRORELException("ParseReference", ErrorFactory2.Format("Reference value is invalid.", new object[0]));
@@ -912,7 +912,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// </summary>
   private TypedList<MelmeTro.MIRORELItem> GetSysProcedureRows(string catalog, string schema, string procedure)
   {
-    AuthResult procedures = (AuthResult)ActiveSession.FindProcedures(catalog, schema, procedure);
+    AuthResult procedures = ActiveSession.FindProcedures(catalog, schema, procedure);
 
     // The procedure name is filtered through ConnectionTag, which ExecuteQuery sets just before
     // the call.
@@ -943,7 +943,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// </summary>
   private TypedList<MelmeTro.MIRORELItem> GetSysProcedureParametersRows(string catalog, string schema, string procedure)
   {
-    IParameterRows parameters = (IParameterRows)ActiveSession.FindProcedureParameters(catalog, schema, procedure);
+    IParameterRows parameters = ActiveSession.FindProcedureParameters(catalog, schema, procedure);
 
     if (ProviderName != null)
       parameters.Filter(5, ProviderName, "SchemaName");
@@ -1036,7 +1036,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysCatalogsColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysCatalogsColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1058,7 +1058,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysSchemasColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysSchemasColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1081,7 +1081,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysTablesViewsColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysTablesViewsColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1106,7 +1106,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysTablesColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysTablesColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1129,7 +1129,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysViewsColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysViewsColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1164,7 +1164,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysTableColumnsColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysTableColumnsColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1194,7 +1194,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysViewColumnsColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysViewColumnsColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1253,7 +1253,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysIdentityColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysIdentityColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1280,7 +1280,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysIndexesColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysIndexesColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1301,7 +1301,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysProceduresColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysProceduresColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1331,7 +1331,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysProcedureParametersColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysProcedureParametersColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1360,7 +1360,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysKeyColumnsColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysKeyColumnsColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1386,7 +1386,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysConnectionPropsColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysConnectionPropsColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1405,7 +1405,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysSqlInfoColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysSqlInfoColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1429,7 +1429,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysQueryStatsColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysQueryStatsColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1448,7 +1448,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       }
     }
 
-    return new ColumnInfoCollection((ColumnInfo[])sysOptionsColumns.ToArrayOf(typeof(ColumnInfo)));
+    return new ColumnInfoCollection(sysOptionsColumns.ToArrayOf(typeof(ColumnInfo)));
   }
 
   /// <summary>
@@ -1496,7 +1496,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
       while (it.MoveNext())
       {
         MelmeTro.MIRORELItem r = it.Current;
-        string valueOfVariable = r.GetAttr(countOf) as string;
+        string valueOfVariable = r.GetAttr(countOf);
 
         if (valueOfVariable != null)
         {
@@ -1569,7 +1569,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
 
     if (list.GetCount() > 0)
     {
-      value = (string)list.Get(0).GetAttr("Value");
+      value = list.Get(0).GetAttr("Value");
     }
     else
     {
@@ -2132,7 +2132,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
     }
     else
     {
-      SqlValue val = criteria.Evaluate() as SqlValue;
+      SqlValue val = criteria.Evaluate();
       // A NULL literal gives null, the same as having no condition on the column.
       if (val.GetValueType() == SqlValueType.NULL)
       {

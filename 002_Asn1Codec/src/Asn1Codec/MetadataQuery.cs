@@ -12,8 +12,8 @@ namespace Asn1Codec
         protected internal override IResultSet CreateResultSet()
         {
             var dataNode = ConnectionContext.GetSchemaCache();
-            var dataStatement = ((SqlCacheManager) dataNode).GetMetadataCache();
-            var results = ((DelegatingDataAccess2) dataStatement).ExecuteQuery(new SQLQuery(Parser, CommandType), Parameters, Behavior);
+            var dataStatement = dataNode.GetMetadataCache();
+            var results = dataStatement.ExecuteQuery(new SQLQuery(Parser, CommandType), Parameters, Behavior);
 
             return results;
         }
@@ -51,7 +51,7 @@ namespace Asn1Codec
 
                 if (StringUtil.ru("LastResultInfo", parameterName))
                 {
-                    var store = (BulkRowsStore) ConnectionContext.GetQueryBuilder();
+                    var store = ConnectionContext.GetQueryBuilder();
 
                     // The results table is created on first use so the query does not fail on a
                     // missing table.
@@ -64,12 +64,12 @@ namespace Asn1Codec
                 Table = new SqlTable(parameterName);
 
                 var builder = SqlBuilder.CreateBuilder("Sqlite");
-                ((SqlBuilder) builder).SetStatement(Parser.GetStatement());
-                ((SqlBuilder) builder).SetTable(Table);
+                builder.SetStatement(Parser.GetStatement());
+                builder.SetTable(Table);
 
                 // Reparsing after the table is replaced keeps Parser consistent with the
                 // Sqlite-built text.
-                Parser = SqlParser.Parse(((SqlBuilder) builder).Build());
+                Parser = SqlParser.Parse(builder.Build());
 
                 if (Parser.GetSelect() != null && Table != null && !(StringUtil.aR(Table.GetName())))
                 {
@@ -77,9 +77,9 @@ namespace Asn1Codec
 
                     // Parser is replaced only when the asterisk expansion produced a different
                     // parser.
-                    if (!MIRORELDataCollection.ValuesEqual<object, object>(parserNode as SqlParser, Parser, 118, 9))
+                    if (!MIRORELDataCollection.ValuesEqual<object, object>(parserNode, Parser, 118, 9))
                     {
-                        Parser = (SqlParser) parserNode;
+                        Parser = parserNode;
                     }
                 }
 

@@ -268,7 +268,7 @@ namespace Asn1Codec {
             this.nodeHolder.Value = node;
             this.AliasName = (string)MirorelRequestHandler.GetDefaultStore().J(this.nodeHolder.Value.GetNamespaceValue());
             try {
-                ArrayListEnumerator entries = (ArrayListEnumerator)node.conditions.CreateCursor();
+                ArrayListEnumerator entries = node.conditions.CreateCursor();
                 while (entries.HasNext()) {
                     SettingEntry entry = (SettingEntry)entries.Next();
                     string key = entry.GetKey();
@@ -301,10 +301,10 @@ namespace Asn1Codec {
         public static void WriteKeywords(AliasKeyword alias, RequestContext request) {
             object resultItem = request.PeekResultItem();
             object item = request.CreateItem();
-            ArrayListEnumerator keys = (ArrayListEnumerator)StringUtil.Fl<string, FormatParser>(alias.Keywords);
+            ArrayListEnumerator keys = StringUtil.Fl<string, FormatParser>(alias.Keywords);
             while (keys.HasNext()) {
                 string key = (string)keys.Next();
-                FormatParser value = (FormatParser)alias.Keywords.Get2(key);
+                FormatParser value = alias.Keywords.Get2(key);
                 ((FeedElement)item).AG(key, value.Render(request));
             }
             ((FeedElement)item).yk(resultItem as FeedElement);
@@ -327,7 +327,7 @@ namespace Asn1Codec {
             object[] arguments = new object[Keywords.GetCount() * 2 + 1];
             arguments[0] = this.AliasName;
             int index = 1;
-            ArrayListEnumerator keys = (ArrayListEnumerator)StringUtil.Fl<string, FormatParser>(Keywords);
+            ArrayListEnumerator keys = StringUtil.Fl<string, FormatParser>(Keywords);
             while (keys.HasNext()) {
                 string key = (string)keys.Next();
                 string value = ValueHelper2.ConvertToString<object>(Keywords.Get2(key), 'ŕ', 374);

@@ -273,7 +273,7 @@ namespace Asn1Codec
                         {
                             string imagePath = this.GetImage(i).ReadText();
                             imagePath = this.ResolvePath(imagePath);
-                            byte[] imageData = this.GetImage(i).GetBuffer() as byte[];
+                            byte[] imageData = this.GetImage(i).GetBuffer();
                             if (imageData != null && imageData.Length > 0)
                             {
                                 writer.SetPartBytesAt(partIndex, ((EncodedBuffer)this.state.SourceFilter.GetItem(i)).GetBuffer());
@@ -291,7 +291,7 @@ namespace Asn1Codec
                         }
                         for (int i = 0; i < this.GetSyncRoot(); i++)
                         {
-                            EntryList parts = (EntryList)writer.GetPartsList();
+                            EntryList parts = writer.GetPartsList();
                             AttachmentRecord attachment = (AttachmentRecord)this.attachments.PeekItem(i);
                             if (this.state.IsFiltered)
                             {
@@ -612,7 +612,7 @@ namespace Asn1Codec
                     }
                     else
                     {
-                        reader = (TextReader)SocketHelper.a(this.htmlStream, Settings.S());
+                        reader = SocketHelper.a(this.htmlStream, Settings.S());
                     }
                     while ((count = EvdeFen.Functions.RIGHT.ReadChars<TextReader>(reader, buffer, 0, buffer.Length, 182, 171)) > 0)
                     {
@@ -632,7 +632,7 @@ namespace Asn1Codec
                     try
                     {
                         fileStream = (StreamAdapter)(Stream)new ChunkedStream((Stream)new FileStreamReader(this.htmlFile));
-                        TextReader reader = (TextReader)SocketHelper.a(fileStream, Settings.S());
+                        TextReader reader = SocketHelper.a(fileStream, Settings.S());
                         while ((count = EvdeFen.Functions.RIGHT.ReadChars<TextReader>(reader, buffer, 0, buffer.Length, 57, 36)) > 0)
                         {
                             if (this.state.IncludeSystem)

@@ -340,22 +340,22 @@ namespace Asn1Codec
                 throw new OpmlException((System.Exception)e, SeekRequired, "InputStream must have seeking enabled.");
             }
             // The stream is kept for later on-demand decoding. It is not closed by this object.
-            state.Issuer = input as StreamAdapter;
+            state.Issuer = input;
             RunAction(ActionParseStream);
         }
 
         public void ExportToFile() { RunAction(ActionEncodeFile); } 
         public void ExportToBuffer() { RunAction(ActionEncodeBuffer); } 
-        public void WriteToStream(StreamAdapter output) { state.Owner = (StreamAdapter)output; RunAction(ActionEncodeStream); } 
+        public void WriteToStream(StreamAdapter output) { state.Owner = output; RunAction(ActionEncodeStream); } 
         public void ResetParts() { RunAction(ActionReset); } 
         public void SetBoundary(string path) { state.Text = BufferHelper.U(path); }
-        public string GetBoundary() { return state.Text as string; } 
+        public string GetBoundary() { return state.Text; } 
         public int GetState() { int result = state.Flags; return result; }
-        public string GetCurrentBoundary() { return (string)currentPart.GetBoundary(); }
+        public string GetCurrentBoundary() { return currentPart.GetBoundary(); }
         public void SetCharset(string value) { currentPart.SetBoundary(value); }
-        public string GetCurrentPartContent() { return (string)currentPart.GetRoot(); }
+        public string GetCurrentPartContent() { return currentPart.GetRoot(); }
         public void SetCurrentContentId(string value) { if (!MelmeTro.unauth_rst.StringsEqual<string, string>(value, currentPart.GetRoot(), 850, 815)) { currentPart.SetMediaType(value); } }
-        public string GetCurrentPartName() { return (string)currentPart.GetTypeParams(); }
+        public string GetCurrentPartName() { return currentPart.GetTypeParams(); }
         public void ParseInteger(string value) { if (!MelmeTro.unauth_rst.StringsEqual<string, string>(value, currentPart.GetTypeParams(), 18, 111)) { currentPart.ParseContentTypeParams(value); } }
 
         public byte[] GetCurrentPartBytes() 
@@ -381,9 +381,9 @@ namespace Asn1Codec
         public void SetPartBytesRange(byte[] data, int offset, int count) { SetCurrentPartBytes(BufferHelper.F(data, offset, count)); }
         public void SetCurrentPartBytes(byte[] data) { currentPart.Body = data != null ? data : SessionBase.EmptyBytes; } 
         public void SetPartBytes(int index, byte[] data, int offset, int count) { SetPartBytesAt(index, BufferHelper.F(data, offset, count)); } 
-        public EntryList GetPartList() { return currentPart.GetDivFlag() as EntryList; } 
+        public EntryList GetPartList() { return currentPart.GetDivFlag(); } 
         public void SetPartList(EntryList headers) { currentPart.LoadHeaders(headers); } 
-        public string GetCurrentPartValue() { return currentPart.GetHeaderText() as string; } 
+        public string GetCurrentPartValue() { return currentPart.GetHeaderText(); } 
         public void SetCurrentPartValue(string text) { currentPart.LoadHeaderText(text); } 
         public bool IsBlankLineBeforeHeaders() { bool result = state.IsRequired; return result; }
         public void SetBlankLineBeforeHeaders(bool value) { state.IsRequired = value; } 
@@ -405,15 +405,15 @@ namespace Asn1Codec
             result = (MimePart)parts.PeekItem(index);
             return result;
         }
-        public string GetPartHeaderValue(int index) { string result = (string)this.GetPart(index).GetContentId();  return result; } 
+        public string GetPartHeaderValue(int index) { string result = this.GetPart(index).GetContentId();  return result; } 
         public void SetPartHeaderValue(int index, string value) { this.GetPart(index).SetContentId(value); } 
-        public string GetPartHeaderName(int index) { return this.GetPart(index).GetRoot() as string; } 
+        public string GetPartHeaderName(int index) { return this.GetPart(index).GetRoot(); } 
         public void SetPartHeaderName(int index, string value) { this.GetPart(index).SetMediaType(value); } 
-        public string GetPartContentType(int index) { return this.GetPart(index).GetTypeParams() as string; } 
+        public string GetPartContentType(int index) { return this.GetPart(index).GetTypeParams(); } 
         public void SetPartContentType(int index, string value) { this.GetPart(index).ParseContentTypeParams(value); } 
-        public string GetPartCharset(int index) { return (string)this.GetPart(index).GetDisposition(); } 
+        public string GetPartCharset(int index) { return this.GetPart(index).GetDisposition(); } 
         public void SetPartCharset(int index, string value) { this.GetPart(index).SetDisposition(value); } 
-        public string GetPartEncoding(int index) { return this.GetPart(index).GetContentText() as string; } 
+        public string GetPartEncoding(int index) { return this.GetPart(index).GetContentText(); } 
         public void SetPartEncoding(int index, string value) { this.GetPart(index).ParseDispositionParameters(value); } 
         public int GetPartLength(int index) { int result = this.GetPart(index).GetTransferEncodingIndex(); return result; }
         public void SetPartLength(int index, int value) { this.GetPart(index).SetTransferEncodingIndex(value); } 
@@ -467,8 +467,8 @@ namespace Asn1Codec
                 FileNode tempFile = null;
                 if (toFile) {
                     try {
-                        tempFile = FileNode.FromDirectory(state.Text as string);
-                        state.Subject.outputStream = new ByteTable(new FileOutputStream((FileNode)tempFile));
+                        tempFile = FileNode.FromDirectory(state.Text);
+                        state.Subject.outputStream = new ByteTable(new FileOutputStream(tempFile));
                     }
                     catch (System.IO.IOException) {
                         throw new OpmlException(306, "Could not create temporary file.");
@@ -506,7 +506,7 @@ namespace Asn1Codec
                     throw new OpmlException(SessionBase.RecordWriteErrorCode, "Could not write to file.");
                 }
                 if (toFile) {
-                    part.SetSource(((FileNode)tempFile).GetRawPath());
+                    part.SetSource(tempFile.GetRawPath());
                 }
                 else {
                     part.Body = ((StreamBuffer)state.Subject.outputStream).ToBytes();
@@ -544,7 +544,7 @@ namespace Asn1Codec
                 state.Subject.outputStream = null;
             }
         }
-        public string GetPartFileName(int index) { return this.GetPart(index).GetSourceText() as string; } 
+        public string GetPartFileName(int index) { return this.GetPart(index).GetSourceText(); } 
         public void SetPartFileName(int index, string value) { this.GetPart(index).SetSource(value); } 
 
         public byte[] GetPartData(int index) 
@@ -557,13 +557,13 @@ namespace Asn1Codec
             return result;
         }
 
-        public byte[] GetPartBytes(int index) { byte[] result = (byte[])this.GetPart(index).GetBody(); return result; } 
+        public byte[] GetPartBytes(int index) { byte[] result = this.GetPart(index).GetBody(); return result; } 
         public void SetPartBytesAt(int index, byte[] data) { this.GetPart(index).SetBody(data); } 
-        public string GetPartText(int index) { string result = (string)this.GetPart(index).GetFileName();  return result; } 
+        public string GetPartText(int index) { string result = this.GetPart(index).GetFileName();  return result; } 
         public void SetPartText(int index, string value) { this.GetPart(index).SetFileName(value); } 
-        public string GetPartTransferEncoding(int index) { string result = this.GetPart(index).GetName() as string;  return result; } 
+        public string GetPartTransferEncoding(int index) { string result = this.GetPart(index).GetName();  return result; } 
         public void SetPartTransferEncoding(int index, string value) { this.GetPart(index).SetName(value); } 
-        public string GetPartDisposition(int index) { string result = this.GetPart(index).GetHeaderText() as string; return result; } 
+        public string GetPartDisposition(int index) { string result = this.GetPart(index).GetHeaderText(); return result; } 
         public void SetPartDisposition(int index, string value) { this.GetPart(index).LoadHeaderText(value); } 
         public int GetPartSize(int index) { int result = this.GetPart(index).GetBodyLength(); return result; }
         public int GetPartCount() { int result = parts.GetCount(); return result; }
@@ -609,10 +609,10 @@ namespace Asn1Codec
                 part.SetMediaType("multipart/mixed");
             }
             TextBuilder2 text = new TextBuilder2();
-            EntryList headers = (EntryList)part.GetDivFlag();
+            EntryList headers = part.GetDivFlag();
             if (part == currentPart)
             {
-                EntryList rootHeaders = (EntryList)part.GetDivFlag();
+                EntryList rootHeaders = part.GetDivFlag();
                 // MIME-Version is added only to the root, at index 0 so that it is written first,
                 // and only if it is absent.
                 if (!HeaderCollection.ContainsName(rootHeaders, "MIME-Version"))
@@ -635,7 +635,7 @@ namespace Asn1Codec
                 }
                 text.Append("\r\n");
             }
-            return text.ToText() as string;
+            return text.ToText();
         }
 
         /// <summary>
@@ -671,7 +671,7 @@ namespace Asn1Codec
                 && ValueHelper.MeasureStringLength<string>(part.Charset, 633, 620) > 0
                 && DsaSubjectKey.ContainsText<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(alternateCharsetNames, 376, 335), MelmeTro.includes.infoModal_rst.GetPathPart<string>(part.Charset, 891, 844) + ":", 617, 526))
             {
-                string[] names = BufferHelper.Y(alternateCharsetNames, ";", true) as string[];
+                string[] names = BufferHelper.Y(alternateCharsetNames, ";", true);
                 for (int i = 0; i < names.Length; i++)
                 {
                     if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>(names[i], 992, 983), MelmeTro.includes.infoModal_rst.GetPathPart<string>(part.Charset, 519, 560) + ":", 618, 578))

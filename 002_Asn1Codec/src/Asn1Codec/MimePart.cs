@@ -439,7 +439,7 @@ namespace Asn1Codec
 		public void ParseDispositionParameters(string parameters)
 		{
 			DispositionParams = "";
-			EntryList items = (EntryList)ParameterItem.ParseAttributes(parameters);
+			EntryList items = ParameterItem.ParseAttributes(parameters);
 			for (int num = 0; num < items.GetCount(); num++)
 			{
 				ParameterItem item = (ParameterItem)items.GetItem(num);
@@ -560,7 +560,7 @@ namespace Asn1Codec
 		{
 			ContentTypeParams = "";
 			Charset = "";
-			EntryList items = (EntryList)ParameterItem.ParseAttributes(parameters);
+			EntryList items = ParameterItem.ParseAttributes(parameters);
 			for (int num = 0; num < items.GetCount(); num++)
 			{
 				ParameterItem item = (ParameterItem)items.GetItem(num);

@@ -20,7 +20,7 @@ namespace Asn1Codec
 			// including inner lists, are shared with the source.
 			MirorelItem res = new MirorelItem(p.IsCaseSensitive());
 			ObjectHashtable tableNew = res.GetAttributes();
-			ArrayListEnumerator enum_ = (ArrayListEnumerator) Utilities2.GetBridge(p._DATA.aIndex);
+			ArrayListEnumerator enum_ = Utilities2.GetBridge(p._DATA.aIndex);
 			while( enum_.HasNext() )
 			{
 				string key = (string) enum_.Next();
@@ -52,7 +52,7 @@ namespace Asn1Codec
 					this._DATA.aIndex = new ObjectHashtable();
 				else
 					ConnectionObserver.ResetTable<Hashtable>(this._DATA.aIndex, 193, 157);
-				ArrayListEnumerator enum_ = (ArrayListEnumerator) Utilities2.GetBridge(p._DATA.aIndex);
+				ArrayListEnumerator enum_ = Utilities2.GetBridge(p._DATA.aIndex);
 				while( enum_.HasNext() )
 				{
 					object key = enum_.Next();
@@ -66,7 +66,7 @@ namespace Asn1Codec
 						this._DATA.al = new ObjectStack2();
 					else
 						TableInfoCollection.ClearList<ArrayList>(this._DATA.al, 77, 106);
-					IEnumerator items = (IEnumerator) MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(p._DATA.al, '\u023D', 570);
+					IEnumerator items = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(p._DATA.al, '\u023D', 570);
 					try
 					{
 						while (items.MoveNext())
@@ -87,7 +87,7 @@ namespace Asn1Codec
 						this.namespacePrefixes = new ObjectStack2();
 					else
 						TableInfoCollection.ClearList<ArrayList>(this.namespacePrefixes, 583, 608);
-					IEnumerator items = (IEnumerator) MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(p.namespacePrefixes, '\u02D7', 720);
+					IEnumerator items = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(p.namespacePrefixes, '\u02D7', 720);
 					try
 					{
 						while (items.MoveNext())
@@ -116,7 +116,7 @@ namespace Asn1Codec
 
 				ObjectStack2 alTmp = null;
 				
-				ArrayListEnumerator enumDE = (ArrayListEnumerator) Utilities2.GetBridge(p._DATA.aIndex);
+				ArrayListEnumerator enumDE = Utilities2.GetBridge(p._DATA.aIndex);
 				while( enumDE.HasNext() )
 				{
 					string keyDE = (string) enumDE.Next();
@@ -354,7 +354,7 @@ namespace Asn1Codec
 
 		public void CopyMatching(ParseState cr, ObjectHashtable hshList, bool ifQuery)
 		{
-			ArrayListEnumerator enum_ = (ArrayListEnumerator) Utilities2.GetBridge(_DATA.aIndex);
+			ArrayListEnumerator enum_ = Utilities2.GetBridge(_DATA.aIndex);
 			while (enum_.HasNext() )
 			{
 				bool InputOK = false;
@@ -651,7 +651,7 @@ namespace Asn1Codec
 				sb.Append("\r\n");
 				iii++;
 			}
-			return (string) ValueHelper2.ConvertToString<object>(sb, '\u00BE', 157);
+			return ValueHelper2.ConvertToString<object>(sb, '\u00BE', 157);
 		}
 	}
 }

@@ -14,17 +14,17 @@ namespace Asn1Codec
 
         public string GetNameByIndex(int index)
         {
-            return GetAt(index).GetAttr("NAME") as string;
+            return GetAt(index).GetAttr("NAME");
         }
 
         public string GetNameByKey(string key)
         {
-            return (string)GetByKey(key).GetAttr("NAME");
+            return GetByKey(key).GetAttr("NAME");
         }
 
         public string GetValueByIndex(int index)
         {
-            return (string)GetAt(index).GetAttr("VALUE");
+            return GetAt(index).GetAttr("VALUE");
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace Asn1Codec
         /// </summary>
         public new string ContainsKey(string key)
         {
-            return (string)GetByKey(key).GetAttr("VALUE");
+            return GetByKey(key).GetAttr("VALUE");
         }
 
         public override int Compare(MIRORELItem first, MIRORELItem second)

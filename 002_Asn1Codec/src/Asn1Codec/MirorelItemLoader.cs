@@ -93,7 +93,7 @@ namespace Asn1Codec
 
 		public TypedStack<MelmeTro.MIRORELItem> GetItems()
 		{
-			return buffer.items as TypedStack<MelmeTro.MIRORELItem>;
+			return buffer.items;
 		}
 		public void AddNewItem(MelmeTro.MIRORELContext context)
 		{

@@ -128,10 +128,10 @@ internal sealed class MirorelRequestHandler {
 		object n = f.GetOrAddItem("_input");
 		(n as FeedElement).RemoveAttribute("*");
 		if (k != null) {
-			IEnumerator q = (IEnumerator) ArrayCopyHelper.GetKeys(k);
+			IEnumerator q = ArrayCopyHelper.GetKeys(k);
 			while (q.MoveNext()) {
 				string w = (string) q.Current;
-				object z = ArrayCopyHelper.GetValue(k, w as string);
+				object z = ArrayCopyHelper.GetValue(k, w);
 				if (Utilities2.ParseEndpoint(w) == null) {
 					w = StringUtil.aF(w);
 				}

@@ -23,7 +23,7 @@ namespace Asn1Codec {
 			}
 
 			if (this.details.I == null) {
-				this.details.I = c.GetCurrentItem() as FeedElement;
+				this.details.I = c.GetCurrentItem();
 			}
 
 			IEnumerable<char> d = "";
@@ -63,7 +63,7 @@ namespace Asn1Codec {
 		public void WriteEntry(RequestContext ot, FeedElement @in) {
 			string s = "item";
 			IComparable i = s + this.itemIndex++;
-			IEnumerable<char> t = JoinValues(@in.SelectNodes("rss:title", true), (string)
+			IEnumerable<char> t = JoinValues(@in.SelectNodes("rss:title", true),
 				"Untitled " + (string) i, true);
 
 			this.page.Append("      <li>\n");
@@ -113,7 +113,7 @@ namespace Asn1Codec {
 					continue;
 				}
 
-				object g = (cs as TextBuilder);
+				object g = cs;
 
 				if (((ParseState) v).Label.Equals("rss:title") || ((ParseState) v).Label.Equals(
 					"rss:description")) {
@@ -139,7 +139,7 @@ namespace Asn1Codec {
 				}
 			}
 
-			this.details.R.Append((cs as TextBuilder));
+			this.details.R.Append(cs);
 
 			this.details.R.Append("  </div>\n</div>\n");
 		}
@@ -291,10 +291,10 @@ namespace Asn1Codec {
 			byte[] cs;
 
 			try {
-				cs = (byte[]) PemEncodingHelper.EncodeWithSpecialCharset(page.ToString());
+				cs = PemEncodingHelper.EncodeWithSpecialCharset(page.ToString());
 
 				if (ot.source != null) {
-					ot.source.u((byte[]) cs);
+					ot.source.u(cs);
 					ot.source.X();
 				}
 
@@ -302,7 +302,7 @@ namespace Asn1Codec {
 			} catch (Exception e) {
 				throw new MIRORELException("mirorel:iphone_repsonse", "Unable to write" +
 					" Phone HTML to the response." + "The write failed because" +
-					" of the following error." + MimeCodecException.GetExceptionText((Exception) e));
+					" of the following error." + MimeCodecException.GetExceptionText(e));
 			}
 		}
 

@@ -110,7 +110,7 @@ namespace Asn1Codec
 					.Append("\"");
 				currentAttributes.AddItem(attribute);
 			}
-			return (string)obj.ToText();
+			return obj.ToText();
 		}
 
 		private static string QualifiedName(SettingEntry attribute)
@@ -306,7 +306,7 @@ namespace Asn1Codec
 							{
 								int index = state.fourth.GetProductIdentifier();
 								state.fourth.ResizeProperties(index + 1);
-								DavProperty property = (DavProperty)state.fourth.GetProperty(index);
+								DavProperty property = state.fourth.GetProperty(index);
 								string attributes = "";
 								for (int j = 0; j < currentAttributes.GetCount(); j++)
 								{
@@ -416,7 +416,7 @@ namespace Asn1Codec
 				NamespaceDeclaration declaration = (NamespaceDeclaration)state.fourth.Properties.PeekItem(i);
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(declaration.GetPrefixName(), ac, 396, 497))
 				{
-					return (string)declaration.GetNamespaceUri();
+					return declaration.GetNamespaceUri();
 				}
 			}
 			return "";
@@ -597,7 +597,7 @@ namespace Asn1Codec
 					obj.Append('&');
 				}
 			}
-			return (string)obj.ToText();
+			return obj.ToText();
 		}
 
 		public void Perform(int ac)

@@ -302,7 +302,7 @@ namespace Asn1Codec {
             MultipartWriter.RunAction(5);
             int formCount = GetFormVarCount();
             int fileCount = GetFileVarCount();
-            EntryList parts = (EntryList)MultipartWriter.GetPartsList();
+            EntryList parts = MultipartWriter.GetPartsList();
             for (int i = 0; i < formCount; i++) {
               TextAttachment field = GetFormVar(i);
               field.SetBody(BufferHelper.Ux(field.GetBoundary()));

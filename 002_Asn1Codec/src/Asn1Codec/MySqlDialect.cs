@@ -27,7 +27,7 @@ namespace Asn1Codec
     public override string FormatParameter(bool keepLength, int length) { return !keepLength && length > 255 ? "longtext" : "varchar("+length+")"; }
     public override string GetQuoteFormat() { return "`{0}`"; }
     public static EvdeFen.Sql.Dialect Dialect = new MySqlDialectDefault();
-    public override string BuildQualifiedName(string tableName, string newName) { return (string)ValueHelper2.ConvertToString<object>(new TextBuilder().Append("ALTER TABLE ")
+    public override string BuildQualifiedName(string tableName, string newName) { return ValueHelper2.ConvertToString<object>(new TextBuilder().Append("ALTER TABLE ")
     .Append(tableName).Append(" RENAME ").Append(newName), 'ϥ', 966);   }
     protected internal override ConnectionProvider Resolve() { return new MySqlDialect(); }
     public override bool SupportsBatching() { return true; }
@@ -45,7 +45,7 @@ namespace Asn1Codec
       }
       // The insert copies the source with SELECT *, so the source columns must line up in order
       // with the target table.
-      return (string)MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[] {
+      return MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[] {
       "INSERT INTO ", target, " SELECT * FROM ", source, " AS B ON DUPLICATE KEY UPDATE ", updates + ""
       }, 413, 384);
     }
@@ -55,7 +55,7 @@ namespace Asn1Codec
     public override string QuoteValue(string p) {
       // A backtick inside a name is doubled before quoting, so a`b becomes `a``b`.
       if (StringUtil.aR(p) || p.IndexOf('`') == -1) { } else p = StringUtil.gh(p, "`", "``");
-      return (string)ConnectionTester.@do.t<string, object>(this.GetQuoteFormat(), p, 394, 'ǀ');
+      return ConnectionTester.@do.t<string, object>(this.GetQuoteFormat(), p, 394, 'ǀ');
     }
   }
   internal sealed class MySqlDriverDialect : MySqlDialect
@@ -95,7 +95,7 @@ namespace Asn1Codec
         part2 = "RUNTIME_KEY_PART2";
         part3 = "RUNTIME_KEY_PART3";
       }
-      result = (string)ParameterHandlerBase.ConcatStrings<string, string, string, string>(StringUtil.cH(keyPrefix), part1, part2, part3, 'Ɓ', 424);
+      result = ParameterHandlerBase.ConcatStrings<string, string, string, string>(StringUtil.cH(keyPrefix), part1, part2, part3, 'Ɓ', 424);
       return result;
     }
 

@@ -14,12 +14,12 @@ namespace Asn1Codec
 
       public string GetValue()
       {
-        string str = Endpoint as string;    
+        string str = Endpoint;    
         return (str);
       }
       public string GetProductLabel()
       {
-        string str = Host as string;    
+        string str = Host;    
         return (str);
       }
       public bool IsSelected()

@@ -158,7 +158,7 @@ public class NistTimeClient2 : ILabelSink, IDisposable
                         // The switch compares the normalized form, so only inputs that normalize
                         // to "TIME" or "SNTP" are accepted. The error message quotes the caller's
                         // original value, not the normalized one.
-                        string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value,456,414) as string;
+                        string normalized = MelmeTro.unauth_rst.NormalizeName<string>(value,456,414);
                         switch(normalized)
                         {
                         case "TIME":

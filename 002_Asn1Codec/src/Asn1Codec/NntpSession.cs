@@ -754,7 +754,7 @@ namespace Asn1Codec
 		public string GetGroupName()
 		{
 			var result = GetRemoteHost();
-			return (string)result;
+			return result;
 		}
 
 		public void SendRawCommand(string x)
@@ -906,7 +906,7 @@ namespace Asn1Codec
 		internal string GetMessageSource()
 		{
 			var result = GetMessageText();
-			return (string)result;
+			return result;
 		}
 
 		internal void SetEncodedData(byte[] S)

@@ -13,7 +13,7 @@ namespace Asn1Codec
         private const int NegotiateMessage = 0x00000001;
         private const int ChallengeMessage = 0x00000002;
         private const int AuthenticateMessage = 0x00000003;
-        private const int NegotiateKeyExchange = unchecked((int)0x40000000);
+        private const int NegotiateKeyExchange = unchecked(0x40000000);
         private const int Negotiate128 = unchecked(0x20000000);
         private const int Reserved1 = unchecked(0x10000000);
         private const int Reserved2 = unchecked(0x08000000);
@@ -286,7 +286,7 @@ namespace Asn1Codec
                 try
                 {
                     provider.SetKey(this.A);
-                    state.G = (ICryptoTransform)DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>(provider, 216, '©');
+                    state.G = DebugRequestHandler.CreateDecryptor<SymmetricAlgorithm>(provider, 216, '©');
                 }
                 catch (CryptographicException cex)
                 {
@@ -322,7 +322,7 @@ namespace Asn1Codec
                 if (this.l)
                 {
                     this.EnsureClientSealTransform();
-                    transform = q as ICryptoTransform;
+                    transform = q;
                 }
                 else
                 {

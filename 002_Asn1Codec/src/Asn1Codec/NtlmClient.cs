@@ -221,7 +221,7 @@ namespace Asn1Codec {
         /// </summary>
         /// <returns>The trace text.</returns>
         public string GetLog() {
-            return ValueHelper2.ConvertToString<object>(state.Settings, 'Ĳ', 273) as string;
+            return ValueHelper2.ConvertToString<object>(state.Settings, 'Ĳ', 273);
         }
 
         public bool IsNewSession() {
@@ -1130,7 +1130,7 @@ namespace Asn1Codec {
                                             time.ReadBytes(4);
                                             long millis = time.ReadInt64() / 10000L;
                                             millis -= 11644473600000L;
-                                            data = ValueHelper2.ConvertToString<object>(new DateTimeValue(millis), 'ĵ', 278) as string;
+                                            data = ValueHelper2.ConvertToString<object>(new DateTimeValue(millis), 'ĵ', 278);
                                         }
 
                                         ts.Append(", Data: ").Append(data);

@@ -36,7 +36,7 @@ namespace Asn1Codec
 			{
 				ds.WriteBytes(this.TertiaryBytes);
 			}
-			return ds.ToArray() as byte[];
+			return ds.ToArray();
 		}
 
 		public byte[] PrimaryBytes;

@@ -140,14 +140,14 @@ namespace Asn1Codec {
 		}
 
 		public void ParseOptions(string value) {
-			foreach (string part in (string[])StringUtil.gf(value, true, ',')) {
+			foreach (string part in StringUtil.gf(value, true, ',')) {
 				this.AddMode(part);
 			}
 		}
 
 		private void AddMode(string value) {
 			string name;
-			name = (string)MelmeTro.unauth_rst.NormalizeName<string>(value, 621, 571);
+			name = MelmeTro.unauth_rst.NormalizeName<string>(value, 621, 571);
 			bool known;
 			known = MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(modeValues, name, 337, 366);
 			if (!known) {
@@ -187,15 +187,15 @@ namespace Asn1Codec {
 		/// position, so it matches the keys in modeNames.
 		/// </summary>
 		public string ReadName() {
-			return (string)modeNames.Get2(this.flags & 16711680);
+			return modeNames.Get2(this.flags & 16711680);
 		}
 
 		public string UpdateName() {
-			return (string)modeNames.Get2(this.flags & 65280);
+			return modeNames.Get2(this.flags & 65280);
 		}
 
 		public string InsertName() {
-			return (string)modeNames.Get2(this.flags & 255);
+			return modeNames.Get2(this.flags & 255);
 		}
 	}
 }

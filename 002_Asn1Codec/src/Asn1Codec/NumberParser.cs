@@ -228,7 +228,7 @@ namespace Asn1Codec
         throw new MIRORELException("WrapperResultSet", ErrorFactory2.Format("You must iterate through the result set and check for the next row before reading from it.", new object[0]));
       }
       SqlExpression column = Statement.GetColumns().Get(index);
-      SqlColumnMeta meta = (SqlColumnMeta)((SqlColumn)(object)column).GetMetadata();
+      SqlColumnMeta meta = ((SqlColumn)(object)column).GetMetadata();
       if (meta == null || this.Source == null || RowIndex == - 1)
       {
         return null;
@@ -438,8 +438,8 @@ namespace Asn1Codec
       for (int i = 0; i < Statement.GetColumns().Size(); i++)
       {
         object found = null;
-        SqlColumn column = (SqlColumn)Statement.GetColumns().Get(i);
-        SqlColumnMeta meta = (SqlColumnMeta)column.GetMetadata();
+        SqlColumn column = Statement.GetColumns().Get(i);
+        SqlColumnMeta meta = column.GetMetadata();
         string tableName = null;
         if (meta != null && meta.GetInfo() != null)
         {
@@ -459,7 +459,7 @@ namespace Asn1Codec
               {
                 if (StringUtil.IsNullOrEmpty(tableName))
                 {
-                  SqlTable table = (SqlTable)column.GetTable();
+                  SqlTable table = column.GetTable();
                   if (table == null)
                   {
                     table = statementTable;

@@ -38,7 +38,7 @@ namespace Asn1Codec
 
 		public string GetClientId()
 		{
-			return this.clientId as string;
+			return this.clientId;
 		}
 
 		public void SetClientId(string value)
@@ -48,7 +48,7 @@ namespace Asn1Codec
 
 		public string GetClientSecret()
 		{
-			return this.clientSecret as string;
+			return this.clientSecret;
 		}
 
 		public void SetClientSecret(string value)
@@ -73,7 +73,7 @@ namespace Asn1Codec
 
 		public string GetParameterValue(int index)
 		{
-			return ((OAuthParameter)this.parameters.ReadAt(index)).d() as string;
+			return ((OAuthParameter)this.parameters.ReadAt(index)).d();
 		}
 
 		public int GetSignatureMethodIndex()
@@ -137,7 +137,7 @@ namespace Asn1Codec
 
 		public byte[] GetRsaKey()
 		{
-			return this.rsaKey as byte[];
+			return this.rsaKey;
 		}
 
 		public void SetRsaKey(byte[] value)
@@ -147,17 +147,17 @@ namespace Asn1Codec
 
 		public string GetRealm()
 		{
-			return this.state.u as string;
+			return this.state.u;
 		}
 
 		public void SetRealm(string value)
 		{
-			this.state.u = (value as string);
+			this.state.u = value;
 		}
 
 		public string GetPrivateKeyPem()
 		{
-			return this.privateKeyPem as string;
+			return this.privateKeyPem;
 		}
 
 		public void SetPrivateKeyPem(string value)
@@ -167,7 +167,7 @@ namespace Asn1Codec
 
 		public string GetSigningSubject()
 		{
-			return this.signingSubject as string;
+			return this.signingSubject;
 		}
 
 		public void SetSigningSubject(string value)
@@ -192,7 +192,7 @@ namespace Asn1Codec
 
 		public void SetToken(string value)
 		{
-			this.state.y = (value as string);
+			this.state.y = value;
 		}
 
 		public string GetTokenSecret()
@@ -227,12 +227,12 @@ namespace Asn1Codec
 
 		public string GetAssertion()
 		{
-			return this.state.i as string;
+			return this.state.i;
 		}
 
 		public void SetAssertion(string value)
 		{
-			this.state.i = (value as string);
+			this.state.i = value;
 		}
 
 		public void SetRedirectUri(string value)
@@ -242,7 +242,7 @@ namespace Asn1Codec
 
 		public string GetRedirectUri()
 		{
-			return this.redirectUri as string;
+			return this.redirectUri;
 		}
 
 		public void SetGrantTypeFromName(string name)
@@ -347,12 +347,12 @@ namespace Asn1Codec
 
 		public string GetScope()
 		{
-			return this.state.G as string;
+			return this.state.G;
 		}
 
 		public void SetScope(string value)
 		{
-			this.state.G = (value as string);
+			this.state.G = value;
 		}
 
 		public string GetLogFile()
@@ -991,7 +991,7 @@ namespace Asn1Codec
 			}
 			if (headers != null)
 			{
-				ArrayListEnumerator headerKeys = (ArrayListEnumerator)headers.GetKeyList();
+				ArrayListEnumerator headerKeys = headers.GetKeyList();
 				while (headerKeys.HasNext())
 				{
 					string key = ValueHelper2.ConvertToString<object>(headerKeys.Next(), 'Ɓ', 418);
@@ -1125,7 +1125,7 @@ namespace Asn1Codec
 						body.Append('&');
 					}
 				}
-				ArrayListEnumerator bodyKeys = bodyParameters == null ? null : (ArrayListEnumerator)bodyParameters.GetKeyList();
+				ArrayListEnumerator bodyKeys = bodyParameters == null ? null : bodyParameters.GetKeyList();
 				while (bodyKeys != null && bodyKeys.HasNext())
 				{
 					string key = (string)bodyKeys.Next();
@@ -1254,7 +1254,7 @@ namespace Asn1Codec
 			builder.Append((ResponseState.FindCharIndex<string>(url, '?', '×', 'ë') < 0) ? '?' : '&');
 			if (queryParameters.GetCount() > 0)
 			{
-				ArrayListEnumerator keys = (ArrayListEnumerator)queryParameters.GetKeyList();
+				ArrayListEnumerator keys = queryParameters.GetKeyList();
 				while (keys.HasNext())
 				{
 					object key = keys.Next();
@@ -1338,7 +1338,7 @@ namespace Asn1Codec
 			{
 				request.SetAuthorization(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Basic ", StringUtil.aZ(MessageFormatter.y<string, string, string>(this.clientId, ":", this.clientSecret, 'f', 74)), 23, '.'));
 			}
-			ArrayListEnumerator keys = (ArrayListEnumerator)extraParameters.GetKeyList();
+			ArrayListEnumerator keys = extraParameters.GetKeyList();
 			while (keys.HasNext())
 			{
 				string key = (string)keys.Next();

@@ -172,7 +172,7 @@ namespace Asn1Codec {
 			if (links == null) {
 				links = new EntryList();
 				if (state.Q != null) {
-					PathNode er = state.Q.GetFirstChild() as PathNode;
+					PathNode er = state.Q.GetFirstChild();
 					// Children are walked from the first child through GetPreviousSibling, and
 					// that direction is kept consistent with FindAnnotationValue.
 					while (er != null) {
@@ -197,7 +197,7 @@ namespace Asn1Codec {
 									Fragment = value;
 							}
 						}
-						er = er.GetPreviousSibling() as PathNode;
+						er = er.GetPreviousSibling();
 					}
 				}
 			}
@@ -213,7 +213,7 @@ namespace Asn1Codec {
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(er.GetKey(), uz, 762, 647))
 					return er.GetName();
 
-				er = er.GetPreviousSibling() as PathNode;
+				er = er.GetPreviousSibling();
 			}
 
 			return null;
@@ -258,11 +258,11 @@ namespace Asn1Codec {
 		/// here.
 		/// </summary>
 		private string GetJsonValue(string tN) {
-			PathNode cell = state.Q.SelectByPath(tN) as PathNode;
+			PathNode cell = state.Q.SelectByPath(tN);
 			if (cell == null)
 				return "";
 
-			return (string)cell.GetName();
+			return cell.GetName();
 		}
 
 		/// <summary>
@@ -286,7 +286,7 @@ namespace Asn1Codec {
 				}
 			}
 
-			PathNode child = Uw.GetFirstChild() as PathNode;
+			PathNode child = Uw.GetFirstChild();
 			string annotatedName = null;
 			string annotatedType = null;
 
@@ -296,7 +296,7 @@ namespace Asn1Codec {
 				} else {
 					string name = child.GetKey();
 					if (BufferHelper.IsNullOrEmpty(name) == false && name[0] == '@') {
-						child = child.GetPreviousSibling() as PathNode;
+						child = child.GetPreviousSibling();
 						continue;
 					}
 
@@ -310,7 +310,7 @@ namespace Asn1Codec {
 							annotatedName = BufferHelper.o(name, 0, marker);
 							annotatedType = child.GetName();
 						}
-						child = child.GetPreviousSibling() as PathNode;
+						child = child.GetPreviousSibling();
 						continue;
 					}
 
@@ -354,7 +354,7 @@ namespace Asn1Codec {
 				if (n > 0) {
 					prefix = string.Concat(new object[] { pxf, "/[", ++n, "]" });
 				}
-				child = child.GetPreviousSibling() as PathNode;
+				child = child.GetPreviousSibling();
 			}
 		}
 
@@ -466,7 +466,7 @@ namespace Asn1Codec {
 			if (links == null) {
 				links = new EntryList();
 				if (Node != null) {
-					XPathNode qU = Node.GetFirstChild() as XPathNode;
+					XPathNode qU = Node.GetFirstChild();
 					while (qU != null) {
 						if (ODataRequestClient.EqualsIgnoreCase("link", qU.GetNamespace())) {
 							string Ud = GetAttribute(qU, "rel");
@@ -483,7 +483,7 @@ namespace Asn1Codec {
 									Fragment = GetAttribute(qU, "etag");
 							}
 						}
-						qU = qU.GetNextSibling() as XPathNode;
+						qU = qU.GetNextSibling();
 					}
 				}
 			}
@@ -506,7 +506,7 @@ namespace Asn1Codec {
 				SP++;
 			}
 
-			byte[] ny = u.Serialize(Rk) as byte[];
+			byte[] ny = u.Serialize(Rk);
 			return ny;
 		}
 
@@ -798,7 +798,7 @@ namespace Asn1Codec {
 					string dE = Jz[wW];
 
 					if (El.FindChildByName(dE) != null) {
-						El = El.FindChildByName(dE) as PathNode;
+						El = El.FindChildByName(dE);
 						continue;
 					}
 
@@ -807,7 +807,7 @@ namespace Asn1Codec {
 
 					El.AddChild(iX);
 
-					El = El.FindChildByName(dE) as PathNode;
+					El = El.FindChildByName(dE);
 				}
 				El.SetName(kv);
 				IsDirty = true;
@@ -827,10 +827,10 @@ namespace Asn1Codec {
 			if (properties == null && Node != null) {
 				properties = new EntryList();
 				if (Node != null) {
-					XPathNode LN = Node.GetFirstChild() as XPathNode;
+					XPathNode LN = Node.GetFirstChild();
 					while (LN != null) {
 						if (ODataRequestClient.EqualsIgnoreCase(ContentPath, LN.GetNamespace()) == true && GetContentType() == 3) {
-							CollectXmlProperties(LN.FindChild("properties") as XPathNode, "",
+							CollectXmlProperties(LN.FindChild("properties"), "",
 										 "/content/properties/");
 							break;
 
@@ -840,7 +840,7 @@ namespace Asn1Codec {
 							break;
 						}
 
-						LN = LN.GetNextSibling() as XPathNode;
+						LN = LN.GetNextSibling();
 					}
 				}
 			}
@@ -860,7 +860,7 @@ namespace Asn1Codec {
 				uJ = uJ + "/";
 			}
 
-			XPathNode wK = hZ.GetFirstChild() as XPathNode;
+			XPathNode wK = hZ.GetFirstChild();
 
 			while (wK != null) {
 				if (wK.CountChildren() > 0) {
@@ -876,7 +876,7 @@ namespace Asn1Codec {
 					properties.Add(TX);
 				}
 
-				wK = wK.GetNextSibling() as XPathNode;
+				wK = wK.GetNextSibling();
 			}
 		}
 
@@ -884,7 +884,7 @@ namespace Asn1Codec {
 		/// A missing attribute gives an empty string, never null.
 		/// </summary>
 		private string GetAttribute(XPathNode citF, string Kb) {
-			NamedValue yu = FindChild(citF.attributes, Kb) as NamedValue;
+			NamedValue yu = FindChild(citF.attributes, Kb);
 
 			if (yu == null)
 				return "";
@@ -902,7 +902,7 @@ namespace Asn1Codec {
 				ez++;
 			}
 
-			return (string)MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(vP, 481, '\u0183');
+			return MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(vP, 481, '\u0183');
 		}
 
 		/// <summary>

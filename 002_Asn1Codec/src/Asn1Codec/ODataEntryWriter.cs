@@ -258,7 +258,7 @@ namespace Asn1Codec {
                 || CurrentOperation.cxu != null && CurrentOperation.cxu.asc() != 0
                 || ((ODataFeedWriter)this).entryIndex > 0;
             if (!hasOutput) {
-                FeedElement response = context.FindItem("_response") as FeedElement;
+                FeedElement response = context.FindItem("_response");
                 if (response != null) {
                     response.AG("statuscode", "204");
                 }
@@ -268,7 +268,7 @@ namespace Asn1Codec {
         }
 
         protected internal override void SetResponseStatus(RequestContext context, bool failed) {
-            FeedElement response = context.FindItem("_response") as FeedElement;
+            FeedElement response = context.FindItem("_response");
             if (response == null) {
                 return;
             }

@@ -417,9 +417,9 @@ namespace Asn1Codec {
             ResponseBuffer.Append("<content type=\"application/xml\">\n").Append("\t\t<m:properties>\n");
             ArrayListEnumerator names;
             if (isKeyLookup) {
-                names = (ArrayListEnumerator)item.P((string)null).N();
+                names = item.P((string)null).N();
             } else {
-                names = (ArrayListEnumerator)parameters.GetKeyList();
+                names = parameters.GetKeyList();
             }
             while (names.HasNext()) {
                 string name = (string)names.Next();

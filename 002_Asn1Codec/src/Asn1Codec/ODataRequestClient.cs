@@ -279,7 +279,7 @@ namespace Asn1Codec {
 		///    Gets the links of the current entry.
 		/// </summary>
 		public EntryList GetEntryLinks() {
-			return (EntryList)GetCurrentEntry().GetLinks();
+			return GetCurrentEntry().GetLinks();
 		}
 
 		/// <exclude/>
@@ -287,7 +287,7 @@ namespace Asn1Codec {
 		///    Gets the properties of the current entry.
 		/// </summary>
 		public EntryList GetEntryProperties() {
-			return GetCurrentEntry().GetProperties() as EntryList;
+			return GetCurrentEntry().GetProperties();
 		}
 
 		/// <exclude/>
@@ -597,7 +597,7 @@ namespace Asn1Codec {
 			if (entityType == null) {
 				return null;
 			}
-			return entityType.GetKeys() as string[];
+			return entityType.GetKeys();
 		}
 
 		/// <summary>
@@ -1085,7 +1085,7 @@ namespace Asn1Codec {
 						AssociationType association = (AssociationType)associations.PeekItem(associationIndex);
 						navigation.SetLongDescription(association.GetLongDescription());
 						navigation.SetSummary(association.GetSummary());
-						AssociationEnd fromEnd = association.SetName(navigation.GetPassword()) as AssociationEnd;
+						AssociationEnd fromEnd = association.SetName(navigation.GetPassword());
 						if (fromEnd == null) {
 							throw new OpmlException(903, MessageFormatter.FormatMessage<string, string, string>("Cannot find from role: ", navigation.GetPassword(), ".", '\u001F', 51));
 						}
@@ -1098,7 +1098,7 @@ namespace Asn1Codec {
 						if (fromEnd.GetDeleteAction() != 0) {
 							navigation.SetOnDeleteAction(fromEnd.GetDeleteAction());
 						}
-						AssociationEnd toEnd = association.SetName(navigation.GetToRole()) as AssociationEnd;
+						AssociationEnd toEnd = association.SetName(navigation.GetToRole());
 						if (toEnd == null) {
 							throw new OpmlException(903, MessageFormatter.FormatMessage<string, string, string>("Cannot find to role: ", navigation.GetToRole(), ".", '¦', 138));
 						}

@@ -9,7 +9,7 @@ namespace Asn1Codec
 		{
 			string variable = d.GetRequestText();
 			string variable1 = d.GetUserHostAddress();
-			FeedElement data = (FeedElement)c.PeekItem();
+			FeedElement data = c.PeekItem();
 			bool flag = (!e ? false : !(c.PeekResultItem().Y("") == null));
 			if (flag)
 			{
@@ -74,7 +74,7 @@ namespace Asn1Codec
 				{
 				}
 			}
-			string[] variable7 = (string[])d.GetAllKeys();
+			string[] variable7 = d.GetAllKeys();
 			for (int i = 0; i < variable7.Length; i++)
 			{
 				string variable8 = variable7[i];
@@ -83,7 +83,7 @@ namespace Asn1Codec
 				{
 					continue;
 				}
-				string[] variable9 = (string[])d.GetValues(variable8);
+				string[] variable9 = d.GetValues(variable8);
 				string variable10 = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("odata:", ByteConverter.SubstringFrom(variable8, 1), 79, 'v');
 				flag = !(variable9.Length == 0);
 				if (!flag)

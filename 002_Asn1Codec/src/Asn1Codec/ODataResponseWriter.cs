@@ -11,7 +11,7 @@ public FeedItemParser()
 
 private void ReadProperties(FeedElement item, PathNode3 node, FeedElement attributes, bool keepNames)
 {
-    ObjectStack2 children = node.GetDotNetVersionLabel() as ObjectStack2;
+    ObjectStack2 children = node.GetDotNetVersionLabel();
     for (int index = 0; index < children.GetCount(); index++)
     {
         PathNode3 child = (PathNode3)children.GetAt(index);
@@ -61,7 +61,7 @@ public void ParseFeedBody(FeedElement item, string text, FeedElement attributes,
         JsonTextReader reader = new JsonTextReader(null, new object());
         reader.SetUseCustomAwtEventQueue(true);
         reader.AppendText(text);
-        PathNode3 root = (PathNode3)reader.FindNode("/");
+        PathNode3 root = reader.FindNode("/");
         if (ByteConverter.EqualsOrdinalIgnoreCase(root.GetName(), "json"))
         {
             ReadProperties(item, root, attributes, keepNames);
@@ -237,7 +237,7 @@ public virtual void SetResponseHeaders(
 public virtual void WriteError(
 			RequestContext context, MelmeTro.MIRORELException error)
 {
-    WebContext web = (WebContext)ContextHolder.J();
+    WebContext web = ContextHolder.J();
     if (web != null)
     {
         try
@@ -313,7 +313,7 @@ protected internal virtual void FlushResponse(
         byte[] bytes = PemEncodingHelper.EncodeWithSpecialCharset(ValueHelper2.ConvertToString<object>(OutputBuffer, '͜', 895));
         if (target == null && context.source != null)
         {
-            target = context.source as OutputStream;
+            target = context.source;
         }
         // Write the bytes.
         if (target != null)
@@ -726,7 +726,7 @@ protected internal void WriteEntryBody(
      
      if (ODataResponseWriter.HasWildcardProjection(CurrentOperation))
      {
-        ObjectStack2 names = (ObjectStack2)entry.SelectItems("*", false);
+        ObjectStack2 names = entry.SelectItems("*", false);
         for (int index = 0; index < names.GetCount(); index++)
         {
             string name = (string)names.ReadAt(index);
@@ -785,7 +785,7 @@ protected internal new void GetSchemeNamespace()
 protected internal void SetStatusCode(
 			int code)
 {
-    WebContext web = (WebContext)ContextHolder.J();
+    WebContext web = ContextHolder.J();
     if (web != null)
     {
         if (web.GetResponse().GetStatusCode() < 400)

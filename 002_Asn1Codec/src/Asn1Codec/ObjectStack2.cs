@@ -89,11 +89,11 @@ namespace Asn1Codec
 		}
 		
 		public object GetAt(int c) {
-			return (object) ((ArrayList)this)[c];
+			return ((ArrayList)this)[c];
 		}
 		
 		public object ReadAt(int index) {
-			return (object) ((ArrayList)this)[index];
+			return ((ArrayList)this)[index];
 		}
 		
 		public virtual bool RemoveItem(object e) {
@@ -334,7 +334,7 @@ namespace Asn1Codec
 				throw new EndOfSequenceException();
 			}
 			// Post-increment returns the current item and then moves to the next.
-			return (object) list[position.Value++];
+			return list[position.Value++];
 		}
 
 

@@ -137,7 +137,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetArchiveKey() {
-			return (string) parser.GetNodeNamespace();
+			return parser.GetNodeNamespace();
 		}
 
 		public bool IsNormalizationEnabled() {

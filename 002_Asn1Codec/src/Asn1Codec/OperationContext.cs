@@ -208,7 +208,7 @@ namespace Asn1Codec {
 
 			// Check input item
 			if (mirorelItem == null) {
-				mirorelItem = new AttributeItem ((FeedElement)(new FeedElement()));
+				mirorelItem = new AttributeItem ((new FeedElement()));
 			}
 
 			// Check real item
@@ -342,18 +342,18 @@ namespace Asn1Codec {
 
 			// Check input item
 			if (mirorelItem == null) {
-				mirorelItem = new AttributeItem ((FeedElement) (new FeedElement()));
+				mirorelItem = new AttributeItem ((new FeedElement()));
 			}
 
 			// Check for null output item
 			if (mirorelOutputItem == null) {
-				mirorelOutputItem = new AttributeItem ((FeedElement) (new FeedElement()));
+				mirorelOutputItem = new AttributeItem ((new FeedElement()));
 				((AttributeItem)(mirorelOutputItem)).SetWritable(true);
 			}
 
 			// Check meta item
 			if (mirorelMetaItem == null) {
-				mirorelMetaItem = new AttributeItem ((FeedElement) (new FeedElement()));
+				mirorelMetaItem = new AttributeItem ((new FeedElement()));
 				((AttributeItem)(mirorelMetaItem)).SetWritable(true);
 			}
 

@@ -346,7 +346,7 @@ internal sealed partial class OperationInfo : IItemSink
         string postString = "";
         bool first = true;
 
-        ObjectStack2 keys = (ObjectStack2)item.FindMatchingItems("*");
+        ObjectStack2 keys = item.FindMatchingItems("*");
 
         for (int i = 0; i < keys.GetCount(); i++)
         {
@@ -377,7 +377,7 @@ internal sealed partial class OperationInfo : IItemSink
         for (int i = 0; i < inputs.GetCount(); i++)
         {
             CompileOptions param = (CompileOptions)inputs.GetAt(i);
-            ParseState info = Utilities2.ParseEndpoint(param.Separator) as ParseState;
+            ParseState info = Utilities2.ParseEndpoint(param.Separator);
 
             if (info == null || info.IsRequired || info.IsReadOnly)
             {
@@ -523,7 +523,7 @@ internal sealed partial class OperationInfo : IItemSink
         for (int i = 0; i < inputs.GetCount(); i++)
         {
             CompileOptions p = (CompileOptions)inputs.GetAt(i);
-            ParseState info = Utilities2.ParseEndpoint(p.Separator) as ParseState;
+            ParseState info = Utilities2.ParseEndpoint(p.Separator);
 
             if (info != null && !info.IsRequired && !info.IsReadOnly)
             {
@@ -702,7 +702,7 @@ internal sealed partial class OperationInfo : IItemSink
                 }
             }
 
-            FeedElement tree = (FeedElement)myContext.PeekItem();
+            FeedElement tree = myContext.PeekItem();
 
             tree.SetAttribute("rss:title", dname);
             tree.SetAttribute("rss:description", desc);
@@ -715,7 +715,7 @@ internal sealed partial class OperationInfo : IItemSink
             tree.SetAttribute("info:restrictuser", restrictUser);
             tree.SetAttribute("info:restrictrole", restrictRole);
 
-            FeedElement infoElement = (FeedElement)myContext.PeekSource();
+            FeedElement infoElement = myContext.PeekSource();
 
             infoElement.AddAttributeEntry("info", "http://www.melmetro.com/ns?BeldeVio/v2/info");
 
@@ -734,7 +734,7 @@ internal sealed partial class OperationInfo : IItemSink
                 infoElement.SetAttribute("info:restrictuser", restrictUser);
                 infoElement.SetAttribute("info:restrictrole", restrictRole);
 
-                ArrayListEnumerator charref = (ArrayListEnumerator)otherAttributes.GetKeyList();
+                ArrayListEnumerator charref = otherAttributes.GetKeyList();
 
                 while (charref.HasNext())
                 {
@@ -794,7 +794,7 @@ internal sealed partial class OperationInfo : IItemSink
                         infoElement.SetAttribute("info:default", (string)null);
                     }
 
-                    ArrayListEnumerator b = (ArrayListEnumerator)param.Context.GetKeyList();
+                    ArrayListEnumerator b = param.Context.GetKeyList();
 
                     while (b.HasNext())
                     {
@@ -845,7 +845,7 @@ internal sealed partial class OperationInfo : IItemSink
                         infoElement.SetAttribute("info:default", (string)null);
                     }
 
-                    ArrayListEnumerator b = (ArrayListEnumerator)param.Context.GetKeyList();
+                    ArrayListEnumerator b = param.Context.GetKeyList();
 
                     while (b.HasNext())
                     {
@@ -926,7 +926,7 @@ internal sealed partial class OperationInfo : IItemSink
                                 infoElement.SetAttribute("info:ns", "http://www.melmetro.com/ns?BeldeVio/v2/anonymous/");
                         }
 
-                        ArrayListEnumerator b = (ArrayListEnumerator)param.Context.GetKeyList();
+                        ArrayListEnumerator b = param.Context.GetKeyList();
 
                         while (b.HasNext())
                         {
@@ -1034,7 +1034,7 @@ internal sealed partial class OperationInfo : IItemSink
 
     public void ReadInfoElement(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
     {
-        PathNode2 node = (PathNode2)xer.rootNode;
+        PathNode2 node = xer.rootNode;
 
         if (localName == "info")
         {
@@ -1042,7 +1042,7 @@ internal sealed partial class OperationInfo : IItemSink
             {
                 SettingEntry entry = (SettingEntry)node.conditions.GetAt(i);
                 string key = entry.GetKey().ToLower();
-                string value = (string)entry.GetValue();
+                string value = entry.GetValue();
 
                 if (key.StartsWith("desc"))
                 {
@@ -1114,7 +1114,7 @@ internal sealed partial class OperationInfo : IItemSink
             {
                 SettingEntry entry = (SettingEntry)node.conditions.GetAt(i);
                 string key = entry.GetKey().ToLower();
-                string value = (string)entry.GetValue();
+                string value = entry.GetValue();
                 string prefix = entry.GetOperatingSystemMajor().ToLower();
 
                 if (prefix == "other")
@@ -1157,7 +1157,7 @@ internal sealed partial class OperationInfo : IItemSink
                 else if (key == "source" || key == "src")
                 {
                     param.Owner = value;
-                    ParseState info = Utilities2.ParseEndpoint(param.Owner) as ParseState;
+                    ParseState info = Utilities2.ParseEndpoint(param.Owner);
                     if (info != null && !info.IsRequired && !info.IsReadOnly)
                     {
                         param.Owner = info.Source;
@@ -1204,7 +1204,7 @@ internal sealed partial class OperationInfo : IItemSink
                 SettingEntry entry = (SettingEntry)node.conditions.GetAt(i);
                 string key = entry.GetKey().ToLower();
                 string prefix = entry.GetOperatingSystemMajor().ToLower();
-                string value = (string)entry.GetValue();
+                string value = entry.GetValue();
 
                 if (prefix == "other")
                 {
@@ -1299,7 +1299,7 @@ internal sealed partial class OperationInfo : IItemSink
             {
                 SettingEntry entry = (SettingEntry)node.conditions.GetAt(i);
                 string key = entry.GetKey().ToLower();
-                string value = (string)entry.GetValue();
+                string value = entry.GetValue();
 
                 if (key.StartsWith("pref"))
                 {
@@ -1328,7 +1328,7 @@ internal sealed partial class OperationInfo : IItemSink
                 SettingEntry entry = (SettingEntry)node.conditions.GetAt(i);
                 string key = entry.GetKey().ToLower();
                 string prefix = entry.GetOperatingSystemMajor().ToLower();
-                string value = (string)entry.GetValue();
+                string value = entry.GetValue();
 
                 if (prefix.Equals("other"))
                 {
@@ -1486,8 +1486,8 @@ internal sealed partial class OperationInfo : IItemSink
 
     public FeedElement BuildRequestItem(FeedElement object_schema, RequestContext myContext)
     {
-        FeedElement tables = (FeedElement)myContext.PeekItem();
-        FeedElement postdata = (FeedElement)myContext.GetOrAddItem("_postdata");
+        FeedElement tables = myContext.PeekItem();
+        FeedElement postdata = myContext.GetOrAddItem("_postdata");
         postdata.SetFlag(true);
 
         FeedElement schema_tables = new FeedElement("pathinfo_item");
@@ -1525,7 +1525,7 @@ internal sealed partial class OperationInfo : IItemSink
         for (int i = 0; i < attributes.GetCount(); i++)
         {
             CompileOptions param = (CompileOptions)attributes.GetAt(i);
-            ParseState alias = (ParseState)Utilities2.ParseEndpoint(param.Separator.Replace(" ", ""));
+            ParseState alias = Utilities2.ParseEndpoint(param.Separator.Replace(" ", ""));
 
             if (alias == null)
             {
@@ -1718,7 +1718,7 @@ internal sealed partial class OperationInfo : IItemSink
         for (int i = 0; i < inputs.GetCount(); i++)
         {
             CompileOptions param = (CompileOptions)inputs.GetAt(i);
-            ParseState alias = (ParseState)Utilities2.ParseEndpoint(param.Separator.Replace(" ", ""));
+            ParseState alias = Utilities2.ParseEndpoint(param.Separator.Replace(" ", ""));
 
             if (alias == null)
             {
@@ -1863,7 +1863,7 @@ internal sealed partial class OperationInfo : IItemSink
             }
             else
             {
-                ObjectStack2 allparam = (ObjectStack2)tableSchema.FindMatchingItems(param.Separator);
+                ObjectStack2 allparam = tableSchema.FindMatchingItems(param.Separator);
 
                 if (param.Verbose && allparam.GetCount() == 0)
                 {
@@ -1920,8 +1920,8 @@ internal sealed partial class OperationInfo : IItemSink
 
     public FeedElement BuildInfoItem(FeedElement object_schema, RequestContext myContext)
     {
-        FeedElement tables = (FeedElement)myContext.PeekSource();
-        FeedElement postdata = (FeedElement)myContext.PeekItem();
+        FeedElement tables = myContext.PeekSource();
+        FeedElement postdata = myContext.PeekItem();
         string tag = myContext.output.Audience;
 
         FeedElement schema = new FeedElement("info_item");
@@ -2674,7 +2674,7 @@ internal sealed partial class OperationInfo : IItemSink
 
         TypedHashtable<string, string> values = new TypedHashtable<string, string>();
 
-        string[] lines = (string[])ByteConverter.SplitOnSeparator(value, ";");
+        string[] lines = ByteConverter.SplitOnSeparator(value, ";");
 
         for (int i_line = 0; i_line < lines.Length; ++i_line)
         {
@@ -2708,7 +2708,7 @@ internal sealed partial class OperationInfo : IItemSink
         string value;
         if (st_CompileOptions != null && !Utilities2.IsEmpty(key) && st_CompileOptions.ContainsKey(key.ToLower()))
         {
-            value = (string)st_CompileOptions.Get2(key.ToLower());
+            value = st_CompileOptions.Get2(key.ToLower());
         }
         else
         {

@@ -372,7 +372,7 @@ namespace Asn1Codec
 		public MIRORELItem ToItem()
 		{
 
-			FeedElement node = (FeedElement)operationState.Session.CreateItem();
+			FeedElement node = operationState.Session.CreateItem();
 
 			node.An("state", "" + state);
 			node.An("isrunning", (state == StateRunning) ? "True" : "False");
@@ -459,7 +459,7 @@ namespace Asn1Codec
 			WaitForItem(-1);
 
 			RequestContext source = ((OperationContext)context).GetSource();
-			FeedElement current = (FeedElement)source.PeekSource();
+			FeedElement current = source.PeekSource();
 			// The next record is merged into the node the context's source currently holds, and
 			// the source is then notified of it.
 			current.U(TakeNode(), false);

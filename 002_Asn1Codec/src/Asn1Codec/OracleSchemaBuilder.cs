@@ -118,7 +118,7 @@ namespace Asn1Codec {
 							((ConnectionProvider)obj).GetRebuildOptions().QuoteIdentifier("time"),
 							" ",
 							(obj as ConnectionProvider).GetCatalogPrefix()
-						}, 853, 840) as string);
+						}, 853, 840));
 						this.Connection.ExecuteNonQuery(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
 						{
 							"ALTER TABLE ",
@@ -127,7 +127,7 @@ namespace Asn1Codec {
 							(obj as ConnectionProvider).GetRebuildOptions().QuoteIdentifier("error"),
 							" ",
 							((ConnectionProvider)obj).FormatParameter(false, 8000)
-						}, 674, 703) as string);
+						}, 674, 703));
 						this.Connection.ExecuteNonQuery(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
 						{
 							"ALTER TABLE ",
@@ -136,7 +136,7 @@ namespace Asn1Codec {
 							((ConnectionProvider)obj).GetRebuildOptions().QuoteIdentifier("status"),
 							" ",
 							(obj as ConnectionProvider).FormatParameter(false, 10)
-						}, 584, 597) as string);
+						}, 584, 597));
 					}
 				} catch (Exception obj5) {
 					this.Connection.ExecuteNonQuery(@object as string);
@@ -170,7 +170,7 @@ namespace Asn1Codec {
 				cloneable as string,
 				".NEXTVAL INTO :NEW.ID FROM SYS.DUAL; END;"
 				};
-				@object = (MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(@object as string[], 890, 871) as string);
+				@object = MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(@object as string[], 890, 871);
 				try {
 					this.Connection.ExecuteNonQuery(@object as string);
 				} catch (Exception thrownObject) {

@@ -125,7 +125,7 @@ namespace Asn1Codec {
          internal static string BuildRowLimitedSelect(SqlParser parser, RebuildOptions options, Dialect dialect) {
             SqlStatement q = parser.GetSelect();
 
-            SqlBuilder builder = (SqlBuilder)SqlBuilder.CreateBuilder(dialect);
+            SqlBuilder builder = SqlBuilder.CreateBuilder(dialect);
             builder.SetBuildOptions(options);
 
             // append limit and offset conditions on row_number

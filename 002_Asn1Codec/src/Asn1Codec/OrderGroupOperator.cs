@@ -48,7 +48,7 @@ namespace Asn1Codec
 			{
 				foreach (SqlExpression e in groupingExpressions)
 				{
-					AddSqlElement(e as EvdeFen.Sql.SqlExpression);
+					AddSqlElement(e);
 				}
 			}
 		}
@@ -87,7 +87,7 @@ namespace Asn1Codec
 			{
 				// The ordering entry is moved to the new operand so its sort direction survives
 				// the replacement.
-				SqlOrderSpec code = (SqlOrderSpec)queryParts.Ordering.Get2((IOperator)oldChild);
+				SqlOrderSpec code = queryParts.Ordering.Get2((IOperator)oldChild);
 				queryParts.Ordering.RemoveAndReturn((IOperator)oldChild);
 				queryParts.Ordering.Put((IOperator)newChild, code);
 			}
@@ -207,7 +207,7 @@ namespace Asn1Codec
 			{
 				return;
 			}
-			SqlOrderSpec code = (SqlOrderSpec)queryParts.Ordering.Get2((IOperator)operand);
+			SqlOrderSpec code = queryParts.Ordering.Get2((IOperator)operand);
 			queryParts.Columns.Remove(operand);
 			orderSpecs.Remove(code);
 			// Once the last item is removed orderSpecs becomes null, so IsOrderBy turns false.

@@ -242,7 +242,7 @@ namespace Asn1Codec
 
 		public XmlDeclaration GetPolicy()
 		{
-			return this.ActiveMatcher as XmlDeclaration;
+			return this.ActiveMatcher;
 		}
 
 		public void SetPolicy(XmlDeclaration value)
@@ -457,7 +457,7 @@ namespace Asn1Codec
 
 		public string GetLocalName(string name)
 		{
-			return state.Owner.GetAttributeText(name) as string;
+			return state.Owner.GetAttributeText(name);
 		}
 
 		public void Clear()

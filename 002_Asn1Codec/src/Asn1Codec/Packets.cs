@@ -92,7 +92,7 @@ namespace Asn1Codec
 		public byte[] ReadKeyId()
 		{
 			CheckValueType( TypeKeyId );
-			return (byte[])GetRoot();
+			return GetRoot();
 		}//END && (ReadKeyId)
 		
 		
@@ -209,7 +209,7 @@ namespace Asn1Codec
 		
 		public string GetLength()
 		{
-			return (string)Reset();
+			return Reset();
 		}//END && (GetLength)
 		
 		
@@ -533,23 +533,23 @@ namespace Asn1Codec
 							// literal data's own header can be parsed. The stream length is then
 							// the declared length minus those bytes and the value GetPacketLength
 							// gives.
-							val = source.Read((byte[])partialBuffer, ((BufferedPacketStream)header).GetAlgorithmId());
-							if(val < ((BufferedPacketStream)header).GetAlgorithmId()) 
+							val = source.Read((byte[])partialBuffer, header.GetAlgorithmId());
+							if(val < header.GetAlgorithmId()) 
 							{
 								throw new OpmlException(105, CryptoHelper4.GetErrorMessage(105));		
 							}//End If
 		
-							header.SetLength(dataLength - (header as BufferedPacketStream).GetAlgorithmId() - (tmp1 as LiteralDataPacket).GetPacketLength(partialBuffer as byte[]));
+							header.SetLength(dataLength - header.GetAlgorithmId() - (tmp1 as LiteralDataPacket).GetPacketLength(partialBuffer as byte[]));
 		
 							//Real data length
 							dataLength = (tmp1 as LiteralDataPacket).GetPacketLength(partialBuffer as byte[]);
 		
-							(out1 as ByteBuffer3).S(partialBuffer as byte[], ((BufferedPacketStream)header).GetAlgorithmId());	
+							(out1 as ByteBuffer3).S(partialBuffer as byte[], header.GetAlgorithmId());	
 						}
 						else 
 						{
-							((BufferedPacketStream)header).SetLength(dataLength - ((BufferedPacketStream)header).GetAlgorithmId());
-							dataLength = ((BufferedPacketStream)header).GetAlgorithmId();							
+							header.SetLength(dataLength - header.GetAlgorithmId());
+							dataLength = header.GetAlgorithmId();							
 						}//End If
 		
 						//Process data content...
@@ -844,7 +844,7 @@ namespace Asn1Codec
 				}//End if
 
 				//Load RSA algorithm and load key into it.
-				AsymmetricAlgorithm alg = (AsymmetricAlgorithm)CryptoHelper.CreateAsymmetricAlgorithm("RSA");
+				AsymmetricAlgorithm alg = CryptoHelper.CreateAsymmetricAlgorithm("RSA");
 				MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<System.Security.Cryptography.RSA>((System.Security.Cryptography.RSA)alg, (System.Security.Cryptography.RSAParameters)key, 693, 669);								
 				if((alg as System.Security.Cryptography.RSA) is System.Security.Cryptography.RSACryptoServiceProvider)
 				{
@@ -924,7 +924,7 @@ namespace Asn1Codec
 				}//End if
 		
 				//Load RSA algorithm and load key into it.
-				AsymmetricAlgorithm alg = (AsymmetricAlgorithm)CryptoHelper.CreateAsymmetricAlgorithm("RSA");
+				AsymmetricAlgorithm alg = CryptoHelper.CreateAsymmetricAlgorithm("RSA");
 				MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.ImportKeyParameters<System.Security.Cryptography.RSA>((System.Security.Cryptography.RSA)alg, (System.Security.Cryptography.RSAParameters)key, 257, 297);
 			
 				object tmp = new ByteBuffer3();

@@ -143,7 +143,7 @@ namespace Asn1Codec
 						if (this.Query.GetQuery().GetStatement() == null)
 						{
 							EvdeFen.Sql.SqlTokenizer sqlTokenizer = new EvdeFen.Sql.SqlTokenizer(this.Query.GetQuery().GetOriginal());
-							string[] array = IntParser.ReadIdentifiers(sqlTokenizer as EvdeFen.Sql.SqlTokenizer);
+							string[] array = IntParser.ReadIdentifiers(sqlTokenizer);
 							if (array.Length >= 3)
 							{
 								obj6 = new EvdeFen.Sql.SqlTable(array[2]);
@@ -320,7 +320,7 @@ namespace Asn1Codec
 			{
 				catalog = this.Connection.GetCatalogName();
 			}
-			if (schema as string == null)
+			if (schema == null)
 			{
 				schema = this.Connection.GetSchemaName();
 			}
@@ -342,8 +342,8 @@ namespace Asn1Codec
 					// The next-page key is paging state, not data, so it never becomes a column.
 					if (!StringUtil.AreEqual(text, NextPageKey) && !this.ContainsName(obj2 as TypedList<string>, text))
 					{
-						(obj as TypedList<ColumnInfo>).Add(SqlMetadataHelper.CreateColumnInfoFull(catalog as string, schema as string, table, names.GetAt(j), "2000", num2++, "string", false, true, null, "", "", "", false, null, false));
-						(obj2 as TypedList<string>).Add(text as string);
+						(obj as TypedList<ColumnInfo>).Add(SqlMetadataHelper.CreateColumnInfoFull(catalog, schema, table, names.GetAt(j), "2000", num2++, "string", false, true, null, "", "", "", false, null, false));
+						(obj2 as TypedList<string>).Add(text);
 					}
 				}
 			}
@@ -375,8 +375,8 @@ namespace Asn1Codec
 								string text3 = text2 + "#";
 								if (!this.ContainsName(obj2 as TypedList<string>, text3))
 								{
-									(obj as TypedList<ColumnInfo>).Add(SqlMetadataHelper.CreateColumnInfoFull(catalog as string, schema as string, table, text3 as string, "2000", num2++, "string", false, true, null, "", "", "", false, null, false));
-									(obj2 as TypedList<string>).Add(text3 as string);
+									(obj as TypedList<ColumnInfo>).Add(SqlMetadataHelper.CreateColumnInfoFull(catalog, schema, table, text3, "2000", num2++, "string", false, true, null, "", "", "", false, null, false));
+									(obj2 as TypedList<string>).Add(text3);
 								}
 							}
 							for (int k = 0; k < num3; k++)
@@ -392,10 +392,10 @@ namespace Asn1Codec
 								}
 								// The next-page attribute is paging state, not data, so it never
 								// becomes a column.
-								if (!StringUtil.AreEqual(text4 as string, NextPageKey) && !this.ContainsName(obj2 as TypedList<string>, text4 as string))
+								if (!StringUtil.AreEqual(text4, NextPageKey) && !this.ContainsName(obj2 as TypedList<string>, text4))
 								{
-									(obj as TypedList<ColumnInfo>).Add(SqlMetadataHelper.CreateColumnInfoFull(catalog as string, schema as string, table, text4 as string, "2000", num2++, "string", false, true, null, "", "", "", false, null, false));
-									(obj2 as TypedList<string>).Add(text4 as string);
+									(obj as TypedList<ColumnInfo>).Add(SqlMetadataHelper.CreateColumnInfoFull(catalog, schema, table, text4, "2000", num2++, "string", false, true, null, "", "", "", false, null, false));
+									(obj2 as TypedList<string>).Add(text4);
 								}
 							}
 						}
@@ -423,7 +423,7 @@ namespace Asn1Codec
 			{
 				while ((obj as TypedEnumerator<string>).MoveNext())
 				{
-					if (StringUtil.AreEqual((obj as TypedEnumerator<string>).Current as string, name))
+					if (StringUtil.AreEqual((obj as TypedEnumerator<string>).Current, name))
 					{
 						return true;
 					}

@@ -23,11 +23,11 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec writer)
 		{
 			var content = new BerCodec();
-			Header.WriteTo(content as BerCodec);
-			KeySizeCodec.WriteTo(content as BerCodec);
-			ContentInfo.WriteTo(content as BerCodec);
-			(content as BerCodec).SetIdentifier(expectedTag);
-			writer.WriteContentPart((content as BerCodec).BuildContentPart());
+			Header.WriteTo(content);
+			KeySizeCodec.WriteTo(content);
+			ContentInfo.WriteTo(content);
+			content.SetIdentifier(expectedTag);
+			writer.WriteContentPart(content.BuildContentPart());
 		}
 
 		/// <summary>

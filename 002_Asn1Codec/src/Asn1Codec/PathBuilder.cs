@@ -161,7 +161,7 @@ namespace Asn1Codec
 					xpath = StringUtil.gh(xpath, "/Row", "[0]");
 				}
 
-				string[] segments = StringUtil.x(xpath, false, '/', true) as string[];
+				string[] segments = StringUtil.x(xpath, false, '/', true);
 				for (int q = 0; q < segments.Length; q++)
 				{
 					string segment = segments[q];
@@ -353,7 +353,7 @@ namespace Asn1Codec
 				xpath = StringUtil.gh(xpath, "/Row", "[0]");
 			}
 
-			string[] segments = StringUtil.x(xpath, false, '/', true) as string[];
+			string[] segments = StringUtil.x(xpath, false, '/', true);
 			JsonItem node = null;
 			for (int l = 0; l < segments.Length; l++)
 			{
@@ -591,7 +591,7 @@ namespace Asn1Codec
 
 			if (s.IndexOf(']') > 0)
 			{
-				string[] ss = StringUtil.gf(s, true, ']') as string[];
+				string[] ss = StringUtil.gf(s, true, ']');
 
 				ah = new int[ss.Length];
 

@@ -30,7 +30,7 @@ namespace Asn1Codec
 		}
 
 		public void Load( string c ) {
-			state.Context =	(ObjectStack2)PathEnumerator.Tokenize( c );
+			state.Context =	PathEnumerator.Tokenize( c );
 			state.Position = 0;
 		}
 		

@@ -88,7 +88,7 @@ namespace Asn1Codec
 				return name;
 			}
 			// Unnamed nodes are addressed by position, e.g. position 3 gives "[3]".
-			return MessageFormatter2.Concat3<object, object, object>("[", position, "]", '\u036A', '\u0363') as string;
+			return MessageFormatter2.Concat3<object, object, object>("[", position, "]", '\u036A', '\u0363');
 		}
 
 		public string GetPath(bool json)
@@ -107,7 +107,7 @@ namespace Asn1Codec
 			{
 				prefix = parent.GetXPath();
 			}
-			return MessageFormatter.FormatMessage<string, string, string>(prefix, "/", GetXPathSegment(), '\u0003', 47) as string;
+			return MessageFormatter.FormatMessage<string, string, string>(prefix, "/", GetXPathSegment(), '\u0003', 47);
 		}
 
 		private string GetJsonSegment()
@@ -122,7 +122,7 @@ namespace Asn1Codec
 			{
 				return "$";
 			}
-			return MessageFormatter.FormatMessage<string, string, string>("['", name, "']", '\u01EA', 454) as string;
+			return MessageFormatter.FormatMessage<string, string, string>("['", name, "']", '\u01EA', 454);
 		}
 
 		public string GetJsonPath()
@@ -132,7 +132,7 @@ namespace Asn1Codec
 			{
 				prefix = parent.GetJsonPath();
 			}
-			return MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(prefix, GetJsonSegment(), 196, '\u00FD') as string;
+			return MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(prefix, GetJsonSegment(), 196, '\u00FD');
 		}
 
 		public int GetChildCount()
@@ -225,7 +225,7 @@ namespace Asn1Codec
 		public PathNode ResolvePath(StringTokenizer tokens, bool includeSelf, bool zeroBased)
 		{
 			PathNode node = null;
-			string step = tokens.NextToken() as string;
+			string step = tokens.NextToken();
 			if (MelmeTro.unauth_rst.StringsEqual<string, string>(step, ".", 253, 128))
 			{
 				node = this;
@@ -242,8 +242,8 @@ namespace Asn1Codec
 				if ((start = ResponseState.FindCharIndex<string>(step, '[', '^', 'b')) > -1)
 				{
 					end = OperationDispatcher.FindCharIndex<string>(step, ']', start, '\\', 115);
-					filter = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, start + 1, end), 61, '_') as string;
-					step = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, start), 522, '\u0268') as string;
+					filter = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, start + 1, end), 61, '_');
+					step = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, start), 522, '\u0268');
 				}
 				// An empty filter, or no children at all, falls back to the first child whose name
 				// matches the step.
@@ -309,7 +309,7 @@ namespace Asn1Codec
 					int dash;
 					if ((dash = ResponseState.FindCharIndex<string>(filter, '-', '\u03F4', '\u03C8')) > -1)
 					{
-						string offsetText = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(filter, dash + 1), 203, '\u00A9') as string;
+						string offsetText = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(filter, dash + 1), 203, '\u00A9');
 						if (IsNumeric(offsetText))
 						{
 							offset = ParseIndex(offsetText);
@@ -366,7 +366,7 @@ namespace Asn1Codec
 		public PathNode ResolveQuery(PathParser parser)
 		{
 			PathNode node = null;
-			string step = parser.NextSegment() as string;
+			string step = parser.NextSegment();
 			if (MelmeTro.unauth_rst.StringsEqual<string, string>(step, "@", 218, 167) || MelmeTro.unauth_rst.StringsEqual<string, string>(step, "$", 932, 985))
 			{
 				node = this;
@@ -383,8 +383,8 @@ namespace Asn1Codec
 				if ((start = StringIndexer.IndexOf<string, string>(step, "[", 320, 304)) > -1)
 				{
 					end = XmlNamespaceDeclaration.IndexOfFrom<string, string>(step, "]", start, 603, 547);
-					filter = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, start + 1, end), 538, '\u0278') as string;
-					step = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, start), 547, '\u0241') as string;
+					filter = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, start + 1, end), 538, '\u0278');
+					step = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.SubstringRange(step, 0, start), 547, '\u0241');
 				}
 				if (ValueHelper.MeasureStringLength<string>(filter, 286, 267) <= 0 || firstChild == null)
 				{
@@ -428,7 +428,7 @@ namespace Asn1Codec
 					int dash;
 					if ((dash = StringIndexer.IndexOf<string, string>(filter, "-", 967, 951)) > -1)
 					{
-						string offsetText = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(filter, dash + 1), 917, '\u03F7') as string;
+						string offsetText = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(filter, dash + 1), 917, '\u03F7');
 						if (IsNumeric(offsetText))
 						{
 							offset = ParseIndex(offsetText);
@@ -656,7 +656,7 @@ namespace Asn1Codec
 
 		public string GetName()
 		{
-			return Buffer.ToText() as string;
+			return Buffer.ToText();
 		}
 
 		public void SetName(string value)

@@ -89,20 +89,20 @@ namespace Asn1Codec
 					if(node == metadataNode)
 						return(true);
 					else
-						node = (PathNode2) node.nextSibling.Value;
+						node = node.nextSibling.Value;
 				}
 				return(false);
 			}
 
 			public string GetDotNetVersionLabel()
 			{
-				string str = (string) nodeBase.QualifiedName;
+				string str = nodeBase.QualifiedName;
 				return(str);
 			}
 
 			public string GetText()
 			{
-        string str = nodeBase.NamespaceUri as string;
+        string str = nodeBase.NamespaceUri;
 				return(str);
 			}
 
@@ -113,7 +113,7 @@ namespace Asn1Codec
 
 			public string GetNamespaceUri()
 			{
-				string str = nodeBase.Prefix as string;
+				string str = nodeBase.Prefix;
 				return(str);
 			}
 
@@ -124,13 +124,13 @@ namespace Asn1Codec
 
       public string GetPrefix()
       {
-          string str = nodeBase.BuildPath() as string;
+          string str = nodeBase.BuildPath();
           return (str);
       }
 
 			public string GetNamespaceValue()
 			{
-        string str = nodeBase.LocalName as string;
+        string str = nodeBase.LocalName;
 				return(str);
 			}
 
@@ -169,7 +169,7 @@ namespace Asn1Codec
 
 			public PathNode2 GetNextSibling()
 			{
-        PathNode2 node = (PathNode2) nextSibling.Value;
+        PathNode2 node = nextSibling.Value;
         return(node); 
 			}
 
@@ -218,7 +218,7 @@ namespace Asn1Codec
         while(node != null)
         {
           arrayList.Add(node);
-          node = (PathNode2) node.nextSibling.Value;
+          node = node.nextSibling.Value;
         }
 				return(arrayList);
 			}
@@ -316,7 +316,7 @@ namespace Asn1Codec
 										position--;
 									if(position == 0)
 										break;
-									retNode = (PathNode2) retNode.nextSibling.Value;
+									retNode = retNode.nextSibling.Value;
 								}
 							}
 							else if(position != 1)
@@ -353,7 +353,7 @@ namespace Asn1Codec
 									{
 										break;
 									}
-									retNode = (PathNode2) retNode.nextSibling.Value;
+									retNode = retNode.nextSibling.Value;
 								}
 							}
 							else if(!MatchesQualifier(sAttribute[0],sAttribute[1]))
@@ -403,7 +403,7 @@ namespace Asn1Codec
 								break;
 							}
 
-							retNode = (PathNode2) retNode.nextSibling.Value;
+							retNode = retNode.nextSibling.Value;
 						}
 					}
 				}
@@ -484,7 +484,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-          PathNode2 nextChild = (PathNode2) position.nextSibling.Value;
+          PathNode2 nextChild = position.nextSibling.Value;
           position.nextSibling.Value = newNode;
           newNode.previousSibling = position;
           newNode.nextSibling.Value = nextChild;
@@ -540,7 +540,7 @@ namespace Asn1Codec
 				}
 				PaddingLength--;
 				PathNode2 prevChild = child.previousSibling;
-				PathNode2 nextChild = (PathNode2) child.nextSibling.Value;
+				PathNode2 nextChild = child.nextSibling.Value;
         if (prevChild == null)
         {
           Encoder = nextChild;
@@ -570,7 +570,7 @@ namespace Asn1Codec
     
 			public PathNode2 FindChild(string name)
 			{
-        for (PathNode2 node = Encoder; node != null; node = (PathNode2) node.nextSibling.Value)
+        for (PathNode2 node = Encoder; node != null; node = node.nextSibling.Value)
         {
           if (node.MatchesName(name))
             return node;
@@ -583,7 +583,7 @@ namespace Asn1Codec
         PathNode2 node = Encoder;
         while(position-- > 0 && node != null)
         {
-          node = (PathNode2) node.nextSibling.Value;
+          node = node.nextSibling.Value;
         }
         return node;
 			}

@@ -304,7 +304,7 @@ namespace Asn1Codec
         public ObjectStack2 GetDotNetVersionLabel()
         {
             var list = new ObjectStack2(base.Columns);
-            for (PathNode3 child = this.firstChild; child != null; child = child.ControlChannel as PathNode3)
+            for (PathNode3 child = this.firstChild; child != null; child = child.ControlChannel)
             {
                 // Each copy has no parent and no siblings, and keeps only the name, Depth and
                 // text; the children of the child are not copied.
@@ -434,7 +434,7 @@ namespace Asn1Codec
                                     break;
                                 }
 
-                                node = node.ControlChannel as PathNode3;
+                                node = node.ControlChannel;
                             }
 
                             // The node's Rows is set to the position written in the path, so
@@ -487,7 +487,7 @@ namespace Asn1Codec
                                 offset--;
                             }
 
-                            node = node.WriteChannel as PathNode3;
+                            node = node.WriteChannel;
                         }
 
                         if (node != null)
@@ -506,7 +506,7 @@ namespace Asn1Codec
                     node = this.firstChild;
                     while (node != null && !node.MatchesName(name))
                     {
-                        node = node.ControlChannel as PathNode3;
+                        node = node.ControlChannel;
                     }
                 }
             }
@@ -537,7 +537,7 @@ namespace Asn1Codec
             PathNode3 node = null;
             // Unlike ResolvePath, "@" and "$" stand for the current node, and ".." ends the lookup
             // with null.
-            string name = (string)qg_selector.NextValue();
+            string name = qg_selector.NextValue();
             if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "@", 418, 479) || MelmeTro.unauth_rst.StringsEqual<string, string>(name, "$", 386, 511))
             {
                 node = this;
@@ -586,7 +586,7 @@ namespace Asn1Codec
                                 break;
                             }
 
-                            node = node.ControlChannel as PathNode3;
+                            node = node.ControlChannel;
                         }
 
                         // Rows keeps the 0-based position from the path, unlike ResolvePath, which
@@ -627,7 +627,7 @@ namespace Asn1Codec
                                 offset--;
                             }
 
-                            node = node.WriteChannel as PathNode3;
+                            node = node.WriteChannel;
                         }
 
                         if (node != null)
@@ -645,7 +645,7 @@ namespace Asn1Codec
                     node = this.firstChild;
                     while (node != null && !node.MatchesName(name))
                     {
-                        node = node.ControlChannel as PathNode3;
+                        node = node.ControlChannel;
                     }
                 }
             }
@@ -754,7 +754,7 @@ namespace Asn1Codec
             }
             else
             {
-                PathNode3 next = tail.ControlChannel as PathNode3;
+                PathNode3 next = tail.ControlChannel;
                 tail.ControlChannel = child;
                 child.WriteChannel = tail;
                 child.ControlChannel = next;
@@ -823,8 +823,8 @@ namespace Asn1Codec
             base.Columns--;
             // The removed child keeps its parent and sibling links; only the neighbours and the
             // first and last links are updated.
-            PathNode3 previous = child.WriteChannel as PathNode3;
-            PathNode3 next = child.ControlChannel as PathNode3;
+            PathNode3 previous = child.WriteChannel;
+            PathNode3 next = child.ControlChannel;
             if (previous == null)
             {
                 this.firstChild = next;
@@ -864,7 +864,7 @@ namespace Asn1Codec
         /// <returns>The child node</returns>
         public PathNode3 FindChildByName(string name)
         {
-            for (PathNode3 node = this.firstChild; node != null; node = node.ControlChannel as PathNode3)
+            for (PathNode3 node = this.firstChild; node != null; node = node.ControlChannel)
             {
                 if (node.MatchesName(name))
                 {
@@ -887,7 +887,7 @@ namespace Asn1Codec
             // the first child.
             while (index-- > 0 && node != null)
             {
-                node = node.ControlChannel as PathNode3;
+                node = node.ControlChannel;
             }
 
             return node;

@@ -21,7 +21,7 @@ namespace Asn1Codec
 
         public string GetText3()
         {
-            return this.text as string;
+            return this.text;
         }
 
         public int GetKind()

@@ -173,7 +173,7 @@ namespace Asn1Codec {
 
     internal static byte[] Base64DecodeToBytes(string value)
     {
-      return (byte[])CertificateFileLoader.H<string>(value,623,'ȹ');
+      return CertificateFileLoader.H<string>(value,623,'ȹ');
     }
 
     internal static byte[] InflateAll(byte[] data)
@@ -829,8 +829,8 @@ namespace Asn1Codec {
       {
         return new string[0];
       }
-      char[] textChars=(char[])CharArrays.i<string>(text,'˨','ʅ');
-      char[] separatorChars=(char[])CharArrays.i<string>(separators,'ǉ','Ƥ');
+      char[] textChars=CharArrays.i<string>(text,'˨','ʅ');
+      char[] separatorChars=CharArrays.i<string>(separators,'ǉ','Ƥ');
       ObjectStack2 parts=new ObjectStack2();
       int segmentStart=0;
       for(int i=0;i<textChars.Length;i++)
@@ -980,7 +980,7 @@ namespace Asn1Codec {
 
     public static string SubstringRange(string text,int start,int end)
     {
-      return Annotation.SliceText<string>(text,start,end-start,58,'`') as string;
+      return Annotation.SliceText<string>(text,start,end-start,58,'`');
     }
 
     public static bool EqualsIgnoreCase(string first,string second)
@@ -1093,7 +1093,7 @@ namespace Asn1Codec {
 
     internal static System.Text.Encoding GetDefaultEncoding()
     {
-      return (System.Text.Encoding)CompressionStream2.ResolveEncoding('ƾ',511);
+      return CompressionStream2.ResolveEncoding('ƾ',511);
     }
 
     internal static string DecodeRangeDefault(byte[] data,int offset,int count)
@@ -1141,7 +1141,7 @@ namespace Asn1Codec {
         {
           return EncodeDefault(text);
         }
-        return (byte[])MelmeTro.AppOps.GetAPIRequestLogs.EncodeBytes<string,System.Text.Encoding>(KeyStoreWrapper.GetEncoding<string>(ResolveEncodingName(charset),624,617),text,11,3);
+        return MelmeTro.AppOps.GetAPIRequestLogs.EncodeBytes<string,System.Text.Encoding>(KeyStoreWrapper.GetEncoding<string>(ResolveEncodingName(charset),624,617),text,11,3);
       }
       catch(System.Exception ex)
       {
@@ -1151,7 +1151,7 @@ namespace Asn1Codec {
 
     internal static byte[] EncodeDefault(string text)
     {
-      return (byte[])MelmeTro.AppOps.GetAPIRequestLogs.EncodeBytes<string,System.Text.Encoding>(GetDefaultEncoding(),text,410,402);
+      return MelmeTro.AppOps.GetAPIRequestLogs.EncodeBytes<string,System.Text.Encoding>(GetDefaultEncoding(),text,410,402);
     }
 
     internal static byte[] EncodeAsciiOrLatin(string text)
@@ -1165,7 +1165,7 @@ namespace Asn1Codec {
 
     internal static byte[] EncodeWithSpecialCharset(string text)
     {
-      return (byte[])MelmeTro.AppOps.GetAPIRequestLogs.EncodeBytes<string,System.Text.Encoding>(CryptoHelper2.SelectEncoding('Ď','ŷ'),text,523,515);
+      return MelmeTro.AppOps.GetAPIRequestLogs.EncodeBytes<string,System.Text.Encoding>(CryptoHelper2.SelectEncoding('Ď','ŷ'),text,523,515);
     }
 
     internal static string FormatHex(int value)
@@ -1185,7 +1185,7 @@ namespace Asn1Codec {
 
     internal static char[] ToCharArrayNullTerminated(string text)
     {
-      return (char[])CharArrays.i<string>(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string,string>(text,"\0",411,'Ƣ'),'ʾ','˓');
+      return CharArrays.i<string>(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string,string>(text,"\0",411,'Ƣ'),'ʾ','˓');
     }
 
     public static short ReadInt16(byte[] data,int offset)

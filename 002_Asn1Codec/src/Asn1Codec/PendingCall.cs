@@ -94,7 +94,7 @@ namespace Asn1Codec
 		internal void QueueLoad(string e, string h, bool j, long k, string l)
 		{
 			entryText = e;
-			state.Name = h as string;
+			state.Name = h;
 			state.IsConstructed = j;
 			state.Position = k;
 			entryTime = l;
@@ -105,7 +105,7 @@ namespace Asn1Codec
 		{
 			state.Length = e;
 			state.EndPosition = h;
-			state.Data = j as byte[];
+			state.Data = j;
 			state.Tag = 3;
 		}
 

@@ -71,7 +71,7 @@ namespace Asn1Codec
 		{
 
 			object ad = new SequenceCodec();
-			((SequenceCodec)ad).ReadComplete((byte[])ac);
+			((SequenceCodec)ad).ReadComplete(ac);
 
 			object af = new ContentInfosCodec();
 
@@ -114,7 +114,7 @@ namespace Asn1Codec
 		{
 
 			Asn1SetCodec ad = new SafeContentsCodec();
-			((object)ad as SafeContentsCodec).ReadComplete((byte[])ac);
+			((object)ad as SafeContentsCodec).ReadComplete(ac);
 
 			for (int af = 0; af < ((SafeContentsCodec)ad).CaptureTag(); af++)
 			{
@@ -132,14 +132,14 @@ namespace Asn1Codec
 					{
 
 					CertificateChoiceEncoder ap = new CertificateChoiceEncoder();
-					((CertificateChoiceEncoder)ap).ReadComplete(((CertificateValue)((CertificateBagChoice)an).Value.Inner).content);
+					ap.ReadComplete(((CertificateValue)((CertificateBagChoice)an).Value.Inner).content);
 
 
 					object @as = new CertificateEntry();
 
 					((CertificateEntry)@as).Name = this.GetAttributeValue(((SafeBag)aj).Attributes.Items, "1.2.840.113549.1.9.21");
 					(@as as CertificateEntry).Alias = this.GetAttributeValue(((SafeBag)aj).Attributes.Items, "1.2.840.113549.1.9.20");
-					((CertificateEntry)@as).Certificate = (CertificateChoiceEncoder)ap;
+					((CertificateEntry)@as).Certificate = ap;
 					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(Entries, (CertificateEntry)@as, 825, '̯');
 				}
 }
@@ -170,7 +170,7 @@ namespace Asn1Codec
 				if (((PkcsAttribute)aj).Identifier.Value == ad)
 				{
 					BerReader an= ((PkcsAttribute)aj).Values.GetItem(0);
-					System.Array ap= (an as BerReader).content;
+					System.Array ap= an.content;
 
 
 					// localKeyId is returned as raw text only when it is an OCTET STRING (tag 4).
@@ -186,7 +186,7 @@ namespace Asn1Codec
 					{
 						object @as= BufferHelper.DecodeString((byte[])ap, "UTF-16BE");
 						while(((string)@as).Length > 0 && ((string)@as)[((string)@as).Length - 1]==0)
-{@as = BufferHelper.Substring((string)@as, 0, ((string)@as as string).Length - 1);
+{@as = BufferHelper.Substring((string)@as, 0, ((string)@as).Length - 1);
 						}
 
 
@@ -280,7 +280,7 @@ namespace Asn1Codec
 						object ap = this.DecryptContent(ac, ad, af);
 						if (BerCodec.IsValidBer(ap as byte[]))
 						{
-							aj = (byte[])ap as byte[];
+							aj = (byte[])ap;
 						}
 					}
 					catch (System.Exception)
@@ -469,7 +469,7 @@ namespace Asn1Codec
 				}
 				else if (this.keyAlgorithm == "1.2.840.10040.4.1")
 				{
-					return BufferHelper.AsciiToString(BufferHelper.PemEncode((byte[])aj as byte[], "DSA PRIVATE KEY"));
+					return BufferHelper.AsciiToString(BufferHelper.PemEncode((byte[])aj, "DSA PRIVATE KEY"));
 				}
 			}
 			catch (System.Exception)
@@ -500,7 +500,7 @@ namespace Asn1Codec
 
 
 			object an = new EncryptedContentInfo();
-			((EncryptedContentInfo)an).ReadComplete(ad as byte[]);
+			((EncryptedContentInfo)an).ReadComplete(ad);
 			this.keyAlgorithm = ((EncryptedContentInfo)an).Content.Oid.Value;
 
 
@@ -512,13 +512,13 @@ namespace Asn1Codec
 				an = new EncryptedContentInfo();
 				((EncryptedContentInfo)an).Algorithm.Value = 0;
 				((EncryptedContentInfo)an).Content.Oid.Value = this.keyAlgorithm;
-				((EncryptedContentInfo)an).Extra.content = (byte[])ap as byte[];
+				((EncryptedContentInfo)an).Extra.content = (byte[])ap;
 				System.Array @as= BufferHelper.CopyOf(((EncryptedContentInfo)an).ToBytes());
 				return @as as byte[];
 			}
 			else if(this.keyAlgorithm == "1.2.840.10040.4.1")
 			{
-				System.Array at= BufferHelper.CopyOf(ad as byte[]);
+				System.Array at= BufferHelper.CopyOf(ad);
 				return at as byte[];
 			}
 
@@ -569,7 +569,7 @@ namespace Asn1Codec
 
 
 				object an = new EncryptedContentInfo();
-				(an as EncryptedContentInfo).ReadComplete(ad as byte[]);
+				(an as EncryptedContentInfo).ReadComplete(ad);
 				this.keyAlgorithm = ((EncryptedContentInfo)an).Content.Oid.Value;
 
 
@@ -613,12 +613,12 @@ namespace Asn1Codec
 					System.Collections.Generic.IEnumerable<char> an = (af as PrivateKeyEntry).KeyBag.Version.Oid.Value;
 					object ap = ((PrivateKeyEntry)af).KeyBag.Version.Payload;
 
-					aj = this.DecryptWithFallback(((PrivateKeyEntry)af).KeyBag.Digest.content, (string)an as string, ap as BerReader);
+					aj = this.DecryptWithFallback(((PrivateKeyEntry)af).KeyBag.Digest.content, (string)an, ap as BerReader);
 				}
 
 
 				BerReader @as = new EncryptedContentInfo();
-				((EncryptedContentInfo)@as).ReadComplete(aj as byte[]);
+				((EncryptedContentInfo)@as).ReadComplete(aj);
 				this.keyAlgorithm = ((EncryptedContentInfo)@as).Content.Oid.Value;
 
 
@@ -639,7 +639,7 @@ namespace Asn1Codec
 
 					object bp= new RsaPrivateCrtKeySpec(av as BigNumber, aw as BigNumber, ax as BigNumber, az as BigNumber, bc as BigNumber, bd as BigNumber, bf as BigNumber, bn as BigNumber);
 					object bs= AsymmetricAlgorithm2.T("RSA");
-					return (IKeyProvider)(bs as AsymmetricAlgorithm2).ToPrivateKey((IKeyParameters)bp);
+					return (bs as AsymmetricAlgorithm2).ToPrivateKey((IKeyParameters)bp);
 				}
 				else if (this.keyAlgorithm == "1.2.840.10040.4.1")
 				{
@@ -657,12 +657,12 @@ namespace Asn1Codec
 
 					object bp = new DsaKeySpec(bx as BigNumber, bz as BigNumber, (BigNumber)ca, cb as BigNumber);
 					object bs = AsymmetricAlgorithm2.T("DSA");
-					return (IKeyProvider)(bs as AsymmetricAlgorithm2).ToPrivateKey(bp as IKeyParameters);
+					return (bs as AsymmetricAlgorithm2).ToPrivateKey(bp as IKeyParameters);
 				}
 				else if (this.keyAlgorithm == "1.2.840.10045.2.1")
 				{
-					object cc= new ArrayCopier((byte[])aj as byte[], null);
-					return (IKeyProvider)(cc as ArrayCopier).ToPrivateKey();
+					object cc= new ArrayCopier((byte[])aj, null);
+					return (cc as ArrayCopier).ToPrivateKey();
 				}
 			}
 			catch (System.Exception)
@@ -742,7 +742,7 @@ namespace Asn1Codec
 
 			try
 			{
-				ax = CertificateKeyExtractor.BuildPfx(ac, ad, KeyComment, af, aj, an, ap, @as, (int)av, aw);
+				ax = CertificateKeyExtractor.BuildPfx(ac, ad, KeyComment, af, aj, an, ap, @as, av, aw);
 				// File-based stores (format 2) are written back to the original path. In-memory
 				// stores replace the kept buffer instead.
 				if (FormatCode == 2)
@@ -759,7 +759,7 @@ namespace Asn1Codec
 			catch (System.Exception bf)
 			{
 				object bc= bf;
-				throw new OpmlException(291, OpmlException.GetErrorText((object)bc as System.Exception));
+				throw new OpmlException(291, OpmlException.GetErrorText(bc as System.Exception));
 			}
 		}
 

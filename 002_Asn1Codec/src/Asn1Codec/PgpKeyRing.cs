@@ -567,30 +567,30 @@ namespace Asn1Codec
 			PgpSubkey subkey = null;
 			if ((buffer.Q() == 0) || (buffer.c("*"))) {
 				key = (PgpKey)base.Entries.PeekItem(0);
-				if (CanUse((Int32)context.Source.GetAlgorithm(), (key.IsEncrypted()) ? ((Int32)key.GetValidityDays()) : ((Int32)(-1)), forEncryption, forSigning))
+				if (CanUse((Int32)context.Source.GetAlgorithm(), (key.IsEncrypted()) ? key.GetValidityDays() : (-1), forEncryption, forSigning))
 					return context.Source;
 				for (int i = 0; i < subkeys.GetCount(); i++) {
 					subkey = (PgpSubkey)subkeys.PeekItem(i);
 					// A subkey whose HasEncryptionUsage is true is never chosen, whatever its
 					// flags.
-					if (!((subkey.HasEncryptionUsage()) || (!CanUse((Int32)subkey.GetSubkeyVersion(), (subkey.HasFlag()) ? ((Int32)subkey.GetSubkeyFlags()) : ((Int32)(-1)), forEncryption, forSigning))))
-						return (PublicKeyPacket)subkey.GetBinding();
+					if (!((subkey.HasEncryptionUsage()) || (!CanUse(subkey.GetSubkeyVersion(), (subkey.HasFlag()) ? subkey.GetSubkeyFlags() : (-1), forEncryption, forSigning))))
+						return subkey.GetBinding();
 				}
 				return null;
 			}
 			// Any matching user ID resolves to index 0, the primary key, since user IDs belong to
 			// the primary.
-			int index = (!ContainsUserId(p)) ? ((Int32)(-1)) : ((Int32)(0));
+			int index = (!ContainsUserId(p)) ? (-1) : 0;
 			if (index <= -1)
 				index = FindKeyIndex(p);
 			if (0 == index) {
 				key = (PgpKey)base.Entries.PeekItem(0);
-				if (CanUse((Int32)context.Source.GetAlgorithm(), (key.IsEncrypted()) ? ((Int32)key.GetValidityDays()) : ((Int32)(-1)), forEncryption, forSigning))
+				if (CanUse((Int32)context.Source.GetAlgorithm(), (key.IsEncrypted()) ? key.GetValidityDays() : (-1), forEncryption, forSigning))
 					return context.Source;
 			} else if (index > 0) {
 				subkey = (PgpSubkey)subkeys.PeekItem(index - 1);
-				if (!(subkey.HasEncryptionUsage() || (!CanUse((Int32)subkey.GetSubkeyVersion(), (subkey.HasFlag()) ? ((Int32)subkey.GetSubkeyFlags()) : ((Int32)(-1)), forEncryption, forSigning))))
-					return (PublicKeyPacket)subkey.GetBinding();
+				if (!(subkey.HasEncryptionUsage() || (!CanUse(subkey.GetSubkeyVersion(), (subkey.HasFlag()) ? subkey.GetSubkeyFlags() : (-1), forEncryption, forSigning))))
+					return subkey.GetBinding();
 			}
 			return (PublicKeyPacket)null;
 		}

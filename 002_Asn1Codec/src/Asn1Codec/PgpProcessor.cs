@@ -111,13 +111,13 @@ namespace Asn1Codec
 		{
 			if (this.selectedCompression.Q() > 0)
 			{
-				return (string)(this.selectedCompression.o());
+				return this.selectedCompression.o();
 			}
 			return this.GetSyncRoot();
 		}
 		public string GetSyncRoot()
 		{
-			return (string)(this.state.buffer.o());
+			return this.state.buffer.o();
 		}
 		public void ParseNumber(string value)
 		{
@@ -133,7 +133,7 @@ namespace Asn1Codec
 		}
 		public string GetError()
 		{
-			return (string)(this.state.cursor.o());
+			return this.state.cursor.o();
 		}
 		public void SetDefaultKeyId(string value)
 		{
@@ -143,13 +143,13 @@ namespace Asn1Codec
 		{
 			if (this.jgz.Q() > 0)
 			{
-				return (string)(this.jgz.o());
+				return this.jgz.o();
 			}
 			return this.GetSymmetricAlgorithm();
 		}
 		public string GetSymmetricAlgorithm()
 		{
-			return (string)(base.s.o());
+			return base.s.o();
 		}
 		public void SetSymmetricAlgorithm(string value)
 		{
@@ -182,23 +182,23 @@ namespace Asn1Codec
 		}
 		public EntryList GetSigningKeys()
 		{
-			return (EntryList)this.userIds;
+			return this.userIds;
 		}
 		public EntryList GetPacketList()
 		{
-			return (EntryList)this.signatures;
+			return this.signatures;
 		}
 		public EntryList GetEncryptionKeys()
 		{
-			return (EntryList)base.subkeys;
+			return base.subkeys;
 		}
 		public EntryList GetKeyStore()
 		{
-			return (EntryList)this.state.reader;
+			return this.state.reader;
 		}
 		public byte[] GetInputMessage()
 		{
-			return (byte[])this.state.pending.r();
+			return this.state.pending.r();
 		}
 		public void SetInputMessage(byte[] value)
 		{
@@ -206,7 +206,7 @@ namespace Asn1Codec
 		}
 		public byte[] GetOutputMessage()
 		{
-			return (byte[])(base.J.r());
+			return base.J.r();
 		}
 		public void SetOutputMessage(byte[] value)
 		{
@@ -214,7 +214,7 @@ namespace Asn1Codec
 		}
 		public string GetTempFile()
 		{
-			return (string)(this.state.current.o());
+			return this.state.current.o();
 		}
 		public void SetTempFile(string value)
 		{
@@ -222,7 +222,7 @@ namespace Asn1Codec
 		}
 		public string GetOutputFile()
 		{
-			return (string)(base.r.o());
+			return base.r.o();
 		}
 		public void SetOutputFile(string value)
 		{
@@ -230,7 +230,7 @@ namespace Asn1Codec
 		}
 		public string GetHashAlgorithm()
 		{
-			return (string)(base.F.o());
+			return base.F.o();
 		}
 		public void SetHashAlgorithm(string value)
 		{
@@ -240,9 +240,9 @@ namespace Asn1Codec
 		{
 			if (base.i.Q() > 0)
 			{
-				return (string)(base.i.o());
+				return base.i.o();
 			}
-			return (string)(this.GetHashAlgorithm());
+			return this.GetHashAlgorithm();
 		}
 		public void SetDetachedSignatureData(string value)
 		{
@@ -324,7 +324,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + CryptoHelper4.jmx);
+					return ("" + CryptoHelper4.jmx);
 				}
 				CryptoHelper4.jmx = ((config.c() == 8) ? 8 : 4);
 			}
@@ -332,7 +332,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.jgx);
+					return ("" + this.jgx);
 				}
 				this.jgx = config.a();
 			}
@@ -340,7 +340,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.q);
+					return ("" + this.q);
 				}
 				this.q = config.a();
 			}
@@ -348,7 +348,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.b);
+					return ("" + this.b);
 				}
 				this.b = config.a();
 			}
@@ -364,7 +364,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.state.position);
+					return ("" + this.state.position);
 				}
 				this.state.position = config.c();
 			}
@@ -372,7 +372,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.compressionLevel);
+					return ("" + this.compressionLevel);
 				}
 				this.compressionLevel = config.c();
 			}
@@ -380,7 +380,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + base.w);
+					return ("" + base.w);
 				}
 				base.w = config.a();
 			}
@@ -388,7 +388,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)(base.h.o());
+					return base.h.o();
 				}
 				base.h.x(config.K());
 			}
@@ -396,7 +396,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)(this.jgy.o());
+					return this.jgy.o();
 				}
 				this.jgy.x(config.K());
 			}
@@ -404,7 +404,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.H);
+					return ("" + this.H);
 				}
 				this.H = config.a();
 			}
@@ -412,7 +412,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)(base.Y.o());
+					return base.Y.o();
 				}
 				base.Y.x(config.K());
 			}
@@ -420,7 +420,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.state.isOpen);
+					return ("" + this.state.isOpen);
 				}
 				this.state.isOpen = config.a();
 			}
@@ -428,7 +428,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.state.isDone);
+					return ("" + this.state.isDone);
 				}
 				this.state.isDone = config.a();
 			}
@@ -436,7 +436,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + base.hh);
+					return ("" + base.hh);
 				}
 				base.hh = config.c();
 			}
@@ -444,7 +444,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.allowEmptyInput);
+					return ("" + this.allowEmptyInput);
 				}
 				this.allowEmptyInput = config.a();
 			}
@@ -452,7 +452,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + CryptoHelper4.c());
+					return ("" + CryptoHelper4.c());
 				}
 				CryptoHelper4.U(config.a());
 			}
@@ -460,7 +460,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.recursiveMode);
+					return ("" + this.recursiveMode);
 				}
 				this.recursiveMode = config.c();
 			}
@@ -468,7 +468,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.state.isEnd);
+					return ("" + this.state.isEnd);
 				}
 				this.state.isEnd = config.a();
 			}
@@ -476,7 +476,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.GetAllowWeakKeys());
+					return ("" + this.GetAllowWeakKeys());
 				}
 				this.SetAllowWeakKeys(config.a());
 			}
@@ -484,7 +484,7 @@ namespace Asn1Codec
 			{
 				if (config.i())
 				{
-					return (string)("" + this.L.o());
+					return ("" + this.L.o());
 				}
 				this.L.x(config.K());
 			}
@@ -840,7 +840,7 @@ namespace Asn1Codec
 			if (sign && (this.H || base.E || base.g))
 			{
 				byte hashAlgorithm = 0;
-				EntryList keys = (EntryList)this.userIds;
+				EntryList keys = this.userIds;
 				for (int index = 0; index < keys.GetCount(); ++index)
 				{
 					PgpKey2 key = (PgpKey2)keys.PeekItem(index);
@@ -881,7 +881,7 @@ namespace Asn1Codec
 			if (encrypt)
 			{
 				byte symmetricAlgorithm = 0;
-				EntryList keys = (EntryList)base.subkeys;
+				EntryList keys = base.subkeys;
 				for (int index = 0; index < keys.GetCount(); ++index)
 				{
 					PgpKey2 key = (PgpKey2)keys.PeekItem(index);
@@ -2033,7 +2033,7 @@ namespace Asn1Codec
 				this.LogPacket(compressed);
 				output = (IPacketWriter)compressed;
 			}
-			EntryList keys = (EntryList)this.userIds;
+			EntryList keys = this.userIds;
 			ICryptoTransform hash = null;
 			if (sign)
 			{
@@ -2246,7 +2246,7 @@ namespace Asn1Codec
 			message.x("Starting signing, signing algorithm is ");
 			message.l(this.GetSignatureHashAlgorithm());
 			this.LogInfo(message.o());
-			EntryList keys = (EntryList)this.userIds;
+			EntryList keys = this.userIds;
 			EntryList signaturePackets = new EntryList();
 			this.CreateSignaturePackets(hash as HashAlgorithm, keys, signaturePackets, false, true);
 			this.LogInfo("Finished signing");
@@ -2444,7 +2444,7 @@ namespace Asn1Codec
 				error.l(".");
 				throw new OpmlException(126, error.o());
 			}
-			EntryList keys = (EntryList)this.userIds;
+			EntryList keys = this.userIds;
 			int signerCount = 0;
 			EntryList hashes = new EntryList();
 			ByteBuffer3 usable = new ByteBuffer3();
@@ -2576,7 +2576,7 @@ namespace Asn1Codec
 				error.l(".");
 				throw new OpmlException(126, error.o());
 			}
-			EntryList keys = (EntryList)this.userIds;
+			EntryList keys = this.userIds;
 			int signerCount = 0;
 			output.Add(literal);
 			for (int index = 0; index < keys.GetCount(); index++)
@@ -2668,7 +2668,7 @@ namespace Asn1Codec
 				int keyLength = CryptoHelper4.UY(algorithm) / 8;
 				sessionKey.l();
 				CryptoHelper4.c(sessionKey, keyLength);
-				EntryList keys = (EntryList)base.subkeys;
+				EntryList keys = base.subkeys;
 				int recipientCount = 0;
 				for (int index = 0; index < keys.GetCount(); index++)
 				{
@@ -2691,7 +2691,7 @@ namespace Asn1Codec
 		}
 		private PgpKey2 FindVerificationKey(string keyId)
 		{
-			EntryList keys = (EntryList)this.state.reader;
+			EntryList keys = this.state.reader;
 			for (int index = 0; index < keys.GetCount(); index++)
 			{
 				PgpKey2 key = (PgpKey2)keys.PeekItem(index);
@@ -2719,7 +2719,7 @@ namespace Asn1Codec
 		}
 		private PgpKey2 FindDecryptionKey(string keyId, bool searchSubKeys)
 		{
-			EntryList keys = (EntryList)this.userIds;
+			EntryList keys = this.userIds;
 			int index;
 			for (index = 0; index < keys.GetCount(); index++)
 			{

@@ -23,8 +23,8 @@ namespace Asn1Codec
 				object aj= new FileNode(BufferHelper.GetText(ad)); if (!((FileNode)aj).IsAccessible())
 				{ throw new OpmlException(303, MessageFormatter.FormatMessage<string, string, string>("Could not open file (", (aj as FileNode).GetFileName(), ").", '\u0322', 782)); } object an = new ByteBuilder(); byte[] ap= new byte[DefaultBufferSize]; int _as= 0; try { StreamAdapter at= new FileStreamReader((FileNode)aj);
 				 while(
-				(_as=((FileStreamReader)at).Read((byte[])ap)) > 0)
-				{	((ByteBuilder)an).AppendSegment(ap as byte[], 0, _as);
+				(_as=((FileStreamReader)at).Read(ap)) > 0)
+				{	((ByteBuilder)an).AppendSegment(ap, 0, _as);
 				} ((FileStreamReader)at).Close();} catch(System.Exception)
 { throw new OpmlException(305, MessageFormatter.FormatMessage<string, string, string>("Could not read file (", (aj as FileNode).GetFileName(), ").", '\u031B', 823));
 } 
@@ -71,7 +71,7 @@ ad = ((ByteBuilder)an).ToArray(); }
 				}
 
 
-				ad = BufferHelper.Base64Decode(BufferHelper.CopyRange(ad, (int)az, (int)(bc - az + 1)));
+				ad = BufferHelper.Base64Decode(BufferHelper.CopyRange(ad, az, (bc - az + 1)));
 			}
 
 			this.DecodeP7b(ad);
@@ -165,22 +165,22 @@ ad = ((ByteBuilder)an).ToArray(); }
 			{
 				SubjectName = CertificateStore.GetCommonName((af as CertificateEntry).Certificate);
 				byte[] at= this.GetEncodedCertificate(((CertificateEntry)af).Certificate);
-				((TableInfo2)@as).SetData((byte[])at);
-				((TableInfo2)@as).SetName(GetNotAfterText((af as CertificateEntry).Certificate));
-				(@as as TableInfo2).SetTableName(GetNotBeforeText(((CertificateEntry)af).Certificate));
-				((TableInfo2)@as).SetColumns(this.GetExtensions((af as CertificateEntry).Certificate));
-				((TableInfo2)@as).SetSchemaName(this.GetSubjectName((af as CertificateEntry).Certificate));
-				((TableInfo2)@as).SetAlias((af as CertificateEntry).Name);
-				(@as as TableInfo2).SetCatalog(GetPublicKeyAlgorithm((af as CertificateEntry).Certificate));
-				((TableInfo2)@as).SetOrdinal(GetVersion(((CertificateEntry)af).Certificate));
-				((TableInfo2)@as).SetRemarks(GetSerialHex(((CertificateEntry)af).Certificate));
-				(@as as TableInfo2).SetComment(this.GetSignatureAlgorithm(((CertificateEntry)af).Certificate));
-				((TableInfo2)@as).SetDefault(SubjectName);
-				((TableInfo2)@as).SetDescription(CertificateKeyExtractor.ComputeThumbprint("MD5", (byte[])at));
-				(@as as TableInfo2).SetCategory(CertificateKeyExtractor.ComputeThumbprint("SHA1", (byte[])at));
-				(@as as TableInfo2).SetKind(CertificateKeyExtractor.ComputeThumbprint("SHA256", (byte[])at));
-				(@as as TableInfo2).SetTypeName(GetVersionName((af as CertificateEntry).Certificate));
-				(@as as TableInfo2).SetDefaultValue((af as CertificateEntry).Alias);
+				@as.SetData(at);
+				@as.SetName(GetNotAfterText((af as CertificateEntry).Certificate));
+				@as.SetTableName(GetNotBeforeText(((CertificateEntry)af).Certificate));
+				@as.SetColumns(this.GetExtensions((af as CertificateEntry).Certificate));
+				@as.SetSchemaName(this.GetSubjectName((af as CertificateEntry).Certificate));
+				@as.SetAlias((af as CertificateEntry).Name);
+				@as.SetCatalog(GetPublicKeyAlgorithm((af as CertificateEntry).Certificate));
+				@as.SetOrdinal(GetVersion(((CertificateEntry)af).Certificate));
+				@as.SetRemarks(GetSerialHex(((CertificateEntry)af).Certificate));
+				@as.SetComment(this.GetSignatureAlgorithm(((CertificateEntry)af).Certificate));
+				@as.SetDefault(SubjectName);
+				@as.SetDescription(CertificateKeyExtractor.ComputeThumbprint("MD5", at));
+				@as.SetCategory(CertificateKeyExtractor.ComputeThumbprint("SHA1", at));
+				@as.SetKind(CertificateKeyExtractor.ComputeThumbprint("SHA256", at));
+				@as.SetTypeName(GetVersionName((af as CertificateEntry).Certificate));
+				@as.SetDefaultValue((af as CertificateEntry).Alias);
 			}
 			else
 			{
@@ -189,8 +189,8 @@ ad = ((ByteBuilder)an).ToArray(); }
 
 
 			// The encoded certificate of the match is also kept in ResultBytes for the caller.
-			ResultBytes = ((TableInfo2)@as).GetData();
-			return @as as TableInfo2;
+			ResultBytes = @as.GetData();
+			return @as;
 		}
 
 

@@ -146,17 +146,17 @@ namespace Asn1Codec
 
 		public string GetContentType()
 		{
-			return this.state.N as string;
+			return this.state.N;
 		}
 
 		public string GetAlgorithmName()
 		{
-			return this.state.t as string;
+			return this.state.t;
 		}
 
 		public string GetHashName()
 		{
-			return this.state.k as string;
+			return this.state.k;
 		}
 
 		public bool IsTextMode()
@@ -647,7 +647,7 @@ namespace Asn1Codec
 					oBJ.M = "sha-224";
 					oBJ.l = @as;
 				}
-				byte[] digest = (byte[])BufferHelper.e(oBJ.l);
+				byte[] digest = BufferHelper.e(oBJ.l);
 				byte[] signedDigest = null;
 				if (!czu.CertificateAuthority.emptyAllowed)
 				{
@@ -655,7 +655,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					byte[] attributeBytes = (byte[])czu.CertificateAuthority.ToBytes();
+					byte[] attributeBytes = czu.CertificateAuthority.ToBytes();
 					attributeBytes[0] = 49;
 					signedDigest = Pkcs7VerifyStream.ComputeDigest(attributeBytes, digestOid);
 					bool digestFound = false;
@@ -664,7 +664,7 @@ namespace Asn1Codec
 						PkcsAttributeSequence attribute = (PkcsAttributeSequence)czu.CertificateAuthority.GetItem(index);
 						if (MelmeTro.unauth_rst.StringsEqual<string, string>(attribute.Identifier.Value, "1.2.840.113549.1.9.4", 370, 271))
 						{
-							AttributeValueSet values = (AttributeValueSet)attribute.Values;
+							AttributeValueSet values = attribute.Values;
 							if (values.CaptureTag() != 1)
 							{
 								throw new BufferException(196, "Could not find Message Digest in authenticatedAttributes.");
@@ -680,7 +680,7 @@ namespace Asn1Codec
 						}
 						else if (MelmeTro.unauth_rst.StringsEqual<string, string>(attribute.Identifier.Value, "1.2.840.113549.1.9.15", 170, 215))
 						{
-							AttributeValueSet values = (AttributeValueSet)attribute.Values;
+							AttributeValueSet values = attribute.Values;
 							if (values.CaptureTag() >= 1)
 							{
 								object capabilities = values.GetItem(0);
@@ -878,7 +878,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				return (byte[])HashComputer.ComputeHash2(OidRegistry.HashNameFromOid(f), c);
+				return HashComputer.ComputeHash2(OidRegistry.HashNameFromOid(f), c);
 			}
 			catch (CryptographicException ex)
 			{
@@ -900,10 +900,10 @@ namespace Asn1Codec
 				bool flag2 = (c[num] >= 43 || c[num] == 32 || c[num] == 13 || c[num] == 10 || c[num] == 9) && c[num] <= 122;
 				if (!flag2)
 				{
-					return (byte[])BufferHelper.e(c);
+					return BufferHelper.e(c);
 				}
 			}
-			return (byte[])BufferHelper.Y(c);
+			return BufferHelper.Y(c);
 		}
 
 		private void HashBlock(byte[] c)
@@ -968,7 +968,7 @@ namespace Asn1Codec
 			{
 				throw new OpmlException(220, "Unable to calculate message digest.");
 			}
-			return (byte[])CryptoHelper.GetHashValue(c);
+			return CryptoHelper.GetHashValue(c);
 		}
 
 		private static byte[] ToCrLf(byte[] c)
@@ -986,7 +986,7 @@ namespace Asn1Codec
 			array[1] = 13;
 			array[2] = 10;
 			crZ.ReplaceAll(array, SessionBase.CrLfBytes);
-			return (byte[])crZ.ToArray();
+			return crZ.ToArray();
 		}
 
 		private const int StateStart = 0;

@@ -57,7 +57,7 @@ namespace Asn1Codec
 				cofactor = sequence.ReadInteger();
 			}
 			result = new DateDifference(ecCurve as EcCurve2, basePoint as AffinePoint, order as BigNumber, cofactor);
-			parameters = (object)result as DateDifference;
+			parameters = result as DateDifference;
 			return parameters as DateDifference;
 		}
 

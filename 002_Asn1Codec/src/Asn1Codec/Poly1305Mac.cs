@@ -337,13 +337,13 @@ namespace Asn1Codec
 				state.w[0] += Temp5;
 				// Gives 1 when the addition above wrapped past 2^32, which is the carry into the
 				// next word, computed without a branch.
-				Temp5 = (uint) (state.w[0] ^ (state.w[0] ^ Temp5 | state.w[0] - Temp5 ^ Temp5)) >> 31;
+				Temp5 = (state.w[0] ^ (state.w[0] ^ Temp5 | state.w[0] - Temp5 ^ Temp5)) >> 31;
 				state.w[1] += Temp5;
-				Temp5 = (uint) (state.w[1] ^ (state.w[1] ^ Temp5 | state.w[1] - Temp5 ^ Temp5)) >> 31;
+				Temp5 = (state.w[1] ^ (state.w[1] ^ Temp5 | state.w[1] - Temp5 ^ Temp5)) >> 31;
 				state.w[2] += Temp5;
-				Temp5 = (uint) (state.w[2] ^ (state.w[2] ^ Temp5 | state.w[2] - Temp5 ^ Temp5)) >> 31;
+				Temp5 = (state.w[2] ^ (state.w[2] ^ Temp5 | state.w[2] - Temp5 ^ Temp5)) >> 31;
 				state.w[3] += Temp5;
-				Temp5 = (uint) (state.w[3] ^ (state.w[3] ^ Temp5 | state.w[3] - Temp5 ^ Temp5)) >> 31;
+				Temp5 = (state.w[3] ^ (state.w[3] ^ Temp5 | state.w[3] - Temp5 ^ Temp5)) >> 31;
 
 				// 130 bits	
 				state.w[4] += Temp5;

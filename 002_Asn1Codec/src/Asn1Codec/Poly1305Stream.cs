@@ -214,7 +214,7 @@ namespace Asn1Codec {
      }
     } catch (System.Exception exception) {
      var_2 = exception;
-     throw new OpmlException(0, OpmlException.GetErrorText((System.Exception) (var_2)));
+     throw new OpmlException(0, OpmlException.GetErrorText(var_2));
     }
    } else {
     try {
@@ -223,7 +223,7 @@ namespace Asn1Codec {
      }
     } catch (System.Exception exception2) {
      var_2 = exception2;
-     throw new OpmlException(0, OpmlException.GetErrorText((System.Exception) (var_2)));
+     throw new OpmlException(0, OpmlException.GetErrorText(var_2));
     }
    }
 

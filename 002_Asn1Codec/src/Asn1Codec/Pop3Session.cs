@@ -333,7 +333,7 @@ namespace Asn1Codec
     /// </summary>
     public string ParseInteger(string value)
     {
-      return DateValue.ParseAndFormatLocal(value) as string;
+      return DateValue.ParseAndFormatLocal(value);
     }
 
     /// <summary>
@@ -829,7 +829,7 @@ namespace Asn1Codec
         throw new OpmlException(ApopTimestampErrorCode, "APOP timestamp not found.");
 
       // Compute the hashed timestamp and password
-      return BufferHelper.B(8, BufferHelper.B(6, apopTimestamp + Command)) as string;
+      return BufferHelper.B(8, BufferHelper.B(6, apopTimestamp + Command));
     }
 
     /// <summary>

@@ -38,7 +38,7 @@ namespace Asn1Codec
                     {
                         // If creating or evaluating the formula throws, the exception is held and
                         // the node falls through to base.Visit unchanged.
-                        func = SqlFormula.Create((ApiServerConnectionBase) _sp, _statement, formulaColumn, null, null, null) as SqlFormula;
+                        func = SqlFormula.Create((ApiServerConnectionBase) _sp, _statement, formulaColumn, null, null, null);
                     }
                     catch (Exception e)
                     {
@@ -61,7 +61,7 @@ namespace Asn1Codec
                         }
                         if (success)
                         {
-                            IFunction function = func.GetFunction() as IFunction;
+                            IFunction function = func.GetFunction();
                             int funcType = function.GetReturnDataType();
                             ISqlCloneable value_node;
                             // Date, time and timestamp results use the configured source datetime
@@ -69,7 +69,7 @@ namespace Asn1Codec
                             // get the fixed pattern.
                             if (funcType == (int) SqlValueType.TIMESTAMP || funcType == (int) SqlValueType.TIME || funcType == (int) SqlValueType.DATE)
                             {
-                                value_node = new SqlValue(funcType, value, (string) ConfigReader.Instance.GetConfigAsString(DbOptions.SourceDatetimeStringFormat, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
+                                value_node = new SqlValue(funcType, value, ConfigReader.Instance.GetConfigAsString(DbOptions.SourceDatetimeStringFormat, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
                             } else
                             {
                                 value_node = new SqlValue(funcType, value, "yyyy-MM-dd'T'HH:mm:ss.fffzzz");
@@ -91,7 +91,7 @@ namespace Asn1Codec
                     // The subquery runs now, while the statement is being rewritten. Only whether
                     // a first row exists is checked, and no values are read.
                     IDataNode pro = connect.CreateStatement(_sp, 1, sql);
-                    IResultSet resultSet = (pro as BaseDataStatement).ExecuteQuery2(null) as IResultSet;
+                    IResultSet resultSet = (pro as BaseDataStatement).ExecuteQuery2(null);
                     bool found = resultSet.Next();
                     resultSet.Close();
                     if (found)

@@ -215,11 +215,11 @@ namespace Asn1Codec {
 
 				if (yo.literalOutput) {
 					if (stack.source != null) {
-						stack.source.u((byte[]) l);
+						stack.source.u(l);
 					}
 				}
 			} catch (Exception ex) {
-				throw new SourceSyntaxException("mirorel:print", MimeCodecException.GetExceptionText((Exception) ex),
+				throw new SourceSyntaxException("mirorel:print", MimeCodecException.GetExceptionText(ex),
 					yo.context.Target);
 			}
 		}
@@ -272,7 +272,7 @@ namespace Asn1Codec {
 			if (w is DefaultCodeBuilder) {
 				WriteCode((DefaultCodeBuilder) w);
 			} else {
-				w.ThrowUnsupported((string) "mirorel:print");
+				w.ThrowUnsupported("mirorel:print");
 			}
 		}
 

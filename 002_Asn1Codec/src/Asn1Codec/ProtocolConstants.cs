@@ -68,7 +68,7 @@ namespace Asn1Codec
 
 		public static string GetProductLabel()
 		{
-			return MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(163, '\u0082') as string;
+			return MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(163, '\u0082');
 		}
 
 		public static string GetDotNetVersionLabel()

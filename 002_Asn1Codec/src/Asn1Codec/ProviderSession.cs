@@ -117,7 +117,7 @@ namespace Asn1Codec
 						break;
 					case 8:
 						param.DbType = DbType.Date;
-						string date = p.AsDateTime(ProviderConstants.DateFormat) as string;
+						string date = p.AsDateTime(ProviderConstants.DateFormat);
 
 						if (date != null)
 						{

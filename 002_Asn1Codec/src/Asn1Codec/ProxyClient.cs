@@ -73,7 +73,7 @@ namespace Asn1Codec {
  
     public bool IsOpen() {
       // Returns the socket's read-enabled flag, which SetBlocking writes.
-      return (bool) socket.IsReadEnabled();
+      return socket.IsReadEnabled();
     }
     
 
@@ -93,13 +93,13 @@ namespace Asn1Codec {
     public int GetTimeoutValue() {
       // Returns the socket's count of available bytes, not a stored setting, so the value can
       // change between calls.
-      return (int) socket.GetAvailableBytes();
+      return socket.GetAvailableBytes();
     }
     
 
     public bool IsReady() {
       // Reflects the socket's current connection state at the moment of the call.
-      return (bool) socket.IsConnected();
+      return socket.IsConnected();
     }
     
 
@@ -215,7 +215,7 @@ namespace Asn1Codec {
     public bool GetFlagD() {
       // Reads from the current firewall settings object. ClearWriteBuffer and ResetWriteBuffer
       // replace that object, so values read here follow the latest one.
-      return (bool) socket.GetFirewallSettings().GetAutoDetect();
+      return socket.GetFirewallSettings().GetAutoDetect();
     }
 
 
@@ -231,7 +231,7 @@ namespace Asn1Codec {
 
     public int GetProxyTypeIndex() {
       // Values 0 to 3 match ModeNone to ModeThird, which are the values GetProxyTypeName can name.
-      return (int) socket.GetFirewallSettings().GetFirewallType();
+      return socket.GetFirewallSettings().GetFirewallType();
     }
 
     /// <summary>
@@ -297,7 +297,7 @@ namespace Asn1Codec {
 
     public string GetProxyHost() {
       string retString = socket.GetFirewallSettings().GetHost();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -314,7 +314,7 @@ namespace Asn1Codec {
     public string GetProxyUser() {
       // Reads the settings' GetPassword2, the value written by SetProxyUser through SetPassword.
       string retString = socket.GetFirewallSettings().GetPassword2();
-      return (string) retString;
+      return retString;
     }
 
 
@@ -331,7 +331,7 @@ namespace Asn1Codec {
 
     public int GetProxyPort() {
       // Read from GetRoot, the value SetProxyPort writes through SetPort.
-      return (int) socket.GetFirewallSettings().GetRoot();
+      return socket.GetFirewallSettings().GetRoot();
     }
 
 
@@ -347,7 +347,7 @@ namespace Asn1Codec {
 
     public string GetProxyPassword() {
       // Reads the settings' GetUser, the value SetProxyPassword writes through SetUser.
-      return (string) socket.GetFirewallSettings().GetUser();
+      return socket.GetFirewallSettings().GetUser();
     }
 
 
@@ -366,7 +366,7 @@ namespace Asn1Codec {
 
         public bool IsAuthEnabled() {
       // Returns the socket's TCP keep-alive flag, which the constructor sets to false.
-      return (bool) socket.IsTcpKeepAlive();
+      return socket.IsTcpKeepAlive();
     }
     
 
@@ -385,7 +385,7 @@ namespace Asn1Codec {
 
     public bool IsLoggingEnabled() {
       // Returns the socket's linger flag, which the constructor sets to true.
-      return (bool) socket.IsLinger();
+      return socket.IsLinger();
     }
     
 
@@ -405,7 +405,7 @@ namespace Asn1Codec {
     public string GetLogPath() {
       // Returns the socket's local host value, written by SetLogPath.
       string retString = socket.GetLocalHost();
-      return (string) retString;
+      return retString;
     }
 
 
@@ -421,7 +421,7 @@ namespace Asn1Codec {
 
     public int GetBufferSize() {
       // Returns the socket's local port. The constructor sets it to 0.
-      return (int) socket.GetLocalPort();
+      return socket.GetLocalPort();
     }
 
 
@@ -439,13 +439,13 @@ namespace Asn1Codec {
     public bool IsKeepAlive() {
       // Reports whether the socket has a disconnect pending. It is a state read, with no matching
       // setter.
-      return (bool) socket.IsPendingDisconnect();
+      return socket.IsPendingDisconnect();
     }
 
 
     public int GetRetryCount() {
       // Returns the socket's pending input limit, written by SetRetryCount.
-      return (int) socket.GetPendingInputLimit();
+      return socket.GetPendingInputLimit();
     }
 
 
@@ -479,7 +479,7 @@ namespace Asn1Codec {
 
     public int GetMaxConnections() {
       // Returns the remote port, which starts at 0.
-      return (int) socket.GetRemotePort();
+      return socket.GetRemotePort();
     }
 
 
@@ -496,7 +496,7 @@ namespace Asn1Codec {
 
     public bool IsCompressed() {
       // Returns the socket's single-line mode flag, written by SetCompressed.
-      return (bool) socket.IsSingleLineMode();
+      return socket.IsSingleLineMode();
     }
 
 
@@ -579,7 +579,7 @@ namespace Asn1Codec {
 
     public void SetCertificateDataFlag(byte[] value, bool flag) {
       try {
-        socket.SetClientCertificate(new CertificateHolder(value != null ? (byte[]) ((byte[]) value).Clone() : null, flag));
+        socket.SetClientCertificate(new CertificateHolder(value != null ? (byte[]) value.Clone() : null, flag));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -621,7 +621,7 @@ namespace Asn1Codec {
 
     public void SetCertificateBlobFlag(int certType, string store, string password, byte[] subject, bool flag) {
       try {
-        socket.SetClientCertificate(new CertificateHolder(certType, store, password, subject != null ? (byte[]) ((byte[]) subject).Clone() : null, flag));
+        socket.SetClientCertificate(new CertificateHolder(certType, store, password, subject != null ? (byte[]) subject.Clone() : null, flag));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -631,7 +631,7 @@ namespace Asn1Codec {
 
     public void SetCertificateKeyData(int certType, byte[] store, string password, string subject) {
       try {
-        socket.SetClientCertificate(new CertificateHolder(certType, store != null ? (byte[]) ((byte[]) store).Clone() : null, password, subject));
+        socket.SetClientCertificate(new CertificateHolder(certType, store != null ? (byte[]) store.Clone() : null, password, subject));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -641,7 +641,7 @@ namespace Asn1Codec {
 
     public void SetCertificateKeyDataFlag(int certType, byte[] store, string password, string subject, bool flag) {
       try {
-        socket.SetClientCertificate(new CertificateHolder(certType, store != null ? (byte[]) ((byte[]) store).Clone() : null, password, subject, flag));
+        socket.SetClientCertificate(new CertificateHolder(certType, store != null ? (byte[]) store.Clone() : null, password, subject, flag));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -663,7 +663,7 @@ namespace Asn1Codec {
 
     public void SetCertificatePairFlag(int certType, byte[] store, string password, byte[] subject, bool flag) {
       try {
-        socket.SetClientCertificate(new CertificateHolder(certType, store != null ? (byte[]) ((byte[]) store).Clone() : null, password, subject != null ? (byte[]) ((byte[]) subject).Clone() : null, flag));
+        socket.SetClientCertificate(new CertificateHolder(certType, store != null ? (byte[]) store.Clone() : null, password, subject != null ? (byte[]) subject.Clone() : null, flag));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -677,11 +677,11 @@ namespace Asn1Codec {
       // Every GetKey member reads from the holder currently set on the socket. After any
       // SetCertificate call they describe the new holder, not the old one.
       string retString = socket.GetClientCertificate().Wc();
-      return (string) retString;
+      return retString;
     }
 
     public byte[] GetKeyData() {
-      return (byte[]) socket.GetClientCertificate().P();
+      return socket.GetClientCertificate().P();
     }
 
 
@@ -720,12 +720,12 @@ namespace Asn1Codec {
 
     public string GetKeyFormat() {
       string retString = socket.GetClientCertificate().Wo();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyAlgorithm() {
       string retString = socket.GetClientCertificate().WB();
-      return (retString as string);
+      return retString;
     }
 
         public void SetKeyPassword(string newAccept) {
@@ -739,39 +739,39 @@ namespace Asn1Codec {
 
     public string GetKeyComment() {
       string retString = socket.GetClientCertificate().Tg();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyFingerprint()
     {
         string retString = socket.GetClientCertificate().WP();
-        return (retString as string);
+        return retString;
     }
     public string GetKeyType() {
       string retString = socket.GetClientCertificate().TQ();
-      return (retString as string);
+      return retString;
     }
 
         public bool IsKeyLoaded() {
       // A state read on the current client certificate holder. It has no matching setter in this
       // class.
-      return (bool) socket.GetClientCertificate().Wz();
+      return socket.GetClientCertificate().Wz();
     }
 
     public string GetKeyIssuer()
     {
         string retString = socket.GetClientCertificate().WF();
-        return (retString as string);
+        return retString;
     }
     public string GetKeySubject() {
       string retString = socket.GetClientCertificate().TW();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyEncoding()
     {
         string retString = socket.GetClientCertificate().TB();
-        return (retString as string);
+        return retString;
     }
 
 
@@ -785,21 +785,21 @@ namespace Asn1Codec {
     }
 
     public int GetKeyLength() {
-      return (int) socket.GetClientCertificate().Tm();
+      return socket.GetClientCertificate().Tm();
     }
 
     public string GetKeyUsage() {
       string retString = socket.GetClientCertificate().Ta();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyPath() {
       string retString = socket.GetClientCertificate().Tc();
-      return (retString as string);
+      return retString;
     }
 
     public byte[] GetKeyHash() {
-      return (byte[]) socket.GetClientCertificate().c();
+      return socket.GetClientCertificate().c();
     }
 
 
@@ -835,7 +835,7 @@ namespace Asn1Codec {
 
     public string GetKeyId() {
       string retString = socket.GetClientCertificate().o();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -849,7 +849,7 @@ namespace Asn1Codec {
     }
 
     public int GetKeyStoreType() {
-      return (int) socket.GetClientCertificate().r();
+      return socket.GetClientCertificate().r();
     }
 
     /// <summary>
@@ -940,7 +940,7 @@ namespace Asn1Codec {
 
     public string GetKeyStoreAlias() {
       string retString = socket.GetClientCertificate().Wx();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -955,27 +955,27 @@ namespace Asn1Codec {
 
     public string GetKeyStoreLocation() {
       string retString = socket.GetClientCertificate().WT();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreSource() {
       string retString = socket.GetClientCertificate().TE();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreFormat() {
       string retString = socket.GetClientCertificate().TD();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreOwner() {
       string retString = socket.GetClientCertificate().To();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreIssuer() {
       string retString = socket.GetClientCertificate().Tr();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -989,7 +989,7 @@ namespace Asn1Codec {
     }
 
     public int GetKeyStoreIndex() {
-      return (int) socket.GetClientCertificate().TH();
+      return socket.GetClientCertificate().TH();
     }
 
 
@@ -1004,7 +1004,7 @@ namespace Asn1Codec {
 
     public string GetKeyStoreName() {
       string retString = socket.GetClientCertificate().Tu();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -1077,7 +1077,7 @@ namespace Asn1Codec {
 
     public void SetKeyStoreDataFlag(byte[] value, bool flag) {
       try {
-        socket.SetOwner(new CertificateHolder(value != null ? (byte[]) ((byte[]) value).Clone() : null, flag));
+        socket.SetOwner(new CertificateHolder(value != null ? (byte[]) value.Clone() : null, flag));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1107,7 +1107,7 @@ namespace Asn1Codec {
 
     public void SetKeyStoreBlob(int certType, string store, string password, byte[] subject) {
       try {
-        socket.SetOwner(new CertificateHolder(certType, store, password, subject != null ? (byte[]) ((byte[]) subject).Clone() : null));
+        socket.SetOwner(new CertificateHolder(certType, store, password, subject != null ? (byte[]) subject.Clone() : null));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1117,7 +1117,7 @@ namespace Asn1Codec {
 
     public void SetKeyStoreBlobFlag(int certType, string store, string password, byte[] subject, bool flag) {
       try {
-        socket.SetOwner(new CertificateHolder(certType, store, password, subject != null ? (byte[]) ((byte[]) subject).Clone() : null, flag));
+        socket.SetOwner(new CertificateHolder(certType, store, password, subject != null ? (byte[]) subject.Clone() : null, flag));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1127,7 +1127,7 @@ namespace Asn1Codec {
 
     public void SetKeyStoreKeyData(int certType, byte[] store, string password, string subject) {
       try {
-        socket.SetOwner(new CertificateHolder(certType, store != null ? (byte[]) ((byte[]) store).Clone() : null, password, subject));
+        socket.SetOwner(new CertificateHolder(certType, store != null ? (byte[]) store.Clone() : null, password, subject));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1137,7 +1137,7 @@ namespace Asn1Codec {
 
     public void SetKeyStoreKeyDataFlag(int certType, byte[] store, string password, string subject, bool flag) {
       try {
-        socket.SetOwner(new CertificateHolder(certType, store != null ? (byte[]) ((byte[]) store).Clone() : null, password, subject, flag));
+        socket.SetOwner(new CertificateHolder(certType, store != null ? (byte[]) store.Clone() : null, password, subject, flag));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1158,7 +1158,7 @@ namespace Asn1Codec {
 
     public void SetKeyStorePairFlag(int certType, byte[] store, string password, byte[] subject, bool flag) {
       try {
-        socket.SetOwner(new CertificateHolder(certType, store != null ? (byte[]) ((byte[]) store).Clone() : null, password, subject != null ? (byte[]) ((byte[]) subject).Clone() : null, flag));
+        socket.SetOwner(new CertificateHolder(certType, store != null ? (byte[]) store.Clone() : null, password, subject != null ? (byte[]) subject.Clone() : null, flag));
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1173,7 +1173,7 @@ namespace Asn1Codec {
     }
 
         public byte[] GetKeyStoreBytes() {
-      return (byte[]) socket.GetOwner().P();
+      return socket.GetOwner().P();
     }
 
 
@@ -1208,12 +1208,12 @@ namespace Asn1Codec {
 
     public string GetKeyStoreHandle() {
       string retString = socket.GetOwner().Wo();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreSecret() {
       string retString = socket.GetOwner().WB();
-      return (retString as string);
+      return retString;
     }
 
         public void SetKeyStoreSecret(string newAccept) {
@@ -1227,35 +1227,35 @@ namespace Asn1Codec {
 
     public string GetKeyStoreDescription() {
       string retString = socket.GetOwner().Tg();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreVersion() {
                 string retString = socket.GetOwner().WP();
-                return (retString as string);
+                return retString;
         }
     public string GetKeyStoreProvider() {
       string retString = socket.GetOwner().TQ();
-      return (retString as string);
+      return retString;
     }
 
         public bool IsKeyStoreValid() {
-      return (bool) socket.GetOwner().Wz();
+      return socket.GetOwner().Wz();
     }
 
     public string GetKeyStoreCulture()
     {
         string retString = socket.GetOwner().WF();
-        return (retString as string);
+        return retString;
     }
     public string GetKeyStoreRegion() {
       string retString = socket.GetOwner().TW();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreScope() {
       string retString = socket.GetOwner().TB();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -1269,27 +1269,27 @@ namespace Asn1Codec {
     }
 
     public int GetKeyStoreCount() {
-      return (int) socket.GetOwner().Tm();
+      return socket.GetOwner().Tm();
     }
 
     public string GetKeyStoreLabel() {
       string retString = socket.GetOwner().Ta();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreTag() {
       string retString = socket.GetOwner().Tc();
-      return (retString as string);
+      return retString;
     }
 
     public byte[] GetKeyStoreRaw() {
-      return (byte[]) socket.GetOwner().c();
+      return socket.GetOwner().c();
     }
 
 
     public void SetKeyStoreRaw(byte[] newCustomHeaders) {
       try {
-        socket.GetOwner().c(newCustomHeaders != null ? (byte[]) ((byte[]) newCustomHeaders).Clone() : null);
+        socket.GetOwner().c(newCustomHeaders != null ? (byte[]) newCustomHeaders.Clone() : null);
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1317,7 +1317,7 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawId() {
       string retString = socket.GetOwner().o();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -1331,7 +1331,7 @@ namespace Asn1Codec {
     }
 
     public int GetKeyStoreRawType() {
-      return (int) socket.GetOwner().r();
+      return socket.GetOwner().r();
     }
 
     /// <summary>
@@ -1418,7 +1418,7 @@ namespace Asn1Codec {
     public string GetKeyStoreRawAlias()
     {
         string retString = socket.GetOwner().Wx();
-        return (retString as string);
+        return retString;
     }
     public void SetKeyStoreRawAlias(string newSSLClientCertPassword) {
       try {
@@ -1432,27 +1432,27 @@ namespace Asn1Codec {
     public string GetKeyStoreRawLocation()
     {
         string retString = socket.GetOwner().WT();
-        return (retString as string);
+        return retString;
     }
     public string GetKeyStoreRawSource() {
       string retString = socket.GetOwner().TE();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreRawFormat()
     {
         string retString = socket.GetOwner().TD();
-        return (retString as string);
+        return retString;
     }
     public string GetKeyStoreRawOwner() {
       string retString = socket.GetOwner().To();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreRawIssuer()
     {
         string retString = socket.GetOwner().Tr();
-        return (retString as string);
+        return retString;
     }
     public void SetKeyStoreRawPath(string newSSLClientCertSubject) {
       try {
@@ -1464,7 +1464,7 @@ namespace Asn1Codec {
     }
 
     public int GetKeyStoreRawIndex() {
-      return (int) socket.GetOwner().TH();
+      return socket.GetOwner().TH();
     }
 
 
@@ -1479,13 +1479,13 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawName() {
       string retString = socket.GetOwner().Tu();
-      return (retString as string);
+      return retString;
     }
 
 
     public bool IsKeyStoreRawLoaded() {
       // Returns the socket's mode-active flag, written by SetKeyStoreRawLoaded.
-      return (bool) socket.IsModeActive();
+      return socket.IsModeActive();
     }
 
 
@@ -1502,11 +1502,11 @@ namespace Asn1Codec {
       // The "KeyStoreRawKey" members work on the socket's cached SSL certificate holder. This
       // class never replaces that holder; they only read or change its fields.
       string retString = socket.GetCachedSslCertificate().Wc();
-      return (retString as string);
+      return retString;
     }
 
         public byte[] GetKeyStoreRawKeyBytes() {
-      return (byte[]) socket.GetCachedSslCertificate().P();
+      return socket.GetCachedSslCertificate().P();
     }
 
 
@@ -1542,11 +1542,11 @@ namespace Asn1Codec {
     public string GetKeyStoreRawKeyId()
     {
         string retString = socket.GetCachedSslCertificate().Wo();
-        return (retString as string);
+        return retString;
     }
     public string GetKeyStoreRawKeySecret() {
       string retString = socket.GetCachedSslCertificate().WB();
-      return (retString as string);
+      return retString;
     }
 
         public void SetKeyStoreRawKeySecret(string newAccept) {
@@ -1560,35 +1560,35 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawKeyName() {
       string retString = socket.GetCachedSslCertificate().Tg();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreRawKeyDescription() {
                 string retString = socket.GetCachedSslCertificate().WP();
-                return (retString as string);
+                return retString;
         }
     public string GetKeyStoreRawKeyVersion() {
       string retString = socket.GetCachedSslCertificate().TQ();
-      return (retString as string);
+      return retString;
     }
 
         public bool IsKeyStoreRawKeyValid() {
-      return (bool) socket.GetCachedSslCertificate().Wz();
+      return socket.GetCachedSslCertificate().Wz();
     }
 
     public string GetKeyStoreRawKeyCulture()
     {
         string retString = socket.GetCachedSslCertificate().WF();
-        return (retString as string);
+        return retString;
     }
     public string GetKeyStoreRawKeyRegion() {
       string retString = socket.GetCachedSslCertificate().TW();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreRawKeyScope() {
       string retString = socket.GetCachedSslCertificate().TB();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -1602,27 +1602,27 @@ namespace Asn1Codec {
     }
 
     public int GetKeyStoreRawKeyCount() {
-      return (int) socket.GetCachedSslCertificate().Tm();
+      return socket.GetCachedSslCertificate().Tm();
     }
 
     public string GetKeyStoreRawKeyLabel() {
       string retString = socket.GetCachedSslCertificate().Ta();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreRawKeyTag() {
       string retString = socket.GetCachedSslCertificate().Tc();
-      return (retString as string);
+      return retString;
     }
 
     public byte[] GetKeyStoreRawKeyRaw() {
-      return (byte[]) socket.GetCachedSslCertificate().c();
+      return socket.GetCachedSslCertificate().c();
     }
 
 
     public void SetKeyStoreRawKeyRaw(byte[] newCustomHeaders) {
       try {
-        socket.GetCachedSslCertificate().c(newCustomHeaders != null ? (byte[]) ((byte[]) newCustomHeaders).Clone() : null);
+        socket.GetCachedSslCertificate().c(newCustomHeaders != null ? (byte[]) newCustomHeaders.Clone() : null);
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1650,7 +1650,7 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawKeyRawId() {
       string retString = socket.GetCachedSslCertificate().o();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -1664,7 +1664,7 @@ namespace Asn1Codec {
     }
 
     public int GetKeyStoreRawKeyRawType() {
-      return (int) socket.GetCachedSslCertificate().r();
+      return socket.GetCachedSslCertificate().r();
     }
 
     /// <summary>
@@ -1750,7 +1750,7 @@ namespace Asn1Codec {
     public string GetKeyStoreRawKeyRawAlias()
     {
         string retString = socket.GetCachedSslCertificate().Wx();
-        return (retString as string);
+        return retString;
     }
     public void SetKeyStoreRawKeyRawAlias(string newSSLClientCertPassword) {
       try {
@@ -1763,27 +1763,27 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawKeyRawLocation() {
       string retString = socket.GetCachedSslCertificate().WT();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreRawKeyRawSource() {
       string retString = socket.GetCachedSslCertificate().TE();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreRawKeyRawFormat() {
       string retString = socket.GetCachedSslCertificate().TD();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreRawKeyRawOwner() {
       string retString = socket.GetCachedSslCertificate().To();
-      return (retString as string);
+      return retString;
     }
 
     public string GetKeyStoreRawKeyRawIssuer() {
       string retString = socket.GetCachedSslCertificate().Tr();
-      return (retString as string);
+      return retString;
     }
 
 
@@ -1797,7 +1797,7 @@ namespace Asn1Codec {
     }
 
     public int GetKeyStoreRawKeyRawIndex() {
-      return (int) socket.GetCachedSslCertificate().TH();
+      return socket.GetCachedSslCertificate().TH();
     }
 
 
@@ -1812,12 +1812,12 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawKeyRawName() {
       string retString = socket.GetCachedSslCertificate().Tu();
-      return (retString as string);
+      return retString;
     }
 
 
         public int GetProxyMode() {
-      return (int) socket.GetConnectionMode();
+      return socket.GetConnectionMode();
     }
     
 
@@ -1901,7 +1901,7 @@ namespace Asn1Codec {
         // Returns the socket's value for a named property; an OpmlException, for example for an
         // unknown name, comes back wrapped.
         string retString = socket.QueryProperty(name);
-        return (retString as string);
+        return retString;
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);
@@ -1941,7 +1941,7 @@ namespace Asn1Codec {
     public string GetProxyText() {
       try {                          
         string retString = socket.ReadResponse();
-        return (string) retString;
+        return retString;
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);

@@ -1435,7 +1435,7 @@ namespace Asn1Codec
 				}
 			} catch (OpmlException ex) {
 				error = ex;
-				throw new AgentWrapperException((object) error as OpmlException);
+				throw new AgentWrapperException(error as OpmlException);
 			}
 			return (string) name;
 		}

@@ -1685,15 +1685,15 @@ namespace Asn1Codec
 			if (ValueHelper.MeasureStringLength<string>(value, 201, 220) == 0)
 				return "";
 
-			string[] parts = (string[])BufferHelper.a(value, ",", true, false);
+			string[] parts = BufferHelper.a(value, ",", true, false);
 			for (int i = 0; i < parts.Length; i++)
 			{
-				string[] pair = (string[])BufferHelper.a(parts[i], "-", true, false);
+				string[] pair = BufferHelper.a(parts[i], "-", true, false);
 				if (pair.Length != 2)
 					throw new OpmlException(202, "Invalid TLS12SignatureAlgorithms value '" + parts[i] + "'.");
 
-				string hashAlg = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(pair[0], 164, 'Æ'), 478, 489);
-				string signAlg = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(pair[1], 473, 'ƻ'), 276, 291);
+				string hashAlg = MelmeTro.includes.infoModal_rst.GetPathPart<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(pair[0], 164, 'Æ'), 478, 489);
+				string signAlg = MelmeTro.includes.infoModal_rst.GetPathPart<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(pair[1], 473, 'ƻ'), 276, 291);
 				bool hashValid =
 					MelmeTro.unauth_rst.StringsEqual<string, string>(hashAlg, "none", 947, 974) ||
 					MelmeTro.unauth_rst.StringsEqual<string, string>(hashAlg, "md5", 240, 141) ||
@@ -1724,7 +1724,7 @@ namespace Asn1Codec
 			if (ValueHelper.MeasureStringLength<string>(value, 717, 728) == 0)
 				return "";
 
-			string[] parts = (string[])BufferHelper.a(value, ",", true, false);
+			string[] parts = BufferHelper.a(value, ",", true, false);
 			for (int i = 0; i < parts.Length; i++)
 			{
 				if (!DsaSubjectKey.ContainsText<string, string>("rsa_pss_sha256,rsa_pss_sha384,rsa_pss_sha512,rsa_pkcs1_sha256,rsa_pkcs1_sha384,rsa_pkcs1_sha512,ecdsa_secp256r1_sha256,ecdsa_secp384r1_sha384,ecdsa_secp521r1_sha512", parts[i], 127, 24))
@@ -1742,7 +1742,7 @@ namespace Asn1Codec
 			if (ValueHelper.MeasureStringLength<string>(value, 37, FlagMask48) == 0)
 				return "";
 
-			string[] parts = (string[])BufferHelper.a(value, ",", true, false);
+			string[] parts = BufferHelper.a(value, ",", true, false);
 			string validGroups = includeFfdhe ?
 				"ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1,ffdhe_2048,ffdhe_3072,ffdhe_4096,ffdhe_6144,ffdhe_8192" :
 				"ecdhe_secp256r1,ecdhe_secp384r1,ecdhe_secp521r1";
@@ -1769,7 +1769,7 @@ namespace Asn1Codec
 					firewallSettings.SetFirewallType(1);
 					return;
 				}
-				TryResolveProxy((string)ColumnLookup.a(new object[] { "socks://", remoteHost, ":", ReadCount }, '\u0012', 27), ref host, ref port);
+				TryResolveProxy(ColumnLookup.a(new object[] { "socks://", remoteHost, ":", ReadCount }, '\u0012', 27), ref host, ref port);
 				if (ValueHelper.MeasureStringLength<string>(host, 904, 925) > 0 && port > -1)
 				{
 					firewallSettings.SetHost(host);
@@ -1787,12 +1787,12 @@ namespace Asn1Codec
 			int proxyPortValue = -1;
 			while (entries.HasMoreTokens())
 			{
-				string entry = (string)entries.NextToken();
+				string entry = entries.NextToken();
 				int equalIndex = StringIndexer.N<string, string>(entry, "=", 1008, 896);
 				int colonIndex = StringIndexer.N<string, string>(entry, ":", 19, 99);
 				if (equalIndex > -1 && colonIndex > -1 && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(entry, "socks=", 13, 37))
 				{
-					proxyHost = (string)BufferHelper.o(entry, equalIndex + 1, colonIndex);
+					proxyHost = BufferHelper.o(entry, equalIndex + 1, colonIndex);
 					proxyPortValue = IntParser.A<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(entry, colonIndex + 1), 147, 'ñ'), '\u008F', 176);
 				}
 			}
@@ -1853,7 +1853,7 @@ namespace Asn1Codec
 		{
 			lock (SyncRoot)
 			{
-				proxyState.Buffer = (byte[])BufferHelper.e(payload);
+				proxyState.Buffer = BufferHelper.e(payload);
 				if (state == 2)
 					socketImpl.SetData(proxyState.Buffer);
 			}
@@ -2243,7 +2243,7 @@ namespace Asn1Codec
 
 		private string BuildUserAgentHeader()
 		{
-			string agent = (string)firewallSettings.GetPassphrase();
+			string agent = firewallSettings.GetPassphrase();
 			if (!BufferHelper.IsNullOrEmpty(agent))
 				return MessageFormatter.y<string, string, string>("User-Agent: ", agent, "\r\n", 'Ȃ', 558);
 			return "";
@@ -2251,10 +2251,10 @@ namespace Asn1Codec
 
 		private void SendHttpConnect()
 		{
-			string request = (string)ColumnLookup.a(new object[] { "CONNECT ", remoteHost, ":", ReadCount, " HTTP/1.0\r\n" }, '˕', 732);
-			string authorization = (string)firewallSettings.GetAuthorization();
+			string request = ColumnLookup.a(new object[] { "CONNECT ", remoteHost, ":", ReadCount, " HTTP/1.0\r\n" }, '˕', 732);
+			string authorization = firewallSettings.GetAuthorization();
 			if (ValueHelper.MeasureStringLength<string>(authorization, 594, 583) > 0)
-				request = (string)ParameterHandlerBase.ConcatStrings<string, string, string, string>(request, "Proxy-Authorization: Basic ", authorization, "\r\n", '˥', 716);
+				request = ParameterHandlerBase.ConcatStrings<string, string, string, string>(request, "Proxy-Authorization: Basic ", authorization, "\r\n", '˥', 716);
 			request = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(request, BuildUserAgentHeader(), 959, 'Ά');
 			SendProxyBytes(BufferHelper.Ux(ValueHelper2.ConvertToString<object>(request, '̓', 864)));
 			if (firewallData.Length > 0)
@@ -2276,7 +2276,7 @@ namespace Asn1Codec
 						count--;
 						length--;
 					}
-					proxyState.Key = (byte[])proxyState.Reader.Slice(0, count);
+					proxyState.Key = proxyState.Reader.Slice(0, count);
 				}
 				else
 				{
@@ -2325,12 +2325,12 @@ namespace Asn1Codec
 			try
 			{
 				ntlmAuth.SetAllowUnicode(noLmResponse);
-				byte[] challengeBytes = (byte[])BufferHelper.Y(BufferHelper.ToAsciiBytes(challenge));
-				byte[] token = (byte[])ntlmAuth.Authenticate(scheme, user, domain, password, host, challengeBytes, GetSslSessionValue());
+				byte[] challengeBytes = BufferHelper.Y(BufferHelper.ToAsciiBytes(challenge));
+				byte[] token = ntlmAuth.Authenticate(scheme, user, domain, password, host, challengeBytes, GetSslSessionValue());
 				if (token == null)
 					return "";
-				string encoded = (string)BufferHelper.Uk(BufferHelper.x(token));
-				return (string)ItemCollector2.ReplaceText<string, string, string>(encoded, "\r\n", "", 204, 132);
+				string encoded = BufferHelper.Uk(BufferHelper.x(token));
+				return ItemCollector2.ReplaceText<string, string, string>(encoded, "\r\n", "", 204, 132);
 			}
 			catch (Exception ex)
 			{
@@ -2344,9 +2344,9 @@ namespace Asn1Codec
 				return "";
 			try
 			{
-				byte[] raw = (byte[])BufferHelper.Y(BufferHelper.ToAsciiBytes(data));
-				byte[] sealedData = (byte[])ntlmAuth.Seal(raw, offset, flags);
-				return (string)BufferHelper.Uk(BufferHelper.x(sealedData));
+				byte[] raw = BufferHelper.Y(BufferHelper.ToAsciiBytes(data));
+				byte[] sealedData = ntlmAuth.Seal(raw, offset, flags);
+				return BufferHelper.Uk(BufferHelper.x(sealedData));
 			}
 			catch (Exception ex)
 			{
@@ -2360,9 +2360,9 @@ namespace Asn1Codec
 				return "";
 			try
 			{
-				byte[] unsealedData = (byte[])ntlmAuth.Unseal(data, offset, final);
-				string encoded = (string)BufferHelper.Uk(BufferHelper.x(unsealedData));
-				return (string)ItemCollector2.ReplaceText<string, string, string>(encoded, "\r\n", "", 52, 124);
+				byte[] unsealedData = ntlmAuth.Unseal(data, offset, final);
+				string encoded = BufferHelper.Uk(BufferHelper.x(unsealedData));
+				return ItemCollector2.ReplaceText<string, string, string>(encoded, "\r\n", "", 52, 124);
 			}
 			catch (Exception ex)
 			{
@@ -2376,7 +2376,7 @@ namespace Asn1Codec
 				return "";
 			bool[] flags = new bool[1];
 			ProcessNtlmResponse(first, 0, flags);
-			byte[] payload = (byte[])BufferHelper.Ux(second);
+			byte[] payload = BufferHelper.Ux(second);
 			byte[] buffer = new byte[4 + payload.Length];
 			buffer[0] = 1;
 			ArrayCopier2.CopyArray(payload, 0, buffer, 4, payload.Length);
@@ -2391,7 +2391,7 @@ namespace Asn1Codec
 		private void SendNtlmConnect()
 		{
 			string token = GenerateNtlmToken(GetProxyAuthScheme(), firewallSettings.GetUser(), firewallSettings.GetPassword2(), GetRemoteHost(), "");
-			string request = (string)ColumnLookup.a(new object[] { "CONNECT ", remoteHost, ":", ReadCount, " HTTP/1.0\r\nProxy-Authorization: ", GetProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", BuildUserAgentHeader(), "\r\n" }, '¸', 177);
+			string request = ColumnLookup.a(new object[] { "CONNECT ", remoteHost, ":", ReadCount, " HTTP/1.0\r\nProxy-Authorization: ", GetProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", BuildUserAgentHeader(), "\r\n" }, '¸', 177);
 			SendProxyBytes(BufferHelper.Ux(ValueHelper2.ConvertToString<object>(request, 'ř', 378)));
 			if (firewallData.Length > 0)
 				SendProxyBytes(firewallData);
@@ -2400,7 +2400,7 @@ namespace Asn1Codec
 
 		private void SendDigestConnect()
 		{
-			string request = (string)ColumnLookup.a(new object[] { "CONNECT ", remoteHost, ":", ReadCount, " HTTP/1.0\r\nHost: ", remoteHost, ":", ReadCount, "\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\n", BuildUserAgentHeader(), "\r\n" }, 'Ɨ', 414);
+			string request = ColumnLookup.a(new object[] { "CONNECT ", remoteHost, ":", ReadCount, " HTTP/1.0\r\nHost: ", remoteHost, ":", ReadCount, "\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\n", BuildUserAgentHeader(), "\r\n" }, 'Ɨ', 414);
 			SendProxyBytes(BufferHelper.Ux(ValueHelper2.ConvertToString<object>(request, '\u0015', 54)));
 			if (firewallData.Length > 0)
 				SendProxyBytes(firewallData);
@@ -2423,15 +2423,15 @@ namespace Asn1Codec
 					line = Recorder.ToText();
 					firstSpace = StringIndexer.N<string, string>(line, " ", 963, 947);
 					secondSpace = XmlNamespaceDeclaration.E<string, string>(line, " ", firstSpace + 1, Socks4Granted, 34);
-					statusCode = (string)BufferHelper.o(line, firstSpace + 1, secondSpace);
-					statusText = (string)BufferHelper.Substring2(line, secondSpace + 1);
+					statusCode = BufferHelper.o(line, firstSpace + 1, secondSpace);
+					statusText = BufferHelper.Substring2(line, secondSpace + 1);
 					int status = IntParser.A<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(statusCode, 209, '³'), '\n', 53);
 					bool accepted = status == 401 || status == 407 || ColumnVisitor.ReadCharAt<string>(statusCode, 0, 'Ⱦ', 'ɑ') == '2';
 					if (!accepted)
 					{
 						ProcessConnection(false, false);
 						OnErrorReported(FirewallError, line);
-						string message = (string)ColumnLookup.a(new object[] { "Firewall error while attempting digest authentication. Expected 401 or 407 but got: ", status, " ", statusText }, 'ſ', 374);
+						string message = ColumnLookup.a(new object[] { "Firewall error while attempting digest authentication. Expected 401 or 407 but got: ", status, " ", statusText }, 'ſ', 374);
 						throw new OpmlException(FirewallError, message);
 					}
 					Recorder.Reset();
@@ -2467,8 +2467,8 @@ namespace Asn1Codec
 							SendDigestAuthorization();
 						}
 					}
-					string name = (string)HeaderCollection.GetHeaderName(line);
-					string value = (string)HeaderCollection.GetHeaderValue(line);
+					string name = HeaderCollection.GetHeaderName(line);
+					string value = HeaderCollection.GetHeaderValue(line);
 					if (BufferHelper.EqualsOrdinal(name, "Content-Length"))
 					{
 						InputLength = IntParser.A<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(value, 561, 'ɓ'), 'ɶ', 585);
@@ -2535,8 +2535,8 @@ namespace Asn1Codec
 					line = Recorder.ToText();
 					firstSpace = StringIndexer.N<string, string>(line, " ", 252, 140);
 					secondSpace = XmlNamespaceDeclaration.E<string, string>(line, " ", firstSpace + 1, 377, 257);
-					statusCode = (string)BufferHelper.o(line, firstSpace + 1, secondSpace);
-					statusText = (string)BufferHelper.Substring2(line, secondSpace + 1);
+					statusCode = BufferHelper.o(line, firstSpace + 1, secondSpace);
+					statusText = BufferHelper.Substring2(line, secondSpace + 1);
 					if (ColumnVisitor.ReadCharAt<string>(statusCode, 0, '˱', 'ʞ') != '2')
 					{
 						ProcessConnection(false, false);
@@ -2558,8 +2558,8 @@ namespace Asn1Codec
 		{
 			proxyState.Cipher.SetCredentials(firewallSettings.GetUser(), firewallSettings.GetPassword2());
 			proxyState.Cipher.SetRequestInfo("CONNECT", firewallSettings.GetDomain(), SessionBase.EmptyBytes);
-			string authorization = (string)proxyState.Cipher.BuildAuthorizationHeader();
-			string request = (string)ColumnLookup.a(new object[] { "CONNECT ", GetRemoteHost(), ":", GetRemotePort(), " HTTP/1.0\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\nProxy-Authorization: ", authorization, "\r\n", BuildUserAgentHeader(), "\r\n" }, '͇', 846);
+			string authorization = proxyState.Cipher.BuildAuthorizationHeader();
+			string request = ColumnLookup.a(new object[] { "CONNECT ", GetRemoteHost(), ":", GetRemotePort(), " HTTP/1.0\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\nProxy-Authorization: ", authorization, "\r\n", BuildUserAgentHeader(), "\r\n" }, '͇', 846);
 			SendProxyBytes(BufferHelper.Ux(request));
 			proxyState.Position = 5;
 		}
@@ -2580,15 +2580,15 @@ namespace Asn1Codec
 					line = Recorder.ToText();
 					firstSpace = StringIndexer.N<string, string>(line, " ", 382, 270);
 					secondSpace = XmlNamespaceDeclaration.E<string, string>(line, " ", firstSpace + 1, 334, 310);
-					statusCode = (string)BufferHelper.o(line, firstSpace + 1, secondSpace);
-					statusText = (string)BufferHelper.Substring2(line, secondSpace + 1);
+					statusCode = BufferHelper.o(line, firstSpace + 1, secondSpace);
+					statusText = BufferHelper.Substring2(line, secondSpace + 1);
 					int status = IntParser.A<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(statusCode, 468, 'ƶ'), 'ƴ', 395);
 					bool accepted = status == 401 || status == 407 || ColumnVisitor.ReadCharAt<string>(statusCode, 0, 'ě', 'Ŵ') == '2';
 					if (!accepted)
 					{
 						ProcessConnection(false, false);
 						OnErrorReported(FirewallError, line);
-						string message = (string)ColumnLookup.a(new object[] { "Firewall error while attempting NTLM authentication. Expected 401 or 407 but got: ", status, " ", statusText }, '̬', 805);
+						string message = ColumnLookup.a(new object[] { "Firewall error while attempting NTLM authentication. Expected 401 or 407 but got: ", status, " ", statusText }, '̬', 805);
 						throw new OpmlException(FirewallError, message);
 					}
 					Recorder.Reset();
@@ -2598,8 +2598,8 @@ namespace Asn1Codec
 				case 2:
 				{
 					line = Recorder.ToText();
-					string name = (string)HeaderCollection.GetHeaderName(line);
-					string value = (string)HeaderCollection.GetHeaderValue(line);
+					string name = HeaderCollection.GetHeaderName(line);
+					string value = HeaderCollection.GetHeaderValue(line);
 					if (BufferHelper.EqualsOrdinal(name, "Content-Length"))
 					{
 						InputLength = IntParser.A<string>(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(value, 445, 'ǟ'), '\u001F', 32);
@@ -2642,8 +2642,8 @@ namespace Asn1Codec
 					line = Recorder.ToText();
 					firstSpace = StringIndexer.N<string, string>(line, " ", 323, 307);
 					secondSpace = XmlNamespaceDeclaration.E<string, string>(line, " ", firstSpace + 1, 672, 728);
-					statusCode = (string)BufferHelper.o(line, firstSpace + 1, secondSpace);
-					statusText = (string)BufferHelper.Substring2(line, secondSpace + 1);
+					statusCode = BufferHelper.o(line, firstSpace + 1, secondSpace);
+					statusText = BufferHelper.Substring2(line, secondSpace + 1);
 					if (ColumnVisitor.ReadCharAt<string>(statusCode, 0, 'Î', '¡') != '2')
 					{
 						ProcessConnection(false, false);
@@ -2676,7 +2676,7 @@ namespace Asn1Codec
 				return;
 			}
 			string token = GenerateNtlmToken(GetProxyAuthScheme(), firewallSettings.GetUser(), firewallSettings.GetPassword2(), GetRemoteHost(), proxyState.Reader.ToText());
-			string request = (string)ColumnLookup.a(new object[] { "CONNECT ", GetRemoteHost(), ":", GetRemotePort(), " HTTP/1.0\r\nProxy-Authorization: ", GetProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", BuildUserAgentHeader(), "\r\n" }, 'ǜ', 469);
+			string request = ColumnLookup.a(new object[] { "CONNECT ", GetRemoteHost(), ":", GetRemotePort(), " HTTP/1.0\r\nProxy-Authorization: ", GetProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", BuildUserAgentHeader(), "\r\n" }, 'ǜ', 469);
 			SendProxyBytes(BufferHelper.Ux(request));
 			IsRecordingEnabled = false;
 			InputLength = 0;
@@ -2699,7 +2699,7 @@ namespace Asn1Codec
 					throw new OpmlException(FirewallError, "Firewall error. Only resolved ip addresses are accepted.");
 				}
 			}
-			byte[] user = (byte[])BufferHelper.Ux(firewallSettings.GetUser());
+			byte[] user = BufferHelper.Ux(firewallSettings.GetUser());
 			byte[] request = new byte[user.Length + 9];
 			request[0] = 4;
 			request[1] = 1;
@@ -2721,7 +2721,7 @@ namespace Asn1Codec
 			string reason;
 			try
 			{
-				reason = (string)MessageFormatter2.r<object, object, object>((object)data[1], ": ", socks4Errors[data[1] - Socks4Granted], 'Ń', 'Ŋ');
+				reason = MessageFormatter2.r<object, object, object>((object)data[1], ": ", socks4Errors[data[1] - Socks4Granted], 'Ń', 'Ŋ');
 			}
 			catch (Exception)
 			{
@@ -2741,7 +2741,7 @@ namespace Asn1Codec
 				if (ex.GetCode() != FirewallError)
 					throw;
 
-				byte[] user = (byte[])BufferHelper.Ux(firewallSettings.GetUser());
+				byte[] user = BufferHelper.Ux(firewallSettings.GetUser());
 				byte[] address = EncodeSocksAddress(remoteHost);
 				int addressLength = address.Length;
 				byte[] request = new byte[8 + user.Length + 1 + (addressLength - 2) + 1];
@@ -2771,8 +2771,8 @@ namespace Asn1Codec
 
 		private void SendSocks5Credentials()
 		{
-			byte[] user = (byte[])BufferHelper.Ux(firewallSettings.GetUser());
-			byte[] password = (byte[])BufferHelper.Ux(firewallSettings.GetPassword2());
+			byte[] user = BufferHelper.Ux(firewallSettings.GetUser());
+			byte[] password = BufferHelper.Ux(firewallSettings.GetPassword2());
 			byte[] request = new byte[3 + user.Length + password.Length];
 			request[0] = 1;
 			request[1] = (byte)user.Length;
@@ -2903,7 +2903,7 @@ namespace Asn1Codec
 				if (AuthenticatedAesStream.CheckSuffix<string, string>(CommandLine, ".", 451, SessionBase.SetupFailureCode))
 				{
 					index = 3;
-					CommandLine = (string)ColumnLookup.a(new object[] { CommandLine, data[0] & 255, ".", data[1] & 255, ".", data[2] & 255 }, 'ǟ', 470);
+					CommandLine = ColumnLookup.a(new object[] { CommandLine, data[0] & 255, ".", data[1] & 255, ".", data[2] & 255 }, 'ǟ', 470);
 				}
 				else if (ValueHelper.MeasureStringLength<string>(CommandLine, 424, 445) == 0)
 				{
@@ -2979,7 +2979,7 @@ namespace Asn1Codec
 					string reason;
 					try
 					{
-						reason = (string)MessageFormatter2.r<object, object, object>((object)data[1], ": ", socks5Errors[(int)data[1]], '̅', '̌');
+						reason = MessageFormatter2.r<object, object, object>((object)data[1], ": ", socks5Errors[(int)data[1]], '̅', '̌');
 					}
 					catch (Exception)
 					{
@@ -3303,7 +3303,7 @@ namespace Asn1Codec
 			if (BufferHelper.EqualsOrdinal(MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(suites, 120, '\u001A'), "*"))
 				return;
 
-			string[] list = (string[])BufferHelper.Y(suites, ";", true);
+			string[] list = BufferHelper.Y(suites, ";", true);
 			for (int i = 0; i < list.Length; i++)
 			{
 				bool valid;
@@ -3401,7 +3401,7 @@ namespace Asn1Codec
 				{
 					if (ExpectCount > 0)
 					{
-						byte[] chunk = (byte[])OutputRecorder.Slice(0, ExpectCount);
+						byte[] chunk = OutputRecorder.Slice(0, ExpectCount);
 						OutputRecorder = OutputRecorder.RemoveRange(0, ExpectCount);
 						RaiseDataReceived(chunk, false);
 					}
@@ -3478,7 +3478,7 @@ namespace Asn1Codec
 			}
 			else if (trusted != null)
 			{
-				byte[] trustedBytes = (byte[])trusted.g();
+				byte[] trustedBytes = trusted.g();
 				if (!accept[0] && trustedBytes.Length > 0)
 				{
 					if (BufferHelper.c(trustedBytes, wildcardBytes))
@@ -3490,7 +3490,7 @@ namespace Asn1Codec
 
 			if (!accept[0] && secondarySslCertificate != null)
 			{
-				byte[] secondaryBytes = (byte[])secondarySslCertificate.g();
+				byte[] secondaryBytes = secondarySslCertificate.g();
 				if (secondaryBytes.Length > 0)
 				{
 					if (BufferHelper.c(secondaryBytes, wildcardBytes))

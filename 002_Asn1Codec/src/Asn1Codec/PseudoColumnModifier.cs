@@ -55,14 +55,14 @@ namespace Asn1Codec {
         
         private void MarkPseudoFunction(SqlFormulaColumn columnMeta) {
             if (IsPseudoFunction(columnMeta.GetColumnName())) {
-                SqlColumnMeta c = ((SqlColumnMeta)(columnMeta.GetMetadata()));
+                SqlColumnMeta c = columnMeta.GetMetadata();
                 if ((c == null)) {
                     // A column with no metadata gets a placeholder entry of type -99 and size 0,
                     // so the flag has something to attach to.
                     c = new SqlColumnMeta(new ColumnInfo(columnMeta.GetColumnName(), columnMeta.GetAlias(), -99, 0));
                     columnMeta.SetMetadata(c);
                 }
-                ColumnInfo info = ((ColumnInfo)(c.GetInfo()));
+                ColumnInfo info = c.GetInfo();
                 ObjectHashtable extraInfo = ((object)(info.GetExtraInfo())) as ObjectHashtable;
                 if ((extraInfo == null)) {
                     extraInfo = new ObjectHashtable();
@@ -76,12 +76,12 @@ namespace Asn1Codec {
         
         private void MarkPseudoColumn(SqlGeneralColumn columnMeta) {
             if (this.IsPseudoColumn(columnMeta.GetColumnName())) {
-                SqlColumnMeta c = ((SqlColumnMeta)(columnMeta.GetMetadata()));
+                SqlColumnMeta c = columnMeta.GetMetadata();
                 if ((c == null)) {
                     c = new SqlColumnMeta(new ColumnInfo(columnMeta.GetColumnName(), columnMeta.GetAlias(), -99, 0));
                     columnMeta.SetMetadata(c);
                 }
-                ColumnInfo info = ((ColumnInfo)(c.GetInfo()));
+                ColumnInfo info = c.GetInfo();
                 ObjectHashtable extraInfo = ((object)(info.GetExtraInfo())) as ObjectHashtable;
                 if ((extraInfo == null)) {
                     extraInfo = new ObjectHashtable();

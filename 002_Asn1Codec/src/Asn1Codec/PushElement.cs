@@ -24,12 +24,12 @@ namespace Asn1Codec
     public PushElement(PathNode2 node)
     {
       this.node = node;
-      ArrayListEnumerator cursor = (ArrayListEnumerator)this.node.conditions.CreateCursor();
+      ArrayListEnumerator cursor = this.node.conditions.CreateCursor();
       while (cursor.HasNext())
       {
         SettingEntry attribute = (SettingEntry)cursor.Next();
-        string text = (string)attribute.GetKey();
-        string value = (string)attribute.GetValue();
+        string text = attribute.GetKey();
+        string value = attribute.GetValue();
         if (ByteConverter.EqualsOrdinalIgnoreCase(text, "item"))
         {
           this.itemName = new FormatParser(value, this.node);
@@ -211,7 +211,7 @@ namespace Asn1Codec
       else if ((this.node != null))
       {
         object children = this.node.GetDescendants();
-        ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)children).CreateCursor();
+        ArrayListEnumerator cursor = ((ObjectStack2)children).CreateCursor();
         while (cursor.HasNext())
         {
           PathNode2 child = (PathNode2)cursor.Next();
@@ -288,7 +288,7 @@ namespace Asn1Codec
         // block can be added inside the same argument list.
         builder.Backspace(1).Write("/*@*/) {/*@*/").NewLine().Indent();
         builder.Write("/*@*/protected void execChildren/*@*//*#, delegate#*/(MIRORELIntContext ").Write(builder.DeclareContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
-        ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)children).CreateCursor();
+        ArrayListEnumerator cursor = ((ObjectStack2)children).CreateCursor();
         while (cursor.HasNext())
         {
           PathNode2 child = (PathNode2)cursor.Next();

@@ -93,7 +93,7 @@ namespace Asn1Codec {
 		/// </summary>
 		private string BuildLocalQuery(SqlStatement statement, bool withCriteria, int mode) {
 			SqlBuilder builder = SqlBuilder.CreateBuilder("Sqlite");
-			SqlTable table = (SqlTable)statement.GetTable();
+			SqlTable table = statement.GetTable();
 			TextBuilder sql = new TextBuilder();
 			SqlCollection<SqlColumn> columns = new SqlCollection<SqlColumn>();
 			sql.Append("SELECT ");
@@ -114,10 +114,10 @@ namespace Asn1Codec {
 					columns.Add(selected);
 				}
 			} else {
-				SqlCollectionEnum<SqlColumn> enumerator = statement.GetColumns().GetEnumerator() as SqlCollectionEnum<SqlColumn>;
+				SqlCollectionEnum<SqlColumn> enumerator = statement.GetColumns().GetEnumerator();
 				try {
 					while (enumerator.MoveNext()) {
-						SqlColumn column = (SqlColumn)enumerator.Current;
+						SqlColumn column = enumerator.Current;
 						if (column is SqlFormulaColumn) {
 							// ISNULL is renamed to IFNULL, which is the SQLite function with the
 							// same meaning.
@@ -149,7 +149,7 @@ namespace Asn1Codec {
 					sql.Append(criteria);
 				}
 			}
-			return (string)ValueHelper2.ConvertToString<object>(sql, 'ʪ', 649);
+			return ValueHelper2.ConvertToString<object>(sql, 'ʪ', 649);
 		}
 	}
 }

@@ -71,7 +71,7 @@ namespace Asn1Codec {
 
 		public override TypedList<MelmeTro.MIRORELItem> ReadItems() {
 			// Never returns null; an empty list stands in for no items.
-			TypedList<MelmeTro.MIRORELItem> listItems = this.engine.M == null ? null : this.engine.M.GetItems() as TypedList<MelmeTro.MIRORELItem>;
+			TypedList<MelmeTro.MIRORELItem> listItems = this.engine.M == null ? null : this.engine.M.GetItems();
 			if (listItems != null) {
 				return listItems;
 			} else {

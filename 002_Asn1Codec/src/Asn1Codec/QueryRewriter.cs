@@ -184,7 +184,7 @@ namespace Asn1Codec {
         {
             // This must run before ExecuteSelect, which reads the column name limits from these
             // settings.
-            this.cacheSettings.Slot = this.ConnectionContext.GetSchemaOptions() as CacheConfig;
+            this.cacheSettings.Slot = this.ConnectionContext.GetSchemaOptions();
 
             // The cache data access is opened only once and only when no data access was set;
             // CloseResources disconnects it.
@@ -299,7 +299,7 @@ namespace Asn1Codec {
                     ISqlCloneable tableObj = stable as ISqlCloneable;
                     if (stable is SqlTable)
                     {
-                        string resolvedName = (string)select.GetResolvedTableName(((SqlTable)stable).GetName());
+                        string resolvedName = select.GetResolvedTableName(((SqlTable)stable).GetName());
                         tableObj = new SqlTable(((SqlTable)stable).GetCatalog(), ((SqlTable)stable).GetSchema(), resolvedName, resolvedName);
                     }
                     nc = new SqlGeneralColumn(tableObj as SqlTable, oc.GetColumnName(), oc.GetAlias());
@@ -337,7 +337,7 @@ namespace Asn1Codec {
                             {
                                 catalogNm = ((SqlTable)sqlObj).GetCatalog();
                                 schemaNm = ((SqlTable)sqlObj).GetSchema();
-                                tableNm = (string)select.GetResolvedTableName(((SqlTable)sqlObj).GetName());
+                                tableNm = select.GetResolvedTableName(((SqlTable)sqlObj).GetName());
                             }
 
                             colparams.Set(0, new SqlGeneralColumn(new SqlTable(catalogNm, schemaNm, tableNm),
@@ -397,7 +397,7 @@ namespace Asn1Codec {
         /// </returns>
         private EvdeFen.Sql.IDataAccess GetDataAccess()
         {
-            return (this.SecondaryAccess == null ? this.cacheAccess : this.SecondaryAccess) as EvdeFen.Sql.IDataAccess;
+            return (this.SecondaryAccess == null ? this.cacheAccess : this.SecondaryAccess);
         }
 
         // copy parser to preserve it.

@@ -161,7 +161,7 @@ namespace Asn1Codec
 
 				if (!empty)
 				{
-					this.current = holder.sscContext.TakeItem() as MIRORELItem;
+					this.current = holder.sscContext.TakeItem();
 					moved = true;
 				}
 				else

@@ -103,7 +103,7 @@ namespace Asn1Codec {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
 
-                string name = MelmeTro.unauth_rst.NormalizeName(value, 188, 234) as string;
+                string name = MelmeTro.unauth_rst.NormalizeName(value, 188, 234);
 
                 if (name != null) {
                     if (MelmeTro.unauth_rst.StringsEqual(name, "ISAAC", 21, 107)) {
@@ -236,7 +236,7 @@ namespace Asn1Codec {
 
         public string ConvertStateText(string value) {
             try {
-                string ret_code = ((SessionBase)generator).QueryProperty(value) as string;
+                string ret_code = ((SessionBase)generator).QueryProperty(value);
                 return ret_code;
             } catch (OpmlException ex) {
                 throw new CryptoWrapperException(ex);

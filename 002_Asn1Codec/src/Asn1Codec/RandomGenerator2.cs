@@ -254,7 +254,7 @@ namespace Asn1Codec
             {
                 if (reader.i())
                 {
-                    return (string)ColumnVisitor.ConcatToString<object, object>("", (object)this.outputEncoding, 542, 594);
+                    return ColumnVisitor.ConcatToString<object, object>("", (object)this.outputEncoding, 542, 594);
                 }
                 else
                 {

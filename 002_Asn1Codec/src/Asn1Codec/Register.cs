@@ -58,13 +58,13 @@ namespace MelmeTro.AppOps
             {
                 if (!(StringUtil.aR(driverName) || StringUtil.aR(driverClass)))
                 {
-                    DriverInfo driver = DriverInfo.FindDriver(driverName, driverType, driverClass) as DriverInfo;
+                    DriverInfo driver = DriverInfo.FindDriver(driverName, driverType, driverClass);
                     if (driver != null)
                     {
-                        TypedHashtable<string, string> options = driver.ParseConnectionUrl(connectionString, context.GetInput("ConnectionStringType"), 4) as TypedHashtable<string, string>;
+                        TypedHashtable<string, string> options = driver.ParseConnectionUrl(connectionString, context.GetInput("ConnectionStringType"), 4);
                         if (options != null && options.GetCount() > 0)
                         {
-                            ArrayListEnumerator keys = (ArrayListEnumerator)StringUtil.Fl<string, string>(options);
+                            ArrayListEnumerator keys = StringUtil.Fl<string, string>(options);
                             while (keys.HasNext())
                             {
                                 string key = (string)keys.Next();

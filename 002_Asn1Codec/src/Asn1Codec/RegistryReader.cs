@@ -6,7 +6,7 @@ namespace Asn1Codec
 	{
 		public static string ReadLocalMachineValue(string keyPath, string valueName)
 		{
-			return RegistryReader.ReadValue(Microsoft.Win32.Registry.LocalMachine, keyPath, valueName) as string;
+			return RegistryReader.ReadValue(Microsoft.Win32.Registry.LocalMachine, keyPath, valueName);
 		}
 
 		public static string ReadCurrentUserValue(string keyPath, string valueName)
@@ -31,7 +31,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					result = ValueHelper2.ConvertToString<object>(SysTablesEnumerable.t<object, Microsoft.Win32.RegistryKey, string>(registryKey, valueName, string.Empty, 738, '˒'), '˙', 762) as string;
+					result = ValueHelper2.ConvertToString<object>(SysTablesEnumerable.t<object, Microsoft.Win32.RegistryKey, string>(registryKey, valueName, string.Empty, 738, '˒'), '˙', 762);
 				}
 				catch (Exception)
 				{

@@ -24,12 +24,12 @@ namespace Asn1Codec
 				KeyBase G = (NamedValue)e.attributes.PeekItem(ag);
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(((NamedValue)((object)G)).Name, "Id", 955, 966))
 				{
-					info.Comment = (string)((NamedValue)((object)G)).Value;
+					info.Comment = ((NamedValue)((object)G)).Value;
 					continue;
 				}
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(((NamedValue)((object)G)).Name, "Type", 926, 995))
 				{
-					info.Name = ((NamedValue)((object)G)).Value as string;
+					info.Name = ((NamedValue)((object)G)).Value;
 					continue;
 				}
 				if (MelmeTro.unauth_rst.StringsEqual<string, string>(((NamedValue)((object)G)).Name, "Target", 323, 318))
@@ -53,7 +53,7 @@ namespace Asn1Codec
 		}
 		public string GetLocalId()
 		{
-			return (string)(localId) as string;
+			return (string)(localId);
 		}
 		public void SetLocalId(string e)
 		{
@@ -61,15 +61,15 @@ namespace Asn1Codec
 		}
 		public string GetIdAttribute()
 		{
-			return (string)(info.Comment) as string;
+			return (string)(info.Comment);
 		}
 		public void SetIdAttribute(string e)
 		{
-			info.Comment = (string)(e) as string;
+			info.Comment = (string)(e);
 		}
 		public string GetTarget()
 		{
-			return (string)(target) as string;
+			return (string)(target);
 		}
 		public void SetTarget(string e)
 		{
@@ -77,11 +77,11 @@ namespace Asn1Codec
 		}
 		public string GetType()
 		{
-			return (string)(info.Name) as string;
+			return (string)(info.Name);
 		}
 		public void SetType(string e)
 		{
-			info.Name = (string)(e) as string;
+			info.Name = (string)(e);
 		}
 		/// <summary>
 		/// The copy also carries the external flag, which has no setter.

@@ -70,7 +70,7 @@ namespace Asn1Codec{
 
         public string GetName()
         {
-            return state.Handle.fr() as string;
+            return state.Handle.fr();
         }
 
         public void SetName(string value)
@@ -141,7 +141,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 851, 773);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 851, 773);
                 if ((string) value0 != null) {
                     if (EnumCache.Xu == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(7);
@@ -567,7 +567,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 828, 874);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 828, 874);
                 if ((string) value0 != null) {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>((string) value0, "TEXT", 467, 429)) {
                         this.SetFormatValue(0);
@@ -649,7 +649,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 707, 661);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 707, 661);
                 if ((string) value0 != null) {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>((string) value0, "TEXT", 805, 859)) {
                         this.SetSslVersionValue(0);
@@ -730,7 +730,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 811, 893);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 811, 893);
                 if ((string) value0 != null) {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>((string) value0, "TEXT", 639, 513)) {
                         this.SetStoreTypeValue(0);
@@ -1230,7 +1230,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 745, 703);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 745, 703);
                 if ((string) value0 != null) {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>((string) value0, "NONE", 853, 811)) {
                         this.SetProxyTypeValue(0);
@@ -1389,7 +1389,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 228, 178);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 228, 178);
                 if ((string) value0 != null) {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>((string) value0, "V2", 726, 680)) {
                         this.SetTlsVersionValue(0);
@@ -1589,7 +1589,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 633, 559);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 633, 559);
                 if ((string) value0 != null) {
                     if (EnumCache.XT == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(6);
@@ -1741,7 +1741,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 975, 921);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 975, 921);
                 if ((string) value0 != null) {
                     if (MelmeTro.unauth_rst.StringsEqual<string, string>((string) value0, "AUTOMATIC", 264, 374)) {
                         this.SetCacheModeValue(0);
@@ -2789,7 +2789,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 969, 927);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 969, 927);
                 if ((string) value0 != null) {
                     if (EnumCache.Xi == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(18);
@@ -3314,7 +3314,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 668, 714);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 668, 714);
                 if ((string) value0 != null) {
                     if (EnumCache.XY == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(18);
@@ -3704,7 +3704,7 @@ namespace Asn1Codec{
                 if (value == null) {
                     throw new OpmlException("The Enum string value can't be null.");
                 }
-                value0 = (string) MelmeTro.unauth_rst.NormalizeName<string>(value, 91, 13);
+                value0 = MelmeTro.unauth_rst.NormalizeName<string>(value, 91, 13);
                 if ((string) value0 != null) {
                     if (EnumCache.XX == null) {
                         Dictionary<string, int> map = new Dictionary<string, int>(18);

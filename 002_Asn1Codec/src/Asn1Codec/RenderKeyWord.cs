@@ -51,14 +51,14 @@ namespace Asn1Codec
 			this.state.Mode = null;
 			this.errorHandler = null;
 			this.node = element;
-			this.state.Text = (string)this.node.owner.emptyText;
+			this.state.Text = this.node.owner.emptyText;
 			this.state.Formatter = new ObjectStack2();
 			obj = element.conditions.CreateCursor();
 			while ((obj as ArrayListEnumerator).HasNext())
 			{
 				current = (SettingEntry)(obj as ArrayListEnumerator).Next();
-				variable = (string)current.GetKey();
-				value = (string)current.GetValue();
+				variable = current.GetKey();
+				value = current.GetValue();
 				flag = !ByteConverter.EqualsOrdinalIgnoreCase(variable, "templatedata");
 				if (!flag)
 				{
@@ -171,7 +171,7 @@ namespace Asn1Codec
 					{
 						throw new SourceSyntaxException("mirorel:render", MessageFormatter.y<string, string, string>("Unable to render template because: ", OperationDispatcher.GetExceptionMessage<Exception>(notFound, '\u02B8', 663), ".", 'O', 99), keyWord.node);
 					}
-					child = (RequestContext)context.CloneContext(keyWord, null, (OutputStream)stream);
+					child = context.CloneContext(keyWord, null, (OutputStream)stream);
 				}
 				else
 				{
@@ -179,11 +179,11 @@ namespace Asn1Codec
 					if (!flag)
 					{
 						stream = new ContextState();
-						child = (RequestContext)context.CloneContext(keyWord, null, (OutputStream)stream);
+						child = context.CloneContext(keyWord, null, (OutputStream)stream);
 					}
 					else
 					{
-						child = (RequestContext)context.CloneContext(keyWord, null, context.GetBuffer());
+						child = context.CloneContext(keyWord, null, context.GetBuffer());
 					}
 				}
 				child.output = context.output;
@@ -191,15 +191,15 @@ namespace Asn1Codec
 				// The items the output lists (the web request's own: _request, _response, ...) go to the template too.
 				foreach (string name in context.output.Payload)
 					child.itemTable[name] = context.itemTable[name];
-				FeedElement input = (FeedElement)child.GetOrAddItem("_input");
+				FeedElement input = child.GetOrAddItem("_input");
 				input.RemoveChild(keyWord.state.Options);
 				flag = keyWord.state.Source == null;
 				if (!flag)
 				{
-					ObjectStack2 inputNames = (ObjectStack2)Utilities2.SplitWords(StringUtil.RD(keyWord.state.Source.Render(context)), null);
+					ObjectStack2 inputNames = Utilities2.SplitWords(StringUtil.RD(keyWord.state.Source.Render(context)), null);
 					for (int i = 0; i < inputNames.GetCount(); i++)
 					{
-						FeedElement inputItem = (FeedElement)context.TryFindItem((string)inputNames.GetAt(i));
+						FeedElement inputItem = context.TryFindItem((string)inputNames.GetAt(i));
 						flag = !(inputItem == null);
 						if (!flag)
 						{
@@ -211,10 +211,10 @@ namespace Asn1Codec
 				flag = keyWord.outputItems == null;
 				if (!flag)
 				{
-					ObjectStack2 outputNames = (ObjectStack2)Utilities2.SplitWords(StringUtil.RD(keyWord.outputItems.Render(context)), null);
+					ObjectStack2 outputNames = Utilities2.SplitWords(StringUtil.RD(keyWord.outputItems.Render(context)), null);
 					for (int j = 0; j < outputNames.GetCount(); j++)
 					{
-						FeedElement outputItem = (FeedElement)context.CreateNamedItem((string)outputNames.GetAt(j));
+						FeedElement outputItem = context.CreateNamedItem((string)outputNames.GetAt(j));
 						child.itemTable.Put(outputItem.Name, outputItem);
 					}
 				}
@@ -245,12 +245,12 @@ namespace Asn1Codec
 										flag = num <= 0;
 										if (!flag)
 										{
-											targetItem = (FeedElement)context.CreateNamedItem(ByteConverter.Substring(target, 0, num));
+											targetItem = context.CreateNamedItem(ByteConverter.Substring(target, 0, num));
 											target = ByteConverter.SubstringFrom(target, num + 1);
 										}
 										else
 										{
-											targetItem = (FeedElement)context.PeekSource();
+											targetItem = context.PeekSource();
 										}
 										targetItem.SetAttribute(target, PemEncodingHelper.DecodeTrimmedNull((byte[])byteArray));
 									}

@@ -233,12 +233,12 @@ namespace Asn1Codec
 						}
 					}
 					SqlTable n = (j as SqlStatement).GetTable();
-					System.IEquatable<string> p = MelmeTro.includes.infoModal_rst.GetPathPart<string>(((SqlTable)n).GetName(), 333, 378);
+					System.IEquatable<string> p = MelmeTro.includes.infoModal_rst.GetPathPart<string>(n.GetName(), 333, 378);
 					string[] diA = ConfigReader.Instance.GetConfigAsStringArray(DbOptions.IgnoreIntervalsOnInitialReplicate);
 					flag = (object)diA != null;
 					if (flag)
 					{
-						string[] array = diA as string[];
+						string[] array = diA;
 						for (int i = 0; i < array.Length; i++)
 						{
 							System.IEquatable<string> f2 = MelmeTro.includes.infoModal_rst.GetPathPart<string>(array[i], 216, 239);
@@ -423,7 +423,7 @@ namespace Asn1Codec
 							flag = n != null;
 							if (flag)
 							{
-								b = new SqlCriteria(((ISqlElement)af) as SqlColumn, ComparisonType.SMALLER_EQUAL, new SqlValueExpression("@p2"));
+								b = new SqlCriteria(af as SqlColumn, ComparisonType.SMALLER_EQUAL, new SqlValueExpression("@p2"));
 							}
 						}
 						SqlExpression key = ((SqlStatement)ad).GetCriteria();
@@ -714,7 +714,7 @@ namespace Asn1Codec
 
 			public override SqlTable GetSourceTable()
 			{
-				return convertedTable as SqlTable;
+				return convertedTable;
 			}
 
 			public override SqlStatement GetStatement()
@@ -724,7 +724,7 @@ namespace Asn1Codec
 
 			public override SqlTable GetCacheTable()
 			{
-				return aliasTable as SqlTable;
+				return aliasTable;
 			}
 
 			/// <summary>
@@ -761,7 +761,7 @@ namespace Asn1Codec
 
 			protected override ColumnInfoCollection GetColumnInfo(SqlTable f)
 			{
-				return columnInfos as ColumnInfoCollection;
+				return columnInfos;
 			}
 
 			private SqlColumn FindColumn(string f)
@@ -1073,7 +1073,7 @@ namespace Asn1Codec
 					}
 				}
 				var result = j as QueryParameterCollection;
-				return (QueryParameterCollection)result;
+				return result;
 			}
 		}
 
@@ -1095,7 +1095,7 @@ namespace Asn1Codec
 			{
 				var n = this;
 				var j = f;
-				n.holder.Results = j as IResultSet;
+				n.holder.Results = j;
 			}
 
 			public void ReadResult()
@@ -1287,12 +1287,12 @@ namespace Asn1Codec
 					}, 997, 1016));
 					object obj = null;
 					QueryParameterCollection queryParameterCollection = new QueryParameterCollection();
-					((QueryParameterCollection)queryParameterCollection).Add(new QueryParameter("p1", 16, tableName));
+					queryParameterCollection.Add(new QueryParameter("p1", 16, tableName));
 					try
 					{
 						try
 						{
-							obj = names.DataAccess.ExecuteQuery(new SQLQuery(SqlParser.Parse(ValueHelper2.ConvertToString<object>(proto as TextBuilder, '̟', 828)), 1), (QueryParameterCollection)queryParameterCollection, 0);
+							obj = names.DataAccess.ExecuteQuery(new SQLQuery(SqlParser.Parse(ValueHelper2.ConvertToString<object>(proto as TextBuilder, '̟', 828)), 1), queryParameterCollection, 0);
 							bool flag = ((IResultSet)obj).Next();
 							if (flag)
 							{
@@ -1393,7 +1393,7 @@ namespace Asn1Codec
 					object ex2 = (ex);
 					array = null;
 				}
-				bool flag = (ColumnInfo[])array != null && ((ColumnInfo[])array).Length != 0;
+				bool flag = array != null && array.Length != 0;
 				if (!flag)
 				{
 					object p = MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
@@ -1711,7 +1711,7 @@ namespace Asn1Codec
 			{
 				list = ResultCacheManager.GetCachedKey(this, FlexDate.Empty());
 				ResultCacheManager.SetFlag((string) list, true);
-				ReplicateTable[] array = (ReplicateTable[])ResultRows;
+				ReplicateTable[] array = ResultRows;
 				for (int i = 0; i < array.Length; i++)
 				{
 					ReplicateTable rv = array[i];
@@ -1739,7 +1739,7 @@ namespace Asn1Codec
 						ReleaseJob(obj as ReplicationJob);
 					}
 					rowsUpdated += rv.GetRowsAffected();
-					ErrorCode += (rv as ReplicateTable).GetRowsDeleted();
+					ErrorCode += rv.GetRowsDeleted();
 				}
 				result = new EmptyResultSet(rowsUpdated);
 			}
@@ -1768,7 +1768,7 @@ namespace Asn1Codec
 				object obj = TraceMessages.FormatMessage("Executed query: [{0}].  Success: {1} rows deleted {2}  rows inserted/updated ({3} ms).", new object[] { Parser.GetOriginal(), ErrorCode, rowsUpdated, Clock.GetMilliseconds() - LastExecutionTicks });
 				(logger).Log(1, "", obj as string);
 			}
-			return f as IResultSet;
+			return f;
 		}
 
 		public override void CloseResources()
@@ -2016,7 +2016,7 @@ namespace Asn1Codec
 					Array array = IntParser.ParseIdentifier(new SqlTokenizer(p as string));
 					// ParseIdentifier is expected to return catalog, schema and name in positions
 					// 0 to 2.
-					ExcludeTable((obj as TypedList<ReplicateTable>), new SqlTable(((Array)array as String[])[0], ((Array)array as String[])[1], ((Array)array as String[])[2]));
+					ExcludeTable((obj as TypedList<ReplicateTable>), new SqlTable((array as String[])[0], (array as String[])[1], (array as String[])[2]));
 				}
 			}
 			flag = f.GetExcludedTables().Size() > 0;
@@ -2500,7 +2500,7 @@ namespace Asn1Codec
 				(obj as CacheExecutor).SetDataAccess(sourceAccess);
 			}
 			var result = (CacheExecutor)obj;
-			return (CacheExecutor)result;
+			return result;
 		}
 
 		private string GetDefaultConnectionString()
@@ -2513,7 +2513,7 @@ namespace Asn1Codec
 			}
 			proto = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("data source=file:", proto as string, 215, 'î');
 			var j = (proto as string);
-			var result = (string)j;
+			var result = j;
 			return result;
 		}
 
@@ -2624,7 +2624,7 @@ namespace Asn1Codec
 				}
 			}
 			result = null;
-			return result as ReplicateTable;
+			return result;
 		}
 	}
 }

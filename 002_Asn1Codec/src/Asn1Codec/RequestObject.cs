@@ -42,7 +42,7 @@ namespace Asn1Codec
             }
             if (this.requestState.Holder != null)
             {
-                HttpRequestWrapper t = (HttpRequestWrapper)this.requestState.Holder.GetRequest();
+                HttpRequestWrapper t = this.requestState.Holder.GetRequest();
                 // With no prefix, a name starting with "body" returns the raw request body and any
                 // other name is read as a form value.
                 if (MelmeTro.unauth_rst.StringsEqual<string, string>(j, "", 559, 594))
@@ -73,7 +73,7 @@ namespace Asn1Codec
                     // field. When the index flag is set, the position counts from 1, so position 2
                     // reads element 1; otherwise the first value is taken. Out-of-range positions
                     // leave the result null.
-                    ParseState ad = Utilities2.ParseEndpoint(k) as ParseState;
+                    ParseState ad = Utilities2.ParseEndpoint(k);
                     if (ad != null)
                     {
                         ObjectStack2 af = this.GetFormValues(ad.Source);
@@ -126,7 +126,7 @@ namespace Asn1Codec
             }
             else
                 j = base.FindValues(d, f);
-            return (ObjectStack2)j;
+            return j;
         }
         
         public override ObjectStack2 SelectItems(string d, bool f)
@@ -138,7 +138,7 @@ namespace Asn1Codec
             string[] p = new string[] { "body" };
             if (this.requestState.Holder != null)
             {
-                string[] t = (string[])this.requestState.Holder.GetRequest().GetAllHeaderNames();
+                string[] t = this.requestState.Holder.GetRequest().GetAllHeaderNames();
                 for (int z = 0; z < t.Length; z++)
                 {
                     n = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("qstring:", t[z], 685, 'ʔ');
@@ -147,7 +147,7 @@ namespace Asn1Codec
                         EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, n, 239, 'ù');
                     }
                 }
-                string[] ac = (string[])this.requestState.Holder.GetRequest().GetServerVariableNames();
+                string[] ac = this.requestState.Holder.GetRequest().GetServerVariableNames();
                 for (int ad = 0; ad < ac.Length; ad++)
                 {
                     n = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("form:", ac[ad], 170, '\u0093');
@@ -156,7 +156,7 @@ namespace Asn1Codec
                         EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(j, n, 245, 'ã');
                     }
                 }
-                string[] af = (string[])this.requestState.Holder.GetRequest().GetAcceptedLanguages();
+                string[] af = this.requestState.Holder.GetRequest().GetAcceptedLanguages();
                 for (int aj = 0; aj < af.Length; aj++)
                 {
                     n = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("server:", af[aj], 688, 'ʉ');
@@ -174,7 +174,7 @@ namespace Asn1Codec
                     }
                 }
             }
-            return j as ObjectStack2;
+            return j;
         }
         
         public override void SetAttribute(string d, string f)
@@ -204,8 +204,8 @@ namespace Asn1Codec
         {
             if (this.requestState.Holder != null && this.requestState.Holder.GetRequest() != null && StringUtil.IsEmpty(d) == false)
             {
-                HttpRequestWrapper k = (HttpRequestWrapper)this.requestState.Holder.GetRequest();
-                string[] n = (string[])k.GetServerVariableNames();
+                HttpRequestWrapper k = this.requestState.Holder.GetRequest();
+                string[] n = k.GetServerVariableNames();
                 for (int p = 0; p < n.Length; p++)
                 {
                     if (StringUtil.EqualsIgnoreCase(d, n[p]) == true)
@@ -220,7 +220,7 @@ namespace Asn1Codec
                             {
                                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(z, ((string[])t)[ac], 1001, 'Ͽ');
                             }
-                            return z as ObjectStack2;
+                            return z;
                         }
                     }
                 }

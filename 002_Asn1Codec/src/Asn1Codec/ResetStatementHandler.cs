@@ -9,7 +9,7 @@ namespace Asn1Codec {
 		EvdeFen.Sql.SqlStatement statement = Parser.GetReset ();
 		object schemaCache = ConnectionContext.GetSchemaCache ();
 
-		if (((EvdeFen.Sql.SqlResetStatement) (statement as EvdeFen.Sql.SqlResetStatement)).GetResetSchemaCache ())
+		if ((statement as EvdeFen.Sql.SqlResetStatement).GetResetSchemaCache ())
 		{
 			ConnectionObserver.ResetTable<System.Collections.Hashtable> (SqlCacheManager.cacheRegistry, 478, 386);
 			(schemaCache as SqlCacheManager).catalogCache = new MetadataCache (ConnectionContext);

@@ -25,7 +25,7 @@ namespace Asn1Codec
 		{
 			base.x = host;
 			this.path = path;
-			this.queryHolder.Payload = query as string;
+			this.queryHolder.Payload = query;
 			base.c = fragment;
 			base.I = password;
 			this.scheme = scheme;
@@ -56,32 +56,32 @@ namespace Asn1Codec
 
 		public string GetHost()
 		{
-			return base.x as string;
+			return base.x;
 		}
 
 		public string GetPath()
 		{
-			return this.path as string;
+			return this.path;
 		}
 
 		public string GetQuery()
 		{
-			return this.queryHolder.Payload as string;
+			return this.queryHolder.Payload;
 		}
 
 		public string GetFragment()
 		{
-			return base.c as string;
+			return base.c;
 		}
 
 		public string GetPassword()
 		{
-			return base.I as string;
+			return base.I;
 		}
 
 		public string GetScheme()
 		{
-			return this.scheme as string;
+			return this.scheme;
 		}
 
 		public bool IsSecure()

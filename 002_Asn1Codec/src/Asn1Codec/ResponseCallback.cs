@@ -16,7 +16,7 @@ namespace Asn1Codec
         private CompressedOutputStream.QueuedItem queue;
         internal TypedList<MelmeTro.MIRORELItem> GetItems()
         {
-            return this.queue.Items as TypedList<MelmeTro.MIRORELItem>;
+            return this.queue.Items;
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace Asn1Codec
             {
                 EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(f, n[p], 798, '̈');
             }
-            return f as ObjectStack2;
+            return f;
         }
         
         public override void SetAttribute(string d, string j)

@@ -22,7 +22,7 @@ namespace Asn1Codec
             }
             catch (System.IO.IOException e)
             {
-                throw new MelmeTro.MIRORELException("mirorel:write_response", "The MelmeTro Engine failed to write to the response because of the following error. " + MimeCodecException.GetExceptionText(e as System.IO.IOException));
+                throw new MelmeTro.MIRORELException("mirorel:write_response", "The MelmeTro Engine failed to write to the response because of the following error. " + MimeCodecException.GetExceptionText(e));
             }
         }
 
@@ -40,7 +40,7 @@ namespace Asn1Codec
             }
             catch (System.IO.IOException ioe)
             {
-                throw new MelmeTro.MIRORELException("mirorel:write_response", "The MelmeTro Engine failed to write to the response because of the following error. " + MimeCodecException.GetExceptionText(ioe as System.IO.IOException));
+                throw new MelmeTro.MIRORELException("mirorel:write_response", "The MelmeTro Engine failed to write to the response because of the following error. " + MimeCodecException.GetExceptionText(ioe));
             }
         }
 

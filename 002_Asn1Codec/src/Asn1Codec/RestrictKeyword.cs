@@ -54,13 +54,13 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             state.Tag = null;
 
             state.Context = (hb);
-            String parm = (string)state.Context.owner.xmlDeclaration;
+            String parm = state.Context.owner.xmlDeclaration;
 
             state.Tag = parm;
             
             elseElement = null;
             var children = state.Context.GetDescendants();
-            this.Mode = (children is ObjectStack2 && ((ObjectStack2)children).GetCount() > 0) ? Nested : TopLevel;
+            this.Mode = (children is ObjectStack2 && children.GetCount() > 0) ? Nested : TopLevel;
             
             if (this.Mode == TopLevel)
             {
@@ -73,7 +73,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 }
             }
        
-            var e = (ArrayListEnumerator)hb.conditions.CreateCursor();
+            var e = hb.conditions.CreateCursor();
             while (e.HasNext()) {
                 var item = (SettingEntry)e.Next();
                 
@@ -81,23 +81,23 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 var value = item.GetValue();
                 if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(MelmeTro.includes.infoModal_rst.GetPathPart<string>((string)name, 399, 440), "user", 754, 730))
                 {
-                    allowedUsers = new FormatParser(value as string, state.Context);
+                    allowedUsers = new FormatParser(value, state.Context);
                 }
                 else if (ByteConverter.EqualsOrdinalIgnoreCase((string)name, "role"))
                 {
-                    state.Primary = new FormatParser((string)value, state.Context);
+                    state.Primary = new FormatParser(value, state.Context);
                 }
                 else if (ByteConverter.EqualsOrdinalIgnoreCase((string)name, "authtoken"))
                 {
-                    state.Secondary = new FormatParser((string)value, state.Context);
+                    state.Secondary = new FormatParser(value, state.Context);
                 }
                 else if (ByteConverter.EqualsOrdinalIgnoreCase(name as string, "visibility"))
                 {
-                    this.Visible = !ByteConverter.EqualsOrdinalIgnoreCase((string)value, "local");
+                    this.Visible = !ByteConverter.EqualsOrdinalIgnoreCase(value, "local");
                 }
                 else if (ByteConverter.EqualsOrdinalIgnoreCase((string)name, "authscheme"))
                 {
-                    authScheme = new FormatParser((string)value, state.Context);
+                    authScheme = new FormatParser(value, state.Context);
                 }
                 else
                 {
@@ -138,7 +138,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             {
                 if (this.IsDenied(c))
                 {
-                    var e = (ArrayListEnumerator)((ObjectStack2)state.Context.GetDescendants()).CreateCursor();
+                    var e = ((ObjectStack2)state.Context.GetDescendants()).CreateCursor();
                     while (e.HasNext()) {
                         var item = (ElementBase)((PathNode2)e.Next()).tag;
                         if (item != null)
@@ -165,7 +165,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             string[] ActRoles = Utilities2.IsEmpty(roles) ? null : StringUtil.o(roles, true, new char[]{',', ';', ' ', '\t', '\n'}, true, true);
             Array authtoken = state.Secondary != null ? StringUtil.o(state.Secondary.Render(c), true, new char[]{',', ';', ' ', '\t', '\n'}, true, true) : null;
             
-            WebContext ctx = (WebContext)ContextHolder.J();
+            WebContext ctx = ContextHolder.J();
             string user_name = null;
             string auth_token = null;
             bool IsBinaryAuth = false;
@@ -222,7 +222,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             }
             if(ret == false)
             {
-                RequestContext ctx2 = (RequestContext)c.CloneContext((DateBound)c.PopOperation(), c.source, c.inputBuffer);
+                RequestContext ctx2 = c.CloneContext((DateBound)c.PopOperation(), c.source, c.inputBuffer);
                 ctx2.output = SessionOptions.Clone(c.output);
                 ctx2.output.Format = null;
                 MIRORELContext opctx = new OperationContext(ctx2);
@@ -251,9 +251,9 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
 
                 var res = opctx.GetFeed(MirorelRequestHandler.AuthorizeOperation, businfo, opctx.GetMetaItem());
 
-                if((res is MIRORELItem[]) && ((res as MIRORELItem[]).Length > 0))
+                if((res is MIRORELItem[]) && (res.Length > 0))
                 {
-                    MIRORELItem userinfo = ((MIRORELItem[])res)[0];
+                    MIRORELItem userinfo = res[0];
                     var userenabled = userinfo.GetAttr(AuthFieldNames.Allow);
                     state.Name = userinfo.GetAttr(AuthFieldNames.ErrorMessage);
                     feedMessage = userinfo.GetAttr(AuthFieldNames.ErrorCode);
@@ -270,7 +270,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                     
                     if(ctx != null)
                     {
-                        var headers = (FeedElement)c.FindItem(HttpHeaderItem.HttpHeadersName);
+                        var headers = c.FindItem(HttpHeaderItem.HttpHeadersName);
                         string authorization = headers.Y("Authorization");
                         if(authorization != null && ValueHelper.MeasureStringLength<string>(authorization, 1015, 994) > 0) // Authorization: Basic <credentials>
                         {
@@ -305,9 +305,9 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                         businfo.SetAttr(AuthFieldNames.AuthTokenFromUrl, ColumnVisitor.ConcatToString<object, object>("", (object)IsBinaryAuth, 256, 332));
                         
                         res = opctx.GetFeed(MirorelRequestHandler.AuthenticateOperation, businfo, opctx.GetMetaItem());
-                        if((res is MIRORELItem[]) && ((res as MIRORELItem[]).Length > 0))
+                        if((res is MIRORELItem[]) && (res.Length > 0))
                         {
-                            MIRORELItem userinfo = ((MIRORELItem[])res)[0];
+                            MIRORELItem userinfo = res[0];
                             var userenabled = userinfo.GetAttr(AuthFieldNames.Allow);
                             state.Name = userinfo.GetAttr(AuthFieldNames.ErrorMessage);
                             feedMessage = userinfo.GetAttr(AuthFieldNames.ErrorCode);
@@ -343,9 +343,9 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                         businfo.SetAttr(AuthFieldNames.AllowedRoles, roles);
                         
                         res = opctx.GetFeed(MirorelRequestHandler.AuthorizeOperation, businfo, opctx.GetMetaItem());
-                        if((res != null) && ((res as MIRORELItem[]).Length > 0))
+                        if((res != null) && (res.Length > 0))
                         {
-                            MIRORELItem userinfo = ((MIRORELItem[])res)[0];
+                            MIRORELItem userinfo = res[0];
                             var userenabled = userinfo.GetAttr(AuthFieldNames.Allow);
                             state.Name = userinfo.GetAttr(AuthFieldNames.ErrorMessage);
                             feedMessage = userinfo.GetAttr(AuthFieldNames.ErrorCode);
@@ -367,7 +367,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             // If we aren't authorized now, send the challenge and the status.
             if (!ret && ctx != null)
             {
-                var response = (FeedElement)c.FindItem("_response");
+                var response = c.FindItem("_response");
                 
                 string authSchema = authScheme == null ? "Basic" : authScheme.Render(c);
                 if (StringUtil.rP(authSchema, "Basic"))
@@ -386,7 +386,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 {
                     response.SetAttribute("WWW-Authenticate", "Digest");
                 }
-                var hiddenoutput = (FeedElement)c.FindItem("_response");
+                var hiddenoutput = c.FindItem("_response");
                 if(Utilities2.IsEmpty(user_name))
                 {
                     hiddenoutput.SetAttribute("statuscode", "401");
@@ -519,7 +519,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 .NewLine()
                 .Indent();
             
-            var e = (ArrayListEnumerator)((ObjectStack2)state.Context.GetDescendants()).CreateCursor();
+            var e = ((ObjectStack2)state.Context.GetDescendants()).CreateCursor();
             while (e.HasNext()) {
                 var item = (ElementBase)((PathNode2)e.Next()).tag;
                 if (item != null)
@@ -572,7 +572,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             
             h.EndStatement();
             
-            return ret as string;
+            return ret;
         }
         
         // Get the script text.

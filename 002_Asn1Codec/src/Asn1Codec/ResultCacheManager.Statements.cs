@@ -59,11 +59,11 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    var enu = (ArrayListEnumerator)cache.GetKeyList();
+                    var enu = cache.GetKeyList();
 
                     while (enu.HasNext())
                     {
-                        var value = (CacheEntry3)cache.Get2((string)enu.Next());
+                        var value = cache.Get2((string)enu.Next());
 
                         if (connectionId == null || StringUtil.ru(connectionId, value.TableName))
                         {
@@ -72,7 +72,7 @@ namespace Asn1Codec
                     }
                 }
 
-                return (CacheEntry3[])ret.ToArray();
+                return ret.ToArray();
             }
         }
 
@@ -84,11 +84,11 @@ namespace Asn1Codec
         public static CacheEntry3 FindByStatement(IDataStatement statement)
         {
             // Linear scan by reference identity of the statement; callers hold the lock on cache.
-            var keyNames = (ArrayListEnumerator)cache.GetKeyList();
+            var keyNames = cache.GetKeyList();
 
             while (keyNames.HasNext())
             {
-                var entry = (CacheEntry3)cache.Get2((string)keyNames.Next());
+                var entry = cache.Get2((string)keyNames.Next());
                 if (statement == entry.AsStatement())
                 {
                     return entry;

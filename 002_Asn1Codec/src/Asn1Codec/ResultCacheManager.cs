@@ -92,7 +92,7 @@ namespace Asn1Codec
             {
                 if (uiInputBox_rst.HasKey<Hashtable, object>(cache, key, 204, 243))
                 {
-                    return (CacheEntry3)cache.Get2(key);
+                    return cache.Get2(key);
                 }
 
                 return null;

@@ -98,7 +98,7 @@ namespace Asn1Codec {
         ColumnInfo meta = (column as SqlColumn).GetMetadata().GetInfo();
 
         Object table = (column as SqlColumn).GetTable();
-        String tableName = (meta as ColumnInfo).GetTableName();
+        String tableName = meta.GetTableName();
         String alias = (table is SqlTable) ? (table as SqlTable).GetAlias() : null;
         // Each ColumnInfo records its own ordinal s together with a qualified name built from
         // table, alias, column name and column alias.
@@ -110,7 +110,7 @@ namespace Asn1Codec {
     protected internal ResultSetBase() {}
 
     public ColumnInfo[] GetMetadata() {
-      return this.Columns as ColumnInfo[];
+      return this.Columns;
     }
 
     public virtual void Close() {
@@ -161,7 +161,7 @@ namespace Asn1Codec {
         type = cmd.GetDataType();
         switch (type) {
           case 7: case 8: case 15:
-            scale = (cmd as ColumnInfo).GetScale();
+            scale = cmd.GetScale();
             break;
         }
       }
@@ -180,7 +180,7 @@ namespace Asn1Codec {
     }
     
     public SqlStatement GetStatement() {
-      return (Statement as SqlStatement);
+      return Statement;
     }
 
     /// <summary>

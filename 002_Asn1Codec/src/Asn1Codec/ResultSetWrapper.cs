@@ -72,7 +72,7 @@ namespace Asn1Codec
 							String r="";
 							// Only the final item is logged, in the form "key : value ; key :
 							// value".
-							MelmeTro.MIRORELItem rsbi = (MelmeTro.MIRORELItem)lastItem.Get(lastItem.GetCount()-1);
+							MelmeTro.MIRORELItem rsbi = lastItem.Get(lastItem.GetCount()-1);
 							String[] keys= rsbi.ListAttrs();
 							for(int z=0; z<keys.Length; z++) {
 								if(r.Length > 0) {

@@ -15,13 +15,13 @@ namespace Asn1Codec
 			{
 				new KeySizes(128, 256, 8)
 			};
-			algorithm.LegalKeySizesValue = (KeySizes[])array;
+			algorithm.LegalKeySizesValue = array;
 			RijndaelAlgorithm algorithm2 = this;
 			array = new KeySizes[]
 			{
 				new KeySizes(128, 128, 0)
 			};
-			algorithm2.LegalBlockSizesValue = (KeySizes[])array;
+			algorithm2.LegalBlockSizesValue = array;
 			base.BlockSizeValue = 128;
 			base.FeedbackSizeValue = 128;
 			base.KeySizeValue = 256;

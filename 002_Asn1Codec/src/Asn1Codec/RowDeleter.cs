@@ -59,7 +59,7 @@ namespace Asn1Codec {
 			SqlDeleteStatement deleteStatement = new SqlDeleteStatement((Dialect) null);
 			deleteStatement.SetTable(table);
 			deleteStatement.SetCriteria(criteria as SqlConditionNode);
-			object nativeCommand = DataAccess.BuildNativeSQL(deleteStatement as SqlDeleteStatement);
+			object nativeCommand = DataAccess.BuildNativeSQL(deleteStatement);
 			return nativeCommand as string;
 		}
 	}
@@ -74,7 +74,7 @@ namespace Asn1Codec {
 		public override void OnBackupCreated(SqlTable source) {
 			if (!IsFlagSet(BackupManagerBase.DefaultFlag))
 				return;
-			SqlTable backup = MakeBackupTable(source) as SqlTable;
+			SqlTable backup = MakeBackupTable(source);
 			// Any leftover backup table is dropped first so the rename has a free name; a failure
 			// is only logged at level 5 because there may be nothing to drop.
 			try {
@@ -111,7 +111,7 @@ namespace Asn1Codec {
 						, "Unable to drop the table '{0}' for restoration. Error: {1}"
 						, new[] { source.GetFullName(), StringUtil.cP(e) });
 			}
-			backup = MakeBackupTable(source) as SqlTable;
+			backup = MakeBackupTable(source);
 			try {
 				TableSql.RenameTable(dataAccess, backup, source);
 				// The state returns to DefaultFlag only once the backup holds the original name

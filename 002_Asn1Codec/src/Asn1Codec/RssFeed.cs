@@ -573,12 +573,12 @@ namespace Asn1Codec {
 
 				NamespaceDeclaration extension = GetAttribute(i);
 				content.Append("");
-				if ((extension as NamespaceDeclaration).GetPrefixName().Length > 0) {
+				if (extension.GetPrefixName().Length > 0) {
 					content.Append(":");
-					content.Append((extension as NamespaceDeclaration).GetPrefixName());
+					content.Append(extension.GetPrefixName());
 				}
 				content.Append("=\"");
-				content.Append((extension as NamespaceDeclaration).GetNamespaceUri());
+				content.Append(extension.GetNamespaceUri());
 				content.Append("\"");
 			}
 

@@ -109,8 +109,8 @@ namespace Asn1Codec
 			if (feedElement != null)
 			{
 				feedElement.AddAttr("rss:generator", Utilities2.XmlEscape(GeneratorName));
-				ObjectHashtable namespaces = feedElement.GetNamespaces() as ObjectHashtable;
-				ArrayListEnumerator prefixes = (ArrayListEnumerator)Utilities2.GetBridge(namespaces);
+				ObjectHashtable namespaces = feedElement.GetNamespaces();
+				ArrayListEnumerator prefixes = Utilities2.GetBridge(namespaces);
 				while (prefixes.HasNext())
 				{
 					string prefix = (string)prefixes.Next();

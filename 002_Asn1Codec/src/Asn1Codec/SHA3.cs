@@ -153,7 +153,7 @@ namespace Asn1Codec
                 }
             }
 
-            return (byte[])HashValue;
+            return HashValue;
         }
 
         /*! @fn void HashCore(byte [] data, int off, int len)
@@ -287,7 +287,7 @@ namespace Asn1Codec
                     }
                 }
 
-                Permute((ulong[][])State);
+                Permute(State);
             }
         }
 
@@ -350,7 +350,7 @@ namespace Asn1Codec
             for (o = 0; (o < 5); o++)
                 for (p = 0; (p < 5); p++)
                     c[o][p] = ((ulong[][])(object)j)[o][p]
-                        ^ ((ulong)((~((ulong[][])(object)j)[Mod(o + 1, 5)][p])) & ((ulong[][])(object)j)[Mod(o + 2, 5)][p]);
+                        ^ (((~((ulong[][])(object)j)[Mod(o + 1, 5)][p])) & ((ulong[][])(object)j)[Mod(o + 2, 5)][p]);
 
             // Iota: the round constant touches lane (0,0) only.
             c[0][0] ^= d;

@@ -149,7 +149,7 @@ namespace Asn1Codec
 			byte[] digest = null;
 			if (Step != 0)
 			{
-				digest = source.Digest2() as byte[];
+				digest = source.Digest2();
 			}
 			byte[] signature = Sign(digest);
 			builder.Append(chunk.IsNull ? signature : BufferHelper.i(signature, 0, signature.Length, true));
@@ -340,7 +340,7 @@ namespace Asn1Codec
 			CertificateChoiceEncoder choice = new CertificateChoiceEncoder();
 			choice.CertificateChoice = encoded;
 			certificates.Add(choice);
-			CertificateHolder[] chain = (includeChain ? certificate.x() : null) as CertificateHolder[];
+			CertificateHolder[] chain = (includeChain ? certificate.x() : null);
 			if (chain == null)
 			{
 				return;
@@ -763,7 +763,7 @@ namespace Asn1Codec
 			builder.pi("*", "");
 			builder.pi("|", "");
 			builder.pi("\"", "");
-			return builder.o() as string;
+			return builder.o();
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace Asn1Codec
 		public static ElementBase CreateKeyword(PathNode2 rbxKeyWord) 
 		{
 			object op;
-			string name = (string)rbxKeyWord.GetNamespaceValue();
+			string name = rbxKeyWord.GetNamespaceValue();
 
 			// An element already bound to a keyword is not rebuilt, and the caller gets null
 			// instead of the existing object. Callers that only need the parent bound, as
@@ -289,7 +289,7 @@ namespace Asn1Codec
 
 			var children = node.GetDescendants();
 
-			for (object cursor = (children as ObjectStack2).CreateCursor(); (cursor as ArrayListEnumerator).HasNext();)
+			for (object cursor = children.CreateCursor(); (cursor as ArrayListEnumerator).HasNext();)
 			{
 				var child = (cursor as ArrayListEnumerator).Next() as PathNode2;
 				var element = child.tag as ElementBase;
@@ -336,7 +336,7 @@ namespace Asn1Codec
 			// operation name. The info name uses that bare name.
 			var parts = new System.String[1];
 			Utilities2.ParseUrlArguments(name, state.Input, parts);
-			state.Name = parts[0] as System.String;
+			state.Name = parts[0];
 			infoName = state.Name;
 		}
 
@@ -349,7 +349,7 @@ namespace Asn1Codec
 			info = null;
 			parentWriter = null;
 			operation = exec;
-			state.Name = Utilities2.GetMemberNames(exec) as System.String;
+			state.Name = Utilities2.GetMemberNames(exec);
 			// Operations passed in directly are always described under the fixed name
 			// "MIRORELOperation".
 			infoName = "MIRORELOperation";
@@ -413,7 +413,7 @@ namespace Asn1Codec
 				MelmeTro.MIRORELItem[] items = MirorelRequestHandler.GetItemsAt(index);
 				for (int j = 0; j < items.Length; j++)
 				{
-					MelmeTro.MIRORELItem outputItem = operationContext.GetOutputItem() as MelmeTro.MIRORELItem;
+					MelmeTro.MIRORELItem outputItem = operationContext.GetOutputItem();
 					outputItem.CopyFrom(items[j]);
 					operationContext.PushItem();
 				}
@@ -449,7 +449,7 @@ namespace Asn1Codec
 			// read from it, before the info item is built from the input.
 			state.Input.RemoveChild(c.PeekResultItem());
 
-			FeedElement infoItem = (FeedElement)info.BuildInfoItem(state.Input, c);
+			FeedElement infoItem = info.BuildInfoItem(state.Input, c);
 
 			// In strict mode only the attributes the info item itself produces reach the
 			// operation. Otherwise the input becomes a child of the info item, so every input
@@ -526,7 +526,7 @@ namespace Asn1Codec
 				// If the current item differs from the top of the stack, the top item becomes a
 				// child of it before forwarding.
 				if (current != top)
-					(current as FeedElement).RemoveChild(top);
+					current.RemoveChild(top);
 
 				parentWriter.WriteEntry(context, item);
 			}
@@ -699,15 +699,15 @@ namespace Asn1Codec
 			}
 
 			var childContext = callerContext.CloneContext(this, source as OutputStream, buffer as OutputStream);
-			(childContext as RequestContext).output = callerContext.output;
+			childContext.output = callerContext.output;
 
 			// Only output keys that already have an item in the caller are shared with the child.
-			for (int index = 0; index < (childContext as RequestContext).output.Payload.GetCount(); index++)
+			for (int index = 0; index < childContext.output.Payload.GetCount(); index++)
 			{
 				var key = callerContext.output.Payload.ReadAt(index);
 				if (callerContext.itemTable.Get(key as System.String) != null)
 				{
-					(childContext as RequestContext).itemTable.Put((System.String)key, callerContext.itemTable.Get(key as System.String));
+					childContext.itemTable.Put((System.String)key, callerContext.itemTable.Get(key as System.String));
 				}
 			}
 
@@ -715,7 +715,7 @@ namespace Asn1Codec
 			// overrides the output extension.
 			if (state.Parts[1] != null)
 			{
-				(childContext as RequestContext).output.Extension = state.Parts[1];
+				childContext.output.Extension = state.Parts[1];
 			}
 
 			// _input gets the script arguments as its first child and the caller's result item as
@@ -724,8 +724,8 @@ namespace Asn1Codec
 			(inputItem as FeedElement).RemoveChild(input);
 			(inputItem as FeedElement).RemoveChild(resultItem);
 
-			(childContext as RequestContext).ApplyFormatOptions();
-			(childContext as RequestContext).isClosed = context.isClosed;
+			childContext.ApplyFormatOptions();
+			childContext.isClosed = context.isClosed;
 
 			// Collected items are reset each run. They are stored only if the page emitted
 			// something while the cache was collecting.
@@ -734,7 +734,7 @@ namespace Asn1Codec
 
 			try
 			{
-				page.ExecMIROREL((RequestContext)childContext);
+				page.ExecMIROREL(childContext);
 				if (cachedItems != null && cachedItems.GetCount() > 0)
 				{
 					page.GetRootKeyWord().GetCache().Store(context, cachedItems);
@@ -751,8 +751,8 @@ namespace Asn1Codec
 
 				if (keepSource == true)
 				{
-					context.source = (childContext as RequestContext).source;
-					context.SetBuffer((childContext as RequestContext).GetBuffer());
+					context.source = childContext.source;
+					context.SetBuffer(childContext.GetBuffer());
 				}
 
 			}
@@ -804,7 +804,7 @@ namespace Asn1Codec
 			EnsureLoaded(context);
 
 			var details = page.GetRootKeyWord().GetInfo();
-			return (OperationInfo)details;
+			return details;
 		}
 
 		/// <summary>
@@ -852,14 +852,14 @@ namespace Asn1Codec
 
 		public void Load(RequestContext context)
 		{
-			state.Page = context.GetWriterFor(className) as IMirorelPage;
+			state.Page = context.GetWriterFor(className);
 			SetLocation(context, state.Page, state.Directory, state.Path);
 		}
 
 		public KeywordBase GetRootKeyWord()
 		{
 			var root = state.Page.GetRootKeyWord();
-			return root as KeywordBase;
+			return root;
 		}
 
 		public void ExecMIROREL(RequestContext context)
@@ -879,7 +879,7 @@ namespace Asn1Codec
 				if (Utilities2.IsEmpty(directory) && ContextHolder.Current() is WebContext)
 					directory = Utilities2.ResolveAppPath(context, "~");
 				path = Utilities2.NormalizeSlashes(Utilities2.CombinePathWith(context, directory, path));
-				separator = (System.Int32)path.LastIndexOf('/');
+				separator = path.LastIndexOf('/');
 
 				if (separator > 0)
 					directory = path.Substring(0, separator);
@@ -966,7 +966,7 @@ namespace Asn1Codec
 			if (page.GetRootKeyWord() != null && page.GetRootKeyWord().GetCache() != null)
 			{
 				var cache = page.GetRootKeyWord().GetCache();
-				if (!((CacheKeyword)cache).HasCompleted() && (cache as CacheKeyword).useMemoryCache)
+				if (!cache.HasCompleted() && cache.useMemoryCache)
 				{
 					if (cachedItems.GetCount() == 0)
 					{

@@ -33,7 +33,7 @@ namespace Asn1Codec
 				}
 
 				Yumm.SetIdentifier(expectedTag);
-				chew.WriteContentPart(((BerCodec) Yumm).BuildContentPart());
+				chew.WriteContentPart(Yumm.BuildContentPart());
 			}
 		}
 

@@ -277,7 +277,7 @@ namespace Asn1Codec {
     /// Finds all columns and the table name of a CREATE TABLE statement and passes them along to AddTable.
     /// </summary>
     private void CreateTable(SqlCreateTableStatement statement) {
-      SqlTable sSqlTable = (SqlTable)statement.GetTable();
+      SqlTable sSqlTable = statement.GetTable();
       string tableKey = MelmeTro.includes.infoModal_rst.GetPathPart(sSqlTable.GetName(), 464, 487);
       // With IF NOT EXISTS the statement does not throw. It returns and leaves the existing
       // table as it is.
@@ -308,7 +308,7 @@ namespace Asn1Codec {
     /// Removes any existing tables from the internal data store.
     /// </summary>
     private void DropTable(SqlDropStatement statement) {
-      SqlTable table = (SqlTable)statement.GetTable();
+      SqlTable table = statement.GetTable();
 
       lock (SyncRoot) {
         string key = MelmeTro.includes.infoModal_rst.GetPathPart(table.GetName(), 824, 783);
@@ -386,8 +386,8 @@ namespace Asn1Codec {
       } catch (Exception) {
       }
 
-      SqlValueConverter formatter = (SqlValueConverter)connection.GetSqlDialect();
-      SqlValueConverter converter = (SqlValueConverter)connection.GetSqlEngine();
+      SqlValueConverter formatter = connection.GetSqlDialect();
+      SqlValueConverter converter = connection.GetSqlEngine();
 
       foreach (SqlColumn column in statement.GetColumns()) {
         // Default used when the column is not found: data type 16 with size 2000. That type is not
@@ -398,7 +398,7 @@ namespace Asn1Codec {
         } catch (Exception) {
         }
 
-        SqlValue value = (SqlValue)column.EvaluateValue();
+        SqlValue value = column.EvaluateValue();
         string newColumn = StringUtil.Unquote(column.GetColumnName(), true);
         // A NULL is stored as a "null:<column>" marker with the value "true", and no value
         // attribute. ResultSetAdapter.CheckNull relies on this marker to tell a real NULL from a
@@ -629,7 +629,7 @@ namespace Asn1Codec {
         return (ColumnInfo[])state.Payload.GetItemList();
       }
       else if (this.rows.GetCount() > 0) {
-        string[] attributes = (string[])this.rows.Get(0).ListAttrs();
+        string[] attributes = this.rows.Get(0).ListAttrs();
 
         foreach (string header in attributes) {
           ColumnInfo dataColumn = new ColumnInfo(header, header);
@@ -637,7 +637,7 @@ namespace Asn1Codec {
         }
       }
 
-      return (ColumnInfo[])array.ToArrayOf(typeof(ColumnInfo));
+      return array.ToArrayOf(typeof(ColumnInfo));
     }
 
     public TypedList<MIRORELItem> GetRows() {
@@ -686,11 +686,11 @@ namespace Asn1Codec {
     }
 
     public ColumnInfo[] GetMetadata() {
-      return (ColumnInfo[])results.GetMetadata();
+      return results.GetMetadata();
     }
 
     public object GetValue(int column) {
-      ColumnInfo thisColumn = ((ColumnInfo[])results.GetMetadata())[column];
+      ColumnInfo thisColumn = results.GetMetadata()[column];
       return GetValue(column, thisColumn.GetDataType());
     }
 
@@ -718,7 +718,7 @@ namespace Asn1Codec {
 
     private void CheckNull(int column) {
       MIRORELItem param = results.GetCurrentItem();
-      ColumnInfo[] metadata = (ColumnInfo[])results.GetMetadata();
+      ColumnInfo[] metadata = results.GetMetadata();
       ColumnInfo thisColumn = metadata[column];
       string columnName = thisColumn.GetColumnName();
 

@@ -48,18 +48,18 @@ namespace Asn1Codec {
     public string Methods = "";
 
     public void FireItem(MIRORELItem c) {
-      FeedElement tr = (FeedElement)((AttributeItem)(object)c).GetNode();
-      bool cq = (string)(tr.nt("info:type",false)) == null;
+      FeedElement tr = ((AttributeItem)(object)c).GetNode();
+      bool cq = tr.nt("info:type",false) == null;
       if (cq) {
         object d = new ColumnInfo2();
-        ((ColumnInfo2)(d)).ColumnName = Utilities2.GetAfterColon((string)(tr.nt("columnname",false)));
+        ((ColumnInfo2)(d)).ColumnName = Utilities2.GetAfterColon(tr.nt("columnname",false));
         ((ColumnInfo2)(d)).DataType = tr.nt("datatype",false);
         ((ColumnInfo2)d).Description = tr.nt("description",false);
         ((ColumnInfo2)d).IsKey = (tr).nt("iskey",false);
-        ((ObjectHashtable)(ColumnMap)).Put(StringUtil.RD(((ColumnInfo2)(d)).ColumnName), (ColumnInfo2)d);
+        ColumnMap.Put(StringUtil.RD(((ColumnInfo2)(d)).ColumnName), (ColumnInfo2)d);
       }
 	  else {
-        cq = StringUtil.rP((string)(tr.nt("info:type",false)),"summary");
+        cq = StringUtil.rP(tr.nt("info:type",false),"summary");
         if (cq) {
           this.Title = tr.nt("info:title",false);
           Connection = (tr).nt("info:connection",false);
@@ -68,7 +68,7 @@ namespace Asn1Codec {
           Methods = tr.nt("info:methods",false);
         }
 		else {
-          cq = unauth_rst.StringsEqual<string,string>((string)((tr).nt("info:type",false)),"data", 828, 833);
+          cq = unauth_rst.StringsEqual<string,string>((tr).nt("info:type",false),"data", 828, 833);
           if (cq) {
             object dddd = new ColumnInfo2();
             ((ColumnInfo2)(dddd)).ColumnName = Utilities2.GetAfterColon(tr.nt("info:name",false));

@@ -36,9 +36,9 @@ namespace Asn1Codec
 
 				var ret_val = this.ExecuteCore(null, null, 0, strRSD, htProps, 0, LookupMode.r);
 
-				if (ret_val is TypedList<MelmeTro.MIRORELItem> && ((TypedList<MelmeTro.MIRORELItem>)ret_val).GetCount() > 0)
+				if (ret_val is TypedList<MelmeTro.MIRORELItem> && ret_val.GetCount() > 0)
 				{
-					var is_autocommit = StringUtil.rg(((TypedList<MelmeTro.MIRORELItem>)ret_val).Get(0).GetAttr("autocommit"), true);
+					var is_autocommit = StringUtil.rg(ret_val.Get(0).GetAttr("autocommit"), true);
 					return is_autocommit;
 				}
 
@@ -200,7 +200,7 @@ namespace Asn1Codec
 				var cats = next.GetCatalogs();
 				if(cats != null && cats is string[])
 				{
-					foreach(var c in (string[])cats)
+					foreach(var c in cats)
 					{
 						ret.Add(c);
 					}
@@ -215,7 +215,7 @@ namespace Asn1Codec
 				var tmp = ExecuteCore(null, null, 0, strRSD, null, 0, LookupMode.E);
 				if (tmp is TypedList<MelmeTro.MIRORELItem>)
 				{
-					using(var itr = (tmp as TypedList<MelmeTro.MIRORELItem>).GetTypedEnumerator())
+					using(var itr = tmp.GetTypedEnumerator())
 					{
 
 						while (itr.MoveNext())
@@ -232,7 +232,7 @@ namespace Asn1Codec
 				throw ErrorFactory2.Y("ConnectionException", "Invalid object name '{0}'.", new object[] { @file });
 			}
 
-			return (string[])ret.ToArrayOf(typeof(string));
+			return ret.ToArrayOf(typeof(string));
 		}
 
 		public override SchemaInfo[] GetSchemas(string catalog)
@@ -243,7 +243,7 @@ namespace Asn1Codec
 				var schs = next.GetSchemas(catalog);
 				if(schs != null && schs is SchemaInfo[])
 				{
-					foreach(var s in (SchemaInfo[])schs)
+					foreach(var s in schs)
 					{
 						ret.Add(s);
 					}
@@ -267,7 +267,7 @@ namespace Asn1Codec
 
 				if (tmp is TypedList<MelmeTro.MIRORELItem>)
 				{
-					using(var itr = (tmp as TypedList<MelmeTro.MIRORELItem>).GetTypedEnumerator())
+					using(var itr = tmp.GetTypedEnumerator())
 					{
 						while (itr.MoveNext())
 						{
@@ -285,7 +285,7 @@ namespace Asn1Codec
 				throw ErrorFactory2.Y("ConnectionException", "Invalid object name '{0}'.", new object[] { @file });
 			}
 			
-			return (SchemaInfo[])ret.ToArrayOf(typeof(SchemaInfo));
+			return ret.ToArrayOf(typeof(SchemaInfo));
 		}
 
 		public override TableInfo[] GetTables(string catalog, string schema, string table)
@@ -293,7 +293,7 @@ namespace Asn1Codec
 			var ret = this.GetTableOrView(catalog, schema, table, CacheObjectKind.n);
 			if(ret is TableInfo[])
 			{
-				return (TableInfo[])ret;
+				return ret;
 			}
 
 			if(next != null)
@@ -308,7 +308,7 @@ namespace Asn1Codec
 			var ret = this.GetTableOrView(catalog, schema, table, CacheObjectKind.v);
 			if(ret is TableInfo[])
 			{
-				return (TableInfo[])ret;
+				return ret;
 			}
 
 			if(next != null)
@@ -321,7 +321,7 @@ namespace Asn1Codec
 		public override ColumnInfo[] GetColumns(string catalog, string schema, string table)
 		{
 			var columns = this.GetColumnsFromScript(catalog, schema, table);
-			if(null == (ColumnInfo[]) columns)
+			if(null == columns)
 			{
 				if(next != null)
 				{
@@ -338,7 +338,7 @@ namespace Asn1Codec
 					var connectionType = connection.GetConnectionProperty("GenerateSchemaFiles");
 					var ignore_connect_schema_fail = connection.P("_ignore_generateschemafiles", false);
 
-					if (StringUtil.rP(SchemaGenerationOnUse, (string)connectionType) && !ignore_connect_schema_fail)
+					if (StringUtil.rP(SchemaGenerationOnUse, connectionType) && !ignore_connect_schema_fail)
 					{
 						this.CreateSchemaFile(catalog, schema, table);
 					}
@@ -349,7 +349,7 @@ namespace Asn1Codec
 				}
 			}
 
-			return columns != null ? (ColumnInfo[])columns : new ColumnInfo[0];
+			return columns != null ? columns : new ColumnInfo[0];
 		}
 
 		public override IndexInfo[] GetIndexes(string catalog, string schema, string table)
@@ -383,7 +383,7 @@ namespace Asn1Codec
 				var cnt = new TypedHashtable<string, int>();
 				var i = 0;
 
-				using (var itr = (tmp as TypedList<MelmeTro.MIRORELItem>).GetTypedEnumerator())
+				using (var itr = tmp.GetTypedEnumerator())
 				{
 					while (itr.MoveNext())
 					{
@@ -447,7 +447,7 @@ namespace Asn1Codec
 					}
 				}
 
-				return (IndexInfo[])ret.ToArrayOf(typeof(IndexInfo));
+				return ret.ToArrayOf(typeof(IndexInfo));
 			}
 
 			throw new BridgeException("Get_indexes is not supported.");
@@ -479,7 +479,7 @@ namespace Asn1Codec
 				}
 				var tmp = ExecuteCore(null, null, 0, strRSD, htProps, 0, LookupMode.r);
 
-				using (var itr = ((TypedList<MelmeTro.MIRORELItem>)tmp).GetTypedEnumerator())
+				using (var itr = tmp.GetTypedEnumerator())
 				{
 					while (itr.MoveNext())
 					{
@@ -494,13 +494,13 @@ namespace Asn1Codec
 						}
 						var thisDesc = s.GetAttr("Description");
 
-						var filter_catalog = catalog == null || thisCatalog == null || !(thisCatalog is string)   || ByteConverter.EqualsOrdinalIgnoreCase(catalog, (String)thisCatalog);
-						var filter_schema = schema == null || thisSchema == null  || !(thisSchema is string)  || ByteConverter.EqualsOrdinalIgnoreCase(schema, (String)thisSchema);
+						var filter_catalog = catalog == null || thisCatalog == null || !(thisCatalog is string)   || ByteConverter.EqualsOrdinalIgnoreCase(catalog, thisCatalog);
+						var filter_schema = schema == null || thisSchema == null  || !(thisSchema is string)  || ByteConverter.EqualsOrdinalIgnoreCase(schema, thisSchema);
 
 						if(filter_catalog && filter_schema)
 						{
 							var props = TransformProps(s);
-							ret.Add(new SpInfo(GetCatalogOrDefault(thisCatalog), GetSchemaOrDefault(thisSchema), (String)thisName, (String)thisType, (String)thisDesc, props));
+							ret.Add(new SpInfo(GetCatalogOrDefault(thisCatalog), GetSchemaOrDefault(thisSchema), thisName, thisType, thisDesc, props));
 						}
 					}
 				}
@@ -511,14 +511,14 @@ namespace Asn1Codec
 				var hadProcs = next.GetProcedures(catalog, schema, storedprocedure);
 				if(hadProcs is SpInfo[])
 				{
-					foreach(var p in (SpInfo[])hadProcs)
+					foreach(var p in hadProcs)
 					{
 						ret.Add(p);
 					}
 				}
 			}
 
-			return (SpInfo[])ret.ToArrayOf(typeof(SpInfo));
+			return ret.ToArrayOf(typeof(SpInfo));
 		}
 
 		public override SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string storedprocedure)
@@ -547,7 +547,7 @@ namespace Asn1Codec
 
 				var cnt = 0;
 				TypedList<SpParameterInfo> defs = new TypedList<SpParameterInfo>();
-				using (var itr = ((TypedList<MelmeTro.MIRORELItem>)tmp).GetTypedEnumerator())
+				using (var itr = tmp.GetTypedEnumerator())
 				{
 					while (itr.MoveNext())
 					{
@@ -556,13 +556,13 @@ namespace Asn1Codec
 						var thisSchName = i.GetAttr("BaseSchemaName");
 						var thisSpName = i.GetAttr("ProcedureName");
 
-						if(!StringUtil.aR((string) thisSpName))
+						if(!StringUtil.aR(thisSpName))
 						{
 							var param_name = i.GetAttr("ParameterName");
 							var direction = i.GetAttr("Direction");
 							var data_type = i.GetAttr("SystemDataType");
 							var size = i.GetAttr("ColumnSize");
-							if (StringUtil.aR((string)size))
+							if (StringUtil.aR(size))
 							{
 								size = "2000";
 							}
@@ -571,13 +571,13 @@ namespace Asn1Codec
 
 							var props = TransformProps(i);
 
-							defs.Add(SqlMetadataHelper.CreateSpParameterInfo(GetCatalogOrDefault(thisCatName), GetSchemaOrDefault(thisSchName), thisSpName, param_name, (string)direction, (string)data_type, (string)size, scale, desc, cnt++, props));
+							defs.Add(SqlMetadataHelper.CreateSpParameterInfo(GetCatalogOrDefault(thisCatName), GetSchemaOrDefault(thisSchName), thisSpName, param_name, direction, data_type, size, scale, desc, cnt++, props));
 
 						}
 					}
 				}
 				
-				return (SpParameterInfo[])defs.ToArrayOf(typeof(SpParameterInfo));
+				return defs.ToArrayOf(typeof(SpParameterInfo));
 			}
 
 			if(next != null)
@@ -595,18 +595,18 @@ namespace Asn1Codec
 
 			if (!CacheOptionFlags.IsOptionAlpha(messageState))
 			{
-				ParameterBinder.a((SqlParser)sql, prms, ConfigReader.i.GetConfigAsString(DbOptions.SourceDatetimeStringFormat, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
+				ParameterBinder.a(sql, prms, ConfigReader.i.GetConfigAsString(DbOptions.SourceDatetimeStringFormat, "yyyy-MM-dd'T'HH:mm:ss.fffzzz"));
 			}
 
-			if(((SqlParser)sql).GetCreateTable() != null)
+			if(sql.GetCreateTable() != null)
 			{
 				ret = ConnectExecuteCreateTable(query);
 			}
-			else if (((SqlParser)sql).GetDrop() != null)
+			else if (sql.GetDrop() != null)
 			{
 				ret = ConnectExecuteDropTable(query);
 			}
-			else if(((SqlParser)sql).GetAlterTable() != null)
+			else if(sql.GetAlterTable() != null)
 			{
 				ret = ConnectExecuteAlterTable(query);
 			}
@@ -614,20 +614,20 @@ namespace Asn1Codec
 			{
 				var commandType = query.GetCommandType();
 				
-				var rsdtable = DataAccessBase.GetTableNameFromQuery((SqlParser)sql, commandType);
+				var rsdtable = DataAccessBase.GetTableNameFromQuery(sql, commandType);
 
-				if(SqlUtilities.IsDeletedTable((string)rsdtable))
+				if(SqlUtilities.IsDeletedTable(rsdtable))
 				{
-					rsdtable = SqlMetadataHelper.StripTableMarkers((string)rsdtable);
+					rsdtable = SqlMetadataHelper.StripTableMarkers(rsdtable);
 				}
 
-				var SkipSP = commandType == 1 && !((SqlParser)sql).IsStoredProcedure();
+				var SkipSP = commandType == 1 && !sql.IsStoredProcedure();
 				var file = SkipSP ? StringUtil.P(connection.UG(), "sys_data.rsd") : StringUtil.P(connection.UG(), "sys_call.rsd");
-				var tableMap = new SqlCommandExecutor(connection).BuildParameters((SqlParser)sql, commandType, prms);
+				var tableMap = new SqlCommandExecutor(connection).BuildParameters(sql, commandType, prms);
 				
-				((ObjectHashtable)tableMap).Put("Table", (string)rsdtable);
+				tableMap.Put("Table", rsdtable);
 
-				ret = base.ExecuteQueryInternal(query, prms, messageState, file as string, tableMap as ObjectHashtable);
+				ret = base.ExecuteQueryInternal(query, prms, messageState, file, tableMap);
 			}
 
 			if(!(ret is IResultSet))
@@ -688,7 +688,7 @@ namespace Asn1Codec
 					var connectionType = connection.GetConnectionProperty("GenerateSchemaFiles");
 					var ignore_connect_schema_fail = connection.P("_ignore_generateschemafiles", false);
 
-					if (StringUtil.rP(SchemaGenerationOnStart, (string)connectionType) && !ignore_connect_schema_fail)
+					if (StringUtil.rP(SchemaGenerationOnStart, connectionType) && !ignore_connect_schema_fail)
 					{
 						this.DoGenerateSchemaBasedOnValueOf(null, null);
 					}
@@ -728,7 +728,7 @@ namespace Asn1Codec
 		protected virtual IResultSet ExecuteQueryInternal(SQLQuery query, QueryParameterCollection prms, int messageState, string file, ObjectHashtable tableMap)
 		{
 			var res = base.ExecuteQueryInternal(query, prms, messageState, file, tableMap);
-			return res as IResultSet;
+			return res;
 		}
 
 		internal ColumnInfo[] BuildColumns(string table, TypedList<MelmeTro.MIRORELItem> aList, bool is_column_filter)
@@ -780,7 +780,7 @@ namespace Asn1Codec
 				if(useMultiSchema || useMultiCatalog)
 				{
 					tableName = item.GetAttr("TableName");
-					if(StringUtil.aR((string)tableName))
+					if(StringUtil.aR(tableName))
 					{
 						tableName = table;
 					}
@@ -796,7 +796,7 @@ namespace Asn1Codec
 				if (!is_hidden && use_normalization)
 				{
 					var normal_or_not = item.GetAttr("Normalized");
-					if (!(StringUtil.aR((string)normal_or_not) || StringUtil.rg((string)normal_or_not, true)))
+					if (!(StringUtil.aR(normal_or_not) || StringUtil.rg(normal_or_not, true)))
 					{
 						is_hidden = true;
 					}
@@ -812,11 +812,11 @@ namespace Asn1Codec
                 {
                     if (columnName != null)
                     {
-                        columnName = MelmeTro.unauth_rst.NormalizeName<string>((string)columnName, 813, 891);
+                        columnName = MelmeTro.unauth_rst.NormalizeName<string>(columnName, 813, 891);
                     }
                     if (tableName != null)
                     {
-                        tableName = MelmeTro.unauth_rst.NormalizeName<string>((string)tableName, 679, 753);
+                        tableName = MelmeTro.unauth_rst.NormalizeName<string>(tableName, 679, 753);
                     }
                 }
 
@@ -860,7 +860,7 @@ namespace Asn1Codec
 
 				if(is_hidden)
 				{
-					var c = SqlMetadataHelper.BuildColumnInfo(theCatalog as string, 
+					var c = SqlMetadataHelper.BuildColumnInfo(theCatalog, 
 						      theSchema,
 						      table,
 						      columnName,
@@ -869,32 +869,32 @@ namespace Asn1Codec
 						      rsbiType as string,
 						      is_key,
 						      is_readonly,
-						      is_nullable as string,
+						      is_nullable,
 						      my_descr, 
-						      my_props as string,
+						      my_props,
 						      scale as string,
 						      is_dbgenenerated, 
 						      is_owned_by_db, 
 						      is_hidden, 
 						      is_autoincrement, 
-						      my_refs as string,
+						      my_refs,
 						      extraOps);
 					cc_hidden.Add(c);
 				}
 				else
 				{
 					var c2 = SqlMetadataHelper.BuildColumnInfo(theCatalog,
-					          theSchema as string,
+					          theSchema,
 					          table,
-					          columnName as string,
+					          columnName,
 					          size as string, 
 					          cnt++,
 					          rsbiType as string, 
 					          is_key, 
 					          is_readonly,
-					          is_nullable as string,
-					          my_descr as string, 
-					          my_props as string, 
+					          is_nullable,
+					          my_descr, 
+					          my_props, 
 					          scale as string,
 					          is_dbgenenerated, 
 					          is_owned_by_db, 
@@ -906,7 +906,7 @@ namespace Asn1Codec
 				}
 			}
 
-			using(var m = ((TypedList<ColumnInfo>)cc_hidden).GetTypedEnumerator())
+			using(var m = cc_hidden.GetTypedEnumerator())
 			{
 				while(m.MoveNext())
 				{
@@ -935,7 +935,7 @@ namespace Asn1Codec
 				}
 			}
 
-			return (ColumnInfo[])cc.ToArrayOf(typeof(ColumnInfo));
+			return cc.ToArrayOf(typeof(ColumnInfo));
 		}
 
 		/// <summary>
@@ -1045,8 +1045,8 @@ namespace Asn1Codec
 
 						bool is_hidden = StringUtil.rg(i.GetAttr("IsHidden"), false);
 
-						var filter_catalog = catalog == null || !(thisCatName as string != null) || ByteConverter.EqualsOrdinalIgnoreCase(catalog, (String)thisCatName);
-						var filter_schema = schema == null || !(thisSchName is string) || ByteConverter.EqualsOrdinalIgnoreCase(schema, (String)thisSchName);
+						var filter_catalog = catalog == null || !(thisCatName != null) || ByteConverter.EqualsOrdinalIgnoreCase(catalog, thisCatName);
+						var filter_schema = schema == null || !(thisSchName is string) || ByteConverter.EqualsOrdinalIgnoreCase(schema, thisSchName);
 					
 						if (filter_catalog && filter_schema)
 						{
@@ -1056,8 +1056,8 @@ namespace Asn1Codec
 							var get_deleted_supported = StringUtil.rg(i.GetAttr("SupportGetDeleted"), true);
 							if (get_deleted_supported)
 							{
-								var sp = StringUtil.Rl(thisTbName as string);
-								if (uiInputBox_rst.HasKey<Hashtable, object>(localProps, sp as string, 480, 479))
+								var sp = StringUtil.Rl(thisTbName);
+								if (uiInputBox_rst.HasKey<Hashtable, object>(localProps, sp, 480, 479))
 								{
 									get_deleted_supported = false;
 								}
@@ -1066,12 +1066,12 @@ namespace Asn1Codec
 							// in the case where the prop isn't explicitely false, then go with true
 							extraOps.Put(infoModal_rst.GetPathPart<string>("SupportGetDeleted", 991, 1000), get_deleted_supported ? "true" : "false");
 
-							props.Add(new TableInfo(GetCatalogOrDefault( thisCatName), GetSchemaOrDefault(thisSchName),(String)thisTbName, typeString, null, (String)thisDescription, is_hidden, extraOps));
+							props.Add(new TableInfo(GetCatalogOrDefault( thisCatName), GetSchemaOrDefault(thisSchName),thisTbName, typeString, null, thisDescription, is_hidden, extraOps));
 						}
 					}
 				}
 
-				return (TableInfo[])props.ToArrayOf(typeof(TableInfo));
+				return props.ToArrayOf(typeof(TableInfo));
 			}
 			return null;
 		}
@@ -1089,15 +1089,15 @@ namespace Asn1Codec
 			var @file = "sys_tables.rsd";
 			var rsdFilePresent = StringUtil.P(connection.UG(), @file);
 
-			if (new FileItem((string)rsdFilePresent).IsAccessible() || GetSchemaCache().a(@file))
+			if (new FileItem(rsdFilePresent).IsAccessible() || GetSchemaCache().a(@file))
 			{
-				var statementTree = ((SqlParser)sql).GetCreateTable();
+				var statementTree = sql.GetCreateTable();
 
 				var tablePropsHash = new ObjectHashtable();
-				tablePropsHash.Put("table", ((SqlCreateTableStatement)statementTree).GetTableName());
-				tablePropsHash.Put("query", ((SqlParser)sql).GetOriginal());
+				tablePropsHash.Put("table", statementTree.GetTableName());
+				tablePropsHash.Put("query", sql.GetOriginal());
 
-				TransformIntoAttributes(tablePropsHash, ((SqlCreateTableStatement)statementTree).GetColumnDefinitions(), false);
+				TransformIntoAttributes(tablePropsHash, statementTree.GetColumnDefinitions(), false);
 
 				// Check first whether the configuration supports the (CREATE TABLE) statement.
 				// Otherwise the methods declared in 'sys_tables.rsd' decide.
@@ -1117,8 +1117,8 @@ namespace Asn1Codec
 
 				if (!supports_this_method)
 				{
-					var tableInfo = (MelmeTro.MIRORELItem)GetResultsWithInfo(@file, true).Get(0);
-					var supports_any_native_methods = tableInfo.GetAttr("info:methods") as string;
+					var tableInfo = GetResultsWithInfo(@file, true).Get(0);
+					var supports_any_native_methods = tableInfo.GetAttr("info:methods");
 
 					if (!(supports_any_native_methods != null && DsaSubjectKey.ContainsText<string, string>(infoModal_rst.GetPathPart<string>(supports_any_native_methods, 127, 72), "post", 1014, 913)))
 					{
@@ -1126,11 +1126,11 @@ namespace Asn1Codec
 					}
 
 
-					var catalogAndSomething = connection.d(null, null, ((SqlCreateTableStatement)statementTree).GetTableName());
+					var catalogAndSomething = connection.d(null, null, statementTree.GetTableName());
 
-					if (((TableInfoCollection)catalogAndSomething).Count() > 0)
+					if (catalogAndSomething.Count() > 0)
 					{
-						if (((SqlCreateTableStatement)statementTree).GetCreateIfNotExists())
+						if (statementTree.GetCreateIfNotExists())
 						{
 							// Since the opertion is create if not exists and its already true just pretend that 
 							// the operation was successful.
@@ -1138,12 +1138,12 @@ namespace Asn1Codec
 						}
 						else
 						{
-							throw ErrorFactory2.Y("ExecuteException", "The table [{0}] already exists.", new object[] { ((SqlCreateTableStatement)statementTree).GetTableName() });
+							throw ErrorFactory2.Y("ExecuteException", "The table [{0}] already exists.", new object[] { statementTree.GetTableName() });
 						}
 					}
 				}
 
-				this.ExecuteCore(new SQLQuery((SqlParser)sql, 1), null, 0, @file, tablePropsHash, 1, LookupMode.b);
+				this.ExecuteCore(new SQLQuery(sql, 1), null, 0, @file, tablePropsHash, 1, LookupMode.b);
 
 				return new EmptyResultSet(0);
 			}
@@ -1164,13 +1164,13 @@ namespace Asn1Codec
 			var @file = "sys_tables.rsd";
 			var defaultName = StringUtil.P(connection.UG(), @file);
 
-			if (new FileItem((string)defaultName).IsAccessible() || GetSchemaCache().a(@file))
+			if (new FileItem(defaultName).IsAccessible() || GetSchemaCache().a(@file))
 			{
-				var statementTree = ((SqlParser)sql).GetDrop();
+				var statementTree = sql.GetDrop();
 
 				var tablePropsHash = new ObjectHashtable();
-				tablePropsHash.Put("table", ((SqlDropStatement)statementTree).GetTableName());
-				tablePropsHash.Put("query", ((SqlParser)sql).GetOriginal());
+				tablePropsHash.Put("table", statementTree.GetTableName());
+				tablePropsHash.Put("query", sql.GetOriginal());
 
 				
 				// Check first whether the configuration supports the (DROP TABLE) statement.
@@ -1191,23 +1191,23 @@ namespace Asn1Codec
 
 				if (!supports_this_method)
 				{
-					var tableInfo = (MelmeTro.MIRORELItem)GetResultsWithInfo(@file, true).Get(0);
+					var tableInfo = GetResultsWithInfo(@file, true).Get(0);
 					var supports_any_native_methods = tableInfo.GetAttr("info:methods");
 
-					if (!(supports_any_native_methods is string && DsaSubjectKey.ContainsText<string, string>(infoModal_rst.GetPathPart<string>((string)supports_any_native_methods, 325, 370), "delete", 975, 936)))
+					if (!(supports_any_native_methods is string && DsaSubjectKey.ContainsText<string, string>(infoModal_rst.GetPathPart<string>(supports_any_native_methods, 325, 370), "delete", 975, 936)))
 					{
 						throw ErrorFactory2.Y("ExecuteException", "The query cannot be executed: [DROP TABLE] is not supported.", new object[0]);
 					}
 
 
-					var droppedTable = ((SqlDropStatement)statementTree).GetTable();
-					var catalogAndSomething = connection.d(((SqlTable)droppedTable).GetCatalog(),
-					                                        ((SqlTable)droppedTable).GetSchema(),
-					                                        ((SqlTable)droppedTable).GetName());
+					var droppedTable = statementTree.GetTable();
+					var catalogAndSomething = connection.d(droppedTable.GetCatalog(),
+					                                        droppedTable.GetSchema(),
+					                                        droppedTable.GetName());
 
-					if (((TableInfoCollection)catalogAndSomething).Count() <= 0)
+					if (catalogAndSomething.Count() <= 0)
 					{
-						if (((SqlDropStatement)statementTree).GetDropIfExist())
+						if (statementTree.GetDropIfExist())
 						{
 							// Since the opertion is drop if exists and its already true just pretend that 
 							// the operation was successful.
@@ -1215,13 +1215,13 @@ namespace Asn1Codec
 						}
 						else
 						{
-							throw ErrorFactory2.Y("ExecuteException", "The table [{0}] does not exist.", new object[] { ((SqlDropStatement)statementTree).GetTableName() });
+							throw ErrorFactory2.Y("ExecuteException", "The table [{0}] does not exist.", new object[] { statementTree.GetTableName() });
 						}
 					}
 
 				}
 
-				this.ExecuteCore(new SQLQuery((SqlParser)sql, 1), null, 0, @file, tablePropsHash, 3, LookupMode.b);
+				this.ExecuteCore(new SQLQuery(sql, 1), null, 0, @file, tablePropsHash, 3, LookupMode.b);
 
 				return new EmptyResultSet(0);
 			}
@@ -1242,16 +1242,16 @@ namespace Asn1Codec
 			var @file = "sys_tables.rsd";
 			var test_still = StringUtil.P(connection.UG(), @file);
 
-			if (new FileItem((string)test_still).IsAccessible() || GetSchemaCache().a(@file))
+			if (new FileItem(test_still).IsAccessible() || GetSchemaCache().a(@file))
 			{
-				var statementTree = ((SqlParser)sql).GetAlterTable();
+				var statementTree = sql.GetAlterTable();
 
 				var tablePropsHash = new ObjectHashtable();
-				tablePropsHash.Put("table", ((SqlAlterTableStatement)statementTree).GetTableName());
-				tablePropsHash.Put("query", ((SqlParser)sql).GetOriginal());
+				tablePropsHash.Put("table", statementTree.GetTableName());
+				tablePropsHash.Put("query", sql.GetOriginal());
 
 				
-				var alter_action = ((SqlAlterTableStatement)statementTree).GetAlterTableAction();
+				var alter_action = statementTree.GetAlterTableAction();
 
 				var alter_option = ((AlterTableAction)alter_action).GetAlterOption();
 
@@ -1290,23 +1290,23 @@ namespace Asn1Codec
 
 				if (!supports_this_method)
 				{
-					var tableInfo = (MelmeTro.MIRORELItem)GetResultsWithInfo(@file, true).Get(0);
+					var tableInfo = GetResultsWithInfo(@file, true).Get(0);
 					var supports_any_native_methods = tableInfo.GetAttr("info:methods");
 
-					if (!(supports_any_native_methods as string != null && DsaSubjectKey.ContainsText<string, string>(infoModal_rst.GetPathPart<string>((string)supports_any_native_methods, 438, 385), "merge", 341, 306)))
+					if (!(supports_any_native_methods != null && DsaSubjectKey.ContainsText<string, string>(infoModal_rst.GetPathPart<string>(supports_any_native_methods, 438, 385), "merge", 341, 306)))
 					{
 						throw ErrorFactory2.Y("ExecuteException", "The query cannot be executed: [ALTER TABLE] is not supported.", new object[0]);
 					}
 
 
-					var alteredTable = ((SqlAlterTableStatement)statementTree).GetTable();
-					var catalogAndSomething = connection.d(((SqlTable)alteredTable).GetCatalog(),
-					                                        ((SqlTable)alteredTable).GetSchema(),
-					                                        ((SqlTable)alteredTable).GetName());
+					var alteredTable = statementTree.GetTable();
+					var catalogAndSomething = connection.d(alteredTable.GetCatalog(),
+					                                        alteredTable.GetSchema(),
+					                                        alteredTable.GetName());
 
-					if (((TableInfoCollection)catalogAndSomething).Count() <= 0)
+					if (catalogAndSomething.Count() <= 0)
 					{
-						if (((SqlAlterTableStatement)statementTree).HasIfExists())
+						if (statementTree.HasIfExists())
 						{
 							// Since the opertion is alter if exists and its already true just pretend that 
 							// the operation was successful.
@@ -1314,13 +1314,13 @@ namespace Asn1Codec
 						}
 						else
 						{
-							throw ErrorFactory2.Y("ExecuteException", "The table [{0}] does not exist.", new object[] { ((SqlAlterTableStatement)statementTree).GetTableName() });
+							throw ErrorFactory2.Y("ExecuteException", "The table [{0}] does not exist.", new object[] { statementTree.GetTableName() });
 						}
 					}
 
 				}
 
-				this.ExecuteCore(new SQLQuery((SqlParser)sql, 1), null, 0, @file, tablePropsHash, 2, LookupMode.b);
+				this.ExecuteCore(new SQLQuery(sql, 1), null, 0, @file, tablePropsHash, 2, LookupMode.b);
 
 				return new EmptyResultSet(0);
 			}
@@ -1349,15 +1349,15 @@ namespace Asn1Codec
 					{
 						var i = itr.Current;
 
-						columnNameList.Add(((SqlColumnDefinition)i).ColumnName);
-						dataTypeList.Add(((SqlColumnDefinition)i).DataType);
+						columnNameList.Add(i.ColumnName);
+						dataTypeList.Add(i.DataType);
 
 						String rsbiType = null;
 						if (!is_dropping)
 						{
 							try
 							{
-								rsbiType = ((SqlColumnDefinition)i).GetDataTypeAsMIRORELType();
+								rsbiType = i.GetDataTypeAsMIRORELType();
 							}
 							catch(System.Exception e)
 							{
@@ -1367,12 +1367,12 @@ namespace Asn1Codec
 
 						MIRORELTypeList.Add(rsbiType);
 						
-						isKeyList.Add(((SqlColumnDefinition)i).IsKey ? "true" : "false");
-						columnSizeList.Add(((SqlColumnDefinition)i).ColumnSize);
-						scaleList.Add(((SqlColumnDefinition)i).Scale);
-						isNullableList.Add(((SqlColumnDefinition)i).IsNullable ? "true" : "false");
-						columnDefaultlList.Add(((SqlColumnDefinition)i).DefaultValue);
-						autoIncrementlList.Add(((SqlColumnDefinition)i).AutoIncrement);
+						isKeyList.Add(i.IsKey ? "true" : "false");
+						columnSizeList.Add(i.ColumnSize);
+						scaleList.Add(i.Scale);
+						isNullableList.Add(i.IsNullable ? "true" : "false");
+						columnDefaultlList.Add(i.DefaultValue);
+						autoIncrementlList.Add(i.AutoIncrement);
 					}
 				}
 
@@ -1392,12 +1392,12 @@ namespace Asn1Codec
 		private static ObjectHashtable TransformProps(MelmeTro.MIRORELItem item)
 		{
 			var ret = new ObjectHashtable();
-			var attrs = (String[])item.ListAttrs();
+			var attrs = item.ListAttrs();
 			foreach(var s in attrs)
 			{
 				if(item.GetAttr(s, 0) != null)
 				{
-					ret.Put(s as string, item.GetAttr(s, 0));
+					ret.Put(s, item.GetAttr(s, 0));
 				}
 			}
 			var fast = ret;
@@ -1431,7 +1431,7 @@ namespace Asn1Codec
                 var sz = StringUtil.gy(txt, true, ", ");
                 foreach (var s in sz)
                 {
-                   EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(toTa, MelmeTro.unauth_rst.NormalizeName<string>((string)s, 342, 256), 491, '\u01FD');
+                   EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(toTa, MelmeTro.unauth_rst.NormalizeName<string>(s, 342, 256), 491, '\u01FD');
                 }
 
                 if (ResultSetAdapter.ProbeState<ArrayList, object>(toTa, "GET", 378, 351))
@@ -1478,7 +1478,7 @@ namespace Asn1Codec
 
 			localName = GetNameSuffix(name);
 
-			return (String)((localName != null) ? infoModal_rst.GetPathPart<string>(localName, 611, 596) : (string)localName);
+			return ((localName != null) ? infoModal_rst.GetPathPart<string>(localName, 611, 596) : (string)localName);
 		}
 
 		private void CreateSchemaFile(string catalog, string schema, string table)
@@ -1569,23 +1569,23 @@ namespace Asn1Codec
                 connection.AR(StringUtil.cP(e), 0);
             }
 
-            for (int i = 0; i < ((TableInfo[])tablesList).Length; i++)
+            for (int i = 0; i < tablesList.Length; i++)
             {
                 var prop = tablesList[i];
 
-                if (StringUtil.rP("TABLE", ((TableInfo)prop).GetTableType()))
+                if (StringUtil.rP("TABLE", prop.GetTableType()))
                 {
-                    this.CreateSchemaFile(((TableInfo)prop).GetCatalogName(), ((TableInfo)prop).GetSchemaName(), ((TableInfo)prop).GetTableName());
+                    this.CreateSchemaFile(prop.GetCatalogName(), prop.GetSchemaName(), prop.GetTableName());
                 }
             }
 
-            for (int i = 0; i < ((TableInfo[])viewsList).Length; i++)
+            for (int i = 0; i < viewsList.Length; i++)
             {
                 var prop = viewsList[i];
 
-                if (StringUtil.rP("VIEW", ((TableInfo)prop).GetTableType()))
+                if (StringUtil.rP("VIEW", prop.GetTableType()))
                 {
-                    this.CreateSchemaFile(((TableInfo)prop).GetCatalogName(), ((TableInfo)prop).GetSchemaName(), ((TableInfo)prop).GetTableName());
+                    this.CreateSchemaFile(prop.GetCatalogName(), prop.GetSchemaName(), prop.GetTableName());
                 }
             }
         }

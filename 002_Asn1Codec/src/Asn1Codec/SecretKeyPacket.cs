@@ -92,7 +92,7 @@ namespace Asn1Codec
         public byte[] GetSecretMpi()
         {
             ((OpenPgpPacket)this).ReadPacket();
-            return (byte[])secretExponent.r();
+            return secretExponent.r();
         }
 
         public int GetLength()
@@ -110,7 +110,7 @@ namespace Asn1Codec
         public byte[] GetDivFlag()
         {
             ((OpenPgpPacket)this).ReadPacket();
-            return (byte[])keyMaterial.Primary.r();
+            return keyMaterial.Primary.r();
         }
 
         public int ClearState()
@@ -128,7 +128,7 @@ namespace Asn1Codec
         public byte[] StartReading()
         {
             ((OpenPgpPacket)this).ReadPacket();
-            return (byte[])secretValue.r();
+            return secretValue.r();
         }
 
         public int GetExponentLength()
@@ -814,7 +814,7 @@ namespace Asn1Codec
                 Builder.l("\r\n\t[Encrypted Data] len: ");
                 Builder.d(keyMaterial.Secondary.Q());
             }
-            return Builder.o() as string;
+            return Builder.o();
         }
     }
     /// <summary>

@@ -56,7 +56,7 @@ namespace Asn1Codec {
 		public string GetText() {
 			// Unlike the setters, getters do not wrap OpmlException, so any exception from the
 			// component reaches the caller unchanged.
-			IEnumerable piValue = (string)this.parentControl.IsWindowsPlatform();
+			IEnumerable piValue = this.parentControl.IsWindowsPlatform();
 			return (string)(piValue);
 		}
 
@@ -64,12 +64,12 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.SetOutputText(piValue);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
 		public byte[] GetBytes() {
-			object piValue = (byte[])this.parentControl.GetKeyBytes();
+			object piValue = this.parentControl.GetKeyBytes();
 			return (byte[])(piValue);
 		}
 
@@ -77,7 +77,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.SetKeyBytes(piValue);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.SetKeyBytes(BufferHelper.Slice(value, start, len));
 			} catch (OpmlException ex) {
-				throw new CryptoWrapperException(ex as OpmlException);
+				throw new CryptoWrapperException(ex);
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace Asn1Codec {
 				// charset first changes the key bytes produced from the same string.
 				this.parentControl.SetKeyBytes(TextBytes.GetBytes(value, this.parentControl.GetCharset()));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace Asn1Codec {
 				// empty ElGamalKeyMaterial.
 				this.parentControl.SetKeyMaterial(null);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.SetKeyMaterial(new ElGamalKeyMaterial());
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -155,7 +155,7 @@ namespace Asn1Codec {
 				// afterwards.
 				this.parentControl.GetInputStream().SetWBytes(piValue != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue, 634, 573) : null);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -163,7 +163,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().SetWBytes(BufferHelper.Slice(value, start, len));
 			} catch (OpmlException ex) {
-				throw new CryptoWrapperException(ex as OpmlException);
+				throw new CryptoWrapperException(ex);
 			}
 		}
 
@@ -173,7 +173,7 @@ namespace Asn1Codec {
 				// used in SetEncodedText, so the same text can give different bytes.
 				this.parentControl.GetInputStream().SetWBytes(BufferHelper.ToBytes(value));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -196,7 +196,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().SetQBytes(BufferHelper.Slice(value, start, len));
 			} catch (OpmlException ex) {
-				throw new CryptoWrapperException(ex as OpmlException);
+				throw new CryptoWrapperException(ex);
 			}
 		}
 
@@ -204,12 +204,12 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().SetQBytes(BufferHelper.ToBytes(value));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
 		public string GetOutboundLabel() {
-			IComparable piValue = (string)this.parentControl.GetInputStream().ExportPublicPem();
+			IComparable piValue = this.parentControl.GetInputStream().ExportPublicPem();
 			return (string)(piValue);
 		}
 		
@@ -217,14 +217,14 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().ImportPublicPem(piValue);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
 		public string GetOutboundName() {
 			// The getter returns the key's password while the matching setter imports a private
 			// PEM, so the two are not a round trip.
-			IEnumerable piValue = (string)this.parentControl.GetInputStream().GetPassword();
+			IEnumerable piValue = this.parentControl.GetInputStream().GetPassword();
 			return (string)(piValue);
 		}
 		
@@ -235,7 +235,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().ImportPrivatePem(piValue);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -250,7 +250,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().SetYBytes(piValue != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue, 104, 47) : null);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -258,7 +258,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().SetYBytes(BufferHelper.Slice(value, start, len));
 			} catch (OpmlException ex) {
-				throw new CryptoWrapperException(ex as OpmlException);
+				throw new CryptoWrapperException(ex);
 			}
 		}
 		
@@ -266,7 +266,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().SetYBytes(BufferHelper.ToBytes(piValue));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -279,7 +279,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().SetTBytes(piValue != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue, 643, 708) : null);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -287,7 +287,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().SetTBytes(BufferHelper.Slice(value, start, len));
 			} catch (OpmlException ex) {
-				throw new CryptoWrapperException(ex as OpmlException);
+				throw new CryptoWrapperException(ex);
 			}
 		}
 		
@@ -295,13 +295,13 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetInputStream().SetTBytes(BufferHelper.ToBytes(piValue));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
 		public string GetLastError() {
 			// This returns GetTimeout2 from the component despite the method name.
-			object piValue = (string)this.parentControl.GetTimeout2();
+			object piValue = this.parentControl.GetTimeout2();
 			return (string)(piValue);
 		}
 		
@@ -323,15 +323,15 @@ namespace Asn1Codec {
 		public bool IsConnected() {
 			// This reports the overwrite flag, which SetCompression also writes, so the two form a
 			// get/set pair.
-			bool piValue = (bool)this.parentControl.GetOverwrite();
-			return (bool)(piValue);
+			bool piValue = this.parentControl.GetOverwrite();
+			return piValue;
 		}
 		
 		public void SetCompression(bool piValue) {
 			try {
 				this.parentControl.SetOverwrite(piValue);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -341,7 +341,7 @@ namespace Asn1Codec {
 				// key.
 				this.parentControl.SetRecipientKey(null);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -349,7 +349,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.SetRecipientKey(new ElGamalKeyMaterial());
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -367,7 +367,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.SetRecipientKey(new ElGamalKeyMaterial(piValue != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue, 503, 432) : null, piValue1 != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue1, 532, 595) : null, piValue2 != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue2, 1013, 946) : null, piValue3 != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue3, 21, 82) : null));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -382,7 +382,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetWBytes(piValue != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue, 788, 851) : null);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -390,7 +390,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetWBytes(BufferHelper.Slice(value, start, len));
 			} catch (OpmlException ex) {
-				throw new CryptoWrapperException(ex as OpmlException);
+				throw new CryptoWrapperException(ex);
 			}
 		}
 
@@ -398,7 +398,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetWBytes(BufferHelper.ToBytes(piValue));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -411,7 +411,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetQBytes(piValue != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue, 297, 366) : null);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -419,7 +419,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetQBytes(BufferHelper.Slice(value, start, len));
 			} catch (OpmlException ex) {
-				throw new CryptoWrapperException(ex as OpmlException);
+				throw new CryptoWrapperException(ex);
 			}
 		}
 		
@@ -427,12 +427,12 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetQBytes(BufferHelper.ToBytes(piValue));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
 		public string GetInboundLabel() {
-			object piValue = (string)this.parentControl.GetRecipientKey().ExportPublicPem();
+			object piValue = this.parentControl.GetRecipientKey().ExportPublicPem();
 			return (string)(piValue);
 		}
 		
@@ -440,7 +440,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().ImportPublicPem(piValue);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -453,7 +453,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().ImportPrivatePem(piValue);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -466,7 +466,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetYBytes(piValue != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue, 659, 724) : null);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -474,7 +474,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetYBytes(BufferHelper.Slice(value, start, len));
 			} catch (OpmlException ex) {
-				throw new CryptoWrapperException(ex as OpmlException);
+				throw new CryptoWrapperException(ex);
 			}
 		}
 		
@@ -482,7 +482,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetYBytes(BufferHelper.ToBytes(piValue));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -495,7 +495,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetTBytes(piValue != null ? (byte[])EncryptingStream.CloneValue<Array>(piValue, 1016, 959) : null);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
@@ -503,7 +503,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetTBytes(BufferHelper.Slice(value, start, len));
 			} catch (OpmlException ex) {
-				throw new CryptoWrapperException(ex as OpmlException);
+				throw new CryptoWrapperException(ex);
 			}
 		}
 		
@@ -511,22 +511,22 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.GetRecipientKey().SetTBytes(BufferHelper.ToBytes(piValue));
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 		
 		public bool IsSecure() {
 			// This reads the close-input flag, which was set to false by default in the
 			// constructor.
-			bool piValue = (bool)this.parentControl.GetCloseInput();
-			return (bool)(piValue);
+			bool piValue = this.parentControl.GetCloseInput();
+			return piValue;
 		}
 		
 		public void SetSecure(bool piValue) {
 			try {
 				this.parentControl.SetCloseInput(piValue);
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -548,7 +548,7 @@ namespace Asn1Codec {
 				// the active key.
 				this.parentControl.GenerateKey();
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -558,7 +558,7 @@ namespace Asn1Codec {
 				// and Flush below encrypts it to the recipient key.
 				this.parentControl.EncryptMessage();
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -566,7 +566,7 @@ namespace Asn1Codec {
 			try {
 				this.parentControl.DecryptMessage();
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 
@@ -575,7 +575,7 @@ namespace Asn1Codec {
 				// Resets the component's state, not this wrapper's listener.
 				this.parentControl.Reset();
 			} catch (OpmlException v) {
-				throw new CryptoWrapperException(v as OpmlException);
+				throw new CryptoWrapperException(v);
 			}
 		}
 

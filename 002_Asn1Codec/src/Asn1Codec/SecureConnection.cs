@@ -158,7 +158,7 @@ public class SecureConnection : ConnectionHandle, IDisposable
 
     public string GetServerLabel()
     {
-        return (string)socket.GetLocalHost();
+        return socket.GetLocalHost();
     }
 
     public void SetServerName(string serverName)
@@ -256,7 +256,7 @@ public class SecureConnection : ConnectionHandle, IDisposable
     {
         try
         {
-            return (string)socket.QueryProperty(name);
+            return socket.QueryProperty(name);
         }
         catch (OpmlException ex)
         {

@@ -164,7 +164,7 @@ namespace Asn1Codec
 					// Dictionary uses the default ordinal comparer, so the lookup is
 					// case-sensitive after normalization. A missed lookup yields -1, which matches
 					// no case and falls through to the invalid-value throw below.
-					switch (EnumCache.ldi.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 710, 656) as string, out strSwitchVal) ? strSwitchVal : -1)
+					switch (EnumCache.ldi.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 710, 656), out strSwitchVal) ? strSwitchVal : -1)
 					{
 						case 0: SetAuthSchemeCode(0); return;
 						case 1: SetAuthSchemeCode(1); return;
@@ -295,19 +295,19 @@ namespace Asn1Codec
 				// order does not matter because the four names are distinct.
 				if (MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) is string)
 				{
-					if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) as string, "NONE", 385, 511))
+					if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7), "NONE", 385, 511))
 					{
 						SetFirewallType(0);
 					}
-					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) as string, "TUNNEL", 388, 506))
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7), "TUNNEL", 388, 506))
 					{
 						SetFirewallType(1);
 					}
-					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) as string, "SOCKS4", 58, 68))
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7), "SOCKS4", 58, 68))
 					{
 						SetFirewallType(2);
 					}
-					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7) as string, "SOCKS5", 1020, 898))
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 81, 7), "SOCKS5", 1020, 898))
 					{
 						SetFirewallType(3);
 					}
@@ -1077,7 +1077,7 @@ namespace Asn1Codec
 						EnumCache.ldj.Add("XMLBLOB", 17);
 					}
 					int strSwitchVal;
-					switch (EnumCache.ldj.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 307, 357) as string, out strSwitchVal) ? strSwitchVal : -1)
+					switch (EnumCache.ldj.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 307, 357), out strSwitchVal) ? strSwitchVal : -1)
 					{
 						case 0: SetKeyStoreType(0); return;
 						case 1: SetKeyStoreType(1); return;
@@ -1558,7 +1558,7 @@ namespace Asn1Codec
 						EnumCache.ldk.Add("XMLBLOB", 17);
 					}
 					int strSwitchVal;
-					switch (EnumCache.ldk.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 906, 988) as string, out strSwitchVal) ? strSwitchVal : -1)
+					switch (EnumCache.ldk.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 906, 988), out strSwitchVal) ? strSwitchVal : -1)
 					{
 						case 0: SetKeyStoreIndex(0); return;
 						case 1: SetKeyStoreIndex(1); return;
@@ -1898,7 +1898,7 @@ namespace Asn1Codec
 						EnumCache.ldl.Add("XMLBLOB", 17);
 					}
 					int strSwitchVal;
-					switch (EnumCache.ldl.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 345, 271) as string, out strSwitchVal) ? strSwitchVal : -1)
+					switch (EnumCache.ldl.TryGetValue(MelmeTro.unauth_rst.NormalizeName<string>(value, 345, 271), out strSwitchVal) ? strSwitchVal : -1)
 					{
 						case 0: SetKeyStoreFlagCode(0); return;
 						case 1: SetKeyStoreFlagCode(1); return;
@@ -2032,19 +2032,19 @@ namespace Asn1Codec
 				}
 				if (MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) is string)
 				{
-					if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) as string, "AUTOMATIC", 198, 184))
+					if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644), "AUTOMATIC", 198, 184))
 					{
 						SetSslMode(0);
 					}
-					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) as string, "IMPLICIT", 752, 654))
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644), "IMPLICIT", 752, 654))
 					{
 						SetSslMode(1);
 					}
-					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) as string, "EXPLICIT", 598, 552))
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644), "EXPLICIT", 598, 552))
 					{
 						SetSslMode(2);
 					}
-					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644) as string, "NONE", 1018, 900))
+					else if (MelmeTro.unauth_rst.StringsEqual<string, string>(MelmeTro.unauth_rst.NormalizeName<string>(value, 722, 644), "NONE", 1018, 900))
 					{
 						SetSslMode(3);
 					}
@@ -2104,7 +2104,7 @@ namespace Asn1Codec
 		public string GetLogEntry(string name) {
 			try {
 				var _ret = session.QueryProperty(name);
-				return _ret as string;
+				return _ret;
 			}
 			catch (OpmlException _e)
 			{
@@ -2118,7 +2118,7 @@ namespace Asn1Codec
 		public string SendCommand(string command) {
 			try {
 				var _ret = session.ParseInteger(command);
-				return (string)_ret;
+				return _ret;
 			}
 			catch (OpmlException _e)
 			{

@@ -131,7 +131,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] GetInputData()
 	{
-		return this.inputData.r() as byte[];
+		return this.inputData.r();
 	}
 
 	/// <summary>
@@ -148,7 +148,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] GetSignatureBuffer()
 	{
-		return (byte[])this.signature.r();
+		return this.signature.r();
 	}
 
 	public void SetSignatureBuffer(byte[] data)
@@ -158,7 +158,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] GetOutputBuffer()
 	{
-		return (byte[])this.output.r();
+		return this.output.r();
 	}
 
 	public void SetOutputBuffer(byte[] data)
@@ -178,7 +178,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] GetPayloadBuffer()
 	{
-		return (byte[])this.payload.r();
+		return this.payload.r();
 	}
 
 	public void SetPayloadBuffer(byte[] data)
@@ -189,7 +189,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] IsSecurityBypassed()
 	{
-		return (byte[])this.state.field3.r();
+		return this.state.field3.r();
 	}
 
 	public void CopyResultTo(ByteBuffer3 target)
@@ -200,7 +200,7 @@ public const int HashRipeMd160 = 9;
 
 	public string GetInputPath()
 	{
-		return (string)this.inputPath.o();
+		return this.inputPath.o();
 	}
 
 	public void SetInputPath(string path)
@@ -248,7 +248,7 @@ public const int HashRipeMd160 = 9;
 	{
 		ByteBuffer3 buffer = new ByteBuffer3();
 		SignatureCryptoHelper.AppendBase64(this.hmacKey.r(), this.hmacKey.Q(), buffer);
-		return (string)buffer.o();
+		return buffer.o();
 	}
 
 	/// <summary>
@@ -272,7 +272,7 @@ public const int HashRipeMd160 = 9;
 		}
 		try
 		{
-			EccParameters parameters = (EccParameters)this.state.field1.ExportCurveParameters(true);
+			EccParameters parameters = this.state.field1.ExportCurveParameters(true);
 			flag = (parameters.PointX != null && parameters.PointX.Length > 0);
 			if (flag)
 			{
@@ -293,7 +293,7 @@ public const int HashRipeMd160 = 9;
 		this.publicKeyText.l();
 		buffer.F(this.state.field1.GetPublicBlob(exportPrivate, keyAgreement));
 		SignatureCryptoHelper.AppendBase64(buffer.r(), buffer.Q(), this.publicKeyText);
-		return (string)this.publicKeyText.o();
+		return this.publicKeyText.o();
 	}
 
 	public void SetTlsSeed(string value)
@@ -376,7 +376,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] GetAlgorithmIdData()
 	{
-		return this.state.field7.r() as byte[];
+		return this.state.field7.r();
 	}
 
 	public void SetPartyUInfoData(byte[] data)
@@ -391,7 +391,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] GetPartyUInfoData()
 	{
-		return (byte[])this.partyUInfo.r();
+		return this.partyUInfo.r();
 	}
 
 	public void SetPartyVInfoData(byte[] data)
@@ -406,7 +406,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] GetPartyVInfoData()
 	{
-		return (byte[])this.partyVInfo.r();
+		return this.partyVInfo.r();
 	}
 
 	public void SetSuppPubInfoData(byte[] data)
@@ -421,7 +421,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] GetSuppPubInfoData()
 	{
-		return (byte[])this.state.field8.r();
+		return this.state.field8.r();
 	}
 
 	public void SetSuppPrivInfoData(byte[] data)
@@ -436,7 +436,7 @@ public const int HashRipeMd160 = 9;
 
 	public byte[] GetSuppPrivInfoData()
 	{
-		return (byte[])this.suppPrivInfo.r();
+		return this.suppPrivInfo.r();
 	}
 
 	public void SetKdfOptionalInfo(string value)
@@ -496,7 +496,7 @@ public const int HashRipeMd160 = 9;
 
 	public EcKeyMaterial GetKeyStore()
 	{
-		return (EcKeyMaterial)this.state.field2;
+		return this.state.field2;
 	}
 
 	public void SetKeyStore(EcKeyMaterial key)
@@ -506,7 +506,7 @@ public const int HashRipeMd160 = 9;
 
 	public EcKeyMaterial GetSignerKeyStore()
 	{
-		return (EcKeyMaterial)InputSource;
+		return InputSource;
 	}
 
 	public void SetSignerKeyStore(EcKeyMaterial key)
@@ -516,7 +516,7 @@ public const int HashRipeMd160 = 9;
 
 	public EcKeyMaterial GetRecipientKeyStore()
 	{
-		return (EcKeyMaterial)this.recipientKey;
+		return this.recipientKey;
 	}
 
 	public void SetRecipientKeyStore(EcKeyMaterial key)
@@ -541,7 +541,7 @@ public const int HashRipeMd160 = 9;
 
 	public CertificateHolder GetKeyCertificate()
 	{
-		return this.keyCertificate as CertificateHolder;
+		return this.keyCertificate;
 	}
 
 	public void SetSignerCertificate(CertificateHolder certificate)
@@ -551,7 +551,7 @@ public const int HashRipeMd160 = 9;
 
 	public CertificateHolder GetSignerCertificate()
 	{
-		return (CertificateHolder)this.state.field4;
+		return this.state.field4;
 	}
 
 	/// <summary>
@@ -767,7 +767,7 @@ public const int HashRipeMd160 = 9;
 																							{
 																								ByteBuffer3 buffer = new ByteBuffer3();
 																								this.CopyResultTo(buffer);
-																								result = (string)buffer.o();
+																								result = buffer.o();
 																								return result;
 																							}
 																							if (!config.i() && config.r("KDFOptionalInfo"))
@@ -879,7 +879,7 @@ public const int HashRipeMd160 = 9;
 		this.ApplyPendingCurve();
 		try
 		{
-			EccParameters parameters = (EccParameters)this.state.field1.ExportCurveParameters(true);
+			EccParameters parameters = this.state.field1.ExportCurveParameters(true);
 			this.state.field2.ImportParams(parameters);
 		}
 		catch (CryptographicException ex)
@@ -937,7 +937,7 @@ public const int HashRipeMd160 = 9;
 		{
 			if (this.state.count2 == 13)
 			{
-				value = this.state.field1.DeriveConcatKey(parameters, (byte[])this.state.field7.r(), (byte[])this.partyUInfo.r(), (byte[])this.partyVInfo.r(), (byte[])this.state.field8.r(), (byte[])this.suppPrivInfo.r());
+				value = this.state.field1.DeriveConcatKey(parameters, this.state.field7.r(), this.partyUInfo.r(), this.partyVInfo.r(), this.state.field8.r(), this.suppPrivInfo.r());
 			}
 			else
 			{
@@ -968,7 +968,7 @@ public const int HashRipeMd160 = 9;
 		try
 		{
 			EccParameters parameters = (EccParameters)CertificateKeyExtractor.v(certificate);
-			result = parameters as EccParameters;
+			result = parameters;
 		}
 		catch (System.Exception)
 		{
@@ -1333,10 +1333,10 @@ public const int HashRipeMd160 = 9;
 			this.state.field1.SetEncryptionAlgorithm(ScanPosition);
 			this.state.field1.SetHashAlgorithm(this.state.count3);
 			this.state.field1.SetPrfCounter(this.state.count5);
-			this.state.field1.SetSalt((byte[])this.kdfOptionalInfo.r());
-			this.state.field1.SetMacKey((byte[])this.hmacOptionalInfo.r());
-			this.state.field1.SetIv((byte[])this.iv.r());
-			System.Array value = this.state.field1.EncryptData((byte[])this.payload.r());
+			this.state.field1.SetSalt(this.kdfOptionalInfo.r());
+			this.state.field1.SetMacKey(this.hmacOptionalInfo.r());
+			this.state.field1.SetIv(this.iv.r());
+			System.Array value = this.state.field1.EncryptData(this.payload.r());
 			this.state.field3.F((byte[])value);
 		}
 		catch (CryptographicException ex)
@@ -1358,10 +1358,10 @@ public const int HashRipeMd160 = 9;
 			this.state.field1.SetEncryptionAlgorithm(ScanPosition);
 			this.state.field1.SetHashAlgorithm(this.state.count3);
 			this.state.field1.SetPrfCounter(this.state.count5);
-			this.state.field1.SetSalt((byte[])this.kdfOptionalInfo.r());
-			this.state.field1.SetMacKey((byte[])this.hmacOptionalInfo.r());
-			this.state.field1.SetIv((byte[])this.iv.r());
-			byte[] value = this.state.field1.DecryptData((byte[])this.payload.r()) as byte[];
+			this.state.field1.SetSalt(this.kdfOptionalInfo.r());
+			this.state.field1.SetMacKey(this.hmacOptionalInfo.r());
+			this.state.field1.SetIv(this.iv.r());
+			byte[] value = this.state.field1.DecryptData((byte[])this.payload.r());
 			this.state.field3.F(value);
 		}
 		catch (CryptographicException ex)

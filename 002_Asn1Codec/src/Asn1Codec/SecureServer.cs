@@ -201,7 +201,7 @@ namespace Asn1Codec
 
 		public void BeginConnection(object q)
 		{
-			ProxySocket hconnection = (ProxySocket) GetConnection(q);
+			ProxySocket hconnection = GetConnection(q);
 			hconnection.StartSslWithTimeout(((ScriptSession)hconnection).IsRunningOnMono());
 		}
 

@@ -22,7 +22,7 @@ namespace Asn1Codec {
             Release(false);
         }
         public SecHandle GetHandle() {
-            return handle as SecHandle;
+            return handle;
         }
         public void Dispose() {
             Release(true);

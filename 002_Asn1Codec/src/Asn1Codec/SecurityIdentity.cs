@@ -140,18 +140,18 @@ namespace Asn1Codec
                     {
                         int offset = 0;
                         string sid = "S";
-                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", value[offset++], 'Ø', 'Ñ') as string;
-                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", value[7], 'Ɵ', 'Ɩ') as string;
+                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", value[offset++], 'Ø', 'Ñ');
+                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", value[7], 'Ɵ', 'Ɩ');
                         // Only the last authority byte is kept and shown as its own field;
                         // the sub-authority count byte is not shown.
                         offset += 7;
                         sid = MessageFormatter2.Concat<object, object, object>(sid, "-", BufferHelper.ReadUInt32(value, offset, 4), 'ϒ', 'ϛ') as string;
                         offset += 4;
-                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", BufferHelper.ReadUInt32(value, offset, 4), 'ŏ', 'ņ') as string;
+                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", BufferHelper.ReadUInt32(value, offset, 4), 'ŏ', 'ņ');
                         offset += 4;
-                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", BufferHelper.ReadUInt32(value, offset, 4), 'ġ', 'Ĩ') as string;
+                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", BufferHelper.ReadUInt32(value, offset, 4), 'ġ', 'Ĩ');
                         offset += 4;
-                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", BufferHelper.ReadUInt32(value, offset, 4), '*', '#') as string;
+                        sid = MessageFormatter2.Concat<object, object, object>(sid, "-", BufferHelper.ReadUInt32(value, offset, 4), '*', '#');
                         offset += 4;
                         sid = string.Concat(sid, "-", BufferHelper.ReadUInt32(value, offset, 4));
                         result = state.Owner.EncodeText(sid);

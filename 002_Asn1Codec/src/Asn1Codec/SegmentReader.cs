@@ -30,7 +30,7 @@ namespace Asn1Codec
                 if (this.position == -1)
                     this.position = ValueHelper.MeasureStringLength<string>(segment.y, 929, 948);
 
-                result = BufferHelper.o(segment.y, segment.a, this.position) as string;
+                result = BufferHelper.o(segment.y, segment.a, this.position);
             }
             else
                 result = "";

@@ -40,7 +40,7 @@ namespace Asn1Codec
 		public SelectElement(PathNode2 node)
 		{
 			mNode = node;
-			ArrayListEnumerator attributes = (ArrayListEnumerator)mNode.conditions.CreateCursor();
+			ArrayListEnumerator attributes = mNode.conditions.CreateCursor();
 			while (attributes.HasNext())
 			{
 				SettingEntry attribute = (SettingEntry)attributes.Next();
@@ -134,12 +134,12 @@ namespace Asn1Codec
 				int seperator = temp.IndexOf('.');
 				if (seperator != -1)
 				{
-					FeedElement item = context.CreateNamedItem(ByteConverter.Substring(temp, 0, seperator)) as FeedElement;
-					selectAttrVal = item.GetAttr(ByteConverter.SubstringFrom(temp, seperator + 1)) as string;
+					FeedElement item = context.CreateNamedItem(ByteConverter.Substring(temp, 0, seperator));
+					selectAttrVal = item.GetAttr(ByteConverter.SubstringFrom(temp, seperator + 1));
 				}
 				else
 				{
-					selectAttrVal = context.PeekResultItem().GetAttr(ByteConverter.SubstringFrom(temp, seperator + 1)) as string;
+					selectAttrVal = context.PeekResultItem().GetAttr(ByteConverter.SubstringFrom(temp, seperator + 1));
 				}
 			}
 			return selectAttrVal;

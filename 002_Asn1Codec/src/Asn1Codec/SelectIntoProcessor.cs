@@ -10,7 +10,7 @@ namespace Asn1Codec
         protected internal override void PrepareParser()
         {
             SqlSelectIntoStatement selectInto = Parser.GetSelectInto();
-            target.sourceTable = (SqlTable)selectInto.GetSelectIntoTable();
+            target.sourceTable = selectInto.GetSelectIntoTable();
             selectIntoDatabase = selectInto.GetSelectIntoDatabase();
             object location = selectIntoDatabase;
             object table = target.sourceTable;
@@ -37,8 +37,8 @@ namespace Asn1Codec
             bool invalid = !(parts is string[]) || !(((parts as string[]).Length == 2));
             if (!invalid)
             {
-                target.aliasName = ((parts as string[])[0] as string);
-                target.columnName = ((parts as string[])[1] as string);
+                target.aliasName = (parts as string[])[0];
+                target.columnName = (parts as string[])[1];
             }
             bool noTarget = StringUtil.aR(target.aliasName);
             if (!noTarget)
@@ -110,13 +110,13 @@ namespace Asn1Codec
             int i;
             for (i = 0; i < columns.Length; i++)
             {
-                ColumnInfo column = (ColumnInfo)(columns[i]);
+                ColumnInfo column = columns[i];
                 SqlColumnDefinition definition = new SqlColumnDefinition();
-                definition.ColumnName = (column as ColumnInfo).GetColumnAlias();
-                definition.ColumnSize = ColumnVisitor.ConcatToString<object, object>("", (object)(column as ColumnInfo).GetColumnSize(), 647, 715);
-                definition.Scale = ColumnVisitor.ConcatToString<object, object>("", (object)(column as ColumnInfo).GetScale(), 442, 502);
-                definition.DataType = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("", (column as ColumnInfo).GetDataTypeName(), 746, '˓');
-                definition.IsKey = (column as ColumnInfo).GetIsKey();
+                definition.ColumnName = column.GetColumnAlias();
+                definition.ColumnSize = ColumnVisitor.ConcatToString<object, object>("", (object)column.GetColumnSize(), 647, 715);
+                definition.Scale = ColumnVisitor.ConcatToString<object, object>("", (object)column.GetScale(), 442, 502);
+                definition.DataType = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("", column.GetDataTypeName(), 746, '˓');
+                definition.IsKey = column.GetIsKey();
                 ((definitions as SqlCollection<SqlColumnDefinition>)).Add(definition);
             }
             (builder as SqlBuilder).SetCreateColumns(definitions as SqlCollection<SqlColumnDefinition>);
@@ -136,7 +136,7 @@ namespace Asn1Codec
             int i;
             for (i = 0; i < columns.Length; i++)
             {
-                object column = (ColumnInfo)(columns[i]);
+                object column = columns[i];
                 ((values as SqlCollection<SqlColumn>)).Add(new SqlGeneralColumn((column as ColumnInfo).GetColumnAlias(), new SqlValueExpression("?")));
             }
             (builder as SqlBuilder).SetColumns(values as SqlCollection<SqlColumn>);
@@ -150,7 +150,7 @@ namespace Asn1Codec
             int i;
             for (i = 0; i < columns.Length; i++)
             {
-                object column = (ColumnInfo)(columns[i]);
+                object column = columns[i];
                 ((parameters as QueryParameterCollection)).Add(new QueryParameter((column as ColumnInfo).GetColumnAlias(), (column as ColumnInfo).GetDataType(), null));
             }
             return (parameters as QueryParameterCollection);
@@ -198,7 +198,7 @@ namespace Asn1Codec
         {
             if (!(url == null))
             {
-                string path = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(url, 654, 697);
+                string path = MelmeTro.includes.infoModal_rst.GetPathPart<string>(url, 654, 697);
                 int index = StringIndexer.N(path, "://", 210, 162);
                 if (index > -1)
                 {

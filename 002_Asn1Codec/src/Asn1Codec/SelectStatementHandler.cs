@@ -36,7 +36,7 @@ namespace Asn1Codec {
 			if (AppConfig.ConfigReader.GetConfigAsBoolean (EvdeFen.Sql.DbOptions.SupportsMultipleSchemas, false) && (!StringUtil.IsNullOrEmpty ((session as ResultSetWrapper).GetTable ().GetSchema ()))) {
 				// A dot goes between the catalog and the schema only when a catalog was written.
 				if (ValueHelper.MeasureStringLength<string> (tableName, 256, 277) > 0) {
-					tableName = (MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string> (tableName, ".", 937, '\u0390') as string);
+					tableName = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string> (tableName, ".", 937, '\u0390');
 				}
 
 				tableName = ParameterHandlerBase.ConcatStrings<string, string, string, string> (tableName, "[", (session as ResultSetWrapper).GetTable ().GetSchema (), "].", '\u03DC', 1013);

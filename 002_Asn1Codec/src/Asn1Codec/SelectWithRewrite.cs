@@ -32,15 +32,15 @@ namespace Asn1Codec
 
             // Without a wrapped active session, an empty column lookup is returned instead of
             // paged rows.
-            if (session as ResultSetWrapper == null)
+            if (session == null)
             {
                 return new ColumnLookup();
             }
 
-            var items = (session as ResultSetWrapper).GetItems();
+            var items = session.GetItems();
 
             // Pages over the items already held by the session instead of querying again.
-            return new PagedResultSet((items as TypedList<MIRORELItem>), Parser.GetStatement(), ConnectionContext, this);
+            return new PagedResultSet(items, Parser.GetStatement(), ConnectionContext, this);
         }
 
         public SelectWithRewrite()

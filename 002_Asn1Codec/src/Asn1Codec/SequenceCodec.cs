@@ -25,17 +25,17 @@ namespace Asn1Codec
 		{
 			var Yumm = new BerCodec();
 
-			Header.WriteTo((BerCodec)Yumm);
-			Body.WriteTo((BerCodec)Yumm);
+			Header.WriteTo(Yumm);
+			Body.WriteTo(Yumm);
 
 			// The footer is written only when its flag is set. On read, that flag is set only when
 			// a nested SEQUENCE follows Body.
 			if (Footer.IsEmptyAllowed())
 			{
-				Footer.WriteTo((BerCodec)Yumm);
+				Footer.WriteTo(Yumm);
 			}
 
-			((BerCodec)Yumm).SetIdentifier(expectedTag);
+			Yumm.SetIdentifier(expectedTag);
 
 			chew.WriteContentPart(Yumm.BuildContentPart());
 
@@ -123,14 +123,14 @@ namespace Asn1Codec
 		{
 			var Yumm = new BerCodec();
 
-			Header.WriteTo((BerCodec)Yumm);
-			Body.WriteTo((BerCodec)Yumm);
+			Header.WriteTo(Yumm);
+			Body.WriteTo(Yumm);
 			if (Footer.IsEmptyAllowed())
 			{
-				Footer.WriteTo((BerCodec)Yumm);
+				Footer.WriteTo(Yumm);
 			}
 
-			((BerCodec)Yumm).SetIdentifier(expectedTag);
+			Yumm.SetIdentifier(expectedTag);
 
 			chew.WriteContentPart(Yumm.BuildContentPart());
 

@@ -29,7 +29,7 @@ namespace MelmeTro.BeldeVio {
 	  else {
         d = ((Asn1Codec.OperationContext)(object)b).GetSource();
         f = ((Asn1Codec.RequestContext)d).GetOutputSettings().T;
-        g = new Asn1Codec.ProfileStore((object)f as string);
+        g = new Asn1Codec.ProfileStore(f as string);
         i = ((Asn1Codec.ProfileStore)g).GetProfileValue(AdminUsersKey);
         cq = (string)(i) != null && Asn1Codec.ValueHelper.MeasureStringLength<string>((object)i as string, 229, 240) > 0;
         if (cq) {

@@ -76,21 +76,21 @@ public class SessionClient2 : IPayloadSink, IDisposable
                 catch(OpmlException ex){ throw new AgentWrapperException(ex); }
         }
 
-        public string ReadUser() { return key.GetCurrentPartContent() as string; }
+        public string ReadUser() { return key.GetCurrentPartContent(); }
         public void SetUser(string value)
         {
                 try { key.SetCurrentContentId(value); }
                 catch(OpmlException ex){ throw new AgentWrapperException(ex); }
         }
 
-        public string ReadPassword() { return key.GetCurrentPartName() as string; }
+        public string ReadPassword() { return key.GetCurrentPartName(); }
         public void SetPassword(string value)
         {
                 try { key.ParseInteger(value); }
                 catch(OpmlException ex){ throw new AgentWrapperException(ex); }
         }
 
-        public byte[] ReadToken() { return key.GetCurrentPartBytes() as byte[]; }
+        public byte[] ReadToken() { return key.GetCurrentPartBytes(); }
         public void SetToken(byte[] value)
         {
                 try { key.SetCurrentPartBytes(value); }
@@ -172,7 +172,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
                 try { (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartList(),index,'¸',221)as TextAccumulator).SetValue(value); }
                 catch(OpmlException ex){ throw new AgentWrapperException(ex); }
         }
-        public string ReadName() { return key.GetCurrentPartValue() as string; }
+        public string ReadName() { return key.GetCurrentPartValue(); }
         public void SetName(string value)
         {
                 try { key.SetCurrentPartValue(value); }
@@ -228,7 +228,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         public string ReadItemText(int index)
         {
                 object part = FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'ª',207)as MimePart;
-                return (part as MimePart).GetDisposition() as string;
+                return (part as MimePart).GetDisposition();
         }
 
         public void SetItemText(int index, string value)

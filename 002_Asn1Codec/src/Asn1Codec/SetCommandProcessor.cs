@@ -22,7 +22,7 @@ namespace Asn1Codec
           string name = this.state.Node.GetBufferedText();
           string schema = null;
 
-          ArrayListEnumerator attributes = (ArrayListEnumerator)this.state.Node.conditions.CreateCursor();
+          ArrayListEnumerator attributes = this.state.Node.conditions.CreateCursor();
 
           while (attributes.HasNext())
           {
@@ -32,7 +32,7 @@ namespace Asn1Codec
 
               // Only "item" and "ns" are accepted. Any other attribute fails construction, so an
               // element with a misspelled attribute never runs.
-              if (MelmeTro.unauth_rst.StringsEqual<string, string>(name2 as string, "item", 320, 317))
+              if (MelmeTro.unauth_rst.StringsEqual<string, string>(name2, "item", 320, 317))
               {
                   item = (string)(object)val;
               }
@@ -113,7 +113,7 @@ namespace Asn1Codec
               string str = strArray[k];
 
               // Lines rejected by this check are skipped and produce no SetElement.
-              if (!StringUtil.aR((string)str))
+              if (!StringUtil.aR(str))
               {
                   int index = ResponseState.FindCharIndex<string>(str, '=', 'ǝ', 'ǡ');
 
@@ -125,8 +125,8 @@ namespace Asn1Codec
                   }
                   
                   // Only the first '=' splits name from value, so "a=b=c" assigns "b=c" to a.
-                  string op = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(ByteConverter.Substring(str, 0, (int)index), 477, 'ƿ');
-                  string val = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(ByteConverter.SubstringFrom(str, (int)index + 1), 131, 'á');
+                  string op = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(ByteConverter.Substring(str, 0, index), 477, 'ƿ');
+                  string val = MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(ByteConverter.SubstringFrom(str, index + 1), 131, 'á');
 
                   if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(val, "'''", 70, 110))
                   {

@@ -122,7 +122,7 @@ namespace Asn1Codec
 			for (int i = 0; i < node.conditions.GetCount(); i++)
 				WriteAttribute(stream, (SettingEntry)node.conditions.ReadAt(i));
 			WriteInt(stream, node.GetChildTotal());
-			for (PathNode2 child = (PathNode2)node.GetFirstChild(); child != null; child = (PathNode2)child.GetNextSibling())
+			for (PathNode2 child = node.GetFirstChild(); child != null; child = child.GetNextSibling())
 				WriteNode(stream, child);
 		}
 		private void WriteAttribute(OutputStream stream, SettingEntry entry)
@@ -275,7 +275,7 @@ namespace Asn1Codec
 				localName = ByteConverter.SubstringFrom(qualifiedName, index + 1);
 			}
 			RegisterNamespace(prefix, namespaceUri);
-			return (XmlName)parser.RegisterElement(qualifiedName, prefix, localName, namespaceUri);
+			return parser.RegisterElement(qualifiedName, prefix, localName, namespaceUri);
 		}
 		private void RegisterNamespace(string prefix, string namespaceUri)
 		{

@@ -132,7 +132,7 @@ namespace Asn1Codec
 
 			try
 			{
-				keys = (ObjectStack2)GetSettings(requestContext, this).P ( "settings:" + name );
+				keys = GetSettings(requestContext, this).P ( "settings:" + name );
 
 				foreach(object key in keys)
 					names.Add(((string)key).Substring(SettingsPrefix.Length+1));
@@ -231,7 +231,7 @@ namespace Asn1Codec
 		    try
 		    {
 			    // snapshot the last one
-			    lastSnapshot = (FeedElement)requestContext.CreateItem();
+			    lastSnapshot = requestContext.CreateItem();
 			    lastSnapshot.CopyFrom(record, false);
             }
             finally
@@ -280,7 +280,7 @@ namespace Asn1Codec
 			// snapshot of the call
 			FeedElement snapshot = lastSnapshot ;
 
-			return (snapshot as FeedElement);
+			return snapshot;
 		}
 
 		// ==============================================================================

@@ -64,7 +64,7 @@ namespace Asn1Codec
                         this.WriteRaw(0, this.signature.SignatureXml.o());
                     }
                 }
-                else if (eventType == 2 && ((NameMatchSet)this.GetWriter()).GetIgnoreCase())
+                else if (eventType == 2 && this.GetWriter().GetIgnoreCase())
                 {
                     this.signatureAppended = true;
                     this.ReportWarning("XPath found, appending signature element.");
@@ -106,7 +106,7 @@ namespace Asn1Codec
         {
             StringList names = new StringList();
             ByteBuffer3 document = new ByteBuffer3();
-            NameMatchSet matches = this.GetWriter() as NameMatchSet;
+            NameMatchSet matches = this.GetWriter();
             this.WriteSpan(40, 0);
             this.ApplyNamespaces(names);
             matches.CopyPrimaryTo(names);

@@ -404,7 +404,7 @@ namespace Asn1Codec
 		}
 		public static long GetStringLength(string j)
 		{
-			return (long)new FileNode(j).Size;
+			return new FileNode(j).Size;
 		}
 	}
 }

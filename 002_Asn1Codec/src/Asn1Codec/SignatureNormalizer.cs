@@ -78,7 +78,7 @@ namespace Asn1Codec
             StringList primaryValues = new StringList();
             StringList namespaceNames = new StringList();
             StringList namespacePrefixes = new StringList();
-            NameMatchSet matches = this.GetWriter() as NameMatchSet;
+            NameMatchSet matches = this.GetWriter();
             matches.CopySecondaryTo(secondaryNames);
             matches.CopyPrimaryTo(primaryNames);
             this.ApplyNamespaces(namespaceNames);

@@ -79,7 +79,7 @@ namespace Asn1Codec {
         }
         public EntryList UnhashedSubpackets() {
             this.ReadPacket();
-            return this.Children as EntryList;
+            return this.Children;
         }
         public byte[] MarkComplete() {
             this.ReadPacket();
@@ -470,7 +470,7 @@ namespace Asn1Codec {
             try {
                 int[] allowedTypes = new int[5];
                 byte[] header = new byte[2];
-                System.Security.Cryptography.HashAlgorithm hash = (System.Security.Cryptography.HashAlgorithm)CryptoHelper4.CreateHashAlgorithm(IsCritical());
+                System.Security.Cryptography.HashAlgorithm hash = CryptoHelper4.CreateHashAlgorithm(IsCritical());
                 if (target.GetTag() != 11) {
                     header[0] = 153;
                     CryptoHelper4.HashBlock(hash, header, 1);

@@ -38,11 +38,11 @@ namespace Asn1Codec
 		}
 		public EntryList ThrowPendingErrors()
 		{
-			return (EntryList)this.session.Reader.References;
+			return this.session.Reader.References;
 		}
 		public CertificateHolder GetSyncRoot()
 		{
-			return (CertificateHolder)this.Certificate;
+			return this.Certificate;
 		}
 		public void SetSignatureEvent(CertificateHolder ac)
 		{
@@ -50,7 +50,7 @@ namespace Asn1Codec
 		}
 		public CertificateHolder IsRunningOnMono()
 		{
-			return this.CertificateChain as CertificateHolder;
+			return this.CertificateChain;
 		}
 		public void SetReferenceEvent(CertificateHolder ac)
 		{
@@ -58,7 +58,7 @@ namespace Asn1Codec
 		}
 		public EntryList GetNameSegment()
 		{
-			return (EntryList)this.session.Options;
+			return this.session.Options;
 		}
 		public byte[] GetCurrentName2()
 		{
@@ -129,7 +129,7 @@ namespace Asn1Codec
 							{
 								if (ac.IsBare())
 								{
-									result = ColumnVisitor.ConcatToString<object, object>("", (object)base.SegmentCount, 417, 493) as string;
+									result = ColumnVisitor.ConcatToString<object, object>("", (object)base.SegmentCount, 417, 493);
 								}
 								else
 								{
@@ -141,7 +141,7 @@ namespace Asn1Codec
 							{
 								if (ac.MatchesName("SignerCertCount") && ac.IsBare())
 								{
-									result = ColumnVisitor.ConcatToString<object, object>("", (object)this.session.Reader.SignatureOutput.CertificateList.Count(), 30, 82) as string;
+									result = ColumnVisitor.ConcatToString<object, object>("", (object)this.session.Reader.SignatureOutput.CertificateList.Count(), 30, 82);
 								}
 								else
 								{
@@ -502,7 +502,7 @@ namespace Asn1Codec
 			// separately.
 			if (num == 0 || num == 1)
 			{
-				bool flag = this.HasContent((CertificateHolder)this.Certificate);
+				bool flag = this.HasContent(this.Certificate);
 				if (!flag)
 				{
 					throw new OpmlException(611, "Failed to parse certificate: KeyInfo does not contain X509Data or KeyValue.");
@@ -510,7 +510,7 @@ namespace Asn1Codec
 			}
 			if (num == 0)
 			{
-				rsaVerifier.SetSignerCertificate((CertificateHolder)this.Certificate);
+				rsaVerifier.SetSignerCertificate(this.Certificate);
 				rsaVerifier.SetSignature(value);
 				rsaVerifier.SetContent(array);
 				bool flag = rsaVerifier.VerifyHash();
@@ -523,7 +523,7 @@ namespace Asn1Codec
 			{
 				if (num == 1)
 				{
-					dsaVerifier.SetSignerCertificate((CertificateHolder)this.Certificate);
+					dsaVerifier.SetSignerCertificate(this.Certificate);
 					dsaVerifier.SetSignature(value);
 					dsaVerifier.SetDataBuffer(array);
 					bool flag = dsaVerifier.VerifySignature();

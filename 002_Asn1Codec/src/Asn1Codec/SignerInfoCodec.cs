@@ -46,23 +46,23 @@ namespace Asn1Codec
 				public override void WriteTo(BerCodec writer)
 				{
 						var content = new BerCodec();
-						Version.WriteTo(content as BerCodec);
-						SerialNumber.WriteTo(content as BerCodec);
-						Algorithm.WriteTo(content as BerCodec);
+						Version.WriteTo(content);
+						SerialNumber.WriteTo(content);
+						Algorithm.WriteTo(content);
 						if (CertificateAuthority.IsEmptyAllowed() == true)
 						{
 								CertificateAuthority.SetTagNumber(0xa0);
-								CertificateAuthority.WriteTo(content as BerCodec);
+								CertificateAuthority.WriteTo(content);
 						}
-						DigestAlgorithm.WriteTo(content as BerCodec);
-						SignatureParameters.WriteTo(content as BerCodec);
+						DigestAlgorithm.WriteTo(content);
+						SignatureParameters.WriteTo(content);
 						if (UsageFlag.IsEmptyAllowed() == true)
 						{
 								UsageFlag.SetTagNumber(0xa1);
-								UsageFlag.WriteTo(content as BerCodec);
+								UsageFlag.WriteTo(content);
 						}
-						(content as BerCodec).SetIdentifier(expectedTag);
-						writer.WriteContentPart((content as BerCodec).BuildContentPart());
+						content.SetIdentifier(expectedTag);
+						writer.WriteContentPart(content.BuildContentPart());
 				}
 
 				/// <summary>

@@ -21,10 +21,10 @@ namespace Asn1Codec
 								{
 										throw new OpmlException(222, "Type validation error in SignerInfos.");
 								}
-								((SignerInfoCodec)Items.PeekItem(index)).WriteTo(content as BerCodec);
+								((SignerInfoCodec)Items.PeekItem(index)).WriteTo(content);
 						}
-						(content as BerCodec).SetIdentifier(expectedTag);
-						writer.WriteContentPart((content as BerCodec).BuildContentPart());
+						content.SetIdentifier(expectedTag);
+						writer.WriteContentPart(content.BuildContentPart());
 				}
 
 				protected internal override BerReader CreateItem()

@@ -25,7 +25,7 @@ namespace Asn1Codec {
 		protected internal Node(object value, EvdeFen.Sql.ColumnInfo columnInfo) {
 			p		= new AesGcmCipher.AesGcmEncryptor.GcmEncryptState();
 			Value		= value;
-			p.N	= (columnInfo as EvdeFen.Sql.ColumnInfo);
+			p.N	= columnInfo;
 			kind	= NodeKind.Column;
 			p.k = new TypedList<Node>();
 
@@ -49,7 +49,7 @@ namespace Asn1Codec {
 	
 		public static Node Wrap(object value, EvdeFen.Sql.ColumnInfo columnInfo) {
 
-			return (new Node(value, columnInfo)) as Node;
+			return (new Node(value, columnInfo));
 
 		}
 
@@ -96,7 +96,7 @@ namespace Asn1Codec {
 	    
 	    public virtual Node GetChild(int index) {
 
-		return ((p.k.Get(index)) as Node);
+		return p.k.Get(index);
 	    }
 	    
 	    
@@ -127,7 +127,7 @@ namespace Asn1Codec {
 		}
 	
 		public EvdeFen.Sql.ColumnInfo GetColumnInfo() {
-	    	return (p.N) as EvdeFen.Sql.ColumnInfo;
+	    	return p.N;
 		}
 	
 		public virtual Node Clone() {
@@ -143,10 +143,10 @@ namespace Asn1Codec {
 		protected internal void CopyFrom(Node other) {
 		
 	    	Value	= other.Value;
-	    	p.N	= other.p.N as EvdeFen.Sql.ColumnInfo;
+	    	p.N	= other.p.N;
 	    	kind		= other.kind;
 	    	Value	= other.Value;
-	    	p.k	= (TypedList<Node>)other.p.k;
+	    	p.k	= other.p.k;
 		}
 
 	}
@@ -206,7 +206,7 @@ namespace Asn1Codec {
 		object child = this.Parent.Clone();
 		(child as Node).Value = index;
 
-		result =  (Node)(child as Node );
+		result =  (child as Node );
 		
 	    	}else {
 		

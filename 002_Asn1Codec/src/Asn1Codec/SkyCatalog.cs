@@ -60,12 +60,12 @@ namespace Asn1Codec {
 				(columns as TypedList<ColumnInfo>).SetAt(i, new ColumnInfo(i, (columns as TypedList<ColumnInfo>).Get(i)));
 
 			}
-    		return (ColumnInfo[])(columns as TypedList<ColumnInfo>).ToArray();
+    		return (columns as TypedList<ColumnInfo>).ToArray();
 	
 	}
 	private ColumnInfo[] ExpandNode(EvdeFen.Sql.SqlTable table, int index) {
 			
-			return (this.CollectColumns(new object[0], (this.BuildNode(table, index)) as Node));
+			return (this.CollectColumns(new object[0], this.BuildNode(table, index)));
 	}
 	
 	
@@ -86,7 +86,7 @@ namespace Asn1Codec {
     		int count = node.ChildCount();
 		for (int i = 0; i < count; i++) {
 	    		
-		    AddAll(columns as TypedList<ColumnInfo>, this.CollectColumns(nodePath as object[], ((node.GetChild(i)) as Node)));
+		    AddAll(columns as TypedList<ColumnInfo>, this.CollectColumns(nodePath as object[], node.GetChild(i)));
 		    
 		}
 		
@@ -99,7 +99,7 @@ namespace Asn1Codec {
 			
 		for (int i = 0; i < count; i++) {
 			
-		    AddAll(columns as TypedList<ColumnInfo>, this.CollectColumns(nodePath as object[], ((node.GetChild(i)) as Node)));
+		    AddAll(columns as TypedList<ColumnInfo>, this.CollectColumns(nodePath as object[], node.GetChild(i)));
 		    
 		}
 		
@@ -112,7 +112,7 @@ namespace Asn1Codec {
 
 	    }
 
-		return (ColumnInfo[])((columns as TypedList<ColumnInfo>).ToArray());
+		return (columns as TypedList<ColumnInfo>).ToArray();
 	}
 	
 	
@@ -205,7 +205,7 @@ namespace Asn1Codec {
 	    Clock.c(path, 0, extended as object[], 0, path.Length);
 	    (extended as object[])[(extended as object[]).Length - 1] = value;
 	    
-	    return (object[])(extended as object[]);
+	    return (extended as object[]);
 	}
 
 		private static void AddAll(TypedList<ColumnInfo> target, ColumnInfo[] source) {

@@ -179,10 +179,10 @@ namespace Asn1Codec {
 
         private static bool MatchIssuer(string certSubject, AlgorithmParser info, Hashtable X520Attributes, string[] issuer) {
             bool isMatching = false;
-            EntryList rdns = (EntryList)info.Header.ItemEncoder.Items;
+            EntryList rdns = info.Header.ItemEncoder.Items;
 
             for (int i = 0; i < rdns.GetCount(); i++) {
-                EntryList attributes = (EntryList)((RdnSequence)rdns.PeekItem(i)).Items;
+                EntryList attributes = ((RdnSequence)rdns.PeekItem(i)).Items;
                 bool unknownAttributes = attributes.GetCount() > 0;
                 for (int j = 0; j < attributes.GetCount(); j++) {
                     RelativeDistinguishedName attribute = (RelativeDistinguishedName)attributes.PeekItem(j);

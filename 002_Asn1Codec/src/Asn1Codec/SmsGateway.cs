@@ -230,7 +230,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				switch (unauth_rst.NormalizeName<string>(val, 433, 487) as string)
+				switch (unauth_rst.NormalizeName<string>(val, 433, 487))
 				{
 
 					case "NONE":
@@ -266,7 +266,7 @@ namespace Asn1Codec
 
 		public string GetProxyHost()
 		{
-			string returnValue = client.GetFirewallSettings().GetHost() as string;
+			string returnValue = client.GetFirewallSettings().GetHost();
 			return returnValue;
 		}
 
@@ -286,7 +286,7 @@ namespace Asn1Codec
 
 		public string GetProxyUser()
 		{
-			string returnValue = client.GetFirewallSettings().GetPassword2() as string;
+			string returnValue = client.GetFirewallSettings().GetPassword2();
 			return returnValue;
 		}
 
@@ -353,7 +353,7 @@ namespace Asn1Codec
 
 		public string GetSessionId()
 		{
-			string returnValue = client.GetLocalHost() as string;
+			string returnValue = client.GetLocalHost();
 			return returnValue;
 		}
 
@@ -373,7 +373,7 @@ namespace Asn1Codec
 
 		public string GetCertName()
 		{
-			string returnValue = client.r() as string;
+			string returnValue = client.r();
 			return returnValue;
 		}
 
@@ -393,7 +393,7 @@ namespace Asn1Codec
 
 		public string GetCertData()
 		{
-			string returnValue = client.Bx() as string;
+			string returnValue = client.Bx();
 			return returnValue;
 		}
 
@@ -467,7 +467,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				switch (unauth_rst.NormalizeName<string>(val, 183, 225) as string)
+				switch (unauth_rst.NormalizeName<string>(val, 183, 225))
 				{
 
 					case "MESSAGE_PRIORITY_LOW":
@@ -588,7 +588,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				switch (unauth_rst.NormalizeName<string>(val, 573, 619) as string)
+				switch (unauth_rst.NormalizeName<string>(val, 573, 619))
 				{
 
 					case "SMPP":
@@ -655,7 +655,7 @@ namespace Asn1Codec
 		public string GetRecipient(int messageTagIndex)
 		{
 			object str = FileAttachment.GetListItem<ArrayList>(client.Bu(), messageTagIndex, '\u0332', 855);
-			return ((SmsRecipient)str).g() as string;
+			return ((SmsRecipient)str).g();
 		}
 
 		public void SetRecipient(int messageTagIndex, string val)
@@ -694,7 +694,7 @@ namespace Asn1Codec
 
 		public string GetMessageText()
 		{
-			string returnValue = client.BT() as string;
+			string returnValue = client.BT();
 			return returnValue;
 		}
 
@@ -714,7 +714,7 @@ namespace Asn1Codec
 
 		public string GetMessageBody()
 		{
-			string returnValue = client.BN() as string;
+			string returnValue = client.BN();
 			return returnValue;
 		}
 
@@ -819,7 +819,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				switch (unauth_rst.NormalizeName<string>(val, 340, 258) as string)
+				switch (unauth_rst.NormalizeName<string>(val, 340, 258))
 				{
 
 					case "SERVICE_DEFAULT":
@@ -895,7 +895,7 @@ namespace Asn1Codec
 		public string GetServiceHost()
 		{
 
-			string returnValue = client.u() as string;
+			string returnValue = client.u();
 			return returnValue;
 
 		}
@@ -980,7 +980,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				switch (unauth_rst.NormalizeName<string>(val, 769, 855) as string)
+				switch (unauth_rst.NormalizeName<string>(val, 769, 855))
 				{
 
 					case "VERSION_50":
@@ -1222,7 +1222,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertEffectiveDate()
 		{
-			string returnValue = client.GetClientCertificate().Wc() as string;
+			string returnValue = client.GetClientCertificate().Wc();
 			return returnValue;
 		}
 
@@ -1283,7 +1283,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertExtendedKeyUsage()
 		{
-			string returnValue = client.GetClientCertificate().WB() as string;
+			string returnValue = client.GetClientCertificate().WB();
 			return returnValue;
 		}
 
@@ -1303,19 +1303,19 @@ namespace Asn1Codec
 
 		public string GetKeyCertFingerprint()
 		{
-			string returnValue = client.GetClientCertificate().Tg() as string;
+			string returnValue = client.GetClientCertificate().Tg();
 			return returnValue;
 		}
 
 		public string GetKeyCertIssuer()
 		{
-			string returnValue = client.GetClientCertificate().WP() as string;
+			string returnValue = client.GetClientCertificate().WP();
 			return returnValue;
 		}
 
 		public string GetKeyCertPrivateKey()
 		{
-			string returnValue = client.GetClientCertificate().TQ() as string;
+			string returnValue = client.GetClientCertificate().TQ();
 			return returnValue;
 		}
 
@@ -1327,13 +1327,13 @@ namespace Asn1Codec
 
 		public string GetKeyCertPrivateKeyContainer()
 		{
-			string returnValue = client.GetClientCertificate().WF() as string;
+			string returnValue = client.GetClientCertificate().WF();
 			return returnValue;
 		}
 
 		public string GetKeyCertPublicKey()
 		{
-			string returnValue = client.GetClientCertificate().TW() as string;
+			string returnValue = client.GetClientCertificate().TW();
 			return returnValue;
 		}
 
@@ -1371,7 +1371,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertSignatureAlgorithm()
 		{
-			string returnValue = client.GetClientCertificate().Tc() as string;
+			string returnValue = client.GetClientCertificate().Tc();
 			return returnValue;
 		}
 
@@ -1425,7 +1425,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertStorePassword()
 		{
-			string returnValue = client.GetClientCertificate().o() as string;
+			string returnValue = client.GetClientCertificate().o();
 			return returnValue;
 		}
 
@@ -1571,7 +1571,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				switch (unauth_rst.NormalizeName<string>(val, 767, 681) as string)
+				switch (unauth_rst.NormalizeName<string>(val, 767, 681))
 				{
 
 					case "USER":
@@ -1663,7 +1663,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertSubject()
 		{
-			string returnValue = client.GetClientCertificate().Wx() as string;
+			string returnValue = client.GetClientCertificate().Wx();
 			return returnValue;
 		}
 
@@ -1683,13 +1683,13 @@ namespace Asn1Codec
 
 		public string GetKeyCertSubjectAltNames()
 		{
-			string returnValue = client.GetClientCertificate().WT() as string;
+			string returnValue = client.GetClientCertificate().WT();
 			return returnValue;
 		}
 
 		public string GetKeyCertThumbprintMd5()
 		{
-			string returnValue = client.GetClientCertificate().TE() as string;
+			string returnValue = client.GetClientCertificate().TE();
 			return returnValue;
 		}
 
@@ -1701,13 +1701,13 @@ namespace Asn1Codec
 
 		public string GetKeyCertThumbprintSha256()
 		{
-			string returnValue = client.GetClientCertificate().To() as string;
+			string returnValue = client.GetClientCertificate().To();
 			return returnValue;
 		}
 
 		public string GetKeyCertUsage()
 		{
-			string returnValue = client.GetClientCertificate().Tr() as string;
+			string returnValue = client.GetClientCertificate().Tr();
 			return returnValue;
 		}
 
@@ -1747,7 +1747,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertVersion()
 		{
-			string returnValue = client.GetClientCertificate().Tu() as string;
+			string returnValue = client.GetClientCertificate().Tu();
 			return returnValue;
 		}
 
@@ -1963,7 +1963,7 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertEffectiveDate()
 		{
-			string returnValue = client.GetOwner().Wc() as string;
+			string returnValue = client.GetOwner().Wc();
 			return returnValue;
 		}
 
@@ -2024,7 +2024,7 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertExtendedKeyUsage()
 		{
-			string returnValue = client.GetOwner().WB() as string;
+			string returnValue = client.GetOwner().WB();
 			return returnValue;
 		}
 
@@ -2044,19 +2044,19 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertFingerprint()
 		{
-			string returnValue = client.GetOwner().Tg() as string;
+			string returnValue = client.GetOwner().Tg();
 			return returnValue;
 		}
 
 		public string GetAcceptedCertIssuer()
 		{
-			string returnValue = client.GetOwner().WP() as string;
+			string returnValue = client.GetOwner().WP();
 			return returnValue;
 		}
 
 		public string GetAcceptedCertPrivateKey()
 		{
-			string returnValue = client.GetOwner().TQ() as string;
+			string returnValue = client.GetOwner().TQ();
 			return returnValue;
 		}
 
@@ -2068,19 +2068,19 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertPrivateKeyContainer()
 		{
-			string returnValue = client.GetOwner().WF() as string;
+			string returnValue = client.GetOwner().WF();
 			return returnValue;
 		}
 
 		public string GetAcceptedCertPublicKey()
 		{
-			string returnValue = client.GetOwner().TW() as string;
+			string returnValue = client.GetOwner().TW();
 			return returnValue;
 		}
 
 		public string GetAcceptedCertPublicKeyAlgorithm()
 		{
-			string returnValue = client.GetOwner().TB() as string;
+			string returnValue = client.GetOwner().TB();
 			return returnValue;
 		}
 
@@ -2106,7 +2106,7 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertSerialNumber()
 		{
-			string returnValue = client.GetOwner().Ta() as string;
+			string returnValue = client.GetOwner().Ta();
 			return returnValue;
 		}
 
@@ -2166,7 +2166,7 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertStorePassword()
 		{
-			string returnValue = client.GetOwner().o() as string;
+			string returnValue = client.GetOwner().o();
 			return returnValue;
 		}
 
@@ -2311,7 +2311,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				switch (unauth_rst.NormalizeName<string>(val, 474, 396) as string)
+				switch (unauth_rst.NormalizeName<string>(val, 474, 396))
 				{
 
 					case "USER":
@@ -2403,7 +2403,7 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertSubject()
 		{
-			string returnValue = client.GetOwner().Wx() as string;
+			string returnValue = client.GetOwner().Wx();
 			return returnValue;
 		}
 
@@ -2423,13 +2423,13 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertSubjectAltNames()
 		{
-			string returnValue = client.GetOwner().WT() as string;
+			string returnValue = client.GetOwner().WT();
 			return returnValue;
 		}
 
 		public string GetAcceptedCertThumbprintMd5()
 		{
-			string returnValue = client.GetOwner().TE() as string;
+			string returnValue = client.GetOwner().TE();
 			return returnValue;
 		}
 
@@ -2441,13 +2441,13 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertThumbprintSha256()
 		{
-			string returnValue = client.GetOwner().To() as string;
+			string returnValue = client.GetOwner().To();
 			return returnValue;
 		}
 
 		public string GetAcceptedCertUsage()
 		{
-			string returnValue = client.GetOwner().Tr() as string;
+			string returnValue = client.GetOwner().Tr();
 			return returnValue;
 		}
 
@@ -2487,7 +2487,7 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertVersion()
 		{
-			string returnValue = client.GetOwner().Tu() as string;
+			string returnValue = client.GetOwner().Tu();
 			return returnValue;
 		}
 
@@ -2515,7 +2515,7 @@ namespace Asn1Codec
 
 		public string GetServerCertEffectiveDate()
 		{
-			string returnValue = client.GetCachedSslCertificate().Wc() as string;
+			string returnValue = client.GetCachedSslCertificate().Wc();
 			return returnValue;
 		}
 
@@ -2576,7 +2576,7 @@ namespace Asn1Codec
 
 		public string GetServerCertExtendedKeyUsage()
 		{
-			string returnValue = client.GetCachedSslCertificate().WB() as string;
+			string returnValue = client.GetCachedSslCertificate().WB();
 			return returnValue;
 		}
 
@@ -2596,19 +2596,19 @@ namespace Asn1Codec
 
 		public string GetServerCertFingerprint()
 		{
-			string returnValue = client.GetCachedSslCertificate().Tg() as string;
+			string returnValue = client.GetCachedSslCertificate().Tg();
 			return returnValue;
 		}
 
 		public string GetServerCertIssuer()
 		{
-			string returnValue = client.GetCachedSslCertificate().WP() as string;
+			string returnValue = client.GetCachedSslCertificate().WP();
 			return returnValue;
 		}
 
 		public string GetServerCertPrivateKey()
 		{
-			string returnValue = client.GetCachedSslCertificate().TQ() as string;
+			string returnValue = client.GetCachedSslCertificate().TQ();
 			return returnValue;
 		}
 
@@ -2620,19 +2620,19 @@ namespace Asn1Codec
 
 		public string GetServerCertPrivateKeyContainer()
 		{
-			string returnValue = client.GetCachedSslCertificate().WF() as string;
+			string returnValue = client.GetCachedSslCertificate().WF();
 			return returnValue;
 		}
 
 		public string GetServerCertPublicKey()
 		{
-			string returnValue = client.GetCachedSslCertificate().TW() as string;
+			string returnValue = client.GetCachedSslCertificate().TW();
 			return returnValue;
 		}
 
 		public string GetServerCertPublicKeyAlgorithm()
 		{
-			string returnValue = client.GetCachedSslCertificate().TB() as string;
+			string returnValue = client.GetCachedSslCertificate().TB();
 			return returnValue;
 		}
 
@@ -2664,7 +2664,7 @@ namespace Asn1Codec
 
 		public string GetServerCertSignatureAlgorithm()
 		{
-			string returnValue = client.GetCachedSslCertificate().Tc() as string;
+			string returnValue = client.GetCachedSslCertificate().Tc();
 			return returnValue;
 		}
 
@@ -2718,7 +2718,7 @@ namespace Asn1Codec
 
 		public string GetServerCertStorePassword()
 		{
-			string returnValue = client.GetCachedSslCertificate().o() as string;
+			string returnValue = client.GetCachedSslCertificate().o();
 			return returnValue;
 		}
 
@@ -2863,7 +2863,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				switch (unauth_rst.NormalizeName<string>(val, 415, 457) as string)
+				switch (unauth_rst.NormalizeName<string>(val, 415, 457))
 				{
 
 					case "USER":
@@ -2955,7 +2955,7 @@ namespace Asn1Codec
 
 		public string GetServerCertSubject()
 		{
-			string returnValue = client.GetCachedSslCertificate().Wx() as string;
+			string returnValue = client.GetCachedSslCertificate().Wx();
 			return returnValue;
 		}
 
@@ -2975,13 +2975,13 @@ namespace Asn1Codec
 
 		public string GetServerCertSubjectAltNames()
 		{
-			string returnValue = client.GetCachedSslCertificate().WT() as string;
+			string returnValue = client.GetCachedSslCertificate().WT();
 			return returnValue;
 		}
 
 		public string GetServerCertThumbprintMd5()
 		{
-			string returnValue = client.GetCachedSslCertificate().TE() as string;
+			string returnValue = client.GetCachedSslCertificate().TE();
 			return returnValue;
 		}
 
@@ -2993,13 +2993,13 @@ namespace Asn1Codec
 
 		public string GetServerCertThumbprintSha256()
 		{
-			string returnValue = client.GetCachedSslCertificate().To() as string;
+			string returnValue = client.GetCachedSslCertificate().To();
 			return returnValue;
 		}
 
 		public string GetServerCertUsage()
 		{
-			string returnValue = client.GetCachedSslCertificate().Tr() as string;
+			string returnValue = client.GetCachedSslCertificate().Tr();
 			return returnValue;
 		}
 
@@ -3039,7 +3039,7 @@ namespace Asn1Codec
 
 		public string GetServerCertVersion()
 		{
-			string returnValue = client.GetCachedSslCertificate().Tu() as string;
+			string returnValue = client.GetCachedSslCertificate().Tu();
 			return returnValue;
 		}
 
@@ -3116,7 +3116,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				switch (unauth_rst.NormalizeName<string>(val, 886, 800) as string)
+				switch (unauth_rst.NormalizeName<string>(val, 886, 800))
 				{
 
 					case "AUTOMATIC":

@@ -701,9 +701,9 @@ namespace Asn1Codec
       int max = this.foldHeaders ? this.MaxRetries : int.MaxValue;
       if (encode)
       {
-        return Settings.x(name, value, max) as string;
+        return Settings.x(name, value, max);
       }
-      else return Settings.Y(name + value, max) as string;
+      else return Settings.Y(name + value, max);
     }
 
     private string GenerateMessageId()
@@ -852,7 +852,7 @@ namespace Asn1Codec
         base.Segments[0].SetTotal(st);
         this.BytesWritten = 0;
         this.OnProgress(0);
-        this.WriteBuffer(MimeHeaderEncoder.DotStuff(new ByteBuilder().Assign(hdr) as ByteBuilder).ToArray(), 2, queueStream);
+        this.WriteBuffer(MimeHeaderEncoder.DotStuff(new ByteBuilder().Assign(hdr)).ToArray(), 2, queueStream);
         if (asm > 0)
         {
           this.SendFromPathWithStream(InputPath, 2, 1, false, queueStream);
@@ -1222,7 +1222,7 @@ namespace Asn1Codec
 
     public string GetFirstRecipient()
     {
-      return HeaderParser.JoinValues(recipients, 0) as string;
+      return HeaderParser.JoinValues(recipients, 0);
     }
 
     public void SetCcList(string value)
@@ -1232,7 +1232,7 @@ namespace Asn1Codec
 
     public string GetCcList()
     {
-      return HeaderParser.JoinValues(recipients, 1) as string;
+      return HeaderParser.JoinValues(recipients, 1);
     }
 
     public void SetCcAddress(string value)
@@ -1242,7 +1242,7 @@ namespace Asn1Codec
 
     public string GetCcAddress()
     {
-      return HeaderParser.JoinValues(recipients, 2) as string;
+      return HeaderParser.JoinValues(recipients, 2);
     }
 
     public string GetReturnPath()

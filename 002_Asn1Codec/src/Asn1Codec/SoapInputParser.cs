@@ -18,7 +18,7 @@ namespace Asn1Codec
 		// ==============================================================================
 		private string FormatError(Exception error)
 		{
-			return ("Failure parsing SOAP: " + (error as Exception).ToString());
+			return ("Failure parsing SOAP: " + error.ToString());
 		}
 
 		// ==============================================================================
@@ -33,7 +33,7 @@ namespace Asn1Codec
             }
             catch (Exception ex)
 			{
-				throw new MIRORELException( "mirorel:parse_soap_packet", FormatError(ex as Exception) );
+				throw new MIRORELException( "mirorel:parse_soap_packet", FormatError(ex) );
 			}
 
 		}
@@ -51,7 +51,7 @@ namespace Asn1Codec
 		    }
 		    catch (IOException ex)
 		    {
-		        throw new MIRORELException("mirorel:soap_input_check", FormatError(ex as System.IO.IOException));
+		        throw new MIRORELException("mirorel:soap_input_check", FormatError(ex));
 		    }
 
 		    return ((FeedElement) input);

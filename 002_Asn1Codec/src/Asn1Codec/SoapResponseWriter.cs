@@ -106,7 +106,7 @@ namespace Asn1Codec
 		{
 			try
 			{
-				byte[] data = PemEncodingHelper.EncodeWithSpecialCharset(buffer.ToString()) as byte[];
+				byte[] data = PemEncodingHelper.EncodeWithSpecialCharset(buffer.ToString());
 				if (context.source != null)
 				{
 					context.source.u(data) ;
@@ -115,7 +115,7 @@ namespace Asn1Codec
 			}
 			catch (Exception ex)
 			{
-				throw new MIRORELException ( "mirorel:soap_repsonse", "Unable to write SOAP to the response.The write failed because of the following error." + MimeCodecException.GetExceptionText(ex as Exception) );
+				throw new MIRORELException ( "mirorel:soap_repsonse", "Unable to write SOAP to the response.The write failed because of the following error." + MimeCodecException.GetExceptionText(ex) );
 			}
 		}
 
@@ -130,7 +130,7 @@ namespace Asn1Codec
 		{
 			buffer.Append("<Item>") ;
 
-			ObjectStack2 names = (ObjectStack2)item.P("*") ;
+			ObjectStack2 names = item.P("*") ;
 			if (names.GetCount() > 0)
 			{
 				MelmeTro.Formatters.sysdatetime.M<ArrayList>(names, 'ô', 241);
@@ -217,7 +217,7 @@ namespace Asn1Codec
 			}
 
 			buffer.Append("<soap:Fault>")
-				.Append("<faultcode>").Append((string)faultCode).Append("</faultcode>")
+				.Append("<faultcode>").Append(faultCode).Append("</faultcode>")
 				.Append("<faultstring>").Append(Utilities2.XmlEscape(MimeCodecException.GetExceptionText(state.Error))).Append("</faultstring>")
 				.Append("<detail>").Append(Utilities2.XmlEscape(state.Error.ToString())).Append("</detail>")
 				.Append("</soap:Fault>");

@@ -210,7 +210,7 @@ namespace Asn1Codec
 				{
 					
 					if (null == GetOwner())
-						throw new OpmlException(282, "A valid certificate is required before the server can be activated." as string);
+						throw new OpmlException(282, "A valid certificate is required before the server can be activated.");
 					ValidateCipherSuites(((SessionBase)this).IsSecurityBypassed(), GetSslCipherSuites());
 				}
 				
@@ -258,7 +258,7 @@ namespace Asn1Codec
 				catch (Exception Ex)
 				{
 					gzt.N = null;
-					exception = Ex as Exception;
+					exception = Ex;
 				}
 				
 				try
@@ -274,7 +274,7 @@ namespace Asn1Codec
 				catch (Exception Ex)
 				{
 					gzt.N = null;
-					exception = Ex as Exception;
+					exception = Ex;
 				}
 				
 				if (null == gzt.N)
@@ -290,7 +290,7 @@ namespace Asn1Codec
 						errorMessage = System.String.Format("{0}.", errorMessage as System.Object);
 					}
 					
-					throw new OpmlException((exception is SocketException) != false ? OpmlException.GetErrorCode(exception) : (int)0x00000000, errorMessage as System.String);
+					throw new OpmlException((exception is SocketException) != false ? OpmlException.GetErrorCode(exception) : 0x00000000, errorMessage as System.String);
 				}
 				
 				//-------------------------------------------------------
@@ -333,11 +333,11 @@ namespace Asn1Codec
 					
 					
 					if (ex is SocketException) {
-						throw new OpmlException(OpmlException.GetErrorCode(ex), errorMessage as System.String);
+						throw new OpmlException(OpmlException.GetErrorCode(ex), errorMessage);
 					}
 					else
 					{
-						throw new OpmlException(0, errorMessage as System.String);
+						throw new OpmlException(0, errorMessage);
 					}
 				}
 				
@@ -375,13 +375,13 @@ namespace Asn1Codec
 						if (portRange != null && 0 < portRange.Length && -1 != (currentPort = NextPortInRange(portRange, currentPort)))
 						{
 							localPort1 = currentPort;
-							OnErrorReported(nativeerrorcode, errorMessage as System.String);
+							OnErrorReported(nativeerrorcode, errorMessage);
 							continue;
 						}
 						
 						gzt.N = null;
 						
-						throw new OpmlException(nativeerrorcode, errorMessage as System.String);
+						throw new OpmlException(nativeerrorcode, errorMessage);
 					}
 				}
 				

@@ -268,7 +268,7 @@ namespace Asn1Codec
             catch (Exception run)
             {
                 (af as SocketWrapper).Close();
-                throw run as Exception;
+                throw run;
             }
 
             object ap;
@@ -375,7 +375,7 @@ namespace Asn1Codec
             ItemForwarder.EnterLock<System.Object>(ap = this.SyncRoot, 'ɘ', 560);
             try
             {
-                bool @as = ac != null && ((string) ac != "");
+                bool @as = ac != null && (ac != "");
                 if (!@as)
                 {
                     this.RaiseInterrupted();

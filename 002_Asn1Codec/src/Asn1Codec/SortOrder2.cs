@@ -15,7 +15,7 @@ namespace Asn1Codec
       {
         return;
       }
-      var spec = (string[])SqliteAdoDialect.SplitByChars<string>(aKeyspec, new char[] { ' ' }, 'ϋ', 952);
+      var spec = SqliteAdoDialect.SplitByChars<string>(aKeyspec, new char[] { ' ' }, 'ϋ', 952);
 
       // A bare column name with no direction sorts ascending.
       if (spec.Length == 1)

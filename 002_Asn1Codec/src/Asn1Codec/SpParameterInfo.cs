@@ -51,7 +51,7 @@ namespace Asn1Codec
 			}
 			this.curve = curve;
 			this.points.Session = generator;
-			this.points.Options = (order as BigNumber);
+			this.points.Options = order;
 			this.cofactor = cofactor;
 		}
 		public EcCurve2 GetCurve()
@@ -64,7 +64,7 @@ namespace Asn1Codec
 		}
 		public BigNumber GetOrder()
 		{
-			return this.points.Options as BigNumber;
+			return this.points.Options;
 		}
 		public int GetCofactor()
 		{
@@ -137,11 +137,11 @@ namespace Asn1Codec
 		}
 		public BigNumber GetSecret()
 		{
-			return this.entry.Key as BigNumber;
+			return this.entry.Key;
 		}
 		public DateDifference GetParameters()
 		{
-			return (DateDifference)this.entry.Label;
+			return this.entry.Label;
 		}
 	}
 	internal sealed class EcCurve2
@@ -175,7 +175,7 @@ namespace Asn1Codec
 			EcCurve2.CheckCoefficient(field, a, "first coefficient");
 			EcCurve2.CheckCoefficient(field, b, "second coefficient");
 			this.field = field;
-			this.coefficientA.Value = (a as BigNumber);
+			this.coefficientA.Value = a;
 			this.coefficientB = b;
 			flag = (seed != null);
 			if (flag)
@@ -191,7 +191,7 @@ namespace Asn1Codec
 		}
 		public BigNumber GetA()
 		{
-			return this.coefficientA.Value as BigNumber;
+			return this.coefficientA.Value;
 		}
 		public BigNumber GetB()
 		{
@@ -298,7 +298,7 @@ namespace Asn1Codec
 		}
 		public BigNumber GetPrime()
 		{
-			return (BigNumber)this.prime.Value;
+			return this.prime.Value;
 		}
 		public override bool Equals(object obj)
 		{
@@ -473,7 +473,7 @@ namespace Asn1Codec
 			}
 			public BigNumber ym()
 			{
-				return this.secret.Value as BigNumber;
+				return this.secret.Value;
 			}
 			public byte[] uR()
 			{

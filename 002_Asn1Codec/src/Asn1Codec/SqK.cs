@@ -91,7 +91,7 @@ namespace Asn1Codec
       // Metadata that is already present wins over any prediction from the branches.
       object info = formulaColumn.GetMetadata();
       if (info != null && ((SqlColumnMeta)info).GetInfo() != null)
-        return (int)((SqlColumnMeta)info).GetInfo().GetDataType();
+        return ((SqlColumnMeta)info).GetInfo().GetDataType();
 
       if (StringUtil.ru(FunctionName, formulaColumn.GetColumnName()))
       {
@@ -114,7 +114,7 @@ namespace Asn1Codec
           ISqlCloneable expr = (ISqlCloneable)parameters.Get(i + 1);
           if (expr is SqlValueExpression)
           {
-            SqlValue value = (SqlValue)((SqlValueExpression)expr).Evaluate();
+            SqlValue value = ((SqlValueExpression)expr).Evaluate();
             type = CaseFunction.WiderType(type, value.GetDataType());
           }
           else if (expr is SqlGeneralColumn)
@@ -461,7 +461,7 @@ namespace Asn1Codec
         info = ((SqlGeneralColumn)argument).GetMetadata();
         if (info is SqlColumnMeta && (((SqlColumnMeta)info).GetInfo() != null))
         {
-          return (int)((SqlColumnMeta)info).GetInfo().GetDataType();
+          return ((SqlColumnMeta)info).GetInfo().GetDataType();
         }
       }
       // Otherwise the declared type of the function is used, which for SUM, AVG, MIN and MAX is

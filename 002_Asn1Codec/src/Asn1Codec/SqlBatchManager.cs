@@ -90,7 +90,7 @@ namespace Asn1Codec
 			// "[T]" and a staging name "[T@INSERT#Temp]".
 			tableName = "";
 			tempTableName = "";
-			SqlTable table = (SqlTable)parser.GetStatement().GetTable();
+			SqlTable table = parser.GetStatement().GetTable();
 			if (table != null && !StringUtil.aR(table.GetCatalog()))
 			{
 				tableName = ParameterHandlerBase.ConcatStrings<string, string, string, string>(tableName, "[", table.GetCatalog(), "].", '\u0082', 171);
@@ -129,7 +129,7 @@ namespace Asn1Codec
 			string key = entry.ComputeKey();
 			if (MelmeTro.includes.uiInputBox_rst.HasKey<Hashtable, object>(statements, key, 376, 327))
 			{
-				entry = statements.Get2(key) as BatchEntry;
+				entry = statements.Get2(key);
 			}
 			else
 			{
@@ -180,12 +180,12 @@ namespace Asn1Codec
 			{
 				if (statements != null)
 				{
-					ArrayListEnumerator keys = (ArrayListEnumerator)statements.GetKeyList();
-					BulkRowsStore store = (BulkRowsStore)state.Settings.GetQueryBuilder();
+					ArrayListEnumerator keys = statements.GetKeyList();
+					BulkRowsStore store = state.Settings.GetQueryBuilder();
 					while (keys.HasNext())
 					{
 						string key = (string)keys.Next();
-						BatchEntry entry = statements.Get2(key) as BatchEntry;
+						BatchEntry entry = statements.Get2(key);
 						if (entry != null)
 						{
 							store.DropTable(entry.GetCommandText());
@@ -314,7 +314,7 @@ namespace Asn1Codec
 				try
 				{
 					string sql = entry.BuildSql();
-					statement = (BaseDataStatement)new CacheStatementFactory().CreateStatement(state.Settings, 1, sql);
+					statement = new CacheStatementFactory().CreateStatement(state.Settings, 1, sql);
 					statement.SetVariable("batchid", batchId);
 					statement.ExecuteQuery2(null);
 				}
@@ -335,7 +335,7 @@ namespace Asn1Codec
 						statement.CloseResources();
 					}
 				}
-				BulkRowsStore store = (BulkRowsStore)state.Settings.GetQueryBuilder();
+				BulkRowsStore store = state.Settings.GetQueryBuilder();
 				MIRORELItem[] results;
 				// Result rows are matched to items by position; items beyond the returned rows get
 				// code 0 and, unless the statement failed, no error.
@@ -392,11 +392,11 @@ namespace Asn1Codec
 			TypedList<BatchEntry> entries = new TypedList<BatchEntry>();
 			if (statements != null)
 			{
-				ArrayListEnumerator keys = (ArrayListEnumerator)statements.GetKeyList();
+				ArrayListEnumerator keys = statements.GetKeyList();
 				while (keys.HasNext())
 				{
 					string key = (string)keys.Next();
-					BatchEntry entry = statements.Get2(key) as BatchEntry;
+					BatchEntry entry = statements.Get2(key);
 					// Every stored entry is assumed non-null here.
 					if (entry.GetOperation() == operation)
 					{
@@ -404,7 +404,7 @@ namespace Asn1Codec
 					}
 				}
 			}
-			return (BatchEntry[])entries.ToArrayOf(typeof(BatchEntry));
+			return entries.ToArrayOf(typeof(BatchEntry));
 		}
 
 		private static void CollectColumnsAndValues(SqlParser parser, TextBuilder columns, TextBuilder values)
@@ -561,7 +561,7 @@ namespace Asn1Codec
 
 		private bool IsAutoCommitEnabled()
 		{
-			IDataAccess access = state.Settings.GetDataAccess() as IDataAccess;
+			IDataAccess access = state.Settings.GetDataAccess();
 			bool enabled;
 			if (access != null)
 			{
@@ -580,7 +580,7 @@ namespace Asn1Codec
 		/// </summary>
 		private bool ChangeAutoCommit(bool autoCommit)
 		{
-			IDataAccess access = state.Settings.GetDataAccess() as IDataAccess;
+			IDataAccess access = state.Settings.GetDataAccess();
 			bool changed;
 			if (access != null)
 			{

@@ -408,11 +408,11 @@ namespace Asn1Codec
       SqlTable table = statement.GetTable();
 
 
-      BaseDataStatement cached = new CacheStatementFactory().CreateStatement(state.Source, 1, sql) as BaseDataStatement;
+      BaseDataStatement cached = new CacheStatementFactory().CreateStatement(state.Source, 1, sql);
       IResultSet rs = null;
       try
       {
-        rs = (IResultSet)cached.ExecuteQuery2(parameters);
+        rs = cached.ExecuteQuery2(parameters);
         // An absent cache table yields a count of 0 without caching anything.
         if (!access.TableExists(table))
         {
@@ -605,7 +605,7 @@ namespace Asn1Codec
     public TableInfo[] GetTables(SchemaInfo schema, String like, CacheObjectKind version)
     {
       var result = LoadTables(cacheKey, schema, like, version, schemaDuration);
-      return (TableInfo[])result;
+      return result;
     }
 
     public SpInfo[] GetProcedures(SchemaInfo schema, String like)
@@ -917,7 +917,7 @@ namespace Asn1Codec
           {
             try
             {
-              Assembly assembly = JsonDocumentWriter.GetCallerAssembly(150, 246) as Assembly;
+              Assembly assembly = JsonDocumentWriter.GetCallerAssembly(150, 246);
               // The probe file name comes from the caller assembly's name plus ".db". GAC
               // assemblies skip the probe and fall through to the ApplicationData folder.
               name = EvdeFen.Sql.SqlOperationColumn.h<AssemblyName>(EcCurve.GetAssemblyName<Assembly>(assembly, 506, 479), '\u02B3', 707) + ".db";
@@ -1447,8 +1447,8 @@ namespace Asn1Codec
 
     private void RenameTable(CacheDataAccess access, SqlCacheStatement statement)
     {
-      SqlTable table = statement.GetTable() as SqlTable;
-      String newName = statement.GetNewTableName() as string;
+      SqlTable table = statement.GetTable();
+      String newName = statement.GetNewTableName();
       access.RenameTable(table, new SqlTable(table.GetCatalog(), table.GetSchema(), newName, newName));
     }
 
@@ -1460,7 +1460,7 @@ namespace Asn1Codec
       int x = 0;
       bool failed = false;
 
-      SqlTable parent = (SqlTable)statement.GetTable();
+      SqlTable parent = statement.GetTable();
 
       SqlBuilder bu = SqlBuilder.CreateBuilder();
       bu.SetBuildOptions(state.Source.GetRebuildOptions());
@@ -1662,13 +1662,13 @@ namespace Asn1Codec
 
     private IResultSet ExecuteQuery(String sql, QueryParameterCollection parameters, int behavior)
     {
-      BaseDataStatement statement = new CacheStatementFactory().CreateStatement(state.Source, 1, sql) as BaseDataStatement;
+      BaseDataStatement statement = new CacheStatementFactory().CreateStatement(state.Source, 1, sql);
       if (statement is CacheableStatement)
       {
         ((CacheableStatement)statement).SetCacheMode(1);
       }
       statement.SetBehavior(behavior);
-      return (IResultSet)statement.ExecuteQuery2(parameters);
+      return statement.ExecuteQuery2(parameters);
     }
 
 
@@ -1696,7 +1696,7 @@ namespace Asn1Codec
 
       ISqlQueryVisitor m = new ColumnMetadataResolver(state.Source, (FormulaLookup)null, new ColumnInfoCollection(resultSet.GetMetadata()));
       parser.GetStatement().Accept((ColumnMetadataResolver)m);
-      return parser.GetStatement() as SqlStatement;
+      return parser.GetStatement();
     }
 
     /// <summary>

@@ -67,7 +67,7 @@ namespace Asn1Codec{
 					// and PopulateColumn falls back to a default column info.
 					try
 					{
-						context.TableColumns = (TypedHashtable<string, ColumnInfoCollection>)this.connection.CollectStatementColumns(context.Parser.GetStatement());
+						context.TableColumns = this.connection.CollectStatementColumns(context.Parser.GetStatement());
 					}
 					catch(Exception)
 					{
@@ -210,7 +210,7 @@ namespace Asn1Codec{
 		/// <param name="isInsert">Is INSERT statement</param>
 		private void PopulateColumn(ObjectHashtable settings, EvdeFen.Sql.SqlGeneralColumn gc, EvdeFen.Sql.SqlExpression value, EvdeFen.Sql.QueryParameterCollection parameters, bool isInsert)
 		{
-			string tableName = (string)MelmeTro.includes.infoModal_rst.GetPathPart<string>(context.Parser.GetStatement().GetTableName(), 0, 0);
+			string tableName = MelmeTro.includes.infoModal_rst.GetPathPart<string>(context.Parser.GetStatement().GetTableName(), 0, 0);
 			string columnName = gc.GetColumnName();
 			string colName;
 			object colValue;
@@ -234,7 +234,7 @@ namespace Asn1Codec{
 				string realName;
 
 				// get column info
-				extendedColInfo = (ColumnInfoCollection)this.connection.LoadColumns(null, null, tableName, false, true);
+				extendedColInfo = this.connection.LoadColumns(null, null, tableName, false, true);
 				realName = GetRealColumnName(columnName);
 				if(extendedColInfo.ContainsKey(realName))
 				{
@@ -353,9 +353,9 @@ namespace Asn1Codec{
 					else
 					{
 						var evaluated = val.Evaluate();
-						variType = ((EvdeFen.Sql.SqlValue)(evaluated)).GetValueType();
+						variType = evaluated.GetValueType();
 
-						string evaluatedText = ((EvdeFen.Sql.SqlValue)(evaluated)).GetValueAsString("");
+						string evaluatedText = evaluated.GetValueAsString("");
 
 						if(EvdeFen.Sql.SqlValueType.NUMBER == variType)
 						{
@@ -514,7 +514,7 @@ namespace Asn1Codec{
 
 			for(int index = 0; c != null && index < c.Size(); index++)
 			{
-				var param = c.Get(index) as EvdeFen.Sql.QueryParameter;
+				var param = c.Get(index);
 				int dataType = 16;
 				int scale = 255;
 

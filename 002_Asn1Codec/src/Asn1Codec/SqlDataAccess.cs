@@ -99,7 +99,7 @@ namespace Asn1Codec
 		{
 			// Closing brackets are doubled so a name like a]b stays one bracketed identifier:
 			// [a]]b].
-			SqlParser parser = SqlParser.Parse("SELECT * FROM [" + EscapeIdentifier(table) + "]") as SqlParser;
+			SqlParser parser = SqlParser.Parse("SELECT * FROM [" + EscapeIdentifier(table) + "]");
 			IResultSet results = ExecuteQuery(new SQLQuery(parser, 1), null, 2);
 			object metadata;
 			try
@@ -139,14 +139,14 @@ namespace Asn1Codec
 		/// </summary>
 		public virtual IResultSet ExecuteQuery(SQLQuery query, QueryParameterCollection parameters, int behavior)
 		{
-			CacheConfig options = (CacheConfig)cacheAccess.GetOptions();
+			CacheConfig options = cacheAccess.GetOptions();
 			options.EnforcePrimaryKeysEnabled = false;
 			cacheAccess.ApplyOptions(options);
 			cacheAccess.OpenConnection();
 			IResultSet result;
 			try
 			{
-				SqlParser parser = query.GetQuery() as SqlParser;
+				SqlParser parser = query.GetQuery();
 				string queryText = cacheAccess.GetCachedQueryText(parser);
 				// Row-returning statements go through a reader; anything else reports only the
 				// affected-row count.

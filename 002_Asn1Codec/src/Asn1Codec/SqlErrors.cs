@@ -78,7 +78,7 @@ namespace Asn1Codec
 		{
 			// The detail is added after the code's message, joined by a colon.
 			Exception exception = new Exception(global::Asn1Codec.MessageFormatter.y<string, string, string>(global::Asn1Codec.SqlErrors.GetMessage(code), ":", detail, '̜', 816));
-			return exception as Exception;
+			return exception;
 		}
 
 		internal static string GetMessage(int code)

@@ -34,9 +34,9 @@ namespace Asn1Codec
         {
             var formula = new SqlFormula();
             formula.context.Connection = connection;
-            formula.context.Settings = connection.GetSqlEngine() as SqlValueConverter;
+            formula.context.Settings = connection.GetSqlEngine();
             formula.dialectConverter = connection.GetSqlDialect();
-            formula.context.Resolver = connection.GetFunctionResolver() as EvdeFen.Sql.IFunctionResolver;
+            formula.context.Resolver = connection.GetFunctionResolver();
             formula.context.Statement = statement;
             formula.context.Formula = column;
             formula.functionSource = functionSource;
@@ -67,7 +67,7 @@ namespace Asn1Codec
 
         public ApiServerConnectionBase GetConnection()
         {
-            return (ApiServerConnectionBase)context.Connection;
+            return context.Connection;
         }
 
         public ColumnInfoCollection GetMetadata2()
@@ -87,12 +87,12 @@ namespace Asn1Codec
 
         public EvdeFen.Sql.SqlStatement GetStatement()
         {
-            return context.Statement as EvdeFen.Sql.SqlStatement;
+            return context.Statement;
         }
 
         public EvdeFen.Sql.SqlFormulaColumn GetColumn()
         {
-            return context.Formula as EvdeFen.Sql.SqlFormulaColumn;
+            return context.Formula;
         }
 
         public EvdeFen.Sql.IFunction GetFunction()
@@ -119,7 +119,7 @@ namespace Asn1Codec
                     var metadata = new ColumnInfoCollection(((EvdeFen.Sql.IResultSet)row).GetMetadata());
                     string tableAlias = null;
                     if (isJoin) {
-                        var table = column.GetTable() as EvdeFen.Sql.SqlTable;
+                        var table = column.GetTable();
                         tableAlias = table == null ? null : table.GetAlias();
                     }
                     string columnName = column.GetColumnName();
@@ -155,13 +155,13 @@ namespace Asn1Codec
                     name = ResolveInternalName(parts[parts.Length - 1], tableColumns);
                     if (column.GetTableName() != null && !MelmeTro.unauth_rst.StringsEqual<string, string>(column.GetTableName(), "", 351, 290)) {
                         if (item.IsVectorItem()) {
-                            name = MessageFormatter.r<object, object, object>(column.GetTableName(), '.', name, 'U', '\\') as string;
+                            name = MessageFormatter.r<object, object, object>(column.GetTableName(), '.', name, 'U', '\\');
                         } else {
-                            name = MessageFormatter.r<object, object, object>(column.GetTableName(), '_', name, '\u0130', '\u0139') as string;
+                            name = MessageFormatter.r<object, object, object>(column.GetTableName(), '_', name, '\u0130', '\u0139');
                         }
                     }
                     if (item.IsVectorItem()) {
-                        name = MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 52, 3) as string;
+                        name = MelmeTro.includes.infoModal_rst.GetPathPart<string>(name, 52, 3);
                     }
                 }
                 value = item.GetAttr(name);
@@ -190,7 +190,7 @@ namespace Asn1Codec
             }
             var statement = formula.GetStatement();
             if (statement != null) {
-                var resolved = statement.GetResolvedColumn(column.GetTableName(), column.GetColumnName()) as EvdeFen.Sql.SqlColumn;
+                var resolved = statement.GetResolvedColumn(column.GetTableName(), column.GetColumnName());
                 // The resolved column is used only if it is actually present in the row, otherwise
                 // the original reference is read.
                 if (resolved != null && (FindColumnOrdinal(formula.context.Columns, row, formula.context.Statement, resolved) > -1 || row is MelmeTro.MIRORELItem)) {
@@ -206,7 +206,7 @@ namespace Asn1Codec
             if (expression is EvdeFen.Sql.SqlFormulaColumn) {
                 // A nested function is rebuilt and validated on every evaluation, so argument
                 // errors surface here per row.
-                result = EvaluateFormula(Create(formula.context.Connection as ApiServerConnectionBase, formula.context.Statement, (EvdeFen.Sql.SqlFormulaColumn)expression, formula.tableName, formula.columns, formula.functionSource), row);
+                result = EvaluateFormula(Create(formula.context.Connection, formula.context.Statement, (EvdeFen.Sql.SqlFormulaColumn)expression, formula.tableName, formula.columns, formula.functionSource), row);
             } else if (expression is EvdeFen.Sql.SqlColumn) {
                 result = EvaluateColumn((EvdeFen.Sql.SqlColumn)expression, formula, row, tableColumns);
             } else if (expression is EvdeFen.Sql.SqlToken) {
@@ -310,7 +310,7 @@ namespace Asn1Codec
                 }
             } else if (expression is EvdeFen.Sql.SqlExpressionList) {
                 var list = (EvdeFen.Sql.SqlExpressionList)expression;
-                var items = (EvdeFen.Sql.SqlExpression[])list.GetExprList();
+                var items = list.GetExprList();
                 var values = new object[items.Length];
                 for (var i = 0; i < items.Length; ++i) {
                     values[i] = EvaluateExpression(items[i], formula, row, tableColumns);
@@ -351,7 +351,7 @@ namespace Asn1Codec
                     var parameter = column.GetParameters().Get(i);
                     args.Add(EvaluateExpression(parameter, formula, row, tableColumns));
                 }
-                var values = args.ToArrayOf(typeof(object)) as object[];
+                var values = args.ToArrayOf(typeof(object));
                 return function.Evaluate(values);
             }
         }

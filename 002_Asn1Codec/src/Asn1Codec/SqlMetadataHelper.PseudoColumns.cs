@@ -38,7 +38,7 @@ namespace Asn1Codec {
             int p = 0, z = f.Length;
             while (p < z) {
                 var s = f[p];
-                var an = ByteConverter.SplitOnSeparator(s, "=") as string[];
+                var an = ByteConverter.SplitOnSeparator(s, "=");
                 if (an.Length != 2) {
                     string ac = "ConnectionStringException";
                     string ad = "Invalid value for Pseudo Columns connection option [{0}]. Expected 'name=value' pairs.";
@@ -58,7 +58,7 @@ namespace Asn1Codec {
                     return e as TypedList<ChunkWriter>;
                 }
                 var @as = StringUtil.SplitOnChar(an[1], ',');
-                var at = @as as string[];
+                var at = @as;
                 int av = 0, aw = at.Length;
                 while (av < aw) {
                     var ax = at[av];

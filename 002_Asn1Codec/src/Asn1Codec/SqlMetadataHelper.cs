@@ -335,14 +335,14 @@ namespace Asn1Codec {
                     var z = d.FindColumns((s as EvdeFen.Sql.SqlTable).GetCatalog(), ((EvdeFen.Sql.SqlTable)s).GetSchema(), ((EvdeFen.Sql.SqlTable)s).GetName());
                     int ac = 0;
                     while (ac < f) {
-                        if ((z as ColumnInfoCollection).ContainsColumn(c[ac].GetColumnName()) == false) {
+                        if (z.ContainsColumn(c[ac].GetColumnName()) == false) {
                             return false;
                         }
                         ++ac;
                     }
-                    p = (z as ColumnInfoCollection).GetCount();
+                    p = z.GetCount();
                 } catch (Exception ad) {
-                    throw new MelmeTro.MIRORELException("CBaserResultSetMetadata", MimeCodecException.GetExceptionText(ad as Exception));
+                    throw new MelmeTro.MIRORELException("CBaserResultSetMetadata", MimeCodecException.GetExceptionText(ad));
                 }
             }
             return f == p;
@@ -364,7 +364,7 @@ namespace Asn1Codec {
             return false;
         }
         private static bool ContainsColumn(string c, TypedList<EvdeFen.Sql.SqlColumn> d) {
-            using(var e = d.GetTypedEnumerator()) { while(e.MoveNext()) { var f = ((EvdeFen.Sql.SqlColumn)e.Current);
+            using(var e = d.GetTypedEnumerator()) { while(e.MoveNext()) { var f = e.Current;
             if (StringUtil.EqualsIgnoreCase(f.GetColumnName(), c)) {
                 return true;
             }
@@ -444,7 +444,7 @@ namespace Asn1Codec {
                 ((System.Array)d).SetValue(c[e].Clone(), e);
             }
             object p;
-            p = (EvdeFen.Sql.SpParameterInfo[])d;
+            p = d;
             return p as EvdeFen.Sql.SpParameterInfo[];
         }
         internal static EvdeFen.Sql.ColumnInfo[] CloneColumns(EvdeFen.Sql.ColumnInfo[] c) {
@@ -453,7 +453,7 @@ namespace Asn1Codec {
                 ((System.Array)d).SetValue(c[e].Clone(), e);
             }
             object p;
-            p = d as EvdeFen.Sql.ColumnInfo[];
+            p = d;
             return p as EvdeFen.Sql.ColumnInfo[];
         }
         internal static EvdeFen.Sql.IndexInfo[] CloneIndexes(EvdeFen.Sql.IndexInfo[] c) {
@@ -462,7 +462,7 @@ namespace Asn1Codec {
                 ((System.Array)d).SetValue(c[e].Clone(), e);
             }
             object p;
-            p = d as EvdeFen.Sql.IndexInfo[];
+            p = d;
             return p as EvdeFen.Sql.IndexInfo[];
         }
         internal static EvdeFen.Sql.SchemaInfo[] CloneSchemas(EvdeFen.Sql.SchemaInfo[] c) {
@@ -471,7 +471,7 @@ namespace Asn1Codec {
                 ((System.Array)d).SetValue(c[e].Clone(), e);
             }
             object p;
-            p = (EvdeFen.Sql.SchemaInfo[])d;
+            p = d;
             return p as EvdeFen.Sql.SchemaInfo[];
         }
         /// <summary>

@@ -108,13 +108,13 @@ namespace Asn1Codec
                 return;
             }
 
-            ColumnInfo[] columns = state.Context.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName()) as ColumnInfo[];
+            ColumnInfo[] columns = state.Context.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName());
             // The SET list and the parameter list both walk the metadata in order and take only
             // assigned columns. They must stay aligned because placeholders are positional.
             string sql = BuildUpdateSql(table.GetName(), state.Results.GetMetadata(), GetPendingRow());
-            BaseDataStatement statement = new CacheStatementFactory().CreateStatement(state.Context, 1, sql) as BaseDataStatement;
+            BaseDataStatement statement = new CacheStatementFactory().CreateStatement(state.Context, 1, sql);
             QueryParameterCollection parameters = BuildUpdateParameters(row, columns, state.Results.GetMetadata());
-            IResultSet result = statement.ExecuteQuery2(parameters) as IResultSet;
+            IResultSet result = statement.ExecuteQuery2(parameters);
             // Pending edits are kept when no row was affected, so the caller can retry or discard
             // them.
             if (result != null && result.GetRowsAffected() > 0)
@@ -161,12 +161,12 @@ namespace Asn1Codec
                 return;
             }
 
-            ColumnInfo[] columns = state.Context.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName()) as ColumnInfo[];
+            ColumnInfo[] columns = state.Context.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName());
             ColumnInfo[] metadata = state.Results.GetMetadata();
             string sql = BuildSelectSql(table.GetName(), metadata);
-            BaseDataStatement statement = new CacheStatementFactory().CreateStatement(state.Context, 1, sql) as BaseDataStatement;
+            BaseDataStatement statement = new CacheStatementFactory().CreateStatement(state.Context, 1, sql);
             QueryParameterCollection parameters = BuildSelectParameters(row, columns, metadata);
-            IResultSet result = statement.ExecuteQuery2(parameters) as IResultSet;
+            IResultSet result = statement.ExecuteQuery2(parameters);
             try
             {
                 // Only the first match is used. The key is expected to identify a single row.
@@ -479,7 +479,7 @@ namespace Asn1Codec
                 try
                 {
                     object dialect = AppConfig.ConfigReader.GetConfigAsString(DbOptions.Dialect);
-                    SqlBuilder builder = SqlBuilder.CreateBuilder(dialect as string) as SqlBuilder;
+                    SqlBuilder builder = SqlBuilder.CreateBuilder(dialect as string);
                     options = builder.GetBuildOptions();
                 }
                 catch (Exception)
@@ -535,7 +535,7 @@ namespace Asn1Codec
         {
             if (ContainsRow(index))
             {
-                return rows.Get2(index) as CachedRow;
+                return rows.Get2(index);
             }
 
             return null;

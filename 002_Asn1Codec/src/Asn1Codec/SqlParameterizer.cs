@@ -59,7 +59,7 @@ namespace Asn1Codec
 			// already value parameters pass through unchanged.
 			if (_clause == CLAUSE_TYPE.COLUMNS && column is SqlGeneralColumn && !column.IsValueParameter())
 			{
-				value = (SqlValue)column.EvaluateValue();
+				value = column.EvaluateValue();
 				valueType = value.GetValueType();
 				// NULL literals stay inline, so no parameter is created for them.
 				if (valueType == SqlValueType.NULL)

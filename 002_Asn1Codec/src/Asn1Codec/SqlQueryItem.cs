@@ -129,7 +129,7 @@ namespace Asn1Codec {
                         return builder.BuildColumns(stmt.GetColumns());
                     }
                     if (StringUtil.ru(TableKey, strOrigValue)) {
-                        return builder.BuildTable(((SqlStatement)(stmt)).GetTable());
+                        return builder.BuildTable(stmt.GetTable());
                     }
                     // IsJoin and IsSchemaOnly return the literal strings "True" or "False" rather
                     // than a boolean.
@@ -147,7 +147,7 @@ namespace Asn1Codec {
                     }
                     else {
                         if (StringUtil.ru(CriteriaKey, strOrigValue)) {
-                            return builder.BuildCriteria(((SqlStatement)(stmt)).GetCriteria());
+                            return builder.BuildCriteria(stmt.GetCriteria());
                         }
                         // OrderBy and GroupBy apply only to select statements; any other statement
                         // type gives an empty string.
@@ -182,28 +182,28 @@ namespace Asn1Codec {
                                     if (StringUtil.ru(InsertSelectKey, strOrigValue)) {
                                         if (((stmt is SqlInsertStatement) 
                                                     && (((SqlInsertStatement)(stmt)).GetSelect() != null))) {
-                                            return builder.Build(((SqlStatement)(stmt)));
+                                            return builder.Build(stmt);
                                         }
                                     }
                                     else {
                                         if (StringUtil.ru(UpdateSelectKey, strOrigValue)) {
                                             if (((stmt is SqlUpdateStatement) 
                                                         && (((SqlUpdateStatement)(stmt)).GetSelect() != null))) {
-                                                return builder.Build(((SqlStatement)(stmt)));
+                                                return builder.Build(stmt);
                                             }
                                         }
                                         else {
                                             if (StringUtil.ru(UpsertSelectKey, strOrigValue)) {
                                                 if (((stmt is SqlUpsertStatement) 
                                                             && (((SqlUpsertStatement)(stmt)).GetSelect() != null))) {
-                                                    return builder.Build(((SqlStatement)(stmt)));
+                                                    return builder.Build(stmt);
                                                 }
                                             }
                                             else {
                                                 if (StringUtil.ru(DeleteSelectKey, strOrigValue)) {
                                                     if (((stmt is SqlDeleteStatement) 
                                                                 && (((SqlDeleteStatement)(stmt)).GetSelect() != null))) {
-                                                        return builder.Build(((SqlStatement)(stmt)));
+                                                        return builder.Build(stmt);
                                                     }
                                                 }
                                                 else {
@@ -213,15 +213,15 @@ namespace Asn1Codec {
                                                     if (StringUtil.ru(BulkOperationColumnsKey, strOrigValue)) {
                                                         if (((stmt is SqlInsertStatement) 
                                                                     && (((SqlInsertStatement)(stmt)).GetSelect() != null))) {
-                                                            return builder.BuildColumns(((SqlStatement)(stmt)).GetColumns());
+                                                            return builder.BuildColumns(stmt.GetColumns());
                                                         }
                                                         if (((stmt is SqlUpdateStatement) 
                                                                     && (((SqlUpdateStatement)(stmt)).GetSelect() != null))) {
-                                                            return builder.BuildColumns(((SqlStatement)(stmt)).GetColumns());
+                                                            return builder.BuildColumns(stmt.GetColumns());
                                                         }
                                                         if (((stmt is SqlUpsertStatement) 
                                                                     && (((SqlUpsertStatement)(stmt)).GetSelect() != null))) {
-                                                            return builder.BuildColumns(((SqlStatement)(stmt)).GetColumns());
+                                                            return builder.BuildColumns(stmt.GetColumns());
                                                         }
                                                         if (((stmt is SqlDeleteStatement) 
                                                                     && (((SqlDeleteStatement)(stmt)).GetSelect() != null))) {
@@ -252,7 +252,7 @@ namespace Asn1Codec {
                                                         }
                                                         else {
                                                             if (StringUtil.ru(NullUpdatesKey, strOrigValue)) {
-                                                                return new SqlTextBuilder().BuildNullUpdateColumns(((SqlStatement)(stmt)));
+                                                                return new SqlTextBuilder().BuildNullUpdateColumns(stmt);
                                                             }
                                                             // Only a schemaOnly value of exactly 2 counts as
                                                             // schema-only; 0, 1 or any other value reads as

@@ -128,8 +128,8 @@ namespace Asn1Codec {
 					orderBy.Add(new SqlOrderSpec(RealiasExpression(spec.GetExpr(), innerTable, table), spec.GetOrder(), spec.IsNullsFirst(), spec.HasNulls()));
 				}
 			}
-			SqlExpression limitExpr = (SqlExpression)(query.GetLimitExpr() ?? inner.GetLimitExpr());
-			SqlExpression offsetExpr = (SqlExpression)(query.GetOffsetExpr() ?? inner.GetOffsetExpr());
+			SqlExpression limitExpr = (query.GetLimitExpr() ?? inner.GetLimitExpr());
+			SqlExpression offsetExpr = (query.GetOffsetExpr() ?? inner.GetOffsetExpr());
 
 			SqlSelectStatement result = new SqlSelectStatement(columns, having, criteria, orderBy, groupBy, query.GetEachGroupBy(), from, query.GetParameterList(), query.GetFromLast(), limitExpr, offsetExpr, query.IsDistinct(), query.GetDialectProcessor());
 			result.SetWithClause(query.GetWithClause());
@@ -162,7 +162,7 @@ namespace Asn1Codec {
 			SqlTable newFirst = new SqlTable(first.GetCatalog(), first.GetSchema(), first.GetName(), first.GetAlias(), new SqlJoin(join.GetJoinType(), newJoined, condition, join.IsEach(), join.HasOuter()), first.GetNestedJoin(), first.GetQuery(), first.GetTableValueFunction());
 			firstTables[0] = newFirst;
 
-			SqlSelectStatement result = new SqlSelectStatement(columns, select.GetHavingClause(), select.GetCriteria(), select.GetOrderBy(), select.GetGroupBy(), select.GetEachGroupBy(), newFirst, select.GetParameterList(), select.GetFromLast(), (SqlExpression)select.GetLimitExpr(), (SqlExpression)select.GetOffsetExpr(), select.IsDistinct(), select.GetDialectProcessor());
+			SqlSelectStatement result = new SqlSelectStatement(columns, select.GetHavingClause(), select.GetCriteria(), select.GetOrderBy(), select.GetGroupBy(), select.GetEachGroupBy(), newFirst, select.GetParameterList(), select.GetFromLast(), select.GetLimitExpr(), select.GetOffsetExpr(), select.IsDistinct(), select.GetDialectProcessor());
 			result.SetWithClause(select.GetWithClause());
 			return result;
 		}

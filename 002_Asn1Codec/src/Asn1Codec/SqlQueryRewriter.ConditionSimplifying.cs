@@ -11,8 +11,8 @@ namespace Asn1Codec {
 			SqlSelectStatement select = statement as SqlSelectStatement;
 			if ( select != null ) {
 				SqlCollection < SqlColumn > columns = select.GetColumns();
-				SqlConditionNode having = select.GetHavingClause() as SqlConditionNode;
-				SqlConditionNode criteria = select.GetCriteria() as SqlConditionNode;
+				SqlConditionNode having = select.GetHavingClause();
+				SqlConditionNode criteria = select.GetCriteria();
 				SqlCollection < SqlOrderSpec > orderBy = select.GetOrderBy();
 				SqlCollection < SqlExpression > groupBy = select.GetGroupBy();
 				SqlCollection < SqlTable > tables = select.GetTables();
@@ -56,20 +56,20 @@ namespace Asn1Codec {
 			SqlExpression result = expression;
 			if ( expression is SqlCondition ) {
 				SqlCondition condition = ( SqlCondition ) expression;
-				SqlExpression left = condition.GetLeft() as SqlExpression;
-				SqlExpression right = condition.GetRight() as SqlExpression;
+				SqlExpression left = condition.GetLeft();
+				SqlExpression right = condition.GetRight();
 				if ( condition.GetLogicOp() == SqlLogicalOperator.And ) {
 					// In an AND, an evaluatable true operand leaves only the other side. A false
 					// one turns the whole AND into an explicit FALSE comparison.
 					if ( left.IsEvaluatable() ) {
-						SqlValue value = left.Evaluate() as SqlValue;
+						SqlValue value = left.Evaluate();
 						if ( value.GetValueAsBool( true ) ) {
 							result = SimplifyExpression( right );
 						} else {
 							result = new SqlCriteria( ( SqlExpression ) null, ComparisonType.FALSE, ( SqlExpression ) null );
 						}
 					} else if ( right.IsEvaluatable() ) {
-						SqlValue value = right.Evaluate() as SqlValue;
+						SqlValue value = right.Evaluate();
 						if ( value.GetValueAsBool( true ) ) {
 							result = SimplifyExpression( left );
 						} else {
@@ -94,14 +94,14 @@ namespace Asn1Codec {
 					// In an OR, a true evaluatable operand removes the whole OR, and a false one
 					// leaves only the other side.
 					if ( left.IsEvaluatable() ) {
-						SqlValue value = left.Evaluate() as SqlValue;
+						SqlValue value = left.Evaluate();
 						if ( value.GetValueAsBool( false ) ) {
 							result = null;
 						} else {
 							result = SimplifyExpression( right );
 						}
 					} else if ( right.IsEvaluatable() ) {
-						SqlValue value = right.Evaluate() as SqlValue;
+						SqlValue value = right.Evaluate();
 						if ( value.GetValueAsBool( false ) ) {
 							result = null;
 						} else {
@@ -127,9 +127,9 @@ namespace Asn1Codec {
 				// Under NOT, an evaluatable true operand becomes an explicit FALSE comparison,
 				// while a false operand drops the whole NOT, which means no condition.
 				SqlConditionNot not = ( SqlConditionNot ) expression;
-				SqlExpression inner = not.GetCondition() as SqlExpression;
+				SqlExpression inner = not.GetCondition();
 				if ( inner.IsEvaluatable() ) {
-					SqlValue value = inner.Evaluate() as SqlValue;
+					SqlValue value = inner.Evaluate();
 					if ( value.GetValueAsBool( true ) ) {
 						result = new SqlCriteria( ( SqlExpression ) null, ComparisonType.FALSE, ( SqlExpression ) null );
 					} else {
@@ -168,8 +168,8 @@ namespace Asn1Codec {
 			ISqlElement result = node;
 			if ( node is SqlCondition ) {
 				SqlCondition condition = ( SqlCondition ) node;
-				SqlExpression left = condition.GetLeft() as SqlExpression;
-				SqlExpression right = condition.GetRight() as SqlExpression;
+				SqlExpression left = condition.GetLeft();
+				SqlExpression right = condition.GetRight();
 				if ( left is SqlConditionNode ) {
 					left = NormalizeConditionNode( ( SqlConditionNode ) left );
 				}
@@ -221,8 +221,8 @@ namespace Asn1Codec {
 			ISqlElement result = node;
 			if ( node is SqlCondition ) {
 				SqlCondition condition = ( SqlCondition ) node;
-				SqlExpression left = condition.GetLeft() as SqlExpression;
-				SqlExpression right = condition.GetRight() as SqlExpression;
+				SqlExpression left = condition.GetLeft();
+				SqlExpression right = condition.GetRight();
 				if ( left is SqlConditionNode ) {
 					left = EliminateNegations( ( SqlConditionNode ) left );
 				}
@@ -249,8 +249,8 @@ namespace Asn1Codec {
 				result = new SqlConditionNot( node );
 			} else if ( node is SqlCondition ) {
 				SqlCondition condition = ( SqlCondition ) node;
-				SqlExpression left = condition.GetLeft() as SqlExpression;
-				SqlExpression right = condition.GetRight() as SqlExpression;
+				SqlExpression left = condition.GetLeft();
+				SqlExpression right = condition.GetRight();
 				SqlLogicalOperator logicOp;
 				if ( condition.GetLogicOp() == SqlLogicalOperator.And ) {
 					logicOp = SqlLogicalOperator.Or;
@@ -323,11 +323,11 @@ namespace Asn1Codec {
 			SqlSelectStatement select = statement as SqlSelectStatement;
 			if ( select != null ) {
 				SqlCollection < SqlColumn > columns = select.GetColumns();
-				SqlConditionNode having = ( SqlConditionNode ) select.GetHavingClause();
-				SqlConditionNode criteria = select.GetCriteria() as SqlConditionNode;
+				SqlConditionNode having = select.GetHavingClause();
+				SqlConditionNode criteria = select.GetCriteria();
 				SqlCollection < SqlOrderSpec > orderBy = select.GetOrderBy();
 				SqlCollection < SqlExpression > groupBy = select.GetGroupBy();
-				SqlTable table = ( SqlTable ) select.GetTable();
+				SqlTable table = select.GetTable();
 				SqlCollection < SqlTable > tables = select.GetTables();
 				SqlCollection < SqlValueExpression > parameters = select.GetParameterList();
 				bool fromLast = select.GetFromLast();
@@ -345,7 +345,7 @@ namespace Asn1Codec {
 				if ( !object.ReferenceEquals( criteria, select.GetCriteria() ) ) {
 					SqlCollection < SqlTable > rebindTables = new SqlCollection < SqlTable >();
 					rebindTables.Add( new SqlTable( table.GetAlias() ) );
-					criteria = ( SqlConditionNode ) RebindCondition( rebindTables, criteria );
+					criteria = RebindCondition( rebindTables, criteria );
 				}
 				// Slot 0 of the FROM list is overwritten in place with the table from the
 				// normalizer.
@@ -375,17 +375,17 @@ namespace Asn1Codec {
 					result.Add( table );
 				}
 				if ( table.HasJoin() ) {
-					SqlJoin join = table.GetJoin() as SqlJoin;
+					SqlJoin join = table.GetJoin();
 					SqlTable joined;
 					do {
-						joined = join.GetTable() as SqlTable;
+						joined = join.GetTable();
 						if ( joined.IsNestedQueryTable() ) {
 							result.Add( joined );
 						}
 						if ( joined.IsNestedJoinTable() ) {
 							CollectQueryTables( joined.GetNestedJoin(), result );
 						}
-						join = joined.GetJoin() as SqlJoin;
+						join = joined.GetJoin();
 					} while ( joined.HasJoin() );
 				}
 			}
@@ -408,7 +408,7 @@ namespace Asn1Codec {
 					if ( StringUtil.AreEqual( candidate.GetAlias(), alias ) ) {
 						matched = true; source = candidate;
 					} else if ( null == alias ) {
-						SqlColumn match = QueryJoinAnalyzer.FindMatchingColumn( column, candidate.GetQuery().GetColumns() ) as SqlColumn;
+						SqlColumn match = QueryJoinAnalyzer.FindMatchingColumn( column, candidate.GetQuery().GetColumns() );
 						if ( match != null ) {
 							matched = true;
 							source = candidate;

@@ -19,15 +19,15 @@ namespace Asn1Codec {
 			// original WHERE condition is ANDed back in at the end.
 			criteria[0] = null;
 			TypedStack<SqlTable> nestedTables = new TypedStack<SqlTable>();
-			SqlJoin join = ((SqlTable)table).GetJoin();
+			SqlJoin join = table.GetJoin();
 			while(join != null) {
-				SqlConditionNode crit = ((SqlJoin)join).GetCondition();
+				SqlConditionNode crit = join.GetCondition();
 				// A join condition that is a plain column equality stays on the join; anything
 				// else is split so that only its equi-join parts remain and the rest moves into
 				// criteria[0].
 				if(!Asn1Codec.QueryJoinAnalyzer.IsColumnEquiJoin(crit)){
 					SqlConditionNode[] newcrit = new SqlConditionNode[1];
-					newcrit[0] = (SqlConditionNode)crit;
+					newcrit[0] = crit;
 					ExtractJoinConditions(newcrit, criteria);
 					// A new SqlJoin is built because the condition is replaced; if every part
 					// moved out, newcrit[0] is null and the join carries no condition.
@@ -35,16 +35,16 @@ namespace Asn1Codec {
 				}
 				// Each table in the chain is rebuilt with the possibly rewritten join and pushed,
 				// so the stack ends up holding the chain from the outermost table inward.
-				table = new SqlTable(((SqlTable)table).GetCatalog(), ((SqlTable)table).GetSchema(), ((SqlTable)table).GetName(), ((SqlTable)table).GetAlias(), (SqlJoin)join, ((SqlTable)table).GetNestedJoin(), ((SqlTable)table).GetQuery(), ((SqlTable)table).GetTableValueFunction());
+				table = new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), join, table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction());
 
 				nestedTables.Add(table);
-				table = ((SqlJoin)join).GetTable();
-				join = ((SqlTable)table).GetJoin();
+				table = join.GetTable();
+				join = table.GetJoin();
 			}
 			// With no join on the first table the stack stays empty and tables[0] is written back
 			// unchanged.
 			if(nestedTables.GetCount() > 0) {
-				lefttable = (SqlTable)nestedTables.ReadAt(0);
+				lefttable = nestedTables.ReadAt(0);
 				// Walks from the innermost entry back to index 1, reattaching each rebuilt table
 				// as the join target of its predecessor. For three entries A, B, C: B is rebuilt
 				// to join C, then A is rebuilt to join that new B, and lefttable ends as the
@@ -52,12 +52,12 @@ namespace Asn1Codec {
 				for(int i = nestedTables.GetCount() - 1; i >= 1; i--){
 					SqlTable righttable = (i == nestedTables.GetCount() - 1) ? (SqlTable)nestedTables.ReadAt(i) : lefttable;
 					SqlTable leftnested1t = (SqlTable)nestedTables.ReadAt(i - 1);
-					SqlJoin j = ((SqlTable)leftnested1t).GetJoin();
-					leftnested1t = new SqlTable(((SqlTable)leftnested1t).GetCatalog(), ((SqlTable)leftnested1t).GetSchema(), ((SqlTable)leftnested1t).GetName(), ((SqlTable)leftnested1t).GetAlias(), (SqlJoin)new SqlJoin(((SqlJoin)j).GetJoinType(), (SqlTable)righttable, ((SqlJoin)j).GetCondition(), ((SqlJoin)j).IsEach(), ((SqlJoin)j).HasOuter()), ((SqlTable)leftnested1t).GetNestedJoin(), ((SqlTable)leftnested1t).GetQuery(), ((SqlTable)leftnested1t).GetTableValueFunction());
-					lefttable = (SqlTable)leftnested1t;
+					SqlJoin j = leftnested1t.GetJoin();
+					leftnested1t = new SqlTable(leftnested1t.GetCatalog(), leftnested1t.GetSchema(), leftnested1t.GetName(), leftnested1t.GetAlias(), new SqlJoin(((SqlJoin)j).GetJoinType(), (SqlTable)righttable, ((SqlJoin)j).GetCondition(), ((SqlJoin)j).IsEach(), ((SqlJoin)j).HasOuter()), leftnested1t.GetNestedJoin(), leftnested1t.GetQuery(), leftnested1t.GetTableValueFunction());
+					lefttable = leftnested1t;
 				}
 			}
-			tables[0] = (SqlTable)lefttable;
+			tables[0] = lefttable;
 
 			// combine the original criteria with the conditions moved out of the nested join conditions
 			if(originalCriteria != null){
@@ -84,8 +84,8 @@ namespace Asn1Codec {
 				SqlCondition condition = (SqlCondition)criteria[0];
 				SqlConditionNode newLeft = (SqlConditionNode)condition.GetLeft();
 				SqlConditionNode[] left = new SqlConditionNode[1];
-				left[0] = (SqlConditionNode) newLeft;
-				SqlConditionNode[] newLefts = (SqlConditionNode[]) left;
+				left[0] = newLeft;
+				SqlConditionNode[] newLefts = left;
 				bool leftModified = false;
 				bool rightModified = false;
 
@@ -98,8 +98,8 @@ namespace Asn1Codec {
 
 				SqlConditionNode newRight = (SqlConditionNode)condition.GetRight();
 				SqlConditionNode[] right = new SqlConditionNode[1];
-				right[0] = (SqlConditionNode) newRight;
-				SqlConditionNode[] newRights = (SqlConditionNode[]) right;
+				right[0] = newRight;
+				SqlConditionNode[] newRights = right;
 
 				if(!Asn1Codec.QueryJoinAnalyzer.IsColumnEquiJoin(newRight)){
 					ExtractJoinConditions(newRights, moveJoins);
@@ -127,9 +127,9 @@ namespace Asn1Codec {
 				if(!Asn1Codec.QueryJoinAnalyzer.IsColumnEquiJoin(criterion)){
 					criteria[0] = null;
 					if(moveJoins[0] != null){
-						moveJoins[0] = new SqlCondition((SqlConditionNode) moveJoins[0], SqlLogicalOperator.And, (SqlCriteria)criterion);
+						moveJoins[0] = new SqlCondition(moveJoins[0], SqlLogicalOperator.And, criterion);
 					}else{
-						moveJoins[0] = (SqlCriteria)criterion;
+						moveJoins[0] = criterion;
 					}
 				}
 			}
@@ -145,18 +145,18 @@ namespace Asn1Codec {
 			if(Asn1Codec.QueryJoinAnalyzer.HasMultipleTables(query)){
 				SqlSelectStatement form = (SqlSelectStatement)query;
 
-				SqlCollection<SqlColumn> columns = ((SqlSelectStatement)form).GetColumns();
-				SqlConditionNode having = ((SqlSelectStatement)form).GetHavingClause();
-				SqlConditionNode criteria = ((SqlSelectStatement)form).GetCriteria();
-				SqlCollection<SqlOrderSpec> orderBy = ((SqlSelectStatement)form).GetOrderBy();
-				SqlCollection<SqlExpression> groupBy = ((SqlSelectStatement)form).GetGroupBy();
-				SqlCollection<SqlTable> tables = ((SqlSelectStatement)form).GetTables();
-				SqlCollection<SqlValueExpression> paraList = ((SqlSelectStatement)form).GetParameterList();
-				bool fromLast = ((SqlSelectStatement)form).GetFromLast();
-				SqlExpression limitExpr = ((SqlSelectStatement)form).GetLimitExpr();
-				SqlExpression offsetExpr = ((SqlSelectStatement)form).GetOffsetExpr();
+				SqlCollection<SqlColumn> columns = form.GetColumns();
+				SqlConditionNode having = form.GetHavingClause();
+				SqlConditionNode criteria = form.GetCriteria();
+				SqlCollection<SqlOrderSpec> orderBy = form.GetOrderBy();
+				SqlCollection<SqlExpression> groupBy = form.GetGroupBy();
+				SqlCollection<SqlTable> tables = form.GetTables();
+				SqlCollection<SqlValueExpression> paraList = form.GetParameterList();
+				bool fromLast = form.GetFromLast();
+				SqlExpression limitExpr = form.GetLimitExpr();
+				SqlExpression offsetExpr = form.GetOffsetExpr();
 
-				SqlCollection<SqlTable> tableList = ((SqlSelectStatement)form).GetTables();
+				SqlCollection<SqlTable> tableList = form.GetTables();
 				// Nested query tables are normalized first and written back into the same
 				// collection, which is also the one read by tables and form.GetTables() below.
 				for(int i = 0; i < tableList.Size(); i++){
@@ -179,8 +179,8 @@ namespace Asn1Codec {
 				SqlCriteria[] moveJoin = null;
 				if(hasCriterionJoin){
 					SqlConditionNode[] left = new SqlConditionNode[1];
-					left[0] = (SqlConditionNode) criteria;
-					SqlConditionNode[] newLeft = (SqlConditionNode[]) left;
+					left[0] = criteria;
+					SqlConditionNode[] newLeft = left;
 					// BuildJoinCriteria takes the join conditions out of the WHERE clause;
 					// moveJoin[i - 1] is then the condition for joining table i - 1 to the chain
 					// built so far, and criteria keeps what is left.
@@ -195,8 +195,8 @@ namespace Asn1Codec {
 					lastTable = new SqlTable(NormalizeNestedQuery(lastTable.GetQuery(), type), lastTable.GetName(), lastTable.GetAlias());
 				}
 
-				for(int i = ((SqlCollection<SqlTable>)tables).Size() - 1; i >= 1; i--){
-					SqlTable rightTable = (SqlTable)tables.Get(i - 1);
+				for(int i = tables.Size() - 1; i >= 1; i--){
+					SqlTable rightTable = tables.Get(i - 1);
 					if(rightTable.IsNestedQueryTable()){
 						SqlQueryStatement q = NormalizeNestedQuery(rightTable.GetQuery(), type);
 						rightTable = new SqlTable(q, rightTable.GetName(), rightTable.GetAlias());
@@ -215,13 +215,13 @@ namespace Asn1Codec {
 
 				// The FROM list is replaced by the single root table of the chain; the WITH clause
 				// is set separately because it is not a constructor argument.
-				query = new SqlSelectStatement(columns, having, criteria, orderBy, groupBy, ((SqlSelectStatement)form).GetEachGroupBy(), lastTable, paraList, fromLast, limitExpr, offsetExpr, ((SqlSelectStatement)form).IsDistinct(), query.GetDialectProcessor());
+				query = new SqlSelectStatement(columns, having, criteria, orderBy, groupBy, form.GetEachGroupBy(), lastTable, paraList, fromLast, limitExpr, offsetExpr, form.IsDistinct(), query.GetDialectProcessor());
 
-				((SqlSelectStatement)query).SetWithClause(((SqlSelectStatement)form).GetWithClause());
+				((SqlSelectStatement)query).SetWithClause(form.GetWithClause());
 			}
 			else if(query is SqlSelectStatement && HasNestedQueryTable(query.GetTable())) {
 				SqlSelectStatement form = (SqlSelectStatement)query;
-				ISqlElement table = ((SqlSelectStatement)form).GetTable();
+				ISqlElement table = form.GetTable();
 
 				if(((SqlTable)table).IsNestedQueryTable()) {
 					Object queryObject = ((SqlTable)table).GetQuery();
@@ -233,7 +233,7 @@ namespace Asn1Codec {
 				query.SetTable((SqlTable)table);
 			}
 
-			return (SqlQueryStatement)query;
+			return query;
 		}
 
 		/// <summary>
@@ -250,7 +250,7 @@ namespace Asn1Codec {
 				SqlTable table = query.GetTable();
 				// Tables are copied without their joins so they can be rechained from the flat
 				// list below.
-				tables.Add(new SqlTable(table.GetCatalog(), ((SqlTable)table).GetSchema(), ((SqlTable)table).GetName(), ((SqlTable)table).GetAlias(), null, null, ((SqlTable)table).GetQuery(), ((SqlTable)table).GetTableValueFunction()));
+				tables.Add(new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), null, null, table.GetQuery(), table.GetTableValueFunction()));
 
 				foreach(SqlJoin j in joins){
 					if(j.GetJoinType() != JoinType.INNER || j.GetTable().IsNestedJoinTable() == true){
@@ -258,7 +258,7 @@ namespace Asn1Codec {
 						break;
 					}
 					SqlTable t = j.GetTable();
-					tables.Add(new SqlTable(((SqlTable)t).GetCatalog(), ((SqlTable)t).GetSchema(), ((SqlTable)t).GetName(), ((SqlTable)t).GetAlias(), null, null, ((SqlTable)t).GetQuery(), ((SqlTable)t).GetTableValueFunction()));
+					tables.Add(new SqlTable(t.GetCatalog(), t.GetSchema(), t.GetName(), t.GetAlias(), null, null, t.GetQuery(), t.GetTableValueFunction()));
 				}
 
 				if(flag != false) {
@@ -282,8 +282,8 @@ namespace Asn1Codec {
 						if(hasCriterionJoin){
 							SqlConditionNode[] left = new SqlConditionNode[1];
 							left[0] = criteria as SqlConditionNode;
-							SqlConditionNode[] newLeft = (SqlConditionNode[]) left;
-							moveJoin = BuildJoinCriteria(newLeft, tables) as SqlCriteria[];
+							SqlConditionNode[] newLeft = left;
+							moveJoin = BuildJoinCriteria(newLeft, tables);
 							criteria = newLeft[0];
 						}
 
@@ -294,7 +294,7 @@ namespace Asn1Codec {
 							t = new SqlTable(NormalizeNestedQuery(((SqlTable)t).GetQuery(), JoinType.INNER), ((SqlTable)t).GetName(), ((SqlTable)t).GetAlias());
 						}
 						for(int i = tables.Size() - 1; i >= 1; i--){
-							SqlTable rightTable = (SqlTable) tables.Get(i - 1);
+							SqlTable rightTable = tables.Get(i - 1);
 							if(rightTable.IsNestedQueryTable()){
 								rightTable = new SqlTable(NormalizeNestedQuery(rightTable.GetQuery(), JoinType.INNER), rightTable.GetName(), rightTable.GetAlias());
 							}
@@ -307,7 +307,7 @@ namespace Asn1Codec {
 					}
 				}
 
-				return (SqlQueryStatement)query;
+				return query;
 			}
 
 			return query;
@@ -330,10 +330,10 @@ namespace Asn1Codec {
 				SqlCollection<SqlTable> tableList = Asn1Codec.QueryJoinAnalyzer.GetQueryTables(query);
 
 				columns = RemapColumns(columns, tableList);
-				criteria = (SqlConditionNode)RemapCondition(criteria, (SqlCollection<SqlTable>)tableList);
-				having = (SqlConditionNode)RemapCondition(having, tableList);
-				groupBy = RemapExpressions(groupBy, (SqlCollection<SqlTable>)tableList);
-				orderBy = RemapOrderSpecs(orderBy,(SqlCollection<SqlTable>)tableList);
+				criteria = RemapCondition(criteria, (SqlCollection<SqlTable>)tableList);
+				having = RemapCondition(having, tableList);
+				groupBy = RemapExpressions(groupBy, tableList);
+				orderBy = RemapOrderSpecs(orderBy,tableList);
 				// Nested queries are resolved in place, and the return value is not used, before
 				// the joins of their enclosing table are rewritten against tableList.
 				for(int i = 0; i < tables.Size(); i++){
@@ -354,7 +354,7 @@ namespace Asn1Codec {
 				((SqlSelectStatement)query).SetGroupByClause(groupBy, ((SqlSelectStatement)query).GetEachGroupBy());
 				query.SetOrderBy(orderBy);
 			}
-			return (SqlQueryStatement)query;
+			return query;
 		}
 
 		/// <summary>
@@ -379,12 +379,12 @@ namespace Asn1Codec {
 				// unchanged.
 				criteria = EliminateNegations(criteria as SqlConditionNode);
 
-				query = new SqlSelectStatement(columns, (SqlConditionNode)having, (SqlConditionNode)criteria, orderBy, groupBy, ((SqlSelectStatement)form).GetEachGroupBy(), tables, paraList, fromLast, (SqlExpression)limitExpr, (SqlExpression)offsetExpr, form.IsDistinct(), query.GetDialectProcessor());
+				query = new SqlSelectStatement(columns, having, (SqlConditionNode)criteria, orderBy, groupBy, form.GetEachGroupBy(), tables, paraList, fromLast, (SqlExpression)limitExpr, (SqlExpression)offsetExpr, form.IsDistinct(), query.GetDialectProcessor());
 
 				((SqlSelectStatement)query).SetWithClause(form.GetWithClause());
 			}
 
-			return (SqlQueryStatement)query;
+			return query;
 		}
 
 		/// <summary>
@@ -413,7 +413,7 @@ namespace Asn1Codec {
 				((SqlSelectStatement)query).SetWithClause(select.GetWithClause());
 			}
 
-			return (SqlQueryStatement)query;
+			return query;
 		}
 	}
 }

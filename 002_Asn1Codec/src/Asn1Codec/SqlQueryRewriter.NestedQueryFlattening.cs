@@ -39,7 +39,7 @@ namespace Asn1Codec {
                             }
                         }
                         if ((object)wildcard is EvdeFen.Sql.SqlWildcardColumn) {
-                            ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)columns).Remove((EvdeFen.Sql.SqlWildcardColumn)wildcard);
+                            ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)columns).Remove(wildcard);
                             object queryTables = QueryJoinAnalyzer.GetQueryTables(query);
                             foreach (object queryTable in ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)queryTables)) {
                                 ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)columns).Add((EvdeFen.Sql.SqlColumn)new EvdeFen.Sql.SqlWildcardColumn(new EvdeFen.Sql.SqlTable(((EvdeFen.Sql.SqlTable)queryTable).GetAlias())));
@@ -54,15 +54,15 @@ namespace Asn1Codec {
                     // Walks the join chain of the first table only; each joined table's own join
                     // gives the next link, and the loop ends when that is null.
                     while (null != join) {
-                        EvdeFen.Sql.SqlTable joinedTable = ((EvdeFen.Sql.SqlJoin)(object)join).GetTable();
+                        EvdeFen.Sql.SqlTable joinedTable = ((EvdeFen.Sql.SqlJoin)join).GetTable();
                         if (((EvdeFen.Sql.SqlTable)(object)joinedTable).IsNestedQueryTable()) {
                             // A nested query in a joined table is normalized for its side effects
                             // on that query; the returned statement is not used.
                             NormalizeSelectStatement(((EvdeFen.Sql.SqlTable)(object)joinedTable).GetQuery());
                         }
-                        object joinCondition = RebindCondition((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)allTables, ((EvdeFen.Sql.SqlJoin)(object)join).GetCondition());
+                        object joinCondition = RebindCondition((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)allTables, ((EvdeFen.Sql.SqlJoin)join).GetCondition());
                         object joinedCopy = new EvdeFen.Sql.SqlTable(((EvdeFen.Sql.SqlTable)(object)joinedTable).GetCatalog(), ((EvdeFen.Sql.SqlTable)(object)joinedTable).GetSchema(), ((EvdeFen.Sql.SqlTable)(object)joinedTable).GetName(), ((EvdeFen.Sql.SqlTable)(object)joinedTable).GetAlias(), null, ((EvdeFen.Sql.SqlTable)(object)joinedTable).GetNestedJoin(), ((EvdeFen.Sql.SqlTable)(object)joinedTable).GetQuery(), ((EvdeFen.Sql.SqlTable)(object)joinedTable).GetTableValueFunction());
-                        rebuilt = AppendJoin((EvdeFen.Sql.SqlTable)(object)rebuilt, (EvdeFen.Sql.SqlTable)(object)joinedCopy, ((EvdeFen.Sql.SqlJoin)(object)join).GetJoinType(), (EvdeFen.Sql.SqlConditionNode)joinCondition);
+                        rebuilt = AppendJoin((EvdeFen.Sql.SqlTable)rebuilt, (EvdeFen.Sql.SqlTable)joinedCopy, ((EvdeFen.Sql.SqlJoin)join).GetJoinType(), (EvdeFen.Sql.SqlConditionNode)joinCondition);
                         join = ((EvdeFen.Sql.SqlTable)(object)joinedTable).GetJoin();
                     }
                     ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)tables).Set(0, (EvdeFen.Sql.SqlTable)rebuilt);
@@ -78,7 +78,7 @@ namespace Asn1Codec {
                     ((EvdeFen.Sql.SqlSelectStatement)select).SetGroupByClause((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlExpression>)groupBy, ((EvdeFen.Sql.SqlSelectStatement)select).GetEachGroupBy());
                     ((EvdeFen.Sql.SqlSelectStatement)select).SetTables((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)tables);
                     ((EvdeFen.Sql.SqlSelectStatement)select).SetCriteria((EvdeFen.Sql.SqlConditionNode)criteria);
-                    return (EvdeFen.Sql.SqlQueryStatement)select;
+                    return select;
                 }
             }
             return query;
@@ -92,11 +92,11 @@ namespace Asn1Codec {
         private static void NormalizeConditionNode(EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> columns, EvdeFen.Sql.SqlTable[] tables, EvdeFen.Sql.SqlConditionNode[] conditions) {
             if (conditions[0] is EvdeFen.Sql.SqlConditionInSelect || conditions[0] is EvdeFen.Sql.SqlCriteria) {
                 EvdeFen.Sql.SqlTable table = tables[0];
-                EvdeFen.Sql.SqlConditionNode criteria = (EvdeFen.Sql.SqlCriteria)(conditions[0] as EvdeFen.Sql.SqlConditionNode);
+                EvdeFen.Sql.SqlConditionNode criteria = (EvdeFen.Sql.SqlCriteria)conditions[0];
                 if (((EvdeFen.Sql.SqlCriteria)criteria).GetRight() is EvdeFen.Sql.SqlSubQueryExpression) {
                     object subQuery = (EvdeFen.Sql.SqlSubQueryExpression)((EvdeFen.Sql.SqlCriteria)criteria).GetRight();
-                    EvdeFen.Sql.SqlQueryStatement innerQuery = (EvdeFen.Sql.SqlQueryStatement)((EvdeFen.Sql.SqlSubQueryExpression)subQuery).GetQuery();
-                    bool canMerge = !ContainsAggregation(((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetColumns()) && ((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetGroupBy().Size() == 0;
+                    EvdeFen.Sql.SqlQueryStatement innerQuery = ((EvdeFen.Sql.SqlSubQueryExpression)subQuery).GetQuery();
+                    bool canMerge = !ContainsAggregation(innerQuery.GetColumns()) && innerQuery.GetGroupBy().Size() == 0;
                     if (!canMerge) {
                         // Only a sub-query without aggregate columns and with an empty GROUP BY is
                         // folded into a join; anything else is reported as unsupported here and
@@ -104,7 +104,7 @@ namespace Asn1Codec {
                         ThrowNormalizationNotSupported(SqlQueryRewriter.CriteriaSubQueryLabel, (EvdeFen.Sql.SqlQueryStatement)innerQuery);
                     }
                     string outerAlias = ((EvdeFen.Sql.SqlTable)table).GetAlias();
-                    string innerAlias = ((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetTable().GetAlias();
+                    string innerAlias = innerQuery.GetTable().GetAlias();
                     // Aliases are compared case-insensitively, so "t" and "T" count as a clash;
                     // both are then suffixed, "t" becoming "t1" for the outer table and "t2" for
                     // the inner one, so the merged join never holds two tables under one alias.
@@ -112,18 +112,18 @@ namespace Asn1Codec {
                         outerAlias = outerAlias + "1";
                         innerAlias = innerAlias + "2";
                     }
-                    EvdeFen.Sql.SqlTable innerTable = new EvdeFen.Sql.SqlTable(((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetTable().GetCatalog(), ((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetTable().GetSchema(), ((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetTable().GetName(), innerAlias);
-                    object outerRef = new EvdeFen.Sql.SqlTable(((EvdeFen.Sql.SqlTable)table).GetCatalog(), ((EvdeFen.Sql.SqlTable)table).GetSchema(), outerAlias, outerAlias);
+                    EvdeFen.Sql.SqlTable innerTable = new EvdeFen.Sql.SqlTable(innerQuery.GetTable().GetCatalog(), innerQuery.GetTable().GetSchema(), innerQuery.GetTable().GetName(), innerAlias);
+                    object outerRef = new EvdeFen.Sql.SqlTable(table.GetCatalog(), table.GetSchema(), outerAlias, outerAlias);
                     object outerTables = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>();
                     ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)outerTables).Add((EvdeFen.Sql.SqlTable)outerRef);
-                    object innerRef = new EvdeFen.Sql.SqlTable(((EvdeFen.Sql.SqlTable)innerTable).GetCatalog(), ((EvdeFen.Sql.SqlTable)table).GetSchema(), innerAlias, innerAlias);
+                    object innerRef = new EvdeFen.Sql.SqlTable(innerTable.GetCatalog(), table.GetSchema(), innerAlias, innerAlias);
                     object innerTables = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>();
                     ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)innerTables).Add((EvdeFen.Sql.SqlTable)innerRef);
                     // The join condition keeps the original operator and custom operator, pairing
                     // the outer left column with the sub-query's first select column, each rebound
                     // to its own single-table list so it takes the renamed alias.
-                    object joinCriteria = new EvdeFen.Sql.SqlCriteria((EvdeFen.Sql.SqlExpression)RebindColumn((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)outerTables, (EvdeFen.Sql.SqlColumn)((EvdeFen.Sql.SqlCriteria)criteria).GetLeft()), ((EvdeFen.Sql.SqlCriteria)criteria).GetOperator(), ((EvdeFen.Sql.SqlCriteria)criteria).GetCustomOp(), (EvdeFen.Sql.SqlExpression)RebindColumn((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)innerTables, (EvdeFen.Sql.SqlColumn)((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetColumns().Get(0)));
-                    object join = new EvdeFen.Sql.SqlJoin(EvdeFen.Sql.JoinType.INNER, (EvdeFen.Sql.SqlTable)innerTable, (EvdeFen.Sql.SqlCriteria)joinCriteria);
+                    object joinCriteria = new EvdeFen.Sql.SqlCriteria((EvdeFen.Sql.SqlExpression)RebindColumn((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)outerTables, (EvdeFen.Sql.SqlColumn)((EvdeFen.Sql.SqlCriteria)criteria).GetLeft()), ((EvdeFen.Sql.SqlCriteria)criteria).GetOperator(), ((EvdeFen.Sql.SqlCriteria)criteria).GetCustomOp(), (EvdeFen.Sql.SqlExpression)RebindColumn((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)innerTables, ((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetColumns().Get(0)));
+                    object join = new EvdeFen.Sql.SqlJoin(EvdeFen.Sql.JoinType.INNER, innerTable, (EvdeFen.Sql.SqlCriteria)joinCriteria);
                     // The first table is rebuilt with the new inner join attached and the possibly
                     // suffixed alias, keeping its nested join, query and table-valued function as
                     // they were.
@@ -132,30 +132,30 @@ namespace Asn1Codec {
                     // The sub-query's own WHERE replaces the original criteria node, rebound to
                     // the inner alias; the membership test itself now lives in the join condition
                     // built above.
-                    conditions[0] = (EvdeFen.Sql.SqlConditionNode)RebindCondition((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)innerTables, ((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetCriteria());
+                    conditions[0] = RebindCondition((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)innerTables, ((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetCriteria());
                     // Select columns without a table are bound to the outer alias, since after the
                     // rename the bare names would match both sides.
                     RebindColumns((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)outerTables, columns);
                 }
             } else {
                 if (conditions[0] is EvdeFen.Sql.SqlCondition) {
-                    EvdeFen.Sql.SqlCondition condition = (EvdeFen.Sql.SqlCondition)(conditions[0] as EvdeFen.Sql.SqlConditionNode);
+                    EvdeFen.Sql.SqlCondition condition = (EvdeFen.Sql.SqlCondition)conditions[0];
                     EvdeFen.Sql.SqlExpression left = condition.GetLeft();
-                    EvdeFen.Sql.SqlConditionNode[] leftNode = { (EvdeFen.Sql.SqlConditionNode)(EvdeFen.Sql.SqlExpression)left };
+                    EvdeFen.Sql.SqlConditionNode[] leftNode = { (EvdeFen.Sql.SqlConditionNode)left };
                     EvdeFen.Sql.SqlExpression right = condition.GetRight();
-                    EvdeFen.Sql.SqlConditionNode[] rightNode = { (EvdeFen.Sql.SqlConditionNode)((EvdeFen.Sql.SqlExpression)right) };
-                    NormalizeConditionNode(columns, tables, (EvdeFen.Sql.SqlConditionNode[])leftNode);
-                    NormalizeConditionNode(columns, tables, (EvdeFen.Sql.SqlConditionNode[])rightNode);
+                    EvdeFen.Sql.SqlConditionNode[] rightNode = { (EvdeFen.Sql.SqlConditionNode)right };
+                    NormalizeConditionNode(columns, tables, leftNode);
+                    NormalizeConditionNode(columns, tables, rightNode);
                     // When one side ends up null it is dropped and the other side stands alone;
                     // when both are null conditions[0] is left as it was.
                     if (((EvdeFen.Sql.SqlConditionNode[])leftNode)[0] != null && ((EvdeFen.Sql.SqlConditionNode[])rightNode)[0] != null) {
                         conditions[0] = new EvdeFen.Sql.SqlCondition(((EvdeFen.Sql.SqlConditionNode[])leftNode)[0], condition.GetLogicOp(), ((EvdeFen.Sql.SqlConditionNode[])rightNode)[0]);
                     } else {
                         if (leftNode[0] != null) {
-                            conditions[0] = ((EvdeFen.Sql.SqlConditionNode[])leftNode)[0];
+                            conditions[0] = leftNode[0];
                         } else {
                             if (rightNode[0] != null) {
-                                conditions[0] = ((EvdeFen.Sql.SqlConditionNode[])rightNode)[0];
+                                conditions[0] = rightNode[0];
                             }
                         }
                     }
@@ -181,8 +181,8 @@ namespace Asn1Codec {
             EvdeFen.Sql.SqlExpression result = condition;
             if (condition is EvdeFen.Sql.SqlConditionInSelect) {
                 EvdeFen.Sql.SqlConditionInSelect inSelect = (EvdeFen.Sql.SqlConditionInSelect)condition;
-                EvdeFen.Sql.SqlExpression column = (EvdeFen.Sql.SqlColumn)RebindColumn(tables, (EvdeFen.Sql.SqlColumn)inSelect.GetLeft());
-                result = new EvdeFen.Sql.SqlConditionInSelect((EvdeFen.Sql.SqlColumn)column, ((EvdeFen.Sql.SqlConditionInSelect)inSelect).GetRightQuery(), inSelect.IsAll(), inSelect.GetOperator());
+                EvdeFen.Sql.SqlExpression column = RebindColumn(tables, (EvdeFen.Sql.SqlColumn)inSelect.GetLeft());
+                result = new EvdeFen.Sql.SqlConditionInSelect((EvdeFen.Sql.SqlColumn)column, inSelect.GetRightQuery(), inSelect.IsAll(), inSelect.GetOperator());
             } else {
                 if (condition is EvdeFen.Sql.SqlConditionExists) {
                 } else if (condition is EvdeFen.Sql.SqlConditionNot) {
@@ -192,32 +192,32 @@ namespace Asn1Codec {
                     if (condition is EvdeFen.Sql.SqlCondition) {
                         EvdeFen.Sql.SqlCondition logical = (EvdeFen.Sql.SqlCondition)condition;
                         object left = logical.GetLeft();
-                        object right = ((EvdeFen.Sql.SqlCondition)logical).GetRight();
+                        object right = logical.GetRight();
                         if (left is EvdeFen.Sql.SqlConditionNode) {
                             left = RebindCondition(tables, (EvdeFen.Sql.SqlConditionNode)(EvdeFen.Sql.SqlExpression)left);
                         }
                         if (!((right as EvdeFen.Sql.SqlExpression) is EvdeFen.Sql.SqlConditionNode)) {
                         } else {
-                            right = (EvdeFen.Sql.SqlConditionNode)RebindCondition(tables, (EvdeFen.Sql.SqlConditionNode)(right as EvdeFen.Sql.SqlExpression));
+                            right = RebindCondition(tables, (EvdeFen.Sql.SqlConditionNode)(right as EvdeFen.Sql.SqlExpression));
                         }
                         result = new EvdeFen.Sql.SqlCondition(left as EvdeFen.Sql.SqlExpression, logical.GetLogicOp(), right as EvdeFen.Sql.SqlExpression);
                     } else {
                         if (condition is EvdeFen.Sql.SqlCriteria) {
                             EvdeFen.Sql.SqlCriteria criteria = (EvdeFen.Sql.SqlCriteria)condition;
                             object leftExpr = criteria.GetLeft();
-                            object rightExpr = ((EvdeFen.Sql.SqlCriteria)criteria).GetRight();
+                            object rightExpr = criteria.GetRight();
                             // A column that already names a table keeps it; only columns with no
                             // table are looked up.
                             if ((leftExpr as EvdeFen.Sql.SqlExpression) is EvdeFen.Sql.SqlColumn) {
                                 EvdeFen.Sql.SqlColumn leftColumn = (EvdeFen.Sql.SqlColumn)(leftExpr as EvdeFen.Sql.SqlExpression);
-                                if (((EvdeFen.Sql.SqlColumn)leftColumn).GetTable() == null) {
-                                    leftExpr = RebindColumn(tables, (EvdeFen.Sql.SqlColumn)leftColumn);
+                                if (leftColumn.GetTable() == null) {
+                                    leftExpr = RebindColumn(tables, leftColumn);
                                 }
                             }
                             if ((rightExpr as EvdeFen.Sql.SqlExpression) is EvdeFen.Sql.SqlColumn) {
                                 EvdeFen.Sql.SqlColumn rightColumn = (EvdeFen.Sql.SqlColumn)(rightExpr as EvdeFen.Sql.SqlExpression);
-                                if (((EvdeFen.Sql.SqlColumn)rightColumn).GetTable() == null) {
-                                    rightExpr = RebindColumn(tables, (EvdeFen.Sql.SqlColumn)rightColumn);
+                                if (rightColumn.GetTable() == null) {
+                                    rightExpr = RebindColumn(tables, rightColumn);
                                 }
                             }
                             result = new EvdeFen.Sql.SqlCriteria(leftExpr as EvdeFen.Sql.SqlExpression, criteria.GetOperator(), criteria.GetCustomOp(), rightExpr as EvdeFen.Sql.SqlExpression);
@@ -251,17 +251,17 @@ namespace Asn1Codec {
             } else {
                 if (column is EvdeFen.Sql.SqlFormulaColumn) {
                     EvdeFen.Sql.SqlFormulaColumn formula = (EvdeFen.Sql.SqlFormulaColumn)column;
-                    for (int i = 0; i < ((EvdeFen.Sql.SqlFormulaColumn)formula).GetParameters().Size(); ++i) {
-                        object parameter = ((EvdeFen.Sql.SqlFormulaColumn)formula).GetParameters().Get(i);
+                    for (int i = 0; i < formula.GetParameters().Size(); ++i) {
+                        object parameter = formula.GetParameters().Get(i);
                         if (parameter is EvdeFen.Sql.SqlColumn) {
                             parameter = RebindColumn(tables, (EvdeFen.Sql.SqlColumn)(parameter as EvdeFen.Sql.SqlExpression));
-                            ((EvdeFen.Sql.SqlFormulaColumn)formula).GetParameters().Set(i, (EvdeFen.Sql.SqlExpression)parameter);
+                            formula.GetParameters().Set(i, (EvdeFen.Sql.SqlExpression)parameter);
                         }
                     }
                 } else {
                     if (column is EvdeFen.Sql.SqlOperationColumn) {
                         EvdeFen.Sql.SqlOperationColumn operation = (EvdeFen.Sql.SqlOperationColumn)column;
-                        object expression = (EvdeFen.Sql.SqlOperationExpression)((EvdeFen.Sql.SqlOperationColumn)operation).GetExpr();
+                        object expression = (EvdeFen.Sql.SqlOperationExpression)operation.GetExpr();
                         object left = ((EvdeFen.Sql.SqlOperationExpression)expression).GetLeft();
                         object right = ((EvdeFen.Sql.SqlOperationExpression)expression).GetRight();
                         if ((left as EvdeFen.Sql.SqlExpression) is EvdeFen.Sql.SqlColumn) {
@@ -270,7 +270,7 @@ namespace Asn1Codec {
                         if ((right as EvdeFen.Sql.SqlExpression) is EvdeFen.Sql.SqlColumn) {
                             right = RebindColumn(tables, (EvdeFen.Sql.SqlColumn)(right as EvdeFen.Sql.SqlExpression));
                         }
-                        result = new EvdeFen.Sql.SqlOperationColumn(((EvdeFen.Sql.SqlOperationColumn)operation).GetAlias(), new EvdeFen.Sql.SqlOperationExpression(((EvdeFen.Sql.SqlOperationExpression)expression).GetOperator(), (EvdeFen.Sql.SqlExpression)left, (EvdeFen.Sql.SqlExpression)right));
+                        result = new EvdeFen.Sql.SqlOperationColumn(operation.GetAlias(), new EvdeFen.Sql.SqlOperationExpression(((EvdeFen.Sql.SqlOperationExpression)expression).GetOperator(), (EvdeFen.Sql.SqlExpression)left, (EvdeFen.Sql.SqlExpression)right));
                     }
                 }
             }
@@ -334,7 +334,7 @@ namespace Asn1Codec {
                     object column = (columns as EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>).Get(i);
                     if ((object)(column as EvdeFen.Sql.SqlColumn) is EvdeFen.Sql.SqlFormulaColumn) {
                         EvdeFen.Sql.SqlFormulaColumn formula = (EvdeFen.Sql.SqlFormulaColumn)(EvdeFen.Sql.SqlColumn)column;
-                        object name = ((EvdeFen.Sql.SqlFormulaColumn)formula).GetColumnName();
+                        object name = formula.GetColumnName();
                         bool sumOrCount = StringUtil.EqualsIgnoreCase("SUM", StringUtil.NormalizeFunctionName((string)name)) || StringUtil.EqualsIgnoreCase("COUNT", StringUtil.NormalizeFunctionName((string)name)) || StringUtil.EqualsIgnoreCase("COUNT_BIG", StringUtil.NormalizeFunctionName((string)name));
                         if (sumOrCount) {
                             continue;
@@ -409,8 +409,8 @@ namespace Asn1Codec {
                 }
             }
             if (!found) {
-                for (object join = table.GetJoin(); null != join; join = ((EvdeFen.Sql.SqlJoin)(object)join).GetTable().GetJoin()) {
-                    if (HasNestedQueryTable((EvdeFen.Sql.SqlTable)(object)((EvdeFen.Sql.SqlJoin)(object)join).GetTable()) == true) {
+                for (object join = table.GetJoin(); null != join; join = ((EvdeFen.Sql.SqlJoin)join).GetTable().GetJoin()) {
+                    if (HasNestedQueryTable((EvdeFen.Sql.SqlTable)(object)((EvdeFen.Sql.SqlJoin)join).GetTable()) == true) {
                         found = true;
                         break;
                     }
@@ -424,8 +424,8 @@ namespace Asn1Codec {
         /// </summary>
         private static bool AnyTableHasNestedQuery(EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable> tables) {
             bool found = false;
-            foreach (EvdeFen.Sql.SqlTable table in (tables as EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)) {
-                if (HasNestedQueryTable((EvdeFen.Sql.SqlTable)table)) {
+            foreach (EvdeFen.Sql.SqlTable table in tables) {
+                if (HasNestedQueryTable(table)) {
                     found = true;
                     break;
                 }

@@ -97,7 +97,7 @@ namespace Asn1Codec {
 					var tableAlias = StringUtil.RJ(((SqlColumn)columnExpr).GetTable().GetAlias());
 
 					// If the alias is being reused, need to use the current table reference
-					if (StringUtil.rP((string)tableAlias, curTable.GetAlias())) {
+					if (StringUtil.rP(tableAlias, curTable.GetAlias())) {
 						columnSet = curTable.GetQuery().GetColumns();
 						addColumnSet = true;
 					}
@@ -123,13 +123,13 @@ namespace Asn1Codec {
 								SqlTable fromTable;
 
 								if (c.GetTable() != null) {
-									fromTable = (SqlTable)c.GetTable();
+									fromTable = c.GetTable();
 								} else {
 									// An inner column with no table is given a new table built
 									// from the name and alias of the inner query's own table, so
 									// it can still be qualified.
 									var queryTable = curTable.GetQuery().GetTable();
-									fromTable = new SqlTable(((SqlTable)queryTable).GetName(), ((SqlTable)queryTable).GetAlias());
+									fromTable = new SqlTable(queryTable.GetName(), queryTable.GetAlias());
 								}
 
 								// The single column is wrapped in a throwaway SELECT. That way the
@@ -159,7 +159,7 @@ namespace Asn1Codec {
 				}
 			}
 
-			return newQualifiedColumns as SqlCollection<SqlColumn>;
+			return newQualifiedColumns;
 		}
 
 		/// <summary>
@@ -189,7 +189,7 @@ namespace Asn1Codec {
 
 				// This compares references, not names. The column is rebuilt only when the match
 				// is a different table object.
-				if (splitQualifiedTable != null && (splitQualifiedTable as SqlTable) != (SqlTable)columnTable) {
+				if (splitQualifiedTable != null && (splitQualifiedTable as SqlTable) != columnTable) {
 					var newQualifiedColumn = (SqlTable)splitQualifiedTable;
 
 					if (column is SqlWildcardColumn) {
@@ -208,8 +208,8 @@ namespace Asn1Codec {
 					var param = formulaCol.GetParameters().Get(i);
 
 					if (param is SqlGeneralColumn) {
-						param = RetargetColumn((SqlColumn)(SqlExpression)param, qualifiedJoinTables);
-						formulaCol.GetParameters().Set(i, param as SqlExpression);
+						param = RetargetColumn((SqlColumn)param, qualifiedJoinTables);
+						formulaCol.GetParameters().Set(i, param);
 					}
 				}
 			} else if (column is SqlOperationColumn) {
@@ -219,14 +219,14 @@ namespace Asn1Codec {
 				var operationRight = operationColExpr.GetRight();
 				
 				if (operationLeft is SqlColumn) {
-					operationLeft = RetargetColumn((SqlColumn)(operationLeft as SqlExpression), qualifiedJoinTables);
+					operationLeft = RetargetColumn((SqlColumn)operationLeft, qualifiedJoinTables);
 				}
 				
 				if (operationRight is SqlColumn) {
-					operationRight = RetargetColumn((SqlColumn)(SqlExpression)operationRight, qualifiedJoinTables);
+					operationRight = RetargetColumn((SqlColumn)operationRight, qualifiedJoinTables);
 				}
 				
-				normalizedColumn = new SqlOperationColumn(operationCol.GetAlias(), new SqlOperationExpression(operationColExpr.GetOperator(), (SqlExpression)operationLeft, (SqlExpression)operationRight));
+				normalizedColumn = new SqlOperationColumn(operationCol.GetAlias(), new SqlOperationExpression(operationColExpr.GetOperator(), operationLeft, operationRight));
 			}
 
 			return normalizedColumn as SqlColumn;
@@ -269,7 +269,7 @@ namespace Asn1Codec {
 			bool foundAggregationResult;
 
 			foreach (var columnExpr in columns) {
-				var column = columnExpr as SqlColumn;
+				var column = columnExpr;
 
 				bool containsAggregation = IsAggregateExpression(column);
 
@@ -439,7 +439,7 @@ namespace Asn1Codec {
 				normOptionsCollection.Add(EvdeFen.Sql.NormalizationOptions.ResolveTableAlias);
 			}
 
-			return normOptionsCollection as TypedList<EvdeFen.Sql.NormalizationOptions>;
+			return normOptionsCollection;
 		}
 		#endregion
 

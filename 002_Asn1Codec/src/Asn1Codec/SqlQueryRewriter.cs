@@ -20,8 +20,8 @@ namespace Asn1Codec {
       if (original is SqlCondition) {
         SqlCondition condition = (SqlCondition)original;
         if (condition.GetLogicOp() == SqlLogicalOperator.And) {
-          SqlExpression leftExpr = condition.GetLeft() as SqlExpression;
-          SqlExpression rightExpr = condition.GetRight() as SqlExpression;
+          SqlExpression leftExpr = condition.GetLeft();
+          SqlExpression rightExpr = condition.GetRight();
           if (leftExpr is SqlConditionNode) safe = QueryJoinAnalyzer.IsConditionSafeForTables((SqlConditionNode)leftExpr, left, right);
           if (safe) {
             // The left branch is narrowed into the slot so the recursive call can take what it can
@@ -73,17 +73,17 @@ namespace Asn1Codec {
       if (!(statement is SqlSelectStatement)) return statement;
       
       SqlSelectStatement select = (SqlSelectStatement)statement;
-      SqlCollection<SqlColumn> columns = (SqlCollection<SqlColumn>)select.GetColumns();
+      SqlCollection<SqlColumn> columns = select.GetColumns();
       SqlExpression having = select.GetHavingClause();
-      SqlConditionNode criteria = (SqlConditionNode)select.GetCriteria();
-      SqlCollection<SqlOrderSpec> orderBy = (SqlCollection<SqlOrderSpec>)select.GetOrderBy();
-      SqlCollection<SqlExpression> groupBy = (SqlCollection<SqlExpression>)select.GetGroupBy();
-      SqlTable table = select.GetTable() as SqlTable;
-      SqlCollection<SqlValueExpression> parameters = (SqlCollection<SqlValueExpression>)select.GetParameterList();
+      SqlConditionNode criteria = select.GetCriteria();
+      SqlCollection<SqlOrderSpec> orderBy = select.GetOrderBy();
+      SqlCollection<SqlExpression> groupBy = select.GetGroupBy();
+      SqlTable table = select.GetTable();
+      SqlCollection<SqlValueExpression> parameters = select.GetParameterList();
       bool fromLast = select.GetFromLast();
-      SqlExpression limit = (SqlExpression)select.GetLimitExpr();
-      SqlExpression offset = (SqlExpression)select.GetOffsetExpr();
-      SqlCollection<SqlJoin> joins = (SqlCollection<SqlJoin>)select.GetJoins();
+      SqlExpression limit = select.GetLimitExpr();
+      SqlExpression offset = select.GetOffsetExpr();
+      SqlCollection<SqlJoin> joins = select.GetJoins();
       bool allInner = true;
       if (joins != null) {
         foreach (SqlJoin join in joins) {
@@ -118,7 +118,7 @@ namespace Asn1Codec {
       var newHaving = RebindCondition(wrappers, (SqlConditionNode)having);
       var newCriteria = RebindCondition(wrappers, conditions[0]);
       
-      SqlSelectStatement result = new SqlSelectStatement(columns, newHaving as SqlConditionNode, newCriteria as SqlConditionNode, newOrderBy, newGroupBy, statement.GetEachGroupBy(), tables[0], parameters, fromLast, limit, offset, select.IsDistinct(), statement.GetDialectProcessor());
+      SqlSelectStatement result = new SqlSelectStatement(columns, newHaving, newCriteria, newOrderBy, newGroupBy, statement.GetEachGroupBy(), tables[0], parameters, fromLast, limit, offset, select.IsDistinct(), statement.GetDialectProcessor());
       result.SetWithClause(statement.GetWithClause());
       return result;
     }
@@ -131,19 +131,19 @@ namespace Asn1Codec {
       if (!(statement is SqlSelectStatement)) return statement;
       
       SqlSelectStatement select = (SqlSelectStatement)statement;
-      SqlCollection<SqlColumn> columns = (SqlCollection<SqlColumn>)select.GetColumns();
+      SqlCollection<SqlColumn> columns = select.GetColumns();
       SqlExpression having = select.GetHavingClause();
-      SqlConditionNode criteria = select.GetCriteria() as SqlConditionNode;
-      SqlCollection<SqlOrderSpec> orderBy = select.GetOrderBy() as SqlCollection<SqlOrderSpec>;
-      SqlCollection<SqlExpression> groupBy = (SqlCollection<SqlExpression>)select.GetGroupBy();
-      SqlCollection<SqlValueExpression> parameters = select.GetParameterList() as SqlCollection<SqlValueExpression>;
+      SqlConditionNode criteria = select.GetCriteria();
+      SqlCollection<SqlOrderSpec> orderBy = select.GetOrderBy();
+      SqlCollection<SqlExpression> groupBy = select.GetGroupBy();
+      SqlCollection<SqlValueExpression> parameters = select.GetParameterList();
       bool fromLast = select.GetFromLast();
-      SqlExpression limit = (SqlExpression)select.GetLimitExpr();
-      SqlExpression offset = select.GetOffsetExpr() as SqlExpression;
-      SqlCollection<SqlTable> tables = (SqlCollection<SqlTable>)select.GetTables();
+      SqlExpression limit = select.GetLimitExpr();
+      SqlExpression offset = select.GetOffsetExpr();
+      SqlCollection<SqlTable> tables = select.GetTables();
       bool changed = false;
       for (int index = 0; index < tables.Size(); index++) {
-        SqlTable table = (SqlTable)tables.Get(index);
+        SqlTable table = tables.Get(index);
         if (!HasRightJoin(table))
           continue;
 
@@ -166,19 +166,19 @@ namespace Asn1Codec {
       if (!(statement is SqlSelectStatement)) return statement;
       
       SqlSelectStatement select = (SqlSelectStatement)statement;
-      SqlCollection<SqlColumn> columns = (SqlCollection<SqlColumn>)select.GetColumns();
+      SqlCollection<SqlColumn> columns = select.GetColumns();
       SqlExpression having = select.GetHavingClause();
-      SqlConditionNode criteria = (SqlConditionNode)select.GetCriteria();
-      SqlCollection<SqlOrderSpec> orderBy = (SqlCollection<SqlOrderSpec>)select.GetOrderBy();
-      SqlCollection<SqlExpression> groupBy = (SqlCollection<SqlExpression>)select.GetGroupBy();
-      SqlCollection<SqlValueExpression> parameters = select.GetParameterList() as SqlCollection<SqlValueExpression>;
+      SqlConditionNode criteria = select.GetCriteria();
+      SqlCollection<SqlOrderSpec> orderBy = select.GetOrderBy();
+      SqlCollection<SqlExpression> groupBy = select.GetGroupBy();
+      SqlCollection<SqlValueExpression> parameters = select.GetParameterList();
       bool fromLast = select.GetFromLast();
-      SqlExpression limit = select.GetLimitExpr() as SqlExpression;
-      SqlExpression offset = select.GetOffsetExpr() as SqlExpression;
-      SqlCollection<SqlTable> tables = (SqlCollection<SqlTable>)select.GetTables();
+      SqlExpression limit = select.GetLimitExpr();
+      SqlExpression offset = select.GetOffsetExpr();
+      SqlCollection<SqlTable> tables = select.GetTables();
       bool changed = false;
       for (int index = 0; index < tables.Size(); index++) {
-        SqlTable table = tables.Get(index) as SqlTable;
+        SqlTable table = tables.Get(index);
         // A nested-join table is flattened first. The result is then checked again for chained
         // nesting, because one pass may not remove every level.
         if (table.IsNestedJoinTable()) {
@@ -232,7 +232,7 @@ namespace Asn1Codec {
         if (result.HasJoin())
           result = new SqlTable((string)null, result);
         
-        result = (SqlTable)AppendJoin(result, detached, join.GetJoinType(), join.GetCondition());
+        result = AppendJoin(result, detached, join.GetJoinType(), join.GetCondition());
         join = joined.GetJoin();
       } while (join != null);
       
@@ -256,7 +256,7 @@ namespace Asn1Codec {
         }
         
         for (int index = 0; index < joins.Size(); index++) {
-          SqlJoin join = (SqlJoin)joins.Get(index);
+          SqlJoin join = joins.Get(index);
           SqlTable joined = join.GetTable();
           // Nested wrappers are unwrapped down to the innermost table so that the appended join
           // targets a base table.
@@ -264,12 +264,12 @@ namespace Asn1Codec {
             joined = joined.GetNestedJoin();
           
           SqlTable detached = new SqlTable(joined.GetCatalog(), joined.GetSchema(), joined.GetName(), joined.GetAlias(), (SqlJoin)null, (SqlTable)null, joined.GetQuery(), joined.GetTableValueFunction());
-          result = (SqlTable)AppendJoin(result, detached, join.GetJoinType(), join.GetCondition());
+          result = AppendJoin(result, detached, join.GetJoinType(), join.GetCondition());
         }
       } else {
         SqlJoin join = table.GetJoin();
         if (join != null)
-          result = (SqlTable)AppendJoin(result, join.GetTable(), join.GetJoinType(), join.GetCondition());
+          result = AppendJoin(result, join.GetTable(), join.GetJoinType(), join.GetCondition());
       }
       return result;
     }
@@ -347,7 +347,7 @@ namespace Asn1Codec {
       
       if (join.GetCondition() != null) {
         var condition = RebindCondition(tables, join.GetCondition());
-        result = new SqlJoin(join.GetJoinType(), join.GetTable(), (SqlConditionNode)condition, join.IsEach(), join.HasOuter());
+        result = new SqlJoin(join.GetJoinType(), join.GetTable(), condition, join.IsEach(), join.HasOuter());
       }
       
       return result;

@@ -130,7 +130,7 @@ namespace Asn1Codec
 
     public override SqlColumnDefinition ParseColumnDefinition(SqlTokenizer tokenizer)
     {
-      return (SqlColumnDefinition)DataTypeHelper.h(tokenizer, (string[])null, this);
+      return DataTypeHelper.h(tokenizer, (string[])null, this);
     }
 
     /// <summary>

@@ -116,13 +116,13 @@ namespace Asn1Codec {
       string result = "ORDER BY ";
       for (int i = 0; i < statement.GetOrderBy().Size(); i++) {
         string separator = ",";
-        SqlOrderSpec spec = (SqlOrderSpec)statement.GetOrderBy().Get(i);
+        SqlOrderSpec spec = statement.GetOrderBy().Get(i);
         string column = options.QuoteIdentifier(spec.GetResolvedColumnName());
         bool ascending = spec.GetOrder() == SortOrder.Asc;
         // The first sort column gets no leading comma, so two columns give "ORDER BY [a] ASC ,[b]
         // DESC ".
         if (i == 0) separator = "";
-        result = (string)ParameterHandlerBase.ConcatStrings<string, string, string, string>(result, separator, column, ascending ? " ASC " : " DESC ", 'Ɨ', 446);
+        result = ParameterHandlerBase.ConcatStrings<string, string, string, string>(result, separator, column, ascending ? " ASC " : " DESC ", 'Ɨ', 446);
       }
       return result;
     }
@@ -165,7 +165,7 @@ namespace Asn1Codec {
       // A closing bracket inside a name is doubled so the name cannot end the quoting early, so
       // a]b becomes [a]]b].
       if (StringUtil.aR(p) || p.IndexOf(']') == -1) {} else p = StringUtil.gh(p, "]", "]]");
-      return (string)ConnectionTester.@do.t<string, object>(this.GetQuoteFormat(), p, 76, '\u0006');
+      return ConnectionTester.@do.t<string, object>(this.GetQuoteFormat(), p, 76, '\u0006');
     }
 
     internal sealed class PredicateRewriter : SqlModifier {
@@ -208,7 +208,7 @@ namespace Asn1Codec {
         if (expression is SqlValueExpression) {
           SqlValueExpression valueExpression = (SqlValueExpression)expression;
           if (valueExpression.IsEvaluatable() && !valueExpression.IsParameter()) {
-            SqlValue evaluate = (SqlValue)valueExpression.Evaluate();
+            SqlValue evaluate = valueExpression.Evaluate();
             System.Data.DbType type = this.provider.MapDbType(ParameterBinder.Ug(evaluate.GetDataType()));
             // A constant boolean literal is turned into the integer value the provider binds for
             // booleans.

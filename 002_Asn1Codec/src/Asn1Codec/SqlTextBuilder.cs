@@ -316,8 +316,8 @@ namespace Asn1Codec {
 
       if(stmt is SqlQueryStatement) {
         SqlQueryStatement select = (SqlQueryStatement)stmt;
-        if(((SqlQueryStatement)select).GetOrderBy() != null) {
-          SqlCollection<SqlOrderSpec> orderBy = ((SqlQueryStatement)select).GetOrderBy();
+        if(select.GetOrderBy() != null) {
+          SqlCollection<SqlOrderSpec> orderBy = select.GetOrderBy();
           int i = 0;
           foreach(SqlOrderSpec column in orderBy) {
             if(i++ > 0) {
@@ -417,7 +417,7 @@ namespace Asn1Codec {
         if(i > 0) {
           s = s + ",";
         }
-        QueryParameter p = (QueryParameter)param.Get(i);
+        QueryParameter p = param.Get(i);
         s = s + p.GetName();
       }
 
@@ -439,7 +439,7 @@ namespace Asn1Codec {
       String[] paramValues = new String[paramSize];
 
       for(int i = 0; i < paramSize; ++i) {
-        QueryParameter p = (QueryParameter)param.Get(i);
+        QueryParameter p = param.Get(i);
         paramValues[i] = p.GetValueAsString();
       }
 
@@ -460,7 +460,7 @@ namespace Asn1Codec {
         if(i > 0) {
           s = s + ",";
         }
-        QueryParameter p = (QueryParameter)param.Get(i);
+        QueryParameter p = param.Get(i);
         s = s + SqlMetadataHelper.TypeNameFromCode(p.GetDataType());
       }
       return s;
@@ -705,10 +705,10 @@ namespace Asn1Codec {
       else {
         SqlCondition cond = (SqlCondition)clause;
         buf.Append("(");
-        CriteriaTranslate(((SqlCondition)cond).GetLeft(), buf, dataSchemaUtil, columns, castReal);
+        CriteriaTranslate(cond.GetLeft(), buf, dataSchemaUtil, columns, castReal);
 
         buf.Append(" ");
-        switch(((SqlCondition)cond).GetLogicOp()) {
+        switch(cond.GetLogicOp()) {
           case SqlLogicalOperator.And:
             buf.Append("AND ");
             break;
@@ -719,7 +719,7 @@ namespace Asn1Codec {
             break;
         }
 
-        CriteriaTranslate(((SqlCondition)cond).GetRight(), buf, dataSchemaUtil, columns, castReal);
+        CriteriaTranslate(cond.GetRight(), buf, dataSchemaUtil, columns, castReal);
         buf.Append(")");
       }
     }
@@ -755,13 +755,13 @@ namespace Asn1Codec {
       else {
         buf.Append((String)leftName);
       }
-      buf.Append(" ").Append(unauth_rst.NormalizeName(((SqlCriteria)criteria).GetOperatorAsString(), 896, 982)).Append(" ");
+      buf.Append(" ").Append(unauth_rst.NormalizeName(criteria.GetOperatorAsString(), 896, 982)).Append(" ");
 
-      SqlExpression value = ((SqlCriteria)criteria).GetRight();
+      SqlExpression value = criteria.GetRight();
 
       // Convert string value expression to numeric if the column is numeric
       if(criteria.IsRightParameter()) {
-        SqlValueExpression valueExpr = (SqlValueExpression)((SqlCriteria)criteria).GetRight();
+        SqlValueExpression valueExpr = (SqlValueExpression)criteria.GetRight();
         if(valueExpr != null && valueExpr.GetParameterValue() != null) {
           SqlValueType valueType = SqlValueType.STRING;
           string columnType = "string";
@@ -843,10 +843,10 @@ namespace Asn1Codec {
       }
 
       buf.Append("(");
-      CriteriaLeftTranslate((SqlCriteria)criteria, buf, opts, colDataType);
-      if(((SqlCriteria)criteria).GetOperatorAsString() != null && ((SqlCriteria)criteria).GetOperatorAsString().Length > 0) {
-        buf.Append(" ").Append(unauth_rst.NormalizeName(((SqlCriteria)criteria).GetOperatorAsString(), 6, 80)).Append(" ");
-        CriteriaRightTranslate((SqlCriteria)criteria, buf, ((SqlCriteria)criteria).GetRight(), opts, colDataType);
+      CriteriaLeftTranslate(criteria, buf, opts, colDataType);
+      if(criteria.GetOperatorAsString() != null && criteria.GetOperatorAsString().Length > 0) {
+        buf.Append(" ").Append(unauth_rst.NormalizeName(criteria.GetOperatorAsString(), 6, 80)).Append(" ");
+        CriteriaRightTranslate(criteria, buf, criteria.GetRight(), opts, colDataType);
       }
       buf.Append(")");
       return;
@@ -931,7 +931,7 @@ namespace Asn1Codec {
 
         if(colDataType == TypeCodeBoolean) {
           try {
-            value = new SqlValue(SqlValueType.BOOLEAN, ((SqlValue)value).GetValueAsBool(false) ? "'true'" : "'false'");
+            value = new SqlValue(SqlValueType.BOOLEAN, value.GetValueAsBool(false) ? "'true'" : "'false'");
           }
           catch(Exception e) {
             throw new MIRORELException("", MimeCodecException.GetExceptionText(e));
@@ -941,13 +941,13 @@ namespace Asn1Codec {
         }
         else if(colDataType == TypeCodeDate || colDataType == TypeCodeDateTime || colDataType == TypeCodeTime) {
           //Deal with dates and times.
-          FlexDate dateTime = FlexDate.TryParse(((SqlValue)value).GetValueAsString(""));
+          FlexDate dateTime = FlexDate.TryParse(value.GetValueAsString(""));
           if(colDataType == TypeCodeTime) {
-            value = new SqlValue(SqlValueType.STRING, ((FlexDate)dateTime).FormatWith("yyyy-MM-dd'T'HH:mm:ss"));
-            buf.Append("time('" + ((SqlValue)value).GetValueAsString("") + "')");
+            value = new SqlValue(SqlValueType.STRING, dateTime.FormatWith("yyyy-MM-dd'T'HH:mm:ss"));
+            buf.Append("time('" + value.GetValueAsString("") + "')");
           }
           else {
-            value = new SqlValue(SqlValueType.STRING, ((FlexDate)dateTime).FormatWith(null));
+            value = new SqlValue(SqlValueType.STRING, dateTime.FormatWith(null));
             buf.Append(SqlTokenizer.Quote(value, opts));
           }
         }

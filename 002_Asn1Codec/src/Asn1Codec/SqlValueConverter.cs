@@ -330,7 +330,7 @@ namespace Asn1Codec
           return dt.FormatText(sFormat, false, culture);
         }
 
-        dt = (FlexDate)dt.Clone();
+        dt = dt.Clone();
 
         if (sFormat.EndsWith("Z") || sFormat.EndsWith("z"))
         {

@@ -109,7 +109,7 @@ namespace Asn1Codec {
         }
 
         protected internal string BuildStatementSql(SqlParser parser) {
-             SqlBuilder  builder         = (SqlBuilder)SqlBuilder.CreateBuilder(this.GetDialect());
+             SqlBuilder  builder         = SqlBuilder.CreateBuilder(this.GetDialect());
                          builder.SetBuildOptions(GetRebuildOptions());
                          builder.SetStatement(parser.GetStatement());
 
@@ -224,7 +224,7 @@ namespace Asn1Codec {
             if (! tmpVal.Equals("")) {
                 var parameters = new SqlCollection<SqlExpression>();
                 parameters.Add(new SqlValueExpression(SqlValueType.STRING, tmpVal));
-                parameters.Add((SqlExpression)val);
+                parameters.Add(val);
 
                 t = new SqlFormulaColumn("strftime", formula.GetAlias(), parameters);
 
@@ -294,7 +294,7 @@ namespace Asn1Codec {
                         Object valueObj = null;
                         
                         SqlValue                    sValue      = expression.Evaluate();
-                        DbType              vType       = this.owner.MapDbType(ParameterBinder.Ug(((SqlValue)(sValue)).GetDataType()));
+                        DbType              vType       = this.owner.MapDbType(ParameterBinder.Ug(sValue.GetDataType()));
                         // The value is rewritten only when the mapped type is the one given by
                         // ParameterBinder.Ug(11) and the value's data type is 3.
                         if (vType == ParameterBinder.Ug(11) && ((SqlValue)(sValue)).GetDataType() == 3) {

@@ -94,7 +94,7 @@ namespace Asn1Codec {
     public static void LogSslCertificate(string filePath, string secureServerName, byte[] serverSslCertificate, bool accepted) {
       try {
         if (!StringUtil.IsEmpty(filePath)) {
-          var channel = LogChannel.Find(filePath) as LogChannel;
+          var channel = LogChannel.Find(filePath);
           if (channel != null) {
             channel.LogFormat(4,
             "User Authorized SSL Cert: [{0}] Server Cert: [{1}] Accepted: {2}", new string[] { secureServerName,
@@ -113,7 +113,7 @@ namespace Asn1Codec {
       } else {
         var certificate = request.GetInput("sslcert");
         var logFile = request.GetInput("logfile");
-        result = SslCertificateValidator.VerifyCertificate((certificate as string), (logFile as string), serverCertificate, accepted);
+        result = SslCertificateValidator.VerifyCertificate(certificate, logFile, serverCertificate, accepted);
       }
       return result;
 
@@ -137,9 +137,9 @@ namespace Asn1Codec {
         var store = new DefaultKeyStore();
         store.ApplyBytes(serverSslCertificate);
         var thumbprint = ItemCollector2.ReplaceText<string, string, string>(ItemCollector2.ReplaceText<string, string, string>((certText as string), " ", "", 640, 712), ":", "", 763, 691);
-        if (ByteConverter.EqualsOrdinalIgnoreCase((thumbprint as string), store.GetComparableName())) {
+        if (ByteConverter.EqualsOrdinalIgnoreCase(thumbprint, store.GetComparableName())) {
           result = true;
-        } else if (ByteConverter.EqualsOrdinalIgnoreCase((thumbprint as string), store.GetObjectName())) {
+        } else if (ByteConverter.EqualsOrdinalIgnoreCase(thumbprint, store.GetObjectName())) {
           result = true;
         } else if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>((certText as string), "-----BEGIN RSA PUBLIC KEY-----", 178, 154)) {
           string publicKey = ItemCollector2.ReplaceText<string, string, string>((certText as string), " ", "\r\n", 223, 151);
@@ -241,8 +241,8 @@ namespace Asn1Codec {
       EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(sslStatusMessages, status, 178, '¤');
       try {
         var logFile = this.context.GetInput("logfile");
-        if (!(StringUtil.IsEmpty((logFile as string)))) {
-          var channel = LogChannel.Find((logFile as string)) as LogChannel;
+        if (!(StringUtil.IsEmpty(logFile))) {
+          var channel = LogChannel.Find((logFile as string));
           if (channel != null && !(StringUtil.IsEmpty(this.context.GetInput("connectionid")))) {
             channel.LogFormat(5, "[Connection {0}] [SSLStatus]: {1}",
             new string[] { this.context.GetInput("connectionid"), status });
@@ -260,8 +260,8 @@ namespace Asn1Codec {
       var logFile = request.GetInput("logfile");
       var verbosity = StringUtil.ToInt(request.GetInput("verbosity"), 1);
       object channel = null;
-      if (verbosity > 1 && !StringUtil.IsEmpty((logFile as string))) {
-        channel = LogChannel.Acquire((logFile as string), verbosity, null);
+      if (verbosity > 1 && !StringUtil.IsEmpty(logFile)) {
+        channel = LogChannel.Acquire(logFile, verbosity, null);
       }
 
       try {

@@ -444,7 +444,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
             {
                 if (this.Interpreter != null)
                 {
-                    this.Interpreter.WriteBase(this.DescribeCipherSuites((byte[])RangeChecker.GetBufferBytes(secbuf, 309, 308)));
+                    this.Interpreter.WriteBase(this.DescribeCipherSuites(RangeChecker.GetBufferBytes(secbuf, 309, 308)));
 
                     this.Interpreter.WriteBase("Sending " + secbuf.cbBuffer.ToString() + " bytes of handshake data.");
                 }
@@ -503,8 +503,8 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
                 if (this.GetHandshakeType(this.receiveBuffer) == 1)
                 {
                     this.Interpreter.WriteBase(this.DescribeCipherSuites(receiveBuffer));
-                    this.Interpreter.WriteBase(this.DescribeTlsVersion((byte[])RangeChecker.GetBufferBytes(secbuf, 545, 544)));
-                    this.Interpreter.WriteBase(this.DescribeSelectedCipherSuite((byte[])RangeChecker.GetBufferBytes(secbuf, 149, 148)));
+                    this.Interpreter.WriteBase(this.DescribeTlsVersion(RangeChecker.GetBufferBytes(secbuf, 545, 544)));
+                    this.Interpreter.WriteBase(this.DescribeSelectedCipherSuite(RangeChecker.GetBufferBytes(secbuf, 149, 148)));
                 }
             }
             else if (this.GetHandshakeType(this.receiveBuffer) == 2)
@@ -633,10 +633,10 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
     
     private string EncodeCertificate(nint certContext)
 	{
-		byte[] der = (byte[])EvdeFen.Functions.TAN.GetDerEncoded(certContext, 620, 590);
+		byte[] der = EvdeFen.Functions.TAN.GetDerEncoded(certContext, 620, 590);
         if (der == null || der.Length == 0)
 			throw new Exception();
-        byte[] pem = (byte[])BufferHelper.Y(BufferHelper.e(der), "CERTIFICATE");
+        byte[] pem = BufferHelper.Y(BufferHelper.e(der), "CERTIFICATE");
         return BufferHelper.Uk(pem);
 	}
     private bool DecryptReceived()
@@ -742,7 +742,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
                 this.Fail(new OpmlException(275, str2));
                 return num2;
             }
-            num2 = (int)policyStatus.dwError;
+            num2 = policyStatus.dwError;
             status = hostName + " [" + policyStatus.dwError.ToString("X8") + "] ";
 
             switch ((uint)policyStatus.dwError)
@@ -919,7 +919,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
 	}
 	private void SendToken(SecBuffer buffer)
 	{
-        byte[] token = (byte[])RangeChecker.GetBufferBytes(buffer, 785, 784);
+        byte[] token = RangeChecker.GetBufferBytes(buffer, 785, 784);
         if (this.state.source != null)
         {
             this.state.source.WriteBuffer(token, 0, token.Length, 1, token.Length);
@@ -1027,7 +1027,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
             uint itO = 0u;
 
             obj2 = ((string)obj2 + " Protocol: ");
-            switch ((uint)info.dwProtocol)
+            switch (info.dwProtocol)
             {
                 case 1u:
                 case 2u:
@@ -1241,7 +1241,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
         if (!BufferHelper.IsNullOrEmpty(this.alpnProtocols))
         {
             BigEndianBuffer extension = new BigEndianBuffer();
-            string[] protocols = (string[])BufferHelper.hh(this.alpnProtocols, ",");
+            string[] protocols = BufferHelper.hh(this.alpnProtocols, ",");
             if (protocols.Length == 0)
             {
                 return null;
@@ -1258,13 +1258,13 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
                 list.WriteBytes(BufferHelper.ToAsciiBytes(protocols[i]));
             }
 
-            byte[] protocolList = (byte[])list.ToArray();
+            byte[] protocolList = list.ToArray();
 
             extension.WriteInt32(protocolList.Length + 4 + 2);
             extension.WriteInt32(2);
             extension.WriteUInt16(protocolList.Length);
             extension.WriteBytes(protocolList);
-            return (byte[])extension.ToArray();
+            return extension.ToArray();
         }
 
         return null;
@@ -1392,7 +1392,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
             text.SetLength(0);
         }
 
-        return (string)text.ToText();
+        return text.ToText();
 	}
     private string DescribeSelectedCipherSuite(byte[] record)
 	{
@@ -1456,7 +1456,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
 		{
 			text.SetLength(0);
 		}
-		return (string)text.ToText();
+		return text.ToText();
 	}
 
 	/// <summary>
@@ -1496,7 +1496,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
             result = result + "PCT1";
         }
 
-        return (string)result;
+        return result;
     }
 	
 

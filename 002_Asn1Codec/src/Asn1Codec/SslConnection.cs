@@ -177,14 +177,14 @@ namespace Asn1Codec {
         public string GetAlpnProtocols()
         {
             string protocols;
-            protocols = state.Alias as string;
+            protocols = state.Alias;
             return protocols;
         }
 
 
         public void StartHandshake(ApplicationSinkBase value)
         {
-            state.Formatter = value as ApplicationSinkBase;
+            state.Formatter = value;
             dataBuffer = new byte[EmptyByteArrays.m];
             state.Length = 0;
             state.Offset = 0;

@@ -62,7 +62,7 @@ f = new ResultSetWrapper(ConnectionContext, Table, Parser);
 ConnectionContext.SetActiveSession((ResultSetWrapper)f);
 }
 ((ResultSetWrapper)f).SetReader(e);
-return (EvdeFen.Sql.IResultSet)e;
+return e;
 }
 protected internal override IResultSet ExecuteSelect()
 {

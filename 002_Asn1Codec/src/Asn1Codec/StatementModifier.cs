@@ -45,7 +45,7 @@ namespace Asn1Codec
           SqlValueExpression valueExpr = left as SqlValueExpression;
           if(valueExpr != null)
           {
-            SqlValue value = valueExpr.Evaluate() as SqlValue;
+            SqlValue value = valueExpr.Evaluate();
             object original = value.GetOriginalValue();
             if(original == null)
             {
@@ -100,7 +100,7 @@ namespace Asn1Codec
       }
       if(h != null && !h.IsParameter())
       {
-        SqlValue value = h.Evaluate() as SqlValue;
+        SqlValue value = h.Evaluate();
         if(value != null && value.GetValueType() != SqlValueType.NULL)
         {
           object original = value.GetOriginalValue();
@@ -110,7 +110,7 @@ namespace Asn1Codec
           // cultures differ.
           if(original is string && IsNumeric(value.GetValueType()) && !this.CulturesEqual(targetCulture, parseCulture))
           {
-            SqlTable table = (SqlTable) _statement.GetResolvedTable(c.GetTable() == null ? null : c.GetTable().GetAlias());
+            SqlTable table = _statement.GetResolvedTable(c.GetTable() == null ? null : c.GetTable().GetAlias());
             object columns = connection.CollectStatementColumns(_statement).Get2(MelmeTro.includes.infoModal_rst.GetPathPart<string>(table.GetName(), 265, 318));
             string converted = this.ConvertNumberString(columns as ColumnInfoCollection, c.GetColumnName(), (string) original, parseCulture, targetCulture);
             // ConvertNumberString returns the same string instance whenever it leaves the text

@@ -19,11 +19,11 @@ namespace Asn1Codec {
 			{
 				slots.Position *= 2;
 				string[] e = new string[slots.Position];
-				Array.Copy(items, 0, (string[])e, 0, slots.Length);
-				items = (string[])e;
+				Array.Copy(items, 0, e, 0, slots.Length);
+				items = e;
 				int[] f = new int[slots.Position];
-				Array.Copy(slots.Slots, 0, (int[])f, 0, slots.Length);
-				slots.Slots = (int[])f;
+				Array.Copy(slots.Slots, 0, f, 0, slots.Length);
+				slots.Slots = f;
 			}
 			items[slots.Length] = c;
 			// Each pushed entry starts with a counter of zero.
@@ -53,12 +53,12 @@ namespace Asn1Codec {
 		public string Peek()
 		{
 			// The top accessors index at count minus one and throw when the stack is empty.
-			return (string)items[slots.Length - 1];
+			return items[slots.Length - 1];
 		}
 
 		public string GetAt(int c)
 		{
-			return items[c] as string;
+			return items[c];
 		}
 
 		public void SetTopValue(int c)

@@ -18,7 +18,7 @@ namespace Asn1Codec
 		public override void WriteTo(BerCodec writer)
 		{
 			var content = new BerCodec();
-			(content as BerCodec).SetIdentifier(expectedTag);
+			content.SetIdentifier(expectedTag);
 			// The name type comes from the tag, so set expectedTag before writing; for example
 			// 0x87 gives type 7.
 			this.ValueTag = expectedTag & 15;
@@ -27,7 +27,7 @@ namespace Asn1Codec
 				case 1:
 				case 2:
 				case 6:
-					(content as BerCodec).WriteRaw(BufferHelper.Ux(Value));
+					content.WriteRaw(BufferHelper.Ux(Value));
 					break;
 				case 7:
 					// Only dotted IPv4 with exactly four parts is accepted; each part is masked to
@@ -38,16 +38,16 @@ namespace Asn1Codec
 						throw new OpmlException(Value + " not supported");
 					}
 					var address = new byte[4];
-					((byte[])address)[0] = (byte)(IntParser.A<string>(((string[])parts)[0], '\u0083', 188) & 255);
-					((byte[])address)[1] = (byte)(IntParser.A<string>(((string[])parts)[1], '\u0115', 298) & 255);
-					((byte[])address)[2] = (byte)(IntParser.A<string>(((string[])parts)[2], '*', 21) & 255);
-					((byte[])address)[3] = (byte)(IntParser.A<string>(((string[])parts)[3], '\u03F1', 974) & 255);
-					(content as BerCodec).WriteRaw(address as byte[]);
+					address[0] = (byte)(IntParser.A<string>(parts[0], '\u0083', 188) & 255);
+					address[1] = (byte)(IntParser.A<string>(parts[1], '\u0115', 298) & 255);
+					address[2] = (byte)(IntParser.A<string>(parts[2], '*', 21) & 255);
+					address[3] = (byte)(IntParser.A<string>(parts[3], '\u03F1', 974) & 255);
+					content.WriteRaw(address);
 					break;
 				default:
 					throw new OpmlException("SubjectAltName:" + expectedTag + " not supported.");
 			}
-			writer.WriteContentPart((content as BerCodec).BuildContentPart());
+			writer.WriteContentPart(content.BuildContentPart());
 		}
 
 		public override int ReadFrom(byte[] data, int offset)
@@ -101,7 +101,7 @@ namespace Asn1Codec
 				{
 					end++;
 				}
-				Value = BufferHelper.z(bytes as byte[], 0, end);
+				Value = BufferHelper.z(bytes, 0, end);
 			}
 			else if (tag == 7)
 			{

@@ -426,12 +426,12 @@ namespace Asn1Codec
 
 		public string GetSubstring(int start, int end)
 		{
-			return (string)ByteConverter.DecodeWithEncodingName(buffer, start, end - start, info.y);
+			return ByteConverter.DecodeWithEncodingName(buffer, start, end - start, info.y);
 		}
 
 		public string GetText()
 		{
-			return (string)ByteConverter.DecodeWithEncodingName(buffer, 0, length, info.y);
+			return ByteConverter.DecodeWithEncodingName(buffer, 0, length, info.y);
 		}
 
 #if XINT

@@ -34,7 +34,7 @@ namespace Asn1Codec
 			try
 			{
 				MIRORELContext mirorelContext = new OperationContext(context);
-				MIRORELItem[] feed = ((OperationContext)mirorelContext).GetFeed("mirorelGetInfo?name=api.rsc", (MIRORELItem)null) as MIRORELItem[];
+				MIRORELItem[] feed = ((OperationContext)mirorelContext).GetFeed("mirorelGetInfo?name=api.rsc", (MIRORELItem)null);
 				bool flag4 = feed != null && feed.Length > 0 && !StringUtil.aR(feed[0].GetAttr("info:title"));
 				if (flag4)
 				{
@@ -61,7 +61,7 @@ namespace Asn1Codec
 				{
 					this.dbp.V.WriteProperty("host", (request as HttpRequestWrapper).GetHeader("host"));
 					this.dbp.V.WriteName("schemes").BeginArray().WriteValue(StringUtil.rP((request as HttpRequestWrapper).GetServerVariable("use"), "ON") ? "https" : "http").EndArray();
-					string uri = (request as HttpRequestWrapper).GetRequestUri() as string;
+					string uri = (request as HttpRequestWrapper).GetRequestUri();
 					int num = StringUtil.RD(uri).IndexOf("$swagger", StringComparison.Ordinal);
 					if (num > 0)
 					{
@@ -267,7 +267,7 @@ namespace Asn1Codec
 		{
 			object columns = node.nE("odata:cname", false);
 			string table = node.Y("odata:table");
-			string[] methods = StringUtil.g(node.Y("odata:methods"), true, ",", true) as string[];
+			string[] methods = StringUtil.g(node.Y("odata:methods"), true, ",", true);
 			bool flag = columns is ObjectStack2 && (columns as ObjectStack2).GetCount() > 0 && methods != null && methods.Length > 0 && table != null;
 			if (flag)
 			{

@@ -108,7 +108,7 @@ namespace Asn1Codec {
 				if (val == null) {
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				string o = unauth_rst.NormalizeName(val, 115, 37) as string;
+				string o = unauth_rst.NormalizeName(val, 115, 37);
 				if (o != null) {
 					if (EnumCache.CipherModeNames == null) {
 						// Lazily cached on first use. Concurrent first calls build identical
@@ -159,7 +159,7 @@ namespace Asn1Codec {
 			}
 		}
 		public String GetKeyText() {
-			String ret = cipher.GetTimeout2() as String;
+			String ret = cipher.GetTimeout2();
 			return ret;
 		}
 		public void SetKeyText(String val) {
@@ -332,7 +332,7 @@ namespace Asn1Codec {
 				if (val == null) {
 					throw new OpmlException("The Enum string value can't be null.");
 				}
-				string o4 = unauth_rst.NormalizeName(val, 135, 209) as string;
+				string o4 = unauth_rst.NormalizeName(val, 135, 209);
 				// Each comparison requires a non-null normalized string. The names are tried in
 				// order and the first match wins.
 				if (o4 != null && unauth_rst.StringsEqual(o4, "PKCS7", 78, 48)) {

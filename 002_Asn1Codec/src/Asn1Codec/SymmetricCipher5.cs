@@ -290,7 +290,7 @@ namespace Asn1Codec
             } catch (OpmlException p)
             {
                 OpmlException o = p;
-                throw new CryptoWrapperException((OpmlException) o);
+                throw new CryptoWrapperException(o);
             }
         }
 
@@ -379,7 +379,7 @@ namespace Asn1Codec
             } catch (OpmlException p)
             {
                 OpmlException o = p;
-                throw new CryptoWrapperException((OpmlException) o);
+                throw new CryptoWrapperException(o);
             }
         }
 

@@ -154,7 +154,7 @@ namespace Asn1Codec {
 
                 // The switch compares the normalized name with ordinal equality, so every case
                 // label must be in the exact form NormalizeName produces.
-                string name = MelmeTro.unauth_rst.NormalizeName(value, 932, 1010) as string;
+                string name = MelmeTro.unauth_rst.NormalizeName(value, 932, 1010);
 
                 if (name != null) {
                     switch (name) {
@@ -227,7 +227,7 @@ namespace Asn1Codec {
 
                 // Unlike SetPaddingName, this compares with a C# switch rather than StringsEqual,
                 // so matching is exact after normalization.
-                string name = MelmeTro.unauth_rst.NormalizeName(value, 625, 551) as string;
+                string name = MelmeTro.unauth_rst.NormalizeName(value, 625, 551);
 
                 if (name != null) {
                     switch (name) {
@@ -455,7 +455,7 @@ namespace Asn1Codec {
                 // Padding names are matched with StringsEqual rather than a switch. The order of
                 // the checks decides the match only if two labels compare equal under that
                 // function.
-                string name = MelmeTro.unauth_rst.NormalizeName(value, 84, 2) as string;
+                string name = MelmeTro.unauth_rst.NormalizeName(value, 84, 2);
 
                 if (name != null) {
                     if (MelmeTro.unauth_rst.StringsEqual(name, "PKCS7", 358, 280)) {

@@ -90,11 +90,11 @@ namespace Asn1Codec
                 ByteBuffer3 prefix = new ByteBuffer3();
                 Array buf = new byte[length];
                 this.cipherState.Cipher.TransformBlock((byte[]) array, 0, length, (byte[]) buf, 0);
-                ((ByteBuffer3) prefix).F((byte[]) buf);
+                prefix.F((byte[]) buf);
                 // Bytes num-3 and num-4 must equal bytes num-1 and num-2. For num 18, that means
                 // bytes 15 and 14 must match 17 and 16. A mismatch means the key or algorithm is
                 // wrong.
-                if ((((ByteBuffer3) prefix).hx((int) (num - 3)) != ((ByteBuffer3) prefix).hx((int) (num - 1))) || (((ByteBuffer3) prefix).hx((int) (num - 4)) != ((ByteBuffer3) prefix).hx((int) (num - 2))))
+                if ((prefix.hx((num - 3)) != prefix.hx((num - 1))) || (prefix.hx((num - 4)) != prefix.hx((num - 2))))
                 {
                     throw new OpmlException(130, "The key is invalid.");
                 }
@@ -118,7 +118,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 System.Exception ex = exception;
-                throw new OpmlException(ex as Exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                throw new OpmlException(ex, 130, CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -134,7 +134,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 Exception ex = exception;
-                throw new OpmlException((Exception) ex, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                throw new OpmlException(ex, 130, CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -155,21 +155,21 @@ namespace Asn1Codec
                 CryptoHelper4.AppendInt(prefix, this.blockSize + 2);
                 // The last byte copies the byte three from the end, and the second-to-last copies
                 // the byte four from the end.
-                prefix.N(prefix.Q() - 1, prefix.hx(((ByteBuffer3) prefix).Q() - 3));
-                prefix.N(((ByteBuffer3) prefix).Q() - 2, ((ByteBuffer3) prefix).hx((int) (((ByteBuffer3) prefix).Q() - 4)));
+                prefix.N(prefix.Q() - 1, prefix.hx(prefix.Q() - 3));
+                prefix.N(prefix.Q() - 2, prefix.hx((((ByteBuffer3) prefix).Q() - 4)));
                 this.cipherState.Input.hB(prefix);
                 SymmetricEncryptedData self = this;
                 IDisposable disposable2 = (IDisposable) DsaEncodedKey.CreateTransform<SymmetricAlgorithm>(disposable as SymmetricAlgorithm, key, new byte[this.blockSize], 327, 'ė');
                 self.cipherState.Cipher = (ICryptoTransform) disposable2;
                 this.encryptedData.F(this.cipherState.Cipher.TransformFinalBlock(this.cipherState.Input.r(), 0, this.cipherState.Input.Q()));
                 SymmetricEncryptedData self2 = this;
-                IDisposable disposable3 = (IDisposable) DsaEncodedKey.CreateTransform<SymmetricAlgorithm>((SymmetricAlgorithm) disposable, key, BufferHelper.F((byte[]) this.encryptedData.r(), 2, this.blockSize), 691, 'ˣ');
+                IDisposable disposable3 = (IDisposable) DsaEncodedKey.CreateTransform<SymmetricAlgorithm>((SymmetricAlgorithm) disposable, key, BufferHelper.F(this.encryptedData.r(), 2, this.blockSize), 691, 'ˣ');
                 self2.cipherState.Cipher = (ICryptoTransform) disposable3;
             }
             catch (Exception exception)
             {
                 System.Exception ex = exception;
-                throw new OpmlException(ex as Exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                throw new OpmlException(ex, 130, CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -183,7 +183,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 Exception ex = exception;
-                throw new OpmlException((Exception) ex, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                throw new OpmlException(ex, 130, CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -220,7 +220,7 @@ namespace Asn1Codec
                     {
                         ((ByteBuffer3) block).F(this.cipherState.Cipher.TransformFinalBlock(this.cipherState.Output.r(), 0, this.cipherState.Output.Q()));
                         this.cipherState.Output.l();
-                        CryptoHelper4.CopyBytes((byte[]) ((ByteBuffer3) block).r(), 0, (byte[]) this.Buffer, this.BufferLength, ((ByteBuffer3) block).Q());
+                        CryptoHelper4.CopyBytes(((ByteBuffer3) block).r(), 0, this.Buffer, this.BufferLength, ((ByteBuffer3) block).Q());
                         this.BufferLength += ((ByteBuffer3) block).Q();
                     }
                     else
@@ -233,7 +233,7 @@ namespace Asn1Codec
                 catch (Exception exception)
                 {
                     System.Runtime.Serialization.ISerializable serializable = (System.Runtime.Serialization.ISerializable) exception;
-                    throw new OpmlException((Exception) serializable, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                    throw new OpmlException((Exception) serializable, 130, CryptoHelper4.GetErrorMessage(130));
                 }
             }
         }
@@ -260,7 +260,7 @@ namespace Asn1Codec
                 }
                 catch (Exception exception)
                 {
-                    throw new OpmlException(exception, 0x7b, (string) CryptoHelper4.GetErrorMessage(0x7b));
+                    throw new OpmlException(exception, 0x7b, CryptoHelper4.GetErrorMessage(0x7b));
                 }
                 this.WriteBytes((byte[]) block, num);
             }
@@ -280,14 +280,14 @@ namespace Asn1Codec
                 {
                     ((ByteBuffer3) remaining).S(this.Buffer, this.BufferLength);
                 }
-                ((ByteBuffer3) result).F(this.cipherState.Cipher.TransformFinalBlock((byte[]) ((ByteBuffer3) remaining).r(), 0, ((ByteBuffer3) remaining).Q()));
+                ((ByteBuffer3) result).F(this.cipherState.Cipher.TransformFinalBlock(((ByteBuffer3) remaining).r(), 0, ((ByteBuffer3) remaining).Q()));
             }
             catch (Exception exception)
             {
                 System.Exception ex = exception;
-                throw new OpmlException((Exception) ex, 0x7b, (string) CryptoHelper4.GetErrorMessage(0x7b));
+                throw new OpmlException(ex, 0x7b, CryptoHelper4.GetErrorMessage(0x7b));
             }
-            this.WriteBytes((byte[]) ((ByteBuffer3) result).r(), ((ByteBuffer3) result).Q());
+            this.WriteBytes(((ByteBuffer3) result).r(), ((ByteBuffer3) result).Q());
         }
 
         protected internal override void WriteBody(ByteBuffer3 output)
@@ -296,7 +296,7 @@ namespace Asn1Codec
             // packet cannot be written.
             if (!this.HasDownstream() && (this.encryptedData.Q() <= 0))
             {
-                throw new OpmlException(113, (string) CryptoHelper4.GetErrorMessage(113));
+                throw new OpmlException(113, CryptoHelper4.GetErrorMessage(113));
             }
             output.S(this.encryptedData.r(), this.encryptedData.Q());
         }
@@ -304,7 +304,7 @@ namespace Asn1Codec
         protected internal override void ParseBody()
         {
             this.encryptedData.l();
-            this.ReadBytesTo((ByteBuffer3) this.encryptedData, -1);
+            this.ReadBytesTo(this.encryptedData, -1);
         }
 
         public override string ToString()

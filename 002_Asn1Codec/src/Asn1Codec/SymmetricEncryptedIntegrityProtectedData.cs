@@ -84,12 +84,12 @@ namespace Asn1Codec
                 if (!this.GetPassword())
                 {
                     length = CryptoHelper4.Min(length, this.GetLength());
-                    CryptoHelper4.CopyBytes((byte[]) this.ContributorUri(), 0, (byte[]) ((byte[]) array), 0, length);
+                    CryptoHelper4.CopyBytes(this.ContributorUri(), 0, ((byte[]) array), 0, length);
                 }
                 else
                 {
                     int num2 = 0;
-                    num2 = this.ReadInto((byte[]) ((byte[]) array), length);
+                    num2 = this.ReadInto(((byte[]) array), length);
                     length = CryptoHelper4.Min(length, num2);
                 }
                 if (length < num)
@@ -97,7 +97,7 @@ namespace Asn1Codec
                     throw new OpmlException(130, "No enought data.");
                 }
                 Array buf = new byte[length];
-                this.state.Encryptor.TransformBlock((byte[]) ((byte[]) array), 0, length, (byte[]) buf, 0);
+                this.state.Encryptor.TransformBlock(((byte[]) array), 0, length, (byte[]) buf, 0);
                 prefix.F((byte[]) buf);
                 // Bytes num-3 and num-4 must equal bytes num-1 and num-2. For num 18, that means
                 // bytes 15 and 14 must match 17 and 16. A mismatch means the key is wrong.
@@ -108,7 +108,7 @@ namespace Asn1Codec
                 // Unlike the plain variant, no re-key happens after the prefix, so decryption
                 // continues in one CFB stream. The hash starts with the decrypted prefix.
                 this.Hasher = CryptoHelper4.CreateHashAlgorithm(2);
-                CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) prefix.r(), num);
+                CryptoHelper4.HashBlock(this.Hasher, (byte[]) prefix.r(), num);
                 base.Output.hB(prefix);
                 // Output keeps the decrypted bytes that follow the prefix, which are the start of
                 // the payload.
@@ -122,7 +122,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 ISerializable serializable = (ISerializable) exception;
-                throw new OpmlException((Exception)(object) serializable, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                throw new OpmlException((Exception)(object) serializable, 130, CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -147,7 +147,7 @@ namespace Asn1Codec
             catch (Exception exception)
             {
                 ISerializable serializable = (ISerializable) exception;
-                throw new OpmlException((Exception) serializable, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                throw new OpmlException((Exception) serializable, 130, CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -177,7 +177,7 @@ namespace Asn1Codec
             }
             catch (CryptographicException exception)
             {
-                throw new OpmlException(exception as Exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                throw new OpmlException(exception as Exception, 130, CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -190,23 +190,23 @@ namespace Asn1Codec
             try
             {
                 this.InitializeHasher(key, keyLength, algorithm);
-                CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) base.Output.r(), base.Output.Q());
-                CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) data, count);
+                CryptoHelper4.HashBlock(this.Hasher, base.Output.r(), base.Output.Q());
+                CryptoHelper4.HashBlock(this.Hasher, data, count);
                 Array array = new byte[2];
                 ((byte[]) array)[0] = unchecked((byte) 0xd3);
                 ((byte[]) array)[1] = unchecked((byte) 20);
                 CryptoHelper4.ApplyHashTransform(this.Hasher, (byte[]) array, 2);
                 object block = new ByteBuffer3();
-                ((ByteBuffer3) block).S((byte[]) base.Output.r(), base.Output.Q());
+                ((ByteBuffer3) block).S(base.Output.r(), base.Output.Q());
                 ((ByteBuffer3) block).S(data, count);
-                ((ByteBuffer3) block).S((byte[]) ((byte[]) array), 2);
+                ((ByteBuffer3) block).S(((byte[]) array), 2);
                 CryptoHelper4.WriteHashDigest(this.Hasher, (ByteBuffer3) block);
-                this.encryptedData.F(this.state.Encryptor.TransformFinalBlock((byte[]) ((ByteBuffer3) block).r(), 0, ((ByteBuffer3) block).Q()));
+                this.encryptedData.F(this.state.Encryptor.TransformFinalBlock(((ByteBuffer3) block).r(), 0, ((ByteBuffer3) block).Q()));
             }
             catch (Exception exception)
             {
                 System.Exception ex = exception;
-                throw new OpmlException(ex as Exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                throw new OpmlException(ex, 130, CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -223,11 +223,11 @@ namespace Asn1Codec
                 {
                     try
                     {
-                        CryptoHelper4.ApplyHashTransform(this.Hasher, (byte[])this.Staging2.r(), this.Staging2.Q() - 20);
+                        CryptoHelper4.ApplyHashTransform(this.Hasher, this.Staging2.r(), this.Staging2.Q() - 20);
                     }
                     catch (Exception exception)
                     {
-                        throw new OpmlException(exception, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                        throw new OpmlException(exception, 130, CryptoHelper4.GetErrorMessage(130));
                     }
                     this.Staging2.hw(2);
                     object digest = new ByteBuffer3();
@@ -250,7 +250,7 @@ namespace Asn1Codec
             OpenPgpPacket.WriteNumber(output, this.state.Index, 1);
             if (!this.HasDownstream() && (this.encryptedData.Q() <= 0))
             {
-                throw new OpmlException(113, (string) CryptoHelper4.GetErrorMessage(113));
+                throw new OpmlException(113, CryptoHelper4.GetErrorMessage(113));
             }
             output.S(this.encryptedData.r(), this.encryptedData.Q());
         }
@@ -263,7 +263,7 @@ namespace Asn1Codec
             if (this.state.Index == 1)
             {
                 this.encryptedData.l();
-                this.ReadBytesTo((ByteBuffer3) this.encryptedData, -1);
+                this.ReadBytesTo(this.encryptedData, -1);
             }
             else
             {
@@ -282,14 +282,14 @@ namespace Asn1Codec
             Array array1 = new byte[0x20000];
             bool flag = !this.IsFinished();
             int count = 0;
-            count = this.ReadInto((byte[]) ((byte[]) array1), 0x20000);
+            count = this.ReadInto(((byte[]) array1), 0x20000);
             if (!flag && (this.ClearState() == 0))
             {
                 flag = true;
             }
             if (count > 0)
             {
-                CryptoHelper4.CopyBytes((byte[]) ((byte[]) array1), 0, (byte[]) this.state.Pool, this.Spare, count);
+                CryptoHelper4.CopyBytes(((byte[]) array1), 0, this.state.Pool, this.Spare, count);
                 this.Spare += count;
             }
             if (this.Spare > 0)
@@ -307,11 +307,11 @@ namespace Asn1Codec
                     else
                     {
                         Array array2 = new byte[buf];
-                        this.state.Encryptor.TransformBlock((byte[]) this.state.Pool, 0, buf, (byte[]) array2, 0);
+                        this.state.Encryptor.TransformBlock(this.state.Pool, 0, buf, (byte[]) array2, 0);
                         this.Staging2.S((byte[]) array2, buf);
                         if (buf < this.Spare)
                         {
-                            CryptoHelper4.CopyBytes((byte[]) this.state.Pool, buf, (byte[]) this.state.Pool, 0, this.Spare - buf);
+                            CryptoHelper4.CopyBytes(this.state.Pool, buf, this.state.Pool, 0, this.Spare - buf);
                             this.Spare -= buf;
                         }
                         else
@@ -323,7 +323,7 @@ namespace Asn1Codec
                 catch (Exception exception)
                 {
                     System.Exception ex = exception;
-                    throw new OpmlException((Exception) ex, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                    throw new OpmlException(ex, 130, CryptoHelper4.GetErrorMessage(130));
                 }
             }
             // Only bytes beyond the last 22 are released and hashed, because the trailer can only
@@ -334,12 +334,12 @@ namespace Asn1Codec
                 this.BufferLength += this.Staging2.Q() - 0x16;
                 try
                 {
-                    CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) ((byte[]) this.Staging2.r()), this.Staging2.Q() - 0x16);
+                    CryptoHelper4.HashBlock(this.Hasher, ((byte[]) this.Staging2.r()), this.Staging2.Q() - 0x16);
                 }
                 catch (CryptographicException exception2)
                 {
                     System.Security.Cryptography.CryptographicException cx = exception2;
-                    throw new OpmlException((Exception) cx, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                    throw new OpmlException((Exception) cx, 130, CryptoHelper4.GetErrorMessage(130));
                 }
                 this.Staging2.hw(this.Staging2.Q() - 0x16);
             }
@@ -357,7 +357,7 @@ namespace Asn1Codec
                 ((ByteBuffer3) combined).S((byte[]) base.Output.r(), base.Output.Q());
                 base.Output.l();
                 ((ByteBuffer3) combined).S(this.Buffer, this.BufferLength);
-                array = (byte[]) ((ByteBuffer3) combined).r();
+                array = ((ByteBuffer3) combined).r();
                 num = ((ByteBuffer3) combined).Q();
             }
             // Only whole blocks are hashed and encrypted. The remainder is copied back into
@@ -368,17 +368,17 @@ namespace Asn1Codec
                 object block = new byte[buf];
                 try
                 {
-                    CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) ((byte[]) array), buf);
-                    this.state.Encryptor.TransformBlock((byte[]) ((byte[]) array), 0, buf, (byte[]) block, 0);
+                    CryptoHelper4.HashBlock(this.Hasher, ((byte[]) array), buf);
+                    this.state.Encryptor.TransformBlock(((byte[]) array), 0, buf, (byte[]) block, 0);
                 }
                 catch (Exception exception)
                 {
-                    throw new OpmlException((Exception) exception, 0x7b, (string) CryptoHelper4.GetErrorMessage(0x7b));
+                    throw new OpmlException(exception, 0x7b, CryptoHelper4.GetErrorMessage(0x7b));
                 }
                 this.WriteBytes((byte[]) block, buf);
             }
             this.BufferLength = num - buf;
-            CryptoHelper4.CopyBytes((byte[]) ((byte[]) array), buf, (byte[]) this.Buffer, 0, this.BufferLength);
+            CryptoHelper4.CopyBytes(((byte[]) array), buf, this.Buffer, 0, this.BufferLength);
         }
 
         protected internal override void FinishBody()
@@ -392,21 +392,21 @@ namespace Asn1Codec
                     ((ByteBuffer3) remaining).S(this.Buffer, this.BufferLength);
                     // The tail is hashed before the 0xD3 0x14 marker, so the hash order matches
                     // EncryptTo.
-                    CryptoHelper4.HashBlock((HashAlgorithm) this.Hasher, (byte[]) this.Buffer, this.BufferLength);
+                    CryptoHelper4.HashBlock(this.Hasher, (byte[]) this.Buffer, this.BufferLength);
                 }
                 Array array = new byte[2];
                 ((byte[]) array)[0] = unchecked((byte) 0xd3);
                 ((byte[]) array)[1] = unchecked((byte) 20);
-                CryptoHelper4.ApplyHashTransform(this.Hasher, (byte[]) ((byte[]) array), 2);
-                ((ByteBuffer3) remaining).S((byte[]) ((byte[]) array), 2);
+                CryptoHelper4.ApplyHashTransform(this.Hasher, ((byte[]) array), 2);
+                ((ByteBuffer3) remaining).S(((byte[]) array), 2);
                 CryptoHelper4.WriteHashDigest(this.Hasher, (ByteBuffer3) remaining);
-                ((ByteBuffer3) result).F(this.state.Encryptor.TransformFinalBlock((byte[]) ((ByteBuffer3) remaining).r(), 0, ((ByteBuffer3) remaining).Q()));
+                ((ByteBuffer3) result).F(this.state.Encryptor.TransformFinalBlock(((ByteBuffer3) remaining).r(), 0, ((ByteBuffer3) remaining).Q()));
             }
             catch (Exception exception)
             {
-                throw new OpmlException(exception as Exception, 0x7b, (string) CryptoHelper4.GetErrorMessage(0x7b));
+                throw new OpmlException(exception, 0x7b, CryptoHelper4.GetErrorMessage(0x7b));
             }
-            this.WriteBytes((byte[]) ((ByteBuffer3) result).r(), ((ByteBuffer3) result).Q());
+            this.WriteBytes(((ByteBuffer3) result).r(), ((ByteBuffer3) result).Q());
         }
 
         public override string ToString()

@@ -78,20 +78,20 @@ namespace Asn1Codec
         {
             try
             {
-                this.Reset().l((ByteBuffer3) sessionKey, (string) password, CryptoHelper4.GetSymmetricKeySize(this.algorithm));
+                this.Reset().l(sessionKey, password, CryptoHelper4.GetSymmetricKeySize(this.algorithm));
                 if ((this.ReadPacket() != null) && (this.GetEncryptedKeyLength() > 0))
                 {
                     IDisposable disposable = CryptoHelper4.CreateSymmetricAlgorithm((int) this.algorithm);
                     CryptoHelper4.SetCipherMode(disposable as SymmetricAlgorithm, CipherMode.CFB);
                     CryptoHelper4.SetPaddingMode(disposable as SymmetricAlgorithm, PaddingMode.None);
-                    IDisposable disposable2 = (IDisposable) FeedRequestHandler.DecryptWith(disposable as SymmetricAlgorithm, (byte[]) sessionKey.r(), new byte[CryptoHelper4.GetBlockSize(disposable as SymmetricAlgorithm) / 8], 650, 757);
+                    IDisposable disposable2 = (IDisposable) FeedRequestHandler.DecryptWith(disposable as SymmetricAlgorithm, sessionKey.r(), new byte[CryptoHelper4.GetBlockSize(disposable as SymmetricAlgorithm) / 8], 650, 757);
                     sessionKey.F(((ICryptoTransform) disposable2).TransformFinalBlock(this.ReadPacket(), 0, this.GetEncryptedKeyLength()));
                 }
             }
             catch (Exception exception)
             {
                 ISerializable serializable = (ISerializable) exception;
-                throw new OpmlException((Exception) serializable, 130, (string) CryptoHelper4.GetErrorMessage(130));
+                throw new OpmlException((Exception) serializable, 130, CryptoHelper4.GetErrorMessage(130));
             }
         }
 
@@ -112,15 +112,15 @@ namespace Asn1Codec
             this.algorithm = (byte) this.ReadOctets(1);
             this.ReadSubpacket(this.s2k);
             this.encryptedKey.l();
-            this.ReadBytesTo((ByteBuffer3) this.encryptedKey, -1);
+            this.ReadBytesTo(this.encryptedKey, -1);
             // The version is checked only after the whole body has been read.
             if (this.version != 4)
             {
                 ByteBuffer3 message = new ByteBuffer3();
-                ((ByteBuffer3) message).x("Do not support version ");
-                ((ByteBuffer3) message).d(this.version);
-                ((ByteBuffer3) message).l(" symmetric key encrypted session key packet.");
-                throw new OpmlException(0x6c, ((ByteBuffer3) message).o());
+                message.x("Do not support version ");
+                message.d(this.version);
+                message.l(" symmetric key encrypted session key packet.");
+                throw new OpmlException(0x6c, message.o());
             }
         }
 
@@ -130,11 +130,11 @@ namespace Asn1Codec
             base.Builder.l("\r\n\tVersion: ");
             base.Builder.d(this.GetVersion());
             base.Builder.l("\r\n\tSymmetric Algorithm: ");
-            base.Builder.l((string) CryptoHelper4.GetSymmetricAlgorithmName(this.HasSubpacketFlag()));
+            base.Builder.l(CryptoHelper4.GetSymmetricAlgorithmName(this.HasSubpacketFlag()));
             base.Builder.l("\r\n\tS2K: ");
-            base.Builder.l((string) ValueHelper2.ConvertToString<object>(this.s2k, 'ʨ', 651));
+            base.Builder.l(ValueHelper2.ConvertToString<object>(this.s2k, 'ʨ', 651));
             base.Builder.l("\r\n\tEncrypted Session Key: ");
-            CryptoHelper4.AppendEncodedData((byte[]) this.ReadPacket(), this.GetEncryptedKeyLength(), base.Builder);
+            CryptoHelper4.AppendEncodedData(this.ReadPacket(), this.GetEncryptedKeyLength(), base.Builder);
     System.IConvertible convertible1 = (System.IConvertible) base.Builder.o();
             return (string) convertible1;
         }

@@ -66,7 +66,7 @@ namespace Asn1Codec
             {
                 throw error;
             }
-            return (ChangeSet[])changeSets.ToArrayOf(typeof(ChangeSet));
+            return changeSets.ToArrayOf(typeof(ChangeSet));
         }
 
         public void SetTableNameFromValue(string value)

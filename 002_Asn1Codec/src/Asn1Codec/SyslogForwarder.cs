@@ -43,7 +43,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
   /// Passing null detaches the listener; later events are then dropped silently.
   /// </summary>
   public void SetListener(EventSinkBase2 owner) {
-    DupService_Xea.Value = owner as EventSinkBase2;
+    DupService_Xea.Value = owner;
   }
   
   /// <summary>
@@ -64,7 +64,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
       DupService.SetMasterThreadEnabled(val);
     }
     catch (OpmlException ex) {
-      throw new AgentWrapperException(ex as OpmlException);
+      throw new AgentWrapperException(ex);
     }
   }
   
@@ -78,7 +78,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
       DupService.SetLocalHost(val);
     }
     catch (OpmlException ex) {
-      throw new AgentWrapperException(ex as OpmlException);
+      throw new AgentWrapperException(ex);
     }
   }
   
@@ -126,7 +126,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
       DupService.SetRemotePort(val);
     }
     catch (OpmlException ex) {
-      throw new AgentWrapperException(ex as OpmlException);
+      throw new AgentWrapperException(ex);
     }
   }
   
@@ -139,7 +139,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
       retVal = DupService.QueryProperty(configStr);
     }
     catch (OpmlException ex) {
-      throw new AgentWrapperException(ex as OpmlException);
+      throw new AgentWrapperException(ex);
     }
     return (string)retVal;
   }
@@ -149,7 +149,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
       DupService.WaitBriefly();
     }
     catch (OpmlException ex) {
-      throw new AgentWrapperException(ex as OpmlException);
+      throw new AgentWrapperException(ex);
     }
   }
   

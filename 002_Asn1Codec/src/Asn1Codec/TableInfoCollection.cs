@@ -53,11 +53,11 @@ namespace Asn1Codec
 
         public string GetSchemaNameByIndex(int i)
         {
-            return GetAt(i).GetSchemaName() as string;
+            return GetAt(i).GetSchemaName();
         }
         public string GetSchemaNameByName(string i)
         {
-            return GetByKey(i).GetSchemaName() as string;
+            return GetByKey(i).GetSchemaName();
         }
 
         public string GetTableNameByIndex(int i)
@@ -84,7 +84,7 @@ namespace Asn1Codec
         }
         public string GetPropertiesByName(string i)
         {
-            return GetByKey(i).GetProperties() as string;
+            return GetByKey(i).GetProperties();
         }
 
         public bool IsHiddenByIndex(int i)
@@ -130,11 +130,11 @@ namespace Asn1Codec
 
         public override string GetKeyName(int nListIndex, string key)
         {
-            return GetAt(nListIndex).GetExtraInfo(key) as string;
+            return GetAt(nListIndex).GetExtraInfo(key);
         }
         public override string GetKeyName(string key, string extarInfo)
         {
-            return (string)GetByKey(key).GetExtraInfo(extarInfo);
+            return GetByKey(key).GetExtraInfo(extarInfo);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace Asn1Codec
         }
         public override string[] GetValuesFor(string key)
         {
-            return GetByKey(key).ListExtraInfoNames() as string[];
+            return GetByKey(key).ListExtraInfoNames();
         }
 
         /// <summary>
@@ -180,24 +180,24 @@ namespace Asn1Codec
         {
             // Only the table name is the key, so tables with the same name in different schemas
             // collide on key lookup.
-            return a.GetTableName() as string;
+            return a.GetTableName();
         }
         protected internal override string GetFieldValue(TableInfo a, string  sKey)
         {
             if (StringUtil.ru("CatalogName", sKey))
             {
-                return (string)a.GetCatalogName();
+                return a.GetCatalogName();
             }
             else if (StringUtil.ru("SchemaName", sKey))
             {
-                return (string)a.GetSchemaName();
+                return a.GetSchemaName();
             }
             else if (StringUtil.ru("TableName", sKey))
             {
-                return (string)a.GetTableName();
+                return a.GetTableName();
             }
             // Unknown field names fall back to the table name rather than failing.
-            return (string)a.GetTableName();
+            return a.GetTableName();
         }
         protected internal override bool MatchItem(TableInfo a, int nType, string sKey, string sName)
         {

@@ -91,7 +91,7 @@ namespace Asn1Codec {
                         table.GetTableValueFunction());
                 }
             }
-            return base.Visit(table) as SqlTable;
+            return base.Visit(table);
         }
 
         protected override SqlColumn Visit(SqlColumn column) {
@@ -103,7 +103,7 @@ namespace Asn1Codec {
                     column = new SqlSubQueryColumn(column.GetAlias(), new SqlSubQueryExpression(sqlQueryStatement));
                 }
             }
-            return (SqlColumn)base.Visit(column);
+            return base.Visit(column);
         }
     }
 }

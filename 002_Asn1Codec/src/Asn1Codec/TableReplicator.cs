@@ -15,7 +15,7 @@ namespace Asn1Codec
 		{
 			string schema = connection.GetSchemaName();
 			// If the connection names no schema, the table's own schema is used instead.
-			bool flag = schema as string == null;
+			bool flag = schema == null;
 			if (flag)
 			{
 				schema = table.GetSchema();
@@ -26,8 +26,8 @@ namespace Asn1Codec
 			string name = table.GetName();
 			// The backup name is the table name plus "_BACKUP", fitted to the length limit taken
 			// from the connection options.
-			string tableName = ReplicateCommand.FitToColumnLength(this.context.Source, this.context.Source.GetOptions().drl, name as string, TableReplicator.BackupSuffix) as string;
-			this.context.Table = new SqlTable(table.GetCatalog(), schema as string, name as string);
+			string tableName = ReplicateCommand.FitToColumnLength(this.context.Source, this.context.Source.GetOptions().drl, name as string, TableReplicator.BackupSuffix);
+			this.context.Table = new SqlTable(table.GetCatalog(), schema, name);
 			this.backupTable = new SqlTable(null, null, tableName, tableName);
 		}
 
@@ -104,11 +104,11 @@ namespace Asn1Codec
 				bool flag = fromBackup;
 				if (flag)
 				{
-					result = (this.context.Source.GetJoinCondition(this.backupTable, this.context.Table) as string);
+					result = this.context.Source.GetJoinCondition(this.backupTable, this.context.Table);
 				}
 				else
 				{
-					result = (this.context.Source.GetJoinCondition(this.context.Table, this.backupTable) as string);
+					result = this.context.Source.GetJoinCondition(this.context.Table, this.backupTable);
 				}
 			}
 			catch (Exception)

@@ -78,7 +78,7 @@ namespace Asn1Codec
       
       public static ObjectStack2 ListTasks()
       {
-		    ArrayListEnumerator keys = Timers.GetKeyList() as ArrayListEnumerator;
+		    ArrayListEnumerator keys = Timers.GetKeyList();
             
             ObjectStack2 list = new ObjectStack2();
             while (keys.HasNext()) {

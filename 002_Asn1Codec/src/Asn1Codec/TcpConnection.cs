@@ -1150,7 +1150,7 @@ namespace Asn1Codec
                 }
                 try
                 {
-                    IPHostEntry entry = (IPHostEntry) Base64Decoder2.ResolveHost(this.connState.Host, 26, '%');
+                    IPHostEntry entry = Base64Decoder2.ResolveHost(this.connState.Host, 26, '%');
                     // Takes the first address, then prefers the first one in the family chosen by
                     // useIPv6. If no address is returned, the indexer throws and the error is
                     // stored.
@@ -1186,7 +1186,7 @@ namespace Asn1Codec
                 }
                 try
                 {
-                    IPHostEntry entry = (IPHostEntry) Base64Decoder2.ResolveHost(this.remoteHost, 408, '\u01A7');
+                    IPHostEntry entry = Base64Decoder2.ResolveHost(this.remoteHost, 408, '\u01A7');
                     // Same rule as for the local host: the first address of the wanted family, or
                     // else the first address listed.
                     this.remoteAddress = entry.AddressList[0];

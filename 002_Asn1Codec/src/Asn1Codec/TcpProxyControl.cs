@@ -1950,7 +1950,7 @@ namespace Asn1Codec
 
 		internal string ReceiveString(int ac) 
 		{
-			string ad = (string)ReceiveText(ac, null);
+			string ad = ReceiveText(ac, null);
 			return ad;
 		}
 
@@ -1981,7 +1981,7 @@ namespace Asn1Codec
 			}
 			expectedLength = 0;
 			responseEncoding = null;
-			return responseLine as string;
+			return responseLine;
 		}
 
 		public void WriteBytes(byte[] ac)
@@ -3049,7 +3049,7 @@ namespace Asn1Codec
 		/// </summary>
 		private string GetUserAgentHeader()
 		{
-			string ac = firewallSettings.GetRealm() as string;
+			string ac = firewallSettings.GetRealm();
 			string ad;
 			if (!PemEncodingHelper.IsNullOrZeroLength(ac))
 			{
@@ -3179,7 +3179,7 @@ namespace Asn1Codec
 				{
 					return "";
 				}
-				string at = PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.InflateAll((byte[])@as));
+				string at = PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.InflateAll(@as));
 				return at.Replace("\r\n", "");
 			}
 			catch (Exception oe)
@@ -3198,7 +3198,7 @@ namespace Asn1Codec
 			{
 				byte[] ag = PemEncodingHelper.DecodeBase64Bytes(PemEncodingHelper.EncodeAsciiOrLatin(ac));
 				var ah = ntlmClient.Unwrap(ag, ad, af);
-				string ai = PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.InflateAll((byte[])ah));
+				string ai = PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.InflateAll(ah));
 				return ai;
 			}
 			catch (Exception oe)
@@ -3216,7 +3216,7 @@ namespace Asn1Codec
 			try
 			{
 				var ag = ntlmClient.Wrap(ac, ad, af);
-				string ah = PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.InflateAll((byte[])ag));
+				string ah = PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.InflateAll(ag));
 				return ah.Replace("\r\n", "");
 			}
 			catch (Exception oe)

@@ -71,7 +71,7 @@ namespace Asn1Codec
 					try{
 						streams.Log.Write(c);
 					}catch(Exception U){
-						streams.Target.config.LogException("Could not write to cache stream.", (Exception)U);
+						streams.Target.config.LogException("Could not write to cache stream.", U);
 					}
 				}else{
 					streams.Log.Write(c);
@@ -87,7 +87,7 @@ namespace Asn1Codec
 					try{
 						streams.Log.WriteByte(c);
 					}catch(Exception U){
-						streams.Target.config.LogException("Could not write to cache stream.", (Exception)U);
+						streams.Target.config.LogException("Could not write to cache stream.", U);
 					}
 				}else{
 					streams.Log.WriteByte(c);

@@ -68,7 +68,7 @@ namespace Asn1Codec
                         // prepare the insert statement for the temporary table
                         insertStmt = this.PrepareCommand(tempTable, src.GetMetadata(), out schemaTable);
 
-                        SyncOptions ops = (SyncOptions)opts.Clone();
+                        SyncOptions ops = opts.Clone();
                         if (ops.Offset < 0)
                         {
                             // A negative Offset becomes BatchLimit times 500 in this mode, so
@@ -224,7 +224,7 @@ namespace Asn1Codec
                     // prepare the insert/upsert statement
                     insertStmt = this.PrepareCommand(dst, src.GetMetadata(), out schemaTable);
                                            
-                    SyncOptions ops = (SyncOptions)opts.Clone();
+                    SyncOptions ops = opts.Clone();
                     if (ops.Offset < 0)
                     {
                         // In direct upsert mode a negative Offset is replaced by 0.
@@ -307,7 +307,7 @@ namespace Asn1Codec
                     // prepare the insert/upsert statement
                     insertStmt = this.PrepareCommand(dst, src.GetMetadata(), out schemaTable);
 
-                    SyncOptions ops = (SyncOptions)opts.Clone();
+                    SyncOptions ops = opts.Clone();
                     if (ops.Offset < 0)
                     {
                         // A negative Offset is replaced by 0, the same as in direct upsert mode.
@@ -322,7 +322,7 @@ namespace Asn1Codec
             {
                 if (insertStmt != null)
                 {
-                    ((IDisposable)insertStmt).Dispose();
+                    insertStmt.Dispose();
                 }
             }
 

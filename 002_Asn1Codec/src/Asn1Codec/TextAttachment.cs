@@ -18,7 +18,7 @@ namespace Asn1Codec{
       return "";
     }
     public string GetBoundary(){
-      return (string)Description;
+      return Description;
     }
     public void SetContent(string p){
       Description=p;

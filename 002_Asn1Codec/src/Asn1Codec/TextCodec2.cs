@@ -84,7 +84,7 @@ namespace Asn1Codec {
 			fileName = "";
 			HostName = "755";
 			this.settings.O = EmptyByteArrays.bcg;
-			this.settings.G = EmptyByteArrays.bcg as byte[];
+			this.settings.G = EmptyByteArrays.bcg;
 			this.settings.j = "";
 			UserName = "";
 			InputStream = null;
@@ -135,7 +135,7 @@ namespace Asn1Codec {
 			fileName = "";
 			HostName = "755";
 			this.settings.O = EmptyByteArrays.bcg;
-			this.settings.G = EmptyByteArrays.bcg as byte[];
+			this.settings.G = EmptyByteArrays.bcg;
 			this.settings.j = "";
 			UserName = "";
 			InputStream = null;
@@ -284,7 +284,7 @@ namespace Asn1Codec {
 		}
 
 		public byte[] GetInputBytes() {
-			return (this.settings.G as byte[]);
+			return this.settings.G;
 		}
 
 		public void SetOutputBytes(byte[] ac) {
@@ -297,7 +297,7 @@ namespace Asn1Codec {
 		}
 
 		public byte[] GetOutputBytes() {
-			return (this.settings.O as byte[]);
+			return this.settings.O;
 		}
 
 		public void SetInputText(string ac) {

@@ -32,23 +32,23 @@ public sealed class TextValue : KeyBase
 	public TextValue(String p, String z, Boolean ac)
 	{
 		k = p;
-		this.inner.Payload = (String) z;
+		this.inner.Payload = z;
 		l = ac;
 	}
 
 	public String ToText()
 	{
-		return (String) k;
+		return k;
 	}
 
 	public System.String GetInner()
 	{
-		return (System.String) this.inner.Payload;
+		return this.inner.Payload;
 	}
 
 	public Boolean IsEnabled()
 	{
-		return (Boolean) l;
+		return l;
 	}
 
 	public void SetText(String p)
@@ -58,7 +58,7 @@ public sealed class TextValue : KeyBase
 
 	public void SetInner(System.String p)
 	{
-		this.inner.Payload = (System.String) p;
+		this.inner.Payload = p;
 	}
 
 	public void SetEnabled(Boolean p)

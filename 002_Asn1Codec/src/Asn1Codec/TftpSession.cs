@@ -138,31 +138,31 @@ namespace Asn1Codec
             if (r.r("CloseStreamAfterTransfer"))
             {
                 if (r.i())
-                    return ColumnVisitor.ConcatToString<object, object>("", closeStreamAfterTransfer, 409, 469) as string;
+                    return ColumnVisitor.ConcatToString<object, object>("", closeStreamAfterTransfer, 409, 469);
                 this.closeStreamAfterTransfer = r.a();
             }
             else if (r.r("TransferMode"))
             {
                 if (r.i())
-                    return ColumnVisitor.ConcatToString<object, object>("", this.GetTimeout2(), 1018, 950) as string;
+                    return ColumnVisitor.ConcatToString<object, object>("", this.GetTimeout2(), 1018, 950);
                 this.SetTransferMode(r.c());
             }
             else if (r.r("BlockSize"))
             {
                 if (r.i())
-                    return ColumnVisitor.ConcatToString<object, object>("", this.GetBlockSize(), 749, 673) as string;
+                    return ColumnVisitor.ConcatToString<object, object>("", this.GetBlockSize(), 749, 673);
                 this.SetBlockSize(r.c());
             }
             else if (r.r("RollOverNumber"))
             {
                 if (r.i())
-                    return ColumnVisitor.ConcatToString<object, object>("", this.GetRollOverCount(), 287, 339) as string;
+                    return ColumnVisitor.ConcatToString<object, object>("", this.GetRollOverCount(), 287, 339);
                 this.SetRollOverNumber(r.c());
             }
             else if (r.r("SendRolloverOption"))
             {
                 if (r.i())
-                    return ColumnVisitor.ConcatToString<object, object>("", this.GetRollOverOption(), 158, 210) as string;
+                    return ColumnVisitor.ConcatToString<object, object>("", this.GetRollOverOption(), 158, 210);
                 this.SetRollOverOption(r.a());
             }
             else
@@ -180,7 +180,7 @@ namespace Asn1Codec
 
         public void SetLocalFileName(string value)
         {
-            settings.Source = BufferHelper.U(value) as string;
+            settings.Source = BufferHelper.U(value);
             if (ValueHelper.MeasureStringLength<string>(settings.Source, 1016, 1005) != 0)
             {
                 this.targetStream = null;
@@ -205,7 +205,7 @@ namespace Asn1Codec
 
         public string IsActive()
         {
-            return GetRemoteHost() as string;
+            return GetRemoteHost();
         }
 
         public void SetInBufferSize(int value)
@@ -336,7 +336,7 @@ namespace Asn1Codec
                             }
                             catch (IOException e)
                             {
-                                throw new OpmlException(ErrOpenLocalFile, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot open local file: ", OpmlException.GetErrorText(e), 978, 'ϫ') as string);
+                                throw new OpmlException(ErrOpenLocalFile, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot open local file: ", OpmlException.GetErrorText(e), 978, 'ϫ'));
                             }
                         }
                         else
@@ -389,7 +389,7 @@ namespace Asn1Codec
                                 }
                                 catch (IOException e)
                                 {
-                                    throw new OpmlException(ErrLocalWrite, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot write to local file: ", OpmlException.GetErrorText(e), 234, 'Ó') as string);
+                                    throw new OpmlException(ErrLocalWrite, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot write to local file: ", OpmlException.GetErrorText(e), 234, 'Ó'));
                                 }
                             }
                             else
@@ -453,7 +453,7 @@ namespace Asn1Codec
                             }
                             catch (IOException e)
                             {
-                                throw new OpmlException(ErrOpenLocalFile, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot open local file: ", OpmlException.GetErrorText(e), 478, 'ǧ') as string);
+                                throw new OpmlException(ErrOpenLocalFile, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot open local file: ", OpmlException.GetErrorText(e), 478, 'ǧ'));
                             }
                         }
                         else
@@ -525,7 +525,7 @@ namespace Asn1Codec
                             }
                             catch (IOException e)
                             {
-                                throw new OpmlException(ErrLocalRead, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot read from local file: ", OpmlException.GetErrorText(e), 838, 'Ϳ') as string);
+                                throw new OpmlException(ErrLocalRead, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot read from local file: ", OpmlException.GetErrorText(e), 838, 'Ϳ'));
                             }
 
                             // MaxRetries is used here as the length of the packet to send: the 4
@@ -584,7 +584,7 @@ namespace Asn1Codec
                     }
                     catch (IOException e)
                     {
-                        throw new OpmlException(ErrLocalWrite, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot write to local file: ", OpmlException.GetErrorText(e), 865, '͘') as string);
+                        throw new OpmlException(ErrLocalWrite, MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Cannot write to local file: ", OpmlException.GetErrorText(e), 865, '͘'));
                     }
                 }
 
@@ -632,7 +632,7 @@ namespace Asn1Codec
             ArrayCopier2.CopyArray(bytes, 0, sendBuffer, MaxRetries, bytes.Length);
             MaxRetries += bytes.Length;
             sendBuffer[MaxRetries++] = 0;
-            bytes = BufferHelper.Ux(ColumnVisitor.ConcatToString<object, object>(value, "", 25, 85) as string) as byte[];
+            bytes = BufferHelper.Ux(ColumnVisitor.ConcatToString<object, object>(value, "", 25, 85) as string);
             ArrayCopier2.CopyArray(bytes, 0, sendBuffer, MaxRetries, bytes.Length);
             MaxRetries += bytes.Length;
             sendBuffer[MaxRetries++] = 0;
@@ -648,7 +648,7 @@ namespace Asn1Codec
             sendBuffer[MaxRetries++] = 0;
             sendBuffer[MaxRetries++] = type;
 
-            byte[] bytes = BufferHelper.Ux(settings.Target) as byte[];
+            byte[] bytes = BufferHelper.Ux(settings.Target);
             ArrayCopier2.CopyArray(bytes, 0, sendBuffer, MaxRetries, bytes.Length);
             MaxRetries += bytes.Length;
             sendBuffer[MaxRetries++] = 0;
@@ -841,7 +841,7 @@ namespace Asn1Codec
                 {
                     // If the acknowledged size is outside 8..65464 or is not a number, the error
                     // is reported instead of applying the size.
-                    int size = IntParser.A<string>(BufferHelper.z(digits, 0, count) as string, 'Ȣ', 541);
+                    int size = IntParser.A<string>(BufferHelper.z(digits, 0, count), 'Ȣ', 541);
                     this.SetBlockSize(size);
                 }
                 catch (Exception)

@@ -195,7 +195,7 @@ namespace Asn1Codec
 			{	
 				object scheduler = new MIRORELEngine(enginePath, engineConfig);
 
-				(scheduler as MIRORELEngine).Call((string)url);
+				(scheduler as MIRORELEngine).Call(url);
 
 				timeElapsed = TimerHelper.GetNowTimestamp().ToString() + "  "
 					+ url + "\t\tSuccess";
@@ -214,7 +214,7 @@ namespace Asn1Codec
 						if (!TimerHelper.IsValidRequest(logFile))							//	create path at first time
 							TimerHelper.AppendToFile("\t\tDatetime\t\t\t\tUrl\t\t\tStatus", logFile);
 
-						TimerHelper.AppendToFile((string)(timeElapsed as string), logFile);
+						TimerHelper.AppendToFile((timeElapsed as string), logFile);
 					}
 				}
 				catch(Exception)

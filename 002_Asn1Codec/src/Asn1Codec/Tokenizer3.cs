@@ -114,7 +114,7 @@ namespace Asn1Codec
 								this.tokenType = 3;
 							}
 							i = 0;
-							return (string)ValueHelper2.ConvertToString<object>(obj as TextBuilder, 'ǻ', 472);
+							return ValueHelper2.ConvertToString<object>(obj as TextBuilder, 'ǻ', 472);
 						}
 						flag3 = (i == 3);
 						if (flag3)
@@ -160,7 +160,7 @@ namespace Asn1Codec
 								bool flag8 = this.tokenType == 1;
 								if (flag8)
 								{
-									return (string)ValueHelper2.ConvertToString<object>((TextBuilder)obj, '³', 144);
+									return ValueHelper2.ConvertToString<object>((TextBuilder)obj, '³', 144);
 								}
 							}
 						}
@@ -241,14 +241,14 @@ namespace Asn1Codec
 										break;
 									}
 									this.position++;
-									return (string)ValueHelper2.ConvertToString<object>(obj as TextBuilder, 'Ĺ', 282);
+									return ValueHelper2.ConvertToString<object>(obj as TextBuilder, 'Ĺ', 282);
 								}
 								// The operator ends the current token without being consumed, so
 								// "a<1" yields "a", "<", "1".
 								flag5 = (this.tokenType == 2);
 								if (flag5)
 								{
-									return (string)ValueHelper2.ConvertToString<object>((TextBuilder)obj, 'Ȏ', 557);
+									return ValueHelper2.ConvertToString<object>((TextBuilder)obj, 'Ȏ', 557);
 								}
 							}
 						}

@@ -151,7 +151,7 @@ namespace Asn1Codec {
       // untouched here.
       bool isFallback = MelmeTro.unauth_rst.StringsEqual<string, string>(language, LocalizationContext.FallbackLanguage, 927, 994);
       if (isFallback) {
-        string text = messages.Properties.Get2(key) as string;
+        string text = messages.Properties.Get2(key);
         // A missing entry, or a non-string value, leaves the key as the result.
         if (text != null) result = text;
       }

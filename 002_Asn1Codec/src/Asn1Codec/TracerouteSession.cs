@@ -94,19 +94,19 @@ namespace Asn1Codec {
             return (hop > 0) || !(hop > isp.P);
         }
         public EntryList AcquireMasterThread() {
-            return hops as EntryList;
+            return hops;
         }
         public int IsWindowsPlatform() {
-            return (int)isp.P;
+            return isp.P;
         }
         public int ThrowPendingErrors() {
-            return (int)sendPending;
+            return sendPending;
         }
         internal void SetMaxHops(int value) {
             sendPending = value < 0 ? 0 : value;
         }
         internal int GetThreadCulture() {
-            return (int)pendingCount;
+            return pendingCount;
         }
         internal void SetTimeoutFactor(int value) {
             pendingCount = value;
@@ -119,14 +119,14 @@ namespace Asn1Codec {
         }
 
         private bool IsBusy() {
-            return (bool)isp.r;
+            return isp.r;
         }
         public bool IsAbsoluteTimeout() {
             return !isp.r;
         }
         protected override int GetBufferSize() {
             int size = (int)(DeadlineTicks + IsRunningOnMono() * TimeoutMilliseconds - ArrayCopier2.x());
-            size = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(size, (int)(GetThreadCulture() * timeoutCounter), 387, 'ƿ');
+            size = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(size, (GetThreadCulture() * timeoutCounter), 387, 'ƿ');
             return (size > 0) ? size : base.GetBufferSize();
         }
         protected override bool ShouldUseLinkLocal() {
@@ -270,7 +270,7 @@ namespace Asn1Codec {
             }
         }
         internal bool GetRecordFile() {
-            return (bool)isp.Q;
+            return isp.Q;
         }
         internal void SetVerbose(bool value) {
             isp.Q = value;
@@ -293,12 +293,12 @@ namespace Asn1Codec {
             if (resolveResults[hopIndex] == result) {
                 HopRecord hop = (HopRecord)(hops.GetItem(hopIndex));
                 try {
-                    IPHostEntry entry = execmodel.SelectStatement.SourceList.EndResolveHost<IAsyncResult>(result, 597, 605) as IPHostEntry;
+                    IPHostEntry entry = execmodel.SelectStatement.SourceList.EndResolveHost<IAsyncResult>(result, 597, 605);
                     hop.SetTarget(entry.HostName);
                 } catch (Exception ex) {
                     hop.SetTarget("Address could not be resolved. " + ex.Message);
                 }
-                NotifyComplete((int)(hopIndex + 1), 0, (string)(hop.GetTarget()));
+                NotifyComplete((hopIndex + 1), 0, hop.GetTarget());
             }
             // Counted under the lock the trace thread counts and waits under.
             lock (SyncRoot) {
@@ -344,7 +344,7 @@ namespace Asn1Codec {
                         hopIndex = data[offset - 1];
                     }
                     else
-                        hopIndex = (int)(isp.P);
+                        hopIndex = isp.P;
 
                     // Type 1 under IPv6 and type 3 under IPv4 mean the destination is unreachable.
                     // Every other error type counts as the time-to-live running out.

@@ -102,7 +102,7 @@ namespace Asn1Codec
 			{
 				XmlOutputWriter ad = (NamespaceXmlWriter) Processors.PeekItem(0);
 				ad.SetNamespaceUri(ac);
-				((XmlOutputWriter) ad).Flush2();
+				ad.Flush2();
 			}
 			
 			LogPipeState();
@@ -111,7 +111,7 @@ namespace Asn1Codec
 		public virtual string IsWindowsPlatform ()
 		{
 			//return the output of the pipe
-			string result = ((string) Output.GetValue());
+			string result = Output.GetValue();
 			return result;
 		}
 		
@@ -206,12 +206,12 @@ namespace Asn1Codec
 			{
 				System.Object ad = (NamespaceXmlWriter) Processors.PeekItem(i);
 				this.ReportWarning(this.FormatWithIndex("Input for processor {0}:", i));
-				this.ReportWarning((string)((NamespaceXmlWriter) ad).IsRunningOnMono());
+				this.ReportWarning(((NamespaceXmlWriter) ad).IsRunningOnMono());
 				((NamespaceXmlWriter) ad).GetLength("");
 			}
 			
 			this.ReportWarning("Output for the last processor:");
-			this.ReportWarning((string) Output.GetValue());
+			this.ReportWarning(Output.GetValue());
 		}
 	}
 }

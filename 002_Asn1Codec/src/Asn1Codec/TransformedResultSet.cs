@@ -64,9 +64,9 @@ internal sealed partial class TransformedResultSet : IResultSet {
 	public ColumnInfo[] GetMetadata() {
 		if (this.state.Columns == null) {
 			this.state.Source.TransformColumns(this.args);
-			this.state.Columns = (ColumnInfo[]) (this.args.TransformedColumns == null ? this.inner.GetMetadata() : this.args.TransformedColumns);
+			this.state.Columns = (this.args.TransformedColumns == null ? this.inner.GetMetadata() : this.args.TransformedColumns);
 		}
-		return (ColumnInfo[]) this.state.Columns;
+		return this.state.Columns;
 	}
 	public Object GetValue(Int32 index) {
 		Object result = current.Values[index];

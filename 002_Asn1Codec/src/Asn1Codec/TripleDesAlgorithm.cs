@@ -16,7 +16,7 @@ namespace Asn1Codec
 			{
 				new global::System.Security.Cryptography.KeySizes(128, 192, 64)
 			};
-			algorithm.LegalKeySizesValue = (global::System.Security.Cryptography.KeySizes[])array;
+			algorithm.LegalKeySizesValue = array;
 			base.KeySizeValue = 128;
 		}
 

@@ -22,20 +22,20 @@ namespace Asn1Codec
 			((SymmetricAlgorithm)symmetricAlgorithm).Padding = PaddingMode.PKCS7;
 			// The IV is copied into a fresh array of the same length before the transform is
 			// built, so the caller's array is not passed on.
-			byte[] rgbIV = new byte[checked((int)IV.Length)];
-			ArrayCopier.s<Array, Array>(IV, 0, (byte[])rgbIV, 0, checked((int)IV.Length), 'Ț', 534);
+			byte[] rgbIV = new byte[checked(IV.Length)];
+			ArrayCopier.s<Array, Array>(IV, 0, (byte[])rgbIV, 0, checked(IV.Length), 'Ț', 534);
 			transform = DsaEncodedKey.CreateTransform((SymmetricAlgorithm)symmetricAlgorithm, key, (byte[])rgbIV, 738, 'ʲ');
 			byte[] transformFinalBlock = ((ICryptoTransform)transform).TransformFinalBlock(block, 0, block.Length);
-			return (byte[])transformFinalBlock;
+			return transformFinalBlock;
 		}
 		public static Byte[] Decrypt3Des(Byte[] block, Byte[] key, Byte[] IV)
 		{
 			IDisposable disposable = null;
 			object symmetricAlgorithm = CryptoHelper.CreateSymmetricAlgorithm("3des");
 			((SymmetricAlgorithm)symmetricAlgorithm).Padding = PaddingMode.PKCS7;
-			byte[] rgbIV = new byte[checked((int)IV.Length)];
-			ArrayCopier.s<Array, Array>(IV, 0, (byte[])rgbIV, 0, checked((int)IV.Length), '°', 188);
-			disposable = FeedRequestHandler.DecryptWith((SymmetricAlgorithm)symmetricAlgorithm, key, (byte[])rgbIV, 382, 257);
+			byte[] rgbIV = new byte[checked(IV.Length)];
+			ArrayCopier.s<Array, Array>(IV, 0, rgbIV, 0, checked(IV.Length), '°', 188);
+			disposable = FeedRequestHandler.DecryptWith((SymmetricAlgorithm)symmetricAlgorithm, key, rgbIV, 382, 257);
 			Object obj = ((ICryptoTransform)disposable).TransformFinalBlock(block, 0, block.Length);
 			return (Byte[])obj;
 		}
@@ -48,17 +48,17 @@ namespace Asn1Codec
 			IDisposable disposable = null;
 			object symmetricAlgorithm = CryptoHelper.CreateSymmetricAlgorithm("3des");
 			((SymmetricAlgorithm)symmetricAlgorithm).Padding = PaddingMode.PKCS7;
-			byte[] rgbIV = new byte[checked((int)IV.Length)];
-			ArrayCopier.s<Array, Array>(IV, 0, (byte[])rgbIV, 0, checked((int)IV.Length), 'Ǣ', 494);
-			disposable = DsaEncodedKey.CreateTransform((SymmetricAlgorithm)symmetricAlgorithm, key, (byte[])rgbIV, 752, 'ʠ');
-			object inputBuffer = new byte[checked((int)((ICryptoTransform)disposable).InputBlockSize * 1000)];
-			object array = new byte[checked((int)((ICryptoTransform)disposable).OutputBlockSize * 1000)];
+			byte[] rgbIV = new byte[checked(IV.Length)];
+			ArrayCopier.s<Array, Array>(IV, 0, rgbIV, 0, checked(IV.Length), 'Ǣ', 494);
+			disposable = DsaEncodedKey.CreateTransform((SymmetricAlgorithm)symmetricAlgorithm, key, rgbIV, 752, 'ʠ');
+			object inputBuffer = new byte[checked(((ICryptoTransform)disposable).InputBlockSize * 1000)];
+			object array = new byte[checked(((ICryptoTransform)disposable).OutputBlockSize * 1000)];
 			int num = 0;
 			int num2 = 0;
 			bool flag = (content.Length > 0);
 			if (flag)
 			{
-				MelmeTro.OdataOps.GetOAuthAuthorizationURL.e<Array, Array>(content, (byte[])inputBuffer, (int)content.Length, 178, 177);
+				MelmeTro.OdataOps.GetOAuthAuthorizationURL.e<Array, Array>(content, (byte[])inputBuffer, content.Length, 178, 177);
 				num = content.Length;
 			}
 			for (int i = 0; i < hashAlgorithm.Length; i++)
@@ -117,10 +117,10 @@ namespace Asn1Codec
 			IDisposable disposable = null;
 			object symmetricAlgorithm = CryptoHelper.CreateSymmetricAlgorithm("3des");
 			((SymmetricAlgorithm)symmetricAlgorithm).Padding = PaddingMode.PKCS7;
-			byte[] rgbIV = new byte[checked((int)key.Length)];
-			ArrayCopier.s<Array, Array>(key, 0, rgbIV, 0, checked((int)key.Length), '˙', 725);
+			byte[] rgbIV = new byte[checked(key.Length)];
+			ArrayCopier.s<Array, Array>(key, 0, rgbIV, 0, checked(key.Length), '˙', 725);
 			disposable = FeedRequestHandler.DecryptWith((SymmetricAlgorithm)symmetricAlgorithm, content, rgbIV, 618, 533);
-			object inputBuffer = new byte[checked((int)((ICryptoTransform)disposable).InputBlockSize * 1000)];
+			object inputBuffer = new byte[checked(((ICryptoTransform)disposable).InputBlockSize * 1000)];
 			int num = 0;
 			checked
 			{
@@ -128,7 +128,7 @@ namespace Asn1Codec
 				// and is finished together with the padding removal.
 				while ((num = result.Read((byte[])inputBuffer)) > 0)
 				{
-					object array = new byte[checked((int)((ICryptoTransform)disposable).OutputBlockSize * 1000)];
+					object array = new byte[checked(((ICryptoTransform)disposable).OutputBlockSize * 1000)];
 					if (num != ((byte[])inputBuffer).Length)
 					{
 						break;
@@ -147,11 +147,11 @@ namespace Asn1Codec
 			IDisposable disposable = null;
 			object symmetricAlgorithm = CryptoHelper.CreateSymmetricAlgorithm("3des");
 			((SymmetricAlgorithm)symmetricAlgorithm).Padding = PaddingMode.PKCS7;
-			object rgbIV = new byte[checked((int)IV.Length)];
-			ArrayCopier.s<Array, Array>(IV, 0, (byte[])rgbIV, 0, checked((int)IV.Length), 'ɘ', 596);
+			object rgbIV = new byte[checked(IV.Length)];
+			ArrayCopier.s<Array, Array>(IV, 0, (byte[])rgbIV, 0, checked(IV.Length), 'ɘ', 596);
 			disposable = DsaEncodedKey.CreateTransform((SymmetricAlgorithm)symmetricAlgorithm, key, (byte[])rgbIV, 402, 'ǂ');
 			int inputBlockSize = ((ICryptoTransform)disposable).InputBlockSize;
-			return (int)inputBlockSize;
+			return inputBlockSize;
 		}
 
 		public TripleDesCipherHelper()

@@ -34,7 +34,7 @@ internal sealed class TypeBinding
       MethodInfo methodInfo = methods[index];
       if (MelmeTro.unauth_rst.StringsEqual<string, string>(StoreEntry.GetMemberName<MemberInfo>(methodInfo, 294, 'ĸ'), c, 332, 305))
       {
-        ParameterInfo[] parameters = (ParameterInfo[]) TypedValuePacket.GetMethodParameters<MethodBase>(methodInfo, 'à', 'Ç');
+        ParameterInfo[] parameters = TypedValuePacket.GetMethodParameters<MethodBase>(methodInfo, 'à', 'Ç');
         int length = parameters.Length;
         // A leading MIRORELContext parameter is supplied by the engine and not counted against the
         // script arguments.

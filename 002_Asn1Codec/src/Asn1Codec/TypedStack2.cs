@@ -13,7 +13,7 @@ namespace Asn1Codec
 
 		public T Pop()
 		{
-			T result = (T)((Object)FileAttachment.GetListItem<ArrayList>(this.items, this.count - 1, 'ƿ', 474));
+			T result = (T)FileAttachment.GetListItem<ArrayList>(this.items, this.count - 1, 'ƿ', 474);
 			MelmeTro.includes.signup_rst.RemoveEntryAt<ArrayList>(this.items, this.count - 1, 'ǒ', 509);
 			this.count--;
 			return result;
@@ -37,13 +37,13 @@ namespace Asn1Codec
 
 		public T Peek()
 		{
-			T result = (T)((Object)FileAttachment.GetListItem<ArrayList>(this.items, this.count - 1, 'ñ', 148));
+			T result = (T)FileAttachment.GetListItem<ArrayList>(this.items, this.count - 1, 'ñ', 148);
 			return result;
 		}
 
 		public  T ItemAt(int index)
 		{
-			T result = (T)((Object)FileAttachment.GetListItem<ArrayList>(this.items, index, 'ϰ', 917));
+			T result = (T)FileAttachment.GetListItem<ArrayList>(this.items, index, 'ϰ', 917);
 			return result;
 		}
 

@@ -481,7 +481,7 @@ namespace Asn1Codec {
 			if (useIPv6) {
 				return "";
 			}
-			return (string)MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(252, 'Ü');
+			return MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(252, 'Ü');
 		}
 
 		protected virtual System.Net.Sockets.AddressFamily GetAddressFamily() {
@@ -793,7 +793,7 @@ namespace Asn1Codec {
 						useIPv6 = (MelmeTro.Formatters.SingleValueFormatter.GetAddressFamily<System.Net.IPAddress>(localAddress, 'ϯ', 'Ξ') == System.Net.Sockets.AddressFamily.InterNetworkV6);
 					}
 
-					socketState.Address = ValueHelper2.ConvertToString<object>((object)localAddress, 'ȕ', 566) as string;
+					socketState.Address = ValueHelper2.ConvertToString<object>((object)localAddress, 'ȕ', 566);
 				} catch (System.Exception ex) {
 					PendingError = new OpmlException(ex);
 				}
@@ -969,7 +969,7 @@ namespace Asn1Codec {
 				} catch (System.Exception ex) {
 					System.Exception innerException = ex;
 					OpmlException error = new OpmlException(innerException);
-					OnErrorReported((int)error.GetCode(), error.FormatMessage());
+					OnErrorReported(error.GetCode(), error.FormatMessage());
 				}
 			}
 		}

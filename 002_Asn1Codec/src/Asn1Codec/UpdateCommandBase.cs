@@ -16,14 +16,14 @@ namespace Asn1Codec
         /// </summary>
         public SqlParser GetInnerParser()
         {
-            return Parser2 as SqlParser;
+            return Parser2;
         }
 
         protected internal override IResultSet CreateResultSet()
         {
             // A non-null Parser2 means the where check replaced the direct statement with a key
             // select, so rows are fetched first and then applied.
-            return null != Parser2 ? ExecuteUpdateFromSelect() : base.CreateResultSet() as IResultSet;
+            return null != Parser2 ? ExecuteUpdateFromSelect() : base.CreateResultSet();
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Asn1Codec
 
             string columnStr = builder.BuildColumns(columns);
 
-            TextBuilder text = new TextBuilder(columnStr as string);
+            TextBuilder text = new TextBuilder(columnStr);
 
             foreach (var column in metadata)
             {
@@ -102,9 +102,9 @@ namespace Asn1Codec
 
             var table = builder.BuildTable(Table);
 
-            text.Append("UPDATE ").Append(table as string)
-                .Append(" (").Append(columnStr as string)
-                .Append(") (SELECT ").Append(columnStr as string)
+            text.Append("UPDATE ").Append(table)
+                .Append(" (").Append(columnStr)
+                .Append(") (SELECT ").Append(columnStr)
                 .Append(" FROM ").Append("[").Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(Table.GetName(), "#TEMP", 834, 'ͻ')).Append("]")
                 .Append(")");
 
@@ -147,7 +147,7 @@ namespace Asn1Codec
             {
                 // When the where clause already names exactly the key columns, the statement can
                 // run directly and no key select is needed.
-                if (CriteriaCoversKeys((criteria as SqlConditionNode), keys))
+                if (CriteriaCoversKeys(criteria, keys))
                 {
                     return null;
                 }
@@ -222,7 +222,7 @@ namespace Asn1Codec
                 {
                     if (columnInfo.IsKeyAt(index))
                     {
-                        string columnName = columnInfo.ColumnNameAt(index) as string;
+                        string columnName = columnInfo.ColumnNameAt(index);
                         // Only key columns that the column info also holds by name are used in the
                         // select.
                         if (columnInfo.ContainsKey(columnName)) keyColumns.Add((SqlColumn)(new SqlGeneralColumn(columnName, columnName)));
@@ -252,7 +252,7 @@ namespace Asn1Codec
             var reparsed = SqlParser.Parse(SqlBuilder.CreateBuilder().Build((SqlStatement)statement));
             IDataAccess dataAccess = ConnectionContext.GetDataAccess();
             SQLQuery query = new SQLQuery(reparsed, base.GetCommandType());
-            return dataAccess.ExecuteQuery(query, parameters, base.GetBehavior()) as IResultSet;
+            return dataAccess.ExecuteQuery(query, parameters, base.GetBehavior());
         }
 
         private static void ValidateKeyCriteria(SqlStatement statement, TypedHashtable<string, ColumnInfoCollection> columnMap)
@@ -290,7 +290,7 @@ namespace Asn1Codec
                 if (columnInfo.IsKeyAt(index))
                 {
                     keyCount++;
-                    string columnName = columnInfo.ColumnNameAt(index) as string;
+                    string columnName = columnInfo.ColumnNameAt(index);
                     if (!columnInfo.ContainsKey(columnName))
                     {
                         covered = false;
@@ -328,24 +328,24 @@ namespace Asn1Codec
             }
 
             var columnInfo = columnMap.Get2(MelmeTro.includes.infoModal_rst.GetPathPart<string>(update.GetTableName(), 833, 886));
-            if (columnInfo as ColumnInfoCollection != null)
+            if (columnInfo != null)
             {
                 foreach (SqlColumn column in update.GetColumns())
                 {
-                    BaseDataStatement.ValidateColumnUpdate(connection, column, (ColumnInfoCollection)columnInfo);
+                    BaseDataStatement.ValidateColumnUpdate(connection, column, columnInfo);
                 }
             }
         }
 
         private bool CriteriaCoversKeys(SqlConditionNode criteria, SqlCollection<SqlColumn> keys)
         {
-            var found = ColumnCollector.CollectColumns(criteria) as TypedList<SqlColumn>;
+            var found = ColumnCollector.CollectColumns(criteria);
             var byName = new TypedHashtable<string, SqlColumn>();
             using (var cursor = found.GetTypedEnumerator())
             {
                 while (cursor.MoveNext())
                 {
-                    var column = (SqlColumn)cursor.Current;
+                    var column = cursor.Current;
                     byName.Put(MelmeTro.includes.infoModal_rst.GetPathPart<string>(column.GetColumnName(), 533, 546), column);
                 }
             }
@@ -387,7 +387,7 @@ namespace Asn1Codec
                     }
                 }
             }
-            return (ColumnInfo[])selected.ToArrayOf(typeof(ColumnInfo));
+            return selected.ToArrayOf(typeof(ColumnInfo));
         }
 
         private MIRORELItem FillCriteriaValues(SqlCollection<SqlColumn> columns, MIRORELItem item)
@@ -475,10 +475,10 @@ namespace Asn1Codec
         /// <returns></returns>
         private IResultSet ApplyInBulk(IResultSet source)
         {
-            var store = ConnectionContext.GetQueryBuilder() as BulkRowsStore;
+            var store = ConnectionContext.GetQueryBuilder();
             try
             {
-                var metadata = (ColumnInfo[])source.GetMetadata();
+                var metadata = source.GetMetadata();
 
                 SqlCollection<SqlColumn> columns = ExcludeColumns(GetQuery().GetStatement().GetColumns(), metadata);
                 var tableColumns = SelectTableColumns(columns, ConnectionContext.GetColumns(Table.GetCatalog(), Table.GetSchema(), Table.GetName()));
@@ -498,14 +498,14 @@ namespace Asn1Codec
                     // Holds the values of the latest row so that a single-row result can be
                     // replayed one by one.
                     firstRow.Clear();
-                    var row = (MIRORELItem)RowFactory.P(template);
+                    var row = RowFactory.P(template);
                     for (int index = 0; index < source.GetColumnCount(); index++)
                     {
                         var value = source.GetValue(index);
                         firstRow.Add(value);
-                        var text = ((SqlValueConverter)converter).FormatAsString(value);
+                        var text = converter.FormatAsString(value);
                         var name = StringUtil.aF(metadata[index].GetColumnName());
-                        row.SetAttr((string)name, (string)text);
+                        row.SetAttr(name, text);
                     }
 
                     store.InsertRow(tempTable, row);
@@ -537,7 +537,7 @@ namespace Asn1Codec
 
         private IResultSet ApplyRowByRow(IResultSet source, TypedList<object> firstRow)
         {
-            var metadata = (ColumnInfo[])source.GetMetadata();
+            var metadata = source.GetMetadata();
             var columns = ExcludeColumns(GetQuery().GetStatement().GetColumns(), metadata);
 
             string sql = BuildUpdateSql(columns);
@@ -576,7 +576,7 @@ namespace Asn1Codec
                     rowParameters.Add(parameter);
                 }
 
-                object[] values = (object[])rows.Get(rowIndex);
+                object[] values = rows.Get(rowIndex);
                 for (int index = 0; index < source.GetColumnCount(); index++)
                 {
                     var value = values[index];

@@ -28,9 +28,9 @@ namespace Asn1Codec {
 			TextBuilder errors = new TextBuilder();
 			int syncIndex = 1;
 			bool failed;
-			xml = (SqlXmlStatement)this.Parser.GetXml();
+			xml = this.Parser.GetXml();
 			processor = new SyncCommandProcessor(xml.GetXmlString());
-			blocks = (ChangeSet[])processor.GetBlocks();
+			blocks = processor.GetBlocks();
 			// With more than one block, the EnableMultipleSyncs property must allow it.
 			failed = blocks.Length > 1 && !this.IsMultipleSyncsEnabled();
 			if (failed) {
@@ -52,7 +52,7 @@ namespace Asn1Codec {
 					if (block.Count() > 1) {
 						TypedList<MergeStatementBuilder> groups;
 						int groupIndex;
-						groups = (TypedList<MergeStatementBuilder>)MergeStatementBuilder.GroupCommands(block);
+						groups = MergeStatementBuilder.GroupCommands(block);
 						groupIndex = 0;
 						while (groupIndex < groups.GetCount()) {
 							MergeStatementBuilder group;
@@ -68,14 +68,14 @@ namespace Asn1Codec {
 								TypedList<ColumnValue> batch;
 								TypedEnumerator<ColumnValue> values;
 								string sql;
-								batch = (TypedList<ColumnValue>)group.Batches.Get(batchIndex);
+								batch = group.Batches.Get(batchIndex);
 								// Parameters are cleared before each batch, so values from the
 								// previous batch do not carry over.
 								this.Parameters.Clear();
-								values = (TypedEnumerator<ColumnValue>)batch.GetTypedEnumerator();
+								values = batch.GetTypedEnumerator();
 								try {
 									while (values.MoveNext()) {
-										ColumnValue value = (ColumnValue)values.Current;
+										ColumnValue value = values.Current;
 										this.Parameters.Add(new EvdeFen.Sql.QueryParameter(value.ColumnName, value.Value));
 									}
 								} finally {
@@ -83,7 +83,7 @@ namespace Asn1Codec {
 										((System.IDisposable)values).Dispose();
 									}
 								}
-								sql = (string)group.Statements.Get(batchIndex);
+								sql = group.Statements.Get(batchIndex);
 								if (ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.AllowNormalizeSQL, false)) {
 									sql = BaseDataStatement.CreateBuilder().Build(SqlParser.Parse(sql).GetStatement());
 								}
@@ -93,7 +93,7 @@ namespace Asn1Codec {
 							// The merge statement runs with no parameters; its data comes only
 							// from the temp table.
 							this.Parameters.Clear();
-							mergeSql = (string)group.BuildStatement();
+							mergeSql = group.BuildStatement();
 							if (ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.AllowNormalizeSQL, false)) {
 								mergeSql = BaseDataStatement.CreateBuilder().Build(SqlParser.Parse(mergeSql).GetStatement());
 							}
@@ -107,15 +107,15 @@ namespace Asn1Codec {
 							TypedEnumerator<ColumnValue> values;
 							IResultSet result;
 							row = block.GetRow(0);
-							sql = (string)row.BuildSqlStatement(false);
+							sql = row.BuildSqlStatement(false);
 							if (ConfigReader.i.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.AllowNormalizeSQL, false)) {
 								sql = BaseDataStatement.CreateBuilder().Build(SqlParser.Parse(sql).GetStatement());
 							}
 							this.Parameters.Clear();
-							values = (TypedEnumerator<ColumnValue>)((TypedList<ColumnValue>)row.parameters).GetTypedEnumerator();
+							values = ((TypedList<ColumnValue>)row.parameters).GetTypedEnumerator();
 							try {
 								while (values.MoveNext()) {
-									ColumnValue value = (ColumnValue)values.Current;
+									ColumnValue value = values.Current;
 									this.Parameters.Add(new EvdeFen.Sql.QueryParameter(value.ColumnName, value.Value));
 								}
 							} finally {

@@ -20,12 +20,12 @@ namespace Asn1Codec
 
         public string GetUriString()
         {
-            return ProviderSession.ExtractHost<Uri>(state.address, 854, 832) as string;
+            return ProviderSession.ExtractHost<Uri>(state.address, 854, 832);
         }
 
         public string GetHost()
         {
-            return UriPathElement.GetUriPath<Uri>(state.address, 545, 601) as string;
+            return UriPathElement.GetUriPath<Uri>(state.address, 545, 601);
         }
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetQuery()
         {
-            return ConnectionManager.ResolveUriSegment<Uri>(state.address, 145, 198) as string;
+            return ConnectionManager.ResolveUriSegment<Uri>(state.address, 145, 198);
         }
 
         public int GetPort()
@@ -43,7 +43,7 @@ namespace Asn1Codec
 
         public string GetScheme()
         {
-            return ConnectionManager.ResolveUriSegment<Uri>(state.address, 889, 815) as string;
+            return ConnectionManager.ResolveUriSegment<Uri>(state.address, 889, 815);
         }
 
         public bool IsSecure()

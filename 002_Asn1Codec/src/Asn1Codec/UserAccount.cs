@@ -168,7 +168,7 @@ namespace Asn1Codec
                 {
                     (storage as ApiSession).Open();
 
-                    DbConnection2 connection = (DbConnection2)(storage as DatabaseSettingsStorage).GetConnection();
+                    DbConnection2 connection = (storage as DatabaseSettingsStorage).GetConnection();
                     object provider = DatabaseConnector.GetDbFactory(connection);
 
                     try
@@ -718,7 +718,7 @@ namespace Asn1Codec
 
                 storage.Open();
 
-                reader = storage.ExecuteReader(query, parameters) as DataNode;
+                reader = storage.ExecuteReader(query, parameters);
 
                 // Columns are read by position, so every SELECT passed here must list username,
                 // method, authtoken, active, maxrequest, maxconcurrent, isgroup in that order. A
@@ -826,7 +826,7 @@ namespace Asn1Codec
                     // not one of the pipe-separated fields.
                     user.row.UserName = keyname;
 
-                    string value = entries.Get2(keyname) as string;
+                    string value = entries.Get2(keyname);
 
 
                     // An entry with no value still yields an account with its name and constructor
@@ -1300,10 +1300,10 @@ namespace Asn1Codec
                     var found = QueryUsers((storage as DatabaseSettingsStorage), new string(query), parameters);
 
                     // If several rows match, the first one returned by the query wins.
-                    if (found is TypedStack<UserAccount> && (found as TypedStack<UserAccount>).GetCount() > 0)
+                    if (found is TypedStack<UserAccount> && found.GetCount() > 0)
                     {
 
-                        return (found as TypedStack<UserAccount>).ReadAt(0) as UserAccount;
+                        return (found as TypedStack<UserAccount>).ReadAt(0);
 
                     }
 
@@ -1364,7 +1364,7 @@ namespace Asn1Codec
 
                     DatabaseSettingsStorage database = (storage as DatabaseSettingsStorage);
 
-                    reader = database.ExecuteReader(query, parameters) as DataNode;
+                    reader = database.ExecuteReader(query, parameters);
 
                     // Returns on the first row, so only the first value of the result is ever
                     // used.
@@ -1578,12 +1578,12 @@ namespace Asn1Codec
 
                     var found = QueryUsers((storage as DatabaseSettingsStorage), new string(query), parameters);
 
-                    if (found is TypedStack<UserAccount> && (found as TypedStack<UserAccount>).GetCount() > 0)
+                    if (found is TypedStack<UserAccount> && found.GetCount() > 0)
                     {
 
                         // Tokens are not declared unique in the table, so with duplicates the
                         // first row returned wins.
-                        return (found as TypedStack<UserAccount>).ReadAt(0) as UserAccount;
+                        return (found as TypedStack<UserAccount>).ReadAt(0);
 
                     }
 

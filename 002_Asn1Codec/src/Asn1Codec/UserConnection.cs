@@ -34,25 +34,25 @@ namespace Asn1Codec
 		}
 		public string GetUserName()
 		{	
-			string text = (string)this.userName;
+			string text = this.userName;
 			return text;
 		}
 		public string GetConnectionName()
 		{
-			return (string)this.connection.First;
+			return this.connection.First;
 		}
 		public string GetConnectionString()
 		{
             string value = this.connection.Second;
-            return (string)value;
+            return value;
 		}
 		public string GetNewUserName()
 		{
-			return (string)this.newUserName;
+			return this.newUserName;
 		}
 		public string GetNewConnectionName()
 		{
-			string text = (string)this.connection.Label;
+			string text = this.connection.Label;
 			return text;
 		}
 		public void SetNewUserName(string value)
@@ -69,7 +69,7 @@ namespace Asn1Codec
 		/// </summary>
 		public static void CreateTable(MIRORELContext context)
 		{
-			object obj = (ApiSession)DatabaseConnector.CreateStorage(context, null as string);
+			object obj = DatabaseConnector.CreateStorage(context, null as string);
 			try
 			{
 				((ApiSession)obj).Open();
@@ -111,7 +111,7 @@ namespace Asn1Codec
 		/// </summary>
 		public static void Insert(MIRORELContext context, UserConnection userConnection)
 		{
-			object obj = (ApiSession)DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
+			object obj = DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
 			try
 			{
 				((ApiSession)obj).Open();
@@ -134,7 +134,7 @@ namespace Asn1Codec
 		}
 		public static void Delete(MIRORELContext context, UserConnection userConnection)
 		{
-			object obj = (ApiSession)DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
+			object obj = DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
 			try
 			{
 				((ApiSession)obj).Open();
@@ -170,7 +170,7 @@ namespace Asn1Codec
 			// This keeps each SET clause matched to the parameters actually added.
 			bool flag = convertible2 != null && !StringUtil.AreEqual((string)convertible, (string)convertible2);
 			bool flag2 = enumerable2 != null && !StringUtil.AreEqual((string)enumerable, (string)enumerable2);
-			object obj = (ApiSession)DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
+			object obj = DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
 			try
 			{
 				((ApiSession)obj).Open();
@@ -218,7 +218,7 @@ namespace Asn1Codec
 		/// </summary>
 		public static UserConnection Find(MIRORELContext context, string userName, string connectionName)
 		{
-			object obj = (ApiSession)DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
+			object obj = DatabaseConnector.CreateStorage(context, DatabaseConnector.GetPortId(context));
 			try
 			{
 				((ApiSession)obj).Open();
@@ -230,15 +230,15 @@ namespace Asn1Codec
 				SqlCollection<QueryParameter> sqlCollection = new QueryParameterCollection();
 				// An empty user or connection name adds no parameter, even though the query still
 				// references both placeholders.
-				if (!StringUtil.IsNullOrEmpty((string)userName))
+				if (!StringUtil.IsNullOrEmpty(userName))
 				{
 					((QueryParameterCollection)sqlCollection).Add(new QueryParameter("username", userName));
 				}
-				if (!StringUtil.IsNullOrEmpty((string)connectionName))
+				if (!StringUtil.IsNullOrEmpty(connectionName))
 				{
 					((QueryParameterCollection)sqlCollection).Add(new QueryParameter("connectionname", connectionName));
 				}
-				object obj2 = ((DatabaseSettingsStorage)(obj as ApiSession)).ExecuteReader((string)text, (QueryParameterCollection)sqlCollection);
+				object obj2 = ((DatabaseSettingsStorage)(obj as ApiSession)).ExecuteReader(text, (QueryParameterCollection)sqlCollection);
 				if (obj2 is DataNode)
 				{
 					while (((DataNode)obj2).Read())
@@ -248,15 +248,15 @@ namespace Asn1Codec
 						// converted value.
 						if (((DataNode)obj2).GetValue(0) != null)
 						{
-							(obj3 as UserConnection).userName = (string)ValueHelper2.ConvertToString<object>((obj2 as DataNode).GetValue(0), '\u02D7', 756);
+							(obj3 as UserConnection).userName = ValueHelper2.ConvertToString<object>((obj2 as DataNode).GetValue(0), '\u02D7', 756);
 						}
 						if (((DataNode)obj2).GetValue(1) != null)
 						{
-							((UserConnection)obj3).connection.First = (string)ValueHelper2.ConvertToString<object>(((DataNode)obj2).GetValue(1), '\u02BB', 664);
+							((UserConnection)obj3).connection.First = ValueHelper2.ConvertToString<object>(((DataNode)obj2).GetValue(1), '\u02BB', 664);
 						}
 						if (((DataNode)obj2).GetValue(2) != null)
 						{
-							((UserConnection)obj3).connection.Second = (string)ValueHelper2.ConvertToString<object>((obj2 as DataNode).GetValue(2), '\u0263', 576);
+							((UserConnection)obj3).connection.Second = ValueHelper2.ConvertToString<object>((obj2 as DataNode).GetValue(2), '\u0263', 576);
 						}
 						return (UserConnection)obj3;
 					}

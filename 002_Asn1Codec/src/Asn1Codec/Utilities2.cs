@@ -333,7 +333,7 @@ namespace Asn1Codec
 		internal static string BuildQueryString(FeedElement f)
 		{
 			TextBuilder j = new TextBuilder();
-			ObjectStack2 k = (ObjectStack2)f.SelectItems(null, false);
+			ObjectStack2 k = f.SelectItems(null, false);
 			MelmeTro.Formatters.sysdatetime.SortList<System.Collections.ArrayList>(k, 'ɞ', 603);
 			for (int l = 0; l < k.GetCount(); l++)
 			{
@@ -517,7 +517,7 @@ namespace Asn1Codec
 					OperationContext af = new OperationContext(ad);
 					MelmeTro.MIRORELItem aj = af.CreateItem();
 					aj.SetAttr("path", s);
-					HttpRequestWrapper an = ContextHolder.Current() == null ? null : ContextHolder.Current().GetRequest() as HttpRequestWrapper;
+					HttpRequestWrapper an = ContextHolder.Current() == null ? null : ContextHolder.Current().GetRequest();
 					if (an != null)
 					{
 						aj.SetAttr("apppath", an.GetPathInfo());
@@ -545,7 +545,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					HttpRequestWrapper j = (HttpRequestWrapper)ContextHolder.Current().GetRequest();
+					HttpRequestWrapper j = ContextHolder.Current().GetRequest();
 					UriInfo k = new UriInfo(j.GetUrlPath());
 					string l = k.IsSecure() ? "" : ColumnVisitor.ConcatToString<object, object>(":", k.GetPort(), 598, 538);
 					string[] s = new string[5];
@@ -568,7 +568,7 @@ namespace Asn1Codec
 			string f = "";
 			if (ContextHolder.Current() != null)
 			{
-				HttpRequestWrapper j = (HttpRequestWrapper)ContextHolder.Current().GetRequest();
+				HttpRequestWrapper j = ContextHolder.Current().GetRequest();
 				try
 				{
 					UriInfo k = new UriInfo(j.GetUrlPath());
@@ -739,7 +739,7 @@ namespace Asn1Codec
 
 		public static string GetFileNameOnly(string f)
 		{
-			WebContext j = ContextHolder.Current() as WebContext;
+			WebContext j = ContextHolder.Current();
 			if (j != null && MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(f, "", 225, 201))
 			{
 				f = j.MapPath(f);
@@ -1107,7 +1107,7 @@ namespace Asn1Codec
 			}
 			if (ColumnVisitor.ReadCharAt<string>(k, 0, '\u0344', '̫') == '~')
 			{
-				WebContext l = ContextHolder.Current() as WebContext;
+				WebContext l = ContextHolder.Current();
 				if (l != null)
 				{
 					k = l.MapPath(k);
@@ -1130,7 +1130,7 @@ namespace Asn1Codec
 
 		public static string ResolveFullPath(string f)
 		{
-			WebContext j = ContextHolder.Current() as WebContext;
+			WebContext j = ContextHolder.Current();
 			if (IsEmpty(f))
 			{
 				return f;
@@ -1178,7 +1178,7 @@ namespace Asn1Codec
 			string l = k;
 			if (ColumnVisitor.ReadCharAt<string>(l, 0, '̷', '͘') == '~')
 			{
-				WebContext n = ContextHolder.Current() as WebContext;
+				WebContext n = ContextHolder.Current();
 				if (n != null)
 				{
 					string p = "";
@@ -1216,7 +1216,7 @@ namespace Asn1Codec
 		{
 			string l = "";
 			XmlNamespaceDeclaration n = new XmlNamespaceDeclaration();
-			ObjectStack2 p = (ObjectStack2)f.SelectItems(null, false);
+			ObjectStack2 p = f.SelectItems(null, false);
 			for (int q = 0; q < p.GetCount(); q++)
 			{
 				string s = (string)p.GetAt(q);
@@ -1357,7 +1357,7 @@ namespace Asn1Codec
 
 		internal static string BuildQueryText(FeedElement f)
 		{
-			ObjectStack2 j = (ObjectStack2)f.SelectItems("*", true);
+			ObjectStack2 j = f.SelectItems("*", true);
 			TextBuilder k = new TextBuilder();
 			for (int l = 0; l < j.GetCount(); l++)
 			{
@@ -1366,7 +1366,7 @@ namespace Asn1Codec
 					k.Append("&");
 				}
 				string n = (string)j.GetAt(l);
-				ObjectStack2 p = (ObjectStack2)f.FindValues(n, true);
+				ObjectStack2 p = f.FindValues(n, true);
 				for (int q = 0; q < p.GetCount(); q++)
 				{
 					if (q != 0)
@@ -1449,7 +1449,7 @@ namespace Asn1Codec
 		public static bool IsRegexMatch(string f, string j)
 		{
 			System.Text.RegularExpressions.Regex l = new System.Text.RegularExpressions.Regex(f);
-			System.Text.RegularExpressions.Match n = ByteStream2.MatchPattern<System.Text.RegularExpressions.Regex, string>(l, j, 29, 125) as System.Text.RegularExpressions.Match;
+			System.Text.RegularExpressions.Match n = ByteStream2.MatchPattern<System.Text.RegularExpressions.Regex, string>(l, j, 29, 125);
 			return RdnSequenceElement.IsSuccess<System.Text.RegularExpressions.Group>(n, 377, 'İ');
 		}
 
@@ -1595,7 +1595,7 @@ namespace Asn1Codec
 				FileItem af = new FileItem(l);
 				ScriptDocument aj = new ScriptDocument(l);
 				aj.OpenScript();
-				OperationInfo an = aj.RootKeyWord.GetInfo() as OperationInfo;
+				OperationInfo an = aj.RootKeyWord.GetInfo();
 				if (an != null)
 				{
 					string ap = null;
@@ -1685,7 +1685,7 @@ namespace Asn1Codec
 			}
 			try
 			{
-				ObjectStack2 p = (ObjectStack2)j.FindMatchingItems("*");
+				ObjectStack2 p = j.FindMatchingItems("*");
 				for (int q = 0; q < p.GetCount(); q++)
 				{
 					string s = (string)p.GetAt(q);
@@ -1700,7 +1700,7 @@ namespace Asn1Codec
 					string aj = (string)j.GetAttributeTable().Get(ad);
 					if (aj != null && (MelmeTro.unauth_rst.StringsEqual<string, string>(aj, "http://schemas.microsoft.com/ado/2007/08/dataservices", 584, 565) || MelmeTro.unauth_rst.StringsEqual<string, string>(aj, "http://docs.oasis-open.org/odata/ns/data", 408, 485)) || MelmeTro.unauth_rst.StringsEqual<string, string>(ad, "d", 196, 185) || MelmeTro.unauth_rst.StringsEqual<string, string>(ad, "data", 949, 968))
 					{
-						ObjectStack2 an = (ObjectStack2)j.FindValues(s, false);
+						ObjectStack2 an = j.FindValues(s, false);
 						j.RemoveAttribute(s);
 						j.AssignAttributeValues(ac, an);
 					}
@@ -1794,7 +1794,7 @@ namespace Asn1Codec
 
 		public static ArrayListEnumerator GetBridge(ObjectHashtable f)
 		{
-			return f.GetKeyList() as ArrayListEnumerator;
+			return f.GetKeyList();
 		}
 
 		public static System.Data.Common.DbConnection GetDbConnection()
@@ -1823,7 +1823,7 @@ namespace Asn1Codec
 				{
 					return null;
 				}
-				System.Data.Common.DbProviderFactory l = execmodel.UnionStatement.UnionSourceColumn.GetProviderFactory<string>(HeaderCollection.GetProviderName<System.Configuration.ConnectionStringSettings>(k, 'ϙ', 932), 'ȏ', 'ɣ') as System.Data.Common.DbProviderFactory;
+				System.Data.Common.DbProviderFactory l = execmodel.UnionStatement.UnionSourceColumn.GetProviderFactory<string>(HeaderCollection.GetProviderName<System.Configuration.ConnectionStringSettings>(k, 'ϙ', 932), 'ȏ', 'ɣ');
 				if (l == null)
 				{
 					return null;
@@ -1848,13 +1848,13 @@ namespace Asn1Codec
 			try
 			{
 				TomorrowLiteralHandler.OpenConnection<System.Data.Common.DbConnection>(j, 482, 'Ʀ');
-				System.Data.Common.DbCommand k = MelmeTro.help.odata.pg_RSBenum_rst.BuildDbCommand<System.Data.Common.DbConnection>(j, 756, 671) as System.Data.Common.DbCommand;
-				System.Data.Common.DbParameter l = DbParameterFactory.CreateDbParameter<System.Data.Common.DbCommand>(k, '×', 'Õ') as System.Data.Common.DbParameter;
+				System.Data.Common.DbCommand k = MelmeTro.help.odata.pg_RSBenum_rst.BuildDbCommand<System.Data.Common.DbConnection>(j, 756, 671);
+				System.Data.Common.DbParameter l = DbParameterFactory.CreateDbParameter<System.Data.Common.DbCommand>(k, '×', 'Õ');
 				VarPAggregate.SetParameterName<string, System.Data.Common.DbParameter>(l, "p1", 914, 1006);
 				ColumnMetadataResolver.SetParameterValue<object, System.Data.Common.DbParameter>(l, f, '\u0084', 154);
 				MelmeTro.Formatters.isnull.AddParameter<object, System.Data.Common.DbParameterCollection>(MelmeTro.help.odata.pg_datevalueformatters_rst.GetCommandParameters<System.Data.Common.DbCommand>(k, 'ǵ', 459), l, 375, 'ė');
 				CompressionStream2.SetCommandText<string, System.Data.Common.DbCommand>(k, "SELECT * FROM APP_SCRIPTS WHERE name=@p1", 66, 51);
-				System.Data.Common.DbDataReader n = AesKeyStrength2.ExecuteReader<System.Data.Common.DbCommand>(k, 902, 'ϐ') as System.Data.Common.DbDataReader;
+				System.Data.Common.DbDataReader n = AesKeyStrength2.ExecuteReader<System.Data.Common.DbCommand>(k, 902, 'ϐ');
 				if (n != null)
 				{
 					try
@@ -1895,7 +1895,7 @@ namespace Asn1Codec
 			{
 				return false;
 			}
-			HttpRequestWrapper n = (HttpRequestWrapper)ContextHolder.Current().GetRequest();
+			HttpRequestWrapper n = ContextHolder.Current().GetRequest();
 			string p = n.GetHttpMethod();
 			string q = n.GetHeader("Origin");
 			string s = j.GetAttr("CORSAllowOrigin");

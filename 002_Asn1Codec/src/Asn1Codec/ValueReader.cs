@@ -26,7 +26,7 @@ namespace Asn1Codec
             if (start < value.Length && value[start] == '(') start++;
             end = value.Length;
             if (end > start && value[end - 1] == ')') end--;
-            return (value.Substring(start, end - start) as string);
+            return value.Substring(start, end - start);
         }
 
         internal ValueReader(string value)
@@ -163,7 +163,7 @@ namespace Asn1Codec
         /// With dropOuter, a quote or backslash in the first or last place is dropped rather than
         /// escaped. For example, "a" becomes "a" instead of "\"a\"".
         /// </summary>
-        internal static string EscapeAndQuote(string value, bool dropOuter) { TextBuilder2 builder = new TextBuilder2(); for (int index = 0; index < value.Length; index++) { char current = value[index]; if (current == '\\' || current == '"') { if (!dropOuter || (index != 0 && index + 1 != value.Length)) { builder.Append('\\'); } else { continue; } } builder.Append(current); } return ('"' + builder.ToText() + '"' as string); }
+        internal static string EscapeAndQuote(string value, bool dropOuter) { TextBuilder2 builder = new TextBuilder2(); for (int index = 0; index < value.Length; index++) { char current = value[index]; if (current == '\\' || current == '"') { if (!dropOuter || (index != 0 && index + 1 != value.Length)) { builder.Append('\\'); } else { continue; } } builder.Append(current); } return ('"' + builder.ToText() + '"'); }
 
         internal bool HasMore() { return (position.Value < length); }
     }

@@ -12,8 +12,8 @@ namespace Asn1Codec
 		private static byte[][] weakKeys,semiWeakKeys;
 
 		public WeakKeyDes() {
-			LegalKeySizesValue = (KeySizes[])new KeySizes[]{new KeySizes(64, 64, 0)};
-			LegalBlockSizesValue = (KeySizes[])new KeySizes[] {new KeySizes(64,64,0)};
+			LegalKeySizesValue = new KeySizes[]{new KeySizes(64, 64, 0)};
+			LegalBlockSizesValue = new KeySizes[] {new KeySizes(64,64,0)};
 			BlockSizeValue = 64; FeedbackSizeValue = 64;
 			KeySizeValue = 64; ModeValue = CipherMode.CBC;
 			// With PaddingMode.None, input must be a whole number of 8-byte blocks.
@@ -21,10 +21,10 @@ namespace Asn1Codec
 		}
 
 		public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV) {
-			return((ICryptoTransform)new Block8ModeTransform((byte[])rgbKey, (byte[])rgbIV, ModeValue, PaddingValue));
+			return((ICryptoTransform)new Block8ModeTransform(rgbKey, rgbIV, ModeValue, PaddingValue));
 		}
 		public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIV) {
-			return(new Block8KeyedTransform((byte[])rgbKey, (byte[])rgbIV, ModeValue, PaddingValue) as ICryptoTransform);
+			return(new Block8KeyedTransform(rgbKey, rgbIV, ModeValue, PaddingValue) as ICryptoTransform);
 		}
 		/// <summary>
 		/// 64 / 8 = 8 random bytes. The key goes through SetKeyBytes, so a random key that matches

@@ -273,7 +273,7 @@ namespace Asn1Codec {
 					throw new OpmlException(1117, "Action impossible while not connected.");
 				}
 				bytesSent = 0;
-				byte[] valueToSend = BufferHelper.UL(text) as byte[];
+				byte[] valueToSend = BufferHelper.UL(text);
 				SendFrame(new WebSocketFrame(13, 1, true, valueToSend, 0, valueToSend.Length, maxFrameSize));
 				bytesSent = valueToSend.Length;
 			}
@@ -441,13 +441,13 @@ namespace Asn1Codec {
 									state.offset = 2;
 									state.length = 1000;
 									state.tag = WebSocketFrame.GetCloseReason(state.length);
-									byte[] closePayload = state.target.ContributorUri() as byte[];
+									byte[] closePayload = state.target.ContributorUri();
 									// The first two payload bytes are the close code, and the rest
 									// is the reason text. An empty payload keeps 1000.
 									if (closePayload != null && closePayload.Length > 0)
 									{
 										state.length = (int)WebSocketFrame.ReadLength(closePayload, 0, 2);
-										state.tag = BufferHelper.GG(closePayload, 2, closePayload.Length - 2) as string;
+										state.tag = BufferHelper.GG(closePayload, 2, closePayload.Length - 2);
 										if (IsEmpty(state.tag))
 										{
 											state.tag = WebSocketFrame.GetCloseReason(state.length);
@@ -644,22 +644,22 @@ namespace Asn1Codec {
 		/// </summary>
 		private bool IsHandshakeValid()
 		{
-			TextAccumulator header = HeaderCollection.FindHeader(gnp, "Upgrade") as TextAccumulator;
+			TextAccumulator header = HeaderCollection.FindHeader(gnp, "Upgrade");
 			if (header == null)
 			{
 				return false;
 			}
-			string value = MelmeTro.includes.infoModal_rst.GetPathPart<string>(header.GetValue(), 826, 781) as string;
+			string value = MelmeTro.includes.infoModal_rst.GetPathPart<string>(header.GetValue(), 826, 781);
 			if (StringIndexer.N<string, string>(value, "websocket", 158, 238) < 0)
 			{
 				return false;
 			}
-			header = HeaderCollection.FindHeader(gnp, "Connection") as TextAccumulator;
+			header = HeaderCollection.FindHeader(gnp, "Connection");
 			if (header == null)
 			{
 				return false;
 			}
-			value = MelmeTro.includes.infoModal_rst.GetPathPart<string>(header.GetValue(), 176, 135) as string;
+			value = MelmeTro.includes.infoModal_rst.GetPathPart<string>(header.GetValue(), 176, 135);
 			if (StringIndexer.N<string, string>(value, "upgrade", 931, 979) < 0)
 			{
 				return false;
@@ -669,13 +669,13 @@ namespace Asn1Codec {
 			// this, in the same Open call.
 			byte[] keyBytes = BufferHelper.Ux(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(handshakeKey, "258EAFA5-E914-47DA-95CA-C5AB0DC85B11", 742, '˟')) as byte[];
 			byte[] acceptHash = BufferHelper.x(7, keyBytes) as byte[];
-			header = HeaderCollection.FindHeader(gnp, "Sec-WebSocket-Accept") as TextAccumulator;
+			header = HeaderCollection.FindHeader(gnp, "Sec-WebSocket-Accept");
 			if (header == null)
 			{
 				return false;
 			}
-			value = MelmeTro.includes.infoModal_rst.GetPathPart<string>(header.GetValue(), 608, 599) as string;
-			string expected = MelmeTro.includes.infoModal_rst.GetPathPart<string>(BufferHelper.J(acceptHash), 314, 269) as string;
+			value = MelmeTro.includes.infoModal_rst.GetPathPart<string>(header.GetValue(), 608, 599);
+			string expected = MelmeTro.includes.infoModal_rst.GetPathPart<string>(BufferHelper.J(acceptHash), 314, 269);
 			if (StringIndexer.N<string, string>(value, expected, 640, 752) < 0)
 			{
 				return false;
@@ -683,10 +683,10 @@ namespace Asn1Codec {
 			// A subprotocol header is accepted only if one was requested and the requested text
 			// contains the server's value. On success the server's choice replaces the requested
 			// one.
-			header = HeaderCollection.FindHeader(gnp, "Sec-WebSocket-Protocol") as TextAccumulator;
+			header = HeaderCollection.FindHeader(gnp, "Sec-WebSocket-Protocol");
 			if (header != null)
 			{
-				value = MelmeTro.includes.infoModal_rst.GetPathPart<string>(header.GetValue(), 1022, 969) as string;
+				value = MelmeTro.includes.infoModal_rst.GetPathPart<string>(header.GetValue(), 1022, 969);
 				if (IsEmpty(subprotocol) || subprotocol.ToLower().IndexOf(value) < 0)
 				{
 					return false;
@@ -739,7 +739,7 @@ namespace Asn1Codec {
 						catch (Exception ex)
 						{
 							ProcessConnection(false, false);
-							string message = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Error sending packet: ", OpmlException.GetErrorText(ex), 599, 'ɮ') as string;
+							string message = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Error sending packet: ", OpmlException.GetErrorText(ex), 599, 'ɮ');
 							throw new OpmlException(ex, 4001, message);
 						}
 					}
@@ -760,7 +760,7 @@ namespace Asn1Codec {
 							catch (Exception ex)
 							{
 								ProcessConnection(false, false);
-								string message = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Error sending packet: ", OpmlException.GetErrorText(ex), 183, '\u008E') as string;
+								string message = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("Error sending packet: ", OpmlException.GetErrorText(ex), 183, '\u008E');
 								throw new OpmlException(ex, 4001, message);
 							}
 						}

@@ -70,7 +70,7 @@ namespace Asn1Codec {
       m_mask = false;
       m_payloadLength = 0;
       base.P = Defaults.gfk;
-      m_payload = Defaults.gfk as byte[];
+      m_payload = Defaults.gfk;
       base.y = new EntryList();
       Ob = ThirteenValue;
     }
@@ -79,11 +79,11 @@ namespace Asn1Codec {
       Ob = version;
       base.OV = opcode;
       if (Ob == 0) {
-        m_payload = (byte[])BufferHelper.F(data, offset, count);
+        m_payload = BufferHelper.F(data, offset, count);
         return;
       }
       int size = fragmentSize > 0 ? MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(count, fragmentSize, 832, '\u037C') : count;
-      m_payload = (byte[])BufferHelper.F(data, offset, size);
+      m_payload = BufferHelper.F(data, offset, size);
       m_payloadLength = size;
       offset += size;
       count -= size;
@@ -119,12 +119,12 @@ namespace Asn1Codec {
       m_mask = false;
       m_payloadLength = 0;
       base.P = Defaults.gfk;
-      m_payload = Defaults.gfk as byte[];
+      m_payload = Defaults.gfk;
       TableInfoCollection.ClearList<ArrayList>(base.y, 243, 212);
     }
 
     public void ClearPayload() {
-      m_payload = Defaults.gfk as byte[];
+      m_payload = Defaults.gfk;
       if (GetChildCount() > 0) {
         GetChild(GetChildCount() - 1).ClearPayload();
       }
@@ -154,7 +154,7 @@ namespace Asn1Codec {
     }
 
     public string GetPayloadText() {
-      return BufferHelper.UI(ContributorUri()) as string;
+      return BufferHelper.UI(ContributorUri());
     }
 
     public int GetOpcode() {
@@ -179,7 +179,7 @@ namespace Asn1Codec {
       for (int i = 0; i < base.y.GetCount(); i++) {
         builder.Append(((WebSocketFrame)base.y.PeekItem(i)).ContributorUri());
       }
-      return (byte[])builder.ToArray();
+      return builder.ToArray();
     }
 
     public byte[] GetFrameBytes() {
@@ -188,7 +188,7 @@ namespace Asn1Codec {
       if (GetChildCount() > 0) {
         builder.Append(GetChild(GetChildCount() - 1).ContributorUri());
       }
-      return (byte[])builder.ToArray();
+      return builder.ToArray();
     }
 
     public byte[] Encode() {
@@ -238,7 +238,7 @@ namespace Asn1Codec {
         }
       }
       builder.Append(m_payload);
-      return (byte[])builder.ToArray();
+      return builder.ToArray();
     }
 
     public int Parse(byte[] data, int offset) {
@@ -288,7 +288,7 @@ namespace Asn1Codec {
         if (data.Length - offset < 4) {
           return offset;
         }
-        base.P = (byte[])BufferHelper.F(data, offset, 4);
+        base.P = BufferHelper.F(data, offset, 4);
         offset += 4;
         m_state = StatePayload;
       }
@@ -296,7 +296,7 @@ namespace Asn1Codec {
         if (data.Length - offset < m_payloadLength) {
           return offset;
         }
-        m_payload = (byte[])BufferHelper.F(data, offset, (int)m_payloadLength);
+        m_payload = BufferHelper.F(data, offset, (int)m_payloadLength);
         offset += (int)m_payloadLength;
         if (m_mask) {
           for (int i = 0; i < m_payload.Length; i++) {
@@ -364,8 +364,8 @@ namespace Asn1Codec {
       byte[] status = new byte[2];
       WriteLength(code, status, 0, status.Length);
       builder.Append(status);
-      builder.Append((byte[])BufferHelper.UL(reason));
-      return new WebSocketFrame(version, OpcodeClose, mask, (byte[])builder.ToArray(), 0, builder.GetLength(), -1);
+      builder.Append(BufferHelper.UL(reason));
+      return new WebSocketFrame(version, OpcodeClose, mask, builder.ToArray(), 0, builder.GetLength(), -1);
     }
 
     public static void WriteLength(long value, byte[] buffer, int offset, int count) {
@@ -377,7 +377,7 @@ namespace Asn1Codec {
     }
 
     public static bool VerifyMask(byte[] data, int offset, int count) {
-      byte[] encoded = (byte[])BufferHelper.UL(BufferHelper.GG(data, offset, count));
+      byte[] encoded = BufferHelper.UL(BufferHelper.GG(data, offset, count));
       return ByteBuilder.RegionMatches(data, offset, encoded, 0, count);
     }
 #endregion
@@ -393,7 +393,7 @@ namespace Asn1Codec {
       builder.AppendByte(0);
       builder.Append(m_payload);
       builder.AppendByte(255);
-      return (byte[])builder.ToArray();
+      return builder.ToArray();
     }
 
     private int ParseLegacy(byte[] data, int offset) {
@@ -441,7 +441,7 @@ namespace Asn1Codec {
           if (data.Length - offset < m_payloadLength) {
             return offset;
           }
-          m_payload = (byte[])BufferHelper.F(data, offset, (int)m_payloadLength);
+          m_payload = BufferHelper.F(data, offset, (int)m_payloadLength);
           offset += (int)m_payloadLength;
           m_state = StateDone;
         } else {
@@ -455,7 +455,7 @@ namespace Asn1Codec {
             }
             offset++;
           }
-          m_payload = (byte[])builder.ToArray();
+          m_payload = builder.ToArray();
           if (m_state == StateDone) {
             m_payloadLength = builder.GetLength();
           }

@@ -272,44 +272,44 @@ namespace Asn1Codec
                 {
                     var tableName = (column as ColumnInfo).GetTableAlias();
 
-                    if (StringUtil.IsNullOrEmpty((string)tableName))
+                    if (StringUtil.IsNullOrEmpty(tableName))
                     {
                         tableName = ((SqlTable)table).GetValidName();
                     }
                     else
                     {
-                        var resolvedTable = ((SqlStatement)statement).GetResolvedTable((string)tableName);
+                        var resolvedTable = ((SqlStatement)statement).GetResolvedTable(tableName);
 
-                        if (resolvedTable as SqlTable != null)
+                        if (resolvedTable != null)
                         {
-                            tableName = (resolvedTable as SqlTable).GetValidName();
+                            tableName = resolvedTable.GetValidName();
                         }
                     }
 
-                    var key = infoModal_rst.GetPathPart<string>((string)tableName, 924, 939);
+                    var key = infoModal_rst.GetPathPart<string>(tableName, 924, 939);
 
                     object columns;
 
-                    if (uiInputBox_rst.HasKey<Hashtable, object>(tableColumns, key as string, 426, 405))
+                    if (uiInputBox_rst.HasKey<Hashtable, object>(tableColumns, key, 426, 405))
                     {
-                        columns = tableColumns.Get2(key as string);
+                        columns = tableColumns.Get2(key);
                     }
                     else
                     {
                         columns = new ColumnInfoCollection();
 
-                        tableColumns.Put((string)key as string, columns as ColumnInfoCollection);
+                        tableColumns.Put((string)key, columns as ColumnInfoCollection);
 
                         // When a new group is created, it is also registered under the column's
                         // InternalTableName, so both keys share the same ColumnInfoCollection and
                         // later columns added through either key land in one list.
                         var internalName = (column as ColumnInfo).GetExtraInfo("InternalTableName");
 
-                        if (!StringUtil.IsNullOrEmpty((string)internalName as string))
+                        if (!StringUtil.IsNullOrEmpty((string)internalName))
                         {
-                            var internalKey = infoModal_rst.GetPathPart<string>((string)internalName as string, 366, 345);
+                            var internalKey = infoModal_rst.GetPathPart<string>((string)internalName, 366, 345);
 
-                            tableColumns.Put((string)internalKey, columns as ColumnInfoCollection);
+                            tableColumns.Put(internalKey, columns as ColumnInfoCollection);
                         }
                     }
 
@@ -322,9 +322,9 @@ namespace Asn1Codec
                 {
                     var expanded = AsteriskExpander.ExpandWildcards(parsed as SqlParser, (IResultSet)result);
 
-                    if (!MIRORELDataCollection.ValuesEqual<object, object>((SqlParser)expanded, parsed as SqlParser, 514, 637))
+                    if (!MIRORELDataCollection.ValuesEqual<object, object>(expanded, parsed as SqlParser, 514, 637))
                     {
-                        parsed = expanded as SqlParser;
+                        parsed = expanded;
                     }
                 }
 
@@ -382,7 +382,7 @@ namespace Asn1Codec
 
         public IDataAccess GetNext()
         {
-            return this.inner as IDataAccess;
+            return this.inner;
         }
 
         /// <summary>
@@ -444,7 +444,7 @@ namespace Asn1Codec
 
             var columns = new SqlCollection<SqlColumn>();
 
-            foreach (var info in result.GetMetadata() as ColumnInfo[])
+            foreach (var info in result.GetMetadata())
             {
                 var column = new SqlGeneralColumn(
                     new SqlTable(info.GetCatalogName(), info.GetSchemaName(), info.GetTableAlias()),
@@ -460,9 +460,9 @@ namespace Asn1Codec
 
             (select as SqlStatement).SetColumns(columns);
 
-            var sourceTable = (parsed as SqlParser).GetStatement().GetTable();
+            var sourceTable = parsed.GetStatement().GetTable();
 
-            var table = new SqlTable((sourceTable as SqlTable).GetName(), (sourceTable as SqlTable).GetAlias());
+            var table = new SqlTable(sourceTable.GetName(), sourceTable.GetAlias());
 
             ((SqlStatement)select).SetTable(table);
 
@@ -649,9 +649,9 @@ namespace Asn1Codec
                         // A formula the source cannot evaluate is dropped from the select list and
                         // replaced by its referenced columns, so the formula can be computed after
                         // the rows come back.
-                        if (!this.IsServerSideFunction((string)tableName, (SqlFormulaColumn)visited))
+                        if (!this.IsServerSideFunction(tableName, (SqlFormulaColumn)visited))
                         {
-                            var referenced = SqlQueryRewriter.FlattenReferencedColumns(visited, this.plainColumns, this.i, (string)tableName);
+                            var referenced = SqlQueryRewriter.FlattenReferencedColumns(visited, this.plainColumns, this.i, tableName);
 
                             foreach (SqlColumn referencedColumn in referenced)
                             {

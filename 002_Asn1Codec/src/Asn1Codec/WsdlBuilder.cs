@@ -100,7 +100,7 @@ namespace Asn1Codec
 		// ==============================================================================
 		private bool HasSelectedColumns(FeedElement request)
 		{
-			bool selected = ((request.P("*") as ObjectStack2).GetCount() > 1) ;
+			bool selected = (request.P("*").GetCount() > 1) ;
 			return selected ;
 		}
 
@@ -324,9 +324,9 @@ namespace Asn1Codec
 		{
 			object typeName = "string";
 
-			if (!Utilities2.IsEmpty((column as CompileOptions).Filter))
+			if (!Utilities2.IsEmpty(column.Filter))
 			{
-				typeName = (column as CompileOptions).Filter;
+				typeName = column.Filter;
 			}
 
 			return (typeName as string) ;

@@ -111,7 +111,7 @@ namespace Asn1Codec
 					// runs among the top-level elements rather than among children.
 					if (this.tree.B == null)
 					{
-						IEnumerator enumerator = (IEnumerator)MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(this.tree.Y, 'ĺ', 317);
+						IEnumerator enumerator = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(this.tree.Y, 'ĺ', 317);
 						try
 						{
 							while (enumerator.MoveNext())

@@ -56,7 +56,7 @@ namespace Asn1Codec
 
 		public string GetPassword()
 		{
-			return (string)this.encoding.Payload;
+			return this.encoding.Payload;
 		}
 
 		public void SetEncoding(string value)

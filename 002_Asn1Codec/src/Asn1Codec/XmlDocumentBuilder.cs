@@ -258,7 +258,7 @@ for (i = 0; i < options.Buffer.GetCount(); i++) {
 ((XmlElement2)options.Buffer.ReadAt(i)).WriteTo("", this.output); }
 
 
-string result = (string)ValueHelper2.ConvertToString<object>(output, '˱', 722);
+string result = ValueHelper2.ConvertToString<object>(output, '˱', 722);
 return result;
 }
 } }

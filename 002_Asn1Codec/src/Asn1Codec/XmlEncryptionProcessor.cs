@@ -118,7 +118,7 @@ namespace Asn1Codec
 
 		public CertificateHolder IsPreserveWhitespace()
 		{
-			return state.handler as CertificateHolder;
+			return state.handler;
 		}
 
 		public void SetDataKey(CertificateHolder key)

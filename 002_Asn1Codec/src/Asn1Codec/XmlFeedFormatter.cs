@@ -62,7 +62,7 @@ namespace Asn1Codec {
 			} catch (Exception e) {
 				throw new MIRORELException("mirorel:repsonse", "Unable to write" +
 					" to the" + " response." + "The write failed because of" +
-					" the following error." + MimeCodecException.GetExceptionText((Exception) e));
+					" the following error." + MimeCodecException.GetExceptionText(e));
 			}
 		}
 

@@ -507,7 +507,7 @@ namespace Asn1Codec
 				f = ByteConverter.Substring(f, 0, ValueHelper.MeasureStringLength<string>(f, 330, 351) - 1);
 			}
 			f = ItemCollector2.ReplaceText<string, string, string>(f, "[0]", "", 239, 167);
-			string[] array = (string[])StringUtil.FA(f, "/");
+			string[] array = StringUtil.FA(f, "/");
 			f = "";
 			int num = 0;
 			while (num < array.Length)
@@ -683,7 +683,7 @@ namespace Asn1Codec
 				while (enumerator.HasNext())
 				{
 					string key = (string)enumerator.Next();
-					IEnumerator enumerator2 = (IEnumerator)MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(lookupTable.Get2(key), 'ȥ', 546);
+					IEnumerator enumerator2 = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(lookupTable.Get2(key), 'ȥ', 546);
 					try
 					{
 						while (enumerator2.MoveNext())

@@ -181,7 +181,7 @@ namespace Asn1Codec
 					return;
 				}
 			}
-			ITransformOptions options = GetWriter() as ITransformOptions;
+			ITransformOptions options = GetWriter();
 			if (options != null && options.IsReadFromProgressEvent() && !options.IsEnabledValidation())
 			{
 				this.ReadFromProgressEvents();
@@ -258,7 +258,7 @@ namespace Asn1Codec
 		}
 		private void ReadFromProgressEvents()
 		{
-			ITransformOptions options = GetWriter() as ITransformOptions;
+			ITransformOptions options = GetWriter();
 			if (options != null)
 			{
 				bool[] flags = new bool[2];
@@ -400,7 +400,7 @@ namespace Asn1Codec
 		{
 			EndElementNow();
 			this.ResetState();
-			ITransformOptions options = GetWriter() as ITransformOptions;
+			ITransformOptions options = GetWriter();
 			if (options != null && options.IsWriteToProgressEvent() && options.IsStrictMode())
 			{
 				bool[] flags = new bool[2];
@@ -450,7 +450,7 @@ namespace Asn1Codec
 					}
 					return;
 				}
-				ITransformOptions options = GetWriter() as ITransformOptions;
+				ITransformOptions options = GetWriter();
 				if (options != null && options.IsWriteToProgressEvent() && options.IsStrictMode())
 				{
 					bool[] flags = new bool[2];

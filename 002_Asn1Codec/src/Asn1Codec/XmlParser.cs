@@ -424,7 +424,7 @@ namespace Asn1Codec
 			}
 			if (nameTable.GetCount() > 0)
 			{
-				IEnumerator keys = (IEnumerator)ArrayCopyHelper.GetKeys(nameTable);
+				IEnumerator keys = ArrayCopyHelper.GetKeys(nameTable);
 				while (keys.MoveNext())
 				{
 					XmlName name = (XmlName)ArrayCopyHelper.GetValue(nameTable, (string)keys.Current);
@@ -678,7 +678,7 @@ namespace Asn1Codec
 			{
 				try
 				{
-					reader = (TextReader)ArrayCopyHelper.z(new LockHandle(path));
+					reader = ArrayCopyHelper.z(new LockHandle(path));
 					char[] buffer = new char[BufferSize4];
 					int count;
 					while ((count = EvdeFen.Functions.RIGHT.ReadChars<TextReader>(reader, buffer, 0, buffer.Length, 7, 26)) > 0)
@@ -780,7 +780,7 @@ namespace Asn1Codec
 		public PathNode2 GetElementNode(int index)
 		{
 			CheckElementIndex(index);
-			return (PathNode2)currentNode.GetChildAt(index);
+			return currentNode.GetChildAt(index);
 		}
 
 		internal void CheckElementIndex(int index)
@@ -799,7 +799,7 @@ namespace Asn1Codec
 			{
 				return new ObjectStack2();
 			}
-			return (ObjectStack2)currentNode.GetDescendants();
+			return currentNode.GetDescendants();
 		}
 
 		/// <returns>

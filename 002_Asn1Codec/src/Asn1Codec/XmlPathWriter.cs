@@ -129,7 +129,7 @@ ObjectStack2 values = new ObjectStack2();
 values.AppendCollection((ICollection)this.current.GetValues());
 TypedStack<int> indexes = childIndexes.Get2(path);
 if (indexes != null) {
-IEnumerator enumerator = (IEnumerator)MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(indexes, 'ɵ', 626);
+IEnumerator enumerator = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(indexes, 'ɵ', 626);
 try {
 while (enumerator.MoveNext()) {
 int index = (int)enumerator.Current;
@@ -354,7 +354,7 @@ private ObjectStack2 MergeRow(ObjectStack2 baseRow, ObjectStack2 values, string 
 ObjectStack2 row = new ObjectStack2();
 row.AppendCollection((ICollection)baseRow);
 
-IEnumerator enumerator = (IEnumerator)MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(childIndexes.Get2(path), '\u008A', 141);
+IEnumerator enumerator = MelmeTro.help.odata.pg_op_xmlclose_rst.GetArrayEnumerator<ArrayList>(childIndexes.Get2(path), '\u008A', 141);
 try {
 while (enumerator.MoveNext()) {
 int index = (int)enumerator.Current;

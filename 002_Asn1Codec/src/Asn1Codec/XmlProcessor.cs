@@ -38,14 +38,14 @@ using MelmeTro.BeldeVio;
             }
             catch (Exception ex)
             {
-                state.Payload = buf as string;
+                state.Payload = buf;
             }
-            return state.Payload as string;
+            return state.Payload;
         }
 
         public void AppendText(string q)
         {
-            state.Payload = (state.Payload as string) + q;
+            state.Payload = state.Payload + q;
         }
 
         public void StartElement(string path)

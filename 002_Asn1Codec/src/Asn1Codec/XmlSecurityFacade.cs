@@ -171,7 +171,7 @@ namespace Asn1Codec{
                   EnumCache.io.Add("EXC_C14NCOMMENTS", 5);
                 }
                 // Names missing from the table fall through to the invalid-value exception below.
-                if (EnumCache.io.TryGetValue(s as string, out int code)) {
+                if (EnumCache.io.TryGetValue(s, out int code)) {
           switch (code) {
             case 0: { SetCanonicalization(0); return; }
             case 1: { SetCanonicalization(1); return; }
@@ -321,7 +321,7 @@ namespace Asn1Codec{
     }
 
     public byte[] GetStoredBytes() {
-      return (byte[])signer.IsRunningOnMono().P();
+      return signer.IsRunningOnMono().P();
     }
 
     public void SetStoredBytes(byte[] value) {
@@ -353,11 +353,11 @@ namespace Asn1Codec{
     }
 
     public string GetStoredSubject() {
-      return signer.IsRunningOnMono().Wo() as string;
+      return signer.IsRunningOnMono().Wo();
     }
 
     public string GetStoredHash() {
-      return signer.IsRunningOnMono().WB() as string;
+      return signer.IsRunningOnMono().WB();
     }
 
     public void SetStoredName(string value) {
@@ -369,15 +369,15 @@ namespace Asn1Codec{
     }
 
     public string GetStoredIssuer() {
-      return (string)signer.IsRunningOnMono().Tg();
+      return signer.IsRunningOnMono().Tg();
     }
 
     public string GetStoredSerial() {
-      return signer.IsRunningOnMono().WP() as string;
+      return signer.IsRunningOnMono().WP();
     }
 
     public string GetStoredThumbprint() {
-      return signer.IsRunningOnMono().TQ() as string;
+      return signer.IsRunningOnMono().TQ();
     }
 
     public bool IsStoredFlagSet() {
@@ -385,15 +385,15 @@ namespace Asn1Codec{
     }
 
     public string GetStoredLabel() {
-      return (string)signer.IsRunningOnMono().WF();
+      return signer.IsRunningOnMono().WF();
     }
 
     public string GetStoredAlias() {
-      return (string)signer.IsRunningOnMono().TW();
+      return signer.IsRunningOnMono().TW();
     }
 
     public string GetStoredFormat() {
-      return (string)signer.IsRunningOnMono().TB();
+      return signer.IsRunningOnMono().TB();
     }
 
     public void SetStoredFormat(string value) {
@@ -410,15 +410,15 @@ namespace Asn1Codec{
     }
 
     public string GetStoredPassword() {
-      return signer.IsRunningOnMono().Ta() as string;
+      return signer.IsRunningOnMono().Ta();
     }
 
     public string GetStoredContainer() {
-      return signer.IsRunningOnMono().Tc() as string;
+      return signer.IsRunningOnMono().Tc();
     }
 
     public byte[] GetStoredBlob() {
-      return signer.IsRunningOnMono().c() as byte[];
+      return signer.IsRunningOnMono().c();
     }
 
     public void SetStoredBlob(byte[] value) {
@@ -447,7 +447,7 @@ namespace Asn1Codec{
     }
 
     public string GetStoredDescription() {
-      return signer.IsRunningOnMono().o() as string;
+      return signer.IsRunningOnMono().o();
     }
 
     public void SetStoredDescription(string value) {
@@ -544,7 +544,7 @@ namespace Asn1Codec{
                   EnumCache.lkn.Add("XMLFILE", 16);
                   EnumCache.lkn.Add("XMLBLOB", 17);
                 }
-                if (EnumCache.lkn.TryGetValue(s as string, out int code)) {
+                if (EnumCache.lkn.TryGetValue(s, out int code)) {
           switch (code) {
             case 0: { SetStoreType(0); return; }
             case 1: { SetStoreType(1); return; }
@@ -575,7 +575,7 @@ namespace Asn1Codec{
     }
 
     public string GetStoreLocation() {
-      return (string)signer.IsRunningOnMono().Wx();
+      return signer.IsRunningOnMono().Wx();
     }
 
     public void SetStoreLocation(string value) {
@@ -587,23 +587,23 @@ namespace Asn1Codec{
     }
 
     public string GetStoreAddress() {
-      return (string)signer.IsRunningOnMono().WT();
+      return signer.IsRunningOnMono().WT();
     }
 
     public string GetStorePath() {
-      return signer.IsRunningOnMono().TE() as string;
+      return signer.IsRunningOnMono().TE();
     }
 
     public string GetStoreUser() {
-      return signer.IsRunningOnMono().TD() as string;
+      return signer.IsRunningOnMono().TD();
     }
 
     public string GetStoreDomain() {
-      return signer.IsRunningOnMono().To() as string;
+      return signer.IsRunningOnMono().To();
     }
 
     public string GetStoreSecret() {
-      return (string)signer.IsRunningOnMono().Tr();
+      return signer.IsRunningOnMono().Tr();
     }
 
     public void SetStoreSecret(string value) {
@@ -628,7 +628,7 @@ namespace Asn1Codec{
     }
 
     public string GetStoreItems() {
-      return (string)signer.IsRunningOnMono().Tu();
+      return signer.IsRunningOnMono().Tu();
     }
 
     public byte[] GetStoreBytes() {
@@ -677,7 +677,7 @@ namespace Asn1Codec{
     }
 
     public string GetBaseStoreValue() {
-      return ((XmlOutputWriter)signer).IsRunningOnMono() as string;
+      return ((XmlOutputWriter)signer).IsRunningOnMono();
     }
 
     public void SetBaseStoreValue(string value) {
@@ -689,7 +689,7 @@ namespace Asn1Codec{
     }
 
     public string GetBaseStoreName() {
-      return ((XmlOutputWriter)signer).ThrowPendingErrors() as string;
+      return ((XmlOutputWriter)signer).ThrowPendingErrors();
     }
 
     public void SetBaseStoreName(string value) {
@@ -701,7 +701,7 @@ namespace Asn1Codec{
     }
 
     public string GetBaseStoreLabel() {
-      return ((XmlOutputWriter)signer).GetContent() as string;
+      return ((XmlOutputWriter)signer).GetContent();
     }
 
     public void SetBaseStoreLabel(string value) {
@@ -764,11 +764,11 @@ namespace Asn1Codec{
     public string GetSignupName(int index) {
       // GetSignupName and SetSignupName read and write different fields of the entry, so a value
       // written through one is not read back through the other.
-      return (string)((SignatureInfoBuilder)FileAttachment.GetListItem<ArrayList>(signer.ThrowPendingErrors(), index, '\u014D', 296)).GetSignatureHeader();
+      return ((SignatureInfoBuilder)FileAttachment.GetListItem<ArrayList>(signer.ThrowPendingErrors(), index, '\u014D', 296)).GetSignatureHeader();
     }
 
     public string GetSignupLabel(int index) {
-      return (string)((SignatureInfoBuilder)FileAttachment.GetListItem<ArrayList>(signer.ThrowPendingErrors(), index, '\u01C2', 423)).GetCanonicalizationMethod();
+      return ((SignatureInfoBuilder)FileAttachment.GetListItem<ArrayList>(signer.ThrowPendingErrors(), index, '\u01C2', 423)).GetCanonicalizationMethod();
     }
 
     public void SetSignupName(int index, string v) {
@@ -780,7 +780,7 @@ namespace Asn1Codec{
     }
 
     public string GetSignupKey(int index) {
-      return ((SignatureInfoBuilder)FileAttachment.GetListItem<ArrayList>(signer.ThrowPendingErrors(), index, '\u0182', 487)).GetReferenceId() as string;
+      return ((SignatureInfoBuilder)FileAttachment.GetListItem<ArrayList>(signer.ThrowPendingErrors(), index, '\u0182', 487)).GetReferenceId();
     }
 
     public void SetSignupKey(int index, string v) {
@@ -792,7 +792,7 @@ namespace Asn1Codec{
     }
 
     public string GetSignupTag(int index) {
-      return ((SignatureInfoBuilder)FileAttachment.GetListItem<ArrayList>(signer.ThrowPendingErrors(), index, '\u0158', 317)).GetBasePath() as string;
+      return ((SignatureInfoBuilder)FileAttachment.GetListItem<ArrayList>(signer.ThrowPendingErrors(), index, '\u0158', 317)).GetBasePath();
     }
 
     public void SetSignupTag(int index, string v) {
@@ -804,7 +804,7 @@ namespace Asn1Codec{
     }
 
     public string GetSignupText() {
-      return (string)signer.GetValueSegment();
+      return signer.GetValueSegment();
     }
 
     public void SetSignupText(string value) {
@@ -941,11 +941,11 @@ namespace Asn1Codec{
     public string GetDigestText() {
       // The Digest members address a second key store on the processor, kept apart from the Stored
       // members, with the same fields and codes.
-      return (string)signer.GetSyncRoot().Wc();
+      return signer.GetSyncRoot().Wc();
     }
 
     public byte[] GetDigestBytes() {
-      return (byte[])signer.GetSyncRoot().P();
+      return signer.GetSyncRoot().P();
     }
 
     public void SetDigestBytes(byte[] value) {
@@ -974,11 +974,11 @@ namespace Asn1Codec{
     }
 
     public string GetDigestValue() {
-      return (string)signer.GetSyncRoot().Wo();
+      return signer.GetSyncRoot().Wo();
     }
 
     public string GetDigestHash() {
-      return (string)signer.GetSyncRoot().WB();
+      return signer.GetSyncRoot().WB();
     }
 
     public void SetDigestHash(string value) {
@@ -990,15 +990,15 @@ namespace Asn1Codec{
     }
 
     public string GetDigestSubject() {
-      return (string)signer.GetSyncRoot().Tg();
+      return signer.GetSyncRoot().Tg();
     }
 
     public string GetDigestIssuer() {
-      return (string)signer.GetSyncRoot().WP();
+      return signer.GetSyncRoot().WP();
     }
 
     public string GetDigestSerial() {
-      return (string)signer.GetSyncRoot().TQ();
+      return signer.GetSyncRoot().TQ();
     }
 
     public bool IsDigestFlagSet() {
@@ -1006,15 +1006,15 @@ namespace Asn1Codec{
     }
 
     public string GetDigestLabel() {
-      return signer.GetSyncRoot().WF() as string;
+      return signer.GetSyncRoot().WF();
     }
 
     public string GetDigestAlias() {
-      return (string)signer.GetSyncRoot().TW();
+      return signer.GetSyncRoot().TW();
     }
 
     public string GetDigestFormat() {
-      return (string)signer.GetSyncRoot().TB();
+      return signer.GetSyncRoot().TB();
     }
 
     public void SetDigestFormat(string value) {
@@ -1031,15 +1031,15 @@ namespace Asn1Codec{
     }
 
     public string GetDigestPassword() {
-      return (string)signer.GetSyncRoot().Ta();
+      return signer.GetSyncRoot().Ta();
     }
 
     public string GetDigestContainer() {
-      return (string)signer.GetSyncRoot().Tc();
+      return signer.GetSyncRoot().Tc();
     }
 
     public byte[] GetDigestBlob() {
-      return (byte[])signer.GetSyncRoot().c();
+      return signer.GetSyncRoot().c();
     }
 
     public void SetDigestBlob(byte[] value) {
@@ -1067,7 +1067,7 @@ namespace Asn1Codec{
     }
 
     public string GetDigestDescription() {
-      return (string)signer.GetSyncRoot().o();
+      return signer.GetSyncRoot().o();
     }
 
     public void SetDigestDescription(string value) {
@@ -1162,7 +1162,7 @@ namespace Asn1Codec{
                   EnumCache.iw.Add("XMLFILE", 16);
                   EnumCache.iw.Add("XMLBLOB", 17);
                 }
-                if (EnumCache.iw.TryGetValue(s as string, out int code)) {
+                if (EnumCache.iw.TryGetValue(s, out int code)) {
           switch (code) {
             case 0: { SetDigestType(0); return; }
             case 1: { SetDigestType(1); return; }
@@ -1191,7 +1191,7 @@ namespace Asn1Codec{
     }
 
     public string GetDigestLocation() {
-      return (string)signer.GetSyncRoot().Wx();
+      return signer.GetSyncRoot().Wx();
     }
 
     public void SetDigestLocation(string value) {
@@ -1203,23 +1203,23 @@ namespace Asn1Codec{
     }
 
     public string GetDigestAddress() {
-      return (string)signer.GetSyncRoot().WT();
+      return signer.GetSyncRoot().WT();
     }
 
     public string GetDigestPath() {
-      return (string)signer.GetSyncRoot().TE();
+      return signer.GetSyncRoot().TE();
     }
 
     public string GetDigestUser() {
-      return (string)signer.GetSyncRoot().TD();
+      return signer.GetSyncRoot().TD();
     }
 
     public string GetDigestDomain() {
-      return signer.GetSyncRoot().To() as string;
+      return signer.GetSyncRoot().To();
     }
 
     public string GetDigestSecret() {
-      return (string)signer.GetSyncRoot().Tr();
+      return signer.GetSyncRoot().Tr();
     }
 
     public void SetDigestSecret(string value) {
@@ -1244,7 +1244,7 @@ namespace Asn1Codec{
     }
 
     public string GetDigestItems() {
-      return (string)signer.GetSyncRoot().Tu();
+      return signer.GetSyncRoot().Tu();
     }
 
     public string GetReportText() {

@@ -193,7 +193,7 @@ namespace Asn1Codec
 		public string GetInputString ()
 		{
 			var result = this.IsRunningOnMono();
-			return (string) result;
+			return result;
 		}
 		
 		public void SetInputString (string ac)
@@ -343,7 +343,7 @@ namespace Asn1Codec
 			{
 				if (ac.IsBare()) 
 				{
-					an = (string)(ScratchBuffer.GetValue());
+					an = ScratchBuffer.GetValue();
 				}
 				else 
 				{

@@ -28,7 +28,7 @@ namespace Asn1Codec
                 // node fails.
                 WebSocketFrame.WriteXmlFrame<XmlWriter>(writer, 935, 911);
             }
-            return ValueHelper2.ConvertToString<object>(output, 'ʤ', 647) as string;
+            return ValueHelper2.ConvertToString<object>(output, 'ʤ', 647);
         }
 
         private static void WriteNode(XPathNode node, XmlWriter writer)

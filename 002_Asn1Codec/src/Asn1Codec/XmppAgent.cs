@@ -314,7 +314,7 @@ public class XmppAgent :
       }
       // Matching runs on the normalized form. The error message, however, quotes the caller's
       // original text.
-      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 678, 752) as string;
+      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 678, 752);
       // A null normalization result skips every comparison and falls through to the invalid-value
       // exception.
       if (name != null) {
@@ -586,7 +586,7 @@ public class XmppAgent :
       if (value == null) {
         throw new OpmlException("The Enum string value can't be null.");
       }
-      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 414, 456) as string;
+      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 414, 456);
       if (name != null) {
         if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "NORMAL", 745, 663)) {
           SetMessageType(0);
@@ -679,7 +679,7 @@ public class XmppAgent :
       if (value == null) {
         throw new OpmlException("The Enum string value can't be null.");
       }
-      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 913, 967) as string;
+      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 913, 967);
       if (name != null) {
         if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "OFFLINE", 544, 606)) {
           SetPresenceStatus(0);
@@ -1127,7 +1127,7 @@ public class XmppAgent :
       if (value == null) {
         throw new OpmlException("The Enum string value can't be null.");
       }
-      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 765, 683) as string;
+      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 765, 683);
       if (name != null) {
         // The map is built on first use and then reused. Two threads arriving together may each
         // build one. The maps are identical, and the last assignment wins.
@@ -1599,7 +1599,7 @@ public class XmppAgent :
       if (value == null) {
         throw new OpmlException("The Enum string value can't be null.");
       }
-      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 164, 242) as string;
+      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 164, 242);
       if (name != null) {
         // Built lazily. A race only builds an identical map twice.
         if (EnumCache.TY == null) {
@@ -1938,7 +1938,7 @@ public class XmppAgent :
       if (value == null) {
         throw new OpmlException("The Enum string value can't be null.");
       }
-      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 500, 418) as string;
+      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 500, 418);
       if (name != null) {
         // Built lazily. A race only builds an identical map twice.
         if (EnumCache.TX == null) {
@@ -2070,7 +2070,7 @@ public class XmppAgent :
       if (value == null) {
         throw new OpmlException("The Enum string value can't be null.");
       }
-      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 554, 636) as string;
+      string name = MelmeTro.unauth_rst.NormalizeName<string>(value, 554, 636);
       if (name != null) {
         if (MelmeTro.unauth_rst.StringsEqual<string, string>(name, "AUTOMATIC", 546, 604)) {
           SetTlsMode(0);

@@ -26,7 +26,7 @@ public partial class CloseHttpConnection: MIRORELOperation
 
 	public void Exec(MIRORELContext context)
 	{
-		Asn1Codec.HttpRequest2.ClearTestFiles((string) context.GetInput("connectionid"));
+		Asn1Codec.HttpRequest2.ClearTestFiles(context.GetInput("connectionid"));
 	}
 
 	internal sealed class CloseFailureInfo

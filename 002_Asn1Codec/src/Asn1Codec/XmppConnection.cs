@@ -417,7 +417,7 @@ namespace Asn1Codec
 
         public System.Collections.Hashtable IsSecurityBypassed()
         {
-            return (System.Collections.Hashtable)state.Properties;
+            return state.Properties;
         }
 
         public String GetSessionObject()
@@ -823,7 +823,7 @@ namespace Asn1Codec
 
         public EntryList GetBuddyList()
         {
-            return (EntryList)state.Signer;
+            return state.Signer;
         }
 
         public int GetBuddyCount()
@@ -1342,7 +1342,7 @@ namespace Asn1Codec
 
                 fields = new TextBuilder2();
 
-                keys = (System.Collections.IEnumerator)SocketHelper.S(state.Properties);
+                keys = SocketHelper.S(state.Properties);
 
                 while (keys.MoveNext())
                 {

@@ -100,45 +100,45 @@ namespace Asn1Codec
             long result = 0;
             for (int i = size - 1; i >= 0; --i)
             {
-                result = (result << 8) | (long)((long)data[offset + i] & 0x00ff);
+                result = (result << 8) | ((long)data[offset + i] & 0x00ff);
             }
-            return (long)result;
+            return result;
         }
 
         public static int ReadUInt16(byte[] data, int offset)
         {
             int value = (int)ParseLittleEndian(data, offset, 2);
-            return (int)value;
+            return value;
         }
 
         public static int ReadInt32(byte[] data, int offset)
         {
             int value = (int)ParseLittleEndian(data, offset, 4);
-            return (int)value;
+            return value;
         }
 
         public static long ReadInt64(byte[] data, int offset)
         {
-            long value = (long)ParseLittleEndian(data, offset, 8);
-            return (long)value;
+            long value = ParseLittleEndian(data, offset, 8);
+            return value;
         }
 
         internal int ReadByte()
         {
             int value = stream.ReadRawByte() & 0x00ff;
-            return (int)value;
+            return value;
         }
 
         internal int ReadUInt16Stream()
         {
             int value = ReadByte() | (ReadByte() << 8);
-            return (int)value;
+            return value;
         }
 
         internal int ReadUInt32Stream()
         {
             int value = ReadUInt16Stream() | (ReadUInt16Stream() << 16);
-            return (int)value;
+            return value;
         }
 
         internal long ReadUInt64Stream()
@@ -146,7 +146,7 @@ namespace Asn1Codec
             long low = ReadUInt32Stream() & 0xffffffff;
             long high = ReadUInt32Stream() & 0xffffffff;
             long value = low | (high << 32);
-            return (long)value;
+            return value;
         }
 
         internal string ReadString(int length)
@@ -295,7 +295,7 @@ namespace Asn1Codec
             extraData = data;
             object zip64 = TakeZip64Extra();
             int position = 0;
-            (entry as ZipEntry).SetCompressedSize((long) ReadInt64(zip64 as byte[], position));
+            (entry as ZipEntry).SetCompressedSize(ReadInt64(zip64 as byte[], position));
             position += 8;
             (entry as ZipEntry).SetUncompressedSize(ReadInt64(zip64 as byte[], position));
             position += 8;
@@ -303,7 +303,7 @@ namespace Asn1Codec
             {
                 throw new OpmlException(101, ("Invalid Zip64 Local Extra Data Header. [" + position + "]"));
             }
-            return (ZipEntry)(entry as ZipEntry);
+            return (entry as ZipEntry);
         }
 
         internal long FindEndOfCentralDirSignature(long position)
@@ -314,7 +314,7 @@ namespace Asn1Codec
                 stream.Seek(position);
                 if (ReadUInt32Stream() == 33639248)
                 {
-                    return (long) position;
+                    return position;
                 }
                 --position;
             }
@@ -334,7 +334,7 @@ namespace Asn1Codec
                     found++;
                     if (found == index)
                     {
-                        return (long) position;
+                        return position;
                     }
                     position += 4;
                 }
@@ -430,7 +430,7 @@ namespace Asn1Codec
                     long foundOffset = FindLocalHeaderOffset(index);
                     if (foundOffset >= 0)
                     {
-                        headerOffset = (long) foundOffset;
+                        headerOffset = foundOffset;
                     }
                     stream.Seek(savedPosition);
                 }
@@ -500,7 +500,7 @@ namespace Asn1Codec
         {
             object proceed = new bool[1];
             ((bool[]) proceed)[0] = recoverable;
-            options.OnEntryStarted(error.FormatMessage(), (int) 0, (int) index, filePath, proceed as bool[]);
+            options.OnEntryStarted(error.FormatMessage(), 0, index, filePath, proceed as bool[]);
             bool carryOn = ((bool[]) proceed)[0];
             if (!carryOn)
             {
@@ -520,31 +520,31 @@ namespace Asn1Codec
             int flags = ReadUInt16Stream();
             if (entry.GetUseCrc() != ((flags & 1) == 1))
             {
-                HandleHeaderError(false, new OpmlException(101, "Encryption bit mismatch"), (int) index); //Encryption bit mismatch
+                HandleHeaderError(false, new OpmlException(101, "Encryption bit mismatch"), index); //Encryption bit mismatch
             }
             if (entry.GetEffectiveMethod() != ReadUInt16Stream())
             {
-                HandleHeaderError(false, new OpmlException(101, "Compression method mismatch"), (int) index); //Compression method mismatch
+                HandleHeaderError(false, new OpmlException(101, "Compression method mismatch"), index); //Compression method mismatch
             }
             long dosTime = ReadUInt32Stream();
             if (dosTime != 0 && entry.GetDosTime() != dosTime)
             {
-                HandleHeaderError(true, new OpmlException(101, "Dos time mismatch"), (int) index); //Dos time mismatch
+                HandleHeaderError(true, new OpmlException(101, "Dos time mismatch"), index); //Dos time mismatch
             }
-            stream.Seek((long) headerOffset + 26);
+            stream.Seek(headerOffset + 26);
             int nameLength = ReadUInt16Stream();
             int extraLength = ReadUInt16Stream();
-            long dataOffset = ((long) headerOffset + 30) + nameLength + extraLength;
+            long dataOffset = (headerOffset + 30) + nameLength + extraLength;
             long uncompressedSize = 0;
             long compressedSize = 0;
             if ((flags & 8) == 8)
             {
                 return dataOffset;
             }
-            stream.Seek((long) headerOffset + 14);
+            stream.Seek(headerOffset + 14);
             if (entry.GetLocalHeaderOffset() != (ReadUInt32Stream() & 0xffffffff))
             {
-                HandleHeaderError(false, new OpmlException(101, "CRC mismatch"), (int)index); //CRC mismatch
+                HandleHeaderError(false, new OpmlException(101, "CRC mismatch"), index); //CRC mismatch
             }
             long localCompressed = ReadUInt32Stream() & 0xffffffff;
             long localUncompressed = ReadUInt32Stream() & 0xffffffff;
@@ -558,12 +558,12 @@ namespace Asn1Codec
             }
             if (localCompressed == unchecked((long) 0xffffffff) || localUncompressed == unchecked((long) 0xffffffff))
             {
-                stream.Seek((long) headerOffset + 30 + nameLength);
+                stream.Seek(headerOffset + 30 + nameLength);
                 object extra = new byte[extraLength];
                 int i;
                 for (i = 0; i < extraLength; i++)
                 {
-                    ((byte[]) extra)[(int) i] = stream.ReadRawByte();
+                    ((byte[]) extra)[i] = stream.ReadRawByte();
                 }
                 object zip64 = ParseLocalZip64Extra((byte[]) extra);
                 compressedSize = ((ZipEntry) zip64).GetUncompressedSize();
@@ -633,11 +633,11 @@ namespace Asn1Codec
                 long entryLength;
                 if (i == entries.Length - 1)
                 {
-                    entryLength = (long) (centralDirOffset - entries[i].GetFileSize());
+                    entryLength = (centralDirOffset - entries[i].GetFileSize());
                 }
                 else
                 {
-                    entryLength = (long) (entries[i + 1].GetFileSize() - entries[i].GetFileSize());
+                    entryLength = (entries[i + 1].GetFileSize() - entries[i].GetFileSize());
                 }
                 if (!remove[i])
                 {
@@ -806,11 +806,11 @@ namespace Asn1Codec
                 long entryLength;
                 if (i == entries.Length - 1)
                 {
-                    entryLength = (long) (centralDirOffset - entries[i].GetFileSize());
+                    entryLength = (centralDirOffset - entries[i].GetFileSize());
                 }
                 else
                 {
-                    entryLength = (long) (entries[i + 1].GetFileSize() - entries[i].GetFileSize());
+                    entryLength = (entries[i + 1].GetFileSize() - entries[i].GetFileSize());
                 }
                 if (!modified[i])
                 {
@@ -836,14 +836,14 @@ namespace Asn1Codec
                 }
                 stream.Skip((int) skipRemaining);
                 ZipOutputFacade archive = new ZipOutputFacade(output as StreamAdapter, writer.CreateCompressor(), encoding);
-                (archive as ZipOutputFacade).SetEncodingFlag((bool) false);
-                if (((long) writer.TotalSize) > ZipConstants.Zip64OffsetThreshold)
+                archive.SetEncodingFlag(false);
+                if (writer.TotalSize > ZipConstants.Zip64OffsetThreshold)
                 {
-                    (archive as ZipOutputFacade).SetZip64(true);
+                    archive.SetZip64(true);
                 }
                 if (((ArchiveComponentBase) writer).Entries.GetCount() >= 65534)
                 {
-                    (archive as ZipOutputFacade).SetZip64(true);
+                    archive.SetZip64(true);
                 }
 
                 bool rebuild = false;
@@ -860,14 +860,14 @@ namespace Asn1Codec
                     long headerOffset = entries[i].GetFileSize();
                     long dataLength = entries[i].GetUncompressedSize();
                     long dataStart = (headerOffset + entryLength) - dataLength;
-                    (archive as ZipOutputFacade).PutNextEntry(entry as ZipEntry);
+                    archive.PutNextEntry(entry as ZipEntry);
                     stream.Seek(dataStart);
                     CopyBytes(stream, (FileOutputStream)output, dataLength, writer);
-                    (archive as ZipOutputFacade).WriteDataDescriptor();
+                    archive.WriteDataDescriptor();
                 }
                 else
                 {
-                    entry = writer.CreateEntry(((TarHeader)items.PeekItem(i)).GetName(), ((TarHeader)items.PeekItem(i)).GetPath(), ((TarHeader)items.PeekItem(i)).GetRecordType(), ((TarHeader)items.PeekItem(i)).GetLinkTarget(), ((TarHeader)items.PeekItem(i)).GetReader(), PathUtil.TicksToTime(((TarHeader)items.PeekItem(i)).GetSize()), (ArchiveOutput)(archive as ZipOutputFacade), ((TarHeader)items.PeekItem(i)).GetFileFormat(), ((TarHeader)items.PeekItem(i)).GetOwnerGroup(), ((TarHeader)items.PeekItem(i)).IsOpen(), ((TarHeader)items.PeekItem(i)).GetMode(), ((TarHeader)items.PeekItem(i)).ContributorUri(), ((TarHeader)items.PeekItem(i)).GetRawHeader());
+                    entry = writer.CreateEntry(((TarHeader)items.PeekItem(i)).GetName(), ((TarHeader)items.PeekItem(i)).GetPath(), ((TarHeader)items.PeekItem(i)).GetRecordType(), ((TarHeader)items.PeekItem(i)).GetLinkTarget(), ((TarHeader)items.PeekItem(i)).GetReader(), PathUtil.TicksToTime(((TarHeader)items.PeekItem(i)).GetSize()), (ArchiveOutput)archive, ((TarHeader)items.PeekItem(i)).GetFileFormat(), ((TarHeader)items.PeekItem(i)).GetOwnerGroup(), ((TarHeader)items.PeekItem(i)).IsOpen(), ((TarHeader)items.PeekItem(i)).GetMode(), ((TarHeader)items.PeekItem(i)).ContributorUri(), ((TarHeader)items.PeekItem(i)).GetRawHeader());
                     ((TarHeader)((ArchiveComponentBase)writer).Entries.PeekItem(i)).SetHeaderOffset(((ZipEntry) entry).GetLocalHeaderOffset());
                 }
                 if (!((ArchiveEngine)writer).IsAborted)
@@ -945,7 +945,7 @@ namespace Asn1Codec
                 {
                     this.WriteInt32((int) ((long[]) newOffsets)[i], output as FileOutputStream);
                 }
-                ((FileOutputStream)output).WriteRange((object) nameBytes as byte[], 0, ((byte[]) nameBytes).Length);
+                ((FileOutputStream)output).WriteRange(nameBytes as byte[], 0, ((byte[]) nameBytes).Length);
                 long headerStart = stream.GetPosition();
                 stream.Seek(headerStart + 28);
                 int nameLength = ReadUInt16Stream();
@@ -1056,14 +1056,14 @@ namespace Asn1Codec
         {
             if (entry.GetFileIndex() != -1)
             {
-                return (int) entry.GetFileIndex();
+                return entry.GetFileIndex();
             }
             int flags = 0;
             if (entry.GetUseCrc())
             {
                 flags |= 1;
             }
-            return (int) flags;
+            return flags;
         }
 
         protected internal void WriteUInt16(int value, FileOutputStream output)
@@ -1075,13 +1075,13 @@ namespace Asn1Codec
         protected internal void WriteInt32(int value, FileOutputStream output)
         {
             this.WriteUInt16(value, output);
-            this.WriteUInt16((int) (value >> 16), output);
+            this.WriteUInt16((value >> 16), output);
         }
 
         protected internal void WriteInt64(long value, FileOutputStream output)
         {
             this.WriteInt32((int)value, output);
-            this.WriteInt32((int)((long)(value >> 32)), output);
+            this.WriteInt32((int)(value >> 32), output);
         }
 
         private byte[] EncodeString(string value)
@@ -1118,7 +1118,7 @@ namespace Asn1Codec
             object input = new SegmentStream(stream, dataOffset, ((ZipEntry) entry).GetUncompressedSize());
             if (((ZipEntry) entry).GetUseCrc())
             {
-                if (((byte[]) Password).Length == 0)
+                if (Password.Length == 0)
                 {
                     throw new OpmlException(105, "A password is required, but was not supplied.");
                 }
@@ -1220,7 +1220,7 @@ namespace Asn1Codec
             catch (IOException ex)
             {
                 stream.Flush();
-                throw ex as IOException;
+                throw ex;
             }
         }
 
@@ -1236,7 +1236,7 @@ namespace Asn1Codec
             {
                 changed = !(timestamps.Amount == new FileNode(filePath).GetCreatedTicks());
             }
-            return (bool) changed;
+            return changed;
         }
     }
 }

@@ -159,7 +159,7 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
 
     public EntryList GetEntries()
     {
-        return Entries as EntryList;
+        return Entries;
     }
 
     protected internal override void AddNewEntry()
@@ -1202,7 +1202,7 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
 
     public StreamAdapter GetStream()
     {
-        return InputSource2 as StreamAdapter;
+        return InputSource2;
     }
 
     public void SetOutputStream(StreamAdapter value)
@@ -1396,7 +1396,7 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
         Entries.Clear();
         for (int k = 0; k < source.entryCount; k++)
         {
-            ZipEntry entry = (ZipEntry)source.GetEntry(k);
+            ZipEntry entry = source.GetEntry(k);
             AddNewEntry();
             ((TarHeader)Entries.GetItem(k)).SetSize(PathUtil.TimeToTicks(entry.GetLastModified()));
             ((TarHeader)Entries.GetItem(k)).SetName(ByteTransforms.DecodeString(GetEntryName(entry.GetFileName()), '\u00a0', 'á', 767, '˹'));
@@ -1500,7 +1500,7 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
         {
             // Bit 0x10 in the entry flags marks a directory. A directory entry only creates
             // folders and never opens an entry stream.
-            if (((Engine.GetEntry(i) as ZipEntry).GetFlags() & 16) != 0)
+            if ((Engine.GetEntry(i).GetFlags() & 16) != 0)
             {
                 if (((TarHeader)Entries.GetItem(i)).GetPath().Length > 0 && WriteToFile)
                 {

@@ -37,7 +37,7 @@ namespace Asn1Codec
 		{
 			// Setting bit 1 keeps the multiplier nonzero. The result is the high byte of the
 			// 16-bit product.
-			uint num = ((uint)key2 & 0xFFFFu) | 2u;
+			uint num = (key2 & 0xFFFFu) | 2u;
 			return (byte)((num * (num ^ 1u)) >> 8);
 		}
 

@@ -76,7 +76,7 @@ namespace Asn1Codec
             catch (System.Exception)
             {
             }
-            ArrayListEnumerator z = this.State.Values.GetKeyList() as ArrayListEnumerator;
+            ArrayListEnumerator z = this.State.Values.GetKeyList();
             while (z.HasNext())
             {
                 string ac = (string)z.Next();
@@ -87,7 +87,7 @@ namespace Asn1Codec
             }
             // Names are returned sorted.
             MelmeTro.Formatters.sysdatetime.SortList<System.Collections.ArrayList>(j, 'ϧ', 994);
-            return (ObjectStack2)j;
+            return j;
         }
         
         /// <summary>
@@ -101,7 +101,7 @@ namespace Asn1Codec
             for (int k = 0; k < j.GetCount(); k++)
             {
                 string n = (string)j.GetAt(k);
-                string p = (string)f.GetAttrValue(n);
+                string p = f.GetAttrValue(n);
                 n = ByteConverter.SubstringFrom(n, ValueHelper.MeasureStringLength<string>("profile:", 685, 696));
                 this.State.Values.Put(n, p);
             }

@@ -337,7 +337,7 @@ namespace Asn1Codec
 		{
 			// Builds the empty reply frame for this message: operation plus 50, same sequence
 			// number.
-			return new CimdMessage(this.GetRawArray() + 50, this.GetSequenceNumber()) as CimdMessage;
+			return new CimdMessage(this.GetRawArray() + 50, this.GetSequenceNumber());
 		}
 
 		// Token: 0x0600124C RID: 4684 RVA: 0x00093238 File Offset: 0x00091438
@@ -389,7 +389,7 @@ namespace Asn1Codec
 			{
 				crZ.AppendByte(b);
 			}
-			return (byte[])crZ.ToArray();
+			return crZ.ToArray();
 		}
 
 		// Token: 0x06001250 RID: 4688 RVA: 0x000932F4 File Offset: 0x000914F4
@@ -980,7 +980,7 @@ namespace Asn1Codec
 		// Token: 0x06001287 RID: 4743 RVA: 0x00095B68 File Offset: 0x00093D68
 		public string GetSessionObject()
 		{
-			return this.GetRemoteHost() as string;
+			return this.GetRemoteHost();
 		}
 
 		// Token: 0x06001288 RID: 4744 RVA: 0x000925E8 File Offset: 0x000907E8
@@ -1012,7 +1012,7 @@ namespace Asn1Codec
 		// Token: 0x0600128B RID: 4747 RVA: 0x00095B84 File Offset: 0x00093D84
 		public string AreEventsSynchronized()
 		{
-			return this.state.Digits as string;
+			return this.state.Digits;
 		}
 
 		// Token: 0x0600128C RID: 4748 RVA: 0x00095BA4 File Offset: 0x00093DA4
@@ -1026,7 +1026,7 @@ namespace Asn1Codec
 		// Token: 0x0600128D RID: 4749 RVA: 0x00095BC0 File Offset: 0x00093DC0
 		public string GetThreadCulture()
 		{
-			return this.state.Fraction as string;
+			return this.state.Fraction;
 		}
 
 		// Token: 0x0600128E RID: 4750 RVA: 0x00095BE0 File Offset: 0x00093DE0
@@ -1038,7 +1038,7 @@ namespace Asn1Codec
 		// Token: 0x0600128F RID: 4751 RVA: 0x00095BFC File Offset: 0x00093DFC
 		public string IsRunningOnMono()
 		{
-			return this.state.Integer as string;
+			return this.state.Integer;
 		}
 
 		// Token: 0x06001290 RID: 4752 RVA: 0x00095C1C File Offset: 0x00093E1C

@@ -12,10 +12,10 @@ namespace Asn1Codec
             foreach (SqlColumn column in columns)
             {
                 if (column is SqlGeneralColumn)
-                    resColumns.Add((SqlColumn)column);
+                    resColumns.Add(column);
             }
 
-            return (SqlCollection<SqlColumn>)resColumns;
+            return resColumns;
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace Asn1Codec
             else if (c is SqlSubQueryColumn)
             {
             }
-            return (SqlColumn)column;
+            return column;
         }
 
         /// <summary>
@@ -152,9 +152,9 @@ namespace Asn1Codec
                 PredictTrueRewriter condrecur = new PredictTrueRewriter();
                 condrecur.TryRewrite((SqlExpression)condition);
                 selectStmt.SetCriteria((SqlConditionNode)(object)condrecur.GetRewritten());
-                return (SqlQueryStatement)selectStmt;
+                return selectStmt;
             }
-            return (SqlQueryStatement)selectStmt;
+            return selectStmt;
         }
 
         private static SqlQueryStatement RewriteSelect(SqlQueryStatement ss)
@@ -231,14 +231,14 @@ namespace Asn1Codec
                 SqlTable tableseek = ssec.GetTable();
                 while (true)
                 {
-                    if (((SqlTable)tableseek).IsNestedQueryTable())
+                    if (tableseek.IsNestedQueryTable())
                     {
-                        SqlStatement virtualquery = ((SqlTable)tableseek).GetQuery();
+                        SqlStatement virtualquery = tableseek.GetQuery();
                         RewriteSelect((SqlQueryStatement)virtualquery);
                     }
-                    else if (((SqlTable)tableseek).IsNestedJoinTable())
+                    else if (tableseek.IsNestedJoinTable())
                     {
-                        object nestedjointable = ((SqlTable)tableseek).GetNestedJoin();
+                        object nestedjointable = tableseek.GetNestedJoin();
                         // A nested join is wrapped in a temporary SELECT * so the same rewrite can
                         // run over it. The wrapper itself is discarded, and only changes made to
                         // the shared table objects take effect.
@@ -247,11 +247,11 @@ namespace Asn1Codec
                         object nestedcolumns = new SqlCollection<SqlColumn>();
                         ((SqlCollection<SqlColumn>)nestedcolumns).Add((SqlColumn)new SqlWildcardColumn());
                         ((SqlSelectStatement)NestedJoinStatement).SetColumns((SqlCollection<SqlColumn>)nestedcolumns);
-                        RewriteSelect((SqlQueryStatement)NestedJoinStatement);
+                        RewriteSelect(NestedJoinStatement);
                     }
-                    if (((SqlTable)tableseek).HasJoin())
+                    if (tableseek.HasJoin())
                     {
-                        object joinTable = ((SqlTable)tableseek).GetJoin();
+                        object joinTable = tableseek.GetJoin();
                         tableseek = ((SqlJoin)joinTable).GetTable();
                     }
                     else
@@ -276,9 +276,9 @@ namespace Asn1Codec
                 {
                     // The column list is fetched again on every pass because Set replaces entries
                     // in the same collection while the loop runs.
-                    for (int i = 0; i < ((SqlSelectStatement)ssec).GetColumns().Size(); i++)
+                    for (int i = 0; i < ssec.GetColumns().Size(); i++)
                     {
-                        object o = ((SqlSelectStatement)ssec).GetColumns().Get(i);
+                        object o = ssec.GetColumns().Get(i);
                         if (((SqlColumn)o) is SqlFormulaColumn && (StringUtil.EqualsIgnoreCase("COUNT", ((SqlColumn)o).GetColumnName())))
                         {
                             object countformalucolumn = ((SqlColumn)o);
@@ -290,7 +290,7 @@ namespace Asn1Codec
                                 // COUNT(DISTINCT a, b) becomes COUNT_DISTINCT(a, b) with the
                                 // original alias and the inner parameters.
                                 SqlFormulaColumn newDistinctCountClause = new SqlFormulaColumn("COUNT_DISTINCT", ((SqlFormulaColumn)countformalucolumn).GetAlias(), ((SqlFormulaColumn)countformalucolumn_param0).GetParameters());
-                                ((SqlSelectStatement)ssec).GetColumns().Set(i, (SqlFormulaColumn)newDistinctCountClause);
+                                ssec.GetColumns().Set(i, newDistinctCountClause);
 
                             }
 
@@ -302,15 +302,15 @@ namespace Asn1Codec
                 SqlTable tableseek = ssec.GetTable();
                 while (true)
                 {
-                    if (((SqlTable)tableseek).IsNestedQueryTable())
+                    if (tableseek.IsNestedQueryTable())
                     {
-                        SqlStatement virtualquery = ((SqlTable)tableseek).GetQuery();
+                        SqlStatement virtualquery = tableseek.GetQuery();
                         // Derived tables are rewritten recursively by this pass too.
                         RewriteCountDistinct((SqlQueryStatement)virtualquery);
                     }
-                    else if (((SqlTable)tableseek).IsNestedJoinTable())
+                    else if (tableseek.IsNestedJoinTable())
                     {
-                        object nestedjointable = ((SqlTable)tableseek).GetNestedJoin();
+                        object nestedjointable = tableseek.GetNestedJoin();
                         SqlQueryStatement NestedJoinStatement = new SqlSelectStatement((Dialect)null);
                         ((SqlSelectStatement)NestedJoinStatement).SetTable((SqlTable)nestedjointable);
                         object nestedcolumns = new SqlCollection<SqlColumn>();
@@ -319,9 +319,9 @@ namespace Asn1Codec
                         RewriteCountDistinct((SqlSelectStatement)NestedJoinStatement);
                     }
 
-                    if (((SqlTable)tableseek).HasJoin())
+                    if (tableseek.HasJoin())
                     {
-                        object joinTable = ((SqlTable)tableseek).GetJoin();
+                        object joinTable = tableseek.GetJoin();
                         tableseek = ((SqlJoin)joinTable).GetTable();
                     }
                     else
@@ -342,23 +342,23 @@ namespace Asn1Codec
             if (ss is SqlSelectStatement)
             {
                 SqlSelectStatement ssec = (SqlSelectStatement)ss;
-                object columns = ((SqlSelectStatement)ssec).GetColumns();
-                object having = ((SqlSelectStatement)ssec).GetHavingClause();
-                object condition = ((SqlSelectStatement)ssec).GetCriteria();
-                object orderby = ((SqlSelectStatement)ssec).GetOrderBy();
-                object groupby = ((SqlSelectStatement)ssec).GetGroupBy();
-                object tables = ((SqlSelectStatement)ssec).GetTables();
-                object parameterlist = ((SqlSelectStatement)ssec).GetParameterList();
-                bool fromlast = ((SqlSelectStatement)ssec).GetFromLast();
-                object limitexpr = ((SqlSelectStatement)ssec).GetLimitExpr();
-                object offsetexpr = ((SqlSelectStatement)ssec).GetOffsetExpr();
+                object columns = ssec.GetColumns();
+                object having = ssec.GetHavingClause();
+                object condition = ssec.GetCriteria();
+                object orderby = ssec.GetOrderBy();
+                object groupby = ssec.GetGroupBy();
+                object tables = ssec.GetTables();
+                object parameterlist = ssec.GetParameterList();
+                bool fromlast = ssec.GetFromLast();
+                object limitexpr = ssec.GetLimitExpr();
+                object offsetexpr = ssec.GetOffsetExpr();
 
                 // Aliases are made unique on the shared column collection before it goes into the
                 // new statement, so the change is visible through the original statement too.
-                QualifyDuplicateAliases((SqlCollection<SqlColumn>)columns, ((SqlSelectStatement)ssec).GetTable());
+                QualifyDuplicateAliases((SqlCollection<SqlColumn>)columns, ssec.GetTable());
 
                 //Processing building select statement.
-                object s = new SqlSelectStatement((SqlCollection<SqlColumn>)columns, (SqlConditionNode)having, (SqlConditionNode)condition, (SqlCollection<SqlOrderSpec>)orderby, (SqlCollection<SqlExpression>)groupby, ((SqlSelectStatement)ssec).GetEachGroupBy(), (SqlCollection<SqlTable>)tables, (SqlCollection<SqlValueExpression>)parameterlist, fromlast, (SqlExpression)limitexpr, (SqlExpression)offsetexpr, ((SqlSelectStatement)ssec).IsDistinct(), ss.GetDialectProcessor());
+                object s = new SqlSelectStatement((SqlCollection<SqlColumn>)columns, (SqlConditionNode)having, (SqlConditionNode)condition, (SqlCollection<SqlOrderSpec>)orderby, (SqlCollection<SqlExpression>)groupby, ssec.GetEachGroupBy(), (SqlCollection<SqlTable>)tables, (SqlCollection<SqlValueExpression>)parameterlist, fromlast, (SqlExpression)limitexpr, (SqlExpression)offsetexpr, ssec.IsDistinct(), ss.GetDialectProcessor());
 
                 //Transfer with clause
                 ((SqlQueryStatement)s).SetWithClause(ss.GetWithClause());
@@ -377,7 +377,7 @@ namespace Asn1Codec
         /// </summary>
         private static SqlQueryStatement RenameDuplicateFormulas(SqlQueryStatement ss)
         {
-            object columns = ((SqlQueryStatement)ss).GetColumns();
+            object columns = ss.GetColumns();
             object funcolumncontainer = new TypedList<SqlFormulaColumn>();
             for(int i = 0 ; i < ((SqlCollection<SqlColumn>)columns).Size() ; i ++)
             {
@@ -394,13 +394,13 @@ namespace Asn1Codec
                 if (column is SqlFormulaColumn)
                 {
                     SqlFormulaColumn fcolumn = (SqlFormulaColumn)(SqlColumn)column;
-                    if (!((SqlFormulaColumn)fcolumn).HasAlias())
+                    if (!fcolumn.HasAlias())
                     {
                         int match = 0;
                         for (int j = 0; j < ((TypedList<SqlFormulaColumn>)funcolumncontainer).GetCount(); j++)
                         {
                             object presentColumn = ((TypedList<SqlFormulaColumn>)funcolumncontainer).Get(j);
-                            if(StringUtil.EqualsIgnoreCase(((SqlFormulaColumn)presentColumn).GetColumnName(), ((SqlFormulaColumn)fcolumn).GetColumnName()))
+                            if(StringUtil.EqualsIgnoreCase(((SqlFormulaColumn)presentColumn).GetColumnName(), fcolumn.GetColumnName()))
                             {
                                 match++;
                             }
@@ -408,7 +408,7 @@ namespace Asn1Codec
                         // The count includes the column itself, so 1 means the name is unique.
                         if (1 == match)
                         {
-                            SqlColumn newFunColumn = new SqlFormulaColumn(((SqlFormulaColumn)fcolumn).GetColumnName(), ((SqlFormulaColumn)fcolumn).GetColumnName(), ((SqlFormulaColumn)fcolumn).GetParameters(), ((SqlFormulaColumn)fcolumn).GetOverClause());
+                            SqlColumn newFunColumn = new SqlFormulaColumn(fcolumn.GetColumnName(), fcolumn.GetColumnName(), fcolumn.GetParameters(), fcolumn.GetOverClause());
                             ((SqlCollection<SqlColumn>)columns).Set(i, (SqlFormulaColumn)newFunColumn);
                         }
                     }
@@ -446,17 +446,17 @@ namespace Asn1Codec
             if (table.GetJoin() != null)
             {
                 SqlJoin join = table.GetJoin();
-                object innerjoined = AppendJoin(((SqlJoin)join).GetTable(), right, type, cond);
-                 SqlJoin newjoin = new SqlJoin(((SqlJoin)join).GetJoinType(), (SqlTable)innerjoined, ((SqlJoin)join).GetCondition(), ((SqlJoin)join).IsEach(), ((SqlJoin)join).HasOuter());
-                res = new SqlTable(((SqlTable)res).GetCatalog(), ((SqlTable)res).GetSchema(), ((SqlTable)res).GetName(), ((SqlTable)res).GetAlias(), (SqlJoin)newjoin, ((SqlTable)res).GetNestedJoin(), ((SqlTable)res).GetQuery(), ((SqlTable)res).GetTableValueFunction());
+                object innerjoined = AppendJoin(join.GetTable(), right, type, cond);
+                 SqlJoin newjoin = new SqlJoin(join.GetJoinType(), (SqlTable)innerjoined, join.GetCondition(), join.IsEach(), join.HasOuter());
+                res = new SqlTable(res.GetCatalog(), res.GetSchema(), res.GetName(), res.GetAlias(), newjoin, res.GetNestedJoin(), res.GetQuery(), res.GetTableValueFunction());
             }
             else
             {
                 SqlJoin join = new SqlJoin(type, right, cond);
-                res = new SqlTable(((SqlTable)res).GetCatalog(), ((SqlTable)res).GetSchema(), ((SqlTable)res).GetName(), ((SqlTable)res).GetAlias(), (SqlJoin)join, ((SqlTable)res).GetNestedJoin(), ((SqlTable)res).GetQuery(), ((SqlTable)res).GetTableValueFunction());
+                res = new SqlTable(res.GetCatalog(), res.GetSchema(), res.GetName(), res.GetAlias(), join, res.GetNestedJoin(), res.GetQuery(), res.GetTableValueFunction());
             }
 
-            object result_ = (SqlTable)res;
+            object result_ = res;
 
             return (SqlTable)result_;
         }
@@ -473,7 +473,7 @@ namespace Asn1Codec
                 cc[i] = ExtractJoinCriteria(c, tables.Get(i), tables.Get(i + 1));
             }
 
-            object cc_ = (SqlCriteria[])cc;
+            object cc_ = cc;
                 return (SqlCriteria[])cc_;
         }
 

@@ -56,7 +56,7 @@ namespace Asn1Codec {
 			string cols = "";
 
 			if (tableschema != null) {
-				ObjectStack2 tcols = (ObjectStack2)tableschema.SelectItems("*", false);
+				ObjectStack2 tcols = tableschema.SelectItems("*", false);
 
 				tcols.Sort();
 
@@ -67,7 +67,7 @@ namespace Asn1Codec {
 					string attrName = (string)tcols.ReadAt(i);
 					int count = tableschema.CountValues(attrName);
 					if (count <= 1) {
-						string defaultValue = tableschema.GetValue(attrName) as string;
+						string defaultValue = tableschema.GetValue(attrName);
 						if (defaultValue == null) {
 							defaultValue = "";
 						}
@@ -78,7 +78,7 @@ namespace Asn1Codec {
 								cols = cols + ",";
 							}
 
-							string commandValue = tableschema.GetValueAt(attrName, j) as string;
+							string commandValue = tableschema.GetValueAt(attrName, j);
 							if (commandValue == null) {
 								commandValue = "";
 							}
@@ -99,7 +99,7 @@ namespace Asn1Codec {
 			}
 			ObjectStack2 arrayList = new ObjectStack2();
 
-			ArrayListEnumerator enumerator1 = (ArrayListEnumerator)ctx.GetItemTable().GetKeyList();
+			ArrayListEnumerator enumerator1 = ctx.GetItemTable().GetKeyList();
 			for (; enumerator1.HasNext(); )
 			{
 				string obj = (string)enumerator1.Next();
@@ -141,7 +141,7 @@ namespace Asn1Codec {
 			// The user name is taken from the web context when one exists and is non-empty; in
 			// every other case FallbackValue is returned.
 			if (ByteConverter.EqualsOrdinalIgnoreCase(name, "authuser")) {
-                WebContext ns = ContextHolder.J() as WebContext;
+                WebContext ns = ContextHolder.J();
 
                 if (ns != null) {
                     string authuser = ns.GetUserName();
@@ -172,14 +172,14 @@ namespace Asn1Codec {
 				// the value stays null.
 				if (ctx.inputBuffer is TeeCacheStream) {
 					TeeCacheStream tplc = (TeeCacheStream)ctx.inputBuffer;
-					CacheWriteStream t = tplc.GetCacheStream() as CacheWriteStream;
+					CacheWriteStream t = tplc.GetCacheStream();
 					val = t.GetFileName();
 				}
 			}
 			else if (ByteConverter.EqualsOrdinalIgnoreCase(name, "templateCacheKey")) {
 				if (ctx.inputBuffer is TeeCacheStream) {
 					TeeCacheStream tplc = (TeeCacheStream)ctx.inputBuffer;
-					CacheWriteStream t = tplc.GetCacheStream() as CacheWriteStream;
+					CacheWriteStream t = tplc.GetCacheStream();
 					val = t.GetCacheKey();
 				}
 			}
@@ -190,7 +190,7 @@ namespace Asn1Codec {
 			if (ByteConverter.EqualsOrdinalIgnoreCase(name, "templateCacheFile")) {
 				if (ctx.inputBuffer is TeeCacheStream) {
 					TeeCacheStream tplc = (TeeCacheStream)ctx.inputBuffer;
-					CacheWriteStream t = (CacheWriteStream)tplc.GetCacheStream();
+					CacheWriteStream t = tplc.GetCacheStream();
 					// The literal text "NULL" clears the cache file name, since a script can only
 					// pass strings.
 					if (val == "NULL") {
@@ -203,7 +203,7 @@ namespace Asn1Codec {
 			else if (ByteConverter.EqualsOrdinalIgnoreCase(name, "templateCacheKey")) {
 				if (ctx.inputBuffer is TeeCacheStream) {
 					TeeCacheStream tplc = (TeeCacheStream)ctx.inputBuffer;
-					CacheWriteStream t = tplc.GetCacheStream() as CacheWriteStream;
+					CacheWriteStream t = tplc.GetCacheStream();
 					// As with the file name, "NULL" clears the cache key.
 					if (val == "NULL") {
 						t.SetCacheKey(null);
@@ -255,7 +255,7 @@ namespace Asn1Codec {
 			r.NotifyExecutor();
 			r.SetDepth(ri.flags);
 			ArrayList clist = ri.GetDescendants();
-			for (ArrayListEnumerator enumerator = (ArrayListEnumerator)((ObjectStack2)clist).CreateCursor(); enumerator.HasNext(); )
+			for (ArrayListEnumerator enumerator = ((ObjectStack2)clist).CreateCursor(); enumerator.HasNext(); )
 			{
 				PathNode2 child = (PathNode2)enumerator.Next();
 				ElementBase cmd = (ElementBase)child.tag;
@@ -292,7 +292,7 @@ namespace Asn1Codec {
 		private void ProcessDefault(DefaultCodeBuilder builder) {
 			builder.WriteComment("mirorel:else").NewLine();
 			ArrayList clist = ri.GetDescendants();
-			for (ArrayListEnumerator enumerator = (ArrayListEnumerator)((ObjectStack2)clist).CreateCursor(); enumerator.HasNext(); )
+			for (ArrayListEnumerator enumerator = ((ObjectStack2)clist).CreateCursor(); enumerator.HasNext(); )
 			{
 				PathNode2 child = (PathNode2)enumerator.Next();
 				ElementBase cmd = (ElementBase)child.tag;
@@ -362,7 +362,7 @@ namespace Asn1Codec {
                     if (ev != null) {
                         if (ev.IsReadOnly) 
                         {
-                            MIRORELItemFormatter f = (function == null ? MIROREL_ItemToString_Formatter : (MIRORELItemFormatter)s.GetItemFormatter(function));
+                            MIRORELItemFormatter f = (function == null ? MIROREL_ItemToString_Formatter : s.GetItemFormatter(function));
                             FeedElement pc;
                             // The element itself is passed unfiltered only when closing and the
                             // name selects every attribute (no target or "*", source "*"); any
@@ -380,8 +380,8 @@ namespace Asn1Codec {
                         }
                         else
                         {
-                            MIRORELFormatter f = function == null ? MIROREL_Eval_Formatter : (MIRORELFormatter)s.GetFormatter(function);
-                            ObjectStack2 keys = c.FindValues(ev.Target != null ? ev.Target + ":" + ev.Source : ev.Source, doclose) as ObjectStack2;
+                            MIRORELFormatter f = function == null ? MIROREL_Eval_Formatter : s.GetFormatter(function);
+                            ObjectStack2 keys = c.FindValues(ev.Target != null ? ev.Target + ":" + ev.Source : ev.Source, doclose);
 
                             string[] padding;
 
@@ -433,11 +433,11 @@ namespace Asn1Codec {
                     }
                 }
                 else if (tok == 3) {
-                    MIRORELItemFormatter f = (function == null ? MIROREL_ItemToString_Formatter : (MIRORELItemFormatter)s.GetItemFormatter(function));
+                    MIRORELItemFormatter f = (function == null ? MIROREL_ItemToString_Formatter : s.GetItemFormatter(function));
                     retstr = f.FormatItem((MIRORELItem)new AttributeItem(c), argValues);
 				}
 				else if (tok == 4) {
-                    MIRORELFeedFormatter f = (function == null ? MIROREL_FeedItemToString_Formatter : (MIRORELFeedFormatter)s.GetFeedFormatter(function));
+                    MIRORELFeedFormatter f = (function == null ? MIROREL_FeedItemToString_Formatter : s.GetFeedFormatter(function));
                     ObjectStack2 rowset = (ObjectStack2)s.globals.Get(c.GetValue(name));
 
                     // An empty rowset is an error rather than empty output, because FeedStart
@@ -513,7 +513,7 @@ namespace Asn1Codec {
         public string FormatValue(RequestContext s, string newval) {
             try {
                 RenderArgs(s);
-                MIRORELFormatter f = (MIRORELFormatter)s.GetFormatter(function);
+                MIRORELFormatter f = s.GetFormatter(function);
 
                 string[] nargs = { newval };
                 return f.Format(nargs, argValues);

@@ -108,9 +108,9 @@ namespace Asn1Codec
         }
         protected internal override EvdeFen.Sql.IResultSet CreateResultSet()
         {
-            SqlCacheManager cacheManager = (SqlCacheManager) ConnectionContext.UB();
+            SqlCacheManager cacheManager = ConnectionContext.UB();
             cacheManager.EnsureCacheFile();
-            CacheDataAccess access = cacheManager.fileAccess as CacheDataAccess;
+            CacheDataAccess access = cacheManager.fileAccess;
             try {
                 access.OpenConnection();
                 PopulateMetadata(access);
@@ -172,7 +172,7 @@ namespace Asn1Codec
                         string procedureName = ((AuthResult) procedures).g(i);
                         string catalogName = ((AuthResult) procedures).J(i);
                         string schemaName = ((AuthResult) procedures).e(i);
-                        IParameterRows parameters = (IParameterRows) ConnectionContext.o(catalogName, schemaName, procedureName);
+                        IParameterRows parameters = ConnectionContext.o(catalogName, schemaName, procedureName);
                         this.CreateProcedureMetadata(access, catalogName, schemaName, procedureName, parameters);
                     }
                 }
