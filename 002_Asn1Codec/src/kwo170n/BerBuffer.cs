@@ -548,7 +548,7 @@ namespace kwo170n
                 collector.m(child.ReadOctetString());
             }
             child.FinishChild();
-            return (byte[])collector.D();
+            return collector.D();
         }
 
         internal string GetIpAddressAt(int index)
@@ -1346,7 +1346,7 @@ namespace kwo170n
 
         internal byte[] ToArray()
         {
-            return (byte[]) Jt().T;
+            return Jt().T;
         }
 
         /// <summary>

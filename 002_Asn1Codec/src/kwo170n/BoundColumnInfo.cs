@@ -21,12 +21,12 @@ namespace kwo170n
 
         public ColumnDescription y()
         {
-            return holder.G as ColumnDescription;
+            return holder.G;
         }
 
         public void Q(ColumnDescription value)
         {
-            holder.G = (ColumnDescription)value;
+            holder.G = value;
         }
     }
 }

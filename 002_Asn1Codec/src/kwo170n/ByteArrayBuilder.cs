@@ -362,13 +362,13 @@ namespace kwo170n {
             return -1;
         }
         public string f() {
-            return TextByteUtil.Sc(state.e, 0, state.K) as string;
+            return TextByteUtil.Sc(state.e, 0, state.K);
         }
         public string L(int b, int c) {
-            return TextByteUtil.S(state.e, b, c-b, encoding) as string;
+            return TextByteUtil.S(state.e, b, c-b, encoding);
         }
         public String H() {
-            return TextByteUtil.S(state.e, 0, state.K, encoding) as System.String;
+            return TextByteUtil.S(state.e, 0, state.K, encoding);
         }
     }
 }

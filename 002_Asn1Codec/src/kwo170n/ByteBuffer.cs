@@ -567,7 +567,7 @@ namespace kwo170n {
 
         public string ToRawString()
         {
-            return DesEvents.S<Encoding>(ngL.G(706, 746), this.buffer, 0, this.state.A, 580, 543) as string;
+            return DesEvents.S<Encoding>(ngL.G(706, 746), this.buffer, 0, this.state.A, 580, 543);
         }
 
         public string GetString(int start, int end)

@@ -87,7 +87,7 @@ namespace kwo170n
 
 		public void WQ(string value)
 		{
-			sixth = (string)value;
+			sixth = value;
 		}
 
 		public void WJ(int value)
@@ -108,49 +108,49 @@ namespace kwo170n
 
 		public string P()
 		{
-			return first as string;
+			return first;
 		}
 
 		public string w()
 		{
 			var value = extra.i;
-			return value as string;
+			return value;
 		}
 
 		public string Q()
 		{
-			return second as string;
+			return second;
 		}
 
 		public string N()
 		{
-			return third as string;
+			return third;
 		}
 
 		public string i()
 		{
-			return fourth as string;
+			return fourth;
 		}
 
 		public string f()
 		{
 			var value = extra.p;
-			return value as string;
+			return value;
 		}
 
 		public string K()
 		{
-			return (string)extra.Q;
+			return extra.Q;
 		}
 
 		public string S()
 		{
-			return (string)fifth;
+			return fifth;
 		}
 
 		public string O()
 		{
-			return sixth as string;
+			return sixth;
 		}
 
 		public int r()
@@ -173,7 +173,7 @@ namespace kwo170n
 
 			while (headerParams.HasMoreTokens())
 			{
-				string param = headerParams.NextToken() as string;
+				string param = headerParams.NextToken();
 				int idx = MelmeTro.OdataOps.DeleteTable.t<string, string>(param, "=", 49, 123);
 				// A part without '=' is stored as a name with an empty value, so both lists always
 				// stay the same length and index i pairs name i with value i.

@@ -21,11 +21,11 @@ namespace kwo170n {
 		}
 
 		public string K() {
-			return base.f as string;
+			return base.f;
 		}
 
 		public ng<SchemaCacheNode> u() {
-			return this.G as ng<SchemaCacheNode>;
+			return this.G;
 		}
 
 		public int K(string name) {
@@ -62,7 +62,7 @@ namespace kwo170n {
 		public SchemaCacheNode w(string name) {
 			int num = this.K(name);
 			if (num > -1) {
-				return (SchemaCacheNode)this.G.Get(num);
+				return this.G.Get(num);
 			}
 			return null;
 		}

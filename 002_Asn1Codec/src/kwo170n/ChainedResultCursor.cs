@@ -129,7 +129,7 @@ namespace kwo170n
 		{
 			try
 			{
-				IEnumerator enumerator = FgQ.R<ArrayList>(this.results, '.', 19) as IEnumerator;
+				IEnumerator enumerator = FgQ.R<ArrayList>(this.results, '.', 19);
 				try
 				{
 					while (enumerator.MoveNext())

@@ -54,7 +54,7 @@ namespace kwo170n
 			///<returns>Element at index location</returns>
 			public T u(int index)
 			{
-				return ((T)this[index]);
+				return this[index];
 			}
 
 			/// <summary>This method will replace
@@ -85,7 +85,7 @@ namespace kwo170n
 						toRet.Add(elem);
 					}
 				}
-				return toRet as CloneableList<T>;
+				return toRet;
 			}
 
 			///<summary>This method returns the enumeration to use to iterate on this list.
@@ -163,7 +163,7 @@ namespace kwo170n
 
 				for(int i = 0; i < this.v(); ++i)
 				{
-					elemList[i] = (T)this.u(i);
+					elemList[i] = this.u(i);
 				}
 				return elemList;
 			}

@@ -22,7 +22,7 @@ internal class CodedException : Exception {
   /// A <see cref="Exception"/>
   /// </param>
   public static string P(Exception error) {
-    return EYR.T<Exception>(error, 214, '¶') as string;
+    return EYR.T<Exception>(error, 214, '¶');
   }
 
   /// <summary>
@@ -80,7 +80,7 @@ internal class CodedException : Exception {
   /// Returns the message of this exception.
   /// </summary>
   public virtual string B() {
-    return EYR.T<Exception>(this, 524, 'ɬ') as string;
+    return EYR.T<Exception>(this, 524, 'ɬ');
   }
 
   private static string MessageOf(Exception error) {

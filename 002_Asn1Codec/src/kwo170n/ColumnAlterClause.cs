@@ -29,7 +29,7 @@ namespace kwo170n {
         protected ColumnAlterClause(AlterTableActionKind kind) : this(kind, new CloneableList<ColumnDeclaration>(), false, false, false) { }
 
         public CloneableList<ColumnDeclaration> K() {
-            return M as CloneableList<ColumnDeclaration>;
+            return M;
         }
 
         public bool m() {

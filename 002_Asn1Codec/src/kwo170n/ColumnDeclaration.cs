@@ -74,7 +74,7 @@ namespace kwo170n
                 throw Asn1Codec.ErrorFactory2.Y("QueryException", "The value [{0}] is not valid as a data type.",
                     new object[] { localObject1 });
             }
-            return (DataTypes().e((localObject1 as string)) as string);
+            return DataTypes().e((localObject1 as string));
         }
 
         public object nY()

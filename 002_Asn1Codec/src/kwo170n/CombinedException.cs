@@ -19,7 +19,7 @@ namespace kwo170n
                 builder.l(StringTools.FK(exception));
             }
             var result = nXk.Y<object>(builder, 990, 'Γ');
-            return result as string;
+            return result;
         }
         /// <summary>
         /// The inner exceptions are flattened into one message string before the base constructor

@@ -205,7 +205,7 @@ namespace kwo170n
 
 		public static string y(string name, string prefix)
 		{
-			return (string)y(name, prefix, 1);
+			return y(name, prefix, 1);
 		}
 
 		public static string y(string name, string prefix, int version)

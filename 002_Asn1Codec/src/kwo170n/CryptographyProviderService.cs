@@ -201,7 +201,7 @@ namespace kwo170n
 
         public string Key()
         {
-            string m=engine.GetTimeout2() as string;
+            string m=engine.GetTimeout2();
             return m;
         }
 

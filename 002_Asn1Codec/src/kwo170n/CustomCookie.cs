@@ -56,7 +56,7 @@ namespace kwo170n
         /// <returns>存储的Cookie值字符串</returns>
         public String GetValue()
         {
-            return cookieValue as String;
+            return cookieValue;
         }
 
         /// <summary>

@@ -136,7 +136,7 @@ namespace kwo170n
 
         public static string f(string b, params object[] e)
         {
-            return MessageLocalizer.S(DataProviderErrors.instance, b, e) as string;
+            return MessageLocalizer.S(DataProviderErrors.instance, b, e);
         }
 
         public static DbException f(int b, string e, params object[] h)
@@ -146,12 +146,12 @@ namespace kwo170n
 
         public static System.Data.CData.APIServer.APIServerException lxj(int b)
         {
-            return DataProviderErrors.Q(b, DataProviderErrors.lxG(b), null) as System.Data.CData.APIServer.APIServerException;
+            return DataProviderErrors.Q(b, DataProviderErrors.lxG(b), null);
         }
 
         public static System.Data.CData.APIServer.APIServerException g(int b, string e)
         {
-            return DataProviderErrors.Q(b, e, null) as System.Data.CData.APIServer.APIServerException;
+            return DataProviderErrors.Q(b, e, null);
         }
 
         public static System.Data.CData.APIServer.APIServerException Q(int b, string e, Exception h)

@@ -42,8 +42,8 @@ namespace kwo170n
             Asn1Codec.StringTokenizer parser = new Asn1Codec.StringTokenizer(fileAttr, " ;");
             while (parser.HasMoreTokens())
             {
-                string field = parser.NextToken() as string;
-                field = SE.V<string>(field, 129, 177) as string;
+                string field = parser.NextToken();
+                field = SE.V<string>(field, 129, 177);
                 ListAddProxy.R<object, ArrayList>(fieldNames, field, 999, 900);
             }
 
@@ -81,7 +81,7 @@ namespace kwo170n
             Asn1Codec.StringTokenizer parser = new Asn1Codec.StringTokenizer(line, " ;");
             for (int index = 0; index < m_fieldNames.Length && parser.HasMoreTokens(); index++)
             {
-                string value = parser.NextToken() as string;
+                string value = parser.NextToken();
                 string fieldName = m_fieldNames[index];
                 if (TextByteUtil.Be(fieldName, "filename"))
                 {

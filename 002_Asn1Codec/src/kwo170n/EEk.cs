@@ -16,7 +16,7 @@ namespace kwo170n {
             if (args[0] == null) {
 		return null;
             } else { 
-                str = (string)args[0];
+                str = args[0];
             }
 
             int start = -1;

@@ -64,7 +64,7 @@ internal sealed class LzwCodeReader
     var index = bitPosition / 8;
 
     // Three bytes cover any code of up to 16 bits starting at any bit offset from 0 to 7.
-    var code = (int)( buffer[ index] & 255 | ( buffer[ index + 1] & 255 ) << 8 | ( buffer[ index + 2] & 255 ) << 16 ) >> bitPosition % 8
+    var code = ( buffer[ index] & 255 | ( buffer[ index + 1] & 255 ) << 8 | ( buffer[ index + 2] & 255 ) << 16 ) >> bitPosition % 8
       & ~( -1 << bits );
 
     bitPosition += bits;

@@ -100,10 +100,10 @@ internal sealed class LzwCodec
 
         // For character 0x41 and prefix 300 the index is 0x4100 ^ 300 = 16940, always below
         // HashSize.
-        hashIndex = (int)( ( character << 8 ) ^ prefix );
+        hashIndex = ( ( character << 8 ) ^ prefix );
         // The key packs the character above a 16-bit prefix, so each (prefix, character) pair gets
         // a unique key.
-        key = (int)( ( character << MaxBits ) | prefix );
+        key = ( ( character << MaxBits ) | prefix );
         entry = LzwCodec.hashTable[ hashIndex];
 
         if ( entry != -1 && entry != key )
@@ -418,7 +418,7 @@ internal sealed class LzwCodec
 
     result[ source.Length] = last;
 
-    var combined = (byte[])result;
+    var combined = result;
 
     return combined;
   }

@@ -10,7 +10,7 @@ namespace kwo170n
     public byte[] Q()
     {
       var data = m();
-      return data as byte[];
+      return data;
     }
     /// <summary>
     /// Moves the position back to the start before the length is cut to zero.

@@ -56,7 +56,7 @@ namespace kwo170n {
 		}
 
 		public ng<CatalogCacheNode> E() {
-			return this.t as ng<CatalogCacheNode>;
+			return this.t;
 		}
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace kwo170n {
 		public CatalogCacheNode Q(string name) {
 			int num = this.w(new CatalogCacheNode(name, base.ded));
 			if (num > -1) {
-				return (CatalogCacheNode)this.t.Get(num);
+				return this.t.Get(num);
 			}
 			return null;
 		}

@@ -62,7 +62,7 @@ namespace kwo170n
 
          Byte[] bytes = this.Compute(KeyedHashAlgorithm.Create(this.Algorithm), this.Secret, this.Seed, this.Iterations, this.CBytes);
 
-         return (Byte[])bytes;
+         return bytes;
       }
 
       private static readonly Byte[] DefaultKey = new Byte[0];
@@ -78,8 +78,8 @@ namespace kwo170n
          this.parent = new DatePatternFormat.b();
 
          this.algorithm = "HMACSHA1";
-         this.parent.R  = (Byte[])new Byte[0];
-         this.parent.v  = (Byte[])new Byte[0];
+         this.parent.R  = new Byte[0];
+         this.parent.v  = new Byte[0];
       }
 
       /// <summary>

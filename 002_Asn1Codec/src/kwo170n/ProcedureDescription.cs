@@ -57,7 +57,7 @@ namespace kwo170n {
         /// </summary>
         public nk C() {
             nk copy = new nk();
-            a keyEnumerator = (a)dsg.k();
+            a keyEnumerator = dsg.k();
             while (keyEnumerator.l()) {
                 string key = (string)keyEnumerator.A();
                 copy.R(ResultColumn.F<string>(key, 808, '\u0315'), dsg.K(key));
@@ -84,7 +84,7 @@ namespace kwo170n {
         public string[] y() {
             ng<string> keys = new ng<string>();
             if (dsg != null) {
-                a keyEnumerator = (a)dsg.k();
+                a keyEnumerator = dsg.k();
                 while (keyEnumerator.l()) {
                     keys.Add((string)keyEnumerator.A());
                 }

@@ -150,7 +150,7 @@ namespace kwo170n {
         public string[] bu() {
             ng<string> keys = new ng<string>();
             if (dso != null) {
-                a keyEnumerator = (a)dso.k();
+                a keyEnumerator = dso.k();
                 while (keyEnumerator.l()) {
                     keys.Add((string)keyEnumerator.A());
                 }

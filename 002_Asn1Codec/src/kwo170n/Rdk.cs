@@ -50,7 +50,7 @@ namespace kwo170n
 
 		internal byte[] u(byte[] _)
 		{
-			return f(_, G.v, h) as byte[];
+			return f(_, G.v, h);
 		}
 
 		public Rdk()

@@ -19,7 +19,7 @@ namespace kwo170n
 			{
 				if (_SyncTasks.ContainsKey(Key))
 				{
-					task = (SyncTask)_SyncTasks.e(Key);
+					task = _SyncTasks.e(Key);
 				}
 				else
 				{
@@ -67,7 +67,7 @@ namespace kwo170n
 			{
 				if (_SyncTasks.ContainsKey(Key))
 				{
-					SyncTask task = (SyncTask)_SyncTasks.e(Key);
+					SyncTask task = _SyncTasks.e(Key);
 
 					lock (task)
 					{

@@ -93,7 +93,7 @@ namespace kwo170n
 
 		public SchemaDescription T()
 		{
-			return base.j as SchemaDescription;
+			return base.j;
 		}
 
 		public void B(string name)

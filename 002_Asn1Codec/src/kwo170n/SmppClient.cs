@@ -2846,7 +2846,7 @@ namespace kwo170n
                         }
                         int[] result = new int[1];
                         this.K(state.m, "", "", this.SR, partNumber, partCount, reference, state.J, result);
-                        CimdMessage reply = packet.ToArray() as CimdMessage;
+                        CimdMessage reply = packet.ToArray();
                         if (state.d != 0 || result[0] != 0)
                         {
                             int error = state.d;
@@ -2895,7 +2895,7 @@ namespace kwo170n
                             }
                         }
                         this.L(SE.V<string>(messageId, 482, 466), messageState, errorCode, finalDate);
-                        CimdMessage reply = packet.ToArray() as CimdMessage;
+                        CimdMessage reply = packet.ToArray();
                         if (state.d != 0)
                         {
                             reply.WriteIntField(900, state.d);
@@ -2913,7 +2913,7 @@ namespace kwo170n
                     SetError(new OpmlException(620, TwoPartConcatProxy.B<string, string>("Nack error: ", packet.ReadString2(), 'ʠ', 688)));
                     return true;
                 case 40:
-                    SendPacket(packet.ToArray() as CimdMessage);
+                    SendPacket(packet.ToArray());
                     return true;
                 default:
                     return false;

@@ -210,7 +210,7 @@ namespace kwo170n
                     return ((IFormattable)_value).ToString(null, nZS.c<CultureInfo>(cultureInfo, 995, 930) as IFormatProvider);
                 }
 
-                return nXk.Y<object>(_value, 964, 'Ή') as string;
+                return nXk.Y<object>(_value, 964, 'Ή');
             }
 
             return format;

@@ -27,7 +27,7 @@ namespace kwo170n {
             // caller's map.
             this.dsr = new nk();
             if (selectionBody != null) {
-                a keyEnumerator = (a)selectionBody.k();
+                a keyEnumerator = selectionBody.k();
                 while (keyEnumerator.l()) {
                     string key = (string)keyEnumerator.A();
                     dsr.R(ResultColumn.F<string>(key, 461, 'ǰ'), selectionBody.K(key));
@@ -95,7 +95,7 @@ namespace kwo170n {
         public string[] E() {
             ng<string> keys = new ng<string>();
             if (dsr != null) {
-                a keyEnumerator = (a)dsr.k();
+                a keyEnumerator = dsr.k();
                 while (keyEnumerator.l()) {
                     keys.Add((string)keyEnumerator.A());
                 }

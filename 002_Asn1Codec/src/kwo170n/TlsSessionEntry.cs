@@ -8,7 +8,7 @@ internal sealed class TlsSessionEntry
 {
     public TlsSessionEntry(byte[] sPub, byte[] symKey)
     {
-        state.T = (sPub as byte[]);
+        state.T = sPub;
         state.N = symKey;
         long h2 = RMO.v();
         state.H = h2;
@@ -16,12 +16,12 @@ internal sealed class TlsSessionEntry
     public byte[] T()
     {
         byte[] t = state.T;
-        return t as byte[];
+        return t;
     }
     public byte[] f()
     {
         byte[] t = state.N;
-        return t as byte[];
+        return t;
     }
     public void L(string str)
     {
@@ -42,7 +42,7 @@ internal sealed class TlsSessionEntry
     }
     public string Q()
     {
-        string text = v(state.T) as string;
+        string text = v(state.T);
         return text;
     }
     /// <summary>
@@ -82,7 +82,7 @@ internal sealed class TlsSessionEntry
     }
     public static string v(byte[] data)
     {
-        string text = (string)Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.ProcessAll(data, true));
+        string text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.ProcessAll(data, true));
         return text;
     }
     /// <summary>

@@ -39,7 +39,7 @@ namespace kwo170n
 
 		public static ValueTreeNode m(object value,ColumnDescription column)
 		{
-			return (ValueTreeNode)(new ValueTreeNode(value, column));
+			return (new ValueTreeNode(value, column));
 		}
 
 		public static ValueTreeNode O(string name)
@@ -75,7 +75,7 @@ namespace kwo170n
 		/// </summary>
 		public virtual int Uj()
 		{
-			return (int)Q.h();
+			return Q.h();
 		}
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace kwo170n
 		/// </summary>
 		public virtual ValueTreeNode tV(int index)
 		{
-			return Q.Get(index) as ValueTreeNode;
+			return Q.Get(index);
 		}
 
 		/// <summary>
@@ -125,7 +125,7 @@ namespace kwo170n
 
 		public ColumnDescription g()
 		{
-			return (ColumnDescription)columnHolder.G;
+			return columnHolder.G;
 		}
 
 		/// <summary>
@@ -144,7 +144,7 @@ namespace kwo170n
 		protected internal void L(ValueTreeNode source)
 		{
 			t = source.t;
-			columnHolder.G = (ColumnDescription)source.columnHolder.G;
+			columnHolder.G = source.columnHolder.G;
 			kind = source.kind;
 			t = source.t;
 			Q = source.Q;

@@ -20,7 +20,7 @@ namespace kwo170n {
                 newOptions[i - 1] = args[i];
             }
 
-            return (string)flattenFormatter.Format(args[0], newOptions);
+            return flattenFormatter.Format(args[0], newOptions);
         }
 
         public string Iq() {

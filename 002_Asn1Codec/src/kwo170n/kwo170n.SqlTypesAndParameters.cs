@@ -378,7 +378,7 @@ namespace kwo170n
 
 			if (data.l != null)
 			{
-				a it = (a)data.l.k();
+				a it = data.l.k();
 				while (it.l())
 				{
 					someNames.Add((String)it.A());
@@ -728,7 +728,7 @@ namespace kwo170n
 		/// </summary>
 		public void AddAll(OptionSet specs)
 		{
-			a it = (a)specs.entries.c();
+			a it = specs.entries.c();
 			while (it.l())
 			{
 				OptionKey key = (OptionKey)it.A();
@@ -806,7 +806,7 @@ namespace kwo170n
 			this.properties	= new nk();
 			if (properties != null)
 			{
-				a it = (a)properties.k();
+				a it = properties.k();
 				while (it.l())
 				{
 					var key = (String)it.A();
@@ -870,7 +870,7 @@ namespace kwo170n
 		public nk GetAllProperties()
 		{
 			nk listAll = new nk();
-			a it = (a)this.properties.k();
+			a it = this.properties.k();
 			while (it.l())
 			{
 				String k = (string)it.A();
@@ -900,7 +900,7 @@ namespace kwo170n
 
 			if (properties != null)
 			{
-				a it = (a)properties.k();
+				a it = properties.k();
 				while (it.l())
 				{
 					someNames.Add((String)it.A());
@@ -1141,7 +1141,7 @@ namespace kwo170n
 			this.properties				= new nk();
 			if (h != null)
 			{
-				a it = (a)h.k();
+				a it = h.k();
 				while (it.l())
 				{
 					String key = (string)it.A();
@@ -1171,7 +1171,7 @@ namespace kwo170n
 		public nk GetAllProperties()
 		{
 			nk answ = new nk();
-			a it = (a)properties.k();
+			a it = properties.k();
 
 			while (it.l())
 			{
@@ -1201,7 +1201,7 @@ namespace kwo170n
 			ng<String> names = new ng<string>();
 			if (properties != null)
 			{
-				a it = (a)properties.k();
+				a it = properties.k();
 				while (it.l())
 				{
 					names.Add((String)it.A());
