@@ -910,8 +910,7 @@ namespace Asn1Codec
 		/// </summary>
 		public override string ToXmlString(bool includePrivateParameters)
 		{
-			string xml = "";
-			return xml;
+			return "";
 		}
 
 

@@ -53,14 +53,12 @@ namespace Asn1Codec
 
         public virtual byte[] GetTag()
         {
-            var tmp = Tag;
-            return tmp;
+            return Tag;
         }
 
         public virtual int GetTagSize()
         {
-            var tmp = E;
-            return tmp;
+            return E;
         }
 
         public virtual void SetTagSize(int size)

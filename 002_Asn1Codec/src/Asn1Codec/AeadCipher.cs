@@ -34,8 +34,7 @@ namespace Asn1Codec {
         }
         
         public virtual byte[] GetAssociatedData() {
-            object obj = this.AssociatedData;
-            return ((byte[])obj);
+            return this.AssociatedData;
         }
         
         public virtual void SetNonce(byte[] array) {
@@ -44,8 +43,7 @@ namespace Asn1Codec {
         }
         
         public virtual byte[] GetNonce() {
-            Array array = Nonce;
-            return ((byte[])array);
+            return Nonce;
         }
         
         public virtual int GetTagLength() {
@@ -109,18 +107,15 @@ namespace Asn1Codec {
         }
         
         public IBlockTransform NewEncryptor(byte[] array, byte[] array2, byte[] array3) {
-            IDisposable disposable = CreateAeadEncryptor(array, array2, array3);
-            return ((IBlockTransform)disposable);
+            return CreateAeadEncryptor(array, array2, array3);
         }
         
         public IBlockTransform NewDecryptor(byte[] array, byte[] array2, byte[] array3) {
-            object obj = CreateAeadDecryptor(array, array2, array3, Nonce);
-            return ((IBlockTransform)obj);
+            return CreateAeadDecryptor(array, array2, array3, Nonce);
         }
         
         public static AeadCipher CreateAesGcm() {
-            object obj = CreateByName("AES-GCM");
-            return (obj as AeadCipher);
+            return CreateByName("AES-GCM");
         }
         
         public static AeadCipher CreateByName(string text) {

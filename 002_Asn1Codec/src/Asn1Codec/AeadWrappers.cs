@@ -52,6 +52,6 @@ namespace Asn1Codec
         { Counter = q; }
 
         public long ReadPadding()
-        { long u = Counter; return u; }
+        { return Counter; }
     }
 }

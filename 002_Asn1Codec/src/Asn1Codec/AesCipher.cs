@@ -44,8 +44,7 @@ namespace Asn1Codec
 
 		public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIv)
 		{
-			ICryptoTransform encryptor = new EncryptorAes(rgbKey, rgbIv, ModeValue, PaddingValue, BlockSizeValue/8);
-			return encryptor;
+			return new EncryptorAes(rgbKey, rgbIv, ModeValue, PaddingValue, BlockSizeValue/8);
 		}
 	}
 }

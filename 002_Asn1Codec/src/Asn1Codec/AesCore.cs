@@ -163,11 +163,10 @@ namespace Asn1Codec
         // Gets the UInt32 from the concatenated four bytes 
         private static uint ReadUInt32(byte[] buffer, int offset)
         {
-            uint result = (((uint)(buffer[offset]) << 24) & 0xFF000000) |
+            return (((uint)(buffer[offset]) << 24) & 0xFF000000) |
                     (((uint)(buffer[offset + 1]) << 16) & 0x00FF0000) |
                     (((uint)(buffer[offset + 2]) << 8) & 0x0000FF00) |
                     ((uint)(buffer[offset + 3]) & 0x000000FF);
-            return result;
         }
         // Puts the UInt32 into four bytes in big endian manner.
         // The parameter value is the unsigned integer.

@@ -37,10 +37,9 @@ namespace Asn1Codec
             /// </summary>
             public virtual LongValue GetState(IRow source, int index, bool flag)
             {
-                Object value_ = (source.Count <= index
+                return (source.Count <= index
                         ? new LongValue(null)
                         : (LongValue)source.Get(index));
-                return value_ as LongValue;
             }
 
             /// <summary>
@@ -74,10 +73,9 @@ namespace Asn1Codec
 
             public virtual int GetDataType()
             {
-                int value_ = (columnInfo == null
+                return (columnInfo == null
                     ? -99
                     : columnInfo.GetDataType());
-                return value_;
             }
 
             public void SetCurrent(IRow source, int index, bool flag)
@@ -179,14 +177,12 @@ namespace Asn1Codec
             }
             protected virtual long GetDivisor(LongValue state)
             {
-                long value_ = state.ReadCount();
-                return value_;
+                return state.ReadCount();
             }
 
             protected virtual Object ConvertResult(IValue result)
             {
-                Object value_ = result.GetValue();
-                return value_;
+                return result.GetValue();
             }
 
             /// <summary>
@@ -242,10 +238,9 @@ namespace Asn1Codec
             /// </summary>
             public override LongValue GetState(IRow source, int index, bool flag)
             {
-                Object value = source.Count <= index
+                return source.Count <= index
                              ? new SignatureCheck(null)
                              : (LongValue)source.Get(index);
-                return (LongValue)value;
             }
 
             public PopulationVarianceAccumulator(EvdeFen.Sql.ColumnInfo info) : base(info)
@@ -325,8 +320,7 @@ namespace Asn1Codec
 
             protected override Object ConvertResult(IValue result)
             {
-                Object value = result.GetValue();
-                return value;
+                return result.GetValue();
             }
         }
 
@@ -341,8 +335,7 @@ namespace Asn1Codec
             /// </summary>
             protected override long GetDivisor(LongValue state)
             {
-                long value_ = state.ReadCount() - 1;
-                return value_;
+                return state.ReadCount() - 1;
             }
         }
 
@@ -381,8 +374,7 @@ namespace Asn1Codec
             protected override object ConvertResult(IValue result)
             {
                 Decimal variance = (decimal)result.GetValue();
-                object value_ = (Decimal)Math.Sqrt((Double)variance);
-                return value_;
+                return (Decimal)Math.Sqrt((Double)variance);
             }
         }
 
@@ -400,8 +392,7 @@ namespace Asn1Codec
             /// </summary>
             protected virtual object GetCountValue(LongValue counter)
             {
-                object value_ = (int)counter.ReadCount();
-                return value_;
+                return (int)counter.ReadCount();
 
             }
 
@@ -412,10 +403,9 @@ namespace Asn1Codec
             public override LongValue GetState(IRow source, int index, bool flag)
             {
                 this.state.IsEnabled = flag;
-                Object value_ = (source.Count <= index
+                return (source.Count <= index
                         ? new LongValue((object)0)
                         : (LongValue)source.Get(index));
-                return value_ as LongValue;
             }
 
             public override IValue Accumulate(LongValue counter, IValue newValue)
@@ -444,8 +434,7 @@ namespace Asn1Codec
         {
             protected override object GetCountValue(LongValue counter)
             {
-                object value_ = counter.ReadCount();
-                return value_;
+                return counter.ReadCount();
             }
 
             public override int GetDataType()
@@ -600,15 +589,13 @@ namespace Asn1Codec
             object argument = (this.hasStarArgument
                         ? Constant.PositiveOne
                         : Operand.Exec(source));
-            Object value_ = accumulator.AddValue((IValue)argument);
-            return (IValue)value_;
+            return accumulator.AddValue((IValue)argument);
         }
 
         public override IValue Finalize(
             IRow target)
         {
-            Object value_ = accumulator.GetResult(target);
-            return (IValue)value_;
+            return accumulator.GetResult(target);
         }
 
         /// <summary>
@@ -658,46 +645,39 @@ namespace Asn1Codec
 
         public override int GetHashCode()
         {
-            int value_ = base.GetHashCode();
-            return value_;
+            return base.GetHashCode();
         }
 
         public override bool IsStaticValue()
         {
-            bool value_ = this.Operand != null
+            return this.Operand != null
                 && this.Operand.IsStaticValue();
-            return value_;
         }
 
         public override bool IsCriteria()
         {
-            bool value_ = false;
-            return value_;
+            return false;
         }
 
         public override bool IsAggregatable()
         {
-            bool value_ = true;
-            return value_;
+            return true;
         }
 
         public override String TargetRecordset()
         {
-            Object value_ = Operand.TargetRecordset();
-            return value_ as String;
+            return Operand.TargetRecordset();
         }
 
         public bool IsAvg()
         {
-            bool value_ = accumulator != null && accumulator is AverageAccumulator;
-            return value_;
+            return accumulator != null && accumulator is AverageAccumulator;
         }
 
         public bool IsCount()
         {
-            bool value_ = Utilities.EqualsIgnoreCase__(
+            return Utilities.EqualsIgnoreCase__(
                 Name(), "COUNT");
-            return value_;
         }
 
         public override String TargetName()
@@ -711,8 +691,7 @@ namespace Asn1Codec
 
         public override int GetTargetPosition()
         {
-            int value_ = TargetPosition;
-            return value_;
+            return TargetPosition;
         }
 
         public override void SetTargetPosition(int value_)
@@ -722,8 +701,7 @@ namespace Asn1Codec
 
         public override int GetTargetRank()
         {
-            int value_ = aggregateState.K;
-            return value_;
+            return aggregateState.K;
         }
 
         public override void SetTargetRank(int value_)
@@ -797,20 +775,17 @@ namespace Asn1Codec
 
         public bool IsPseudoSrc()
         {
-            bool value_ = false;
-            return value_;
+            return false;
         }
 
         public bool IsServerFunc()
         {
-            bool value_ = false;
-            return value_;
+            return false;
         }
 
         public IRow GetAggregateContext()
         {
-            Object value_ = aggregateState.m;
-            return value_ as IRow;
+            return aggregateState.m;
         }
     }
 }

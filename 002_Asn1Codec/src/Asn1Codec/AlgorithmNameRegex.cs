@@ -69,8 +69,7 @@ namespace Asn1Codec
 
 		public bool IsMatch(string input)
 		{
-			bool result = MelmeTro.includes.footer_rst.MatchPattern<string, string>(input, this.holder.Pattern, this.holder.Options, 440, 425);
-			return result;
+			return MelmeTro.includes.footer_rst.MatchPattern<string, string>(input, this.holder.Pattern, this.holder.Options, 440, 425);
 		}
 
 		public AsnNode Match(string input)

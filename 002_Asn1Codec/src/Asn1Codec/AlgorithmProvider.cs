@@ -62,13 +62,11 @@ namespace Asn1Codec {
 		}
 
 		public override IList GetAsymmetricNames() {
-			var names = (IList) InvokeByName(provider, "getAsymmetricAlgorithms", null);
-			return names;
+			return (IList) InvokeByName(provider, "getAsymmetricAlgorithms", null);
 		}
 
 		public override IList GetHashNames() {
-			var names = (IList) InvokeByName(provider, "getHashAlgorithms", null);
-			return names;
+			return (IList) InvokeByName(provider, "getHashAlgorithms", null);
 		}
 
 		public override IList GetFallbackHashNames() {
@@ -82,28 +80,23 @@ namespace Asn1Codec {
 		}
 
 		public override IList GetKeyedHashNames() {
-			var names = (IList) InvokeByName(provider, "getKeyedHashAlgorithms", null);
-			return names;
+			return (IList) InvokeByName(provider, "getKeyedHashAlgorithms", null);
 		}
 
 		public override IList GetRandomNames() {
-			var names = (IList) InvokeByName(provider, "getRandomNumberGenerators", null);
-			return names;
+			return (IList) InvokeByName(provider, "getRandomNumberGenerators", null);
 		}
 
 		public override IList GetSymmetricNames() {
-			var names = (IList) InvokeByName(provider, "getSymmetricAlgorithms", null);
-			return names;
+			return (IList) InvokeByName(provider, "getSymmetricAlgorithms", null);
 		}
 
 		public override AsymmetricAlgorithm CreateAsymmetricAlgorithm(string name) {
-			var algorithm = (AsymmetricAlgorithm) CreateByName(provider, "getAsymmetricAlgorithm", name, "asymmetric algorithm");
-			return algorithm;
+			return (AsymmetricAlgorithm) CreateByName(provider, "getAsymmetricAlgorithm", name, "asymmetric algorithm");
 		}
 
 		public override HashAlgorithm CreateHashAlgorithm(string name) {
-			var algorithm = (HashAlgorithm) CreateByName(provider, "getHashAlgorithm", name, "hash algorithm");
-			return algorithm;
+			return (HashAlgorithm) CreateByName(provider, "getHashAlgorithm", name, "hash algorithm");
 		}
 
 		public override HashAlgorithm CreateDefaultHashAlgorithm(string name) {
@@ -117,23 +110,19 @@ namespace Asn1Codec {
 		}
 
 		public override KeyedHashAlgorithm CreateKeyedHashAlgorithm(string name) {
-			var algorithm = (KeyedHashAlgorithm) CreateByName(provider, "getKeyedHashAlgorithm", name, "keyed hash algorithm");
-			return algorithm;
+			return (KeyedHashAlgorithm) CreateByName(provider, "getKeyedHashAlgorithm", name, "keyed hash algorithm");
 		}
 
 		public override RandomNumberGenerator CreateRandomNumberGenerator(string name) {
-			var generator = (RandomNumberGenerator) CreateByName(provider, "getRandomNumberGenerator", name, "random number generator");
-			return generator;
+			return (RandomNumberGenerator) CreateByName(provider, "getRandomNumberGenerator", name, "random number generator");
 		}
 
 		public override SymmetricAlgorithm CreateSymmetricAlgorithm(string name) {
-			var algorithm = (SymmetricAlgorithm) CreateByName(provider, "getSymmetricAlgorithm", name, "symmetric algorithm");
-			return algorithm;
+			return (SymmetricAlgorithm) CreateByName(provider, "getSymmetricAlgorithm", name, "symmetric algorithm");
 		}
 
 		internal static DateTime ParseDate<T0>(T0 value, short k, int n) where T0 : class {
-			var result = DateTime.Parse((string) (object) value);
-			return result;
+			return DateTime.Parse((string) (object) value);
 		}
 	}
 }

@@ -121,8 +121,7 @@ public const int UnknownServerErrorCode=500;
  /// </summary>
  private static ApiExceptionFactory sInstance=new ApiExceptionFactory();
  public static String FormatMessage(String msgStr, params Object[] parameters) {
-  String val=LocalizationContext.GetLocalizedMessage(sInstance, msgStr, parameters);
-  return val;
+  return LocalizationContext.GetLocalizedMessage(sInstance, msgStr, parameters);
  }
  /// <summary>
  /// The message is "code text--detail", for example code 300 with detail "x" gives "Cannot read a

@@ -14,8 +14,7 @@ namespace Asn1Codec {
                 sqlEngine = SqlValueConverter.CreateFromConnection((EvdeFen.Sql.IDataConnection)this);
                 sqlEngine.SetCulture(formatSettings.GetCulture());
             }
-            SqlValueConverter engine = sqlEngine;
-            return engine;
+            return sqlEngine;
         }
 
         public SqlValueConverter GetSqlDialect() {
@@ -23,8 +22,7 @@ namespace Asn1Codec {
                 context.FourthOption = SqlValueConverter.CreateFromConfig((EvdeFen.Sql.IDataConnection)this);
                 context.FourthOption.SetCulture(formatSettings.GetFormatProvider());
             }
-            SqlValueConverter dialect = context.FourthOption;
-            return dialect;
+            return context.FourthOption;
         }
     }
 }

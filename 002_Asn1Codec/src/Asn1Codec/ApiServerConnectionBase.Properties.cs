@@ -58,8 +58,7 @@ namespace Asn1Codec {
         }
 
         public string GetConnectionId() {
-            string id = connectionId;
-            return id;
+            return connectionId;
         }
     }
 }

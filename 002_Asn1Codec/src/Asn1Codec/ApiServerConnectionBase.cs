@@ -70,13 +70,11 @@ namespace Asn1Codec {
             }
 
             public override EvdeFen.Sql.TableInfo[] GetTables(string catalog, string schema, string table) {
-                EvdeFen.Sql.TableInfo[] tables = FilterTablesOrViews(catalog, schema, table, CacheObjectKind.n);
-                return tables;
+                return FilterTablesOrViews(catalog, schema, table, CacheObjectKind.n);
             }
 
             public override EvdeFen.Sql.TableInfo[] GetViews(string catalog, string schema, string table) {
-                EvdeFen.Sql.TableInfo[] views = FilterTablesOrViews(catalog, schema, table, CacheObjectKind.v);
-                return views;
+                return FilterTablesOrViews(catalog, schema, table, CacheObjectKind.v);
             }
 
             /// <summary>
@@ -311,8 +309,7 @@ namespace Asn1Codec {
         /// Whether the connection is open.
         /// </summary>
         public bool IsConnected() {
-            bool connected = isOpen;
-            return connected;
+            return isOpen;
         }
 
         protected internal void RemovePropertiesNotMatching(string prefix) {
@@ -853,8 +850,7 @@ namespace Asn1Codec {
         }
 
         public virtual EvdeFen.Sql.SpInfo[] GetProcedures(string catalog, string schema, string procedureName) {
-            EvdeFen.Sql.SpInfo[] procedures = QueryProcedures(catalog, schema, procedureName);
-            return procedures;
+            return QueryProcedures(catalog, schema, procedureName);
         }
 
         public virtual EvdeFen.Sql.SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedureName) {
@@ -922,28 +918,23 @@ namespace Asn1Codec {
         }
 
         public TableInfoCollection FindTables(string catalog, string schema, string table) {
-            TableInfoCollection tables = FilterTableSet(catalog, schema, table, CacheObjectKind.n, false);
-            return tables;
+            return FilterTableSet(catalog, schema, table, CacheObjectKind.n, false);
         }
 
         public TableInfoCollection FindTablesFiltered(string catalog, string schema, string table, bool includeHidden) {
-            TableInfoCollection tables = FilterTableSet(catalog, schema, table, CacheObjectKind.n, includeHidden);
-            return tables;
+            return FilterTableSet(catalog, schema, table, CacheObjectKind.n, includeHidden);
         }
 
         public TableInfoCollection FindViews(string catalog, string schema, string view) {
-            TableInfoCollection views = FilterTableSet(catalog, schema, view, CacheObjectKind.v, false);
-            return views;
+            return FilterTableSet(catalog, schema, view, CacheObjectKind.v, false);
         }
 
         public TableInfoCollection FindViewsFiltered(string catalog, string schema, string view, bool includeHidden) {
-            TableInfoCollection views = FilterTableSet(catalog, schema, view, CacheObjectKind.v, includeHidden);
-            return views;
+            return FilterTableSet(catalog, schema, view, CacheObjectKind.v, includeHidden);
         }
 
         public AuthResult FindProcedures(string catalog, string schema, string procedureName) {
-            AuthResult procedures = LoadProcedures(catalog, schema, procedureName, true);
-            return procedures;
+            return LoadProcedures(catalog, schema, procedureName, true);
         }
 
         public IParameterRows FindProcedureParameters(string catalog, string schema, string procedureName) {
@@ -970,8 +961,7 @@ namespace Asn1Codec {
         }
 
         public ColumnInfoCollection FindColumns(string catalog, string schema, string table) {
-            ColumnInfoCollection columns = FindColumnsFiltered(catalog, schema, table, true);
-            return columns;
+            return FindColumnsFiltered(catalog, schema, table, true);
         }
 
         public ColumnInfoCollection FindColumnsFiltered(string catalog, string schema, string table, bool includePseudoColumns) {
@@ -1104,8 +1094,7 @@ namespace Asn1Codec {
             else {
                 node = contextFactory.Acquire(provider, options);
             }
-            EvdeFen.Sql.IDataAccess dataAccess = (EvdeFen.Sql.IDataAccess)node;
-            return dataAccess;
+            return (EvdeFen.Sql.IDataAccess)node;
         }
 
         public TypedHashtable<string, ColumnInfoCollection> CollectStatementColumns(EvdeFen.Sql.SqlStatement statement) {
@@ -1121,8 +1110,7 @@ namespace Asn1Codec {
         }
 
         public ResultSetWrapper GetActiveSession() {
-            ResultSetWrapper session = activeSession;
-            return session;
+            return activeSession;
         }
 
         public void ClearActiveSession() {
@@ -1160,8 +1148,7 @@ namespace Asn1Codec {
         }
 
         public bool IsTracing() {
-            bool enabled = tracing;
-            return enabled;
+            return tracing;
         }
 
         public void SetMessageSink(ConnectionOptions3 sink) {
@@ -1264,8 +1251,7 @@ namespace Asn1Codec {
         }
 
         public FormatSettings GetSettings() {
-            FormatSettings settings = formatSettings;
-            return settings;
+            return formatSettings;
         }
 
         public virtual EvdeFen.Sql.IDataAccess GetDataAccess() {
@@ -1290,8 +1276,7 @@ namespace Asn1Codec {
             else {
                 options = EvdeFen.Sql.DataAccessOptions.Default;
             }
-            EvdeFen.Sql.IDataAccess dataAccess = CreateDataAccess(options);
-            return dataAccess;
+            return CreateDataAccess(options);
         }
 
         public EvdeFen.Sql.IDataAccess CreateDataAccess(EvdeFen.Sql.DataAccessOptions options) {
@@ -1338,8 +1323,7 @@ namespace Asn1Codec {
         }
 
         public EvdeFen.Sql.ILogger GetLogger() {
-            EvdeFen.Sql.ILogger current = logger;
-            return current;
+            return logger;
         }
 
         public void SetLogger(EvdeFen.Sql.ILogger newLogger) {
@@ -1351,8 +1335,7 @@ namespace Asn1Codec {
         }
 
         public EvdeFen.Sql.IFunction ResolveFunction(string name) {
-            object function = context.ThirdOption.ResolveFunction(name);
-            return (EvdeFen.Sql.IFunction)function;
+            return context.ThirdOption.ResolveFunction(name);
         }
 
         public EvdeFen.Sql.IQueryEvaluation GetQueryEvaluation() {
@@ -1365,8 +1348,7 @@ namespace Asn1Codec {
         }
 
         public ConnectionSettings2 GetUpdateLog() {
-            ConnectionSettings2 updateLog = context.FirstOption;
-            return updateLog;
+            return context.FirstOption;
         }
 
         public void SetUpdateLog(ConnectionSettings2 updateLog) {
@@ -1374,8 +1356,7 @@ namespace Asn1Codec {
         }
 
         internal SqlCacheManager GetSchemaCache() {
-            SqlCacheManager cache = cacheManager;
-            return cache;
+            return cacheManager;
         }
 
         internal EvdeFen.Sql.RebuildOptions GetRebuildOptions() {
@@ -1396,8 +1377,7 @@ namespace Asn1Codec {
             }
             catch (Exception) {
             }
-            int result = timeout;
-            return result;
+            return timeout;
         }
 
         public string ResolveFilePath(string path, bool checkFile) {
@@ -1429,8 +1409,7 @@ namespace Asn1Codec {
         public string GetLocation() {
             string location = GetConnectionProperty("Location");
             location = ResolveLocationPath(location);
-            string result = location == null ? "" : location;
-            return result;
+            return location == null ? "" : location;
         }
 
         internal string GetSchemaPath() {
@@ -1487,13 +1466,11 @@ namespace Asn1Codec {
             catch (MelmeTro.MIRORELException) {
                 verbosity = 1;
             }
-            int result = verbosity;
-            return result;
+            return verbosity;
         }
 
         internal bool UsesUpperCaseIdentifiers() {
-            bool upperCase = GetConnectionBool("UpperCaseIdentifiers", false);
-            return upperCase;
+            return GetConnectionBool("UpperCaseIdentifiers", false);
         }
 
         internal int GetDefaultColumnSize() {
@@ -1502,8 +1479,7 @@ namespace Asn1Codec {
                 // The default column size is 2000 when none is set.
                 size = "2000";
             }
-            int result = ParameterBinder.UU(size);
-            return result;
+            return ParameterBinder.UU(size);
         }
 
         internal void LoadSettingsSections() {
@@ -1530,13 +1506,11 @@ namespace Asn1Codec {
         }
 
         internal string GetConnectionTag() {
-            string tag = context.ConnectionText;
-            return tag;
+            return context.ConnectionText;
         }
 
         public string GetConnectionString(bool cacheKeyOnly) {
-            string connectionString = BuildConnectionString(cacheKeyOnly, false);
-            return connectionString;
+            return BuildConnectionString(cacheKeyOnly, false);
         }
 
         public string BuildConnectionString(bool cacheKeyOnly, bool encodeValues) {
@@ -1587,13 +1561,11 @@ namespace Asn1Codec {
                 }
                 builder.Append(StringUtil.FM("{0}={1}", new string[] { key, value }));
             }
-            string result = builder.ToString();
-            return result;
+            return builder.ToString();
         }
 
         public string GetSettingsPath() {
-            string path = cacheManager.GetCacheFilePath();
-            return path;
+            return cacheManager.GetCacheFilePath();
         }
 
         public TableInfoCollection FindAllTables(string catalog, string schema, string table) {
@@ -1787,8 +1759,7 @@ namespace Asn1Codec {
             catch (Exception ex) {
                 throw new MelmeTro.MIRORELException("ConnectionException", MimeCodecException.GetExceptionText(ex));
             }
-            ColumnInfoCollection result = new ColumnInfoCollection(columns);
-            return result;
+            return new ColumnInfoCollection(columns);
         }
 
         internal AuthResult LoadProcedures(string catalog, string schema, string procedureName, bool logQuery) {
@@ -1832,16 +1803,14 @@ namespace Asn1Codec {
             catch (Exception ex) {
                 throw new MelmeTro.MIRORELException("ConnectionException", MimeCodecException.GetExceptionText(ex));
             }
-            IParameterRows rows = new IParameterRows(parameters);
-            return rows;
+            return new IParameterRows(parameters);
         }
 
         protected internal virtual EvdeFen.Sql.DbOption GetDbOption() {
             if (context.DbOption == null) {
                 context.DbOption = ConfigReader.i.Build();
             }
-            EvdeFen.Sql.DbOption option = context.DbOption;
-            return option;
+            return context.DbOption;
         }
 
         /// <summary>
@@ -2039,8 +2008,7 @@ namespace Asn1Codec {
 
         private System.Globalization.CultureInfo GetCurrentCulture() {
             string name = "Current";
-            IFormatProvider provider = SqlValueConverter.GetCultureFromName(name);
-            return provider as System.Globalization.CultureInfo;
+            return SqlValueConverter.GetCultureFromName(name);
         }
 
         private System.Globalization.CultureInfo GetConfiguredCulture() {
@@ -2048,13 +2016,11 @@ namespace Asn1Codec {
             if (string.IsNullOrEmpty(culture)) {
                 culture = ConfigReader.i.GetConfigAsString(EvdeFen.Sql.DbOptions.CultureName);
             }
-            object cultureInfo = SqlValueConverter.GetCultureFromLocale(culture);
-            return (System.Globalization.CultureInfo)cultureInfo;
+            return SqlValueConverter.GetCultureFromLocale(culture);
         }
 
         private string GetMaxLogFileSize() {
-            string size = GetConnectionProperty("maxlogfilesize");
-            return size;
+            return GetConnectionProperty("maxlogfilesize");
         }
 
         private void LoadRuntimeSettings() {
@@ -2197,8 +2163,7 @@ namespace Asn1Codec {
             if (UsesUpperCaseIdentifiers() && !string.IsNullOrEmpty(name)) {
                 name = MelmeTro.unauth_rst.NormalizeName<string>(name, 695, 737);
             }
-            string result = name;
-            return result;
+            return name;
         }
 
         private void ApplyCustomFunctionSetting() {
@@ -2722,8 +2687,7 @@ namespace Asn1Codec {
                     list.Add(p);
                 }
             }
-            ColumnInfoCollection result = new ColumnInfoCollection(list.ToArray());
-            return result;
+            return new ColumnInfoCollection(list.ToArray());
         }
 
         private static void SetCacheOption(ObjectHashtable options, string name, string value) {
@@ -2767,8 +2731,7 @@ namespace Asn1Codec {
         }
 
         private static string ResolveHomePath(string path) {
-            string resolved = null;
-            return resolved;
+            return null;
         }
     }
 }

@@ -841,8 +841,7 @@ namespace Asn1Codec
 				}
 				public byte[] CompressBytes(byte[] data)
 				{
-						byte[] array = this.CompressRange(data, 0, data.Length);
-						return array;
+						return this.CompressRange(data, 0, data.Length);
 				}
 				public byte[] CompressRange(byte[] data, int offset, int count)
 				{
@@ -890,8 +889,7 @@ namespace Asn1Codec
 				{
 					throw new OpmlException(ex);
 				}
-						byte[] result = this.output.ToArray();
-						return result;
+						return this.output.ToArray();
 				}
 				public byte[] DecompressBytes(byte[] data, int offset, int count)
 				{
@@ -905,8 +903,7 @@ namespace Asn1Codec
 						{
 								builder.AppendSegment(array, 0, num);
 						}
-						byte[] array2 = builder.ToArray();
-						return array2;
+						return builder.ToArray();
 				}
 				public void SetInput(byte[] data, int offset, int count)
 				{
@@ -1040,8 +1037,7 @@ namespace Asn1Codec
 				}
 				public override int Read(byte[] data)
 				{
-						int result = this.ReadBlock(data, 0, data.Length);
-						return result;
+						return this.ReadBlock(data, 0, data.Length);
 				}
 				public override int ReadBlock(byte[] data, int offset, int count)
 				{

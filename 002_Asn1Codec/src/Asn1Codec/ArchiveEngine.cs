@@ -179,8 +179,7 @@ namespace Asn1Codec
 		/// <param name="isDirectory">Whether the file is a directory.</param>
 		protected internal int GetFileFlags(FileNode diskfile, bool isDirectory)
 		{
-			int returnValue = (ComputeFileFlags(diskfile, isDirectory, true));
-			return returnValue;
+			return (ComputeFileFlags(diskfile, isDirectory, true));
 		}
 
 		/// <summary>
@@ -189,8 +188,7 @@ namespace Asn1Codec
 		/// <param name="diskfile">The file concerned.</param>
 		protected internal int ReadFileFlags(FileNode diskfile)
 		{
-			int returnValue = (ComputeFileFlags(diskfile, false, false));
-			return returnValue;
+			return (ComputeFileFlags(diskfile, false, false));
 		}
 
 		/// <summary>
@@ -258,8 +256,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool IsSecurityBypassed()
 		{
-			bool returnValue = this.WriteToFile;
-			return returnValue;
+			return this.WriteToFile;
 		}
 
 		/// <summary>
@@ -277,8 +274,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetFileHashAlgorithm()
         {
-            String returnValue = this.FileHashAlgorithm;
-            return returnValue;
+            return this.FileHashAlgorithm;
         }
 
 		/// <summary>
@@ -427,8 +423,7 @@ namespace Asn1Codec
 		/// <returns>The level of compression used by this object.</returns>
 		public int GetTimeout2()
 		{
-			int returnValue = (this.CompressionLevel);
-			return returnValue;
+			return (this.CompressionLevel);
 		}
 
 		/// <summary>
@@ -457,8 +452,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool GetQuiet()
 		{
-			bool returnValue = (Quiet);
-			return returnValue;
+			return (Quiet);
 		}
 
 		/// <summary>
@@ -489,8 +483,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool IsMasterThreadEnabled()
 		{
-			bool returnValue = (IsStreaming);
-			return returnValue;
+			return (IsStreaming);
 		}
 
 		/// <summary>
@@ -521,8 +514,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetArchivePath()
         {
-            IComparable returnValue = this.ArchivePath;
-            return (String)returnValue;
+            return this.ArchivePath;
         }
 
         /// <summary>
@@ -1135,8 +1127,7 @@ namespace Asn1Codec
 		/// <returns>The extracted file's path of the specified file.</returns>
 		protected internal string ToNativeSeparators(String file)
 		{
-			IComparable returnValue = ByteTransforms.DecodeString<String>(file, ForwardSlash, NativeSeparator, 17, '\u0017');
-			return (String)returnValue;
+			return ByteTransforms.DecodeString<String>(file, ForwardSlash, NativeSeparator, 17, '\u0017');
 		}
 
 		/// <summary>
@@ -1152,8 +1143,7 @@ namespace Asn1Codec
 			if (a != -1)
 				file = BufferHelper.Substring2(file, a + 1); // support ftp:// paths
 
-			IComparable returnValue = ByteTransforms.DecodeString<String>(file, NativeSeparator, ForwardSlash, 717, '\u02CB');
-			return (String)returnValue;
+			return ByteTransforms.DecodeString<String>(file, NativeSeparator, ForwardSlash, 717, '\u02CB');
 		}
 
 		/// <summary>
@@ -1219,8 +1209,7 @@ namespace Asn1Codec
         /// </summary>
         protected internal virtual bool SkipChecksum()
         {
-            bool returnValue = false;
-            return returnValue;
+            return false;
         }
 
 		/// <summary>

@@ -511,9 +511,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int ReadBytes(byte[] buffer, int count)
 		{
-			int read = ReadBlock(buffer, count, false);
-			
-			return read;
+			return ReadBlock(buffer, count, false);
 		}
 
 		/// <summary>
@@ -560,9 +558,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int ReadByte()
 		{
-			int value = ReadRawByte(false);
-			
-			return value;
+			return ReadRawByte(false);
 		}
 
 		/// <summary>

@@ -34,8 +34,7 @@ namespace Asn1Codec {
         throw new NoMoreElementsException();
       }
 
-      object ret = FileAttachment.GetListItem<ArrayList>(state.Items, state.Count++, 'ϓ', 950);
-      return ret;
+      return FileAttachment.GetListItem<ArrayList>(state.Items, state.Count++, 'ϓ', 950);
     }
 
     public virtual bool HasMoreElements() {
@@ -113,8 +112,7 @@ namespace Asn1Codec {
         }
       }
 
-      int result = position;
-      return result;
+      return position;
     }
 
     private int ScanToken(int start) {
@@ -133,8 +131,7 @@ namespace Asn1Codec {
         }
       }
 
-      int result = position;
-      return result;
+      return position;
     }
 
     internal bool HasMoreTokens() {
@@ -152,26 +149,22 @@ namespace Asn1Codec {
 
       int start = currentPosition;
       currentPosition = this.ScanToken(currentPosition);
-      string ret = Annotation.SliceText<string>(this.Source, start, currentPosition - start, 772, '͞');
-      return ret;
+      return Annotation.SliceText<string>(this.Source, start, currentPosition - start, 772, '͞');
     }
 
     internal string NextTokenWithDelimiters(string delimiters) {
       this.Delimiters = delimiters;
       ResetPending = true;
       this.SetMaxDelimiter();
-      string ret = NextToken();
-      return ret;
+      return NextToken();
     }
 
     public override bool HasMoreElements() {
-      bool ret = HasMoreTokens();
-      return ret;
+      return HasMoreTokens();
     }
 
     public override object NextElement() {
-      object ret = NextToken();
-      return ret;
+      return NextToken();
     }
 
     internal int CountTokens() {
@@ -187,8 +180,7 @@ namespace Asn1Codec {
         count++;
       }
 
-      int result = count;
-      return result;
+      return count;
     }
   }
 }

@@ -167,8 +167,7 @@ namespace Asn1Codec {
 	}
 	internal sealed class NullFeedProvider : ResponseWriter3 {
 		public FeedElement Parse(RequestContext c, HttpRequestWrapper d){
-			FeedElement p = null;
-			return p;
+			return null;
 		}
 	}
 	internal sealed partial class BreakOutsideLoopException : SourceSyntaxException {

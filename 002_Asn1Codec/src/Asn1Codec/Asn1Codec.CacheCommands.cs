@@ -841,10 +841,8 @@ namespace Asn1Codec
 
         try
         {
-          object fo = ((CacheDataAccess)database_connection).ExecuteQuery(
+          return ((CacheDataAccess)database_connection).ExecuteQuery(
             new SQLQuery(Parser, CommandType), Parameters, Behavior);
-
-          return fo as IResultSet;
 
         }
         catch (Exception ex)

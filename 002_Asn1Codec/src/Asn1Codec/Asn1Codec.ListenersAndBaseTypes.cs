@@ -778,23 +778,19 @@ namespace Asn1Codec {
 		}
 
 		public virtual bool GetCanReuseTransform() {
-			bool result=ato;
-			return result;
+			return ato;
 		}
 
 		public virtual bool GetCanTransformMultipleBlocks() {
-			bool result=atp;
-			return result;
+			return atp;
 		}
 
 		public virtual int GetBlockSize() {
-			int result=blockSize;
-			return result;
+			return blockSize;
 		}
 
 		public virtual int GetFeedbackSize() {
-			int result=feedbackSize;
-			return result;
+			return feedbackSize;
 		}
 
 		/// <summary>
@@ -811,29 +807,25 @@ namespace Asn1Codec {
 		/// </summary>
 		public virtual bool CanReuseTransform {
 			get {
-				bool result=GetCanReuseTransform();
-				return result;
+				return GetCanReuseTransform();
 			}
 		}
 
 		public virtual bool CanTransformMultipleBlocks {
 			get {
-				bool result=GetCanTransformMultipleBlocks();
-				return result;
+				return GetCanTransformMultipleBlocks();
 			}
 		}
 
 		public virtual int InputBlockSize {
 			get {
-				int result=GetBlockSize();
-				return result;
+				return GetBlockSize();
 			}
 		}
 
 		public virtual int OutputBlockSize {
 			get {
-				int result=GetFeedbackSize();
-				return result;
+				return GetFeedbackSize();
 			}
 		}
 
@@ -966,8 +958,7 @@ namespace Asn1Codec {
 				Clock.c(inputBuffer, inputOffset, lastBlockBuffer, bufferedCount, inputCount);
 				bufferedCount+=inputCount;
 			}
-			int result=processed;
-			return result;
+			return processed;
 		}
 	}
 }

@@ -327,12 +327,10 @@ namespace Asn1Codec
                 return result;
             }
             public override byte[] TransformFinalBlock(byte[] input, int inputOffset, int count) {
-                byte[] result = FinishEncryption(input, inputOffset, count);
-                return result;
+                return FinishEncryption(input, inputOffset, count);
             }
             public byte[] GetBlock() {
-                byte[] tag = F.ByteBuffer;
-                return tag;
+                return F.ByteBuffer;
             }
             /// <summary>
             /// Does nothing: the encryptor creates its own tag.
@@ -415,8 +413,7 @@ namespace Asn1Codec
                 return result;
             }
             public override byte[] TransformFinalBlock(byte[] input, int inputOffset, int count) {
-                byte[] result = FinishDecryption(input, inputOffset, count);
-                return result;
+                return FinishDecryption(input, inputOffset, count);
             }
             public byte[] GetBlock() {
                 return B;
@@ -522,12 +519,10 @@ namespace Asn1Codec
                 ats = H.Encrypt(ats);
             }
             public override byte[] TransformFinalBlock(byte[] input, int inputOffset, int count) {
-                byte[] result = H.ProcessBlock(input, inputOffset, count);
-                return result;
+                return H.ProcessBlock(input, inputOffset, count);
             }
             public byte[] GetBlock() {
-                byte[] tag = H.GetTag();
-                return tag;
+                return H.GetTag();
             }
             public void SetBlock(byte[] tag) {
                 // Setting a tag is only valid when decrypting.
@@ -554,12 +549,10 @@ namespace Asn1Codec
                 ats = b.Decrypt(ats);
             }
             public override byte[] TransformFinalBlock(byte[] input, int inputOffset, int count) {
-                byte[] result = b.ProcessBlock(input, inputOffset, count);
-                return result;
+                return b.ProcessBlock(input, inputOffset, count);
             }
             public byte[] GetBlock() {
-                byte[] tag = b.GetTag();
-                return tag;
+                return b.GetTag();
             }
             public void SetBlock(byte[] tag) {
                 b.SetTag(tag);

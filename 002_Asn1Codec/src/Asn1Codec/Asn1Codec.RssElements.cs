@@ -28,14 +28,12 @@ namespace Asn1Codec
 
         public bool IsAtMost(int value)
         {
-            bool flag = value <= this.maximum.Value;
-            return flag;
+            return value <= this.maximum.Value;
         }
 
         public bool IsAtLeast(int value)
         {
-            bool flag = value >= this.minimum;
-            return flag;
+            return value >= this.minimum;
         }
 
         internal sealed class StringPair
@@ -333,8 +331,7 @@ namespace Asn1Codec
 
         public new int IsEmpty()
         {
-            int num = this.Level;
-            return num;
+            return this.Level;
         }
 
         public void SetLevel(int value)
@@ -426,8 +423,7 @@ namespace Asn1Codec
 
         public override object Clone()
         {
-            object obj2 = base.Clone();
-            return obj2;
+            return base.Clone();
         }
     }
 
@@ -492,32 +488,27 @@ namespace Asn1Codec
 
         public string GetCategory()
         {
-            string str = this.GetValueByPath("category");
-            return str;
+            return this.GetValueByPath("category");
         }
 
         public string GetCategoryDomain()
         {
-            string str = this.GetValueByPath("category@domain");
-            return str;
+            return this.GetValueByPath("category@domain");
         }
 
         public string GetCopyright()
         {
-            string str = this.GetValueByPath("copyright");
-            return str;
+            return this.GetValueByPath("copyright");
         }
 
         public string GetDescription()
         {
-            string str = this.GetValueByPath("description");
-            return str;
+            return this.GetValueByPath("description");
         }
 
         public string GetDocs()
         {
-            string str = this.GetValueByPath("docs");
-            return str;
+            return this.GetValueByPath("docs");
         }
 
         /// <summary>
@@ -525,20 +516,17 @@ namespace Asn1Codec
         /// </summary>
         public new string GetName()
         {
-            string str = this.GetValueByPath("generator");
-            return str;
+            return this.GetValueByPath("generator");
         }
 
         public string GetImageDescription()
         {
-            string str = this.GetValueByPath("image/description");
-            return str;
+            return this.GetValueByPath("image/description");
         }
 
         public string GetImageHeight()
         {
-            string str = this.GetValueByPath("image/height");
-            return str;
+            return this.GetValueByPath("image/height");
         }
 
         /// <summary>
@@ -546,20 +534,17 @@ namespace Asn1Codec
         /// </summary>
         public new string GetLastItem()
         {
-            string str = this.GetValueByPath("image/link");
-            return str;
+            return this.GetValueByPath("image/link");
         }
 
         public string GetImageTitle()
         {
-            string str = this.GetValueByPath("image/title");
-            return str;
+            return this.GetValueByPath("image/title");
         }
 
         public string GetImageUrl()
         {
-            string str = this.GetValueByPath("image/url");
-            return str;
+            return this.GetValueByPath("image/url");
         }
 
         /// <summary>
@@ -567,92 +552,77 @@ namespace Asn1Codec
         /// </summary>
         public new string ToXmlString()
         {
-            string str = this.GetValueByPath("image/width");
-            return str;
+            return this.GetValueByPath("image/width");
         }
 
         public string GetLanguage()
         {
-            string str = this.GetValueByPath("language");
-            return str;
+            return this.GetValueByPath("language");
         }
 
         public string GetLastBuildDate()
         {
-            string str = this.GetValueByPath("lastBuildDate");
-            return str;
+            return this.GetValueByPath("lastBuildDate");
         }
 
         public string GetLink()
         {
-            string str = this.GetValueByPath("link");
-            return str;
+            return this.GetValueByPath("link");
         }
 
         public string GetManagingEditor()
         {
-            string str = this.GetValueByPath("managingEditor");
-            return str;
+            return this.GetValueByPath("managingEditor");
         }
 
         public string GetPubDate()
         {
-            string str = this.GetValueByPath("pubDate");
-            return str;
+            return this.GetValueByPath("pubDate");
         }
 
         public string GetSkipDays()
         {
-            string str = this.GetValueByPath("skipDays");
-            return str;
+            return this.GetValueByPath("skipDays");
         }
 
         public string GetSkipHours()
         {
-            string str = this.GetValueByPath("skipHours");
-            return str;
+            return this.GetValueByPath("skipHours");
         }
 
         public string GetTextInputDescription()
         {
-            string str = this.GetValueByPath("textInput/description");
-            return str;
+            return this.GetValueByPath("textInput/description");
         }
 
         public string GetTextInputLink()
         {
-            string str = this.GetValueByPath("textInput/link");
-            return str;
+            return this.GetValueByPath("textInput/link");
         }
 
         public string GetTextInputName()
         {
-            string str = this.GetValueByPath("textInput/name");
-            return str;
+            return this.GetValueByPath("textInput/name");
         }
 
         public string GetTextInputTitle()
         {
-            string str = this.GetValueByPath("textInput/title");
-            return str;
+            return this.GetValueByPath("textInput/title");
         }
 
         public string GetTitle()
         {
-            string str = this.GetValueByPath("title");
-            return str;
+            return this.GetValueByPath("title");
         }
 
         public string GetTtl()
         {
-            string str = this.GetValueByPath("ttl");
-            return str;
+            return this.GetValueByPath("ttl");
         }
 
         public string GetWebMaster()
         {
-            string str = this.GetValueByPath("webMaster");
-            return str;
+            return this.GetValueByPath("webMaster");
         }
 
         public void SetCategory(string value)
@@ -956,8 +926,7 @@ namespace Asn1Codec
                 this.WriteTo(output);
                 this.Text = output.ToText();
             }
-            string str = this.Text;
-            return str;
+            return this.Text;
         }
 
         /// <summary>
@@ -988,26 +957,22 @@ namespace Asn1Codec
 
         public string GetAuthor()
         {
-            string str = this.GetValueByPath("author");
-            return str;
+            return this.GetValueByPath("author");
         }
 
         public string GetCategory()
         {
-            string str = this.GetValueByPath("category");
-            return str;
+            return this.GetValueByPath("category");
         }
 
         public string GetCategoryDomain()
         {
-            string str = this.GetValueByPath("category@domain");
-            return str;
+            return this.GetValueByPath("category@domain");
         }
 
         public string GetComments()
         {
-            string str = this.GetValueByPath("comments");
-            return str;
+            return this.GetValueByPath("comments");
         }
 
         /// <summary>
@@ -1015,32 +980,27 @@ namespace Asn1Codec
         /// </summary>
         public new string ToXmlString()
         {
-            string str = this.GetValueByPath("description");
-            return str;
+            return this.GetValueByPath("description");
         }
 
         public string GetEnclosureLength()
         {
-            string str = this.GetValueByPath("enclosure@length");
-            return str;
+            return this.GetValueByPath("enclosure@length");
         }
 
         public string GetEnclosureType()
         {
-            string str = this.GetValueByPath("enclosure@type");
-            return str;
+            return this.GetValueByPath("enclosure@type");
         }
 
         public string GetEnclosureUrl()
         {
-            string str = this.GetValueByPath("enclosure@url");
-            return str;
+            return this.GetValueByPath("enclosure@url");
         }
 
         public string GetGuid()
         {
-            string str = this.GetValueByPath("guid");
-            return str;
+            return this.GetValueByPath("guid");
         }
 
         /// <summary>
@@ -1063,32 +1023,27 @@ namespace Asn1Codec
         /// </summary>
         public new string GetContent()
         {
-            string str = this.GetValueByPath("link");
-            return str;
+            return this.GetValueByPath("link");
         }
 
         public string GetPubDate()
         {
-            string str = this.GetValueByPath("pubDate");
-            return str;
+            return this.GetValueByPath("pubDate");
         }
 
         public string GetSource()
         {
-            string str = this.GetValueByPath("source");
-            return str;
+            return this.GetValueByPath("source");
         }
 
         public string GetSourceUrl()
         {
-            string str = this.GetValueByPath("source@url");
-            return str;
+            return this.GetValueByPath("source@url");
         }
 
         public string GetTitle()
         {
-            string str = this.GetValueByPath("title");
-            return str;
+            return this.GetValueByPath("title");
         }
 
         /// <summary>

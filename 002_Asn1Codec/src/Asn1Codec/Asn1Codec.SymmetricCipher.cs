@@ -225,10 +225,7 @@ namespace Asn1Codec
 		
 		{
 
-            string io = parameters.ExtraBitsValue.GetTimeout2();
-            
-
-			return io;
+            return parameters.ExtraBitsValue.GetTimeout2();
 		}
 
 		/// <summary>
@@ -257,9 +254,7 @@ namespace Asn1Codec
 		
 		{
 
-			byte[] result = parameters.ExtraBitsValue.GetKeyMaterial();
-
-			return result;
+			return parameters.ExtraBitsValue.GetKeyMaterial();
 		}
 
 		public void SetKey(byte[] value)
@@ -597,8 +592,7 @@ namespace Asn1Codec
 		public byte[] EncryptBytes(byte[] input, bool final)
 		{
 			try {
-				byte[ ] result = parameters.ExtraBitsValue.EncryptBytes(input, final);
-				return result; 
+				return parameters.ExtraBitsValue.EncryptBytes(input, final); 
 			}
 			catch(OpmlException ex){
 				throw new CryptoWrapperException(ex);

@@ -94,8 +94,7 @@ namespace Asn1Codec {
     }
 
     public string GetKey() {
-      System.IComparable<string> retval = state.F.GetEmptyText();
-      return (string)retval;
+      return state.F.GetEmptyText();
     }
 
     public void SetKey(string value) {
@@ -110,8 +109,7 @@ namespace Asn1Codec {
     /// IsBusy and SetReadOnly both map to the parser's FlushOnEOL setting.
     /// </summary>
     public bool IsBusy() {
-      bool retval = state.F.GetPreserveFlag();
-      return retval;
+      return state.F.GetPreserveFlag();
     }
 
     public void SetReadOnly(bool value) {
@@ -126,8 +124,7 @@ namespace Asn1Codec {
     /// Items in the namespace list are cast to NameValueAttribute by the accessors below.
     /// </summary>
     public int GetListCount() {
-      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetNamespaceList(), 'Ƣ', 'Ǎ');
-      return retval;
+      return ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetNamespaceList(), 'Ƣ', 'Ǎ');
     }
 
     /// <summary>
@@ -135,8 +132,7 @@ namespace Asn1Codec {
     /// SetListValue address its namespace URI.
     /// </summary>
     public string GetListItem(int index) {
-      object retval = ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ä', 129)).GetProductLabel();
-      return (string)retval;
+      return ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ä', 129)).GetProductLabel();
     }
 
     public void SetListItem(int index, string value) {
@@ -148,8 +144,7 @@ namespace Asn1Codec {
     }
 
     public string GetListKey(int index) {
-      System.IComparable retval = ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ʑ', 756)).GetValue();
-      return (string)retval;
+      return ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetNamespaceList(), index, 'ʑ', 756)).GetValue();
     }
 
     public void SetListValue(int index, string value) {
@@ -161,16 +156,14 @@ namespace Asn1Codec {
     }
 
     public int GetSize() {
-      int retval = state.F.GetPosition();
-      return retval;
+      return state.F.GetPosition();
     }
 
     /// <summary>
     /// IsDirty and SetCompact both map to the parser's Validate setting.
     /// </summary>
     public bool IsDirty() {
-      bool retval = state.F.GetDocumentFlag();
-      return retval;
+      return state.F.GetDocumentFlag();
     }
 
     public void SetCompact(bool value) {
@@ -186,28 +179,23 @@ namespace Asn1Codec {
     /// namespace, prefix and value.
     /// </summary>
     public int GetAltCount() {
-      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetCurrentNodes(), 'Ø', '·');
-      return retval;
+      return ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetCurrentNodes(), 'Ø', '·');
     }
 
     public string GetAltItem(int index) {
-      System.Collections.Generic.IEnumerable<char> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, '`', 5)).GetKey();
-      return (string)retval;
+      return ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, '`', 5)).GetKey();
     }
 
     public string GetAltKey(int index) {
-      System.IEquatable<string> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, 'έ', 968)).GetCategory();
-      return (string)retval;
+      return ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, 'έ', 968)).GetCategory();
     }
 
     public string GetAltValue(int index) {
-      System.IEquatable<string> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, 'Ǩ', 397)).GetOperatingSystemMajor();
-      return (string)retval;
+      return ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, 'Ǩ', 397)).GetOperatingSystemMajor();
     }
 
     public string GetAltText(int index) {
-      System.Collections.IEnumerable retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, 'μ', 985)).GetValue();
-      return (string)retval;
+      return ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetCurrentNodes(), index, 'μ', 985)).GetValue();
     }
 
     /// <summary>
@@ -215,48 +203,39 @@ namespace Asn1Codec {
     /// prefix and text.
     /// </summary>
     public int GetFrameCount() {
-      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetChildNodes(), 'ǹ', 'Ɩ');
-      return retval;
+      return ColumnVisitor.CountItems<System.Collections.ArrayList>(state.F.GetChildNodes(), 'ǹ', 'Ɩ');
     }
 
     public string GetFrameName(int index) {
-      System.IComparable<string> retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'Ǿ', 411)).GetDotNetVersionLabel();
-      return (string)retval;
+      return ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'Ǿ', 411)).GetDotNetVersionLabel();
     }
 
     public string GetFrameLabel(int index) {
-      System.IConvertible retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, '\u0098', 253)).GetNamespaceValue();
-      return (string)retval;
+      return ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, '\u0098', 253)).GetNamespaceValue();
     }
 
     public string GetFrameData(int index) {
-      System.ICloneable retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'į', 330)).GetNamespaceUri();
-      return (string)retval;
+      return ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'į', 330)).GetNamespaceUri();
     }
 
     public string GetFrameToken(int index) {
-      System.ICloneable retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'ț', 638)).textBuffer.ToString();
-      return (string)retval;
+      return ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.F.GetChildNodes(), index, 'ț', 638)).textBuffer.ToString();
     }
 
     public string GetRoot() {
-      object retval = state.F.GetNodeValueText();
-      return (string)retval;
+      return state.F.GetNodeValueText();
     }
 
     public string GetParent() {
-      System.IComparable retval = state.F.GetNodeData();
-      return (string)retval;
+      return state.F.GetNodeData();
     }
 
     public string GetTitleText() {
-      object retval = state.F.GetNodeLabel();
-      return (string)retval;
+      return state.F.GetNodeLabel();
     }
 
     public string GetSummaryText() {
-      System.IConvertible retval = state.F.GetCurrentName();
-      return (string)retval;
+      return state.F.GetCurrentName();
     }
     
     public void SetSummary(string value) {
@@ -268,18 +247,15 @@ namespace Asn1Codec {
     }
     
     public string GetDetail() {
-      System.ICloneable retval = state.F.GetNodeInfo();
-      return (string)retval;
+      return state.F.GetNodeInfo();
     }
 
     public string GetAnnotation() {
-      object retval = state.F.GetNodeQName();
-      return (string)retval;
+      return state.F.GetNodeQName();
     }
 
     public string GetMarker() {
-      System.IComparable retval = state.F.GetNodeNamespace();
-      return (string)retval;
+      return state.F.GetNodeNamespace();
     }
 
     /// <summary>
@@ -523,8 +499,7 @@ namespace Asn1Codec {
     }
   
     public bool IsReady() {
-      bool retval = refs.fieldCache.HasFlag();
-      return retval;
+      return refs.fieldCache.HasFlag();
     }
   
     /// <summary>
@@ -539,8 +514,7 @@ namespace Asn1Codec {
     }
   
     public string GetLabel() {
-      object retval = refs.fieldCache.GetContent();
-      return (string)retval;
+      return refs.fieldCache.GetContent();
     }
   
     public void SetName(string value) {
@@ -552,8 +526,7 @@ namespace Asn1Codec {
     }
   
     public string GetTitle() {
-      System.ICloneable retval = refs.fieldCache.GetInputFile();
-      return (string)retval;
+      return refs.fieldCache.GetInputFile();
     }
   
     public void SetTitle(string value) {
@@ -591,8 +564,7 @@ namespace Asn1Codec {
     }
     
     public int GetCount() {
-      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), '˳', 'ʜ');
-      return retval;
+      return ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), '˳', 'ʜ');
     }
 
     /// <summary>
@@ -600,8 +572,7 @@ namespace Asn1Codec {
     /// SetItemValue address its namespace URI.
     /// </summary>
     public string GetItem(int index) {
-      System.IConvertible retval = ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ʯ', 714)).GetProductLabel();
-      return (string)retval;
+      return ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'ʯ', 714)).GetProductLabel();
     }
 
     public void SetItem(int index, string value) {
@@ -613,8 +584,7 @@ namespace Asn1Codec {
     }
 
     public string GetItemKey(int index) {
-      System.IComparable retval = ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'Ͻ', 920)).GetValue();
-      return (string)retval;
+      return ((NameValueAttribute)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetAttributes(), index, 'Ͻ', 920)).GetValue();
     }
 
     public void SetItemValue(int index, string value) {
@@ -626,8 +596,7 @@ namespace Asn1Codec {
     }
 
     public string GetSource() {
-      System.Collections.IEnumerable retval = refs.fieldCache.IsWindowsPlatform();
-      return (string)retval;
+      return refs.fieldCache.IsWindowsPlatform();
     }
 
     public void SetSource(string value) {
@@ -639,8 +608,7 @@ namespace Asn1Codec {
     }
     
     public string GetOwner() {
-      System.IEquatable<string> retval = refs.fieldCache.IsRunningOnMono();
-      return (string)retval;
+      return refs.fieldCache.IsRunningOnMono();
     }
     
     public void SetOwner(string value) {
@@ -655,8 +623,7 @@ namespace Asn1Codec {
     /// IsEnabled and SetEnabled both map to the writer's Overwrite setting.
     /// </summary>
     public bool IsEnabled() {
-      bool retval = refs.fieldCache.IsOverwrite();
-      return retval;
+      return refs.fieldCache.IsOverwrite();
     }
     
     public void SetEnabled(bool value) {
@@ -668,8 +635,7 @@ namespace Asn1Codec {
     }
     
     public bool IsVisible() {
-      bool retval = refs.fieldCache.GetError();
-      return retval;
+      return refs.fieldCache.GetError();
     }
     
     public void SetVisible(bool value) {
@@ -693,28 +659,23 @@ namespace Asn1Codec {
     }
 
     public int GetSecondaryCount() {
-      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), 'ö', '\u0099');
-      return retval;
+      return ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), 'ö', '\u0099');
     }
 
     public string GetSecondary(int index) {
-      System.IComparable<string> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ˊ', 687)).GetKey();
-      return (string)retval;
+      return ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ˊ', 687)).GetKey();
     }
 
     public string GetSecondaryLabel(int index) {
-      System.ICloneable retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'Á', 164)).GetCategory();
-      return (string)retval;
+      return ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'Á', 164)).GetCategory();
     }
 
     public string GetSecondaryValue(int index) {
-      object retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ȡ', 580)).GetOperatingSystemMajor();
-      return (string)retval;
+      return ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ȡ', 580)).GetOperatingSystemMajor();
     }
 
     public string GetSecondaryChars(int index) {
-      System.Collections.Generic.IEnumerable<char> retval = ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ǔ', 433)).GetValue();
-      return (string)retval;
+      return ((SettingEntry)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetChildren(), index, 'ǔ', 433)).GetValue();
     }
     
     public void RemoveTertiaryAt(int idx) {
@@ -730,28 +691,23 @@ namespace Asn1Codec {
     }
 
     public int GetTertiaryCount() {
-      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), 'ȭ', 'ɂ');
-      return retval;
+      return ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), 'ȭ', 'ɂ');
     }
 
     public string GetTertiary(int index) {
-      System.IComparable<string> retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'e', 0)).GetDotNetVersionLabel();
-      return (string)retval;
+      return ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'e', 0)).GetDotNetVersionLabel();
     }
 
     public string GetTertiaryCode(int index) {
-      System.IEquatable<string> retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ê', 143)).GetNamespaceValue();
-      return (string)retval;
+      return ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ê', 143)).GetNamespaceValue();
     }
 
     public string GetTertiaryName(int index) {
-      System.Collections.IEnumerable retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ͼ', 793)).GetNamespaceUri();
-      return (string)retval;
+      return ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 'ͼ', 793)).GetNamespaceUri();
     }
 
     public string GetTertiaryText(int index) {
-      object retval = ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 't', 17)).textBuffer.ToString();
-      return (string)retval;
+      return ((PathNode2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.GetTimeout2(), index, 't', 17)).textBuffer.ToString();
     }
     
     public void RemoveQuaternaryAt(int idx) {
@@ -775,16 +731,14 @@ namespace Asn1Codec {
     }
 
     public int GetQuaternaryCount() {
-      int retval = ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), 'þ', '\u0091');
-      return retval;
+      return ColumnVisitor.CountItems<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), 'þ', '\u0091');
     }
 
     /// <summary>
     /// Entries are read through GetText5 and updated through SetText.
     /// </summary>
     public string GetQuaternary(int index) {
-      System.Collections.IEnumerable retval = ((TextValue2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), index, 'Ƶ', 464)).GetText5();
-      return (string)retval;
+      return ((TextValue2)FileAttachment.GetListItem<System.Collections.ArrayList>(refs.fieldCache.CreateEntries(), index, 'Ƶ', 464)).GetText5();
     }
 
     public void SetQuaternaryValue(int index, string value) {
@@ -796,8 +750,7 @@ namespace Asn1Codec {
     }
 
     public string GetFirstLabel() {
-      System.ICloneable retval = refs.fieldCache.GetLineEnding();
-      return (string)retval;
+      return refs.fieldCache.GetLineEnding();
     }
 
     public void SetLabel(string value) {
@@ -838,8 +791,7 @@ namespace Asn1Codec {
     }
 
     public string GetFilterKey() {
-      System.IComparable retval = refs.fieldCache.GetPolicy().GetPassword();
-      return (string)retval;
+      return refs.fieldCache.GetPolicy().GetPassword();
     }
 
     /// <summary>
@@ -855,8 +807,7 @@ namespace Asn1Codec {
     }
 
     public bool IsFilterActive() {
-      bool retval = refs.fieldCache.GetPolicy().GetStandalone();
-      return retval;
+      return refs.fieldCache.GetPolicy().GetStandalone();
     }
 
     public void SetFilterActive(bool value) {
@@ -868,8 +819,7 @@ namespace Asn1Codec {
     }
 
     public string GetFilterValue() {
-      object retval = refs.fieldCache.GetPolicy().ContributorUri();
-      return (string)retval;
+      return refs.fieldCache.GetPolicy().ContributorUri();
     }
 
     public void SetFilterValue(string value) {
@@ -881,8 +831,7 @@ namespace Asn1Codec {
     }
 
     public string GetHeader() {
-      System.Collections.Generic.IEnumerable<char> retval = refs.fieldCache.GetComment();
-      return (string)retval;
+      return refs.fieldCache.GetComment();
     }
 
     public void SetHeader(string value) {
@@ -894,13 +843,11 @@ namespace Asn1Codec {
     }
 
     public string GetFooter() {
-      object retval = refs.fieldCache.GetPrefix();
-      return (string)retval;
+      return refs.fieldCache.GetPrefix();
     }
 
     public string GetCaption() {
-      System.IConvertible retval = refs.fieldCache.GetDelimiter();
-      return (string)retval;
+      return refs.fieldCache.GetDelimiter();
     }
 
     public void SetCaption(string value) {
@@ -912,8 +859,7 @@ namespace Asn1Codec {
     }
 
     public string GetNote() {
-      System.Collections.IEnumerable retval = refs.fieldCache.GetHeader();
-      return (string)retval;
+      return refs.fieldCache.GetHeader();
     }
 
     public void SetNote(string value) {
@@ -925,13 +871,11 @@ namespace Asn1Codec {
     }
 
     public string GetDescription() {
-      System.IEquatable<string> retval = refs.fieldCache.GetSeparator();
-      return (string)retval;
+      return refs.fieldCache.GetSeparator();
     }
 
     public string GetComment() {
-      System.Collections.IEnumerable retval = refs.fieldCache.GetEncoding();
-      return (string)retval;
+      return refs.fieldCache.GetEncoding();
     }
 
     public void SetComment(string value) {

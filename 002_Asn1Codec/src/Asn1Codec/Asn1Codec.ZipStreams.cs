@@ -113,8 +113,7 @@ namespace Asn1Codec
 		}
 		public override long Seek(long count)
 		{
-			long result = inner.Seek(count);
-			return result;
+			return inner.Seek(count);
 		}
 		/// <summary>
 		/// The CRC covers exactly the bytes returned. A short read is fine as long as the caller
@@ -193,8 +192,7 @@ namespace Asn1Codec
 				count = (int)(end - position);
 				if (count == 0)
 				{
-					int result = -1;
-					return result;
+					return -1;
 				}
 			}
 			source.Seek(position);
@@ -213,8 +211,7 @@ namespace Asn1Codec
 		{
 			if (count < 0L)
 			{
-				long result = 0L;
-				return result;
+				return 0L;
 			}
 			if (count > end - position)
 			{
@@ -435,8 +432,7 @@ namespace Asn1Codec
 		}
 		public int GetBytesWritten()
 		{
-			int result = bytesWritten;
-			return result;
+			return bytesWritten;
 		}
 		public void SetLeaveOpen(bool value)
 		{
@@ -569,8 +565,7 @@ namespace Asn1Codec
 		}
 		public bool CanSeek()
 		{
-			bool result = false;
-			return result;
+			return false;
 		}
 	}
 	internal sealed class ZipOutputStream : DeflateWriter, IArchive

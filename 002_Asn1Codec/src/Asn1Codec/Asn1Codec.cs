@@ -309,8 +309,7 @@ public partial class ObjectHashtable : System.Collections.Hashtable {
     public ObjectHashtable(System.Collections.Hashtable source) : base(source) {} 
     public ObjectHashtable(int capacity) : base(capacity) {} 
     public object Get(object key) {
-        object value = base[key];
-        return value; 
+        return base[key]; 
     }
     /// <summary>
     /// Put returns the previous value for the key, or null if there was none.
@@ -329,16 +328,13 @@ public partial class ObjectHashtable : System.Collections.Hashtable {
     public object RemoveAndReturn(object key) {
         object value = base[key];
         base.Remove(key);
-        object result = value;
-        return result; 
+        return value; 
     }
     public int GetCount() {
-        int count=base.Count;
-        return count; 
+        return base.Count; 
     }
     public System.Collections.ICollection GetKeys() {
-        object keys=base.Keys;
-        return keys as System.Collections.ICollection; 
+        return base.Keys; 
     }
     /// <summary>
     /// The keys are copied into a new list, so the enumerator stays valid if the table changes
@@ -369,8 +365,7 @@ public partial class ObjectHashtable : System.Collections.Hashtable {
         {
             ParsedTable.AddEntry((ObjectHashtable)copy, ((System.Collections.IDictionaryEnumerator)entries).Key, ((System.Collections.IDictionaryEnumerator)entries).Value, 107, '=');
         }    
-        object result=(ObjectHashtable)copy;
-        return result; 
+        return (ObjectHashtable)copy; 
     }
 } 
 
@@ -382,8 +377,7 @@ public partial class ObjectHashtable : System.Collections.Hashtable {
 public class TypedHashtable<Z, So> : System.Collections.Hashtable { 
     
     public So Get2(Z key) { 
-        So value = (So)base[key]; 
-        return value; 
+        return (So)base[key]; 
     } 
     
     public So Put(Z key, So value) { 
@@ -407,18 +401,15 @@ public class TypedHashtable<Z, So> : System.Collections.Hashtable {
         // A missing key with a value-type So makes this unboxing cast of null throw.
         So value = (So)base[key]; 
         base.Remove(key); 
-        So result = value; 
-        return result; 
+        return value; 
     } 
     
     public int GetCount() { 
-        int count = base.Count; 
-        return count; 
+        return base.Count; 
     } 
     
     public System.Collections.ICollection GetKeys() { 
-        System.Collections.ICollection keys = base.Keys; 
-        return keys; 
+        return base.Keys; 
     } 
     
     public ArrayListEnumerator GetKeyList() { 
@@ -485,8 +476,7 @@ public class TypedHashtable<Z, So> : System.Collections.Hashtable {
         { 
             ParsedTable.AddEntry((ObjectHashtable)copy, ((System.Collections.IDictionaryEnumerator)entries).Key, ((System.Collections.IDictionaryEnumerator)entries).Value, 768, '͖'); 
         } 
-        object result = (ObjectHashtable)copy; 
-        return result; 
+        return (ObjectHashtable)copy; 
     } 
     
 } 
@@ -497,12 +487,10 @@ public class SortableList : System.Collections.ArrayList {
     public SortableList() {} 
     public SortableList(int capacity) : base(capacity) {} 
     public int CountItems() { 
-        int count = ColumnVisitor.CountItems(this, 'Ǌ', 'ƥ'); 
-        return count; 
+        return ColumnVisitor.CountItems(this, 'Ǌ', 'ƥ'); 
     } 
     public object GetItem(int index) { 
-        object item = FileAttachment.GetListItem(this, index, 'ɽ', 536); 
-        return item;
+        return FileAttachment.GetListItem(this, index, 'ɽ', 536);
     } 
     public void SetItem(int index, object item) { 
         EvdeFen.Functions.LEFT.InsertOrReplace(this, index, item, 345, 'ř'); 
@@ -564,8 +552,7 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
     }
 
     public SX Get(int index) {
-        SX item = this[index];
-        return item;
+        return this[index];
     }
 
     public void SetAt(int index, SX item) {
@@ -584,8 +571,7 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
 
     public TypedEnumerator<SX> GetTypedEnumerator() {
         object enumerator = new TypedEnumerator<SX>(this);
-        object result = enumerator as TypedEnumerator<SX>;
-        return result as TypedEnumerator<SX>;
+        return enumerator as TypedEnumerator<SX>;
     }
 
     /// <summary>
@@ -597,8 +583,7 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
     }
 
     public System.Collections.Generic.List<SX> GetList() {
-        object list = this.items;
-        return list as System.Collections.Generic.List<SX>;
+        return this.items;
     }
 
     /// <summary>
@@ -607,21 +592,18 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
     [System.Runtime.CompilerServices.IndexerName("E")]
     public SX this[int i] {
         get {
-            SX item = this.items[i];
-            return item;
+            return this.items[i];
         }
 
         set { this.items[i] = value; }
     }
 
     public int GetCount() {
-        int count = this.items.Count;
-        return count;
+        return this.items.Count;
     }
 
     public SX[] ToArray() {
-        object array = ToArrayOf(typeof(SX));
-        return array as SX[];
+        return ToArrayOf(typeof(SX));
     }
 
     /// <summary>
@@ -631,13 +613,11 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
         System.Array array = new SX[GetCount()];
         for (int r = 0; r < GetCount(); r++)
             (array as SX[])[r] = Get(r);
-        object result = array as SX[];
-        return result as SX[];
+        return array as SX[];
     }
 
     public bool Contains(SX item) {
-        bool found = this.items.Contains(item);
-        return found;
+        return this.items.Contains(item);
     }
 
     public virtual void Clear() {
@@ -645,14 +625,12 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
     }
 
     public int IndexOf(SX item) {
-        int index = this.items.IndexOf(item);
-        return index;
+        return this.items.IndexOf(item);
     }
 
     public int Count {
         get {
-            int count = GetCount();
-            return count;
+            return GetCount();
         }
     }
 
@@ -666,22 +644,19 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
 
     bool System.Collections.IList.IsReadOnly {
         get {
-            bool readOnly = ((System.Collections.IList)this.items).IsReadOnly;
-            return readOnly;
+            return ((System.Collections.IList)this.items).IsReadOnly;
         }
     }
 
     bool System.Collections.IList.IsFixedSize {
         get {
-            bool fixedSize = ((System.Collections.IList)this.items).IsFixedSize;
-            return fixedSize;
+            return ((System.Collections.IList)this.items).IsFixedSize;
         }
     }
 
     object System.Collections.IList.this[int i] {
         get {
-            object item = ((System.Collections.IList)this.items)[i];
-            return item;
+            return ((System.Collections.IList)this.items)[i];
         }
 
         set { ((System.Collections.IList)this.items)[i] = value; }
@@ -696,18 +671,15 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
     }
 
     int System.Collections.IList.IndexOf(object item) {
-        int index = ((System.Collections.IList)this.items).IndexOf(item);
-        return index;
+        return ((System.Collections.IList)this.items).IndexOf(item);
     }
 
     bool System.Collections.IList.Contains(object item) {
-        bool found = ((System.Collections.IList)this.items).Contains(item);
-        return found;
+        return ((System.Collections.IList)this.items).Contains(item);
     }
 
     int System.Collections.IList.Add(object item) {
-        int index = ((System.Collections.IList)this.items).Add(item);
-        return index;
+        return ((System.Collections.IList)this.items).Add(item);
     }
 
     void System.Collections.ICollection.CopyTo(System.Array array, int index) {
@@ -716,22 +688,19 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
 
     bool System.Collections.ICollection.IsSynchronized {
         get {
-            bool synchronized = ((System.Collections.ICollection)this.items).IsSynchronized;
-            return synchronized;
+            return ((System.Collections.ICollection)this.items).IsSynchronized;
         }
     }
 
     object System.Collections.ICollection.SyncRoot {
         get {
-            object syncRoot = ((System.Collections.ICollection)this.items).SyncRoot;
-            return syncRoot;
+            return ((System.Collections.ICollection)this.items).SyncRoot;
         }
     }
 
     bool System.Collections.Generic.ICollection<SX>.IsReadOnly {
         get {
-            bool readOnly = ((System.Collections.Generic.ICollection<SX>)this.items).IsReadOnly;
-            return readOnly;
+            return ((System.Collections.Generic.ICollection<SX>)this.items).IsReadOnly;
         }
     }
 
@@ -740,8 +709,7 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
     }
 
     public bool Remove(SX item) {
-        bool removed = this.items.Remove(item);
-        return removed;
+        return this.items.Remove(item);
     }
 
     public void Sort(System.Comparison<SX> comparison) {
@@ -783,15 +751,13 @@ public class TypedEnumerator<Si> : System.Collections.Generic.IEnumerator<Si>, S
 
     public Si Current {
         get {
-            Si item = current;
-            return item;
+            return current;
         }
     }
 
     object System.Collections.IEnumerator.Current {
         get {
-            object item = this.Current;
-            return item;
+            return this.Current;
         }
     }
 } 

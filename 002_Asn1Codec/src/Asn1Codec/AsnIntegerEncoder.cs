@@ -411,14 +411,12 @@ namespace Asn1Codec
 
 		public int CaptureTag()
 		{
-			int num = this.Items.GetCount();
-			return num;
+			return this.Items.GetCount();
 		}
 
 		public BerReader GetItem(int c)
 		{
-			BerReader cky = (BerReader)this.Items.PeekItem(c);
-			return cky;
+			return (BerReader)this.Items.PeekItem(c);
 		}
 
 		/// <summary>

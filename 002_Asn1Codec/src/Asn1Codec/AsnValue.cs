@@ -514,8 +514,7 @@ namespace Asn1Codec
 
         public bool GetFlag()
         {
-            bool m_ = this.flag;
-            return m_;
+            return this.flag;
         }
 
 		// Writes the contents with the expected tag.
@@ -673,8 +672,7 @@ namespace Asn1Codec
 
         protected internal int ReadByteAt(byte[] _data, int _n)
         {
-            int mG = _data[_n] & 0xFF;
-            return mG;
+            return _data[_n] & 0xFF;
         }
 
         public byte[] GetBytes()
@@ -688,8 +686,7 @@ namespace Asn1Codec
         {
             BerStream stream = new BerStream();
             this.Encode(stream);
-            object obj = stream.ReadValue();
-            return obj as EncodedValue;
+            return stream.ReadValue();
         }
 
 		// Checks whether the expected tag and the decoded tag match.

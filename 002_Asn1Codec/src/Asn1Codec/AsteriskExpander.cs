@@ -12,8 +12,7 @@ namespace Asn1Codec
 		/// </summary>
 		public static EvdeFen.Sql.SqlParser RewriteParser(EvdeFen.Sql.SqlParser statement, BaseDataStatement p_hashCatalog)
 		{
-			var sqlStatement = ExpandParser(statement, null, p_hashCatalog);
-			return sqlStatement;
+			return ExpandParser(statement, null, p_hashCatalog);
 		}
 
 		/// <summary>

@@ -20,8 +20,7 @@ namespace Asn1Codec
 		/// </summary>
 		protected internal static AsymmetricKeyFactory CreateProvider(string str, string z)
 		{
-			object obj = z == null || z.Length <= 0 ? AsymmetricKeyFactory.Create(str) : AsymmetricKeyFactory.Create(str, z);
-			return obj as AsymmetricKeyFactory;
+			return z == null || z.Length <= 0 ? AsymmetricKeyFactory.Create(str) : AsymmetricKeyFactory.Create(str, z);
 		}
 		public IPublicKey2 GetKeyParameters()
 		{
@@ -29,8 +28,7 @@ namespace Asn1Codec
 		}
 		public int GetKeyType()
 		{
-			int v = this.KeyType;
-			return v;
+			return this.KeyType;
 		}
 		public IPrivateKey GetKeyHandle()
 		{

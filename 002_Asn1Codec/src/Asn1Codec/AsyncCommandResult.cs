@@ -35,8 +35,7 @@ namespace Asn1Codec
         {
             get
             {
-                var test = this.State;
-                return test;
+                return this.State;
             }
         }
     
@@ -44,8 +43,7 @@ namespace Asn1Codec
         {
             get
             {
-                var test = this.SyncFlag;
-                return test;
+                return this.SyncFlag;
             }
         }
     
@@ -53,8 +51,7 @@ namespace Asn1Codec
         {
             get
             {
-                var test = this.DoneFlag;
-                return test;
+                return this.DoneFlag;
             }
         }
     

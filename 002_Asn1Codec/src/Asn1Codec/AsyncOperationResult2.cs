@@ -19,8 +19,7 @@ namespace Asn1Codec
         {
             get
             {
-                object value = result;
-                return value;
+                return result;
             }
         }
 
@@ -28,8 +27,7 @@ namespace Asn1Codec
         {
             get
             {
-                object value = error.x;
-                return value as System.Exception;
+                return error.x;
             }
         }
 

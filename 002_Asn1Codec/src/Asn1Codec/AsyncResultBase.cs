@@ -21,8 +21,7 @@ namespace Asn1Codec
         {
             get
             {
-                bool value = completed;
-                return value;
+                return completed;
             }
         }
 
@@ -39,8 +38,7 @@ namespace Asn1Codec
         {
             get
             {
-                object value = state.resultValue;
-                return value;
+                return state.resultValue;
             }
         }
 

@@ -263,8 +263,7 @@ namespace Asn1Codec
         {
             int type;
             type = GetTypeCode(ContentTypePath);
-            int result = (type == -1) ? m_content_type : type;
-            return result;
+            return (type == -1) ? m_content_type : type;
         }
 
         public string GetContributorEmail()
@@ -387,8 +386,7 @@ namespace Asn1Codec
         {
             int type;
             type = GetTypeCode(RightsTypePath);
-            int result = (type == -1) ? m_rights_type : type;
-            return result;
+            return (type == -1) ? m_rights_type : type;
         }
 
         public string GetSource()
@@ -410,8 +408,7 @@ namespace Asn1Codec
         {
             int type;
             type = GetTypeCode(SummaryTypePath);
-            int result = (type == -1) ? m_summary_type : type;
-            return result;
+            return (type == -1) ? m_summary_type : type;
         }
 
         public string GetTitle()
@@ -426,8 +423,7 @@ namespace Asn1Codec
         {
             int type;
             type = GetTypeCode(TitleTypePath);
-            int result = (type == -1) ? m_title_type : type;
-            return result;
+            return (type == -1) ? m_title_type : type;
         }
 
         public string GetUpdated()
@@ -1013,8 +1009,7 @@ namespace Asn1Codec
 
         public override object Clone()
         {
-            object clone = base.MemberwiseClone();
-            return clone;
+            return base.MemberwiseClone();
         }
     }
 }

@@ -126,38 +126,32 @@ namespace Asn1Codec
 
 		public string AuthorEmail()
 		{
-			IEnumerable<char> enumerable = this.ReadValue("author/email");
-			return (string)enumerable;
+			return this.ReadValue("author/email");
 		}
 
 		public string AuthorName()
 		{
-			string text = this.ReadValue(AtomFeed.AuthorNamePath);
-			return text;
+			return this.ReadValue(AtomFeed.AuthorNamePath);
 		}
 
 		public string AuthorUri()
 		{
-			object obj = this.ReadValue("author/uri");
-			return obj as string;
+			return this.ReadValue("author/uri");
 		}
 
 		public string CategoryLabel()
 		{
-			IEnumerable<char> enumerable = this.ReadValue("category@label");
-			return (string)enumerable;
+			return this.ReadValue("category@label");
 		}
 
 		public string CategoryScheme()
 		{
-			IEnumerable<char> enumerable = this.ReadValue(AtomFeed.CategorySchemePath);
-			return (string)enumerable;
+			return this.ReadValue(AtomFeed.CategorySchemePath);
 		}
 
 		public string CategoryTerm()
 		{
-			object obj = this.ReadValue(AtomFeed.CategoryTermPath);
-			return obj as string;
+			return this.ReadValue(AtomFeed.CategoryTermPath);
 		}
 
 		public int ContentTypeKind()
@@ -168,86 +162,72 @@ namespace Asn1Codec
 
 		public string ContributorEmail()
 		{
-			IEnumerable<char> enumerable = this.ReadValue(AtomFeed.ContributorEmailPath);
-			return (string)enumerable;
+			return this.ReadValue(AtomFeed.ContributorEmailPath);
 		}
 
 		public string GetDivFlag()
 		{
-			IEnumerable<char> enumerable = this.ReadValue("contributor/name");
-			return (string)enumerable;
+			return this.ReadValue("contributor/name");
 		}
 
 		public string ContributorUri()
 		{
-			string text = this.ReadValue(AtomFeed.ContributorUriPath);
-			return text;
+			return this.ReadValue(AtomFeed.ContributorUriPath);
 		}
 
 		public string Generator()
 		{
-			object obj = this.ReadValue(AtomFeed.GeneratorPath);
-			return obj as string;
+			return this.ReadValue(AtomFeed.GeneratorPath);
 		}
 
 		public string Icon()
 		{
-			object obj = this.ReadValue("icon");
-			return (string)obj;
+			return this.ReadValue("icon");
 		}
 
 		public string Id()
 		{
-			object obj = this.ReadValue("id");
-			return obj as string;
+			return this.ReadValue("id");
 		}
 
 		public string LinkHref()
 		{
-			object obj = this.ReadValue("link@href");
-			return obj as string;
+			return this.ReadValue("link@href");
 		}
 
 		public string LinkHreflang()
 		{
-			object obj = this.ReadValue("link@hreflang");
-			return obj as string;
+			return this.ReadValue("link@hreflang");
 		}
 
 		public string LinkLength()
 		{
-			object obj = this.ReadValue("link@length");
-			return (string)obj;
+			return this.ReadValue("link@length");
 		}
 
 		public string LinkRel()
 		{
-			object obj = this.ReadValue("link@rel");
-			return obj as string;
+			return this.ReadValue("link@rel");
 		}
 
 		public string LinkTitle()
 		{
-			IEnumerable<char> enumerable = this.ReadValue("link@title");
-			return (string)enumerable;
+			return this.ReadValue("link@title");
 		}
 
 		public string LinkType()
 		{
-			IEnumerable<char> enumerable = this.ReadValue(AtomFeed.LinkTypePath);
-			return (string)enumerable;
+			return this.ReadValue(AtomFeed.LinkTypePath);
 		}
 
 		public string Logo()
 		{
-			object obj = this.ReadValue("logo");
-			return obj as string;
+			return this.ReadValue("logo");
 		}
 
 		public string Rights()
 		{
-			string text = this.ReadValue(AtomFeed.RightsPath);
-			return text;
+			return this.ReadValue(AtomFeed.RightsPath);
 		}
 
 		public int RightsTypeKind()
@@ -258,8 +238,7 @@ namespace Asn1Codec
 
 		public string Subtitle()
 		{
-			IEnumerable<char> enumerable = this.ReadValue("subtitle");
-			return (string)enumerable;
+			return this.ReadValue("subtitle");
 		}
 
 		public int SubtitleTypeKind()
@@ -270,8 +249,7 @@ namespace Asn1Codec
 
 		public string Title()
 		{
-			object obj = this.ReadValue("title");
-			return obj as string;
+			return this.ReadValue("title");
 		}
 
 		public int TitleTypeKind()
@@ -282,8 +260,7 @@ namespace Asn1Codec
 
 		public string Updated()
 		{
-			string text = this.ReadValue(AtomFeed.UpdatedPath);
-			return text;
+			return this.ReadValue(AtomFeed.UpdatedPath);
 		}
 
 		public void SetAuthorEmail(string p)
@@ -745,8 +722,7 @@ namespace Asn1Codec
 					break;
 				}
 			}
-			object obj = builder.ToText();
-			return obj as string;
+			return builder.ToText();
 		}
 
 		private string TypeKindName(int p)
@@ -796,8 +772,7 @@ namespace Asn1Codec
 
 		public override object Clone()
 		{
-			object obj = base.MemberwiseClone();
-			return obj;
+			return base.MemberwiseClone();
 		}
 
 		private const string EntryElementName = "entry";

@@ -56,14 +56,12 @@ namespace Asn1Codec
 
 		public string GetDisposition()
 		{
-			object value = GetSourceText();
-			return (string)value;
+			return GetSourceText();
 		}
 
 		public StreamAdapter GetBody2()
 		{
-			object value = GetInputSource();
-			return (StreamAdapter)value;
+			return GetInputSource();
 		}
 
 		/// <summary>
@@ -100,8 +98,7 @@ namespace Asn1Codec
 		/// </summary>
 		public override object Clone()
 		{
-			object copy = MemberwiseClone();
-			return copy;
+			return MemberwiseClone();
 		}
 	}
 }

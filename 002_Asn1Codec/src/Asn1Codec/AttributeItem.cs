@@ -250,8 +250,7 @@ namespace Asn1Codec
 		/// <return>the index of an attribute.</return>
 		public int GetAttrIndex(string attr)
 		{
-			int index = node.GetKeyIndex(attr);
-			return index;
+			return node.GetKeyIndex(attr);
 		}
 
 		/// <summary>
@@ -289,9 +288,7 @@ namespace Asn1Codec
 		/// <return>the value of an attribute.</return>
 		public string GetAttr(int index)
 		{
-			object value = node.GetValueByIndex(index);
-
-			return value as string;
+			return node.GetValueByIndex(index);
 		}
 
 		/// <summary>
@@ -302,8 +299,7 @@ namespace Asn1Codec
 		/// <return>the value of an attribute.</return>
 		public string GetAttr(int index, int valueIndex)
 		{
-			object value = node.GetValueByPosition(index, valueIndex);
-			return (string)value;
+			return node.GetValueByPosition(index, valueIndex);
 		}
 
 		/// <summary>
@@ -313,8 +309,7 @@ namespace Asn1Codec
 		/// <return>the count of values of an attribute.</return>
 		public int GetAttrCount(string attr)
 		{
-			int count = node.CountAttributeValues(attr, rawValues);
-			return count;
+			return node.CountAttributeValues(attr, rawValues);
 		}
 
 		/// <summary>
@@ -324,8 +319,7 @@ namespace Asn1Codec
 		/// <return>the count of values of an attribute.</return>
 		public int GetAttrCount(int index)
 		{
-			int count = node.CountValuesAt(index);
-			return count;
+			return node.CountValuesAt(index);
 		}
 
 		/// <summary>
@@ -338,14 +332,12 @@ namespace Asn1Codec
 
 		public string GetNamespace(string alias)
 		{
-			object value = node.LookupAttribute(alias);
-			return value as string;
+			return node.LookupAttribute(alias);
 		}
 
 		public bool IsWritable()
 		{
-			bool writable = access.IsEnabled;
-			return writable;
+			return access.IsEnabled;
 		}
 
 		/// <summary>
@@ -353,8 +345,7 @@ namespace Asn1Codec
 		/// </summary>
 		public string[] ListAttrs()
 		{
-			object names = ListAttrs(null);
-			return names as string[];
+			return ListAttrs(null);
 		}
 
 		public string[] ListAttrs(string attrPrefix)
@@ -548,8 +539,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool IsVectorItem()
 		{
-			bool vector = node.IsHashBased();
-			return vector;
+			return node.IsHashBased();
 		}
 
 		public Hashtable GetKeyIndex()

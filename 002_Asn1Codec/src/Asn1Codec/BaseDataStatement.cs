@@ -668,8 +668,7 @@ namespace Asn1Codec
             // An empty option list is passed when nothing is configured; the options object may
             // then be null, in which case Normalize does nothing.
             string[] normalizationOptions = AppConfig.ConfigReader.GetConfigAsStringArray(DbOptions.NormalizationOptions, new String[0]) as string[];
-            object o = NormalizationOption.BuildNormalizationOption(normalizationOptions);
-            return o as NormalizationOption;
+            return NormalizationOption.BuildNormalizationOption(normalizationOptions);
         }
 
         /// <summary>
@@ -810,8 +809,7 @@ namespace Asn1Codec
         /// </summary>
         protected internal SqlTable GetTable2()
         {
-            SqlTable t = BaseDataStatement.ResolveTable(ConnectionContext, Parser, CommandType);
-            return t;
+            return BaseDataStatement.ResolveTable(ConnectionContext, Parser, CommandType);
         }
 
         /// <summary>

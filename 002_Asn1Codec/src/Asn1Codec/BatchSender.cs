@@ -58,8 +58,7 @@ namespace Asn1Codec {
       }
 
       internal bool IsIdle() {
-         bool boolean1 = state == StateIdle;
-         return boolean1;
+         return state == StateIdle;
       }
 
       /// <summary>

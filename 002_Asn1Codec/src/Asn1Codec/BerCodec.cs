@@ -517,8 +517,7 @@ namespace Asn1Codec
 	   ReadHeader();
 	   if (contentLength == 0)
 	   {
-		  int[] numArray2 = new int[1];
-		  return numArray2;
+		  return new int[1];
 	   }
 	   int num2 = contentLength;
 	   while (num2 > 0)

@@ -324,8 +324,7 @@ namespace Asn1Codec {
         }
         
         public string ReadTag() {
-            System.IConvertible text = this.cipher.GetOutputFileName();
-            return (text as string);
+            return this.cipher.GetOutputFileName();
         }
 
         /// <summary>
@@ -348,8 +347,7 @@ namespace Asn1Codec {
         }
 
         public bool IsReady() {
-            bool ready = this.cipher.GetOverwrite();
-            return ready;
+            return this.cipher.GetOverwrite();
         }
 
         /// <summary>
@@ -366,8 +364,7 @@ namespace Asn1Codec {
         }
         
         public bool IsEnabled() {
-            bool enabled = this.cipher.IsChaChaAeadEnabled();
-            return enabled;
+            return this.cipher.IsChaChaAeadEnabled();
         }
         
         /// <summary>
@@ -384,8 +381,7 @@ namespace Asn1Codec {
         }
         
         public bool IsFlagged() {
-            bool flagged = this.cipher.GetBufferedMode();
-            return flagged;
+            return this.cipher.GetBufferedMode();
         }
 
         /// <summary>

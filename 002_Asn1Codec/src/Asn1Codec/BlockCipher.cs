@@ -96,8 +96,7 @@ namespace Asn1Codec {
       }
 
       public int GetModeIndex() {
-        int ret = impl.ThrowPendingErrors();
-        return ret;
+        return impl.ThrowPendingErrors();
       }
 
       public string GetModeName() {
@@ -196,8 +195,7 @@ namespace Asn1Codec {
       }
 
       public byte[] GetKey() {
-        object ret = impl.GetKeyMaterial();
-        return (byte[])ret;
+        return impl.GetKeyMaterial();
       }
 
       public void SetKey(byte[] val) {
@@ -236,8 +234,7 @@ namespace Asn1Codec {
       }
 
       public byte[] GetIv() {
-        object ret = impl.GetResult();
-        return (byte[])ret;
+        return impl.GetResult();
       }
 
       public void SetIv(byte[] val) {
@@ -271,8 +268,7 @@ namespace Asn1Codec {
       }
 
       public byte[] GetBuffer() {
-        object ret = impl.GetKey();
-        return (byte[])ret;
+        return impl.GetKey();
       }
 
       public void SetBuffer(byte[] val) {
@@ -306,8 +302,7 @@ namespace Asn1Codec {
       }
 
       public string GetLabel() {
-        object ret = impl.GetSalt();
-        return (string)ret;
+        return impl.GetSalt();
       }
 
       public void SetLabel(string val) {
@@ -320,8 +315,7 @@ namespace Asn1Codec {
       }
 
       public string GetAlias() {
-        object ret = impl.GetOutputFileName();
-        return (string)ret;
+        return impl.GetOutputFileName();
       }
 
       public void SetAlias(string val) {
@@ -334,13 +328,11 @@ namespace Asn1Codec {
       }
 
       public byte[] GetOutput() {
-        object ret = impl.GetIvBytes();
-        return (byte[])ret;
+        return impl.GetIvBytes();
       }
 
       public bool IsAuthenticated() {
-        bool ret = impl.GetOverwrite();
-        return ret;
+        return impl.GetOverwrite();
       }
 
       public void SetAuthenticated(bool val) {
@@ -357,8 +349,7 @@ namespace Asn1Codec {
       /// padding code.
       /// </summary>
       public int GetBlockSize() {
-        int ret = impl.GetPaddingIndex();
-        return ret;
+        return impl.GetPaddingIndex();
       }
 
       public string GetPaddingName() {
@@ -421,8 +412,7 @@ namespace Asn1Codec {
       }
 
       public bool IsFinal() {
-        bool ret = impl.GetBufferedMode();
-        return ret;
+        return impl.GetBufferedMode();
       }
 
       public void SetFinal(bool val) {
@@ -630,8 +620,7 @@ namespace Asn1Codec {
       }
 
       public int GetModeIndex() {
-        int ret = impl.ThrowPendingErrors();
-        return ret;
+        return impl.ThrowPendingErrors();
       }
 
       public string GetModeName() {
@@ -709,8 +698,7 @@ namespace Asn1Codec {
       }
 
       public string GetText() {
-        object ret = impl.GetTimeout2();
-        return (string)ret;
+        return impl.GetTimeout2();
       }
 
       public void SetText(string val) {
@@ -723,8 +711,7 @@ namespace Asn1Codec {
       }
 
       public byte[] GetKey() {
-        object ret = impl.GetKeyMaterial();
-        return (byte[])ret;
+        return impl.GetKeyMaterial();
       }
 
       public void SetKey(byte[] val) {
@@ -755,8 +742,7 @@ namespace Asn1Codec {
       }
 
       public byte[] GetIv() {
-        object ret = impl.GetResult();
-        return (byte[])ret;
+        return impl.GetResult();
       }
 
       public void SetIv(byte[] val) {
@@ -787,8 +773,7 @@ namespace Asn1Codec {
       }
 
       public byte[] GetBuffer() {
-        object ret = impl.GetKey();
-        return (byte[])ret;
+        return impl.GetKey();
       }
 
       public void SetBuffer(byte[] val) {
@@ -819,8 +804,7 @@ namespace Asn1Codec {
       }
 
       public string GetLabel() {
-        object ret = impl.GetSalt();
-        return (string)ret;
+        return impl.GetSalt();
       }
 
       public void SetLabel(string val) {
@@ -833,8 +817,7 @@ namespace Asn1Codec {
       }
 
       public string GetAlias() {
-        object ret = impl.GetOutputFileName();
-        return (string)ret;
+        return impl.GetOutputFileName();
       }
 
       public void SetAlias(string val) {
@@ -847,13 +830,11 @@ namespace Asn1Codec {
       }
 
       public byte[] GetOutput() {
-        object ret = impl.GetIvBytes();
-        return (byte[])ret;
+        return impl.GetIvBytes();
       }
       
       public bool IsAuthenticated() {
-        bool ret = impl.GetOverwrite();
-        return ret;
+        return impl.GetOverwrite();
       }
 
       public void SetAuthenticated(bool val) {
@@ -866,8 +847,7 @@ namespace Asn1Codec {
       }
 
       public int GetBlockSize() {
-        int ret = impl.GetPaddingIndex();
-        return ret;
+        return impl.GetPaddingIndex();
       }
 
       public string GetPaddingName() {
@@ -925,8 +905,7 @@ namespace Asn1Codec {
       }
 
       public bool IsFinal() {
-        bool ret = impl.GetBufferedMode();
-        return ret;
+        return impl.GetBufferedMode();
       }
 
       public void SetFinal(bool val) {

@@ -126,8 +126,7 @@ namespace Asn1Codec {
     	/// Gets the algorithm.
     	/// <returns>Returns the algorithm.</returns>
     	public int GetAlgorithmId() {
-			int e = this.processor.GetKeyMaterial();
-			return e;
+			return this.processor.GetKeyMaterial();
 			
     	}
 
@@ -195,8 +194,7 @@ namespace Asn1Codec {
     	/// Gets the cipher mode.
     	/// <returns>Returns the cipher mode (<code>CBC</code>,<code>OFB</code>,<code>CFB</code>,<code>CTS</code>,<code>8OFB</code>,<code>8CFB</code>,<code>ECB</code>).</returns>
     	public int GetModeId() {
-			int e = this.processor.ThrowPendingErrors();
-			return e;
+			return this.processor.ThrowPendingErrors();
 			
     	}
 
@@ -382,8 +380,7 @@ namespace Asn1Codec {
 		/// Gets the input data.
 		/// <returns>Returns the input data.</returns>
 		public byte[] GetDataBytes() {
-			byte[] e = this.processor.GetKey() as byte[];
-			return e;
+			return this.processor.GetKey() as byte[];
 		} // byte[]
 
 
@@ -427,8 +424,7 @@ namespace Asn1Codec {
 		/// Gets the data as text.
 		/// <returns>Returns the data as text.</returns>
 		public string GetDataText() {
-			string e = this.processor.GetSalt() as string;
-			return e;
+			return this.processor.GetSalt() as string;
 		} // string
 
 		    /// Sets the header text.
@@ -445,8 +441,7 @@ namespace Asn1Codec {
     	/// Gets the header text.
     	/// <returns>Returns a <code>System.String</code> value containing the header text.</returns>
     	public string GetHeaderText() {
-			string e = this.processor.GetOutputFileName() as string;
-			return e;
+			return this.processor.GetOutputFileName() as string;
     	}
 
 		    /// Sets the footer text.
@@ -463,8 +458,7 @@ namespace Asn1Codec {
 		/// Gets the result.
 		/// <returns>Returns the result.</returns>
 		public byte[] GetResultBytes() {
-			byte[] e = this.processor.GetIvBytes() as byte[];
-			return e;
+			return this.processor.GetIvBytes() as byte[];
 		} // byte[]
 
 
@@ -492,8 +486,7 @@ namespace Asn1Codec {
     	/// Gets the padding scheme.
     	/// <returns>Returns the padding scheme (<code>PKCS7</code>,<code>ZEROS</code>,<code>NONE</code>,<code>ANSIX923</code>,<code>ISO10126</code>).</returns>
     	public int GetPaddingId() {
-			int e = this.processor.GetPaddingIndex();
-			return e;
+			return this.processor.GetPaddingIndex();
 			
     	}
 
@@ -564,8 +557,7 @@ namespace Asn1Codec {
     	/// Gets whether stream mode is enabled.
     	/// <returns>Returns whether stream mode is enabled.</returns>
     	public bool IsStreamMode() {
-			bool e = this.processor.GetBufferedMode();
-			return e;
+			return this.processor.GetBufferedMode();
 			
     	}
 
@@ -816,8 +808,7 @@ namespace Asn1Codec {
 		/// Gets the cipher mode.
 		/// <returns>Returns the cipher mode (<code>CBC</code>,<code>OFB</code>,<code>CFB</code>,<code>CTS</code>,<code>8OFB</code>,<code>8CFB</code>,<code>ECB</code>).</returns>
 		public int GetModeId() {
-			int j = this.state.Session.ThrowPendingErrors();
-			return j;
+			return this.state.Session.ThrowPendingErrors();
 		} // int
 
 
@@ -905,8 +896,7 @@ namespace Asn1Codec {
 		/// Gets the key.
 		/// <returns>Returns the key as a <code>byte[]</code> value.</returns>
 		public byte[] GetKeyBytes() {
-			byte[] j = this.state.Session.GetKeyMaterial() as byte[];
-			return j;
+			return this.state.Session.GetKeyMaterial() as byte[];
 		} // byte[]
 
 
@@ -954,8 +944,7 @@ namespace Asn1Codec {
 		/// Gets the initialization vector.
 		/// <returns>Returns the initialization vector.</returns>
 		public byte[] GetInitVector() {
-			byte[] j = this.state.Session.GetResult() as byte[];
-			return j;
+			return this.state.Session.GetResult() as byte[];
 		} // byte[]
 
 
@@ -1003,8 +992,7 @@ namespace Asn1Codec {
 		/// Gets the input data.
 		/// <returns>Returns the input data.</returns>
 		public byte[] GetDataBytes() {
-			byte[] j = this.state.Session.GetKey() as byte[];
-			return j;
+			return this.state.Session.GetKey() as byte[];
 		} // byte[]
 
 
@@ -1051,8 +1039,7 @@ namespace Asn1Codec {
 		/// Gets the data as text.
 		/// <returns>Returns the data as text.</returns>
 		public string GetDataText() {
-			string j = this.state.Session.GetSalt() as string;
-			return j;
+			return this.state.Session.GetSalt() as string;
 		} // string
 
 
@@ -1071,8 +1058,7 @@ namespace Asn1Codec {
 		/// Gets the header text.
 		/// <returns>Returns the header text.</returns>
 		public string GetHeaderText() {
-			string j = this.state.Session.GetOutputFileName();
-			return j;
+			return this.state.Session.GetOutputFileName();
 		} // string
 
 
@@ -1091,16 +1077,14 @@ namespace Asn1Codec {
 		/// Gets the result.
 		/// <returns>Returns the result.</returns>
 		public byte[] GetResultBytes() {
-			byte[] j = this.state.Session.GetIvBytes() as byte[];
-			return j;
+			return this.state.Session.GetIvBytes() as byte[];
 		} // byte[]
 
 
 		/// Gets whether the output is Base64 encoded.
 		/// <returns>Returns whether the output is Base64 encoded.</returns>
 		public bool IsBase64Output() {
-			bool j = this.state.Session.GetOverwrite();
-			return j;
+			return this.state.Session.GetOverwrite();
 		} // bool
 
 
@@ -1119,8 +1103,7 @@ namespace Asn1Codec {
 		/// Gets the padding type.
 		/// <returns>Returns the padding scheme (<code>PKCS7</code>,<code>ZEROS</code>,<code>NONE</code>,<code>ANSIX923</code>,<code>ISO10126</code>).</returns>
 		public int GetPaddingId() {
-			int j = this.state.Session.GetPaddingIndex();
-			return j;
+			return this.state.Session.GetPaddingIndex();
 		} // int
 
 
@@ -1191,8 +1174,7 @@ namespace Asn1Codec {
 		/// Gets whether stream mode is enabled.
 		/// <returns>Returns whether stream mode is enabled.</returns>
 		public bool IsStreamMode() {
-			bool j = this.state.Session.GetBufferedMode();
-			return j;
+			return this.state.Session.GetBufferedMode();
 		} // bool
 
 

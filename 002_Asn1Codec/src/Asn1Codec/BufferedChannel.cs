@@ -35,8 +35,7 @@ namespace Asn1Codec
 
 		public string GetTls13KeyShareGroups()
 		{
-			object name = GetSourceName();
-			return name as string;
+			return GetSourceName();
 		}
 
 		public void SetTls13SupportedGroups(string value)
@@ -46,8 +45,7 @@ namespace Asn1Codec
 
 		public string IsRunningOnMono()
 		{
-			object content = ReceiveLoop();
-			return content as string;
+			return ReceiveLoop();
 		}
 
 		public void SetText(string text)

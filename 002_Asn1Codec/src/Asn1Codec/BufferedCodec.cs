@@ -17,8 +17,7 @@ namespace Asn1Codec
 
 		public override long ReadValue(byte[] buffer, int offset, int count)
 		{
-			long result = BufferHelper.Gs(buffer, offset, count);
-			return result;
+			return BufferHelper.Gs(buffer, offset, count);
 		}
 
 		internal static string ExtractText<T0>(T0 control, char firstKey, char secondKey) where T0 : LiteralControl
@@ -38,8 +37,7 @@ namespace Asn1Codec
 		/// </summary>
 		internal static IntPtr DerefHandle<T0>(T0 provider, int firstKey, char secondKey) where T0 : SMIMECryptProv
 		{
-			IntPtr result = provider.Deref();
-			return result;
+			return provider.Deref();
 		}
 	}
 }

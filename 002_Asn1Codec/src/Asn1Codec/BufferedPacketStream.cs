@@ -63,8 +63,7 @@ namespace Asn1Codec
 
 		public override bool CanStream()
 		{
-			bool num = true;
-			return num;
+			return true;
 		}
 
 		/// <summary>
@@ -102,38 +101,32 @@ namespace Asn1Codec
 		/// </summary>
 		protected internal new int ClearState()
 		{
-			int num = lengthState.Position;
-			return num;
+			return lengthState.Position;
 		}
 
 		protected internal bool IsFinished()
 		{
-			bool num = finished;
-			return num;
+			return finished;
 		}
 
 		protected internal bool GetPassword()
 		{
-			bool num = !(source == null);
-			return num;
+			return !(source == null);
 		}
 
 		protected internal bool HasDownstream()
 		{
-			bool num = !(base.Downstream == null);
-			return num;
+			return !(base.Downstream == null);
 		}
 
 		protected internal new IPacketSource GetRoot()
 		{
-			object obj = source;
-			return (IPacketSource)obj;
+			return source;
 		}
 
 		public int GetVersion()
 		{
-			int num = 1;
-			return num;
+			return 1;
 		}
 
 		public int ReadByte()

@@ -35,8 +35,7 @@ namespace Asn1Codec
 		
 		public override int ReadLength()
 		{
-			int n = InnerStream.ReadLength();
-			return n;
+			return InnerStream.ReadLength();
 		}
 		
 		/// <summary>
@@ -70,8 +69,7 @@ namespace Asn1Codec
 		
 		public override int Read(byte[] n)
 		{
-			int o = ReadBlock(n, 0, n.Length);
-			return o;
+			return ReadBlock(n, 0, n.Length);
 		}
 		
 		/// <summary>

@@ -46,8 +46,7 @@ namespace Asn1Codec {
 			listener = val;
 		}
 		public bool IsComplete() {
-			bool ret = mac.IsCloseInputStream();
-			return ret;
+			return mac.IsCloseInputStream();
 		}
 		public void SetEnabled(bool val) {
 			try {
@@ -57,8 +56,7 @@ namespace Asn1Codec {
 			}
 		}
 		public String GetText() {
-			object ret = mac.GetError();
-			return (String) ret;
+			return mac.GetError();
 		}
 		public void SetText(String val) {
 			try {
@@ -68,8 +66,7 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] GetBytes() {
-			object ret = mac.GetTag();
-			return (byte[]) ret;
+			return mac.GetTag();
 		}
 		public void SetBytes(byte[] val) {
 			try {
@@ -93,8 +90,7 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] GetBuffer() {
-			object ret = mac.GetKey();
-			return ret as byte[];
+			return mac.GetKey();
 		}
 		/// <summary>
 		/// Despite the Append name, each call replaces the value through SetKey rather than adding
@@ -125,8 +121,7 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] ReadBytes() {
-			object ret = mac.ComputeMac();
-			return (byte[]) ret;
+			return mac.ComputeMac();
 		}
 		public void Flush() {
 			try {

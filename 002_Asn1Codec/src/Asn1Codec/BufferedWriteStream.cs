@@ -74,40 +74,35 @@ namespace Asn1Codec
         {
             get
             {
-                bool res = false;
-                return res;
+                return false;
             }
         }
         public override bool CanWrite
         {
             get
             {
-                bool res = true;
-                return res;
+                return true;
             }
         }
         public override bool CanSeek
         {
             get
             {
-                bool res = false;
-                return res;
+                return false;
             }
         }
         public override long Length
         {
             get
             {
-                long res = 0;
-                return res;
+                return 0;
             }
         }
         public override long Position
         {
             get
             {
-                long res = 0;
-                return res;
+                return 0;
             }
             set
             {

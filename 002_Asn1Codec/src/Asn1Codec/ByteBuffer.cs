@@ -75,8 +75,7 @@ namespace Asn1Codec {
 			Data[offset] = value;
 		}
 		public byte GetByte(int offset) {
-			byte value = Data[offset];
-			return value;
+			return Data[offset];
 		}
 		public void PutInt16(int offset, long value) {
 			Codec.WriteBlock(value, Data, offset, 2);
@@ -95,22 +94,19 @@ namespace Asn1Codec {
 			Codec.WriteBlock(value, Data, offset, 4);
 		}
 		public int GetInt32(int offset) {
-			int value = (int)Codec.ReadValue(Data, offset, 4);
-			return value;
+			return (int)Codec.ReadValue(Data, offset, 4);
 		}
 		public void PutInt24(int offset, int value) {
 			Codec.WriteBlock(value, Data, offset, 3);
 		}
 		public int GetInt24(int offset) {
-			int value = (int)Codec.ReadValue(Data, offset, 3);
-			return value;
+			return (int)Codec.ReadValue(Data, offset, 3);
 		}
 		public void PutInt64(int offset, long value) {
 			Codec.WriteBlock(value, Data, offset, 8);
 		}
 		public long GetInt64(int offset) {
-			long value = Codec.ReadValue(Data, offset, 8);
-			return value;
+			return Codec.ReadValue(Data, offset, 8);
 		}
 		public void PutBytes(int offset, byte[] bytes) {
 			this.PutBytesRange(offset, bytes, 0, bytes.Length);
@@ -119,13 +115,11 @@ namespace Asn1Codec {
 			ArrayCopier2.CopyArray(bytes, bytesOffset, Data, offset, length);
 		}
 		public byte[] GetBytes(int offset, int length) {
-			byte[] bytes = BufferHelper.CopyRange(Data, offset, length);
-			return bytes;
+			return BufferHelper.CopyRange(Data, offset, length);
 		}
 		/// <summary>Number of bytes in use in buffer.</summary>
 		public virtual int GetWrittenLength() {
-			int length = Limit;
-			return length;
+			return Limit;
 		}
 		/// <summary>Function to copy buffer into different array with
 		/// length/capacity constraints.</summary>
@@ -143,8 +137,7 @@ namespace Asn1Codec {
 		}
 		/// <summary>Public accessor for read function.</summary>
 		public int GetPosition() {
-			int position = Position;
-			return position;
+			return Position;
 		}
 		/// <summary>Set read cursor at specific location.</summary>
 		/// <remarks>
@@ -170,8 +163,7 @@ namespace Asn1Codec {
 		/// <summary>Calculate the available number of bytes to read from the
 		/// buffer.</summary>
 		public int GetRemaining() {
-			int remaining = this.GetWrittenLength() - this.GetPosition();
-			return remaining;
+			return this.GetWrittenLength() - this.GetPosition();
 		}
 		/// <summary>Useful to collect bytes that are gathered in the buffer.</summary>
 		/// <returns>The valid part of the buffer, copied when it is shorter than the array.</returns>
@@ -191,13 +183,11 @@ namespace Asn1Codec {
 		/// example.</summary>
 		/// <returns>Underlying byte buffer that backs this object.</returns>
 		public byte[] GetRawArray() {
-			byte[] data = Data;
-			return data;
+			return Data;
 		}
 		/// <summary>Copies a range of bytes from the stream into a new array.</summary>
 		public byte[] CopyFrom(int offset) {
-			byte[] bytes = BufferHelper.CopyRange(Data, offset, Limit - offset);
-			return bytes;
+			return BufferHelper.CopyRange(Data, offset, Limit - offset);
 		}
 		/// <summary>Enlarges the buffer if necessary.</summary>
 		/// <remarks>
@@ -344,8 +334,7 @@ namespace Asn1Codec {
 			length = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(Limit - Position, length, 972, 'ϰ');
 			ArrayCopier2.CopyArray(Data, Position, bytes, offset, length); /* from, to */
 			Position += length;
-			int read = length;
-			return read;
+			return length;
 		}
 		/// <summary>Return a byte buffer read directly from the packet.</summary>
 		public byte[] ReadBytes(int length) {
@@ -386,16 +375,14 @@ namespace Asn1Codec {
 		/// <summary>Extract a byte from the packet.</summary>
 		public byte ReadByte() {
 			EnsureAvailable(1);
-			byte value = Data[Position++];
-			return value;
+			return Data[Position++];
 		}
 		public long ReadSized(int length) {
 			EnsureAvailable(length);
 			// The read goes through the codec, so it must match the codec that wrote the value.
 			long value = Codec.ReadValue(Data, Position, length);
 			Position += length;
-			long result = value;
-			return result;
+			return value;
 		}
 		public short ReadInt16() {
 			// The cast keeps the low 16 bits and sign-extends them, as GetInt16 does.
@@ -403,17 +390,14 @@ namespace Asn1Codec {
 			return value;
 		}
 		public int ReadInt24() {
-			int value = (int)ReadSized(3);
-			return value;
+			return (int)ReadSized(3);
 		}
 		/// <summary>Extract a 4-byte integer from the packet.</summary>
 		public int ReadInt32() {
-			int value = (int)ReadSized(4);
-			return value;
+			return (int)ReadSized(4);
 		}
 		public long ReadInt64() {
-			long value = ReadSized(8);
-			return value;
+			return ReadSized(8);
 		}
 		/// <summary>Take a string from the packet, using the given code page.</summary>
 		public string ReadEncodedString(string encoding) {

@@ -265,8 +265,7 @@ namespace Asn1Codec
         }
         public static int IndexOfFrom(byte[] data, byte[] pattern, int start)
         {
-            int result = ByteBuffer2.FindForward(data, pattern, start, data.Length);
-            return result;
+            return ByteBuffer2.FindForward(data, pattern, start, data.Length);
         }
         /// <summary>
         /// end is exclusive and bounds where a match may finish, so the last start tried is end -
@@ -309,23 +308,19 @@ namespace Asn1Codec
         }
         public static int IndexOf(byte[] data, byte[] pattern)
         {
-            int result = ByteBuffer2.FindForward(data, pattern, 0, data.Length);
-            return result;
+            return ByteBuffer2.FindForward(data, pattern, 0, data.Length);
         }
         public int FindFrom(byte[] pattern, int start)
         {
-            int result = ByteBuffer2.FindForward(this.state.Buffer, pattern, start, this.state.Size);
-            return result;
+            return ByteBuffer2.FindForward(this.state.Buffer, pattern, start, this.state.Size);
         }
         public int FindInRange(byte[] pattern, int start, int end)
         {
-            int result = ByteBuffer2.FindForward(this.state.Buffer, pattern, start, end);
-            return result;
+            return ByteBuffer2.FindForward(this.state.Buffer, pattern, start, end);
         }
         public int FindFirst(byte[] pattern)
         {
-            int result = ByteBuffer2.FindForward(this.state.Buffer, pattern, 0, this.state.Size);
-            return result;
+            return ByteBuffer2.FindForward(this.state.Buffer, pattern, 0, this.state.Size);
         }
         /// <summary>
         /// start is the last index a match may cover, so it is first moved back by pattern.Length -
@@ -369,18 +364,15 @@ namespace Asn1Codec
         }
         public static int LastIndexOf(byte[] data, byte[] pattern)
         {
-            int result = ByteBuffer2.FindBackward(data, pattern, data.Length - 1, -1);
-            return result;
+            return ByteBuffer2.FindBackward(data, pattern, data.Length - 1, -1);
         }
         public int FindLastFrom(byte[] pattern, int start)
         {
-            int result = ByteBuffer2.FindBackward(this.state.Buffer, pattern, start, -1);
-            return result;
+            return ByteBuffer2.FindBackward(this.state.Buffer, pattern, start, -1);
         }
         public int FindLast(byte[] pattern)
         {
-            int result = ByteBuffer2.FindBackward(this.state.Buffer, pattern, this.state.Size - 1, -1);
-            return result;
+            return ByteBuffer2.FindBackward(this.state.Buffer, pattern, this.state.Size - 1, -1);
 
         }
         public byte ByteAt(int index)
@@ -487,8 +479,7 @@ namespace Asn1Codec
             {
                 if (ByteBuffer2.ContentEquals(data, candidates[i]))
                 {
-                    int result = i;
-                    return result;
+                    return i;
                 }               
             }            
             return -1;

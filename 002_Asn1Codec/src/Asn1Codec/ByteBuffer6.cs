@@ -590,8 +590,7 @@ namespace Asn1Codec
                 bool flag = ByteBuffer6.ContentEquals(data, candidates[i]);
                 if (flag)
                 {
-                    int result = i;
-                    return result;
+                    return i;
                 }
             }
             return -1;
@@ -607,14 +606,12 @@ namespace Asn1Codec
 
         public string GetTextRange(int start, int end)
         {
-            string result = PemEncodingHelper.DecodeRangeWithCharset(this.buffer, start, end - start, this.state.f);
-            return result;
+            return PemEncodingHelper.DecodeRangeWithCharset(this.buffer, start, end - start, this.state.f);
         }
 
         public string DecodeAll()
         {
-            string result = PemEncodingHelper.DecodeRangeWithCharset(this.buffer, 0, this.state.y, this.state.f);
-            return result;
+            return PemEncodingHelper.DecodeRangeWithCharset(this.buffer, 0, this.state.y, this.state.f);
         }
 
         private StreamingCipher.BufferState state = new StreamingCipher.BufferState();

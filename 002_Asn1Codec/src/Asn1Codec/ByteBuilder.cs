@@ -252,8 +252,7 @@ namespace Asn1Codec
 		}
 		internal static int IndexOfFrom(byte[] data, byte[] pattern, int start)
 		{
-			int num = ByteBuilder.FindIndex(data, pattern, start, data.Length);
-			return num;
+			return ByteBuilder.FindIndex(data, pattern, start, data.Length);
 		}
 		internal static int FindIndex(byte[] data, byte[] pattern, int start, int end)
 		{
@@ -285,26 +284,22 @@ namespace Asn1Codec
 		}
 		internal static int IndexOf(byte[] data, byte[] pattern)
 		{
-			int num = ByteBuilder.FindIndex(data, pattern, 0, data.Length);
-			return num;
+			return ByteBuilder.FindIndex(data, pattern, 0, data.Length);
 		}
 		internal int FindFrom(byte[] pattern, int start)
 		{
-			int num = ByteBuilder.FindIndex(this.chunk.data, pattern, start, this.length);
-			return num;
+			return ByteBuilder.FindIndex(this.chunk.data, pattern, start, this.length);
 		}
 		/// <summary>
 		/// end is not checked against length; a larger end searches spare capacity.
 		/// </summary>
 		internal int FindIn(byte[] pattern, int start, int end)
 		{
-			int num = ByteBuilder.FindIndex(this.chunk.data, pattern, start, end);
-			return num;
+			return ByteBuilder.FindIndex(this.chunk.data, pattern, start, end);
 		}
 		internal int FindFirst(byte[] pattern)
 		{
-			int num = ByteBuilder.FindIndex(this.chunk.data, pattern, 0, this.length);
-			return num;
+			return ByteBuilder.FindIndex(this.chunk.data, pattern, 0, this.length);
 		}
 		internal static int LastIndexOfFrom(byte[] data, byte[] pattern, int start, int stop)
 		{
@@ -336,8 +331,7 @@ namespace Asn1Codec
 		}
 		internal static int LastIndexOf(byte[] data, byte[] pattern)
 		{
-			int num = ByteBuilder.LastIndexOfFrom(data, pattern, data.Length - 1, -1);
-			return num;
+			return ByteBuilder.LastIndexOfFrom(data, pattern, data.Length - 1, -1);
 		}
 		/// <summary>
 		/// The search reads chunk.data directly and does not clamp start to length, so bytes past
@@ -345,13 +339,11 @@ namespace Asn1Codec
 		/// </summary>
 		internal int LastIndexFrom(byte[] pattern, int start)
 		{
-			int num = ByteBuilder.LastIndexOfFrom(this.chunk.data, pattern, start, -1);
-			return num;
+			return ByteBuilder.LastIndexOfFrom(this.chunk.data, pattern, start, -1);
 		}
 		internal int FindLast(byte[] pattern)
 		{
-			int num = ByteBuilder.LastIndexOfFrom(this.chunk.data, pattern, this.length - 1, -1);
-			return num;
+			return ByteBuilder.LastIndexOfFrom(this.chunk.data, pattern, this.length - 1, -1);
 		}
 		/// <summary>
 		/// The index is checked only against the array, not against length.

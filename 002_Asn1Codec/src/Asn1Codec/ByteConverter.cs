@@ -184,8 +184,7 @@ namespace Asn1Codec
         }
         internal static int ReadIntLittleEndian(byte[] buffer, int ii, int octets)
         {
-            int value = ReadIntEndian(buffer, ii, octets, true);
-            return value;
+            return ReadIntEndian(buffer, ii, octets, true);
         }
         /// <summary>
         /// Reads up to 8 bytes with the first one most significant. Bytes {0x01,0x02} give 0x0102 =
@@ -415,8 +414,7 @@ namespace Asn1Codec
         /// </summary>
         public static int RoundUpToMultiple(int position, int multiple)
         {
-            int length = position + (multiple - position % multiple);
-            return length;
+            return position + (multiple - position % multiple);
         }
 
         /**
@@ -575,26 +573,22 @@ namespace Asn1Codec
 
         public static char CharAt(TextBuilder string0, int index)
         {
-            char charRetVal = string0.GetCharAt(index);
-            return charRetVal;
+            return string0.GetCharAt(index);
         }
 
         public static string SubstringOfBuilder(TextBuilder string0, int beginIndex, int endIndex)
         {
-            string stringRetVal = string0.SubstringBetween(beginIndex, endIndex - beginIndex);
-            return stringRetVal;
+            return string0.SubstringBetween(beginIndex, endIndex - beginIndex);
         }
 
         public static string SuffixOfBuilder(TextBuilder string0, int beginIndex)
         {
-            string stringRetVal = SubstringOfBuilder(string0, beginIndex, string0.Length);
-            return stringRetVal;
+            return SubstringOfBuilder(string0, beginIndex, string0.Length);
         }
 
         public static string SubstringFrom(string string0, int beginIndex)
         {
-            string stringRetVal = string0.Substring(beginIndex);
-            return stringRetVal;
+            return string0.Substring(beginIndex);
         }
 
         /// <summary>
@@ -603,8 +597,7 @@ namespace Asn1Codec
         /// </summary>
         public static string Substring(string string0, int beginIndex, int endIndex)
         {
-            string aRetVal = string0.Substring(beginIndex, endIndex - beginIndex);
-            return aRetVal;
+            return string0.Substring(beginIndex, endIndex - beginIndex);
         }
         public static bool EqualsOrdinalIgnoreCase(string first, string second)
         {
@@ -648,8 +641,7 @@ namespace Asn1Codec
         }
         internal static string DecodeDefaultRange(byte[] bytes, int index, int length)
         {
-            string s = ReadSchemaColumns().GetString(bytes, index, length);
-            return s;
+            return ReadSchemaColumns().GetString(bytes, index, length);
         }
         internal static string DecodeSystemCharset(byte[] text)
         {
@@ -714,8 +706,7 @@ namespace Asn1Codec
          **/
         internal static long ParseHexLongStrict(string s)
         {
-            long aResult = long.Parse(s, NumberStyles.HexNumber);
-            return aResult;
+            return long.Parse(s, NumberStyles.HexNumber);
         }
 
         /**
@@ -755,8 +746,7 @@ namespace Asn1Codec
 
         public static int ReadInt32At(byte[] o, int w)
         {
-            int aVal = (int)ReadBigEndianValue(o, w, 4);
-            return aVal;
+            return (int)ReadBigEndianValue(o, w, 4);
         }
 
         public static int ReadInt32(byte[] o)
@@ -813,8 +803,7 @@ namespace Asn1Codec
 
         public static byte[] GetBytesInt32(int o)
         {
-            byte[] abytes = ToBytesBigEndian(o, 4);
-            return abytes;
+            return ToBytesBigEndian(o, 4);
         }
 
         public static byte[] GetBytesInt64(long o)

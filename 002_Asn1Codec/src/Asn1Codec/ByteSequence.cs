@@ -23,8 +23,7 @@ namespace Asn1Codec
 
 		public int IndexOf(byte value)
 		{
-			int i = IndexOfFrom(value, 0);
-			return i;
+			return IndexOfFrom(value, 0);
 		}
 
 		public int IndexOfFrom(byte value, int start)
@@ -70,8 +69,7 @@ namespace Asn1Codec
 
 		public byte[] Slice(int start)
 		{
-			byte[] slice = CopyRange(start, data.Length);
-			return slice;
+			return CopyRange(start, data.Length);
 		}
 
 		/// <summary>

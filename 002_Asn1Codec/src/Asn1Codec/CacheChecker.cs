@@ -275,8 +275,7 @@ namespace Asn1Codec {
                 columns.Add(new EvdeFen.Sql.SqlGeneralColumn(timestampColumn));
             }
             ((SqlStatement)(query)).SetColumns(columns);
-            object result = ((EvdeFen.Sql.SqlStatement)(query));
-            return ((EvdeFen.Sql.SqlStatement)(result));
+            return ((EvdeFen.Sql.SqlStatement)(query));
         }
         
         private EvdeFen.Sql.SqlStatement BuildCacheQuery(EvdeFen.Sql.SqlCheckCacheStatement statement, EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> keyColumns, string timestampColumn) {
@@ -288,8 +287,7 @@ namespace Asn1Codec {
             }
             (query as SqlStatement).SetColumns(columns);
             EvdeFen.Sql.ISqlElement element = ((EvdeFen.Sql.SqlStatement)(((object)(query))));
-            object result = (element as EvdeFen.Sql.SqlStatement);
-            return ((EvdeFen.Sql.SqlStatement)(result));
+            return (element as EvdeFen.Sql.SqlStatement);
         }
         
         /// <summary>
@@ -306,8 +304,7 @@ namespace Asn1Codec {
                     ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)(keyColumns)).Add(((EvdeFen.Sql.SqlColumn)(keyColumn)));
                 }
             }
-            object result = ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)(keyColumns));
-            return ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)(result));
+            return ((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>)(keyColumns));
         }
         
         /// <summary>
@@ -320,8 +317,7 @@ namespace Asn1Codec {
                 if ((((EvdeFen.Sql.ColumnInfo)(column)).GetIsKey() != false)) {
                     System.IComparable<string> reference = ((EvdeFen.Sql.ColumnInfo)(column)).GetReference();
                     if (!StringUtil.aR(((string)(reference)))) {
-                        object result = (column as EvdeFen.Sql.ColumnInfo);
-                        return ((EvdeFen.Sql.ColumnInfo)(result));
+                        return (column as EvdeFen.Sql.ColumnInfo);
                     }
                 }
             }
@@ -349,8 +345,7 @@ namespace Asn1Codec {
                     break;
                 }
             }
-            object result = (found as string);
-            return ((string)(result));
+            return (found as string);
         }
         
         /// <summary>
@@ -398,8 +393,7 @@ namespace Asn1Codec {
                     count++;
                 }
             }
-            object result = count;
-            return ((int)(result));
+            return count;
         }
         
         /// <summary>
@@ -422,8 +416,7 @@ namespace Asn1Codec {
             EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             (builder).SetStatement((cacheStatement as EvdeFen.Sql.SqlCacheStatement));
             System.IComparable<string> sql = (builder as EvdeFen.Sql.SqlBuilder).Build();
-            object result = (sql as string);
-            return ((string)(result));
+            return (sql as string);
         }
         
         /// <summary>
@@ -439,8 +432,7 @@ namespace Asn1Codec {
             EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             (builder).SetStatement((delete as EvdeFen.Sql.SqlDeleteStatement));
             System.IComparable<string> sql = (builder as EvdeFen.Sql.SqlBuilder).Build();
-            object result = (sql as string);
-            return ((string)(result));
+            return (sql as string);
         }
         
         /// <summary>
@@ -472,8 +464,7 @@ namespace Asn1Codec {
                 resultSet = ((BaseDataStatement)(statementNode)).ExecuteQuery2(((EvdeFen.Sql.QueryParameterCollection)(parameters)));
                 rowsAffected += ((resultSet as EvdeFen.Sql.IResultSet).GetRowsAffected());
             }
-            object result = rowsAffected;
-            return ((int)(result));
+            return rowsAffected;
         }
         
         /// <summary>
@@ -523,8 +514,7 @@ namespace Asn1Codec {
                 }
                 rowsAffected += ((resultSet as EvdeFen.Sql.IResultSet).GetRowsAffected());
             }
-            object result = rowsAffected;
-            return ((int)(result));
+            return rowsAffected;
         }
         
         /// <summary>
@@ -546,8 +536,7 @@ namespace Asn1Codec {
                 }
                 index++;
             }
-            object result = ((EvdeFen.Sql.SqlConditionNode)(criteria));
-            return ((EvdeFen.Sql.SqlConditionNode)(result));
+            return ((EvdeFen.Sql.SqlConditionNode)(criteria));
         }
         
         /// <summary>

@@ -173,8 +173,7 @@ namespace Asn1Codec
 
         public int GetIsolationLevel()
         {
-            int rv = 0;
-            return rv;
+            return 0;
         }
 
         public void SetIsolationLevel(int level)
@@ -187,50 +186,42 @@ namespace Asn1Codec
 
         public string[] GetCatalogs()
         {
-            object rv = (new string[0]);
-            return (string[])rv;
+            return (new string[0]);
         }
 
         public SchemaInfo[] GetSchemas(string catalog)
         {
-            object rv = (new SchemaInfo[0]);
-            return (SchemaInfo[])rv;
+            return (new SchemaInfo[0]);
         }
 
         public TableInfo[] GetTables(string catalog, string schema, string table)
         {
-            Array rv = (new TableInfo[0]);
-            return (TableInfo[])rv;
+            return (new TableInfo[0]);
         }
 
         public TableInfo[] GetViews(string catalog, string schema, string view)
         {
-            object rv = (new TableInfo[0]);
-            return (TableInfo[])rv;
+            return (new TableInfo[0]);
         }
 
         public ColumnInfo[] GetColumns(string catalog, string schema, string table)
         {
-            object rv = (new ColumnInfo[0]);
-            return (ColumnInfo[])rv;
+            return (new ColumnInfo[0]);
         }
 
         public IndexInfo[] GetIndexes(string catalog, string schema, string table)
         {
-            Array rv = (new IndexInfo[0]);
-            return rv as IndexInfo[];
+            return (new IndexInfo[0]);
         }
 
         public SpInfo[] GetProcedures(string catalog, string schema, string procedure)
         {
-            Array rv = (new SpInfo[0]);
-            return (SpInfo[])rv;
+            return (new SpInfo[0]);
         }
 
         public SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure)
         {
-            Array rv = (new SpParameterInfo[0]);
-            return rv as SpParameterInfo[];
+            return (new SpParameterInfo[0]);
         }
 
         public IResultSet PrepareQuery(SQLQuery query)
@@ -663,8 +654,7 @@ namespace Asn1Codec
 
         public virtual IDataReader ExecuteReader(string query, CommandBehavior behavior, QueryParameterCollection parameters)
         {
-            object rv = ExecuteReaderWithFlags(query, behavior, parameters, 2);
-            return rv as IDataReader;
+            return ExecuteReaderWithFlags(query, behavior, parameters, 2);
         }
 
         public virtual IDataReader ExecuteReaderWithFlags(string query, CommandBehavior behavior, QueryParameterCollection parameters, int level)
@@ -789,8 +779,7 @@ namespace Asn1Codec
 
         private int ExecuteStatement(string query, TypedList<QueryParameter2> parameters)
         {
-            int rowsAffected = ExecuteStatementWithLevel(query, parameters, 4);
-            return rowsAffected;
+            return ExecuteStatementWithLevel(query, parameters, 4);
         }
 
         /// <summary>
@@ -933,8 +922,7 @@ namespace Asn1Codec
 
         public int GetRowsAffected()
         {
-            int rv = context.parser.GetRowsAffected();
-            return rv;
+            return context.parser.GetRowsAffected();
         }
 
         private void PrepareReader(string query, CommandBehavior behavior, TypedList<QueryParameter2> parameters, int level)
@@ -1890,8 +1878,7 @@ namespace Asn1Codec
 
         public virtual string GetCachedQueryText(SqlParser parser)
         {
-            System.Collections.IEnumerable text = context.parser.FormatStatement(parser);
-            return (text as string);
+            return context.parser.FormatStatement(parser);
         }
 
         public void RenameTable(SqlTable source, SqlTable target)

@@ -17,14 +17,12 @@ namespace Asn1Codec
 
 		public byte[] GetValue()
 		{
-			object v = holder.Bytes;
-			return (byte[])v;
+			return holder.Bytes;
 		}
 
 		public byte[] GetSealedData()
 		{
-			object v = sealedData;
-			return (byte[])v;
+			return sealedData;
 		}
 
 		public void SetKey(string c)

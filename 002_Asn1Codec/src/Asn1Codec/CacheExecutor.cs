@@ -105,8 +105,7 @@ public class CacheExecutor : BaseDataStatement {
 		Object wrapper = new ResultSetWrapper(base.ConnectionContext, GetTable2(), Parser);
 		(wrapper as ResultSetWrapper).SetReader(results);
 		base.ConnectionContext.SetActiveSession((ResultSetWrapper) wrapper);
-		Object result = results;
-		return result as IResultSet;
+		return results;
 	}
 	private void InitBatchSettings() {
 		if (BatchSettings != null || base.ConnectionContext == null) return;
@@ -150,8 +149,7 @@ public class CacheExecutor : BaseDataStatement {
 		(rewriter as TableNameRewriter).SetFlags(7);
 		Object parser = new SqlParser((String) null, statement, StatementType.CACHE);
 		((TableNameRewriter) rewriter).Modify(parser as SqlParser);
-		Object result = statement;
-		return result as SqlCacheStatement;
+		return statement;
 	}
 	private IResultSet OpenTransaction(String transactionId) {
 		if (StringUtil.aR(transactionId)) {
@@ -235,8 +233,7 @@ public class CacheExecutor : BaseDataStatement {
 			if (Logger != null) {
 				Logger.Log(3, "", "Executed SQL: '" + ((SQLQuery) query).GetQuery().GetOriginal() + "'.");
 			}
-			Object result = executed as IResultSet;
-			return (IResultSet) (result);
+			return executed as IResultSet;
 		}
 		catch (Exception ex) {
 			Object error = ex;
@@ -250,8 +247,7 @@ public class CacheExecutor : BaseDataStatement {
 		IDataNode node = new CacheStatementFactory().CreateStatement(base.ConnectionContext, 1, query);
 		if (((node as BaseDataStatement) is CacheableStatement)) ((CacheableStatement) (node as BaseDataStatement)).SetCacheMode(1);
 		(node as BaseDataStatement).SetBehavior(behavior);
-		Object result = ((BaseDataStatement) node).ExecuteQuery2(parameters);
-		return (IResultSet) (result);
+		return ((BaseDataStatement) node).ExecuteQuery2(parameters);
 	}
 	private IResultSet ExecuteCacheSelect() {
 		Object bulkTransfer = this.GetBulkTransfer();
@@ -381,8 +377,7 @@ public class CacheExecutor : BaseDataStatement {
 			String key = StringUtil.RJ(transactionId);
 			lock (Transactions) {
 				if (Transactions.ContainsKey(key)) {
-					IDataNode node = Transactions.Get2(key);
-					return node as IDataAccess;
+					return Transactions.Get2(key);
 				}
 			}
 		}
@@ -394,8 +389,7 @@ public class CacheExecutor : BaseDataStatement {
 			Object columnTransformer = new ColumnTransformer(BatchSettings.Priority, BatchSettings.IsCompressed);
 			result = !(result is ConnectionSettings2) ? columnTransformer as ConnectionSettings2 : new CompositeTransform(result as ConnectionSettings2, columnTransformer as ConnectionSettings2);
 		}
-		Object combined = result as ConnectionSettings2;
-		return combined as ConnectionSettings2;
+		return result as ConnectionSettings2;
 	}
 	private static PagedResultSet BuildResultStatus(RunStatus status, ApiServerConnectionBase connection) {
 		Object statement = new SqlSelectStatement((Dialect) null);
@@ -414,8 +408,7 @@ public class CacheExecutor : BaseDataStatement {
 			(item as MelmeTro.MIRORELItem).SetAttr(LastErrorMessageColumn, StringUtil.cP(status.Error));
 		}
 		(rows as TypedList<MelmeTro.MIRORELItem>).Add(item as MelmeTro.MIRORELItem);
-		Object result = new PagedResultSet(rows as TypedList<MelmeTro.MIRORELItem>, statement as SqlStatement, connection, (BaseDataStatement) null);
-		return (result) as PagedResultSet;
+		return new PagedResultSet(rows as TypedList<MelmeTro.MIRORELItem>, statement as SqlStatement, connection, (BaseDataStatement) null);
 	}
 	private static SqlColumn CreateColumn(String name, Int32 dataType, Int32 size) {
 		SqlColumn column = new SqlGeneralColumn(name);

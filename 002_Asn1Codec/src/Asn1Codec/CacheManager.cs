@@ -99,8 +99,7 @@ namespace Asn1Codec
       {
           lock (syncRoot)
           {
-              var entry = entries.Get2(infoModal_rst.GetPathPart<string>(tableName, 252, 203));
-              return entry;
+              return entries.Get2(infoModal_rst.GetPathPart<string>(tableName, 252, 203));
           }
       }
 
@@ -589,8 +588,7 @@ namespace Asn1Codec
                   count += schema.SecondaryTables.GetCount();
               }
           }
-          int result = count;
-          return result;
+          return count;
       }
 
       public int CountSchemaColumns()
@@ -605,8 +603,7 @@ namespace Asn1Codec
                   count += schema.PrimaryTables.GetCount();
               }
           }
-          int result = count;
-          return result;
+          return count;
       }
 
       public int CountColumns()
@@ -620,14 +617,12 @@ namespace Asn1Codec
                   count++;
               }
           }
-          int result = count;
-          return result;
+          return count;
       }
 
       public TypedList<CacheTable> GetTables()
       {
-          var result = this.tables;
-          return result;
+          return this.tables;
       }
 
       public string[] GetTableNames(int seconds)
@@ -690,8 +685,7 @@ namespace Asn1Codec
 
       public int GetStatus()
       {
-          int result = this.state.Value;
-          return result;
+          return this.state.Value;
       }
 
       /// <summary>
@@ -724,8 +718,7 @@ namespace Asn1Codec
               tables.Add(table);
           }
 
-          var result = table;
-          return result;
+          return table;
       }
   }
 
@@ -761,14 +754,12 @@ namespace Asn1Codec
 
       public string GetName()
       {
-          string result = this.segment.Label;
-          return result;
+          return this.segment.Label;
       }
 
       public TypedList<SchemaCache> GetColumns()
       {
-          var result = this.segment.Children;
-          return result;
+          return this.segment.Children;
       }
 
       public int IndexOfColumn(string name)
@@ -800,8 +791,7 @@ namespace Asn1Codec
 
       public int GetState()
       {
-          int result = this.segment.Position;
-          return result;
+          return this.segment.Position;
       }
 
       public SchemaCache FindColumn(string name)

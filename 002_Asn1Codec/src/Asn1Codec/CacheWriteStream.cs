@@ -59,8 +59,7 @@ namespace Asn1Codec
 			for(int i = 0 ; i < ((ObjectStack2)files).GetCount() ; i++){
 				e[i] = Utilities2.ResolveAppPath(p, (string)((ObjectStack2)files).GetAt(i));
 			}
-			System.Web.Caching.CacheDependency dependency = new System.Web.Caching.CacheDependency(e);
-			return dependency;
+			return new System.Web.Caching.CacheDependency(e);
 		}
 		public override void Close(){
 			object t=args.Host.ToArray(),fs, stream;

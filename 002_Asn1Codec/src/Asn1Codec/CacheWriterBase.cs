@@ -467,8 +467,7 @@ namespace Asn1Codec
       if (loadOptions.HasOpenFlag(ColumnOptions.ReplaceInvalidDates))
         setup_nullify_invalid_dates = RealDbDataAccess.NV_REPLACE_INVALID_DATES_WITH_NULL;
 
-      object new_value = this.DataAccess.NormalizeValue(value, columnInfo.GetDataType(), setup_nullify_invalid_dates);
-      return new_value;
+      return this.DataAccess.NormalizeValue(value, columnInfo.GetDataType(), setup_nullify_invalid_dates);
     }
   }
 }

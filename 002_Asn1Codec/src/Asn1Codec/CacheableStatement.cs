@@ -238,13 +238,11 @@ protected internal IResultSet FetchFromCache()
 {
 object e = ConnectionContext.GetSchemaCache();
 object f = ((SqlCacheManager)e).schemaCache;
-object j = (f as CacheManager).ExecuteCached(this);
-return j as EvdeFen.Sql.IResultSet;
+return (f as CacheManager).ExecuteCached(this);
 }
 protected internal SqlParser GetParser()
 {
-object e = PrepareParser(null);
-return (EvdeFen.Sql.SqlParser)e;
+return PrepareParser(null);
 }
 /// <summary>
 /// e is the function source for formula resolution. Column metadata is resolved only when the first

@@ -117,56 +117,47 @@ namespace Asn1Codec
 
 		public int Action()
 		{
-			int a = this.values.ResourceCount;
-			return a;
+			return this.values.ResourceCount;
 		}
 
 		public string Attachment()
 		{
-			string a = this.attachment;
-			return a;
+			return this.attachment;
 		}
 
 		public string FormatType()
 		{
-			string a = this.values.ResourceNames;
-			return a;
+			return this.values.ResourceNames;
 		}
 
 		public string Duration()
 		{
-			string a = this.duration;
-			return a;
+			return this.duration;
 		}
 
 		public string Description()
 		{
-			string a = this.values.ActionNames;
-			return a;
+			return this.values.ActionNames;
 		}
 
 		public string Attendee()
 		{
-			string a = this.values.ScriptName;
-			return a;
+			return this.values.ScriptName;
 		}
 
 		public string Summary()
 		{
-			string a = this.summary;
-			return a;
+			return this.summary;
 		}
 
 		public string Trigger()
 		{
-			string a = this.values.Description;
-			return a;
+			return this.values.Description;
 		}
 
 		public int Repeat()
 		{
-			int a = this.values.ActionCount;
-			return a;
+			return this.values.ActionCount;
 		}
 
 		/// <summary>
@@ -303,8 +294,7 @@ namespace Asn1Codec
 		/// </summary>
 		public object Clone()
 		{
-			object a = MemberwiseClone();
-			return a;
+			return MemberwiseClone();
 		}
 
 		/// <summary>
@@ -355,7 +345,7 @@ namespace Asn1Codec
 				left = first == null ? new CalendarAlarm() : (CalendarAlarm)first,
 				right = second == null ? new CalendarAlarm() : (CalendarAlarm)second;
 
-			bool equal = MelmeTro.unauth_rst.StringsEqual<string, string>(left.attachment, right.attachment, 994, 927) &&
+			return MelmeTro.unauth_rst.StringsEqual<string, string>(left.attachment, right.attachment, 994, 927) &&
 				MelmeTro.unauth_rst.StringsEqual<string, string>(left.values.ResourceNames, right.values.ResourceNames, 367, 274) &&
 				MelmeTro.unauth_rst.StringsEqual<string, string>(left.duration, right.duration, 736, 669) &&
 				MelmeTro.unauth_rst.StringsEqual<string, string>(left.values.ActionNames, right.values.ActionNames, 297, 340) &&
@@ -364,8 +354,6 @@ namespace Asn1Codec
 				MelmeTro.unauth_rst.StringsEqual<string, string>(left.values.Description, right.values.Description, 407, 490) &&
 				left.values.ResourceCount == right.values.ResourceCount &&
 				left.values.ActionCount == right.values.ActionCount;
-
-			return equal;
 		}
 	}
 }

@@ -52,8 +52,7 @@ namespace Asn1Codec
 
 		public int IsRunningOnMono()
 		{
-			int storeType = FormatCode;
-			return storeType;
+			return FormatCode;
 		}
 
 		public void LoadBytes(byte[] data)
@@ -82,8 +81,7 @@ namespace Asn1Codec
 
 		public byte[] IsWindowsPlatform()
 		{
-			object data = ScratchBuffer;
-			return data as byte[];
+			return ScratchBuffer;
 		}
 
 		public void SetStoreName(string name)
@@ -93,8 +91,7 @@ namespace Asn1Codec
 
 		public string IsSecurityBypassed()
 		{
-			object name = KeyComment != null ? KeyComment : "";
-			return name as string;
+			return KeyComment != null ? KeyComment : "";
 		}
 
 		public override int GetPoolSize()
@@ -179,8 +176,7 @@ namespace Asn1Codec
 
 		internal IntPtr GetSyncRoot()
 		{
-			IntPtr handle = storeHandle;
-			return handle;
+			return storeHandle;
 		}
 
 		/// <summary>
@@ -298,16 +294,12 @@ namespace Asn1Codec
 
 		public override TableInfo2 GetCredential(string subject, byte[] hash)
 		{
-			object info = BuildCertificateInfo("", "", subject, hash);
-
-			return info as TableInfo2;
+			return BuildCertificateInfo("", "", subject, hash);
 		}
 
 		public override TableInfo2 GetCredentialText(string issuer, string serialNumber)
 		{
-			object info = BuildCertificateInfo(issuer, serialNumber, "", null);
-
-			return info as TableInfo2;
+			return BuildCertificateInfo(issuer, serialNumber, "", null);
 		}
 
 		/// <summary>
@@ -405,8 +397,7 @@ namespace Asn1Codec
 
 		public int GetTimeout2()
 		{
-			int algorithm = GetKeyAlgorithm(certContext);
-			return algorithm;
+			return GetKeyAlgorithm(certContext);
 		}
 
 		/// <summary>
@@ -463,8 +454,7 @@ namespace Asn1Codec
 
 		public IPublicKey GetError()
 		{
-			IBytesSource key = this.GetPublicKey(certContext);
-			return key as IPublicKey;
+			return this.GetPublicKey(certContext);
 		}
 
 		/// <summary>
@@ -1335,8 +1325,7 @@ namespace Asn1Codec
 
 		protected internal static IntPtr DecodeCertificateString(string text)
 		{
-			IntPtr context = DecodeCertificate(CertificateKeyExtractor.T(text));
-			return context;
+			return DecodeCertificate(CertificateKeyExtractor.T(text));
 		}
 
 		protected internal static IntPtr DecodeCertificate(byte[] data)

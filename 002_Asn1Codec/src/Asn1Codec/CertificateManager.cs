@@ -98,8 +98,7 @@ namespace Asn1Codec
 
     internal bool IsAvailable()
     {
-      bool ret = SessionBase.PlatformSecurityEnabled && !isPassive;
-      return ret;
+      return SessionBase.PlatformSecurityEnabled && !isPassive;
     }
 
     private void InitializeCallback()

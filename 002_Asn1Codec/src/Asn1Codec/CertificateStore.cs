@@ -485,8 +485,7 @@ namespace Asn1Codec
 
         private static AsymmetricKeyBase ParsePemKey(string body, string passphrase, string headers, string keyScope, string keyKind, string password)
         {
-            object key = ParseKey(BufferHelper.StringToBytes(body), passphrase, headers, keyScope, keyKind, password);
-            return key as AsymmetricKeyBase;
+            return ParseKey(BufferHelper.StringToBytes(body), passphrase, headers, keyScope, keyKind, password);
         }
 
         /// <summary>
@@ -1385,8 +1384,7 @@ namespace Asn1Codec
 
         protected internal string GetSubjectName(CertificateChoiceEncoder certificate)
         {
-            string name = CertificateKeyExtractor.FormatName(certificate.CertificateChoice.TbsCertificate.Issuer);
-            return name;
+            return CertificateKeyExtractor.FormatName(certificate.CertificateChoice.TbsCertificate.Issuer);
         }
 
         protected internal static string GetSerialNumber(CertificateChoiceEncoder certificate)
@@ -1401,8 +1399,7 @@ namespace Asn1Codec
 
         protected internal int GetVersion(CertificateChoiceEncoder certificate)
         {
-            int length = CertificateKeyExtractor.GetPublicKeyLength(certificate.CertificateChoice.TbsCertificate.SubjectPublicKeyInfo);
-            return length;
+            return CertificateKeyExtractor.GetPublicKeyLength(certificate.CertificateChoice.TbsCertificate.SubjectPublicKeyInfo);
         }
 
         /// <summary>
@@ -1424,14 +1421,12 @@ namespace Asn1Codec
         protected internal string GetSignatureAlgorithm(CertificateChoiceEncoder certificate)
         {
             string oid = certificate.CertificateChoice.SignatureAlgorithm.Oid.Value;
-            string name = CertificateKeyExtractor.GetSignatureAlgorithmName(oid);
-            return name;
+            return CertificateKeyExtractor.GetSignatureAlgorithmName(oid);
         }
 
         protected internal static string GetCommonName(CertificateChoiceEncoder certificate)
         {
-            string name = CertificateKeyExtractor.FormatName(certificate.CertificateChoice.TbsCertificate.Subject);
-            return name;
+            return CertificateKeyExtractor.FormatName(certificate.CertificateChoice.TbsCertificate.Subject);
         }
 
         protected internal string GetVersionName(CertificateChoiceEncoder certificate)

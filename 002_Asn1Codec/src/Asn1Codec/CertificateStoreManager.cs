@@ -436,18 +436,14 @@ namespace Asn1Codec {
                     RSAParameters rsaParameters = StreamSink.ExportRsaParameters<RSA>((RSA)WriterScope.GetPrivateKey<X509Certificate2>(found, 536, 546), true, 'Î', 'þ');
                     RsaPrivateCrtKeySpec keySpec = new RsaPrivateCrtKeySpec(new BigNumber(1, rsaParameters.Modulus), new BigNumber(1, rsaParameters.Exponent), new BigNumber(1, rsaParameters.D), new BigNumber(1, rsaParameters.P), new BigNumber(1, rsaParameters.Q), new BigNumber(1, rsaParameters.DP), new BigNumber(1, rsaParameters.DQ), new BigNumber(1, rsaParameters.InverseQ));
                     AsymmetricAlgorithm2 algorithm = AsymmetricAlgorithm2.T("RSA");
-                    IBytesSource key = algorithm.ToPrivateKey((IKeyParameters)keySpec);
-
-                    return (IKeyProvider)key;
+                    return algorithm.ToPrivateKey((IKeyParameters)keySpec);
                 }
 
                 if (WriterScope.GetPrivateKey<X509Certificate2>(found, 469, 495) is DSA) {
                     DSAParameters dsaParameters = ((DSA)WriterScope.GetPrivateKey<X509Certificate2>(found, 20, 46)).ExportParameters(true);
                     DsaKeySpec keySpec = new DsaKeySpec(new BigNumber(1, dsaParameters.X), new BigNumber(1, dsaParameters.P), new BigNumber(1, dsaParameters.Q), new BigNumber(1, dsaParameters.G));
                     AsymmetricAlgorithm2 algorithm = AsymmetricAlgorithm2.T("DSA");
-                    IBytesSource key = algorithm.ToPrivateKey((IKeyParameters)keySpec);
-
-                    return (IKeyProvider)key;
+                    return algorithm.ToPrivateKey((IKeyParameters)keySpec);
                 }
             }
 
@@ -481,9 +477,7 @@ namespace Asn1Codec {
                     BigNumber exponent = new BigNumber(1, rsaParameters.Exponent);
                     IRsaPublicKeySpec keySpec = new IRsaPublicKeySpec(modulus, exponent);
                     AsymmetricAlgorithm2 algorithm = AsymmetricAlgorithm2.T("RSA");
-                    IBytesSource key = algorithm.ToPublicKey((IKeyParameters)keySpec);
-
-                    return key as IPublicKey;
+                    return algorithm.ToPublicKey((IKeyParameters)keySpec);
                 }
 
                 if (CipherSettings.y<PublicKey>(ThisYearRange.GetPublicKey<X509Certificate2>(found, 373, 288), 660, 683) is DSACryptoServiceProvider) {
@@ -494,9 +488,7 @@ namespace Asn1Codec {
                     BigNumber g = new BigNumber(1, dsaParameters.G);
                     EncryptionKeySpec keySpec = new EncryptionKeySpec(y, p, q, g);
                     AsymmetricAlgorithm2 algorithm = AsymmetricAlgorithm2.T("DSA");
-                    IBytesSource key = algorithm.ToPublicKey((IKeyParameters)keySpec);
-
-                    return key as IPublicKey;
+                    return algorithm.ToPublicKey((IKeyParameters)keySpec);
                 }
             }
 

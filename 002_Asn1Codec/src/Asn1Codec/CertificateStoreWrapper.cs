@@ -246,14 +246,12 @@ namespace Asn1Codec
         // Methods
         public string ReadString()
         {
-            object value = state.Parser.GetCertificate().GetEffectiveDate();
-            return ((string) value);
+            return state.Parser.GetCertificate().GetEffectiveDate();
         }
 
         public byte[] ReadBytes()
         {
-            object value = state.Parser.GetCertificate().GetEncoded();
-            return ((byte[]) value);
+            return state.Parser.GetCertificate().GetEncoded();
         }
 
         public void SetCertificateEncoded(byte[] data)
@@ -300,8 +298,7 @@ namespace Asn1Codec
 
         public string GetCertificateExtendedKeyUsage()
         {
-            object value = state.Parser.GetCertificate().GetExtendedKeyUsage();
-            return (string) value;
+            return state.Parser.GetCertificate().GetExtendedKeyUsage();
         }
 
         public void SetCertificateExtendedKeyUsage(string value)
@@ -318,44 +315,37 @@ namespace Asn1Codec
 
         public string GetCertificateFingerprint()
         {
-            object value = state.Parser.GetCertificate().GetFingerprint();
-            return (string) value;
+            return state.Parser.GetCertificate().GetFingerprint();
         }
 
         public string GetCertificateFingerprintSHA1()
         {
-            object value = state.Parser.GetCertificate().GetFingerprintSha1();
-            return (string) value;
+            return state.Parser.GetCertificate().GetFingerprintSha1();
         }
 
         public string GetCertificateIssuer()
         {
-            object value = state.Parser.GetCertificate().GetIssuer();
-            return (string) value;
+            return state.Parser.GetCertificate().GetIssuer();
         }
 
         public bool IsCertificatePrivateKeyAvailable()
         {
-            bool value = state.Parser.GetCertificate().HasPrivateKey();
-            return value;
+            return state.Parser.GetCertificate().HasPrivateKey();
         }
 
         public string GetCertificatePrivateKeyContainer()
         {
-            object value = state.Parser.GetCertificate().GetPrivateKeyContainer();
-            return (string) value;
+            return state.Parser.GetCertificate().GetPrivateKeyContainer();
         }
 
         public string GetCertificatePublicKey()
         {
-            object value = state.Parser.GetCertificate().GetPublicKey();
-            return (string) value;
+            return state.Parser.GetCertificate().GetPublicKey();
         }
 
         public string GetCertificatePublicKeyAlgorithm()
         {
-            object value = state.Parser.GetCertificate().GetPublicKeyAlgorithm();
-            return (string) value;
+            return state.Parser.GetCertificate().GetPublicKeyAlgorithm();
         }
 
         public void SetCertificatePublicKeyAlgorithm(string value)
@@ -372,26 +362,22 @@ namespace Asn1Codec
 
         public int GetCertificatePublicKeyLength()
         {
-            int value = state.Parser.GetCertificate().GetPublicKeyLength();
-            return value;
+            return state.Parser.GetCertificate().GetPublicKeyLength();
         }
 
         public string GetCertificateSerialNumber()
         {
-            object value = state.Parser.GetCertificate().GetSerialNumber();
-            return (string) value;
+            return state.Parser.GetCertificate().GetSerialNumber();
         }
 
         public string GetCertificateSignatureAlgorithm()
         {
-            object value = state.Parser.GetCertificate().GetSignatureAlgorithm();
-            return (string) value;
+            return state.Parser.GetCertificate().GetSignatureAlgorithm();
         }
 
         public byte[] GetCertificateStore()
         {
-            object value = state.Parser.GetCertificate().GetStore();
-            return ((byte[]) value);
+            return state.Parser.GetCertificate().GetStore();
         }
 
         public void SetCertificateStore(byte[] data)
@@ -432,8 +418,7 @@ namespace Asn1Codec
 
         public string GetCertificateStorePassword()
         {
-            object value = state.Parser.GetCertificate().GetStorePassword();
-            return ((string) value);
+            return state.Parser.GetCertificate().GetStorePassword();
         }
 
         public void SetCertificateStorePassword(string value)
@@ -450,8 +435,7 @@ namespace Asn1Codec
 
         public int GetCertificateStoreType()
         {
-            int value = state.Parser.GetCertificate().GetStoreType();
-            return value;
+            return state.Parser.GetCertificate().GetStoreType();
         }
 
         public string GetHashAlgorithmName()
@@ -596,8 +580,7 @@ namespace Asn1Codec
 
         public string GetCertificateSubject()
         {
-            object value = state.Parser.GetCertificate().GetSubject();
-            return ((string) value);
+            return state.Parser.GetCertificate().GetSubject();
         }
 
         public void SetCertificateSubject(string value)
@@ -614,32 +597,27 @@ namespace Asn1Codec
 
         public string GetCertificateSubjectAltNames()
         {
-            object value = state.Parser.GetCertificate().GetSubjectAltNames();
-            return ((string) value);
+            return state.Parser.GetCertificate().GetSubjectAltNames();
         }
 
         public string GetCertificateThumbprintMD5()
         {
-            object value = state.Parser.GetCertificate().GetThumbprintMd5();
-            return (string) value;
+            return state.Parser.GetCertificate().GetThumbprintMd5();
         }
 
         public string GetCertificateThumbprintSHA1()
         {
-            object value = state.Parser.GetCertificate().GetThumbprintSha1();
-            return (string) value;
+            return state.Parser.GetCertificate().GetThumbprintSha1();
         }
 
         public string GetCertificateThumbprintSHA256()
         {
-            object value = state.Parser.GetCertificate().GetThumbprintSha256();
-            return (string) value;
+            return state.Parser.GetCertificate().GetThumbprintSha256();
         }
 
         public string GetCertificateUsage()
         {
-            object value = state.Parser.GetCertificate().GetUsage();
-            return (string) value;
+            return state.Parser.GetCertificate().GetUsage();
         }
 
         public void SetCertificateUsage(string value)
@@ -656,8 +634,7 @@ namespace Asn1Codec
 
         public int GetCertificateUsageFlags()
         {
-            int value = state.Parser.GetCertificate().GetUsageFlags();
-            return value;
+            return state.Parser.GetCertificate().GetUsageFlags();
         }
 
         public void SetCertificateUsageFlags(int flags)
@@ -674,14 +651,12 @@ namespace Asn1Codec
 
         public string GetCertificateVersion()
         {
-            object value = state.Parser.GetCertificate().GetVersion();
-            return ((string) value);
+            return state.Parser.GetCertificate().GetVersion();
         }
 
         public int GetHashAlgorithm()
         {
-            int value = state.Parser.GetHashAlgorithm();
-            return value;
+            return state.Parser.GetHashAlgorithm();
         }
 
         public string GetDigestName()
@@ -766,8 +741,7 @@ namespace Asn1Codec
 
         public byte[] GetSignature()
         {
-            object value = state.Parser.GetTimeout2();
-            return ((byte[]) value);
+            return state.Parser.GetTimeout2();
         }
 
         public void SetSignature(byte[] data)
@@ -808,8 +782,7 @@ namespace Asn1Codec
 
         public byte[] GetInputData()
         {
-            object value = state.Parser.GetInputHash();
-            return ((byte[]) value);
+            return state.Parser.GetInputHash();
         }
 
         public void SetInputData(byte[] data)
@@ -850,8 +823,7 @@ namespace Asn1Codec
 
         public string GetKeyName()
         {
-            object value = state.Parser.GetKeyName();
-            return ((string) value);
+            return state.Parser.GetKeyName();
         }
 
         public void SetKeyName(string value)
@@ -868,8 +840,7 @@ namespace Asn1Codec
 
         public byte[] GetDataBuffer()
         {
-            object value = state.Parser.GetDataBuffer();
-            return ((byte[]) value);
+            return state.Parser.GetDataBuffer();
         }
 
         public void SetDataBuffer(byte[] data)
@@ -958,8 +929,7 @@ namespace Asn1Codec
 
         public byte[] GetKeyG()
         {
-            object value = state.Parser.GetKey().GetG();
-            return ((byte[]) value);
+            return state.Parser.GetKey().GetG();
         }
 
         public void SetKeyG(byte[] data)
@@ -1000,8 +970,7 @@ namespace Asn1Codec
 
         public byte[] GetKeyP()
         {
-            object value = state.Parser.GetKey().ContributorUri();
-            return ((byte[]) value);
+            return state.Parser.GetKey().ContributorUri();
         }
 
         public void SetKeyP(byte[] data)
@@ -1042,8 +1011,7 @@ namespace Asn1Codec
 
         public string GetKeyPrivateKey()
         {
-            object value = state.Parser.GetKey().ExportPrivateKey();
-            return ((string) value);
+            return state.Parser.GetKey().ExportPrivateKey();
         }
 
         public void SetKeyPrivateKey(string value)
@@ -1060,8 +1028,7 @@ namespace Asn1Codec
 
         public string GetKeyPublicKey()
         {
-            object value = state.Parser.GetKey().ExportPublicKey();
-            return ((string) value);
+            return state.Parser.GetKey().ExportPublicKey();
         }
 
         public void SetKeyPublicKey(string value)
@@ -1078,8 +1045,7 @@ namespace Asn1Codec
 
         public byte[] GetKeyQ()
         {
-            object value = state.Parser.GetKey().GetPassword();
-            return ((byte[]) value);
+            return state.Parser.GetKey().GetPassword();
         }
 
         public void SetKeyQ(byte[] data)
@@ -1120,8 +1086,7 @@ namespace Asn1Codec
 
         public byte[] GetKeyX()
         {
-            object value = state.Parser.GetKey().GetX();
-            return ((byte[]) value);
+            return state.Parser.GetKey().GetX();
         }
 
         public void SetKeyX(byte[] data)
@@ -1162,8 +1127,7 @@ namespace Asn1Codec
 
         public byte[] GetKeyY()
         {
-            object value = state.Parser.GetKey().GetY();
-            return ((byte[]) value);
+            return state.Parser.GetKey().GetY();
         }
 
         public void SetKeyY(byte[] data)
@@ -1384,14 +1348,12 @@ namespace Asn1Codec
 
         public string GetSignerCertificateEffectiveDate()
         {
-            object value = state.Parser.GetSyncRoot().GetEffectiveDate();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetEffectiveDate();
         }
 
         public byte[] GetSignerCertificateEncoded()
         {
-            object value = state.Parser.GetSyncRoot().GetEncoded();
-            return ((byte[]) value);
+            return state.Parser.GetSyncRoot().GetEncoded();
         }
 
         public void SetSignerCertificateEncoded(byte[] data)
@@ -1438,8 +1400,7 @@ namespace Asn1Codec
 
         public string GetSignerCertificateExtendedKeyUsage()
         {
-            object value = state.Parser.GetSyncRoot().GetExtendedKeyUsage();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetExtendedKeyUsage();
         }
 
         public void SetSignerCertificateExtendedKeyUsage(string value)
@@ -1456,44 +1417,37 @@ namespace Asn1Codec
 
         public string GetSignerCertificateFingerprint()
         {
-            object value = state.Parser.GetSyncRoot().GetFingerprint();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetFingerprint();
         }
 
         public string GetSignerCertificateFingerprintSHA1()
         {
-            object value = state.Parser.GetSyncRoot().GetFingerprintSha1();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetFingerprintSha1();
         }
 
         public string GetSignerCertificateIssuer()
         {
-            object value = state.Parser.GetSyncRoot().GetIssuer();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetIssuer();
         }
 
         public bool IsSignerCertificatePrivateKeyAvailable()
         {
-            bool value = state.Parser.GetSyncRoot().HasPrivateKey();
-            return value;
+            return state.Parser.GetSyncRoot().HasPrivateKey();
         }
 
         public string GetSignerCertificatePrivateKeyContainer()
         {
-            object value = state.Parser.GetSyncRoot().GetPrivateKeyContainer();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetPrivateKeyContainer();
         }
 
         public string GetSignerCertificatePublicKey()
         {
-            object value = state.Parser.GetSyncRoot().GetPublicKey();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetPublicKey();
         }
 
         public string GetSignerCertificatePublicKeyAlgorithm()
         {
-            object value = state.Parser.GetSyncRoot().GetPublicKeyAlgorithm();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetPublicKeyAlgorithm();
         }
 
         public void SetSignerCertificatePublicKeyAlgorithm(string value)
@@ -1510,26 +1464,22 @@ namespace Asn1Codec
 
         public int GetSignerCertificatePublicKeyLength()
         {
-            int value = state.Parser.GetSyncRoot().GetPublicKeyLength();
-            return value;
+            return state.Parser.GetSyncRoot().GetPublicKeyLength();
         }
 
         public string GetSignerCertificateSerialNumber()
         {
-            object value = state.Parser.GetSyncRoot().GetSerialNumber();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetSerialNumber();
         }
 
         public string GetSignerCertificateSignatureAlgorithm()
         {
-            object value = state.Parser.GetSyncRoot().GetSignatureAlgorithm();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetSignatureAlgorithm();
         }
 
         public byte[] GetSignerCertificateStore()
         {
-            object value = state.Parser.GetSyncRoot().GetStore();
-            return ((byte[]) value);
+            return state.Parser.GetSyncRoot().GetStore();
         }
 
         public void SetSignerCertificateStore(byte[] data)
@@ -1570,8 +1520,7 @@ namespace Asn1Codec
 
         public string GetSignerCertificateStorePassword()
         {
-            object value = state.Parser.GetSyncRoot().GetStorePassword();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetStorePassword();
         }
 
         public void SetSignerCertificateStorePassword(string value)
@@ -1588,8 +1537,7 @@ namespace Asn1Codec
 
         public int GetSignerCertificateStoreType()
         {
-            int value = state.Parser.GetSyncRoot().GetStoreType();
-            return value;
+            return state.Parser.GetSyncRoot().GetStoreType();
         }
 
         public string GetKeyStoreName()
@@ -1734,8 +1682,7 @@ namespace Asn1Codec
 
         public string GetSignerCertificateSubject()
         {
-            object value = state.Parser.GetSyncRoot().GetSubject();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetSubject();
         }
 
         public void SetSignerCertificateSubject(string value)
@@ -1752,32 +1699,27 @@ namespace Asn1Codec
 
         public string GetSignerCertificateSubjectAltNames()
         {
-            object value = state.Parser.GetSyncRoot().GetSubjectAltNames();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetSubjectAltNames();
         }
 
         public string GetSignerCertificateThumbprintMD5()
         {
-            object value = state.Parser.GetSyncRoot().GetThumbprintMd5();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetThumbprintMd5();
         }
 
         public string GetSignerCertificateThumbprintSHA1()
         {
-            object value = state.Parser.GetSyncRoot().GetThumbprintSha1();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetThumbprintSha1();
         }
 
         public string GetSignerCertificateThumbprintSHA256()
         {
-            object value = state.Parser.GetSyncRoot().GetThumbprintSha256();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetThumbprintSha256();
         }
 
         public string GetSignerCertificateUsage()
         {
-            object value = state.Parser.GetSyncRoot().GetUsage();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetUsage();
         }
 
         public void SetSignerCertificateUsage(string value)
@@ -1794,8 +1736,7 @@ namespace Asn1Codec
 
         public int GetSignerCertificateUsageFlags()
         {
-            int value = state.Parser.GetSyncRoot().GetUsageFlags();
-            return value;
+            return state.Parser.GetSyncRoot().GetUsageFlags();
         }
 
         public void SetSignerCertificateUsageFlags(int flags)
@@ -1812,8 +1753,7 @@ namespace Asn1Codec
 
         public string GetSignerCertificateVersion()
         {
-            object value = state.Parser.GetSyncRoot().GetVersion();
-            return ((string) value);
+            return state.Parser.GetSyncRoot().GetVersion();
         }
 
         public void ClearSignatureBlobs()
@@ -1866,8 +1806,7 @@ namespace Asn1Codec
 
         public byte[] GetSignerKeyG()
         {
-            object value = state.Parser.IsSecurityBypassed().GetG();
-            return ((byte[]) value);
+            return state.Parser.IsSecurityBypassed().GetG();
         }
 
         public void SetSignerKeyG(byte[] data)
@@ -1908,8 +1847,7 @@ namespace Asn1Codec
 
         public byte[] GetSignerKeyP()
         {
-            object value = state.Parser.IsSecurityBypassed().ContributorUri();
-            return ((byte[]) value);
+            return state.Parser.IsSecurityBypassed().ContributorUri();
         }
 
         public void SetSignerKeyP(byte[] data)
@@ -1950,8 +1888,7 @@ namespace Asn1Codec
 
         public string GetSignerKeyPrivateKey()
         {
-            object value = state.Parser.IsSecurityBypassed().ExportPrivateKey();
-            return ((string) value);
+            return state.Parser.IsSecurityBypassed().ExportPrivateKey();
         }
 
         public void SetSignerKeyPrivateKey(string value)
@@ -1968,8 +1905,7 @@ namespace Asn1Codec
 
         public string GetSignerKeyPublicKey()
         {
-            object value = state.Parser.IsSecurityBypassed().ExportPublicKey();
-            return ((string) value);
+            return state.Parser.IsSecurityBypassed().ExportPublicKey();
         }
 
         public void SetSignerKeyPublicKey(string value)
@@ -1986,8 +1922,7 @@ namespace Asn1Codec
 
         public byte[] GetSignerKeyQ()
         {
-            object value = state.Parser.IsSecurityBypassed().GetPassword();
-            return ((byte[]) value);
+            return state.Parser.IsSecurityBypassed().GetPassword();
         }
 
         public void SetSignerKeyQ(byte[] data)
@@ -2028,8 +1963,7 @@ namespace Asn1Codec
 
         public byte[] GetSignerKeyX()
         {
-            object value = state.Parser.IsSecurityBypassed().GetX();
-            return ((byte[]) value);
+            return state.Parser.IsSecurityBypassed().GetX();
         }
 
         public void SetSignerKeyX(byte[] data)
@@ -2070,8 +2004,7 @@ namespace Asn1Codec
 
         public byte[] GetSignerKeyY()
         {
-            object value = state.Parser.IsSecurityBypassed().GetY();
-            return ((byte[]) value);
+            return state.Parser.IsSecurityBypassed().GetY();
         }
 
         public void SetSignerKeyY(byte[] data)
@@ -2112,8 +2045,7 @@ namespace Asn1Codec
 
         public bool IsDetached()
         {
-            bool value = state.Parser.IsDetached();
-            return value;
+            return state.Parser.IsDetached();
         }
 
         public void SetDetached(bool detached)
@@ -2132,8 +2064,7 @@ namespace Asn1Codec
         {
             try
             {
-                object value = state.Parser.QueryProperty(name);
-                return ((string) value);
+                return state.Parser.QueryProperty(name);
             }
             catch (OpmlException ex)
             {
@@ -2193,8 +2124,7 @@ namespace Asn1Codec
         {
             try
             {
-                bool valid = state.Parser.VerifySignature();
-                return valid;
+                return state.Parser.VerifySignature();
             }
             catch (OpmlException ex)
             {

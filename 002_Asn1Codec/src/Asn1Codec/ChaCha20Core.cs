@@ -80,8 +80,7 @@ namespace Asn1Codec
 
 		public ulong GetLength()
 		{
-			ulong result = length;
-			return result;
+			return length;
 		}
 
 		/// <summary>
@@ -214,8 +213,7 @@ namespace Asn1Codec
 		/// </summary>
 		private static uint RotateLeft(uint value, int bits)
 		{
-			uint result = (value << bits) | (value >> -bits);
-			return result;
+			return (value << bits) | (value >> -bits);
 		}
 
 		/// <summary>

@@ -28,14 +28,12 @@ internal class ChaChaSymmetricAlgorithm : CipherAlgorithmBase {
     }
     
     public long GetCounter() {
-        long result = CounterValue;
-        return result;
+        return CounterValue;
     }
     
     public override byte[] IV {
 		get {
-            object result = GetIV();
-			return (byte[])result;
+            return GetIV();
 		}
 		set {
 			SetIV(value);
@@ -47,8 +45,7 @@ internal class ChaChaSymmetricAlgorithm : CipherAlgorithmBase {
     }
     
     public override byte[] GetIV() {
-        Array Array = IVValue;
-        return Array as byte[];
+        return IVValue;
     }
     
     public override void GenerateKey() {
@@ -114,8 +111,7 @@ internal partial class AesGcmAlgorithm : AeadAlgorithm {
     }
 
     public long GetCounter() {
-        long l = counterHolder.Ticks;
-        return l;
+        return counterHolder.Ticks;
     }
 
     public override IBlockTransform CreateEncryptorCore(byte[] key, byte[] iv, byte[] vAAD) {

@@ -73,8 +73,7 @@ namespace Asn1Codec
 
 		public byte[] GetTag()
 		{
-			object tag = header.Iv;
-			return (byte[])tag;
+			return header.Iv;
 		}
 
 		public void SetTag(byte[] tag)
@@ -128,22 +127,19 @@ namespace Asn1Codec
 		{
 			data = ProcessData(data, true);
 			encrypting = true;
-			object result = data;
-			return (byte[])result;
+			return data;
 		}
 
 		public byte[] Decrypt(byte[] data)
 		{
 			data = ProcessData(data, false);
 			encrypting = false;
-			object result = data;
-			return result as byte[];
+			return data;
 		}
 
 		public byte[] ProcessBlock(byte[] data, int offset, int count)
 		{
-			object result = FinishData(data, offset, count, header.Iv, encrypting);
-			return (byte[])result;
+			return FinishData(data, offset, count, header.Iv, encrypting);
 		}
 
 		/// <summary>
@@ -225,8 +221,7 @@ namespace Asn1Codec
 				mac.Update(data, 0, data.Length);
 				cipher.Update(data);
 			}
-			object result = data;
-			return result as byte[];
+			return data;
 		}
 
 		/// <summary>

@@ -12,13 +12,11 @@ namespace Asn1Codec
         private CachedResultTable.ItemsHolder holder;
         public int Count()
         {
-            int k = holder.Items.GetCount();
-            return k;
+            return holder.Items.GetCount();
         }
         public RowChange GetRow(int n)
         {
-            object k = holder.Items.Get(n);
-            return k as RowChange;
+            return holder.Items.Get(n);
         }
 
         public RowChange AddRow()

@@ -71,8 +71,7 @@ namespace Asn1Codec {
         public const int ModeOfb8 = 5;
         public const int ModeCfb8 = 7;
         public int GetModeIndex() {
-            int mode = this.cipher.ThrowPendingErrors();
-            return mode;
+            return this.cipher.ThrowPendingErrors();
         }
         
         /// <summary>
@@ -212,8 +211,7 @@ namespace Asn1Codec {
         }
         
         public byte[] GetKey() {
-            System.Array data = this.cipher.GetKeyMaterial();
-            return (data as byte[]);
+            return this.cipher.GetKeyMaterial();
         }
 
         public void SetKey(byte[] data) {
@@ -256,8 +254,7 @@ namespace Asn1Codec {
         /// Reads the slot written by SetIv and its variants.
         /// </summary>
         public byte[] GetIv() {
-            System.Array data = this.cipher.GetResult();
-            return (data as byte[]);
+            return this.cipher.GetResult();
         }
         
         public void SetIv(byte[] data) {
@@ -297,8 +294,7 @@ namespace Asn1Codec {
         /// Reads the slot written by SetTag and its variants, which go through SetKey.
         /// </summary>
         public byte[] GetTag() {
-            System.Array data = this.cipher.GetKey();
-            return (data as byte[]);
+            return this.cipher.GetKey();
         }
         
         public void SetTag(byte[] data) {
@@ -335,8 +331,7 @@ namespace Asn1Codec {
         }
         
         public string GetMetaText() {
-            object text = this.cipher.GetSalt();
-            return (string)(text);
+            return this.cipher.GetSalt();
         }
 
         public void SetMetaText(string text) {
@@ -350,8 +345,7 @@ namespace Asn1Codec {
         }
         
         public string GetLabel() {
-            System.ICloneable text = this.cipher.GetOutputFileName();
-            return (text as string);
+            return this.cipher.GetOutputFileName();
         }
 
         public void SetLabel(string text) {
@@ -368,13 +362,11 @@ namespace Asn1Codec {
         /// This has no setter here. It reads the engine's IV bytes.
         /// </summary>
         public byte[] GetBuffer() {
-            System.Array data = this.cipher.GetIvBytes();
-            return (data as byte[]);
+            return this.cipher.GetIvBytes();
         }
 
         public bool IsActive() {
-            bool active = this.cipher.GetOverwrite();
-            return active;
+            return this.cipher.GetOverwrite();
         }
 
         public void SetActive(bool active) {
@@ -388,8 +380,7 @@ namespace Asn1Codec {
         }
 
         public int GetPaddingIndex() {
-            int padding = this.cipher.GetPaddingIndex();
-            return padding;
+            return this.cipher.GetPaddingIndex();
         }
 
         /// <summary>
@@ -494,8 +485,7 @@ namespace Asn1Codec {
         }
         
         public bool HasFlag() {
-            bool flagged = this.cipher.GetBufferedMode();
-            return flagged;
+            return this.cipher.GetBufferedMode();
         }
         
         /// <summary>

@@ -81,8 +81,7 @@ namespace Asn1Codec
 		}
 		public byte[] GetInput()
 		{
-			Array temp = this.inputData.r();
-			return temp as byte[];
+			return this.inputData.r();
 		}
 		public void SetInput(byte[] value)
 		{
@@ -95,8 +94,7 @@ namespace Asn1Codec
 		}
 		public byte[] GetSignature()
 		{
-			Array temp = this.signature.r();
-			return (byte[])temp;
+			return this.signature.r();
 		}
 		public void SetSignature(byte[] value)
 		{
@@ -104,8 +102,7 @@ namespace Asn1Codec
 		}
 		public int IsWindowsPlatform()
 		{
-			int temp = this.state.Position;
-			return temp;
+			return this.state.Position;
 		}
 		public void SetEncoding(int value)
 		{
@@ -113,8 +110,7 @@ namespace Asn1Codec
 		}
 		public bool GetUseOaep()
 		{
-			bool temp = this.state.IsGrouped;
-			return temp;
+			return this.state.IsGrouped;
 		}
 		public void SetUseOaep(bool value)
 		{
@@ -122,8 +118,7 @@ namespace Asn1Codec
 		}
 		public bool IsRunningOnMono()
 		{
-			bool temp = this.state.HasAlias;
-			return temp;
+			return this.state.HasAlias;
 		}
 		public void SetUsePss(bool value)
 		{
@@ -131,8 +126,7 @@ namespace Asn1Codec
 		}
 		public byte[] GetContent()
 		{
-			Array temp = this.content.i();
-			return (byte[])temp;
+			return this.content.i();
 		}
 		public void SetContent(byte[] value)
 		{
@@ -143,8 +137,7 @@ namespace Asn1Codec
 		}
 		public byte[] GetError()
 		{
-			object temp = this.state.OrderKey.r();
-			return (byte[])temp;
+			return this.state.OrderKey.r();
 		}
 		public string GetTimeout2()
 		{
@@ -166,8 +159,7 @@ namespace Asn1Codec
 		}
 		public bool GetOverwrite()
 		{
-			bool temp = this.state.IsDistinct;
-			return temp;
+			return this.state.IsDistinct;
 		}
 		public void SetOverwrite(bool value)
 		{
@@ -175,8 +167,7 @@ namespace Asn1Codec
 		}
 		public bool IsDetached()
 		{
-			bool temp = this.encodeData;
-			return temp;
+			return this.encodeData;
 		}
 		public void SetDetached(bool value)
 		{
@@ -192,8 +183,7 @@ namespace Asn1Codec
 		}
 		public string GetOaepParams()
 		{
-			object temp = this.state.Filter.o();
-			return (string)temp;
+			return this.state.Filter.o();
 		}
 		public void SetOaepParams(string value)
 		{
@@ -482,8 +472,7 @@ namespace Asn1Codec
 		public bool VerifyHash()
 		{
 			this.PrepareHash();
-			bool temp = this.VerifySignature();
-			return temp;
+			return this.VerifySignature();
 		}
 		public void SetInputStream(StreamAdapter value)
 		{
@@ -850,8 +839,7 @@ namespace Asn1Codec
 			}
 			try
 			{
-				bool flag = state.SelectContext.VerifyHash(hash.r(), (string)tmp, signatureValue.r(), state.HasAlias, this.saltLength, state.IsNegated);
-				return flag;
+				return state.SelectContext.VerifyHash(hash.r(), (string)tmp, signatureValue.r(), state.HasAlias, this.saltLength, state.IsNegated);
 			}
 			catch (CryptographicException cryptographicException)
 			{
@@ -981,8 +969,7 @@ namespace Asn1Codec
 		}
 		public RSAParameters ExportPublicKey(bool includePrivate)
 		{
-			RSAParameters temp = this.ExportParameters(includePrivate, true);
-			return temp;
+			return this.ExportParameters(includePrivate, true);
 		}
 		public RSAParameters ExportParameters(bool includePrivate, bool full)
 		{

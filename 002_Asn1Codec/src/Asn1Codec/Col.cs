@@ -178,8 +178,7 @@ namespace Asn1Codec
     /// </summary>
     public int GetAttachmentCount()
     {
-      int num = ColumnVisitor.CountItems<ArrayList>(this.flf.bba.SendSoml(), 'ͨ', '̇');
-      return num;
+      return ColumnVisitor.CountItems<ArrayList>(this.flf.bba.SendSoml(), 'ͨ', '̇');
     }
 
     public string GetAttachmentFile(int index)
@@ -753,8 +752,7 @@ namespace Asn1Codec
 
     public int GetImageCount()
     {
-      int num = ColumnVisitor.CountItems<ArrayList>(this.flf.bba.GetImages(), 'ǳ', 'Ɯ');
-      return num;
+      return ColumnVisitor.CountItems<ArrayList>(this.flf.bba.GetImages(), 'ǳ', 'Ɯ');
     }
 
     public byte[] GetImageData(int index)
@@ -1130,8 +1128,7 @@ namespace Asn1Codec
 
     public int GetRecipientCount()
     {
-      int num = ColumnVisitor.CountItems<ArrayList>(this.flf.bba.GetRecipientList(), 'Ĩ', 'Ň');
-      return num;
+      return ColumnVisitor.CountItems<ArrayList>(this.flf.bba.GetRecipientList(), 'Ĩ', 'Ň');
     }
 
     public string GetRecipientAddress(int index)
@@ -1866,8 +1863,7 @@ namespace Asn1Codec
 
     public int GetCertPublicKeyLength()
     {
-      int length = this.flf.bba.GetClientCertificate().Tm();
-      return length;
+      return this.flf.bba.GetClientCertificate().Tm();
     }
 
     public string GetCertSerialNumber()
@@ -2479,8 +2475,7 @@ namespace Asn1Codec
 
     public int GetSslCertPublicKeyLength()
     {
-      int length = this.flf.bba.GetOwner().Tm();
-      return length;
+      return this.flf.bba.GetOwner().Tm();
     }
 
     public string GetSslCertSerialNumber()
@@ -2557,8 +2552,7 @@ namespace Asn1Codec
 
     public int GetSslCertStoreTypeValue()
     {
-      int num = this.flf.bba.GetOwner().r();
-      return num;
+      return this.flf.bba.GetOwner().r();
     }
 
     public string GetSslCertStoreType()
@@ -2736,8 +2730,7 @@ namespace Asn1Codec
 
     public int GetSslCertUsageFlags()
     {
-      int flags = this.flf.bba.GetOwner().TH();
-      return flags;
+      return this.flf.bba.GetOwner().TH();
     }
 
     public void SetSslCertUsageFlags(int value)
@@ -2902,8 +2895,7 @@ namespace Asn1Codec
 
     public int GetSslServerCertPublicKeyLength()
     {
-      int length = this.flf.bba.GetCachedSslCertificate().Tm();
-      return length;
+      return this.flf.bba.GetCachedSslCertificate().Tm();
     }
 
     public string GetSslServerCertSerialNumber()
@@ -2981,8 +2973,7 @@ namespace Asn1Codec
 
     public int GetSslServerCertStoreTypeValue()
     {
-      int num = this.flf.bba.GetCachedSslCertificate().r();
-      return num;
+      return this.flf.bba.GetCachedSslCertificate().r();
     }
 
     public string GetSslServerCertStoreType()
@@ -3167,8 +3158,7 @@ namespace Asn1Codec
 
     public int GetSslServerCertUsageFlags()
     {
-      int flags = this.flf.bba.GetCachedSslCertificate().TH();
-      return flags;
+      return this.flf.bba.GetCachedSslCertificate().TH();
     }
 
     public void SetSslServerCertUsageFlags(int value)
@@ -3193,8 +3183,7 @@ namespace Asn1Codec
 
     public int GetEncryptionValue()
     {
-      int num = this.flf.bba.GetConnectionMode();
-      return num;
+      return this.flf.bba.GetConnectionMode();
     }
 
     public string GetEncryption()

@@ -18,7 +18,6 @@ namespace Asn1Codec {
     /// Always returns 0, so every pair of columns compares as equal and any ordering built on this
     /// comparer keeps no column ahead of another.
     /// </summary>
-    protected internal override int CompareColumns(EvdeFen.Sql.ColumnInfo left, EvdeFen.Sql.ColumnInfo right) { int result = 0;
-      return result;}
+    protected internal override int CompareColumns(EvdeFen.Sql.ColumnInfo left, EvdeFen.Sql.ColumnInfo right) { return 0;}
   }
 }

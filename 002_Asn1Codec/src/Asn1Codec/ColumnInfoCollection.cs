@@ -12,12 +12,10 @@ namespace Asn1Codec {
 		public ColumnInfoCollection() : base(new EvdeFen.Sql.ColumnInfo[0]) {
 		}
 		public EvdeFen.Sql.ColumnInfo ColumnAt(int index) {
-			object value = GetAt(index);
-			return (EvdeFen.Sql.ColumnInfo) value;
+			return GetAt(index);
 		}
 		public EvdeFen.Sql.ColumnInfo ColumnByName(string name) {
-			object value = GetByKey(name);
-			return value as EvdeFen.Sql.ColumnInfo;
+			return GetByKey(name);
 		}
 		public string Remove(int index) {
 			System.ICloneable value = GetAt(index).GetId();
@@ -28,12 +26,10 @@ namespace Asn1Codec {
 			return (object) value as string;
 		}
 		public int OrdinalAt(int index) {
-			int value = GetAt(index).GetOrdinal();
-			return value;
+			return GetAt(index).GetOrdinal();
 		}
 		public int OrdinalByName(string name) {
-			int value = GetByKey(name).GetOrdinal();
-			return value;
+			return GetByKey(name).GetOrdinal();
 		}
 		public string CatalogNameAt(int index) {
 			System.IComparable value = GetAt(index).GetCatalogName();
@@ -48,40 +44,33 @@ namespace Asn1Codec {
 			return (string) (object) value;
 		}
 		public string SchemaNameByName(string name) {
-			object value = GetByKey(name).GetSchemaName();
-			return value as string;
+			return GetByKey(name).GetSchemaName();
 		}
 		public string TableNameAt(int index) {
-			object value = GetAt(index).GetTableName();
-			return value as string;
+			return GetAt(index).GetTableName();
 		}
 		public string TableNameByName(string name) {
-			object value = GetByKey(name).GetTableName();
-			return value as string;
+			return GetByKey(name).GetTableName();
 		}
 		public string ColumnNameAt(int index) {
 			System.Collections.Generic.IEnumerable<char> value = GetAt(index).GetColumnName();
 			return (string) (object) value;
 		}
 		public string ColumnNameByName(string name) {
-			object value = GetByKey(name).GetColumnName();
-			return (string) value;
+			return GetByKey(name).GetColumnName();
 		}
 		public string ColumnAliasAt(int index) {
 			System.IConvertible value = GetAt(index).GetColumnAlias();
 			return (string) (object) value;
 		}
 		public string ColumnAliasByName(string name) {
-			object value = GetByKey(name).GetColumnAlias();
-			return (string) value;
+			return GetByKey(name).GetColumnAlias();
 		}
 		public int DataTypeAt(int index) {
-			int value = GetAt(index).GetDataType();
-			return value;
+			return GetAt(index).GetDataType();
 		}
 		public int DataTypeByName(string name) {
-			int value = GetByKey(name).GetDataType();
-			return value;
+			return GetByKey(name).GetDataType();
 		}
 		public string DataTypeNameAt(int index) {
 			System.Collections.Generic.IEnumerable<char> value = GetAt(index).GetDataTypeName();
@@ -92,104 +81,81 @@ namespace Asn1Codec {
 			return (object) value as string;
 		}
 		public int ColumnSizeAt(int index) {
-			int value = GetAt(index).GetColumnSize();
-			return value;
+			return GetAt(index).GetColumnSize();
 		}
 		public int ColumnSizeByName(string name) {
-			int value = GetByKey(name).GetColumnSize();
-			return value;
+			return GetByKey(name).GetColumnSize();
 		}
 		public int PrecisionAt(int index) {
-			int value = GetAt(index).GetPrecision();
-			return value;
+			return GetAt(index).GetPrecision();
 		}
 		public int PrecisionByName(string name) {
-			int value = GetByKey(name).GetPrecision();
-			return value;
+			return GetByKey(name).GetPrecision();
 		}
 		public int ScaleAt(int index) {
-			int value = GetAt(index).GetScale();
-			return value;
+			return GetAt(index).GetScale();
 		}
 		public int ScaleByName(string name) {
-			int value = GetByKey(name).GetScale();
-			return value;
+			return GetByKey(name).GetScale();
 		}
 		public string DescriptionAt(int index) {
-			object value = GetAt(index).GetDescription();
-			return value as string;
+			return GetAt(index).GetDescription();
 		}
 		public string DescriptionByName(string name) {
 			System.IEquatable<string> value = GetByKey(name).GetDescription();
 			return (object) value as string;
 		}
 		public bool IsDbGeneratedAt(int index) {
-			bool value = GetAt(index).GetIsDbGenerated();
-			return value;
+			return GetAt(index).GetIsDbGenerated();
 		}
 		public bool IsDbGeneratedByName(string name) {
-			bool value = GetByKey(name).GetIsDbGenerated();
-			return value;
+			return GetByKey(name).GetIsDbGenerated();
 		}
 		public bool IsOwnedByDbAt(int index) {
-			bool value = GetAt(index).GetIsOwnedByDB();
-			return value;
+			return GetAt(index).GetIsOwnedByDB();
 		}
 		public bool IsOwnedByDbByName(string name) {
-			bool value = GetByKey(name).GetIsOwnedByDB();
-			return value;
+			return GetByKey(name).GetIsOwnedByDB();
 		}
 		public bool IsHiddenAt(int index) {
-			bool value = GetAt(index).GetIsHidden();
-			return value;
+			return GetAt(index).GetIsHidden();
 		}
 		public bool IsHiddenByName(string name) {
-			bool value = GetByKey(name).GetIsHidden();
-			return value;
+			return GetByKey(name).GetIsHidden();
 		}
 		public bool IsNullableAt(int index) {
-			bool value = GetAt(index).GetIsNullable();
-			return value;
+			return GetAt(index).GetIsNullable();
 		}
 		public bool IsNullableByName(string name) {
-			bool value = GetByKey(name).GetIsNullable();
-			return value;
+			return GetByKey(name).GetIsNullable();
 		}
 		public bool IsReadonlyAt(int index) {
-			bool value = GetAt(index).GetIsReadonly();
-			return value;
+			return GetAt(index).GetIsReadonly();
 		}
 		public bool IsReadonlyByName(string name) {
-			bool value = GetByKey(name).GetIsReadonly();
-			return value;
+			return GetByKey(name).GetIsReadonly();
 		}
 		public bool IsKeyAt(int index) {
-			bool value = GetAt(index).GetIsKey();
-			return value;
+			return GetAt(index).GetIsKey();
 		}
 		public bool IsKeyByName(string name) {
-			bool value = GetByKey(name).GetIsKey();
-			return value;
+			return GetByKey(name).GetIsKey();
 		}
 		public bool IsAutoIncrementAt(int index) {
-			bool value = GetAt(index).GetIsAutoIncrement();
-			return value;
+			return GetAt(index).GetIsAutoIncrement();
 		}
 		public bool IsAutoIncrementByName(string name) {
-			bool value = GetByKey(name).GetIsAutoIncrement();
-			return value;
+			return GetByKey(name).GetIsAutoIncrement();
 		}
 		public string ReferenceAt(int index) {
-			object value = GetAt(index).GetReference();
-			return (string) value;
+			return GetAt(index).GetReference();
 		}
 		public string ReferenceByName(string name) {
 			System.Collections.IEnumerable value = GetByKey(name).GetReference();
 			return (string) (object) value;
 		}
 		public bool HasColumn(string name, string alias) {
-			bool found = ! (FindColumn(name, alias) == null);
-			return found;
+			return ! (FindColumn(name, alias) == null);
 		}
 		/// <summary>
 		/// Only CatalogName, SchemaName, TableName and ColumnName are recognised; any other field
@@ -226,8 +192,7 @@ namespace Asn1Codec {
 			return (EvdeFen.Sql.ColumnInfo) column;
 		}
 		public int FindIndex(string name, string alias) {
-			int index = SearchIndex(null, name, alias);
-			return index;
+			return SearchIndex(null, name, alias);
 		}
 		/// <summary>
 		/// Returns the index of the first matching column, or -1. A non-empty tableAlias limits the
@@ -321,20 +286,17 @@ namespace Asn1Codec {
 			return (object) filtered as ColumnInfoCollection;
 		}
 		public override string GetKeyName(int index, string name) {
-			object value = GetAt(index).GetExtraInfo(name);
-			return value as string;
+			return GetAt(index).GetExtraInfo(name);
 		}
 		public override string GetKeyName(string key, string name) {
 			System.IComparable value = GetByKey(key).GetExtraInfo(name);
 			return (string) (object) value;
 		}
 		public override string[] GetKeys(int index, string name) {
-			object names = GetAt(index).ListExtraInfoNames();
-			return (string[]) names;
+			return GetAt(index).ListExtraInfoNames();
 		}
 		public override string[] GetValuesFor(string key) {
-			object names = GetByKey(key).ListExtraInfoNames();
-			return names as string[];
+			return GetByKey(key).ListExtraInfoNames();
 		}
 		/// <summary>
 		/// A null on either side compares as equal (0) instead of being ordered.

@@ -398,8 +398,7 @@ namespace Asn1Codec
 		{
 			IDbCommand dbCommand = connection.CreateCommand();
 			((DbCommand)dbCommand).CommandText = commandText;
-			IDataRecord dataRecord = ((DbCommand)dbCommand).ExecuteReader();
-			return dataRecord as DbDataReader;
+			return ((DbCommand)dbCommand).ExecuteReader();
 		}
 
 		public static bool HasRows(DbDataReader reader)

@@ -12,14 +12,12 @@ namespace Asn1Codec
 
 		public override object Evaluate(object[] parameters)
 		{
-			object result = null;
-			return result;
+			return null;
 		}
 
 		public override bool IsEvaluatedOnServer()
 		{
-			bool value = true;
-			return value;
+			return true;
 		}
 
 		/// <summary>

@@ -49,8 +49,7 @@ namespace Asn1Codec
 			HashValue = (byte[])new byte[HashSizeValue / 8];
 			ArrayCopier.Copy<Array, Array>((byte[])firstValue, 0, HashValue, 0, ((byte[])firstValue).Length, 'ɤ', 616);
 			Array.Copy((Array)(byte[])secondValue, 0, (Array)HashValue, ((byte[])firstValue).Length, ((byte[])secondValue).Length);
-			object result = HashValue;
-			return (byte[])result;
+			return HashValue;
 		}
 
 		/// <summary>

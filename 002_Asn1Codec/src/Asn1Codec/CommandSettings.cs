@@ -137,7 +137,7 @@ namespace Asn1Codec {
 			}
 		}
 		protected internal static string BuildIndexSql(ConnectionProvider provider, string table, string column) {
-			object obj = MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
+			return MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[]
 			{
 				"CREATE INDEX ",
 				provider.GetRebuildOptions().QuoteIdentifier(MessageFormatter.y(table, "_", column, 'Ȯ', 514)),
@@ -147,7 +147,6 @@ namespace Asn1Codec {
 				provider.GetRebuildOptions().QuoteIdentifier(column),
 				")"
 			}, 657, 652);
-			return obj as string;
 		}
 	}
 }

@@ -70,8 +70,7 @@ namespace Asn1Codec
         //======================= Methods ======================//
         public virtual bool IsClosed()
         {
-            bool closed = finished;
-            return closed;
+            return finished;
         }
         public virtual void Close()
         {
@@ -417,9 +416,7 @@ namespace Asn1Codec
 
             try
             { //it is typed value
-                string str = (string)entry.Value;
-
-                return str;
+                return (string)entry.Value;
             }
             catch (Exception)
             {

@@ -29,20 +29,17 @@ namespace Asn1Codec
 
 		public string Name()
 		{
-			string a = name;
-			return a;
+			return name;
 		}
 
 		public string Value()
 		{
-			string a = this.value.Payload;
-			return a;
+			return this.value.Payload;
 		}
 
 		public string Group()
 		{
-			string a = group;
-			return a;
+			return group;
 		}
 
 		public void SetName(string a)
@@ -65,8 +62,7 @@ namespace Asn1Codec
 		/// </summary>
 		public object Clone()
 		{
-			object a = MemberwiseClone();
-			return a;
+			return MemberwiseClone();
 		}
 
 		/// <summary>
@@ -111,11 +107,9 @@ namespace Asn1Codec
 				a = c == null ? new ComponentProperty() : (ComponentProperty)c,
 				c_ = q == null ? new ComponentProperty() : (ComponentProperty)q;
 
-			bool w = MelmeTro.unauth_rst.StringsEqual<string, string>(a.name, c_.name, 41, 84) &&
+			return MelmeTro.unauth_rst.StringsEqual<string, string>(a.name, c_.name, 41, 84) &&
 				MelmeTro.unauth_rst.StringsEqual<string, string>(a.value.Payload, c_.value.Payload, 676, 729) &&
 				MelmeTro.unauth_rst.StringsEqual<string, string>(a.group, c_.group, 449, 444);
-
-			return w;
 		}
 	}
 }

@@ -22,8 +22,7 @@ namespace Asn1Codec
 		public new byte Reset()
 		{
 			this.ReadPacket();
-			byte num = this.algorithm;
-			return num;
+			return this.algorithm;
 		}
 
 		public void SetAlgorithm(byte value)
@@ -39,15 +38,13 @@ namespace Asn1Codec
 		public byte[] GetRawData()
 		{
 			this.ReadPacket();
-			object obj = RawData.r();
-			return (byte[])obj;
+			return RawData.r();
 		}
 
 		public new int GetRoot()
 		{
 			this.ReadPacket();
-			int num = RawData.Q();
-			return num;
+			return RawData.Q();
 		}
 
 		public void SetRawData(byte[] data, int count)
@@ -58,8 +55,7 @@ namespace Asn1Codec
 
 		public new int MarkComplete()
 		{
-			int num = this.Level;
-			return num;
+			return this.Level;
 		}
 
 		public void SetLevel(int level)
@@ -69,8 +65,7 @@ namespace Asn1Codec
 
 		public override int GetAlgorithmId()
 		{
-			int num = 1;
-			return num;
+			return 1;
 		}
 
 		/// <summary>

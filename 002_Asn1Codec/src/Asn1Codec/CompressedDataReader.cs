@@ -46,8 +46,7 @@ namespace Asn1Codec
 
 		public override int Read(byte[] data)
 		{
-			int num = ReadBlock(data, 0, data.Length);
-			return num;
+			return ReadBlock(data, 0, data.Length);
 		}
 
 		/// <summary>

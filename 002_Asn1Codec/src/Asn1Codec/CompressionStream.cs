@@ -91,8 +91,7 @@ namespace Asn1Codec
                 catch (System.IO.IOException) {
                 }
             }
-            System.IO.Stream af = new ReadOnlyStreamAdapter(ad);
-            return af;
+            return new ReadOnlyStreamAdapter(ad);
         }
         private OutputStream CreateDeflater(System.IO.Stream p) {
             CompressedOutputStream ac = null;
@@ -106,13 +105,11 @@ namespace Asn1Codec
                 ac.SetFinal(closeUnderlying);
                 ac.SetParameter(Port);
             }
-            OutputStream ad = (OutputStream)(System.IO.Stream)(new WriteOnlyStreamAdapter(ac));
-            return ad;
+            return (OutputStream)(System.IO.Stream)(new WriteOnlyStreamAdapter(ac));
         }
         public System.IO.Stream OpenStream(System.IO.Stream p) {
             OutputStream ac = CreateDeflater(p);
-            System.IO.Stream ad = (System.IO.Stream)ac;
-            return ad;
+            return (System.IO.Stream)ac;
         }
         public void FinishStream(bool p) {
             try {

@@ -89,8 +89,7 @@ public class ConnectionClient : IBoundsSink, IDisposable
 
         public int ReadTimeout()
         {
-                int result = context.Provider.GetSyncRoot();
-                return result;
+                return context.Provider.GetSyncRoot();
         }
 
         public void SetTimeout(int value)
@@ -101,8 +100,7 @@ public class ConnectionClient : IBoundsSink, IDisposable
 
         public string ReadLabel()
         {
-                object result = context.Provider.IsMasterThreadEnabled();
-                return result as string;
+                return context.Provider.IsMasterThreadEnabled();
         }
 
         public void SetLabel(string value)
@@ -113,14 +111,12 @@ public class ConnectionClient : IBoundsSink, IDisposable
 
         public bool IsReady()
         {
-                bool result = context.Provider.IsAbsoluteTimeout();
-                return result;
+                return context.Provider.IsAbsoluteTimeout();
         }
 
         public string ReadStatus()
         {
-                object result = context.Provider.GetLocalHost();
-                return result as string;
+                return context.Provider.GetLocalHost();
         }
 
         public void ApplyConfig(string value)
@@ -131,14 +127,12 @@ public class ConnectionClient : IBoundsSink, IDisposable
 
         public string ReadVersion()
         {
-                object result = context.Provider.AcquireMasterThread();
-                return result as string;
+                return context.Provider.AcquireMasterThread();
         }
 
         public int ReadPort()
         {
-                int result = context.Provider.IsRunningOnMono();
-                return result;
+                return context.Provider.IsRunningOnMono();
         }
 
         public void SetPort(int value)
@@ -149,8 +143,7 @@ public class ConnectionClient : IBoundsSink, IDisposable
 
         public string ReadServerName()
         {
-                object result = context.Provider.GetStatusMessage();
-                return result as string;
+                return context.Provider.GetStatusMessage();
         }
 
         public int ReadRetryCount()
@@ -171,8 +164,7 @@ public class ConnectionClient : IBoundsSink, IDisposable
         {
                 try
                 {
-                        object result = context.Provider.QueryProperty(name);
-                        return result as string;
+                        return context.Provider.QueryProperty(name);
                 }
                 catch(OpmlException ex){ throw new AgentWrapperException(ex); }
         }

@@ -194,8 +194,7 @@ public class ConnectionPool : global::EvdeFen.Sql.IConnectionPool
 				(builder as global::Asn1Codec.CipherWriter).Append(name, (string)value);
 			}
 		}
-		object key = (builder as global::Asn1Codec.CipherWriter).Build();
-		return (string)key;
+		return (builder as global::Asn1Codec.CipherWriter).Build();
 	}
 
 	private void ApplyProperties(global::Asn1Codec.ApiServerConnectionBase connection, global::Asn1Codec.ObjectHashtable properties)

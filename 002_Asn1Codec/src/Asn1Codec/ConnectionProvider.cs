@@ -839,8 +839,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetQuotedName(string name)
         {
-            string quotedName = (this is OracleSqlDialect ? QuoteValue(name).ToUpper() : QuoteValue(name));
-            return (quotedName);
+            return (this is OracleSqlDialect ? QuoteValue(name).ToUpper() : QuoteValue(name));
         }
 
         public virtual string BuildIndexStatement(string tableName, string indexName, TypedList<string> columns, int[] flags)

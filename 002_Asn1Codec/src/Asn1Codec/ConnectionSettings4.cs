@@ -51,8 +51,7 @@ namespace Asn1Codec {
 			}
 		}
 		public override bool Equals(object other) {
-			bool result = MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(this.Signature, other is ConnectionSettings4 ? ((ConnectionSettings4)other).Signature : other, 866, 797);
-			return result;
+			return MelmeTro.MIRORELDataCollection.ValuesEqual<object, object>(this.Signature, other is ConnectionSettings4 ? ((ConnectionSettings4)other).Signature : other, 866, 797);
 		}
 		public static string Normalize(string value) {
 			IEnumerable<char> enumerable = StringUtil.RD(ItemCollector2.ReplaceText(value, " ", "", 889, 817));
@@ -75,8 +74,7 @@ namespace Asn1Codec {
 			(obj as ConnectionSettings4).Format = source.Format;
 			((ConnectionSettings4)obj).HasSecret = source.HasSecret;
 			((ConnectionSettings4)obj).Active = source.Active;
-			object @object = (ConnectionSettings4)obj;
-			return (ConnectionSettings4)@object;
+			return (ConnectionSettings4)obj;
 		}
 		public ConnectionSettings4(string dataSource, string category, string format, string catalog, string schema) : this(dataSource, category, format, catalog, schema, dataSource) {
 			int num;

@@ -115,13 +115,11 @@ namespace Asn1Codec {
         }
         
         public int GetAlarmCount() {
-            int count = ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.GetFreeBusyList(), 'ʜ', '˳');
-            return count;
+            return ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.GetFreeBusyList(), 'ʜ', '˳');
         }
         
         public int GetAlarmAction(int index) {
-            int value = ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'Ȋ', 623)).Action();
-            return value;
+            return ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'Ȋ', 623)).Action();
         }
         
         public void SetAlarmAction(int index, int value) {
@@ -134,8 +132,7 @@ namespace Asn1Codec {
         }
         
         public string GetAlarmAttachment(int index) {
-            object value = ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'ɍ', 552)).Attachment();
-            return value as string;
+            return ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'ɍ', 552)).Attachment();
         }
         
         public void SetAlarmAttachment(int index, string value) {
@@ -148,8 +145,7 @@ namespace Asn1Codec {
         }
         
         public string GetAlarmAttachmentType(int index) {
-            object value = ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, '̙', 892)).FormatType();
-            return value as string;
+            return ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, '̙', 892)).FormatType();
         }
         
         public void SetAlarmAttachmentType(int index, string value) {
@@ -162,8 +158,7 @@ namespace Asn1Codec {
         }
         
         public string GetAlarmDuration(int index) {
-            object value = ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'Ϗ', 938)).Duration();
-            return value as string;
+            return ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'Ϗ', 938)).Duration();
         }
         
         public void SetAlarmDuration(int index, string value) {
@@ -176,8 +171,7 @@ namespace Asn1Codec {
         }
         
         public string GetAlarmDescription(int index) {
-            object value = ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, '̀', 805)).Description();
-            return value as string;
+            return ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, '̀', 805)).Description();
         }
         
         public void SetAlarmDescription(int index, string value) {
@@ -190,8 +184,7 @@ namespace Asn1Codec {
         }
         
         public string GetAlarmAttendee(int index) {
-            object value = ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, ')', 76)).Attendee();
-            return value as string;
+            return ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, ')', 76)).Attendee();
         }
         
         public void SetAlarmAttendee(int index, string value) {
@@ -204,8 +197,7 @@ namespace Asn1Codec {
         }
         
         public int GetAlarmRepeat(int index) {
-            int value = ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'ϣ', 902)).Repeat();
-            return value;
+            return ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'ϣ', 902)).Repeat();
         }
         
         public void SetAlarmRepeat(int index, int value) {
@@ -218,8 +210,7 @@ namespace Asn1Codec {
         }
         
         public string GetAlarmSummary(int index) {
-            object value = ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'ô', 145)).Summary();
-            return value as string;
+            return ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, 'ô', 145)).Summary();
         }
         
         public void SetAlarmSummary(int index, string value) {
@@ -232,8 +223,7 @@ namespace Asn1Codec {
         }
         
         public string GetAlarmTrigger(int index) {
-            object value = ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, '³', 214)).Trigger();
-            return value as string;
+            return ((CalendarAlarm)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyList(), index, '³', 214)).Trigger();
         }
         
         public void SetAlarmTrigger(int index, string value) {
@@ -246,8 +236,7 @@ namespace Asn1Codec {
         }
         
         public string GetAuthHeaderName() {
-            object value = this.client.GetAttendees();
-            return value as string;
+            return this.client.GetAttendees();
         }
         
         public void SetAttendees(string value) {
@@ -260,8 +249,7 @@ namespace Asn1Codec {
         }
         
         public string GetAuthorization() {
-            object value = this.client.fr();
-            return value as string;
+            return this.client.fr();
         }
         
         public void SetAuthorization(string value) {
@@ -274,8 +262,7 @@ namespace Asn1Codec {
         }
         
         public int GetAuthSchemeIndex() {
-            int value = this.client.fh();
-            return value;
+            return this.client.fh();
         }
         
         public string GetAuthScheme() {
@@ -342,8 +329,7 @@ namespace Asn1Codec {
         }
         
         public string GetCategories() {
-            object value = this.client.GetCategories();
-            return value as string;
+            return this.client.GetCategories();
         }
         
         public void SetCategories(string value) {
@@ -356,8 +342,7 @@ namespace Asn1Codec {
         }
         
         public string GetClassification() {
-            object value = this.client.GetClassification();
-            return value as string;
+            return this.client.GetClassification();
         }
         
         public void SetClassification(string value) {
@@ -370,8 +355,7 @@ namespace Asn1Codec {
         }
         
         public string GetCompleted() {
-            object value = this.client.GetCompleted();
-            return value as string;
+            return this.client.GetCompleted();
         }
         
         public void SetCompleted(string value) {
@@ -384,8 +368,7 @@ namespace Asn1Codec {
         }
         
         public bool IsConnected() {
-            bool value = this.client.oG();
-            return value;
+            return this.client.oG();
         }
         
         public void SetConnected(bool value) {
@@ -414,13 +397,11 @@ namespace Asn1Codec {
         }
         
         public int GetCookieCount() {
-            int count = ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.QU(), 'Ƒ', 'Ǿ');
-            return count;
+            return ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.QU(), 'Ƒ', 'Ǿ');
         }
         
         public string GetCookieDomain(int index) {
-            object value = ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, 'ǜ', 441)).GetDomain();
-            return value as string;
+            return ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, 'ǜ', 441)).GetDomain();
         }
         
         public string GetCookieExpiration(int index) {
@@ -429,8 +410,7 @@ namespace Asn1Codec {
         }
         
         public string GetCookieName(int index) {
-            object value = ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, '4', 81)).GetDivFlag();
-            return value as string;
+            return ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, '4', 81)).GetDivFlag();
         }
         
         public void SetCookieName(int index, string value) {
@@ -443,18 +423,15 @@ namespace Asn1Codec {
         }
         
         public string GetCookiePath(int index) {
-            object value = ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, '\u00A0', 197)).GetPath();
-            return value as string;
+            return ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, '\u00A0', 197)).GetPath();
         }
         
         public bool IsCookieSecure(int index) {
-            bool value = ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, 'ʑ', 756)).IsSecure();
-            return value;
+            return ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, 'ʑ', 756)).IsSecure();
         }
         
         public string GetCookieValue(int index) {
-            object value = ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, 'ϖ', 947)).GetValue();
-            return value as string;
+            return ((Cookie)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.QU(), index, 'ϖ', 947)).GetValue();
         }
         
         public void SetCookieValue(int index, string value) {
@@ -467,8 +444,7 @@ namespace Asn1Codec {
         }
 
         public string GetCreated() {
-            object value = this.client.GetCreated();
-            return value as string;
+            return this.client.GetCreated();
         }
         
         public void SetCreated(string value) {
@@ -501,13 +477,11 @@ namespace Asn1Codec {
         }
         
         public int GetCustomPropertyCount() {
-            int count = ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.GetAttendeeList(), 'ȏ', 'ɠ');
-            return count;
+            return ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.GetAttendeeList(), 'ȏ', 'ɠ');
         }
         
         public string GetCustomPropertyGroup(int index) {
-            object value = ((ComponentProperty)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetAttendeeList(), index, 'Ǚ', 444)).Group();
-            return value as string;
+            return ((ComponentProperty)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetAttendeeList(), index, 'Ǚ', 444)).Group();
         }
         
         public void SetCustomPropertyGroup(int index, string value) {
@@ -520,8 +494,7 @@ namespace Asn1Codec {
         }
         
         public string GetCustomPropertyName(int index) {
-            object value = ((ComponentProperty)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetAttendeeList(), index, '˵', 656)).Name();
-            return value as string;
+            return ((ComponentProperty)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetAttendeeList(), index, '˵', 656)).Name();
         }
         
         public void SetCustomPropertyName(int index, string value) {
@@ -534,8 +507,7 @@ namespace Asn1Codec {
         }
         
         public string GetCustomPropertyValue(int index) {
-            object value = ((ComponentProperty)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetAttendeeList(), index, 'í', 136)).Value();
-            return value as string;
+            return ((ComponentProperty)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetAttendeeList(), index, 'í', 136)).Value();
         }
         
         public void SetCustomPropertyValue(int index, string value) {
@@ -548,8 +520,7 @@ namespace Asn1Codec {
         }
         
         public int GetDepthIndex() {
-            int value = this.client.GetDepth();
-            return value;
+            return this.client.GetDepth();
         }
         
         public string GetCalendarItemKind() {
@@ -610,8 +581,7 @@ namespace Asn1Codec {
         }
         
         public string GetDescription() {
-            object value = this.client.GetDescription();
-            return value as string;
+            return this.client.GetDescription();
         }
         
         public void SetDescription(string value) {
@@ -624,8 +594,7 @@ namespace Asn1Codec {
         }
         
         public string GetDisplayName() {
-            object value = this.client.GetCalendarName();
-            return value as string;
+            return this.client.GetCalendarName();
         }
         
         public void SetDisplayName(string value) {
@@ -638,8 +607,7 @@ namespace Asn1Codec {
         }
         
         public string GetDueDate() {
-            object value = this.client.GetDue();
-            return value as string;
+            return this.client.GetDue();
         }
         
         public void SetDueDate(string value) {
@@ -652,8 +620,7 @@ namespace Asn1Codec {
         }
         
         public string GetDuration() {
-            object value = this.client.GetDuration();
-            return value as string;
+            return this.client.GetDuration();
         }
         
         public void SetDuration(string value) {
@@ -666,8 +633,7 @@ namespace Asn1Codec {
         }
         
         public string GetEndDate() {
-            object value = this.client.GetDtEnd();
-            return value as string;
+            return this.client.GetDtEnd();
         }
         
         public void SetEndDate(string value) {
@@ -680,8 +646,7 @@ namespace Asn1Codec {
         }
         
         public string GetETag() {
-            object value = this.client.GetEtag();
-            return value as string;
+            return this.client.GetEtag();
         }
         
         public void SetETag(string value) {
@@ -694,8 +659,7 @@ namespace Asn1Codec {
         }
         
         public int GetEventTypeIndex() {
-            int value = this.client.GetEventType();
-            return value;
+            return this.client.GetEventType();
         }
         
         public string GetEventType() {
@@ -774,8 +738,7 @@ namespace Asn1Codec {
         }
         
         public bool IsFirewallAutoDetect() {
-            bool value = this.client.GetFirewallSettings().GetAutoDetect();
-            return value;
+            return this.client.GetFirewallSettings().GetAutoDetect();
         }
         
         public void SetFirewallAutoDetect(bool value) {
@@ -788,8 +751,7 @@ namespace Asn1Codec {
         }
         
         public int GetFirewallTypeIndex() {
-            int value = this.client.GetFirewallSettings().GetFirewallType();
-            return value;
+            return this.client.GetFirewallSettings().GetFirewallType();
         }
         
         public string GetProxyType() {
@@ -850,8 +812,7 @@ namespace Asn1Codec {
         }
         
         public string GetFirewallHost() {
-            object value = this.client.GetFirewallSettings().GetHost();
-            return value as string;
+            return this.client.GetFirewallSettings().GetHost();
         }
         
         public void SetFirewallHost(string value) {
@@ -864,8 +825,7 @@ namespace Asn1Codec {
         }
         
         public string GetFirewallPassword() {
-            object value = this.client.GetFirewallSettings().GetPassword2();
-            return value as string;
+            return this.client.GetFirewallSettings().GetPassword2();
         }
         
         public void SetFirewallPassword(string value) {
@@ -878,8 +838,7 @@ namespace Asn1Codec {
         }
         
         public int GetFirewallPort() {
-            int value = this.client.GetFirewallSettings().GetRoot();
-            return value;
+            return this.client.GetFirewallSettings().GetRoot();
         }
         
         public void SetFirewallPort(int value) {
@@ -892,8 +851,7 @@ namespace Asn1Codec {
         }
         
         public string GetFirewallUser() {
-            object value = this.client.GetFirewallSettings().GetUser();
-            return value as string;
+            return this.client.GetFirewallSettings().GetUser();
         }
         
         public void SetFirewallUser(string value) {
@@ -906,8 +864,7 @@ namespace Asn1Codec {
         }
         
         public int GetRedirectIndex() {
-            int value = this.client.QJ();
-            return value;
+            return this.client.QJ();
         }
         
         public string GetRedirectPolicy() {
@@ -963,28 +920,23 @@ namespace Asn1Codec {
         }
         
         public int GetItemCount() {
-            int count = ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), '¾', 'Ñ');
-            return count;
+            return ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), '¾', 'Ñ');
         }
         
         public string GetFreeBusyRange(int index) {
-            object value = ((TextRecord)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), index, 'e', 0)).GetValue();
-            return value as string;
+            return ((TextRecord)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), index, 'e', 0)).GetValue();
         }
         
         public string GetFreeBusyType(int index) {
-            object value = ((TextRecord)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), index, 'ͫ', 782)).GetName();
-            return value as string;
+            return ((TextRecord)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.GetFreeBusyPeriods(), index, 'ͫ', 782)).GetName();
         }
         
         public bool IsIdle() {
-            bool value = this.client.ff();
-            return value;
+            return this.client.ff();
         }
         
         public string GetLastModified() {
-            object value = this.client.GetLastModified();
-            return value as string;
+            return this.client.GetLastModified();
         }
         
         public void SetLastModified(string value) {
@@ -997,8 +949,7 @@ namespace Asn1Codec {
         }
         
         public string GetLocalHost() {
-            object value = this.client.GetLocalHost();
-            return value as string;
+            return this.client.GetLocalHost();
         }
         
         public void SetLocalHost(string value) {
@@ -1011,8 +962,7 @@ namespace Asn1Codec {
         }
         
         public string GetLocation() {
-            object value = this.client.GetLocation();
-            return value as string;
+            return this.client.GetLocation();
         }
         
         public void SetLocation(string value) {
@@ -1043,8 +993,7 @@ namespace Asn1Codec {
         }
         
         public string GetLockType() {
-            object value = this.client.GetSession().GetToken();
-            return value as string;
+            return this.client.GetSession().GetToken();
         }
         
         public void SetLockType(string value) {
@@ -1057,8 +1006,7 @@ namespace Asn1Codec {
         }
         
         public string GetLockOwner() {
-            object value = this.client.GetSession().GetAttendees();
-            return value as string;
+            return this.client.GetSession().GetAttendees();
         }
         
         public void SetLockOwner(string value) {
@@ -1071,8 +1019,7 @@ namespace Asn1Codec {
         }
         
         public string GetLockScope() {
-            object value = this.client.GetSession().GetName();
-            return value as string;
+            return this.client.GetSession().GetName();
         }
         
         public void SetLockScope(string value) {
@@ -1085,8 +1032,7 @@ namespace Asn1Codec {
         }
         
         public int GetLockTimeout() {
-            int value = this.client.GetSession().GetPosition();
-            return value;
+            return this.client.GetSession().GetPosition();
         }
         
         public void SetLockTimeout(int value) {
@@ -1099,8 +1045,7 @@ namespace Asn1Codec {
         }
         
         public string GetLockTokens() {
-            object value = this.client.GetSession().GetAlias();
-            return value as string;
+            return this.client.GetSession().GetAlias();
         }
         
         public void SetLockTokens(string value) {
@@ -1113,8 +1058,7 @@ namespace Asn1Codec {
         }
         
         public string GetOrganizer() {
-            object value = this.client.GetOrganizer();
-            return value as string;
+            return this.client.GetOrganizer();
         }
         
         public void SetOrganizer(string value) {
@@ -1127,8 +1071,7 @@ namespace Asn1Codec {
         }
         
         public string GetOtherHeaders() {
-            object value = this.client.GetBody();
-            return value as string;
+            return this.client.GetBody();
         }
         
         public void SetOtherHeaders(string value) {
@@ -1141,13 +1084,11 @@ namespace Asn1Codec {
         }
         
         public int GetPropertyCount() {
-            int count = ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.Qi(), 'ī', 'ń');
-            return count;
+            return ColumnVisitor.CountItems<System.Collections.ArrayList>(this.client.Qi(), 'ī', 'ń');
         }
         
         public string GetParsedHeaderField(int index) {
-            object value = ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.Qi(), index, 'ʫ', 718)).GetName();
-            return value as string;
+            return ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.Qi(), index, 'ʫ', 718)).GetName();
         }
         
         public void SetParsedHeaderField(int index, string value) {
@@ -1160,8 +1101,7 @@ namespace Asn1Codec {
         }
         
         public string GetParsedHeaderValue(int index) {
-            object value = ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.Qi(), index, '̡', 836)).GetValue();
-            return value as string;
+            return ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(this.client.Qi(), index, '̡', 836)).GetValue();
         }
         
         public void SetParsedHeaderValue(int index, string value) {
@@ -1174,8 +1114,7 @@ namespace Asn1Codec {
         }
         
         public string GetPassword() {
-            object value = this.client.GetPassword();
-            return value as string;
+            return this.client.GetPassword();
         }
         
         public void SetPassword(string value) {
@@ -1188,8 +1127,7 @@ namespace Asn1Codec {
         }
         
         public int GetPriority() {
-            int value = this.client.GetPriority();
-            return value;
+            return this.client.GetPriority();
         }
         
         public void SetPriority(int value) {
@@ -1238,8 +1176,7 @@ namespace Asn1Codec {
         }
         
         public int GetProxyAuthSchemeIndex() {
-            int value = this.client.fW().GetScheme();
-            return value;
+            return this.client.fW().GetScheme();
         }
         
         public string GetAuthMethodName() {
@@ -1304,8 +1241,7 @@ namespace Asn1Codec {
         }
         
         public bool IsProxyAutoDetect() {
-            bool value = this.client.fW().IsOptionsFlagSet();
-            return value;
+            return this.client.fW().IsOptionsFlagSet();
         }
         
         public void SetProxyAutoDetect(bool value) {
@@ -1318,8 +1254,7 @@ namespace Asn1Codec {
         }
         
         public string GetProxyPassword() {
-            object value = this.client.fW().GetPassword3();
-            return value as string;
+            return this.client.fW().GetPassword3();
         }
         
         public void SetProxyPassword(string value) {
@@ -1332,8 +1267,7 @@ namespace Asn1Codec {
         }
         
         public int GetProxyPort() {
-            int value = this.client.fW().GetPassword();
-            return value;
+            return this.client.fW().GetPassword();
         }
         
         public void SetProxyPort(int value) {
@@ -1346,8 +1280,7 @@ namespace Asn1Codec {
         }
         
         public string GetProxyServer() {
-            object value = this.client.fW().GetHostName();
-            return value as string;
+            return this.client.fW().GetHostName();
         }
         
         public void SetProxyServer(string value) {
@@ -1360,8 +1293,7 @@ namespace Asn1Codec {
         }
         
         public int GetProxySslIndex() {
-            int value = this.client.fW().GetOptionsMode();
-            return value;
+            return this.client.fW().GetOptionsMode();
         }
         
         public string GetProxyAuthType() {
@@ -1422,8 +1354,7 @@ namespace Asn1Codec {
         }
         
         public string GetProxyUser() {
-            object value = this.client.fW().GetUserName();
-            return value as string;
+            return this.client.fW().GetUserName();
         }
         
         public void SetProxyUser(string value) {
@@ -1454,8 +1385,7 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceExceptionDates() {
-            object value = this.client.GetRecurrenceRules().GetExceptionDates();
-            return value as string;
+            return this.client.GetRecurrenceRules().GetExceptionDates();
         }
         
         public void SetRecurrenceExceptionDates(string value) {
@@ -1468,8 +1398,7 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceExceptionRule() {
-            object value = this.client.GetRecurrenceRules().GetExceptionRule();
-            return value as string;
+            return this.client.GetRecurrenceRules().GetExceptionRule();
         }
         
         public void SetRecurrenceExceptionRule(string value) {
@@ -1482,8 +1411,7 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceDates() {
-            object value = this.client.GetRecurrenceRules().GetDates();
-            return value as string;
+            return this.client.GetRecurrenceRules().GetDates();
         }
         
         public void SetRecurrenceDates(string value) {
@@ -1496,8 +1424,7 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceId() {
-            object value = this.client.GetRecurrenceRules().GetIdentifier();
-            return value as string;
+            return this.client.GetRecurrenceRules().GetIdentifier();
         }
         
         public void SetRecurrenceId(string value) {
@@ -1510,8 +1437,7 @@ namespace Asn1Codec {
         }
         
         public string GetRecurrenceRule() {
-            object value = this.client.GetRecurrenceRules().GetRule();
-            return value as string;
+            return this.client.GetRecurrenceRules().GetRule();
         }
         
         public void SetRecurrenceRule(string value) {
@@ -1542,8 +1468,7 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterAlarmEnd() {
-            object value = this.client.GetReportFilter().GetName();
-            return value as string;
+            return this.client.GetReportFilter().GetName();
         }
         
         public void SetReportFilterAlarmEnd(string value) {
@@ -1556,8 +1481,7 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterAlarmStart() {
-            object value = this.client.GetReportFilter().GetReference();
-            return value as string;
+            return this.client.GetReportFilter().GetReference();
         }
         
         public void SetReportFilterAlarmStart(string value) {
@@ -1570,8 +1494,7 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterCustomFilter() {
-            object value = this.client.GetReportFilter().GetDescription();
-            return value as string;
+            return this.client.GetReportFilter().GetDescription();
         }
         
         public void SetReportFilterCustomFilter(string value) {
@@ -1584,8 +1507,7 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterEndDate() {
-            object value = this.client.GetReportFilter().GetText();
-            return value as string;
+            return this.client.GetReportFilter().GetText();
         }
         
         public void SetReportFilterEndDate(string value) {
@@ -1598,8 +1520,7 @@ namespace Asn1Codec {
         }
         
         public int GetReportFilterEventTypeIndex() {
-            int value = this.client.GetReportFilter().GetEventType();
-            return value;
+            return this.client.GetReportFilter().GetEventType();
         }
         
         public string GetCalendarItemType() {
@@ -1665,8 +1586,7 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterProperty() {
-            object value = this.client.GetReportFilter().GetUrl();
-            return value as string;
+            return this.client.GetReportFilter().GetUrl();
         }
         
         public void SetReportFilterProperty(string value) {
@@ -1679,8 +1599,7 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterRecurEnd() {
-            object value = this.client.GetReportFilter().GetAuthor();
-            return value as string;
+            return this.client.GetReportFilter().GetAuthor();
         }
         
         public void SetReportFilterRecurEnd(string value) {
@@ -1693,8 +1612,7 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterRecurStart() {
-            object value = this.client.GetReportFilter().GetRemarks();
-            return value as string;
+            return this.client.GetReportFilter().GetRemarks();
         }
         
         public void SetReportFilterRecurStart(string value) {
@@ -1707,8 +1625,7 @@ namespace Asn1Codec {
         }
         
         public bool IsReportFilterReturnCalendarData() {
-            bool value = this.client.GetReportFilter().IsEnabled();
-            return value;
+            return this.client.GetReportFilter().IsEnabled();
         }
         
         public void SetReportFilterReturnCalendarData(bool value) {
@@ -1721,8 +1638,7 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterStartDate() {
-            object value = this.client.GetReportFilter().GetDate();
-            return value as string;
+            return this.client.GetReportFilter().GetDate();
         }
         
         public void SetReportFilterStartDate(string value) {
@@ -1735,8 +1651,7 @@ namespace Asn1Codec {
         }
         
         public string GetReportFilterUid() {
-            object value = this.client.GetReportFilter().GetCategory();
-            return value as string;
+            return this.client.GetReportFilter().GetCategory();
         }
         
         public void SetReportFilterUid(string value) {
@@ -1749,8 +1664,7 @@ namespace Asn1Codec {
         }
         
         public int GetSequence() {
-            int value = this.client.GetSequence();
-            return value;
+            return this.client.GetSequence();
         }
         
         public void SetSequence(int value) {
@@ -1898,13 +1812,11 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertEffectiveDate() {
-            object value = this.client.GetClientCertificate().Wc();
-            return value as string;
+            return this.client.GetClientCertificate().Wc();
         }
         
         public byte[] GetSslAcceptServerCertEncoded() {
-            object value = this.client.GetClientCertificate().P();
-            return value as byte[];
+            return this.client.GetClientCertificate().P();
         }
         
         public void SetSslAcceptServerCertEncoded(byte[] value) {
@@ -1940,8 +1852,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertExtendedKeyUsage() {
-            object value = this.client.GetClientCertificate().WB();
-            return value as string;
+            return this.client.GetClientCertificate().WB();
         }
         
         public void SetSslAcceptServerCertExtendedKeyUsage(string value) {
@@ -1954,38 +1865,31 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertFingerprint() {
-            object value = this.client.GetClientCertificate().Tg();
-            return value as string;
+            return this.client.GetClientCertificate().Tg();
         }
         
         public string GetSslAcceptServerCertFingerprintSha1() {
-            object value = this.client.GetClientCertificate().WP();
-            return value as string;
+            return this.client.GetClientCertificate().WP();
         }
         
         public string GetSslAcceptServerCertFingerprintSha256() {
-            object value = this.client.GetClientCertificate().TQ();
-            return value as string;
+            return this.client.GetClientCertificate().TQ();
         }
         
         public bool IsSslAcceptServerCertPrivateKeyAvailable() {
-            bool value = this.client.GetClientCertificate().Wz();
-            return value;
+            return this.client.GetClientCertificate().Wz();
         }
         
         public string GetSslAcceptServerCertIssuer() {
-            object value = this.client.GetClientCertificate().WF();
-            return value as string;
+            return this.client.GetClientCertificate().WF();
         }
         
         public string GetSslAcceptServerCertPrivateKey() {
-            object value = this.client.GetClientCertificate().TW();
-            return value as string;
+            return this.client.GetClientCertificate().TW();
         }
         
         public string GetSslAcceptServerCertPublicKeyAlgorithm() {
-            object value = this.client.GetClientCertificate().TB();
-            return value as string;
+            return this.client.GetClientCertificate().TB();
         }
         
         public void SetSslAcceptServerCertPublicKeyAlgorithm(string value) {
@@ -1998,23 +1902,19 @@ namespace Asn1Codec {
         }
         
         public int GetSslAcceptServerCertPublicKeyLength() {
-            int value = this.client.GetClientCertificate().Tm();
-            return value;
+            return this.client.GetClientCertificate().Tm();
         }
         
         public string GetSslAcceptServerCertSerialNumber() {
-            object value = this.client.GetClientCertificate().Ta();
-            return value as string;
+            return this.client.GetClientCertificate().Ta();
         }
         
         public string GetSslAcceptServerCertSignatureAlgorithm() {
-            object value = this.client.GetClientCertificate().Tc();
-            return value as string;
+            return this.client.GetClientCertificate().Tc();
         }
         
         public byte[] GetSslAcceptServerCertStore() {
-            object value = this.client.GetClientCertificate().c();
-            return value as byte[];
+            return this.client.GetClientCertificate().c();
         }
         
         public void SetSslAcceptServerCertStore(byte[] value) {
@@ -2045,8 +1945,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertStorePassword() {
-            object value = this.client.GetClientCertificate().o();
-            return value as string;
+            return this.client.GetClientCertificate().o();
         }
         
         public void SetSslAcceptServerCertStorePassword(string value) {
@@ -2059,8 +1958,7 @@ namespace Asn1Codec {
         }
         
         public int GetSslAcceptServerCertStoreTypeIndex() {
-            int value = this.client.GetClientCertificate().r();
-            return value;
+            return this.client.GetClientCertificate().r();
         }
         
         public string GetKeyStoreType() {
@@ -2150,8 +2048,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertSubject() {
-            object value = this.client.GetClientCertificate().Wx();
-            return value as string;
+            return this.client.GetClientCertificate().Wx();
         }
         
         public void SetSslAcceptServerCertSubject(string value) {
@@ -2164,28 +2061,23 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertSubjectAltNames() {
-            object value = this.client.GetClientCertificate().WT();
-            return value as string;
+            return this.client.GetClientCertificate().WT();
         }
         
         public string GetSslAcceptServerCertThumbprintMd5() {
-            object value = this.client.GetClientCertificate().TE();
-            return value as string;
+            return this.client.GetClientCertificate().TE();
         }
         
         public string GetSslAcceptServerCertThumbprintSha1() {
-            object value = this.client.GetClientCertificate().TD();
-            return value as string;
+            return this.client.GetClientCertificate().TD();
         }
         
         public string GetSslAcceptServerCertThumbprintSha256() {
-            object value = this.client.GetClientCertificate().To();
-            return value as string;
+            return this.client.GetClientCertificate().To();
         }
         
         public string GetSslAcceptServerCertUsage() {
-            object value = this.client.GetClientCertificate().Tr();
-            return value as string;
+            return this.client.GetClientCertificate().Tr();
         }
         
         public void SetSslAcceptServerCertUsage(string value) {
@@ -2198,8 +2090,7 @@ namespace Asn1Codec {
         }
         
         public int GetSslAcceptServerCertUsageFlags() {
-            int value = this.client.GetClientCertificate().TH();
-            return value;
+            return this.client.GetClientCertificate().TH();
         }
         
         public void SetSslAcceptServerCertUsageFlags(int value) {
@@ -2212,8 +2103,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslAcceptServerCertVersion() {
-            object value = this.client.GetClientCertificate().Tu();
-            return value as string;
+            return this.client.GetClientCertificate().Tu();
         }
         
         public void ClearSslCert() {
@@ -2352,13 +2242,11 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertEffectiveDate() {
-            object value = this.client.GetOwner().Wc();
-            return value as string;
+            return this.client.GetOwner().Wc();
         }
         
         public byte[] GetSslCertEncoded() {
-            object value = this.client.GetOwner().P();
-            return value as byte[];
+            return this.client.GetOwner().P();
         }
         
         public void SetSslCertEncoded(byte[] value) {
@@ -2394,8 +2282,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertExtendedKeyUsage() {
-            object value = this.client.GetOwner().WB();
-            return value as string;
+            return this.client.GetOwner().WB();
         }
         
         public void SetSslCertExtendedKeyUsage(string value) {
@@ -2408,38 +2295,31 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertFingerprint() {
-            object value = this.client.GetOwner().Tg();
-            return value as string;
+            return this.client.GetOwner().Tg();
         }
         
         public string GetSslCertFingerprintSha1() {
-            object value = this.client.GetOwner().WP();
-            return value as string;
+            return this.client.GetOwner().WP();
         }
         
         public string GetSslCertFingerprintSha256() {
-            object value = this.client.GetOwner().TQ();
-            return value as string;
+            return this.client.GetOwner().TQ();
         }
         
         public bool IsSslCertPrivateKeyAvailable() {
-            bool value = this.client.GetOwner().Wz();
-            return value;
+            return this.client.GetOwner().Wz();
         }
         
         public string GetSslCertIssuer() {
-            object value = this.client.GetOwner().WF();
-            return value as string;
+            return this.client.GetOwner().WF();
         }
         
         public string GetSslCertPrivateKey() {
-            object value = this.client.GetOwner().TW();
-            return value as string;
+            return this.client.GetOwner().TW();
         }
         
         public string GetSslCertPublicKeyAlgorithm() {
-            object value = this.client.GetOwner().TB();
-            return value as string;
+            return this.client.GetOwner().TB();
         }
         
         public void SetSslCertPublicKeyAlgorithm(string value) {
@@ -2452,23 +2332,19 @@ namespace Asn1Codec {
         }
         
         public int GetSslCertPublicKeyLength() {
-            int value = this.client.GetOwner().Tm();
-            return value;
+            return this.client.GetOwner().Tm();
         }
         
         public string GetSslCertSerialNumber() {
-            object value = this.client.GetOwner().Ta();
-            return value as string;
+            return this.client.GetOwner().Ta();
         }
         
         public string GetSslCertSignatureAlgorithm() {
-            object value = this.client.GetOwner().Tc();
-            return value as string;
+            return this.client.GetOwner().Tc();
         }
         
         public byte[] GetSslCertStore() {
-            object value = this.client.GetOwner().c();
-            return value as byte[];
+            return this.client.GetOwner().c();
         }
         
         public void SetSslCertStore(byte[] value) {
@@ -2499,8 +2375,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertStorePassword() {
-            object value = this.client.GetOwner().o();
-            return value as string;
+            return this.client.GetOwner().o();
         }
         
         public void SetSslCertStorePassword(string value) {
@@ -2513,8 +2388,7 @@ namespace Asn1Codec {
         }
         
         public int GetSslCertStoreTypeIndex() {
-            int value = this.client.GetOwner().r();
-            return value;
+            return this.client.GetOwner().r();
         }
         
         public string GetKeyStoreTypeName() {
@@ -2604,8 +2478,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertSubject() {
-            object value = this.client.GetOwner().Wx();
-            return value as string;
+            return this.client.GetOwner().Wx();
         }
         
         public void SetSslCertSubject(string value) {
@@ -2618,28 +2491,23 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertSubjectAltNames() {
-            object value = this.client.GetOwner().WT();
-            return value as string;
+            return this.client.GetOwner().WT();
         }
         
         public string GetSslCertThumbprintMd5() {
-            object value = this.client.GetOwner().TE();
-            return value as string;
+            return this.client.GetOwner().TE();
         }
         
         public string GetSslCertThumbprintSha1() {
-            object value = this.client.GetOwner().TD();
-            return value as string;
+            return this.client.GetOwner().TD();
         }
         
         public string GetSslCertThumbprintSha256() {
-            object value = this.client.GetOwner().To();
-            return value as string;
+            return this.client.GetOwner().To();
         }
         
         public string GetSslCertUsage() {
-            object value = this.client.GetOwner().Tr();
-            return value as string;
+            return this.client.GetOwner().Tr();
         }
         
         public void SetSslCertUsage(string value) {
@@ -2652,8 +2520,7 @@ namespace Asn1Codec {
         }
         
         public int GetSslCertUsageFlags() {
-            int value = this.client.GetOwner().TH();
-            return value;
+            return this.client.GetOwner().TH();
         }
         
         public void SetSslCertUsageFlags(int value) {
@@ -2666,18 +2533,15 @@ namespace Asn1Codec {
         }
         
         public string GetSslCertVersion() {
-            object value = this.client.GetOwner().Tu();
-            return value as string;
+            return this.client.GetOwner().Tu();
         }
         
         public string GetSslServerCertEffectiveDate() {
-            object value = this.client.GetCachedSslCertificate().Wc();
-            return value as string;
+            return this.client.GetCachedSslCertificate().Wc();
         }
         
         public byte[] GetSslServerCertEncoded() {
-            object value = this.client.GetCachedSslCertificate().P();
-            return value as byte[];
+            return this.client.GetCachedSslCertificate().P();
         }
         
         public void SetSslServerCertEncoded(byte[] value) {
@@ -2713,8 +2577,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertExtendedKeyUsage() {
-            object value = this.client.GetCachedSslCertificate().WB();
-            return value as string;
+            return this.client.GetCachedSslCertificate().WB();
         }
         
         public void SetSslServerCertExtendedKeyUsage(string value) {
@@ -2727,38 +2590,31 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertFingerprint() {
-            object value = this.client.GetCachedSslCertificate().Tg();
-            return value as string;
+            return this.client.GetCachedSslCertificate().Tg();
         }
         
         public string GetSslServerCertFingerprintSha1() {
-            object value = this.client.GetCachedSslCertificate().WP();
-            return value as string;
+            return this.client.GetCachedSslCertificate().WP();
         }
         
         public string GetSslServerCertFingerprintSha256() {
-            object value = this.client.GetCachedSslCertificate().TQ();
-            return value as string;
+            return this.client.GetCachedSslCertificate().TQ();
         }
         
         public bool IsSslServerCertPrivateKeyAvailable() {
-            bool value = this.client.GetCachedSslCertificate().Wz();
-            return value;
+            return this.client.GetCachedSslCertificate().Wz();
         }
         
         public string GetSslServerCertIssuer() {
-            object value = this.client.GetCachedSslCertificate().WF();
-            return value as string;
+            return this.client.GetCachedSslCertificate().WF();
         }
         
         public string GetSslServerCertPrivateKey() {
-            object value = this.client.GetCachedSslCertificate().TW();
-            return value as string;
+            return this.client.GetCachedSslCertificate().TW();
         }
         
         public string GetSslServerCertPublicKeyAlgorithm() {
-            object value = this.client.GetCachedSslCertificate().TB();
-            return value as string;
+            return this.client.GetCachedSslCertificate().TB();
         }
         
         public void SetSslServerCertPublicKeyAlgorithm(string value) {
@@ -2771,23 +2627,19 @@ namespace Asn1Codec {
         }
         
         public int GetSslServerCertPublicKeyLength() {
-            int value = this.client.GetCachedSslCertificate().Tm();
-            return value;
+            return this.client.GetCachedSslCertificate().Tm();
         }
         
         public string GetSslServerCertSerialNumber() {
-            object value = this.client.GetCachedSslCertificate().Ta();
-            return value as string;
+            return this.client.GetCachedSslCertificate().Ta();
         }
         
         public string GetSslServerCertSignatureAlgorithm() {
-            object value = this.client.GetCachedSslCertificate().Tc();
-            return value as string;
+            return this.client.GetCachedSslCertificate().Tc();
         }
         
         public byte[] GetSslServerCertStore() {
-            object value = this.client.GetCachedSslCertificate().c();
-            return value as byte[];
+            return this.client.GetCachedSslCertificate().c();
         }
         
         public void SetSslServerCertStore(byte[] value) {
@@ -2818,8 +2670,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertStorePassword() {
-            object value = this.client.GetCachedSslCertificate().o();
-            return value as string;
+            return this.client.GetCachedSslCertificate().o();
         }
         
         public void SetSslServerCertStorePassword(string value) {
@@ -2832,8 +2683,7 @@ namespace Asn1Codec {
         }
         
         public int GetSslServerCertStoreTypeIndex() {
-            int value = this.client.GetCachedSslCertificate().r();
-            return value;
+            return this.client.GetCachedSslCertificate().r();
         }
         
         public string GetKeyStoreFormat() {
@@ -2923,8 +2773,7 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertSubject() {
-            object value = this.client.GetCachedSslCertificate().Wx();
-            return value as string;
+            return this.client.GetCachedSslCertificate().Wx();
         }
         
         public void SetSslServerCertSubject(string value) {
@@ -2937,28 +2786,23 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertSubjectAltNames() {
-            object value = this.client.GetCachedSslCertificate().WT();
-            return value as string;
+            return this.client.GetCachedSslCertificate().WT();
         }
         
         public string GetSslServerCertThumbprintMd5() {
-            object value = this.client.GetCachedSslCertificate().TE();
-            return value as string;
+            return this.client.GetCachedSslCertificate().TE();
         }
         
         public string GetSslServerCertThumbprintSha1() {
-            object value = this.client.GetCachedSslCertificate().TD();
-            return value as string;
+            return this.client.GetCachedSslCertificate().TD();
         }
         
         public string GetSslServerCertThumbprintSha256() {
-            object value = this.client.GetCachedSslCertificate().To();
-            return value as string;
+            return this.client.GetCachedSslCertificate().To();
         }
         
         public string GetSslServerCertUsage() {
-            object value = this.client.GetCachedSslCertificate().Tr();
-            return value as string;
+            return this.client.GetCachedSslCertificate().Tr();
         }
         
         public void SetSslServerCertUsage(string value) {
@@ -2971,8 +2815,7 @@ namespace Asn1Codec {
         }
         
         public int GetSslServerCertUsageFlags() {
-            int value = this.client.GetCachedSslCertificate().TH();
-            return value;
+            return this.client.GetCachedSslCertificate().TH();
         }
         
         public void SetSslServerCertUsageFlags(int value) {
@@ -2985,13 +2828,11 @@ namespace Asn1Codec {
         }
         
         public string GetSslServerCertVersion() {
-            object value = this.client.GetCachedSslCertificate().Tu();
-            return value as string;
+            return this.client.GetCachedSslCertificate().Tu();
         }
         
         public string GetStartDate() {
-            object value = this.client.GetStart();
-            return value as string;
+            return this.client.GetStart();
         }
         
         public void SetStartDate(string value) {
@@ -3004,8 +2845,7 @@ namespace Asn1Codec {
         }
         
         public string GetStatus() {
-            object value = this.client.GetStatusValue();
-            return value as string;
+            return this.client.GetStatusValue();
         }
         
         public void SetStatus(string value) {
@@ -3018,13 +2858,11 @@ namespace Asn1Codec {
         }
         
         public string GetStatusLine() {
-            object value = this.client.Qf();
-            return value as string;
+            return this.client.Qf();
         }
         
         public string GetSummary() {
-            object value = this.client.GetSummary();
-            return value as string;
+            return this.client.GetSummary();
         }
         
         public void SetSummary(string value) {
@@ -3037,8 +2875,7 @@ namespace Asn1Codec {
         }
         
         public int GetTimeout() {
-            int value = ((ScriptSession)this.client).IsRunningOnMono();
-            return value;
+            return ((ScriptSession)this.client).IsRunningOnMono();
         }
         
         public void SetTimeout(int value) {
@@ -3051,8 +2888,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimestamp() {
-            object value = this.client.GetDtStamp();
-            return value as string;
+            return this.client.GetDtStamp();
         }
         
         public void SetTimestamp(string value) {
@@ -3083,8 +2919,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstName() {
-            object value = this.client.GetTimeZone().GetDaylightName();
-            return value as string;
+            return this.client.GetTimeZone().GetDaylightName();
         }
         
         public void SetTimezoneDstName(string value) {
@@ -3097,8 +2932,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstOffsetFrom() {
-            object value = this.client.GetTimeZone().GetDaylightOffsetFrom();
-            return value as string;
+            return this.client.GetTimeZone().GetDaylightOffsetFrom();
         }
         
         public void SetTimezoneDstOffsetFrom(string value) {
@@ -3111,8 +2945,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstOffsetTo() {
-            object value = this.client.GetTimeZone().GetDaylightOffsetTo();
-            return value as string;
+            return this.client.GetTimeZone().GetDaylightOffsetTo();
         }
         
         public void SetTimezoneDstOffsetTo(string value) {
@@ -3125,8 +2958,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstRule() {
-            object value = this.client.GetTimeZone().GetDaylightRule();
-            return value as string;
+            return this.client.GetTimeZone().GetDaylightRule();
         }
         
         public void SetTimezoneDstRule(string value) {
@@ -3139,8 +2971,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneDstStart() {
-            object value = this.client.GetTimeZone().GetDaylightStart();
-            return value as string;
+            return this.client.GetTimeZone().GetDaylightStart();
         }
         
         public void SetTimezoneDstStart(string value) {
@@ -3153,8 +2984,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneLastModified() {
-            object value = this.client.GetTimeZone().GetLastModified();
-            return value as string;
+            return this.client.GetTimeZone().GetLastModified();
         }
         
         public void SetTimezoneLastModified(string value) {
@@ -3167,8 +2997,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdName() {
-            object value = this.client.GetTimeZone().GetStandardName();
-            return value as string;
+            return this.client.GetTimeZone().GetStandardName();
         }
         
         public void SetTimezoneStdName(string value) {
@@ -3181,8 +3010,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdOffsetFrom() {
-            object value = this.client.GetTimeZone().GetStandardOffsetFrom();
-            return value as string;
+            return this.client.GetTimeZone().GetStandardOffsetFrom();
         }
         
         public void SetTimezoneStdOffsetFrom(string value) {
@@ -3195,8 +3023,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdOffsetTo() {
-            object value = this.client.GetTimeZone().GetStandardOffsetTo();
-            return value as string;
+            return this.client.GetTimeZone().GetStandardOffsetTo();
         }
         
         public void SetTimezoneStdOffsetTo(string value) {
@@ -3209,8 +3036,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdRule() {
-            object value = this.client.GetTimeZone().GetStandardRule();
-            return value as string;
+            return this.client.GetTimeZone().GetStandardRule();
         }
         
         public void SetTimezoneStdRule(string value) {
@@ -3223,8 +3049,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneStdStart() {
-            object value = this.client.GetTimeZone().GetStandardStart();
-            return value as string;
+            return this.client.GetTimeZone().GetStandardStart();
         }
         
         public void SetTimezoneStdStart(string value) {
@@ -3237,8 +3062,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneId() {
-            object value = this.client.GetTimeZone().GetTzid();
-            return value as string;
+            return this.client.GetTimeZone().GetTzid();
         }
         
         public void SetTimezoneId(string value) {
@@ -3251,8 +3075,7 @@ namespace Asn1Codec {
         }
         
         public string GetTimezoneUrl() {
-            object value = this.client.GetTimeZone().GetUrl();
-            return value as string;
+            return this.client.GetTimeZone().GetUrl();
         }
         
         public void SetTimezoneUrl(string value) {
@@ -3265,8 +3088,7 @@ namespace Asn1Codec {
         }
         
         public string GetTransparency() {
-            object value = this.client.GetTransparencyValue();
-            return value as string;
+            return this.client.GetTransparencyValue();
         }
         
         public void SetTransparency(string value) {
@@ -3279,8 +3101,7 @@ namespace Asn1Codec {
         }
         
         public string GetUid() {
-            object value = this.client.GetUid();
-            return value as string;
+            return this.client.GetUid();
         }
         
         public void SetUid(string value) {
@@ -3293,13 +3114,11 @@ namespace Asn1Codec {
         }
         
         public string GetUrl() {
-            object value = this.client.GetUrl();
-            return value as string;
+            return this.client.GetUrl();
         }
         
         public string GetUser() {
-            object value = this.client.GetLockToken();
-            return value as string;
+            return this.client.GetLockToken();
         }
         
         public void SetUser(string value) {

@@ -241,9 +241,7 @@ namespace Asn1Codec
 
     public string GetCookieName(int index) {
       object cookie = FileAttachment.GetListItem<ArrayList>(holder.data.GetCookies(), index, '\u0004', 97);
-      object result = ((Cookie)cookie).GetDivFlag();
-
-      return result as string;
+      return ((Cookie)cookie).GetDivFlag();
     }
 
     public void SetCookieName(int index, string name) {
@@ -257,23 +255,17 @@ namespace Asn1Codec
 
     public string GetCookiePath(int index) {
       object cookie = FileAttachment.GetListItem<ArrayList>(holder.data.GetCookies(), index, 'ʚ', 767);
-      object result = ((Cookie)cookie).GetPath();
-
-      return result as string;
+      return ((Cookie)cookie).GetPath();
     }
 
     public bool IsCookieSecure(int index) {
       object cookie = FileAttachment.GetListItem<ArrayList>(holder.data.GetCookies(), index, 'ĸ', 349);
-      bool result = ((Cookie)cookie).IsSecure();
-
-      return result;
+      return ((Cookie)cookie).IsSecure();
     }
 
     public string GetCookieValue(int index) {
       object cookie = FileAttachment.GetListItem<ArrayList>(holder.data.GetCookies(), index, 'ª', 207);
-      object result = ((Cookie)cookie).GetValue();
-
-      return result as string;
+      return ((Cookie)cookie).GetValue();
     }
 
     public void SetCookieValue(int index, string value) {
@@ -682,9 +674,7 @@ namespace Asn1Codec
 
     public string GetParsedHeaderValue(int index) {
       object header = FileAttachment.GetListItem<ArrayList>(holder.data.GetParsedHeaders(), index, 'ƀ', 485);
-      object result = ((TextAccumulator)header).GetValue();
-
-      return result as string;
+      return ((TextAccumulator)header).GetValue();
     }
 
     public void SetParsedHeaderValue(int index, string value) {

@@ -283,8 +283,7 @@ public class ConnectionStringParser {
 		/// contain '\0'.
 		/// </summary>
 		private static bool IsValidKey(string key, char separator) {
-			bool valid = key != null && 0 < ValueHelper.MeasureStringLength<string>(key, 144, 133) && separator != ColumnVisitor.ReadCharAt<string>(key, 0, '½', 'Ò') && !EcCurve.IsValidCharacter(ColumnVisitor.ReadCharAt<string>(key, 0, 'ǋ', 'Ƥ'), 236, '¾') && -1 == key.IndexOf('\0');
-			return valid;
+			return key != null && 0 < ValueHelper.MeasureStringLength<string>(key, 144, 133) && separator != ColumnVisitor.ReadCharAt<string>(key, 0, '½', 'Ò') && !EcCurve.IsValidCharacter(ColumnVisitor.ReadCharAt<string>(key, 0, 'ǋ', 'Ƥ'), 236, '¾') && -1 == key.IndexOf('\0');
 		}
 }
 }

@@ -140,8 +140,7 @@ namespace Asn1Codec
 
       public Boolean IsEnabled()
       {
-        Boolean result = session.IsConnected();
-        return result;
+        return session.IsConnected();
       }
 
       public void SetEnabled(Boolean value)
@@ -172,44 +171,37 @@ namespace Asn1Codec
 
       public String GetObjectItem(int index)
       {
-        Object result = ((ItemRecord)session.GetDirEntries()[index]).GetLabel();
-        return (result as String);
+        return ((ItemRecord)session.GetDirEntries()[index]).GetLabel();
       }
 
       public long GetLongItem(int index)
       {
-        Int64 result = ((ItemRecord)session.GetDirEntries()[index]).GetSize();
-        return result;
+        return ((ItemRecord)session.GetDirEntries()[index]).GetSize();
       }
 
       public String GetEnumerableItem(int index)
       {
-        Object result = ((ItemRecord)session.GetDirEntries()[index]).GetKind();
-        return (result as String);
+        return ((ItemRecord)session.GetDirEntries()[index]).GetKind();
       }
 
       public Boolean GetBoolItem(int index)
       {
-        Boolean result = ((ItemRecord)session.GetDirEntries()[index]).IsHiddenItem();
-        return result;
+        return ((ItemRecord)session.GetDirEntries()[index]).IsHiddenItem();
       }
 
       public Boolean HasPendingChanges()
       {
-        Boolean result = session.ExecuteQueuedCommands();
-        return result;
+        return session.ExecuteQueuedCommands();
       }
 
       public long GetCounter()
       {
-        Int64 result = session.GetFileSizeSafe();
-        return result;
+        return session.GetFileSizeSafe();
       }
 
       public String GetUserName()
       {
-        Object result = session.GetFileTimeSafe();
-        return (result as String);
+        return session.GetFileTimeSafe();
       }
 
       public void ResetDefaults()
@@ -232,8 +224,7 @@ namespace Asn1Codec
 
       public Boolean GetFlag()
       {
-        Boolean result = session.GetFirewallSettings().GetAutoDetect();
-        return result;
+        return session.GetFirewallSettings().GetAutoDetect();
       }
 
       public void SetFlag(Boolean value)
@@ -247,8 +238,7 @@ namespace Asn1Codec
 
       public int GetProxyTypeCode()
       {
-        Int32 result = session.GetFirewallSettings().GetFirewallType();
-        return result;
+        return session.GetFirewallSettings().GetFirewallType();
       }
 
       /// <summary>
@@ -321,8 +311,7 @@ namespace Asn1Codec
 
       public String GetProxyHost()
       {
-        Object result = session.GetFirewallSettings().GetHost();
-        return (result as String);
+        return session.GetFirewallSettings().GetHost();
       }
 
       public void SetProxyHost(String value)
@@ -336,8 +325,7 @@ namespace Asn1Codec
 
       public String GetProxyUser()
       {
-        Object result = session.GetFirewallSettings().GetPassword2();
-        return (result as String);
+        return session.GetFirewallSettings().GetPassword2();
       }
 
       public void SetProxyUser(String value)
@@ -351,8 +339,7 @@ namespace Asn1Codec
 
       public int GetProxyPort()
       {
-        Int32 result = session.GetFirewallSettings().GetRoot();
-        return result;
+        return session.GetFirewallSettings().GetRoot();
       }
 
       public void SetProxyPort(int value)
@@ -366,8 +353,7 @@ namespace Asn1Codec
 
       public String GetProxyPassword()
       {
-        Object result = session.GetFirewallSettings().GetUser();
-        return (result as String);
+        return session.GetFirewallSettings().GetUser();
       }
 
       public void SetProxyPassword(String value)
@@ -381,20 +367,17 @@ namespace Asn1Codec
 
       public Boolean IsProxyEnabled()
       {
-        Boolean result = session.IsIdle();
-        return result;
+        return session.IsIdle();
       }
 
       public String GetValueSource()
       {
-        Object result = ((FileTransferClient)session).IsSecurityBypassed();
-        return (result as String);
+        return ((FileTransferClient)session).IsSecurityBypassed();
       }
 
       public String GetCommandText()
       {
-        Object result = session.GetRecordFile();
-        return (result as String);
+        return session.GetRecordFile();
       }
 
       public void SetCommandText(String value)
@@ -408,8 +391,7 @@ namespace Asn1Codec
 
       public String GetDescription()
       {
-        Object result = session.GetLocalHost();
-        return (result as String);
+        return session.GetLocalHost();
       }
 
       public void SetDescription(String value)
@@ -423,8 +405,7 @@ namespace Asn1Codec
 
       public Boolean IsSecure()
       {
-        Boolean result = session.IsDirEntryFilterDisabled();
-        return result;
+        return session.IsDirEntryFilterDisabled();
       }
 
       public void SetSecure(Boolean value)
@@ -438,8 +419,7 @@ namespace Asn1Codec
 
       public Boolean IsCompressed()
       {
-        Boolean result = session.IsLoggedIn();
-        return result;
+        return session.IsLoggedIn();
       }
 
       public void SetCompressed(Boolean value)
@@ -453,8 +433,7 @@ namespace Asn1Codec
 
       public String GetSignature()
       {
-        Object result = session.GetPassword();
-        return (result as String);
+        return session.GetPassword();
       }
 
       public void SetSignature(String value)
@@ -468,8 +447,7 @@ namespace Asn1Codec
 
       public String GetTrailer()
       {
-        Object result = session.GetRemoteFileName();
-        return (result as String);
+        return session.GetRemoteFileName();
       }
 
       public void SetTrailer(String value)
@@ -483,8 +461,7 @@ namespace Asn1Codec
 
       public String GetHeader()
       {
-        Object result = session.GetRemoteHost();
-        return (result as String);
+        return session.GetRemoteHost();
       }
 
       public void SetHeader(String value)
@@ -498,8 +475,7 @@ namespace Asn1Codec
 
       public String GetBody()
       {
-        Object result = session.GetCurrentDirectory();
-        return (result as String);
+        return session.GetCurrentDirectory();
       }
 
       public void SetBody(String value)
@@ -513,8 +489,7 @@ namespace Asn1Codec
 
       public int GetTimeout()
       {
-        Int32 result = session.GetRemotePort();
-        return result;
+        return session.GetRemotePort();
       }
 
       public void SetTimeout(int value)
@@ -668,14 +643,12 @@ namespace Asn1Codec
 
       public String GetPrimaryText()
       {
-        Object result = session.GetClientCertificate().Wc();
-        return (result as String);
+        return session.GetClientCertificate().Wc();
       }
 
       public byte[] GetPrimaryBytes()
       {
-        Object result = session.GetClientCertificate().P();
-        return (result as byte[]);
+        return session.GetClientCertificate().P();
       }
 
       public void SetPrimaryBytes(byte[] value)
@@ -713,14 +686,12 @@ namespace Asn1Codec
 
       public String GetPrimaryValue()
       {
-        Object result = session.GetClientCertificate().Wo();
-        return (result as String);
+        return session.GetClientCertificate().Wo();
       }
 
       public String GetPrimaryAlias()
       {
-        Object result = session.GetClientCertificate().WB();
-        return (result as String);
+        return session.GetClientCertificate().WB();
       }
 
       public void SetPrimaryAlias(String value)
@@ -734,44 +705,37 @@ namespace Asn1Codec
 
       public String GetPrimaryTag()
       {
-        Object result = session.GetClientCertificate().Tg();
-        return (result as String);
+        return session.GetClientCertificate().Tg();
       }
 
       public String GetPrimaryName()
       {
-        Object result = session.GetClientCertificate().WP();
-        return (result as String);
+        return session.GetClientCertificate().WP();
       }
 
       public String GetPrimaryLabel()
       {
-        Object result = session.GetClientCertificate().TQ();
-        return (result as String);
+        return session.GetClientCertificate().TQ();
       }
 
       public Boolean IsPrimaryActive()
       {
-        Boolean result = session.GetClientCertificate().Wz();
-        return result;
+        return session.GetClientCertificate().Wz();
       }
 
       public String GetPrimaryTitle()
       {
-        Object result = session.GetClientCertificate().WF();
-        return (result as String);
+        return session.GetClientCertificate().WF();
       }
 
       public String GetPrimaryKey()
       {
-        Object result = session.GetClientCertificate().TW();
-        return (result as String);
+        return session.GetClientCertificate().TW();
       }
 
       public String GetPrimaryCode()
       {
-        Object result = session.GetClientCertificate().TB();
-        return (result as String);
+        return session.GetClientCertificate().TB();
       }
 
       public void SetPrimaryCode(String value)
@@ -785,26 +749,22 @@ namespace Asn1Codec
 
       public int GetPrimaryCount()
       {
-        Int32 result = session.GetClientCertificate().Tm();
-        return result;
+        return session.GetClientCertificate().Tm();
       }
 
       public String GetPrimaryDetail()
       {
-        Object result = session.GetClientCertificate().Ta();
-        return (result as String);
+        return session.GetClientCertificate().Ta();
       }
 
       public String GetPrimaryNote()
       {
-        Object result = session.GetClientCertificate().Tc();
-        return (result as String);
+        return session.GetClientCertificate().Tc();
       }
 
       public byte[] GetPrimaryRaw()
       {
-        Object result = session.GetClientCertificate().c();
-        return (result as byte[]);
+        return session.GetClientCertificate().c();
       }
 
       public void SetPrimaryRaw(byte[] value)
@@ -836,8 +796,7 @@ namespace Asn1Codec
 
       public String GetPrimaryHint()
       {
-        Object result = session.GetClientCertificate().o();
-        return (result as String);
+        return session.GetClientCertificate().o();
       }
 
       public void SetPrimaryHint(String value)
@@ -851,8 +810,7 @@ namespace Asn1Codec
 
       public int GetPrimaryIndex()
       {
-        Int32 result = session.GetClientCertificate().r();
-        return result;
+        return session.GetClientCertificate().r();
       }
 
       public String GetKeyStoreTypeName()
@@ -981,8 +939,7 @@ namespace Asn1Codec
 
       public String GetPrimaryOwner()
       {
-        Object result = session.GetClientCertificate().Wx();
-        return (result as String);
+        return session.GetClientCertificate().Wx();
       }
 
       public void SetPrimaryOwner(String value)
@@ -996,32 +953,27 @@ namespace Asn1Codec
 
       public String GetPrimaryScope()
       {
-        Object result = session.GetClientCertificate().WT();
-        return (result as String);
+        return session.GetClientCertificate().WT();
       }
 
       public String GetPrimaryLocation()
       {
-        Object result = session.GetClientCertificate().TE();
-        return (result as String);
+        return session.GetClientCertificate().TE();
       }
 
       public String GetPrimaryFormat()
       {
-        Object result = session.GetClientCertificate().TD();
-        return (result as String);
+        return session.GetClientCertificate().TD();
       }
 
       public String GetPrimaryVersion()
       {
-        Object result = session.GetClientCertificate().To();
-        return (result as String);
+        return session.GetClientCertificate().To();
       }
 
       public String GetPrimaryStatus()
       {
-        Object result = session.GetClientCertificate().Tr();
-        return (result as String);
+        return session.GetClientCertificate().Tr();
       }
 
       public void SetPrimaryStatus(String value)
@@ -1035,8 +987,7 @@ namespace Asn1Codec
 
       public int GetPrimaryPriority()
       {
-        Int32 result = session.GetClientCertificate().TH();
-        return result;
+        return session.GetClientCertificate().TH();
       }
 
       public void SetPrimaryPriority(int value)
@@ -1050,8 +1001,7 @@ namespace Asn1Codec
 
       public String GetPrimaryMode()
       {
-        Object result = session.GetClientCertificate().Tu();
-        return (result as String);
+        return session.GetClientCertificate().Tu();
       }
 
       public void ClearSecondaryDefault()
@@ -1193,14 +1143,12 @@ namespace Asn1Codec
 
       public String GetSecondaryText()
       {
-        Object result = session.GetOwner().Wc();
-        return (result as String);
+        return session.GetOwner().Wc();
       }
 
       public byte[] GetSecondaryBytes()
       {
-        Object result = session.GetOwner().P();
-        return (result as byte[]);
+        return session.GetOwner().P();
       }
 
       public void SetSecondaryRaw(byte[] value)
@@ -1232,14 +1180,12 @@ namespace Asn1Codec
 
       public String GetSecondaryValue()
       {
-        Object result = session.GetOwner().Wo();
-        return (result as String);
+        return session.GetOwner().Wo();
       }
 
       public String GetSecondaryAlias()
       {
-        Object result = session.GetOwner().WB();
-        return (result as String);
+        return session.GetOwner().WB();
       }
 
       public void SetSecondaryAlias(String value)
@@ -1253,44 +1199,37 @@ namespace Asn1Codec
 
       public String GetSecondaryTag()
       {
-        Object result = session.GetOwner().Tg();
-        return (result as String);
+        return session.GetOwner().Tg();
       }
 
       public String GetSecondaryName()
       {
-        Object result = session.GetOwner().WP();
-        return (result as String);
+        return session.GetOwner().WP();
       }
 
       public String GetSecondaryLabel()
       {
-        Object result = session.GetOwner().TQ();
-        return (result as String);
+        return session.GetOwner().TQ();
       }
 
       public Boolean IsSecondaryActive()
       {
-        Boolean result = session.GetOwner().Wz();
-        return result;
+        return session.GetOwner().Wz();
       }
 
       public String GetSecondaryTitle()
       {
-        Object result = session.GetOwner().WF();
-        return (result as String);
+        return session.GetOwner().WF();
       }
 
       public String GetSecondaryKey()
       {
-        Object result = session.GetOwner().TW();
-        return (result as String);
+        return session.GetOwner().TW();
       }
 
       public String GetSecondaryCode()
       {
-        Object result = session.GetOwner().TB();
-        return (result as String);
+        return session.GetOwner().TB();
       }
 
       public void SetSecondaryCode(String value)
@@ -1304,26 +1243,22 @@ namespace Asn1Codec
 
       public int GetSecondaryCount()
       {
-        Int32 result = session.GetOwner().Tm();
-        return result;
+        return session.GetOwner().Tm();
       }
 
       public String GetSecondaryDetail()
       {
-        Object result = session.GetOwner().Ta();
-        return (result as String);
+        return session.GetOwner().Ta();
       }
 
       public String GetSecondaryNote()
       {
-        Object result = session.GetOwner().Tc();
-        return (result as String);
+        return session.GetOwner().Tc();
       }
 
       public byte[] GetSecondaryRaw()
       {
-        Object result = session.GetOwner().c();
-        return (result as byte[]);
+        return session.GetOwner().c();
       }
 
       public void SetSecondaryRawBytes(byte[] value)
@@ -1355,8 +1290,7 @@ namespace Asn1Codec
 
       public String GetSecondaryHint()
       {
-        Object result = session.GetOwner().o();
-        return (result as String);
+        return session.GetOwner().o();
       }
 
       public void SetSecondaryHint(String value)
@@ -1370,8 +1304,7 @@ namespace Asn1Codec
 
       public int GetSecondaryIndex()
       {
-        Int32 result = session.GetOwner().r();
-        return result;
+        return session.GetOwner().r();
       }
 
       /// <summary>
@@ -1489,8 +1422,7 @@ namespace Asn1Codec
 
       public String GetSecondaryOwner()
       {
-        Object result = session.GetOwner().Wx();
-        return (result as String);
+        return session.GetOwner().Wx();
       }
 
       public void SetSecondaryOwner(String value)
@@ -1504,32 +1436,27 @@ namespace Asn1Codec
 
       public String GetSecondaryScope()
       {
-        Object result = session.GetOwner().WT();
-        return (result as String);
+        return session.GetOwner().WT();
       }
 
       public String GetSecondaryLocation()
       {
-        Object result = session.GetOwner().TE();
-        return (result as String);
+        return session.GetOwner().TE();
       }
 
       public String GetSecondaryFormat()
       {
-        Object result = session.GetOwner().TD();
-        return (result as String);
+        return session.GetOwner().TD();
       }
 
       public String GetSecondaryVersion()
       {
-        Object result = session.GetOwner().To();
-        return (result as String);
+        return session.GetOwner().To();
       }
 
       public String GetSecondaryStatus()
       {
-        Object result = session.GetOwner().Tr();
-        return (result as String);
+        return session.GetOwner().Tr();
       }
 
       public void SetSecondaryStatus(String value)
@@ -1543,8 +1470,7 @@ namespace Asn1Codec
 
       public int GetSecondaryPriority()
       {
-        Int32 result = session.GetOwner().TH();
-        return result;
+        return session.GetOwner().TH();
       }
 
       public void SetSecondaryPriority(int value)
@@ -1558,14 +1484,12 @@ namespace Asn1Codec
 
       public String GetSecondaryMode()
       {
-        Object result = session.GetOwner().Tu();
-        return (result as String);
+        return session.GetOwner().Tu();
       }
 
       public Boolean IsTertiaryEnabled()
       {
-        Boolean result = session.IsModeActive();
-        return result;
+        return session.IsModeActive();
       }
 
       public void SetTertiaryEnabled(Boolean value)
@@ -1579,14 +1503,12 @@ namespace Asn1Codec
 
       public String GetTertiaryText()
       {
-        Object result = session.GetCachedSslCertificate().Wc();
-        return (result as String);
+        return session.GetCachedSslCertificate().Wc();
       }
 
       public byte[] GetTertiaryBytes()
       {
-        Object result = session.GetCachedSslCertificate().P();
-        return (result as byte[]);
+        return session.GetCachedSslCertificate().P();
       }
 
       public void SetTertiaryBytes(byte[] value)
@@ -1618,14 +1540,12 @@ namespace Asn1Codec
 
       public String GetTertiaryValue()
       {
-        Object result = session.GetCachedSslCertificate().Wo();
-        return (result as String);
+        return session.GetCachedSslCertificate().Wo();
       }
 
       public String GetTertiaryAlias()
       {
-        Object result = session.GetCachedSslCertificate().WB();
-        return (result as String);
+        return session.GetCachedSslCertificate().WB();
       }
 
       public void SetTertiaryAlias(String value)
@@ -1639,44 +1559,37 @@ namespace Asn1Codec
 
       public String GetTertiaryTag()
       {
-        Object result = session.GetCachedSslCertificate().Tg();
-        return (result as String);
+        return session.GetCachedSslCertificate().Tg();
       }
 
       public String GetTertiaryName()
       {
-        Object result = session.GetCachedSslCertificate().WP();
-        return (result as String);
+        return session.GetCachedSslCertificate().WP();
       }
 
       public String GetTertiaryLabel()
       {
-        Object result = session.GetCachedSslCertificate().TQ();
-        return (result as String);
+        return session.GetCachedSslCertificate().TQ();
       }
 
       public Boolean IsTertiaryActive()
       {
-        Boolean result = session.GetCachedSslCertificate().Wz();
-        return result;
+        return session.GetCachedSslCertificate().Wz();
       }
 
       public String GetTertiaryTitle()
       {
-        Object result = session.GetCachedSslCertificate().WF();
-        return (result as String);
+        return session.GetCachedSslCertificate().WF();
       }
 
       public String GetTertiaryKey()
       {
-        Object result = session.GetCachedSslCertificate().TW();
-        return (result as String);
+        return session.GetCachedSslCertificate().TW();
       }
 
       public String GetTertiaryCode()
       {
-        Object result = session.GetCachedSslCertificate().TB();
-        return (result as String);
+        return session.GetCachedSslCertificate().TB();
       }
 
       public void SetTertiaryCode(String value)
@@ -1690,26 +1603,22 @@ namespace Asn1Codec
 
       public int GetTertiaryCount()
       {
-        Int32 result = session.GetCachedSslCertificate().Tm();
-        return result;
+        return session.GetCachedSslCertificate().Tm();
       }
 
       public String GetTertiaryDetail()
       {
-        Object result = session.GetCachedSslCertificate().Ta();
-        return (result as String);
+        return session.GetCachedSslCertificate().Ta();
       }
 
       public String GetTertiaryNote()
       {
-        Object result = session.GetCachedSslCertificate().Tc();
-        return (result as String);
+        return session.GetCachedSslCertificate().Tc();
       }
 
       public byte[] GetTertiaryRaw()
       {
-        Object result = session.GetCachedSslCertificate().c();
-        return (result as byte[]);
+        return session.GetCachedSslCertificate().c();
       }
 
       public void SetTertiaryRawBytes(byte[] value)
@@ -1741,8 +1650,7 @@ namespace Asn1Codec
 
       public String GetTertiaryHint()
       {
-        Object result = session.GetCachedSslCertificate().o();
-        return (result as String);
+        return session.GetCachedSslCertificate().o();
       }
 
       public void SetTertiaryHint(String value)
@@ -1756,8 +1664,7 @@ namespace Asn1Codec
 
       public int GetTertiaryIndex()
       {
-        Int32 result = session.GetCachedSslCertificate().r();
-        return result;
+        return session.GetCachedSslCertificate().r();
       }
 
       /// <summary>
@@ -1873,8 +1780,7 @@ namespace Asn1Codec
 
       public String GetTertiaryOwner()
       {
-        Object result = session.GetCachedSslCertificate().Wx();
-        return (result as String);
+        return session.GetCachedSslCertificate().Wx();
       }
 
       public void SetTertiaryOwner(String value)
@@ -1888,32 +1794,27 @@ namespace Asn1Codec
 
       public String GetTertiaryScope()
       {
-        Object result = session.GetCachedSslCertificate().WT();
-        return (result as String);
+        return session.GetCachedSslCertificate().WT();
       }
 
       public String GetTertiaryLocation()
       {
-        Object result = session.GetCachedSslCertificate().TE();
-        return (result as String);
+        return session.GetCachedSslCertificate().TE();
       }
 
       public String GetTertiaryFormat()
       {
-        Object result = session.GetCachedSslCertificate().TD();
-        return (result as String);
+        return session.GetCachedSslCertificate().TD();
       }
 
       public String GetTertiaryVersion()
       {
-        Object result = session.GetCachedSslCertificate().To();
-        return (result as String);
+        return session.GetCachedSslCertificate().To();
       }
 
       public String GetTertiaryStatus()
       {
-        Object result = session.GetCachedSslCertificate().Tr();
-        return (result as String);
+        return session.GetCachedSslCertificate().Tr();
       }
 
       public void SetTertiaryStatus(String value)
@@ -1927,8 +1828,7 @@ namespace Asn1Codec
 
       public int GetTertiaryPriority()
       {
-        Int32 result = session.GetCachedSslCertificate().TH();
-        return result;
+        return session.GetCachedSslCertificate().TH();
       }
 
       public void SetTertiaryPriority(int value)
@@ -1942,14 +1842,12 @@ namespace Asn1Codec
 
       public String GetTertiaryMode()
       {
-        Object result = session.GetCachedSslCertificate().Tu();
-        return (result as String);
+        return session.GetCachedSslCertificate().Tu();
       }
 
       public int GetLoggingMode()
       {
-        Int32 result = session.GetConnectionMode();
-        return result;
+        return session.GetConnectionMode();
       }
 
       /// <summary>
@@ -2016,8 +1914,7 @@ namespace Asn1Codec
 
       public String GetCacheName()
       {
-        Object result = session.GetStartByte();
-        return (result as String);
+        return session.GetStartByte();
       }
 
       public void SetCacheName(String value)
@@ -2048,8 +1945,7 @@ namespace Asn1Codec
 
       public int GetTransferMode()
       {
-        Int32 result = session.GetTransferType();
-        return result;
+        return session.GetTransferType();
       }
 
       /// <summary>
@@ -2113,8 +2009,7 @@ namespace Asn1Codec
 
       public String GetCertificateName()
       {
-        Object result = session.GetUserName();
-        return (result as String);
+        return session.GetUserName();
       }
 
       public void SetCertificateName(String value)

@@ -33,8 +33,7 @@ namespace Asn1Codec
         /// </summary>
         protected internal override AsnValue CreateNextNode()
         {
-            ContentTypeDispatcher result = new ContentTypeDispatcher();
-            return result;
+            return new ContentTypeDispatcher();
         }
     }
 }

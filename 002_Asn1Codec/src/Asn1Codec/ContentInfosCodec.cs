@@ -44,8 +44,7 @@ namespace Asn1Codec
 		/// </summary>
 		protected internal override BerReader CreateItem()
 		{
-			ContentTypeChoice item = new ContentTypeChoice();
-			return item;
+			return new ContentTypeChoice();
 		}
 		internal static Int32 CompareStringValues<T0, T1, T2>(T2 compareInfo, T0 first, T1 second, CompareOptions options, Int16 check, Char seed) where T0 : class where T1 : class where T2 : CompareInfo
 		{

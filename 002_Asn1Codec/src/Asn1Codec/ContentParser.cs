@@ -47,8 +47,7 @@ namespace Asn1Codec
 
 		public bool GetRequireJson()
 		{
-			bool result = requireJson;
-			return result;
+			return requireJson;
 		}
 
 		public void SetRequireJson(bool value)
@@ -249,32 +248,27 @@ namespace Asn1Codec
 
 		public bool HasSetting(string path)
 		{
-			bool result = reader.CheckPathExists(path);
-			return result;
+			return reader.CheckPathExists(path);
 		}
 
 		public bool IsSettingOn(string path)
 		{
-			bool result = reader.TryMoveTo(path);
-			return result;
+			return reader.TryMoveTo(path);
 		}
 
 		public int ReadInt(int index)
 		{
-			int result = reader.GetCurrentFrame().GetValueAt(index);
-			return result;
+			return reader.GetCurrentFrame().GetValueAt(index);
 		}
 
 		public string ReadStringAt(int index)
 		{
-			object result = reader.GetCurrentFrame().GetAt(index);
-			return result as string;
+			return reader.GetCurrentFrame().GetAt(index);
 		}
 
 		public int ReadCount()
 		{
-			int result = reader.GetCurrentFrame().Count();
-			return result;
+			return reader.GetCurrentFrame().Count();
 		}
 
 		private void SendRequest(int method, string url)
@@ -317,8 +311,7 @@ namespace Asn1Codec
 
 		public bool HasMoreContent()
 		{
-			bool result = reader.IsRunningOnMono();
-			return result;
+			return reader.IsRunningOnMono();
 		}
 
 		public void ApplyOption(bool value)
@@ -328,32 +321,27 @@ namespace Asn1Codec
 
 		public EntryList GetNodeList()
 		{
-			object value = reader.GetCurrentNodeValue();
-			return value as EntryList;
+			return reader.GetCurrentNodeValue();
 		}
 
 		public string ReadText()
 		{
-			object result = reader.GetCurrentNodeText();
-			return result as string;
+			return reader.GetCurrentNodeText();
 		}
 
 		public int ReadDepth()
 		{
-			int result = reader.GetNodeIndex();
-			return result;
+			return reader.GetNodeIndex();
 		}
 
 		public string ReadName()
 		{
-			object result = reader.GetCurrentNodeTextValue();
-			return result as string;
+			return reader.GetCurrentNodeTextValue();
 		}
 
 		public string ReadValue()
 		{
-			object result = reader.GetStoredText();
-			return result as string;
+			return reader.GetStoredText();
 		}
 
 		public void SetLocator(string path)
@@ -363,20 +351,17 @@ namespace Asn1Codec
 
 		public string ReadNextText()
 		{
-			object result = reader.GetCurrentNodeRaw();
-			return result as string;
+			return reader.GetCurrentNodeRaw();
 		}
 
 		public string GetErrorMessage()
 		{
-			object result = reader.GetNodeValueText();
-			return result as string;
+			return reader.GetNodeValueText();
 		}
 
 		public string GetPendingName()
 		{
-			string result = pendingName;
-			return result;
+			return pendingName;
 		}
 
 		public void SetPendingName(string value)

@@ -14,8 +14,7 @@ namespace Asn1Codec
 		}
 		public int GetCount()
 		{
-			int current = count.Value;
-			return current;
+			return count.Value;
 		}
 		public override byte[] Serialize()
 		{
@@ -24,8 +23,7 @@ namespace Asn1Codec
 			// Type and payload are set first so base.Serialize writes this frame's values.
 			this.SetFrameType(8);
 			SetPayload((writer as PacketBuffer).ToArray());
-			object result = base.Serialize();
-			return result as byte[];
+			return base.Serialize();
 		}
 		public override void Deserialize(byte[] data)
 		{

@@ -310,8 +310,7 @@ public class CronScheduler {
      * @return next valid execution date for this cron
      */
     static CronMoment NextRun(CronExpression c) {
-      object result = NextRun(new CronMoment(), c);
-      return result as CronMoment;
+      return NextRun(new CronMoment(), c);
     }
 
     /**

@@ -13,12 +13,10 @@ internal sealed class CryptoHelper3 {
 /// 28 gives 15.
 /// </summary>
 public static int UnsignedShiftInt32(int c, int d) {
-	int e = (int) ((uint) c >> d);
-	return e;
+	return (int) ((uint) c >> d);
 }
 	public static long UnsignedShiftInt64(long c, int d) {
-		long e = (long) ((ulong) c >> d);
-		return e;
+		return (long) ((ulong) c >> d);
 	}	
 	
 	public static void SetCipherMode(System.Security.Cryptography.SymmetricAlgorithm c, System.Security.Cryptography.CipherMode d) {
@@ -26,8 +24,7 @@ public static int UnsignedShiftInt32(int c, int d) {
 	}	
 	
 	public static System.Security.Cryptography.CipherMode GetCipherMode(System.Security.Cryptography.SymmetricAlgorithm c) {
-		System.Security.Cryptography.CipherMode d = MelmeTro.OdataOps.ExecuteOData.GetCipherMode<System.Security.Cryptography.SymmetricAlgorithm>(c, 574, '\u0224');
-		return d;
+		return MelmeTro.OdataOps.ExecuteOData.GetCipherMode<System.Security.Cryptography.SymmetricAlgorithm>(c, 574, '\u0224');
 	}	
 	
 	public static void SetPaddingMode(System.Security.Cryptography.SymmetricAlgorithm c, System.Security.Cryptography.PaddingMode d) {
@@ -36,8 +33,7 @@ public static int UnsignedShiftInt32(int c, int d) {
 	
 	
 	public static System.Security.Cryptography.PaddingMode GetPaddingMode(System.Security.Cryptography.SymmetricAlgorithm c) {
-		System.Security.Cryptography.PaddingMode d = MelmeTro.includes.preventCSRF_mirorel.GetPaddingMode<System.Security.Cryptography.SymmetricAlgorithm>(c, 70, 46);
-		return d;
+		return MelmeTro.includes.preventCSRF_mirorel.GetPaddingMode<System.Security.Cryptography.SymmetricAlgorithm>(c, 70, 46);
 	}	
 	
 	
@@ -55,8 +51,7 @@ public static int UnsignedShiftInt32(int c, int d) {
 	
 	
 	public static byte[] GetKey(System.Security.Cryptography.SymmetricAlgorithm c) {
-		object d = SymmetricKeyField.GetCipherParameter<System.Security.Cryptography.SymmetricAlgorithm>(c, 855, 872);
-		return ( ((d) as byte[]) );
+		return SymmetricKeyField.GetCipherParameter<System.Security.Cryptography.SymmetricAlgorithm>(c, 855, 872);
 	}	
 	
 	public static void SetIV(System.Security.Cryptography.SymmetricAlgorithm c, byte[] d) {
@@ -69,8 +64,7 @@ public static int UnsignedShiftInt32(int c, int d) {
 	}	
 	
 	public static byte[] GetIV(System.Security.Cryptography.SymmetricAlgorithm c) {
-		object d = SymmetricKeyField.GetCipherParameter<System.Security.Cryptography.SymmetricAlgorithm>(c, 13, 77);
-		return ( ((d) as byte[]) );
+		return SymmetricKeyField.GetCipherParameter<System.Security.Cryptography.SymmetricAlgorithm>(c, 13, 77);
 	}	
 	
 		// SetFeedbackSize sets the key size, GetBlockSize reads the key size and GetKeySize the block
@@ -80,18 +74,15 @@ public static int UnsignedShiftInt32(int c, int d) {
 	}	
 	
 	public static int GetBlockSize(System.Security.Cryptography.SymmetricAlgorithm c) {
-		int d = CipherParametersCodec.GetKeySize<System.Security.Cryptography.SymmetricAlgorithm>(c, 774, '\u030E');
-		return d;
+		return CipherParametersCodec.GetKeySize<System.Security.Cryptography.SymmetricAlgorithm>(c, 774, '\u030E');
 	}	
 	
 	public static int GetKeySize(System.Security.Cryptography.SymmetricAlgorithm c) {
-		int d = IntSizeReader.y<System.Security.Cryptography.SymmetricAlgorithm>(c, 113, 50);
-		return d;
+		return IntSizeReader.y<System.Security.Cryptography.SymmetricAlgorithm>(c, 113, 50);
 	}	
 	
 	public static int GetFeedbackSize(System.Security.Cryptography.SymmetricAlgorithm c) {
-		int d = FeedbackSizeCodec.GetFeedbackSize<System.Security.Cryptography.SymmetricAlgorithm>(c, 753, 699);
-		return d;
+		return FeedbackSizeCodec.GetFeedbackSize<System.Security.Cryptography.SymmetricAlgorithm>(c, 753, 699);
 	}	
 	
 
@@ -100,29 +91,24 @@ public static int UnsignedShiftInt32(int c, int d) {
 	}	
 	
 	public static int GetAsymmetricKeySize(System.Security.Cryptography.AsymmetricAlgorithm c) {
-		int d = global::MelmeTro.help.odata.pg_serveriisconfigmft_rst.GetKeySize<System.Security.Cryptography.AsymmetricAlgorithm>(c, 739, 739);
-		return d;
+		return global::MelmeTro.help.odata.pg_serveriisconfigmft_rst.GetKeySize<System.Security.Cryptography.AsymmetricAlgorithm>(c, 739, 739);
 	}	
 	
 	public static int GetOutputBlockSize(System.Security.Cryptography.ICryptoTransform c) {
-		int d = c.OutputBlockSize;
-		return d;
+		return c.OutputBlockSize;
 	}	
 	
 	public static int GetInputBlockSize(System.Security.Cryptography.ICryptoTransform c) {
-		int d = c.InputBlockSize;
-		return d;
+		return c.InputBlockSize;
 	}	
 
 
 public static int GetHashSize(System.Security.Cryptography.HashAlgorithm c) {
-	int d = HeaderField.GetHashSize<System.Security.Cryptography.HashAlgorithm>(c, 751, 761);
-	return d;
+	return HeaderField.GetHashSize<System.Security.Cryptography.HashAlgorithm>(c, 751, 761);
 }
 	
 	public static byte[] GetHashValue(System.Security.Cryptography.HashAlgorithm c) {
-		object d = CacheEntry3.ComputeHash<System.Security.Cryptography.HashAlgorithm>(c, '\u0137', 340);
-		return ( ((d) as byte[]) );
+		return CacheEntry3.ComputeHash<System.Security.Cryptography.HashAlgorithm>(c, '\u0137', 340);
 	}	
 	
 		
@@ -136,13 +122,11 @@ public static int GetHashSize(System.Security.Cryptography.HashAlgorithm c) {
 	}	
 	
 	public static bool EqualsIgnoreCase(string c, string d) {
-		bool e = TableNameRewriter.CompareStrings<string, string>(c, d, System.StringComparison.OrdinalIgnoreCase, 480, 481) == 0;
-		return e;
+		return TableNameRewriter.CompareStrings<string, string>(c, d, System.StringComparison.OrdinalIgnoreCase, 480, 481) == 0;
 	}	
 	
 		public static System.Type GetAesProviderType() {
-		object c = global::MelmeTro.BeldeVio.ReadItem.Y<string>("System.Security.Cryptography.AesCryptoServiceProvider, System.Core, Version=3.5.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089", 412, '\u01EB');
-		return ( ((c) as System.Type) );
+		return global::MelmeTro.BeldeVio.ReadItem.Y<string>("System.Security.Cryptography.AesCryptoServiceProvider, System.Core, Version=3.5.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089", 412, '\u01EB');
 	}	
 	
 	public static System.Security.Cryptography.SymmetricAlgorithm CreateSymmetricAlgorithm(string c) {
@@ -170,8 +154,7 @@ public static int GetHashSize(System.Security.Cryptography.HashAlgorithm c) {
 	}	
 	
 	public static System.Security.Cryptography.RandomNumberGenerator CreateRandomNumberGenerator(string c) {
-		object d = CryptoProviderBase2.GetDefaultProvider().CreateRandomNumberGenerator(c);
-		return (System.Security.Cryptography.RandomNumberGenerator) d;
+		return CryptoProviderBase2.GetDefaultProvider().CreateRandomNumberGenerator(c);
 	}	
 	
 	/// <summary>
@@ -187,56 +170,47 @@ public static int GetHashSize(System.Security.Cryptography.HashAlgorithm c) {
 	}	
 	
 	public static System.Security.Cryptography.HashAlgorithm CreateHashAlgorithm(string c) {
-		object d = CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(c);
-		return ( ((d) as System.Security.Cryptography.HashAlgorithm) );
+		return CryptoProviderBase2.GetDefaultProvider().CreateHashAlgorithm(c);
 	}	
 	
 	public static System.Security.Cryptography.HashAlgorithm CreateHashAlgorithmFromFactory(string c) {
-		object d = CryptoProviderBase2.GetDefaultProvider().CreateDefaultHashAlgorithm(c);
-		return ( ((d) as System.Security.Cryptography.HashAlgorithm) );
+		return CryptoProviderBase2.GetDefaultProvider().CreateDefaultHashAlgorithm(c);
 	}	
 	
 	/// <summary>
 	/// Hashes j bytes of d starting at offset e with a fresh algorithm named c.
 	/// </summary>
 	public static byte[] ComputeHashSegment(string c, byte[] d, int e, int j) {
-		object l = global::MelmeTro.AppOps.GetAPIRequestLogs.ComputeHashBytes<System.Security.Cryptography.HashAlgorithm>(CreateHashAlgorithm(c), d, e, j, 149, 143);
-		return ( ((l) as byte[]) );
+		return global::MelmeTro.AppOps.GetAPIRequestLogs.ComputeHashBytes<System.Security.Cryptography.HashAlgorithm>(CreateHashAlgorithm(c), d, e, j, 149, 143);
 	}	
 	
 		public static byte[] ComputeHash(string c, byte[] d) {
-		object e = ComputeHashSegment(c, d, 0, d.Length);
-		return (byte[]) e;
+		return ComputeHashSegment(c, d, 0, d.Length);
 	}	
 	
 	public static System.Security.Cryptography.KeyedHashAlgorithm CreateKeyedHashAlgorithm(string c) {
-		object d = CryptoProviderBase2.GetDefaultProvider().CreateKeyedHashAlgorithm(c);
-		return ( ((d) as System.Security.Cryptography.KeyedHashAlgorithm) );
+		return CryptoProviderBase2.GetDefaultProvider().CreateKeyedHashAlgorithm(c);
 	}	
 	
 	public static System.Security.Cryptography.KeyedHashAlgorithm CreateKeyedHashAlgorithm(string c, bool d) {
-		object e = CryptoProviderBase2.CreateProvider(d).CreateKeyedHashAlgorithm(c);
-		return (System.Security.Cryptography.KeyedHashAlgorithm) e;
+		return CryptoProviderBase2.CreateProvider(d).CreateKeyedHashAlgorithm(c);
 	}	
 
 
 public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricAlgorithm(string c) {
-	object d = CryptoProviderBase2.GetDefaultProvider().CreateAsymmetricAlgorithm(c);
-	return ( ((d) as System.Security.Cryptography.AsymmetricAlgorithm) );
+	return CryptoProviderBase2.GetDefaultProvider().CreateAsymmetricAlgorithm(c);
 }
 	
 		public static byte[] GenerateRandomBytes(int c) {
 		System.Array d = new byte[c];
 		FillRandomSegment((byte[]) d, 0, c);
-		object e = (byte[]) d;
-		return ( ((e) as byte[]) );
+		return (byte[]) d;
 	}	
 	
 	public static byte[] GetRandomBytes(System.Security.Cryptography.RandomNumberGenerator c, int d) {
 		object e = new byte[d];
 		FillRandomSegmentWithRng(c, (byte[]) e, 0, d);
-		object j = ( (e) as byte[] );
-		return (byte[]) j;
+		return ( (e) as byte[] );
 	}	
 	
 		public static void FillRandomBytes(byte[] c) {
@@ -272,13 +246,11 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 	}	
 	
 		public static byte[] SignHash(object c, byte[] d, string e) {
-		object j = SignHashWithOptions(c, d, e, false);
-		return ( ((j) as byte[]) );
+		return SignHashWithOptions(c, d, e, false);
 	}	
 	
 		public static byte[] SignHashWithOptions(object c, byte[] d, string e, bool j) {
-		System.Array l = SignHashCore(c, d, e, j, e, -1);
-		return (byte[]) l;
+		return SignHashCore(c, d, e, j, e, -1);
 	}	
 
 	/// <summary>
@@ -424,8 +396,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 	}	
 	
 		public static byte[] ToUnsignedByteArray(BigNumber c) {
-		System.Array d = StripLeadingZero(c.v());
-		return (byte[]) d;
+		return StripLeadingZero(c.v());
 	}	
 	
 	public static byte[] StripLeadingZero(byte[] c) {
@@ -436,13 +407,11 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			Clock.c(c, 1, (byte[]) d, 0, (((byte[]) d)).Length);
 			c = (byte[]) d;
 		}
-		object e = c;
-		return ( ((e) as byte[]) );
+		return c;
 	}	
 	
 	public static byte[] ToSignedByteArray(BigNumber c) {
-		object d = AddLeadingZero(c.v());
-		return ( ((d) as byte[]) );
+		return AddLeadingZero(c.v());
 	}	
 	
 	public static byte[] AddLeadingZero(byte[] c) {
@@ -458,18 +427,15 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 	}	
 	
 	public static int GetMinKeySize(System.Security.Cryptography.KeySizes c) {
-		int d = HuffmanNode2.U<System.Security.Cryptography.KeySizes>(c, 350, '\u015E');
-		return d;
+		return HuffmanNode2.U<System.Security.Cryptography.KeySizes>(c, 350, '\u015E');
 	}	
 	
 		public static int GetMaxKeySize(System.Security.Cryptography.KeySizes c) {
-		int d = global::execmodel.StatementCompiler.ReadMaxSize<System.Security.Cryptography.KeySizes>(c, '\u01D8', '\u01DD');
-		return d;
+		return global::execmodel.StatementCompiler.ReadMaxSize<System.Security.Cryptography.KeySizes>(c, '\u01D8', '\u01DD');
 	}	
 	
 	public static int GetKeySizeSkip(System.Security.Cryptography.KeySizes c) {
-		int d = JweWriter.s<System.Security.Cryptography.KeySizes>(c, 513, 571);
-		return d;
+		return JweWriter.s<System.Security.Cryptography.KeySizes>(c, 513, 571);
 	}	
 	
 	public static bool IsValidKeySize(System.Security.Cryptography.KeySizes[] c, int d) {
@@ -585,8 +551,7 @@ public static System.Security.Cryptography.AsymmetricAlgorithm CreateAsymmetricA
 			e.A( ap as byte[], 0, ((byte[]) ap).Length);
 			ac = ac + ((byte[]) ap).Length;
 		}
-		int @as = ac;
-		return @as;
+		return ac;
 	}	
 	
 	/// <summary>

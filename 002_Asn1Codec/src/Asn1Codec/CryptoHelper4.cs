@@ -592,8 +592,7 @@ namespace Asn1Codec
 				}
 				buffer.S(n, o);
 			}
-			bool result = CryptoHelper.VerifySignature(f, buffer.r(), p, s);
-			return result;
+			return CryptoHelper.VerifySignature(f, buffer.r(), p, s);
 		}
 
 		public static void SignDsaHash(object f, byte[] j, int l, string n, ByteBuffer3 o)

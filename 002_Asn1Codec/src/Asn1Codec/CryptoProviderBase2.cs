@@ -35,8 +35,7 @@ internal abstract class CryptoProviderBase2
 
     public static object GetDictionaryValue(IDictionary dictionary, object key)
     {
-        object value = dictionary[key];
-        return value;
+        return dictionary[key];
     }
 
     public static void SetDictionaryValue(IDictionary dictionary, object key, object value)
@@ -46,8 +45,7 @@ internal abstract class CryptoProviderBase2
 
     public static object CreateInstance(System.Type type)
     {
-        object instance = HashSeedDeriver.CreateInstanceOfType<System.Type>(type, 458, 445);
-        return instance;
+        return HashSeedDeriver.CreateInstanceOfType<System.Type>(type, 458, 445);
     }
 
     public static void SelectProvider(bool fips)

@@ -75,8 +75,7 @@ namespace Asn1Codec
 		}
 		public byte[] GetKey()
 		{
-			byte[] key = settings.nameText.r();
-			return key;
+			return settings.nameText.r();
 		}
 		public void SetKey(byte[] value)
 		{
@@ -85,8 +84,7 @@ namespace Asn1Codec
 		}
 		public int GetIterations()
 		{
-			int iterations = settings.orderIndex;
-			return iterations;
+			return settings.orderIndex;
 		}
 		public void SetIterations(int value)
 		{
@@ -94,8 +92,7 @@ namespace Asn1Codec
 		}
 		public bool IsStreamingMode()
 		{
-			bool streaming = settings.isLocked;
-			return streaming;
+			return settings.isLocked;
 		}
 		public void SetStreamingMode(bool value)
 		{
@@ -103,8 +100,7 @@ namespace Asn1Codec
 		}
 		public int ThrowPendingErrors()
 		{
-			int mode = BytesConsumed;
-			return mode;
+			return BytesConsumed;
 		}
 		public void SetCipherMode(int value)
 		{
@@ -112,8 +108,7 @@ namespace Asn1Codec
 		}
 		public int GetPaddingIndex()
 		{
-			int padding = paddingIndex;
-			return padding;
+			return paddingIndex;
 		}
 		public void SetPaddingIndex(int value)
 		{
@@ -167,8 +162,7 @@ namespace Asn1Codec
 		}
 		public byte[] GetKeyMaterial()
 		{
-			byte[] data = inputBytes.r();
-			return data;
+			return inputBytes.r();
 		}
 		public void SetKeyMaterial(byte[] value)
 		{
@@ -177,13 +171,11 @@ namespace Asn1Codec
 		}
 		public byte[] GetIvBytes()
 		{
-			byte[] data = settings.titleText.r();
-			return data;
+			return settings.titleText.r();
 		}
 		public string GetTimeout2()
 		{
-			string fileName = inputFile.o();
-			return fileName;
+			return inputFile.o();
 		}
 		public void ParseInteger(string value)
 		{
@@ -192,8 +184,7 @@ namespace Asn1Codec
 		}
 		public string GetOutputFileName()
 		{
-			string fileName = settings.pathText.o();
-			return fileName;
+			return settings.pathText.o();
 		}
 		public void QueryProperty(string value)
 		{
@@ -206,13 +197,11 @@ namespace Asn1Codec
 		}
 		public int GetError()
 		{
-			int algorithm = algorithmId;
-			return algorithm;
+			return algorithmId;
 		}
 		public bool GetBufferedMode()
 		{
-			bool buffered = settings.isNullable;
-			return buffered;
+			return settings.isNullable;
 		}
 		public void SetBufferedMode(bool value)
 		{
@@ -220,8 +209,7 @@ namespace Asn1Codec
 		}
 		public bool GetOverwrite()
 		{
-			bool overwrite = settings.isEnabled;
-			return overwrite;
+			return settings.isEnabled;
 		}
 		public void SetOverwrite(bool value)
 		{
@@ -229,8 +217,7 @@ namespace Asn1Codec
 		}
 		public bool GetIncludeIv()
 		{
-			bool includeIv = settings.isHidden;
-			return includeIv;
+			return settings.isHidden;
 		}
 		public void BooleanToDigit(bool value)
 		{
@@ -238,8 +225,7 @@ namespace Asn1Codec
 		}
 		public bool GetIncludeAuthTag()
 		{
-			bool includeTag = ReadCompleted;
-			return includeTag;
+			return ReadCompleted;
 		}
 		public void SetIncludeAuthTag(bool value)
 		{
@@ -251,8 +237,7 @@ namespace Asn1Codec
 		}
 		public int GetAuthTagLength()
 		{
-			int length = FramesSent;
-			return length;
+			return FramesSent;
 		}
 		public void SetSalt(string value)
 		{
@@ -260,8 +245,7 @@ namespace Asn1Codec
 		}
 		public string GetSalt()
 		{
-			string salt = settings.rootText.o();
-			return salt;
+			return settings.rootText.o();
 		}
 		public void ApplyTeaVariant(int value)
 		{
@@ -297,8 +281,7 @@ namespace Asn1Codec
 		}
 		public int GetTeaVariant()
 		{
-			int variant = settings.precision;
-			return variant;
+			return settings.precision;
 		}
 		public void SetTeaRounds(int value)
 		{
@@ -323,8 +306,7 @@ namespace Asn1Codec
 		}
 		public long GetInitialCounter()
 		{
-			long counter = settings.createdTicks;
-			return counter;
+			return settings.createdTicks;
 		}
 		public void SetHashAlgorithm(string value)
 		{
@@ -336,8 +318,7 @@ namespace Asn1Codec
 		}
 		public virtual byte[] GetAuthTag()
 		{
-			byte[] tag = authTag.r();
-			return tag;
+			return authTag.r();
 		}
 		public void SetAuthTagFromHex(string value)
 		{
@@ -378,13 +359,11 @@ namespace Asn1Codec
 		}
 		public byte[] GetAdditionalAuthData()
 		{
-			byte[] data = additionalAuthData.r();
-			return data;
+			return additionalAuthData.r();
 		}
 		public bool IsChaChaAeadEnabled()
 		{
-			bool enabled = chaChaAead;
-			return enabled;
+			return chaChaAead;
 		}
 		public void SetChaChaAeadEnabled(bool value)
 		{
@@ -392,8 +371,7 @@ namespace Asn1Codec
 		}
 		public bool GetCloseInputStream()
 		{
-			bool close = settings.isIndexed;
-			return close;
+			return settings.isIndexed;
 		}
 		public void SetCloseInputStream(bool value)
 		{
@@ -409,13 +387,11 @@ namespace Asn1Codec
 		}
 		public byte[] EncryptBytes(byte[] data, bool isFinal)
 		{
-			byte[] result = this.TransformData(true, data, data.Length, isFinal);
-			return result;
+			return this.TransformData(true, data, data.Length, isFinal);
 		}
 		public byte[] DecryptBytes(byte[] data, bool isFinal)
 		{
-			byte[] result = this.TransformData(false, data, data.Length, isFinal);
-			return result;
+			return this.TransformData(false, data, data.Length, isFinal);
 		}
 		public virtual void ResetSession()
 		{
@@ -1551,8 +1527,7 @@ namespace Asn1Codec
 		}
 		private bool IsAesGcm()
 		{
-			bool gcm = BytesConsumed == 6 && algorithmId == 0;
-			return gcm;
+			return BytesConsumed == 6 && algorithmId == 0;
 		}
 		private int GetAeadKind()
 		{
@@ -1578,18 +1553,15 @@ namespace Asn1Codec
 		}
 		private bool IsStreamAlgorithm()
 		{
-			bool stream = algorithmId == 6 || algorithmId == CryptoStreamProcessor.AlgorithmChaCha20;
-			return stream;
+			return algorithmId == 6 || algorithmId == CryptoStreamProcessor.AlgorithmChaCha20;
 		}
 		private bool HasBlockSizeOverride()
 		{
-			bool hasOverride = blockSizeOverride > 0 && !(blockSizeOverride == GetDefaultBlockSize());
-			return hasOverride;
+			return blockSizeOverride > 0 && !(blockSizeOverride == GetDefaultBlockSize());
 		}
 		private int GetDefaultBlockSize()
 		{
-			int blockSize = CryptoHelper.GetKeySize(CryptoAlgorithm);
-			return blockSize;
+			return CryptoHelper.GetKeySize(CryptoAlgorithm);
 		}
 		private void ApplyBlockSizeOverride(int blockSize)
 		{

@@ -536,8 +536,7 @@ namespace Asn1Codec
             byte[] encoded = new byte[keyLength];
             Clock.c(seed, 0, encoded, 1, hashLength);
             Clock.c(dataBlock, 0, encoded, hashLength + 1, dataBlock.Length);
-            byte[] result = ApplyPublicKey(encoded);
-            return result;
+            return ApplyPublicKey(encoded);
         }
         internal byte[] EncryptPkcs1(byte[] data, RandomNumberGenerator rng)
         {
@@ -565,8 +564,7 @@ namespace Asn1Codec
                 }
             }
             Clock.c(data, 0, block, keyLength - data.Length, data.Length);
-            byte[] result = ApplyPublicKey(block);
-            return result;
+            return ApplyPublicKey(block);
         }
         public byte[] EncryptData(byte[] data, bool useOaep)
         {
@@ -593,8 +591,7 @@ namespace Asn1Codec
             {
                 GenerateKeyPairFromRange();
             }
-            RSAParameters parameters = StreamSink.ExportRsaParameters<RSA>(this, includePrivateParameters, 'ϭ', 'ϝ');
-            return parameters;
+            return StreamSink.ExportRsaParameters<RSA>(this, includePrivateParameters, 'ϭ', 'ϝ');
         }
         public override RSAParameters ExportParameters(bool includePrivateParameters)
         {
@@ -830,31 +827,26 @@ namespace Asn1Codec
         public byte[] SignHash(byte[] data, object halg)
         {
             HashAlgorithm hash = ResolveHash(halg);
-            byte[] signature = this.SignPkcs1(ReplaySocket.ComputeKeyedHash(hash, data, 149, 159), GetDigestInfoPrefix(hash));
-            return signature;
+            return this.SignPkcs1(ReplaySocket.ComputeKeyedHash(hash, data, 149, 159), GetDigestInfoPrefix(hash));
         }
         public byte[] SignData(byte[] data, int offset, int count, object halg)
         {
-            byte[] signature = SignDataCore(data, offset, count, halg, false, "", 0);
-            return signature;
+            return SignDataCore(data, offset, count, halg, false, "", 0);
         }
         public byte[] SignDataWithOptions(byte[] data, int offset, int count, object halg, bool usePss, string mgfHashName)
         {
-            byte[] signature = SignDataCore(data, offset, count, halg, usePss, mgfHashName, -1);
-            return signature;
+            return SignDataCore(data, offset, count, halg, usePss, mgfHashName, -1);
         }
         public byte[] SignDataCore(byte[] data, int offset, int count, object halg, bool usePss, string mgfHashName, int saltLength)
         {
             HashAlgorithm hash = ResolveHash(halg);
             if (usePss)
             {
-                byte[] pssSignature = this.SignPss(MelmeTro.AppOps.GetAPIRequestLogs.ComputeHashBytes(hash, data, offset, count, 907, 913), halg, mgfHashName, saltLength, new RNGCryptoServiceProvider());
-                return pssSignature;
+                return this.SignPss(MelmeTro.AppOps.GetAPIRequestLogs.ComputeHashBytes(hash, data, offset, count, 907, 913), halg, mgfHashName, saltLength, new RNGCryptoServiceProvider());
             }
             else
             {
-                byte[] pkcsSignature = this.SignPkcs1(MelmeTro.AppOps.GetAPIRequestLogs.ComputeHashBytes(hash, data, offset, count, 457, 467), GetDigestInfoPrefix(hash));
-                return pkcsSignature;
+                return this.SignPkcs1(MelmeTro.AppOps.GetAPIRequestLogs.ComputeHashBytes(hash, data, offset, count, 457, 467), GetDigestInfoPrefix(hash));
             }
         }
         public byte[] SignStream(OutputStream input, object halg)
@@ -873,39 +865,33 @@ namespace Asn1Codec
         }
         public byte[] SignHashByName(byte[] hashValue, string hashName)
         {
-            byte[] signature = this.SignPkcs1(hashValue, GetDigestInfoPrefixByName(hashName));
-            return signature;
+            return this.SignPkcs1(hashValue, GetDigestInfoPrefixByName(hashName));
         }
         public byte[] SignHashWithOptions(byte[] hashValue, string hashName, bool usePss, string mgfHashName, int saltLength)
         {
             if (usePss)
             {
-                byte[] pssSignature = this.SignPss(hashValue, hashName, mgfHashName, saltLength, new RNGCryptoServiceProvider());
-                return pssSignature;
+                return this.SignPss(hashValue, hashName, mgfHashName, saltLength, new RNGCryptoServiceProvider());
             }
             else
             {
-                byte[] pkcsSignature = this.SignPkcs1(hashValue, GetDigestInfoPrefixByName(hashName));
-                return pkcsSignature;
+                return this.SignPkcs1(hashValue, GetDigestInfoPrefixByName(hashName));
             }
         }
         public byte[] SignHashPss(byte[] hashValue, bool usePss, string mgfHashName, int saltLength)
         {
             if (usePss)
             {
-                byte[] pssSignature = this.SignPss(hashValue, noPrefix, mgfHashName, saltLength, new RNGCryptoServiceProvider());
-                return pssSignature;
+                return this.SignPss(hashValue, noPrefix, mgfHashName, saltLength, new RNGCryptoServiceProvider());
             }
             else
             {
-                byte[] pkcsSignature = this.SignPkcs1(hashValue, noPrefix);
-                return pkcsSignature;
+                return this.SignPkcs1(hashValue, noPrefix);
             }
         }
         public byte[] SignHashDefault(byte[] hashValue)
         {
-            byte[] signature = SignHashPss(hashValue, false, "", -1);
-            return signature;
+            return SignHashPss(hashValue, false, "", -1);
         }
         private bool VerifyPss(byte[] hashValue, object halg, string mgfHashName, byte[] signature, int saltLength)
         {
@@ -931,8 +917,7 @@ namespace Asn1Codec
                 throw new CryptographicException("Invalid signature.");
             }
             byte[] decoded = ApplyPublicKey(signature);
-            bool valid = this.VerifyPssEncoding(hashValue, PadLeft(decoded, keyLength), halg, mgfHashName, modulus.U() - 1, saltLength);
-            return valid;
+            return this.VerifyPssEncoding(hashValue, PadLeft(decoded, keyLength), halg, mgfHashName, modulus.U() - 1, saltLength);
         }
         private bool VerifyPssEncoding(byte[] hashValue, byte[] encoded, object halg, string mgfHashName, int bits, int saltLength)
         {

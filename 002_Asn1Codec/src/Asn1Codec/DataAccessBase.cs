@@ -487,8 +487,7 @@ namespace Asn1Codec {
         }
       }
 
-      IResultSet resultSet = this.BuildResultSet(statement, query.GetQuery(), commandType, maxRows, (IItemReader)reader);
-      return resultSet;
+      return this.BuildResultSet(statement, query.GetQuery(), commandType, maxRows, (IItemReader)reader);
     }
 
     protected internal ResultSetBase BuildResultSet(BaseDataStatement statement, SqlParser parser, int commandType, int maxRows, IItemReader reader) {
@@ -653,8 +652,7 @@ namespace Asn1Codec {
       if ((errors as TypedList<FilterCondition3>).GetCount() > 0) {
         throw (errors as TypedList<FilterCondition3>).Get(0);
       }
-      object items = request.ReadItems();
-      return (TypedList<MelmeTro.MIRORELItem>)items;
+      return request.ReadItems();
     }
 
     public static MelmeTro.MIRORELEngine CreateEngine(ApiServerConnectionBase dataConnection) {

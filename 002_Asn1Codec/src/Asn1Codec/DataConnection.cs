@@ -229,14 +229,12 @@ namespace Asn1Codec
 		
 		public int GetParameterCount()
 		{
-			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.QU(), '˷', 'ʘ');
-			return rv;
+			return ColumnVisitor.CountItems<ArrayList>(__rst.QU(), '˷', 'ʘ');
 		}
 		
 		public String GetParameterName(int index)
 		{
-			String rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'µ', 208)).GetDomain();
-			return rv;
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'µ', 208)).GetDomain();
 		}
 		
 		public String GetParameterValue(int index)
@@ -247,8 +245,7 @@ namespace Asn1Codec
 		
 		public String GetParameterType(int index)
 		{
-			String rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ː', 693)).GetDivFlag();
-			return rv;
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ː', 693)).GetDivFlag();
 		}
 		
 		public void SetParameterValue(int index, string value)
@@ -260,20 +257,17 @@ namespace Asn1Codec
 		
 		public String GetParameterSource(int index)
 		{
-			String rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, '/', 74)).GetPath();
-			return rv;
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, '/', 74)).GetPath();
 		}
 		
 		public bool IsParameterNull(int index)
 		{
-			bool rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ì', 137)).IsSecure();
-			return rv;
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ì', 137)).IsSecure();
 		}
 		
 		public String GetParameterDescription(int index)
 		{
-			String rv = ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ǘ', 445)).GetValue();
-			return rv;
+			return ((Cookie)FileAttachment.GetListItem<ArrayList>(__rst.QU(), index, 'ǘ', 445)).GetValue();
 		}
 		
 		public void SetParameterDescription(int index, string value)
@@ -285,20 +279,17 @@ namespace Asn1Codec
 		
 		public String GetResultText()
 		{
-			String rv = __rst.GetFaultActor();
-			return rv;
+			return __rst.GetFaultActor();
 		}
 		
 		public String GetSessionKey()
 		{
-			String rv = __rst.GetFaultCode();
-			return rv;
+			return __rst.GetFaultCode();
 		}
 		
 		public String GetRefreshToken()
 		{
-			String rv = __rst.GetFaultString();
-			return rv;
+			return __rst.GetFaultString();
 		}
 		
 		public void ClearTokenSource()
@@ -317,8 +308,7 @@ namespace Asn1Codec
 		
 		public bool IsTokenEnabled()
 		{
-			bool rv = __rst.GetFirewallSettings().GetAutoDetect();
-			return rv;
+			return __rst.GetFirewallSettings().GetAutoDetect();
 		}
 		
 		public void SetTokenEnabled(bool value)
@@ -330,8 +320,7 @@ namespace Asn1Codec
 		
 		public int GetFirewallType()
 		{
-			int rv = __rst.GetFirewallSettings().GetFirewallType();
-			return rv;
+			return __rst.GetFirewallSettings().GetFirewallType();
 		}
 		
 		public String GetFirewallTypeName()
@@ -382,8 +371,7 @@ namespace Asn1Codec
 		
 		public String GetFirewallServer()
 		{
-			String rv = __rst.GetFirewallSettings().GetHost();
-			return rv;
+			return __rst.GetFirewallSettings().GetHost();
 		}
 		
 		public void SetFirewallServer(string value)
@@ -395,8 +383,7 @@ namespace Asn1Codec
 		
 		public String GetFirewallUser()
 		{
-			String rv = __rst.GetFirewallSettings().GetPassword2();
-			return rv;
+			return __rst.GetFirewallSettings().GetPassword2();
 		}
 		
 		public void SetFirewallUser(string value)
@@ -408,8 +395,7 @@ namespace Asn1Codec
 		
 		public int GetFirewallPort()
 		{
-			int rv = __rst.GetFirewallSettings().GetRoot();
-			return rv;
+			return __rst.GetFirewallSettings().GetRoot();
 		}
 		
 		public void SetFirewallPort(int value)
@@ -421,8 +407,7 @@ namespace Asn1Codec
 		
 		public String GetFirewallPassword()
 		{
-			String rv = __rst.GetFirewallSettings().GetUser();
-			return rv;
+			return __rst.GetFirewallSettings().GetUser();
 		}
 		
 		public void SetFirewallPassword(string value)
@@ -434,8 +419,7 @@ namespace Asn1Codec
 		
 		public int GetProxyAuthMode()
 		{
-			int rv = __rst.QJ();
-			return rv;
+			return __rst.QJ();
 		}
 		
 		public String GetProxyAuthModeName()
@@ -484,14 +468,12 @@ namespace Asn1Codec
 		
 		public bool IsLoggingEnabled()
 		{
-			bool rv = __rst.ff();
-			return rv;
+			return __rst.ff();
 		}
 		
 		public String GetLogLocation()
 		{
-			String rv = __rst.fY();
-			return rv;
+			return __rst.fY();
 		}
 		
 		public void SetLogLocation(string value)
@@ -503,8 +485,7 @@ namespace Asn1Codec
 		
 		public String GetSslCertificateStore()
 		{
-			String rv = ((FileTransferClient)__rst).GetRecordFile();
-			return rv;
+			return ((FileTransferClient)__rst).GetRecordFile();
 		}
 		
 		public void SetCertificateName(string value)
@@ -516,8 +497,7 @@ namespace Asn1Codec
 		
 		public String GetCertificateName()
 		{
-			String rv = __rst.GetLocalHost();
-			return rv;
+			return __rst.GetLocalHost();
 		}
 		
 		public void SetLocalCertificateName(string value)
@@ -529,8 +509,7 @@ namespace Asn1Codec
 		
 		public String GetCertificatePassword()
 		{
-			String rv = __rst.GetMethodName();
-			return rv;
+			return __rst.GetMethodName();
 		}
 		
 		public void SetCertificatePassword(string value)
@@ -542,8 +521,7 @@ namespace Asn1Codec
 		
 		public String GetCertificateData()
 		{
-			String rv = __rst.GetMethodUri();
-			return rv;
+			return __rst.GetMethodUri();
 		}
 		
 		public void SetCertificateData(string value)
@@ -575,14 +553,12 @@ namespace Asn1Codec
 		
 		public int GetHeaderCount()
 		{
-			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.PC(), '͢', '̍');
-			return rv;
+			return ColumnVisitor.CountItems<ArrayList>(__rst.PC(), '͢', '̍');
 		}
 		
 		public String GetHeaderName(int index)
 		{
-			String rv = ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(__rst.PC(), index, '̶', 851)).GetPrefixName();
-			return rv;
+			return ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(__rst.PC(), index, '̶', 851)).GetPrefixName();
 		}
 		
 		public void SetHeaderValue(int index, string value)
@@ -594,8 +570,7 @@ namespace Asn1Codec
 		
 		public String GetHeaderValue(int index)
 		{
-			String rv = ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(__rst.PC(), index, 'Ģ', 327)).GetNamespaceUri();
-			return rv;
+			return ((NamespaceDeclaration)FileAttachment.GetListItem<ArrayList>(__rst.PC(), index, 'Ģ', 327)).GetNamespaceUri();
 		}
 		
 		public void SetHeaderType(int index, string value)
@@ -607,8 +582,7 @@ namespace Asn1Codec
 		
 		public String GetSslServerName()
 		{
-			String rv = __rst.QP();
-			return rv;
+			return __rst.QP();
 		}
 		
 		public void SetSslServerName(string value)
@@ -640,14 +614,12 @@ namespace Asn1Codec
 		
 		public int GetCookieCount()
 		{
-			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.GetParameters(), '¡', 'Î');
-			return rv;
+			return ColumnVisitor.CountItems<ArrayList>(__rst.GetParameters(), '¡', 'Î');
 		}
 		
 		public String GetCookieValue(int index)
 		{
-			String rv = ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'ǅ', 416)).ContributorUri();
-			return rv;
+			return ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'ǅ', 416)).ContributorUri();
 		}
 		
 		public void SetCookieDomain(int index, string value)
@@ -659,8 +631,7 @@ namespace Asn1Codec
 		
 		public String GetCookiePath(int index)
 		{
-			String rv = ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'K', 46)).GetDivFlag();
-			return rv;
+			return ((TextPayload)FileAttachment.GetListItem<ArrayList>(__rst.GetParameters(), index, 'K', 46)).GetDivFlag();
 		}
 		
 		public void SetCookiePath(int index, string value)
@@ -685,14 +656,12 @@ namespace Asn1Codec
 		
 		public int GetAttributeCount()
 		{
-			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.Qi(), 'ƹ', 'ǖ');
-			return rv;
+			return ColumnVisitor.CountItems<ArrayList>(__rst.Qi(), 'ƹ', 'ǖ');
 		}
 		
 		public String GetAttributeName(int index)
 		{
-			String rv = ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, 'Ȼ', 606)).GetName();
-			return rv;
+			return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, 'Ȼ', 606)).GetName();
 		}
 		
 		public void SetAttributeName(int index, string value)
@@ -704,8 +673,7 @@ namespace Asn1Codec
 
 		public String GetAttributeValue(int index)
 		{
-			String rv = ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, '£', 198)).GetValue();
-			return rv;
+			return ((TextAccumulator)FileAttachment.GetListItem<ArrayList>(__rst.Qi(), index, '£', 198)).GetValue();
 		}
 		
 		public void SetAttributeValue(int index, string value)
@@ -717,8 +685,7 @@ namespace Asn1Codec
 		
 		public String GetSslProtocol()
 		{
-			String rv = __rst.fc();
-			return rv;
+			return __rst.fc();
 		}
 		
 		public void SetSslProtocol(string value)
@@ -730,8 +697,7 @@ namespace Asn1Codec
 		
 		public String GetSslCipher()
 		{
-			String rv = __rst.fz();
-			return rv;
+			return __rst.fz();
 		}
 		
 		public void SetSslCipher(string value)
@@ -771,8 +737,7 @@ namespace Asn1Codec
 		
 		public int GetClientCertificateType()
 		{
-			int rv = __rst.fW().GetScheme();
-			return rv;
+			return __rst.fW().GetScheme();
 		}
 		
 		public String GetClientCertificateTypeName()
@@ -846,8 +811,7 @@ namespace Asn1Codec
 		
 		public bool IsClientCertificatePersisted()
 		{
-			bool rv = __rst.fW().IsOptionsFlagSet();
-			return rv;
+			return __rst.fW().IsOptionsFlagSet();
 		}
 		
 		public void SetClientCertificatePersisted(bool value)
@@ -859,8 +823,7 @@ namespace Asn1Codec
 		
 		public String GetClientCertificateStore()
 		{
-			String rv = __rst.fW().GetPassword3();
-			return rv;
+			return __rst.fW().GetPassword3();
 		}
 		
 		public void SetClientCertificateStore(string value)
@@ -872,8 +835,7 @@ namespace Asn1Codec
 		
 		public int GetClientCertificateSubject()
 		{
-			int rv = __rst.fW().GetPassword();
-			return rv;
+			return __rst.fW().GetPassword();
 		}
 		
 		public void SetClientCertificateSubject(int value)
@@ -885,8 +847,7 @@ namespace Asn1Codec
 		
 		public String GetClientCertificateAlias()
 		{
-			String rv = __rst.fW().GetHostName();
-			return rv;
+			return __rst.fW().GetHostName();
 		}
 		
 		public void SetClientCertificateAlias(string value)
@@ -898,8 +859,7 @@ namespace Asn1Codec
 		
 		public int GetClientCertificateUsage()
 		{
-			int rv = __rst.fW().GetOptionsMode();
-			return rv;
+			return __rst.fW().GetOptionsMode();
 		}
 		
 		public String GetClientCertificateUsageName()
@@ -950,8 +910,7 @@ namespace Asn1Codec
 		
 		public String GetClientCertificatePath()
 		{
-			String rv = __rst.fW().GetUserName();
-			return rv;
+			return __rst.fW().GetUserName();
 		}
 		
 		public void SetClientCertificatePath(string value)
@@ -963,8 +922,7 @@ namespace Asn1Codec
 		
 		public String GetClientCertificateData()
 		{
-			String rv = __rst.fb();
-			return rv;
+			return __rst.fb();
 		}
 		
 		public void SetClientCertificateDataText(string value)
@@ -976,14 +934,12 @@ namespace Asn1Codec
 		
 		public String GetClientCertificateSerial()
 		{
-			String rv = __rst.GetFirstParameterValue();
-			return rv;
+			return __rst.GetFirstParameterValue();
 		}
 		
 		public String GetClientCertificateThumbprint()
 		{
-			String rv = __rst.GetEncodingStyle();
-			return rv;
+			return __rst.GetEncodingStyle();
 		}
 		
 		public void SetClientCertificateThumbprint(string value)
@@ -995,8 +951,7 @@ namespace Asn1Codec
 		
 		public String GetClientCertificateOwner()
 		{
-			String rv = __rst.GetHeaderXml();
-			return rv;
+			return __rst.GetHeaderXml();
 		}
 		
 		public void SetClientCertificateOwner(string value)
@@ -1008,8 +963,7 @@ namespace Asn1Codec
 		
 		public String GetClientCertificateIssuer()
 		{
-			String rv = __rst.GetPayload();
-			return rv;
+			return __rst.GetPayload();
 		}
 		
 		public void SetClientCertificateIssuer(string value)
@@ -1126,14 +1080,12 @@ namespace Asn1Codec
 		
 		public String GetServerCertificateAlias()
 		{
-			String rv = __rst.GetClientCertificate().Wc();
-			return rv;
+			return __rst.GetClientCertificate().Wc();
 		}
 		
 		public byte[] GetServerCertificateData()
 		{
-			byte[] rv = __rst.GetClientCertificate().P();
-			return rv;
+			return __rst.GetClientCertificate().P();
 		}
 		
 		public void SetServerCertificateDataBytes(byte[] value)
@@ -1159,14 +1111,12 @@ namespace Asn1Codec
 		
 		public String GetServerCertificateSerial()
 		{
-			String rv = __rst.GetClientCertificate().Wo();
-			return rv;
+			return __rst.GetClientCertificate().Wo();
 		}
 		
 		public String GetServerCertificateThumbprint()
 		{
-			String rv = __rst.GetClientCertificate().WB();
-			return rv;
+			return __rst.GetClientCertificate().WB();
 		}
 		
 		public void SetServerCertificateThumbprint(string value)
@@ -1178,44 +1128,37 @@ namespace Asn1Codec
 		
 		public String GetServerCertificateOwner()
 		{
-			String rv = __rst.GetClientCertificate().Tg();
-			return rv;
+			return __rst.GetClientCertificate().Tg();
 		}
 		
 		public String GetServerCertificateIssuer()
 		{
-			String rv = __rst.GetClientCertificate().WP();
-			return rv;
+			return __rst.GetClientCertificate().WP();
 		}
 		
 		public String GetServerCertificateStoreName()
 		{
-			String rv = __rst.GetClientCertificate().TQ();
-			return rv;
+			return __rst.GetClientCertificate().TQ();
 		}
 		
 		public bool IsServerCertificateValid()
 		{
-			bool rv = __rst.GetClientCertificate().Wz();
-			return rv;
+			return __rst.GetClientCertificate().Wz();
 		}
 		
 		public String GetServerCertificateStore()
 		{
-			String rv = __rst.GetClientCertificate().WF();
-			return rv;
+			return __rst.GetClientCertificate().WF();
 		}
 		
 		public String GetServerCertificateUsage()
 		{
-			String rv = __rst.GetClientCertificate().TW();
-			return rv;
+			return __rst.GetClientCertificate().TW();
 		}
 		
 		public String GetServerCertificatePath()
 		{
-			String rv = __rst.GetClientCertificate().TB();
-			return rv;
+			return __rst.GetClientCertificate().TB();
 		}
 		
 		public void SetServerCertificatePath(string value)
@@ -1227,26 +1170,22 @@ namespace Asn1Codec
 		
 		public int GetServerCertificateFlags()
 		{
-			int rv = __rst.GetClientCertificate().Tm();
-			return rv;
+			return __rst.GetClientCertificate().Tm();
 		}
 		
 		public String GetServerCertificateFormat()
 		{
-			String rv = __rst.GetClientCertificate().Ta();
-			return rv;
+			return __rst.GetClientCertificate().Ta();
 		}
 		
 		public String GetServerCertificateAlgorithm()
 		{
-			String rv = __rst.GetClientCertificate().Tc();
-			return rv;
+			return __rst.GetClientCertificate().Tc();
 		}
 		
 		public byte[] GetServerCertificateKey()
 		{
-			byte[] rv = __rst.GetClientCertificate().c();
-			return rv;
+			return __rst.GetClientCertificate().c();
 		}
 		
 		public void SetServerCertificateKey(byte[] value)
@@ -1272,8 +1211,7 @@ namespace Asn1Codec
 		
 		public String GetServerCertificatePassword()
 		{
-			String rv = __rst.GetClientCertificate().o();
-			return rv;
+			return __rst.GetClientCertificate().o();
 		}
 		
 		public void SetServerCertificatePasswordText(string value)
@@ -1285,8 +1223,7 @@ namespace Asn1Codec
 		
 		public int GetKeyStoreType()
 		{
-			int rv = __rst.GetClientCertificate().r();
-			return rv;
+			return __rst.GetClientCertificate().r();
 		}
 		
 		public String GetKeyStoreTypeName()
@@ -1337,8 +1274,7 @@ namespace Asn1Codec
 
 		public String GetKeyStoreLocation()
 		{
-			String rv = __rst.GetClientCertificate().Wx();
-			return rv;
+			return __rst.GetClientCertificate().Wx();
 		}
 		
 		public void SetKeyStoreLocation(string value)
@@ -1350,32 +1286,27 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreSubject()
 		{
-			String rv = __rst.GetClientCertificate().WT();
-			return rv;
+			return __rst.GetClientCertificate().WT();
 		}
 		
 		public String GetKeyStoreAlias()
 		{
-			String rv = __rst.GetClientCertificate().TE();
-			return rv;
+			return __rst.GetClientCertificate().TE();
 		}
 		
 		public String GetKeyStoreData()
 		{
-			String rv = __rst.GetClientCertificate().TD();
-			return rv;
+			return __rst.GetClientCertificate().TD();
 		}
 		
 		public String GetKeyStoreSerial()
 		{
-			String rv = __rst.GetClientCertificate().To();
-			return rv;
+			return __rst.GetClientCertificate().To();
 		}
 		
 		public String GetKeyStoreOwner()
 		{
-			String rv = __rst.GetClientCertificate().Tr();
-			return rv;
+			return __rst.GetClientCertificate().Tr();
 		}
 		
 		public void SetKeyStoreOwner(string value)
@@ -1387,8 +1318,7 @@ namespace Asn1Codec
 		
 		public int GetKeyStoreFlags()
 		{
-			int rv = __rst.GetClientCertificate().TH();
-			return rv;
+			return __rst.GetClientCertificate().TH();
 		}
 		
 		public void SetKeyStoreFlags(int value)
@@ -1400,8 +1330,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreFormat()
 		{
-			String rv = __rst.GetClientCertificate().Tu();
-			return rv;
+			return __rst.GetClientCertificate().Tu();
 		}
 		
 		public void ClearKeyStore()
@@ -1511,14 +1440,12 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreAliasName()
 		{
-			String rv = __rst.GetOwner().Wc();
-			return rv;
+			return __rst.GetOwner().Wc();
 		}
 		
 		public byte[] GetKeyStoreDataBytes()
 		{
-			byte[] rv = __rst.GetOwner().P();
-			return rv;
+			return __rst.GetOwner().P();
 		}
 		
 		public void SetKeyStoreDataBytes(byte[] value)
@@ -1544,14 +1471,12 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreSerialNumber()
 		{
-			String rv = __rst.GetOwner().Wo();
-			return rv;
+			return __rst.GetOwner().Wo();
 		}
 		
 		public String GetKeyStoreThumbprint()
 		{
-			String rv = __rst.GetOwner().WB();
-			return rv;
+			return __rst.GetOwner().WB();
 		}
 		
 		public void SetKeyStoreThumbprint(string value)
@@ -1563,44 +1488,37 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreIssuer()
 		{
-			String rv = __rst.GetOwner().Tg();
-			return rv;
+			return __rst.GetOwner().Tg();
 		}
 		
 		public String GetKeyStoreIssuerName()
 		{
-			String rv = __rst.GetOwner().WP();
-			return rv;
+			return __rst.GetOwner().WP();
 		}
 		
 		public String GetKeyStoreUsage()
 		{
-			String rv = __rst.GetOwner().TQ();
-			return rv;
+			return __rst.GetOwner().TQ();
 		}
 		
 		public bool IsKeyStoreValid()
 		{
-			bool rv = __rst.GetOwner().Wz();
-			return rv;
+			return __rst.GetOwner().Wz();
 		}
 		
 		public String GetKeyStorePath()
 		{
-			String rv = __rst.GetOwner().WF();
-			return rv;
+			return __rst.GetOwner().WF();
 		}
 		
 		public String GetKeyStorePathName()
 		{
-			String rv = __rst.GetOwner().TW();
-			return rv;
+			return __rst.GetOwner().TW();
 		}
 		
 		public String GetKeyStoreSecret()
 		{
-			String rv = __rst.GetOwner().TB();
-			return rv;
+			return __rst.GetOwner().TB();
 		}
 		
 		public void SetKeyStoreSecret(string value)
@@ -1612,26 +1530,22 @@ namespace Asn1Codec
 		
 		public int GetKeyStoreCount()
 		{
-			int rv = __rst.GetOwner().Tm();
-			return rv;
+			return __rst.GetOwner().Tm();
 		}
 		
 		public String GetKeyStoreFlagName()
 		{
-			String rv = __rst.GetOwner().Ta();
-			return rv;
+			return __rst.GetOwner().Ta();
 		}
 		
 		public String GetKeyStoreTag()
 		{
-			String rv = __rst.GetOwner().Tc();
-			return rv;
+			return __rst.GetOwner().Tc();
 		}
 		
 		public byte[] GetKeyStoreKey()
 		{
-			byte[] rv = __rst.GetOwner().c();
-			return rv;
+			return __rst.GetOwner().c();
 		}
 		
 		public void SetKeyStoreKeyBytes(byte[] value)
@@ -1657,8 +1571,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStorePassword()
 		{
-			String rv = __rst.GetOwner().o();
-			return rv;
+			return __rst.GetOwner().o();
 		}
 		
 		public void SetKeyStorePasswordText(string value)
@@ -1670,8 +1583,7 @@ namespace Asn1Codec
 		
 		public int GetKeyStoreMode()
 		{
-			int rv = __rst.GetOwner().r();
-			return rv;
+			return __rst.GetOwner().r();
 		}
 		
 		public String GetKeyStoreModeName()
@@ -1722,8 +1634,7 @@ namespace Asn1Codec
 
 		public String GetKeyStoreProvider()
 		{
-			String rv = __rst.GetOwner().Wx();
-			return rv;
+			return __rst.GetOwner().Wx();
 		}
 		
 		public void SetKeyStoreProvider(string value)
@@ -1735,32 +1646,27 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreVendor()
 		{
-			String rv = __rst.GetOwner().WT();
-			return rv;
+			return __rst.GetOwner().WT();
 		}
 		
 		public String GetKeyStoreRealm()
 		{
-			String rv = __rst.GetOwner().TE();
-			return rv;
+			return __rst.GetOwner().TE();
 		}
 		
 		public String GetKeyStoreDomain()
 		{
-			String rv = __rst.GetOwner().TD();
-			return rv;
+			return __rst.GetOwner().TD();
 		}
 		
 		public String GetKeyStoreScope()
 		{
-			String rv = __rst.GetOwner().To();
-			return rv;
+			return __rst.GetOwner().To();
 		}
 		
 		public String GetKeyStoreLabel()
 		{
-			String rv = __rst.GetOwner().Tr();
-			return rv;
+			return __rst.GetOwner().Tr();
 		}
 		
 		public void SetKeyStoreLabel(string value)
@@ -1772,8 +1678,7 @@ namespace Asn1Codec
 		
 		public int GetKeyStoreLevel()
 		{
-			int rv = __rst.GetOwner().TH();
-			return rv;
+			return __rst.GetOwner().TH();
 		}
 		
 		public void SetKeyStoreLevel(int value)
@@ -1785,20 +1690,17 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreTitle()
 		{
-			String rv = __rst.GetOwner().Tu();
-			return rv;
+			return __rst.GetOwner().Tu();
 		}
 		
 		public String GetKeyStoreUser()
 		{
-			String rv = __rst.GetCachedSslCertificate().Wc();
-			return rv;
+			return __rst.GetCachedSslCertificate().Wc();
 		}
 		
 		public byte[] GetKeyStoreBlob()
 		{
-			byte[] rv = __rst.GetCachedSslCertificate().P();
-			return rv;
+			return __rst.GetCachedSslCertificate().P();
 		}
 		
 		public void SetKeyStoreBlob(byte[] value)
@@ -1824,14 +1726,12 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreCode()
 		{
-			String rv = __rst.GetCachedSslCertificate().Wo();
-			return rv;
+			return __rst.GetCachedSslCertificate().Wo();
 		}
 		
 		public String GetKeyStoreHandle()
 		{
-			String rv = __rst.GetCachedSslCertificate().WB();
-			return rv;
+			return __rst.GetCachedSslCertificate().WB();
 		}
 		
 		public void SetKeyStoreHandle(string value)
@@ -1843,44 +1743,37 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreToken()
 		{
-			String rv = __rst.GetCachedSslCertificate().Tg();
-			return rv;
+			return __rst.GetCachedSslCertificate().Tg();
 		}
 		
 		public String GetKeyStoreNote()
 		{
-			String rv = __rst.GetCachedSslCertificate().WP();
-			return rv;
+			return __rst.GetCachedSslCertificate().WP();
 		}
 		
 		public String GetKeyStoreComment()
 		{
-			String rv = __rst.GetCachedSslCertificate().TQ();
-			return rv;
+			return __rst.GetCachedSslCertificate().TQ();
 		}
 		
 		public bool IsKeyStoreTrusted()
 		{
-			bool rv = __rst.GetCachedSslCertificate().Wz();
-			return rv;
+			return __rst.GetCachedSslCertificate().Wz();
 		}
 		
 		public String GetKeyStoreSource()
 		{
-			String rv = __rst.GetCachedSslCertificate().WF();
-			return rv;
+			return __rst.GetCachedSslCertificate().WF();
 		}
 		
 		public String GetKeyStoreTarget()
 		{
-			String rv = __rst.GetCachedSslCertificate().TW();
-			return rv;
+			return __rst.GetCachedSslCertificate().TW();
 		}
 		
 		public String GetKeyStoreHost()
 		{
-			String rv = __rst.GetCachedSslCertificate().TB();
-			return rv;
+			return __rst.GetCachedSslCertificate().TB();
 		}
 		
 		public void SetKeyStoreHost(string value)
@@ -1892,26 +1785,22 @@ namespace Asn1Codec
 		
 		public int GetKeyStoreIndex()
 		{
-			int rv = __rst.GetCachedSslCertificate().Tm();
-			return rv;
+			return __rst.GetCachedSslCertificate().Tm();
 		}
 		
 		public String GetKeyStoreName()
 		{
-			String rv = __rst.GetCachedSslCertificate().Ta();
-			return rv;
+			return __rst.GetCachedSslCertificate().Ta();
 		}
 		
 		public String GetKeyStoreKeyName()
 		{
-			String rv = __rst.GetCachedSslCertificate().Tc();
-			return rv;
+			return __rst.GetCachedSslCertificate().Tc();
 		}
 		
 		public byte[] GetKeyStoreBytesValue()
 		{
-			byte[] rv = __rst.GetCachedSslCertificate().c();
-			return rv;
+			return __rst.GetCachedSslCertificate().c();
 		}
 		
 		public void SetKeyStoreBytesValue(byte[] value)
@@ -1937,8 +1826,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreHash()
 		{
-			String rv = __rst.GetCachedSslCertificate().o();
-			return rv;
+			return __rst.GetCachedSslCertificate().o();
 		}
 		
 		public void SetKeyStoreHash(string value)
@@ -1950,8 +1838,7 @@ namespace Asn1Codec
 		
 		public int GetKeyStoreFormatCode()
 		{
-			int rv = __rst.GetCachedSslCertificate().r();
-			return rv;
+			return __rst.GetCachedSslCertificate().r();
 		}
 		
 		public String GetKeyStoreFormatName()
@@ -2002,8 +1889,7 @@ namespace Asn1Codec
 
 		public String GetKeyStoreSalt()
 		{
-			String rv = __rst.GetCachedSslCertificate().Wx();
-			return rv;
+			return __rst.GetCachedSslCertificate().Wx();
 		}
 		
 		public void SetKeyStoreSalt(string value)
@@ -2015,32 +1901,27 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreSignature()
 		{
-			String rv = __rst.GetCachedSslCertificate().WT();
-			return rv;
+			return __rst.GetCachedSslCertificate().WT();
 		}
 		
 		public String GetKeyStoreVersion()
 		{
-			String rv = __rst.GetCachedSslCertificate().TE();
-			return rv;
+			return __rst.GetCachedSslCertificate().TE();
 		}
 		
 		public String GetKeyStoreRevision()
 		{
-			String rv = __rst.GetCachedSslCertificate().TD();
-			return rv;
+			return __rst.GetCachedSslCertificate().TD();
 		}
 		
 		public String GetKeyStoreEdition()
 		{
-			String rv = __rst.GetCachedSslCertificate().To();
-			return rv;
+			return __rst.GetCachedSslCertificate().To();
 		}
 		
 		public String GetKeyStoreBuild()
 		{
-			String rv = __rst.GetCachedSslCertificate().Tr();
-			return rv;
+			return __rst.GetCachedSslCertificate().Tr();
 		}
 		
 		public void SetKeyStoreBuild(string value)
@@ -2052,8 +1933,7 @@ namespace Asn1Codec
 		
 		public int GetKeyStoreSize()
 		{
-			int rv = __rst.GetCachedSslCertificate().TH();
-			return rv;
+			return __rst.GetCachedSslCertificate().TH();
 		}
 		
 		public void SetKeyStoreSize(int value)
@@ -2065,20 +1945,17 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreAuthor()
 		{
-			String rv = __rst.GetCachedSslCertificate().Tu();
-			return rv;
+			return __rst.GetCachedSslCertificate().Tu();
 		}
 		
 		public String GetKeyStoreOwnerName()
 		{
-			String rv = __rst.Qf();
-			return rv;
+			return __rst.Qf();
 		}
 		
 		public int GetFirewallTimeout()
 		{
-			int rv = ((ScriptSession)__rst).IsRunningOnMono();
-			return rv;
+			return ((ScriptSession)__rst).IsRunningOnMono();
 		}
 		
 		public void SetTimeout(int value)
@@ -2090,14 +1967,12 @@ namespace Asn1Codec
 		
 		public byte[] GetKeyStorePayload()
 		{
-			byte[] rv = __rst.Qo();
-			return rv;
+			return __rst.Qo();
 		}
 		
 		public long GetTimeoutTicks()
 		{
-			long rv = __rst.Qv();
-			return rv;
+			return __rst.Qv();
 		}
 		
 		public void SetTimeoutTicks(long value)
@@ -2109,14 +1984,12 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreCaption()
 		{
-			String rv = __rst.QS();
-			return rv;
+			return __rst.QS();
 		}
 		
 		public String GetKeyStoreDescription()
 		{
-			String rv = __rst.fQ();
-			return rv;
+			return __rst.fQ();
 		}
 		
 		public void SetKeyStoreDescription(string value)
@@ -2128,8 +2001,7 @@ namespace Asn1Codec
 		
 		public String GetKeyStoreSummary()
 		{
-			String rv = __rst.fm();
-			return rv;
+			return __rst.fm();
 		}
 		
 		public void SetKeyStoreSummary(string value)
@@ -2141,8 +2013,7 @@ namespace Asn1Codec
 		
 		public int GetDataFormat()
 		{
-			int rv = __rst.GetParamStyle();
-			return rv;
+			return __rst.GetParamStyle();
 		}
 		
 		public String GetDataFormatName()
@@ -2191,86 +2062,72 @@ namespace Asn1Codec
 		
 		public int GetEntryCount()
 		{
-			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.PE(), '\u009F', 'ð');
-			return rv;
+			return ColumnVisitor.CountItems<ArrayList>(__rst.PE(), '\u009F', 'ð');
 		}
 		
 		public String GetEntryName(int index)
 		{
-			String rv = ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, '˰', 661)).GetName();
-			return rv;
+			return ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, '˰', 661)).GetName();
 		}
 		
 		public String GetEntryType(int index)
 		{
-			String rv = ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, '͍', 808)).GetContext();
-			return rv;
+			return ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, '͍', 808)).GetContext();
 		}
 		
 		public String GetEntryValue(int index)
 		{
-			String rv = ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, '¿', 218)).ContributorUri();
-			return rv;
+			return ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, '¿', 218)).ContributorUri();
 		}
 		
 		public String GetEntryText(int index)
 		{
-			String rv = ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, 'ʮ', 715)).GetValue();
-			return rv;
+			return ((NamedValue)FileAttachment.GetListItem<ArrayList>(__rst.PE(), index, 'ʮ', 715)).GetValue();
 		}
 		
 		public int GetItemCount()
 		{
-			int rv = ColumnVisitor.CountItems<ArrayList>(__rst.PO(), '\u0005', 'j');
-			return rv;
+			return ColumnVisitor.CountItems<ArrayList>(__rst.PO(), '\u0005', 'j');
 		}
 		
 		public String GetItemName(int index)
 		{
-			String rv = ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, 'ʰ', 725)).GetFullName();
-			return rv;
+			return ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, 'ʰ', 725)).GetFullName();
 		}
 		
 		public String GetItemText(int index)
 		{
-			String rv = ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, 'ͤ', 769)).GetLocalName();
-			return rv;
+			return ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, 'ͤ', 769)).GetLocalName();
 		}
 		
 		public String GetItemValue(int index)
 		{
-			String rv = ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, '̧', 834)).GetPrefix();
-			return rv;
+			return ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, '̧', 834)).GetPrefix();
 		}
 		
 		public String GetItemData(int index)
 		{
-			String rv = ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, '̭', 840)).GetText6();
-			return rv;
+			return ((XPathNode)FileAttachment.GetListItem<ArrayList>(__rst.PO(), index, '̭', 840)).GetText6();
 		}
 		
 		public String GetRequestBody()
 		{
-			String rv = __rst.GetNodeName();
-			return rv;
+			return __rst.GetNodeName();
 		}
 		
 		public String GetRequestHeaderValue()
 		{
-			String rv = __rst.GetNodeTextValue();
-			return rv;
+			return __rst.GetNodeTextValue();
 		}
 		
 		public String GetRequestUrl()
 		{
-			String rv = __rst.PX();
-			return rv;
+			return __rst.PX();
 		}
 		
 		public String GetRequestMethod()
 		{
-			String rv = __rst.GetPathValue();
-			return rv;
+			return __rst.GetPathValue();
 		}
 		
 		public void SetRequestMethod(string value)
@@ -2282,14 +2139,12 @@ namespace Asn1Codec
 		
 		public String GetResponseBody()
 		{
-			String rv = __rst.GetNodeValue();
-			return rv;
+			return __rst.GetNodeValue();
 		}
 		
 		public String GetResponseStatus()
 		{
-			String rv = __rst.GetNodeData();
-			return rv;
+			return __rst.GetNodeData();
 		}
 		
 		public void SetRequestPair(string name, string value)

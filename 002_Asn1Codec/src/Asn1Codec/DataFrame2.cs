@@ -29,20 +29,17 @@ namespace Asn1Codec
 
 		public new int GetFrameType()
 		{
-			int length = padding.Value;
-			return length;
+			return padding.Value;
 		}
 
 		public byte[] GetData()
 		{
-			Array value = data;
-			return value as byte[];
+			return data;
 		}
 
 		public bool IsEndStreamSet()
 		{
-			bool set = (this.GetFlags() & 1) == 1;
-			return set;
+			return (this.GetFlags() & 1) == 1;
 		}
 
 		public void SetEndStream()

@@ -348,8 +348,7 @@ namespace Asn1Codec {
         /// The header kind is the Cookie's DivFlag, read with "as", so a non-string gives null.
         /// </summary>
         public string GetHeaderKind (int index) {
-            object flag = ((Cookie) FileAttachment.GetListItem<ArrayList> (holder.t.QU (), index, '\u02F8', 669)).GetDivFlag ();
-            return flag as string;
+            return ((Cookie) FileAttachment.GetListItem<ArrayList> (holder.t.QU (), index, '\u02F8', 669)).GetDivFlag ();
         }
         /// <summary>
         /// Writes the Cookie's name, not the field that GetHeaderValue reads. A later read
@@ -367,8 +366,7 @@ namespace Asn1Codec {
         /// The header label is the Cookie's path.
         /// </summary>
         public string GetHeaderLabel (int index) {
-            object path = ((Cookie) FileAttachment.GetListItem<ArrayList> (holder.t.QU (), index, '\u02CF', 682)).GetPath ();
-            return (string) path;
+            return ((Cookie) FileAttachment.GetListItem<ArrayList> (holder.t.QU (), index, '\u02CF', 682)).GetPath ();
         }
         /// <summary>
         /// Enabled means the Cookie's secure flag.
@@ -683,8 +681,7 @@ namespace Asn1Codec {
         /// The filter name is the item's ToText. SetFirewallFilterName writes it with SetText.
         /// </summary>
         public string GetFirewallFilterName (int index) {
-            object text = ((TextValue) FileAttachment.GetListItem<ArrayList> (holder.t.GetParameters (), index, '\u0112', 375)).ToText ();
-            return text as string;
+            return ((TextValue) FileAttachment.GetListItem<ArrayList> (holder.t.GetParameters (), index, '\u0112', 375)).ToText ();
         }
         public void SetFirewallFilterName (int index, string value) {
             try {
@@ -698,8 +695,7 @@ namespace Asn1Codec {
         /// The filter value is the item's inner value.
         /// </summary>
         public string GetFirewallFilterValue (int index) {
-            object inner = ((TextValue) FileAttachment.GetListItem<ArrayList> (holder.t.GetParameters (), index, '\u0391', 1012)).GetInner ();
-            return inner as string;
+            return ((TextValue) FileAttachment.GetListItem<ArrayList> (holder.t.GetParameters (), index, '\u0391', 1012)).GetInner ();
         }
         public void SetFirewallFilterValue (int index, string value) {
             try {

@@ -54,8 +54,7 @@ namespace Asn1Codec {
         index++;
       }
 
-      System.DateTime result = new System.DateTime(year, month, day, hour, minute, second, millisecond);
-      return result;
+      return new System.DateTime(year, month, day, hour, minute, second, millisecond);
     }
 
     public void SetPattern(String pattern) {
@@ -63,8 +62,7 @@ namespace Asn1Codec {
     }
 
     public String Format(DateTime value) {
-      string ret = string.Format("{0:" + ByteTransforms.DecodeString<string>(pattern, 'S', 'f', 348, 'Ś') + "}", value);
-      return ret;
+      return string.Format("{0:" + ByteTransforms.DecodeString<string>(pattern, 'S', 'f', 348, 'Ś') + "}", value);
     }
   }
 }

@@ -147,9 +147,7 @@ namespace Asn1Codec
 		{
 			TimeZone currentTimeZone = TimeZone.CurrentTimeZone;
 			System.DateTime item = IsUnset(dt) ? DateTime.Now : dt;
-			int result = currentTimeZone.GetUtcOffset(item).Hours;
-
-			return result;
+			return currentTimeZone.GetUtcOffset(item).Hours;
 		}
 
 		public static DateTimeValue CreateNow()
@@ -193,15 +191,13 @@ namespace Asn1Codec
 
 		public System.DateTime GetDateTime()
 		{
-			System.DateTime dt = holder.Timestamp;
-			return dt;
+			return holder.Timestamp;
 		}
 
 		public long GetUnixMilliseconds()
 		{
 			System.DateTime startTime = new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-			long result = (long)(holder.Timestamp.ToUniversalTime() - startTime).TotalMilliseconds;
-			return result;
+			return (long)(holder.Timestamp.ToUniversalTime() - startTime).TotalMilliseconds;
 		}
 
 		public string FormatWith(string DateTimeFormat)
@@ -211,76 +207,64 @@ namespace Asn1Codec
 
 		public int GetOffsetHours()
 		{
-			int result = GetTimeZoneOffsetHours(GetDateTime());
-			return result;
+			return GetTimeZoneOffsetHours(GetDateTime());
 		}
 
 		public string GetOffsetString()
 		{
 			int num = GetOffsetHours();
 			object obj = (num > 0) ? ("" + num) : ("" + -num);
-			object obj2 = ((num > -10) ? ((num >= 0) ? ((num >= 10) ? ("+" + (string)obj + ":00") : ("+0" + (string)obj + ":00")) : ("-0" + (string)obj + ":00")) : ("-" + (string)obj + ":00"));
-			return (string)obj2;
+			return ((num > -10) ? ((num >= 0) ? ((num >= 10) ? ("+" + (string)obj + ":00") : ("+0" + (string)obj + ":00")) : ("-0" + (string)obj + ":00")) : ("-" + (string)obj + ":00"));
 		}
 
 		public int GetDayOfYear()
 		{
-			int result = holder.Timestamp.DayOfYear;
-			return result;
+			return holder.Timestamp.DayOfYear;
 		}
 
 		public int GetWeekOfYear()
 		{
-			int result = DateTimeLangProvider.Calendar.GetWeekOfYear(holder.Timestamp, DateTimeLangProvider.CalendarWeekRule, DateTimeLangProvider.FirstDayOfWeek);
-			return result;
+			return DateTimeLangProvider.Calendar.GetWeekOfYear(holder.Timestamp, DateTimeLangProvider.CalendarWeekRule, DateTimeLangProvider.FirstDayOfWeek);
 		}
 
 		public int GetMonth()
 		{
-			int result = holder.Timestamp.Month;
-			return result;
+			return holder.Timestamp.Month;
 		}
 
 		public int GetDayOfWeek()
 		{
-			int result = (int)holder.Timestamp.DayOfWeek;
-			return result;
+			return (int)holder.Timestamp.DayOfWeek;
 		}
 
 		public int GetDayOfMonth()
 		{
-			int result = holder.Timestamp.Day;
-			return result;
+			return holder.Timestamp.Day;
 		}
 
 		public int GetYear()
 		{
-			int result = holder.Timestamp.Year;
-			return result;
+			return holder.Timestamp.Year;
 		}
 
 		public int GetHour()
 		{
-			int result = holder.Timestamp.Hour;
-			return result;
+			return holder.Timestamp.Hour;
 		}
 
 		public int GetMinute()
 		{
-			int result = holder.Timestamp.Minute;
-			return result;
+			return holder.Timestamp.Minute;
 		}
 
 		public int GetSecond()
 		{
-			int result = holder.Timestamp.Second;
-			return result;
+			return holder.Timestamp.Second;
 		}
 
 		public int GetMillisecond()
 		{
-			int result = holder.Timestamp.Millisecond;
-			return result;
+			return holder.Timestamp.Millisecond;
 		}
 
 		public DateTimeValue AddDays(int i)
@@ -369,8 +353,7 @@ namespace Asn1Codec
 
 		public int CompareWith(DateTimeValue b)
 		{
-			int result = GetDateTime().CompareTo(b.GetDateTime());
-			return result;
+			return GetDateTime().CompareTo(b.GetDateTime());
 		}
 
 		static DateTimeValue()
@@ -500,8 +483,7 @@ namespace Asn1Codec
 
 		public override object Clone()
 		{
-			object result = MemberwiseClone();
-			return result;
+			return MemberwiseClone();
 		}
 	}
 	#endregion

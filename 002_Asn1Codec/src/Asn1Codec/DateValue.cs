@@ -92,32 +92,27 @@ namespace Asn1Codec
 		
 		private static bool IsEmptyDate(DateTime c)
 		{
-			bool e = Ripemd160Algorithm.n(c, emptyDate, 591, 'ț');
-			return e;
+			return Ripemd160Algorithm.n(c, emptyDate, 591, 'ț');
 		}
 		
 		public static string FormatUs()
 		{
-			System.IComparable c = FormatCurrent(UsFormat);
-			return (string)c;
+			return FormatCurrent(UsFormat);
 		}
 		
 		public static string FormatCurrent(string c)
 		{
-			System.IConvertible e = new DateValue().FormatPattern(c);
-			return (string)e;
+			return new DateValue().FormatPattern(c);
 		}
 		
 		internal static DateTime ParseDate(string c)
 		{
-			DateTime e = ParseDateLocal(c, true);
-			return e;
+			return ParseDateLocal(c, true);
 		}
 		
 		internal static DateTime ParseDateLocal(string c, bool e)
 		{
-			DateTime j = ParseDateCore(c, ParseFormats, e);
-			return j;
+			return ParseDateCore(c, ParseFormats, e);
 		}
 		
 
@@ -220,8 +215,7 @@ namespace Asn1Codec
 			}
 			DateTime dt = ParseDate(c);
 			dt = dt.ToLocalTime();
-			System.IEquatable<string> r = FormatDate(dt, DateValue.UsFormat);
-			return (string)r;
+			return FormatDate(dt, DateValue.UsFormat);
 		}
 		
 		public static string FormatRfc()
@@ -232,8 +226,7 @@ namespace Asn1Codec
 
 		public static string FormatCustom(string c)
 		{
-			object e = FormatCurrent(c);
-			return e as string;
+			return FormatCurrent(c);
 		}
 		
 		/// <summary>
@@ -243,14 +236,12 @@ namespace Asn1Codec
 		{
 			object temp1 = TimeZoneCalls.B(66, 104);
 			int e = EvdeFen.Functions.JSON_AVG.GetUtcOffsetSpan<TimeZone>(temp1 as TimeZone, IsEmptyDate(c) ? DistinguishedNameWrapper.GetCurrentTime(172, 'ä') : c, 364, 341).Hours;
-			int sr = e;
-			return sr;
+			return e;
 		}
 		
 		public static DateValue CreateDefault()
 		{
-			object c = new DateValue();
-			return c as DateValue;
+			return new DateValue();
 		}
 		
 		
@@ -285,39 +276,33 @@ namespace Asn1Codec
 		
 		public override string ToString()
 		{
-			System.IComparable<string> c = FormatPattern(DateValue.UsFormat);
-			return (string)c;
+			return FormatPattern(DateValue.UsFormat);
 		}
 		
 		public string FormatPattern(string c)
 		{
-			object e = FormatDate(GetDate(), c);
-			return (string)e;
+			return FormatDate(GetDate(), c);
 		}
 
 		public DateTime GetDate()
 		{
-			System.IComparable e = this.holder.Timestamp;
-			return (DateTime)e;
+			return this.holder.Timestamp;
 		}
 		
 		public long ToUnixMilliseconds()
 		{
 			System.DateTime c = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-			long e = (long)PgpKeyRing.GetElapsedSpan(UniversalTimeCalls.O(ref this.holder.Timestamp, 695, 748), c, 131, 159).TotalMilliseconds;
-			return e;
+			return (long)PgpKeyRing.GetElapsedSpan(UniversalTimeCalls.O(ref this.holder.Timestamp, 695, 748), c, 131, 159).TotalMilliseconds;
 		}
 		
 		public string FormatRaw(string c)
 		{
-			object e = FormatDate(UniversalTimeCalls.O(ref this.holder.Timestamp, 3, 88), c);
-			return (string)e;
+			return FormatDate(UniversalTimeCalls.O(ref this.holder.Timestamp, 3, 88), c);
 		}
 		
 		public int GetOffsetHours()
 		{
-			int c = GetOffsetHoursFor(GetDate());
-			return c;
+			return GetOffsetHoursFor(GetDate());
 		}
 		
 		/// <summary>
@@ -360,62 +345,52 @@ namespace Asn1Codec
 		
 		public int GetHour()
 		{
-			int c = DateHourPart.l(ref this.holder.Timestamp, 453, 'Ɖ');
-			return c;
+			return DateHourPart.l(ref this.holder.Timestamp, 453, 'Ɖ');
 		}
 		
 		public int GetDay()
 		{
-			int c = (int)VarAggregate.GetDayOfWeek(ref this.holder.Timestamp, 'ʙ', '˞');
-			return c;
+			return (int)VarAggregate.GetDayOfWeek(ref this.holder.Timestamp, 'ʙ', '˞');
 		}
 		
 		public int GetMonth()
 		{
-			int c = SecureClient.GetDateField(ref this.holder.Timestamp, 47, 61);
-			return c;
+			return SecureClient.GetDateField(ref this.holder.Timestamp, 47, 61);
 		}
 		
 		public int GetYear()
 		{
-			int c = SecureClient.GetDateField(ref this.holder.Timestamp, 236, 255);
-			return c;
+			return SecureClient.GetDateField(ref this.holder.Timestamp, 236, 255);
 		}
 		
 		public int GetMinute()
 		{
-			int c = SecureClient.GetDateField(ref this.holder.Timestamp, 605, 590);
-			return c;
+			return SecureClient.GetDateField(ref this.holder.Timestamp, 605, 590);
 		}
 		
 		public int GetSecond()
 		{
-			int c = JoinHelpers.ReadMilliseconds(ref this.holder.Timestamp, 970, 'Ο');
-			return c;
+			return JoinHelpers.ReadMilliseconds(ref this.holder.Timestamp, 970, 'Ο');
 		}
 		
 		public int GetMillisecond()
 		{
-			int c = SecureClient.GetDateField(ref this.holder.Timestamp, 556, 568);
-			return c;
+			return SecureClient.GetDateField(ref this.holder.Timestamp, 556, 568);
 		}
 		
 		public int GetDayOfYear()
 		{
-			int c = BearerAuthenticator.ReadDatePart(ref this.holder.Timestamp, 'N', 'o');
-			return c;
+			return BearerAuthenticator.ReadDatePart(ref this.holder.Timestamp, 'N', 'o');
 		}
 		
 		public int GetDayOfWeekIndex()
 		{
-			int c = BearerAuthenticator.ReadDatePart(ref this.holder.Timestamp, 'Ā', 'Ģ');
-			return c;
+			return BearerAuthenticator.ReadDatePart(ref this.holder.Timestamp, 'Ā', 'Ģ');
 		}
 		
 		public int GetTicksPart()
 		{
-			int c = RequestData.GetYear(ref this.holder.Timestamp, 374, 'Ĕ');
-			return c;
+			return RequestData.GetYear(ref this.holder.Timestamp, 374, 'Ĕ');
 		}
 		
 		/// <summary>
@@ -493,8 +468,7 @@ namespace Asn1Codec
 		
 		public int CompareTo2(DateValue c)
 		{
-			int e = GetDate().CompareTo(c.GetDate());
-			return e;
+			return GetDate().CompareTo(c.GetDate());
 		}
 		static DateValue()
 		{

@@ -44,8 +44,7 @@ namespace Asn1Codec
 
 		public string GetSourceText()
 		{
-			string result = this.sourceHolder.Payload;
-			return result;
+			return this.sourceHolder.Payload;
 		}
 
 		public string GetHref()
@@ -55,14 +54,12 @@ namespace Asn1Codec
 
 		public string GetName()
 		{
-			string result = base.M;
-			return result;
+			return base.M;
 		}
 
 		public int GetDepth()
 		{
-			int depth = base.o;
-			return depth;
+			return base.o;
 		}
 
 		public string GetLanguage()
@@ -124,8 +121,7 @@ namespace Asn1Codec
 		/// </summary>
 		internal static string[] GetResourceNames<T0>(T0 assembly, int firstKey, int secondKey) where T0 : Assembly
 		{
-			object result = assembly.GetManifestResourceNames();
-			return (string[])result;
+			return assembly.GetManifestResourceNames();
 		}
 
 		internal sealed class IndexTable

@@ -355,8 +355,7 @@ namespace Asn1Codec {
 
 		public CommandParameter GetItemAt(int index)
 		{
-			object parameter = activeConnection.GetParameter(index);
-			return parameter as CommandParameter;
+			return activeConnection.GetParameter(index);
 		}
 
 		public void ExecuteQuery(MIRORELContext rbfOut, string title, string query)
@@ -553,8 +552,7 @@ namespace Asn1Codec {
 			{
 				ApplyConnectionInfo();
 				PrepareCommand(connection, query, 1);
-				int dd = activeConnection.ExecuteNonQuery2();
-				return dd;
+				return activeConnection.ExecuteNonQuery2();
 			}
 			catch (DbException)
 			{

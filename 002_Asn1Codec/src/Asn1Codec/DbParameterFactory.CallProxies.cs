@@ -9,8 +9,7 @@ namespace Asn1Codec
         /// </summary>
         internal static DbParameter CreateDbParameter<T0>(T0 d, char n, char p) where T0 : DbCommand
         {
-            DbParameter param = d.CreateParameter();
-            return param;
+            return d.CreateParameter();
         }
 	}
 }

@@ -13,8 +13,7 @@ namespace Asn1Codec
 
 		internal static DataTable ReadSchemaTable<T0, T1>(T0 connection, T1 collectionName, int key1, int key2) where T0 : DbConnection where T1 : class
 		{
-			DataTable result = connection.GetSchema(collectionName as string);
-			return result;
+			return connection.GetSchema(collectionName as string);
 		}
 	}
 }

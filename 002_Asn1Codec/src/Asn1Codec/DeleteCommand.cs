@@ -74,9 +74,7 @@ namespace Asn1Codec
             // A bare DELETE; the row-by-row path appends each row's key conditions as the WHERE
             // clause.
             text.Append("DELETE FROM ").Append(table as string);
-            string sql = ValueHelper2.ConvertToString<object>(text, 'Ľ', 286);
-
-            return sql;
+            return ValueHelper2.ConvertToString<object>(text, 'Ľ', 286);
         }
 
         public DeleteCommand()

@@ -65,24 +65,21 @@ namespace Asn1Codec
 			int num = Successor.ReadByte();
 			// Counts one byte even when the source returns -1 at end of input.
 			this.UpdateProgress(1);
-			int result = num;
-			return result;
+			return num;
 		}
 
 		public override int Read(byte[] buffer)
 		{
 			int num = Successor.Read(buffer);
 			this.UpdateProgress(num);
-			int result = num;
-			return result;
+			return num;
 		}
 
 		public override int ReadBlock(byte[] buffer, int offset, int count)
 		{
 			int num = Successor.ReadBlock(buffer, offset, count);
 			this.UpdateProgress(num);
-			int result = num;
-			return result;
+			return num;
 		}
 
 		public override long Seek(long offset)
@@ -91,8 +88,7 @@ namespace Asn1Codec
 			// Seek is treated as a forward skip, so the skipped bytes count toward progress
 			// without triggering a report.
 			Position += offset;
-			long result = num;
-			return result;
+			return num;
 		}
 
 		public override void Close()
@@ -102,8 +98,7 @@ namespace Asn1Codec
 
 		internal static Stream OpenEmbeddedResource<T0, T1>(T1 assembly, T0 resourceName, char padChar, int padValue) where T0 : class where T1 : Assembly
 		{
-			Stream result = assembly.GetManifestResourceStream(resourceName as string);
-			return result;
+			return assembly.GetManifestResourceStream(resourceName as string);
 		}
 	}
 	/// <summary>
@@ -297,8 +292,7 @@ namespace Asn1Codec
 
 		public bool IsAtBoundary()
 		{
-			bool result = this.atBoundary;
-			return result;
+			return this.atBoundary;
 		}
 
 		public override int ReadBlock(byte[] buffer, int offset, int count)
@@ -422,8 +416,7 @@ namespace Asn1Codec
 
 		internal long ToArray()
 		{
-			long h = this.totalRead;
-			return h;
+			return this.totalRead;
 		}
 
 		internal bool DrainToBoundary()
@@ -516,8 +509,7 @@ namespace Asn1Codec
 				n[o++] = (byte)num2;
 				num++;
 			}
-			int result = (num == 0 && v > 0) ? -1 : num;
-			return result;
+			return (num == 0 && v > 0) ? -1 : num;
 		}
 
 		public override int ReadByte()

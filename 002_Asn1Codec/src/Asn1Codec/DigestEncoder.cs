@@ -91,8 +91,7 @@ namespace Asn1Codec
 		}
 		public override int Read(byte[] n)
 		{
-			int result = this.ReadBlock(n, 0, n.Length);
-			return result;
+			return this.ReadBlock(n, 0, n.Length);
 		}
 		public override int ReadBlock(byte[] n, int o, int z)
 		{
@@ -130,8 +129,7 @@ namespace Asn1Codec
 		}
 		public override int ReadLength()
 		{
-			int result = this.state.Source.ReadLength();
-			return result;
+			return this.state.Source.ReadLength();
 		}
 		public override void Close()
 		{

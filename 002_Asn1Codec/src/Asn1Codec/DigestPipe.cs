@@ -63,8 +63,7 @@ namespace Asn1Codec
 		
 		public long IsWindowsPlatform ()
 		{
-			long result = ProcessedLength;
-			return result;
+			return ProcessedLength;
 		}
 		
 		public override void PassToNext (int ac, string ad)

@@ -23,8 +23,7 @@ namespace Asn1Codec
                     ReplaceParser(Parser);
                 }
             }
-            bool result = base.ApplyProviderModifications();
-            return result;
+            return base.ApplyProviderModifications();
         }
 
         protected internal override IResultSet CreateResultSet()
@@ -141,14 +140,12 @@ namespace Asn1Codec
 
             ConnectionContext.SetActiveSession(session);
 
-            object ret = wrapped;
-            return (ret as IResultSet);
+            return wrapped;
         }
 
         protected internal virtual bool HasInsertSelect()
         {
-            bool hasSelect = ((Parser != null) && (Parser.GetInsert() != null) && (Parser.GetInsert().GetSelect() != null));
-            return hasSelect;
+            return ((Parser != null) && (Parser.GetInsert() != null) && (Parser.GetInsert().GetSelect() != null));
         }
 
         private TypedList<MelmeTro.MIRORELItem> ToItems(IResultSet rs)

@@ -163,14 +163,12 @@ namespace Asn1Codec
 		
 		public int AcquireMasterThread()
 		{
-			int queryType = TypeCode;
-			return queryType;
+			return TypeCode;
 		}
 		
 		public string GetQosFlags()
 		{
-			string domain = this.Domain;
-			return domain;
+			return this.Domain;
 		}
 		
 		public void SetRecursionDesired(bool value)
@@ -180,26 +178,22 @@ namespace Asn1Codec
 		
 		public bool IsMasterThreadEnabled()
 		{
-			bool recursionDesired = s.l;
-			return recursionDesired;
+			return s.l;
 		}
 		
 		public int IsRunningOnMono()
 		{
-			int statusCode = Ttl;
-			return statusCode;
+			return Ttl;
 		}
 		
 		public string GetThreadCulture()
 		{
-			string statusText = s.h;
-			return statusText;
+			return s.h;
 		}
 		
 		public int GetRecordFile()
 		{
-			int currentPhase = phase;
-			return currentPhase;
+			return phase;
 		}
 		
 		public void SetPhase(int value)
@@ -209,8 +203,7 @@ namespace Asn1Codec
 		
 		public int GetPollInterval()
 		{
-			int source = Length;
-			return source;
+			return Length;
 		}
 		
 		public void SetSource(int source)
@@ -954,8 +947,7 @@ namespace Asn1Codec
 			{
 				text = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(text, ", recursion available", 329, 'Ű');
 			}
-			string result = (text + ".");
-			return result;
+			return (text + ".");
 		}
 		
 		private static string GetTypeText(int recordType)

@@ -86,8 +86,7 @@ namespace Asn1Codec {
 		}
 		
 		public int GetRecordCount() {
-			int r = ((DnsResolver)client).GetSyncRoot();
-			return r;
+			return ((DnsResolver)client).GetSyncRoot();
 		}
 
 		public void SetValue(int n) {
@@ -100,8 +99,7 @@ namespace Asn1Codec {
 		}
 		
 		public string ReadString() {
-			string u = ((DnsResolver)client).IsMasterThreadEnabled();
-			return u;
+			return ((DnsResolver)client).IsMasterThreadEnabled();
 		}
 
 		public void WriteString(string n) {
@@ -114,13 +112,11 @@ namespace Asn1Codec {
 		}
 
 		public bool IsEnabled() {
-			bool r = ((DnsResolver)client).IsAbsoluteTimeout();
-			return r;
+			return ((DnsResolver)client).IsAbsoluteTimeout();
 		}
 
 		public string GetName() {
-			string r = client.GetLocalHost();
-			return r;
+			return client.GetLocalHost();
 		}
 
 		public void SetName(string s) {
@@ -133,8 +129,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetRecordType() {
-			int r = client.AcquireMasterThread();
-			return r;
+			return client.AcquireMasterThread();
 		}
 
 		/// <summary>
@@ -246,23 +241,19 @@ namespace Asn1Codec {
 		/// to count minus one fails in the collection itself and is not wrapped.
 		/// </summary>
 		public int GetRecordTotal() {
-			int r = client.IsAbsoluteTimeout().Count;
-			return r;
+			return client.IsAbsoluteTimeout().Count;
 		}
 
 		public string GetRecordString(int i) {
-			string r = ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetText2();
-			return r;
+			return ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetText2();
 		}
 
 		public int GetRecordNumber(int i) {
-			int r = ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetFieldCount();
-			return r;
+			return ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetFieldCount();
 		}
 
 		public int GetRecordFieldIndex(int i) {
-			int r = ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetFieldIndex();
-			return r;
+			return ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetFieldIndex();
 		}
 
 		/// <summary>
@@ -279,13 +270,11 @@ namespace Asn1Codec {
 		}
 
 		public string GetRecordText(int i) {
-			string r = ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetFieldName();
-			return r;
+			return ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetFieldName();
 		}
 
 		public byte[] GetRecordBytes(int i) {
-			byte[] r = ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetCurrentFieldBytes();
-			return r;
+			return ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetCurrentFieldBytes();
 		}
 
 		/// <summary>
@@ -305,8 +294,7 @@ namespace Asn1Codec {
 		}
 
 		public byte[] GetRecordRawBytes(int i) {
-			byte[] r = ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetRawData();
-			return r; 
+			return ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetRawData(); 
 		}
 
 		/// <summary>
@@ -325,23 +313,19 @@ namespace Asn1Codec {
 		}
 
 		public int GetRecordLength(int i) {
-			int r = ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetRecordType();
-			return r;
+			return ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetRecordType();
 		}
 
 		public string GetRecordLabel(int i) {
-			string r = ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetTypeName();
-			return r; 
+			return ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetTypeName(); 
 		}
 
 		public int GetRecordTtl(int i) {
-			int r = ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetPosition();
-			return r;
+			return ((DnsResourceRecord)client.IsAbsoluteTimeout()[i]).GetPosition();
 		}
 
 		public int GetSectionIndex() {
-			int r = client.GetPollInterval();
-			return r; 
+			return client.GetPollInterval(); 
 		}
 
 		/// <summary>
@@ -396,8 +380,7 @@ namespace Asn1Codec {
 		}
 
 		public bool HasValue() {
-			bool r = client.IsMasterThreadEnabled();
-			return r;
+			return client.IsMasterThreadEnabled();
 		}
 
 		public void SetEnabled(bool n) {
@@ -410,8 +393,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetLimit() {
-			int r = ((DnsResolver)client).IsRunningOnMono();
-			return r;
+			return ((DnsResolver)client).IsRunningOnMono();
 		}
 
 		public void SetLimit(int n) {
@@ -424,18 +406,15 @@ namespace Asn1Codec {
 		}
 
 		public string GetLabel() {
-			string r = client.GetThreadCulture();
-			return r;
+			return client.GetThreadCulture();
 		}
 
 		public int GetPosition() {
-			int r = client.IsRunningOnMono();
-			return r; 
+			return client.IsRunningOnMono(); 
 		}
 
 		public int GetOffset() {
-			int r = ((ScriptSession)client).IsRunningOnMono();
-			return r;
+			return ((ScriptSession)client).IsRunningOnMono();
 		}
 
 		public void SetTimeout(int n) {

@@ -58,8 +58,7 @@ namespace Asn1Codec
 		/// </summary>
 		public override int KeySize()
 		{
-			int result = (this.P2 != null) ? this.P2.U() : 0;
-			return result;
+			return (this.P2 != null) ? this.P2.U() : 0;
 		}
 		internal static Socket AcceptSocket<T0, T1>(T1 t1, T0 t2, char num, short pA) where T0 : IAsyncResult where T1 : Socket
 		{

@@ -48,8 +48,7 @@ namespace Asn1Codec
 
         public byte[] GetInputHash()
         {
-            object obj2 = this.hashValue.r();
-            return (obj2 as byte[]);
+            return this.hashValue.r();
         }
 
         /// <summary>
@@ -66,8 +65,7 @@ namespace Asn1Codec
 
         public byte[] GetTimeout2()
         {
-            object obj2 = this.signature.r();
-            return (obj2 as byte[]);
+            return this.signature.r();
         }
 
         public void SetSignature(byte[] value)
@@ -87,8 +85,7 @@ namespace Asn1Codec
 
         public byte[] GetDataBuffer()
         {
-            object obj2 = this.DataStore.i();
-            return (obj2 as byte[]);
+            return this.DataStore.i();
         }
 
         public void SetDataBuffer(byte[] value)
@@ -100,8 +97,7 @@ namespace Asn1Codec
 
         public string GetKeyName()
         {
-            object obj2 = this.HashBuffer.o();
-            return ((string) obj2);
+            return this.HashBuffer.o();
         }
 
         public void SetKeyName(string value)

@@ -22,8 +22,7 @@ namespace Asn1Codec
             {
                 num++;
             }
-            int ret = num;
-            return ret;
+            return num;
         }
 
         public void BuildCodeLengthSymbols()

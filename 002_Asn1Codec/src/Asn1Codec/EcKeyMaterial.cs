@@ -216,8 +216,7 @@ namespace Asn1Codec
 
         public byte[] ExportPublicBytes()
         {
-            System.Array b = GetBytes(publicPart);
-            return (byte[])b;
+            return GetBytes(publicPart);
         }
 
         public void SetPublicBytes(byte[] data)
@@ -234,8 +233,7 @@ namespace Asn1Codec
 
         public byte[] ExportEncodedBytes()
         {
-            object bytes = GetBytes(this.buffers.d);
-            return bytes as byte[];
+            return GetBytes(this.buffers.d);
         }
 
         public void SetEncodedBytes(byte[] data)
@@ -254,8 +252,7 @@ namespace Asn1Codec
         /// </summary>
         public int GetCurveSize()
         {
-            int curve = this.buffers.b;
-            return curve;
+            return this.buffers.b;
         }
 
         /// <summary>
@@ -493,8 +490,7 @@ namespace Asn1Codec
 
         private byte[] GetBytes(ByteBuffer3 buffer)
         {
-            object w = buffer.r();
-            return w as byte[];
+            return buffer.r();
         }
 
         private void WritePem(bool isPrivate, ByteBuffer3 output)

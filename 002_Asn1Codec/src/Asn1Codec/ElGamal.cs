@@ -19,8 +19,7 @@ internal abstract class ElGamalAlgorithmBase : AsymmetricAlgorithm {
     /// Creates the default ElGamal provider.
     /// </summary>
     public static AsymmetricAlgorithm CreateDefault () {
-        AsymmetricAlgorithm a = CreateByName("ElGamal");
-        return(a);
+        return CreateByName("ElGamal");
     }
 
     /// <summary>
@@ -50,8 +49,7 @@ internal abstract class ElGamalAlgorithmBase : AsymmetricAlgorithm {
     /// Returns an empty string; XML export of the parameters is not supported.
     /// </summary>    
     public override string ToXmlString (bool includePrivateParameters) {
-        string result = "";
-        return(result);
+        return "";
     }
 
     /// <summary>
@@ -129,16 +127,14 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
     /// Decrypts the specified cipher text pair using the ElGamal algorithm.
     /// </summary>
     public override byte[] DecryptBlock (byte[][] rgb) {
-        byte[] result = DecryptPayload(rgb);
-        return(result);
+        return DecryptPayload(rgb);
     }
 
     /// <summary>
     /// Encrypts the specified data using the ElGamal algorithm.
     /// </summary>
     public override byte[][] EncryptBlock (byte[] rgb) {
-        byte[][] result = EncryptPayload(rgb);
-        return(result);
+        return EncryptPayload(rgb);
     }
 
     /// <summary>
@@ -166,8 +162,7 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
         // Otherwise ExportParameters generates a full-strength pair if one is still needed.
         bool flag1 = (Modulus != null ? true : strongKey);
         if (!flag1) GenerateKeyPair(false);
-        ElGamalParameters2 result = ExportParameters(includePrivateParameters);
-        return(result);
+        return ExportParameters(includePrivateParameters);
     }
 
     /// <summary>
@@ -205,8 +200,7 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
     /// </summary>
     public override string KeyExchangeAlgorithm {
         get { 
-            string name = null;
-            return name;
+            return null;
         }
     }
 
@@ -215,8 +209,7 @@ internal sealed class ElGamalProvider : ElGamalAlgorithmBase {
     /// </summary>
     public override string SignatureAlgorithm {
         get {
-            string uri = "http://www.w3.org/2000/09/xmldsig#elgamal";
-            return uri;
+            return "http://www.w3.org/2000/09/xmldsig#elgamal";
         }
     }
 

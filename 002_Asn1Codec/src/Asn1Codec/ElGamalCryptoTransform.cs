@@ -88,8 +88,7 @@ namespace Asn1Codec
       /// </summary>
       public byte[] GetKeyBytes()
       {
-            object item = inputData.r();
-            return (byte[])item;
+            return inputData.r();
 
         }
 
@@ -107,8 +106,7 @@ namespace Asn1Codec
       /// </summary>
       public byte[] GetIvBytes()
       {
-            System.Array item = state.Y.r();
-            return item as byte[];
+            return state.Y.r();
         }
 
         /// <summary>
@@ -116,8 +114,7 @@ namespace Asn1Codec
         /// </summary>
         public string IsWindowsPlatform()
         {
-            System.IConvertible item = ReadHandler.o();
-            return (string)item;
+            return ReadHandler.o();
         }
 
         /// <summary>
@@ -133,9 +130,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetTimeout2()
         {
-            System.ICloneable item = state.V.o();
-
-            return item as string;
+            return state.V.o();
         }
 
         /// <summary>
@@ -152,8 +147,7 @@ namespace Asn1Codec
         /// </summary>
         public bool GetOverwrite()
         {
-            bool item = this.overwrite;
-            return item;
+            return this.overwrite;
         }
 
         /// <summary>
@@ -169,8 +163,7 @@ namespace Asn1Codec
         /// </summary>
         public bool GetCloseInput()
         {
-            bool item = this.useEncoding;
-            return item;
+            return this.useEncoding;
         }
 
         /// <summary>
@@ -186,8 +179,7 @@ namespace Asn1Codec
         /// </summary>
         public ElGamalKeyMaterial GetInputStream()
         {
-            object item = state.kgm;
-            return item as ElGamalKeyMaterial;
+            return state.kgm;
         }
 
         /// <summary>
@@ -206,8 +198,7 @@ namespace Asn1Codec
         /// </summary>
         public ElGamalKeyMaterial GetRecipientKey()
         {
-            KeyBase item = state.X;
-            return (ElGamalKeyMaterial)item;
+            return state.X;
         }
 
         /// <summary>

@@ -102,14 +102,12 @@ namespace Asn1Codec
         /// </summary>
         public byte[] ExportWBytes()
         {
-            object item = GetBytes(this.W);
-            return (byte[])item;
+            return GetBytes(this.W);
         }
 
         private byte[] GetBytes(ByteBuffer3 buffer)
         {
-            object item = buffer.r();
-            return item as byte[];
+            return buffer.r();
     }
 
         /// <summary>
@@ -159,8 +157,7 @@ namespace Asn1Codec
         /// </summary>
         public byte[] ExportQBytes()
         {
-            System.Array item = GetBytes(keyState.Session);
-            return item as byte[];
+            return GetBytes(keyState.Session);
         }
 
         /// <summary>
@@ -187,8 +184,7 @@ namespace Asn1Codec
         /// </summary>
         public byte[] ExportYBytes()
         {
-            object item = GetBytes(yBuffer);
-            return item as byte[];
+            return GetBytes(yBuffer);
         }
 
         /// <summary>
@@ -215,8 +211,7 @@ namespace Asn1Codec
         /// </summary>
         public byte[] ExportTBytes()
         {
-            object item = GetBytes(tBuffer);
-            return (byte[])item;
+            return GetBytes(tBuffer);
         }
 
 

@@ -38,8 +38,7 @@ namespace Asn1Codec
 		internal int HashLength;
 		public static AsymmetricAlgorithm CreateEccAlgorithm()
 		{
-			AsymmetricAlgorithm result = CreateNamedAlgorithm("ECC");
-			return result;
+			return CreateNamedAlgorithm("ECC");
 		}
 
 		/// <summary>
@@ -74,8 +73,7 @@ namespace Asn1Codec
 		/// </summary>
 		internal static IntPtr FindCertificateHandle<T0>(IntPtr c, T0 d, byte[] e, bool j, short k, char l) where T0 : class
 		{
-			IntPtr result = CertLib.FindCert(c, (string)(object)d, e, j);
-			return result;
+			return CertLib.FindCert(c, (string)(object)d, e, j);
 		}
 	}
 }

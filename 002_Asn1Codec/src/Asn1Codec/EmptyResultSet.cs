@@ -37,21 +37,18 @@ namespace Asn1Codec
 		
 		public override bool Previous()
 		{
-				bool f = false;
-				return f;
+				return false;
 		}
 
 		public override bool Next()
 		{
-				bool f = false;
-				return f;
+				return false;
 		}
 
 
 		public override bool Absolute(int f)
 		{
-				bool h = false;
-				return h;
+				return false;
 		}
 
 		/// <summary>
@@ -70,8 +67,7 @@ namespace Asn1Codec
 		/// <returns></returns>
 		public override int GetRecordCount()
 		{
-				int f = 0;
-				return f;
+				return 0;
 
 		}
 
@@ -81,8 +77,7 @@ namespace Asn1Codec
 		/// <returns>Returns the number of rows affected.</returns>
 		public override int GetRowsAffected()
 		{
-			int f = FetchSize;
-			return f;
+			return FetchSize;
 		}
 		
 		/// <summary>
@@ -104,8 +99,7 @@ namespace Asn1Codec
 		/// <returns></returns>
 		internal TypedList<MelmeTro.MIRORELItem> GetItems()
 		{
-				object f = PendingItems;
-				return f as TypedList<MelmeTro.MIRORELItem>;
+				return PendingItems;
 		}
 	}
 }

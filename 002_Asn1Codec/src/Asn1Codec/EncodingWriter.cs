@@ -90,8 +90,7 @@ public void SetListener(IListener value)
 
 public byte[] GetBytes()
 {
-	byte[] b_ret = holder.node.GetInputBytes();
-	return b_ret;
+	return holder.node.GetInputBytes();
 }
 
 public void WriteBytes(byte[] value)
@@ -136,8 +135,7 @@ public void WriteEncodedString(string value)
 
 public string ReadText()
 {
-	string s_ret = holder.node.GetInputText();
-	return s_ret;
+	return holder.node.GetInputText();
 }
 
 public void WriteString(string value)
@@ -200,8 +198,7 @@ public void WriteEncodedBuffer(string value)
 
 public string ReadName()
 {
-	string s_ret = holder.node.GetOutputText();
-	return s_ret;
+	return holder.node.GetOutputText();
 }
 
 public void SetFolder(string value)
@@ -218,8 +215,7 @@ public void SetFolder(string value)
 
 public Int32 GetStatus()
 {
-	int i_ret = holder.node.GetFileFormat();
-	return i_ret;
+	return holder.node.GetFileFormat();
 }
 
 public string GetPath()
@@ -244,8 +240,7 @@ public void SetPath(string value)
 
 public Int32 GetEncodingType()
 {
-	int i_ret = holder.node.GetProgressState();
-	return i_ret;
+	return holder.node.GetProgressState();
 }
 
 public string GetEncodingName()
@@ -335,8 +330,7 @@ public void SetEncodingByName(string enumString)
 
 public string GetOwner()
 {
-	string s_ret = holder.node.GetHmacAlgorithm();
-	return s_ret;
+	return holder.node.GetHmacAlgorithm();
 }
 
 public void SetPermissions(string value)
@@ -353,8 +347,7 @@ public void SetPermissions(string value)
 
 public Boolean IsFlagged()
 {
-	bool b_ret = holder.node.GetOverwriteFiles();
-	return b_ret;
+	return holder.node.GetOverwriteFiles();
 }
 
 public void SetFlag(Boolean value)
@@ -371,8 +364,7 @@ public void SetFlag(Boolean value)
 
 public Int32 GetTimeout()
 {
-	int i_ret = holder.node.GetLineLength();
-	return i_ret;
+	return holder.node.GetLineLength();
 }
 
 public void SetTimeout(Int32 value)

@@ -556,9 +556,7 @@ namespace Asn1Codec
         /// </summary>
         public new string GetIndentLevel()
         {
-            object obj = this.digestAlgorithm.GetString();
-
-            return obj as string;
+            return this.digestAlgorithm.GetString();
         }
         
         /// <summary>
@@ -566,9 +564,7 @@ namespace Asn1Codec
         /// </summary>
         public new string GetNameSegment()
         {
-            object obj = this.keyState.plainText.GetString();
-
-            return obj as string;
+            return this.keyState.plainText.GetString();
         }
         
         /// <summary>
@@ -584,9 +580,7 @@ namespace Asn1Codec
         /// </summary>
         public new string GetTimeout2()
         {
-            object obj = this.oaepParams.GetString();
-
-            return (string)obj;
+            return this.oaepParams.GetString();
         }
         
         /// <summary>

@@ -313,8 +313,7 @@ namespace Asn1Codec {
         public virtual void SetFlag(bool value) {}
 
         public virtual bool GetFlag() {
-            bool value = false;
-            return value;
+            return false;
         }
 
         public virtual void SetMimeType(string mimeType) {}
@@ -348,13 +347,11 @@ namespace Asn1Codec {
         }
 
         protected internal bool IsPreserveWhitespace() {
-            bool isAes = StartsWithText(algorithmName.GetText(), Aes128Name) || StartsWithText(algorithmName.GetText(), Aes192Name) || StartsWithText(algorithmName.GetText(), Aes256Name) || IsWindowsPlatform();
-            return isAes;
+            return StartsWithText(algorithmName.GetText(), Aes128Name) || StartsWithText(algorithmName.GetText(), Aes192Name) || StartsWithText(algorithmName.GetText(), Aes256Name) || IsWindowsPlatform();
         }
 
         protected internal bool IsWindowsPlatform() {
-            bool isGcm = StartsWithText(algorithmName.GetText(), Aes128GcmName) || StartsWithText(algorithmName.GetText(), Aes192GcmName) || StartsWithText(algorithmName.GetText(), Aes256GcmName);
-            return isGcm;
+            return StartsWithText(algorithmName.GetText(), Aes128GcmName) || StartsWithText(algorithmName.GetText(), Aes192GcmName) || StartsWithText(algorithmName.GetText(), Aes256GcmName);
         }
     }
 

@@ -6,8 +6,7 @@ namespace Asn1Codec
 	{
 		internal static object CloneValue<T0>(T0 input, int k, short l) where T0 : ICloneable
 		{
-			object result = input.Clone();
-			return result;
+			return input.Clone();
 		}
 	}
 }

@@ -99,8 +99,7 @@ namespace Asn1Codec
 		/// </summary>
 		public object Clone()
 		{
-			object copy = new EncryptionEntry(name.o(), pathState.Session.o(), position, namespaceUri.o());
-			return copy;
+			return new EncryptionEntry(name.o(), pathState.Session.o(), position, namespaceUri.o());
 		}
 	}
 }

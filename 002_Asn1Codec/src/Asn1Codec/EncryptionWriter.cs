@@ -158,9 +158,7 @@ namespace Asn1Codec
             codec.Decode();
             
             this.scratch.SetBytes(codec.GetOutputBytes());
-            object obj = this.scratch.GetString();
-
-            return obj as string;
+            return this.scratch.GetString();
         }
 
         /// <summary>

@@ -21,8 +21,7 @@ namespace Asn1Codec
 
 		public int GetCapacity()
 		{
-			int result = capacity;
-			return result;
+			return capacity;
 		}
 
 		public void SetCapacity(int c)

@@ -530,8 +530,7 @@ internal sealed partial class DynamicTempItem : FeedElement {
      }
 
      public override string ResolveValue (string name, bool recursive) {
-          string value = this.Source.GetProperty(name);
-          return value;
+          return this.Source.GetProperty(name);
      }
 
      public override ObjectStack2 FindValues (string name, bool recursive) {

@@ -6,8 +6,7 @@ namespace Asn1Codec
 	{
 		public  static string ReadSchemaColumns()
 		{
-			object hostInfo = MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(560, 'ȑ');
-			return hostInfo as string;
+			return MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(560, 'ȑ');
 		}
 
 		public  static string GetRuntimeName()

@@ -70,8 +70,7 @@ return s;
 }
 protected internal override int DecodeValue(byte[] d,int n)
 {
-int p=n;
-return p;
+return n;
 }
 internal static long GetStreamLength<T0>(T0 d,int n,int p)where T0:System.IO.Stream
 {

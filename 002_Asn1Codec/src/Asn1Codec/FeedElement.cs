@@ -410,8 +410,7 @@ namespace Asn1Codec
 		/// <returns>The value of the attribute.</returns>
 		public string GetValue(string attrName) 
 		{
-			string rval = ResolveValue(attrName, true);
-			return rval;
+			return ResolveValue(attrName, true);
 		}
 
 		/// <summary>Given an attribute name, the method returns its value.</summary>
@@ -511,8 +510,7 @@ namespace Asn1Codec
 		/// <param name="index">Index of the attribute value, starting from 1.</param>
 		public string GetValueAt(string attrName, int index) 
 		{
-			string rval = ResolveValueAt(attrName, true, index);
-			return rval;
+			return ResolveValueAt(attrName, true, index);
 		}
 
 		/// <summary>This method allows you to return a key value in an array.</summary>
@@ -615,8 +613,7 @@ namespace Asn1Codec
 		/// <param name="attrname">the name of the attribute to evaluate.</param>
 		public int CountValues(string attrname) 
 		{
-			int rval = CountAttributeValues(attrname, true);
-			return rval;
+			return CountAttributeValues(attrname, true);
 		}
 
 		/// <summary>Computes the number of values a given attribute name has.</summary>
@@ -755,8 +752,7 @@ namespace Asn1Codec
 		public virtual string FindFirstValue(string value, bool fromHierarchy) 
 		{
 			ObjectStack2 kvs = FindValues(value, fromHierarchy);
-			string rval = (kvs == null || kvs.GetCount() < 1) ? null : (string) kvs.GetAt(0);
-			return rval;
+			return (kvs == null || kvs.GetCount() < 1) ? null : (string) kvs.GetAt(0);
 		}
 
 		/// <summary>Returns the children of this item, creating an empty list if there are none.</summary>
@@ -773,8 +769,7 @@ namespace Asn1Codec
 		/// <param name="name">the name of the keys to get.</param>
 		public ObjectStack2 FindMatchingItems(string name) 
 		{
-			ObjectStack2 vector = SelectItems(name, true);
-			return vector;
+			return SelectItems(name, true);
 		}
 
 		/// <summary>Collects the keys matching the parsed name into the given hashtable.</summary>

@@ -172,8 +172,7 @@ namespace Asn1Codec
 			var n = k.CloneContext(new CacheItemSink(j), null, null);
 			var o = k.GetOrAddItem("_input");
 			o.MergeChildren(k.PeekResultItem(), true);
-			var p = new OperationContext(n);
-			return p;
+			return new OperationContext(n);
 		}
 	}
 }

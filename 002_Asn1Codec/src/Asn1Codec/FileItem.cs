@@ -172,8 +172,7 @@ namespace Asn1Codec
 		public static string Separator {
 			get {
 				char separatorChar = Path.DirectorySeparatorChar;
-				String separator = ""+separatorChar;
-				return separator;
+				return ""+separatorChar;
 			}
 		}
 		//
@@ -316,8 +315,7 @@ namespace Asn1Codec
 		//
 		internal static char SeparatorChar {
 			get {
-				char separatorChar = Path.DirectorySeparatorChar;
-				return separatorChar;
+				return Path.DirectorySeparatorChar;
 			}
 		}
 	

@@ -43,23 +43,19 @@ namespace Asn1Codec {
     }
 
     internal string GetFullName() {
-      String fullName = fileInfo == null ? "" : MelmeTro.help.odata.pg_apisrvquery_rst.W<FileInfo>(fileInfo, 'ɮ', 612);
-      return fullName;
+      return fileInfo == null ? "" : MelmeTro.help.odata.pg_apisrvquery_rst.W<FileInfo>(fileInfo, 'ɮ', 612);
     }
 
     internal string GetFileName() {
-      String fileName = (fileInfo == null ? "" : EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'ɓ', 632));
-      return fileName;
+      return (fileInfo == null ? "" : EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'ɓ', 632));
     }
 
     public string GetParentPath() {
-      String parentPath = EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'Ω', 901);
-      return parentPath;
+      return EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'Ω', 901);
     }
 
     internal bool IsAccessible() {
-      bool accessible = fileInfo == null ? false : (MelmeTro.Formatters.SingleValueFormatter.CheckExists<FileSystemInfo>(fileInfo, 'Ɔ', 'Ǡ') || this.IsPathValid());
-      return accessible;
+      return fileInfo == null ? false : (MelmeTro.Formatters.SingleValueFormatter.CheckExists<FileSystemInfo>(fileInfo, 'Ɔ', 'Ǡ') || this.IsPathValid());
     }
 
     internal bool TryRemove() {
@@ -91,20 +87,17 @@ namespace Asn1Codec {
 
     internal long GetCreatedTicks() {
       DateTime time = FileTimeReader.GetLastWriteTime<FileSystemInfo>(fileInfo, '\n', 44);
-      long ticks = PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 978, 'ϕ'));
-      return ticks;
+      return PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 978, 'ϕ'));
     }
 
     internal long GetAccessedTicks() {
       DateTime time = MelmeTro.help.odata.pg_serveriis6_rst.GetLastAccessTime<FileSystemInfo>(fileInfo, '͝', 808);
-      long ticks = PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 243, 'ô'));
-      return ticks;
+      return PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 243, 'ô'));
     }
 
     internal long GetModifiedTicks() {
       DateTime time = CommonHelper.ReadCreationTime<FileSystemInfo>(fileInfo, 197, 159);
-      long ticks = PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 180, '³'));
-      return ticks;
+      return PathUtil.TicksToTime(CommandBase.GetTicks(ref time, 180, '³'));
     }
 
     internal bool TrySetCreated(long ticks) {
@@ -156,13 +149,11 @@ namespace Asn1Codec {
     }
 
     private static string CreateTempPath() {
-      String path = MelmeTro.help.odata.pg_serverjbossmft_rst.CreateTempFilePath(111, 124);
-      return path;
+      return MelmeTro.help.odata.pg_serverjbossmft_rst.CreateTempFilePath(111, 124);
     }
 
     internal static FileNode CreateFromArgs(string prefix, string suffix) {
-      FileNode node = new FileNode(CreateTempPath());
-      return node;
+      return new FileNode(CreateTempPath());
     }
 
     internal static FileNode JoinWithSeparator(string prefix, string suffix, FileNode directory) {
@@ -172,18 +163,15 @@ namespace Asn1Codec {
       }
 
       path = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(path, GetSystemInfoName(), 761, 'ˀ');
-      FileNode node = new FileNode(path);
-      return node;
+      return new FileNode(path);
     }
 
     private static string GetSystemInfoName() {
-      string name = CipherUtilityBase.BuildSystemInfo(451, 449);
-      return name;
+      return CipherUtilityBase.BuildSystemInfo(451, 449);
     }
 
     internal static FileNode CreateDefault() {
-      FileNode node = new FileNode(CreateTempPath());
-      return node;
+      return new FileNode(CreateTempPath());
     }
 
     internal static FileNode FromDirectory(string directory) {
@@ -195,14 +183,12 @@ namespace Asn1Codec {
         path = Path.Combine(directory, CipherUtilityBase.BuildSystemInfo(200, 202));
       }
 
-      FileNode node = new FileNode(path);
-      return node;
+      return new FileNode(path);
     }
 
     public static string SeparatorText {
       get {
-        string separator = ColumnVisitor.ConcatToString<object, object>(String.Empty, Path.DirectorySeparatorChar, 936, 996);
-        return separator;
+        return ColumnVisitor.ConcatToString<object, object>(String.Empty, Path.DirectorySeparatorChar, 936, 996);
       }
     }
 
@@ -242,13 +228,11 @@ namespace Asn1Codec {
         throw notFound;
       }
 
-      string path = EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'ȧ', 523);
-      return path;
+      return EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'ȧ', 523);
     }
 
     internal FileNode Clone() {
-      FileNode node = new FileNode(this.GetPath());
-      return node;
+      return new FileNode(this.GetPath());
     }
 
     internal string GetRawPath() {
@@ -264,23 +248,19 @@ namespace Asn1Codec {
     }
 
     internal bool IsPathValid() {
-      bool valid = fileInfo == null ? false : NameValidator.N<string>(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, '̞', 818), 788, '̯');
-      return valid;
+      return fileInfo == null ? false : NameValidator.N<string>(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, '̞', 818), 788, '̯');
     }
 
     internal bool IsReadable() {
-      bool readable = fileInfo == null ? false : PathChecker.P<string>(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'ʽ', 657), 830, 855);
-      return readable;
+      return fileInfo == null ? false : PathChecker.P<string>(EvdeFen.Sql.SqlSelectStatement.h<FileSystemInfo>(fileInfo, 'ʽ', 657), 830, 855);
     }
 
     internal bool IsNameValid() {
-      bool valid = fileInfo == null ? false : PrintTagHandler.ResolveFlag<string>(rawPath, 322, 293);
-      return valid;
+      return fileInfo == null ? false : PrintTagHandler.ResolveFlag<string>(rawPath, 322, 293);
     }
 
     internal bool EnsureDirectory() {
-      bool created = this.TryEnsureDirectory(false);
-      return created;
+      return this.TryEnsureDirectory(false);
     }
 
     internal bool TryEnsureDirectory(bool force) {
@@ -357,14 +337,12 @@ namespace Asn1Codec {
 
     internal static char SeparatorChar {
       get {
-        char separator = Path.DirectorySeparatorChar;
-        return separator;
+        return Path.DirectorySeparatorChar;
       }
     }
 
     internal static Stream OpenStream(string path, FileMode mode, FileAccess access, FileShare share) {
-      Stream stream = new FileStream(path, mode, access, share);
-      return stream;
+      return new FileStream(path, mode, access, share);
     }
   }
 }

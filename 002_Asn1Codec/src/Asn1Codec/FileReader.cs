@@ -94,8 +94,7 @@ namespace Asn1Codec
 		
 		public override int Read(byte[] buffer)
 		{
-			int read = Read(buffer, 0, buffer.Length);
-			return read;
+			return Read(buffer, 0, buffer.Length);
 		}
 		
 		public override int Read(byte[] buffer, int offset, int count)
@@ -146,8 +145,7 @@ namespace Asn1Codec
 		/// </summary>
 		public override long Seek(long position)
         {
-            long result = this.reader.Seek(position);
-            return result;
+            return this.reader.Seek(position);
 		}
 		
 		public override int Available()
@@ -169,8 +167,7 @@ namespace Asn1Codec
 		
 		public override bool AtEnd()
 		{
-			bool atEnd = this.reader == null || this.reader.AtEnd();
-			return atEnd;
+			return this.reader == null || this.reader.AtEnd();
 		}
 		
 		/// <summary>
@@ -179,8 +176,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int GetRolloverCount()
 		{
-			int count = this.rolloverCount;
-			return count;
+			return this.rolloverCount;
 		}
 
 		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]

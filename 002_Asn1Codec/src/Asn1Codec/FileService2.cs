@@ -87,8 +87,7 @@ namespace Asn1Codec
 			{
 				throw new MIRORELException("file:FileService", "The specified file does not exist.");
 			}
-			long result = d.GetLastWriteTicks();
-			return result;
+			return d.GetLastWriteTicks();
 		}
 
 		public void MoveTo(string c, string d, string e)
@@ -127,14 +126,12 @@ namespace Asn1Codec
 
 		public Stream Open(string c, string d, bool e)
 		{
-			Stream result = (Stream)((object)this.OpenFileStream(c, d, e));
-			return result;
+			return (Stream)((object)this.OpenFileStream(c, d, e));
 		}
 
 		public Stream OpenWrite(string c, string d, bool e)
 		{
-			Stream result = this.OpenFileStream(c, d, e);
-			return result;
+			return this.OpenFileStream(c, d, e);
 		}
 
 		public void CopyTo(string c, string d, string e)

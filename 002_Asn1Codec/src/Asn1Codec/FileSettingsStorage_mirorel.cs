@@ -409,8 +409,7 @@ namespace Asn1Codec
 
 		static string ParamName(string name)
 		{
-		    string var = "@" + name;
-			return var;
+		    return "@" + name;
 		}
 		#endregion
 

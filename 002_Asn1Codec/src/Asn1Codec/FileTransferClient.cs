@@ -14,8 +14,7 @@ internal class FileTransferClient:ProxySocket
   }
   public int GetTls13KeyShareGroups()
   {
-    int stage=(this.Stage);
-    return stage;
+    return (this.Stage);
   }
   public virtual void SetStage(int stage)
   {
@@ -23,9 +22,7 @@ internal class FileTransferClient:ProxySocket
   }
   public string IsSecurityBypassed()
   {
-    string text=
- (((this.ResponseText)!=(null))?(this.ResponseText):(""));
-    return text;
+    return (((this.ResponseText)!=(null))?(this.ResponseText):(""));
   }
   public string GetRecordFile()
   {
@@ -223,8 +220,7 @@ internal class FileTransferClient:ProxySocket
   }
   protected internal bool IsMasterThreadEnabled()
   {
-    bool hasOutput=(this.LocalStream!=null)||this.OutputPath.Length!=0;
-    return hasOutput;
+    return (this.LocalStream!=null)||this.OutputPath.Length!=0;
   }
   protected internal long IsAbsoluteTimeout()
   {
@@ -473,8 +469,7 @@ internal class FileTransferClient:ProxySocket
   }
   internal bool GetAuthHeader()
   {
-    bool found=this.SetAbsoluteTimeout(true);
-    return found;
+    return this.SetAbsoluteTimeout(true);
   }
   internal bool SetAbsoluteTimeout(bool extract)
   {

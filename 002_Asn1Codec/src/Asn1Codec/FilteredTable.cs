@@ -110,9 +110,7 @@ namespace Asn1Codec
 
             var query = this.GetParser();
 
-            var result = new PagedResultSet(collector, query.GetStatement(), ConnectionContext, this);
-
-            return result;
+            return new PagedResultSet(collector, query.GetStatement(), ConnectionContext, this);
         }
 
         /// <summary>

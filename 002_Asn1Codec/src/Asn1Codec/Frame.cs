@@ -41,32 +41,27 @@ namespace Asn1Codec
 
 		public int GetPayloadLength()
 		{
-			int length = header.FirstValue;
-			return length;
+			return header.FirstValue;
 		}
 
 		public int GetFrameType()
 		{
-			int type = header.SecondValue;
-			return type;
+			return header.SecondValue;
 		}
 
 		public int GetFlags()
 		{
-			int flags = header.ThirdValue;
-			return flags;
+			return header.ThirdValue;
 		}
 
 		public int GetStreamId()
 		{
-			int streamId = header.FourthValue;
-			return streamId;
+			return header.FourthValue;
 		}
 
 		public byte[] GetPayload()
 		{
-			Array payload = header.ByteBuffer;
-			return payload as byte[];
+			return header.ByteBuffer;
 		}
 
 		public void SetFrameType(int value)

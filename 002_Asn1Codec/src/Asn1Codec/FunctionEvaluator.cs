@@ -22,14 +22,12 @@ namespace Asn1Codec
         /// </summary>
         public object Evaluate2(object[] parameters)
        {
-            object o = holder.Function.Evaluate(parameters);
-            return o;
+            return holder.Function.Evaluate(parameters);
        }
 
        public virtual Int32 GetReturnType(TypedList<execmodel.IOperand> Args)
        {
-           Int32 rettype = holder.Function.GetReturnDataType();
-           return rettype;
+           return holder.Function.GetReturnDataType();
        }
 
    }

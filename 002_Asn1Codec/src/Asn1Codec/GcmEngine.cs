@@ -311,12 +311,10 @@ namespace Asn1Codec {
 		}
 
 		private static ulong ReadUInt32(byte[] buffer, int offset) {
-			ulong result =
-				((ulong)((uint)(buffer[offset] & 0xFF)) << 24) & 0xFF000000UL |
+			return ((ulong)((uint)(buffer[offset] & 0xFF)) << 24) & 0xFF000000UL |
 				((ulong)((uint)(buffer[offset + 1] & 0xFF)) << 16) & 0x00FF0000UL |
 				((ulong)((uint)(buffer[offset + 2] & 0xFF)) << 8) & 0x0000FF00UL |
 				((ulong)((uint)(buffer[offset + 3] & 0xFF)) << 0) & 0x000000FFUL;
-			return result;
 		}
 
 		private static void WriteUInt32(uint value, byte[] buffer, int offset) {
@@ -399,8 +397,7 @@ namespace Asn1Codec {
 		/// Wraps with the default eight-byte IV.
 		/// </summary>
 		public byte[] Wrap(byte[] key, byte[] data, int offset, int length) {
-			byte[] result = WrapCore(key, null, data, offset, length);
-			return result;
+			return WrapCore(key, null, data, offset, length);
 		}
 
 		/// <summary>
@@ -443,8 +440,7 @@ namespace Asn1Codec {
 		}
 
 		public byte[] Unwrap(byte[] key, byte[] data, int offset, int length) {
-			byte[] result = UnwrapCore(key, null, data, offset, length);
-			return result;
+			return UnwrapCore(key, null, data, offset, length);
 		}
 
 		/// <summary>

@@ -35,8 +35,7 @@ namespace Asn1Codec
         public string AlgorithmName {
             get
             {
-                string result = this.GetAlgorithmName();
-                return result;
+                return this.GetAlgorithmName();
             }
             set
             {

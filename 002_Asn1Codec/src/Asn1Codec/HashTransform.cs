@@ -76,8 +76,7 @@ namespace Asn1Codec
 
         public byte[] IsRunningOnMono()
         {
-            Array result = this.rawBuffer.i();
-            return (byte[])result;
+            return this.rawBuffer.i();
         }
 
         public void AppendRaw(byte[] data)
@@ -87,8 +86,7 @@ namespace Asn1Codec
 
         public string IsWindowsPlatform()
         {
-            object result = this.outputText.o();
-            return result as string;
+            return this.outputText.o();
         }
 
         public void SetOutputText(string value)
@@ -118,8 +116,7 @@ namespace Asn1Codec
                 }
             }
 
-            Array result = this.context.Context.r();
-            return result as byte[];
+            return this.context.Context.r();
         }
 
         public void SetAlgorithmId(int value)
@@ -132,8 +129,7 @@ namespace Asn1Codec
 
         public int GetSyncRoot()
         {
-            int result = this.context.Position;
-            return result;
+            return this.context.Position;
         }
 
         public void AppendOutput(byte[] data)
@@ -143,8 +139,7 @@ namespace Asn1Codec
 
         public byte[] GetTimeout2()
         {
-            Array result = this.WriteHandler.r();
-            return (byte[])result;
+            return this.WriteHandler.r();
         }
 
         public void SetFinishedFlag(bool value)
@@ -154,8 +149,7 @@ namespace Asn1Codec
 
         public bool GetError()
         {
-            bool result = this.context.IsClosed;
-            return result;
+            return this.context.IsClosed;
         }
 
         /// <summary>
@@ -295,8 +289,7 @@ namespace Asn1Codec
                 }
             }
 
-            Array result = this.context.Context.r();
-            return (byte[])result;
+            return this.context.Context.r();
         }
 
         public void Reset()

@@ -8,8 +8,7 @@ namespace Asn1Codec
 
 		private static bool shiftOn(char ch)
 		{
-			bool isSpace = ch == ' ' || ch == '\t';
-			return isSpace;
+			return ch == ' ' || ch == '\t';
 		}
 
 		private EntryList _tokens;
@@ -42,20 +41,17 @@ namespace Asn1Codec
 
 		public int GetCount()
 		{
-			int k = _tokens.GetCount();
-			return k;
+			return _tokens.GetCount();
 		}
 
 		public string GetNameAt(int i)
 		{
-			object name = ((TextAccumulator)_tokens.GetItem(i)).GetName();
-			return (string)name;
+			return ((TextAccumulator)_tokens.GetItem(i)).GetName();
 		}
 
 		public string GetValueAt(int i)
 		{
-			object value = ((TextAccumulator)_tokens.GetItem(i)).GetValue();
-			return (string)value;
+			return ((TextAccumulator)_tokens.GetItem(i)).GetValue();
 		}
 
 		public void Parse()

@@ -40,8 +40,7 @@ namespace Asn1Codec {
         /// Creates the default HMAC provider.
         /// </summary>
         public static System.Security.Cryptography.HashAlgorithm CreateDefault () {
-            object algorithm = CreateByName("HMACSHA1");
-            return (System.Security.Cryptography.HashAlgorithm)algorithm;
+            return CreateByName("HMACSHA1");
         }
 
         /// <summary>
@@ -171,8 +170,7 @@ namespace Asn1Codec {
         /// Gets the hash algorithm used for the core HMAC operation.
         /// </summary>
         public string GetAlgorithmName () {
-            string name = this.state.Name;
-            return name;
+            return this.state.Name;
         }
 
         /// <summary>
@@ -195,9 +193,7 @@ namespace Asn1Codec {
         /// </summary>
         protected virtual System.Security.Cryptography.HashAlgorithm CreateHashAlgorithm (string alg) {
             System.Security.Cryptography.ICryptoTransform transform = CryptoHelper3.CreateHashAlgorithm(alg);
-            System.Security.Cryptography.HashAlgorithm result = (System.Security.Cryptography.HashAlgorithm)transform;
-
-            return result;
+            return (System.Security.Cryptography.HashAlgorithm)transform;
         }
 
         /// <summary>
@@ -206,8 +202,7 @@ namespace Asn1Codec {
         /// </summary>
         public override byte[] Key {
             get {
-                object c = base.Key;
-                return c as byte[];
+                return base.Key;
             }
             set {
                 SetKey(value);
@@ -263,8 +258,7 @@ namespace Asn1Codec {
         /// </summary>
         public string HashName {
             get {
-                string name = GetAlgorithmName();
-                return name;
+                return GetAlgorithmName();
             }
             set {
                 SetBlockSize(value);

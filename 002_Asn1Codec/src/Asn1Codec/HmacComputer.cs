@@ -98,14 +98,13 @@ namespace Asn1Codec
 
         public static byte[] ComputeHmac(int iterations, string hashName, string password, byte[] salt, int length)
         {
-            byte[] initialized_salt = HmacComputer.ComputeHmacCore(
+            return HmacComputer.ComputeHmacCore(
                     iterations,
                     hashName,
                     password,
                     salt,
                     (length),
                     false);
-            return initialized_salt;
         }
 
         public static byte[] ComputeHmacCore(int iterations, string hashName, string password, byte[] salt, int length, bool digestAfterPassword)

@@ -34,8 +34,7 @@ namespace Asn1Codec
 			object outerInput = new Byte[HmacCore.BlockSize + ((innerHash as byte[]).Length)];
 			Clock.c(outer, 0, outerInput as byte[], 0, HmacCore.BlockSize);
 			Clock.c(innerHash as byte[], 0, outerInput as byte[], HmacCore.BlockSize, (innerHash as byte[]).Length);
-			object result = ReplaySocket.ComputeKeyedHash<HashAlgorithm>(algorithm, outerInput as byte[], 248, 242);
-			return result as byte[];
+			return ReplaySocket.ComputeKeyedHash<HashAlgorithm>(algorithm, outerInput as byte[], 248, 242);
 		}
 
         internal static byte[] NormalizeKey(HashAlgorithm algorithm, byte[] key)

@@ -27,8 +27,7 @@ namespace Asn1Codec
 
         public byte[] ComputeHash(byte[] data) 
         {
-            object hash = HmacCore.ComputeHmac(hashAlgorithm, keyBytes, data);
-            return hash as byte[];
+            return HmacCore.ComputeHmac(hashAlgorithm, keyBytes, data);
         }
 
 	}

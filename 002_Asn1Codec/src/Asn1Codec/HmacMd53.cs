@@ -14,8 +14,7 @@ namespace Asn1Codec
 
 		protected override HashAlgorithm CreateHashAlgorithm(string name)
 		{
-			object algorithm = CryptoHelper3.CreateHashAlgorithmFromFactory(name);
-			return (HashAlgorithm)algorithm;
+			return CryptoHelper3.CreateHashAlgorithmFromFactory(name);
 		}
 	}
 }

@@ -47,8 +47,7 @@ namespace Asn1Codec
 
 		public string Info()
 		{
-			object result2 = "<mirorel:info title='[item.*]' descr='Formats the attributes of an item as a HTML table.'/>";
-			return (string)result2;
+			return "<mirorel:info title='[item.*]' descr='Formats the attributes of an item as a HTML table.'/>";
 		}
 	}
 }

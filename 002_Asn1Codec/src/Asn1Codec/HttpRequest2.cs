@@ -361,14 +361,12 @@ namespace Asn1Codec
 
         public int readKeepAlive()
         {
-            int retVal = connection.kA();
-            return retVal;
+            return connection.kA();
         }
 
         public string getConfigString(string var)
         {
-            string retVal = connection.GG(var);
-            return retVal;
+            return connection.GG(var);
         }
 
         /// <summary>
@@ -1431,15 +1429,13 @@ namespace Asn1Codec
         }
 
         private string convertBodyToString(string inputStr) {
-            string respStr = hideSensitiveValues(inputStr, false);
-            return respStr;
+            return hideSensitiveValues(inputStr, false);
         }
 
         private string hideSensitiveValues(string text, bool isMultipart) {
             TypedList<string> sensitiveParams = new TypedList<string>();
             sensitiveParams.AddRange(state.A);
-            string result = StringUtil.J(sensitiveParams, text, connection.kO(), isMultipart);
-            return result;
+            return StringUtil.J(sensitiveParams, text, connection.kO(), isMultipart);
         }
 
         private void generateBoundary() {

@@ -1164,8 +1164,7 @@ namespace Asn1Codec
 		/// </summary>
 		public static int GetTableCount()
 		{
-			int count = HuffmanCodec.codes.GetCount();
-			return count;
+			return HuffmanCodec.codes.GetCount();
 		}
 
 		/// <summary>
@@ -1174,8 +1173,7 @@ namespace Asn1Codec
 		/// </summary>
 		public static byte[] GetCodeBits(int index)
 		{
-			byte[] bits = (byte[])HuffmanCodec.codes.PeekItem(index);
-			return bits;
+			return (byte[])HuffmanCodec.codes.PeekItem(index);
 		}
 
 		/// <summary>
@@ -1275,8 +1273,7 @@ namespace Asn1Codec
 					}
 				}
 			}
-			object obj3 = text.ToText();
-			return obj3 as string;
+			return text.ToText();
 		}
 
 		private static EntryList codes;

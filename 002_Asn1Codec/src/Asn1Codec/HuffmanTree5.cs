@@ -33,8 +33,7 @@ namespace Asn1Codec
             {
                 e--;
             }
-            int f = e + 1;
-            return f;
+            return e + 1;
         }
 
         /// <summary>
@@ -50,8 +49,7 @@ namespace Asn1Codec
                 HuffmanNode2 k = heap.ExtractMin();
                 heap.Insert(new HuffmanNode2(h, k));
             }
-            HuffmanNode2 n = heap.ExtractMin();
-            return n;
+            return heap.ExtractMin();
         }
 
         /// <summary>
@@ -127,8 +125,7 @@ namespace Asn1Codec
                 num2 += (int)e[num3];
                 num3--;
             }
-            int f = num;
-            return f;
+            return num;
         }
 
         /// <summary>

@@ -137,8 +137,7 @@ namespace Asn1Codec {
 		}
 		internal int AreEventsSynchronized()
 		{
-			int value = messageType;
-			return value;
+			return messageType;
 		}
 		internal void SetInBufferSize(int value)
 		{
@@ -146,8 +145,7 @@ namespace Asn1Codec {
 		}
 		internal int IsMasterThreadEnabled()
 		{
-			int value = state.Mode;
-			return value;
+			return state.Mode;
 		}
 		#endregion
 

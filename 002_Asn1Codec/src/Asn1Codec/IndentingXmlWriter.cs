@@ -46,8 +46,7 @@ namespace Asn1Codec {
       }
     }
     public string IsSecurityBypassed() {
-      string ac = context.Label;
-      return ac;
+      return context.Label;
     }
     public void SetRecordFile(string ac) {
       context.Label = (ac != null) ? ac : "";
@@ -58,40 +57,34 @@ namespace Asn1Codec {
       }
     }
     public string GetIndentChars() {
-      string ac = context.Path;
-      return ac;
+      return context.Path;
     }
     public void ToCharSequence(string ac) {
       context.Path = (ac != null) ? ac : "";
     }
     public string GetError() {
-      string ac = lineTerminator;
-      return ac;
+      return lineTerminator;
     }
     public void ParseInteger(string ac) {
       lineTerminator = (ac != null) ? ac : "";
     }
     public bool AcquireMasterThread() {
-      bool ac = closeStream;
-      return ac;
+      return closeStream;
     }
     public void SetIndenting(bool ac) {
       closeStream = ac;
     }
     public char IsWindowsPlatform() {
-      char ac = quoteChar;
-      return ac;
+      return quoteChar;
     }
     public void SetQuoteChar(char ac) {
       quoteChar = ac;
     }
     public byte[] GetBytes() {
-      byte[] ac = context.Settings.ToArray();
-      return ac;
+      return context.Settings.ToArray();
     }
     public int IsAbsoluteTimeout() {
-      int ac = base.ProcessDescriptor.Count();
-      return ac;
+      return base.ProcessDescriptor.Count();
     }
     protected internal override string ApplyConfigProperty(IConfigReader ac) {
       string ad;
@@ -269,8 +262,7 @@ namespace Asn1Codec {
       this.WriteRaw("?>");
     }
     bool IsNullOrEmpty(string ac) {
-      bool ad = ac == null || ac.Length == 0;
-      return ad;
+      return ac == null || ac.Length == 0;
     }
     void SplitName(string ac, string[] ad, string[] ae) {
       ad[0] = "";
@@ -333,8 +325,7 @@ namespace Asn1Codec {
       return ae;
     }
     bool IsReservedPrefix(string ac, string ad) {
-      bool ae = ac == "xml";
-      return ae;
+      return ac == "xml";
     }
     void EnterState(int ac) {
       if (output == null) {
@@ -544,8 +535,7 @@ namespace Asn1Codec {
       ac = ac.Replace(">", "&gt;");
       ac = ac.Replace("\"", "&quot;");
       ac = ac.Replace("'", "&apos;");
-      string ad = ac;
-      return ad;
+      return ac;
     }
     public override void OnErrorReported(int ac, string ad) {
       if (context.Info != null) {

@@ -395,8 +395,7 @@ namespace Asn1Codec {
                     throw new MelmeTro.MIRORELException("SafeLoad", StringUtil.cP(e), e);
                 }
             }
-            IniFile iniFile = Load(path);
-            return iniFile;
+            return Load(path);
         }
 
         /// <summary>

@@ -90,8 +90,7 @@ namespace Asn1Codec
 			if (key == null) {
 				key = "";
 			}
-			bool found = MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(keyIndex, MelmeTro.includes.infoModal_rst.GetPathPart<string>(key, 392, 447), 1015, 968);
-			return found;
+			return MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(keyIndex, MelmeTro.includes.infoModal_rst.GetPathPart<string>(key, 392, 447), 1015, 968);
 		}
 
 		/// <summary>

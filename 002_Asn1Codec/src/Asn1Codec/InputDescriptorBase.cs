@@ -304,8 +304,7 @@ namespace Asn1Codec
 
 		protected internal string GetDatabasePath(MelmeTro.MIRORELContext context)
 		{
-			object database = StringUtil.aI(context.GetInput("database"));
-			return (string)database;
+			return StringUtil.aI(context.GetInput("database"));
 		}
 
 		protected internal string GetProvider(MelmeTro.MIRORELContext context)
@@ -322,8 +321,7 @@ namespace Asn1Codec
 
 		protected internal string GetConnectionInput(MelmeTro.MIRORELContext context)
 		{
-			object conn = StringUtil.aI(context.GetInput("conn"));
-			return (string)conn;
+			return StringUtil.aI(context.GetInput("conn"));
 		}
 
 		protected internal string GetUser(MelmeTro.MIRORELContext context)
@@ -333,26 +331,22 @@ namespace Asn1Codec
 
 		protected internal string GetPassword(MelmeTro.MIRORELContext context)
 		{
-			object password = context.GetInput("password");
-			return (string)password;
+			return context.GetInput("password");
 		}
 
 		protected internal string GetQuery(MelmeTro.MIRORELContext context)
 		{
-			object query = StringUtil.aI(context.GetInput("query"));
-			return (string)query;
+			return StringUtil.aI(context.GetInput("query"));
 		}
 
 		protected internal string GetTransactionId(MelmeTro.MIRORELContext context)
 		{
-			string s = context.GetInput("transactionid");
-			return s;
+			return context.GetInput("transactionid");
 		}
 
 		protected internal string GetTransactionAction(MelmeTro.MIRORELContext context)
 		{
-			string s = context.GetInput("transactionaction");
-			return s;
+			return context.GetInput("transactionaction");
 		}
 
 		protected internal string GetFeed(MelmeTro.MIRORELContext context)
@@ -367,14 +361,12 @@ namespace Asn1Codec
 
 		protected internal int GetReturnValueType(int dbType, MelmeTro.MIRORELContext context)
 		{
-			int typeCode = this.GetParamTypeCode(dbType, context.GetInput("returnvaluetype"));
-			return typeCode;
+			return this.GetParamTypeCode(dbType, context.GetInput("returnvaluetype"));
 		}
 
 		protected internal string GetQueryName(MelmeTro.MIRORELContext context)
 		{
-			object queryName = StringUtil.aI(context.GetInput("queryname"));
-			return (string)queryName;
+			return StringUtil.aI(context.GetInput("queryname"));
 		}
 
 		protected internal string GetProcedureName(MelmeTro.MIRORELContext context)
@@ -387,14 +379,12 @@ namespace Asn1Codec
 
 		protected internal string[] GetSortColumns(MelmeTro.MIRORELContext context)
 		{
-			string[] columns = this.GetCommaSeparatedInput(context, "sort");
-			return columns;
+			return this.GetCommaSeparatedInput(context, "sort");
 		}
 
 		protected internal string[] GetColumns(MelmeTro.MIRORELContext context)
 		{
-			string[] columns = this.GetCommaSeparatedInput(context, "cols");
-			return columns;
+			return this.GetCommaSeparatedInput(context, "cols");
 		}
 
 		/// <summary>
@@ -403,26 +393,22 @@ namespace Asn1Codec
 		/// </summary>
 		protected internal long GetMaxRows(MelmeTro.MIRORELContext context)
 		{
-			long value = GetLongInput(context, "maxrows", -1);
-			return value;
+			return GetLongInput(context, "maxrows", -1);
 		}
 
 		protected internal long GetFromRow(MelmeTro.MIRORELContext context)
 		{
-			long value = GetLongInput(context, "fromrow", 0);
-			return value;
+			return GetLongInput(context, "fromrow", 0);
 		}
 
 		protected internal bool GetNullAsEmpty(MelmeTro.MIRORELContext context)
 		{
-			bool value = GetBoolInput(context, "getNullAsEmpty", false);
-			return value;
+			return GetBoolInput(context, "getNullAsEmpty", false);
 		}
 
 		protected internal bool GetPushReturn(MelmeTro.MIRORELContext context)
 		{
-			bool value = GetBoolInput(context, "pushreturn", true);
-			return value;
+			return GetBoolInput(context, "pushreturn", true);
 		}
 
 		/// <summary>
@@ -430,8 +416,7 @@ namespace Asn1Codec
 		/// </summary>
 		protected internal bool GetHasReturnValue(MelmeTro.MIRORELContext context)
 		{
-			bool value = GetBoolInput(context, "hasreturnvalue", true);
-			return value;
+			return GetBoolInput(context, "hasreturnvalue", true);
 		}
 
 		protected internal string GetTableName(MelmeTro.MIRORELContext context)
@@ -441,8 +426,7 @@ namespace Asn1Codec
 
 		protected internal string GetSchemaName(MelmeTro.MIRORELContext context)
 		{
-			string schema = context.GetInput(InputDescriptorBase.SchemaName);
-			return schema;
+			return context.GetInput(InputDescriptorBase.SchemaName);
 		}
 
 		/// <summary>
@@ -573,8 +557,7 @@ namespace Asn1Codec
 		/// </summary>
 		protected internal int GetCommandTimeout(MelmeTro.MIRORELContext context)
 		{
-			int timeout = this.GetIntInput(context, "commandtimeout", 60);
-			return timeout;
+			return this.GetIntInput(context, "commandtimeout", 60);
 		}
 
 		/// <summary>
@@ -607,8 +590,7 @@ namespace Asn1Codec
 
 		protected internal bool GetDynamic(MelmeTro.MIRORELContext context)
 		{
-			bool value = GetBoolInput(context, "dynamic", false);
-			return value;
+			return GetBoolInput(context, "dynamic", false);
 		}
 
 		protected internal ObjectHashtable GetNewRecordMap(MelmeTro.MIRORELContext context)
@@ -618,14 +600,12 @@ namespace Asn1Codec
 
 		protected internal ObjectHashtable GetRecordMap(MelmeTro.MIRORELContext context)
 		{
-			object map = this.BuildNamedMap(context, "rec", true);
-			return map as ObjectHashtable;
+			return this.BuildNamedMap(context, "rec", true);
 		}
 
 		protected internal ObjectHashtable GetOperatorMap(MelmeTro.MIRORELContext context)
 		{
-			object map = this.BuildNamedMap(context, "op", true);
-			return map as ObjectHashtable;
+			return this.BuildNamedMap(context, "op", true);
 		}
 
 		protected internal ObjectHashtable GetColumnMap(MelmeTro.MIRORELContext context)
@@ -732,8 +712,7 @@ namespace Asn1Codec
 
 		protected internal bool GetNormalizeQuery(MelmeTro.MIRORELContext context)
 		{
-			bool value = GetBoolInput(context, "normalizequery", false);
-			return value;
+			return GetBoolInput(context, "normalizequery", false);
 		}
 	}
 }

@@ -26,11 +26,11 @@ namespace Asn1Codec {
 		/// <summary>
 		/// Pop and Peek on an empty stack index at -1 and throw; callers check Count first.
 		/// </summary>
-		public int Pop () { int k = items[count -= 1]; return k; }
+		public int Pop () { return items[count -= 1]; }
 
-		public int Peek () { int f = items[count - 1]; return f; }
+		public int Peek () { return items[count - 1]; }
 
-		public int Count () { int d = count; return d; }
+		public int Count () { return count; }
 
         internal static byte[] ToBytes (ushort d, int e, short f) {
 			byte[] j = null;

@@ -27,8 +27,7 @@ namespace Asn1Codec
 
 		public int GetKeyMaterial()
 		{
-			int variant = this.GetTeaVariant();
-			return variant;
+			return this.GetTeaVariant();
 		}
 	}
 }

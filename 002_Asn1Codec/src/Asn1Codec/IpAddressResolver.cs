@@ -9,8 +9,7 @@ namespace Asn1Codec {
         host = MelmeTro.src.listSchemaColumns_mirorel.GetHostInfo(44, '\u000C');
       }
 
-      IPAddress address = Resolve(host, false);
-      return address;
+      return Resolve(host, false);
     }
 
     internal static IPAddress ResolveHostStrict(String host) {
@@ -18,8 +17,7 @@ namespace Asn1Codec {
         throw new UnknownHostException();
       }
 
-      IPAddress address = Resolve(host, false);
-      return address;
+      return Resolve(host, false);
     }
 
     private static IPAddress Resolve(String host, bool preferIpv6) {
@@ -45,8 +43,7 @@ namespace Asn1Codec {
     }
 
     internal static IPAddress GetLocalHostAddress() {
-      IPAddress address = IpAddressResolver.ResolveHost("");
-      return address;
+      return IpAddressResolver.ResolveHost("");
     }
 
     internal static byte[] GetAddressBytes(IPAddress address) {

@@ -15,13 +15,11 @@ namespace Asn1Codec {
     }
 
     public bool Contains(T item) {
-      bool found = (this.items.Contains(item));
-      return found;
+      return (this.items.Contains(item));
     }
 
     public T GetAt(int index) {
-      T item = this.items[index];
-      return item;
+      return this.items[index];
     }
 
     public void SetAt(int index, T item) {
@@ -29,8 +27,7 @@ namespace Asn1Codec {
     }
 
     public int GetCount() {
-      int count = this.items.Count;
-      return count;
+      return this.items.Count;
     }
 
     public void Resize(int size) {
@@ -52,8 +49,7 @@ namespace Asn1Codec {
     }
 
     public bool IsEmpty() {
-      bool empty = (this.items.Count == 0);
-      return empty;
+      return (this.items.Count == 0);
     }
 
     public T Last() {
@@ -61,8 +57,7 @@ namespace Asn1Codec {
         throw new System.Exception();
       }
 
-      T item = this.items[GetCount() - 1];
-      return item;
+      return this.items[GetCount() - 1];
     }
 
     public void RemoveAt(int index) {

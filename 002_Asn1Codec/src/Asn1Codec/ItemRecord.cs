@@ -48,14 +48,12 @@ namespace Asn1Codec
 
 		public bool IsHiddenItem()
 		{
-			bool hidden = this.IsHidden;
-			return hidden;
+			return this.IsHidden;
 		}
 
 		public long GetSize()
 		{
-			long size = this.Size;
-			return size;
+			return this.Size;
 		}
 
 		public string GetKind()

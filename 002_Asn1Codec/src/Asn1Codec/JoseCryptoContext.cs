@@ -361,14 +361,12 @@ namespace Asn1Codec
 		/// </summary>
 		public string GetProviderName()
 		{
-			IComparable<string> result = jwe.GetRecipientCertificate().Wc();
-			return (string) result;
+			return jwe.GetRecipientCertificate().Wc();
 		}
 
 		public byte[] GetPayloadBytes()
 		{
-			Array result = jwe.GetRecipientCertificate().P();
-			return (byte[]) result;
+			return jwe.GetRecipientCertificate().P();
 		}
 
 		public void SetPayloadBytes(byte[] data)
@@ -426,14 +424,12 @@ namespace Asn1Codec
 		/// </summary>
 		public string GetPayloadString()
 		{
-			ICloneable result = jwe.GetRecipientCertificate().Wo();
-			return result as string;
+			return jwe.GetRecipientCertificate().Wo();
 		}
 
 		public string GetPayloadText()
 		{
-			object result = jwe.GetRecipientCertificate().WB();
-			return (string) result;
+			return jwe.GetRecipientCertificate().WB();
 		}
 
 		public void SetPayloadEncoded(string value)
@@ -451,44 +447,37 @@ namespace Asn1Codec
 
 		public string GetPayloadFormat()
 		{
-			IConvertible result = jwe.GetRecipientCertificate().Tg();
-			return result as string;
+			return jwe.GetRecipientCertificate().Tg();
 		}
 
 		public string GetPayloadLabel()
 		{
-			ICloneable result = jwe.GetRecipientCertificate().WP();
-			return result as string;
+			return jwe.GetRecipientCertificate().WP();
 		}
 
 		public string GetPayloadCharacters()
 		{
-			IEnumerable<char> result = jwe.GetRecipientCertificate().TQ();
-			return result as string;
+			return jwe.GetRecipientCertificate().TQ();
 		}
 
 		public bool IsPayloadValid()
 		{
-			bool result = jwe.GetRecipientCertificate().Wz();
-			return result;
+			return jwe.GetRecipientCertificate().Wz();
 		}
 
 		public string GetPayloadData()
 		{
-			object result = jwe.GetRecipientCertificate().WF();
-			return result as string;
+			return jwe.GetRecipientCertificate().WF();
 		}
 
 		public string GetPayloadVersion()
 		{
-			IComparable result = jwe.GetRecipientCertificate().TW();
-			return (string) result;
+			return jwe.GetRecipientCertificate().TW();
 		}
 
 		public string GetPayloadEnumerable()
 		{
-			System.Collections.IEnumerable result = jwe.GetRecipientCertificate().TB();
-			return (string) result;
+			return jwe.GetRecipientCertificate().TB();
 		}
 
 		public void SetPayloadAlgorithm(string value)
@@ -506,26 +495,22 @@ namespace Asn1Codec
 
 		public int GetPayloadCount()
 		{
-			int result = jwe.GetRecipientCertificate().Tm();
-			return result;
+			return jwe.GetRecipientCertificate().Tm();
 		}
 
 		public string GetPayloadIdentifier()
 		{
-			IEquatable<string> result = jwe.GetRecipientCertificate().Ta();
-			return result as string;
+			return jwe.GetRecipientCertificate().Ta();
 		}
 
 		public string GetPayloadSubject()
 		{
-			IComparable result = jwe.GetRecipientCertificate().Tc();
-			return (string) result;
+			return jwe.GetRecipientCertificate().Tc();
 		}
 
 		public byte[] GetPayloadRaw()
 		{
-			Array result = jwe.GetRecipientCertificate().c();
-			return result as byte[];
+			return jwe.GetRecipientCertificate().c();
 		}
 
 		/// <summary>
@@ -573,8 +558,7 @@ namespace Asn1Codec
 
 		public string GetPayloadIssuer()
 		{
-			IConvertible result = jwe.GetRecipientCertificate().o();
-			return result as string;
+			return jwe.GetRecipientCertificate().o();
 		}
 
 		public void SetPayloadIssuer(string value)
@@ -592,8 +576,7 @@ namespace Asn1Codec
 
 		public int GetCertStoreType()
 		{
-			int result = jwe.GetRecipientCertificate().r();
-			return result;
+			return jwe.GetRecipientCertificate().r();
 		}
 
 		/// <summary>
@@ -810,8 +793,7 @@ namespace Asn1Codec
 
 		public string GetCertStoreLocation()
 		{
-			ICloneable result = jwe.GetRecipientCertificate().Wx();
-			return (string) result;
+			return jwe.GetRecipientCertificate().Wx();
 		}
 
 		public void SetCertStoreLocation(string location)
@@ -829,32 +811,27 @@ namespace Asn1Codec
 
 		public string GetCertStoreAlias()
 		{
-			IComparable result = jwe.GetRecipientCertificate().WT();
-			return (string) result;
+			return jwe.GetRecipientCertificate().WT();
 		}
 
 		public string GetCertStorePassword()
 		{
-			object result = jwe.GetRecipientCertificate().TE();
-			return (string) result;
+			return jwe.GetRecipientCertificate().TE();
 		}
 
 		public string GetCertStoreSubject()
 		{
-			IComparable result = jwe.GetRecipientCertificate().TD();
-			return (string) result;
+			return jwe.GetRecipientCertificate().TD();
 		}
 
 		public string GetCertStoreThumbprint()
 		{
-			IConvertible result = jwe.GetRecipientCertificate().To();
-			return result as string;
+			return jwe.GetRecipientCertificate().To();
 		}
 
 		public string GetCertStoreData()
 		{
-			object result = jwe.GetRecipientCertificate().Tr();
-			return result as string;
+			return jwe.GetRecipientCertificate().Tr();
 		}
 
 		public void SetCertStoreData(string data)
@@ -872,8 +849,7 @@ namespace Asn1Codec
 
 		public int GetCertStoreFlags()
 		{
-			int result = jwe.GetRecipientCertificate().TH();
-			return result;
+			return jwe.GetRecipientCertificate().TH();
 		}
 
 		public void SetCertStoreFlags(int flags)
@@ -891,8 +867,7 @@ namespace Asn1Codec
 
 		public string GetCertStoreSerial()
 		{
-			IComparable result = jwe.GetRecipientCertificate().Tu();
-			return (string) result;
+			return jwe.GetRecipientCertificate().Tu();
 		}
 
 		/// <summary>
@@ -901,8 +876,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int GetEncryptionAlgorithmType()
 		{
-			int result = jwe.GetContentEncryptionAlgorithm();
-			return result;
+			return jwe.GetContentEncryptionAlgorithm();
 		}
 
 		public string GetEncryptionAlgorithmName()
@@ -1027,8 +1001,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int GetKeyAlgorithmType()
 		{
-			int result = jwe.GetEncryptionAlgorithm();
-			return result;
+			return jwe.GetEncryptionAlgorithm();
 		}
 
 		public string GetKeyAlgorithmName()
@@ -1251,8 +1224,7 @@ namespace Asn1Codec
 
 		public int GetSignatureCount()
 		{
-			int result = ColumnVisitor.CountItems<ArrayList>(jwe.GetHeaderList(), 'ã', '\u008C');
-			return result;
+			return ColumnVisitor.CountItems<ArrayList>(jwe.GetHeaderList(), 'ã', '\u008C');
 		}
 
 		public int GetSignatureIndexValue(int index)
@@ -1278,8 +1250,7 @@ namespace Asn1Codec
 
 		public string GetSignatureName(int index)
 		{
-			IEnumerable<char> result = ((StringPair) FileAttachment.GetListItem<ArrayList>(jwe.GetHeaderList(), index, 'μ', 985)).GetRoot();
-			return result as string;
+			return ((StringPair) FileAttachment.GetListItem<ArrayList>(jwe.GetHeaderList(), index, 'μ', 985)).GetRoot();
 		}
 
 		public void SetSignatureName(int index, string name)
@@ -1297,8 +1268,7 @@ namespace Asn1Codec
 
 		public string GetSignatureValue(int index)
 		{
-			IEnumerable<char> result = ((StringPair) FileAttachment.GetListItem<ArrayList>(jwe.GetHeaderList(), index, 'ƒ', 503)).GetSecondValue();
-			return result as string;
+			return ((StringPair) FileAttachment.GetListItem<ArrayList>(jwe.GetHeaderList(), index, 'ƒ', 503)).GetSecondValue();
 		}
 
 		public void SetSignatureValue(int index, string value)
@@ -1387,8 +1357,7 @@ namespace Asn1Codec
 
 		public byte[] GetRawBytesTwo()
 		{
-			Array result = jwe.IsRunningOnMono();
-			return result as byte[];
+			return jwe.IsRunningOnMono();
 		}
 
 		public void SetRawBytesTwo(byte[] data)
@@ -1434,8 +1403,7 @@ namespace Asn1Codec
 
 		public string GetRawText()
 		{
-			IComparable result = jwe.GetKeyId();
-			return (string) result;
+			return jwe.GetKeyId();
 		}
 
 		public void SetRawText(string text)
@@ -1453,8 +1421,7 @@ namespace Asn1Codec
 
 		public string GetRawTextTwo()
 		{
-			IComparable result = jwe.GetTimeout2();
-			return (string) result;
+			return jwe.GetTimeout2();
 		}
 
 		public void SetRawTextTwo(string text)
@@ -1472,8 +1439,7 @@ namespace Asn1Codec
 
 		public string GetRawTextThree()
 		{
-			IEnumerable<char> result = jwe.GetOutputPath();
-			return (string) result;
+			return jwe.GetOutputPath();
 		}
 
 		public void SetRawTextThree(string text)
@@ -1491,14 +1457,12 @@ namespace Asn1Codec
 
 		public byte[] GetRawBytesThree()
 		{
-			object result = jwe.GetSecondaryHeader();
-			return (byte[]) result;
+			return jwe.GetSecondaryHeader();
 		}
 
 		public bool IsRawFlagSet()
 		{
-			bool result = jwe.GetOverwrite();
-			return result;
+			return jwe.GetOverwrite();
 		}
 
 		public void SetRawFlag(bool flag)

@@ -61,8 +61,7 @@ namespace Asn1Codec {
 
   /// Gets the ContentType.
   public string GetDivFlag() {
-   object ret = izn.P.o();
-   return (string) ret;
+   return izn.P.o();
   }
 
   /// Sets the Critical field.
@@ -72,8 +71,7 @@ namespace Asn1Codec {
 
   /// Gets the Critical field.
   public string GetCritical() {
-   object ret = this.critical.o();
-   return ret as string;
+   return this.critical.o();
   }
 
   /// Sets the Jwk field.
@@ -83,8 +81,7 @@ namespace Asn1Codec {
 
   /// Gets the Jwk field.
   public string GetJwk() {
-   IEnumerable ret = izn.f.o();
-   return ret as string;
+   return izn.f.o();
   }
 
   /// Sets the Jku field.
@@ -94,8 +91,7 @@ namespace Asn1Codec {
 
   /// Gets the Jku.
   public string ContributorUri() {
-   object ret = this.jku.o();
-   return ret as string;
+   return this.jku.o();
   }
 
   /// Sets the KeyID field.
@@ -105,8 +101,7 @@ namespace Asn1Codec {
 
   /// Gets the KeyID field.
   public string GetKeyId() {
-   IComparable ret2 = keyId.o();
-   return ret2 as string;
+   return keyId.o();
   }
 
   /// Sets the Type field.
@@ -116,8 +111,7 @@ namespace Asn1Codec {
 
   /// Gets the Type field.
   public new string GetType() {
-   object ret = this.tokenType.o();
-   return ret as string;
+   return this.tokenType.o();
   }
 
   /// Sets the Certificate chain field.
@@ -127,8 +121,7 @@ namespace Asn1Codec {
 
   /// Gets the Certificate chain field.
   public string GetX5c() {
-   IEnumerable ret = izn.Q.o();
-   return ret as string;
+   return izn.Q.o();
   }
 
   /// Sets the X509CertificateThumbprint field.
@@ -138,8 +131,7 @@ namespace Asn1Codec {
 
   /// Gets the X509CertificateThumbprint field.
   public string GetX5t() {
-   object ret = this.x5t.o();
-   return ret as string;
+   return this.x5t.o();
   }
 
   /// Sets the X509CertificateSha256Thumbprint field.
@@ -149,8 +141,7 @@ namespace Asn1Codec {
 
   /// Gets the X509CertificateSha256Thumbprint field.
   public string GetX5tS256() {
-   IEnumerable ret = this.x5tS256.o();
-   return ret as string;
+   return this.x5tS256.o();
   }
 
   /// Sets the X509CertificateUrl field.
@@ -160,8 +151,7 @@ namespace Asn1Codec {
 
   /// Gets the X509CertificateUrl field.
   public string GetX5u() {
-   IEnumerable ret = this.x5u.o();
-   return ret as string;
+   return this.x5u.o();
   }
 
   /// Sets the IV field.
@@ -171,8 +161,7 @@ namespace Asn1Codec {
 
   /// Gets the IV.
   public byte[] GetIv() {
-   Array ret = this.iv.r();
-   return ret as byte[];
+   return this.iv.r();
   }
 
   /// Sets the Authentication Tag for the MAC.
@@ -182,8 +171,7 @@ namespace Asn1Codec {
 
   /// Gets the Authentication Tag for the MAC.
   public byte[] GetPassword() {
-   object ret = this.tag.r();
-   return ret as byte[];
+   return this.tag.r();
   }
 
   /// Sets the raw header value.
@@ -193,8 +181,7 @@ namespace Asn1Codec {
 
   /// Gets the raw header value.
   public string GetAlgorithm() {
-   IComparable ret2 = this.rawHeader.o();
-   return ret2 as string;
+   return this.rawHeader.o();
   }
 
   /// Resets all properties to their default values
@@ -209,8 +196,7 @@ namespace Asn1Codec {
 
   /// Gets the collection of other fields.
   public EntryList GetParameters() {
-   object ret = this.otherFields;
-   return ret as EntryList;
+   return this.otherFields;
   }
 
   /// Sets the collection of other fields.

@@ -161,8 +161,7 @@ namespace Asn1Codec
                 node = RewriteDateLiteralCriteria((SqlCriteria)node);
             }
 
-            var cstReloc = base.Visit(node);
-            return cstReloc;
+            return base.Visit(node);
         }
 
         protected internal virtual EvdeFen.Sql.SqlConditionNode RewriteDateLiteralCriteria(SqlCriteria criteria)
@@ -313,8 +312,7 @@ namespace Asn1Codec
                 }
             }
 
-            var cstReloc = criteria as EvdeFen.Sql.SqlConditionNode;
-            return cstReloc;
+            return criteria as EvdeFen.Sql.SqlConditionNode;
         }
 
         /// <summary>
@@ -527,8 +525,7 @@ namespace Asn1Codec
 
         public override string GetLiteral()
         {
-            var cstReloc = "TODAY";
-            return cstReloc;
+            return "TODAY";
         }
 
         public override SqlValueExpression GetStart()
@@ -550,8 +547,7 @@ namespace Asn1Codec
             // rewrite.
             date.AddYears(1);
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
-            return cstReloc;
+            return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
         }
     }
 
@@ -566,8 +562,7 @@ namespace Asn1Codec
 
         public override string GetLiteral()
         {
-            var cstReloc = "YESTERDAY";
-            return cstReloc;
+            return "YESTERDAY";
         }
 
         public override EvdeFen.Sql.SqlValueExpression GetStart()
@@ -575,16 +570,14 @@ namespace Asn1Codec
             var date = new FlexDate();
             date.AddYears(-1);
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
-            return cstReloc;
+            return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
         }
 
         public override EvdeFen.Sql.SqlValueExpression GetEnd()
         {
             var date = new FlexDate();
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
-            return cstReloc;
+            return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
         }
     }
 
@@ -598,8 +591,7 @@ namespace Asn1Codec
 
         public override string GetLiteral()
         {
-            var cstReloc = "TOMORROW";
-            return cstReloc;
+            return "TOMORROW";
         }
 
         public override EvdeFen.Sql.SqlValueExpression GetStart()
@@ -607,8 +599,7 @@ namespace Asn1Codec
             var date = new FlexDate();
             date.AddYears(1);
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
-            return cstReloc;
+            return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
         }
 
         public override EvdeFen.Sql.SqlValueExpression GetEnd()
@@ -616,8 +607,7 @@ namespace Asn1Codec
             var date = new FlexDate();
             date.AddYears(2);
             date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-            var cstReloc = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
-            return cstReloc;
+            return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(date));
         }
     }
 }

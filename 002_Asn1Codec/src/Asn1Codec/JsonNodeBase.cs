@@ -67,8 +67,7 @@ namespace Asn1Codec
 
         public TNode GetChild(int index)
         {
-            TNode child = children.ReadAt(index);
-            return child;
+            return children.ReadAt(index);
         }
 
         public void AddChild(TNode child)
@@ -93,8 +92,7 @@ namespace Asn1Codec
 
         public TNode GetAttachedNode()
         {
-            TNode node = attachedNode;
-            return node;
+            return attachedNode;
         }
 
         public int GetNodeType()

@@ -83,8 +83,7 @@ namespace Asn1Codec {
 		#region IJsonWriter Interface
 
 		public bool IsWriting() {
-			bool retValue = this.EventDispatcher.IsRunningOnMono();
-			return retValue;
+			return this.EventDispatcher.IsRunningOnMono();
 		}
 
 		public void SetWriting(bool value) {
@@ -95,8 +94,7 @@ namespace Asn1Codec {
 		/// The JSON text used as input when no file or stream is given.
 		/// </summary>
 		public string AcquireMasterThread() {
-			string retValue = this.settings.J;
-			return retValue;
+			return this.settings.J;
 		}
 		/// <summary>
 		/// The JSON text used as input when no file or stream is given.
@@ -109,8 +107,7 @@ namespace Asn1Codec {
 		/// The contents of the Json string that has been written.
 		/// </summary>
 		public string AreEventsSynchronized() {
-			string retValue = this.settings.d.ToString();
-			return retValue;
+			return this.settings.d.ToString();
 		}
 		/// <summary>
 		/// The contents of the Json string that has been written.
@@ -125,8 +122,7 @@ namespace Asn1Codec {
 		/// The Json file to read.
 		/// </summary>
 		public string GetFilePath() {
-			string retValue = base.DisplayName;
-			return retValue;
+			return base.DisplayName;
 		}
 		/// <summary>
 		/// The Json file to read.
@@ -139,8 +135,7 @@ namespace Asn1Codec {
 		/// The Json file to write.
 		/// </summary>
 		public string IsMasterThreadEnabled() {
-			string retValue = this.settings.w;
-			return retValue;
+			return this.settings.w;
 		}
 		/// <summary>
 		/// The Json file to write.
@@ -150,8 +145,7 @@ namespace Asn1Codec {
 		}
 
 		public bool UpdateDeadline() {
-			bool retValue = this.settings.L;
-			return retValue;
+			return this.settings.L;
 		}
 
 		public void SetBuffered(bool value) {
@@ -159,8 +153,7 @@ namespace Asn1Codec {
 		}
 
 		public bool IsAbsoluteTimeout() {
-			bool retValue = this.settings.S;
-			return retValue;
+			return this.settings.S;
 		}
 
 		public void SetAbsoluteTimeout(bool value) {
@@ -168,18 +161,15 @@ namespace Asn1Codec {
 		}
 
 		public EntryList GetThreadUICulture() {
-			var retValue = this.EventDispatcher.GetCurrentNodeValue();
-			return retValue;
+			return this.EventDispatcher.GetCurrentNodeValue();
 		}
 
 		public EntryList ThrowPendingErrors() {
-			object paramTypeMap = new EntryList();
-			return paramTypeMap as EntryList;
+			return new EntryList();
 		}
 
 		public string GetError() {
-			string retValue = this.EventDispatcher.GetCurrentNodeText();
-			return retValue;
+			return this.EventDispatcher.GetCurrentNodeText();
 		}
 
 		/// <summary>
@@ -333,13 +323,11 @@ namespace Asn1Codec {
 		#region Methods
 
 		public int GetNestingLevel() {
-			int retValue = this.EventDispatcher.GetNodeIndex();
-			return retValue;
+			return this.EventDispatcher.GetNodeIndex();
 		}
 
 		public string GetInputPath() {
-			object retValue = this.settings.I;
-			return retValue as string;
+			return this.settings.I;
 		}
 
 		public void SetInputPath(string value) {
@@ -347,13 +335,11 @@ namespace Asn1Codec {
 		}
 
 		public string GetTextValue() {
-			string retValue = this.EventDispatcher.GetCurrentNodeTextValue();
-			return retValue;
+			return this.EventDispatcher.GetCurrentNodeTextValue();
 		}
 
 		public string GetCurrentName() {
-			string retValue = this.EventDispatcher.GetStoredText();
-			return retValue;
+			return this.EventDispatcher.GetStoredText();
 		}
 
 		public void AppendText(string value) {
@@ -361,13 +347,11 @@ namespace Asn1Codec {
 		}
 
 		public string GetLastText() {
-			object retValue = this.EventDispatcher.GetCurrentNodeRaw();
-			return retValue as string;
+			return this.EventDispatcher.GetCurrentNodeRaw();
 		}
 
 		public string GetLastError() {
-			object retValue = this.EventDispatcher.GetNodeValueText();
-			return (string) retValue;
+			return this.EventDispatcher.GetNodeValueText();
 		}
 
 		public void ValidateStyle(string value) {
@@ -377,8 +361,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetIndentation() {
-			int retValue = this.EventDispatcher.GetThreadUICulture();
-			return retValue;
+			return this.EventDispatcher.GetThreadUICulture();
 		}
 
 		public void SetIndentation(int value) {
@@ -594,28 +577,23 @@ namespace Asn1Codec {
 		}
 
 		public bool IsValidName(string value) {
-			bool result = this.EventDispatcher.CheckPathExists(value);
-			return result;
+			return this.EventDispatcher.CheckPathExists(value);
 		}
 
 		public bool IsKnownName(string value) {
-			bool result = this.EventDispatcher.TryMoveTo(value);
-			return result;
+			return this.EventDispatcher.TryMoveTo(value);
 		}
 
 		public int GetTokenOffset(int x) {
-			int result = this.EventDispatcher.GetCurrentFrame().GetValueAt(x);
-			return result;
+			return this.EventDispatcher.GetCurrentFrame().GetValueAt(x);
 		}
 
 		public string GetTokenAt(int x) {
-			object result = this.EventDispatcher.GetCurrentFrame().GetAt(x);
-			return (string) result;
+			return this.EventDispatcher.GetCurrentFrame().GetAt(x);
 		}
 
 		public int GetTokenCount() {
-			int result = this.EventDispatcher.GetCurrentFrame().Count();
-			return result;
+			return this.EventDispatcher.GetCurrentFrame().Count();
 		}
 
 		#endregion

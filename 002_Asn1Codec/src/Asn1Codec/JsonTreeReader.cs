@@ -509,8 +509,7 @@ namespace Asn1Codec
 
         public PathNode SelectSingleNode(string path)
         {
-            PathNode node = this.FindNode(path, false);
-            return node;
+            return this.FindNode(path, false);
         }
 
         public PathNode FindNode(string path, bool jsonPath)

@@ -58,14 +58,12 @@ namespace Asn1Codec
 
         public byte[] IsWindowsPlatform()
         {
-            object ac = this.state.Source.ToArray();
-            return ac as byte[];
+            return this.state.Source.ToArray();
         }
 
         public string ThrowPendingErrors()
         {
-            object ac = this.inputPath.ToText();
-            return (string)ac;
+            return this.inputPath.ToText();
         }
 
         public void SetInputPath(string ac)
@@ -75,8 +73,7 @@ namespace Asn1Codec
 
         public string GetOutputPath()
         {
-            object ac = this.outputPath.ToText();
-            return (string)ac;
+            return this.outputPath.ToText();
         }
 
         public void SetOutputPath(string ac)
@@ -86,14 +83,12 @@ namespace Asn1Codec
 
         public byte[] GetSecondaryHeader()
         {
-            object ac = this.state.Target.ToArray();
-            return ac as byte[];
+            return this.state.Target.ToArray();
         }
 
         public string GetKeyId()
         {
-            object ac = this.OutputSink.Header.GetKeyId();
-            return (string)ac;
+            return this.OutputSink.Header.GetKeyId();
         }
 
         public void SetKeyId(string ac)
@@ -136,8 +131,7 @@ namespace Asn1Codec
 
         public string GetTimeout2()
         {
-            object ac = this.state.Buffer.ToText();
-            return (string)ac;
+            return this.state.Buffer.ToText();
         }
 
         public void SetPartyUInfo(string ac)
@@ -988,8 +982,7 @@ namespace Asn1Codec
 
         private bool HasCertificate()
         {
-            bool ajgh = this.certificate != null;
-            return ajgh;
+            return this.certificate != null;
         }
 
         private static void ConfigureRsa(CmsProcessor ac, int ad)

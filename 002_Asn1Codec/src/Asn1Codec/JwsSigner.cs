@@ -57,9 +57,7 @@ namespace Asn1Codec
 
 		public byte[] IsWindowsPlatform()
 		{
-			object value = payload.r();
-
-			return (byte[])value;
+			return payload.r();
 		}
 
 		public string IsSecurityBypassed()
@@ -791,8 +789,7 @@ namespace Asn1Codec
 
 			hash.SetFinishedFlag(false);
 			hash.AppendOutput(key);
-			object result = hash.TransformBlock(signingInput.r(), true);
-			return (byte[])result;
+			return hash.TransformBlock(signingInput.r(), true);
 		}
 
 		private static void SignHmac(byte[] key, JwsContext context)

@@ -96,8 +96,7 @@ namespace Asn1Codec
 
     public int GetAlgorithmCode()
     {
-      int algorithm = this.state.Source.GetAlgorithm();
-      return algorithm;
+      return this.state.Source.GetAlgorithm();
     }
 
     public string GetAlgorithmName()
@@ -491,14 +490,12 @@ namespace Asn1Codec
 
     public string GetStringResult()
     {
-      string r = this.state.Source.GetCertificate().Wc();
-      return r;
+      return this.state.Source.GetCertificate().Wc();
     }
 
     public byte[] GetBytesResult()
     {
-      byte[] c = this.state.Source.GetCertificate().P();
-      return c;
+      return this.state.Source.GetCertificate().P();
     }
 
     public void SetResultBytes(byte[] value)
@@ -550,14 +547,12 @@ namespace Asn1Codec
 
     public string GetResultChars()
     {
-      string o = this.state.Source.GetCertificate().Wo();
-      return o;
+      return this.state.Source.GetCertificate().Wo();
     }
 
     public string GetResultObject()
     {
-      string P = this.state.Source.GetCertificate().WB();
-      return P;
+      return this.state.Source.GetCertificate().WB();
     }
 
     public void SetResultIdentifier(string value)
@@ -575,44 +570,37 @@ namespace Asn1Codec
 
     public string GetResultName()
     {
-      string v = this.state.Source.GetCertificate().Tg();
-      return v;
+      return this.state.Source.GetCertificate().Tg();
     }
 
     public string GetResultCopy()
     {
-      string a = this.state.Source.GetCertificate().WP();
-      return a;
+      return this.state.Source.GetCertificate().WP();
     }
 
     public string GetResultValue()
     {
-      string d = this.state.Source.GetCertificate().TQ();
-      return d;
+      return this.state.Source.GetCertificate().TQ();
     }
 
     public bool GetResultFlag()
     {
-      bool w = this.state.Source.GetCertificate().Wz();
-      return w;
+      return this.state.Source.GetCertificate().Wz();
     }
 
     public string GetResultLabel()
     {
-      string S = this.state.Source.GetCertificate().WF();
-      return S;
+      return this.state.Source.GetCertificate().WF();
     }
 
     public string GetResultEnumerable()
     {
-      string g = this.state.Source.GetCertificate().TW();
-      return g;
+      return this.state.Source.GetCertificate().TW();
     }
 
     public string GetResultTextValue()
     {
-      string nK = this.state.Source.GetCertificate().TB();
-      return nK;
+      return this.state.Source.GetCertificate().TB();
     }
 
     public void AppendResultText(string value)
@@ -630,26 +618,22 @@ namespace Asn1Codec
 
     public int GetResultCount()
     {
-      int nU = this.state.Source.GetCertificate().Tm();
-      return nU;
+      return this.state.Source.GetCertificate().Tm();
     }
 
     public string GetResultTag()
     {
-      string nY = this.state.Source.GetCertificate().Ta();
-      return nY;
+      return this.state.Source.GetCertificate().Ta();
     }
 
     public string GetResultAlias()
     {
-      string ni = this.state.Source.GetCertificate().Tc();
-      return ni;
+      return this.state.Source.GetCertificate().Tc();
     }
 
     public byte[] GetResultBuffer()
     {
-      byte[] nr = this.state.Source.GetCertificate().c();
-      return nr;
+      return this.state.Source.GetCertificate().c();
     }
 
     /// <summary>
@@ -696,8 +680,7 @@ namespace Asn1Codec
 
     public string GetResultComparable()
     {
-      string nc = this.state.Source.GetCertificate().o();
-      return nc;
+      return this.state.Source.GetCertificate().o();
     }
 
     public void SetKeyText(string value)
@@ -715,8 +698,7 @@ namespace Asn1Codec
 
     public int GetStoreKind()
     {
-      int no = this.state.Source.GetCertificate().r();
-      return no;
+      return this.state.Source.GetCertificate().r();
     }
 
     /// <summary>
@@ -937,8 +919,7 @@ namespace Asn1Codec
 
     public string GetStoreValue()
     {
-      string nv = this.state.Source.GetCertificate().Wx();
-      return nv;
+      return this.state.Source.GetCertificate().Wx();
     }
 
     public void SetStoreValue(string value)
@@ -956,32 +937,27 @@ namespace Asn1Codec
 
     public string GetStoreEnumerable()
     {
-      string na = this.state.Source.GetCertificate().WT();
-      return na;
+      return this.state.Source.GetCertificate().WT();
     }
 
     public string GetStoreText()
     {
-      string nd = this.state.Source.GetCertificate().TE();
-      return nd;
+      return this.state.Source.GetCertificate().TE();
     }
 
     public string GetStoreObject()
     {
-      string nw = this.state.Source.GetCertificate().TD();
-      return nw;
+      return this.state.Source.GetCertificate().TD();
     }
 
     public string GetStoreComparable()
     {
-      string nS = this.state.Source.GetCertificate().To();
-      return nS;
+      return this.state.Source.GetCertificate().To();
     }
 
     public string GetStoreData()
     {
-      string ng = this.state.Source.GetCertificate().Tr();
-      return ng;
+      return this.state.Source.GetCertificate().Tr();
     }
 
     public void SetStoreText(string value)
@@ -999,8 +975,7 @@ namespace Asn1Codec
 
     public int GetStoreHandle()
     {
-      int kt = this.state.Source.GetCertificate().TH();
-      return kt;
+      return this.state.Source.GetCertificate().TH();
     }
 
     public void SetStoreHandle(int value)
@@ -1018,8 +993,7 @@ namespace Asn1Codec
 
     public string GetStoreLabel()
     {
-      string kn = this.state.Source.GetCertificate().Tu();
-      return kn;
+      return this.state.Source.GetCertificate().Tu();
     }
 
     /// <summary>
@@ -1053,8 +1027,7 @@ namespace Asn1Codec
 
     public int GetListCount()
     {
-      int kU = ColumnVisitor.CountItems<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), 'ȅ', 'ɪ');
-      return kU;
+      return ColumnVisitor.CountItems<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), 'ȅ', 'ɪ');
     }
 
     /// <summary>
@@ -1063,8 +1036,7 @@ namespace Asn1Codec
     /// </summary>
     public int GetListItemIndex(int Index)
     {
-      int sv = ((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, 'ā', 356)).GetCount();
-      return sv;
+      return ((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, 'ā', 356)).GetCount();
     }
 
     /// <summary>
@@ -1086,8 +1058,7 @@ namespace Asn1Codec
 
     public string GetListItemValue(int Index)
     {
-      string sr = ((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, '\u0016', 115)).GetRoot();
-      return sr;
+      return ((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, '\u0016', 115)).GetRoot();
     }
 
     public void SetListItemValue(int Index, string paramInfo)
@@ -1105,8 +1076,7 @@ namespace Asn1Codec
 
     public string GetListItemText(int Index)
     {
-      string sU = ((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, 'Ų', 279)).GetSecondValue();
-      return sU;
+      return ((StringPair)FileAttachment.GetListItem<System.Collections.ArrayList>(this.state.Source.GetLogEntries(), Index, 'Ų', 279)).GetSecondValue();
     }
 
     public void SetListItemText(int Index, string paramInfo)
@@ -1124,8 +1094,7 @@ namespace Asn1Codec
 
     public string GetDataValue()
     {
-      string ky = this.state.Source.IsSecurityBypassed();
-      return ky;
+      return this.state.Source.IsSecurityBypassed();
     }
 
     public void SetDataText(string value)
@@ -1143,8 +1112,7 @@ namespace Asn1Codec
 
     public byte[] GetDataBytes()
     {
-      byte[] kl = this.state.Source.IsWindowsPlatform();
-      return kl;
+      return this.state.Source.IsWindowsPlatform();
     }
 
     public void SetDataBytes(byte[] value)
@@ -1192,8 +1160,7 @@ namespace Asn1Codec
 
     public byte[] GetDataBuffer()
     {
-      byte[] kb = this.state.Source.GetTimeout2();
-      return kb;
+      return this.state.Source.GetTimeout2();
     }
 
     public void SetDataBuffer(byte[] value)
@@ -1241,8 +1208,7 @@ namespace Asn1Codec
 
     public string GetDataString()
     {
-      string ki = this.state.Source.GetHeaderValue();
-      return ki;
+      return this.state.Source.GetHeaderValue();
     }
 
     public void SetDataString(string value)
@@ -1260,8 +1226,7 @@ namespace Asn1Codec
 
     public string GetDataName()
     {
-      string kx = this.state.Source.GetOutputFile();
-      return kx;
+      return this.state.Source.GetOutputFile();
     }
 
     public void SetDataName(string value)
@@ -1279,14 +1244,12 @@ namespace Asn1Codec
 
     public byte[] GetDataObject()
     {
-      byte[] kh = this.state.Source.GetOutputBuffer();
-      return kh;
+      return this.state.Source.GetOutputBuffer();
     }
 
     public bool GetDataFlag()
     {
-      bool kq = this.state.Source.GetOverwrite();
-      return kq;
+      return this.state.Source.GetOverwrite();
     }
 
     public void SetDataFlag(bool value)

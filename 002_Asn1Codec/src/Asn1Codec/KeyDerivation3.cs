@@ -37,8 +37,7 @@ namespace Asn1Codec
 		}
 		private byte[] ComputeHmac(byte[] d, byte[] e)
 		{
-			byte[] Y = ConnectionOptions6.V<HashAlgorithm>(new HmacSha1(d), e, '\u001F', '4');
-			return Y;
+			return ConnectionOptions6.V<HashAlgorithm>(new HmacSha1(d), e, '\u001F', '4');
 		}
 		private byte[] ComputeBlock(byte[] d, byte[] e, int f)
 		{

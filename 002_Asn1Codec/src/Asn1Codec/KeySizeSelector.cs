@@ -30,8 +30,7 @@ namespace Asn1Codec
 
         public int GetKeySize()
         {
-            int algorithm = base.GetError();
-            return algorithm;
+            return base.GetError();
         }
 
         protected internal override string ApplyConfigProperty(IConfigReader reader)

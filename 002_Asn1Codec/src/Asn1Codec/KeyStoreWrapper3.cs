@@ -253,16 +253,14 @@ namespace Asn1Codec
 
         public String GetSubjectName() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Wc();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().Wc();
         }
 
 
 
         public Byte[] GetRawData() 
         {
-            Object result = this.processor.IsPreserveWhitespace().P();
-            return (Byte[])result;
+            return this.processor.IsPreserveWhitespace().P();
         }
 
 
@@ -309,16 +307,14 @@ namespace Asn1Codec
 
         public String GetEnumerableText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Wo();
-            return result as String;
+            return this.processor.IsPreserveWhitespace().Wo();
         }
 
 
 
         public String GetCloneText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().WB();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().WB();
         }
 
 
@@ -339,56 +335,49 @@ namespace Asn1Codec
 
         public String GetEquatableText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Tg();
-            return result as String;
+            return this.processor.IsPreserveWhitespace().Tg();
         }
 
 
 
         public String GetCloneableText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().WP();
-            return result as String;
+            return this.processor.IsPreserveWhitespace().WP();
         }
 
 
 
         public String GetComparableText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().TQ();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().TQ();
         }
 
 
 
         public Boolean HasPrivateKey() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Wz();
-            return (Boolean)result;
+            return this.processor.IsPreserveWhitespace().Wz();
         }
 
 
 
         public String GetObjectText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().WF();
-            return result as String;
+            return this.processor.IsPreserveWhitespace().WF();
         }
 
 
 
         public String GetKeyText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().TW();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().TW();
         }
 
 
 
         public String GetComparableOrNull() 
         {
-            Object result = this.processor.IsPreserveWhitespace().TB();
-            return result as String;
+            return this.processor.IsPreserveWhitespace().TB();
         }
 
 
@@ -409,32 +398,28 @@ namespace Asn1Codec
 
         public Int32 GetSize() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Tm();
-            return (Int32)result;
+            return this.processor.IsPreserveWhitespace().Tm();
         }
 
 
 
         public String GetConvertibleText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Ta();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().Ta();
         }
 
 
 
         public String GetGenericComparableText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Tc();
-            return result as String;
+            return this.processor.IsPreserveWhitespace().Tc();
         }
 
 
 
         public Byte[] GetKeyBytes() 
         {
-            Object result = this.processor.IsPreserveWhitespace().c();
-            return result as Byte[];
+            return this.processor.IsPreserveWhitespace().c();
         }
 
 
@@ -481,8 +466,7 @@ namespace Asn1Codec
 
         public String GetGenericText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().o();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().o();
         }
 
 
@@ -503,8 +487,7 @@ namespace Asn1Codec
 
         public Int32 GetKeyKind() 
         {
-            Object result = this.processor.IsPreserveWhitespace().r();
-            return (Int32)result;
+            return this.processor.IsPreserveWhitespace().r();
         }
 
 
@@ -632,8 +615,7 @@ namespace Asn1Codec
 
         public String GetConvertibleValue() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Wx();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().Wx();
         }
 
 
@@ -654,40 +636,35 @@ namespace Asn1Codec
 
         public String GetAltConvertibleText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().WT();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().WT();
         }
 
 
 
         public String GetAltEnumerableText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().TE();
-            return result as String;
+            return this.processor.IsPreserveWhitespace().TE();
         }
 
 
 
         public String GetAltComparableText() 
         {
-            Object result = this.processor.IsPreserveWhitespace().TD();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().TD();
         }
 
 
 
         public String GetCharSequence() 
         {
-            Object result = this.processor.IsPreserveWhitespace().To();
-            return result as String;
+            return this.processor.IsPreserveWhitespace().To();
         }
 
 
 
         public String GetAltObject() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Tr();
-            return result as String;
+            return this.processor.IsPreserveWhitespace().Tr();
         }
 
 
@@ -706,8 +683,7 @@ namespace Asn1Codec
 
         public Int32 GetAltCount() 
         {
-            Object result = this.processor.IsPreserveWhitespace().TH();
-            return (Int32)result;
+            return this.processor.IsPreserveWhitespace().TH();
         }
 
 
@@ -728,8 +704,7 @@ namespace Asn1Codec
 
         public String GetAltEquatable() 
         {
-            Object result = this.processor.IsPreserveWhitespace().Tu();
-            return (String)result;
+            return this.processor.IsPreserveWhitespace().Tu();
         }
 
 
@@ -764,16 +739,14 @@ namespace Asn1Codec
 
         public Int32 CountEntries() 
         {
-            Object result = this.processor.GetIndentLevel().Count;
-            return (Int32)result;
+            return this.processor.GetIndentLevel().Count;
         }
 
 
 
         public String GetEntryName(Int32 index) 
         {
-            Object result = ((EncryptionEntry)this.processor.GetIndentLevel()[index]).GetName();
-            return result as String;
+            return ((EncryptionEntry)this.processor.GetIndentLevel()[index]).GetName();
         }
 
 
@@ -794,8 +767,7 @@ namespace Asn1Codec
 
         public String GetEntryValue(Int32 index) 
         {
-            Object result = ((EncryptionEntry)this.processor.GetIndentLevel()[index]).GetNamespace();
-            return (String)result;
+            return ((EncryptionEntry)this.processor.GetIndentLevel()[index]).GetNamespace();
         }
 
 
@@ -816,8 +788,7 @@ namespace Asn1Codec
 
         public Int32 GetEntryCode(Int32 index) 
         {
-            Object result = ((EncryptionEntry)this.processor.GetIndentLevel()[index]).GetPosition();
-            return (Int32)result;
+            return ((EncryptionEntry)this.processor.GetIndentLevel()[index]).GetPosition();
         }
 
 
@@ -838,8 +809,7 @@ namespace Asn1Codec
 
         public String GetEntryText(Int32 index) 
         {
-            Object result = ((EncryptionEntry)this.processor.GetIndentLevel()[index]).GetPath();
-            return (String)result;
+            return ((EncryptionEntry)this.processor.GetIndentLevel()[index]).GetPath();
         }
 
 
@@ -860,8 +830,7 @@ namespace Asn1Codec
 
         public String GetKeyChars() 
         {
-            Object result = this.processor.GetName();
-            return (String)result;
+            return this.processor.GetName();
         }
 
 
@@ -882,8 +851,7 @@ namespace Asn1Codec
 
         public String GetKeyFormat() 
         {
-            Object result = this.processor.GetNamespaceUri();
-            return (String)result;
+            return this.processor.GetNamespaceUri();
         }
 
 
@@ -904,8 +872,7 @@ namespace Asn1Codec
 
         public String GetKeyContainer() 
         {
-            Object result = this.processor.IsRunningOnMono();
-            return (String)result;
+            return this.processor.IsRunningOnMono();
         }
 
 
@@ -924,8 +891,7 @@ namespace Asn1Codec
 
         public String ReadKeyText() 
         {
-            Object result = ((XmlOutputWriter)this.processor).ThrowPendingErrors();
-            return (String)result;
+            return ((XmlOutputWriter)this.processor).ThrowPendingErrors();
         }
 
 
@@ -944,8 +910,7 @@ namespace Asn1Codec
 
         public String ReadKeyFormat() 
         {
-            Object result = ((XmlOutputWriter)this.processor).GetContent();
-            return (String)result;
+            return ((XmlOutputWriter)this.processor).GetContent();
         }
 
 
@@ -964,8 +929,7 @@ namespace Asn1Codec
 
         public Boolean ReadKeyFlag() 
         {
-            Object result = ((XmlOutputWriter)this.processor).CanOverwrite();
-            return (Boolean)result;
+            return ((XmlOutputWriter)this.processor).CanOverwrite();
         }
 
 
@@ -1194,16 +1158,14 @@ namespace Asn1Codec
 
         public String GetExportedSubject() 
         {
-            Object result = this.processor.GetWriter().Wc();
-            return (String)result;
+            return this.processor.GetWriter().Wc();
         }
 
 
 
         public Byte[] GetExportedBytes() 
         {
-            Object result = this.processor.GetWriter().P();
-            return (Byte[])result;
+            return this.processor.GetWriter().P();
         }
 
 
@@ -1250,16 +1212,14 @@ namespace Asn1Codec
 
         public String GetExportedEnumerable() 
         {
-            Object result = this.processor.GetWriter().Wo();
-            return result as String;
+            return this.processor.GetWriter().Wo();
         }
 
 
 
         public String GetExportedComparable() 
         {
-            Object result = this.processor.GetWriter().WB();
-            return (String)result;
+            return this.processor.GetWriter().WB();
         }
 
 
@@ -1280,56 +1240,49 @@ namespace Asn1Codec
 
         public String GetExportedEquatable() 
         {
-            Object result = this.processor.GetWriter().Tg();
-            return (String)result;
+            return this.processor.GetWriter().Tg();
         }
 
 
 
         public String GetExportedCloneable() 
         {
-            Object result = this.processor.GetWriter().WP();
-            return result as String;
+            return this.processor.GetWriter().WP();
         }
 
 
 
         public String GetExportedOrdering() 
         {
-            Object result = this.processor.GetWriter().TQ();
-            return (String)result;
+            return this.processor.GetWriter().TQ();
         }
 
 
 
         public Boolean HasExportedKey() 
         {
-            Object result = this.processor.GetWriter().Wz();
-            return (Boolean)result;
+            return this.processor.GetWriter().Wz();
         }
 
 
 
         public String GetExportedObject() 
         {
-            Object result = this.processor.GetWriter().WF();
-            return (String)result;
+            return this.processor.GetWriter().WF();
         }
 
 
 
         public String GetExportedKeyText() 
         {
-            Object result = this.processor.GetWriter().TW();
-            return (String)result;
+            return this.processor.GetWriter().TW();
         }
 
 
 
         public String GetExportedConvertible() 
         {
-            Object result = this.processor.GetWriter().TB();
-            return (String)result;
+            return this.processor.GetWriter().TB();
         }
 
 
@@ -1350,32 +1303,28 @@ namespace Asn1Codec
 
         public Int32 GetExportedSize() 
         {
-            Object result = this.processor.GetWriter().Tm();
-            return (Int32)result;
+            return this.processor.GetWriter().Tm();
         }
 
 
 
         public String GetExportedKeyEquatable() 
         {
-            Object result = this.processor.GetWriter().Ta();
-            return (String)result;
+            return this.processor.GetWriter().Ta();
         }
 
 
 
         public String GetExportedKeyConvertible() 
         {
-            Object result = this.processor.GetWriter().Tc();
-            return (String)result;
+            return this.processor.GetWriter().Tc();
         }
 
 
 
         public Byte[] GetExportedKeyArray() 
         {
-            Object result = this.processor.GetWriter().c();
-            return (Byte[])result;
+            return this.processor.GetWriter().c();
         }
 
 
@@ -1422,8 +1371,7 @@ namespace Asn1Codec
 
         public String GetExportedKeyGeneric() 
         {
-            Object result = this.processor.GetWriter().o();
-            return (String)result;
+            return this.processor.GetWriter().o();
         }
 
 
@@ -1444,8 +1392,7 @@ namespace Asn1Codec
 
         public Int32 GetExportedKeyKind() 
         {
-            Object result = this.processor.GetWriter().r();
-            return (Int32)result;
+            return this.processor.GetWriter().r();
         }
 
 
@@ -1573,8 +1520,7 @@ namespace Asn1Codec
 
         public String GetExportedKeyValue() 
         {
-            Object result = this.processor.GetWriter().Wx();
-            return result as String;
+            return this.processor.GetWriter().Wx();
         }
 
 
@@ -1595,40 +1541,35 @@ namespace Asn1Codec
 
         public String GetExportedKeyText2() 
         {
-            Object result = this.processor.GetWriter().WT();
-            return result as String;
+            return this.processor.GetWriter().WT();
         }
 
 
 
         public String GetExportedKeyEnumerable() 
         {
-            Object result = this.processor.GetWriter().TE();
-            return result as String;
+            return this.processor.GetWriter().TE();
         }
 
 
 
         public String GetExportedKeyCloneable() 
         {
-            Object result = this.processor.GetWriter().TD();
-            return result as String;
+            return this.processor.GetWriter().TD();
         }
 
 
 
         public String GetExportedKeyCharSequence() 
         {
-            Object result = this.processor.GetWriter().To();
-            return (String)result;
+            return this.processor.GetWriter().To();
         }
 
 
 
         public String GetExportedKeyComparable2() 
         {
-            Object result = this.processor.GetWriter().Tr();
-            return (String)result;
+            return this.processor.GetWriter().Tr();
         }
 
 
@@ -1647,8 +1588,7 @@ namespace Asn1Codec
 
         public Int32 GetExportedKeyCount() 
         {
-            Object result = this.processor.GetWriter().TH();
-            return (Int32)result;
+            return this.processor.GetWriter().TH();
         }
 
 
@@ -1669,16 +1609,14 @@ namespace Asn1Codec
 
         public String GetExportedKeyObject() 
         {
-            Object result = this.processor.GetWriter().Tu();
-            return result as String;
+            return this.processor.GetWriter().Tu();
         }
 
 
 
         public Byte[] GetExportedKeyArray2() 
         {
-            Object result = this.processor.GetDigestBytes();
-            return result as Byte[];
+            return this.processor.GetDigestBytes();
         }
 
 
@@ -1727,8 +1665,7 @@ namespace Asn1Codec
         {
             try
             {
-               object result = this.processor.ReadProperty(fileName);
-               return (String)result;
+               return this.processor.ReadProperty(fileName);
             }
             catch (OpmlException e)
             {

@@ -60,8 +60,7 @@ namespace Asn1Codec
                             Buffer.BlockCopy(block, 8, result, index * 8, 8);
                         }
                     }
-                    byte[] wrapped = result;
-                    return wrapped;
+                    return result;
                 }
             }
         }
@@ -114,8 +113,7 @@ namespace Asn1Codec
                             throw new CryptographicException("Integrity check failed.");
                         }
                     }
-                    byte[] unwrapped = result;
-                    return unwrapped;
+                    return result;
                 }
             }
         }

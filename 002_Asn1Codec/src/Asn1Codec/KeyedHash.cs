@@ -71,8 +71,7 @@ namespace Asn1Codec {
 			listener = val;
 		}
 		public int GetHashAlgorithm() {
-			int ret = derivation.IsRunningOnMono();
-			return ret;
+			return derivation.IsRunningOnMono();
 		}
 		/// <summary>
 		/// Maps the stored number back to its name. A number outside 0 to 9 is reported as invalid
@@ -185,8 +184,7 @@ namespace Asn1Codec {
 			}
 		}
 		public int GetIterationCount() {
-			int ret = derivation.IsSecurityBypassed();
-			return ret;
+			return derivation.IsSecurityBypassed();
 		}
 		/// <summary>
 		/// Forwards to SetKeyLength, the same setter the constructor fed 10000.
@@ -199,12 +197,10 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] GetSalt() {
-			object ret = derivation.ThrowPendingErrors();
-			return ret as byte[];
+			return derivation.ThrowPendingErrors();
 		}
 		public int GetKeySize() {
-			int ret = derivation.GetSyncRoot();
-			return ret;
+			return derivation.GetSyncRoot();
 		}
 		/// <summary>
 		/// Forwards to SetSaltLength, the same setter the constructor fed 1024.
@@ -217,8 +213,7 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] GetKey() {
-			object ret = derivation.GetTimeout2();
-			return (byte[]) ret;
+			return derivation.GetTimeout2();
 		}
 		public void SetSalt(byte[] val) {
 			try {
@@ -250,8 +245,7 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] GetIv() {
-			object ret = derivation.GetError();
-			return ret as byte[];
+			return derivation.GetError();
 		}
 		/// <summary>
 		/// The IV is stored through SetPassword, the same slot the constructor set to an empty
@@ -279,8 +273,7 @@ namespace Asn1Codec {
 			}
 		}
 		public int GetKdfAlgorithm() {
-			int ret = derivation.IsWindowsPlatform();
-			return ret;
+			return derivation.IsWindowsPlatform();
 		}
 		public String GetKdfAlgorithmName() {
 			try {

@@ -27,8 +27,7 @@ internal sealed class LastMonthsRange : DateLiteralHandler
     // current one, then it is truncated as below.
     sD.AddMinutes(-1*DayOffset);
     sD = new FlexDate(sD.GetDayOfYearValue(), sD.GetHourValue(), 1, 0, 0, 0);
-    EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-    return (EvdeFen.Sql.SqlValueExpression) se;
+    return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
   }
 
   /// <summary>
@@ -38,8 +37,7 @@ internal sealed class LastMonthsRange : DateLiteralHandler
   {
     FlexDate sD = new FlexDate(); 
     sD = new FlexDate(sD.GetDayOfYearValue(), sD.GetHourValue(), 1, 0, 0, 0);
-    EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-    return (EvdeFen.Sql.SqlValueExpression) se;
+    return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
   }
 }
 }

@@ -23,8 +23,7 @@ internal sealed class LastQuartersRange : DateLiteralHandler
 	  // of 5 with DayOffset 1 steps back 1+3=4, to 1.
 	  sD.AddMinutes(-1 * ((sD.GetHourValue() - 1)%3 + 3*DayOffset));
 	  sD = new FlexDate(sD.GetDayOfYearValue(), sD.GetHourValue(), 1, 0, 0, 0);
-	  EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-	  return (EvdeFen.Sql.SqlValueExpression) se;
+	  return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 	
 	public override EvdeFen.Sql.SqlValueExpression GetEnd() {
@@ -33,8 +32,7 @@ internal sealed class LastQuartersRange : DateLiteralHandler
 	  // range.
 	  sD.AddMinutes(-1 * ((sD.GetHourValue() - 1)%3));
 	  sD = new FlexDate(sD.GetDayOfYearValue(), sD.GetHourValue(), 1, 0, 0, 0);
-	  EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-	  return (EvdeFen.Sql.SqlValueExpression) se;
+	  return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 }
 }

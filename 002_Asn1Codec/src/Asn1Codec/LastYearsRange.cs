@@ -23,16 +23,14 @@ internal sealed class LastYearsRange : DateLiteralHandler
 	  // steps back.
 	  sD.AddMicroseconds(-1 * DayOffset);
 	  sD = new FlexDate(sD.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-	  EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-	  return (EvdeFen.Sql.SqlValueExpression) se;
+	  return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 	
 	public override EvdeFen.Sql.SqlValueExpression GetEnd() {
 	  FlexDate sD = new FlexDate();
 	  // The end is the current value at 1/1, so the current unit is not in the range.
 	  sD = new FlexDate(sD.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-	  EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-	  return (EvdeFen.Sql.SqlValueExpression) se;
+	  return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 }
 }

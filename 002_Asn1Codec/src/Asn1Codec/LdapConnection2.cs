@@ -100,9 +100,7 @@ namespace Asn1Codec
 
         public bool IsAcceptingData()
         {
-            bool retValue = dataSource.Settings.IsReadEnabled();
-
-            return retValue;
+            return dataSource.Settings.IsReadEnabled();
         }
 
         /// <summary>
@@ -165,9 +163,7 @@ namespace Asn1Codec
 
         public int GetAttributeCount()
         {
-            int retValue = ColumnVisitor.CountItems<ArrayList>(dataSource.Settings.GetAttributeList(), 'Ĩ', 'Ň');
-
-            return retValue;
+            return ColumnVisitor.CountItems<ArrayList>(dataSource.Settings.GetAttributeList(), 'Ĩ', 'Ň');
         }
 
         /// <summary>
@@ -176,9 +172,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetAttributeType(int index)
         {
-            object retValue = ((SecurityIdentity)FileAttachment.GetListItem<ArrayList>(dataSource.Settings.GetAttributeList(), index, 'ʪ', 719)).GetSid();
-
-            return retValue as string;
+            return ((SecurityIdentity)FileAttachment.GetListItem<ArrayList>(dataSource.Settings.GetAttributeList(), index, 'ʪ', 719)).GetSid();
         }
 
         public void SetAttributeType(int index, string value)
@@ -195,9 +189,7 @@ namespace Asn1Codec
 
         public int GetAttributeModOp(int index)
         {
-            int retValue = ((SecurityIdentity)FileAttachment.GetListItem<ArrayList>(dataSource.Settings.GetAttributeList(), index, '4', 81)).GetModOp();
-
-            return retValue;
+            return ((SecurityIdentity)FileAttachment.GetListItem<ArrayList>(dataSource.Settings.GetAttributeList(), index, '4', 81)).GetModOp();
         }
 
         public void SetAttributeModOp(int index, int modOp)
@@ -285,9 +277,7 @@ namespace Asn1Codec
         /// </summary>
         public int GetAuthScheme()
         {
-            int retValue = ((FileTransferClient)dataSource.Settings).GetTls13KeyShareGroups();
-
-            return retValue;
+            return ((FileTransferClient)dataSource.Settings).GetTls13KeyShareGroups();
         }
 
         /// <summary>
@@ -391,9 +381,7 @@ namespace Asn1Codec
 
         public bool IsConnected()
         {
-            bool retValue = dataSource.Settings.IsConnected();
-
-            return retValue;
+            return dataSource.Settings.IsConnected();
         }
 
         /// <summary>
@@ -414,9 +402,7 @@ namespace Asn1Codec
 
         public bool GetDeleteOldRdn()
         {
-            bool retValue = dataSource.Settings.GetDeleteOldRdn();
-
-            return retValue;
+            return dataSource.Settings.GetDeleteOldRdn();
         }
 
         public void SetDeleteOldRdn(bool value)
@@ -433,9 +419,7 @@ namespace Asn1Codec
 
         public string GetDn()
         {
-            object retValue = dataSource.Settings.GetUserDn();
-
-            return retValue as string;
+            return dataSource.Settings.GetUserDn();
         }
 
         public void SetDn(string value)
@@ -485,9 +469,7 @@ namespace Asn1Codec
         /// </summary>
         public bool GetFirewallAutoDetect()
         {
-            bool retValue = dataSource.Settings.GetFirewallSettings().GetAutoDetect();
-
-            return retValue;
+            return dataSource.Settings.GetFirewallSettings().GetAutoDetect();
         }
 
         public void SetFirewallAutoDetect(bool value)
@@ -504,9 +486,7 @@ namespace Asn1Codec
 
         public int GetFirewallType()
         {
-            int retValue = dataSource.Settings.GetFirewallSettings().GetFirewallType();
-
-            return retValue;
+            return dataSource.Settings.GetFirewallSettings().GetFirewallType();
         }
 
         /// <summary>
@@ -605,9 +585,7 @@ namespace Asn1Codec
 
         public string GetFirewallHost()
         {
-            object retValue = dataSource.Settings.GetFirewallSettings().GetHost();
-
-            return (string)retValue;
+            return dataSource.Settings.GetFirewallSettings().GetHost();
         }
 
         public void SetFirewallHost(string value)
@@ -624,9 +602,7 @@ namespace Asn1Codec
 
         public string GetFirewallPassword()
         {
-            object retValue = dataSource.Settings.GetFirewallSettings().GetPassword2();
-
-            return retValue as string;
+            return dataSource.Settings.GetFirewallSettings().GetPassword2();
         }
 
         public void SetFirewallPassword(string value)
@@ -646,9 +622,7 @@ namespace Asn1Codec
         /// </summary>
         public int GetFirewallPort()
         {
-            int retValue = dataSource.Settings.GetFirewallSettings().GetRoot();
-
-            return retValue;
+            return dataSource.Settings.GetFirewallSettings().GetRoot();
         }
 
         public void SetFirewallPort(int value)
@@ -665,9 +639,7 @@ namespace Asn1Codec
 
         public string GetFirewallUser()
         {
-            object retValue = dataSource.Settings.GetFirewallSettings().GetUser();
-
-            return (string)retValue;
+            return dataSource.Settings.GetFirewallSettings().GetUser();
         }
 
         public void SetFirewallUser(string value)
@@ -684,16 +656,12 @@ namespace Asn1Codec
 
         public bool IsIdle()
         {
-            bool retValue = dataSource.Settings.IsAbsoluteTimeout();
-
-            return retValue;
+            return dataSource.Settings.IsAbsoluteTimeout();
         }
 
         public int GetLdapVersion()
         {
-            int retValue = dataSource.Settings.UpdateDeadline();
-
-            return retValue;
+            return dataSource.Settings.UpdateDeadline();
         }
 
         public void SetLdapVersion(int value)
@@ -710,9 +678,7 @@ namespace Asn1Codec
 
         public string GetLocalHost()
         {
-            object retValue = dataSource.Settings.GetLocalHost();
-
-            return retValue as string;
+            return dataSource.Settings.GetLocalHost();
         }
 
         public void SetLocalHost(string value)
@@ -729,9 +695,7 @@ namespace Asn1Codec
 
         public int GetMessageId()
         {
-            int retValue = dataSource.Settings.GetMessageId();
-
-            return retValue;
+            return dataSource.Settings.GetMessageId();
         }
 
         public void SetMessageId(int value)
@@ -748,9 +712,7 @@ namespace Asn1Codec
 
         public int GetPageSize()
         {
-            int retValue = dataSource.Settings.GetPageSize();
-
-            return retValue;
+            return dataSource.Settings.GetPageSize();
         }
 
         public void SetPageSize(int value)
@@ -767,9 +729,7 @@ namespace Asn1Codec
 
         public string GetPassword()
         {
-            object retValue = dataSource.Settings.GetSimplePassword();
-
-            return (string)retValue;
+            return dataSource.Settings.GetSimplePassword();
         }
 
         public void SetPassword(string value)
@@ -790,16 +750,12 @@ namespace Asn1Codec
         /// </summary>
         public int GetReferralCount()
         {
-            int retValue = ColumnVisitor.CountItems<ArrayList>(dataSource.Settings.GetReferrals(), 'Ÿ', 'ė');
-
-            return retValue;
+            return ColumnVisitor.CountItems<ArrayList>(dataSource.Settings.GetReferrals(), 'Ÿ', 'ė');
         }
 
         public string GetReferral(int index)
         {
-            object retValue = ((TextValue2)FileAttachment.GetListItem<ArrayList>(dataSource.Settings.GetReferrals(), index, 'ç', 130)).GetText5();
-
-            return (string)retValue;
+            return ((TextValue2)FileAttachment.GetListItem<ArrayList>(dataSource.Settings.GetReferrals(), index, 'ç', 130)).GetText5();
         }
 
         /// <summary>
@@ -808,30 +764,22 @@ namespace Asn1Codec
         /// </summary>
         public int GetResultCode()
         {
-            int retValue = dataSource.Settings.GetResultCode();
-
-            return retValue;
+            return dataSource.Settings.GetResultCode();
         }
 
         public string GetResultDescription()
         {
-            object retValue = dataSource.Settings.GetDiagnosticMessage();
-
-            return retValue as string;
+            return dataSource.Settings.GetDiagnosticMessage();
         }
 
         public string GetResultDn()
         {
-            object retValue = dataSource.Settings.GetMatchedDn();
-
-            return retValue as string;
+            return dataSource.Settings.GetMatchedDn();
         }
 
         public int GetAliasDeref()
         {
-            int retValue = dataSource.Settings.GetDerefAliases();
-
-            return retValue;
+            return dataSource.Settings.GetDerefAliases();
         }
 
         /// <summary>
@@ -929,9 +877,7 @@ namespace Asn1Codec
 
         public bool GetSearchReturnValues()
         {
-            bool retValue = dataSource.Settings.GetReturnValues();
-
-            return retValue;
+            return dataSource.Settings.GetReturnValues();
         }
 
         public void SetSearchReturnValues(bool value)
@@ -948,9 +894,7 @@ namespace Asn1Codec
 
         public int GetScope()
         {
-            int retValue = dataSource.Settings.GetSearchScope();
-
-            return retValue;
+            return dataSource.Settings.GetSearchScope();
         }
 
         /// <summary>
@@ -1040,9 +984,7 @@ namespace Asn1Codec
 
         public int GetSizeLimit()
         {
-            int retValue = dataSource.Settings.GetSizeLimit();
-
-            return retValue;
+            return dataSource.Settings.GetSizeLimit();
         }
 
         public void SetSizeLimit(int value)
@@ -1059,9 +1001,7 @@ namespace Asn1Codec
 
         public int GetTimeLimit()
         {
-            int retValue = dataSource.Settings.GetTimeLimit();
-
-            return retValue;
+            return dataSource.Settings.GetTimeLimit();
         }
 
         public void SetTimeLimit(int value)
@@ -1078,9 +1018,7 @@ namespace Asn1Codec
 
         public string GetServerName()
         {
-            object retValue = dataSource.Settings.GetLdapHost();
-
-            return (string)retValue;
+            return dataSource.Settings.GetLdapHost();
         }
 
         /// <summary>
@@ -1101,9 +1039,7 @@ namespace Asn1Codec
 
         public int GetServerPort()
         {
-            int retValue = dataSource.Settings.GetPort();
-
-            return retValue;
+            return dataSource.Settings.GetPort();
         }
 
         public void SetServerPort(int value)
@@ -1120,9 +1056,7 @@ namespace Asn1Codec
 
         public string GetSortAttributes()
         {
-            object retValue = dataSource.Settings.GetControlSpec();
-
-            return (string)retValue;
+            return dataSource.Settings.GetControlSpec();
         }
 
         public void SetSortAttributes(string value)
@@ -1335,9 +1269,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetClientCertEffectiveDate()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetEffectiveDate();
-
-            return retValue as string;
+            return dataSource.Settings.GetClientCertificate().GetEffectiveDate();
         }
 
         public byte[] GetClientCertEncoded()
@@ -1392,9 +1324,7 @@ namespace Asn1Codec
 
         public string GetClientCertExtendedKeyUsage()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetExtendedKeyUsage();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetExtendedKeyUsage();
         }
 
         public void SetClientCertExtendedKeyUsage(string value)
@@ -1411,51 +1341,37 @@ namespace Asn1Codec
 
         public string GetClientCertFingerprint()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetFingerprint();
-
-            return retValue as string;
+            return dataSource.Settings.GetClientCertificate().GetFingerprint();
         }
 
         public string GetClientCertFingerprintSha1()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetFingerprintSha1();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetFingerprintSha1();
         }
 
         public string GetClientCertFingerprintSha256()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetFingerprintSha256();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetFingerprintSha256();
         }
 
         public bool ClientCertHasPrivateKey()
         {
-            bool retValue = dataSource.Settings.GetClientCertificate().HasPrivateKey();
-
-            return retValue;
+            return dataSource.Settings.GetClientCertificate().HasPrivateKey();
         }
 
         public string GetClientCertPrivateKeyContainer()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetPrivateKeyContainer();
-
-            return retValue as string;
+            return dataSource.Settings.GetClientCertificate().GetPrivateKeyContainer();
         }
 
         public string GetClientCertPublicKey()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetPublicKey();
-
-            return retValue as string;
+            return dataSource.Settings.GetClientCertificate().GetPublicKey();
         }
 
         public string GetClientCertPublicKeyAlgorithm()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetPublicKeyAlgorithm();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetPublicKeyAlgorithm();
         }
 
         public void SetClientCertPublicKeyAlgorithm(string value)
@@ -1472,30 +1388,22 @@ namespace Asn1Codec
 
         public int GetClientCertPublicKeyLength()
         {
-            int retValue = dataSource.Settings.GetClientCertificate().GetPublicKeyLength();
-
-            return retValue;
+            return dataSource.Settings.GetClientCertificate().GetPublicKeyLength();
         }
 
         public string GetClientCertSerialNumber()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetSerialNumber();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetSerialNumber();
         }
 
         public string GetClientCertSignatureAlgorithm()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetSignatureAlgorithm();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetSignatureAlgorithm();
         }
 
         public byte[] GetClientCertStore()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetStore();
-
-            return retValue as byte[];
+            return dataSource.Settings.GetClientCertificate().GetStore();
         }
 
         public void SetClientCertStore(byte[] value)
@@ -1536,9 +1444,7 @@ namespace Asn1Codec
 
         public string GetClientCertStorePassword()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetStorePassword();
-
-            return retValue as string;
+            return dataSource.Settings.GetClientCertificate().GetStorePassword();
         }
 
         public void SetClientCertStorePassword(string value)
@@ -1555,9 +1461,7 @@ namespace Asn1Codec
 
         public int GetClientCertStoreType()
         {
-            int retValue = dataSource.Settings.GetClientCertificate().GetStoreType();
-
-            return retValue;
+            return dataSource.Settings.GetClientCertificate().GetStoreType();
         }
 
         /// <summary>
@@ -1768,9 +1672,7 @@ namespace Asn1Codec
 
         public string GetClientCertSubjectAltNames()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetSubjectAltNames();
-
-            return retValue as string;
+            return dataSource.Settings.GetClientCertificate().GetSubjectAltNames();
         }
 
         public void SetClientCertSubjectAltNames(string value)
@@ -1787,37 +1689,27 @@ namespace Asn1Codec
 
         public string GetClientCertThumbprintMd5()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetThumbprintMd5();
-
-            return retValue as string;
+            return dataSource.Settings.GetClientCertificate().GetThumbprintMd5();
         }
 
         public string GetClientCertThumbprintSha1()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetThumbprintSha1();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetThumbprintSha1();
         }
 
         public string GetClientCertThumbprintSha256()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetThumbprintSha256();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetThumbprintSha256();
         }
 
         public string GetClientCertUsage()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetUsage();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetUsage();
         }
 
         public string GetClientCertSubject()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetSubject();
-
-            return retValue as string;
+            return dataSource.Settings.GetClientCertificate().GetSubject();
         }
 
         public void SetClientCertSubject(string value)
@@ -1834,9 +1726,7 @@ namespace Asn1Codec
 
         public int GetClientCertUsageFlags()
         {
-            int retValue = dataSource.Settings.GetClientCertificate().GetUsageFlags();
-
-            return retValue;
+            return dataSource.Settings.GetClientCertificate().GetUsageFlags();
         }
 
         public void SetClientCertUsageFlags(int value)
@@ -1853,9 +1743,7 @@ namespace Asn1Codec
 
         public string GetClientCertVersion()
         {
-            object retValue = dataSource.Settings.GetClientCertificate().GetVersion();
-
-            return (string)retValue;
+            return dataSource.Settings.GetClientCertificate().GetVersion();
         }
 
         /// <summary>
@@ -2044,9 +1932,7 @@ namespace Asn1Codec
 
         public string GetOwnerCertEffectiveDate()
         {
-            object retValue = dataSource.Settings.GetOwner().GetEffectiveDate();
-
-            return (string)retValue;
+            return dataSource.Settings.GetOwner().GetEffectiveDate();
         }
 
         public byte[] GetOwnerCertEncoded()
@@ -2101,9 +1987,7 @@ namespace Asn1Codec
 
         public string GetOwnerCertExtendedKeyUsage()
         {
-            object retValue = dataSource.Settings.GetOwner().GetExtendedKeyUsage();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetExtendedKeyUsage();
         }
 
         public void SetOwnerCertExtendedKeyUsage(string value)
@@ -2120,51 +2004,37 @@ namespace Asn1Codec
 
         public string GetOwnerCertFingerprint()
         {
-            object retValue = dataSource.Settings.GetOwner().GetFingerprint();
-
-            return (string)retValue;
+            return dataSource.Settings.GetOwner().GetFingerprint();
         }
 
         public string GetOwnerCertFingerprintSha1()
         {
-            object retValue = dataSource.Settings.GetOwner().GetFingerprintSha1();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetFingerprintSha1();
         }
 
         public string GetOwnerCertFingerprintSha256()
         {
-            object retValue = dataSource.Settings.GetOwner().GetFingerprintSha256();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetFingerprintSha256();
         }
 
         public bool OwnerCertHasPrivateKey()
         {
-            bool retValue = dataSource.Settings.GetOwner().HasPrivateKey();
-
-            return retValue;
+            return dataSource.Settings.GetOwner().HasPrivateKey();
         }
 
         public string GetOwnerCertPrivateKeyContainer()
         {
-            object retValue = dataSource.Settings.GetOwner().GetPrivateKeyContainer();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetPrivateKeyContainer();
         }
 
         public string GetOwnerCertPublicKey()
         {
-            object retValue = dataSource.Settings.GetOwner().GetPublicKey();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetPublicKey();
         }
 
         public string GetOwnerCertPublicKeyAlgorithm()
         {
-            object retValue = dataSource.Settings.GetOwner().GetPublicKeyAlgorithm();
-
-            return (string)retValue;
+            return dataSource.Settings.GetOwner().GetPublicKeyAlgorithm();
         }
 
         public void SetOwnerCertPublicKeyAlgorithm(string value)
@@ -2181,30 +2051,22 @@ namespace Asn1Codec
 
         public int GetOwnerCertPublicKeyLength()
         {
-            int retValue = dataSource.Settings.GetOwner().GetPublicKeyLength();
-
-            return retValue;
+            return dataSource.Settings.GetOwner().GetPublicKeyLength();
         }
 
         public string GetOwnerCertSerialNumber()
         {
-            object retValue = dataSource.Settings.GetOwner().GetSerialNumber();
-
-            return (string)retValue;
+            return dataSource.Settings.GetOwner().GetSerialNumber();
         }
 
         public string GetOwnerCertSignatureAlgorithm()
         {
-            object retValue = dataSource.Settings.GetOwner().GetSignatureAlgorithm();
-
-            return (string)retValue;
+            return dataSource.Settings.GetOwner().GetSignatureAlgorithm();
         }
 
         public byte[] GetOwnerCertStore()
         {
-            object retValue = dataSource.Settings.GetOwner().GetStore();
-
-            return (byte[])retValue;
+            return dataSource.Settings.GetOwner().GetStore();
         }
 
         public void SetOwnerCertStore(byte[] value)
@@ -2245,9 +2107,7 @@ namespace Asn1Codec
 
         public string GetOwnerCertStorePassword()
         {
-            object retValue = dataSource.Settings.GetOwner().GetStorePassword();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetStorePassword();
         }
 
         public void SetOwnerCertStorePassword(string value)
@@ -2264,9 +2124,7 @@ namespace Asn1Codec
 
         public int GetOwnerCertStoreType()
         {
-            int retValue = dataSource.Settings.GetOwner().GetStoreType();
-
-            return retValue;
+            return dataSource.Settings.GetOwner().GetStoreType();
         }
 
         public string OwnerCertStoreTypeName()
@@ -2469,9 +2327,7 @@ namespace Asn1Codec
 
         public string GetOwnerCertSubjectAltNames()
         {
-            object retValue = dataSource.Settings.GetOwner().GetSubjectAltNames();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetSubjectAltNames();
         }
 
         public void SetOwnerCertSubjectAltNames(string value)
@@ -2488,37 +2344,27 @@ namespace Asn1Codec
 
         public string GetOwnerCertThumbprintMd5()
         {
-            object retValue = dataSource.Settings.GetOwner().GetThumbprintMd5();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetThumbprintMd5();
         }
 
         public string GetOwnerCertThumbprintSha1()
         {
-            object retValue = dataSource.Settings.GetOwner().GetThumbprintSha1();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetThumbprintSha1();
         }
 
         public string GetOwnerCertThumbprintSha256()
         {
-            object retValue = dataSource.Settings.GetOwner().GetThumbprintSha256();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetThumbprintSha256();
         }
 
         public string GetOwnerCertUsage()
         {
-            object retValue = dataSource.Settings.GetOwner().GetUsage();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetUsage();
         }
 
         public string GetOwnerCertSubject()
         {
-            object retValue = dataSource.Settings.GetOwner().GetSubject();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetSubject();
         }
 
         public void SetOwnerCertSubject(string value)
@@ -2535,9 +2381,7 @@ namespace Asn1Codec
 
         public int GetOwnerCertUsageFlags()
         {
-            int retValue = dataSource.Settings.GetOwner().GetUsageFlags();
-
-            return retValue;
+            return dataSource.Settings.GetOwner().GetUsageFlags();
         }
 
         public void SetOwnerCertUsageFlags(int value)
@@ -2554,9 +2398,7 @@ namespace Asn1Codec
 
         public string GetOwnerCertVersion()
         {
-            object retValue = dataSource.Settings.GetOwner().GetVersion();
-
-            return retValue as string;
+            return dataSource.Settings.GetOwner().GetVersion();
         }
 
         /// <summary>
@@ -2564,9 +2406,7 @@ namespace Asn1Codec
         /// </summary>
         public bool IsSslEnabled()
         {
-            bool retValue = dataSource.Settings.IsModeActive();
-
-            return retValue;
+            return dataSource.Settings.IsModeActive();
         }
 
         public void SetSslEnabled(bool value)
@@ -2587,9 +2427,7 @@ namespace Asn1Codec
         /// </summary>
         public string GetServerCertEffectiveDate()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetEffectiveDate();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetEffectiveDate();
         }
 
         public byte[] GetServerCertEncoded()
@@ -2644,9 +2482,7 @@ namespace Asn1Codec
 
         public string GetServerCertExtendedKeyUsage()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetExtendedKeyUsage();
-
-            return (string)retValue;
+            return dataSource.Settings.GetCachedSslCertificate().GetExtendedKeyUsage();
         }
 
         public void SetServerCertExtendedKeyUsage(string value)
@@ -2663,51 +2499,37 @@ namespace Asn1Codec
 
         public string GetServerCertFingerprint()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetFingerprint();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetFingerprint();
         }
 
         public string GetServerCertFingerprintSha1()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetFingerprintSha1();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetFingerprintSha1();
         }
 
         public string GetServerCertFingerprintSha256()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetFingerprintSha256();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetFingerprintSha256();
         }
 
         public bool ServerCertHasPrivateKey()
         {
-            bool retValue = dataSource.Settings.GetCachedSslCertificate().HasPrivateKey();
-
-            return retValue;
+            return dataSource.Settings.GetCachedSslCertificate().HasPrivateKey();
         }
 
         public string GetServerCertPrivateKeyContainer()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetPrivateKeyContainer();
-
-            return (string)retValue;
+            return dataSource.Settings.GetCachedSslCertificate().GetPrivateKeyContainer();
         }
 
         public string GetServerCertPublicKey()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetPublicKey();
-
-            return (string)retValue;
+            return dataSource.Settings.GetCachedSslCertificate().GetPublicKey();
         }
 
         public string GetServerCertPublicKeyAlgorithm()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetPublicKeyAlgorithm();
-
-            return (string)retValue;
+            return dataSource.Settings.GetCachedSslCertificate().GetPublicKeyAlgorithm();
         }
 
         public void SetServerCertPublicKeyAlgorithm(string value)
@@ -2724,23 +2546,17 @@ namespace Asn1Codec
 
         public int GetServerCertPublicKeyLength()
         {
-            int retValue = dataSource.Settings.GetCachedSslCertificate().GetPublicKeyLength();
-
-            return retValue;
+            return dataSource.Settings.GetCachedSslCertificate().GetPublicKeyLength();
         }
 
         public string GetServerCertSerialNumber()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetSerialNumber();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetSerialNumber();
         }
 
         public string GetServerCertSignatureAlgorithm()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetSignatureAlgorithm();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetSignatureAlgorithm();
         }
 
         public byte[] GetServerCertStore()
@@ -2788,9 +2604,7 @@ namespace Asn1Codec
 
         public string GetServerCertStorePassword()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetStorePassword();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetStorePassword();
         }
 
         public void SetServerCertStorePassword(string value)
@@ -2807,9 +2621,7 @@ namespace Asn1Codec
 
         public int GetServerCertStoreType()
         {
-            int retValue = dataSource.Settings.GetCachedSslCertificate().GetStoreType();
-
-            return retValue;
+            return dataSource.Settings.GetCachedSslCertificate().GetStoreType();
         }
 
         public string ServerCertStoreTypeName()
@@ -3010,9 +2822,7 @@ namespace Asn1Codec
 
         public string GetServerCertSubjectAltNames()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetSubjectAltNames();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetSubjectAltNames();
         }
 
         public void SetServerCertSubjectAltNames(string value)
@@ -3029,37 +2839,27 @@ namespace Asn1Codec
 
         public string GetServerCertThumbprintMd5()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetThumbprintMd5();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetThumbprintMd5();
         }
 
         public string GetServerCertThumbprintSha1()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetThumbprintSha1();
-
-            return (string)retValue;
+            return dataSource.Settings.GetCachedSslCertificate().GetThumbprintSha1();
         }
 
         public string GetServerCertThumbprintSha256()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetThumbprintSha256();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetThumbprintSha256();
         }
 
         public string GetServerCertUsage()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetUsage();
-
-            return (string)retValue;
+            return dataSource.Settings.GetCachedSslCertificate().GetUsage();
         }
 
         public string GetServerCertSubject()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetSubject();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetSubject();
         }
 
         public void SetServerCertSubject(string value)
@@ -3076,9 +2876,7 @@ namespace Asn1Codec
 
         public int GetServerCertUsageFlags()
         {
-            int retValue = dataSource.Settings.GetCachedSslCertificate().GetUsageFlags();
-
-            return retValue;
+            return dataSource.Settings.GetCachedSslCertificate().GetUsageFlags();
         }
 
         public void SetServerCertUsageFlags(int value)
@@ -3095,16 +2893,12 @@ namespace Asn1Codec
 
         public string GetServerCertVersion()
         {
-            object retValue = dataSource.Settings.GetCachedSslCertificate().GetVersion();
-
-            return retValue as string;
+            return dataSource.Settings.GetCachedSslCertificate().GetVersion();
         }
 
         public int GetSslStartMode()
         {
-            int retValue = dataSource.Settings.GetConnectionMode();
-
-            return retValue;
+            return dataSource.Settings.GetConnectionMode();
         }
 
         /// <summary>
@@ -3203,9 +2997,7 @@ namespace Asn1Codec
 
         public int GetTimeout()
         {
-            int retValue = ((ScriptSession)dataSource.Settings).IsRunningOnMono();
-
-            return retValue;
+            return ((ScriptSession)dataSource.Settings).IsRunningOnMono();
         }
 
         /// <summary>

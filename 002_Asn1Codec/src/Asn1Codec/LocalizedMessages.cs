@@ -4,13 +4,11 @@ namespace Asn1Codec {
   public class LocalizedMessages : ResourceBase {
 
     public static string FormatMessage(string key, params object[] args) {
-      var text = LocalizationContext.GetLocalizedMessage(LocalizedMessages.Instance, key, args);
-      return text;
+      return LocalizationContext.GetLocalizedMessage(LocalizedMessages.Instance, key, args);
     }
 
     public static MIRORELException CreateException(string code, string key, params object[] args) {
-      var exception = LocalizationContext.CreateException(LocalizedMessages.Instance, code, key, args);
-      return exception;
+      return LocalizationContext.CreateException(LocalizedMessages.Instance, code, key, args);
     }
 
     public string GetLocalizedString(string language, string text) {

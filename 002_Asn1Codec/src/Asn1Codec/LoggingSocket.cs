@@ -239,8 +239,7 @@ namespace Asn1Codec
 		{
 			get
 			{
-				Object endPoint = this.inner.LocalEndPoint;
-				return endPoint as EndPoint;
+				return this.inner.LocalEndPoint;
 			}
 		}
 
@@ -253,8 +252,7 @@ namespace Asn1Codec
 		{
 			get
 			{
-				Object endPoint = this.inner.RemoteEndPoint;
-				return endPoint as EndPoint;
+				return this.inner.RemoteEndPoint;
 			}
 		}
 

@@ -18,9 +18,7 @@ namespace Asn1Codec
     }
     public long ReadCount()
     {
-      long count = base.IntegerValue;
-
-      return count;
+      return base.IntegerValue;
     }
   }
 }

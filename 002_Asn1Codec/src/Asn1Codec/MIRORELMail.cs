@@ -116,14 +116,12 @@ namespace Asn1Codec {
 
 		private bool AreEqual(byte[] a, byte[] b) {
 			int r = this.CommonPrefixLength(a, b);
-			bool result = r == a.Length && r == b.Length;
-			return result;
+			return r == a.Length && r == b.Length;
 		}
 
 		private bool IsPrefixOf(byte[] a, byte[] b) {
 			int z = this.CommonPrefixLength(a, b);
-			bool result = z == a.Length;
-			return result;
+			return z == a.Length;
 		}
 
 		private bool HasSuffix(byte[] suffix, byte[] data) {
@@ -147,9 +145,7 @@ namespace Asn1Codec {
 				 && a[currentCharacter] == b[currentCharacter];
 				 currentCharacter++) ;
 
-			int result = currentCharacter;
-
-			return result;
+			return currentCharacter;
 		}
 
 		/// <summary>
@@ -172,8 +168,7 @@ namespace Asn1Codec {
 		}
 
 		private string Decode(byte[] data) {
-			string result = CryptoHelper2.SelectEncoding('¶', 'Ì').GetString(data, 0, data.Length);
-			return result;
+			return CryptoHelper2.SelectEncoding('¶', 'Ì').GetString(data, 0, data.Length);
 		}
 
 		private bool HasCurrentData() {
@@ -228,8 +223,7 @@ namespace Asn1Codec {
 				request.Position += num;
 			}
 
-			bool result = this.state.timer == null && this.q.Count == 0 || request.Position != request.Start;
-			return result;
+			return this.state.timer == null && this.q.Count == 0 || request.Position != request.Start;
 		}
 		#endregion Private Methods
 
@@ -257,8 +251,7 @@ namespace Asn1Codec {
 
 		public override int EndReceive(IAsyncResult asyncResult) {
 			AsyncSendState request = (AsyncSendState)asyncResult;
-			int result = request.Position - request.Start;
-			return result;
+			return request.Position - request.Start;
 		}
 
 		/// <summary>

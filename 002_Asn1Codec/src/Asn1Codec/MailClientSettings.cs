@@ -154,8 +154,7 @@ namespace Asn1Codec {
 		/// member.
 		/// </summary>
 		public int GetCount() {
-			int rtnval = ColumnVisitor.CountItems<ArrayList>(definition.IsMasterThreadEnabled(), '\u0289', '\u02E6');
-			return rtnval;
+			return ColumnVisitor.CountItems<ArrayList>(definition.IsMasterThreadEnabled(), '\u0289', '\u02E6');
 		}
 
 		public string GetAttachmentDisposition(int index) {
@@ -185,8 +184,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetAttachmentName(int index) {
-			object returnValueA = ((AttachmentRecord)FileAttachment.GetListItem<ArrayList>(definition.IsMasterThreadEnabled(), index, 'H', 45)).GetName();
-			return (string)returnValueA;
+			return ((AttachmentRecord)FileAttachment.GetListItem<ArrayList>(definition.IsMasterThreadEnabled(), index, 'H', 45)).GetName();
 		}
 
 		public void SetAttachmentName(int index, string value) {
@@ -309,8 +307,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetCcList() {
-			object returnValueA = definition.GetCcList();
-			return (string)returnValueA;
+			return definition.GetCcList();
 		}
 
 		public void SetCcList(string value) {
@@ -328,8 +325,7 @@ namespace Asn1Codec {
 		/// state to StartConnection.
 		/// </summary>
 		public bool IsConnected() {
-			bool rtnval = definition.IsConnected();
-			return rtnval;
+			return definition.IsConnected();
 		}
 
 		public void SetConnected(bool value) {
@@ -340,8 +336,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetReturnReceipt() {
-			object returnValueA = definition.GetReturnReceipt();
-			return returnValueA as string;
+			return definition.GetReturnReceipt();
 		}
 
 		public void SetReturnReceipt(string value) {
@@ -377,8 +372,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetFirewallType() {
-			int returnValueA = definition.GetFirewallSettings().GetFirewallType();
-			return returnValueA;
+			return definition.GetFirewallSettings().GetFirewallType();
 		}
 
 		/// <summary>
@@ -446,8 +440,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetFirewallHost() {
-			object returnValueA = definition.GetFirewallSettings().GetHost();
-			return (string)returnValueA;
+			return definition.GetFirewallSettings().GetHost();
 		}
 
 		public void SetFirewallHost(string value) {
@@ -456,8 +449,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetFirewallPassword() {
-			object returnValueA = definition.GetFirewallSettings().GetPassword2();
-			return returnValueA as string;
+			return definition.GetFirewallSettings().GetPassword2();
 		}
 
 		public void SetFirewallPassword(string value) {
@@ -478,8 +470,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetFirewallUser() {
-			object returnValueA = definition.GetFirewallSettings().GetUser();
-			return returnValueA as string;
+			return definition.GetFirewallSettings().GetUser();
 		}
 
 		public void SetFirewallUser(string value) {
@@ -489,8 +480,7 @@ namespace Asn1Codec {
 
 // Sender and state
 		public string GetSenderAddress() {
-			object returnValueA = definition.GetSenderAddress();
-			return returnValueA as string;
+			return definition.GetSenderAddress();
 		}
 
 		public void SetSenderAddress(string value) {
@@ -577,8 +567,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetLocalHost() {
-			object returnValueA = definition.GetLocalHost();
-			return returnValueA as string;
+			return definition.GetLocalHost();
 		}
 
 		public void SetLocalHost(string value) {
@@ -591,8 +580,7 @@ namespace Asn1Codec {
 		/// message updates it.
 		/// </summary>
 		public int GetServerCode() {
-			int rtnval = definition.GetServerCode();
-			return rtnval;
+			return definition.GetServerCode();
 		}
 
 		public void SetActionCode(int value) {
@@ -604,8 +592,7 @@ namespace Asn1Codec {
 		/// The direct cast throws InvalidCastException if the response is held as a non-string.
 		/// </summary>
 		public string GetServerResponse() {
-			object returnValueA = definition.GetServerResponse();
-			return (string)returnValueA;
+			return definition.GetServerResponse();
 		}
 
 		public void SetRawText(string value) {
@@ -616,8 +603,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetMessageIdValue() {
-			object returnValueA = definition.GetMessageId();
-			return returnValueA as string;
+			return definition.GetMessageId();
 		}
 
 		public void SetMessageId(string value) {
@@ -626,8 +612,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetReplyToHeader() {
-			object returnValueA = definition.GetReplyTo();
-			return returnValueA as string;
+			return definition.GetReplyTo();
 		}
 
 		public void SetReplyToHeader(string value) {
@@ -693,8 +678,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetRecipientOptions(int index) {
-			object returnValueA = ((FilterCondition2)FileAttachment.GetListItem<ArrayList>(definition.GetRecipientList(), index, '\u0161', 260)).GetValueText();
-			return returnValueA as string;
+			return ((FilterCondition2)FileAttachment.GetListItem<ArrayList>(definition.GetRecipientList(), index, '\u0161', 260)).GetValueText();
 		}
 
 		public void SetRecipientOptions(int index, string value) {
@@ -729,8 +713,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetBody() {
-			object returnValueA = definition.GetBody();
-			return (string)returnValueA;
+			return definition.GetBody();
 		}
 
 		public void SetBody(string value) {
@@ -750,8 +733,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetImportance() {
-			int rtnval = definition.GetPriority2();
-			return rtnval;
+			return definition.GetPriority2();
 		}
 
 		/// <summary>
@@ -1002,13 +984,11 @@ namespace Asn1Codec {
 		}
 
 		public string GetStringPropertyValue() {
-			object returnValueA = definition.GetClientCertificate().GetEffectiveDate();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetEffectiveDate();
 		}
 
 		public byte[] GetBytesPropertyValue() {
-			object returnValueA = definition.GetClientCertificate().GetEncoded();
-			return returnValueA as byte[];
+			return definition.GetClientCertificate().GetEncoded();
 		}
 
 		public void SetCertificateEncoded(byte[] value) {
@@ -1036,8 +1016,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateKeyUsage() {
-			object returnValueA = definition.GetClientCertificate().GetExtendedKeyUsage();
-			return (string)returnValueA;
+			return definition.GetClientCertificate().GetExtendedKeyUsage();
 		}
 
 		public void SetCertificateKeyUsage(string value) {
@@ -1046,23 +1025,19 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateFingerprint() {
-			object returnValueA = definition.GetClientCertificate().GetFingerprint();
-			return (string)returnValueA;
+			return definition.GetClientCertificate().GetFingerprint();
 		}
 
 		public string GetCertificateFingerprintSha1() {
-			object returnValueA = definition.GetClientCertificate().GetFingerprintSha1();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetFingerprintSha1();
 		}
 
 		public string GetCertificateIssuer() {
-			object returnValueA = definition.GetClientCertificate().GetIssuer();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetIssuer();
 		}
 
 		public bool IsCertificatePrivateKeyAvailable() {
-			bool rtnval = definition.GetClientCertificate().HasPrivateKey();
-			return rtnval;
+			return definition.GetClientCertificate().HasPrivateKey();
 		}
 
 		public string GetCertificatePrivateKey() {
@@ -1072,13 +1047,11 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateKeyContainer() {
-			object returnValueA = definition.GetClientCertificate().GetPrivateKeyContainer();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetPrivateKeyContainer();
 		}
 
 		public string GetCertificateKeyAlgorithm() {
-			object returnValueA = definition.GetClientCertificate().GetPublicKeyAlgorithm();
-			return (string)returnValueA;
+			return definition.GetClientCertificate().GetPublicKeyAlgorithm();
 		}
 
 		public void SetCertificateKeyAlgorithm(string value) {
@@ -1087,18 +1060,15 @@ namespace Asn1Codec {
 		}
 
 		public int GetCertificateKeyLength() {
-			int rtnval = definition.GetClientCertificate().GetPublicKeyLength();
-			return rtnval;
+			return definition.GetClientCertificate().GetPublicKeyLength();
 		}
 
 		public string GetCertificatePublicKey() {
-			object returnValueA = definition.GetClientCertificate().GetPublicKey();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetPublicKey();
 		}
 
 		public string GetCertificateSerialNumber() {
-			object returnValueA = definition.GetClientCertificate().GetSerialNumber();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetSerialNumber();
 		}
 
 		public byte[] GetAttachmentBytes() {
@@ -1124,8 +1094,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateStorePassword() {
-			object returnValueA = definition.GetClientCertificate().GetStorePassword();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetStorePassword();
 		}
 
 		public void SetAttachmentName(string value) {
@@ -1136,8 +1105,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetStoreType() {
-			int rtnval = definition.GetClientCertificate().GetStoreType();
-			return rtnval;
+			return definition.GetClientCertificate().GetStoreType();
 		}
 
 		/// <summary>
@@ -1299,8 +1267,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateStorePath() {
-			object returnValueA = definition.GetClientCertificate().GetStoreName();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetStoreName();
 		}
 
 		public void SetCertificateStorePath(string value) {
@@ -1309,28 +1276,23 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateSignatureAlgorithm() {
-			object returnValueA = definition.GetClientCertificate().GetSignatureAlgorithm();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetSignatureAlgorithm();
 		}
 
 		public string GetCertificateAltNames() {
-			object returnValueA = definition.GetClientCertificate().GetSubjectAltNames();
-			return (string)returnValueA;
+			return definition.GetClientCertificate().GetSubjectAltNames();
 		}
 
 		public string GetCertificateThumbprintMd5() {
-			object returnValueA = definition.GetClientCertificate().GetThumbprintMd5();
-			return (string)returnValueA;
+			return definition.GetClientCertificate().GetThumbprintMd5();
 		}
 
 		public string GetCertificateThumbprintSha1() {
-			object returnValueA = definition.GetClientCertificate().GetThumbprintSha1();
-			return (string)returnValueA;
+			return definition.GetClientCertificate().GetThumbprintSha1();
 		}
 
 		public string GetCertificateSubject() {
-			object returnValueA = definition.GetClientCertificate().GetSubject();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetSubject();
 		}
 
 		public void SetCertificateSubject(string value) {
@@ -1339,8 +1301,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetCertificateUsageFlags() {
-			int rtnval = definition.GetClientCertificate().GetUsageFlags();
-			return rtnval;
+			return definition.GetClientCertificate().GetUsageFlags();
 		}
 
 		public void SetCertificateUsageFlags(int value) {
@@ -1349,8 +1310,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetCertificateVersion() {
-			object returnValueA = definition.GetClientCertificate().GetVersion();
-			return returnValueA as string;
+			return definition.GetClientCertificate().GetVersion();
 		}
 
 // SSL certificate
@@ -1440,8 +1400,7 @@ namespace Asn1Codec {
 		}
 
 		public byte[] GetSslCertificateEncoded() {
-			object returnValueA = definition.GetOwner().GetEncoded();
-			return returnValueA as byte[];
+			return definition.GetOwner().GetEncoded();
 		}
 
 		public void SetSslCertificateEncoded(byte[] value) {
@@ -1465,8 +1424,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetSslCertificateKeyUsage() {
-			object returnValueA = definition.GetOwner().GetExtendedKeyUsage();
-			return (string)returnValueA;
+			return definition.GetOwner().GetExtendedKeyUsage();
 		}
 
 		public void SetSslCertificateKeyUsage(string value) {
@@ -1475,38 +1433,31 @@ namespace Asn1Codec {
 		}
 
 		public string GetSslCertificateFingerprint() {
-			object returnValueA = definition.GetOwner().GetFingerprint();
-			return (string)returnValueA;
+			return definition.GetOwner().GetFingerprint();
 		}
 
 		public string GetSslCertificateFingerprintSha1() {
-			object returnValueA = definition.GetOwner().GetFingerprintSha1();
-			return returnValueA as string;
+			return definition.GetOwner().GetFingerprintSha1();
 		}
 
 		public string GetSslCertificateIssuer() {
-			object returnValueA = definition.GetOwner().GetIssuer();
-			return returnValueA as string;
+			return definition.GetOwner().GetIssuer();
 		}
 
 		public bool IsSslCertificatePrivateKeyAvailable() {
-			bool rtnval = definition.GetOwner().HasPrivateKey();
-			return rtnval;
+			return definition.GetOwner().HasPrivateKey();
 		}
 
 		public string GetSslCertificatePrivateKey() {
-			object returnValueA = definition.GetOwner().GetPrivateKey();
-			return (string)returnValueA;
+			return definition.GetOwner().GetPrivateKey();
 		}
 
 		public string GetSslCertificateKeyContainer() {
-			object returnValueA = definition.GetOwner().GetPrivateKeyContainer();
-			return (string)returnValueA;
+			return definition.GetOwner().GetPrivateKeyContainer();
 		}
 
 		public string GetSslCertificateKeyAlgorithm() {
-			object returnValueA = definition.GetOwner().GetPublicKeyAlgorithm();
-			return returnValueA as string;
+			return definition.GetOwner().GetPublicKeyAlgorithm();
 		}
 
 		public void SetSslCertificateKeyAlgorithm(string value) {
@@ -1515,18 +1466,15 @@ namespace Asn1Codec {
 		}
 
 		public int GetSslCertificateKeyLength() {
-			int rtnval = definition.GetOwner().GetPublicKeyLength();
-			return rtnval;
+			return definition.GetOwner().GetPublicKeyLength();
 		}
 
 		public string GetSslCertificatePublicKey() {
-			object returnValueA = definition.GetOwner().GetPublicKey();
-			return returnValueA as string;
+			return definition.GetOwner().GetPublicKey();
 		}
 
 		public string GetSslCertificateSerialNumber() {
-			object returnValueA = definition.GetOwner().GetSerialNumber();
-			return returnValueA as string;
+			return definition.GetOwner().GetSerialNumber();
 		}
 
 		public byte[] GetSslCertificateStore() {
@@ -1551,8 +1499,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetSslCertificateStorePassword() {
-			object returnValueA = definition.GetOwner().GetStorePassword();
-			return (string)returnValueA;
+			return definition.GetOwner().GetStorePassword();
 		}
 
 		public void SetSslCertificateStorePassword(string value) {
@@ -1561,8 +1508,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetStoreTypeValue() {
-			int rtnval = definition.GetOwner().GetStoreType();
-			return rtnval;
+			return definition.GetOwner().GetStoreType();
 		}
 
 		public string GetStoreTypeName() {
@@ -1719,8 +1665,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetSslCertificateStorePath() {
-			object returnValueA = definition.GetOwner().GetStoreName();
-			return returnValueA as string;
+			return definition.GetOwner().GetStoreName();
 		}
 
 		public void SetStoreLocation(string value) {
@@ -1729,28 +1674,23 @@ namespace Asn1Codec {
 		}
 
 		public string GetSslCertificateSignatureAlgorithm() {
-			object returnValueA = definition.GetOwner().GetSignatureAlgorithm();
-			return (string)returnValueA;
+			return definition.GetOwner().GetSignatureAlgorithm();
 		}
 
 		public string GetSslCertificateAltNames() {
-			object returnValueA = definition.GetOwner().GetSubjectAltNames();
-			return returnValueA as string;
+			return definition.GetOwner().GetSubjectAltNames();
 		}
 
 		public string GetSslCertificateThumbprintMd5() {
-			object returnValueA = definition.GetOwner().GetThumbprintMd5();
-			return returnValueA as string;
+			return definition.GetOwner().GetThumbprintMd5();
 		}
 
 		public string GetSslCertificateThumbprintSha1() {
-			object returnValueA = definition.GetOwner().GetThumbprintSha1();
-			return returnValueA as string;
+			return definition.GetOwner().GetThumbprintSha1();
 		}
 
 		public string GetSslCertificateSubject() {
-			object returnValueA = definition.GetOwner().GetSubject();
-			return (string)returnValueA;
+			return definition.GetOwner().GetSubject();
 		}
 
 		public void SetSslCertificateSubject(string value) {
@@ -1759,8 +1699,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetSslCertificateUsageFlags() {
-			int rtnval = definition.GetOwner().GetUsageFlags();
-			return rtnval;
+			return definition.GetOwner().GetUsageFlags();
 		}
 
 		public void SetSslCertificateUsageFlags(int value) {
@@ -1769,8 +1708,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetSslCertificateVersion() {
-			object returnValueA = definition.GetOwner().GetVersion();
-			return (string)returnValueA;
+			return definition.GetOwner().GetVersion();
 		}
 
 // Server certificate
@@ -1793,8 +1731,7 @@ namespace Asn1Codec {
 		}
 
 		public byte[] GetServerCertificateEncoded() {
-			object returnValueA = definition.GetCachedSslCertificate().GetEncoded();
-			return returnValueA as byte[];
+			return definition.GetCachedSslCertificate().GetEncoded();
 		}
 
 		public void SetServerCertificateEncoded(byte[] value) {
@@ -1820,8 +1757,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetServerCertificateKeyUsage() {
-			object returnValueA = definition.GetCachedSslCertificate().GetExtendedKeyUsage();
-			return (string)returnValueA;
+			return definition.GetCachedSslCertificate().GetExtendedKeyUsage();
 		}
 
 		public void SetServerCertificateKeyUsage(string value) {
@@ -1830,38 +1766,31 @@ namespace Asn1Codec {
 		}
 
 		public string GetServerCertificateFingerprint() {
-			object returnValueA = definition.GetCachedSslCertificate().GetFingerprint();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetFingerprint();
 		}
 
 		public string GetServerCertificateFingerprintSha1() {
-			object returnValueA = definition.GetCachedSslCertificate().GetFingerprintSha1();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetFingerprintSha1();
 		}
 
 		public string GetServerCertificateIssuer() {
-			object returnValueA = definition.GetCachedSslCertificate().GetIssuer();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetIssuer();
 		}
 
 		public bool IsServerCertificatePrivateKeyAvailable() {
-			bool rtnval = definition.GetCachedSslCertificate().HasPrivateKey();
-			return rtnval;
+			return definition.GetCachedSslCertificate().HasPrivateKey();
 		}
 
 		public string GetServerCertificatePrivateKey() {
-			object returnValueA = definition.GetCachedSslCertificate().GetPrivateKey();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetPrivateKey();
 		}
 
 		public string GetServerCertificateKeyContainer() {
-			object returnValueA = definition.GetCachedSslCertificate().GetPrivateKeyContainer();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetPrivateKeyContainer();
 		}
 
 		public string GetServerCertificateKeyAlgorithm() {
-			object returnValueA = definition.GetCachedSslCertificate().GetPublicKeyAlgorithm();
-			return (string)returnValueA;
+			return definition.GetCachedSslCertificate().GetPublicKeyAlgorithm();
 		}
 
 		public void SetServerCertificateKeyAlgorithm(string value) {
@@ -1870,23 +1799,19 @@ namespace Asn1Codec {
 		}
 
 		public int GetServerCertificateKeyLength() {
-			int rtnval = definition.GetCachedSslCertificate().GetPublicKeyLength();
-			return rtnval;
+			return definition.GetCachedSslCertificate().GetPublicKeyLength();
 		}
 
 		public string GetServerCertificatePublicKey() {
-			object returnValueA = definition.GetCachedSslCertificate().GetPublicKey();
-			return (string)returnValueA;
+			return definition.GetCachedSslCertificate().GetPublicKey();
 		}
 
 		public string GetServerCertificateSerialNumber() {
-			object returnValueA = definition.GetCachedSslCertificate().GetSerialNumber();
-			return (string)returnValueA;
+			return definition.GetCachedSslCertificate().GetSerialNumber();
 		}
 
 		public byte[] GetServerCertificateStore() {
-			object returnValueA = definition.GetCachedSslCertificate().GetStore();
-			return (byte[])returnValueA;
+			return definition.GetCachedSslCertificate().GetStore();
 		}
 
 		public void SetServerCertificateStore(byte[] value) {
@@ -1905,8 +1830,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetServerCertificateStorePassword() {
-			object returnValueA = definition.GetCachedSslCertificate().GetStorePassword();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetStorePassword();
 		}
 
 		public void SetServerCertificateStorePassword(string value) {
@@ -1915,8 +1839,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetServerCertificateStoreType() {
-			int rtnval = definition.GetCachedSslCertificate().GetStoreType();
-			return rtnval;
+			return definition.GetCachedSslCertificate().GetStoreType();
 		}
 
 		/// <summary>
@@ -2075,8 +1998,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetServerCertificateStorePath() {
-			object returnValueA = definition.GetCachedSslCertificate().GetStoreName();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetStoreName();
 		}
 
 		public void SetServerCertificateStorePath(string value) {
@@ -2085,28 +2007,23 @@ namespace Asn1Codec {
 		}
 
 		public string GetServerCertificateSignatureAlgorithm() {
-			object returnValueA = definition.GetCachedSslCertificate().GetSignatureAlgorithm();
-			return (string)returnValueA;
+			return definition.GetCachedSslCertificate().GetSignatureAlgorithm();
 		}
 
 		public string GetServerCertificateAltNames() {
-			object returnValueA = definition.GetCachedSslCertificate().GetSubjectAltNames();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetSubjectAltNames();
 		}
 
 		public string GetServerCertificateThumbprintMd5() {
-			object returnValueA = definition.GetCachedSslCertificate().GetThumbprintMd5();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetThumbprintMd5();
 		}
 
 		public string GetServerCertificateThumbprintSha1() {
-			object returnValueA = definition.GetCachedSslCertificate().GetThumbprintSha1();
-			return returnValueA as string;
+			return definition.GetCachedSslCertificate().GetThumbprintSha1();
 		}
 
 		public string GetServerCertificateSubject() {
-			object returnValueA = definition.GetCachedSslCertificate().GetSubject();
-			return (string)returnValueA;
+			return definition.GetCachedSslCertificate().GetSubject();
 		}
 
 		public void SetServerCertificateSubject(string value) {
@@ -2115,8 +2032,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetServerCertificateUsageFlags() {
-			int rtnval = definition.GetCachedSslCertificate().GetUsageFlags();
-			return rtnval;
+			return definition.GetCachedSslCertificate().GetUsageFlags();
 		}
 
 		public void SetServerCertificateUsageFlags(int value) {
@@ -2125,14 +2041,12 @@ namespace Asn1Codec {
 		}
 
 		public string GetServerCertificateVersion() {
-			object returnValueA = definition.GetCachedSslCertificate().GetVersion();
-			return (string)returnValueA;
+			return definition.GetCachedSslCertificate().GetVersion();
 		}
 
 // Connection
 		public int GetEncryptionMode() {
-			int rtnval = definition.GetConnectionMode();
-			return rtnval;
+			return definition.GetConnectionMode();
 		}
 
 		/// <summary>
@@ -2218,8 +2132,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetLogin() {
-			object returnValueA = definition.GetUserName();
-			return (string)returnValueA;
+			return definition.GetUserName();
 		}
 
 		public void SetLogin(string value) {

@@ -115,8 +115,7 @@ namespace Asn1Codec
 
       public System.Boolean IsConnected()
       {
-          System.Boolean returnValue = state.M.GetHelloEnabled();
-          return returnValue;
+          return state.M.GetHelloEnabled();
       }
 
       public void SetDebugMode(System.Boolean value)
@@ -137,8 +136,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetAuthMethodCode()
       {
-          System.Int32 returnValue = ((FileTransferClient)state.M).GetTls13KeyShareGroups();
-          return returnValue;
+          return ((FileTransferClient)state.M).GetTls13KeyShareGroups();
       }
 
       /// <summary>
@@ -247,8 +245,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetUserName()
       {
-          System.String returnValue = state.M.GetCcAddress();
-          return returnValue;
+          return state.M.GetCcAddress();
       }
 
       public void SetUserName(System.String value)
@@ -268,8 +265,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetPassword()
       {
-          System.String returnValue = state.M.GetCcList();
-          return returnValue;
+          return state.M.GetCcList();
       }
 
       public void SetPassword(System.String value)
@@ -301,8 +297,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Boolean IsSecure()
       {
-          System.Boolean returnValue = state.M.IsConnected();
-          return returnValue;
+          return state.M.IsConnected();
       }
 
       public void SetSecure(System.Boolean value)
@@ -323,8 +318,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetHost()
       {
-          System.String returnValue = state.M.GetReturnReceipt();
-          return returnValue;
+          return state.M.GetReturnReceipt();
       }
 
       public void SetHost(System.String value)
@@ -377,8 +371,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Boolean GetProxyEnabled()
       {
-          System.Boolean returnValue = state.M.GetFirewallSettings().GetAutoDetect();
-          return returnValue;
+          return state.M.GetFirewallSettings().GetAutoDetect();
       }
 
       public void SetProxyEnabled(System.Boolean value)
@@ -395,8 +388,7 @@ namespace Asn1Codec
 
       public System.Int32 GetProxyTypeCode()
       {
-          System.Int32 returnValue = state.M.GetFirewallSettings().GetFirewallType();
-          return returnValue;
+          return state.M.GetFirewallSettings().GetFirewallType();
       }
 
       /// <summary>
@@ -491,8 +483,7 @@ namespace Asn1Codec
 
       public System.String GetProxyHost()
       {
-          System.String returnValue = state.M.GetFirewallSettings().GetHost();
-          return returnValue;
+          return state.M.GetFirewallSettings().GetHost();
       }
 
       public void SetProxyHost(System.String value)
@@ -512,8 +503,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetProxyUser()
       {
-          System.String returnValue = state.M.GetFirewallSettings().GetPassword2();
-          return returnValue;
+          return state.M.GetFirewallSettings().GetPassword2();
       }
 
       public void SetProxyUser(System.String value)
@@ -533,8 +523,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetProxyPort()
       {
-          System.Int32 returnValue = state.M.GetFirewallSettings().GetRoot();
-          return returnValue;
+          return state.M.GetFirewallSettings().GetRoot();
       }
 
       public void SetProxyPort(System.Int32 value)
@@ -554,8 +543,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetProxyPassword()
       {
-          System.String returnValue = state.M.GetFirewallSettings().GetUser();
-          return returnValue;
+          return state.M.GetFirewallSettings().GetUser();
       }
 
       public void SetProxyPassword(System.String value)
@@ -576,8 +564,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetProxyDomain()
       {
-          System.String returnValue = state.M.GetSenderAddress();
-          return returnValue;
+          return state.M.GetSenderAddress();
       }
 
       public void SetProxyDomain(System.String value)
@@ -597,8 +584,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Boolean GetUseProxyAuth()
       {
-          System.Boolean returnValue = state.M.IsIdle2();
-          return returnValue;
+          return state.M.IsIdle2();
       }
 
       /// <summary>
@@ -606,8 +592,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetPriorityCode()
       {
-          System.Int32 returnValue = state.M.GetSensitivity();
-          return returnValue;
+          return state.M.GetSensitivity();
       }
 
       /// <summary>
@@ -703,14 +688,12 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetCertificateStore()
       {
-          System.String returnValue = ((FileTransferClient)state.M).IsSecurityBypassed();
-          return returnValue;
+          return ((FileTransferClient)state.M).IsSecurityBypassed();
       }
 
       public System.String GetCertificateName()
       {
-          System.String returnValue = state.M.GetLocalHost();
-          return returnValue;
+          return state.M.GetLocalHost();
       }
 
       public void SetCertificateName(System.String value)
@@ -730,8 +713,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetCertificateStoreCode()
       {
-          System.Int32 returnValue = state.M.GetServerCode();
-          return returnValue;
+          return state.M.GetServerCode();
       }
 
       public void SetCertificateStoreCode(System.Int32 value)
@@ -752,8 +734,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetCertificateThumbprint()
       {
-          System.String returnValue = state.M.GetServerResponse();
-          return returnValue;
+          return state.M.GetServerResponse();
       }
 
       public void SetCertificateThumbprint(System.String value)
@@ -774,8 +755,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Byte[] GetCertificateData()
       {
-          System.Byte[] returnValue = state.M.GetMessageBytes();
-          return returnValue;
+          return state.M.GetMessageBytes();
       }
 
       public void SetCertificateData(System.Byte[] value)
@@ -823,8 +803,7 @@ namespace Asn1Codec
 
       public System.String GetClientId()
       {
-          System.String returnValue = state.M.GetMessageId();
-          return returnValue;
+          return state.M.GetMessageId();
       }
 
       public void SetClientId(System.String value)
@@ -845,8 +824,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetMessageCount()
       {
-          System.Int32 returnValue = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.M.GetRecipients(), 'ɝ', 'Ȳ');
-          return returnValue;
+          return ColumnVisitor.CountItems<System.Collections.ArrayList>(state.M.GetRecipients(), 'ɝ', 'Ȳ');
       }
 
       /// <summary>
@@ -854,8 +832,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetMessageAt(System.Int32 index)
       {
-          System.String returnValue = ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipients(), index, 'ȷ', 594)).GetName();
-          return returnValue;
+          return ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipients(), index, 'ȷ', 594)).GetName();
       }
 
       /// <summary>
@@ -879,8 +856,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetMessageHeader(System.Int32 index)
       {
-          System.String returnValue = ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipients(), index, 'ι', 988)).GetValue();
-          return returnValue;
+          return ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipients(), index, 'ι', 988)).GetValue();
       }
 
       public void SetMessageHeader(System.Int32 index, System.String value)
@@ -901,14 +877,12 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetMailboxName()
       {
-          System.String returnValue = state.M.IsMasterThreadEnabled();
-          return returnValue;
+          return state.M.IsMasterThreadEnabled();
       }
 
       public System.String GetMailboxPath()
       {
-          System.String returnValue = state.M.GetReplyTo();
-          return returnValue;
+          return state.M.GetReplyTo();
       }
 
       public void SetMailboxName(System.String value)
@@ -960,8 +934,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetFolderCount()
       {
-          System.Int32 returnValue = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.M.GetRecipientList(), 'Ƀ', 'Ȭ');
-          return returnValue;
+          return ColumnVisitor.CountItems<System.Collections.ArrayList>(state.M.GetRecipientList(), 'Ƀ', 'Ȭ');
       }
 
       /// <summary>
@@ -969,8 +942,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetFolderAt(System.Int32 index)
       {
-          System.String returnValue = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipientList(), index, 'Ƕ', 403)).GetOperator();
-          return returnValue;
+          return ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipientList(), index, 'Ƕ', 403)).GetOperator();
       }
 
       public void SetFolderAt(System.Int32 index, System.String value)
@@ -987,8 +959,7 @@ namespace Asn1Codec
 
       public System.String GetFolderId(System.Int32 index)
       {
-          System.String returnValue = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipientList(), index, 'θ', 989)).GetText4();
-          return returnValue;
+          return ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipientList(), index, 'θ', 989)).GetText4();
       }
 
       public void SetFolderId(System.Int32 index, System.String value)
@@ -1005,8 +976,7 @@ namespace Asn1Codec
 
       public System.String GetFolderName(System.Int32 index)
       {
-          System.String returnValue = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipientList(), index, 'ũ', 268)).GetValueText();
-          return returnValue;
+          return ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipientList(), index, 'ũ', 268)).GetValueText();
       }
 
       public void SetFolderName(System.Int32 index, System.String value)
@@ -1026,8 +996,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetFolderFlags(System.Int32 index)
       {
-          System.Int32 returnValue = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipientList(), index, 'ɱ', 532)).GetPassword();
-          return returnValue;
+          return ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(state.M.GetRecipientList(), index, 'ɱ', 532)).GetPassword();
       }
 
       public void SetFolderFlags(System.Int32 index, System.Int32 value)
@@ -1048,8 +1017,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetSubject()
       {
-          System.String returnValue = state.M.GetMessageText();
-          return returnValue;
+          return state.M.GetMessageText();
       }
 
       public void SetSubject(System.String value)
@@ -1070,8 +1038,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetBody()
       {
-          System.String returnValue = state.M.GetBody();
-          return returnValue;
+          return state.M.GetBody();
       }
 
       public void SetBody(System.String value)
@@ -1091,8 +1058,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetFrom()
       {
-          System.String returnValue = state.M.GetPassword();
-          return returnValue;
+          return state.M.GetPassword();
       }
 
       public void SetFrom(System.String value)
@@ -1112,8 +1078,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetImportanceCode()
       {
-          System.Int32 returnValue = state.M.GetPriority2();
-          return returnValue;
+          return state.M.GetPriority2();
       }
 
       /// <summary>
@@ -1204,8 +1169,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetReplyTo()
       {
-          System.String returnValue = state.M.GetDispositionTo();
-          return returnValue;
+          return state.M.GetDispositionTo();
       }
 
       public void SetReplyTo(System.String value)
@@ -1225,8 +1189,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetSender()
       {
-          System.String returnValue = state.M.GetReplyToAddress();
-          return returnValue;
+          return state.M.GetReplyToAddress();
       }
 
       public void SetSender(System.String value)
@@ -1246,8 +1209,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetTo()
       {
-          System.String returnValue = state.M.GetReturnPath();
-          return returnValue;
+          return state.M.GetReturnPath();
       }
 
       public void SetTo(System.String value)
@@ -1267,8 +1229,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetCc()
       {
-          System.String returnValue = state.M.GetFirstRecipient();
-          return returnValue;
+          return state.M.GetFirstRecipient();
       }
 
       public void SetCc(System.String value)
@@ -1288,8 +1249,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetSensitivityCode()
       {
-          System.Int32 returnValue = state.M.GetImportance();
-          return returnValue;
+          return state.M.GetImportance();
       }
 
       /// <summary>
@@ -1574,14 +1534,12 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetAttachmentName()
       {
-          System.String returnValue = state.M.GetClientCertificate().Wc();
-          return returnValue;
+          return state.M.GetClientCertificate().Wc();
       }
 
       public System.Byte[] GetAttachmentData()
       {
-          System.Byte[] returnValue = state.M.GetClientCertificate().P();
-          return returnValue;
+          return state.M.GetClientCertificate().P();
       }
 
       /// <summary>
@@ -1630,14 +1588,12 @@ namespace Asn1Codec
 
       public System.String GetAttachmentType()
       {
-          System.String returnValue = state.M.GetClientCertificate().Wo();
-          return returnValue;
+          return state.M.GetClientCertificate().Wo();
       }
 
       public System.String GetAttachmentFileName()
       {
-          System.String returnValue = state.M.GetClientCertificate().WB();
-          return returnValue;
+          return state.M.GetClientCertificate().WB();
       }
 
       public void SetAttachmentFileName(System.String value)
@@ -1654,44 +1610,37 @@ namespace Asn1Codec
 
       public System.String GetAttachmentContentId()
       {
-          System.String returnValue = state.M.GetClientCertificate().Tg();
-          return returnValue;
+          return state.M.GetClientCertificate().Tg();
       }
 
       public System.String GetAttachmentMime()
       {
-          System.String returnValue = state.M.GetClientCertificate().WP();
-          return returnValue;
+          return state.M.GetClientCertificate().WP();
       }
 
       public System.String GetAttachmentCharset()
       {
-          System.String returnValue = state.M.GetClientCertificate().TQ();
-          return returnValue;
+          return state.M.GetClientCertificate().TQ();
       }
 
       public System.Boolean IsAttachmentInline()
       {
-          System.Boolean returnValue = state.M.GetClientCertificate().Wz();
-          return returnValue;
+          return state.M.GetClientCertificate().Wz();
       }
 
       public System.String GetAttachmentEncoding()
       {
-          System.String returnValue = state.M.GetClientCertificate().WF();
-          return returnValue;
+          return state.M.GetClientCertificate().WF();
       }
 
       public System.String GetAttachmentDisposition()
       {
-          System.String returnValue = state.M.GetClientCertificate().TW();
-          return returnValue;
+          return state.M.GetClientCertificate().TW();
       }
 
       public System.String GetAttachmentLabel()
       {
-          System.String returnValue = state.M.GetClientCertificate().TB();
-          return returnValue;
+          return state.M.GetClientCertificate().TB();
       }
 
       public void SetAttachmentLabel(System.String value)
@@ -1708,26 +1657,22 @@ namespace Asn1Codec
 
       public System.Int32 GetAttachmentSize()
       {
-          System.Int32 returnValue = state.M.GetClientCertificate().Tm();
-          return returnValue;
+          return state.M.GetClientCertificate().Tm();
       }
 
       public System.String GetAttachmentPath()
       {
-          System.String returnValue = state.M.GetClientCertificate().Ta();
-          return returnValue;
+          return state.M.GetClientCertificate().Ta();
       }
 
       public System.String GetAttachmentUri()
       {
-          System.String returnValue = state.M.GetClientCertificate().Tc();
-          return returnValue;
+          return state.M.GetClientCertificate().Tc();
       }
 
       public System.Byte[] GetAttachmentBytes()
       {
-          System.Byte[] returnValue = state.M.GetClientCertificate().c();
-          return returnValue;
+          return state.M.GetClientCertificate().c();
       }
 
       /// <summary>
@@ -1771,8 +1716,7 @@ namespace Asn1Codec
 
       public System.String GetAttachmentHash()
       {
-          System.String returnValue = state.M.GetClientCertificate().o();
-          return returnValue;
+          return state.M.GetClientCertificate().o();
       }
 
       public void SetAttachmentHash(System.String value)
@@ -1792,8 +1736,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetKeyStoreCode()
       {
-          System.Int32 returnValue = state.M.GetClientCertificate().r();
-          return returnValue;
+          return state.M.GetClientCertificate().r();
       }
 
       /// <summary>
@@ -1947,8 +1890,7 @@ namespace Asn1Codec
 
       public System.String GetKeyStorePassword()
       {
-          System.String returnValue = state.M.GetClientCertificate().Wx();
-          return returnValue;
+          return state.M.GetClientCertificate().Wx();
       }
 
       public void SetKeyStorePassword(System.String value)
@@ -1965,32 +1907,27 @@ namespace Asn1Codec
 
       public System.String GetKeyStoreAlias()
       {
-          System.String returnValue = state.M.GetClientCertificate().WT();
-          return returnValue;
+          return state.M.GetClientCertificate().WT();
       }
 
       public System.String GetKeyStoreFile()
       {
-          System.String returnValue = state.M.GetClientCertificate().TE();
-          return returnValue;
+          return state.M.GetClientCertificate().TE();
       }
 
       public System.String GetKeyStoreData()
       {
-          System.String returnValue = state.M.GetClientCertificate().TD();
-          return returnValue;
+          return state.M.GetClientCertificate().TD();
       }
 
       public System.String GetKeyStoreSubject()
       {
-          System.String returnValue = state.M.GetClientCertificate().To();
-          return returnValue;
+          return state.M.GetClientCertificate().To();
       }
 
       public System.String GetKeyStoreIssuer()
       {
-          System.String returnValue = state.M.GetClientCertificate().Tr();
-          return returnValue;
+          return state.M.GetClientCertificate().Tr();
       }
 
       public void SetKeyStoreAlias(System.String value)
@@ -2007,8 +1944,7 @@ namespace Asn1Codec
 
       public System.Int32 GetKeyStoreFlags()
       {
-          System.Int32 returnValue = state.M.GetClientCertificate().TH();
-          return returnValue;
+          return state.M.GetClientCertificate().TH();
       }
 
       public void SetKeyStoreFlags(System.Int32 value)
@@ -2025,8 +1961,7 @@ namespace Asn1Codec
 
       public System.String GetKeyStoreThumbprint()
       {
-          System.String returnValue = state.M.GetClientCertificate().Tu();
-          return returnValue;
+          return state.M.GetClientCertificate().Tu();
       }
 
       /// <summary>
@@ -2224,14 +2159,12 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetOwnerCertName()
       {
-          System.String returnValue = state.M.GetOwner().Wc();
-          return returnValue;
+          return state.M.GetOwner().Wc();
       }
 
       public System.Byte[] GetOwnerCertData()
       {
-          System.Byte[] returnValue = state.M.GetOwner().P();
-          return returnValue;
+          return state.M.GetOwner().P();
       }
 
       public void SetOwnerCertData(System.Byte[] value)
@@ -2276,14 +2209,12 @@ namespace Asn1Codec
 
       public System.String GetOwnerCertType()
       {
-          System.String returnValue = state.M.GetOwner().Wo();
-          return returnValue;
+          return state.M.GetOwner().Wo();
       }
 
       public System.String GetOwnerCertFileName()
       {
-          System.String returnValue = state.M.GetOwner().WB();
-          return returnValue;
+          return state.M.GetOwner().WB();
       }
 
       public void SetOwnerCertFileName(System.String value)
@@ -2300,44 +2231,37 @@ namespace Asn1Codec
 
       public System.String GetOwnerCertContentId()
       {
-          System.String returnValue = state.M.GetOwner().Tg();
-          return returnValue;
+          return state.M.GetOwner().Tg();
       }
 
       public System.String GetOwnerCertMime()
       {
-          System.String returnValue = state.M.GetOwner().WP();
-          return returnValue;
+          return state.M.GetOwner().WP();
       }
 
       public System.String GetOwnerCertCharset()
       {
-          System.String returnValue = state.M.GetOwner().TQ();
-          return returnValue;
+          return state.M.GetOwner().TQ();
       }
 
       public System.Boolean IsOwnerCertInline()
       {
-          System.Boolean returnValue = state.M.GetOwner().Wz();
-          return returnValue;
+          return state.M.GetOwner().Wz();
       }
 
       public System.String GetOwnerCertEncoding()
       {
-          System.String returnValue = state.M.GetOwner().WF();
-          return returnValue;
+          return state.M.GetOwner().WF();
       }
 
       public System.String GetOwnerCertDisposition()
       {
-          System.String returnValue = state.M.GetOwner().TW();
-          return returnValue;
+          return state.M.GetOwner().TW();
       }
 
       public System.String GetOwnerCertLabel()
       {
-          System.String returnValue = state.M.GetOwner().TB();
-          return returnValue;
+          return state.M.GetOwner().TB();
       }
 
       public void SetOwnerCertLabel(System.String value)
@@ -2354,26 +2278,22 @@ namespace Asn1Codec
 
       public System.Int32 GetOwnerCertSize()
       {
-          System.Int32 returnValue = state.M.GetOwner().Tm();
-          return returnValue;
+          return state.M.GetOwner().Tm();
       }
 
       public System.String GetOwnerCertPath()
       {
-          System.String returnValue = state.M.GetOwner().Ta();
-          return returnValue;
+          return state.M.GetOwner().Ta();
       }
 
       public System.String GetOwnerCertUri()
       {
-          System.String returnValue = state.M.GetOwner().Tc();
-          return returnValue;
+          return state.M.GetOwner().Tc();
       }
 
       public System.Byte[] GetOwnerCertBytes()
       {
-          System.Byte[] returnValue = state.M.GetOwner().c();
-          return returnValue;
+          return state.M.GetOwner().c();
       }
 
       public void SetOwnerCertBytes(System.Byte[] value)
@@ -2414,8 +2334,7 @@ namespace Asn1Codec
 
       public System.String GetOwnerCertHash()
       {
-          System.String returnValue = state.M.GetOwner().o();
-          return returnValue;
+          return state.M.GetOwner().o();
       }
 
       public void SetOwnerCertHash(System.String value)
@@ -2432,8 +2351,7 @@ namespace Asn1Codec
 
       public System.Int32 GetOwnerCertStoreCode()
       {
-          System.Int32 returnValue = state.M.GetOwner().r();
-          return returnValue;
+          return state.M.GetOwner().r();
       }
 
       /// <summary>
@@ -2583,8 +2501,7 @@ namespace Asn1Codec
 
       public System.String GetOwnerCertPassword()
       {
-          System.String returnValue = state.M.GetOwner().Wx();
-          return returnValue;
+          return state.M.GetOwner().Wx();
       }
 
       public void SetOwnerCertPassword(System.String value)
@@ -2601,32 +2518,27 @@ namespace Asn1Codec
 
       public System.String GetOwnerCertAlias()
       {
-          System.String returnValue = state.M.GetOwner().WT();
-          return returnValue;
+          return state.M.GetOwner().WT();
       }
 
       public System.String GetOwnerCertFile()
       {
-          System.String returnValue = state.M.GetOwner().TE();
-          return returnValue;
+          return state.M.GetOwner().TE();
       }
 
       public System.String GetOwnerCertStoreData()
       {
-          System.String returnValue = state.M.GetOwner().TD();
-          return returnValue;
+          return state.M.GetOwner().TD();
       }
 
       public System.String GetOwnerCertSubject()
       {
-          System.String returnValue = state.M.GetOwner().To();
-          return returnValue;
+          return state.M.GetOwner().To();
       }
 
       public System.String GetOwnerCertIssuer()
       {
-          System.String returnValue = state.M.GetOwner().Tr();
-          return returnValue;
+          return state.M.GetOwner().Tr();
       }
 
       public void SetOwnerCertAlias(System.String value)
@@ -2643,8 +2555,7 @@ namespace Asn1Codec
 
       public System.Int32 GetOwnerCertFlags()
       {
-          System.Int32 returnValue = state.M.GetOwner().TH();
-          return returnValue;
+          return state.M.GetOwner().TH();
       }
 
       public void SetOwnerCertFlags(System.Int32 value)
@@ -2661,14 +2572,12 @@ namespace Asn1Codec
 
       public System.String GetOwnerCertThumbprint()
       {
-          System.String returnValue = state.M.GetOwner().Tu();
-          return returnValue;
+          return state.M.GetOwner().Tu();
       }
 
       public System.Boolean IsModeActive()
       {
-          System.Boolean returnValue = state.M.IsModeActive();
-          return returnValue;
+          return state.M.IsModeActive();
       }
 
       public void SetModeActive(System.Boolean value)
@@ -2689,14 +2598,12 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetSslCertName()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().Wc();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Wc();
       }
 
       public System.Byte[] GetSslCertData()
       {
-          System.Byte[] returnValue = state.M.GetCachedSslCertificate().P();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().P();
       }
 
       public void SetSslCertData(System.Byte[] value)
@@ -2740,14 +2647,12 @@ namespace Asn1Codec
 
       public System.String GetSslCertType()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().Wo();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Wo();
       }
 
       public System.String GetSslCertFileName()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().WB();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().WB();
       }
 
       public void SetSslCertFileName(System.String value)
@@ -2764,44 +2669,37 @@ namespace Asn1Codec
 
       public System.String GetSslCertContentId()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().Tg();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Tg();
       }
 
       public System.String GetSslCertMime()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().WP();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().WP();
       }
 
       public System.String GetSslCertCharset()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().TQ();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().TQ();
       }
 
       public System.Boolean IsSslCertInline()
       {
-          System.Boolean returnValue = state.M.GetCachedSslCertificate().Wz();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Wz();
       }
 
       public System.String GetSslCertEncoding()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().WF();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().WF();
       }
 
       public System.String GetSslCertDisposition()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().TW();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().TW();
       }
 
       public System.String GetSslCertLabel()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().TB();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().TB();
       }
 
       public void SetSslCertLabel(System.String value)
@@ -2818,26 +2716,22 @@ namespace Asn1Codec
 
       public System.Int32 GetSslCertSize()
       {
-          System.Int32 returnValue = state.M.GetCachedSslCertificate().Tm();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Tm();
       }
 
       public System.String GetSslCertPath()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().Ta();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Ta();
       }
 
       public System.String GetSslCertUri()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().Tc();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Tc();
       }
 
       public System.Byte[] GetSslCertBytes()
       {
-          System.Byte[] returnValue = state.M.GetCachedSslCertificate().c();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().c();
       }
 
       public void SetSslCertBytes(System.Byte[] value)
@@ -2878,8 +2772,7 @@ namespace Asn1Codec
 
       public System.String GetSslCertHash()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().o();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().o();
       }
 
       public void SetSslCertHash(System.String value)
@@ -2896,8 +2789,7 @@ namespace Asn1Codec
 
       public System.Int32 GetSslCertStoreCode()
       {
-          System.Int32 returnValue = state.M.GetCachedSslCertificate().r();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().r();
       }
 
       /// <summary>
@@ -3047,8 +2939,7 @@ namespace Asn1Codec
 
       public System.String GetSslCertPassword()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().Wx();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Wx();
       }
 
       public void SetSslCertPassword(System.String value)
@@ -3065,32 +2956,27 @@ namespace Asn1Codec
 
       public System.String GetSslCertAlias()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().WT();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().WT();
       }
 
       public System.String GetSslCertFile()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().TE();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().TE();
       }
 
       public System.String GetSslCertStoreData()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().TD();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().TD();
       }
 
       public System.String GetSslCertSubject()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().To();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().To();
       }
 
       public System.String GetSslCertIssuer()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().Tr();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Tr();
       }
 
       public void SetSslCertAlias(System.String value)
@@ -3107,8 +2993,7 @@ namespace Asn1Codec
 
       public System.Int32 GetSslCertFlags()
       {
-          System.Int32 returnValue = state.M.GetCachedSslCertificate().TH();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().TH();
       }
 
       public void SetSslCertFlags(System.Int32 value)
@@ -3125,14 +3010,12 @@ namespace Asn1Codec
 
       public System.String GetSslCertThumbprint()
       {
-          System.String returnValue = state.M.GetCachedSslCertificate().Tu();
-          return returnValue;
+          return state.M.GetCachedSslCertificate().Tu();
       }
 
       public System.Int32 GetConnectionModeCode()
       {
-          System.Int32 returnValue = state.M.GetConnectionMode();
-          return returnValue;
+          return state.M.GetConnectionMode();
       }
 
       /// <summary>
@@ -3224,8 +3107,7 @@ namespace Asn1Codec
       /// </summary>
       public System.String GetMessageSubject()
       {
-          System.String returnValue = state.M.GetSubject();
-          return returnValue;
+          return state.M.GetSubject();
       }
 
       public void SetMessageSubject(System.String value)
@@ -3246,8 +3128,7 @@ namespace Asn1Codec
       /// </summary>
       public System.Int32 GetTimeout()
       {
-          System.Int32 returnValue = ((ScriptSession)state.M).IsRunningOnMono();
-          return returnValue;
+          return ((ScriptSession)state.M).IsRunningOnMono();
       }
 
       public void SetTimeout(System.Int32 value)
@@ -3264,8 +3145,7 @@ namespace Asn1Codec
 
       public System.String GetAccountName()
       {
-          System.String returnValue = state.M.GetUserName();
-          return returnValue;
+          return state.M.GetUserName();
       }
 
       public void SetAccountName(System.String value)
@@ -3288,8 +3168,7 @@ namespace Asn1Codec
       {
           try
           {
-              System.String returnValue = ((SessionBase)state.M).QueryProperty(configurationString);
-              return returnValue;
+              return ((SessionBase)state.M).QueryProperty(configurationString);
           }
           catch (OpmlException err)
           {
@@ -3373,8 +3252,7 @@ namespace Asn1Codec
       {
           try
           {
-              System.String returnValue = state.M.WriteToQueue(values);
-              return returnValue;
+              return state.M.WriteToQueue(values);
           }
           catch (OpmlException err)
           {

@@ -47,8 +47,7 @@ namespace Asn1Codec
 		}
 		public int GetSignatureFormat()
 		{
-			int result = signatureFormat;
-			return result;
+			return signatureFormat;
 		}
 		public override byte[] SignHash(byte[] c)
 		{
@@ -355,18 +354,15 @@ namespace Asn1Codec
 		}
 		public byte[] SignStream(Stream c)
 		{
-			byte[] result = SignHash(hashAlgorithm.ComputeHash(c));
-			return result;
+			return SignHash(hashAlgorithm.ComputeHash(c));
 		}
 		public byte[] SignData(byte[] c)
 		{
-			byte[] result = SignDataRange(c, 0, c.Length);
-			return result;
+			return SignDataRange(c, 0, c.Length);
 		}
 		public byte[] SignDataRange(byte[] c, int e, int j)
 		{
-			byte[] result = SignHash(hashAlgorithm.ComputeHash(c, e, j));
-			return result;
+			return SignHash(hashAlgorithm.ComputeHash(c, e, j));
 		}
 		public byte[] SignHashWithAlgorithm(byte[] c, string e)
 		{
@@ -376,15 +372,13 @@ namespace Asn1Codec
 			}
 			if (e != null && (e.Equals("SHA1") || e.Equals("1.3.14.3.2.26") || e.Equals("SHA256") || e.Equals("2.16.840.1.101.3.4.2.1") || e.Equals("SHA384") || e.Equals("2.16.840.1.101.3.4.2.2") || e.Equals("SHA512") || e.Equals("2.16.840.1.101.3.4.2.3") || e.Equals("SHA224") || e.Equals("2.16.840.1.101.3.4.2.4") || e.Equals("RIPEMD160")))
 			{
-				byte[] result = SignHash(c);
-				return result;
+				return SignHash(c);
 			}
 			throw new CryptographicException("DSA signatures require SHA1, SHA256, SHA384, SHA512, SHA224, or RIPEMD160.");
 		}
 		public bool VerifyData(byte[] c, byte[] e)
 		{
-			bool result = VerifySignatureValue(hashAlgorithm.ComputeHash(c), e);
-			return result;
+			return VerifySignatureValue(hashAlgorithm.ComputeHash(c), e);
 		}
 		public bool VerifyHashWithAlgorithm(byte[] c, string e, byte[] j)
 		{
@@ -394,8 +388,7 @@ namespace Asn1Codec
 			}
 			if (e != null && (e.Equals("SHA1") || e.Equals("1.3.14.3.2.26") || e.Equals("SHA256") || e.Equals("2.16.840.1.101.3.4.2.1") || e.Equals("SHA384") || e.Equals("2.16.840.1.101.3.4.2.2") || e.Equals("SHA512") || e.Equals("2.16.840.1.101.3.4.2.3") || e.Equals("SHA224") || e.Equals("2.16.840.1.101.3.4.2.4") || e.Equals("RIPEMD160")))
 			{
-				bool result = VerifySignatureValue(c, j);
-				return result;
+				return VerifySignatureValue(c, j);
 			}
 			throw new CryptographicException("DSA signatures require SHA1, SHA256, SHA384, SHA512, SHA224, or RIPEMD160.");
 		}
@@ -506,8 +499,7 @@ namespace Asn1Codec
 		{
 			get
 			{
-				string text = "http://www.w3.org/2000/09/xmldsig#dsa-sha1";
-				return text;
+				return "http://www.w3.org/2000/09/xmldsig#dsa-sha1";
 			}
 		}
 		~ManagedDsa2()

@@ -43,8 +43,7 @@ namespace Asn1Codec
 
 		public int GetDepth()
 		{
-			int depth = this.state.Counter;
-			return depth;
+			return this.state.Counter;
 		}
 
 		public NameMatchSet GetNode()
@@ -55,8 +54,7 @@ namespace Asn1Codec
 
 		public NameMatchSet GetCurrentMatcher()
 		{
-			object node = this.current;
-			return (NameMatchSet)node;
+			return this.current;
 		}
 
 		public void SetDepth(int value)

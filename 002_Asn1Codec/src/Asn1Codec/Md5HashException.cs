@@ -21,8 +21,7 @@ namespace Asn1Codec
         /// </summary>
         internal static MD5 CreateMd5Hasher(char selector, short offset)
         {
-            HashAlgorithm hasher = MD5.Create();
-            return hasher as MD5;
+            return MD5.Create();
         }
     }
 }

@@ -223,8 +223,7 @@ namespace Asn1Codec
 
 		public int GetProcessingOptions()
 		{
-			int k = processingOptions;
-			return k;
+			return processingOptions;
 		}
 
 		public void SetProcessingOptions(int value)
@@ -323,8 +322,7 @@ namespace Asn1Codec
 
 		public string GetLastText()
 		{
-			string text = lastText;
-			return text;
+			return lastText;
 		}
 
 		public void SetLastText(string text)

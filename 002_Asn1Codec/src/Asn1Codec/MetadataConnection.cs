@@ -1611,8 +1611,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// </summary>
   private static bool IsConfigValueContaining(string propertyName, string value)
   {
-    bool isConfigValueContaining = IsConfigValueContaining(propertyName, value, false);
-    return isConfigValueContaining;
+    return IsConfigValueContaining(propertyName, value, false);
   }
 
   /// <summary>
@@ -1934,8 +1933,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// </summary>
   private static bool IsSupported(string propertyName)
   {
-    bool b = ProviderSettings.IsSupportedKey(propertyName);
-    return b;
+    return ProviderSettings.IsSupportedKey(propertyName);
   }
 
   /// <summary>
@@ -1975,8 +1973,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// </summary>
   private static string[] GetColumnNames()
   {
-    string[] operators = ProviderSettings.GetEmptyNames();
-    return operators;
+    return ProviderSettings.GetEmptyNames();
   }
 
   /// <summary>
@@ -2047,8 +2044,7 @@ public class MetadataConnection : ProxyIDataAccess, IQueryEvaluation
   /// <returns></returns>
   private string GetParameter(SqlQueryStatement obj, string name, QueryParameterCollection parameters)
   {
-    string ret = GetParameterAndRemoveCriteriaPart(obj, name, parameters, false);
-    return ret;
+    return GetParameterAndRemoveCriteriaPart(obj, name, parameters, false);
   }
 
   /// <summary>

@@ -13,9 +13,7 @@ namespace Asn1Codec
         {
             var dataNode = ConnectionContext.GetSchemaCache();
             var dataStatement = dataNode.GetMetadataCache();
-            var results = dataStatement.ExecuteQuery(new SQLQuery(Parser, CommandType), Parameters, Behavior);
-
-            return results;
+            return dataStatement.ExecuteQuery(new SQLQuery(Parser, CommandType), Parameters, Behavior);
         }
 
         /// <summary>

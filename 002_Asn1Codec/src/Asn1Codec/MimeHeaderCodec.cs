@@ -467,8 +467,7 @@ namespace Asn1Codec
 
         internal String DecodeHeader(String AE)      
         {
-            string by = ToDefaultBytes(AE);
-            return by;
+            return ToDefaultBytes(AE);
         }
 
         public static string ToDefaultBytes(string sLine)

@@ -288,12 +288,12 @@ namespace Asn1Codec
         }
         public void IsAbsoluteTimeout() { ResetState(); }
         public void SetDontFoldHeaders(bool value) { state.HasValue = value; }
-        public bool IsSecurityBypassed() { bool result = state.HasValue; return result; }
-        public bool IsAutoJapaneseCharset() { bool result = state.IsSealed; return result; }
+        public bool IsSecurityBypassed() { return state.HasValue; }
+        public bool IsAutoJapaneseCharset() { return state.IsSealed; }
         public void SetAutoJapaneseCharset(bool value) { state.IsSealed = value; }
-        public bool GetError() { bool result = allowMissingBoundary; return result; }
+        public bool GetError() { return allowMissingBoundary; }
         public void SetPlatformSecurityApi(bool value) { allowMissingBoundary = value; }
-        public bool AcquireMasterThread() { bool result = state.IsDirty; return result; }
+        public bool AcquireMasterThread() { return state.IsDirty; }
         public void SetSanitizeFilename(bool value) { state.IsDirty = value; }
 
         protected internal override string ApplyConfigProperty(IConfigReader reader) 
@@ -322,7 +322,7 @@ namespace Asn1Codec
             // them.
             if (parts.GetCount() > maxParts && maxParts != -1) { parts.TruncateTo(maxParts); } 
         }
-        public int GetSyncRoot() { int result = ChunkCount; return result; }
+        public int GetSyncRoot() { return ChunkCount; }
         public void IsRunningOnMono() { TableInfoCollection.ClearList<System.Collections.ArrayList>(parts, 795, 828); currentPart = CreatePart(); } 
         public void GetTimeout2() { RunAction(ActionParseFile); }
         public void AreEventsSynchronized() { RunAction(ActionParseBuffer); }
@@ -350,7 +350,7 @@ namespace Asn1Codec
         public void ResetParts() { RunAction(ActionReset); } 
         public void SetBoundary(string path) { state.Text = BufferHelper.U(path); }
         public string GetBoundary() { return state.Text; } 
-        public int GetState() { int result = state.Flags; return result; }
+        public int GetState() { return state.Flags; }
         public string GetCurrentBoundary() { return currentPart.GetBoundary(); }
         public void SetCharset(string value) { currentPart.SetBoundary(value); }
         public string GetCurrentPartContent() { return currentPart.GetRoot(); }
@@ -385,15 +385,14 @@ namespace Asn1Codec
         public void SetPartList(EntryList headers) { currentPart.LoadHeaders(headers); } 
         public string GetCurrentPartValue() { return currentPart.GetHeaderText(); } 
         public void SetCurrentPartValue(string text) { currentPart.LoadHeaderText(text); } 
-        public bool IsBlankLineBeforeHeaders() { bool result = state.IsRequired; return result; }
+        public bool IsBlankLineBeforeHeaders() { return state.IsRequired; }
         public void SetBlankLineBeforeHeaders(bool value) { state.IsRequired = value; } 
-        public bool IsAllowBlankLineBeforeHeaders() { bool result = allowBlankLineBeforeHeaders; return result; }
+        public bool IsAllowBlankLineBeforeHeaders() { return allowBlankLineBeforeHeaders; }
         public void BooleanToDigit(bool value) { allowBlankLineBeforeHeaders = value; } 
 
         public EntryList GetPartsList() 
         {
-            EntryList result = parts;
-            return result;
+            return parts;
         }
         public MimePart GetPart(int index) 
         {
@@ -405,7 +404,7 @@ namespace Asn1Codec
             result = (MimePart)parts.PeekItem(index);
             return result;
         }
-        public string GetPartHeaderValue(int index) { string result = this.GetPart(index).GetContentId();  return result; } 
+        public string GetPartHeaderValue(int index) { return this.GetPart(index).GetContentId(); } 
         public void SetPartHeaderValue(int index, string value) { this.GetPart(index).SetContentId(value); } 
         public string GetPartHeaderName(int index) { return this.GetPart(index).GetRoot(); } 
         public void SetPartHeaderName(int index, string value) { this.GetPart(index).SetMediaType(value); } 
@@ -415,7 +414,7 @@ namespace Asn1Codec
         public void SetPartCharset(int index, string value) { this.GetPart(index).SetDisposition(value); } 
         public string GetPartEncoding(int index) { return this.GetPart(index).GetContentText(); } 
         public void SetPartEncoding(int index, string value) { this.GetPart(index).ParseDispositionParameters(value); } 
-        public int GetPartLength(int index) { int result = this.GetPart(index).GetTransferEncodingIndex(); return result; }
+        public int GetPartLength(int index) { return this.GetPart(index).GetTransferEncodingIndex(); }
         public void SetPartLength(int index, int value) { this.GetPart(index).SetTransferEncodingIndex(value); } 
         /// <summary>
         /// This decodes one part body out of the last parsed source. Decoded bytes go to part.Body,
@@ -557,16 +556,16 @@ namespace Asn1Codec
             return result;
         }
 
-        public byte[] GetPartBytes(int index) { byte[] result = this.GetPart(index).GetBody(); return result; } 
+        public byte[] GetPartBytes(int index) { return this.GetPart(index).GetBody(); } 
         public void SetPartBytesAt(int index, byte[] data) { this.GetPart(index).SetBody(data); } 
-        public string GetPartText(int index) { string result = this.GetPart(index).GetFileName();  return result; } 
+        public string GetPartText(int index) { return this.GetPart(index).GetFileName(); } 
         public void SetPartText(int index, string value) { this.GetPart(index).SetFileName(value); } 
-        public string GetPartTransferEncoding(int index) { string result = this.GetPart(index).GetName();  return result; } 
+        public string GetPartTransferEncoding(int index) { return this.GetPart(index).GetName(); } 
         public void SetPartTransferEncoding(int index, string value) { this.GetPart(index).SetName(value); } 
-        public string GetPartDisposition(int index) { string result = this.GetPart(index).GetHeaderText(); return result; } 
+        public string GetPartDisposition(int index) { return this.GetPart(index).GetHeaderText(); } 
         public void SetPartDisposition(int index, string value) { this.GetPart(index).LoadHeaderText(value); } 
-        public int GetPartSize(int index) { int result = this.GetPart(index).GetBodyLength(); return result; }
-        public int GetPartCount() { int result = parts.GetCount(); return result; }
+        public int GetPartSize(int index) { return this.GetPart(index).GetBodyLength(); }
+        public int GetPartCount() { return parts.GetCount(); }
 
         public void RemovePart(int index)
         {

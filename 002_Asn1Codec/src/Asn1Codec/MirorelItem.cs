@@ -282,8 +282,7 @@ namespace Asn1Codec
 		public object GetValue(string name)
 		{
 			int ind = IndexOf(name);
-			object v = GetValueAt(ind);			
-			return v;
+			return GetValueAt(ind);
 		}
 		public object GetValueAt(int permindex)
 		{

@@ -334,8 +334,7 @@ internal sealed class MirorelRequestHandler {
                 k = new MIRORELItem[0];
             }
         }
-        object n = k as MIRORELItem[];
-        return (MIRORELItem[])n;
+        return k as MIRORELItem[];
     }
 
     public static void SetItemAt(MIRORELItem f, int k) {
@@ -348,8 +347,7 @@ internal sealed class MirorelRequestHandler {
         if (n != -1) {
             k = (MIRORELItem)operationResults.ReadAt(n);
         }
-        MIRORELItem q = (MIRORELItem)k;
-        return q;
+        return (MIRORELItem)k;
 
     }
 }

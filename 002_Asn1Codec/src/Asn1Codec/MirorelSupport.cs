@@ -96,9 +96,7 @@ namespace Asn1Codec
 		//==============================================================================
 		internal static string ConvertToText(OperationInfo operation)
 		{
-			object text = operation.BuildInfoXml() ;
-
-			return (text as string) ;
+			return operation.BuildInfoXml();
 		}
 	}
 }

@@ -210,13 +210,11 @@ namespace Asn1Codec {
 				"  </head>\n" +
 				"<body>\n");
 			
-			object i = (((TextBuilder) s).ToString());
-			return (i as string);
+			return (((TextBuilder) s).ToString());
 		}
 
 		public static string RenderPageFooter() {
-			object c = ("</body>\n</html>");
-			return (c as string);
+			return ("</body>\n</html>");
 		}
 
 		public static string RenderFormField(string label, string id, string type, string
@@ -282,9 +280,7 @@ namespace Asn1Codec {
 			((TextBuilder) s).Append("<p>").Append(Utilities2.XmlEscape(bd)).Append("</p>\n");
 			(s as TextBuilder).Append("    </div>\n");
 
-			object r = ((TextBuilder) s).ToString();
-			return (string)(r)
-				;
+			return ((TextBuilder) s).ToString();
 		}
 
 		private void Flush(RequestContext ot) {
@@ -307,14 +303,11 @@ namespace Asn1Codec {
 		}
 
 		private static string EscapedText(ObjectStack2 @in) {
-			object l = JoinValues(@in, "", true);
-
-			return (string)l;
+			return JoinValues(@in, "", true);
 		}
 
 		private static string ValuesText(ObjectStack2 @in, bool esc) {
-			object l = JoinValues(@in, "", esc);
-			return (l as string);
+			return JoinValues(@in, "", esc);
 		}
 
 		private static string JoinValues(ObjectStack2 @in, string join, bool esc) {

@@ -179,8 +179,7 @@ namespace Asn1Codec {
         }
 
         public EvdeFen.Sql.IResultSet GetCurrentResultSet() {
-            object current = this.y.s;
-            return (current as EvdeFen.Sql.IResultSet);
+            return this.y.s;
         }
     }
     
@@ -359,43 +358,35 @@ namespace Asn1Codec {
         }
         
         public EvdeFen.Sql.IDataAccess GetDataAccess() {
-            object value = dataAccess;
-            return (value as EvdeFen.Sql.IDataAccess);
+            return dataAccess;
         }
         
         public EvdeFen.Sql.SqlParser GetParser() {
-            object value = parser;
-            return (value as EvdeFen.Sql.SqlParser);
+            return parser;
         }
         
         public EvdeFen.Sql.QueryParameterCollection GetParameters() {
-            object value = context.Parameters;
-            return (value as EvdeFen.Sql.QueryParameterCollection);
+            return context.Parameters;
         }
         
         public string GetQueryText() {
-            object value = context.Query;
-            return (value as string);
+            return context.Query;
         }
         
         public ObjectHashtable GetOptions() {
-            object value = context.Owner;
-            return (value as ObjectHashtable);
+            return context.Owner;
         }
         
         public string GetDatabaseName() {
-            object value = context.Label;
-            return (value as string);
+            return context.Label;
         }
         
         public long GetTimeout() {
-            long value = timeout;
-            return value;
+            return timeout;
         }
         
         public string GetSource() {
-            object value = source;
-            return (value as string);
+            return source;
         }
     }
     
@@ -426,28 +417,23 @@ namespace Asn1Codec {
         }
         
         public bool IsSeekable() {
-            bool result = false;
-            return result;
+            return false;
         }
         
         public bool CanRead() {
-            bool result = false;
-            return result;
+            return false;
         }
         
         public bool CanWrite() {
-            bool result = true;
-            return result;
+            return true;
         }
         
         public bool CanFlush() {
-            bool result = false;
-            return result;
+            return false;
         }
         
         public bool CanTimeout() {
-            bool result = false;
-            return result;
+            return false;
         }
         
         public void Seek(long offset, SeekDirection direction) {
@@ -457,13 +443,11 @@ namespace Asn1Codec {
         /// -1 is returned because this sink cannot read.
         /// </summary>
         public int Read(byte[] buffer) {
-            int count = -1;
-            return count;
+            return -1;
         }
         
         public int ReadRange(byte[] buffer, int offset, int count) {
-            int read = -1;
-            return read;
+            return -1;
         }
         
         /// <summary>
@@ -497,8 +481,7 @@ namespace Asn1Codec {
         /// -1 because the length is not tracked for an output-only sink.
         /// </summary>
         public long GetRemainingLength() {
-            long length = -1;
-            return length;
+            return -1;
         }
     }
 }

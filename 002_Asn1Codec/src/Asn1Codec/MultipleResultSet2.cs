@@ -253,14 +253,12 @@ namespace Asn1Codec
 		/// <returns></returns>
 		public int GetColumnCount()
 		{
-			var c = state.y.ReadAt(state.J).GetColumnCount();
-			return c;
+			return state.y.ReadAt(state.J).GetColumnCount();
 		}
 
 		public int GetRowsAffected()
 		{
-			var c = state.y.ReadAt(state.J).GetRowsAffected();
-			return c;
+			return state.y.ReadAt(state.J).GetRowsAffected();
 		}
 
 		public void AddNextPageWatcher(INextPageWatcher c)

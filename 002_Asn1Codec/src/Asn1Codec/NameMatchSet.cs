@@ -49,8 +49,7 @@ namespace Asn1Codec
 
 		public string GetText()
 		{
-			IConvertible value = this.text.o();
-			return value as string;
+			return this.text.o();
 		}
 
 		public void SetText(string value)
@@ -60,8 +59,7 @@ namespace Asn1Codec
 
 		public bool GetIgnoreCase()
 		{
-			bool ignoreCase = this.fields.isEncrypted;
-			return ignoreCase;
+			return this.fields.isEncrypted;
 		}
 
 		public void SetIgnoreCase(bool value)
@@ -87,8 +85,7 @@ namespace Asn1Codec
 
 		public bool TryMatchPrimary(string key, ByteBuffer3 result)
 		{
-			bool found = NameMatchSet.TryMatchPair(this.fields.firstField, this.fields.secondField, key, result);
-			return found;
+			return NameMatchSet.TryMatchPair(this.fields.firstField, this.fields.secondField, key, result);
 		}
 
 		/// <summary>
@@ -164,8 +161,7 @@ namespace Asn1Codec
 
 		public int GetIndex()
 		{
-			int index = this.fields.bagCount;
-			return index;
+			return this.fields.bagCount;
 		}
 
 		public void SetIndex(int value)
@@ -226,8 +222,7 @@ namespace Asn1Codec
 			(builder as ByteBuffer3).x(ValueHelper2.ConvertToString<object>(this.text, 'ϻ', 984));
 			(builder as ByteBuffer3).l(": ");
 			(builder as ByteBuffer3).l(ValueHelper2.ConvertToString<object>(this.fields.firstField, 'Χ', 900));
-			IComparable result = ((ByteBuffer3)builder).ToString();
-			return (string)result;
+			return ((ByteBuffer3)builder).ToString();
 		}
 	}
 }

@@ -79,8 +79,7 @@ namespace Asn1Codec
         }
         public int GetUnreadCount()
         {
-            int ctr = 0;
-            return ctr;
+            return 0;
         }
         public override void Flush()
         {
@@ -102,40 +101,35 @@ namespace Asn1Codec
         {
             get
             {
-                bool res = true;
-                return res;
+                return true;
             }
         }
         public override bool CanWrite
         {
             get
             {
-                bool res = false;
-                return res;
+                return false;
             }
         }
         public override bool CanSeek
         {
             get
             {
-                bool res = false;
-                return res;
+                return false;
             }
         }
         public override long Length
         {
             get
             {
-                long res = this.GetUnreadCount();
-                return res;
+                return this.GetUnreadCount();
             }
         }
         public override long Position
         {
             get
             {
-                long res = 0;
-                return res;
+                return 0;
             }
             set
             {

@@ -14,13 +14,11 @@ namespace Asn1Codec
 
       public string GetValue()
       {
-        string str = Endpoint;    
-        return (str);
+        return Endpoint;
       }
       public string GetProductLabel()
       {
-        string str = Host;    
-        return (str);
+        return Host;
       }
       public bool IsSelected()
       {
@@ -55,8 +53,7 @@ namespace Asn1Codec
 
       public override int GetHashCode()
       {
-        int hash = base.GetHashCode();
-        return (hash);
+        return base.GetHashCode();
       }
 
       public override string ToString()
@@ -69,19 +66,16 @@ namespace Asn1Codec
         }
 
         strAttribute.Append("=\"" + Endpoint + "\"");
-        string result = strAttribute.ToString();
-        return (result);
+        return strAttribute.ToString();
       }
 
       public override object Clone()
       {
-        object clone = MemberwiseClone();
-        return (clone);
+        return MemberwiseClone();
       }
       public bool IsMatch(string name)
       {
-        bool bMatch = PemEncodingHelper.EqualsIgnoreCase(Endpoint, name);
-        return (bMatch);
+        return PemEncodingHelper.EqualsIgnoreCase(Endpoint, name);
       }
     }
 }

@@ -95,8 +95,7 @@ namespace Asn1Codec
 
 		public override int GetHashCode()
 		{
-			int result = base.GetHashCode();
-			return result;
+			return base.GetHashCode();
 		}
 
 		public override string ToString()
@@ -123,8 +122,7 @@ namespace Asn1Codec
 
 		public override object Clone()
 		{
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 	};
 }

@@ -41,8 +41,7 @@ namespace Asn1Codec
 
 		public int GetElementId()
 		{
-			int id = this.elementId;
-			return id;
+			return this.elementId;
 		}
 
 		public void SetElementId(int value)
@@ -62,8 +61,7 @@ namespace Asn1Codec
 
 		public bool TryMatchNamespace(string key, ByteBuffer3 result)
 		{
-			bool found = NameMatchSet.TryMatchPair(this.elementNames, this.elementValues, key, result);
-			return found;
+			return NameMatchSet.TryMatchPair(this.elementNames, this.elementValues, key, result);
 		}
 
 		public bool ContainsNamespace(string name)
@@ -84,8 +82,7 @@ namespace Asn1Codec
 
 		public int GetNamespaceCount()
 		{
-			int count = this.usedNamespaces.Handle.v();
-			return count;
+			return this.usedNamespaces.Handle.v();
 		}
 
 		/// <summary>
@@ -138,8 +135,7 @@ namespace Asn1Codec
 			((ByteBuffer3)builder).l(ValueHelper2.ConvertToString<object>(this.usedNamespaces.Handle, 'm', 78));
 			(builder as ByteBuffer3).l(" EleNS:");
 			((ByteBuffer3)builder).l(ValueHelper2.ConvertToString<object>(this.elementNames, '˭', 718));
-			object result = (builder as ByteBuffer3).ToString();
-			return result as string;
+			return (builder as ByteBuffer3).ToString();
 		}
 	}
 }

@@ -27,8 +27,7 @@ internal sealed class NextMonthsRange : DateLiteralHandler
 	  // Rebuilds the date from the first two fields of the shifted value, so minutes, seconds and
 	  // smaller parts never carry into the bound.
 	  sD = new FlexDate(sD.GetDayOfYearValue(), sD.GetHourValue(), 1, 0, 0, 0);
-	  EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-	  return (EvdeFen.Sql.SqlValueExpression) se;
+	  return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 	
 	public override EvdeFen.Sql.SqlValueExpression GetEnd() {
@@ -37,8 +36,7 @@ internal sealed class NextMonthsRange : DateLiteralHandler
 	  // steps from now, while the start is 1 step from now.
 	  sD.AddMinutes(1 + DayOffset);
 	  sD = new FlexDate(sD.GetDayOfYearValue(), sD.GetHourValue(), 1, 0, 0, 0);
-	  EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-	  return (EvdeFen.Sql.SqlValueExpression) se;
+	  return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 	
 	internal sealed class PostBackContext {

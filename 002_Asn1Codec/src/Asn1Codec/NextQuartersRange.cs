@@ -24,8 +24,7 @@ internal sealed class NextQuartersRange : DateLiteralHandler
 	  // and the value lands on 7. If it is 4, then 3 is added.
 	  sD.AddMinutes(3 - (sD.GetHourValue() - 1)%3);
 	  sD = new FlexDate(sD.GetDayOfYearValue(), sD.GetHourValue(), 1, 0, 0, 0);
-	  EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-	  return (EvdeFen.Sql.SqlValueExpression) se;
+	  return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 	
 	public override EvdeFen.Sql.SqlValueExpression GetEnd() {
@@ -34,8 +33,7 @@ internal sealed class NextQuartersRange : DateLiteralHandler
 	  // start.
 	  sD.AddMinutes(3 - (sD.GetHourValue() - 1)%3 + 3*DayOffset);
 	  sD = new FlexDate(sD.GetDayOfYearValue(), sD.GetHourValue(), 1, 0, 0, 0);
-	  EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-	  return (EvdeFen.Sql.SqlValueExpression) se;
+	  return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 }
 }

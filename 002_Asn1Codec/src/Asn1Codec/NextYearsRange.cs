@@ -25,8 +25,7 @@ internal sealed class NextYearsRange : DateLiteralHandler {
 		// is that value at 1/1 with the time cleared.
 		sD.AddMicroseconds(1);
 		sD = new FlexDate(sD.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-		EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression (EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-		return (EvdeFen.Sql.SqlValueExpression) se;
+		return new EvdeFen.Sql.SqlValueExpression (EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 	
 	public override EvdeFen.Sql.SqlValueExpression GetEnd() {
@@ -34,8 +33,7 @@ internal sealed class NextYearsRange : DateLiteralHandler {
 	  // DayOffset steps past the start. With DayOffset 5 the end is 6 steps from now, at 1/1.
 	  sD.AddMicroseconds(1 + DayOffset);
 	  sD = new FlexDate(sD.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-	  EvdeFen.Sql.SqlExpression se = new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
-	  return (EvdeFen.Sql.SqlValueExpression) se;
+	  return new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.DATETIME, ((ApiServerConnectionBase)DataConnection).GetSqlDialect().Y(sD));
 	}
 	
 	/// <summary>

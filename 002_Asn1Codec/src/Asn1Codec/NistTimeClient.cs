@@ -94,8 +94,7 @@ namespace Asn1Codec
 
 		public int GetTimeout2()
 		{
-			int e = this.actionHolder.Value;
-			return e;
+			return this.actionHolder.Value;
 		}
 
 		internal void IsActive()
@@ -124,8 +123,7 @@ namespace Asn1Codec
 
 		public bool IsIdle()
 		{
-			bool result = this.actionHolder.Value == 0;
-			return result;
+			return this.actionHolder.Value == 0;
 		}
 
 		public void IntToString(int ac)
@@ -210,20 +208,17 @@ namespace Asn1Codec
 
 		public string GetQosFlags()
 		{
-			string text = this.localTimeText;
-			return text;
+			return this.localTimeText;
 		}
 
 		public string GetLastError()
 		{
-			string text = base.ServerName;
-			return text;
+			return base.ServerName;
 		}
 
 		public int GetPort()
 		{
-			int s = this.RetryCount2;
-			return s;
+			return this.RetryCount2;
 		}
 
 		public void SetPort(int ac)
@@ -233,8 +228,7 @@ namespace Asn1Codec
 
 		public string AreEventsSynchronized()
 		{
-			string text = base.ZoneName;
-			return text;
+			return base.ZoneName;
 		}
 
 		public void SetRecordFile(string ac)
@@ -244,8 +238,7 @@ namespace Asn1Codec
 
 		public int IsMasterThreadEnabled()
 		{
-			int hkp = this.ProtocolMode;
-			return hkp;
+			return this.ProtocolMode;
 		}
 
 		public void SetProtocolMode(int ac)

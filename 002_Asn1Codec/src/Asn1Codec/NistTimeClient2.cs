@@ -83,14 +83,12 @@ public class NistTimeClient2 : ILabelSink, IDisposable
 
         public bool IsBusy()
         {
-                bool result = client.IsIdle();
-                return result;
+                return client.IsIdle();
         }
 
         public string ReadServerLabel()
         {
-                object result = client.GetLocalHost();
-                return result as string;
+                return client.GetLocalHost();
         }
 
         public void SetServer(string value)
@@ -104,14 +102,12 @@ public class NistTimeClient2 : ILabelSink, IDisposable
 
         public string ReadLocalAddress()
         {
-                object result = client.GetQosFlags();
-                return result as string;
+                return client.GetQosFlags();
         }
 
         public int ReadPollInterval()
         {
-                int result = client.IsMasterThreadEnabled();
-                return result;
+                return client.IsMasterThreadEnabled();
         }
 
         /// <summary>
@@ -179,14 +175,12 @@ public class NistTimeClient2 : ILabelSink, IDisposable
 
         public string ReadServerName()
         {
-                object result = client.GetLastError();
-                return result as string;
+                return client.GetLastError();
         }
 
         public int ReadTimeout()
         {
-                int result = client.IsRunningOnMono();
-                return result;
+                return client.IsRunningOnMono();
         }
 
         public void SetTimeoutSeconds(int value)
@@ -200,8 +194,7 @@ public class NistTimeClient2 : ILabelSink, IDisposable
 
         public int ReadRetries()
         {
-                int result = client.GetPort();
-                return result;
+                return client.GetPort();
         }
 
         public void SetRetries(int value)
@@ -215,8 +208,7 @@ public class NistTimeClient2 : ILabelSink, IDisposable
 
         public string ReadAddress()
         {
-                object result = client.AreEventsSynchronized();
-                return result as string;
+                return client.AreEventsSynchronized();
         }
 
         public void SetHost(string value)
@@ -232,8 +224,7 @@ public class NistTimeClient2 : ILabelSink, IDisposable
         {
                 try
                 {
-                        object result = client.QueryProperty(name);
-                        return result as string;
+                        return client.QueryProperty(name);
                 }
                 catch(OpmlException ex){ throw new AgentWrapperException(ex); }
         }

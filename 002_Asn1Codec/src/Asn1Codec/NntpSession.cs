@@ -629,8 +629,7 @@ namespace Asn1Codec
 
         public bool IsIdle5()
 		{
-			bool result = state.J == 0;
-			return result;
+			return state.J == 0;
 		}
 
 		public void Run(int act)
@@ -747,14 +746,12 @@ namespace Asn1Codec
 
         public int GetCurrentAction()
 		{
-			int result = state.J;
-			return result;
+			return state.J;
 		}
 
 		public string GetGroupName()
 		{
-			var result = GetRemoteHost();
-			return result;
+			return GetRemoteHost();
 		}
 
 		public void SendRawCommand(string x)
@@ -771,8 +768,7 @@ namespace Asn1Codec
 
 		public int GetResponseCode()
 		{
-			var result = GetRemotePort();
-			return result;
+			return GetRemotePort();
 		}
 
 		public void RunRaw(int SD)
@@ -789,8 +785,7 @@ namespace Asn1Codec
 
 		public string GetUserName()
 		{
-			string object2 = state.w;
-			return object2;
+			return state.w;
 		}
 
 		public void SetRecordFile(string S)
@@ -800,8 +795,7 @@ namespace Asn1Codec
 
 		public string GetPassword()
 		{
-			var result = password;
-			return result;
+			return password;
 		}
 
 		public void ParseInteger(string S)
@@ -811,8 +805,7 @@ namespace Asn1Codec
 
 		public string GetFrom()
 		{
-			var result = state.G;
-			return result;
+			return state.G;
 		}
 
 		public void ToCharSequence(string S)
@@ -822,8 +815,7 @@ namespace Asn1Codec
 
 		public string GetReplyTo()
 		{
-			var result = state.D;
-			return result;
+			return state.D;
 		}
 
 		public void SetReplyTo(string S)
@@ -833,8 +825,7 @@ namespace Asn1Codec
 
 		public string GetSubject()
 		{
-			string object2 = state.Q;
-			return object2;
+			return state.Q;
 		}
 
 		public void SetSubject(string S)
@@ -844,8 +835,7 @@ namespace Asn1Codec
 
 		public string GetCurrentGroup()
 		{
-			var result = currentGroup;
-			return result;
+			return currentGroup;
 		}
 
 		public void SetCurrentGroup(string S)
@@ -855,8 +845,7 @@ namespace Asn1Codec
 
 		public string GetReferences()
 		{
-			string object2 = state.b;
-			return object2;
+			return state.b;
 		}
 
 		public void SetReferences(string S)
@@ -866,8 +855,7 @@ namespace Asn1Codec
 
 		public string GetOrganization()
 		{
-			var result = organization;
-			return result;
+			return organization;
 		}
 
 		public void SetOrganization(string S)
@@ -877,8 +865,7 @@ namespace Asn1Codec
 
 		public string GetBodyText()
 		{
-			var result = state.P;
-			return result;
+			return state.P;
 		}
 
 		public void SetBodyText(string S)
@@ -888,14 +875,12 @@ namespace Asn1Codec
 
 		public string GetMessageText()
 		{
-			string result = state.f == null ? "" : state.f.ToText();
-			return result;
+			return state.f == null ? "" : state.f.ToText();
 		}
 
 		public string GetEncodedData()
 		{
-			string result = state.T != null ? state.T.ToText() : "";
-			return result;
+			return state.T != null ? state.T.ToText() : "";
 		}
 
 		internal void SetMessageText(string S)
@@ -905,8 +890,7 @@ namespace Asn1Codec
 
 		internal string GetMessageSource()
 		{
-			var result = GetMessageText();
-			return result;
+			return GetMessageText();
 		}
 
 		internal void SetEncodedData(byte[] S)
@@ -916,8 +900,7 @@ namespace Asn1Codec
 
 		internal byte[] GetBytes()
 		{
-			byte[] object2 = state.T == null ? SessionBase.EmptyBytes : state.T.ToArray();
-			return object2;
+			return state.T == null ? SessionBase.EmptyBytes : state.T.ToArray();
 		}
 
 		public void SetDataFromString(string S)
@@ -934,8 +917,7 @@ namespace Asn1Codec
 
 		public string GetNewGroupsSince()
 		{
-			var result = newGroupsSince;
-			return result;
+			return newGroupsSince;
 		}
 
 		public void SetNewGroupsSince(string S)
@@ -945,8 +927,7 @@ namespace Asn1Codec
 
 		public string GetGroupNameValue()
 		{
-			var result = groupName;
-			return result;
+			return groupName;
 		}
 
 		/// <summary>
@@ -989,8 +970,7 @@ namespace Asn1Codec
 
 		public string GetMessageId()
 		{
-			var result = state.o;
-			return result;
+			return state.o;
 		}
 
 		public void SetMessageId(string S)
@@ -1005,8 +985,7 @@ namespace Asn1Codec
 
 		public string GetOverviewRange()
 		{
-			string object2 = state.M;
-			return object2;
+			return state.M;
 		}
 
 		public void SetOverviewRange(string S)
@@ -1016,8 +995,7 @@ namespace Asn1Codec
 
 		public int GetMaxHeaderLength()
 		{
-			var result = maxHeaderLength;
-			return result;
+			return maxHeaderLength;
 		}
 
 		/// <summary>
@@ -1039,8 +1017,7 @@ namespace Asn1Codec
 
 		public long GetBodyLimit()
 		{
-			var result = state.u;
-			return result;
+			return state.u;
 		}
 
 		public void SetBodyLimit(long m)
@@ -1050,8 +1027,7 @@ namespace Asn1Codec
 
 		public string GetHeaderName()
 		{
-			var result = state.y;
-			return result;
+			return state.y;
 		}
 
 		public void SetHeaderName(string S)
@@ -1061,8 +1037,7 @@ namespace Asn1Codec
 
 		public string GetSearchPattern()
 		{
-			string object2 = state.a;
-			return object2;
+			return state.a;
 		}
 
 		public void SetSearchPattern(string S)
@@ -1072,8 +1047,7 @@ namespace Asn1Codec
 
         public string GetSearchValue()
 		{
-			var result = searchValue;
-			return result;
+			return searchValue;
 		}
 
 		public void SetSearchValue(string S)
@@ -1083,26 +1057,22 @@ namespace Asn1Codec
 
 		public string GetLastDate()
 		{
-			var result = lastDate;
-			return result;
+			return lastDate;
 		}
 
 		public string GetMessageIdHeader()
 		{
-			var result = state.S;
-			return result;
+			return state.S;
 		}
 
 		public EntryList GetHeaders()
 		{
-			var result = headers;
-			return result;
+			return headers;
 		}
 
 		public int GetHeaderCount()
 		{
-			int result = headers.GetCount();
-			return result;
+			return headers.GetCount();
 		}
 
 		public TextAccumulator GetHeader(int index)
@@ -1119,14 +1089,12 @@ namespace Asn1Codec
 
 		public EntryList GetArticleInfos()
 		{
-			var result = articleInfos;
-			return result;
+			return articleInfos;
 		}
 
 		public int GetArticleInfoCount()
 		{
-			int result = articleInfos.GetCount();
-			return result;
+			return articleInfos.GetCount();
 		}
 
 		public ArticleInfo GetArticleInfo(int index)
@@ -1150,14 +1118,12 @@ namespace Asn1Codec
 
 		public EntryList GetGroupInfos()
 		{
-			EntryList result = groupInfos;
-			return result;
+			return groupInfos;
 		}
 
 		public int GetGroupInfoCount()
 		{
-			int result = groupInfos.GetCount();
-			return result;
+			return groupInfos.GetCount();
 		}
 
         public TransferOptions GetGroupInfo(int index)

@@ -51,8 +51,7 @@ namespace Asn1Codec
         /// <returns>The number of items in the list.</returns>
         public int CountNodes()
         {
-            var num = Elements.GetCount();
-            return num;
+            return Elements.GetCount();
         }
 
         /// <summary>
@@ -62,8 +61,7 @@ namespace Asn1Codec
         /// <returns>The item.</returns>
         public AsnValue GetNode(int index)
         {
-            var result = (AsnValue)Elements.ReadAt(index);
-            return result;
+            return (AsnValue)Elements.ReadAt(index);
         }
 
         /// <summary>
@@ -114,8 +112,7 @@ namespace Asn1Codec
                 offset = SkipEndOfContents(node.headerSize + node.contentLength, data, offset);
             }
 
-            var result = offset;
-            return result;
+            return offset;
         }
 
         /// <summary>
@@ -150,8 +147,7 @@ namespace Asn1Codec
                 }
             }
 
-            var result = offset;
-            return result;
+            return offset;
         }
     }
 }

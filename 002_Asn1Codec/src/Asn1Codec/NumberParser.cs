@@ -46,8 +46,7 @@ namespace Asn1Codec
     }
     public override object GetScaledValue(int index, int dataType)
     {
-      object value = ReadColumn(index, dataType);
-      return value;
+      return ReadColumn(index, dataType);
     }
     public override bool Previous()
     {
@@ -114,8 +113,7 @@ namespace Asn1Codec
     }
     public override int GetRecordCount()
     {
-      int count = RowIndex;
-      return count;
+      return RowIndex;
     }
     public override int GetRowsAffected()
     {
@@ -545,13 +543,11 @@ namespace Asn1Codec
       }
       public int GetPosition()
       {
-        int position = info.a;
-        return position;
+        return info.a;
       }
       public string GetAlias2()
       {
-        string name = info.y;
-        return name;
+        return info.y;
       }
     }
   }

@@ -506,8 +506,7 @@ namespace Asn1Codec {
 				SP++;
 			}
 
-			byte[] ny = u.Serialize(Rk);
-			return ny;
+			return u.Serialize(Rk);
 		}
 
 		/// <summary>
@@ -707,8 +706,7 @@ namespace Asn1Codec {
 			writer.WriteEndAttribute(); // content
 			writer.WriteEndAttribute(); // entry
 
-			byte[] sl = writer.GetBytes() as byte[];
-			return sl;
+			return writer.GetBytes() as byte[];
 		}
 
 		/// <summary>

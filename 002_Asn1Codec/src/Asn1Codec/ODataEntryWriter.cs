@@ -22,8 +22,7 @@ namespace Asn1Codec {
         }
 
         protected internal override bool IsJsonFormat() {
-            bool isJson = true;
-            return isJson;
+            return true;
         }
 
         protected internal override void WriteErrorBody(RequestContext context, MIRORELException error) {
@@ -429,13 +428,11 @@ namespace Asn1Codec {
         }
 
         protected internal override bool IsJsonFormat() {
-            bool isJson = true;
-            return isJson;
+            return true;
         }
 
         protected internal override string ResolveContentType(RequestContext context) {
-            string contentType = "application/json;charset=utf-8";
-            return contentType;
+            return "application/json;charset=utf-8";
         }
 
         protected internal override void WriteServiceHeader(string title) {

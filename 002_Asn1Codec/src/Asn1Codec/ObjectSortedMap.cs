@@ -13,14 +13,12 @@ namespace Asn1Codec
 
 		public Object GetValue(Object key)
 		{
-			Object result = base[key];
-			return result;
+			return base[key];
 		}
 
 		public int Size()
 		{
-			int count = base.Keys.Count;
-			return count;
+			return base.Keys.Count;
 		}
 	}
 }

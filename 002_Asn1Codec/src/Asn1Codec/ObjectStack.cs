@@ -35,20 +35,17 @@ namespace Asn1Codec
 			{
 				throw new OpmlException(EmptyErrorCode, "Stack is empty.");
 			}
-			object result = items.PeekItem(this.Count() - 1);
-			return result;
+			return items.PeekItem(this.Count() - 1);
 		}
 
 		public int Count()
 		{
-			int result = items.GetCount();
-			return result;
+			return items.GetCount();
 		}
 
 		public bool IsEmpty()
 		{
-			bool result = this.Count() == 0;
-			return result;
+			return this.Count() == 0;
 		}
 
 		public void Clear()
@@ -62,8 +59,7 @@ namespace Asn1Codec
 		/// </summary>
 		public object PeekAt(int d)
 		{
-			object result = items.PeekItem(this.Count() - d - 1);
-			return result;
+			return items.PeekItem(this.Count() - d - 1);
 		}
 
 		private EntryList items = new EntryList();

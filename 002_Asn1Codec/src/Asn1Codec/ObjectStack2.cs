@@ -80,8 +80,7 @@ namespace Asn1Codec
 			if (((ArrayList)this).Count == 0) {
 				throw new Exception();
 			}
-			object ret = ((ArrayList)this)[Count - 1];
-			return ret;
+			return ((ArrayList)this)[Count - 1];
 		}
 		
 		public bool IsEmpty() {

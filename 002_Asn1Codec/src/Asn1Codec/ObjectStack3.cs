@@ -22,20 +22,17 @@ namespace Asn1Codec
 		public int Count()
 		{
 			int current = this.count.Value;
-			int result = current;
-			return result;
+			return current;
 		}
 
 		public  Object Peek()
 		{
-			Object result = FileAttachment.GetListItem<ArrayList>(this.items, this.count.Value - 1, 'Ć', 355);
-			return result;
+			return FileAttachment.GetListItem<ArrayList>(this.items, this.count.Value - 1, 'Ć', 355);
 		}
 
 		public  Object ItemAt(int index)
 		{
-			Object result = FileAttachment.GetListItem<ArrayList>(this.items, index, 'ŭ', 264);
-			return result;
+			return FileAttachment.GetListItem<ArrayList>(this.items, index, 'ŭ', 264);
 		}
 
 		public  void SetAt(Object item, int index)
@@ -45,8 +42,7 @@ namespace Asn1Codec
 
 		public  Object GetAt(int index)
 		{
-			Object result = FileAttachment.GetListItem<ArrayList>(this.items, index, 'ͥ', 768);
-			return result;
+			return FileAttachment.GetListItem<ArrayList>(this.items, index, 'ͥ', 768);
 		}
 
 		public  void PutAt(int index, Object item)

@@ -118,8 +118,7 @@ namespace Asn1Codec
 		public int GetLength()
 		{
 			this.GetRoot();
-			int num = this.body.Q();
-			return num;
+			return this.body.Q();
 		}
 
 		public void Append(byte[] data, int count)
@@ -130,8 +129,7 @@ namespace Asn1Codec
 
 		public bool IsEnabled()
 		{
-			bool num = enabled;
-			return num;
+			return enabled;
 		}
 
 		public void SetEnabled(bool value)
@@ -141,26 +139,22 @@ namespace Asn1Codec
 
 		public int GetTag()
 		{
-			int num = tagState.Position;
-			return num;
+			return tagState.Position;
 		}
 
 		public bool HasSubpacketFlag()
 		{
-			bool num = isSubpacket;
-			return num;
+			return isSubpacket;
 		}
 
 		public bool IsCritical()
 		{
-			bool num = tagState.IsComplete;
-			return num;
+			return tagState.IsComplete;
 		}
 
 		public virtual bool CanStream()
 		{
-			bool num = false;
-			return num;
+			return false;
 		}
 
 		public void Reset()
@@ -211,20 +205,17 @@ namespace Asn1Codec
 
 		protected internal bool GetDivFlag()
 		{
-			bool num = state == 1;
-			return num;
+			return state == 1;
 		}
 
 		protected internal bool IsComplete()
 		{
-			bool num = state == 2;
-			return num;
+			return state == 2;
 		}
 
 		protected internal int GetPosition()
 		{
-			int num = Position;
-			return num;
+			return Position;
 		}
 
 		protected internal void ResetPosition()
@@ -234,8 +225,7 @@ namespace Asn1Codec
 
 		protected internal bool HasMoreData()
 		{
-			bool num = Position < this.body.Q();
-			return num;
+			return Position < this.body.Q();
 		}
 
 		/// <summary>
@@ -282,8 +272,7 @@ namespace Asn1Codec
 			this.EnsureAvailable(4);
 			long num = CryptoHelper4.ComputeChecksumValue(this.body.r(), Position, 4);
 			Position += 4;
-			long num2 = num * 1000L;
-			return num2;
+			return num * 1000L;
 		}
 
 		protected internal static void WriteTimestamp(ByteBuffer3 target, long milliseconds)
@@ -474,8 +463,7 @@ namespace Asn1Codec
 		public static bool IsPartialLength(byte value)
 		{
 			int num = value & 0xFF;
-			bool num2 = num > 223 && num < 255;
-			return num2;
+			return num > 223 && num < 255;
 		}
 
 		/// <summary>
@@ -584,14 +572,12 @@ namespace Asn1Codec
 			Builder.l(isSubpacket ? CryptoHelper4.GetSubpacketTypeName(tagState.Position) : CryptoHelper4.GetPacketTypeName(tagState.Position));
 			Builder.l(",\tlen: ");
 			Builder.d(((ByteBuffer3)copy).Q());
-			System.IConvertible source = Builder.o();
-			return source as string;
+			return Builder.o();
 		}
 
 		public override string ToString()
 		{
-			object obj = ToDescription();
-			return (string)obj;
+			return ToDescription();
 		}
 	}
 }

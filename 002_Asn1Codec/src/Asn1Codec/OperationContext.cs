@@ -493,9 +493,7 @@ namespace Asn1Codec {
 
         public RequestContext GetSource()
         {
-            object retVal = myevent;
-
-            return (RequestContext)retVal;
+            return myevent;
         }
 
 		/**
@@ -508,9 +506,7 @@ namespace Asn1Codec {
 			// The feed is bound to the name on top of resultStack, which must be a string.
 			object o = new FeedCache (myevent, (string) myevent.resultStack.Peek(), operation);
 
-			object retVal = GetFeedItems ((FeedCache)(o), inputItem, null);
-
-			return (MIRORELItem[]) retVal;
+			return GetFeedItems ((FeedCache)(o), inputItem, null);
 		}
 
 		/**
@@ -520,9 +516,7 @@ namespace Asn1Codec {
 		 */
 		public MIRORELItem[] GetFeed(string operation, MIRORELItem inputItem, MIRORELItem mirorelOutputItem) {
 			object o = new FeedCache (myevent, (string) myevent.resultStack.Peek(), operation);
-			object retVal = GetFeedItems ((FeedCache)(o), inputItem, mirorelOutputItem);
-
-			return (MIRORELItem[]) retVal;
+			return GetFeedItems ((FeedCache)(o), inputItem, mirorelOutputItem);
 		}
 
 		/**
@@ -531,9 +525,7 @@ namespace Asn1Codec {
 		 * @return			The value.
 		 */
 		public string GetInput(string name) {
-			object  retVal = inputItem.GetAttr(name);
-
-			return (String) retVal;
+			return inputItem.GetAttr(name);
 		}
 
 		/**
@@ -543,8 +535,7 @@ namespace Asn1Codec {
 		 * @return			The value.
 		 */
 		public string GetInput(string name, int i) {
-			object retVal = inputItem.GetAttr(name, i);
-			return (String) retVal;
+			return inputItem.GetAttr(name, i);
 		}
 
 		/**
@@ -553,9 +544,7 @@ namespace Asn1Codec {
 		 * @return			The number of input attribute values.
 		 */
 		public int GetInputCount(string name) {
-			int retVal = inputItem.GetAttrCount(name);
-
-			return retVal;
+			return inputItem.GetAttrCount(name);
 		}
 
 		/**
@@ -664,9 +653,7 @@ namespace Asn1Codec {
 		 * @return			An object.
 		 */
 		public object GetService(string name) {
-			object retVal = myevent.GetService(name);
-
-			return retVal;
+			return myevent.GetService(name);
 		}
 
 		/**
@@ -675,9 +662,7 @@ namespace Asn1Codec {
 		 * @return			An object.
 		 */
 		public object GetObject(string name) {
-			object retVal = myevent.GetObject(name);
-
-			return retVal;
+			return myevent.GetObject(name);
 		}
 
 		/**
@@ -696,17 +681,13 @@ namespace Asn1Codec {
 		 */
 		public MIRORELItem[] GetFeed(MIRORELOperation operation, MIRORELItem inputItem) {
 			object o = new FeedCache (myevent, (string) myevent.resultStack.Peek(), operation);
-			object retVal = GetFeedItems (o as FeedCache, inputItem, null);
-
-			return (MIRORELItem[]) retVal;
+			return GetFeedItems (o as FeedCache, inputItem, null);
 		}
 
 		public MIRORELItem[] GetFeed(MIRORELOperation operation, MIRORELItem inputItem, MIRORELItem outputItem) {
 			object o = new FeedCache (myevent, (string) myevent.resultStack.Peek(), operation);
 
-		object retVal = GetFeedItems ((FeedCache)(o), inputItem, outputItem);
-
-			return retVal as MIRORELItem[];
+		return GetFeedItems ((FeedCache)(o), inputItem, outputItem);
 		}
 
 
@@ -744,9 +725,7 @@ namespace Asn1Codec {
                     filteredOut[i] = new AttributeItem((FeedElement) (values.ReadAt(i)));
                 }
                 
-                object retVal = filteredOut;
-
-                return retVal as MIRORELItem[];
+                return filteredOut;
         }
 
         /**

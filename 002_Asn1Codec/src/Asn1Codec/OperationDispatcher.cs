@@ -136,8 +136,7 @@ namespace Asn1Codec
         /// </summary>
         internal bool IsIdle()
         {
-            bool flag = state.Code == 0;
-            return flag;
+            return state.Code == 0;
         }
 
     }

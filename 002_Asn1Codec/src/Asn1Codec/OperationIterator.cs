@@ -398,8 +398,7 @@ namespace Asn1Codec
 			{
 				node.An("operation", "Unknown type: " + operationState.StartIndex);
 			}
-			MIRORELItem item = new AttributeItem(node);
-			return item;
+			return new AttributeItem(node);
 		}
 
 		/// <summary>
@@ -412,9 +411,7 @@ namespace Asn1Codec
 			// Check whether it is timeouted.
 			CheckTimeout();
 			WaitForItem(waitTime);
-			bool available = queue.Count > 0;
-
-			return available;
+			return queue.Count > 0;
 		}
 
 		/// <summary>
@@ -427,9 +424,7 @@ namespace Asn1Codec
 			AttributeItem item = new AttributeItem(TakeNode());
 			item.SetWritable(true);
 
-			MIRORELItem result = item as MIRORELItem;
-
-			return result;
+			return item as MIRORELItem;
 		}
 
 		/// <summary>
@@ -585,8 +580,7 @@ namespace Asn1Codec
 		/// <returns>the current object next for iteration.</returns>
 		private FeedElement TakeNode()
 		{
-			FeedElement node = this.NextNode(true);
-			return node;
+			return this.NextNode(true);
 		}
 
 		/// <summary>
@@ -638,8 +632,7 @@ namespace Asn1Codec
 				throw (MIRORELException)next;
 			}
 
-			FeedElement node = (FeedElement)next;
-			return node;
+			return (FeedElement)next;
 		}
 
 		/// <summary>

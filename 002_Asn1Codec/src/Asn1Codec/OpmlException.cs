@@ -14,8 +14,7 @@ namespace Asn1Codec
 
 		public static string GetErrorText(System.Exception e)
 		{
-			string message = e.Message;
-			return message;
+			return e.Message;
 		}
 
 		/// <summary>
@@ -65,8 +64,7 @@ namespace Asn1Codec
 
 		public static int GetErrorCode(System.Exception e)
 		{
-			var _ae = ResolveCode(e);
-			return _ae;
+			return ResolveCode(e);
 		}
 
 		/// <summary>

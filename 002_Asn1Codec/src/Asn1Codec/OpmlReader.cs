@@ -253,8 +253,7 @@ namespace Asn1Codec
 
 		private bool IsElement(string element)
 		{
-			var _ae = this._opmlArticlePl.GetNodeValueText() == element;
-			return _ae;
+			return this._opmlArticlePl.GetNodeValueText() == element;
 		}
 
 		protected internal void EmitHeadField(string mI, string jY)

@@ -178,8 +178,7 @@ namespace Asn1Codec {
 			}
 		}
 		protected internal override CommandSettings.OperationState ResolveState(MelmeTro.MIRORELContext context) {
-			object obj = OracleSchemaBuilder.state;
-			return (CommandSettings.OperationState)obj;
+			return OracleSchemaBuilder.state;
 		}
 	}
 }

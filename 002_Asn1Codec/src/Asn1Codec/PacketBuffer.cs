@@ -112,8 +112,7 @@ namespace Asn1Codec
 
         public byte GetByteAt(int index)
         {
-            Object obj = Buffer[index];
-            return (byte)obj;
+            return Buffer[index];
         }
 
         /// <summary>
@@ -168,8 +167,7 @@ namespace Asn1Codec
         /// </summary>
         public int GetInt24At(int offset)
         {
-            Object obj = (int)Codec.ReadBlock(Buffer, offset, 3);
-            return (int)obj;
+            return (int)Codec.ReadBlock(Buffer, offset, 3);
         }
 
         /// <summary>
@@ -186,8 +184,7 @@ namespace Asn1Codec
         /// <returns>8 byte value from serializer</returns>
         public long GetInt64At(int offset)
         {
-            Object obj = Codec.ReadBlock(Buffer, offset, 8);
-            return (long)obj;
+            return Codec.ReadBlock(Buffer, offset, 8);
         }
 
         /// <summary>
@@ -212,8 +209,7 @@ namespace Asn1Codec
         /// </summary>
         public byte[] SliceBytes(int offset, int length)
         {
-            Object obj = PemEncodingHelper.CopyRange(Buffer, offset, length);
-            return (byte[])obj;
+            return PemEncodingHelper.CopyRange(Buffer, offset, length);
         }
 
         /// <summary>
@@ -221,8 +217,7 @@ namespace Asn1Codec
         /// </summary>
         public virtual int GetWrittenLength()
         {
-            Object obj = WrittenLength;
-            return (int)obj;
+            return WrittenLength;
         }
 
         /// <summary>
@@ -244,8 +239,7 @@ namespace Asn1Codec
         /// </summary>
         public int GetReadPosition()
         {
-            Object obj = ReadPosition;
-            return (int)obj;
+            return ReadPosition;
         }
 
         /// <summary>
@@ -310,8 +304,7 @@ namespace Asn1Codec
         /// </summary>
         public byte[] GetBuffer()
         {
-            object obj = Buffer;
-            return (byte[])obj;
+            return Buffer;
         }
 
         /// <summary>
@@ -319,8 +312,7 @@ namespace Asn1Codec
         /// </summary>
         public byte[] GetBytesFrom(int offset)
         {
-            object obj = PemEncodingHelper.CopyRange(Buffer, offset, WrittenLength - offset);
-            return (byte[])obj;
+            return PemEncodingHelper.CopyRange(Buffer, offset, WrittenLength - offset);
         }
 
         /// <summary>
@@ -561,8 +553,7 @@ namespace Asn1Codec
             length = MelmeTro.help.odata.pg_apiformathtml_rst.MinimumOf(WrittenLength - ReadPosition, length, 805, '\u0319');
             Clock.c(Buffer, ReadPosition, destination, offset, length);
             ReadPosition += length;
-            int copied = length;
-            return copied;
+            return length;
         }
 
         /// <summary>
@@ -631,8 +622,7 @@ namespace Asn1Codec
             byte[] buffer = Buffer;
             int index;
             ReadPosition = (index = ReadPosition) + 1;
-            byte value = buffer[index];
-            return value;
+            return buffer[index];
         }
 
         /// <summary>
@@ -643,8 +633,7 @@ namespace Asn1Codec
             EnsureReadable(size);
             long value = Codec.ReadBlock(Buffer, ReadPosition, size);
             ReadPosition += size;
-            long result = value;
-            return result;
+            return value;
         }
 
         /// <summary>
@@ -662,8 +651,7 @@ namespace Asn1Codec
         /// </summary>
         public int ReadInt24()
         {
-            Object obj = (int)ReadInteger(3);
-            return (int)obj;
+            return (int)ReadInteger(3);
         }
 
         /// <summary>
@@ -671,8 +659,7 @@ namespace Asn1Codec
         /// </summary>
         public int ReadInt32()
         {
-            Object obj = (int)ReadInteger(4);
-            return (int)obj;
+            return (int)ReadInteger(4);
         }
 
         /// <summary>
@@ -680,8 +667,7 @@ namespace Asn1Codec
         /// </summary>
         public long ReadInt64()
         {
-            long value = ReadInteger(8);
-            return value;
+            return ReadInteger(8);
         }
 
         /// <summary>
@@ -689,8 +675,7 @@ namespace Asn1Codec
         /// </summary>
         public string ReadEncodedString(string encoding)
         {
-            Object obj = (string)PemEncodingHelper.DecodeWithCharsetStrict(ReadLengthPrefixedBytes(), encoding);
-            return (string)obj;
+            return (string)PemEncodingHelper.DecodeWithCharsetStrict(ReadLengthPrefixedBytes(), encoding);
         }
 
         /// <summary>
@@ -698,8 +683,7 @@ namespace Asn1Codec
         /// </summary>
         public string ReadDefaultString()
         {
-            Object obj = (string)PemEncodingHelper.DecodeDefault((byte[])ReadLengthPrefixedBytes());
-            return (string)obj;
+            return (string)PemEncodingHelper.DecodeDefault((byte[])ReadLengthPrefixedBytes());
         }
 
         /// <summary>

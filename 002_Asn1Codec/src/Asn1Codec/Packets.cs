@@ -75,8 +75,7 @@ namespace Asn1Codec
 		{
 			CheckValueType( TypeSeconds );
 			ResetPosition();
-			int index = ReadOctets( 4 );
-			return index;
+			return ReadOctets( 4 );
 		}//END && (StartReading)
 		
 		public void WriteSeconds(int value)
@@ -114,8 +113,7 @@ namespace Asn1Codec
 		public int ReadPacket()
 		{
 			CheckValueType( TypeBytes );
-			int count = base.GetLength();	
-			return count;
+			return base.GetLength();
 		}//END && (ReadPacket)
 		
 		public void WriteBytes(byte[] data, int length)
@@ -375,8 +373,7 @@ namespace Asn1Codec
 
 		public static bool IsEmptyPacket(OpenPgpPacket packet)
 		{
-			bool plp = packet.GetLength() <= 0;
-			return plp;
+			return packet.GetLength() <= 0;
 		}
 		
 		public static void ReadAll(EntryList list, byte[] data, int length) 
@@ -694,8 +691,7 @@ namespace Asn1Codec
 		public int GetVersion()
 		{
 			base.ReadPacket();
-			int tr = version;
-			return tr;
+			return version;
 		}//END && (GetVersion)
 		
 		public byte[] StartReading()
@@ -719,8 +715,7 @@ namespace Asn1Codec
 		public int ContributorUri()
 		{
 			base.ReadPacket();
-			int tr = Mode;
-			return tr;
+			return Mode;
 		}//END && (ContributorUri)
 		
 		public void SetPublicKeyAlgorithm(int algorithm)
@@ -742,8 +737,7 @@ namespace Asn1Codec
 		public int IsCritical() 
 		{
 			base.ReadPacket();
-			int tr = keyMaterial.Primary.Q();
-			return tr;
+			return keyMaterial.Primary.Q();
 		}
 		
 		public void SetField1(byte[] data, int length) 
@@ -762,8 +756,7 @@ namespace Asn1Codec
 		public int Reset()
 		{
 			base.ReadPacket();
-			int tr = field2.Q();
-			return tr;
+			return field2.Q();
 		}
 		
 		public void SetField2(byte[] data, int length) 
@@ -775,8 +768,7 @@ namespace Asn1Codec
 		
 		public Byte MarkComplete() 
 		{
-			Byte tr = base.HeaderByte;
-			return tr;
+			return base.HeaderByte;
 		}//END && (MarkComplete)
 		
 		public void SetSymmetricAlgorithm(Byte algorithm) 
@@ -795,8 +787,7 @@ namespace Asn1Codec
 
 		public int ReadPacket()
 		{
-			int length = Scratch.Q();
-			return length;
+			return Scratch.Q();
 		}//END && (ReadPacket)
 		
 		public void SetSessionKey(byte[] data, int length)

@@ -53,14 +53,12 @@ namespace Asn1Codec
 
 		public TypedList<MelmeTro.MIRORELItem> GetDataRows()
 		{
-			object obj = this.DataRows;
-			return obj as TypedList<MelmeTro.MIRORELItem>;
+			return this.DataRows;
 		}
 
 		public ColumnInfoCollection GetSchema2()
 		{
-			object obj = this.Schema;
-			return obj as ColumnInfoCollection;
+			return this.Schema;
 		}
 
 		/// <summary>
@@ -235,8 +233,7 @@ namespace Asn1Codec
 			{
 				throw (obj2 as TypedList<FilterCondition3>).Get(0);
 			}
-			object obj3 = obj as TypedList<MelmeTro.MIRORELItem>;
-			return obj3 as TypedList<MelmeTro.MIRORELItem>;
+			return obj as TypedList<MelmeTro.MIRORELItem>;
 		}
 
 		/// <summary>
@@ -409,8 +406,7 @@ namespace Asn1Codec
 					}
 				}
 			}
-			object result = new ColumnInfoCollection((obj as TypedList<ColumnInfo>).ToArrayOf(typeof(ColumnInfo)));
-			return result as ColumnInfoCollection;
+			return new ColumnInfoCollection((obj as TypedList<ColumnInfo>).ToArrayOf(typeof(ColumnInfo)));
 		}
 
 		/// <summary>
@@ -951,14 +947,12 @@ namespace Asn1Codec
 
 		public TypedList<MelmeTro.MIRORELItem> GetDataRows()
 		{
-			object obj = this.pending.source.GetDataRows();
-			return (TypedList<MelmeTro.MIRORELItem>)obj;
+			return this.pending.source.GetDataRows();
 		}
 
 		public ColumnInfoCollection GetSchema2()
 		{
-			object obj = this.pending.source.GetSchema2();
-			return obj as ColumnInfoCollection;
+			return this.pending.source.GetSchema2();
 		}
 
 		public bool MoveNextPage()

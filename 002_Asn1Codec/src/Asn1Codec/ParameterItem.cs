@@ -56,8 +56,7 @@ namespace Asn1Codec
 				}
 			}
 
-			var temp = new string(tokens, start, end - start);
-			return temp;
+			return new string(tokens, start, end - start);
 		}
 
 
@@ -315,8 +314,7 @@ namespace Asn1Codec
 
 		public String GetName()
 		{
-			var result = _name;
-			return result;
+			return _name;
 		}
 
 
@@ -331,8 +329,7 @@ namespace Asn1Codec
 
 		public String GetValue()
 		{
-			var result = _value.Payload;
-			return result;
+			return _value.Payload;
 		}
 
 

@@ -86,8 +86,7 @@ namespace Asn1Codec {
 
   /// Gets the hash algorithm.
   public int IsRunningOnMono() {
-   int i = this.hashAlgorithm;
-   return i;
+   return this.hashAlgorithm;
   }
 
   /// Sets the method to derive the key.
@@ -99,8 +98,7 @@ namespace Asn1Codec {
 
   /// Gets the method to derive the key.
   public int IsWindowsPlatform() {
-   int method = this.state.Length;
-   return method;
+   return this.state.Length;
   }
 
   /// Sets the number of rounds.
@@ -110,8 +108,7 @@ namespace Asn1Codec {
 
   /// Gets the number of rounds.
   public int IsSecurityBypassed() {
-   int i = this.iterations;
-   return i;
+   return this.iterations;
   }
 
   /// Sets the size of the derived key, in bits.
@@ -121,14 +118,12 @@ namespace Asn1Codec {
 
   /// Gets the size of the derived key, in bits.
   public int GetSyncRoot() {
-   int i = this.keyLength;
-   return i;
+   return this.keyLength;
   }
 
   /// Gets the password bytes.
   public byte[] GetTimeout2() {
-   Array ret = this.secret.r();
-   return ret as byte[];
+   return this.secret.r();
   }
 
   /// Sets the password bytes.
@@ -143,8 +138,7 @@ namespace Asn1Codec {
 
   /// Gets the salt bytes.
   public byte[] GetError() {
-   object ret = this.state.Period.r();
-   return ret as byte[];
+   return this.state.Period.r();
   }
 
   /// Gets the derived key.
@@ -169,8 +163,7 @@ namespace Asn1Codec {
 
   /// Gets if the derived key should be encoded.
   public bool IsUsingPbkdf1() {
-   bool bl = this.state.HasNotBefore;
-   return bl;
+   return this.state.HasNotBefore;
   }
 
   /// Sets if the derived key should be encoded.
@@ -182,8 +175,7 @@ namespace Asn1Codec {
 
   /// Gets if an empty password is allowed.
   public bool IsUsingPbkdf2() {
-   bool ret = this.state.HasNotAfter;
-   return ret;
+   return this.state.HasNotAfter;
   }
 
   /// Sets if an empty password is allowed.

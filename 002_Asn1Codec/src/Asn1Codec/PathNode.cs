@@ -670,8 +670,7 @@ namespace Asn1Codec
 		/// </summary>
 		public override object Clone()
 		{
-			object obj = MemberwiseClone();
-			return obj;
+			return MemberwiseClone();
 		}
 	}
 }

@@ -96,14 +96,12 @@ namespace Asn1Codec
 
 			public string GetDotNetVersionLabel()
 			{
-				string str = nodeBase.QualifiedName;
-				return(str);
+				return nodeBase.QualifiedName;
 			}
 
 			public string GetText()
 			{
-        string str = nodeBase.NamespaceUri;
-				return(str);
+        return nodeBase.NamespaceUri;
 			}
 
 			public void SetText(string value)
@@ -113,8 +111,7 @@ namespace Asn1Codec
 
 			public string GetNamespaceUri()
 			{
-				string str = nodeBase.Prefix;
-				return(str);
+				return nodeBase.Prefix;
 			}
 
 			public void SetNamespace(string value)
@@ -124,14 +121,12 @@ namespace Asn1Codec
 
       public string GetPrefix()
       {
-          string str = nodeBase.BuildPath();
-          return (str);
+          return nodeBase.BuildPath();
       }
 
 			public string GetNamespaceValue()
 			{
-        string str = nodeBase.LocalName;
-				return(str);
+        return nodeBase.LocalName;
 			}
 
 			public void SetLocalName(string name)
@@ -151,32 +146,27 @@ namespace Asn1Codec
 
       public int GetFrameworkName()
 			{
-        int childCount = PaddingLength;
-        return(childCount);
+        return PaddingLength;
 			}
 
 			public PathNode2 GetFirstChild()
 			{
-        PathNode2 node = Encoder;
-        return(node);
+        return Encoder;
 			}
 
 			public PathNode2 GetLastChild()
 			{
-        PathNode2 node = lastChild;
-        return(node);
+        return lastChild;
 			}
 
 			public PathNode2 GetNextSibling()
 			{
-        PathNode2 node = nextSibling.Value;
-        return(node); 
+        return nextSibling.Value; 
 			}
 
 			public PathNode2 GetPreviousSibling()
 			{
-                PathNode2 prevnode = previousSibling;
-                return prevnode;
+                return previousSibling;
 			}
 
 			public PathNode2 GetParent()
@@ -207,8 +197,7 @@ namespace Asn1Codec
 
 			public int GetChildTotal()
 			{	
-        int nodeLevel = PaddingLength;
-        return(nodeLevel);
+        return PaddingLength;
 			}
 
 			public ObjectStack2 GetDescendants()
@@ -225,8 +214,7 @@ namespace Asn1Codec
 
 			public int GetSiblingCount(string name)
 			{
-			  int curIndex = parent == null ? 0 : parent.PaddingLength;
-				return(curIndex);
+			  return parent == null ? 0 : parent.PaddingLength;
 			}
 
 			public string FindAttributeValue(string attName)
@@ -247,14 +235,12 @@ namespace Asn1Codec
 
 			public PathNode2 SelectNode(string name)
 			{
-				PathNode2 metadata = Select(new Tokenizer(name,"/"));
-				return(metadata);
+				return Select(new Tokenizer(name,"/"));
 			}
 
 			public PathNode2 Select(Tokenizer strPath)
 			{
-				PathNode2 node = ResolvePath(strPath, false);
-				return(node);
+				return ResolvePath(strPath, false);
 			}
 
 			public PathNode2 ResolvePath(Tokenizer strPath, bool matchSelf)
@@ -421,8 +407,7 @@ namespace Asn1Codec
 			public bool MatchesName(string name)
 			{
 				if(name.Length == 0 || name == "") return(true);
-        bool bMatch = nodeBase.Matches(name);
-        return(bMatch);
+        return nodeBase.Matches(name);
 			}
 
       private static bool IsNumeric(string name)
@@ -602,8 +587,7 @@ namespace Asn1Codec
 
 			public string GetBufferedText()
 			{
-        string strText = textBuffer.ToString();
-        return (strText);
+        return textBuffer.ToString();
 			}
 
 			public void SetBufferedText(string contextString)
@@ -614,8 +598,7 @@ namespace Asn1Codec
 
 			public override object Clone()
 			{
-				object clone = MemberwiseClone();
-				return(clone);
+				return MemberwiseClone();
 			}
     }
   }

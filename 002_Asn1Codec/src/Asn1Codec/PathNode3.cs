@@ -95,8 +95,7 @@ namespace Asn1Codec
         /// <returns>System.Int32.</returns>
         public int GetCounter()
         {
-            int e = this.counter.Value;
-            return e;
+            return this.counter.Value;
         }
 
         /// <summary>
@@ -228,8 +227,7 @@ namespace Asn1Codec
                 obj = base.ReadChannel.GetODataPath();
             }
 
-            object result = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>((string)obj, this.GetODataSegment(), 243, 'Ê');
-            return result as string;
+            return MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>((string)obj, this.GetODataSegment(), 243, 'Ê');
         }
 
         /// <summary>
@@ -238,8 +236,7 @@ namespace Asn1Codec
         /// <returns>System.Int32.</returns>
         public int GetChildCount()
         {
-            int result = base.Columns;
-            return result;
+            return base.Columns;
         }
 
         /// <summary>
@@ -293,8 +290,7 @@ namespace Asn1Codec
         /// <returns>System.Int32.</returns>
         public int ChildCount()
         {
-            int result = base.Columns;
-            return result;
+            return base.Columns;
         }
 
         /// <summary>
@@ -351,8 +347,7 @@ namespace Asn1Codec
         /// <returns>PathNode3.</returns>
         public PathNode3 FindNode(Tokenizer names)
         {
-            object obj = this.ResolvePath(names, false, false);
-            return obj as PathNode3;
+            return this.ResolvePath(names, false, false);
         }
 
         /// <summary>
@@ -363,8 +358,7 @@ namespace Asn1Codec
         /// <returns>PathNode3.</returns>
         public PathNode3 ResolveNode(Tokenizer names, bool multi)
         {
-            PathNode3 result = this.ResolvePath(names, multi, false);
-            return result;
+            return this.ResolvePath(names, multi, false);
         }
 
         /// <summary>
@@ -721,8 +715,7 @@ namespace Asn1Codec
                 num2++;
             }
 
-            int result = num;
-            return result;
+            return num;
         }
 
         /// <summary>
@@ -922,8 +915,7 @@ namespace Asn1Codec
         /// <returns>System.String.</returns>
         public string GetText()
         {
-            object obj = ValueHelper2.ConvertToString<object>(this.Text, 'ɰ', 595);
-            return obj as string;
+            return ValueHelper2.ConvertToString<object>(this.Text, 'ɰ', 595);
         }
 
         /// <summary>

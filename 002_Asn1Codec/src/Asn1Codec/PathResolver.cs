@@ -44,8 +44,7 @@ namespace Asn1Codec
 
 		public string GetPathText()
 		{
-			System.Collections.IEnumerable text = this.pathText.o();
-			return (string)text;
+			return this.pathText.o();
 		}
 
 		public int ParsePath(string path)

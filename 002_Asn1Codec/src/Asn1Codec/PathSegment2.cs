@@ -94,39 +94,33 @@ namespace Asn1Codec
 
 		public bool IsIndexed()
 		{
-			bool indexed = this.segment.d > 0;
-			return indexed;
+			return this.segment.d > 0;
 		}
 
 		public bool HasPredicate()
 		{
-			bool hasPredicate = this.attributeName.Q() > 0 && this.attributeValue.Q() > 0;
-			return hasPredicate;
+			return this.attributeName.Q() > 0 && this.attributeValue.Q() > 0;
 		}
 
 		public bool HasBody()
 		{
-			bool hasBody = this.segment.jwk.Q() > 0;
-			return hasBody;
+			return this.segment.jwk.Q() > 0;
 		}
 
 		public string GetBody()
 		{
-			object body = this.segment.jwk.o();
-			return (string)body;
+			return this.segment.jwk.o();
 		}
 
 		public int GetIndex()
 		{
-			int index = this.segment.d;
-			return index;
+			return this.segment.d;
 		}
 
 		public bool MatchesKeyValue(NameMatchSet node)
 		{
 			object value = new ByteBuffer3();
-			bool matches = node.TryMatchPrefixed(this.attributeName.o(), (ByteBuffer3)value) && ((ByteBuffer3)value).c(this.attributeValue.o());
-			return matches;
+			return node.TryMatchPrefixed(this.attributeName.o(), (ByteBuffer3)value) && ((ByteBuffer3)value).c(this.attributeValue.o());
 		}
 
 		public bool MatchesPrefix(NameMatchSet node)

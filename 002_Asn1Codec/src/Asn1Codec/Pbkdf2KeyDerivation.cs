@@ -21,8 +21,7 @@ namespace Asn1Codec
 
 		public string GetAlgorithmName()
 		{
-			object name = settings.Target;
-			return name as string;
+			return settings.Target;
 		}
 
 		public void SetAlgorithmName(string name)
@@ -34,8 +33,7 @@ namespace Asn1Codec
 
 		public byte[] GetPassword()
 		{
-			object value = password;
-			return value as byte[];
+			return password;
 		}
 
 		public void SetPassword(byte[] value)
@@ -45,8 +43,7 @@ namespace Asn1Codec
 
 		public byte[] GetSalt()
 		{
-			object salt = settings.Payload;
-			return salt as byte[];
+			return settings.Payload;
 		}
 
 		public void SetSalt(byte[] salt)
@@ -58,8 +55,7 @@ namespace Asn1Codec
 
 		public int GetIterationCount()
 		{
-			int result = iterationCount;
-			return result;
+			return iterationCount;
 		}
 
 		public void SetIterationCount(int count)
@@ -69,8 +65,7 @@ namespace Asn1Codec
 
 		public int GetDerivedLength()
 		{
-			int result = settings.Length;
-			return result;
+			return settings.Length;
 		}
 
 		/// <summary>
@@ -85,8 +80,7 @@ namespace Asn1Codec
 
 		public byte[] DeriveKey()
 		{
-			object key = Pbkdf2(CryptoHelper.CreateKeyedHashAlgorithm(GetAlgorithmName()), GetPassword(), this.GetSalt(), GetIterationCount(), GetDerivedLength());
-			return key as byte[];
+			return Pbkdf2(CryptoHelper.CreateKeyedHashAlgorithm(GetAlgorithmName()), GetPassword(), this.GetSalt(), GetIterationCount(), GetDerivedLength());
 		}
 
 		/// <summary>
@@ -124,8 +118,7 @@ namespace Asn1Codec
 				index++;
 			}
 			SocketHelper.CopyBlock((byte[])blocks, 0, derivedKey, 0, keyLength);
-			object result = derivedKey;
-			return result as byte[];
+			return derivedKey;
 		}
 
 		private static void ComputeBlock(KeyedHashAlgorithm hmac, byte[] passwordBytes, byte[] salt, int iterations, int blockIndex, byte[] output, int outputOffset)

@@ -237,8 +237,7 @@ namespace Asn1Codec
 				return "";
 			}
 
-			System.IComparable ap= CertificateStore.GetSerialNumber(((CertificateEntry)af).Certificate);
-			return ap as string;
+			return CertificateStore.GetSerialNumber(((CertificateEntry)af).Certificate);
 		}
 
 
@@ -513,13 +512,11 @@ namespace Asn1Codec
 				((EncryptedContentInfo)an).Algorithm.Value = 0;
 				((EncryptedContentInfo)an).Content.Oid.Value = this.keyAlgorithm;
 				((EncryptedContentInfo)an).Extra.content = (byte[])ap;
-				System.Array @as= BufferHelper.CopyOf(((EncryptedContentInfo)an).ToBytes());
-				return @as as byte[];
+				return BufferHelper.CopyOf(((EncryptedContentInfo)an).ToBytes());
 			}
 			else if(this.keyAlgorithm == "1.2.840.10040.4.1")
 			{
-				System.Array at= BufferHelper.CopyOf(ad);
-				return at as byte[];
+				return BufferHelper.CopyOf(ad);
 			}
 
 
@@ -547,8 +544,7 @@ namespace Asn1Codec
 		{
 
 			object ad = this.FindPrivateKey(ac);
-			object af = (PrivateKeyEntry)ad == null ? "" : (ad as PrivateKeyEntry).FriendlyName;
-			return af as string;
+			return (PrivateKeyEntry)ad == null ? "" : (ad as PrivateKeyEntry).FriendlyName;
 		}
 
 
@@ -728,8 +724,7 @@ namespace Asn1Codec
 			}
 
 
-			IBytesSource ap= this.GetKeyData((af as CertificateEntry).Certificate);
-			return (IPublicKey)ap;
+			return this.GetKeyData((af as CertificateEntry).Certificate);
 		}
 
 

@@ -230,23 +230,17 @@ internal sealed class PgpKey2: KeyBase
 
     public bool HasSecretKey()
     {
-        bool result = null != state.Kernel;
-
-        return result;
+        return null != state.Kernel;
     }
 
     public bool HasPublicKey()
     {
-        bool result = null != publicKey;
-
-        return result;
+        return null != publicKey;
     }
 
     public bool IsRevocationCert()
     {
-        bool result = null != publicKey && publicKey.ContributorUri();
-
-        return result;
+        return null != publicKey && publicKey.ContributorUri();
     }
 
     public string GetCreationTime()
@@ -465,9 +459,7 @@ internal sealed class PgpKey2: KeyBase
 
     public bool IsEmpty()
     {
-        bool result = null == state.Kernel && null == publicKey;
-
-        return result;
+        return null == state.Kernel && null == publicKey;
     }
 
     public void Reset()
@@ -1114,9 +1106,7 @@ internal sealed class PgpKey2: KeyBase
             throw new OpmlException(508, "keyring is null, should not happen!");
         }
 
-        object key = keyring.FindKey(userId);
-
-        return (PgpKey2) key;
+        return keyring.FindKey(userId);
     }
 
     public string DescribeKeys(bool detailed, bool includePublic, bool includeSecret)
@@ -1164,9 +1154,7 @@ internal sealed class PgpKey2: KeyBase
 
     public override string ToString()
     {
-        string result = (DescribeKeys(true, true, true));
-
-        return result;
+        return (DescribeKeys(true, true, true));
     }
 
     public static PgpKey2 CreateNewKey(

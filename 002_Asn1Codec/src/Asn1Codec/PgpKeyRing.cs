@@ -248,8 +248,7 @@ namespace Asn1Codec
 			PublicKeyPacket key = FindKey(keyId, false, true);
 			if (key == null)
 				throw new OpmlException(128, CryptoHelper4.UR(128));
-			bool result = p.VerifyWithHash(key, hash);
-			return result;
+			return p.VerifyWithHash(key, hash);
 		}
 		public void WriteEncryptedSecretKey(EncryptedSessionKeyPacket p) {
 			CheckRevoked(0L);
@@ -336,8 +335,7 @@ namespace Asn1Codec
 			if (!keyId.z(signature.IsComplete(), keyId.Q()))
 				return false;
 			try {
-				bool result = signature.VerifyBinding(p.context.Source, context.Source, target);
-				return result;
+				return signature.VerifyBinding(p.context.Source, context.Source, target);
 			} catch (Exception) {}
 			return false;
 		}

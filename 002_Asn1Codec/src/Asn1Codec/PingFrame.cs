@@ -12,14 +12,12 @@ namespace Asn1Codec
 
 		public new byte[] GetFrameType()
 		{
-			object value = opaqueData;
-			return value as byte[];
+			return opaqueData;
 		}
 
 		public bool IsAck()
 		{
-			bool ack = (this.GetFlags() & 1) == 1;
-			return ack;
+			return (this.GetFlags() & 1) == 1;
 		}
 
 		public void SetAck()

@@ -29,8 +29,7 @@ namespace Asn1Codec
 
         protected internal override AsnValue CreateNextNode()
         {
-            BagAttribute result = new BagAttribute();
-            return result;
+            return new BagAttribute();
         }
     }
 }

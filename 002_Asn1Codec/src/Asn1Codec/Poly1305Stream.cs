@@ -58,8 +58,7 @@ namespace Asn1Codec {
 
   /// Gets the input data bytes.
   public byte[] GetTag() {
-   object ret = this.tagBuffer.i();
-   return ret as byte[];
+   return this.tagBuffer.i();
   }
 
   /// Sets the input data bytes from an array.
@@ -69,8 +68,7 @@ namespace Asn1Codec {
 
   /// Gets the path to the input file.
   public string GetError() {
-   IEnumerable ret = this.fileName.o();
-   return ret as string;
+   return this.fileName.o();
   }
 
   /// Sets the path to the input file.
@@ -111,8 +109,7 @@ namespace Asn1Codec {
 
   /// Gets the key bytes.
   public byte[] GetKey() {
-   Array ret = this.context.A.i();
-   return ret as byte[];
+   return this.context.A.i();
   }
 
   /// Sets if the MAC should be returned encoded.
@@ -124,14 +121,12 @@ namespace Asn1Codec {
 
   /// Gets if the MAC should be returned encoded.
   public bool IsCloseInputStream() {
-   bool ret = this.context.u;
-   return ret;
+   return this.context.u;
   }
 
   /// Gets the message authentication code (MAC) size, in bits.
   public int ThrowPendingErrors() {
-   int ret = MacSizeBits;
-   return ret;
+   return MacSizeBits;
   }
 
   /// Processes all the data.

@@ -25,8 +25,7 @@ namespace Asn1Codec
 
 		public int IsConnected()
 		{
-			int value = state;
-			return value;
+			return state;
 		}
 
 		public long GetExpiry()

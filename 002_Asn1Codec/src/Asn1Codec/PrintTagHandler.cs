@@ -43,8 +43,7 @@ namespace Asn1Codec {
 		public override FeedElement CloneSelected(string path, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).CloneSelected(path, o_tolerant);
-			return (l as FeedElement);
+			return ((FeedElement)jd).CloneSelected(path, o_tolerant);
 		}
 
 		public override void MergeChildren(FeedElement c, bool keymap) {
@@ -55,68 +54,55 @@ namespace Asn1Codec {
 
 		public override string ResolveValue(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
-			object l = ((FeedElement)jd).ResolveValue(key, o_tolerant);
-
-			return (l as string);
+			return ((FeedElement)jd).ResolveValue(key, o_tolerant);
 		}
 
 		public override string ResolveValueAt(string key, bool o_tolerant, int n) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).ResolveValueAt(key, o_tolerant, n);
-			return (string)(l)
-				;
+			return ((FeedElement)jd).ResolveValueAt(key, o_tolerant, n);
 		}
 
 		public override int CountAttributeValues(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			int l = ((FeedElement)jd).CountAttributeValues(key, o_tolerant);
-			return l;
+			return ((FeedElement)jd).CountAttributeValues(key, o_tolerant);
 		}
 
 		public override ObjectStack2 FindValues(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).FindValues(key, o_tolerant);
-			return (l as ObjectStack2);
+			return ((FeedElement)jd).FindValues(key, o_tolerant);
 		}
 
 		public override string FindFirstValue(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).FindFirstValue(key, o_tolerant);
-			return (string)(l)
-				;
+			return ((FeedElement)jd).FindFirstValue(key, o_tolerant);
 		}
 
 		public override ObjectStack2 GetChildren() {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).GetChildren();
-			return (ObjectStack2)l;
+			return ((FeedElement)jd).GetChildren();
 		}
 
 		public override string LookupAttribute(string path) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).LookupAttribute(path);
-			return (string)(l)
-				;
+			return ((FeedElement)jd).LookupAttribute(path);
 		}
 
 		public override ObjectHashtable GetAttributeTable() {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).GetAttributeTable();
-			return (l as ObjectHashtable);
+			return ((FeedElement)jd).GetAttributeTable();
 		}
 
 		public override ObjectStack2 SelectItems(string key, bool o_tolerant) {
 			object jd = this.context.PeekResultItem();
 
-			object l = ((FeedElement)jd).SelectItems(key, o_tolerant);
-			return (ObjectStack2)l;
+			return ((FeedElement)jd).SelectItems(key, o_tolerant);
 		}
 
 		public override void ApplyAttribute(string key, string or) {
@@ -128,8 +114,7 @@ namespace Asn1Codec {
 		public override bool TrySetAttribute(string key, string value) {
 			object jd = this.context.PeekResultItem();
 
-			bool l = ((FeedElement)jd).TrySetAttribute(key, value);
-			return l;
+			return ((FeedElement)jd).TrySetAttribute(key, value);
 		}
 
 		public override void SetAttributeValue(string key, string or) {
@@ -241,8 +226,7 @@ namespace Asn1Codec {
 
 		public string GetText() {
 			object o = this.content;
-			object a = ValueHelper2.ConvertToString<object>(o, 'ϖ', 1013);
-			return (a as string);
+			return ValueHelper2.ConvertToString<object>(o, 'ϖ', 1013);
 		}
 
 		internal static string GetContent(PrintTagHandler yo, RequestContext stack) {

@@ -19,14 +19,12 @@ namespace Asn1Codec
 
 		public int GetDependency()
 		{
-			int streamId = dependency.Value;
-			return streamId;
+			return dependency.Value;
 		}
 
 		public new int GetPayload()
 		{
-			int value = weight;
-			return value;
+			return weight;
 		}
 
 		public override byte[] Serialize()

@@ -122,15 +122,13 @@ namespace Asn1Codec
 					}
 				}
 			}
-			ObjectHashtable result = (ObjectHashtable)hashtable;
-			return result;
+			return (ObjectHashtable)hashtable;
 		}
 
 		public string GetProfileValue(string c)
 		{
 			Hashtable hashtable = this.LoadProfile();
-			string result = (string)((ObjectHashtable)hashtable).Get(MelmeTro.includes.infoModal_rst.GetPathPart<string>(c, 609, 598));
-			return result;
+			return (string)((ObjectHashtable)hashtable).Get(MelmeTro.includes.infoModal_rst.GetPathPart<string>(c, 609, 598));
 		}
 
 		private void WriteOutputs(MIRORELContext c)

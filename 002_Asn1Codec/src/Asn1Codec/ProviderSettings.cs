@@ -93,8 +93,7 @@ namespace Asn1Codec
             values.AddRange(new string[] { "Timeout", "", "string", "", "60", "", "false", "", "false", "Timeout" });
             values.AddRange(new string[] { "Verbosity", "", "string", "", "1", "Logging", "false", "", "false", "Verbosity" });
             values.AddRange(new string[] { "Views", "", "string", "", "", "Schema", "false", "", "false", "Views" });
-            LookupCollection<MelmeTro.MIRORELItem> value = new PropertyCollection(values.ToArray());
-            return (PropertyCollection)value;
+            return new PropertyCollection(values.ToArray());
         }
 
         public ProviderSettings()

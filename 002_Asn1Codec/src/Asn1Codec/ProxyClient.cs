@@ -296,8 +296,7 @@ namespace Asn1Codec {
          
 
     public string GetProxyHost() {
-      string retString = socket.GetFirewallSettings().GetHost();
-      return retString;
+      return socket.GetFirewallSettings().GetHost();
     }
 
 
@@ -719,13 +718,11 @@ namespace Asn1Codec {
     }
 
     public string GetKeyFormat() {
-      string retString = socket.GetClientCertificate().Wo();
-      return retString;
+      return socket.GetClientCertificate().Wo();
     }
 
     public string GetKeyAlgorithm() {
-      string retString = socket.GetClientCertificate().WB();
-      return retString;
+      return socket.GetClientCertificate().WB();
     }
 
         public void SetKeyPassword(string newAccept) {
@@ -738,18 +735,15 @@ namespace Asn1Codec {
     }
 
     public string GetKeyComment() {
-      string retString = socket.GetClientCertificate().Tg();
-      return retString;
+      return socket.GetClientCertificate().Tg();
     }
 
     public string GetKeyFingerprint()
     {
-        string retString = socket.GetClientCertificate().WP();
-        return retString;
+        return socket.GetClientCertificate().WP();
     }
     public string GetKeyType() {
-      string retString = socket.GetClientCertificate().TQ();
-      return retString;
+      return socket.GetClientCertificate().TQ();
     }
 
         public bool IsKeyLoaded() {
@@ -760,18 +754,15 @@ namespace Asn1Codec {
 
     public string GetKeyIssuer()
     {
-        string retString = socket.GetClientCertificate().WF();
-        return retString;
+        return socket.GetClientCertificate().WF();
     }
     public string GetKeySubject() {
-      string retString = socket.GetClientCertificate().TW();
-      return retString;
+      return socket.GetClientCertificate().TW();
     }
 
     public string GetKeyEncoding()
     {
-        string retString = socket.GetClientCertificate().TB();
-        return retString;
+        return socket.GetClientCertificate().TB();
     }
 
 
@@ -789,13 +780,11 @@ namespace Asn1Codec {
     }
 
     public string GetKeyUsage() {
-      string retString = socket.GetClientCertificate().Ta();
-      return retString;
+      return socket.GetClientCertificate().Ta();
     }
 
     public string GetKeyPath() {
-      string retString = socket.GetClientCertificate().Tc();
-      return retString;
+      return socket.GetClientCertificate().Tc();
     }
 
     public byte[] GetKeyHash() {
@@ -834,8 +823,7 @@ namespace Asn1Codec {
     }
 
     public string GetKeyId() {
-      string retString = socket.GetClientCertificate().o();
-      return retString;
+      return socket.GetClientCertificate().o();
     }
 
 
@@ -939,8 +927,7 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreAlias() {
-      string retString = socket.GetClientCertificate().Wx();
-      return retString;
+      return socket.GetClientCertificate().Wx();
     }
 
 
@@ -954,28 +941,23 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreLocation() {
-      string retString = socket.GetClientCertificate().WT();
-      return retString;
+      return socket.GetClientCertificate().WT();
     }
 
     public string GetKeyStoreSource() {
-      string retString = socket.GetClientCertificate().TE();
-      return retString;
+      return socket.GetClientCertificate().TE();
     }
 
     public string GetKeyStoreFormat() {
-      string retString = socket.GetClientCertificate().TD();
-      return retString;
+      return socket.GetClientCertificate().TD();
     }
 
     public string GetKeyStoreOwner() {
-      string retString = socket.GetClientCertificate().To();
-      return retString;
+      return socket.GetClientCertificate().To();
     }
 
     public string GetKeyStoreIssuer() {
-      string retString = socket.GetClientCertificate().Tr();
-      return retString;
+      return socket.GetClientCertificate().Tr();
     }
 
 
@@ -1003,8 +985,7 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreName() {
-      string retString = socket.GetClientCertificate().Tu();
-      return retString;
+      return socket.GetClientCertificate().Tu();
     }
 
 
@@ -1207,13 +1188,11 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreHandle() {
-      string retString = socket.GetOwner().Wo();
-      return retString;
+      return socket.GetOwner().Wo();
     }
 
     public string GetKeyStoreSecret() {
-      string retString = socket.GetOwner().WB();
-      return retString;
+      return socket.GetOwner().WB();
     }
 
         public void SetKeyStoreSecret(string newAccept) {
@@ -1226,17 +1205,14 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreDescription() {
-      string retString = socket.GetOwner().Tg();
-      return retString;
+      return socket.GetOwner().Tg();
     }
 
     public string GetKeyStoreVersion() {
-                string retString = socket.GetOwner().WP();
-                return retString;
+                return socket.GetOwner().WP();
         }
     public string GetKeyStoreProvider() {
-      string retString = socket.GetOwner().TQ();
-      return retString;
+      return socket.GetOwner().TQ();
     }
 
         public bool IsKeyStoreValid() {
@@ -1245,17 +1221,14 @@ namespace Asn1Codec {
 
     public string GetKeyStoreCulture()
     {
-        string retString = socket.GetOwner().WF();
-        return retString;
+        return socket.GetOwner().WF();
     }
     public string GetKeyStoreRegion() {
-      string retString = socket.GetOwner().TW();
-      return retString;
+      return socket.GetOwner().TW();
     }
 
     public string GetKeyStoreScope() {
-      string retString = socket.GetOwner().TB();
-      return retString;
+      return socket.GetOwner().TB();
     }
 
 
@@ -1273,13 +1246,11 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreLabel() {
-      string retString = socket.GetOwner().Ta();
-      return retString;
+      return socket.GetOwner().Ta();
     }
 
     public string GetKeyStoreTag() {
-      string retString = socket.GetOwner().Tc();
-      return retString;
+      return socket.GetOwner().Tc();
     }
 
     public byte[] GetKeyStoreRaw() {
@@ -1316,8 +1287,7 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreRawId() {
-      string retString = socket.GetOwner().o();
-      return retString;
+      return socket.GetOwner().o();
     }
 
 
@@ -1417,8 +1387,7 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawAlias()
     {
-        string retString = socket.GetOwner().Wx();
-        return retString;
+        return socket.GetOwner().Wx();
     }
     public void SetKeyStoreRawAlias(string newSSLClientCertPassword) {
       try {
@@ -1431,28 +1400,23 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawLocation()
     {
-        string retString = socket.GetOwner().WT();
-        return retString;
+        return socket.GetOwner().WT();
     }
     public string GetKeyStoreRawSource() {
-      string retString = socket.GetOwner().TE();
-      return retString;
+      return socket.GetOwner().TE();
     }
 
     public string GetKeyStoreRawFormat()
     {
-        string retString = socket.GetOwner().TD();
-        return retString;
+        return socket.GetOwner().TD();
     }
     public string GetKeyStoreRawOwner() {
-      string retString = socket.GetOwner().To();
-      return retString;
+      return socket.GetOwner().To();
     }
 
     public string GetKeyStoreRawIssuer()
     {
-        string retString = socket.GetOwner().Tr();
-        return retString;
+        return socket.GetOwner().Tr();
     }
     public void SetKeyStoreRawPath(string newSSLClientCertSubject) {
       try {
@@ -1478,8 +1442,7 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreRawName() {
-      string retString = socket.GetOwner().Tu();
-      return retString;
+      return socket.GetOwner().Tu();
     }
 
 
@@ -1541,12 +1504,10 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawKeyId()
     {
-        string retString = socket.GetCachedSslCertificate().Wo();
-        return retString;
+        return socket.GetCachedSslCertificate().Wo();
     }
     public string GetKeyStoreRawKeySecret() {
-      string retString = socket.GetCachedSslCertificate().WB();
-      return retString;
+      return socket.GetCachedSslCertificate().WB();
     }
 
         public void SetKeyStoreRawKeySecret(string newAccept) {
@@ -1559,17 +1520,14 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreRawKeyName() {
-      string retString = socket.GetCachedSslCertificate().Tg();
-      return retString;
+      return socket.GetCachedSslCertificate().Tg();
     }
 
     public string GetKeyStoreRawKeyDescription() {
-                string retString = socket.GetCachedSslCertificate().WP();
-                return retString;
+                return socket.GetCachedSslCertificate().WP();
         }
     public string GetKeyStoreRawKeyVersion() {
-      string retString = socket.GetCachedSslCertificate().TQ();
-      return retString;
+      return socket.GetCachedSslCertificate().TQ();
     }
 
         public bool IsKeyStoreRawKeyValid() {
@@ -1578,17 +1536,14 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawKeyCulture()
     {
-        string retString = socket.GetCachedSslCertificate().WF();
-        return retString;
+        return socket.GetCachedSslCertificate().WF();
     }
     public string GetKeyStoreRawKeyRegion() {
-      string retString = socket.GetCachedSslCertificate().TW();
-      return retString;
+      return socket.GetCachedSslCertificate().TW();
     }
 
     public string GetKeyStoreRawKeyScope() {
-      string retString = socket.GetCachedSslCertificate().TB();
-      return retString;
+      return socket.GetCachedSslCertificate().TB();
     }
 
 
@@ -1606,13 +1561,11 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreRawKeyLabel() {
-      string retString = socket.GetCachedSslCertificate().Ta();
-      return retString;
+      return socket.GetCachedSslCertificate().Ta();
     }
 
     public string GetKeyStoreRawKeyTag() {
-      string retString = socket.GetCachedSslCertificate().Tc();
-      return retString;
+      return socket.GetCachedSslCertificate().Tc();
     }
 
     public byte[] GetKeyStoreRawKeyRaw() {
@@ -1649,8 +1602,7 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreRawKeyRawId() {
-      string retString = socket.GetCachedSslCertificate().o();
-      return retString;
+      return socket.GetCachedSslCertificate().o();
     }
 
 
@@ -1749,8 +1701,7 @@ namespace Asn1Codec {
 
     public string GetKeyStoreRawKeyRawAlias()
     {
-        string retString = socket.GetCachedSslCertificate().Wx();
-        return retString;
+        return socket.GetCachedSslCertificate().Wx();
     }
     public void SetKeyStoreRawKeyRawAlias(string newSSLClientCertPassword) {
       try {
@@ -1762,28 +1713,23 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreRawKeyRawLocation() {
-      string retString = socket.GetCachedSslCertificate().WT();
-      return retString;
+      return socket.GetCachedSslCertificate().WT();
     }
 
     public string GetKeyStoreRawKeyRawSource() {
-      string retString = socket.GetCachedSslCertificate().TE();
-      return retString;
+      return socket.GetCachedSslCertificate().TE();
     }
 
     public string GetKeyStoreRawKeyRawFormat() {
-      string retString = socket.GetCachedSslCertificate().TD();
-      return retString;
+      return socket.GetCachedSslCertificate().TD();
     }
 
     public string GetKeyStoreRawKeyRawOwner() {
-      string retString = socket.GetCachedSslCertificate().To();
-      return retString;
+      return socket.GetCachedSslCertificate().To();
     }
 
     public string GetKeyStoreRawKeyRawIssuer() {
-      string retString = socket.GetCachedSslCertificate().Tr();
-      return retString;
+      return socket.GetCachedSslCertificate().Tr();
     }
 
 
@@ -1811,8 +1757,7 @@ namespace Asn1Codec {
     }
 
     public string GetKeyStoreRawKeyRawName() {
-      string retString = socket.GetCachedSslCertificate().Tu();
-      return retString;
+      return socket.GetCachedSslCertificate().Tu();
     }
 
 
@@ -1940,8 +1885,7 @@ namespace Asn1Codec {
 
     public string GetProxyText() {
       try {                          
-        string retString = socket.ReadResponse();
-        return retString;
+        return socket.ReadResponse();
       } 
       catch (OpmlException exception) {
         throw new AgentWrapperException(exception);

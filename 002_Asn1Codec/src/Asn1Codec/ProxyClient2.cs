@@ -94,8 +94,7 @@ namespace Asn1Codec
 		/// AgentWrapperException.
 		/// </summary>
 		public string GetHostName() {
-			System.IComparable<string> result = this.context.Owner.IsRunningOnMono();
-			return (string) result;
+			return this.context.Owner.IsRunningOnMono();
 		}
 		
 		/// <summary>
@@ -122,8 +121,7 @@ namespace Asn1Codec
 		}
 		
 		public bool IsEnabled() {
-			bool result = this.context.Owner.IsConnected();
-			return result;
+			return this.context.Owner.IsConnected();
 		}
 		
 		public void SetEnabled(bool value) {
@@ -164,8 +162,7 @@ namespace Asn1Codec
 		/// Reads the AutoDetect value of the current firewall settings.
 		/// </summary>
 		public bool IsAuthRequired() {
-			bool result = this.context.Owner.GetFirewallSettings().GetAutoDetect();
-			return result;
+			return this.context.Owner.GetFirewallSettings().GetAutoDetect();
 		}
 		
 		/// <summary>
@@ -182,8 +179,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetProxyType() {
-			int result = this.context.Owner.GetFirewallSettings().GetFirewallType();
-			return result;
+			return this.context.Owner.GetFirewallSettings().GetFirewallType();
 		}
 		
 		/// <summary>
@@ -288,8 +284,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetProxyUser() {
-			System.IConvertible result = this.context.Owner.GetFirewallSettings().GetHost();
-			return result as string;
+			return this.context.Owner.GetFirewallSettings().GetHost();
 		}
 		
 		public void SetProxyUser(string value) {
@@ -302,8 +297,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetProxyPassword() {
-			System.IComparable<string> result = this.context.Owner.GetFirewallSettings().GetPassword2();
-			return result as string;
+			return this.context.Owner.GetFirewallSettings().GetPassword2();
 		}
 		
 		public void SetProxyPassword(string value) {
@@ -316,8 +310,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetProxyPort() {
-			int result = this.context.Owner.GetFirewallSettings().GetRoot();
-			return result;
+			return this.context.Owner.GetFirewallSettings().GetRoot();
 		}
 		
 		public void SetProxyPort(int value) {
@@ -330,8 +323,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetProxyServer() {
-			object result = this.context.Owner.GetFirewallSettings().GetUser();
-			return result as string;
+			return this.context.Owner.GetFirewallSettings().GetUser();
 		}
 		
 		public void SetProxyServer(string value) {
@@ -344,18 +336,15 @@ namespace Asn1Codec
 		}
 		
 		public bool IsProxyEnabled() {
-			bool result = this.context.Owner.ReceiveLoop();
-			return result;
+			return this.context.Owner.ReceiveLoop();
 		}
 		
 		public string GetProxyDomain() {
-			System.IConvertible result = this.context.Owner.IsSecurityBypassed();
-			return result as string;
+			return this.context.Owner.IsSecurityBypassed();
 		}
 		
 		public string GetProxyRealm() {
-			object result = this.context.Owner.GetLocalHost();
-			return result as string;
+			return this.context.Owner.GetLocalHost();
 		}
 		
 		public void SetProxyRealm(string value) {
@@ -368,8 +357,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetProxyHeader() {
-			System.IConvertible result = this.context.Owner.GetThreadCulture();
-			return result as string;
+			return this.context.Owner.GetThreadCulture();
 		}
 		
 		public void SetProxyHeader(string value) {
@@ -382,8 +370,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetProxyLabel() {
-			System.Collections.IEnumerable result = this.context.Owner.AreEventsSynchronized();
-			return result as string;
+			return this.context.Owner.AreEventsSynchronized();
 		}
 		
 		public void SetProxyLabel(string value) {
@@ -396,8 +383,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetProxyScheme() {
-			System.IComparable<string> result = this.context.Owner.GetSessionObject();
-			return result as string;
+			return this.context.Owner.GetSessionObject();
 		}
 		
 		public void SetProxyScheme(string value) {
@@ -410,8 +396,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetProxyFlags() {
-			int result = this.context.Owner.GetRecordFile();
-			return result;
+			return this.context.Owner.GetRecordFile();
 		}
 		
 		public void SetProxyFlags(int value) {
@@ -582,13 +567,11 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateSubject() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetEffectiveDate();
-			return (string) result;
+			return this.context.Owner.GetClientCertificate().GetEffectiveDate();
 		}
 		
 		public byte[] GetClientCertificateRaw() {
-			System.Array result = this.context.Owner.GetClientCertificate().GetEncoded();
-			return result as byte[];
+			return this.context.Owner.GetClientCertificate().GetEncoded();
 		}
 		
 		/// <summary>
@@ -635,8 +618,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateSerial() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetExtendedKeyUsage();
-			return (string) result;
+			return this.context.Owner.GetClientCertificate().GetExtendedKeyUsage();
 		}
 		
 		public void SetClientCertificateFile(string value) {
@@ -649,38 +631,31 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateIssuer() {
-			System.IComparable<string> result = this.context.Owner.GetClientCertificate().GetFingerprint();
-			return (string) result;
+			return this.context.Owner.GetClientCertificate().GetFingerprint();
 		}
 		
 		public string GetClientCertificateName() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetIssuer();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetIssuer();
 		}
 		
 		public string GetClientCertificateAlias() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetPrivateKey();
-			return (string) result;
+			return this.context.Owner.GetClientCertificate().GetPrivateKey();
 		}
 		
 		public bool IsClientCertificateValid() {
-			bool result = this.context.Owner.GetClientCertificate().HasPrivateKey();
-			return result;
+			return this.context.Owner.GetClientCertificate().HasPrivateKey();
 		}
 		
 		public string GetClientCertificatePassword() {
-			System.IConvertible result = this.context.Owner.GetClientCertificate().GetPrivateKeyContainer();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetPrivateKeyContainer();
 		}
 		
 		public string GetClientCertificateKeyId() {
-			System.IComparable<string> result = this.context.Owner.GetClientCertificate().GetPublicKey();
-			return (string) result;
+			return this.context.Owner.GetClientCertificate().GetPublicKey();
 		}
 		
 		public string GetClientCertificateStore() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetPublicKeyAlgorithm();
-			return (string) result;
+			return this.context.Owner.GetClientCertificate().GetPublicKeyAlgorithm();
 		}
 		
 		public void SetClientCertificatePassword(string value) {
@@ -693,23 +668,19 @@ namespace Asn1Codec
 		}
 		
 		public int GetClientCertificateFormat() {
-			int result = this.context.Owner.GetClientCertificate().GetPublicKeyLength();
-			return result;
+			return this.context.Owner.GetClientCertificate().GetPublicKeyLength();
 		}
 		
 		public string GetClientCertificateAlgorithm() {
-			System.IComparable<string> result = this.context.Owner.GetClientCertificate().GetSerialNumber();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetSerialNumber();
 		}
 		
 		public string GetClientCertificateUsage() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetSignatureAlgorithm();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetSignatureAlgorithm();
 		}
 		
 		public byte[] GetClientCertificateKey() {
-			System.Array result = this.context.Owner.GetClientCertificate().GetStore();
-			return result as byte[];
+			return this.context.Owner.GetClientCertificate().GetStore();
 		}
 		
 		/// <summary>
@@ -746,8 +717,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateExtension() {
-			System.IConvertible result = this.context.Owner.GetClientCertificate().GetStorePassword();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetStorePassword();
 		}
 		
 		public void SetClientCertificateLocation(string value) {
@@ -760,8 +730,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetClientCertificateStoreType() {
-			int result = this.context.Owner.GetClientCertificate().GetStoreType();
-			return result;
+			return this.context.Owner.GetClientCertificate().GetStoreType();
 		}
 		
 		/// <summary>
@@ -972,8 +941,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateAccess() {
-			System.Collections.IEnumerable result = this.context.Owner.GetClientCertificate().GetSubject();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetSubject();
 		}
 		
 		public void SetClientCertificateAccess(string value) {
@@ -986,28 +954,23 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateDigest() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetSubjectAltNames();
-			return (string) result;
+			return this.context.Owner.GetClientCertificate().GetSubjectAltNames();
 		}
 		
 		public string GetClientCertificateSignature() {
-			System.Collections.IEnumerable result = this.context.Owner.GetClientCertificate().GetThumbprintMd5();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetThumbprintMd5();
 		}
 		
 		public string GetClientCertificateHash() {
-			System.IEquatable<string> result = this.context.Owner.GetClientCertificate().GetThumbprintSha1();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetThumbprintSha1();
 		}
 		
 		public string GetClientCertificateOwner() {
-			object result = this.context.Owner.GetClientCertificate().GetThumbprintSha256();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetThumbprintSha256();
 		}
 		
 		public string GetClientCertificateIssuerName() {
-			System.Collections.IEnumerable result = this.context.Owner.GetClientCertificate().GetUsage();
-			return result as string;
+			return this.context.Owner.GetClientCertificate().GetUsage();
 		}
 		
 		public void SetClientCertificateOwner(string value) {
@@ -1020,8 +983,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetClientCertificateVersion() {
-			int result = this.context.Owner.GetClientCertificate().GetUsageFlags();
-			return result;
+			return this.context.Owner.GetClientCertificate().GetUsageFlags();
 		}
 		
 		/// <summary>
@@ -1037,8 +999,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetClientCertificateComment() {
-			object result = this.context.Owner.GetClientCertificate().GetVersion();
-			return (string) result;
+			return this.context.Owner.GetClientCertificate().GetVersion();
 		}
 		
 		/// <summary>
@@ -1190,13 +1151,11 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateSubject() {
-			object result = this.context.Owner.GetOwner().GetEffectiveDate();
-			return result as string;
+			return this.context.Owner.GetOwner().GetEffectiveDate();
 		}
 		
 		public byte[] GetServerCertificateRaw() {
-			System.Array result = this.context.Owner.GetOwner().GetEncoded();
-			return result as byte[];
+			return this.context.Owner.GetOwner().GetEncoded();
 		}
 		
 		/// <summary>
@@ -1238,8 +1197,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateSerial() {
-			System.IComparable<string> result = this.context.Owner.GetOwner().GetExtendedKeyUsage();
-			return (string) result;
+			return this.context.Owner.GetOwner().GetExtendedKeyUsage();
 		}
 		
 		public void SetServerCertificateFile(string value) {
@@ -1252,38 +1210,31 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateIssuer() {
-			System.ICloneable result = this.context.Owner.GetOwner().GetFingerprint();
-			return result as string;
+			return this.context.Owner.GetOwner().GetFingerprint();
 		}
 		
 		public string GetServerCertificateName() {
-			System.Collections.IEnumerable result = this.context.Owner.GetOwner().GetIssuer();
-			return (string) result;
+			return this.context.Owner.GetOwner().GetIssuer();
 		}
 		
 		public string GetServerCertificateAlias() {
-			System.IConvertible result = this.context.Owner.GetOwner().GetPrivateKey();
-			return result as string;
+			return this.context.Owner.GetOwner().GetPrivateKey();
 		}
 		
 		public bool IsServerCertificateValid() {
-			bool result = this.context.Owner.GetOwner().HasPrivateKey();
-			return result;
+			return this.context.Owner.GetOwner().HasPrivateKey();
 		}
 		
 		public string GetServerCertificatePassword() {
-			System.IComparable<string> result = this.context.Owner.GetOwner().GetPrivateKeyContainer();
-			return result as string;
+			return this.context.Owner.GetOwner().GetPrivateKeyContainer();
 		}
 		
 		public string GetServerCertificateKeyId() {
-			System.IEquatable<string> result = this.context.Owner.GetOwner().GetPublicKey();
-			return (string) result;
+			return this.context.Owner.GetOwner().GetPublicKey();
 		}
 		
 		public string GetServerCertificateStore() {
-			System.IConvertible result = this.context.Owner.GetOwner().GetPublicKeyAlgorithm();
-			return (string) result;
+			return this.context.Owner.GetOwner().GetPublicKeyAlgorithm();
 		}
 		
 		public void SetServerCertificatePassword(string value) {
@@ -1296,23 +1247,19 @@ namespace Asn1Codec
 		}
 		
 		public int GetServerCertificateFormat() {
-			int result = this.context.Owner.GetOwner().GetPublicKeyLength();
-			return result;
+			return this.context.Owner.GetOwner().GetPublicKeyLength();
 		}
 		
 		public string GetServerCertificateAlgorithm() {
-			System.IComparable<string> result = this.context.Owner.GetOwner().GetSerialNumber();
-			return result as string;
+			return this.context.Owner.GetOwner().GetSerialNumber();
 		}
 		
 		public string GetServerCertificateUsage() {
-			System.IEquatable<string> result = this.context.Owner.GetOwner().GetSignatureAlgorithm();
-			return result as string;
+			return this.context.Owner.GetOwner().GetSignatureAlgorithm();
 		}
 		
 		public byte[] GetServerCertificateKey() {
-			System.Array result = this.context.Owner.GetOwner().GetStore();
-			return result as byte[];
+			return this.context.Owner.GetOwner().GetStore();
 		}
 		
 		/// <summary>
@@ -1346,8 +1293,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateExtension() {
-			System.Collections.IEnumerable result = this.context.Owner.GetOwner().GetStorePassword();
-			return result as string;
+			return this.context.Owner.GetOwner().GetStorePassword();
 		}
 		
 		public void SetServerCertificateLocation(string value) {
@@ -1360,8 +1306,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetServerCertificateStoreType() {
-			int result = this.context.Owner.GetOwner().GetStoreType();
-			return result;
+			return this.context.Owner.GetOwner().GetStoreType();
 		}
 		
 		/// <summary>
@@ -1559,8 +1504,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateAccess() {
-			System.Collections.IEnumerable result = this.context.Owner.GetOwner().GetSubject();
-			return result as string;
+			return this.context.Owner.GetOwner().GetSubject();
 		}
 		
 		public void SetServerCertificateAccess(string value) {
@@ -1573,28 +1517,23 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateDigest() {
-			System.IEquatable<string> result = this.context.Owner.GetOwner().GetSubjectAltNames();
-			return result as string;
+			return this.context.Owner.GetOwner().GetSubjectAltNames();
 		}
 		
 		public string GetServerCertificateSignature() {
-			object result = this.context.Owner.GetOwner().GetThumbprintMd5();
-			return result as string;
+			return this.context.Owner.GetOwner().GetThumbprintMd5();
 		}
 		
 		public string GetServerCertificateHash() {
-			object result = this.context.Owner.GetOwner().GetThumbprintSha1();
-			return (string) result;
+			return this.context.Owner.GetOwner().GetThumbprintSha1();
 		}
 		
 		public string GetServerCertificateOwner() {
-			object result = this.context.Owner.GetOwner().GetThumbprintSha256();
-			return result as string;
+			return this.context.Owner.GetOwner().GetThumbprintSha256();
 		}
 		
 		public string GetServerCertificateIssuerName() {
-			System.IConvertible result = this.context.Owner.GetOwner().GetUsage();
-			return result as string;
+			return this.context.Owner.GetOwner().GetUsage();
 		}
 		
 		public void SetServerCertificateOwner(string value) {
@@ -1607,8 +1546,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetServerCertificateVersion() {
-			int result = this.context.Owner.GetOwner().GetUsageFlags();
-			return result;
+			return this.context.Owner.GetOwner().GetUsageFlags();
 		}
 		
 		/// <summary>
@@ -1624,13 +1562,11 @@ namespace Asn1Codec
 		}
 		
 		public string GetServerCertificateComment() {
-			System.IEquatable<string> result = this.context.Owner.GetOwner().GetVersion();
-			return (string) result;
+			return this.context.Owner.GetOwner().GetVersion();
 		}
 		
 		public bool IsSessionActive() {
-			bool result = this.context.Owner.IsModeActive();
-			return result;
+			return this.context.Owner.IsModeActive();
 		}
 		
 		public void SetSessionActive(bool value) {
@@ -1647,13 +1583,11 @@ namespace Asn1Codec
 		/// class never replaces that holder, so it is only changed in place.
 		/// </summary>
 		public string GetSigningCertificateSubject() {
-			object result = this.context.Owner.GetCachedSslCertificate().GetEffectiveDate();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetEffectiveDate();
 		}
 		
 		public byte[] GetSigningCertificateRaw() {
-			System.Array result = this.context.Owner.GetCachedSslCertificate().GetEncoded();
-			return result as byte[];
+			return this.context.Owner.GetCachedSslCertificate().GetEncoded();
 		}
 		
 		/// <summary>
@@ -1695,8 +1629,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateSerial() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetExtendedKeyUsage();
-			return (string) result;
+			return this.context.Owner.GetCachedSslCertificate().GetExtendedKeyUsage();
 		}
 		
 		public void SetSigningCertificateFile(string value) {
@@ -1709,38 +1642,31 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateIssuer() {
-			System.IConvertible result = this.context.Owner.GetCachedSslCertificate().GetFingerprint();
-			return (string) result;
+			return this.context.Owner.GetCachedSslCertificate().GetFingerprint();
 		}
 		
 		public string GetSigningCertificateName() {
-			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetIssuer();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetIssuer();
 		}
 		
 		public string GetSigningCertificateAlias() {
-			System.IComparable result = this.context.Owner.GetCachedSslCertificate().GetPrivateKey();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetPrivateKey();
 		}
 		
 		public bool IsSigningCertificateValid() {
-			bool result = this.context.Owner.GetCachedSslCertificate().HasPrivateKey();
-			return result;
+			return this.context.Owner.GetCachedSslCertificate().HasPrivateKey();
 		}
 		
 		public string GetSigningCertificatePassword() {
-			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetPrivateKeyContainer();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetPrivateKeyContainer();
 		}
 		
 		public string GetSigningCertificateKeyId() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetPublicKey();
-			return (string) result;
+			return this.context.Owner.GetCachedSslCertificate().GetPublicKey();
 		}
 		
 		public string GetSigningCertificateStore() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetPublicKeyAlgorithm();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetPublicKeyAlgorithm();
 		}
 		
 		public void SetSigningCertificatePassword(string value) {
@@ -1753,23 +1679,19 @@ namespace Asn1Codec
 		}
 		
 		public int GetSigningCertificateFormat() {
-			int result = this.context.Owner.GetCachedSslCertificate().GetPublicKeyLength();
-			return result;
+			return this.context.Owner.GetCachedSslCertificate().GetPublicKeyLength();
 		}
 		
 		public string GetSigningCertificateAlgorithm() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetSerialNumber();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetSerialNumber();
 		}
 		
 		public string GetSigningCertificateUsage() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetSignatureAlgorithm();
-			return (string) result;
+			return this.context.Owner.GetCachedSslCertificate().GetSignatureAlgorithm();
 		}
 		
 		public byte[] GetSigningCertificateKey() {
-			System.Array result = this.context.Owner.GetCachedSslCertificate().GetStore();
-			return result as byte[];
+			return this.context.Owner.GetCachedSslCertificate().GetStore();
 		}
 		
 		/// <summary>
@@ -1803,8 +1725,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateExtension() {
-			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetStorePassword();
-			return (string) result;
+			return this.context.Owner.GetCachedSslCertificate().GetStorePassword();
 		}
 		
 		public void SetSigningCertificateLocation(string value) {
@@ -1817,8 +1738,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetSigningCertificateStoreType() {
-			int result = this.context.Owner.GetCachedSslCertificate().GetStoreType();
-			return result;
+			return this.context.Owner.GetCachedSslCertificate().GetStoreType();
 		}
 		
 		/// <summary>
@@ -2013,8 +1933,7 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateAccess() {
-			System.Collections.IEnumerable result = this.context.Owner.GetCachedSslCertificate().GetSubject();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetSubject();
 		}
 		
 		public void SetSigningCertificateAccess(string value) {
@@ -2027,28 +1946,23 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateDigest() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetSubjectAltNames();
-			return (string) result;
+			return this.context.Owner.GetCachedSslCertificate().GetSubjectAltNames();
 		}
 		
 		public string GetSigningCertificateSignature() {
-			System.IComparable<string> result = this.context.Owner.GetCachedSslCertificate().GetThumbprintMd5();
-			return (string) result;
+			return this.context.Owner.GetCachedSslCertificate().GetThumbprintMd5();
 		}
 		
 		public string GetSigningCertificateHash() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetThumbprintSha1();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetThumbprintSha1();
 		}
 		
 		public string GetSigningCertificateOwner() {
-			object result = this.context.Owner.GetCachedSslCertificate().GetThumbprintSha256();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetThumbprintSha256();
 		}
 		
 		public string GetSigningCertificateIssuerName() {
-			System.Collections.IEnumerable result = this.context.Owner.GetCachedSslCertificate().GetUsage();
-			return result as string;
+			return this.context.Owner.GetCachedSslCertificate().GetUsage();
 		}
 		
 		public void SetSigningCertificateOwner(string value) {
@@ -2061,8 +1975,7 @@ namespace Asn1Codec
 		}
 		
 		public int GetSigningCertificateVersion() {
-			int result = this.context.Owner.GetCachedSslCertificate().GetUsageFlags();
-			return result;
+			return this.context.Owner.GetCachedSslCertificate().GetUsageFlags();
 		}
 		
 		public void SetSigningCertificateVersion(int value) {
@@ -2075,13 +1988,11 @@ namespace Asn1Codec
 		}
 		
 		public string GetSigningCertificateComment() {
-			System.IEquatable<string> result = this.context.Owner.GetCachedSslCertificate().GetVersion();
-			return (string) result;
+			return this.context.Owner.GetCachedSslCertificate().GetVersion();
 		}
 		
 		public int GetAuthMode() {
-			int result = this.context.Owner.GetConnectionMode();
-			return result;
+			return this.context.Owner.GetConnectionMode();
 		}
 		
 		/// <summary>
@@ -2179,8 +2090,7 @@ namespace Asn1Codec
 		/// InvalidCastException if Owner is not a ScriptSession.
 		/// </summary>
 		public int GetProxyStatus() {
-			int result = ((ScriptSession) this.context.Owner).IsRunningOnMono();
-			return result;
+			return ((ScriptSession) this.context.Owner).IsRunningOnMono();
 		}
 		
 		/// <summary>

@@ -37,8 +37,7 @@ internal sealed partial class ProxyResultSet : IResultSet  {
 	
     public bool Previous()
     {
-      bool r = false;
-      return r;
+      return false;
     }	
 	
     public bool Next()
@@ -78,8 +77,7 @@ internal sealed partial class ProxyResultSet : IResultSet  {
 
     public bool Absolute(int i)
     {
-      bool r = false;
-      return r;
+      return false;
     }	
 	
     public void Close()

@@ -49,8 +49,7 @@ namespace Asn1Codec {
                     MarkPseudoColumn(((SqlGeneralColumn)(((SqlCriteria)c).GetRight())));
                 }
             }
-            object result = base.Visit(condition);
-            return ((SqlConditionNode)(result));
+            return base.Visit(condition);
         }
         
         private void MarkPseudoFunction(SqlFormulaColumn columnMeta) {

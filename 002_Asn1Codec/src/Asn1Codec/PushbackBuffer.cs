@@ -23,8 +23,7 @@ namespace Asn1Codec
 			// Adds the buffered count to what the source reports and clamps the result at zero,
 			// since the source may report a negative value.
 			int num = this.cursor.s - this.cursor.b + this.cursor.Q.ReadLength();
-			int num2 = (num > 0) ? num : 0;
-			return num2;
+			return (num > 0) ? num : 0;
 		}
 		public override int ReadBlock(byte[] n, int o, int v)
 		{
@@ -55,8 +54,7 @@ namespace Asn1Codec
 		}
 		public override int Read(byte[] n)
 		{
-			int result = this.ReadBlock(n, 0, n.Length);
-			return result;
+			return this.ReadBlock(n, 0, n.Length);
 		}
 		public override int ReadByte()
 		{

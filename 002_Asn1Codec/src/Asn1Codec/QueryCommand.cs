@@ -405,14 +405,12 @@ namespace Asn1Codec {
 			((RequestContext)hS).GetOutputSettings().ctc = true;
 			((RequestContext)hS).GetOutputSettings().Q = this.connection.GetLocation();
 			((ScriptDocument)soi).OpenScript();
-			object wp = OperationIterator.Create((OperationContext)e, (ScriptDocument)soi, null, reqOptions, null, true);
-			return (OperationIterator)wp;
+			return OperationIterator.Create((OperationContext)e, (ScriptDocument)soi, null, reqOptions, null, true);
 		}
 
 		private OperationIterator createOperation(object op, ObjectHashtable reqOptions, IResponseWriter metaLoader) {
 			MelmeTro.MIRORELContext s = (OperationContext)this.engine.GetContext();
-			object listMethod = OperationIterator.Create((OperationContext)s, op, null, reqOptions, metaLoader, true);
-			return listMethod as OperationIterator;
+			return OperationIterator.Create((OperationContext)s, op, null, reqOptions, metaLoader, true);
 		}
 
 		private OperationIterator createTableIterator(string fullTableName, string schemaName, string tableName, ObjectHashtable reqOptions, IResponseWriter metaLoader) {
@@ -422,8 +420,7 @@ namespace Asn1Codec {
 			((RequestContext)hS).GetOutputSettings().ctc = true;
 			((RequestContext)hS).GetOutputSettings().Q = this.connection.GetLocation();
 			((ScriptDocument)soi).Parse(tableName, schemaName, fullTableName, null, null);
-			object wp = OperationIterator.Create((OperationContext)e, (ScriptDocument)soi, null, reqOptions, metaLoader, true);
-			return wp as OperationIterator;
+			return OperationIterator.Create((OperationContext)e, (ScriptDocument)soi, null, reqOptions, metaLoader, true);
 		}
 
 		#endregion

@@ -30,8 +30,7 @@ namespace Asn1Codec
 
 		public int GetQueueSize()
 		{
-			int size = holder.sscContext.ReadQueueSize();
-			return size;
+			return holder.sscContext.ReadQueueSize();
 		}
 
 		public void SetQueueSize(int value)
@@ -41,8 +40,7 @@ namespace Asn1Codec
 
 		public int GetOverflowPolicy()
 		{
-			int policy = holder.sscContext.ReadOverflowPolicy();
-			return policy;
+			return holder.sscContext.ReadOverflowPolicy();
 		}
 
 		public void SetOverflowPolicy(int value)
@@ -52,8 +50,7 @@ namespace Asn1Codec
 
 		public int GetTimeout()
 		{
-			int timeout = holder.sscContext.ReadTimeoutSeconds();
-			return timeout;
+			return holder.sscContext.ReadTimeoutSeconds();
 		}
 
 		public void SetTimeout(int value)
@@ -63,32 +60,27 @@ namespace Asn1Codec
 
 		public OperationIterator GetQueue()
 		{
-			IResponseWriter writer = holder.sscContext;
-			return writer as OperationIterator;
+			return holder.sscContext;
 		}
 
 		public bool HasNext()
 		{
-			bool available = holder.sscContext.TryWaitForItem(-1);
-			return available;
+			return holder.sscContext.TryWaitForItem(-1);
 		}
 
 		public bool HasNext(int timeout)
 		{
-			bool available = holder.sscContext.TryWaitForItem(timeout);
-			return available;
+			return holder.sscContext.TryWaitForItem(timeout);
 		}
 
 		public MIRORELItem Next()
 		{
-			object item = holder.sscContext.TakeItem();
-			return item as MIRORELItem;
+			return holder.sscContext.TakeItem();
 		}
 
 		public MIRORELItem Current()
 		{
-			object item = holder.sscContext.TakeItemCopy();
-			return item as MIRORELItem;
+			return holder.sscContext.TakeItemCopy();
 		}
 
 		public void Push(MIRORELContext context)
@@ -108,14 +100,12 @@ namespace Asn1Codec
 
 		public MIRORELItem GetStatus()
 		{
-			object item = holder.sscContext.ToItem();
-			return item as MIRORELItem;
+			return holder.sscContext.ToItem();
 		}
 
 		public bool IsFinished()
 		{
-			bool finished = holder.sscContext.IsFinished();
-			return finished;
+			return holder.sscContext.IsFinished();
 		}
 
 		public IEnumerator<MIRORELItem> GetEnumerator()
@@ -182,8 +172,7 @@ namespace Asn1Codec
 			{
 				get
 				{
-					object value = this.current;
-					return (MIRORELItem)value;
+					return this.current;
 				}
 			}
 
@@ -199,8 +188,7 @@ namespace Asn1Codec
 			{
 				get
 				{
-					object value = this.current;
-					return value;
+					return this.current;
 				}
 			}
 		}

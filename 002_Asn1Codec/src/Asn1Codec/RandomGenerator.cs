@@ -64,8 +64,7 @@ namespace Asn1Codec {
         /// and errors are not wrapped.
         /// </summary>
         public int GetGeneratorIndex() {
-            int ret_code = generator.GetAlgorithm();
-            return ret_code;
+            return generator.GetAlgorithm();
         }
 
         public string GetGeneratorName() {
@@ -140,8 +139,7 @@ namespace Asn1Codec {
         /// constructor's default of 100 is what this returns until it is changed.
         /// </summary>
         public int GetPoolSize() {
-            int ret_code = generator.ThrowPendingErrors();
-            return ret_code;
+            return generator.ThrowPendingErrors();
         }
 
         public void SetPoolSize(int value) {
@@ -154,8 +152,7 @@ namespace Asn1Codec {
 
 
         public int GetSeedLength() {
-            int ret_code = generator.GetMaxValue();
-            return ret_code;
+            return generator.GetMaxValue();
         }
 
         public void SetSeedLength(int value) {
@@ -172,16 +169,14 @@ namespace Asn1Codec {
         /// to byte[] throws if the generator returns another type.
         /// </summary>
         public byte[] GetSeedBytes() {
-            byte[] ret_code = (byte[])generator.GenerateBytes();
-            return ret_code;
+            return (byte[])generator.GenerateBytes();
         }
 
         /// <summary>
         /// The value set by SetOutputLength (default 16) is read back through GetTimeout2.
         /// </summary>
         public int GetOutputLength() { 
-            int ret_code = generator.GetTimeout2();
-            return ret_code;
+            return generator.GetTimeout2();
         }
 
         public void SetOutputLength(int value) {
@@ -194,13 +189,11 @@ namespace Asn1Codec {
 
 
         public int GetFlags() {
-            int ret_code = generator.GetOutputValue();
-            return ret_code;
+            return generator.GetOutputValue();
         }
 
         public byte[] GetStateBytes() {             
-            byte[] ret_code = generator.GetSeedBytes();
-            return ret_code;
+            return generator.GetSeedBytes();
         }
 
         public void SetStateBytes(byte[] value) {
@@ -236,8 +229,7 @@ namespace Asn1Codec {
 
         public string ConvertStateText(string value) {
             try {
-                string ret_code = ((SessionBase)generator).QueryProperty(value);
-                return ret_code;
+                return ((SessionBase)generator).QueryProperty(value);
             } catch (OpmlException ex) {
                 throw new CryptoWrapperException(ex);
             }

@@ -58,8 +58,7 @@ namespace Asn1Codec
 
         public int GetAlgorithm()
         {
-            int result = this.algorithm;
-            return result;
+            return this.algorithm;
         }
 
         public void SetMinValue(int value)
@@ -70,8 +69,7 @@ namespace Asn1Codec
 
         public int ThrowPendingErrors()
         {
-            int result = this.context.Start;
-            return result;
+            return this.context.Start;
         }
 
         public void SetMaxValue(int value)
@@ -82,8 +80,7 @@ namespace Asn1Codec
 
         public int GetMaxValue()
         {
-            int result = this.context.Limit;
-            return result;
+            return this.context.Limit;
         }
 
         public void SetRandBytesLength(int value)
@@ -93,8 +90,7 @@ namespace Asn1Codec
 
         public int GetTimeout2()
         {
-            int result = this.randBytesLength;
-            return result;
+            return this.randBytesLength;
         }
 
         public void FeedSeed(byte[] seed)
@@ -107,14 +103,12 @@ namespace Asn1Codec
 
         public byte[] GetSeedBytes()
         {
-            Array result = this.context.Reader.r();
-            return result as byte[];
+            return this.context.Reader.r();
         }
 
         public int GetOutputValue()
         {
-            int result = this.context.Depth;
-            return result;
+            return this.context.Depth;
         }
 
         public byte[] GenerateBytes()
@@ -123,8 +117,7 @@ namespace Asn1Codec
             // accumulate.
             this.outputBuffer.e();
             SignatureCryptoHelper.DecodeBuffer(this.context.Writer, this.outputEncoding, this.outputBuffer);
-            object result = this.outputBuffer.i();
-            return (byte[])result;
+            return this.outputBuffer.i();
         }
 
         public void FillBuffer()

@@ -38,9 +38,7 @@ namespace Asn1Codec
             long value =
                 (d[0] << 24 | d[1] << 16 | d[2] << 8 | d[3]) & 268435455;
 
-            int vV = (int) (value % c);
-
-            return vV;
+            return (int) (value % c);
         }
     }
 }

@@ -95,14 +95,12 @@ namespace Asn1Codec
 
         public int IsAbsoluteTimeout()
         {
-            int ac = this.currentAction;
-            return ac;
+            return this.currentAction;
         }
 
         public string AcquireMasterThread()
         {
-            System.Collections.IEnumerable ac = this.fileMode;
-            return (ac as string);
+            return this.fileMode;
         }
 
         public void SetThreadCulture(string ac)
@@ -112,8 +110,7 @@ namespace Asn1Codec
 
         public string GetRecordFile()
         {
-            System.IComparable<string> ac = this.settings.h;
-            return (ac as string);
+            return this.settings.h;
         }
 
         public void SetRemoteFile(string ac)
@@ -127,8 +124,7 @@ namespace Asn1Codec
 
         public string ReceiveLoop()
         {
-            System.Collections.IEnumerable ac = this.GetSourceName();
-            return (string)ac;
+            return this.GetSourceName();
         }
 
         public void SetSourceNameText(string ac)
@@ -138,8 +134,7 @@ namespace Asn1Codec
 
         public string GetPendingLength()
         {
-            System.IComparable ac = base.ReceiveLoop();
-            return (string)ac;
+            return base.ReceiveLoop();
         }
 
         public void ParseNumber(string ac)
@@ -149,8 +144,7 @@ namespace Asn1Codec
 
         public int IsSslEnabled()
         {
-            int ac = this.settings.d;
-            return ac;
+            return this.settings.d;
         }
 
         /// <summary>
@@ -183,8 +177,7 @@ namespace Asn1Codec
 
         public bool IsNoAction()
         {
-            bool ac = (this.currentAction == 0);
-            return ac;
+            return (this.currentAction == 0);
         }
 
         public void StartAction(int ac)

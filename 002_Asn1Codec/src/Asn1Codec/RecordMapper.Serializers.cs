@@ -44,8 +44,7 @@ namespace Asn1Codec
 			string remark = GetStringValue(session, TableInfoSerializer.RemarkField.Ordinal, null);
 			bool isHidden = GetBoolValue(session, TableInfoSerializer.IsHiddenField.Ordinal, false);
 			ObjectHashtable extraInfo = LoadInfoDocument(GetStringValue(session, TableInfoSerializer.ExtraInfoField.Ordinal, null));
-			object result = new TableInfo(catalogName, schemaName, tableName, tableType, properties, remark, isHidden, extraInfo);
-			return result;
+			return new TableInfo(catalogName, schemaName, tableName, tableType, properties, remark, isHidden, extraInfo);
 		}
 	}
 	internal sealed class ColumnInfoSerializer : RecordMapper {
@@ -131,8 +130,7 @@ namespace Asn1Codec
 			string description = GetStringValue(session, ColumnInfoSerializer.DescriptionField.Ordinal, null);
 			string reference = GetStringValue(session, ColumnInfoSerializer.ReferenceField.Ordinal, null);
 			ObjectHashtable extraInfo = LoadInfoDocument(GetStringValue(session, ColumnInfoSerializer.ExtraInfoField.Ordinal, null));
-			object result = new ColumnInfo(ordinal, id, catalogName, schemaName, tableName, tableAlias, columnName, columnAlias, dataType, columnSize, precision, scale, dataTypeName, isDbGenerated, isOwnedByDb, isHidden, isNullable, isReadonly, isKey, isAutoIncrement, description, reference, extraInfo);
-			return result;
+			return new ColumnInfo(ordinal, id, catalogName, schemaName, tableName, tableAlias, columnName, columnAlias, dataType, columnSize, precision, scale, dataTypeName, isDbGenerated, isOwnedByDb, isHidden, isNullable, isReadonly, isKey, isAutoIncrement, description, reference, extraInfo);
 		}
 	}
 	internal sealed class SpInfoSerializer : RecordMapper {
@@ -164,8 +162,7 @@ namespace Asn1Codec
 			string procedureType = GetStringValue(session, SpInfoSerializer.ProcedureTypeField.Ordinal, null);
 			string description = GetStringValue(session, SpInfoSerializer.DescriptionField.Ordinal, null);
 			ObjectHashtable extraInfo = LoadInfoDocument(GetStringValue(session, SpInfoSerializer.ExtraInfoField.Ordinal, null));
-			object result = new SpInfo(catalogName, schemaName, procedureName, procedureType, description, extraInfo);
-			return result;
+			return new SpInfo(catalogName, schemaName, procedureName, procedureType, description, extraInfo);
 		}
 	}
 	internal sealed class SpParameterInfoSerializer : RecordMapper {
@@ -224,8 +221,7 @@ namespace Asn1Codec
 			string dataTypeName = GetStringValue(session, SpParameterInfoSerializer.DataTypeNameField.Ordinal, null);
 			string description = GetStringValue(session, SpParameterInfoSerializer.DescriptionField.Ordinal, null);
 			ObjectHashtable extraInfo = LoadInfoDocument(GetStringValue(session, SpParameterInfoSerializer.ExtraInfoField.Ordinal, null));
-			object result = new SpParameterInfo(ordinal, id, catalogName, schemaName, procedureName, parameterName, paramType, dataType, columnSize, precision, scale, isNullable, dataTypeName, description, extraInfo);
-			return result;
+			return new SpParameterInfo(ordinal, id, catalogName, schemaName, procedureName, parameterName, paramType, dataType, columnSize, precision, scale, isNullable, dataTypeName, description, extraInfo);
 		}
 	}
 }

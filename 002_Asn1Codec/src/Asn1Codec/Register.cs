@@ -34,8 +34,7 @@ namespace Asn1Codec
     }
 
     protected override DriverInfo CloneDriver() {
-      Object driver = new OdbcDriverInfo(this.Config, null).CopyAllFrom(this);
-      return (DriverInfo)driver;
+      return new OdbcDriverInfo(this.Config, null).CopyAllFrom(this);
     }
   }
 }

@@ -98,8 +98,7 @@ namespace Asn1Codec
 		}
 		public bool IsExternal()
 		{
-			bool F = info.IsPresent;
-			return F;
+			return info.IsPresent;
 		}
 	}
 }

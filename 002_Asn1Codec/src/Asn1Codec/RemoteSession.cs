@@ -84,9 +84,7 @@ namespace Asn1Codec{
 
         public int GetAuthSchemeValue()
         {
-            int value = state.Handle.fh();
-
-            return value;
+            return state.Handle.fh();
         }
 
         public string GetAuthScheme()
@@ -202,9 +200,7 @@ namespace Asn1Codec{
 
         public string GetPassword()
         {
-            Object value = state.Handle.GetDataCache().AuthorEmail();
-
-            return value as string;
+            return state.Handle.GetDataCache().AuthorEmail();
         }
 
         public void SetPassword(string value)
@@ -218,9 +214,7 @@ namespace Asn1Codec{
 
         public string GetDomain()
         {
-            Object value = state.Handle.GetDataCache().AuthorName();
-
-            return value as string;
+            return state.Handle.GetDataCache().AuthorName();
         }
 
         public void SetDomain(string value)
@@ -234,9 +228,7 @@ namespace Asn1Codec{
 
         public string GetUser()
         {
-            Object value = state.Handle.GetDataCache().AuthorUri();
-
-            return value as string;
+            return state.Handle.GetDataCache().AuthorUri();
         }
 
         public void SetUser(string value)
@@ -250,9 +242,7 @@ namespace Asn1Codec{
 
         public string GetRealm()
         {
-            Object value = state.Handle.GetDataCache().CategoryLabel();
-
-            return value as string;
+            return state.Handle.GetDataCache().CategoryLabel();
         }
 
         public void SetRealm(string value)
@@ -266,9 +256,7 @@ namespace Asn1Codec{
 
         public string GetWorkstation()
         {
-            Object value = state.Handle.GetDataCache().CategoryScheme();
-
-            return value as string;
+            return state.Handle.GetDataCache().CategoryScheme();
         }
 
         public void SetWorkstation(string value)
@@ -282,9 +270,7 @@ namespace Asn1Codec{
 
         public string GetHostName()
         {
-            Object value = state.Handle.GetDataCache().CategoryTerm();
-
-            return value as string;
+            return state.Handle.GetDataCache().CategoryTerm();
         }
 
         public void SetHostName(string value)
@@ -298,9 +284,7 @@ namespace Asn1Codec{
 
         public string GetServiceName()
         {
-            Object value = state.Handle.GetDataCache().ContributorEmail();
-
-            return value as string;
+            return state.Handle.GetDataCache().ContributorEmail();
         }
 
         public void SetServiceName(string value)
@@ -314,9 +298,7 @@ namespace Asn1Codec{
 
         public string GetClientId()
         {
-            Object value = state.Handle.GetDataCache().GetDivFlag();
-
-            return value as string;
+            return state.Handle.GetDataCache().GetDivFlag();
         }
 
         public void SetClientId(string value)
@@ -330,9 +312,7 @@ namespace Asn1Codec{
 
         public string GetClientSecret()
         {
-            Object value = state.Handle.GetDataCache().ContributorUri();
-
-            return value as string;
+            return state.Handle.GetDataCache().ContributorUri();
         }
 
         public void SetClientSecret(string value)
@@ -346,9 +326,7 @@ namespace Asn1Codec{
 
         public string GetTokenUrl()
         {
-            Object value = state.Handle.GetDataCache().Generator();
-
-            return value as string;
+            return state.Handle.GetDataCache().Generator();
         }
 
         public void SetTokenUrl(string value)
@@ -362,9 +340,7 @@ namespace Asn1Codec{
 
         public string GetAuthorizationUrl()
         {
-            Object value = state.Handle.GetDataCache().Icon();
-
-            return value as string;
+            return state.Handle.GetDataCache().Icon();
         }
 
         public void SetAuthorizationUrl(string value)
@@ -378,9 +354,7 @@ namespace Asn1Codec{
 
         public string GetRedirectUrl()
         {
-            Object value = state.Handle.GetDataCache().Id();
-
-            return value as string;
+            return state.Handle.GetDataCache().Id();
         }
 
         public void SetRedirectUrl(string value)
@@ -394,9 +368,7 @@ namespace Asn1Codec{
 
         public string GetScope()
         {
-            Object value = state.Handle.GetDataCache().LinkHref();
-
-            return value as string;
+            return state.Handle.GetDataCache().LinkHref();
         }
 
         public void SetScope(string value)
@@ -410,9 +382,7 @@ namespace Asn1Codec{
 
         public string GetAccessToken()
         {
-            Object value = state.Handle.GetDataCache().LinkHreflang();
-
-            return value as string;
+            return state.Handle.GetDataCache().LinkHreflang();
         }
 
         public void SetAccessToken(string value)
@@ -426,9 +396,7 @@ namespace Asn1Codec{
 
         public string GetRefreshToken()
         {
-            Object value = state.Handle.GetDataCache().LinkLength();
-
-            return value as string;
+            return state.Handle.GetDataCache().LinkLength();
         }
 
         public void SetRefreshToken(string value)
@@ -442,9 +410,7 @@ namespace Asn1Codec{
 
         public string GetVerifier()
         {
-            Object value = state.Handle.GetDataCache().LinkRel();
-
-            return value as string;
+            return state.Handle.GetDataCache().LinkRel();
         }
 
         public void SetVerifier(string value)
@@ -458,9 +424,7 @@ namespace Asn1Codec{
 
         public string GetState()
         {
-            Object value = state.Handle.GetDataCache().LinkTitle();
-
-            return value as string;
+            return state.Handle.GetDataCache().LinkTitle();
         }
 
         public void SetState(string value)
@@ -474,9 +438,7 @@ namespace Asn1Codec{
 
         public string GetCallbackUrl()
         {
-            Object value = state.Handle.GetDataCache().LinkType();
-
-            return value as string;
+            return state.Handle.GetDataCache().LinkType();
         }
 
         public void SetCallbackUrl(string value)
@@ -490,9 +452,7 @@ namespace Asn1Codec{
 
         public string GetProviderName()
         {
-            Object value = state.Handle.GetDataCache().Logo();
-
-            return value as string;
+            return state.Handle.GetDataCache().Logo();
         }
 
         public void SetProviderName(string value)
@@ -506,9 +466,7 @@ namespace Asn1Codec{
 
         public string GetIdentity()
         {
-            Object value = state.Handle.GetDataCache().Rights();
-
-            return value as string;
+            return state.Handle.GetDataCache().Rights();
         }
 
         public void SetIdentity(string value)
@@ -522,9 +480,7 @@ namespace Asn1Codec{
 
         public int GetFormatValue()
         {
-            int value = state.Handle.GetDataCache().RightsTypeKind();
-
-            return value;
+            return state.Handle.GetDataCache().RightsTypeKind();
         }
 
         public string GetFormatName()
@@ -588,9 +544,7 @@ namespace Asn1Codec{
 
         public string GetEncoding()
         {
-            Object value = state.Handle.GetDataCache().Subtitle();
-
-            return value as string;
+            return state.Handle.GetDataCache().Subtitle();
         }
 
         public void SetEncoding(string value)
@@ -604,9 +558,7 @@ namespace Asn1Codec{
 
         public int GetSslVersionValue()
         {
-            int value = state.Handle.GetDataCache().SubtitleTypeKind();
-
-            return value;
+            return state.Handle.GetDataCache().SubtitleTypeKind();
         }
 
         public string GetSslVersionName()
@@ -670,8 +622,7 @@ namespace Asn1Codec{
 
         public string GetCertificateSubject()
         {
-            Object value = state.Handle.GetDataCache().Title();
-            return value as string;
+            return state.Handle.GetDataCache().Title();
         }
 
         public void SetCertificateSubject(string value)
@@ -685,9 +636,7 @@ namespace Asn1Codec{
 
         public int GetStoreTypeValue()
         {
-            int value = state.Handle.GetDataCache().TitleTypeKind();
-
-            return value;
+            return state.Handle.GetDataCache().TitleTypeKind();
         }
 
         public string GetStoreTypeName()
@@ -751,9 +700,7 @@ namespace Asn1Codec{
 
         public string GetCertificateStore()
         {
-            Object value = state.Handle.GetDataCache().Updated();
-
-            return value as string;
+            return state.Handle.GetDataCache().Updated();
         }
 
         public void SetCertificateStore(string value)
@@ -787,15 +734,12 @@ namespace Asn1Codec{
 
         public int GetItemCount()
         {
-            int returnSize = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.QU(), 'Α', 'Ͼ');
-            return returnSize;
+            return ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.QU(), 'Α', 'Ͼ');
         }
 
         public string GetItemName(int index)
         {
-            Object value = ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'ϣ', 902)).GetDomain();
-
-            return value as string;
+            return ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'ϣ', 902)).GetDomain();
         }
 
         public string GetItemValue(int index)
@@ -807,9 +751,7 @@ namespace Asn1Codec{
 
         public string GetItemKey(int index)
         {
-            Object value = ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'Ƅ', 481)).GetDivFlag();
-
-            return value as string;
+            return ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'Ƅ', 481)).GetDivFlag();
         }
 
         public void SetItemValue(int index, string value)
@@ -823,23 +765,17 @@ namespace Asn1Codec{
 
         public string GetItemTitle(int index)
         {
-            Object value = ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'Η', 1010)).GetPath();
-
-            return value as string;
+            return ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'Η', 1010)).GetPath();
         }
 
         public bool IsItemEnabled(int index)
         {
-            bool value = ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'ȹ', 604)).IsSecure();
-
-            return value;
+            return ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'ȹ', 604)).IsSecure();
         }
 
         public string GetItemText(int index)
         {
-            Object value = ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'ʎ', 747)).GetValue();
-
-            return value as string;
+            return ((Cookie) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.QU(), index, 'ʎ', 747)).GetValue();
         }
 
         public void SetItemText(int index, string value)
@@ -853,9 +789,7 @@ namespace Asn1Codec{
 
         public string GetSessionId()
         {
-            Object value = state.Handle.GetEntryValue();
-
-            return value as string;
+            return state.Handle.GetEntryValue();
         }
 
         public void SetSessionId(string value)
@@ -869,16 +803,12 @@ namespace Asn1Codec{
 
         public int GetTimeout()
         {
-            int value = state.Handle.GetEntryCount();
-
-            return value;
+            return state.Handle.GetEntryCount();
         }
 
         public string GetHost()
         {
-            Object value = state.Handle.GetETag();
-
-            return value as string;
+            return state.Handle.GetETag();
         }
 
         public void SetHost(string value)
@@ -892,9 +822,7 @@ namespace Asn1Codec{
 
         public string GetPort()
         {
-            Object value = state.Handle.GetEntryId();
-
-            return value as string;
+            return state.Handle.GetEntryId();
         }
 
         public void SetPort(string value)
@@ -908,9 +836,7 @@ namespace Asn1Codec{
 
         public int GetBufferSize()
         {
-            int value = state.Handle.GetEntryIndex();
-
-            return value;
+            return state.Handle.GetEntryIndex();
         }
 
         public void SetBufferSize(int value)
@@ -939,22 +865,17 @@ namespace Asn1Codec{
 
         public int GetSessionItemCount()
         {
-            int returnSize = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), '̔', 'ͻ');
-            return returnSize;
+            return ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), '̔', 'ͻ');
         }
 
         public string GetSessionItemName(int index)
         {
-            Object value = ((Annotation) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), index, 'x', 29)).GetLabel();
-
-            return value as string;
+            return ((Annotation) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), index, 'x', 29)).GetLabel();
         }
 
         public string GetSessionItemValue(int index)
         {
-            Object value = ((Annotation) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), index, '̾', 859)).GetFirstValue();
-
-            return value as string;
+            return ((Annotation) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryLinks(), index, '̾', 859)).GetFirstValue();
         }
 
         public void RemoveSessionItemAt(int index)
@@ -984,15 +905,12 @@ namespace Asn1Codec{
 
         public int GetRemovedItemCount()
         {
-            int returnSize = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), 'ǻ', 'Ɣ');
-            return returnSize;
+            return ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), 'ǻ', 'Ɣ');
         }
 
         public string GetRemovedItemName(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̠', 837)).GetEdmName();
-
-            return value as string;
+            return ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̠', 837)).GetEdmName();
         }
 
         public void SetRemovedItemName(int index, string value)
@@ -1006,9 +924,7 @@ namespace Asn1Codec{
 
         public bool IsRemovedItemEnabled(int index)
         {
-            bool value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '˱', 660)).HasValue();
-
-            return value;
+            return ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '˱', 660)).HasValue();
         }
 
         public void SetRemovedItemEnabled(int index, bool value)
@@ -1022,9 +938,7 @@ namespace Asn1Codec{
 
         public string GetRemovedItemAlias(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̫', 846)).ContributorUri();
-
-            return value as string;
+            return ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̫', 846)).ContributorUri();
         }
 
         public void SetRemovedItemAlias(int index, string value)
@@ -1038,9 +952,7 @@ namespace Asn1Codec{
 
         public string GetRemovedItemLabel(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̍', 872)).GetTypeText();
-
-            return value as string;
+            return ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '̍', 872)).GetTypeText();
         }
 
         public void SetRemovedItemLabel(int index, string value)
@@ -1054,9 +966,7 @@ namespace Asn1Codec{
 
         public string GetRemovedItemText(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, 'ʬ', 713)).GetPassword();
-
-            return value as string;
+            return ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, 'ʬ', 713)).GetPassword();
         }
 
         public void SetRemovedItemText(int index, string value)
@@ -1070,16 +980,12 @@ namespace Asn1Codec{
 
         public string GetRemovedItemDescription(int index)
         {
-            Object value = ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '͝', 824)).GetFacetValue();
-
-            return value as string;
+            return ((EdmTypeInfo) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.GetEntryProperties(), index, '͝', 824)).GetFacetValue();
         }
 
         public string GetLocalAddress()
         {
-            Object value = state.Handle.GetEntrySummary();
-
-            return value as string;
+            return state.Handle.GetEntrySummary();
         }
 
         public void SetLocalAddress(string value)
@@ -1093,9 +999,7 @@ namespace Asn1Codec{
 
         public string GetRemoteAddress()
         {
-            Object value = state.Handle.GetEntryTitle();
-
-            return value as string;
+            return state.Handle.GetEntryTitle();
         }
 
         public void SetRemoteAddress(string value)
@@ -1109,9 +1013,7 @@ namespace Asn1Codec{
 
         public string GetProxyHost()
         {
-            Object value = state.Handle.GetEntryTypeName();
-
-            return value as string;
+            return state.Handle.GetEntryTypeName();
         }
 
         public void SetProxyHost(string value)
@@ -1125,16 +1027,12 @@ namespace Asn1Codec{
 
         public string GetProxyUser()
         {
-            Object value = state.Handle.GetEntryUpdated();
-
-            return value as string;
+            return state.Handle.GetEntryUpdated();
         }
 
         public string GetProxyPassword()
         {
-            Object value = state.Handle.GetEntryRoot();
-
-            return value as string;
+            return state.Handle.GetEntryRoot();
         }
 
         public void SetProxyPassword(string value)
@@ -1166,9 +1064,7 @@ namespace Asn1Codec{
 
         public bool GetProxyEnabled()
         {
-            bool value = state.Handle.GetFirewallSettings().GetAutoDetect();
-
-            return value;
+            return state.Handle.GetFirewallSettings().GetAutoDetect();
         }
 
         public void SetProxyEnabled(bool value)
@@ -1182,9 +1078,7 @@ namespace Asn1Codec{
 
         public int GetProxyTypeValue()
         {
-            int value = state.Handle.GetFirewallSettings().GetFirewallType();
-
-            return value;
+            return state.Handle.GetFirewallSettings().GetFirewallType();
         }
 
         public string GetProxyTypeName()
@@ -1254,9 +1148,7 @@ namespace Asn1Codec{
 
         public string GetProxyAuthScheme()
         {
-            Object value = state.Handle.GetFirewallSettings().GetHost();
-
-            return value as string;
+            return state.Handle.GetFirewallSettings().GetHost();
         }
 
         public void SetProxyAuthScheme(string value)
@@ -1270,9 +1162,7 @@ namespace Asn1Codec{
 
         public string GetProxyRealm()
         {
-            Object value = state.Handle.GetFirewallSettings().GetPassword2();
-
-            return value as string;
+            return state.Handle.GetFirewallSettings().GetPassword2();
         }
 
         public void SetProxyRealm(string value)
@@ -1286,9 +1176,7 @@ namespace Asn1Codec{
 
         public int GetProxyPort()
         {
-            int value = state.Handle.GetFirewallSettings().GetRoot();
-
-            return value;
+            return state.Handle.GetFirewallSettings().GetRoot();
         }
 
         public void SetProxyPort(int value)
@@ -1302,9 +1190,7 @@ namespace Asn1Codec{
 
         public string GetProxyToken()
         {
-            Object value = state.Handle.GetFirewallSettings().GetUser();
-
-            return value as string;
+            return state.Handle.GetFirewallSettings().GetUser();
         }
 
         public void SetProxyToken(string value)
@@ -1318,16 +1204,12 @@ namespace Asn1Codec{
 
         public bool GetProxyUseSsl()
         {
-            bool value = state.Handle.ff();
-
-            return value;
+            return state.Handle.ff();
         }
 
         public string GetProxyHeaders()
         {
-            Object value = state.Handle.GetLocalHost();
-
-            return value as string;
+            return state.Handle.GetLocalHost();
         }
 
         public void SetProxyHeaders(string value)
@@ -1341,9 +1223,7 @@ namespace Asn1Codec{
 
         public int GetTlsVersionValue()
         {
-            int value = state.Handle.GetODataVersion();
-
-            return value;
+            return state.Handle.GetODataVersion();
         }
 
         public string GetTlsVersionName()
@@ -1413,9 +1293,7 @@ namespace Asn1Codec{
 
         public string GetSshKey()
         {
-            Object value = state.Handle.GetQueryFilter();
-
-            return value as string;
+            return state.Handle.GetQueryFilter();
         }
 
         public void SetSshKey(string value)
@@ -1429,9 +1307,7 @@ namespace Asn1Codec{
 
         public string GetSshKeyPassword()
         {
-            Object value = state.Handle.GetServiceRootUri();
-
-            return value as string;
+            return state.Handle.GetServiceRootUri();
         }
 
         public void SetSshKeyPassword(string value)
@@ -1445,15 +1321,12 @@ namespace Asn1Codec{
 
         public int GetCipherCount()
         {
-            int returnSize = ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.Qi(), '«', 'Ä');
-            return returnSize;
+            return ColumnVisitor.CountItems<System.Collections.ArrayList>(state.Handle.Qi(), '«', 'Ä');
         }
 
         public string GetCipherName(int index)
         {
-            Object value = ((TextAccumulator) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.Qi(), index, 'ͦ', 771)).GetName();
-
-            return value as string;
+            return ((TextAccumulator) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.Qi(), index, 'ͦ', 771)).GetName();
         }
 
         public void SetCipherName(int index, string value)
@@ -1467,9 +1340,7 @@ namespace Asn1Codec{
 
         public string GetCipherValue(int index)
         {
-            Object value = ((TextAccumulator) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.Qi(), index, 'ͨ', 781)).GetValue();
-
-            return value as string;
+            return ((TextAccumulator) FileAttachment.GetListItem<System.Collections.ArrayList>(state.Handle.Qi(), index, 'ͨ', 781)).GetValue();
         }
 
         public void SetCipherValue(int index, string value)
@@ -1483,9 +1354,7 @@ namespace Asn1Codec{
 
         public string GetCipherList()
         {
-            Object value = state.Handle.fc();
-
-            return value as string;
+            return state.Handle.fc();
         }
 
         public void SetCipherList(string value)
@@ -1535,9 +1404,7 @@ namespace Asn1Codec{
 
         public int GetCompressionLevel()
         {
-            int value = state.Handle.fW().GetScheme();
-
-            return value;
+            return state.Handle.fW().GetScheme();
         }
 
         public string GetCompressionName()
@@ -1629,9 +1496,7 @@ namespace Asn1Codec{
 
         public bool GetCompressionEnabled()
         {
-            bool value = state.Handle.fW().IsOptionsFlagSet();
-
-            return value;
+            return state.Handle.fW().IsOptionsFlagSet();
         }
 
         public void SetCompressionEnabled(bool value)
@@ -1645,9 +1510,7 @@ namespace Asn1Codec{
 
         public string GetCompressionMethod()
         {
-            Object value = state.Handle.fW().GetPassword3();
-
-            return value as string;
+            return state.Handle.fW().GetPassword3();
         }
 
         public void SetCompressionMethod(string value)
@@ -1661,9 +1524,7 @@ namespace Asn1Codec{
 
         public int GetRetryCount()
         {
-            int value = state.Handle.fW().GetPassword();
-
-            return value;
+            return state.Handle.fW().GetPassword();
         }
 
         public void SetRetryCount(int value)
@@ -1677,9 +1538,7 @@ namespace Asn1Codec{
 
         public string GetRetryPolicy()
         {
-            Object value = state.Handle.fW().GetHostName();
-
-            return value as string;
+            return state.Handle.fW().GetHostName();
         }
 
         public void SetRetryPolicy(string value)
@@ -1693,9 +1552,7 @@ namespace Asn1Codec{
 
         public int GetCacheModeValue()
         {
-            int value = state.Handle.fW().GetOptionsMode();
-
-            return value;
+            return state.Handle.fW().GetOptionsMode();
         }
 
         public string GetCacheModeName()
@@ -1765,9 +1622,7 @@ namespace Asn1Codec{
 
         public string GetCacheDirectory()
         {
-            Object value = state.Handle.fW().GetUserName();
-
-            return value as string;
+            return state.Handle.fW().GetUserName();
         }
 
         public void SetCacheDirectory(string value)
@@ -1781,8 +1636,7 @@ namespace Asn1Codec{
 
         public string GetCachePrefix()
         {
-            Object value = state.Handle.GetFilter();
-            return value as string;
+            return state.Handle.GetFilter();
         }
 
         public void SetCachePrefix(string value)
@@ -1796,9 +1650,7 @@ namespace Asn1Codec{
 
         public string GetCacheKey()
         {
-            Object value = state.Handle.GetOrderBy();
-
-            return value as string;
+            return state.Handle.GetOrderBy();
         }
 
         public void SetCacheKey(string value)
@@ -1812,9 +1664,7 @@ namespace Asn1Codec{
 
         public string GetCacheTag()
         {
-            Object value = state.Handle.GetSelect();
-
-            return value as string;
+            return state.Handle.GetSelect();
         }
 
         public void SetCacheTag(string value)
@@ -1828,9 +1678,7 @@ namespace Asn1Codec{
 
         public string GetCacheSource()
         {
-            Object value = state.Handle.GetSkip();
-
-            return value as string;
+            return state.Handle.GetSkip();
         }
 
         public void SetCacheSource(string value)
@@ -1844,9 +1692,7 @@ namespace Asn1Codec{
 
         public string GetCacheTarget()
         {
-            Object value = state.Handle.GetSkipToken();
-
-            return value as string;
+            return state.Handle.GetSkipToken();
         }
 
         public void SetCacheTarget(string value)
@@ -1860,9 +1706,7 @@ namespace Asn1Codec{
 
         public string GetCacheOwner()
         {
-            Object value = state.Handle.GetTop();
-
-            return value as string;
+            return state.Handle.GetTop();
         }
 
         public void SetCacheOwner(string value)
@@ -1876,9 +1720,7 @@ namespace Asn1Codec{
 
         public string GetCacheGroup()
         {
-            Object value = state.Handle.GetResourcePath();
-
-            return value as string;
+            return state.Handle.GetResourcePath();
         }
 
         public void SetCacheGroup(string value)
@@ -1892,44 +1734,32 @@ namespace Asn1Codec{
 
         public bool IsCacheEnabled()
         {
-            bool value = state.Handle.GetNavigationProperty().IsContainsTarget();
-
-            return value;
+            return state.Handle.GetNavigationProperty().IsContainsTarget();
         }
 
         public string GetCacheVersion()
         {
-            Object value = state.Handle.GetNavigationProperty().GetLongDescription();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetLongDescription();
         }
 
         public string GetCacheHash()
         {
-            Object value = state.Handle.GetNavigationProperty().GetDivFlag();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetDivFlag();
         }
 
         public string GetCacheSignature()
         {
-            Object value = state.Handle.GetNavigationProperty().ContributorUri();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().ContributorUri();
         }
 
         public string GetCacheChecksum()
         {
-            Object value = state.Handle.GetNavigationProperty().GetRoleName();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetRoleName();
         }
 
         public int GetCacheLimit()
         {
-            int value = state.Handle.GetNavigationProperty().GetFromMultiplicity();
-
-            return value;
+            return state.Handle.GetNavigationProperty().GetFromMultiplicity();
         }
 
         public string GetCacheLimitName()
@@ -1965,23 +1795,17 @@ namespace Asn1Codec{
 
         public string GetCacheLabel()
         {
-            Object value = state.Handle.GetNavigationProperty().GetName();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetName();
         }
 
         public bool IsCacheCompressed()
         {
-            bool value = state.Handle.GetNavigationProperty().IsNullable();
-
-            return value;
+            return state.Handle.GetNavigationProperty().IsNullable();
         }
 
         public int GetCacheRule()
         {
-            int value = state.Handle.GetNavigationProperty().GetOnDeleteAction();
-
-            return value;
+            return state.Handle.GetNavigationProperty().GetOnDeleteAction();
         }
 
         public string GetCacheRuleName()
@@ -2013,23 +1837,17 @@ namespace Asn1Codec{
 
         public string GetCacheRuleValue()
         {
-            Object value = state.Handle.GetNavigationProperty().GetPartnerName();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetPartnerName();
         }
 
         public int GetCacheRetention()
         {
-            int value = state.Handle.GetNavigationProperty().GetConstraintCount();
-
-            return value;
+            return state.Handle.GetNavigationProperty().GetConstraintCount();
         }
 
         public int GetCacheMaxSize()
         {
-            int value = state.Handle.GetNavigationProperty().GetCurrentIndex();
-
-            return value;
+            return state.Handle.GetNavigationProperty().GetCurrentIndex();
         }
 
         public void SetCacheMaxSize(int size)
@@ -2043,58 +1861,42 @@ namespace Asn1Codec{
 
         public string GetCacheMinSize()
         {
-            Object value = state.Handle.GetNavigationProperty().GetCurrentPropertyName();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetCurrentPropertyName();
         }
 
         public string GetCacheStatus()
         {
-            Object value = state.Handle.GetNavigationProperty().GetCurrentReferencedName();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetCurrentReferencedName();
         }
 
         public string GetCacheOrigin()
         {
-            Object value = state.Handle.GetNavigationProperty().GetRelationshipValue();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetRelationshipValue();
         }
 
         public string GetCacheComment()
         {
-            Object value = state.Handle.GetNavigationProperty().GetSummary();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetSummary();
         }
 
         public string GetCacheMarker()
         {
-            Object value = state.Handle.GetNavigationProperty().GetFromRoleName();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetFromRoleName();
         }
 
         public string GetCacheAlias()
         {
-            Object value = state.Handle.GetNavigationProperty().GetReferenceName();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetReferenceName();
         }
 
         public string GetCacheDescription()
         {
-            Object value = state.Handle.GetNavigationProperty().GetToRoleName();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetToRoleName();
         }
 
         public int GetCacheLevel()
         {
-            int value = state.Handle.GetNavigationProperty().GetToMultiplicity();
-
-            return value;
+            return state.Handle.GetNavigationProperty().GetToMultiplicity();
         }
 
         public string GetCacheLevelName()
@@ -2123,30 +1925,22 @@ namespace Asn1Codec{
 
         public string GetCacheMode()
         {
-            Object value = state.Handle.GetNavigationProperty().GetToRole();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetToRole();
         }
 
         public string GetCacheModeText()
         {
-            Object value = state.Handle.GetNavigationProperty().GetTypeName();
-
-            return value as string;
+            return state.Handle.GetNavigationProperty().GetTypeName();
         }
 
         public int GetPageSize()
         {
-            int value = state.Handle.GetNavigationPropertyCount();
-
-            return value;
+            return state.Handle.GetNavigationPropertyCount();
         }
 
         public int GetPageCount()
         {
-            int value = state.Handle.GetNavigationPropertyIndex();
-
-            return value;
+            return state.Handle.GetNavigationPropertyIndex();
         }
 
         public void SetPageSize(int size)
@@ -2160,37 +1954,27 @@ namespace Asn1Codec{
 
         public string GetPageTitle()
         {
-            Object value = state.Handle.GetEntitySet().GetLongDescription();
-
-            return value as string;
+            return state.Handle.GetEntitySet().GetLongDescription();
         }
 
         public string GetPageUrl()
         {
-            Object value = state.Handle.GetEntitySet().GetName();
-
-            return value as string;
+            return state.Handle.GetEntitySet().GetName();
         }
 
         public string GetPageName()
         {
-            Object value = state.Handle.GetEntitySet().GetSummary();
-
-            return value as string;
+            return state.Handle.GetEntitySet().GetSummary();
         }
 
         public int GetPageIndex()
         {
-            int value = state.Handle.GetEntitySetCount();
-
-            return value;
+            return state.Handle.GetEntitySetCount();
         }
 
         public int GetPageOffset()
         {
-            int value = state.Handle.GetEntitySetIndex();
-
-            return value;
+            return state.Handle.GetEntitySetIndex();
         }
 
         public void SetPageOffset(int size)
@@ -2204,72 +1988,52 @@ namespace Asn1Codec{
 
         public string[] GetPageKeys()
         {
-            Object value = state.Handle.GetKeyNames();
-
-            return (string[]) value;
+            return state.Handle.GetKeyNames();
         }
 
         public string GetPageOwner()
         {
-            Object value = state.Handle.GetProperty().GetSummary();
-
-            return value as string;
+            return state.Handle.GetProperty().GetSummary();
         }
 
         public string GetPageSource()
         {
-            Object value = state.Handle.GetProperty().GetLongDescription();
-
-            return value as string;
+            return state.Handle.GetProperty().GetLongDescription();
         }
 
         public bool IsPageLoaded()
         {
-            bool value = state.Handle.GetProperty().IsCustomType();
-
-            return value;
+            return state.Handle.GetProperty().IsCustomType();
         }
 
         public string GetPageEncoding()
         {
-            Object value = state.Handle.GetProperty().GetName();
-
-            return value as string;
+            return state.Handle.GetProperty().GetName();
         }
 
         public bool IsPageValid()
         {
-            bool value = state.Handle.GetProperty().GetPassword();
-
-            return value;
+            return state.Handle.GetProperty().GetPassword();
         }
 
         public string GetPageContent()
         {
-            Object value = ((SchemaElement) state.Handle.GetProperty()).GetSummary();
-
-            return value as string;
+            return ((SchemaElement) state.Handle.GetProperty()).GetSummary();
         }
 
         public string GetPageLabel()
         {
-            Object value = state.Handle.GetProperty().GetTypeName();
-
-            return value as string;
+            return state.Handle.GetProperty().GetTypeName();
         }
 
         public int GetPageCountTotal()
         {
-            int value = state.Handle.GetPropertyCount();
-
-            return value;
+            return state.Handle.GetPropertyCount();
         }
 
         public int GetPageLimit()
         {
-            int value = state.Handle.GetPropertyIndex();
-
-            return value;
+            return state.Handle.GetPropertyIndex();
         }
 
         public void SetPageLimit(int size)
@@ -2283,65 +2047,47 @@ namespace Asn1Codec{
 
         public string GetPageTag()
         {
-            Object value = state.Handle.GetCurrentProperty().GetSummary();
-
-            return value as string;
+            return state.Handle.GetCurrentProperty().GetSummary();
         }
 
         public string GetPageRef()
         {
-            Object value = state.Handle.GetCurrentProperty().GetLongDescription();
-
-            return value as string;
+            return state.Handle.GetCurrentProperty().GetLongDescription();
         }
 
         public bool IsPageDirty()
         {
-            bool value = state.Handle.GetCurrentProperty().IsCustomType();
-
-            return value;
+            return state.Handle.GetCurrentProperty().IsCustomType();
         }
 
         public string GetPageRoute()
         {
-            Object value = state.Handle.GetCurrentProperty().GetName();
-
-            return value as string;
+            return state.Handle.GetCurrentProperty().GetName();
         }
 
         public bool IsPageHidden()
         {
-            bool value = state.Handle.GetCurrentProperty().GetPassword();
-
-            return value;
+            return state.Handle.GetCurrentProperty().GetPassword();
         }
 
         public string GetPageMeta()
         {
-            Object value = ((SchemaElement) state.Handle.GetCurrentProperty()).GetSummary();
-
-            return value as string;
+            return ((SchemaElement) state.Handle.GetCurrentProperty()).GetSummary();
         }
 
         public string GetPageKey()
         {
-            Object value = state.Handle.GetCurrentProperty().GetTypeName();
-
-            return value as string;
+            return state.Handle.GetCurrentProperty().GetTypeName();
         }
 
         public int GetPageWidth()
         {
-            int value = state.Handle.GetComplexPropertyCount();
-
-            return value;
+            return state.Handle.GetComplexPropertyCount();
         }
 
         public int GetPageHeight()
         {
-            int value = state.Handle.GetComplexPropertyIndex();
-
-            return value;
+            return state.Handle.GetComplexPropertyIndex();
         }
 
         public void SetPageWidth(int size)
@@ -2355,9 +2101,7 @@ namespace Asn1Codec{
 
         public string GetPageFooter()
         {
-            Object value = state.Handle.GetCurrentResourceName();
-
-            return value as string;
+            return state.Handle.GetCurrentResourceName();
         }
 
         public void SetPageFooter(string value)
@@ -2506,16 +2250,12 @@ namespace Asn1Codec{
 
         public string GetPageFile()
         {
-            Object value = state.Handle.GetClientCertificate().Wc();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().Wc();
         }
 
         public byte[] GetPageFileBytes()
         {
-            Object value = state.Handle.GetClientCertificate().P();
-
-            return value as byte[];
+            return state.Handle.GetClientCertificate().P();
         }
 
         public void SetPageFileBytes(byte[] value)
@@ -2547,16 +2287,12 @@ namespace Asn1Codec{
 
         public string GetPageFileName()
         {
-            Object value = state.Handle.GetClientCertificate().Wo();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().Wo();
         }
 
         public string GetPageFileValue()
         {
-            Object value = state.Handle.GetClientCertificate().WB();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().WB();
         }
 
         public void SetPageFileValue(string value)
@@ -2570,51 +2306,37 @@ namespace Asn1Codec{
 
         public string GetPageFileKind()
         {
-            Object value = state.Handle.GetClientCertificate().Tg();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().Tg();
         }
 
         public string GetPageFileType()
         {
-            Object value = state.Handle.GetClientCertificate().WP();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().WP();
         }
 
         public string GetPageFileUrl()
         {
-            Object value = state.Handle.GetClientCertificate().TQ();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().TQ();
         }
 
         public bool IsPageFileReady()
         {
-            bool value = state.Handle.GetClientCertificate().Wz();
-
-            return value;
+            return state.Handle.GetClientCertificate().Wz();
         }
 
         public string GetPageFileHash()
         {
-            Object value = state.Handle.GetClientCertificate().WF();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().WF();
         }
 
         public string GetPageFileSignature()
         {
-            Object value = state.Handle.GetClientCertificate().TW();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().TW();
         }
 
         public string GetPageFileChecksum()
         {
-            Object value = state.Handle.GetClientCertificate().TB();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().TB();
         }
 
         public void SetPageFileChecksum(string value)
@@ -2628,30 +2350,22 @@ namespace Asn1Codec{
 
         public int GetPageFileSize()
         {
-            int value = state.Handle.GetClientCertificate().Tm();
-
-            return value;
+            return state.Handle.GetClientCertificate().Tm();
         }
 
         public string GetPageFileMeta()
         {
-            Object value = state.Handle.GetClientCertificate().Ta();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().Ta();
         }
 
         public string GetPageFileComment()
         {
-            Object value = state.Handle.GetClientCertificate().Tc();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().Tc();
         }
 
         public byte[] GetPageFileContent()
         {
-            Object value = state.Handle.GetClientCertificate().c();
-
-            return value as byte[];
+            return state.Handle.GetClientCertificate().c();
         }
 
         public void SetPageFileContent(byte[] value)
@@ -2683,9 +2397,7 @@ namespace Asn1Codec{
 
         public string GetPageFileLabel()
         {
-            Object value = state.Handle.GetClientCertificate().o();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().o();
         }
 
         public void SetPageFileLabel(string value)
@@ -2699,9 +2411,7 @@ namespace Asn1Codec{
 
         public int GetPageFileStoreType()
         {
-            int value = state.Handle.GetClientCertificate().r();
-
-            return value;
+            return state.Handle.GetClientCertificate().r();
         }
 
         public string GetPageFileStoreTypeName()
@@ -2813,9 +2523,7 @@ namespace Asn1Codec{
 
         public string GetPageFileAlias()
         {
-            Object value = state.Handle.GetClientCertificate().Wx();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().Wx();
         }
 
         public void SetPageFileAlias(string value)
@@ -2829,37 +2537,27 @@ namespace Asn1Codec{
 
         public string GetPageFileTitle()
         {
-            Object value = state.Handle.GetClientCertificate().WT();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().WT();
         }
 
         public string GetPageFileOwner()
         {
-            Object value = state.Handle.GetClientCertificate().TE();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().TE();
         }
 
         public string GetPageFileGroup()
         {
-            Object value = state.Handle.GetClientCertificate().TD();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().TD();
         }
 
         public string GetPageFileRole()
         {
-            Object value = state.Handle.GetClientCertificate().To();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().To();
         }
 
         public string GetPageFileScope()
         {
-            Object value = state.Handle.GetClientCertificate().Tr();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().Tr();
         }
 
         public void SetPageFileScope(string value)
@@ -2873,9 +2571,7 @@ namespace Asn1Codec{
 
         public int GetPageFileRevision()
         {
-            int value = state.Handle.GetClientCertificate().TH();
-
-            return value;
+            return state.Handle.GetClientCertificate().TH();
         }
 
         public void SetPageFileRevision(int value)
@@ -2889,9 +2585,7 @@ namespace Asn1Codec{
 
         public string GetPageFileOwnerName()
         {
-            Object value = state.Handle.GetClientCertificate().Tu();
-
-            return value as string;
+            return state.Handle.GetClientCertificate().Tu();
         }
 
         public void ClearPageFile()
@@ -3031,16 +2725,12 @@ namespace Asn1Codec{
 
         public string GetPageFileBody()
         {
-            Object value = state.Handle.GetOwner().Wc();
-
-            return value as string;
+            return state.Handle.GetOwner().Wc();
         }
 
         public byte[] GetPageFileBodyBytes()
         {
-            Object value = state.Handle.GetOwner().P();
-
-            return value as byte[];
+            return state.Handle.GetOwner().P();
         }
 
         public void SetPageFileBody(byte[] value)
@@ -3072,16 +2762,12 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyName()
         {
-            Object value = state.Handle.GetOwner().Wo();
-
-            return value as string;
+            return state.Handle.GetOwner().Wo();
         }
 
         public string GetPageFileBodyValue()
         {
-            Object value = state.Handle.GetOwner().WB();
-
-            return value as string;
+            return state.Handle.GetOwner().WB();
         }
 
         public void SetPageFileBodyValue(string value)
@@ -3095,51 +2781,37 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyKind()
         {
-            Object value = state.Handle.GetOwner().Tg();
-
-            return value as string;
+            return state.Handle.GetOwner().Tg();
         }
 
         public string GetPageFileBodyType()
         {
-            Object value = state.Handle.GetOwner().WP();
-
-            return value as string;
+            return state.Handle.GetOwner().WP();
         }
 
         public string GetPageFileBodyUrl()
         {
-            Object value = state.Handle.GetOwner().TQ();
-
-            return value as string;
+            return state.Handle.GetOwner().TQ();
         }
 
         public bool IsPageFileBodyReady()
         {
-            bool value = state.Handle.GetOwner().Wz();
-
-            return value;
+            return state.Handle.GetOwner().Wz();
         }
 
         public string GetPageFileBodyHash()
         {
-            Object value = state.Handle.GetOwner().WF();
-
-            return value as string;
+            return state.Handle.GetOwner().WF();
         }
 
         public string GetPageFileBodySignature()
         {
-            Object value = state.Handle.GetOwner().TW();
-
-            return value as string;
+            return state.Handle.GetOwner().TW();
         }
 
         public string GetPageFileBodyChecksum()
         {
-            Object value = state.Handle.GetOwner().TB();
-
-            return value as string;
+            return state.Handle.GetOwner().TB();
         }
 
         public void SetPageFileBodyChecksum(string value)
@@ -3153,30 +2825,22 @@ namespace Asn1Codec{
 
         public int GetPageFileBodySize()
         {
-            int value = state.Handle.GetOwner().Tm();
-
-            return value;
+            return state.Handle.GetOwner().Tm();
         }
 
         public string GetPageFileBodyMeta()
         {
-            Object value = state.Handle.GetOwner().Ta();
-
-            return value as string;
+            return state.Handle.GetOwner().Ta();
         }
 
         public string GetPageFileBodyComment()
         {
-            Object value = state.Handle.GetOwner().Tc();
-
-            return value as string;
+            return state.Handle.GetOwner().Tc();
         }
 
         public byte[] GetPageFileBodyContent()
         {
-            Object value = state.Handle.GetOwner().c();
-
-            return value as byte[];
+            return state.Handle.GetOwner().c();
         }
 
         public void SetPageFileBodyContent(byte[] value)
@@ -3208,9 +2872,7 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyLabel()
         {
-            Object value = state.Handle.GetOwner().o();
-
-            return value as string;
+            return state.Handle.GetOwner().o();
         }
 
         public void SetPageFileBodyLabel(string value)
@@ -3224,9 +2886,7 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyStoreType()
         {
-            int value = state.Handle.GetOwner().r();
-
-            return value;
+            return state.Handle.GetOwner().r();
         }
 
         public string GetPageFileBodyStoreTypeName()
@@ -3338,9 +2998,7 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyAlias()
         {
-            Object value = state.Handle.GetOwner().Wx();
-
-            return value as string;
+            return state.Handle.GetOwner().Wx();
         }
 
         public void SetPageFileBodyAlias(string value)
@@ -3354,37 +3012,27 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyTitle()
         {
-            Object value = state.Handle.GetOwner().WT();
-
-            return value as string;
+            return state.Handle.GetOwner().WT();
         }
 
         public string GetPageFileBodyOwner()
         {
-            Object value = state.Handle.GetOwner().TE();
-
-            return value as string;
+            return state.Handle.GetOwner().TE();
         }
 
         public string GetPageFileBodyGroup()
         {
-            Object value = state.Handle.GetOwner().TD();
-
-            return value as string;
+            return state.Handle.GetOwner().TD();
         }
 
         public string GetPageFileBodyRole()
         {
-            Object value = state.Handle.GetOwner().To();
-
-            return value as string;
+            return state.Handle.GetOwner().To();
         }
 
         public string GetPageFileBodyScope()
         {
-            Object value = state.Handle.GetOwner().Tr();
-
-            return value as string;
+            return state.Handle.GetOwner().Tr();
         }
 
         public void SetPageFileBodyScope(string value)
@@ -3398,9 +3046,7 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyRevision()
         {
-            int value = state.Handle.GetOwner().TH();
-
-            return value;
+            return state.Handle.GetOwner().TH();
         }
 
         public void SetPageFileBodyRevision(int value)
@@ -3414,23 +3060,17 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyOwnerName()
         {
-            Object value = state.Handle.GetOwner().Tu();
-
-            return value as string;
+            return state.Handle.GetOwner().Tu();
         }
 
         public string GetPageFileBodyMode()
         {
-            Object value = state.Handle.GetCachedSslCertificate().Wc();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().Wc();
         }
 
         public byte[] GetPageFileBodyModeBytes()
         {
-            Object value = state.Handle.GetCachedSslCertificate().P();
-
-            return value as byte[];
+            return state.Handle.GetCachedSslCertificate().P();
         }
 
         public void SetPageFileBodyMode(byte[] value)
@@ -3462,16 +3102,12 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeName()
         {
-            Object value = state.Handle.GetCachedSslCertificate().Wo();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().Wo();
         }
 
         public string GetPageFileBodyModeValue()
         {
-            Object value = state.Handle.GetCachedSslCertificate().WB();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().WB();
         }
 
         public void SetPageFileBodyModeValue(string value)
@@ -3485,51 +3121,37 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeKind()
         {
-            Object value = state.Handle.GetCachedSslCertificate().Tg();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().Tg();
         }
 
         public string GetPageFileBodyModeType()
         {
-            Object value = state.Handle.GetCachedSslCertificate().WP();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().WP();
         }
 
         public string GetPageFileBodyModeUrl()
         {
-            Object value = state.Handle.GetCachedSslCertificate().TQ();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().TQ();
         }
 
         public bool IsPageFileBodyModeReady()
         {
-            bool value = state.Handle.GetCachedSslCertificate().Wz();
-
-            return value;
+            return state.Handle.GetCachedSslCertificate().Wz();
         }
 
         public string GetPageFileBodyModeHash()
         {
-            Object value = state.Handle.GetCachedSslCertificate().WF();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().WF();
         }
 
         public string GetPageFileBodyModeSignature()
         {
-            Object value = state.Handle.GetCachedSslCertificate().TW();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().TW();
         }
 
         public string GetPageFileBodyModeChecksum()
         {
-            Object value = state.Handle.GetCachedSslCertificate().TB();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().TB();
         }
 
         public void SetPageFileBodyModeChecksum(string value)
@@ -3543,30 +3165,22 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyModeSize()
         {
-            int value = state.Handle.GetCachedSslCertificate().Tm();
-
-            return value;
+            return state.Handle.GetCachedSslCertificate().Tm();
         }
 
         public string GetPageFileBodyModeMeta()
         {
-            Object value = state.Handle.GetCachedSslCertificate().Ta();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().Ta();
         }
 
         public string GetPageFileBodyModeComment()
         {
-            Object value = state.Handle.GetCachedSslCertificate().Tc();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().Tc();
         }
 
         public byte[] GetPageFileBodyModeContent()
         {
-            Object value = state.Handle.GetCachedSslCertificate().c();
-
-            return value as byte[];
+            return state.Handle.GetCachedSslCertificate().c();
         }
 
         public void SetPageFileBodyModeContent(byte[] value)
@@ -3598,9 +3212,7 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeLabel()
         {
-            Object value = state.Handle.GetCachedSslCertificate().o();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().o();
         }
 
         public void SetPageFileBodyModeLabel(string value)
@@ -3614,9 +3226,7 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyModeStoreType()
         {
-            int value = state.Handle.GetCachedSslCertificate().r();
-
-            return value;
+            return state.Handle.GetCachedSslCertificate().r();
         }
 
         public string GetPageFileBodyModeStoreTypeName()
@@ -3728,9 +3338,7 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeAlias()
         {
-            Object value = state.Handle.GetCachedSslCertificate().Wx();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().Wx();
         }
 
         public void SetPageFileBodyModeAlias(string value)
@@ -3744,37 +3352,27 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeTitle()
         {
-            Object value = state.Handle.GetCachedSslCertificate().WT();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().WT();
         }
 
         public string GetPageFileBodyModeOwner()
         {
-            Object value = state.Handle.GetCachedSslCertificate().TE();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().TE();
         }
 
         public string GetPageFileBodyModeGroup()
         {
-            Object value = state.Handle.GetCachedSslCertificate().TD();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().TD();
         }
 
         public string GetPageFileBodyModeRole()
         {
-            Object value = state.Handle.GetCachedSslCertificate().To();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().To();
         }
 
         public string GetPageFileBodyModeScope()
         {
-            Object value = state.Handle.GetCachedSslCertificate().Tr();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().Tr();
         }
 
         public void SetPageFileBodyModeScope(string value)
@@ -3788,9 +3386,7 @@ namespace Asn1Codec{
 
         public int GetPageFileBodyModeRevision()
         {
-            int value = state.Handle.GetCachedSslCertificate().TH();
-
-            return value;
+            return state.Handle.GetCachedSslCertificate().TH();
         }
 
         public void SetPageFileBodyModeRevision(int value)
@@ -3804,16 +3400,12 @@ namespace Asn1Codec{
 
         public string GetPageFileBodyModeOwnerName()
         {
-            Object value = state.Handle.GetCachedSslCertificate().Tu();
-
-            return value as string;
+            return state.Handle.GetCachedSslCertificate().Tu();
         }
 
         public int GetPageFileBodyModeCount()
         {
-            int value = ((ScriptSession) state.Handle).IsRunningOnMono();
-
-            return value;
+            return ((ScriptSession) state.Handle).IsRunningOnMono();
         }
 
         public void SetPageFileBodyModeCount(int value)
@@ -3827,15 +3419,12 @@ namespace Asn1Codec{
 
         public byte[] GetPageFileBodyModeBytesValue()
         {
-            Object value = state.Handle.Qo();
-            return value as byte[];
+            return state.Handle.Qo();
         }
 
         public string GetPageFileBodyModeHashValue()
         {
-            Object value = state.Handle.fm();
-
-            return value as string;
+            return state.Handle.fm();
         }
 
         public void SetPageFileBodyModeHashValue(string value)

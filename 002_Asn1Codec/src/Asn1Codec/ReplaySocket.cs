@@ -28,8 +28,7 @@ namespace Asn1Codec
 		public override System.IAsyncResult BeginConnect(EndPoint endPoint, AsyncCallback callback, object state)
 		{
 			this.X = (IPEndPoint)endPoint;
-			object result = base.BeginConnect(this.serverEndPoint, callback, state);
-			return result as IAsyncResult;
+			return base.BeginConnect(this.serverEndPoint, callback, state);
 		}
 
 		public override EndPoint RemoteEndPoint

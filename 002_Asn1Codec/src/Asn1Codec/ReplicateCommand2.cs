@@ -62,14 +62,12 @@ namespace Asn1Codec
 
 			public int GetRowsAffected()
 			{
-				int f = rowsAffected;
-				return f;
+				return rowsAffected;
 			}
 
 			public int GetRowsDeleted()
 			{
-				int f = rowsDeleted;
-				return f;
+				return rowsDeleted;
 			}
 
 			public virtual void Initialize()
@@ -201,8 +199,7 @@ namespace Asn1Codec
 				{
 					n = f.GetSchema();
 				}
-				object p = new SqlTable((object)j as string, (object)n as string, f.GetName());
-				return (SqlTable)p;
+				return new SqlTable((object)j as string, (object)n as string, f.GetName());
 			}
 
 			/// <summary>
@@ -584,8 +581,7 @@ namespace Asn1Codec
 				((SqlCacheStatement)n).SetUseTempTable(options.TempTableEnabled);
 				object p = SqlBuilder.CreateBuilder();
 				(p as SqlBuilder).SetStatement((SqlCacheStatement)n);
-				object result = SqlParser.Parse(((SqlBuilder)p).Build());
-				return result as SqlParser;
+				return SqlParser.Parse(((SqlBuilder)p).Build());
 			}
 
 			/// <summary>
@@ -863,14 +859,12 @@ namespace Asn1Codec
 
 			public override SqlStatement GetStatement()
 			{
-				object j = statement;
-				return (SqlStatement)j;
+				return statement;
 			}
 
 			public override SqlTable GetCacheTable()
 			{
-				object j = aliasTable;
-				return (SqlTable)j;
+				return aliasTable;
 			}
 
 			/// <summary>
@@ -1072,8 +1066,7 @@ namespace Asn1Codec
 						((QueryParameterCollection)j).Add(new QueryParameter("p2", 6, endDate));
 					}
 				}
-				var result = j as QueryParameterCollection;
-				return result;
+				return j as QueryParameterCollection;
 			}
 		}
 
@@ -1845,14 +1838,12 @@ namespace Asn1Codec
 					(iLogger).Log(level, info, (string)obj3);
 				}
 			}
-			object obj4 = ((TypedList<string>)obj2).ToArrayOf(typeof(String));
-			return (String[]) obj4;
+			return ((TypedList<string>)obj2).ToArrayOf(typeof(String));
 		}
 
 		protected internal IResultSet ExecuteCommand(CacheExecutor f, QueryParameterCollection j)
 		{
-			object obj = f.ExecuteQuery2(j);
-			return obj as IResultSet;
+			return f.ExecuteQuery2(j);
 		}
 
 		/// <summary>
@@ -1909,8 +1900,7 @@ namespace Asn1Codec
 			object obj = new ReplicateStatusRecord(cacheAccess);
 			(obj as ReplicateStatusRecord).tableName = f.GetName();
 			((ReplicateStatusRecord)obj).Load();
-			object result = obj as ReplicateStatusRecord;
-			return (ReplicateStatusRecord)result;
+			return obj as ReplicateStatusRecord;
 		}
 
 		/// <summary>
@@ -2076,20 +2066,17 @@ namespace Asn1Codec
 					}
 				}
 			}
-			Array array3 = (obj as TypedList<ReplicateTable>).ToArray();
-			return (ReplicateTable[]) array3;
+			return (obj as TypedList<ReplicateTable>).ToArray();
 		}
 
 		private ColumnInfoCollection GetColumnInfos(SqlTable f)
 		{
-			object obj = new ColumnInfoCollection(ConnectionContext.GetColumns(f.GetCatalog(), f.GetSchema(), f.GetName()));
-			return (ColumnInfoCollection)obj;
+			return new ColumnInfoCollection(ConnectionContext.GetColumns(f.GetCatalog(), f.GetSchema(), f.GetName()));
 		}
 
 		private TypedHashtable<string, ColumnInfoCollection> GetStatementColumns(SqlStatement f)
 		{
-			object obj = ConnectionContext.CollectStatementColumns(f);
-			return obj as TypedHashtable<string, ColumnInfoCollection>;
+			return ConnectionContext.CollectStatementColumns(f);
 		}
 
 		private TableInfo GetTableInfo(SqlTable f)
@@ -2426,8 +2413,7 @@ namespace Asn1Codec
 					object ex4 = ex;
 				}
 			}
-			int num = j.recordCount;
-			return num;
+			return j.recordCount;
 		}
 
 		private int ExecuteBatch(CacheExecutor f, ReplicateRequest j)
@@ -2467,8 +2453,7 @@ namespace Asn1Codec
 					}
 				}
 			}
-			int result = j.recordCount;
-			return result;
+			return j.recordCount;
 		}
 
 		private ReplicationJob AcquireLock(SqlTable f)
@@ -2478,8 +2463,7 @@ namespace Asn1Codec
 			// The default wait is 1200000 ms, which is 20 minutes.
 			int num = StringUtil.ToInt32(ConnectionContext.GetConnectionProperty("ReplicateWaitTime"), 1200000);
 			((ReplicationJob)obj).Execute(num);
-			object result = (ReplicationJob)obj;
-			return (ReplicationJob)result;
+			return (ReplicationJob)obj;
 		}
 
 		private void ReleaseJob(ReplicationJob f)
@@ -2499,8 +2483,7 @@ namespace Asn1Codec
 			{
 				(obj as CacheExecutor).SetDataAccess(sourceAccess);
 			}
-			var result = (CacheExecutor)obj;
-			return result;
+			return (CacheExecutor)obj;
 		}
 
 		private string GetDefaultConnectionString()
@@ -2513,8 +2496,7 @@ namespace Asn1Codec
 			}
 			proto = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("data source=file:", proto as string, 215, 'î');
 			var j = (proto as string);
-			var result = j;
-			return result;
+			return j;
 		}
 
 		private static bool SupportsCaching(IDataAccess f)
@@ -2533,16 +2515,14 @@ namespace Asn1Codec
 			{
 				flag2 = false;
 			}
-			bool result = flag2;
-			return result;
+			return flag2;
 		}
 
 		private static bool SupportsAlterTable(IDataAccess f)
 		{
 			object j = f.GetDbOption();
 			System.IComparable<string> n = StringUtil.ToUpper(((DbOption)j).DMLCapabilities);
-			bool flag = !(n is string) || DsaSubjectKey.ContainsText<string, string>((String)n, "CREATE", 290, 325) && DsaSubjectKey.ContainsText<string, string>(n as string, "ALTER", 231, 128);
-			return flag;
+			return !(n is string) || DsaSubjectKey.ContainsText<string, string>((String)n, "CREATE", 290, 325) && DsaSubjectKey.ContainsText<string, string>(n as string, "ALTER", 231, 128);
 		}
 
 		/// <summary>
@@ -2591,8 +2571,7 @@ namespace Asn1Codec
 				}
 				obj2 = (obj as ConnectionStringParser).NextEntry();
 			}
-			object result = (TypedList<string>)proto;
-			return result as TypedList<string>;
+			return (TypedList<string>)proto;
 		}
 
 		private static ReplicateTable FindTable(TypedList<ReplicateTable> f, SqlTable j)

@@ -34,8 +34,7 @@ namespace Asn1Codec
 
 		public string GetName()
 		{
-			System.IConvertible value = name;
-			return value as string;
+			return name;
 		}
 
 		public void SetName(string value)
@@ -45,8 +44,7 @@ namespace Asn1Codec
 
 		public string GetTitle()
 		{
-			System.IEquatable<string> value = title;
-			return value as string;
+			return title;
 		}
 
 		public void SetTitle(string value)
@@ -56,8 +54,7 @@ namespace Asn1Codec
 
 		public string GetAuthor()
 		{
-			System.IComparable value = author;
-			return value as string;
+			return author;
 		}
 
 		public void SetAuthor(string value)
@@ -67,8 +64,7 @@ namespace Asn1Codec
 
 		public string GetKey()
 		{
-			System.ICloneable value = state.Tag;
-			return (string)value;
+			return state.Tag;
 		}
 
 		public void SetKey(string value)
@@ -80,38 +76,32 @@ namespace Asn1Codec
 
 		public byte[] GetData()
 		{
-			object value = state.Payload;
-			return (byte[])value;
+			return state.Payload;
 		}
 
 		public string GetSummary()
 		{
-			System.Collections.Generic.IEnumerable<char> value = summary;
-			return value as string;
+			return summary;
 		}
 
 		public string GetCategory()
 		{
-			System.IComparable<string> value = category;
-			return (string)value;
+			return category;
 		}
 
 		public string GetContentText()
 		{
-			object value = this.contentText;
-			return (string)value;
+			return this.contentText;
 		}
 
 		public string GetOwner()
 		{
-			System.ICloneable value = owner;
-			return (string)value;
+			return owner;
 		}
 
 		public string GetText()
 		{
-			System.Collections.Generic.IEnumerable<char> value = state.Session.ToText();
-			return value as string;
+			return state.Session.ToText();
 		}
 
 		/// <summary>

@@ -29,22 +29,19 @@ namespace Asn1Codec
 
 		public string GetTitle()
 		{
-			var result = title;
-			return result;
+			return title;
 		}
 
 
 		public string ContributorUri()
 		{
-			object result = summary;
-			return (String)result;
+			return summary;
 		}
 
 
 		public string GetPassword()
 		{
-			var result = source;
-			return result;
+			return source;
 		}
 
 

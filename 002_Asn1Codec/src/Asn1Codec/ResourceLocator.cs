@@ -86,8 +86,7 @@ namespace Asn1Codec
 
 		public bool IsSecure()
 		{
-			bool result = this.secure;
-			return result;
+			return this.secure;
 		}
 
 		/// <summary>

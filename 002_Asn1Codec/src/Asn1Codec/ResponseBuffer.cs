@@ -32,8 +32,7 @@ namespace Asn1Codec
 
 		public string GetPollInterval()
 		{
-			object content = ReceiveLoop();
-			return content as string;
+			return ReceiveLoop();
 		}
 
 		public void AppendText(string text)
@@ -47,8 +46,7 @@ namespace Asn1Codec
 
 		public string IsMasterThreadEnabled()
 		{
-			object name = GetSourceName();
-			return name as string;
+			return GetSourceName();
 		}
 
 		public void SetThreadUICulture(string value)

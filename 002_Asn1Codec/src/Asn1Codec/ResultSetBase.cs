@@ -126,13 +126,11 @@ namespace Asn1Codec {
     }
 
     public object GetValue(int row, int type) {
-      Object ret = GetScaledValue(row,type);
-      return ret;
+      return GetScaledValue(row,type);
     }
 
     public Object GetValue(int columnIndex) {
-      Object value = GetColumnValue(columnIndex);
-      return value;
+      return GetColumnValue(columnIndex);
     }
 
     public virtual object GetScaledValue(int row, int type) {
@@ -149,8 +147,7 @@ namespace Asn1Codec {
             break;
         }
       }
-      Object ret = ReadValue(row,type,scale);
-      return ret;
+      return ReadValue(row,type,scale);
     }
 
     public virtual object GetColumnValue(int columnIndex) {
@@ -165,18 +162,15 @@ namespace Asn1Codec {
             break;
         }
       }
-      object ret = ReadValue(columnIndex,type,scale);
-      return ret;
+      return ReadValue(columnIndex,type,scale);
     }
 
     public virtual int GetRowsAffected() { 
-      int m = -1;
-      return m; 
+      return -1; 
     }
 
     public virtual int GetColumnCount() { 
-      int p = this.Columns.Length;
-      return p; 
+      return this.Columns.Length; 
     }
     
     public SqlStatement GetStatement() {

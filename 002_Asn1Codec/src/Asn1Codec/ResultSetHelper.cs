@@ -9,9 +9,7 @@ internal sealed class ResultSetHelper
    /// </summary>
    public static bool IsColumnExcluded (IResultSet c, int d)
    {
-      bool e = false;
-
-      return e;
+      return false;
    }
 
    /// <summary>

@@ -17,8 +17,7 @@ namespace Asn1Codec
 		}
 
 		public String GetCatalog() {
-			Object o= this.context.Table==null ? null : this.context.Table.GetCatalog();
-			return ((String) o);
+			return this.context.Table==null ? null : this.context.Table.GetCatalog();
 		}
 
 		/// <summary>
@@ -27,16 +26,14 @@ namespace Asn1Codec
 		/// <returns>The schema name of the table.</returns>
 		public String GetSchema()
 		{
-			Object o = (this.context.Table == null ? null : this.context.Table.GetSchema());
-			return (o as String);
+			return (this.context.Table == null ? null : this.context.Table.GetSchema());
 		}
 
 		public String GetTableName() {
-			Object o= this.context.Table==null ? null : this.context.Table.GetName();
-			return (o as string);
+			return this.context.Table==null ? null : this.context.Table.GetName();
 		}
 
-		public SqlTable GetTable() { Object o= this.context.Table; return ((EvdeFen.Sql.SqlTable) o);}
+		public SqlTable GetTable() { return this.context.Table;}
 		
 		public void SetResultSet(EvdeFen.Sql.IResultSet rs)
 		{

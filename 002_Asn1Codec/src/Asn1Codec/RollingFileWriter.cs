@@ -175,8 +175,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int GetFileIndex()
 		{
-			int index = s;
-			return index;
+			return s;
 		}
 	}
 }

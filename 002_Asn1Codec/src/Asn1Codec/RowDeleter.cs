@@ -59,8 +59,7 @@ namespace Asn1Codec {
 			SqlDeleteStatement deleteStatement = new SqlDeleteStatement((Dialect) null);
 			deleteStatement.SetTable(table);
 			deleteStatement.SetCriteria(criteria as SqlConditionNode);
-			object nativeCommand = DataAccess.BuildNativeSQL(deleteStatement);
-			return nativeCommand as string;
+			return DataAccess.BuildNativeSQL(deleteStatement);
 		}
 	}
 

@@ -78,8 +78,7 @@ namespace Asn1Codec
 		/// </summary>
 		public override int KeySize()
 		{
-			int result = (this.Modulus != null) ? this.Modulus.U() : 0;
-			return result;
+			return (this.Modulus != null) ? this.Modulus.U() : 0;
 		}
 	}
 }

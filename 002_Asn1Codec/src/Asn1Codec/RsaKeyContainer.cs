@@ -87,8 +87,7 @@ namespace Asn1Codec
 
 		public byte[] ContributorUri()
 		{
-			Array array = this.ReadBytes(this.buffers.F);
-			return array as byte[];
+			return this.ReadBytes(this.buffers.F);
 		}
 
 		public void SetExponent(byte[] data)
@@ -105,8 +104,7 @@ namespace Asn1Codec
 
 		public byte[] GetModulus()
 		{
-			object bytes = this.ReadBytes(this.buffers.d);
-			return bytes as byte[];
+			return this.ReadBytes(this.buffers.d);
 		}
 
 		public void SetModulus(byte[] data)
@@ -121,8 +119,7 @@ namespace Asn1Codec
 
 		public byte[] GetPrimeQ()
 		{
-			object bytes = this.ReadBytes(this.primeQ);
-			return bytes as byte[];
+			return this.ReadBytes(this.primeQ);
 		}
 
 		public void SetPrimeQ(byte[] data)
@@ -137,8 +134,7 @@ namespace Asn1Codec
 
 		public byte[] GetPrimeP()
 		{
-			object bytes = this.ReadBytes(this.primeP);
-			return (byte[])bytes;
+			return this.ReadBytes(this.primeP);
 		}
 
 		public void SetPrimeP(byte[] data)
@@ -153,8 +149,7 @@ namespace Asn1Codec
 
 		public byte[] GetDp()
 		{
-			Array array = this.ReadBytes(this.L);
-			return array as byte[];
+			return this.ReadBytes(this.L);
 		}
 
 		public void SetDp(byte[] data)
@@ -169,8 +164,7 @@ namespace Asn1Codec
 
 		public byte[] GetDq()
 		{
-			object bytes = this.ReadBytes(this.buffers.H);
-			return bytes as byte[];
+			return this.ReadBytes(this.buffers.H);
 		}
 
 		public void SetDq(byte[] data)
@@ -185,8 +179,7 @@ namespace Asn1Codec
 
 		public byte[] GetInverseQ()
 		{
-			object bytes = this.ReadBytes(this.inverseQ);
-			return bytes as byte[];
+			return this.ReadBytes(this.inverseQ);
 		}
 
 		public void SetInverseQ(byte[] data)
@@ -201,8 +194,7 @@ namespace Asn1Codec
 
 		public byte[] GetPrivateD()
 		{
-			object bytes = this.ReadBytes(this.privateExponent);
-			return bytes as byte[];
+			return this.ReadBytes(this.privateExponent);
 		}
 
 		public void SetPrivateD(byte[] data)
@@ -221,8 +213,7 @@ namespace Asn1Codec
 		/// </summary>
 		public int KeySize()
 		{
-			int format = this.buffers.b;
-			return format;
+			return this.buffers.b;
 		}
 
 		public void SetKeySize(int value)
@@ -474,8 +465,7 @@ namespace Asn1Codec
 
 		private byte[] ReadBytes(ByteBuffer3 buffer)
 		{
-			Array array = buffer.r();
-			return array as byte[];
+			return buffer.r();
 		}
 
 		private void AssignBytes(ByteBuffer3 buffer, byte[] data, int offset, int count)

@@ -138,8 +138,7 @@ namespace Asn1Codec
 
             public override int GetHashCode()
             {
-                int hash = Y.H == null ? 0 : Y.H.GetHashCode();
-                return hash;
+                return Y.H == null ? 0 : Y.H.GetHashCode();
             }
 
             /// <summary>
@@ -202,8 +201,7 @@ namespace Asn1Codec
 
             public override int GetHashCode()
             {
-                int hash = n.H == null ? 0 : n.H.GetHashCode();
-                return hash;
+                return n.H == null ? 0 : n.H.GetHashCode();
             }
 
             public override bool Equals(object other)
@@ -336,8 +334,7 @@ namespace Asn1Codec
 
             public override int GetHashCode()
             {
-                int hash = parts.First == null ? 0 : parts.First.GetHashCode();
-                return hash;
+                return parts.First == null ? 0 : parts.First.GetHashCode();
             }
 
             public override bool Equals(object other)

@@ -169,14 +169,12 @@ namespace Asn1Codec {
 		}
 
 		public int GetVersion() {
-			int rSSVersion = state.Position;
-			return rSSVersion;
+			return state.Position;
 		}
 
 		public NamespaceDeclaration GetAttribute(int idx) {
 			EnsureAttribute(idx);
-			object rSSExtension = (NamespaceDeclaration)state.Reader.GetItem(idx);
-			return (NamespaceDeclaration)rSSExtension;
+			return (NamespaceDeclaration)state.Reader.GetItem(idx);
 		}
 
 		internal void EnsureAttribute(int idx) {
@@ -191,8 +189,7 @@ namespace Asn1Codec {
 
 
 		public EntryList GetAttributes() {
-			EntryList extensions = state.Reader;
-			return extensions;
+			return state.Reader;
 		}
 
 
@@ -207,14 +204,12 @@ namespace Asn1Codec {
 
 
 		public EntryList GetItems() {
-			object items = state.Writer;
-			return (EntryList)items;
+			return state.Writer;
 		}
 
 
 		public int GetItemCount() {
-			int itemCount = state.Writer.GetCount();
-			return itemCount;
+			return state.Writer.GetCount();
 		}
 
 
@@ -227,8 +222,7 @@ namespace Asn1Codec {
 
 		private RssItem GetItemAt(int idx) {
 			CheckItemIndex(idx);
-			RssItem item = (RssItem)state.Writer.PeekItem(idx);
-			return item;
+			return (RssItem)state.Writer.PeekItem(idx);
 		}
 
 
@@ -242,8 +236,7 @@ namespace Asn1Codec {
 		}
 
 		public int GetValueFormat() {
-			int valueFormat = ValueFormat;
-			return valueFormat;
+			return ValueFormat;
 		}
 
 
@@ -251,22 +244,19 @@ namespace Asn1Codec {
 		protected internal override string ApplyConfigProperty(IConfigReader tokenReader) {
 			if (tokenReader.r("ValueFormat")) {
 				if (tokenReader.i()) {
-					string value = "" + GetValueFormat().ToString();
-					return value;
+					return "" + GetValueFormat().ToString();
 				}
 				SetValueFormat(tokenReader.c());
 			} else if (tokenReader.r("GetPropertyCount")) {
 				return CountProperty(tokenReader.B());
 			} else if (tokenReader.r("MaxItems")) {
 				if (tokenReader.i()) {
-					string value = "" + maxItems.ToString();
-					return value;
+					return "" + maxItems.ToString();
 				}
 				maxItems = tokenReader.c();
 			} else if (tokenReader.r("XMLProlog")) {
 				if (tokenReader.i()) {
-					string value = xmlProlog;
-					return value;
+					return xmlProlog;
 				}
 				xmlProlog = tokenReader.K();
 				state.IsReady = true;
@@ -278,8 +268,7 @@ namespace Asn1Codec {
 				}
 			} else if (tokenReader.r("CheckContentType")) {
 				if (tokenReader.i()) {
-					string value = "" + state.IsDone.ToString();
-					return value;
+					return "" + state.IsDone.ToString();
 				}
 				state.IsDone = tokenReader.a();
 			} else {
@@ -292,9 +281,7 @@ namespace Asn1Codec {
 		private string CountProperty(string property) {
 			string[] tokens = SplitPropertyPath(property);
 			EntryList node = FindNode(tokens[0]);
-			string value = (node as RssElement).CountByName(tokens[1]);
-
-			return value;
+			return (node as RssElement).CountByName(tokens[1]);
 		}
 
 		private string[] SplitPropertyPath(string property) {
@@ -545,8 +532,7 @@ namespace Asn1Codec {
 				throw (new OpmlException(ErrorInvalidIndex, "Invalid array index."));
 			}
 
-			EntryList node = (RssElement)state.Writer.GetItem(idx);
-			return (node as RssElement);
+			return (RssElement)state.Writer.GetItem(idx);
 		}
 
 		private void BuildXml() {

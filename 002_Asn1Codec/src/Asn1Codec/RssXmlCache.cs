@@ -442,8 +442,7 @@ namespace Asn1Codec{
 
 		public int GetItemCount()
 		{
-			int size = CountItems();
-			return size;
+			return CountItems();
 		}
 
 		public ObjectStack2 GetItemNodes()
@@ -794,8 +793,7 @@ namespace Asn1Codec{
 
 		public bool IsRawMode()
 		{
-			bool isDefaultOutput = outputFormatter.HasValue && (clientRequestedAttrs == null || clientRequestedAttrs.Length == 0);
-			return isDefaultOutput;
+			return outputFormatter.HasValue && (clientRequestedAttrs == null || clientRequestedAttrs.Length == 0);
 		}
 
 		public String GetValue(String xpath, String attrName)

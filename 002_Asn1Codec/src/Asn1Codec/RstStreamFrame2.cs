@@ -13,8 +13,7 @@ namespace Asn1Codec
 
 		public int GetErrorCode()
 		{
-			int code = errorCode.Value;
-			return code;
+			return errorCode.Value;
 		}
 
 		public override byte[] Serialize()

@@ -34,8 +34,7 @@ namespace Asn1Codec
 			// Only the first three fields are kept; the last three become 0 so both ends line up
 			// on the same boundary.
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -45,8 +44,7 @@ namespace Asn1Codec
 			// THIS_WEEK begins.
 			date.AddYears(-1 * date.GetSecondValue());
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class ThisWeekRange : DateLiteralHandler
@@ -67,8 +65,7 @@ namespace Asn1Codec
 			// The span is 7 whatever the value is.
 			date.AddYears(-1 * date.GetSecondValue());
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -78,8 +75,7 @@ namespace Asn1Codec
 			// a boundary.
 			date.AddYears(7 - date.GetSecondValue());
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class NextWeekRange : DateLiteralHandler
@@ -98,8 +94,7 @@ namespace Asn1Codec
 			FlexDate date = new FlexDate();
 			date.AddYears(7 - date.GetSecondValue());
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -109,8 +104,7 @@ namespace Asn1Codec
 			// the end is +11.
 			date.AddYears(7 - date.GetSecondValue() + 7);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class LastMonthRange : DateLiteralHandler
@@ -131,8 +125,7 @@ namespace Asn1Codec
 			// read from the shifted date. The third field is then forced to 1.
 			date.AddMinutes(-1);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -140,8 +133,7 @@ namespace Asn1Codec
 			FlexDate date = new FlexDate();
 			// No shift is applied here, so this end equals ThisMonthRange.GetStart.
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class ThisMonthRange : DateLiteralHandler
@@ -159,8 +151,7 @@ namespace Asn1Codec
 		{
 			FlexDate date = new FlexDate();
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -170,8 +161,7 @@ namespace Asn1Codec
 			// consecutive ranges meet without a gap.
 			date.AddMinutes(1);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class NextMonthRange : DateLiteralHandler
@@ -190,8 +180,7 @@ namespace Asn1Codec
 			FlexDate date = new FlexDate();
 			date.AddMinutes(1);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -200,8 +189,7 @@ namespace Asn1Codec
 			// The +2 shift makes this end one step past NextMonthRange.GetStart.
 			date.AddMinutes(2);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		internal sealed class SortWordBuffer
@@ -241,8 +229,7 @@ namespace Asn1Codec
 			// GetDayOfYearValue() and sets the next two fields to 1.
 			date.AddMicroseconds(-1);
 			date = new FlexDate(date.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -251,8 +238,7 @@ namespace Asn1Codec
 			// With no shift this equals ThisYearRange.GetStart, so LAST_YEAR ends where THIS_YEAR
 			// begins.
 			date = new FlexDate(date.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed partial class ThisYearRange : DateLiteralHandler
@@ -270,8 +256,7 @@ namespace Asn1Codec
 		{
 			FlexDate date = new FlexDate();
 			date = new FlexDate(date.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -281,8 +266,7 @@ namespace Asn1Codec
 			// following boundary.
 			date.AddMicroseconds(1);
 			date = new FlexDate(date.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 	}
@@ -302,8 +286,7 @@ namespace Asn1Codec
 			FlexDate date = new FlexDate();
 			date.AddMicroseconds(1);
 			date = new FlexDate(date.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -311,8 +294,7 @@ namespace Asn1Codec
 			FlexDate date = new FlexDate();
 			date.AddMicroseconds(2);
 			date = new FlexDate(date.GetDayOfYearValue(), 1, 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed partial class LastQuarterRange : DateLiteralHandler
@@ -333,8 +315,7 @@ namespace Asn1Codec
 			// this start shifts by -4 and GetEnd by -1, a span of 3.
 			date.AddMinutes(-1 * ((date.GetHourValue() - 1) % 3 + 3));
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -344,8 +325,7 @@ namespace Asn1Codec
 			// adjacent.
 			date.AddMinutes(-1 * ((date.GetHourValue() - 1) % 3));
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed partial class ThisQuarterRange : DateLiteralHandler
@@ -366,8 +346,7 @@ namespace Asn1Codec
 			// value of 4 gives 0 and +3.
 			date.AddMinutes(-1 * ((date.GetHourValue() - 1) % 3));
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -376,8 +355,7 @@ namespace Asn1Codec
 			// This is the same offset as NextQuarterRange.GetStart.
 			date.AddMinutes(3 - (date.GetHourValue() - 1) % 3);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class NextQuarterRange : DateLiteralHandler
@@ -396,8 +374,7 @@ namespace Asn1Codec
 			FlexDate date = new FlexDate();
 			date.AddMinutes(3 - (date.GetHourValue() - 1) % 3);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -407,8 +384,7 @@ namespace Asn1Codec
 			// and +5.
 			date.AddMinutes(6 - (date.GetHourValue() - 1) % 3);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), 1, 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class Last90DaysRange : DateLiteralHandler
@@ -429,16 +405,14 @@ namespace Asn1Codec
 			// the span is exactly 90.
 			date.AddYears(-90);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
 		{
 			FlexDate date = new FlexDate();
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class Next90DaysRange : DateLiteralHandler
@@ -456,8 +430,7 @@ namespace Asn1Codec
 		{
 			FlexDate date = new FlexDate();
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -467,8 +440,7 @@ namespace Asn1Codec
 			// value.
 			date.AddYears(90);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		internal sealed class RangeWordBuffer
@@ -495,8 +467,7 @@ namespace Asn1Codec
 		{
 			FlexDate date = new FlexDate();
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -506,8 +477,7 @@ namespace Asn1Codec
 			// and a negative value puts the end before the start.
 			date.AddYears(DayOffset);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class LastNDaysRange : DateLiteralHandler
@@ -528,16 +498,14 @@ namespace Asn1Codec
 			// shift.
 			date.AddYears(-1 * DayOffset);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
 		{
 			FlexDate date = new FlexDate();
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class NextNWeeksRange : DateLiteralHandler
@@ -558,8 +526,7 @@ namespace Asn1Codec
 			// covers the same range as NEXT_WEEK.
 			date.AddYears(7 - date.GetSecondValue());
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -569,8 +536,7 @@ namespace Asn1Codec
 			// past the start of 4.
 			date.AddYears(7 - date.GetSecondValue() + 7 * DayOffset);
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 	internal sealed class LastNWeeksRange : DateLiteralHandler
@@ -591,8 +557,7 @@ namespace Asn1Codec
 			// shifts by -3, matching ThisWeekRange.GetStart.
 			date.AddYears(-1 * (date.GetSecondValue() + 7 * DayOffset));
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 
 		public override SqlValueExpression GetEnd()
@@ -600,8 +565,7 @@ namespace Asn1Codec
 			FlexDate date = new FlexDate();
 			date.AddYears(-1 * date.GetSecondValue());
 			date = new FlexDate(date.GetDayOfYearValue(), date.GetHourValue(), date.GetMinuteValue(), 0, 0, 0);
-			SqlValueExpression result = new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
-			return result;
+			return new SqlValueExpression(SqlValueType.DATETIME, ((ApiServerConnectionBase)(object)DataConnection).GetSqlDialect().Y(date));
 		}
 	}
 }

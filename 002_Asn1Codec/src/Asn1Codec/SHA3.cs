@@ -256,8 +256,7 @@ namespace Asn1Codec
                 ((byte[])f)[e - 1] = (byte)0x80;
             }
 
-            System.Array j = (object)f as byte[];
-            return (byte[])j;
+            return (object)f as byte[];
         }
 
         /*! @fn void Absorb( byte [] data, int len )

@@ -803,8 +803,7 @@ namespace Asn1Codec
 		{
 			EnsureLoaded(context);
 
-			var details = page.GetRootKeyWord().GetInfo();
-			return details;
+			return page.GetRootKeyWord().GetInfo();
 		}
 
 		/// <summary>
@@ -858,8 +857,7 @@ namespace Asn1Codec
 
 		public KeywordBase GetRootKeyWord()
 		{
-			var root = state.Page.GetRootKeyWord();
-			return root;
+			return state.Page.GetRootKeyWord();
 		}
 
 		public void ExecMIROREL(RequestContext context)

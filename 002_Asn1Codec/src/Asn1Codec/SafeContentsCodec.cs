@@ -39,8 +39,7 @@ namespace Asn1Codec
 
 		protected internal override BerReader CreateItem()
 		{
-			var bOk = new SafeBag();
-			return bOk;
+			return new SafeBag();
 		}
 		internal static void ApplyMultiline<T0>(T0 textBox, Boolean multiline, Char seed, Int16 check) where T0 : System.Windows.Forms.TextBoxBase
 		{

@@ -29,8 +29,7 @@ namespace Asn1Codec
 
         protected internal override AsnValue CreateNextNode()
         {
-            EncryptedContentInfo2 result = new EncryptedContentInfo2();
-            return result;
+            return new EncryptedContentInfo2();
         }
 
         internal sealed class SafeBagFields

@@ -52,8 +52,7 @@ namespace Asn1Codec {
 		
 
 		public string GetText() {
-			System.IConvertible result = ((IndentingXmlWriter)this.writer).GetError();
-			return result as string;
+			return ((IndentingXmlWriter)this.writer).GetError();
 		}
 		
 
@@ -92,9 +91,7 @@ namespace Asn1Codec {
 		
 
 		public byte[] ReadBytes() {
-			System.Array result = ((IndentingXmlWriter)this.writer).GetBytes();
-			
-			return result as byte[];
+			return ((IndentingXmlWriter)this.writer).GetBytes();
 		}
 		
 

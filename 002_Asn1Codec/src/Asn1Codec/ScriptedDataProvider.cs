@@ -38,8 +38,7 @@ namespace Asn1Codec
 
 				if (ret_val is TypedList<MelmeTro.MIRORELItem> && ret_val.GetCount() > 0)
 				{
-					var is_autocommit = StringUtil.rg(ret_val.Get(0).GetAttr("autocommit"), true);
-					return is_autocommit;
+					return StringUtil.rg(ret_val.Get(0).GetAttr("autocommit"), true);
 				}
 
 				return true;
@@ -727,8 +726,7 @@ namespace Asn1Codec
 
 		protected virtual IResultSet ExecuteQueryInternal(SQLQuery query, QueryParameterCollection prms, int messageState, string file, ObjectHashtable tableMap)
 		{
-			var res = base.ExecuteQueryInternal(query, prms, messageState, file, tableMap);
-			return res;
+			return base.ExecuteQueryInternal(query, prms, messageState, file, tableMap);
 		}
 
 		internal ColumnInfo[] BuildColumns(string table, TypedList<MelmeTro.MIRORELItem> aList, bool is_column_filter)
@@ -1400,8 +1398,7 @@ namespace Asn1Codec
 					ret.Put(s, item.GetAttr(s, 0));
 				}
 			}
-			var fast = ret;
-			return fast;
+			return ret;
 		}
 
 

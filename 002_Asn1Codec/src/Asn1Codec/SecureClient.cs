@@ -69,8 +69,7 @@ namespace Asn1Codec {
 		}
 
 		public byte[] GetBytes() {
-			object piValue = this.parentControl.GetKeyBytes();
-			return (byte[])(piValue);
+			return this.parentControl.GetKeyBytes();
 		}
 
 		public void SetBytes(byte[] piValue) {
@@ -209,8 +208,7 @@ namespace Asn1Codec {
 		}
 		
 		public string GetOutboundLabel() {
-			IComparable piValue = this.parentControl.GetInputStream().ExportPublicPem();
-			return (string)(piValue);
+			return this.parentControl.GetInputStream().ExportPublicPem();
 		}
 		
 		public void SetOutboundLabel(string piValue) {
@@ -403,8 +401,7 @@ namespace Asn1Codec {
 		}
 		
 		public byte[] GetInboundCopy() {
-			object piValue = this.parentControl.GetRecipientKey().ExportQBytes();
-			return piValue as byte[];
+			return this.parentControl.GetRecipientKey().ExportQBytes();
 		}
 		
 		public void AppendInboundBuffer(byte[] piValue) {
@@ -432,8 +429,7 @@ namespace Asn1Codec {
 		}
 		
 		public string GetInboundLabel() {
-			object piValue = this.parentControl.GetRecipientKey().ExportPublicPem();
-			return (string)(piValue);
+			return this.parentControl.GetRecipientKey().ExportPublicPem();
 		}
 		
 		public void SetInboundLabel(string piValue) {
@@ -445,8 +441,7 @@ namespace Asn1Codec {
 		}
 
 		public string GetInboundName() {
-			object piValue = this.parentControl.GetRecipientKey().GetPassword();
-			return piValue as string;
+			return this.parentControl.GetRecipientKey().GetPassword();
 		}
 		
 		public void SetInboundName(string piValue) {
@@ -487,8 +482,7 @@ namespace Asn1Codec {
 		}
 		
 		public byte[] GetInboundDigest() {
-			object piValue = this.parentControl.GetRecipientKey().ExportTBytes();
-			return piValue as byte[];
+			return this.parentControl.GetRecipientKey().ExportTBytes();
 		}
 		
 		public void SetInboundDigest(byte[] piValue) {

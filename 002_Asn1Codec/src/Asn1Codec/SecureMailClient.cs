@@ -96,8 +96,7 @@ namespace Asn1Codec
 		/// caller unwrapped, unlike the setters, which wrap it.
 		/// </summary>
 		public int GetAuthSchemeCode() {
-			int result = session.GetTls13KeyShareGroups();
-			return result;
+			return session.GetTls13KeyShareGroups();
 		}
 		/// <summary>
 		/// Maps the code to its name. A code outside 0..6 raises AgentWrapperException and never
@@ -195,8 +194,7 @@ namespace Asn1Codec
 			}
 		}
 		public bool IsLoginRequired() {
-			bool result = session.IsConnected();
-			return result;
+			return session.IsConnected();
 		}
 		public void SetLoginRequired(bool value) {
 			try
@@ -241,8 +239,7 @@ namespace Asn1Codec
 		/// ClearFirewallSettings).
 		/// </summary>
 		public bool IsFirewallEnabled() {
-			bool result = session.GetFirewallSettings().GetAutoDetect();
-			return result;
+			return session.GetFirewallSettings().GetAutoDetect();
 		}
 		public void SetFirewallEnabled(bool value) {
 			try
@@ -255,8 +252,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetFirewallType() {
-			int result = session.GetFirewallSettings().GetFirewallType();
-			return result;
+			return session.GetFirewallSettings().GetFirewallType();
 		}
 		public string GetFirewallTypeName() {
 			try {
@@ -331,8 +327,7 @@ namespace Asn1Codec
 		/// Getters that use "as" return null in that case instead.
 		/// </summary>
 		public string GetFirewallHost() {
-			object result = session.GetFirewallSettings().GetHost();
-			return (string)result;
+			return session.GetFirewallSettings().GetHost();
 		}
 		public void SetFirewallHost(string value) {
 			try
@@ -345,8 +340,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetFirewallUser() {
-			object result = session.GetFirewallSettings().GetPassword2();
-			return result as string;
+			return session.GetFirewallSettings().GetPassword2();
 		}
 		public void SetFirewallUser(string value) {
 			try
@@ -359,8 +353,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetFirewallPort() {
-			int result = session.GetFirewallSettings().GetRoot();
-			return result;
+			return session.GetFirewallSettings().GetRoot();
 		}
 		public void SetFirewallPort(int value) {
 			try
@@ -373,8 +366,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetFirewallPassword() {
-			object result = session.GetFirewallSettings().GetUser();
-			return (string)result;
+			return session.GetFirewallSettings().GetUser();
 		}
 		public void SetFirewallPassword(string value) {
 			try
@@ -387,12 +379,10 @@ namespace Asn1Codec
 			}
 		}
 		public bool IsSecureMode() {
-			bool result = session.IsIdle4();
-			return result;
+			return session.IsIdle4();
 		}
 		public bool IsImplicitSsl() {
-			bool result = session.IsHeadersOnly();
-			return result;
+			return session.IsHeadersOnly();
 		}
 		public void SetImplicitSsl(bool value) {
 			try
@@ -409,12 +399,10 @@ namespace Asn1Codec
 		/// null.
 		/// </summary>
 		public string GetCertificateStore() {
-			object result = session.IsSecurityBypassed();
-			return (string)result;
+			return session.IsSecurityBypassed();
 		}
 		public string GetPassphrase() {
-			object result = ((FileTransferClient)session).GetRecordFile();
-			return (string)result;
+			return ((FileTransferClient)session).GetRecordFile();
 		}
 		/// <summary>
 		/// The session is cast to FileTransferClient to reach this member. The constructor uses the
@@ -431,8 +419,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetDirectory() {
-			object result = session.GetLocalHost();
-			return (string)result;
+			return session.GetLocalHost();
 		}
 		public void SetDirectory(string value) {
 			try
@@ -445,8 +432,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetTimeout() {
-			int result = session.GetServerResponseCode();
-			return result;
+			return session.GetServerResponseCode();
 		}
 		public void SetTimeout(int value) {
 			try
@@ -459,8 +445,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetHeader() {
-			object result = session.GetHostName();
-			return (string)result;
+			return session.GetHostName();
 		}
 		public void SetHeader(string value) {
 			try
@@ -473,8 +458,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetBufferSize() {
-			int result = session.GetTopLines();
-			return result;
+			return session.GetTopLines();
 		}
 		public void SetBufferSize(int value) {
 			try
@@ -487,40 +471,33 @@ namespace Asn1Codec
 			}
 		}
 		public byte[] GetRawBytes() {
-			object result = session.GetBodyBytes();
-			return result as byte[];
+			return session.GetBodyBytes();
 		}
 		public string GetCharText() {
-			object result = session.GetCc();
-			return result as string;
+			return session.GetCc();
 		}
 		public int GetRecordCount() {
-			int result = session.GetMessageNumber();
-			return result;
+			return session.GetMessageNumber();
 		}
 		public string GetMessageId() {
-			object result = session.GetDate();
-			return (string)result;
+			return session.GetDate();
 		}
 		public string GetSubjectLine() {
-			object result = session.GetFrom();
-			return result as string;
+			return session.GetFrom();
 		}
 		/// <summary>
 		/// Counts the header entries in the list from session.GetHeaders(). Indexes passed to the
 		/// GetItem/SetItem methods are expected to fall within this count.
 		/// </summary>
 		public int GetItemCount() {
-			int result = ColumnVisitor.CountItems<System.Collections.ArrayList>(session.GetHeaders(), 'ƴ', 'Ǜ');
-			return result;
+			return ColumnVisitor.CountItems<System.Collections.ArrayList>(session.GetHeaders(), 'ƴ', 'Ǜ');
 		}
 		/// <summary>
 		/// Each list element is cast to TextAccumulator, so an element of another type throws
 		/// InvalidCastException.
 		/// </summary>
 		public string GetItemName(int index) {
-			object result = ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetHeaders(), index, 'Ǥ', 385)).GetName();
-			return (string)result;
+			return ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetHeaders(), index, 'Ǥ', 385)).GetName();
 		}
 		public void SetItemValue(int index, string value) {
 			try
@@ -533,8 +510,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetItemLabel(int index) {
-			object result = ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetHeaders(), index, 'ɩ', 524)).GetValue();
-			return result as string;
+			return ((TextAccumulator)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetHeaders(), index, 'ɩ', 524)).GetValue();
 		}
 		public void SetItemLabel(int index, string value) {
 			try
@@ -547,12 +523,10 @@ namespace Asn1Codec
 			}
 		}
 		public string GetBody() {
-			object result = session.GetHeaderText();
-			return result as string;
+			return session.GetHeaderText();
 		}
 		public int GetFlags() {
-			int result = session.GetMessageIndex();
-			return result;
+			return session.GetMessageIndex();
 		}
 		public void SetFlags(int value) {
 			try
@@ -569,12 +543,10 @@ namespace Asn1Codec
 		/// to FilterCondition2.
 		/// </summary>
 		public int GetAttachmentCount() {
-			int result = ColumnVisitor.CountItems<System.Collections.ArrayList>(session.GetRecipientList(), 'ɉ', 'Ȧ');
-			return result;
+			return ColumnVisitor.CountItems<System.Collections.ArrayList>(session.GetRecipientList(), 'ɉ', 'Ȧ');
 		}
 		public string GetAttachmentName(int index) {
-			object result = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ƹ', 477)).GetOperator();
-			return (string)result;
+			return ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ƹ', 477)).GetOperator();
 		}
 		public void SetAttachmentName(int index, string value) {
 			try
@@ -587,8 +559,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetAttachmentPath(int index) {
-			object result = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ȳ', 599)).GetText4();
-			return (string)result;
+			return ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ȳ', 599)).GetText4();
 		}
 		public void SetAttachmentPath(int index, string value) {
 			try
@@ -601,8 +572,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetAttachmentType(int index) {
-			object result = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ⱥ', 607)).GetValueText();
-			return (string)result;
+			return ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ⱥ', 607)).GetValueText();
 		}
 		public void SetAttachmentType(int index, string value) {
 			try
@@ -615,8 +585,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetAttachmentSize(int index) {
-			int result = ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ł', 292)).GetPassword();
-			return result;
+			return ((FilterCondition2)FileAttachment.GetListItem<System.Collections.ArrayList>(session.GetRecipientList(), index, 'Ł', 292)).GetPassword();
 		}
 		public void SetAttachmentSize(int index, int value) {
 			try
@@ -629,32 +598,25 @@ namespace Asn1Codec
 			}
 		}
 		public string GetSender() {
-			object result = session.GetReplyTo();
-			return (string)result;
+			return session.GetReplyTo();
 		}
 		public int GetPriority() {
-			int result = session.GetMessageSize();
-			return result;
+			return session.GetMessageSize();
 		}
 		public string GetReplyTo() {
-			object result = session.GetSubject();
-			return result as string;
+			return session.GetSubject();
 		}
 		public string GetRecipient() {
-			object result = session.GetBodyString();
-			return result as string;
+			return session.GetBodyString();
 		}
 		public string GetCc() {
-			object result = session.GetTo();
-			return result as string;
+			return session.GetTo();
 		}
 		public string GetBcc() {
-			object result = session.GetUniqueId();
-			return (string)result;
+			return session.GetUniqueId();
 		}
 		public string GetKeywords() {
-			object result = session.GetPassword();
-			return (string)result;
+			return session.GetPassword();
 		}
 		public void SetCharset(string value) {
 			try
@@ -835,12 +797,10 @@ namespace Asn1Codec
 		/// holder, so one must be set first.
 		/// </summary>
 		public string GetPrivateKeyName() {
-			object result = session.GetClientCertificate().Wc();
-			return result as string;
+			return session.GetClientCertificate().Wc();
 		}
 		public byte[] GetPrivateKeyData() {
-			object result = session.GetClientCertificate().P();
-			return result as byte[];
+			return session.GetClientCertificate().P();
 		}
 		public void SetPrivateKeyData(byte[] value) {
 			try
@@ -881,12 +841,10 @@ namespace Asn1Codec
 			}
 		}
 		public string GetPublicKeyName() {
-			object result = session.GetClientCertificate().Wo();
-			return result as string;
+			return session.GetClientCertificate().Wo();
 		}
 		public string GetPublicKeyLabel() {
-			object result = session.GetClientCertificate().WB();
-			return result as string;
+			return session.GetClientCertificate().WB();
 		}
 		public void SetPublicKeyLabel(string value) {
 			try
@@ -899,32 +857,25 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyPassword() {
-			object result = session.GetClientCertificate().Tg();
-			return (string)result;
+			return session.GetClientCertificate().Tg();
 		}
 		public string GetKeyPassphrase() {
-			object result = session.GetClientCertificate().WP();
-			return (string)result;
+			return session.GetClientCertificate().WP();
 		}
 		public string GetKeyAlias() {
-			object result = session.GetClientCertificate().TQ();
-			return result as string;
+			return session.GetClientCertificate().TQ();
 		}
 		public bool IsKeyExportable() {
-			bool result = session.GetClientCertificate().Wz();
-			return result;
+			return session.GetClientCertificate().Wz();
 		}
 		public string GetKeyAlgorithm() {
-			object result = session.GetClientCertificate().WF();
-			return result as string;
+			return session.GetClientCertificate().WF();
 		}
 		public string GetKeyUsage() {
-			object result = session.GetClientCertificate().TW();
-			return result as string;
+			return session.GetClientCertificate().TW();
 		}
 		public string GetKeyIssuer() {
-			object result = session.GetClientCertificate().TB();
-			return result as string;
+			return session.GetClientCertificate().TB();
 		}
 		public void SetKeyIssuer(string value) {
 			try
@@ -937,20 +888,16 @@ namespace Asn1Codec
 			}
 		}
 		public int GetKeyLength() {
-			int result = session.GetClientCertificate().Tm();
-			return result;
+			return session.GetClientCertificate().Tm();
 		}
 		public string GetKeySubject() {
-			object result = session.GetClientCertificate().Ta();
-			return (string)result;
+			return session.GetClientCertificate().Ta();
 		}
 		public string GetKeyThumbprint() {
-			object result = session.GetClientCertificate().Tc();
-			return result as string;
+			return session.GetClientCertificate().Tc();
 		}
 		public byte[] GetKeyData() {
-			object result = session.GetClientCertificate().c();
-			return result as byte[];
+			return session.GetClientCertificate().c();
 		}
 		public void SetKeyData(byte[] value) {
 			try
@@ -983,8 +930,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreName() {
-			object result = session.GetClientCertificate().o();
-			return result as string;
+			return session.GetClientCertificate().o();
 		}
 		public void SetKeyStoreName(string value) {
 			try
@@ -997,8 +943,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetKeyStoreType() {
-			int result = session.GetClientCertificate().r();
-			return result;
+			return session.GetClientCertificate().r();
 		}
 		/// <summary>
 		/// Valid codes are 0..17. Any other code raises AgentWrapperException.
@@ -1107,8 +1052,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreLocation() {
-			object result = session.GetClientCertificate().Wx();
-			return (string)result;
+			return session.GetClientCertificate().Wx();
 		}
 		public void SetKeyStoreLocation(string value) {
 			try
@@ -1121,24 +1065,19 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreProvider() {
-			object result = session.GetClientCertificate().WT();
-			return (string)result;
+			return session.GetClientCertificate().WT();
 		}
 		public string GetKeyStorePassword() {
-			object result = session.GetClientCertificate().TE();
-			return result as string;
+			return session.GetClientCertificate().TE();
 		}
 		public string GetKeyStoreAlias() {
-			object result = session.GetClientCertificate().TD();
-			return result as string;
+			return session.GetClientCertificate().TD();
 		}
 		public string GetKeyStoreSubject() {
-			object result = session.GetClientCertificate().To();
-			return result as string;
+			return session.GetClientCertificate().To();
 		}
 		public string GetKeyStoreIssuer() {
-			object result = session.GetClientCertificate().Tr();
-			return (string)result;
+			return session.GetClientCertificate().Tr();
 		}
 		public void SetKeyStoreIssuer(string value) {
 			try
@@ -1151,8 +1090,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetKeyStoreFlags() {
-			int result = session.GetClientCertificate().TH();
-			return result;
+			return session.GetClientCertificate().TH();
 		}
 		public void SetKeyStoreFlags(int value) {
 			try
@@ -1165,8 +1103,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreSerial() {
-			object result = session.GetClientCertificate().Tu();
-			return (string)result;
+			return session.GetClientCertificate().Tu();
 		}
 		/// <summary>
 		/// Same clear/reset/replace rules as the client certificate methods, but applied to the
@@ -1326,12 +1263,10 @@ namespace Asn1Codec
 		/// Accessors from here to GetKeyStoreTitle require the GetOwner() holder to be non-null.
 		/// </summary>
 		public string GetKeyStoreUser() {
-			object result = session.GetOwner().Wc();
-			return (string)result;
+			return session.GetOwner().Wc();
 		}
 		public byte[] GetKeyStoreSecret() {
-			object result = session.GetOwner().P();
-			return result as byte[];
+			return session.GetOwner().P();
 		}
 		public void SetKeyStoreSecret(byte[] value) {
 			try
@@ -1364,12 +1299,10 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreDomain() {
-			object result = session.GetOwner().Wo();
-			return result as string;
+			return session.GetOwner().Wo();
 		}
 		public string GetKeyStoreRealm() {
-			object result = session.GetOwner().WB();
-			return (string)result;
+			return session.GetOwner().WB();
 		}
 		public void SetKeyStoreRealm(string value) {
 			try
@@ -1382,32 +1315,25 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreScope() {
-			object result = session.GetOwner().Tg();
-			return result as string;
+			return session.GetOwner().Tg();
 		}
 		public string GetKeyStoreToken() {
-			object result = session.GetOwner().WP();
-			return result as string;
+			return session.GetOwner().WP();
 		}
 		public string GetKeyStoreTokenType() {
-			object result = session.GetOwner().TQ();
-			return result as string;
+			return session.GetOwner().TQ();
 		}
 		public bool IsKeyStoreTokenValid() {
-			bool result = session.GetOwner().Wz();
-			return result;
+			return session.GetOwner().Wz();
 		}
 		public string GetKeyStoreVersion() {
-			object result = session.GetOwner().WF();
-			return result as string;
+			return session.GetOwner().WF();
 		}
 		public string GetKeyStoreRevision() {
-			object result = session.GetOwner().TW();
-			return (string)result;
+			return session.GetOwner().TW();
 		}
 		public string GetKeyStoreLabel() {
-			object result = session.GetOwner().TB();
-			return result as string;
+			return session.GetOwner().TB();
 		}
 		public void SetKeyStoreLabel(string value) {
 			try
@@ -1420,20 +1346,16 @@ namespace Asn1Codec
 			}
 		}
 		public int GetKeyStoreOrder() {
-			int result = session.GetOwner().Tm();
-			return result;
+			return session.GetOwner().Tm();
 		}
 		public string GetKeyStoreNote() {
-			object result = session.GetOwner().Ta();
-			return (string)result;
+			return session.GetOwner().Ta();
 		}
 		public string GetKeyStoreCode() {
-			object result = session.GetOwner().Tc();
-			return (string)result;
+			return session.GetOwner().Tc();
 		}
 		public byte[] GetKeyStoreBytes() {
-			object result = session.GetOwner().c();
-			return result as byte[];
+			return session.GetOwner().c();
 		}
 		public void SetKeyStoreBytes(byte[] value) {
 			try
@@ -1466,8 +1388,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreTag() {
-			object result = session.GetOwner().o();
-			return result as string;
+			return session.GetOwner().o();
 		}
 		public void SetKeyStoreTag(string value) {
 			try
@@ -1480,8 +1401,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetKeyStoreIndex() {
-			int result = session.GetOwner().r();
-			return result;
+			return session.GetOwner().r();
 		}
 		public string GetKeyStoreIndexName() {
 			try {
@@ -1588,8 +1508,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreMark() {
-			object result = session.GetOwner().Wx();
-			return (string)result;
+			return session.GetOwner().Wx();
 		}
 		public void SetKeyStoreMark(string value) {
 			try
@@ -1602,24 +1521,19 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStorePrefix() {
-			object result = session.GetOwner().WT();
-			return (string)result;
+			return session.GetOwner().WT();
 		}
 		public string GetKeyStoreSuffix() {
-			object result = session.GetOwner().TE();
-			return (string)result;
+			return session.GetOwner().TE();
 		}
 		public string GetKeyStoreHost() {
-			object result = session.GetOwner().TD();
-			return (string)result;
+			return session.GetOwner().TD();
 		}
 		public string GetKeyStorePort() {
-			object result = session.GetOwner().To();
-			return result as string;
+			return session.GetOwner().To();
 		}
 		public string GetKeyStoreServer() {
-			object result = session.GetOwner().Tr();
-			return (string)result;
+			return session.GetOwner().Tr();
 		}
 		public void SetKeyStoreServer(string value) {
 			try
@@ -1632,8 +1546,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetKeyStoreCount() {
-			int result = session.GetOwner().TH();
-			return result;
+			return session.GetOwner().TH();
 		}
 		public void SetKeyStoreCount(int value) {
 			try
@@ -1646,12 +1559,10 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreTitle() {
-			object result = session.GetOwner().Tu();
-			return result as string;
+			return session.GetOwner().Tu();
 		}
 		public bool IsKeyStoreOpen() {
-			bool result = session.IsModeActive();
-			return result;
+			return session.IsModeActive();
 		}
 		public void SetKeyStoreOpen(bool value) {
 			try
@@ -1668,12 +1579,10 @@ namespace Asn1Codec
 		/// no setter in this class for that holder.
 		/// </summary>
 		public string GetKeyStoreUri() {
-			object result = session.GetCachedSslCertificate().Wc();
-			return (string)result;
+			return session.GetCachedSslCertificate().Wc();
 		}
 		public byte[] GetKeyStoreHeader() {
-			object result = session.GetCachedSslCertificate().P();
-			return result as byte[];
+			return session.GetCachedSslCertificate().P();
 		}
 		public void SetKeyStoreHeader(byte[] value) {
 			try
@@ -1706,12 +1615,10 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreFooter() {
-			object result = session.GetCachedSslCertificate().Wo();
-			return result as string;
+			return session.GetCachedSslCertificate().Wo();
 		}
 		public string GetKeyStoreBody() {
-			object result = session.GetCachedSslCertificate().WB();
-			return result as string;
+			return session.GetCachedSslCertificate().WB();
 		}
 		public void SetKeyStoreBody(string value) {
 			try
@@ -1724,32 +1631,25 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreEncoding() {
-			object result = session.GetCachedSslCertificate().Tg();
-			return result as string;
+			return session.GetCachedSslCertificate().Tg();
 		}
 		public string GetKeyStoreCharset() {
-			object result = session.GetCachedSslCertificate().WP();
-			return result as string;
+			return session.GetCachedSslCertificate().WP();
 		}
 		public string GetKeyStoreLocale() {
-			object result = session.GetCachedSslCertificate().TQ();
-			return result as string;
+			return session.GetCachedSslCertificate().TQ();
 		}
 		public bool IsKeyStoreReadOnly() {
-			bool result = session.GetCachedSslCertificate().Wz();
-			return result;
+			return session.GetCachedSslCertificate().Wz();
 		}
 		public string GetKeyStoreMode() {
-			object result = session.GetCachedSslCertificate().WF();
-			return (string)result;
+			return session.GetCachedSslCertificate().WF();
 		}
 		public string GetKeyStoreOwner() {
-			object result = session.GetCachedSslCertificate().TW();
-			return result as string;
+			return session.GetCachedSslCertificate().TW();
 		}
 		public string GetKeyStoreGroup() {
-			object result = session.GetCachedSslCertificate().TB();
-			return result as string;
+			return session.GetCachedSslCertificate().TB();
 		}
 		public void SetKeyStoreGroup(string value) {
 			try
@@ -1762,20 +1662,16 @@ namespace Asn1Codec
 			}
 		}
 		public int GetKeyStoreLimit() {
-			int result = session.GetCachedSslCertificate().Tm();
-			return result;
+			return session.GetCachedSslCertificate().Tm();
 		}
 		public string GetKeyStoreFilter() {
-			object result = session.GetCachedSslCertificate().Ta();
-			return result as string;
+			return session.GetCachedSslCertificate().Ta();
 		}
 		public string GetKeyStoreQuery() {
-			object result = session.GetCachedSslCertificate().Tc();
-			return result as string;
+			return session.GetCachedSslCertificate().Tc();
 		}
 		public byte[] GetKeyStoreRaw() {
-			object result = session.GetCachedSslCertificate().c();
-			return result as byte[];
+			return session.GetCachedSslCertificate().c();
 		}
 		public void SetKeyStoreRaw(byte[] value) {
 			try
@@ -1808,8 +1704,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreSource() {
-			object result = session.GetCachedSslCertificate().o();
-			return result as string;
+			return session.GetCachedSslCertificate().o();
 		}
 		public void SetKeyStoreSource(string value) {
 			try
@@ -1822,8 +1717,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetKeyStoreFlagCode() {
-			int result = session.GetCachedSslCertificate().r();
-			return result;
+			return session.GetCachedSslCertificate().r();
 		}
 		public string GetKeyStoreFlagName() {
 			try {
@@ -1928,8 +1822,7 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreTarget() {
-			object result = session.GetCachedSslCertificate().Wx();
-			return result as string;
+			return session.GetCachedSslCertificate().Wx();
 		}
 		public void SetKeyStoreTarget(string value) {
 			try
@@ -1942,24 +1835,19 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreAnchor() {
-			object result = session.GetCachedSslCertificate().WT();
-			return result as string;
+			return session.GetCachedSslCertificate().WT();
 		}
 		public string GetKeyStoreSpan() {
-			object result = session.GetCachedSslCertificate().TE();
-			return (string)result;
+			return session.GetCachedSslCertificate().TE();
 		}
 		public string GetKeyStoreTrail() {
-			object result = session.GetCachedSslCertificate().TD();
-			return result as string;
+			return session.GetCachedSslCertificate().TD();
 		}
 		public string GetKeyStoreTail() {
-			object result = session.GetCachedSslCertificate().To();
-			return result as string;
+			return session.GetCachedSslCertificate().To();
 		}
 		public string GetKeyStoreStop() {
-			object result = session.GetCachedSslCertificate().Tr();
-			return (string)result;
+			return session.GetCachedSslCertificate().Tr();
 		}
 		public void SetKeyStoreStop(string value) {
 			try
@@ -1972,8 +1860,7 @@ namespace Asn1Codec
 			}
 		}
 		public int GetKeyStoreStart() {
-			int result = session.GetCachedSslCertificate().TH();
-			return result;
+			return session.GetCachedSslCertificate().TH();
 		}
 		public void SetKeyStoreStart(int value) {
 			try
@@ -1986,16 +1873,14 @@ namespace Asn1Codec
 			}
 		}
 		public string GetKeyStoreEnd() {
-			object result = session.GetCachedSslCertificate().Tu();
-			return (string)result;
+			return session.GetCachedSslCertificate().Tu();
 		}
 		/// <summary>
 		/// Connection mode codes: 0 AUTOMATIC, 1 IMPLICIT, 2 EXPLICIT, 3 NONE. The constructor sets
 		/// 3.
 		/// </summary>
 		public int GetSslMode() {
-			int result = session.GetConnectionMode();
-			return result;
+			return session.GetConnectionMode();
 		}
 		public string GetSslModeName() {
 			try {
@@ -2081,12 +1966,10 @@ namespace Asn1Codec
 			}
 		}
 		public long GetLongTimeout() {
-			long result = session.GetMailboxSize();
-			return result;
+			return session.GetMailboxSize();
 		}
 		public string GetLogPath() {
-			object result = session.GetUserName();
-			return (string)result;
+			return session.GetUserName();
 		}
 		public void SetLogPath(string value) {
 			try
@@ -2103,8 +1986,7 @@ namespace Asn1Codec
 		/// </summary>
 		public string GetLogEntry(string name) {
 			try {
-				var _ret = session.QueryProperty(name);
-				return _ret;
+				return session.QueryProperty(name);
 			}
 			catch (OpmlException _e)
 			{
@@ -2117,8 +1999,7 @@ namespace Asn1Codec
 		/// </summary>
 		public string SendCommand(string command) {
 			try {
-				var _ret = session.ParseInteger(command);
-				return _ret;
+				return session.ParseInteger(command);
 			}
 			catch (OpmlException _e)
 			{

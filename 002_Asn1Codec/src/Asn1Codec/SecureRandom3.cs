@@ -35,8 +35,7 @@ namespace Asn1Codec
             // The mask keeps the low 28 bits, so the value spans 0 to 268435455 before the modulo;
             // a max not dividing 2^28 gives a slight bias.
             long value = ((long)(bytes[0] << 24) | (long)bytes[1] << 16 | (long)bytes[2] << 8 | bytes[3]) & 268435455;
-            int result = (int)(value % max);
-            return result;
+            return (int)(value % max);
         }
 
         /// <summary>

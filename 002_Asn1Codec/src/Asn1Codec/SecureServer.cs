@@ -531,8 +531,7 @@ namespace Asn1Codec
 				throw new OpmlException(InvalidConnectionCode, "Invalid connectionID.");
 			}
 
-			ProxySocket hconnection = (ProxySocket) oconnection;
-			return hconnection;
+			return (ProxySocket) oconnection;
 		}
 
 		/// <summary>

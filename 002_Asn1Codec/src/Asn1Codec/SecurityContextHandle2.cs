@@ -31,8 +31,7 @@ namespace Asn1Codec {
 		}
 
 		public SecHandle GetHandle() {
-			object handle = state.Handle;
-			return (SecHandle)handle;
+			return state.Handle;
 		}
 
 		public void Dispose() {

@@ -54,32 +54,27 @@ namespace Asn1Codec
 
 		public bool IsSeekable()
 		{
-			bool ret = this.InnerStream.CanSeek;
-			return ret;
+			return this.InnerStream.CanSeek;
 		}
 
 		public bool CanRead()
 		{
-			bool ret = true;
-			return ret;
+			return true;
 		}
 
 		public bool CanWrite()
 		{
-			bool ret = false;
-			return ret;
+			return false;
 		}
 
 		public bool CanFlush()
 		{
-			bool ret = true;
-			return ret;
+			return true;
 		}
 
 		public bool CanTimeout()
 		{
-			bool ret = true;
-			return ret;
+			return true;
 		}
 
 		public void Seek(long offsetOrCapacity, SeekDirection origin)
@@ -111,16 +106,14 @@ namespace Asn1Codec
 			int read = this.InnerStream.Read(buffer, 0, buffer.Length);
 			// Stream.Read returns 0 at the end, so the -1 check never applies to it.
 			Position += (read == -1 ? 0 : read);
-			int ret = read;
-			return ret;
+			return read;
 		}
 
 		public int ReadRange(byte[] buffer, int offset, int len)
 		{
 			int read = this.InnerStream.Read(buffer, offset, len);
 			Position += (read == -1 ? 0 : read);
-			int ret = read;
-			return ret;
+			return read;
 		}
 
 		public void Write(byte[] dest)

@@ -12,8 +12,7 @@ namespace Asn1Codec
             IDataAccess dataAccess = ConnectionContext.GetDataAccess();
             SQLQuery query = new SQLQuery(Parser, GetCommandType());
             int behavior = GetBehavior();
-            IResultSet result = dataAccess.ExecuteQuery(query, Parameters, behavior);
-            return result;
+            return dataAccess.ExecuteQuery(query, Parameters, behavior);
         }
 
         public SelectCommand()

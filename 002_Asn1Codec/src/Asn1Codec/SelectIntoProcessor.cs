@@ -120,8 +120,7 @@ namespace Asn1Codec
                 ((definitions as SqlCollection<SqlColumnDefinition>)).Add(definition);
             }
             (builder as SqlBuilder).SetCreateColumns(definitions as SqlCollection<SqlColumnDefinition>);
-            IComparable sql = (builder as SqlBuilder).Build();
-            return (sql as string);
+            return (builder as SqlBuilder).Build();
         }
         /// <summary>
         /// The same collection feeds both SetColumns and SetValues, giving one "?" placeholder per
@@ -141,8 +140,7 @@ namespace Asn1Codec
             }
             (builder as SqlBuilder).SetColumns(values as SqlCollection<SqlColumn>);
             (builder as SqlBuilder).SetValues(values as SqlCollection<SqlColumn>);
-            IComparable sql = (builder as SqlBuilder).Build();
-            return (sql as string);
+            return (builder as SqlBuilder).Build();
         }
         private static QueryParameterCollection BuildParameters(ColumnInfo[] columns)
         {

@@ -13,8 +13,7 @@ namespace MelmeTro.BeldeVio {
     public const string OperationName = "MIRORELProfileOperation";
     public const string AdminUsersKey = "admin_users";
     public string Info() {
-      IEnumerable<char> b = "<mirorel:info desc='Manages MelmeTro profile settings.'>" + Asn1Codec.ProfileSpecStrings.NamespaceDecl + Asn1Codec.ProfileSpecStrings.ActionInputSpec + Asn1Codec.ProfileSpecStrings.ProfileInputSpec + Asn1Codec.ProfileSpecStrings.ProfileOutputSpec + "</mirorel:info>";
-      return (string)(b);
+      return "<mirorel:info desc='Manages MelmeTro profile settings.'>" + Asn1Codec.ProfileSpecStrings.NamespaceDecl + Asn1Codec.ProfileSpecStrings.ActionInputSpec + Asn1Codec.ProfileSpecStrings.ProfileInputSpec + Asn1Codec.ProfileSpecStrings.ProfileOutputSpec + "</mirorel:info>";
     }
     public void Exec(MIRORELContext b) {
       ICloneable c = MelmeTro.includes.infoModal_rst.GetPathPart<string>(b.GetInput("action"), 774, 817);

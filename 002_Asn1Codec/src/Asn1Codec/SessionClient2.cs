@@ -141,8 +141,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
 
         public int CountPages()
         {
-                int count = ColumnVisitor.CountItems<System.Collections.ArrayList>(key.GetPartList(),'ď','Š');
-                return count;
+                return ColumnVisitor.CountItems<System.Collections.ArrayList>(key.GetPartList(),'ď','Š');
         }
 
         public string ReadPageTitle(int index)
@@ -163,8 +162,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public string ReadPageBody(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartList(),index,'ͮ',779)as TextAccumulator).GetValue();
-                return result as string;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartList(),index,'ͮ',779)as TextAccumulator).GetValue();
         }
 
         public void SetPageBody(int index, string value)
@@ -221,8 +219,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
 
         public int CountItems()
         {
-                int count = ColumnVisitor.CountItems<System.Collections.ArrayList>(key.GetPartsList(),'e','\n');
-                return count;
+                return ColumnVisitor.CountItems<System.Collections.ArrayList>(key.GetPartsList(),'e','\n');
         }
 
         public string ReadItemText(int index)
@@ -238,8 +235,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public string ReadItemLabel(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ʒ',466)as MimePart).GetContentText();
-                return result as string;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ʒ',466)as MimePart).GetContentText();
         }
 
         public void SetItemLabel(int index, string value)
@@ -249,8 +245,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public string ReadItemValue(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'ő',308)as MimePart).GetContentId();
-                return result as string;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'ő',308)as MimePart).GetContentId();
         }
 
         public void SetItemValue(int index, string value)
@@ -260,8 +255,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public string ReadItemChars(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ɔ',483)as MimePart).GetRoot();
-                return result as string;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ɔ',483)as MimePart).GetRoot();
         }
 
         public void SetItemChars(int index, string value)
@@ -271,8 +265,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public string ReadItemKey(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'˵',656)as MimePart).GetTypeParams();
-                return result as string;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'˵',656)as MimePart).GetTypeParams();
         }
 
         public void SetItemKey(int index, string value)
@@ -282,8 +275,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public string ReadItemOwner(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ʋ',471)as MimePart).GetSourceText();
-                return result as string;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ʋ',471)as MimePart).GetSourceText();
         }
 
         public void SetItemOwner(int index, string value)
@@ -293,8 +285,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public byte[] ReadItemBytes(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ė',371)as MimePart).GetBody();
-                return result as byte[];
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ė',371)as MimePart).GetBody();
         }
 
         public string ReadItemDecrypted(int index)
@@ -334,8 +325,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
 
         public int ReadItemFlags(int index)
         {
-                int result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ǉ',418)as MimePart).GetTransferEncodingIndex();
-                return result;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ǉ',418)as MimePart).GetTransferEncodingIndex();
         }
 
         public void SetItemFlags(int index, int value)
@@ -345,8 +335,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public string ReadItemNote(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ί',1007)as MimePart).GetFileName();
-                return result as string;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'Ί',1007)as MimePart).GetFileName();
         }
 
         public void SetItemNote(int index, string value)
@@ -356,8 +345,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public string ReadItemTag(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'ƌ',489)as MimePart).GetHeaderText();
-                return result as string;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'ƌ',489)as MimePart).GetHeaderText();
         }
 
         public void SetItemTag(int index, string value)
@@ -367,8 +355,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public string ReadItemList(int index)
         {
-                object result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'ĩ',332)as MimePart).GetName();
-                return result as string;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'ĩ',332)as MimePart).GetName();
         }
 
         public void SetItemComment(int index, string value)
@@ -391,8 +378,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public Stream ReadItemStreamAlt(int index)
         {
-                object result = (Stream)(FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'\u008F',234)as MimePart).GetOutputTarget();
-                return result as Stream;
+                return (Stream)(FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'\u008F',234)as MimePart).GetOutputTarget();
         }
 
         public void SetItemStreamAlt(int index, Stream stream)
@@ -402,8 +388,7 @@ public class SessionClient2 : IPayloadSink, IDisposable
         }
         public int ReadItemCount(int index)
         {
-                int result = (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'ɨ',525)as MimePart).GetBodyLength();
-                return result;
+                return (FileAttachment.GetListItem<System.Collections.ArrayList>(key.GetPartsList(),index,'ɨ',525)as MimePart).GetBodyLength();
         }
 
         public string ReadConverted(string name)

@@ -21,8 +21,7 @@ namespace Asn1Codec {
       }
 
       public bool AcquireMasterThread() {
-         System.Boolean boolean1 = this.enabledState.IsEnabled;
-         return boolean1;
+         return this.enabledState.IsEnabled;
       }
 
       /// <summary>
@@ -79,8 +78,7 @@ namespace Asn1Codec {
       }
 
       protected internal override bool HasFreeSlot() {
-         bool boolean1 = true;
-         return boolean1;
+         return true;
       }
 
       /// <summary>

@@ -27,13 +27,11 @@ namespace Asn1Codec
 		}
 		public int GetFirstValue()
 		{
-			int first = this.state.Offset;
-			return first;
+			return this.state.Offset;
 		}
 		public int GetSecondValue()
 		{
-			int second = this.state.Count;
-			return second;
+			return this.state.Count;
 		}
 		public byte[] GetBuffer()
 		{

@@ -65,17 +65,13 @@ namespace Asn1Codec
 				}
 			}
 
-			string value = ResolveValueAt(name, flag, index);
-
-			return (value);
+			return ResolveValueAt(name, flag, index);
 		}
 
 		//==============================================================================
 		public override string ResolveValueAt(string name, bool flag, int index)
 		{
-			object value = GetSettings(requestContext, this).w("settings:" + name, index);
-
-			return (string)(value);
+			return GetSettings(requestContext, this).w("settings:" + name, index);
 		}
 
 		//==============================================================================
@@ -218,9 +214,7 @@ namespace Asn1Codec
 		//==============================================================================
 		override public int CountAttributeValues(string name, bool flag)
 		{
-			int count = GetSettings(requestContext, this).B("settings:" + name);
-
-			return count ;
+			return GetSettings(requestContext, this).B("settings:" + name);
 		}
 
 		// ==============================================================================

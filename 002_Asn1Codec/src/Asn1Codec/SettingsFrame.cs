@@ -15,38 +15,32 @@ namespace Asn1Codec
 
 		public int GetHeaderTableSize()
 		{
-			int value = settings.position;
-			return value;
+			return settings.position;
 		}
 
 		public int GetEnablePush()
 		{
-			int value = settings.length;
-			return value;
+			return settings.length;
 		}
 
 		public int GetMaxConcurrentStreams()
 		{
-			int value = this.maxConcurrentStreams;
-			return value;
+			return this.maxConcurrentStreams;
 		}
 
 		public int GetInitialWindowSize()
 		{
-			int value = settings.offset;
-			return value;
+			return settings.offset;
 		}
 
 		public int GetMaxFrameSize()
 		{
-			int value = settings.count;
-			return value;
+			return settings.count;
 		}
 
 		public int GetMaxHeaderListSize()
 		{
-			int value = this.PendingSize;
-			return value;
+			return this.PendingSize;
 		}
 
 		public void SetHeaderTableSize(int value)
@@ -89,8 +83,7 @@ namespace Asn1Codec
 
 		public bool IsAck()
 		{
-			bool ack = (this.GetFlags() & 1) == 1;
-			return ack;
+			return (this.GetFlags() & 1) == 1;
 		}
 
 		public void SetAck()

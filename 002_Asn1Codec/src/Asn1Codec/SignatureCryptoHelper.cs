@@ -62,8 +62,7 @@ namespace Asn1Codec
 		public static long GetCurrentTicks()
 		{
 			DateTime j = DateValue.CreateDefault().GetDate();
-			long result = TimeConverter.S(CommandBase.GetTicks(ref j, ErrorCode115, 't'));
-			return result;
+			return TimeConverter.S(CommandBase.GetTicks(ref j, ErrorCode115, 't'));
 		}
 		public static void AppendLong(ByteBuffer3 j, long n, int p)
 		{
@@ -73,8 +72,7 @@ namespace Asn1Codec
 		}
 		public static int ReadInt32(byte[] j, int n, int p)
 		{
-			int result = BufferHelper.P(j, n, p);
-			return result;
+			return BufferHelper.P(j, n, p);
 		}
 		/// <summary>
 		/// Appends n random bytes, not the value n.

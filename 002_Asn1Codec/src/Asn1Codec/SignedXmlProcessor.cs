@@ -205,8 +205,7 @@ namespace Asn1Codec
 		}
 		public int GetNamespaceUri()
 		{
-			int result = base.GetCanonicalKind(this.session.Reader.CanonicalizationText.GetText());
-			return result;
+			return base.GetCanonicalKind(this.session.Reader.CanonicalizationText.GetText());
 		}
 		public string GetWriter()
 		{

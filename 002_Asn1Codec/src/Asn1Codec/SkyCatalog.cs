@@ -153,15 +153,11 @@ namespace Asn1Codec {
 		// "a.[0].b" with the "." separator; otherwise it is "a.0.b".
 		if ((string)syntax != null && ByteConverter.EqualsOrdinalIgnoreCase(syntax as string, "JSONPATH")) {
 			
-			object result		= BuildJsonPath(path, options.Separator);
-			
-			return result as string;
+			return BuildJsonPath(path, options.Separator);
 		}
 		else {
 			
-			object result		= JoinPath(path, options.Separator);
-
-			return result as string;
+			return JoinPath(path, options.Separator);
 		}
 	    }
 	

@@ -31,14 +31,12 @@ namespace Asn1Codec
 
 		public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIv)
 		{
-			ICryptoTransform decryptor = new EngineCipherTransform(new Org.BouncyCastle.Crypto.Engines.RC2Engine(), false, rgbKey, rgbIv, ModeValue, PaddingValue, FeedbackSizeValue);
-			return decryptor;
+			return new EngineCipherTransform(new Org.BouncyCastle.Crypto.Engines.RC2Engine(), false, rgbKey, rgbIv, ModeValue, PaddingValue, FeedbackSizeValue);
 		}
 
 		public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIv)
 		{
-			ICryptoTransform encryptor = new EngineCipherTransform(new Org.BouncyCastle.Crypto.Engines.RC2Engine(), true, rgbKey, rgbIv, ModeValue, PaddingValue, FeedbackSizeValue);
-			return encryptor;
+			return new EngineCipherTransform(new Org.BouncyCastle.Crypto.Engines.RC2Engine(), true, rgbKey, rgbIv, ModeValue, PaddingValue, FeedbackSizeValue);
 		}
 	}
 }

@@ -108,8 +108,7 @@ namespace Asn1Codec
 
 		public bool IsOpen()
 		{
-			bool returnValue = client.IsConnected();
-			return returnValue;
+			return client.IsConnected();
 		}
 
 		public void Open()
@@ -142,8 +141,7 @@ namespace Asn1Codec
 
 		public bool IsProxyEnabled()
 		{
-			bool returnValue = client.GetFirewallSettings().GetAutoDetect();
-			return returnValue;
+			return client.GetFirewallSettings().GetAutoDetect();
 		}
 
 		public void SetProxyEnabled(bool val)
@@ -162,8 +160,7 @@ namespace Asn1Codec
 
 		public int GetProxyType()
 		{
-			int returnValue = client.GetFirewallSettings().GetFirewallType();
-			return returnValue;
+			return client.GetFirewallSettings().GetFirewallType();
 		}
 
 		public string GetProxyTypeName()
@@ -266,8 +263,7 @@ namespace Asn1Codec
 
 		public string GetProxyHost()
 		{
-			string returnValue = client.GetFirewallSettings().GetHost();
-			return returnValue;
+			return client.GetFirewallSettings().GetHost();
 		}
 
 		public void SetProxyHost(string val)
@@ -286,8 +282,7 @@ namespace Asn1Codec
 
 		public string GetProxyUser()
 		{
-			string returnValue = client.GetFirewallSettings().GetPassword2();
-			return returnValue;
+			return client.GetFirewallSettings().GetPassword2();
 		}
 
 		public void SetProxyUser(string val)
@@ -306,8 +301,7 @@ namespace Asn1Codec
 
 		public int GetProxyPort()
 		{
-			int returnValue = client.GetFirewallSettings().GetRoot();
-			return returnValue;
+			return client.GetFirewallSettings().GetRoot();
 		}
 
 		public void SetProxyPort(int val)
@@ -327,8 +321,7 @@ namespace Asn1Codec
 
 		public string GetProxyPassword()
 		{
-			object str = client.GetFirewallSettings().GetUser();
-			return str as string;
+			return client.GetFirewallSettings().GetUser();
 		}
 
 		public void SetProxyPassword(string val)
@@ -347,14 +340,12 @@ namespace Asn1Codec
 
 		public bool IsSecure()
 		{
-			bool returnValue = client.T();
-			return returnValue;
+			return client.T();
 		}
 
 		public string GetSessionId()
 		{
-			string returnValue = client.GetLocalHost();
-			return returnValue;
+			return client.GetLocalHost();
 		}
 
 		public void SetSessionId(string val)
@@ -373,8 +364,7 @@ namespace Asn1Codec
 
 		public string GetCertName()
 		{
-			string returnValue = client.r();
-			return returnValue;
+			return client.r();
 		}
 
 		public void SetCertName(string val)
@@ -393,14 +383,12 @@ namespace Asn1Codec
 
 		public string GetCertData()
 		{
-			string returnValue = client.Bx();
-			return returnValue;
+			return client.Bx();
 		}
 
 		public int GetMessagePriority()
 		{
-			int returnValue = client.BB();
-			return returnValue;
+			return client.BB();
 		}
 
 		public string GetMessagePriorityName()
@@ -503,8 +491,7 @@ namespace Asn1Codec
 
 		public string GetPassword()
 		{
-			object str = client.L();
-			return str as string;
+			return client.L();
 		}
 
 		public void SetPassword(string val)
@@ -525,8 +512,7 @@ namespace Asn1Codec
 		public int GetProtocol()
 		{
 
-			int returnValue = client.xg();
-			return returnValue;
+			return client.xg();
 
 		}
 
@@ -647,8 +633,7 @@ namespace Asn1Codec
 		public int GetRecipientCount()
 		{
 
-			int returnValue = ColumnVisitor.CountItems<ArrayList>(client.Bu(), 'X', '7');
-			return returnValue;
+			return ColumnVisitor.CountItems<ArrayList>(client.Bu(), 'X', '7');
 
 		}
 
@@ -674,8 +659,7 @@ namespace Asn1Codec
 
 		public int GetRecipientId(int messageTagIndex)
 		{
-			int returnValue = ((SmsRecipient)FileAttachment.GetListItem<ArrayList>(client.Bu(), messageTagIndex, '\u00AC', 201)).h();
-			return returnValue;
+			return ((SmsRecipient)FileAttachment.GetListItem<ArrayList>(client.Bu(), messageTagIndex, '\u00AC', 201)).h();
 		}
 
 		public void SetRecipientId(int messageTagIndex, int val)
@@ -694,8 +678,7 @@ namespace Asn1Codec
 
 		public string GetMessageText()
 		{
-			string returnValue = client.BT();
-			return returnValue;
+			return client.BT();
 		}
 
 		public void SetMessageText(string val)
@@ -714,8 +697,7 @@ namespace Asn1Codec
 
 		public string GetMessageBody()
 		{
-			string returnValue = client.BN();
-			return returnValue;
+			return client.BN();
 		}
 
 		public void SetMessageBody(string val)
@@ -734,8 +716,7 @@ namespace Asn1Codec
 
 		public int GetMessageEncoding()
 		{
-			int returnValue = client.BL();
-			return returnValue;
+			return client.BL();
 		}
 
 		public string GetServiceName()
@@ -872,8 +853,7 @@ namespace Asn1Codec
 		public int GetServiceRetries()
 		{
 
-			int returnValue = client.v();
-			return returnValue;
+			return client.v();
 
 		}
 
@@ -895,8 +875,7 @@ namespace Asn1Codec
 		public string GetServiceHost()
 		{
 
-			string returnValue = client.u();
-			return returnValue;
+			return client.u();
 
 		}
 
@@ -916,8 +895,7 @@ namespace Asn1Codec
 
 		public int GetVersion()
 		{
-			int returnValue = client.O();
-			return returnValue;
+			return client.O();
 		}
 
 		public string GetVersionName()
@@ -1222,14 +1200,12 @@ namespace Asn1Codec
 
 		public string GetKeyCertEffectiveDate()
 		{
-			string returnValue = client.GetClientCertificate().Wc();
-			return returnValue;
+			return client.GetClientCertificate().Wc();
 		}
 
 		public byte[] GetKeyCertEncoded()
 		{
-			object retVal = client.GetClientCertificate().P();
-			return (byte[])retVal;
+			return client.GetClientCertificate().P();
 		}
 
 		public void SetKeyCertEncoded(byte[] val)
@@ -1283,8 +1259,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertExtendedKeyUsage()
 		{
-			string returnValue = client.GetClientCertificate().WB();
-			return returnValue;
+			return client.GetClientCertificate().WB();
 		}
 
 		public void SetKeyCertExtendedKeyUsage(string val)
@@ -1303,44 +1278,37 @@ namespace Asn1Codec
 
 		public string GetKeyCertFingerprint()
 		{
-			string returnValue = client.GetClientCertificate().Tg();
-			return returnValue;
+			return client.GetClientCertificate().Tg();
 		}
 
 		public string GetKeyCertIssuer()
 		{
-			string returnValue = client.GetClientCertificate().WP();
-			return returnValue;
+			return client.GetClientCertificate().WP();
 		}
 
 		public string GetKeyCertPrivateKey()
 		{
-			string returnValue = client.GetClientCertificate().TQ();
-			return returnValue;
+			return client.GetClientCertificate().TQ();
 		}
 
 		public bool IsKeyCertPrivateKeyAvailable()
 		{
-			bool returnValue = client.GetClientCertificate().Wz();
-			return returnValue;
+			return client.GetClientCertificate().Wz();
 		}
 
 		public string GetKeyCertPrivateKeyContainer()
 		{
-			string returnValue = client.GetClientCertificate().WF();
-			return returnValue;
+			return client.GetClientCertificate().WF();
 		}
 
 		public string GetKeyCertPublicKey()
 		{
-			string returnValue = client.GetClientCertificate().TW();
-			return returnValue;
+			return client.GetClientCertificate().TW();
 		}
 
 		public string GetKeyCertPublicKeyAlgorithm()
 		{
-			object retVal = client.GetClientCertificate().TB();
-			return retVal as string;
+			return client.GetClientCertificate().TB();
 		}
 
 		public void SetKeyCertPublicKeyAlgorithm(string val)
@@ -1359,26 +1327,22 @@ namespace Asn1Codec
 
 		public int GetKeyCertPublicKeyLength()
 		{
-			int returnValue = client.GetClientCertificate().Tm();
-			return returnValue;
+			return client.GetClientCertificate().Tm();
 		}
 
 		public string GetKeyCertSerialNumber()
 		{
-			object retVal = client.GetClientCertificate().Ta();
-			return retVal as string;
+			return client.GetClientCertificate().Ta();
 		}
 
 		public string GetKeyCertSignatureAlgorithm()
 		{
-			string returnValue = client.GetClientCertificate().Tc();
-			return returnValue;
+			return client.GetClientCertificate().Tc();
 		}
 
 		public byte[] GetKeyCertStore()
 		{
-			object retVal = client.GetClientCertificate().c();
-			return (byte[])retVal;
+			return client.GetClientCertificate().c();
 		}
 
 		public void SetKeyCertStore(byte[] val)
@@ -1425,8 +1389,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertStorePassword()
 		{
-			string returnValue = client.GetClientCertificate().o();
-			return returnValue;
+			return client.GetClientCertificate().o();
 		}
 
 		public void SetKeyCertStorePassword(string val)
@@ -1445,8 +1408,7 @@ namespace Asn1Codec
 
 		public int GetKeyCertStoreType()
 		{
-			int returnValue = client.GetClientCertificate().r();
-			return returnValue;
+			return client.GetClientCertificate().r();
 		}
 
 		public string GetKeyCertStoreTypeName()
@@ -1663,8 +1625,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertSubject()
 		{
-			string returnValue = client.GetClientCertificate().Wx();
-			return returnValue;
+			return client.GetClientCertificate().Wx();
 		}
 
 		public void SetKeyCertSubject(string val)
@@ -1683,32 +1644,27 @@ namespace Asn1Codec
 
 		public string GetKeyCertSubjectAltNames()
 		{
-			string returnValue = client.GetClientCertificate().WT();
-			return returnValue;
+			return client.GetClientCertificate().WT();
 		}
 
 		public string GetKeyCertThumbprintMd5()
 		{
-			string returnValue = client.GetClientCertificate().TE();
-			return returnValue;
+			return client.GetClientCertificate().TE();
 		}
 
 		public string GetKeyCertThumbprintSha1()
 		{
-			object retVal = client.GetClientCertificate().TD();
-			return retVal as string;
+			return client.GetClientCertificate().TD();
 		}
 
 		public string GetKeyCertThumbprintSha256()
 		{
-			string returnValue = client.GetClientCertificate().To();
-			return returnValue;
+			return client.GetClientCertificate().To();
 		}
 
 		public string GetKeyCertUsage()
 		{
-			string returnValue = client.GetClientCertificate().Tr();
-			return returnValue;
+			return client.GetClientCertificate().Tr();
 		}
 
 		public void SetKeyCertUsage(string val)
@@ -1727,8 +1683,7 @@ namespace Asn1Codec
 
 		public int GetKeyCertUsageFlags()
 		{
-			int returnValue = client.GetClientCertificate().TH();
-			return returnValue;
+			return client.GetClientCertificate().TH();
 		}
 
 		public void SetKeyCertUsageFlags(int val)
@@ -1747,8 +1702,7 @@ namespace Asn1Codec
 
 		public string GetKeyCertVersion()
 		{
-			string returnValue = client.GetClientCertificate().Tu();
-			return returnValue;
+			return client.GetClientCertificate().Tu();
 		}
 
 		public void ClearAcceptedCert()
@@ -1963,14 +1917,12 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertEffectiveDate()
 		{
-			string returnValue = client.GetOwner().Wc();
-			return returnValue;
+			return client.GetOwner().Wc();
 		}
 
 		public byte[] GetAcceptedCertEncoded()
 		{
-			object retVal = client.GetOwner().P();
-			return (byte[])retVal;
+			return client.GetOwner().P();
 		}
 
 		public void SetAcceptedCertEncoded(byte[] val)
@@ -2024,8 +1976,7 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertExtendedKeyUsage()
 		{
-			string returnValue = client.GetOwner().WB();
-			return returnValue;
+			return client.GetOwner().WB();
 		}
 
 		public void SetAcceptedCertExtendedKeyUsage(string val)
@@ -2044,44 +1995,37 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertFingerprint()
 		{
-			string returnValue = client.GetOwner().Tg();
-			return returnValue;
+			return client.GetOwner().Tg();
 		}
 
 		public string GetAcceptedCertIssuer()
 		{
-			string returnValue = client.GetOwner().WP();
-			return returnValue;
+			return client.GetOwner().WP();
 		}
 
 		public string GetAcceptedCertPrivateKey()
 		{
-			string returnValue = client.GetOwner().TQ();
-			return returnValue;
+			return client.GetOwner().TQ();
 		}
 
 		public bool IsAcceptedCertPrivateKeyAvailable()
 		{
-			bool returnValue = client.GetOwner().Wz();
-			return returnValue;
+			return client.GetOwner().Wz();
 		}
 
 		public string GetAcceptedCertPrivateKeyContainer()
 		{
-			string returnValue = client.GetOwner().WF();
-			return returnValue;
+			return client.GetOwner().WF();
 		}
 
 		public string GetAcceptedCertPublicKey()
 		{
-			string returnValue = client.GetOwner().TW();
-			return returnValue;
+			return client.GetOwner().TW();
 		}
 
 		public string GetAcceptedCertPublicKeyAlgorithm()
 		{
-			string returnValue = client.GetOwner().TB();
-			return returnValue;
+			return client.GetOwner().TB();
 		}
 
 		public void SetAcceptedCertPublicKeyAlgorithm(string val)
@@ -2100,26 +2044,22 @@ namespace Asn1Codec
 
 		public int GetAcceptedCertPublicKeyLength()
 		{
-			int returnValue = client.GetOwner().Tm();
-			return returnValue;
+			return client.GetOwner().Tm();
 		}
 
 		public string GetAcceptedCertSerialNumber()
 		{
-			string returnValue = client.GetOwner().Ta();
-			return returnValue;
+			return client.GetOwner().Ta();
 		}
 
 		public string GetAcceptedCertSignatureAlgorithm()
 		{
-			object retVal = client.GetOwner().Tc();
-			return retVal as string;
+			return client.GetOwner().Tc();
 		}
 
 		public byte[] GetAcceptedCertStore()
 		{
-			object retVal = client.GetOwner().c();
-			return retVal as byte[];
+			return client.GetOwner().c();
 		}
 
 		public void SetAcceptedCertStore(byte[] val)
@@ -2166,8 +2106,7 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertStorePassword()
 		{
-			string returnValue = client.GetOwner().o();
-			return returnValue;
+			return client.GetOwner().o();
 		}
 
 		public void SetAcceptedCertStorePassword(string val)
@@ -2186,8 +2125,7 @@ namespace Asn1Codec
 
 		public int GetAcceptedCertStoreType()
 		{
-			int returnValue = client.GetOwner().r();
-			return returnValue;
+			return client.GetOwner().r();
 		}
 
 		public string GetAcceptedCertStoreTypeName()
@@ -2403,8 +2341,7 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertSubject()
 		{
-			string returnValue = client.GetOwner().Wx();
-			return returnValue;
+			return client.GetOwner().Wx();
 		}
 
 		public void SetAcceptedCertSubject(string val)
@@ -2423,32 +2360,27 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertSubjectAltNames()
 		{
-			string returnValue = client.GetOwner().WT();
-			return returnValue;
+			return client.GetOwner().WT();
 		}
 
 		public string GetAcceptedCertThumbprintMd5()
 		{
-			string returnValue = client.GetOwner().TE();
-			return returnValue;
+			return client.GetOwner().TE();
 		}
 
 		public string GetAcceptedCertThumbprintSha1()
 		{
-			object retVal = client.GetOwner().TD();
-			return retVal as string;
+			return client.GetOwner().TD();
 		}
 
 		public string GetAcceptedCertThumbprintSha256()
 		{
-			string returnValue = client.GetOwner().To();
-			return returnValue;
+			return client.GetOwner().To();
 		}
 
 		public string GetAcceptedCertUsage()
 		{
-			string returnValue = client.GetOwner().Tr();
-			return returnValue;
+			return client.GetOwner().Tr();
 		}
 
 		public void SetAcceptedCertUsage(string val)
@@ -2467,8 +2399,7 @@ namespace Asn1Codec
 
 		public int GetAcceptedCertUsageFlags()
 		{
-			int returnValue = client.GetOwner().TH();
-			return returnValue;
+			return client.GetOwner().TH();
 		}
 
 		public void SetAcceptedCertUsageFlags(int val)
@@ -2487,15 +2418,13 @@ namespace Asn1Codec
 
 		public string GetAcceptedCertVersion()
 		{
-			string returnValue = client.GetOwner().Tu();
-			return returnValue;
+			return client.GetOwner().Tu();
 		}
 
 		public bool IsSslEnabled()
 		{
 
-			bool returnValue = client.IsModeActive();
-			return returnValue;
+			return client.IsModeActive();
 
 		}
 
@@ -2515,14 +2444,12 @@ namespace Asn1Codec
 
 		public string GetServerCertEffectiveDate()
 		{
-			string returnValue = client.GetCachedSslCertificate().Wc();
-			return returnValue;
+			return client.GetCachedSslCertificate().Wc();
 		}
 
 		public byte[] GetServerCertEncoded()
 		{
-			object retVal = client.GetCachedSslCertificate().P();
-			return retVal as byte[];
+			return client.GetCachedSslCertificate().P();
 		}
 
 		public void SetServerCertEncoded(byte[] val)
@@ -2576,8 +2503,7 @@ namespace Asn1Codec
 
 		public string GetServerCertExtendedKeyUsage()
 		{
-			string returnValue = client.GetCachedSslCertificate().WB();
-			return returnValue;
+			return client.GetCachedSslCertificate().WB();
 		}
 
 		public void SetServerCertExtendedKeyUsage(string val)
@@ -2596,44 +2522,37 @@ namespace Asn1Codec
 
 		public string GetServerCertFingerprint()
 		{
-			string returnValue = client.GetCachedSslCertificate().Tg();
-			return returnValue;
+			return client.GetCachedSslCertificate().Tg();
 		}
 
 		public string GetServerCertIssuer()
 		{
-			string returnValue = client.GetCachedSslCertificate().WP();
-			return returnValue;
+			return client.GetCachedSslCertificate().WP();
 		}
 
 		public string GetServerCertPrivateKey()
 		{
-			string returnValue = client.GetCachedSslCertificate().TQ();
-			return returnValue;
+			return client.GetCachedSslCertificate().TQ();
 		}
 
 		public bool IsServerCertPrivateKeyAvailable()
 		{
-			bool returnValue = client.GetCachedSslCertificate().Wz();
-			return returnValue;
+			return client.GetCachedSslCertificate().Wz();
 		}
 
 		public string GetServerCertPrivateKeyContainer()
 		{
-			string returnValue = client.GetCachedSslCertificate().WF();
-			return returnValue;
+			return client.GetCachedSslCertificate().WF();
 		}
 
 		public string GetServerCertPublicKey()
 		{
-			string returnValue = client.GetCachedSslCertificate().TW();
-			return returnValue;
+			return client.GetCachedSslCertificate().TW();
 		}
 
 		public string GetServerCertPublicKeyAlgorithm()
 		{
-			string returnValue = client.GetCachedSslCertificate().TB();
-			return returnValue;
+			return client.GetCachedSslCertificate().TB();
 		}
 
 		public void SetServerCertPublicKeyAlgorithm(string val)
@@ -2652,26 +2571,22 @@ namespace Asn1Codec
 
 		public int GetServerCertPublicKeyLength()
 		{
-			int returnValue = client.GetCachedSslCertificate().Tm();
-			return returnValue;
+			return client.GetCachedSslCertificate().Tm();
 		}
 
 		public string GetServerCertSerialNumber()
 		{
-			object retVal = client.GetCachedSslCertificate().Ta();
-			return retVal as string;
+			return client.GetCachedSslCertificate().Ta();
 		}
 
 		public string GetServerCertSignatureAlgorithm()
 		{
-			string returnValue = client.GetCachedSslCertificate().Tc();
-			return returnValue;
+			return client.GetCachedSslCertificate().Tc();
 		}
 
 		public byte[] GetServerCertStore()
 		{
-			object retVal = client.GetCachedSslCertificate().c();
-			return (byte[])retVal;
+			return client.GetCachedSslCertificate().c();
 		}
 
 		public void SetServerCertStore(byte[] val)
@@ -2718,8 +2633,7 @@ namespace Asn1Codec
 
 		public string GetServerCertStorePassword()
 		{
-			string returnValue = client.GetCachedSslCertificate().o();
-			return returnValue;
+			return client.GetCachedSslCertificate().o();
 		}
 
 		public void SetServerCertStorePassword(string val)
@@ -2738,8 +2652,7 @@ namespace Asn1Codec
 
 		public int GetServerCertStoreType()
 		{
-			int returnValue = client.GetCachedSslCertificate().r();
-			return returnValue;
+			return client.GetCachedSslCertificate().r();
 		}
 
 		public string GetServerCertStoreTypeName()
@@ -2955,8 +2868,7 @@ namespace Asn1Codec
 
 		public string GetServerCertSubject()
 		{
-			string returnValue = client.GetCachedSslCertificate().Wx();
-			return returnValue;
+			return client.GetCachedSslCertificate().Wx();
 		}
 
 		public void SetServerCertSubject(string val)
@@ -2975,32 +2887,27 @@ namespace Asn1Codec
 
 		public string GetServerCertSubjectAltNames()
 		{
-			string returnValue = client.GetCachedSslCertificate().WT();
-			return returnValue;
+			return client.GetCachedSslCertificate().WT();
 		}
 
 		public string GetServerCertThumbprintMd5()
 		{
-			string returnValue = client.GetCachedSslCertificate().TE();
-			return returnValue;
+			return client.GetCachedSslCertificate().TE();
 		}
 
 		public string GetServerCertThumbprintSha1()
 		{
-			object retVal = client.GetCachedSslCertificate().TD();
-			return retVal as string;
+			return client.GetCachedSslCertificate().TD();
 		}
 
 		public string GetServerCertThumbprintSha256()
 		{
-			string returnValue = client.GetCachedSslCertificate().To();
-			return returnValue;
+			return client.GetCachedSslCertificate().To();
 		}
 
 		public string GetServerCertUsage()
 		{
-			string returnValue = client.GetCachedSslCertificate().Tr();
-			return returnValue;
+			return client.GetCachedSslCertificate().Tr();
 		}
 
 		public void SetServerCertUsage(string val)
@@ -3019,8 +2926,7 @@ namespace Asn1Codec
 
 		public int GetServerCertUsageFlags()
 		{
-			int returnValue = client.GetCachedSslCertificate().TH();
-			return returnValue;
+			return client.GetCachedSslCertificate().TH();
 		}
 
 		public void SetServerCertUsageFlags(int val)
@@ -3039,15 +2945,13 @@ namespace Asn1Codec
 
 		public string GetServerCertVersion()
 		{
-			string returnValue = client.GetCachedSslCertificate().Tu();
-			return returnValue;
+			return client.GetCachedSslCertificate().Tu();
 		}
 
 		public int GetSslStartMode()
 		{
 
-			int returnValue = client.GetConnectionMode();
-			return returnValue;
+			return client.GetConnectionMode();
 
 		}
 
@@ -3153,8 +3057,7 @@ namespace Asn1Codec
 		public string GetSystemType()
 		{
 
-			object retVal = client.Bd();
-			return retVal as string;
+			return client.Bd();
 
 		}
 
@@ -3175,8 +3078,7 @@ namespace Asn1Codec
 		public int GetTimeout()
 		{
 
-			int returnValue = ((ScriptSession)client).IsRunningOnMono();
-			return returnValue;
+			return ((ScriptSession)client).IsRunningOnMono();
 
 		}
 
@@ -3197,8 +3099,7 @@ namespace Asn1Codec
 		public string GetUserId()
 		{
 
-			object retVal = client.B();
-			return retVal as string;
+			return client.B();
 
 		}
 

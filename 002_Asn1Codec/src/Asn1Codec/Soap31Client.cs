@@ -232,8 +232,7 @@ namespace Asn1Codec
 
         protected internal override AsnValue CreateNextNode()
         {
-            object node = new AsnValue();
-            return node as AsnValue;
+            return new AsnValue();
         }
 
         internal sealed class AttributeHolder

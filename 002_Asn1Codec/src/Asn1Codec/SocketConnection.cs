@@ -421,8 +421,7 @@ namespace Asn1Codec {
 		/// </summary>
 		protected int FindCandidate(int position, int step, int required) {
 			int candidate = this.WrapIndex(position, step);
-			int result = this.WrapIndex(writeOffset, -candidate) >= required ? candidate : -1;
-			return result;
+			return this.WrapIndex(writeOffset, -candidate) >= required ? candidate : -1;
 		}
 		/// <summary>
 		/// Moves an index around the ring by delta and handles a single wrap either way. |delta|
@@ -497,8 +496,7 @@ namespace Asn1Codec {
 		}
 
 		protected bool HasPendingData() {
-			bool pending = lineStart != writeOffset;
-			return pending;
+			return lineStart != writeOffset;
 		}
 
 		protected bool IsWaitingForData() {
@@ -775,8 +773,7 @@ namespace Asn1Codec {
 		}
 
 		public IProtocolHandler GetHandler() {
-			object current = handler;
-			return current as IProtocolHandler;
+			return handler;
 		}
 
 		public void SetHalfOpen(bool value) {

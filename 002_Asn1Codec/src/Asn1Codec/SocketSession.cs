@@ -170,8 +170,7 @@ namespace Asn1Codec
 
         public int GetTimeout2()
         {
-            int ac = this.expectedLength;
-            return ac;
+            return this.expectedLength;
         }
 
         public void SetExpectedLength(int ac)
@@ -181,8 +180,7 @@ namespace Asn1Codec
 
         public int GetPendingLength()
         {
-            int ac = this.pendingLength;
-            return ac;
+            return this.pendingLength;
         }
 
         public void SetPendingLength(int ac)
@@ -206,8 +204,7 @@ namespace Asn1Codec
 
         internal bool GetSessionObject()
         {
-            bool ac = this.useStderr;
-            return ac;
+            return this.useStderr;
         }
 
         internal void SetPort(int ac)
@@ -217,24 +214,20 @@ namespace Asn1Codec
 
         internal int UpdateDeadline()
         {
-            int ac = this.stderrPort;
-            return ac;
+            return this.stderrPort;
         }
 
         public byte[] GetConnectTimeout()
         {
-            System.Array ac = this.stdoutBuffer.ToArray();
-            return (byte[]) ac;
+            return this.stdoutBuffer.ToArray();
         }
         public byte[] GetRecordFile()
         {
-            System.Array ac = this.state.Tracker.ToArray();
-            return (byte[]) ac;
+            return this.state.Tracker.ToArray();
         }
         public bool IsSecurityBypassed()
         {
-            bool ac = !this.IsConnected();
-            return ac;
+            return !this.IsConnected();
         }
 
         /// <summary>
@@ -356,8 +349,7 @@ namespace Asn1Codec
 
         internal string GetSyncRoot()
         {
-            System.Collections.IEnumerable ac = this.remoteFileName;
-            return ac as string;
+            return this.remoteFileName;
         }
 
         internal void SetTls12SupportedGroups(string ac)
@@ -480,8 +472,7 @@ namespace Asn1Codec
 
         internal string GetSourceName()
         {
-            System.Collections.IEnumerable ac = this.sourceName;
-            return (string)ac;
+            return this.sourceName;
         }
 
         internal void SetThreadUICulture(string ac)
@@ -491,8 +482,7 @@ namespace Asn1Codec
 
         internal string ReceiveLoop()
         {
-            System.Collections.IEnumerable ac = this.statusText;
-            return (string)ac;
+            return this.statusText;
         }
 
         internal void SetStatusText(string ac)
@@ -512,14 +502,12 @@ namespace Asn1Codec
 
         internal string AreEventsSynchronized()
         {
-            System.IComparable<string> ac = this.lastError;
-            return ac as string;
+            return this.lastError;
         }
 
         internal byte[] GetAlpnExtension()
         {
-            System.Array ac = this.payload;
-            return ac as byte[];
+            return this.payload;
         }
         internal void SetPayload(byte[] ac)
         {

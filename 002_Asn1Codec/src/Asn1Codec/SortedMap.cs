@@ -24,14 +24,12 @@ namespace Asn1Codec
 
 		public TValue Get3(TKey key)
 		{
-			TValue result = base[key];
-			return result;
+			return base[key];
 		}
 
 		public int Size2()
 		{
-			int count = base.Keys.Count;
-			return count;
+			return base.Keys.Count;
 		}
 	}
 }

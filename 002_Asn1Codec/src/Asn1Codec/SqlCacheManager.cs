@@ -604,8 +604,7 @@ namespace Asn1Codec
 
     public TableInfo[] GetTables(SchemaInfo schema, String like, CacheObjectKind version)
     {
-      var result = LoadTables(cacheKey, schema, like, version, schemaDuration);
-      return result;
+      return LoadTables(cacheKey, schema, like, version, schemaDuration);
     }
 
     public SpInfo[] GetProcedures(SchemaInfo schema, String like)
@@ -1814,8 +1813,7 @@ namespace Asn1Codec
     /// <returns></returns>
     public String GetCacheSchema()
     {
-      String schema = state.Source.GetConnectionProperty("cacheschema");
-      return schema;
+      return state.Source.GetConnectionProperty("cacheschema");
     }
   }
 }

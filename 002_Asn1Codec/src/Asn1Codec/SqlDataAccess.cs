@@ -23,8 +23,7 @@ namespace Asn1Codec
 
 		public DbOption GetDbOption()
 		{
-			object option = connectionSlot.State.GetDbOption();
-			return option as DbOption;
+			return connectionSlot.State.GetDbOption();
 		}
 
 		public void SetParent(IDataNode parent)

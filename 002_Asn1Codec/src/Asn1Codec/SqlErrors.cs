@@ -70,8 +70,7 @@ namespace Asn1Codec
 		/// </summary>
 		internal static Exception CreateException(int code)
 		{
-			Exception exception = new Exception(global::Asn1Codec.SqlErrors.GetMessage(code));
-			return exception;
+			return new Exception(global::Asn1Codec.SqlErrors.GetMessage(code));
 		}
 
 		internal static Exception CreateExceptionWithDetail(int code, string detail)

@@ -40,26 +40,22 @@ namespace Asn1Codec
 
 		public int GetReturnDataType()
 		{
-			int value = info.Offset;
-			return value;
+			return info.Offset;
 		}
 
 		public int GetMaxArgs()
 		{
-			int value = info.Count;
-			return value;
+			return info.Count;
 		}
 
 		public int GetMinArgs()
 		{
-			int value = minArgs;
-			return value;
+			return minArgs;
 		}
 
 		public virtual bool IsEvaluatedOnServer()
 		{
-			bool value = false;
-			return value;
+			return false;
 		}
 	}
 }

@@ -148,8 +148,7 @@ namespace Asn1Codec {
             return d;
         }
         public static int DefaultTypeCode() {
-            var c = 16;
-            return c;
+            return 16;
         }
         public static bool IsStringTypeCode(int c) {
             switch (c) {

@@ -150,24 +150,20 @@ namespace Asn1Codec {
         /// </summary>
         public static EvdeFen.Sql.TableInfo CreateTableInfo(string c, string d, string e, CacheObjectKind f, string p, string s, bool z) {
             var ac = f == CacheObjectKind.Table ? "TABLE" : f == CacheObjectKind.View ? "VIEW" : "STORED_PROCEDURE";
-            object ad = new EvdeFen.Sql.TableInfo(c, d, e, ac, p, s, z, null);
-            return (EvdeFen.Sql.TableInfo)ad;
+            return new EvdeFen.Sql.TableInfo(c, d, e, ac, p, s, z, null);
         }
         /// <summary>
         /// Uses DefaultStringLengthText as the size text and empty or false defaults for everything
         /// else.
         /// </summary>
         public static EvdeFen.Sql.ColumnInfo CreateColumnInfo(string c, string d, string e, string f, int p, string s, bool z, bool ac) {
-            object ad = BuildColumnInfo(c, d, e, f, DefaultStringLengthText, p, s, z, ac, null, "", "", "", false, null, false, false, null, null);
-            return (EvdeFen.Sql.ColumnInfo)ad;
+            return BuildColumnInfo(c, d, e, f, DefaultStringLengthText, p, s, z, ac, null, "", "", "", false, null, false, false, null, null);
         }
         public static EvdeFen.Sql.ColumnInfo CreateColumnInfoWithExtra(string c, string d, string e, string f, int p, string s, bool z, bool ac, string ad) {
-            object af = BuildColumnInfo(c, d, e, f, DefaultStringLengthText, p, s, z, ac, null, ad, "", "", false, null, false, false, null, null);
-            return (EvdeFen.Sql.ColumnInfo)af;
+            return BuildColumnInfo(c, d, e, f, DefaultStringLengthText, p, s, z, ac, null, ad, "", "", false, null, false, false, null, null);
         }
         public static EvdeFen.Sql.ColumnInfo CreateColumnInfoFull(string c, string d, string e, string f, string p, int s, string z, bool ac, bool ad, string af, string aj, string an, string ap, bool @as, string at, bool av) {
-            object aw = BuildColumnInfo(c, d, e, f, p, s, z, ac, ad, af, aj, an, ap, @as, at, av, false, null, null);
-            return (EvdeFen.Sql.ColumnInfo)aw;
+            return BuildColumnInfo(c, d, e, f, p, s, z, ac, ad, af, aj, an, ap, @as, at, av, false, null, null);
         }
         /// <summary>
         /// Builds a column descriptor. The type name drives the type code, the binary format and
@@ -206,8 +202,7 @@ namespace Asn1Codec {
             // An explicit text is parsed with false as fallback; without one, the flag is set only
             // when both key flags given are true.
             var cd = at != null ? StringUtil.ToBoolean(at, false) : ac && ad;
-            object ce = new EvdeFen.Sql.ColumnInfo(s, StringUtil.Format("[{0}][{1}]", new string[] { e, f }), c, d, e, e, f, f, bf, bp, bw, bz, ca, SchemaInfo2.GetSqlTypeName(bf, z), @as, cd, av, cc, ad, ac, aw, aj, ax, az);
-            return (EvdeFen.Sql.ColumnInfo)ce;
+            return new EvdeFen.Sql.ColumnInfo(s, StringUtil.Format("[{0}][{1}]", new string[] { e, f }), c, d, e, e, f, f, bf, bp, bw, bz, ca, SchemaInfo2.GetSqlTypeName(bf, z), @as, cd, av, cc, ad, ac, aw, aj, ax, az);
         }
         /// <summary>
         /// Each part falls back to its alternative when it is null or empty. Example: ("a", "",
@@ -225,8 +220,7 @@ namespace Asn1Codec {
             (s as MelmeTro.MIRORELItem).SetAttr("SchemaName", d);
             ((MelmeTro.MIRORELItem)s).SetAttr("ProcedureName", e);
             ((MelmeTro.MIRORELItem)s).SetAttr("Description", p);
-            object z = new EvdeFen.Sql.SpInfo(c, d, e, f, p, null);
-            return (EvdeFen.Sql.SpInfo)z;
+            return new EvdeFen.Sql.SpInfo(c, d, e, f, p, null);
         }
         /// <summary>
         /// Direction text is matched without regard to case: IN or INPUT gives 1, INOUT gives 2,
@@ -431,8 +425,7 @@ namespace Asn1Codec {
             return d.a((string)(object)e);
         }
         public static bool IsSystemTable(string c) {
-            var d = StringUtil.EqualsIgnoreCase(SqlMetadataHelper.CatalogsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.SchemasTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TablesTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ViewsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TablesViewsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TableColumnsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ViewColumnsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ProceduresTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ProcedureParametersTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.KeyColumnsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ConnectionPropsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ConnectionPropertiesTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.SqlInfoTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.QueryStatsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.OptionsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.IdentityTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.IndexesTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.CallTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.StoredProcsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ProcParamsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.DataTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TransactionTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ConnectProcName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.DisconnectProcName, c);
-            return d;
+            return StringUtil.EqualsIgnoreCase(SqlMetadataHelper.CatalogsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.SchemasTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TablesTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ViewsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TablesViewsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TableColumnsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ViewColumnsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ProceduresTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ProcedureParametersTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.KeyColumnsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ConnectionPropsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ConnectionPropertiesTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.SqlInfoTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.QueryStatsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.OptionsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.IdentityTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.IndexesTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.CallTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.StoredProcsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ProcParamsTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.DataTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.TransactionTableName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.ConnectProcName, c) || StringUtil.EqualsIgnoreCase(SqlMetadataHelper.DisconnectProcName, c);
         }
         /// <summary>
         /// Each element is cloned into a new array of equal length; a null array or element makes

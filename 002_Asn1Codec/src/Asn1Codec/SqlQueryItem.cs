@@ -74,8 +74,7 @@ namespace Asn1Codec {
         /// returned.
         /// </summary>
         public string SetProperty(string objItem, string strPrefix) {
-            object strReturn = "";
-            return ((string)(strReturn));
+            return "";
         }
         
         /// <summary>

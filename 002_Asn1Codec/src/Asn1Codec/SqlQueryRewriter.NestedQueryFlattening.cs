@@ -314,8 +314,7 @@ namespace Asn1Codec {
                     }
                 }
             }
-            bool result = innerIsSelect && joinsCompatible == true && aggregationCompatible == true && singleTable == true && !limitConflict && !innerDistinct;
-            return result;
+            return innerIsSelect && joinsCompatible == true && aggregationCompatible == true && singleTable == true && !limitConflict && !innerDistinct;
         }
         /// <summary>
         /// For an aggregate query, returns a new select with no dialect that holds only the

@@ -167,9 +167,7 @@ namespace Asn1Codec {
 		/// its own.
 		/// </summary>
 		private static bool IsSimpleTable(SqlTable table) {
-			bool isNormalizedTable = !table.IsNestedQueryTable() && !table.IsNestedJoinTable() && !table.HasJoin();
-
-			return isNormalizedTable;
+			return !table.IsNestedQueryTable() && !table.IsNestedJoinTable() && !table.HasJoin();
 		}
 
 		/// <summary>

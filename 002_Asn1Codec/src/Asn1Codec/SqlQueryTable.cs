@@ -11,9 +11,7 @@ namespace Asn1Codec
         {
             var query = new SQLQuery(Parser, CommandType);
 
-            var results = ConnectionContext.GetDataAccess().ExecuteQuery(query, Parameters, Behavior);
-
-            return results;
+            return ConnectionContext.GetDataAccess().ExecuteQuery(query, Parameters, Behavior);
         }
     }
 }

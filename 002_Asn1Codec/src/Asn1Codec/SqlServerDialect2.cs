@@ -66,10 +66,9 @@ namespace Asn1Codec {
       return value;
     }
     public override string BuildQualifiedName(string tableName, string newName) {
-      object result = ValueHelper2.ConvertToString<object>(new TextBuilder().Append("sp_rename ")
+      return ValueHelper2.ConvertToString<object>(new TextBuilder().Append("sp_rename ")
       .Append(tableName).Append(",")
       .Append(newName), 'Ǩ', 459);
-      return (string)result;
     }
 
     public override string BuildStatement(SqlParser parser) {

@@ -43,8 +43,7 @@ namespace Asn1Codec
             MIRORELItem item = ctx.CreateItem();
             SetItemAttr(item, providerClass, connection, transactionid, parameters, parameterized);
             item.SetAttr("query", query);
-            MIRORELItem[] items = ExecOp(ctx, CONST_CALL, item, ctx.CreateItem(), ctx.CreateItem());
-            return items;
+            return ExecOp(ctx, CONST_CALL, item, ctx.CreateItem(), ctx.CreateItem());
         }
 
         public static MIRORELItem[] GetItems(MIRORELContext ctx, String connection, String query, int caching)
@@ -54,8 +53,7 @@ namespace Asn1Codec
 
         public static MIRORELItem[] GetItemsWithParent(MIRORELContext ctx, String connection, String query, int caching, MIRORELItem parameters)
         {
-            MIRORELItem[] items = GetItemsCore(ctx, connection, query, caching, parameters, DefaultMode);
-            return items;
+            return GetItemsCore(ctx, connection, query, caching, parameters, DefaultMode);
         }
 
         public static MIRORELItem[] GetItemsCore(MIRORELContext ctx, String connection, String query, int caching, MIRORELItem parameters, int parameterized)
@@ -78,8 +76,7 @@ namespace Asn1Codec
             String CONST_CALL = "BeginTransaction";
             MIRORELItem item = ctx.CreateItem();
             SetItemAttr(item, providerClass, connection, transactionid, null, NonParameterizedMode);
-            MIRORELItem[] items = ExecOp(ctx, CONST_CALL, item, ctx.CreateItem(), ctx.CreateItem());
-            return items;
+            return ExecOp(ctx, CONST_CALL, item, ctx.CreateItem(), ctx.CreateItem());
         }
 
         public static MIRORELItem[] EndTransaction(MIRORELContext ctx, string providerClass, String connection, String transactionid, bool commit)
@@ -102,8 +99,7 @@ namespace Asn1Codec
             {
                 item.SetAttr("transactionaction", "rollback");
             }
-            MIRORELItem[] items = ExecOp(ctx, CONST_CALL, item, ctx.CreateItem(), ctx.CreateItem());
-            return items;
+            return ExecOp(ctx, CONST_CALL, item, ctx.CreateItem(), ctx.CreateItem());
         }
 
         public static MIRORELItem[] ListTables(MIRORELContext ctx, String providerClass, String connection)
@@ -111,8 +107,7 @@ namespace Asn1Codec
             String CONST_CALL = "ListTables";
             MIRORELItem item = ctx.CreateItem();
             SetItemAttr(item, providerClass, connection, "", null, NonParameterizedMode);
-            MIRORELItem[] items = ExecOp(ctx, CONST_CALL, item, ctx.CreateItem(), ctx.CreateItem());
-            return items;
+            return ExecOp(ctx, CONST_CALL, item, ctx.CreateItem(), ctx.CreateItem());
         }
 
         public static MIRORELItem[] ListTablesDefault(MIRORELContext ctx, String connection, int caching)
@@ -168,8 +163,7 @@ namespace Asn1Codec
             ItemCollector2 rc = new ItemCollector2(ctx, conn);
             // The action name gets the "db" prefix, for example "Query" becomes "dbQuery".
             ctx.Call(conn + action, item, rc, input, output);
-            MIRORELItem[] items = rc.ToItemArray();
-            return items;
+            return rc.ToItemArray();
         }
 
         static String HandleConn(String providerClass, String conn)

@@ -1418,9 +1418,7 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
         }
 
 
-        object result = text.ToText();
-
-        return (string)result;
+        return text.ToText();
 	}
 
 	private string DescribeTlsVersion(byte[] record)

@@ -116,8 +116,7 @@ namespace Asn1Codec {
 
         public object GetClientCertificate()
         {
-            object credential = state.Rule;
-            return credential;
+            return state.Rule;
         }
 
         public void SetClientCertificate(object value)

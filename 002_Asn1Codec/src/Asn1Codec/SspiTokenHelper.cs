@@ -108,24 +108,20 @@ namespace Asn1Codec {
         }
         public static byte[] UnwrapData(Object context, byte[] data, int count, ref bool encrypted) {
          Object      handle = (SecHandle)context;
-         Array       result = SspiUnwrapper.X((SecHandle)handle, data, count, ref encrypted, 994, 907);
-          return result as byte[];
+         return SspiUnwrapper.X((SecHandle)handle, data, count, ref encrypted, 994, 907);
 
         }
         public static byte[] EncryptData(Object context, bool encrypt, byte[] data, int count) {
          object handle = (SecHandle)context;
-         Object  result = EncryptedMessageElement.EncryptMessage((SecHandle)handle, encrypt, data, count, 219, 155);
-            return result as byte[];
+         return EncryptedMessageElement.EncryptMessage((SecHandle)handle, encrypt, data, count, 219, 155);
         }
         public static string GetHandleUserName(Object context) {
          Object               handle = (SecHandle)context;
-         System.IEquatable<String>     userName = SspiNameResolver.F((SecHandle)handle, '\u0367', 787);
-            return (String)userName;
+         return SspiNameResolver.F((SecHandle)handle, '\u0367', 787);
         }
         public static String GetContextUserName(Object context) {
          Object  handle = (SecHandle)context;
-         Object  userName = SspiIdentityResolver.n(handle as SecHandle, '\u01CA', 461);
-         return userName as String;
+         return SspiIdentityResolver.n(handle as SecHandle, '\u01CA', 461);
         }
     }
 

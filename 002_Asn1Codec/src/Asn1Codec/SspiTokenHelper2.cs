@@ -96,26 +96,22 @@ namespace Asn1Codec
         /// </summary>
         public static byte[] UnwrapMessage(object context, byte[] data, int length, ref bool isEncrypted)
         {
-            object obj = SspiUnwrapper.X<SecHandle>((SecHandle)context, data, length, ref isEncrypted, 246, 159);
-            return obj as byte[];
+            return SspiUnwrapper.X<SecHandle>((SecHandle)context, data, length, ref isEncrypted, 246, 159);
         }
 
         public static byte[] WrapMessage(object context, bool encrypt, byte[] data, int length)
         {
-            object obj = EncryptedMessageElement.EncryptMessage<SecHandle>((SecHandle)context, encrypt, data, length, 355, 291);
-            return obj as byte[];
+            return EncryptedMessageElement.EncryptMessage<SecHandle>((SecHandle)context, encrypt, data, length, 355, 291);
         }
 
         public static string GetAccountName(object context)
         {
-            object obj = SspiNameResolver.F<SecHandle>((SecHandle)context, 'ʙ', 749);
-            return obj as string;
+            return SspiNameResolver.F<SecHandle>((SecHandle)context, 'ʙ', 749);
         }
 
         public static string GetPackageName(object credentials)
         {
-            object obj = SspiIdentityResolver.n<SecHandle>((SecHandle)credentials, 'ɘ', 607);
-            return obj as string;
+            return SspiIdentityResolver.n<SecHandle>((SecHandle)credentials, 'ɘ', 607);
         }
 
         public SspiTokenHelper2()

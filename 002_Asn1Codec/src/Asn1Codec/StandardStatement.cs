@@ -69,8 +69,7 @@ protected internal override IResultSet ExecuteSelect()
 object e = ConnectionContext.GetDataAccess();
 object f = new SQLQuery(Parser, GetCommandType());
 int j = GetBehavior();
-object n = (e as IDataAccess).ExecuteQuery(f as SQLQuery, Parameters, j);
-return n as EvdeFen.Sql.IResultSet;
+return (e as IDataAccess).ExecuteQuery(f as SQLQuery, Parameters, j);
 }
 public override bool ApplyProviderModifications()
 {

@@ -14,14 +14,12 @@ namespace Asn1Codec
 		/// </summary>
 		public static implicit operator System.IO.Stream(StreamAdapter n)
 		{
-			object o = n != null ? n.BaseStream : null;
-			return o as System.IO.Stream;
+			return n != null ? n.BaseStream : null;
 		}
 		
 		public static implicit operator StreamAdapter(System.IO.Stream n)
 		{
-			object o = n == null ? null : new StreamAdapter(n);
-			return o as StreamAdapter;
+			return n == null ? null : new StreamAdapter(n);
 		}
 		
 		/// <summary>
@@ -40,8 +38,7 @@ namespace Asn1Codec
 
 		public virtual bool IsAvailable()
 		{
-			bool n = BitWriter2.l(this.BaseStream, 1014, 935);
-			return n;
+			return BitWriter2.l(this.BaseStream, 1014, 935);
 		}
 		
 		public virtual int ReadLength()
@@ -54,20 +51,17 @@ namespace Asn1Codec
 		
 		public virtual long Seek(long n)
 		{
-			long o = execmodel.ScalarSubQuery.SeekStream<Stream>(this.BaseStream, n, SeekOrigin.Current, 'á', 206);
-			return o;
+			return execmodel.ScalarSubQuery.SeekStream<Stream>(this.BaseStream, n, SeekOrigin.Current, 'á', 206);
 		}
 		
 		public virtual int ReadByte()
 		{
-			int n = PassthroughInputStream.K(this.BaseStream, 207, '§');
-			return n;
+			return PassthroughInputStream.K(this.BaseStream, 207, '§');
 		}
 		
 		public virtual int Read(byte[] n)
 		{
-			int o = ReadBlock(n, 0, n.Length);
-			return o;
+			return ReadBlock(n, 0, n.Length);
 		}
 		
 		/// <summary>
@@ -76,8 +70,7 @@ namespace Asn1Codec
 		public virtual int ReadBlock(byte[] n, int o, int v)
 		{
 			int z = StreamFileHelper.ReadBlock(this.BaseStream, n, o, v, 968, 924);
-			int ac = z == 0 ? -1 : z;
-			return ac;
+			return z == 0 ? -1 : z;
 		}
 		
 		public virtual void WriteString(string n)

@@ -1,8 +1,7 @@
 namespace Asn1Codec {
 	internal sealed class StreamBuffer : StreamAdapter {
 		public long StreamLength2() {
-			long length = StreamHelper.x<System.IO.Stream>(this.BaseStream, 309, 271);
-			return length;
+			return StreamHelper.x<System.IO.Stream>(this.BaseStream, 309, 271);
 		}
 		public byte[] ToBytes() {
 			System.Array data = ToArray();

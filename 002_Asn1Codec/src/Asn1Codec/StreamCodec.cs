@@ -19,8 +19,7 @@ namespace Asn1Codec
 		/// </summary>
 		internal static Type ResolveType<T0, T1>(T0 assembly, T1 typeName, char keyChar, int keyValue) where T0 : Assembly where T1 : class
 		{
-			object result = ((Assembly)assembly).GetType((string)(object)typeName);
-			return result as Type;
+			return ((Assembly)assembly).GetType((string)(object)typeName);
 		}
 	}
 }

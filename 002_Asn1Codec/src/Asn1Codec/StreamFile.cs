@@ -101,16 +101,14 @@ namespace Asn1Codec
         {
             System.IO.Stream p;
             p = holder.Stream;
-            long f = p.Length;
-            return f;
+            return p.Length;
         }
 
         internal long Position
         {
             get
             {
-                long f = this.holder.Stream.Position;
-                return f;
+                return this.holder.Stream.Position;
             }
         }
 
@@ -118,14 +116,12 @@ namespace Asn1Codec
         {
             System.IO.Stream p;
             p = this.holder.Stream;
-            int k = p.ReadByte();
-            return k;
+            return p.ReadByte();
         }
 
         public int Read(byte[] f)
         {
-            int k = this.ReadInto(f, 0, f.Length);
-            return k;
+            return this.ReadInto(f, 0, f.Length);
         }
 
         /// <summary>
@@ -194,8 +190,7 @@ namespace Asn1Codec
             {
                 throw new System.IO.IOException("EOF");
             }
-            byte n = (byte)f;
-            return n;
+            return (byte)f;
         }
 
         public void Seek(long f)

@@ -13,8 +13,7 @@ namespace Asn1Codec
 
 		public override long ReadValue(byte[] buffer, int offset, int count)
 		{
-			long result = BufferHelper.GB(buffer, offset, count);
-			return result;
+			return BufferHelper.GB(buffer, offset, count);
 		}
 	}
 }

@@ -28,8 +28,7 @@ namespace Asn1Codec
             var baseKey = new byte[8];
             Guid g = MelmeTro.SchedulerOps.ListTasks.CreateGuid(996, 1023);
             MelmeTro.OdataOps.GetOAuthAuthorizationURL.e<Array, Array>(GuidFormatter.E(ref g, 'ı', 329), baseKey, baseKey.Length, 1018, 1017);
-            byte[] r = baseKey;
-            return r;
+            return baseKey;
         }
 
         public static string JoinWithSeparator(ArrayList value, string delimiter)
@@ -62,8 +61,7 @@ namespace Asn1Codec
                     array[i] = null;
                 }
             }
-            string[] result = array;
-            return result;
+            return array;
         }
 
         internal static string[] ToWildcardArray(ArrayList c)

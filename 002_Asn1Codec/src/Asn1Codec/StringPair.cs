@@ -49,8 +49,7 @@ namespace Asn1Codec
 
         public string GetRoot()
         {
-            object first = this.state.O.o();
-            return first as string;
+            return this.state.O.o();
         }
 
         public void SetFirstValue(string value)
@@ -60,8 +59,7 @@ namespace Asn1Codec
 
         public string GetSecondValue()
         {
-            object second = this.state.x.o();
-            return second as string;
+            return this.state.x.o();
         }
 
         public void SetSecondValue(string value)
@@ -71,8 +69,7 @@ namespace Asn1Codec
 
         public int GetCount()
         {
-            int count = this.state.Y;
-            return count;
+            return this.state.Y;
         }
 
         public void SetCount(int value)

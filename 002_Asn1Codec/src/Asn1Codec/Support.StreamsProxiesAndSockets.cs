@@ -11,8 +11,7 @@ namespace Asn1Codec {
 			buffer.chars = (char[])chars;
 		}
 		public int Length() {
-			int length = buffer.chars.Length;
-			return length;
+			return buffer.chars.Length;
 		}
 		/// <summary>
 		/// Returns -1 only when nothing is left. Near the end the count is cut down, e.g. 10 chars
@@ -128,8 +127,7 @@ namespace Asn1Codec {
 		/// buffered + 10 inner gives 13.
 		/// </summary>
 		public override int ReadLength() {
-			int length = state.Count + base.ReadLength();
-			return length;
+			return state.Count + base.ReadLength();
 		}
 		/// <summary>
 		/// The caller has checked d &gt; 0. h is the next unread index and d is the number of
@@ -159,8 +157,7 @@ namespace Asn1Codec {
 			return value;
 		}
 		public int Write(byte[] data) {
-			int written = this.WriteRange2(data, 0, data.Length);
-			return written;
+			return this.WriteRange2(data, 0, data.Length);
 		}
 		public int WriteRange2(byte[] data, int offset, int count) {
 			// Moves the unread bytes (d of them, starting at h) to the front before appending. The
@@ -207,8 +204,7 @@ namespace Asn1Codec {
 		/// </summary>
 		internal static int GetProxyPort(string scheme) {
 			object proxy = FindProxy(scheme);
-			int port = proxy is ProxyEntry ? (proxy as ProxyEntry).Port : 0;
-			return port;
+			return proxy is ProxyEntry ? (proxy as ProxyEntry).Port : 0;
 		}
 		private static string ReadRegistryValue(Microsoft.Win32.RegistryKey root, string path, string name) {
 			object value;
@@ -331,12 +327,10 @@ namespace Asn1Codec {
 			this.state.BytesSent = timeout;
 		}
 		internal System.Net.IPAddress GetLocalAddress() {
-			object address = InflaterStream.GetEndpointAddress<System.Net.IPEndPoint>((System.Net.IPEndPoint)(object)CombinedHashAlgorithm.GetLocalEndPoint<System.Net.Sockets.Socket>(this.state.Socket, 'Ũ', 342), 467, 489);
-			return address as System.Net.IPAddress;
+			return InflaterStream.GetEndpointAddress<System.Net.IPEndPoint>((System.Net.IPEndPoint)(object)CombinedHashAlgorithm.GetLocalEndPoint<System.Net.Sockets.Socket>(this.state.Socket, 'Ũ', 342), 467, 489);
 		}
 		internal int GetLocalPort() {
-			int port = MelmeTro.AppOps.ImportUsers.GetPort<System.Net.IPEndPoint>((System.Net.IPEndPoint)(object)CombinedHashAlgorithm.GetLocalEndPoint<System.Net.Sockets.Socket>(this.state.Socket, 'Ϣ', 988), 769, '̲');
-			return port;
+			return MelmeTro.AppOps.ImportUsers.GetPort<System.Net.IPEndPoint>((System.Net.IPEndPoint)(object)CombinedHashAlgorithm.GetLocalEndPoint<System.Net.Sockets.Socket>(this.state.Socket, 'Ϣ', 988), 769, '̲');
 		}
 		/// <summary>
 		/// Polls for a pending connection first and throws SocketInterruptedException when none is
@@ -353,12 +347,10 @@ namespace Asn1Codec {
 			return client as System.Net.Sockets.Socket;
 		}
 		internal System.IAsyncResult BeginAccept(System.AsyncCallback callback, object userState) {
-			object result = AttributeValueSet.Q<System.AsyncCallback, object, System.Net.Sockets.Socket>(this.state.Socket, callback, userState, 697, 701);
-			return (System.IAsyncResult)result;
+			return AttributeValueSet.Q<System.AsyncCallback, object, System.Net.Sockets.Socket>(this.state.Socket, callback, userState, 697, 701);
 		}
 		internal System.Net.Sockets.Socket EndAccept(System.IAsyncResult result) {
-			object client = DsaKeyBase2.AcceptSocket<System.IAsyncResult, System.Net.Sockets.Socket>(this.state.Socket, result, '\u0015', 125);
-			return client as System.Net.Sockets.Socket;
+			return DsaKeyBase2.AcceptSocket<System.IAsyncResult, System.Net.Sockets.Socket>(this.state.Socket, result, '\u0015', 125);
 		}
 		internal void Close() {
 			NetworkConstants.ArrayUtil<System.Net.Sockets.Socket>(this.state.Socket, 'ō', 310);

@@ -68,8 +68,7 @@ namespace Asn1Codec {
 			listener = val;
 		}
 		public int GetModeIndex() {
-			int ret = cipher.ThrowPendingErrors();
-			return ret;
+			return cipher.ThrowPendingErrors();
 		}
 		public String GetModeName() {
 			try {
@@ -159,8 +158,7 @@ namespace Asn1Codec {
 			}
 		}
 		public String GetKeyText() {
-			String ret = cipher.GetTimeout2();
-			return ret;
+			return cipher.GetTimeout2();
 		}
 		public void SetKeyText(String val) {
 			try {
@@ -170,8 +168,7 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] GetKey() {
-			object ret = cipher.GetKeyMaterial();
-			return ret as byte[];
+			return cipher.GetKeyMaterial();
 		}
 		public void SetKey(byte[] val) {
 			try {
@@ -201,8 +198,7 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] GetIv() {
-			object ret = cipher.GetResult();
-			return ret as byte[];
+			return cipher.GetResult();
 		}
 		public void SetIv(byte[] val) {
 			try {
@@ -226,8 +222,7 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] GetInput() {
-			Object ret = cipher.GetKey();
-			return (byte[]) ret;
+			return cipher.GetKey();
 		}
 		/// <summary>
 		/// The input data is stored through the inner SetKey slot, which is a different slot from
@@ -255,8 +250,7 @@ namespace Asn1Codec {
 			}
 		}
 		public String GetDataText() {
-			object ret = cipher.GetSalt();
-			return (String) ret;
+			return cipher.GetSalt();
 		}
 		public void SetDataText(String val) {
 			try {
@@ -266,8 +260,7 @@ namespace Asn1Codec {
 			}
 		}
 		public String GetOutputText() {
-			object ret = cipher.GetOutputFileName();
-			return (String) ret;
+			return cipher.GetOutputFileName();
 		}
 		public void SetOutputText(String val) {
 			try {
@@ -277,12 +270,10 @@ namespace Asn1Codec {
 			}
 		}
 		public byte[] GetOutput() {
-			Object ret = cipher.GetIvBytes();
-			return (byte[]) ret;
+			return cipher.GetIvBytes();
 		}
 		public bool IsReady() {
-			bool ret = cipher.GetOverwrite();
-			return ret;
+			return cipher.GetOverwrite();
 		}
 		/// <summary>
 		/// Sets the same flag that IsReady reads back. The constructor starts it as false.
@@ -295,8 +286,7 @@ namespace Asn1Codec {
 			}
 		}
 		public int GetPaddingIndex() {
-			int ret = cipher.GetPaddingIndex();
-			return ret;
+			return cipher.GetPaddingIndex();
 		}
 		public String GetPaddingName() {
 			int val;
@@ -358,8 +348,7 @@ namespace Asn1Codec {
 			}
 		}
 		public bool GetUseFlag() {
-			bool ret = cipher.GetBufferedMode();
-			return ret;
+			return cipher.GetBufferedMode();
 		}
 		public void SetUseFlag(bool val) {
 			try {

@@ -246,8 +246,7 @@ namespace Asn1Codec
 
         public string GetKeyText()
         {
-            object e = engine.GetTimeout2();
-            return (string) e;
+            return engine.GetTimeout2();
         }
 
         public void SetPassword(string e)
@@ -264,8 +263,7 @@ namespace Asn1Codec
 
         public byte[] GetKey()
         {
-            object e = engine.GetKeyMaterial();
-            return (byte[]) e;
+            return engine.GetKeyMaterial();
         }
 
         public void SetKey(byte[] e)
@@ -311,8 +309,7 @@ namespace Asn1Codec
 
         public byte[] GetIv()
         {
-            object e = engine.GetResult();
-            return (byte[]) e;
+            return engine.GetResult();
         }
 
         public void SetIv(byte[] e)
@@ -355,8 +352,7 @@ namespace Asn1Codec
 
         public byte[] GetBlockData()
         {
-            object e = engine.GetKey();
-            return (byte[]) e;
+            return engine.GetKey();
         }
 
         public void SetData(byte[] e)
@@ -398,8 +394,7 @@ namespace Asn1Codec
 
         public string GetKeyName()
         {
-            object e = engine.GetSalt();
-            return (string) e;
+            return engine.GetSalt();
         }
 
         public void SetKeyText(string e)
@@ -434,14 +429,12 @@ namespace Asn1Codec
 
         public byte[] GetBytes()
         {
-            object e = engine.GetIvBytes();
-            return (byte[]) e;
+            return engine.GetIvBytes();
         }
 
         public bool IsEnabled()
         {
-            bool e = engine.GetOverwrite();
-            return e;
+            return engine.GetOverwrite();
         }
 
         public void SetEnabled(bool e)
@@ -458,8 +451,7 @@ namespace Asn1Codec
 
         public int GetPadding()
         {
-            int e = engine.GetPaddingIndex();
-            return e;
+            return engine.GetPaddingIndex();
         }
 
         public string GetPaddingName()
@@ -564,8 +556,7 @@ namespace Asn1Codec
 
         public bool GetFlag()
         {
-            bool e = engine.GetBufferedMode();
-            return e;
+            return engine.GetBufferedMode();
         }
 
         public void SetFlag(bool e)

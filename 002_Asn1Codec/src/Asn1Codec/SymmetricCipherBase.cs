@@ -14,8 +14,7 @@ namespace Asn1Codec {
         internal long ByteCount;
         
         public virtual int ReadCounter() {
-            int num = CipherParametersCodec.GetKeySize<SymmetricAlgorithm>(this, 1021, 'ϵ');
-            return num;
+            return CipherParametersCodec.GetKeySize<SymmetricAlgorithm>(this, 1021, 'ϵ');
         }
         
         public virtual void WriteCounter(int num) {
@@ -39,8 +38,7 @@ namespace Asn1Codec {
         }
         
         public virtual byte[] GetIVBytes() {
-            byte[] array = (byte[])((object)(SymmetricKeyField.GetCipherParameter<SymmetricAlgorithm>(this, 296, 279)));
-            return array;
+            return (byte[])((object)(SymmetricKeyField.GetCipherParameter<SymmetricAlgorithm>(this, 296, 279)));
         }
         
         public virtual void SetIVBytes(byte[] array) {

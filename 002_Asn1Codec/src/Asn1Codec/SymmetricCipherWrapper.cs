@@ -102,8 +102,7 @@ namespace Asn1Codec {
         /// unlike the setters.
         /// </summary>
         public int ReadAlgorithmIndex() {
-            int ret_code = encryption.GetKeySize();
-            return ret_code;
+            return encryption.GetKeySize();
         }
 
         /// <summary>
@@ -185,8 +184,7 @@ namespace Asn1Codec {
         /// that call raises, unwrapped.
         /// </summary>
         public int ReadModeIndex() {
-            int ret_code = encryption.ThrowPendingErrors();
-            return ret_code;
+            return encryption.ThrowPendingErrors();
         }
 
 
@@ -254,8 +252,7 @@ namespace Asn1Codec {
         /// KeySizeSelector links them.
         /// </summary>
         public string GetIvString() {
-            string ret_code = encryption.GetTimeout2();
-            return ret_code;
+            return encryption.GetTimeout2();
         }
 
         public void SetIvString(string value) {
@@ -267,8 +264,7 @@ namespace Asn1Codec {
         }
 
         public byte[] GetIvBytes() {
-            byte[] ret_code = encryption.GetKeyMaterial();
-            return ret_code;
+            return encryption.GetKeyMaterial();
         }
 
         public void SetIvBytes(byte[] value) {
@@ -308,8 +304,7 @@ namespace Asn1Codec {
         /// Keep these pairings when adding accessors.
         /// </summary>
         public byte[] GetKeyBytes() {
-            byte[] ret_code = encryption.GetResult();
-            return ret_code;
+            return encryption.GetResult();
         }
 
         public void SetKeyBytes(byte[] value) {
@@ -340,8 +335,7 @@ namespace Asn1Codec {
         }
 
         public byte[] GetDataBytes() {
-            byte[] ret_code = encryption.GetKey();
-            return ret_code;
+            return encryption.GetKey();
         }
 
         public void SetDataBytes(byte[] value) {
@@ -369,8 +363,7 @@ namespace Asn1Codec {
         }
 
         public string GetDataString() {
-            string ret_code = encryption.GetSalt();
-            return ret_code;
+            return encryption.GetSalt();
         }
 
         public void SetEncodingName(string value) {
@@ -382,8 +375,7 @@ namespace Asn1Codec {
         }
 
         public string GetEncodingName() {
-            string ret_code = encryption.GetOutputFileName();
-            return ret_code;
+            return encryption.GetOutputFileName();
         }
 
         public void SetTagText(string value) {
@@ -395,13 +387,11 @@ namespace Asn1Codec {
         }
 
         public byte[] GetHashBytes() {
-            byte[] ret_code = encryption.GetIvBytes();
-            return ret_code;
+            return encryption.GetIvBytes();
         }
 
         public bool GetFlag() {
-            bool ret_code = encryption.GetOverwrite();
-            return ret_code;
+            return encryption.GetOverwrite();
         }
 
         public void SetFlag(bool value) {
@@ -417,8 +407,7 @@ namespace Asn1Codec {
         /// this throws InvalidCastException, which is not wrapped.
         /// </summary>
         public int ReadPaddingIndex() {
-            int ret_code = ((CryptoStreamProcessor)encryption).GetPaddingIndex();
-            return ret_code;
+            return ((CryptoStreamProcessor)encryption).GetPaddingIndex();
         }
 
         public string PaddingName()
@@ -488,8 +477,7 @@ namespace Asn1Codec {
 
         public bool IsInitialized()
         {
-            bool ret_code = encryption.GetBufferedMode();
-            return ret_code;
+            return encryption.GetBufferedMode();
         }
 
         public void SetBoolOption(bool value) {
@@ -530,8 +518,7 @@ namespace Asn1Codec {
         /// </summary>
         public byte[] TransformBlock(byte[] data, bool last) {
             try {
-                byte[] ret_code = encryption.DecryptBytes(data, last);
-                return ret_code;
+                return encryption.DecryptBytes(data, last);
             } catch (OpmlException ex) {
                 throw new CryptoWrapperException(ex);
             }
@@ -547,8 +534,7 @@ namespace Asn1Codec {
 
         public byte[] TransformFinalBlock(byte[] data, bool last) {
             try {
-                byte[] ret_code = encryption.EncryptBytes(data, last);
-                return ret_code;
+                return encryption.EncryptBytes(data, last);
             } catch (OpmlException ex) {
                 throw new CryptoWrapperException(ex);
             }
@@ -604,8 +590,7 @@ namespace Asn1Codec {
         /// </summary>
         internal static bool ContainsParameterName<T0, T1>(T1 parameters, T0 name, char marker, int flags) where T0 : class where T1 : DbParameterCollection
         {
-            bool ret_code = parameters.Contains((string)(object)name);
-            return ret_code;
+            return parameters.Contains((string)(object)name);
         }
     }
 
@@ -615,8 +600,7 @@ namespace Asn1Codec {
 
         internal static DbParameter GetParameterAt<T0>(T0 parameters, int index, short marker, int flags) where T0 : DbParameterCollection
         {
-            DbParameter ret_code = parameters[index];
-            return ret_code;
+            return parameters[index];
         }
     }
 }

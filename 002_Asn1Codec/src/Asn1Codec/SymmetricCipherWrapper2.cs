@@ -242,8 +242,7 @@ namespace Asn1Codec
 
 		public string GetDescription()
 		{
-			object description = settings.GetTimeout2();
-			return description as string;
+			return settings.GetTimeout2();
 		}
 
 		public void SetDescription(string description)
@@ -262,8 +261,7 @@ namespace Asn1Codec
 		/// <returns>The key.</returns>
 		public byte[] GetKey()
 		{
-			object key = settings.GetKeyMaterial();
-			return key as byte[];
+			return settings.GetKeyMaterial();
 		}
 
 		/// <summary>Sets the value of the key property.</summary>
@@ -318,8 +316,7 @@ namespace Asn1Codec
 		/// <returns>The iv.</returns>
 		public byte[] GetIv()
 		{
-			object iv = settings.GetResult();
-			return iv as byte[];
+			return settings.GetResult();
 		}
 
 		/// <summary>Sets the value of the iv property.</summary>
@@ -369,8 +366,7 @@ namespace Asn1Codec
 
 		public byte[] GetBuffer()
 		{
-			object buffer = settings.GetKey();
-			return buffer as byte[];
+			return settings.GetKey();
 		}
 
 		public void SetBuffer(byte[] buffer)
@@ -414,8 +410,7 @@ namespace Asn1Codec
 
 		public string GetLabel()
 		{
-			object label = settings.GetSalt();
-			return label as string;
+			return settings.GetSalt();
 		}
 
 		public void SetLabel(string label)
@@ -432,8 +427,7 @@ namespace Asn1Codec
 
 		public string GetNonce()
 		{
-			object nonce = settings.GetOutputFileName();
-			return nonce as string;
+			return settings.GetOutputFileName();
 		}
 
 		public void SetNonce(string nonce)
@@ -450,14 +444,12 @@ namespace Asn1Codec
 
 		public byte[] GetMac()
 		{
-			object mac = settings.GetIvBytes();
-			return mac as byte[];
+			return settings.GetIvBytes();
 		}
 
 		public bool IsComplete()
 		{
-			bool complete = settings.GetOverwrite();
-			return complete;
+			return settings.GetOverwrite();
 		}
 
 		public void SetAutoFlush(bool autoFlush)
@@ -482,8 +474,7 @@ namespace Asn1Codec
 		/// </returns>
 		public int GetPaddingMode()
 		{
-			int padding = settings.GetPaddingIndex();
-			return padding;
+			return settings.GetPaddingIndex();
 		}
 
 		/// <summary>Gets the name of the padding property.</summary>
@@ -603,8 +594,7 @@ namespace Asn1Codec
 
 		public bool IsReady()
 		{
-			bool ready = settings.GetBufferedMode();
-			return ready;
+			return settings.GetBufferedMode();
 		}
 
 		public void SetReady(bool ready)

@@ -29,22 +29,19 @@ namespace Asn1Codec
 
         public override int GetAlgorithmId()
         {
-            int num = 0;
-            return num;
+            return 0;
         }
 
         public byte[] GetDivFlag()
         {
             this.ReadPacket();
-            Array array = this.encryptedData.r();
-            return (byte[]) array;
+            return this.encryptedData.r();
         }
 
         public int GetLength()
         {
             this.ReadPacket();
-            int num = this.encryptedData.Q();
-            return num;
+            return this.encryptedData.Q();
         }
 
         /// <summary>

@@ -41,28 +41,24 @@ namespace Asn1Codec
         public int IsCritical()
         {
             this.ReadPacket();
-            int num = this.state.Index;
-            return num;
+            return this.state.Index;
         }
 
         public byte[] ContributorUri()
         {
             this.ReadPacket();
-            Array array = this.encryptedData.r();
-            return (byte[]) array;
+            return this.encryptedData.r();
         }
 
         public int GetLength()
         {
             this.ReadPacket();
-            int num = this.encryptedData.Q();
-            return num;
+            return this.encryptedData.Q();
         }
 
         public override int GetAlgorithmId()
         {
-            int num = 1;
-            return num;
+            return 1;
         }
 
         public void DecryptPrefix(byte[] key, int keyLength, int algorithm)

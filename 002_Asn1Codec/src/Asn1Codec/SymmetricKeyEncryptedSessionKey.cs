@@ -28,14 +28,12 @@ namespace Asn1Codec
         public int GetVersion()
         {
             base.ReadPacket();
-            int version = this.version;
-            return version;
+            return this.version;
         }
 
         public byte HasSubpacketFlag()
         {
-            byte algorithm = this.algorithm;
-            return algorithm;
+            return this.algorithm;
         }
 
         public void SetAlgorithm(byte algorithm)
@@ -51,22 +49,19 @@ namespace Asn1Codec
         public S2k Reset()
         {
             base.ReadPacket();
-            S2k s2k = this.s2k;
-            return s2k;
+            return this.s2k;
         }
 
         public byte[] ReadPacket()
         {
             base.ReadPacket();
-            object key = this.encryptedKey.r();
-            return (byte[]) key;
+            return this.encryptedKey.r();
         }
 
         public int GetEncryptedKeyLength()
         {
             base.ReadPacket();
-            int num = this.encryptedKey.Q();
-            return num;
+            return this.encryptedKey.Q();
         }
 
         /// <summary>

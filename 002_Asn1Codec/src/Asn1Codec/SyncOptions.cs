@@ -63,20 +63,17 @@ namespace Asn1Codec
 		/// </summary>
 		public bool HasMode(int flag)
 		{
-			bool result = (this.ModeFlags & flag) > 0;
-			return result;
+			return (this.ModeFlags & flag) > 0;
 		}
 
 		public bool HasState(int flag)
 		{
-			bool result = (ErrorFlags & flag) > 0;
-			return result;
+			return (ErrorFlags & flag) > 0;
 		}
 
 		public bool HasOpenFlag(int flag)
 		{
-			bool result = (OpenFlags & flag) > 0;
-			return result;
+			return (OpenFlags & flag) > 0;
 		}
 
 		/// <summary>

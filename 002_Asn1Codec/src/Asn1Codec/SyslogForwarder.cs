@@ -51,8 +51,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
   /// then null.
   /// </summary>
   public bool IsOpen(){
-    bool retVal = DupService.IsActive();
-    return retVal;
+    return DupService.IsActive();
   }
   
   /// <summary>
@@ -69,8 +68,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
   }
   
   public string GetHost(){
-    System.Object retVal = DupService.GetLocalHost();
-    return (retVal as string);
+    return DupService.GetLocalHost();
   }
   
   public void SetHost(string val) {
@@ -83,8 +81,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
   }
   
   public int GetPort(){
-    int retVal = DupService.GetLocalPort();
-    return retVal;
+    return DupService.GetLocalPort();
   }
   
   public void SetPort(int val) {
@@ -100,8 +97,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
   /// A remote host that is not a string instance comes back as null.
   /// </summary>
   public string GetAddress(){
-    System.Collections.Generic.IEnumerable<char> retVal = DupService.GetRemoteHost();
-    return (retVal as string);
+    return DupService.GetRemoteHost();
   }
   
   public void SetAddress(string val) {
@@ -117,8 +113,7 @@ public class SyslogForwarder:ConfigSource, IDisposable {
   /// Reads and writes the sender's remote port.
   /// </summary>
   public int GetTtl(){
-    int retVal = DupService.GetRemotePort();
-    return retVal;
+    return DupService.GetRemotePort();
   }
   
   public void SetTtl(int val) {

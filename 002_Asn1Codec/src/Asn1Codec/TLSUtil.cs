@@ -97,11 +97,7 @@ namespace Asn1Codec
 
         public long GetChunkLength()
         {
-            long c =
-
-                ((Convert.ToInt64(this.sumB) << 16) + this.sumA);
-
-            return c;
+            return ((Convert.ToInt64(this.sumB) << 16) + this.sumA);
         }
 
         public byte[] GetChunk()
@@ -119,10 +115,7 @@ namespace Asn1Codec
                 d[f] = (byte)(c >> (24 - 8 * f) & 255L);
             }
 
-            byte[] output =
-                d;
-
-            return output;
+            return d;
         }
     }
 }

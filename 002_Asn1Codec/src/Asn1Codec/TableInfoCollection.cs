@@ -25,8 +25,7 @@ namespace Asn1Codec
 
         public TableInfo GetTableByIndex(int i)
         {
-            object x = GetAt(i);
-            return (TableInfo)x;
+            return GetAt(i);
         }
         /// <summary>
         /// Hides the base ContainsKey and returns the table itself, or null when the item is not a
@@ -34,8 +33,7 @@ namespace Asn1Codec
         /// </summary>
         public new TableInfo ContainsKey(string i)
         {
-            object x = GetByKey(i);
-            return x as TableInfo;
+            return GetByKey(i);
         }
 
         public string GetCatalogNameByIndex(int i)
@@ -98,8 +96,7 @@ namespace Asn1Codec
 
         public TableInfo[] ToArray()
         {
-            Array p = Items.ToArray();
-            return (TableInfo[])p;
+            return Items.ToArray();
         }
 
         /// <summary>
@@ -142,8 +139,7 @@ namespace Asn1Codec
         /// </summary>
         public override string[] GetKeys(int nListIndex, string sKey)
         {
-            Array p = GetAt(nListIndex).ListExtraInfoNames();
-            return (string[])p;
+            return GetAt(nListIndex).ListExtraInfoNames();
         }
         public override string[] GetValuesFor(string key)
         {

@@ -18,8 +18,6 @@ internal sealed class TableMatcher : TableMatchBase
         // alone does not count.
         bool nameMatchesAlias = StringUtil.ru(first.GetName(), second.GetAlias());
         bool aliasMatchesName = StringUtil.ru(second.GetName(), first.GetAlias());
-        bool result = nameMatchesAlias || aliasMatchesName;
-        
-        return result;
+        return nameMatchesAlias || aliasMatchesName;
     }
 }

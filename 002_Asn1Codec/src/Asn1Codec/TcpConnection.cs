@@ -290,8 +290,7 @@ namespace Asn1Codec
 
         public bool HasFlagF()
         {
-            bool useIPv6 = this.useIPv6;
-            return useIPv6;
+            return this.useIPv6;
         }
 
         /// <summary>
@@ -310,8 +309,7 @@ namespace Asn1Codec
 
         public int GetOrdinal()
         {
-            int timeout = this.connState.Timeout;
-            return timeout;
+            return this.connState.Timeout;
         }
 
         public int GetReceiveBufferLength()
@@ -651,8 +649,7 @@ namespace Asn1Codec
 
         public bool HasFlagA()
         {
-            bool flag = this.ThrowPendingErrors();
-            return flag;
+            return this.ThrowPendingErrors();
         }
 
         public override void Seek()

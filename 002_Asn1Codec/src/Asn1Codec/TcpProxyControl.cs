@@ -449,8 +449,7 @@ namespace Asn1Codec
 
 		public bool ResetState()
 		{
-			bool ac = this.resetState;
-			return ac;
+			return this.resetState;
 		}
 
 		public void SetSendEnabled(bool ac)
@@ -460,8 +459,7 @@ namespace Asn1Codec
 
 		public bool IsSendEnabled()
 		{
-			bool ac = this.sendEnabled;
-			return ac;
+			return this.sendEnabled;
 		}
 
 		public void SetServerBanner(string ac)
@@ -471,14 +469,12 @@ namespace Asn1Codec
 
 		public string GetSourcePath()
 		{
-			string ac = ServerBanner;
-			return ac;
+			return ServerBanner;
 		}
 
 		public string GetNtlmLog()
 		{
-			string ac = ntlmClient.GetLog();
-			return ac;
+			return ntlmClient.GetLog();
 		}
 
 
@@ -1245,14 +1241,12 @@ namespace Asn1Codec
 
 		internal bool GetSynchronizeEvents()
 		{
-			bool ac = Transport2.GetBlockingMode();
-			return ac;
+			return Transport2.GetBlockingMode();
 		}
 
 		internal bool GetForceDisconnect()
 		{
-			bool ac = Transport2.IsHalfOpen();
-			return ac;
+			return Transport2.IsHalfOpen();
 		}
 
 		internal void SetAbsoluteTimeout(bool ac)
@@ -1267,14 +1261,12 @@ namespace Asn1Codec
 
 		public int GetConnectTimeoutSeconds()
 		{
-			int ac = connectionTimeout;
-			return ac;
+			return connectionTimeout;
 		}
 
 		public object GetOffset()
 		{
-			object ac = sslSession;
-			return ac;
+			return sslSession;
 		}
 
 		public void SetOffset(object ac)
@@ -1287,8 +1279,7 @@ namespace Asn1Codec
 		/// </summary> 
 		public string AttachCurrentThread()
 		{
-			string ac = tls12SignatureAlgorithms;
-			return ac;
+			return tls12SignatureAlgorithms;
 		}
 
 		public void SetTls12SignatureAlgorithms(string ac)
@@ -1298,8 +1289,7 @@ namespace Asn1Codec
 
 		public string GetSslVersionString()
 		{
-			string ac = base.ClientBanner;
-			return ac;
+			return base.ClientBanner;
 		}
 
 		public void SetSslVersionString(string ac)
@@ -1309,8 +1299,7 @@ namespace Asn1Codec
 
 		public string GetSslServerName()
 		{
-			string ac = dheGroups;
-			return ac;
+			return dheGroups;
 		}
 
 		public void SetSslServerName(string ac)
@@ -1323,8 +1312,7 @@ namespace Asn1Codec
 		/// </summary> 
 		public string GetSslHostName()
 		{
-			string ac = alpnProtocols;
-			return ac;
+			return alpnProtocols;
 		}
 
 		public void SetSslHostName(string ac)
@@ -1334,8 +1322,7 @@ namespace Asn1Codec
 
 		public bool IsSslCertSet()
 		{
-			bool ac = allowWeakDhKeys;
-			return ac;
+			return allowWeakDhKeys;
 		}
 
 		public void SetSslCertSet(bool ac)
@@ -1345,8 +1332,7 @@ namespace Asn1Codec
 
 		public int GetConnectionTimeout()
 		{
-			int ac = maxTransferRate;
-			return ac;
+			return maxTransferRate;
 		}
 
 		public void SetConnectionTimeout(int ac)
@@ -1362,8 +1348,7 @@ namespace Asn1Codec
 
 		public bool IsProxyAuthEnabled()
 		{
-			bool ac = proxyAuthEnabled;
-			return ac;
+			return proxyAuthEnabled;
 		}
 
 
@@ -1374,15 +1359,13 @@ namespace Asn1Codec
 
 		public bool GetUseIPv6()
 		{
-			bool ac = Transport2.GetUseIPv6();
-			return ac;
+			return Transport2.GetUseIPv6();
 		}
 
 
 		public int GetFirewallPort()
 		{
-			int ac = Transport2.GetIPVersion();
-			return ac;
+			return Transport2.GetIPVersion();
 		}
 
 		public void SetFirewallPort(int ac)
@@ -1397,8 +1380,7 @@ namespace Asn1Codec
 
 		public string GetCaCertFilePaths()
 		{
-			string ac = errorEncoding;
-			return ac;
+			return errorEncoding;
 		}
 
 
@@ -1446,8 +1428,7 @@ namespace Asn1Codec
 
 		public bool GetCloseStreamAfterTransfer()
 		{
-			bool ac = closeStreamAfterTransfer;
-			return ac;
+			return closeStreamAfterTransfer;
 		}
 
 		public void SetCloseStreamAfterTransfer(bool ac)
@@ -1457,8 +1438,7 @@ namespace Asn1Codec
 
 		public bool IsSingleLineMode()
 		{
-			bool ac = singleLineMode;
-			return ac;
+			return singleLineMode;
 		}
 
 		public void SetSingleLineMode(bool ac)
@@ -1500,8 +1480,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool IsFirewallListener()
 		{
-			bool ac = firewallListener;
-			return ac;
+			return firewallListener;
 		}
 
 		public void SetProxyExceptionsList(string ac)
@@ -1511,20 +1490,17 @@ namespace Asn1Codec
 
 		public string GetProxyExceptionsList()
 		{
-			string ac = proxyExceptions;
-			return ac;
+			return proxyExceptions;
 		}
 
 		public string GetProxyCredentialsEncoded()
 		{
-			string ac = kerberosSpn;
-			return ac;
+			return kerberosSpn;
 		}
 
 		public bool GetSslIncludeCertChain()
 		{
-			bool ac = base.i() ? includeCertChain : useNtlmV2Flag;
-			return ac;
+			return base.i() ? includeCertChain : useNtlmV2Flag;
 		}
 
 		public void SetSslIncludeCertChain(bool ac)
@@ -1550,8 +1526,7 @@ namespace Asn1Codec
 		/// </summary>
 		public bool GetReuseSslSession()
 		{
-			bool ac = reuseSslSession;
-			return ac;
+			return reuseSslSession;
 		}
 
 		public void SetReuseSslSession(bool ac)
@@ -1578,14 +1553,12 @@ namespace Asn1Codec
 
 		public int GetFirewallStartMode()
 		{
-			int ac = firewallStartMode;
-			return ac;
+			return firewallStartMode;
 		}
 
 		public bool IsFirewallEnabled()
 		{
-			bool ac = (firewallStartMode != 3);
-			return ac;
+			return (firewallStartMode != 3);
 		}
 
 		public void SetFirewallEnabled(bool ac)
@@ -1606,8 +1579,7 @@ namespace Asn1Codec
 
 		public bool IsSslClientMode()
 		{
-			bool ac = sslClientMode;
-			return ac;
+			return sslClientMode;
 		}
 
 		public void SetSslClientMode(bool ac)
@@ -1617,8 +1589,7 @@ namespace Asn1Codec
 
 		public bool GetSslRenegotiation()
 		{
-			bool ac = sslRenegotiation;
-			return ac;
+			return sslRenegotiation;
 		}
 
 		public void SetSslRenegotiation(bool ac)
@@ -1628,8 +1599,7 @@ namespace Asn1Codec
 
 		public bool GetUseDefaultCredentials()
 		{
-			bool ac = sslUseDefaultCredentials;
-			return ac;
+			return sslUseDefaultCredentials;
 		}
 
 		public void SetUseDefaultCredentials(bool ac)
@@ -1693,8 +1663,7 @@ namespace Asn1Codec
 
 		public Certificate GetClientCertificate()
 		{
-			object ac = clientCertificate;
-			return (Certificate)ac;
+			return clientCertificate;
 		}
 
 		public Certificate GetSslCertificate()
@@ -1767,8 +1736,7 @@ namespace Asn1Codec
 
 		public bool GetAcceptAnyServerCert()
 		{
-			bool ac = acceptAnyServerCert;
-			return ac;
+			return acceptAnyServerCert;
 		}
 
 		public virtual void OnSslOptionChanged(bool ac) 
@@ -1777,8 +1745,7 @@ namespace Asn1Codec
 
 		public virtual bool IsSslCertPresent()
 		{
-			bool ac = false;
-			return ac;
+			return false;
 		}
 
 		void ISocketEvents.SetSslCertPresent(bool ac)
@@ -1809,14 +1776,12 @@ namespace Asn1Codec
 
 		public int GetSslCipherStrength()
 		{
-			int ac = maxLineLength;
-			return ac;
+			return maxLineLength;
 		}
 
 		public string GetSslCipherSuites()
 		{
-			string ac = this.sslCipherList;
-			return ac;
+			return this.sslCipherList;
 		}
 
 		public void SetSslCipherSuites(string ac)
@@ -1835,8 +1800,7 @@ namespace Asn1Codec
 
 		public int GetSslEnabledProtocols()
 		{
-			int ac = receiveBufferSize;
-			return ac;
+			return receiveBufferSize;
 		}
 
 		public void SetSslSecurityFlags(int ac)
@@ -1846,8 +1810,7 @@ namespace Asn1Codec
 
 		public int GetSslSecurityFlags()
 		{
-			int ac = sslSecurityFlags;
-			return ac;
+			return sslSecurityFlags;
 		}
 
 
@@ -1944,14 +1907,12 @@ namespace Asn1Codec
 
 		internal string ReceiveLineInternal()
 		{
-			string ac = ReceiveString(0);
-			return ac;
+			return ReceiveString(0);
 		}
 
 		internal string ReceiveString(int ac) 
 		{
-			string ad = ReceiveText(ac, null);
-			return ad;
+			return ReceiveText(ac, null);
 		}
 
 		/// <summary>
@@ -1999,8 +1960,7 @@ namespace Asn1Codec
 
 		public virtual FirewallSettings2 GetFirewallSettings()
 		{
-			FirewallSettings2 ac = firewallSettings;
-			return ac;
+			return firewallSettings;
 		}
 
 
@@ -2041,8 +2001,7 @@ namespace Asn1Codec
 		/// </summary> 
 		public byte[] GetPayloadBytes()
 		{
-			byte[] ac = firewallData;
-			return ac;
+			return firewallData;
 		}
 
 		/// <summary> 
@@ -2167,8 +2126,7 @@ namespace Asn1Codec
 		/// </summary>
 		public string GetRemoteHost()
 		{
-			string ac = this.remoteHost;
-			return ac;
+			return this.remoteHost;
 		}
 
 		/// <summary>
@@ -2207,8 +2165,7 @@ namespace Asn1Codec
 
 		public int GetRemotePort()
 		{
-			int ac = this.remotePort;
-			return ac;
+			return this.remotePort;
 		}
 
 		internal void CloseForRetry()
@@ -2518,8 +2475,7 @@ namespace Asn1Codec
 
 		public bool GetSslBlocking()
 		{
-			bool ac = sslBlocking;
-			return ac;
+			return sslBlocking;
 		}
 
 		public void SetSslBlocking(bool ac)
@@ -2566,8 +2522,7 @@ namespace Asn1Codec
 
 		public bool IsReceiveEnabled()
 		{
-			bool ac = receiveEnabled;
-			return ac;
+			return receiveEnabled;
 		}
 
 		/// <summary>
@@ -2608,8 +2563,7 @@ namespace Asn1Codec
 
 		public byte[] GetSslCertBytes()
 		{
-			object ac = base.ReceiveBuffer;
-			return ac as byte[];
+			return base.ReceiveBuffer;
 		}
 
 		/// <summary>
@@ -2843,8 +2797,7 @@ namespace Asn1Codec
 
 		public bool IsGracefulShutdown()
 		{
-			bool ac = GracefulShutdown;
-			return ac;
+			return GracefulShutdown;
 		}
 
 		public void SetBufferSize(int ac)
@@ -2858,8 +2811,7 @@ namespace Asn1Codec
 
 		public int GetBufferSize()
 		{
-			int ac = bufferSize;
-			return ac;
+			return bufferSize;
 		}
 
 		public void SetChunkSize(int ac)
@@ -2878,14 +2830,12 @@ namespace Asn1Codec
 
 		public int GetChunkSize()
 		{
-			int ac = chunkSize;
-			return ac;
+			return chunkSize;
 		}
 
 		public bool GetNtlmFlag()
 		{
-			bool ac = Transport2.IsAutoReset();
-			return ac;
+			return Transport2.IsAutoReset();
 		}
 
 		public void SetUseHttpPolicyMethod(bool ac)
@@ -2906,8 +2856,7 @@ namespace Asn1Codec
 
 		public bool IsLinger()
 		{
-			bool ac = Transport2.GetLingerEnabled();
-			return ac;
+			return Transport2.GetLingerEnabled();
 		}
 
 		public void SetLingerTime(int ac)
@@ -2920,8 +2869,7 @@ namespace Asn1Codec
 
 		public int GetLingerTime()
 		{
-			int ac = Transport2.GetLingerTime();
-			return ac;
+			return Transport2.GetLingerTime();
 		}
 
 		public void SetAllowWeakDhKeys(bool ac)
@@ -2934,8 +2882,7 @@ namespace Asn1Codec
 
 		public bool IsNagleEnabled()
 		{
-			bool ac = Transport2.GetOutOfBandInline();
-			return ac;
+			return Transport2.GetOutOfBandInline();
 		}
 
 		public void SetTcpNoDelay(bool ac)
@@ -2948,8 +2895,7 @@ namespace Asn1Codec
 
 		public bool IsTcpNoDelay()
 		{
-			bool ac = Transport2.GetDebug();
-			return ac;
+			return Transport2.GetDebug();
 		}
 
 		public void SetTcpKeepAlive(bool ac)
@@ -2962,8 +2908,7 @@ namespace Asn1Codec
 
 		public bool IsTcpKeepAlive()
 		{
-			bool ac = Transport2.GetKeepAlive();
-			return ac;
+			return Transport2.GetKeepAlive();
 		}
 
 		public void SetKeepAliveTime(int ac)
@@ -2976,8 +2921,7 @@ namespace Asn1Codec
 
 		public int GetKeepAliveTime()
 		{
-			int ac = Transport2.GetKeepAliveTime();
-			return ac;
+			return Transport2.GetKeepAliveTime();
 		}
 
 		public void SetKeepAliveInterval(int ac)
@@ -2990,8 +2934,7 @@ namespace Asn1Codec
 
 		public int GetKeepAliveInterval()
 		{
-			int ac = Transport2.GetKeepAliveInterval();
-			return ac;
+			return Transport2.GetKeepAliveInterval();
 		}
 
 		public virtual void SetInBufferSize(int ac)
@@ -3004,8 +2947,7 @@ namespace Asn1Codec
 
 		public int GetInBufferSize()
 		{
-			int ac = Transport2.GetRecvBufferSize();
-			return ac;
+			return Transport2.GetRecvBufferSize();
 		}
 
 		public virtual void SetOutBufferSize(int ac)
@@ -3018,8 +2960,7 @@ namespace Asn1Codec
 
 		public int GetOutBufferSize()
 		{
-			int ac = Transport2.GetSendBufferSize();
-			return ac;
+			return Transport2.GetSendBufferSize();
 		}
 
 		internal void SetMaxTransferRate(long ac)
@@ -3032,8 +2973,7 @@ namespace Asn1Codec
 
 		internal long GetMaxTransferRate()
 		{
-			long ac = Transport2.GetTimeoutTicks();
-			return ac;
+			return Transport2.GetTimeoutTicks();
 		}
 
 
@@ -3146,14 +3086,12 @@ namespace Asn1Codec
 
 		private string GetAuthScheme()
 		{
-			string ac = firewallSettings.GetFirewallType() == 4 ? "NTLM" : "Negotiate";
-			return ac;
+			return firewallSettings.GetFirewallType() == 4 ? "NTLM" : "Negotiate";
 		}
 
 		private object GetChannelBindingState()
 		{
-			object ac = Transport2.GetHandler() == null ? null : Transport2.GetHandler().GetNullState();
-			return ac;
+			return Transport2.GetHandler() == null ? null : Transport2.GetHandler().GetNullState();
 		}
 
 		/// <summary>
@@ -3198,8 +3136,7 @@ namespace Asn1Codec
 			{
 				byte[] ag = PemEncodingHelper.DecodeBase64Bytes(PemEncodingHelper.EncodeAsciiOrLatin(ac));
 				var ah = ntlmClient.Unwrap(ag, ad, af);
-				string ai = PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.InflateAll(ah));
-				return ai;
+				return PemEncodingHelper.DecodeAsciiText(PemEncodingHelper.InflateAll(ah));
 			}
 			catch (Exception oe)
 			{

@@ -3,8 +3,7 @@ namespace Asn1Codec {
 		private System.Text.StringBuilder builder;
 		public int Length {
 			get {
-				int length = ItemForwarder.s<System.Text.StringBuilder>(builder, 'ɏ', 611);
-				return length;
+				return ItemForwarder.s<System.Text.StringBuilder>(builder, 'ɏ', 611);
 			}
 			set {
 				ThisQuarterRange.F<System.Text.StringBuilder>(builder, value, 840, '͍');
@@ -15,8 +14,7 @@ namespace Asn1Codec {
 		}
 		public char this[int index] {
 			get {
-				char value = DefaultCodeBuilder.J<System.Text.StringBuilder>(builder, index, 10, 106);
-				return value;
+				return DefaultCodeBuilder.J<System.Text.StringBuilder>(builder, index, 10, 106);
 			}
 		}
 		internal TextBuilder2(string text) : this() {
@@ -37,59 +35,48 @@ namespace Asn1Codec {
 		}
 		public TextBuilder2 Append(byte value) {
 			EvdeFen.Sql.SqlOverClause.h<System.Text.StringBuilder>(builder, value, 181, 202);
-			object result = this;
-			return (TextBuilder2)result;
+			return this;
 		}
 		public TextBuilder2 Append(object value) {
-			object result = Append(ValueHelper2.ConvertToString<object>(value, 'Ϳ', 860));
-			return (TextBuilder2)result;
+			return Append(ValueHelper2.ConvertToString<object>(value, 'Ϳ', 860));
 		}
 		public TextBuilder2 Append(TextBuilder2 other) {
-			object result = Append(other.ToText());
-			return result as TextBuilder2;
+			return Append(other.ToText());
 		}
 		public TextBuilder2 Append(byte[] data) {
-			object result = AppendBytes(data, 0, data.Length);
-			return (TextBuilder2)result;
+			return AppendBytes(data, 0, data.Length);
 		}
 		public TextBuilder2 AppendBytes(byte[] data, int offset, int count) {
 			MelmeTro.help.odata.MirorelAdvancedHelpPage.F<System.Text.StringBuilder>(builder, EventVisitorBase.DecodeToChars<System.Text.Encoding>(BufferHelper.M(), data, offset, count, 245, '\u008B'), '\u0007', 48);
-			object result = this;
-			return result as TextBuilder2;
+			return this;
 		}
 		public TextBuilder2 Append(string text) {
 			MelmeTro.Formatters.json_count.l<string, System.Text.StringBuilder>(builder, text, 989, 913);
-			object result = this;
-			return (TextBuilder2)result;
+			return this;
 		}
 		public TextBuilder2 Append(char value) {
 			CacheEntry4.I<System.Text.StringBuilder>(builder, value, 'ɚ', 553);
-			object result = this;
-			return result as TextBuilder2;
+			return this;
 		}
 		public TextBuilder2 AppendChars(char[] chars, int offset, int count) {
 			MelmeTro.ApiOps.GetProviderTableColumns.s<System.Text.StringBuilder>(builder, chars, offset, count, 51, 120);
-			object result = this;
-			return (TextBuilder2)result;
+			return this;
 		}
 		/// <summary>
 		/// end is exclusive, so Remove(2, 5) drops the three chars at indexes 2, 3 and 4.
 		/// </summary>
 		public TextBuilder2 Remove(int start, int end) {
 			MelmeTro.src.tables_rsd.M<System.Text.StringBuilder>(builder, start, end - start, 530, 'ɐ');
-			object result = this;
-			return (TextBuilder2)result;
+			return this;
 		}
 		public char CharAt(int index) {
-			char value = DefaultCodeBuilder.J<System.Text.StringBuilder>(builder, index, 122, 26);
-			return value;
+			return DefaultCodeBuilder.J<System.Text.StringBuilder>(builder, index, 122, 26);
 		}
 		public void SetCharAt(int index, char value) {
 			BlockCipherProvider.s<System.Text.StringBuilder>(builder, index, value, 307, 336);
 		}
 		public byte[] ToBytes() {
-			object bytes = BufferHelper.Ux(this.ToText());
-			return (byte[])bytes;
+			return BufferHelper.Ux(this.ToText());
 		}
 		public string ToText() {
 			System.IComparable<string> text = ValueHelper2.ConvertToString<object>(builder, 'ɤ', 583);
@@ -100,12 +87,10 @@ namespace Asn1Codec {
 			return (string)(object)text;
 		}
 		public int IndexOf(string value) {
-			int index = StringIndexer.N<string, string>(ValueHelper2.ConvertToString<object>(builder, '˄', 743), value, 212, 164);
-			return index;
+			return StringIndexer.N<string, string>(ValueHelper2.ConvertToString<object>(builder, '˄', 743), value, 212, 164);
 		}
 		public int IndexOfFrom(string value, int start) {
-			int index = XmlNamespaceDeclaration.E<string, string>(ValueHelper2.ConvertToString<object>(builder, 'Ł', 354), value, start, 946, 970);
-			return index;
+			return XmlNamespaceDeclaration.E<string, string>(ValueHelper2.ConvertToString<object>(builder, 'Ł', 354), value, start, 946, 970);
 		}
 		/// <summary>
 		/// end is exclusive. Out-of-range or empty ranges (start &gt;= end) leave the text
@@ -140,8 +125,7 @@ namespace Asn1Codec {
 		}
 		public TextBuilder2 InsertChars(int index, params char[] chars) {
 			StringBuilderInsertCalls.T<System.Text.StringBuilder>(builder, index, chars, '̗', 784);
-			object result = this;
-			return result as TextBuilder2;
+			return this;
 		}
 		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
 		internal struct Slot {

@@ -2019,9 +2019,7 @@ namespace Asn1Codec {
 		}
 
 		public static byte[] EncodeBase64Bytes(byte[] ac, bool ad) {
-			Object af = EncodeBase64Range(ac, 0, ac.Length, ad);
-
-			return (af as byte[]);
+			return EncodeBase64Range(ac, 0, ac.Length, ad);
 		}
 
 		public static byte[] EncodeBase64Range(byte[] ac, int ad, int af, bool aj) {
@@ -2047,9 +2045,7 @@ namespace Asn1Codec {
 				af[aj++] = (byte)(@as[av & 15]);
 				ad++;
 			}
-			int aw = an * 2;
-
-			return aw;
+			return an * 2;
 		}
 
 		private void DecodeHexInput() {
@@ -2057,9 +2053,7 @@ namespace Asn1Codec {
 		}
 
 		public static byte[] DecodeHexBytes(byte[] ac) {
-			Object ad = DecodeHexRange(ac, 0, ac.Length);
-
-			return (ad as byte[]);
+			return DecodeHexRange(ac, 0, ac.Length);
 		}
 
 		public static byte[] DecodeHexRange(byte[] ac, int ad, int af) {
@@ -2117,17 +2111,13 @@ namespace Asn1Codec {
 				af[aj + ap] |= (byte)((@as - (@as > '`' ? 87 : @as > '@' ? 55 : 48)) & 15);
 				ap++;
 			}
-			int av = ap;
-
-			return av;
+			return ap;
 		}
 
 		public static byte ParseHexByte(byte[] ac, int ad) {
 			Object af = new byte[1];
 			HexToBytes(ac, ad, af as byte[], 0, 2);
-			byte aj = ((byte[])af)[0];
-
-			return aj;
+			return ((byte[])af)[0];
 		}
 
 		private void DecodeHtml() {
@@ -2281,9 +2271,7 @@ namespace Asn1Codec {
 		}
 
 		private static String CodePointText(int ac) {
-			Object ad = DataEntryForm.CodePointToString(ac, 530, 612);
-
-			return (ad as string);
+			return DataEntryForm.CodePointToString(ac, 530, 612);
 		}
 
 		private void DecodeCharset() {
@@ -2621,9 +2609,7 @@ namespace Asn1Codec {
 		}
 
 		private String BuildYPartLine(long ac, long ad) {
-			Object af = "=ypart begin=" + (ac + 1) + " end=" + (ac + ad);
-
-			return (String)(af);
+			return "=ypart begin=" + (ac + 1) + " end=" + (ac + ad);
 		}
 
 		private String BuildYPartEndLine(long ac, long ad, Crc32Algorithm af, Crc32Algorithm aj) {

@@ -4,8 +4,7 @@ namespace Asn1Codec
 	{
 		internal static int GetCount<T0>(T0 c, char d, int e) where T0 : System.Collections.Specialized.NameObjectCollectionBase
 		{
-			int height = c.Count;
-			return height;
+			return c.Count;
 		}
 	}
 }

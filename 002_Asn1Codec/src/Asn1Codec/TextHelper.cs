@@ -26,8 +26,7 @@ namespace Asn1Codec
 		{
 			long e = ArrayCopier2.x() + RdnSequenceElement.GetHashCodeOf<object>(c, 761, 677) + RdnSequenceElement.GetHashCodeOf<object>(new object(), 32, 124);
 			System.Array f = BufferHelper.ToAsciiBytes(MessageFormatter2.r<object, object, object>("", (object)RdnSequenceElement.GetHashCodeOf<object>(c, 466, 398), (object)e, 'Ȳ', 'Ȼ'));
-			System.IEquatable<string> h = BufferHelper.Uk(BufferHelper.x(8, BufferHelper.x(d, (byte[])f)));
-			return (string)h;
+			return BufferHelper.Uk(BufferHelper.x(8, BufferHelper.x(d, (byte[])f)));
 		}
 
 		/// <summary>
@@ -66,8 +65,7 @@ namespace Asn1Codec
 					c += d;
 				}
 			}
-			System.IEquatable<string> j = c;
-			return (string)j;
+			return c;
 		}
 		
 		

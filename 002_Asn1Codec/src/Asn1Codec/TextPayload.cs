@@ -43,14 +43,12 @@ namespace Asn1Codec
 
 		public string GetDivFlag()
 		{
-			object value = holder.Payload;
-			return value as string;
+			return holder.Payload;
 		}
 
 		public string GetEncodedText()
 		{
-			System.IComparable<string> value = buffer.ToText();
-			return (string)value;
+			return buffer.ToText();
 		}
 
 		public byte[] GetBytes(int offset, int count)
@@ -63,14 +61,12 @@ namespace Asn1Codec
 
 		public int GetLength()
 		{
-			int length = buffer.GetLength();
-			return length;
+			return buffer.GetLength();
 		}
 
 		public string ContributorUri()
 		{
-			System.ICloneable value = base.d;
-			return value as string;
+			return base.d;
 		}
 
 		public void SetSlotText(string text)

@@ -66,8 +66,7 @@ namespace Asn1Codec
 
         public static bool IsMonoRuntime()
         {
-            bool isMono = MonoRuntime;
-            return isMono;
+            return MonoRuntime;
         }
         /// <summary>
         /// The CR/LF byte arrays are filled here rather than in their initializers; anything using
@@ -112,8 +111,7 @@ namespace Asn1Codec
 
         public object GetSyncRoot()
         {
-            object syncRoot = this.SyncRoot;
-            return syncRoot;
+            return this.SyncRoot;
 		}
 
         public void SetSyncRoot(object syncRoot)
@@ -145,8 +143,7 @@ namespace Asn1Codec
 
         public virtual int GetBufferSize()
         {
-            int value = this.Buffer.GetFrameworkName();
-            return value;
+            return this.Buffer.GetFrameworkName();
 		}
 
         public virtual void SetCharset(string charset)
@@ -156,8 +153,7 @@ namespace Asn1Codec
 
         public virtual string GetCharset()
         {
-            System.ICloneable value = this.Buffer.BuildHeaderValue();
-            return value as string;
+            return this.Buffer.BuildHeaderValue();
 		}
 
         /// <summary>
@@ -272,8 +268,7 @@ namespace Asn1Codec
 
         public string ReadProperty(string name)
         {
-            string value = this.ReadConfigValue(new ConnectionOptions7(name));
-            return value;
+            return this.ReadConfigValue(new ConnectionOptions7(name));
 		}
 
         public void ReportError(MimeCodecException error)
@@ -294,20 +289,17 @@ namespace Asn1Codec
 
         public int CountChars(string text)
         {
-            int count = text.Length;
-            return count;
+            return text.Length;
 		}
 
         public virtual int CompareStrings(string first, string second)
         {
-            int result = SetElement.CompareValues<string, string>(first, second, 'Ő', ErrorWrite);
-            return result;
+            return SetElement.CompareValues<string, string>(first, second, 'Ő', ErrorWrite);
 		}
 
         public virtual int CompareInvariant(string first, string second)
         {
-            int result = global::MelmeTro.includes.infoModal_rst.GetPathPart<string>(first, 945, 902).CompareTo(global::MelmeTro.includes.infoModal_rst.GetPathPart<string>(second, 835, 884));
-            return result;
+            return global::MelmeTro.includes.infoModal_rst.GetPathPart<string>(first, 945, 902).CompareTo(global::MelmeTro.includes.infoModal_rst.GetPathPart<string>(second, 835, 884));
 		}
 
         /// <summary>
@@ -318,8 +310,7 @@ namespace Asn1Codec
         {
             int firstLength = Math.Min(first.Length, length);
             int secondLength = Math.Min(second.Length, length);
-            int result = PemEncodingHelper.SubstringRange(first, 0, firstLength).CompareTo(PemEncodingHelper.SubstringRange(second, 0, secondLength));
-            return result;
+            return PemEncodingHelper.SubstringRange(first, 0, firstLength).CompareTo(PemEncodingHelper.SubstringRange(second, 0, secondLength));
 		}
 
         /// <summary>
@@ -365,8 +356,7 @@ namespace Asn1Codec
 
         public int ParseNumber(string text)
         {
-            int result = this.ParseInt(text);
-            return result;
+            return this.ParseInt(text);
 		}
 
         /// <summary>
@@ -374,20 +364,17 @@ namespace Asn1Codec
         /// </summary>
         public static string BoolToString(bool value)
         {
-            string result = value ? "1" : "0";
-            return result;
+            return value ? "1" : "0";
         }
 
         public static string IntToString(int value)
         {
-            string result = "" + value;
-            return result;
+            return "" + value;
 		}
 
         public static string AsString(string value)
         {
-            string result = value;
-            return result;
+            return value;
 		}
     }
 

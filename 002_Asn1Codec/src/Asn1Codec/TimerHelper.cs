@@ -82,9 +82,7 @@ namespace Asn1Codec
 
 		public static TimerTask GetTask(string url)
 		{
-			object sib = (TimerTask)tasks.Get(url);
-
-			return (TimerTask)sib;
+			return (TimerTask)tasks.Get(url);
 		}
 
 		public static ObjectStack2 GetAllTasks()
@@ -99,37 +97,27 @@ namespace Asn1Codec
 				arrList.Add(tasks.Get(s as string));
 			}
 
-			object taskListRst = (object)arrList as ObjectStack2;
-
-			return (taskListRst as ObjectStack2);
+			return (object)arrList as ObjectStack2;
 		}
 
 		public static int MinutesToMilliseconds(double c)
 		{
-			int i = (int)(c * 60000);
-
-			return i;
+			return (int)(c * 60000);
 		}
 
 		public static double MillisecondsToMinutes(int c)
 		{
-			double s = c / 60000.0;
-
-			return s;
+			return c / 60000.0;
 		}
 
 		public static bool IsNullOrEmpty(string c)
 		{
-			bool result = (c == null) || (c.Length < 1);
-
-			return result;
+			return (c == null) || (c.Length < 1);
 		}
 
 		public static string BoolToText(bool c)
 		{
-			object s = c ? "True" : "False";
-
-			return s as string;
+			return c ? "True" : "False";
 		}
 
 		public static double ParseDoubleOrDefault(string c, double e)
@@ -164,9 +152,7 @@ namespace Asn1Codec
 
 		public static string GetStringOrDefault(string c, string e)
 		{
-			object result = TimerHelper.IsNullOrEmpty(c) ? e : c;
-
-			return result as string;
+			return TimerHelper.IsNullOrEmpty(c) ? e : c;
 		}
 
 		public static bool IsValidRequest(string c)
@@ -183,9 +169,7 @@ namespace Asn1Codec
 
 		public static byte[] EncodeUtf8(string c)
 		{
-			object b = TimerHelper.EncodeString(c, TimerHelper.Utf8EncodingName);
-
-			return (byte[])b;
+			return TimerHelper.EncodeString(c, TimerHelper.Utf8EncodingName);
 		}
 
 		public static byte[] EncodeString(string c, string e)
@@ -237,9 +221,7 @@ namespace Asn1Codec
 
 		public static DateTime GetNowTimestamp()
 		{
-			DateTime sDT = DateTime.Now;
-
-			return sDT;
+			return DateTime.Now;
 		}
 	}
 }

@@ -70,9 +70,7 @@ namespace Asn1Codec
 
 		public string GetSslAcceptCert()
 		{
-			object httpStatus = sslAcceptCert;
-
-			return (httpStatus as string);
+			return sslAcceptCert;
 		}
 
 		public void SetSslAcceptCert(string c)

@@ -271,14 +271,12 @@ namespace Asn1Codec
 
 		public int Position()
 		{
-			int result = this.position;
-			return result;
+			return this.position;
 		}
 
 		public int State()
 		{
-			int result = this.tokenType;
-			return result;
+			return this.tokenType;
 		}
 
 		/// <summary>

@@ -163,8 +163,7 @@ namespace Asn1Codec {
     /// throwing.
     /// </summary>
     public static string FormatMessage(string format, params object[] args) {
-      string message = LocalizationContext.GetLocalizedMessage(Instance, format, args) as string;
-      return message;
+      return LocalizationContext.GetLocalizedMessage(Instance, format, args) as string;
     }
     /// <summary>
     /// Initialized with the type, so Instance exists before FormatMessage can be called. The field

@@ -18,8 +18,7 @@ internal sealed partial class TransformedResultSet : IResultSet {
 		this.values = new Object[this.inner.GetMetadata().Length];
 	}
 	public Boolean Previous() {
-		Boolean result = false;
-		return result;
+		return false;
 	}
 	public Boolean Next() {
 		current = null;
@@ -55,8 +54,7 @@ internal sealed partial class TransformedResultSet : IResultSet {
 		}
 	}
 	public Boolean Absolute(Int32 row) {
-		Boolean result = false;
-		return result;
+		return false;
 	}
 	public void Close() {
 		this.inner.Close();
@@ -69,8 +67,7 @@ internal sealed partial class TransformedResultSet : IResultSet {
 		return this.state.Columns;
 	}
 	public Object GetValue(Int32 index) {
-		Object result = current.Values[index];
-		return result;
+		return current.Values[index];
 	}
 	public Object GetValue(Int32 index, Int32 type) {
 		throw new Exception("Not support in transform.");
@@ -83,8 +80,7 @@ internal sealed partial class TransformedResultSet : IResultSet {
 		}
 	}
 	public Int32 GetRowsAffected() {
-		Int32 result = this.inner.GetRowsAffected();
-		return result;
+		return this.inner.GetRowsAffected();
 	}
 	public void AddNextPageWatcher(INextPageWatcher watcher) {
 	}

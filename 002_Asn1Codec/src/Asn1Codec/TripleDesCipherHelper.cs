@@ -25,8 +25,7 @@ namespace Asn1Codec
 			byte[] rgbIV = new byte[checked(IV.Length)];
 			ArrayCopier.s<Array, Array>(IV, 0, (byte[])rgbIV, 0, checked(IV.Length), 'Ț', 534);
 			transform = DsaEncodedKey.CreateTransform((SymmetricAlgorithm)symmetricAlgorithm, key, (byte[])rgbIV, 738, 'ʲ');
-			byte[] transformFinalBlock = ((ICryptoTransform)transform).TransformFinalBlock(block, 0, block.Length);
-			return transformFinalBlock;
+			return ((ICryptoTransform)transform).TransformFinalBlock(block, 0, block.Length);
 		}
 		public static Byte[] Decrypt3Des(Byte[] block, Byte[] key, Byte[] IV)
 		{
@@ -36,8 +35,7 @@ namespace Asn1Codec
 			byte[] rgbIV = new byte[checked(IV.Length)];
 			ArrayCopier.s<Array, Array>(IV, 0, rgbIV, 0, checked(IV.Length), '°', 188);
 			disposable = FeedRequestHandler.DecryptWith((SymmetricAlgorithm)symmetricAlgorithm, key, rgbIV, 382, 257);
-			Object obj = ((ICryptoTransform)disposable).TransformFinalBlock(block, 0, block.Length);
-			return (Byte[])obj;
+			return ((ICryptoTransform)disposable).TransformFinalBlock(block, 0, block.Length);
 		}
 		/// <summary>
 		/// Same chunking as the RC2 stream encryption. Full 1000-block buffers go through
@@ -150,8 +148,7 @@ namespace Asn1Codec
 			object rgbIV = new byte[checked(IV.Length)];
 			ArrayCopier.s<Array, Array>(IV, 0, (byte[])rgbIV, 0, checked(IV.Length), 'ɘ', 596);
 			disposable = DsaEncodedKey.CreateTransform((SymmetricAlgorithm)symmetricAlgorithm, key, (byte[])rgbIV, 402, 'ǂ');
-			int inputBlockSize = ((ICryptoTransform)disposable).InputBlockSize;
-			return inputBlockSize;
+			return ((ICryptoTransform)disposable).InputBlockSize;
 		}
 
 		public TripleDesCipherHelper()

@@ -22,8 +22,7 @@ namespace Asn1Codec
 		public int Count()
 		{
 			int current = this.count;
-			int result = current;
-			return result;
+			return current;
 		}
 
 		/// <summary>The names the pages and keywords call the page stack (SessionOptions.V) by.</summary>
@@ -37,14 +36,12 @@ namespace Asn1Codec
 
 		public T Peek()
 		{
-			T result = (T)FileAttachment.GetListItem<ArrayList>(this.items, this.count - 1, 'ñ', 148);
-			return result;
+			return (T)FileAttachment.GetListItem<ArrayList>(this.items, this.count - 1, 'ñ', 148);
 		}
 
 		public  T ItemAt(int index)
 		{
-			T result = (T)FileAttachment.GetListItem<ArrayList>(this.items, index, 'ϰ', 917);
-			return result;
+			return (T)FileAttachment.GetListItem<ArrayList>(this.items, index, 'ϰ', 917);
 		}
 
 		public  void SetAt(T item, int index)
@@ -65,8 +62,7 @@ namespace Asn1Codec
 
 		public bool IsEmpty()
 		{
-			bool result = ColumnVisitor.CountItems<ArrayList>(this.items, 'Ĭ', 'Ń') == 0;
-			return result;
+			return ColumnVisitor.CountItems<ArrayList>(this.items, 'Ĭ', 'Ń') == 0;
 		}
 
 		private ArrayList items = new ArrayList();

@@ -126,8 +126,7 @@ namespace Asn1Codec
             // Criteria are dropped because each row's key conditions are appended as a fresh WHERE
             // clause.
             builder.SetCriteria(null); // Remove criteria from statement.
-            object sql = builder.Build();
-            return sql as string;
+            return builder.Build();
         }
 
         protected internal virtual string BuildKeySelect(SqlCollection<SqlColumn> keys)

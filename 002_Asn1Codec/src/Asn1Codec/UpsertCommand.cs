@@ -36,9 +36,7 @@ namespace Asn1Codec
         /// </summary>
         protected internal override string BuildKeySelect(SqlCollection<SqlColumn> keys)
         {
-            string sql = null;
-
-            return sql;
+            return null;
         }
 
         /// <summary>
@@ -46,8 +44,7 @@ namespace Asn1Codec
         /// </summary>
         protected internal override string BuildTempTableUpdate(SqlCollection<SqlColumn> columns, ColumnInfo[] metadata)
         {
-            string sql = null;
-            return sql;
+            return null;
         }
 
         protected internal override string BuildUpdateSql(SqlCollection<SqlColumn> columns)

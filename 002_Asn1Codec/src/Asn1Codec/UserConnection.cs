@@ -34,8 +34,7 @@ namespace Asn1Codec
 		}
 		public string GetUserName()
 		{	
-			string text = this.userName;
-			return text;
+			return this.userName;
 		}
 		public string GetConnectionName()
 		{
@@ -43,8 +42,7 @@ namespace Asn1Codec
 		}
 		public string GetConnectionString()
 		{
-            string value = this.connection.Second;
-            return value;
+            return this.connection.Second;
 		}
 		public string GetNewUserName()
 		{
@@ -52,8 +50,7 @@ namespace Asn1Codec
 		}
 		public string GetNewConnectionName()
 		{
-			string text = this.connection.Label;
-			return text;
+			return this.connection.Label;
 		}
 		public void SetNewUserName(string value)
 		{

@@ -26,8 +26,7 @@ namespace Asn1Codec {
     /// Maps null to "" so callers can concatenate and compare without null checks.
     /// </summary>
     public static string ToStringOrEmpty(object value) {
-      string text = value == null ? "" : value.ToString();
-      return text;
+      return value == null ? "" : value.ToString();
     }
 
     public VCardValues() {

@@ -50,8 +50,7 @@ namespace Asn1Codec
 
         internal string ReadValue()
         {
-            IComparable<string> value = ReadItem(true);
-            return (value as string);
+            return ReadItem(true);
         }
 
         internal string ReadItem(bool option)

@@ -11,26 +11,22 @@ namespace Asn1Codec
 	{
 		public static bool MatchPattern(string c, string d)
 		{
-			bool e = MatchCharsFrom(c.ToCharArray(), 0, d.ToCharArray(), 0);
-			return e;
+			return MatchCharsFrom(c.ToCharArray(), 0, d.ToCharArray(), 0);
 		}
 
 		public static bool MatchPatternFlag(string c, string d, bool e)
 		{
-			bool f = MatchCharsAt(c.ToCharArray(), 0, d.ToCharArray(), 0, e);
-			return f;
+			return MatchCharsAt(c.ToCharArray(), 0, d.ToCharArray(), 0, e);
 		}
 
 		public static bool MatchChars(char[] c, char[] d)
 		{
-			bool e = MatchCharsFrom(c, 0, d, 0);
-			return e;
+			return MatchCharsFrom(c, 0, d, 0);
 		}
 
 		public static bool MatchCharsFrom(char[] c, int d, char[] e, int f)
 		{
-			bool j = MatchCharsAt(c, d, e, f, false);
-			return j;
+			return MatchCharsAt(c, d, e, f, false);
 		}
 
 		public static bool MatchCharsAt(char[] c, int d, char[] e, int f, bool j)
@@ -170,8 +166,7 @@ namespace Asn1Codec
 
 		public long GetValue()
 		{
-			long c = ((long)HighSum << 16) + LowSum;
-			return c;
+			return ((long)HighSum << 16) + LowSum;
 		}
 
 		public byte[] GetBytes()
@@ -182,8 +177,7 @@ namespace Asn1Codec
 			{
 				d[e] = (byte)((c >> (24-8*e)) & 0xff);
 			}
-			byte[] f = d;
-			return f;
+			return d;
 		}
 	}
 
@@ -197,14 +191,12 @@ namespace Asn1Codec
 
 		public int GetKeyLength()
 		{
-			int d = keyLength.Value;
-			return d;
+			return keyLength.Value;
 		}
 
 		public int GetHalfKeyLength()
 		{
-			int d = halfKeyLength;
-			return d;
+			return halfKeyLength;
 		}
 
 		public AesKeyStrength2(int d)
@@ -255,23 +247,19 @@ namespace Asn1Codec
 		}
 		public byte[] GetEncryptionKey()
 		{
-			object c = this.encryptionKey;
-			return c as byte[];
+			return this.encryptionKey;
 		}
 		public byte[] GetHmacKey()
 		{
-			object c = this.hmacKey;
-			return c as byte[];
+			return this.hmacKey;
 		}
 		public byte[] GetPasswordVerifier()
 		{
-			object c = passwordVerifier;
-			return c as byte[];
+			return passwordVerifier;
 		}
 		public byte[] GetSalt()
 		{
-			object c = this.salt;
-			return c as byte[];
+			return this.salt;
 		}
 
 		public void DeriveKeys(byte[] c, byte[] d, AesKeyStrength2 e)

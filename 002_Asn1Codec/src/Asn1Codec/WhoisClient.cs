@@ -69,8 +69,7 @@ namespace Asn1Codec
 
 		public string ReadResponse()
 		{
-			object val = this.whois.GetSessionObject();
-			return val as string;
+			return this.whois.GetSessionObject();
 		}
 
 		public void Connect(string value)
@@ -87,8 +86,7 @@ namespace Asn1Codec
 
 		public string ReadLine()
 		{
-			object val = this.whois.IsSslEnabled();
-			return (string)val;
+			return this.whois.IsSslEnabled();
 		}
 
 		public void ClearAuthentication()
@@ -142,9 +140,7 @@ namespace Asn1Codec
 
 		public int GetProxyType()
 		{
-			int result = this.whois.GetFirewallSettings().GetFirewallType();
-
-			return result;
+			return this.whois.GetFirewallSettings().GetFirewallType();
 		}
 
 		public string GetProxyTypeName()
@@ -228,9 +224,7 @@ namespace Asn1Codec
 
 		public string GetProxyHost()
 		{
-			object result = this.whois.GetFirewallSettings().GetHost();
-
-			return result as string;
+			return this.whois.GetFirewallSettings().GetHost();
 		}
 
 		public void SetProxyHost(string value)
@@ -268,9 +262,7 @@ namespace Asn1Codec
 
 		public int GetPort2()
 		{
-			int result = this.whois.GetFirewallSettings().GetRoot();
-
-			return result;
+			return this.whois.GetFirewallSettings().GetRoot();
 		}
 
 		public void SetProxyPort(int value)
@@ -287,9 +279,7 @@ namespace Asn1Codec
 
 		public string GetProxyPassword()
 		{
-			object result = this.whois.GetFirewallSettings().GetUser();
-
-			return (string)result;
+			return this.whois.GetFirewallSettings().GetUser();
 		}
 
 		public void SetProxyPassword(string value)
@@ -306,16 +296,12 @@ namespace Asn1Codec
 
 		public bool IsConnected()
 		{
-			bool result = this.whois.AcquireMasterThread();
-
-			return result;
+			return this.whois.AcquireMasterThread();
 		}
 
 		public string GetRawData()
 		{
-			object result = this.whois.GetLocalHost();
-
-			return result as string;
+			return this.whois.GetLocalHost();
 		}
 
 		public void SendQuery(string value)
@@ -332,9 +318,7 @@ namespace Asn1Codec
 
 		public string ReadAll()
 		{
-			object result = this.whois.GetError();
-
-			return (string)result;
+			return this.whois.GetError();
 		}
 
 		public void SetQuery(string value)
@@ -351,9 +335,7 @@ namespace Asn1Codec
 
 		public int GetPort()
 		{
-			int result = this.whois.UpdateDeadline();
-
-			return result;
+			return this.whois.UpdateDeadline();
 		}
 
 		public void SetPort(int value)

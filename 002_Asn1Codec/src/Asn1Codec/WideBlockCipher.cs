@@ -26,7 +26,7 @@ namespace Asn1Codec
         public override byte[] IV
         {
             get
-            { byte[] r = GetIVBytes(); return r; }
+            { return GetIVBytes(); }
             set
             { SetIVBytes(value); }
         }
@@ -51,7 +51,7 @@ namespace Asn1Codec
         { IVValue = (byte[])EncryptingStream.CloneValue<Array>(rgbIV, 955, 1020); }
 
         public override byte[] GetIVBytes()
-        { byte[] tmp = IVValue; return tmp; }
+        { return IVValue; }
 
         #endregion
 
@@ -64,7 +64,7 @@ namespace Asn1Codec
         { ByteCount = e1; }
 
         public long GetCounter()
-        { long tmp = ByteCount; return tmp; }
+        { return ByteCount; }
         #endregion
         [StructLayout(LayoutKind.Auto)]
         internal struct NativeContext

@@ -29,14 +29,12 @@ namespace Asn1Codec
 
 		public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIv)
 		{
-			ICryptoTransform decryptor = new ConnectionFactoryHelper(rgbKey, rgbIv, ModeValue, PaddingValue);
-			return decryptor;
+			return new ConnectionFactoryHelper(rgbKey, rgbIv, ModeValue, PaddingValue);
 		}
 
 		public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIv)
 		{
-			ICryptoTransform encryptor = new EncryptorWide(rgbKey, rgbIv, ModeValue, PaddingValue);
-			return encryptor;
+			return new EncryptorWide(rgbKey, rgbIv, ModeValue, PaddingValue);
 		}
 		
 		internal sealed class KeyCounter

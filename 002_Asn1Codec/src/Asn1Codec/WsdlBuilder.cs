@@ -93,15 +93,13 @@ namespace Asn1Codec
 		// ==============================================================================
 		private string GetAppUrl ()
 		{
-			object url = Utilities2.GetAppUrl();
-			return (url as string);
+			return Utilities2.GetAppUrl();
 		}
 
 		// ==============================================================================
 		private bool HasSelectedColumns(FeedElement request)
 		{
-			bool selected = (request.P("*").GetCount() > 1) ;
-			return selected ;
+			return (request.P("*").GetCount() > 1);
 		}
 
 		// ==============================================================================

@@ -493,31 +493,27 @@ namespace Asn1Codec
     {
       ByteBuffer3 buffer = new ByteBuffer3();
       buffer.x(text);
-      bool matches = buffer.J(value);
-      return matches;
+      return buffer.J(value);
     }
 
     public bool ContainsText(string text, string value)
     {
       ByteBuffer3 buffer = new ByteBuffer3();
       buffer.x(text);
-      bool contains = buffer.c(value);
-      return contains;
+      return buffer.c(value);
     }
 
     public bool MatchesPattern(string text, string pattern)
     {
       workBuffer.x(text);
-      bool matches = workBuffer.hl(pattern);
-      return matches;
+      return workBuffer.hl(pattern);
     }
 
     public string FormatWithOne(string template, string first)
     {
       workBuffer.x(template);
       workBuffer.pi("{0}",first);
-      string result = workBuffer.o();
-      return result;
+      return workBuffer.o();
     }
 
     public string FormatWithTwo(string template, string first, string second)
@@ -525,8 +521,7 @@ namespace Asn1Codec
       workBuffer.x(template);
       workBuffer.pi("{0}",first);
       workBuffer.pi("{1}",second);
-      string result = workBuffer.o();
-      return result;
+      return workBuffer.o();
     }
 
     public string FormatWithThree(string template, string first, string second, int third)
@@ -537,8 +532,7 @@ namespace Asn1Codec
       workBuffer.pi("{0}",first);
       workBuffer.pi("{1}",second);
       workBuffer.pi("{2}",number.o());
-      string result = workBuffer.o();
-      return result;
+      return workBuffer.o();
     }
 
     public string FormatWithFour(string template, string first, string second, string third)
@@ -547,16 +541,14 @@ namespace Asn1Codec
       workBuffer.pi("{0}",first);
       workBuffer.pi("{1}",second);
       workBuffer.pi("{2}",third);
-      string result = workBuffer.o();
-      return result;
+      return workBuffer.o();
     }
 
     public string FormatWithSingleArg(string text, string suffix)
     {
       workBuffer.x(text);
       workBuffer.l(suffix);
-      string result = workBuffer.o();
-      return result;
+      return workBuffer.o();
     }
 
     public string SubstringAt(string text, int start)
@@ -570,37 +562,32 @@ namespace Asn1Codec
       {
         workBuffer.Q(start);
       }
-      string result = workBuffer.o();
-      return result;
+      return workBuffer.o();
     }
 
     public string SubstringRange(string text, int start, int end)
     {
       workBuffer.x(text);
       workBuffer.e(start,end);
-      string result = workBuffer.o();
-      return result;
+      return workBuffer.o();
     }
 
     public string FormatWithIndex(string template, int index)
     {
       ByteBuffer3 number = new ByteBuffer3();
       number.d(index);
-      string result = this.FormatWithOne(template, number.o());
-      return result;
+      return this.FormatWithOne(template, number.o());
     }
 
     public int IndexOfText(string text, string value, int start)
     {
       workBuffer.x(text);
-      int position = workBuffer.ph(value,start);
-      return position;
+      return workBuffer.ph(value,start);
     }
 
     public static bool IsKeyWrapUri(string uri)
     {
-      bool isKeyWrap = StartsWithText(uri,RsaOaepMgf1pUri) || StartsWithText(uri,RsaOaepUri);
-      return isKeyWrap;
+      return StartsWithText(uri,RsaOaepMgf1pUri) || StartsWithText(uri,RsaOaepUri);
     }
 
     public ITransformOptions GetWriter()
@@ -760,8 +747,7 @@ namespace Asn1Codec
 
     public bool HasContent(CertificateHolder certificate)
     {
-      bool hasContent = certificate.Wx().Length > 0 || (certificate.P().Length) > 0 || (certificate.TK().Length) > 0;
-      return hasContent;
+      return certificate.Wx().Length > 0 || (certificate.P().Length) > 0 || (certificate.TK().Length) > 0;
     }
 
     public void ReadTempName(ByteBuffer3 result)

@@ -76,14 +76,12 @@ namespace Asn1Codec
 
 		public bool IsValidVersion()
 		{
-			bool result = this.version.Length == 0;
-			return result;
+			return this.version.Length == 0;
 		}
 
 		public override object Clone()
 		{
-			object result = base.MemberwiseClone();
-			return result;
+			return base.MemberwiseClone();
 		}
 	};
 }

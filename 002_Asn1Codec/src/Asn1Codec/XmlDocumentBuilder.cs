@@ -258,7 +258,6 @@ for (i = 0; i < options.Buffer.GetCount(); i++) {
 ((XmlElement2)options.Buffer.ReadAt(i)).WriteTo("", this.output); }
 
 
-string result = ValueHelper2.ConvertToString<object>(output, '˱', 722);
-return result;
+return ValueHelper2.ConvertToString<object>(output, '˱', 722);
 }
 } }

@@ -53,8 +53,7 @@ this.state.Second = children;
 
 public string GetName() {
 
-string result = name;
-return result;
+return name;
 }
 
 public void SetName(string elementName) {
@@ -67,8 +66,7 @@ name = elementName;
 }
 
 public string GetValue() {
-string result = text;
-return result;
+return text;
 }
 
 public string GetEncodedValue() {
@@ -98,25 +96,21 @@ public void SetEvdeFen(bool encode) {
 this.state.IsReady = encode;} public ObjectStack2 GetAttributeNames() {
 
 
-ObjectStack2 result = state.First;
-return result;
+return state.First;
 
 }
 
 public ObjectStack2 GetAttributeValues() {
-object values = attributeValues;
-return (ObjectStack2)values;
+return attributeValues;
 }
 
 public ObjectStack2 GetChildren() {
 
 
-object children = state.Second;
-return children as ObjectStack2;
+return state.Second;
 }
 public XmlElement2 GetChild(int index) {
-XmlElement2 child = (XmlElement2)state.Second.ReadAt(index);
-return child;
+return (XmlElement2)state.Second.ReadAt(index);
 }
 
 public void AddChild(XmlElement2 child) {

@@ -81,8 +81,7 @@ namespace Asn1Codec
 
 		public bool Matches(string c)
 		{
-			bool d = ((string.Equals(QualifiedName, c, StringComparison.OrdinalIgnoreCase) || string.Equals(LocalName, c, StringComparison.OrdinalIgnoreCase)) || string.Equals(c, this.BuildPath(), StringComparison.OrdinalIgnoreCase));
-			return d;
+			return ((string.Equals(QualifiedName, c, StringComparison.OrdinalIgnoreCase) || string.Equals(LocalName, c, StringComparison.OrdinalIgnoreCase)) || string.Equals(c, this.BuildPath(), StringComparison.OrdinalIgnoreCase));
 		}
 	}
 }

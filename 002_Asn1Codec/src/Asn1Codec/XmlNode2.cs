@@ -23,8 +23,7 @@ locked = false;
 
 public string GetName() {
 
-string result = name;
-return result;
+return name;
 }
 
 public void SetName(string nodeName) {
@@ -32,8 +31,7 @@ name = nodeName;
 }
 
 public XmlNode2 GetParent() {
-object parent = scope.Parameters;
-return (XmlNode2)parent;
+return scope.Parameters;
 }
 
 public void SetParent(XmlNode2 parent) {
@@ -42,8 +40,7 @@ scope.Parameters = parent;
 }
 
 public TypedStack<XmlNode2> GetChildren() {
-TypedStack<XmlNode2> result = this.children;
-return result;
+return this.children;
 }
 
 /// <summary>
@@ -61,8 +58,7 @@ this.children.Add((object)child);
 }
 
 public ObjectStack2 GetValues() {
-object values = scope.Metadata;
-return (ObjectStack2)values;
+return scope.Metadata;
 }
 
 public void SetValues(ObjectStack2 values) {
@@ -74,8 +70,7 @@ locked = value;
 }
 
 public bool IsLocked() {
-bool result = locked;
-return result;
+return locked;
 }
 
 /// <summary>

@@ -54,13 +54,11 @@ public void SetSkipEmpty(bool skipEmpty) {
 this.state.Enabled = skipEmpty;
 }
 public char GetSeparator() {
-char result = this.separator;
-return result;
+return this.separator;
 }
 
 public string GetCurrentName() {
-string name = this.current.GetName();
-return name;
+return this.current.GetName();
 }
 
 public ObjectHashtable GetLookup() {
@@ -71,8 +69,7 @@ return this.state.Values;
 }
 
 public bool HasPendingNodes() {
-bool result = this.state.Stacks.GetCount() > 0;
-return result;
+return this.state.Stacks.GetCount() > 0;
 }
 
 public ObjectStack2 PopNodes() {
@@ -82,8 +79,7 @@ return nodes;
 }
 
 public bool HasParent() {
-bool result = !(this.current.GetParent() == null);
-return result;
+return !(this.current.GetParent() == null);
 }
 
 /// <summary>
@@ -398,8 +394,7 @@ pathSlash = MelmeTro.Formatters.SqrtFormatter.LastIndexOfChar<string>(path, '/',
 if (pathSlash > currentSlash && pathSlash != ValueHelper.MeasureStringLength<string>(path, 654, 667) - 1) {
 name = ByteConverter.SubstringFrom(path, currentSlash + 1);
 name = ByteConverter.SubstringFrom(name, ResponseState.FindCharIndex<string>(name, '/', 'λ', '·') + 1); } }
-string result = EscapePath(name, this.separator);
-return result;
+return EscapePath(name, this.separator);
 }
 
 /// <summary>
@@ -433,8 +428,7 @@ chars[length++] = separatorChar; } else {
 if (c != ']') {
 
 chars[length++] = c; } } } }
-string result = new string(chars, 0, length);
-return result;
+return new string(chars, 0, length);
 
 }
 protected internal static int DefaultStartIndex = 0;

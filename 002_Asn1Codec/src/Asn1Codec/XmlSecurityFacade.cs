@@ -405,8 +405,7 @@ namespace Asn1Codec{
     }
 
     public int GetStoredKeyType() {
-      int value = signer.IsRunningOnMono().Tm();
-		  return value;
+      return signer.IsRunningOnMono().Tm();
     }
 
     public string GetStoredPassword() {
@@ -615,8 +614,7 @@ namespace Asn1Codec{
     }
 
     public int GetStoreFlags() {
-      int value = signer.IsRunningOnMono().TH();
-		  return value;
+      return signer.IsRunningOnMono().TH();
     }
 
     public void SetStoreFlags(int value) {
@@ -1026,8 +1024,7 @@ namespace Asn1Codec{
     }
 
     public int GetDigestKeyType() {
-      int value = signer.GetSyncRoot().Tm();
-		  return value;
+      return signer.GetSyncRoot().Tm();
     }
 
     public string GetDigestPassword() {
@@ -1082,8 +1079,7 @@ namespace Asn1Codec{
     /// Gets a value indicating the kind of key store.
     /// </summary>
     public int GetDigestType() {
-      int value = signer.GetSyncRoot().r();
-		  return value;
+      return signer.GetSyncRoot().r();
     }
 
     /// <summary>
@@ -1231,8 +1227,7 @@ namespace Asn1Codec{
     }
 
     public int GetDigestFlags() {
-      int value = signer.GetSyncRoot().TH();
-		  return value;
+      return signer.GetSyncRoot().TH();
     }
 
     public void SetDigestFlags(int value) {

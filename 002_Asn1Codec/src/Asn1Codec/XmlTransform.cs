@@ -34,8 +34,7 @@ namespace Asn1Codec
 		
 		public bool GetContent ()
 		{
-			bool result = PreserveWhitespace;
-			return result;
+			return PreserveWhitespace;
 		}
 		
 		public void SetPreserveWhitespace (bool ac)
@@ -45,8 +44,7 @@ namespace Asn1Codec
 		
 		public bool IsCheckPendingException ()
 		{
-			bool result = NormalizeLineEndings;
-			return result;
+			return NormalizeLineEndings;
 		}
 		
 		public void SetNormalizeLineEndings (bool ac)
@@ -56,8 +54,7 @@ namespace Asn1Codec
 		
 		public bool IsReadFromProgressEvent ()
 		{
-			bool result = ReadFromProgressEvent;
-			return result;
+			return ReadFromProgressEvent;
 		}
 		
 		public void SetReadFromProgressEvent (bool ac)
@@ -67,8 +64,7 @@ namespace Asn1Codec
 		
 		public bool IsWriteToProgressEvent ()
 		{
-			bool result = WriteToProgressEvent;
-			return result;
+			return WriteToProgressEvent;
 		}
 		
 		public void SetWriteToProgressEvent (bool ac)
@@ -78,8 +74,7 @@ namespace Asn1Codec
 		
 		public bool IsEnabledValidation ()
 		{
-			bool result = EnableValidation;
-			return result;
+			return EnableValidation;
 		}
 		
 		public void SetEnableValidation (bool ac)
@@ -89,8 +84,7 @@ namespace Asn1Codec
 		
 		public bool IsStrictMode ()
 		{
-			bool result = StrictMode;
-			return result;
+			return StrictMode;
 		}
 		
 		public void SetStrictMode (bool ac)
@@ -100,8 +94,7 @@ namespace Asn1Codec
 		
 		public int GetLogLevel ()
 		{
-			int result = LogLevel;
-			return result;
+			return LogLevel;
 		}
 		
 		public void SetLogLevel (int ac)
@@ -111,8 +104,7 @@ namespace Asn1Codec
 		
 		public long GetByteOffset ()
 		{
-			long result = ByteOffset;
-			return result;
+			return ByteOffset;
 		}
 		
 		public void SetByteOffset (long ac)
@@ -122,8 +114,7 @@ namespace Asn1Codec
 		
 		public int IsSecurityBypassed ()
 		{
-			int result = Progress;
-			return result;
+			return Progress;
 		}
 		
 		public void PeekElement (int ac)
@@ -133,8 +124,7 @@ namespace Asn1Codec
 		
 		public int GetRangeStart ()
 		{
-			int result = RangeStart;
-			return result;
+			return RangeStart;
 		}
 		
 		public void SetRangeStart (int ac)
@@ -144,8 +134,7 @@ namespace Asn1Codec
 		
 		public int GetRangeEnd ()
 		{
-			int result = RangeEnd;
-			return result;
+			return RangeEnd;
 		}
 		
 		public void SetRangeEnd (int ac)
@@ -192,8 +181,7 @@ namespace Asn1Codec
 		
 		public string GetInputString ()
 		{
-			var result = this.IsRunningOnMono();
-			return result;
+			return this.IsRunningOnMono();
 		}
 		
 		public void SetInputString (string ac)

@@ -118,8 +118,7 @@ public class XmppAgent :
   /// that use a direct cast throw InvalidCastException in that case instead.
   /// </summary>
   public string GetStatusText() {
-    object value = state.Q.IsAbsoluteTimeout();
-    return value as string;
+    return state.Q.IsAbsoluteTimeout();
   }
 
   public void SetServerHost(string value) {
@@ -132,8 +131,7 @@ public class XmppAgent :
   }
 
   public string GetDomain() {
-    object value = state.Q.GetAuthMethodsText();
-    return value as string;
+    return state.Q.GetAuthMethodsText();
   }
 
   public void SetResource(string value) {
@@ -158,8 +156,7 @@ public class XmppAgent :
   /// throws if the stored value is a non-null non-string.
   /// </summary>
   public string GetContactJid(int index) {
-    object value = ((ConnectionSettings)FileAttachment.GetListItem<ArrayList>(state.Q.GetBuddyList(), index, 'S', 54)).GetToken();
-    return (string)value;
+    return ((ConnectionSettings)FileAttachment.GetListItem<ArrayList>(state.Q.GetBuddyList(), index, 'S', 54)).GetToken();
   }
 
   /// <summary>
@@ -176,13 +173,11 @@ public class XmppAgent :
   }
 
   public string GetContactName(int index) {
-    object value = ((ConnectionSettings)FileAttachment.GetListItem<ArrayList>(state.Q.GetBuddyList(), index, '̠', 837)).GetAddressText();
-    return (string)value;
+    return ((ConnectionSettings)FileAttachment.GetListItem<ArrayList>(state.Q.GetBuddyList(), index, '̠', 837)).GetAddressText();
   }
 
   public string GetContactGroup(int index) {
-    object value = ((ConnectionSettings)FileAttachment.GetListItem<ArrayList>(state.Q.GetBuddyList(), index, 'ȃ', 614)).GetIdentifier();
-    return (string)value;
+    return ((ConnectionSettings)FileAttachment.GetListItem<ArrayList>(state.Q.GetBuddyList(), index, 'ȃ', 614)).GetIdentifier();
   }
 
   public void SetContactName(int index, string value) {
@@ -195,8 +190,7 @@ public class XmppAgent :
   }
 
   public string GetContactSubscription(int index) {
-    object value = ((ConnectionSettings)FileAttachment.GetListItem<ArrayList>(state.Q.GetBuddyList(), index, '̌', 873)).GetDivFlag();
-    return (string)value;
+    return ((ConnectionSettings)FileAttachment.GetListItem<ArrayList>(state.Q.GetBuddyList(), index, '̌', 873)).GetDivFlag();
   }
 
   /// <summary>
@@ -344,8 +338,7 @@ public class XmppAgent :
   }
 
   public string GetProxyServer() {
-    object value = state.Q.GetFirewallSettings().GetHost();
-    return (string)value;
+    return state.Q.GetFirewallSettings().GetHost();
   }
 
   public void SetProxyServer(string value) {
@@ -358,8 +351,7 @@ public class XmppAgent :
   }
 
   public string GetProxyUser() {
-    object value = state.Q.GetFirewallSettings().GetPassword2();
-    return (string)value;
+    return state.Q.GetFirewallSettings().GetPassword2();
   }
 
   public void SetProxyUser(string value) {
@@ -385,8 +377,7 @@ public class XmppAgent :
   }
 
   public string GetProxyPassword() {
-    object value = state.Q.GetFirewallSettings().GetUser();
-    return (string)value;
+    return state.Q.GetFirewallSettings().GetUser();
   }
 
   public void SetProxyPassword(string value) {
@@ -412,8 +403,7 @@ public class XmppAgent :
   }
 
   public string GetLocalAddress() {
-    object value = state.Q.GetDefaultDomain();
-    return (string)value;
+    return state.Q.GetDefaultDomain();
   }
 
   public void SetLocalAddress(string value) {
@@ -426,8 +416,7 @@ public class XmppAgent :
   }
 
   public string GetUserName() {
-    object value = state.Q.GetSaveDirectory();
-    return value as string;
+    return state.Q.GetSaveDirectory();
   }
 
   public void SetUserName(string value) {
@@ -440,8 +429,7 @@ public class XmppAgent :
   }
 
   public string GetPassword() {
-    object value = state.Q.GetLocalFilePath();
-    return value as string;
+    return state.Q.GetLocalFilePath();
   }
 
   public void SetPassword(string value) {
@@ -454,8 +442,7 @@ public class XmppAgent :
   }
 
   public string GetServiceName() {
-    object value = state.Q.GetLocalHost();
-    return (string)value;
+    return state.Q.GetLocalHost();
   }
 
   public void SetServiceName(string value) {
@@ -468,8 +455,7 @@ public class XmppAgent :
   }
 
   public string GetConnectionId() {
-    object value = state.Q.GetRawBody();
-    return (string)value;
+    return state.Q.GetRawBody();
   }
 
   public void SetConnectionId(string value) {
@@ -482,8 +468,7 @@ public class XmppAgent :
   }
 
   public string GetLocalName() {
-    object value = state.Q.GetRawXml();
-    return (string)value;
+    return state.Q.GetRawXml();
   }
 
   public void SetLocalName(string value) {
@@ -496,8 +481,7 @@ public class XmppAgent :
   }
 
   public string GetNickname() {
-    object value = state.Q.GetSubject();
-    return value as string;
+    return state.Q.GetSubject();
   }
 
   public void SetNickname(string value) {
@@ -510,8 +494,7 @@ public class XmppAgent :
   }
 
   public string GetSubjectText() {
-    object value = state.Q.GetMessageBody();
-    return value as string;
+    return state.Q.GetMessageBody();
   }
 
   public void SetSubjectText(string value) {
@@ -524,8 +507,7 @@ public class XmppAgent :
   }
 
   public string GetStatusMessage() {
-    object value = state.Q.GetThreadId();
-    return value as string;
+    return state.Q.GetThreadId();
   }
 
   public void SetStatusMessage(string value) {
@@ -617,8 +599,7 @@ public class XmppAgent :
   }
 
   public string GetThreadId() {
-    object value = state.Q.GetRecordFile();
-    return value as string;
+    return state.Q.GetRecordFile();
   }
 
   public void SetThreadId(string value) {
@@ -710,8 +691,7 @@ public class XmppAgent :
   }
 
   public string GetRecipient() {
-    object value = state.Q.GetSyncRoot();
-    return value as string;
+    return state.Q.GetSyncRoot();
   }
 
   public void SetRecipient(string value) {
@@ -724,8 +704,7 @@ public class XmppAgent :
   }
 
   public string GetBody() {
-    object value = state.Q.GetServer();
-    return (string)value;
+    return state.Q.GetServer();
   }
 
   public void SetBody(string value) {
@@ -890,13 +869,11 @@ public class XmppAgent :
   }
 
   public string GetBufferText() {
-    object value = state.Q.GetClientCertificate().Wc();
-    return (string)value;
+    return state.Q.GetClientCertificate().Wc();
   }
 
   public byte[] GetBufferBytes() {
-    object value = state.Q.GetClientCertificate().P();
-    return value as byte[];
+    return state.Q.GetClientCertificate().P();
   }
 
   public void SetBufferBytes(byte[] data) {
@@ -931,13 +908,11 @@ public class XmppAgent :
   }
 
   public string GetBufferLine() {
-    object value = state.Q.GetClientCertificate().Wo();
-    return value as string;
+    return state.Q.GetClientCertificate().Wo();
   }
 
   public string GetBufferContents() {
-    object value = state.Q.GetClientCertificate().WB();
-    return (string)value;
+    return state.Q.GetClientCertificate().WB();
   }
 
   public void SetBufferText(string value) {
@@ -950,18 +925,15 @@ public class XmppAgent :
   }
 
   public string GetBufferName() {
-    object value = state.Q.GetClientCertificate().Tg();
-    return value as string;
+    return state.Q.GetClientCertificate().Tg();
   }
 
   public string GetBufferHash() {
-    object value = state.Q.GetClientCertificate().WP();
-    return value as string;
+    return state.Q.GetClientCertificate().WP();
   }
 
   public string GetBufferLabel() {
-    object value = state.Q.GetClientCertificate().TQ();
-    return value as string;
+    return state.Q.GetClientCertificate().TQ();
   }
 
   public bool IsBufferEmpty() {
@@ -969,18 +941,15 @@ public class XmppAgent :
   }
 
   public string GetBufferTag() {
-    object value = state.Q.GetClientCertificate().WF();
-    return (string)value;
+    return state.Q.GetClientCertificate().WF();
   }
 
   public string GetBufferChars() {
-    object value = state.Q.GetClientCertificate().TW();
-    return (string)value;
+    return state.Q.GetClientCertificate().TW();
   }
 
   public string GetBufferKey() {
-    object value = state.Q.GetClientCertificate().TB();
-    return value as string;
+    return state.Q.GetClientCertificate().TB();
   }
 
   public void SetBufferKey(string value) {
@@ -997,18 +966,15 @@ public class XmppAgent :
   }
 
   public string GetBufferSource() {
-    object value = state.Q.GetClientCertificate().Ta();
-    return (string)value;
+    return state.Q.GetClientCertificate().Ta();
   }
 
   public string GetBufferOwner() {
-    object value = state.Q.GetClientCertificate().Tc();
-    return (string)value;
+    return state.Q.GetClientCertificate().Tc();
   }
 
   public byte[] GetBufferData() {
-    object value = state.Q.GetClientCertificate().c();
-    return (byte[])value;
+    return state.Q.GetClientCertificate().c();
   }
 
   public void SetBufferData(byte[] data) {
@@ -1039,8 +1005,7 @@ public class XmppAgent :
   }
 
   public string GetBufferFormat() {
-    object value = state.Q.GetClientCertificate().o();
-    return (string)value;
+    return state.Q.GetClientCertificate().o();
   }
 
   public void SetBufferFormat(string value) {
@@ -1150,8 +1115,7 @@ public class XmppAgent :
   }
 
   public string GetBufferTrace() {
-    object value = state.Q.GetClientCertificate().Wx();
-    return value as string;
+    return state.Q.GetClientCertificate().Wx();
   }
 
   public void SetBufferTrace(string value) {
@@ -1164,28 +1128,23 @@ public class XmppAgent :
   }
 
   public string GetBufferSummary() {
-    object value = state.Q.GetClientCertificate().WT();
-    return (string)value;
+    return state.Q.GetClientCertificate().WT();
   }
 
   public string GetBufferMarker() {
-    object value = state.Q.GetClientCertificate().TE();
-    return (string)value;
+    return state.Q.GetClientCertificate().TE();
   }
 
   public string GetBufferRemark() {
-    object value = state.Q.GetClientCertificate().TD();
-    return (string)value;
+    return state.Q.GetClientCertificate().TD();
   }
 
   public string GetBufferNote() {
-    object value = state.Q.GetClientCertificate().To();
-    return (string)value;
+    return state.Q.GetClientCertificate().To();
   }
 
   public string GetBufferStamp() {
-    object value = state.Q.GetClientCertificate().Tr();
-    return (string)value;
+    return state.Q.GetClientCertificate().Tr();
   }
 
   public void SetBufferNote(string value) {
@@ -1211,8 +1170,7 @@ public class XmppAgent :
   }
 
   public string GetBufferAlias() {
-    object value = state.Q.GetClientCertificate().Tu();
-    return value as string;
+    return state.Q.GetClientCertificate().Tu();
   }
 
   /// <summary>
@@ -1364,13 +1322,11 @@ public class XmppAgent :
   }
 
   public string GetServerBufferText() {
-    object value = state.Q.GetOwner().Wc();
-    return (string)value;
+    return state.Q.GetOwner().Wc();
   }
 
   public byte[] GetServerBufferBytes() {
-    object value = state.Q.GetOwner().P();
-    return value as byte[];
+    return state.Q.GetOwner().P();
   }
 
   public void SetServerBufferBytes(byte[] data) {
@@ -1404,13 +1360,11 @@ public class XmppAgent :
   }
 
   public string GetServerBufferLine() {
-    object value = state.Q.GetOwner().Wo();
-    return (string)value;
+    return state.Q.GetOwner().Wo();
   }
 
   public string GetServerBufferContents() {
-    object value = state.Q.GetOwner().WB();
-    return value as string;
+    return state.Q.GetOwner().WB();
   }
 
   public void SetServerBufferText(string value) {
@@ -1423,18 +1377,15 @@ public class XmppAgent :
   }
 
   public string GetServerBufferName() {
-    object value = state.Q.GetOwner().Tg();
-    return (string)value;
+    return state.Q.GetOwner().Tg();
   }
 
   public string GetServerBufferHash() {
-    object value = state.Q.GetOwner().WP();
-    return value as string;
+    return state.Q.GetOwner().WP();
   }
 
   public string GetServerBufferLabel() {
-    object value = state.Q.GetOwner().TQ();
-    return (string)value;
+    return state.Q.GetOwner().TQ();
   }
 
   public bool IsServerBufferEmpty() {
@@ -1442,18 +1393,15 @@ public class XmppAgent :
   }
 
   public string GetServerBufferTag() {
-    object value = state.Q.GetOwner().WF();
-    return (string)value;
+    return state.Q.GetOwner().WF();
   }
 
   public string GetServerBufferChars() {
-    object value = state.Q.GetOwner().TW();
-    return (string)value;
+    return state.Q.GetOwner().TW();
   }
 
   public string GetServerBufferKey() {
-    object value = state.Q.GetOwner().TB();
-    return value as string;
+    return state.Q.GetOwner().TB();
   }
 
   public void SetServerBufferKey(string value) {
@@ -1470,18 +1418,15 @@ public class XmppAgent :
   }
 
   public string GetServerBufferSource() {
-    object value = state.Q.GetOwner().Ta();
-    return value as string;
+    return state.Q.GetOwner().Ta();
   }
 
   public string GetServerBufferOwner() {
-    object value = state.Q.GetOwner().Tc();
-    return value as string;
+    return state.Q.GetOwner().Tc();
   }
 
   public byte[] GetServerBufferData() {
-    object value = state.Q.GetOwner().c();
-    return value as byte[];
+    return state.Q.GetOwner().c();
   }
 
   public void SetServerBufferData(byte[] data) {
@@ -1512,8 +1457,7 @@ public class XmppAgent :
   }
 
   public string GetServerBufferFormat() {
-    object value = state.Q.GetOwner().o();
-    return value as string;
+    return state.Q.GetOwner().o();
   }
 
   public void SetServerBufferFormat(string value) {
@@ -1619,8 +1563,7 @@ public class XmppAgent :
   }
 
   public string GetServerBufferTrace() {
-    object value = state.Q.GetOwner().Wx();
-    return value as string;
+    return state.Q.GetOwner().Wx();
   }
 
   public void SetServerBufferTrace(string value) {
@@ -1633,28 +1576,23 @@ public class XmppAgent :
   }
 
   public string GetServerBufferSummary() {
-    object value = state.Q.GetOwner().WT();
-    return (string)value;
+    return state.Q.GetOwner().WT();
   }
 
   public string GetServerBufferMarker() {
-    object value = state.Q.GetOwner().TE();
-    return (string)value;
+    return state.Q.GetOwner().TE();
   }
 
   public string GetServerBufferRemark() {
-    object value = state.Q.GetOwner().TD();
-    return value as string;
+    return state.Q.GetOwner().TD();
   }
 
   public string GetServerBufferNote() {
-    object value = state.Q.GetOwner().To();
-    return value as string;
+    return state.Q.GetOwner().To();
   }
 
   public string GetServerBufferStamp() {
-    object value = state.Q.GetOwner().Tr();
-    return value as string;
+    return state.Q.GetOwner().Tr();
   }
 
   public void SetServerBufferNote(string value) {
@@ -1680,8 +1618,7 @@ public class XmppAgent :
   }
 
   public string GetServerBufferAlias() {
-    object value = state.Q.GetOwner().Tu();
-    return (string)value;
+    return state.Q.GetOwner().Tu();
   }
 
   /// <summary>
@@ -1709,8 +1646,7 @@ public class XmppAgent :
   }
 
   public byte[] GetLocalBufferBytes() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().P();
-    return (byte[])value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().P();
   }
 
   public void SetLocalBufferBytes(byte[] data) {
@@ -1744,13 +1680,11 @@ public class XmppAgent :
   }
 
   public string GetLocalBufferLine() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().Wo();
-    return value as string;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().Wo();
   }
 
   public string GetLocalBufferContents() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().WB();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().WB();
   }
 
   public void SetLocalBufferText(string value) {
@@ -1763,18 +1697,15 @@ public class XmppAgent :
   }
 
   public string GetLocalBufferName() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().Tg();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().Tg();
   }
 
   public string GetLocalBufferHash() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().WP();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().WP();
   }
 
   public string GetLocalBufferLabel() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().TQ();
-    return value as string;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().TQ();
   }
 
   public bool IsLocalBufferEmptyFlag() {
@@ -1782,18 +1713,15 @@ public class XmppAgent :
   }
 
   public string GetLocalBufferTag() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().WF();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().WF();
   }
 
   public string GetLocalBufferChars() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().TW();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().TW();
   }
 
   public string GetLocalBufferKey() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().TB();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().TB();
   }
 
   public void SetLocalBufferKey(string value) {
@@ -1810,18 +1738,15 @@ public class XmppAgent :
   }
 
   public string GetLocalBufferSource() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().Ta();
-    return value as string;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().Ta();
   }
 
   public string GetLocalBufferOwner() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().Tc();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().Tc();
   }
 
   public byte[] GetLocalBufferData() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().c();
-    return value as byte[];
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().c();
   }
 
   public void SetLocalBufferData(byte[] data) {
@@ -1852,8 +1777,7 @@ public class XmppAgent :
   }
 
   public string GetLocalBufferFormat() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().o();
-    return value as string;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().o();
   }
 
   public void SetLocalBufferFormat(string value) {
@@ -1958,8 +1882,7 @@ public class XmppAgent :
   }
 
   public string GetLocalBufferTrace() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().Wx();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().Wx();
   }
 
   public void SetLocalBufferTrace(string value) {
@@ -1972,28 +1895,23 @@ public class XmppAgent :
   }
 
   public string GetLocalBufferSummary() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().WT();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().WT();
   }
 
   public string GetLocalBufferMarker() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().TE();
-    return value as string;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().TE();
   }
 
   public string GetLocalBufferRemark() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().TD();
-    return (string)value;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().TD();
   }
 
   public string GetLocalBufferNote() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().To();
-    return value as string;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().To();
   }
 
   public string GetLocalBufferStamp() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().Tr();
-    return value as string;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().Tr();
   }
 
   public void SetLocalBufferNote(string value) {
@@ -2019,8 +1937,7 @@ public class XmppAgent :
   }
 
   public string GetLocalBufferAlias() {
-    object value = ((ProxySocket)state.Q).GetCachedSslCertificate().Tu();
-    return value as string;
+    return ((ProxySocket)state.Q).GetCachedSslCertificate().Tu();
   }
 
   public int GetTlsMode() {
@@ -2097,8 +2014,7 @@ public class XmppAgent :
   }
 
   public string GetCertificateName() {
-    object value = state.Q.GetStatusText();
-    return (string)value;
+    return state.Q.GetStatusText();
   }
 
   public void SetCertificateName(string value) {
@@ -2128,8 +2044,7 @@ public class XmppAgent :
   }
 
   public string GetSessionId() {
-    object value = state.Q.AcquireMasterThread();
-    return value as string;
+    return state.Q.AcquireMasterThread();
   }
 
   public void SendRawCommand(string value) {
@@ -2142,8 +2057,7 @@ public class XmppAgent :
   }
 
   public string GetLocalHostName() {
-    object value = state.Q.IsWindowsPlatform();
-    return value as string;
+    return state.Q.IsWindowsPlatform();
   }
 
   public void SendText(string value) {
@@ -2197,8 +2111,7 @@ public class XmppAgent :
   /// InvalidCastException, and a missing key yields whatever the lookup returns for it.
   /// </summary>
   public string GetTableText(object key) {
-    object value = ((NamedValue2)MelmeTro.DbOps.EndTransaction.GetHashtableValue<object, Hashtable>(state.Q.IsSecurityBypassed(), key, 226, 175)).GetKey();
-    return value as string;
+    return ((NamedValue2)MelmeTro.DbOps.EndTransaction.GetHashtableValue<object, Hashtable>(state.Q.IsSecurityBypassed(), key, 226, 175)).GetKey();
   }
 
   /// <summary>
@@ -2214,8 +2127,7 @@ public class XmppAgent :
   }
 
   public string GetTableValue(object key) {
-    object value = ((NamedValue2)MelmeTro.DbOps.EndTransaction.GetHashtableValue<object, Hashtable>(state.Q.IsSecurityBypassed(), key, 681, 740)).ContributorUri();
-    return value as string;
+    return ((NamedValue2)MelmeTro.DbOps.EndTransaction.GetHashtableValue<object, Hashtable>(state.Q.IsSecurityBypassed(), key, 681, 740)).ContributorUri();
   }
 
   public void SetTableValue(object key, string value) {

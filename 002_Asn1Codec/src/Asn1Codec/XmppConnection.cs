@@ -551,8 +551,7 @@ namespace Asn1Codec
 
         public ResourceAddress CreateJabberId(String address)
         {
-            ResourceAddress result = new ResourceAddress(address, this.IsWindowsPlatform());
-            return result;
+            return new ResourceAddress(address, this.IsWindowsPlatform());
         }
 
         public String GetPollInterval()
@@ -568,8 +567,7 @@ namespace Asn1Codec
 
         public int GetTls13KeyShareGroups()
         {
-            int code = ReplyCode;
-            return code;
+            return ReplyCode;
         }
 
         public void SetPresenceCode(int code)
@@ -579,8 +577,7 @@ namespace Asn1Codec
 
         public bool ThrowPendingErrors()
         {
-            bool available = state.HasExtensions;
-            return available;
+            return state.HasExtensions;
         }
 
         public void SetAvailable(bool available)
@@ -798,8 +795,7 @@ namespace Asn1Codec
         public ConnectionSettings GetBuddy(int index)
         {
             this.EnsureBuddy(index);
-            ConnectionSettings buddy = (ConnectionSettings)state.Signer.GetItem(index);
-            return buddy;
+            return (ConnectionSettings)state.Signer.GetItem(index);
         }
 
         private void SetBuddy(int index, ConnectionSettings buddy)
@@ -2313,8 +2309,7 @@ namespace Asn1Codec
 
         private bool IsTag(String name)
         {
-            bool result = IsElement(name, "");
-            return result;
+            return IsElement(name, "");
         }
 
         private bool IsElement(String name, String ns)
@@ -2324,8 +2319,7 @@ namespace Asn1Codec
 
         private bool HasNamespace(String ns)
         {
-            bool result = String.Equals(state.SubjectKey.GetNodeData(), ns);
-            return result;
+            return String.Equals(state.SubjectKey.GetNodeData(), ns);
         }
 
         private void StartTls()
@@ -3052,8 +3046,7 @@ namespace Asn1Codec
 
         private String ComputeDigest()
         {
-            String digest = BufferHelper.Us(BufferHelper.x(8, BufferHelper.x(7, BufferHelper.Ux(Encoding + state.EmailAddress))));
-            return digest;
+            return BufferHelper.Us(BufferHelper.x(8, BufferHelper.x(7, BufferHelper.Ux(Encoding + state.EmailAddress))));
         }
 
         public override void RaiseDataReceived(byte[] data, bool last)

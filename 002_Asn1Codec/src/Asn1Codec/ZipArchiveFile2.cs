@@ -107,46 +107,39 @@ namespace Asn1Codec
 
         public static int ReadUInt16(byte[] data, int offset)
         {
-            int value = (int)ParseLittleEndian(data, offset, 2);
-            return value;
+            return (int)ParseLittleEndian(data, offset, 2);
         }
 
         public static int ReadInt32(byte[] data, int offset)
         {
-            int value = (int)ParseLittleEndian(data, offset, 4);
-            return value;
+            return (int)ParseLittleEndian(data, offset, 4);
         }
 
         public static long ReadInt64(byte[] data, int offset)
         {
-            long value = ParseLittleEndian(data, offset, 8);
-            return value;
+            return ParseLittleEndian(data, offset, 8);
         }
 
         internal int ReadByte()
         {
-            int value = stream.ReadRawByte() & 0x00ff;
-            return value;
+            return stream.ReadRawByte() & 0x00ff;
         }
 
         internal int ReadUInt16Stream()
         {
-            int value = ReadByte() | (ReadByte() << 8);
-            return value;
+            return ReadByte() | (ReadByte() << 8);
         }
 
         internal int ReadUInt32Stream()
         {
-            int value = ReadUInt16Stream() | (ReadUInt16Stream() << 16);
-            return value;
+            return ReadUInt16Stream() | (ReadUInt16Stream() << 16);
         }
 
         internal long ReadUInt64Stream()
         {
             long low = ReadUInt32Stream() & 0xffffffff;
             long high = ReadUInt32Stream() & 0xffffffff;
-            long value = low | (high << 32);
-            return value;
+            return low | (high << 32);
         }
 
         internal string ReadString(int length)
@@ -210,8 +203,7 @@ namespace Asn1Codec
 
         private byte[] TakeZip64Extra()
         {
-            object field = this.FindExtraField(extraData, 1, true);
-            return field as byte[];
+            return this.FindExtraField(extraData, 1, true);
         }
 
         private byte[] FindExtraField(byte[] data, int headerId, bool remove)
@@ -492,8 +484,7 @@ namespace Asn1Codec
 
         public ZipEntry GetEntry(int index)
         {
-            object entry = entries[index];
-            return (ZipEntry)entry;
+            return entries[index];
         }
 
         protected internal void HandleHeaderError(bool recoverable, OpmlException error, int index)

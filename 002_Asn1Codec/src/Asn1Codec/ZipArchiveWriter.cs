@@ -1215,14 +1215,13 @@ internal class ZipArchiveWriter : ArchiveComponentBase, IArchive
     /// </summary>
     public CodecBase2 CreateCompressor()
     {
-        CodecBase2 result = settings.depth switch
+        return settings.depth switch
         {
             0 => new StoreCompressor(),
             1 => new PpmdEncoder2(GetThreadCulture(), GetSubAllocSize()),
             2 => new BlockEncoder2(settings.total),
             _ => new StoreCompressor(),
         };
-        return result;
     }
 
     /// <summary>

@@ -429,8 +429,7 @@ namespace Asn1Codec
             SqlModifier modifier = new FormulaSimplifier();
             object ssParser = new SqlParser((SqlStatement)ss);
             ((FormulaSimplifier)modifier).Modify((SqlParser)ssParser);
-            SqlStatement selectStmt = ((SqlParser)ssParser).GetSelect();
-            return (SqlQueryStatement)selectStmt;
+            return ((SqlParser)ssParser).GetSelect();
 
         }
 
@@ -456,9 +455,7 @@ namespace Asn1Codec
                 res = new SqlTable(res.GetCatalog(), res.GetSchema(), res.GetName(), res.GetAlias(), join, res.GetNestedJoin(), res.GetQuery(), res.GetTableValueFunction());
             }
 
-            object result_ = res;
-
-            return (SqlTable)result_;
+            return res;
         }
 
         private static SqlCriteria[] BuildJoinCriteria(SqlConditionNode[] c, SqlCollection<SqlTable> tables)
@@ -473,8 +470,7 @@ namespace Asn1Codec
                 cc[i] = ExtractJoinCriteria(c, tables.Get(i), tables.Get(i + 1));
             }
 
-            object cc_ = cc;
-                return (SqlCriteria[])cc_;
+            return cc;
         }
 
     }

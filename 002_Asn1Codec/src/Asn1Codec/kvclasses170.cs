@@ -47,8 +47,7 @@ internal abstract class AsymmetricKeyFactory
     /// </summary>
     public static AsymmetricKeyFactory Create(string c)
     {
-        object d = Create(c, (string)null);
-        return d as AsymmetricKeyFactory;
+        return Create(c, (string)null);
     }
 
     /// <summary>
@@ -114,14 +113,12 @@ internal sealed class RsaPublicKeySpec2 : IKeySpec
 
     public BigNumber Modulus()
     {
-        object c = values.O;
-        return (BigNumber)c;
+        return values.O;
     }
 
     public BigNumber PublicExponent()
     {
-        object c = values.k;
-        return (BigNumber)c;
+        return values.k;
     }
 
     #endregion
@@ -150,14 +147,12 @@ internal partial class RsaPrivateKeySpec : IKeySpec
 
     public BigNumber Modulus()
     {
-        object c = this.modulus;
-        return (BigNumber)c;
+        return this.modulus;
     }
 
     public BigNumber PrivateExponent()
     {
-        object c = this.privateExponent.Value;
-        return c as BigNumber;
+        return this.privateExponent.Value;
     }
 
     #endregion
@@ -212,38 +207,32 @@ internal sealed class RsaCrtKeySpec : RsaPrivateKeySpec
 
     public BigNumber GetPublicExponent()
     {
-        object c = this.PublicExponent;
-        return c as BigNumber;
+        return this.PublicExponent;
     }
 
     public BigNumber Prime1()
     {
-        object c = this.extras.primaryRule;
-        return c as BigNumber;
+        return this.extras.primaryRule;
     }
 
     public BigNumber Prime2()
     {
-        object c = prime2;
-        return c as BigNumber;
+        return prime2;
     }
 
     public BigNumber Exponent1()
     {
-        object c = this.extras.secondaryRule;
-        return (BigNumber)c;
+        return this.extras.secondaryRule;
     }
 
     public BigNumber Exponent2()
     {
-        object c = this.extras.fallbackRule;
-        return (BigNumber)c;
+        return this.extras.fallbackRule;
     }
 
     public BigNumber Coefficient()
     {
-        object c = coefficient;
-        return (BigNumber)c;
+        return coefficient;
     }
 
     #endregion
@@ -333,14 +322,12 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
 
         public BigNumber PublicExponent()
         {
-            object c = values.k;
-            return (BigNumber)c;
+            return values.k;
         }
 
         public BigNumber Modulus()
         {
-            object c = values.O;
-            return (BigNumber)c;
+            return values.O;
         }
 
         /// <summary>
@@ -375,8 +362,7 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
 
         public override int GetHashCode()
         {
-            int c = values.O == null ? 0 : values.O.GetHashCode();
-            return c;
+            return values.O == null ? 0 : values.O.GetHashCode();
         }
 
         /// <summary>
@@ -422,14 +408,12 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
 
         public BigNumber PrivateExponent()
         {
-            object c = privateExponent;
-            return c as BigNumber;
+            return privateExponent;
         }
 
         public BigNumber Modulus()
         {
-            object c = modulus;
-            return (BigNumber)c;
+            return modulus;
         }
 
         public byte[] GetEncoded()
@@ -440,8 +424,7 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
 
         public override int GetHashCode()
         {
-            int c = modulus == null ? 0 : modulus.GetHashCode();
-            return c;
+            return modulus == null ? 0 : modulus.GetHashCode();
         }
 
         /// <summary>
@@ -509,50 +492,42 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
 
         public BigNumber PublicExponent()
         {
-            object c = this.publicExponent;
-            return c as BigNumber;
+            return this.publicExponent;
         }
 
         public BigNumber Prime1()
         {
-            object c = this.prime1;
-            return c as BigNumber;
+            return this.prime1;
         }
 
         public BigNumber Prime2()
         {
-            object c = this.prime2;
-            return (BigNumber)c;
+            return this.prime2;
         }
 
         public BigNumber Exponent1()
         {
-            object c = values.k;
-            return (BigNumber)c;
+            return values.k;
         }
 
         public BigNumber Exponent2()
         {
-            object c = exponent2;
-            return (BigNumber)c;
+            return exponent2;
         }
 
         public BigNumber Coefficient()
         {
-            object c = coefficient;
-            return c as BigNumber;
+            return coefficient;
         }
 
         public BigNumber PrivateExponent()
         {
-            object c = values.O;
-            return (BigNumber)c;
+            return values.O;
         }
 
         public BigNumber Modulus()
         {
-            object c = this.modulus;
-            return c as BigNumber;
+            return this.modulus;
         }
 
         /// <summary>
@@ -584,14 +559,12 @@ internal sealed class RsaKeyFactory2 : AsymmetricKeyFactory
             (c as BerStream).WriteSizedBytes((object)d as byte[], 48);
             (c as BerStream).WriteSizedBytes((byte[])(object)e, 4);
             ((BerStream)c).BeginSequence();
-            object f = (c as BerStream).ReadValueBytes();
-            return (byte[])f;
+            return (c as BerStream).ReadValueBytes();
         }
 
         public override int GetHashCode()
         {
-            int c = this.modulus == null ? 0 : this.modulus.GetHashCode();
-            return c;
+            return this.modulus == null ? 0 : this.modulus.GetHashCode();
         }
 
         /// <summary>
@@ -662,26 +635,22 @@ internal sealed partial class DsaPublicKeySpec : IKeySpec
 
     public BigNumber P()
     {
-        object c = this.parameters.primaryRule;
-        return (BigNumber)c;
+        return this.parameters.primaryRule;
     }
 
     public BigNumber Q()
     {
-        object c = this.parameters.secondaryRule;
-        return (BigNumber)c;
+        return this.parameters.secondaryRule;
     }
 
     public BigNumber G()
     {
-        object c = this.parameters.fallbackRule;
-        return c as BigNumber;
+        return this.parameters.fallbackRule;
     }
 
     public BigNumber Y()
     {
-        object c = this.publicValue;
-        return (BigNumber)c;
+        return this.publicValue;
     }
 
     #endregion
@@ -723,26 +692,22 @@ internal sealed class DsaPrivateKeySpec : IKeySpec
 
     public BigNumber P()
     {
-        object c = parameters.primaryRule;
-        return (BigNumber)c;
+        return parameters.primaryRule;
     }
 
     public BigNumber Q2()
     {
-        object c = parameters.secondaryRule;
-        return c as BigNumber;
+        return parameters.secondaryRule;
     }
 
     public BigNumber PrivateValue()
     {
-        object c = privateValue;
-        return (BigNumber)c;
+        return privateValue;
     }
 
     public BigNumber G()
     {
-        object c = parameters.fallbackRule;
-        return (BigNumber)c;
+        return parameters.fallbackRule;
     }
 
     #endregion
@@ -823,20 +788,17 @@ internal sealed partial class DsaKeyFactory2 : AsymmetricKeyFactory
 
         public BigNumber Q()
         {
-            object c = q;
-            return (BigNumber)c;
+            return q;
         }
 
         public BigNumber G()
         {
-            object c = this.g;
-            return c as BigNumber;
+            return this.g;
         }
 
         public BigNumber Y()
         {
-            object c = y.Value;
-            return (BigNumber)c;
+            return y.Value;
         }
 
         #endregion
@@ -872,14 +834,12 @@ internal sealed partial class DsaKeyFactory2 : AsymmetricKeyFactory
 
         public BigNumber P()
         {
-            object c = publicValue;
-            return c as BigNumber;
+            return publicValue;
         }
 
         public IDsaParameters Parameters()
         {
-            object c = holder.Context;
-            return c as IDsaParameters;
+            return holder.Context;
         }
 
         /// <summary>
@@ -916,8 +876,7 @@ internal sealed partial class DsaKeyFactory2 : AsymmetricKeyFactory
 
         public override int GetHashCode()
         {
-            int c = publicValue == null ? 0 : publicValue.GetHashCode();
-            return c;
+            return publicValue == null ? 0 : publicValue.GetHashCode();
         }
 
         /// <summary>
@@ -973,14 +932,12 @@ internal sealed partial class DsaKeyFactory2 : AsymmetricKeyFactory
 
         public BigNumber P()
         {
-            object c = privateValue;
-            return (BigNumber)c;
+            return privateValue;
         }
 
         public IDsaParameters Parameters()
         {
-            object c = holder.Context;
-            return (IDsaParameters)c;
+            return holder.Context;
         }
 
         /// <summary>
@@ -1006,14 +963,12 @@ internal sealed partial class DsaKeyFactory2 : AsymmetricKeyFactory
             ((BerStream)c).WriteSizedBytes(e as byte[], 48);
             ((BerStream)c).WriteSizedBytes((object)f as byte[], 4);
             ((BerStream)c).BeginSequence();
-            object h = ((BerStream)c).ReadValueBytes();
-            return (byte[])h;
+            return ((BerStream)c).ReadValueBytes();
         }
 
         public override int GetHashCode()
         {
-            int c = privateValue == null ? 0 : privateValue.GetHashCode();
-            return c;
+            return privateValue == null ? 0 : privateValue.GetHashCode();
         }
 
         /// <summary>
@@ -1150,14 +1105,12 @@ internal sealed class AffinePoint
 
     public BigNumber X()
     {
-        object c = x;
-        return c as BigNumber;
+        return x;
     }
 
     public BigNumber Y()
     {
-        object c = this.y;
-        return (BigNumber)c;
+        return this.y;
     }
 
     #endregion
