@@ -384,8 +384,7 @@ namespace kwo170n
             {
                 value = value << 8 | ReadByte();
             }
-            var result = value;
-            return result;
+            return value;
         }
 
         internal long GetUInt32At(int index)
@@ -462,8 +461,7 @@ namespace kwo170n
                 {
                     return null;
                 }
-                var bytes = ReadOctetString();
-                return bytes;
+                return ReadOctetString();
             }
             catch (CodedException error)
             {
@@ -585,8 +583,7 @@ namespace kwo170n
 
         internal string ReadOidString()
         {
-            var text = OidToString(ReadOid());
-            return text;
+            return OidToString(ReadOid());
         }
 
         /// <summary>
@@ -644,8 +641,7 @@ namespace kwo170n
 
         internal string GetOidStringAt(int index)
         {
-            var text = OidToString(GetOidAt(index));
-            return text;
+            return OidToString(GetOidAt(index));
         }
 
         internal void ReadNull()
@@ -662,10 +658,7 @@ namespace kwo170n
         internal int PeekAt(int index)
         {
             SeekSegment(index);
-            int value = Peek();
-
-
-            return value;
+            return Peek();
         }
 
         /// <summary>

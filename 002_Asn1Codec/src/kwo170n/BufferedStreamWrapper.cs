@@ -30,14 +30,12 @@ namespace kwo170n
                 BufferLength = Inner.jR(buffer);
                 BufferPosition = 0;
             }
-            bool result = BufferPosition < BufferLength;
-            return result;
+            return BufferPosition < BufferLength;
         }
 
         public override int bh()
         {
-            int result = Inner.bh();
-            return result;
+            return Inner.bh();
         }
 
         public override int bM()
@@ -55,8 +53,7 @@ namespace kwo170n
 
         public override int jR(byte[] target)
         {
-            int result = cY(target, 0, target.Length);
-            return result;
+            return cY(target, 0, target.Length);
         }
 
         /// <summary>
@@ -75,8 +72,7 @@ namespace kwo170n
                 }
                 if (BufferLength <= 0)
                 {
-                    int result = ((total == 0) ? (-1) : total);
-                    return result;
+                    return ((total == 0) ? (-1) : total);
                 }
                 int chunk = Math.Min(BufferLength - BufferPosition, count - total);
                 Buffer.BlockCopy(buffer, BufferPosition, target, offset, chunk);

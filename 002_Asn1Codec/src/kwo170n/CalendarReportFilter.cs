@@ -102,8 +102,7 @@ namespace kwo170n
 
 		public bool v()
 		{
-			var flag = extra.u;
-			return flag;
+			return extra.u;
 		}
 
 		public string P()
@@ -113,8 +112,7 @@ namespace kwo170n
 
 		public string w()
 		{
-			var value = extra.i;
-			return value;
+			return extra.i;
 		}
 
 		public string Q()
@@ -134,8 +132,7 @@ namespace kwo170n
 
 		public string f()
 		{
-			var value = extra.p;
-			return value;
+			return extra.p;
 		}
 
 		public string K()
@@ -198,8 +195,7 @@ namespace kwo170n
 		/// <returns></returns>
 		public object E()
 		{
-			object clone = MemberwiseClone();
-			return clone;
+			return MemberwiseClone();
 		}
 	}
 }

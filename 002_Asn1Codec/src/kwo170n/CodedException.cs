@@ -57,8 +57,7 @@ internal class CodedException : Exception {
   }
 
   public static int u(Exception error) {
-    int c = CodeOf(error);
-    return c;
+    return CodeOf(error);
   }
 
   private static int CodeOf(Exception error) {
@@ -72,8 +71,7 @@ internal class CodedException : Exception {
   }
 
   public virtual int T() {
-    int b = code.A;
-    return b;
+    return code.A;
   }
 
   /// <summary>

@@ -18,8 +18,7 @@ namespace kwo170n
                 if (builder.x > 0) builder.l(StringTools.dyp);
                 builder.l(StringTools.FK(exception));
             }
-            var result = nXk.Y<object>(builder, 990, 'Γ');
-            return result;
+            return nXk.Y<object>(builder, 990, 'Γ');
         }
         /// <summary>
         /// The inner exceptions are flattened into one message string before the base constructor

@@ -140,10 +140,9 @@ namespace kwo170n
 
 		public static string Convert(bool param)
 		{
-            string ben = param
+            return param
                 ? "1"
                 : "0";
-            return ben;
 		}
 
         public static string Convert(int param)

@@ -108,8 +108,7 @@ namespace kwo170n
         /// </summary>
         public int Mode()
         {
-            int m=engine.ThrowPendingErrors();
-            return m;
+            return engine.ThrowPendingErrors();
         }
 
         /// <summary>
@@ -201,8 +200,7 @@ namespace kwo170n
 
         public string Key()
         {
-            string m=engine.GetTimeout2();
-            return m;
+            return engine.GetTimeout2();
         }
 
         public void SetKey(string value)
@@ -220,8 +218,7 @@ namespace kwo170n
         /// </summary>
         public byte[] KeyBin()
         {
-            object val=engine.GetKeyMaterial();
-            return val as byte[];
+            return engine.GetKeyMaterial();
         }
 
         public void SetKeyBin(byte[] value)
@@ -266,8 +263,7 @@ namespace kwo170n
         /// </summary>
         public byte[] IV()
         {
-            object val=engine.GetResult();
-            return val as byte[];
+            return engine.GetResult();
         }
 
         public void SetIV(byte[] value)
@@ -306,8 +302,7 @@ namespace kwo170n
         /// </summary>
         public byte[] Text()
         {
-            object val=engine.GetKey();
-            return (byte[])val;
+            return engine.GetKey();
         }
 
         public void SetText(byte[] value)
@@ -342,8 +337,7 @@ namespace kwo170n
         /// </summary>
         public string TextString()
         {
-            object val=engine.GetSalt();
-            return val as string;
+            return engine.GetSalt();
         }
 
         public void SetTextBase64String(string value)
@@ -361,8 +355,7 @@ namespace kwo170n
 
         public string PreviousTextString()
         {
-            object val=engine.GetOutputFileName();
-            return val as string;
+            return engine.GetOutputFileName();
         }
 
         public void SetPreviousTextString(string value)
@@ -383,8 +376,7 @@ namespace kwo170n
         /// </summary>
         public byte[] Output()
         {
-            object val=engine.GetIvBytes();
-            return val as byte[];
+            return engine.GetIvBytes();
         }
 
         #endregion        
@@ -411,8 +403,7 @@ namespace kwo170n
 
         public int Padding()
         {
-            int m=engine.GetPaddingIndex();
-            return m;
+            return engine.GetPaddingIndex();
         }
 
         /// <summary>
@@ -479,8 +470,7 @@ namespace kwo170n
 
         public bool ZeroizeOnDispose()
         {
-            bool val=engine.GetBufferedMode();
-            return val;
+            return engine.GetBufferedMode();
         }
 
         public void SetZeroizeOnDispose(bool value)

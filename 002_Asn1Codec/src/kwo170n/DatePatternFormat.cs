@@ -75,8 +75,7 @@ namespace kwo170n {
                 }
             } // for
 
-            System.DateTime result = new System.DateTime(year, month, day, hour, minute, second, fraction);
-            return result;
+            return new System.DateTime(year, month, day, hour, minute, second, fraction);
         } // Date
 
         public void J(string c) {

@@ -31,8 +31,7 @@ namespace kwo170n
         //
         protected internal override BerElement jF()
         {
-            BerElement n = new RelativeDistinguishedNameElement();
-            return n;
+            return new RelativeDistinguishedNameElement();
         }
     }
 }

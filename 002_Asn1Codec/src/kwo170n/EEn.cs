@@ -6,9 +6,7 @@ namespace kwo170n {
     /// </summary>
     public class EEn : CurrentTimestampTemplateFunction, iw {
         public override string Iq() {
-            string info = @"<mirorel:info title='SYSDATETIME()' desc='Returns the current time stamp as a datetime value of the database system. It is equal to GETDATE and CURRENT_TIMESTAMP.'><ns prefix=SqlDate         name=http://www.melmetro.com/formatters/string /><output desc='Returns the current time stamp of the database system.' xs:type='datetime'/></mirorel:info>";
-
-            return info;
+            return @"<mirorel:info title='SYSDATETIME()' desc='Returns the current time stamp as a datetime value of the database system. It is equal to GETDATE and CURRENT_TIMESTAMP.'><ns prefix=SqlDate         name=http://www.melmetro.com/formatters/string /><output desc='Returns the current time stamp of the database system.' xs:type='datetime'/></mirorel:info>";
         }
     }
 }

@@ -24,8 +24,7 @@ namespace kwo170n
 
 		public int y()
 		{
-			int result = code;
-			return result;
+			return code;
 		}
 
 		public void P(int errorCode)

@@ -46,8 +46,7 @@ namespace kwo170n
             object outerData = new byte[BlockSize + (innerHash as byte[]).Length];
             E.T(outerKey as byte[], 0, (byte[])outerData, 0, BlockSize);
             E.T(innerHash as byte[], 0, outerData as byte[], BlockSize, ((byte[])innerHash).Length);
-            object result = ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(algorithm, (byte[])outerData, 823, 801);
-            return result as byte[];
+            return ComputeHashProxy.t<System.Security.Cryptography.HashAlgorithm>(algorithm, (byte[])outerData, 823, 801);
         }
 
         internal static byte[] w(System.Security.Cryptography.HashAlgorithm algorithm, byte[] key)
@@ -62,8 +61,7 @@ namespace kwo170n
             // block.
             object padded = new byte[BlockSize];
             E.T(key, 0, padded as byte[], 0, MathMinProxy.j(BlockSize, key.Length, 854, 804));
-            Array result = (byte[])padded;
-            return (byte[])result;
+            return (byte[])padded;
         }
 
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]

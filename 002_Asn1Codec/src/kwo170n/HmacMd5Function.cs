@@ -24,8 +24,7 @@ namespace kwo170n
 
 		public byte[] T(byte[] message)
 		{
-			byte[] result = HmacFunction.i(this.o, this.w, message);
-			return result;
+			return HmacFunction.i(this.o, this.w, message);
 		}
 
 		internal byte[] w;

@@ -13,8 +13,7 @@ namespace kwo170n
 
         private static ushort ReadUInt16(byte[] src, int offset)
         {
-            ushort num = (ushort) ((((src[offset] << 8) & 0xff00) | src[offset + 1]) & 0xffff);
-            return num;
+            return (ushort) ((((src[offset] << 8) & 0xff00) | src[offset + 1]) & 0xffff);
         }
 
         private static void WriteUInt16(ushort n, byte[] dst, int offset)

@@ -6,8 +6,7 @@ namespace kwo170n
     {
         public static string NewId(ComponentCore source)
         {
-            IComparable<string> comparable = NewId(source, 6);
-            return comparable as string;
+            return NewId(source, 6);
         }
 
         /// <summary>
@@ -18,8 +17,7 @@ namespace kwo170n
         {
             long seed = RMO.v() + source.GetHashCode() + new object().GetHashCode();
             object bytes = Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("" + source.GetHashCode() + seed);
-            object text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.K(8, TextByteUtil.K(length, (byte[])bytes)));
-            return text as string;
+            return Asn1Codec.PemEncodingHelper.DecodeAsciiText(TextByteUtil.K(8, TextByteUtil.K(length, (byte[])bytes)));
         }
 
         public IdentifierUtil()
@@ -61,8 +59,7 @@ namespace kwo170n
                     address += reference;
                 }
             }
-            object result = address;
-            return result as string;
+            return address;
         }
     }
 }

@@ -85,8 +85,7 @@ namespace kwo170n
 
         private static int ReadInt32(byte[] p, int offset)
         {
-            int num = ((((p[offset] << 0x18) | (p[offset + 1] << 0x10)) | (p[offset + 2] << 8)) | p[offset + 3]) & -1;
-            return num;
+            return ((((p[offset] << 0x18) | (p[offset + 1] << 0x10)) | (p[offset + 2] << 8)) | p[offset + 3]) & -1;
         }
     }
 }

@@ -27,8 +27,7 @@ internal sealed class LzwCodeReader
   {
     // Shift binds tighter than subtraction, so this is byteCount - ((byteCount % bits) << 3).
     var limit = byteCount - byteCount % bits << 3;
-    var needsInput = bitPosition >= limit;
-    return needsInput;
+    return bitPosition >= limit;
   }
 
   public int B( StreamWrapperBase input )
@@ -55,8 +54,7 @@ internal sealed class LzwCodeReader
   public int S()
   {
     var remainingBytes = byteCount - bitPosition / 8;
-    var remainingBits = remainingBytes * 8 - bitPosition % 8;
-    return remainingBits;
+    return remainingBytes * 8 - bitPosition % 8;
   }
 
   public int L( int bits )
@@ -69,9 +67,7 @@ internal sealed class LzwCodeReader
 
     bitPosition += bits;
 
-    var result = code;
-
-    return result;
+    return code;
   }
 
   public void u( int bits )

@@ -418,9 +418,7 @@ internal sealed class LzwCodec
 
     result[ source.Length] = last;
 
-    var combined = result;
-
-    return combined;
+    return result;
   }
 }
 }

@@ -4,13 +4,11 @@ namespace kwo170n
   {
     public long f()
     {
-      var length = AtomDocument.r<System.IO.Stream>(F, 'Ϡ', 960);
-      return length;
+      return AtomDocument.r<System.IO.Stream>(F, 'Ϡ', 960);
     }
     public byte[] Q()
     {
-      var data = m();
-      return data;
+      return m();
     }
     /// <summary>
     /// Moves the position back to the start before the length is cut to zero.

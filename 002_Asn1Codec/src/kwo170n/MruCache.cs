@@ -33,8 +33,7 @@ namespace kwo170n
 
 		public int T()
 		{
-			int result = capacity;
-			return result;
+			return capacity;
 		}
 
 		/// <summary>

@@ -54,8 +54,7 @@ namespace kwo170n
             if (v() == 0) {
                 throw new Exception();
             }
-            Object x = base[v()-1];
-            return x;
+            return base[v()-1];
         }
         
         // Tells if empty

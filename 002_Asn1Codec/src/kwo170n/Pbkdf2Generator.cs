@@ -60,9 +60,7 @@ namespace kwo170n
 
       public Byte[] Compute() {
 
-         Byte[] bytes = this.Compute(KeyedHashAlgorithm.Create(this.Algorithm), this.Secret, this.Seed, this.Iterations, this.CBytes);
-
-         return bytes;
+         return this.Compute(KeyedHashAlgorithm.Create(this.Algorithm), this.Secret, this.Seed, this.Iterations, this.CBytes);
       }
 
       private static readonly Byte[] DefaultKey = new Byte[0];
@@ -180,9 +178,7 @@ namespace kwo170n
       /// </summary>
       private Int32 BlockCount(Int32 cbDst, Int32 cbSrc) {
 
-         Int32 n = (cbDst / cbSrc) + ((cbDst % cbSrc) > 0 ? 1 : 0);
-
-         return n;
+         return (cbDst / cbSrc) + ((cbDst % cbSrc) > 0 ? 1 : 0);
       }
    }
 }

@@ -97,8 +97,7 @@ namespace kwo170n {
         /// share a map.
         /// </summary>
         public ProcedureDescription E() {
-            object res = new ProcedureDescription(t, v, P, U, w, dsg);
-            return res as ProcedureDescription;
+            return new ProcedureDescription(t, v, P, U, w, dsg);
         }
     }
 }

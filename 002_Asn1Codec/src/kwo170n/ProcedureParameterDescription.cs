@@ -162,8 +162,7 @@ namespace kwo170n {
         /// Copying through the constructor copies the map, so the clone holds its own map.
         /// </summary>
         public ProcedureParameterDescription bv() {
-            object res = new ProcedureParameterDescription(F, dsi, dsj, dsk, dsl, t, B, G, O, E, S, K, dsm, dsn, dso);
-            return (res as ProcedureParameterDescription);
+            return new ProcedureParameterDescription(F, dsi, dsj, dsk, dsl, t, B, G, O, E, S, K, dsm, dsn, dso);
         }
     }
 }

@@ -20,8 +20,7 @@ namespace kwo170n {
 		{
 			get
 			{
-				int value = this.code;
-				return value;
+				return this.code;
 			}
 		}
 
@@ -29,8 +28,7 @@ namespace kwo170n {
 		{
 			get
 			{
-				System.IComparable<string> value = this.message;
-				return value as string;
+				return this.message;
 			}
 		}
 	}

@@ -26,22 +26,19 @@ namespace kwo170n {
 
         public object r {
             get {
-                var b = x;
-                return b;
+                return x;
             }
         }
 
         public bool C {
             get {
-                var b = ihr;
-                return b;
+                return ihr;
             }
         }
 
         public bool Q {
             get {
-                var b = y;
-                return b;
+                return y;
             }
         }
 
@@ -50,8 +47,7 @@ namespace kwo170n {
         /// </summary>
         public WaitHandle a {
             get {
-                WaitHandle b = null;
-                return b;
+                return null;
             }
         }
 

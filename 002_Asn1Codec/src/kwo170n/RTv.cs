@@ -26,18 +26,15 @@ namespace kwo170n {
 		}
 
 		public string T() {
-			object name = key;
-			return name as string;
+			return key;
 		}
 
 		public string B() {
-			IConvertible value = valueHolder.F;
-			return (string) value;
+			return valueHolder.F;
 		}
 
 		public bool L() {
-			bool isEnabled = enabled;
-			return isEnabled;
+			return enabled;
 		}
 
 		public void u(string name) {

@@ -38,8 +38,7 @@ namespace kwo170n
 
 		internal byte[] K(byte[] _)
 		{
-			object obj = f(_, G.Y, a);
-			return obj as byte[];
+			return f(_, G.Y, a);
 		}
 
 		internal void Q(byte[] _, byte[] _0)

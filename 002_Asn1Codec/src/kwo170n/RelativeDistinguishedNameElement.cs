@@ -34,8 +34,7 @@ namespace kwo170n
         //
         protected internal override BerElement jF()
         {
-            BerElement n = new AttributeTypeAndValueElement();
-            return n;
+            return new AttributeTypeAndValueElement();
         }
     }
 }

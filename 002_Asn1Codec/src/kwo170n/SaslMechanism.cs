@@ -20,8 +20,7 @@ namespace kwo170n
 
 		public int K()
 		{
-			int t = this.T;
-			return t;
+			return this.T;
 		}
 
 		public void a(int b)

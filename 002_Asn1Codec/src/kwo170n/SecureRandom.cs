@@ -23,8 +23,7 @@ namespace kwo170n
         // Only the low 28 bits are kept, so values lie in 0 to 268435455 before the modulus;
         // maxValue must be positive, and zero throws DivideByZeroException.
         long value = ((long)bytes[0] << 24 | (long)bytes[1] << 16 | (long)bytes[2] << 8 | (long)bytes[3]) & 268435455L;
-        int result = (int)(value % (long)maxValue);
-        return result;
+        return (int)(value % (long)maxValue);
       }
     }
 }

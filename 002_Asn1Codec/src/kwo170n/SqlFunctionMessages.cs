@@ -156,16 +156,12 @@ namespace kwo170n
 
 		public static string i(string key, params object[] values)
 		{
-			System.IConvertible r = MessageLocalizer.S(doo, key, values);
-			
-			return (r as string);
+			return MessageLocalizer.S(doo, key, values);
 		}
 
 		public static ua f(string key, string innerExceptionMessage, params object[] values)
 		{
-			System.Exception r = MessageLocalizer.r(doo, key, innerExceptionMessage, values);
-			
-			return (r as ua);
+			return MessageLocalizer.r(doo, key, innerExceptionMessage, values);
 		}
 
 		public static SqlFunctionMessages doo = new SqlFunctionMessages();

@@ -124,14 +124,12 @@ namespace kwo170n
 
         public static implicit operator StreamWrapperBase(Stream stream)
         {
-            object result = ((stream == null) ? null : new StreamWrapperBase(stream));
-            return (StreamWrapperBase)result;
+            return ((stream == null) ? null : new StreamWrapperBase(stream));
         }
 
         public virtual bool AtEnd()
         {
-            bool result = F.Position == F.Length;
-            return result;
+            return F.Position == F.Length;
         }
 
         public virtual int bh()
@@ -144,20 +142,17 @@ namespace kwo170n
 
         public virtual long jI(long count)
         {
-            long result = F.Seek(count, SeekOrigin.Current);
-            return result;
+            return F.Seek(count, SeekOrigin.Current);
         }
 
         public virtual int bM()
         {
-            int result = F.ReadByte();
-            return result;
+            return F.ReadByte();
         }
 
         public virtual int jR(byte[] buffer)
         {
-            int result = cY(buffer, 0, buffer.Length);
-            return result;
+            return cY(buffer, 0, buffer.Length);
         }
 
         public virtual int cY(byte[] buffer, int offset, int count)

@@ -104,8 +104,7 @@ namespace kwo170n {
         }
 
         public TableDescription g() {
-            object res = new TableDescription(k, n, dsp, R, F, dsq, i, dsr);
-            return (res as TableDescription);
+            return new TableDescription(k, n, dsp, R, F, dsq, i, dsr);
         }
 
         /// <summary>

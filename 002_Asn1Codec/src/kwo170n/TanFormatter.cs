@@ -22,9 +22,7 @@ namespace kwo170n {
         }
 
         public string Iq() {
-            string info = @"<mirorel:info title='TAN ( float_expression )' desc='Returns the tangent of the input expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='float_expression' desc='The expression of type float.' required='true' /><output desc='The tangent of the input expression.' xs:type='double'/></mirorel:info>";
-
-            return info;
+            return @"<mirorel:info title='TAN ( float_expression )' desc='Returns the tangent of the input expression.'><ns prefix=SqlMath        name=http://www.melmetro.com/formatters/string /><input name='float_expression' desc='The expression of type float.' required='true' /><output desc='The tangent of the input expression.' xs:type='double'/></mirorel:info>";
         }
     }
 }

@@ -15,13 +15,11 @@ internal sealed class TlsSessionEntry
     }
     public byte[] T()
     {
-        byte[] t = state.T;
-        return t;
+        return state.T;
     }
     public byte[] f()
     {
-        byte[] t = state.N;
-        return t;
+        return state.N;
     }
     public void L(string str)
     {
@@ -42,8 +40,7 @@ internal sealed class TlsSessionEntry
     }
     public string Q()
     {
-        string text = v(state.T);
-        return text;
+        return v(state.T);
     }
     /// <summary>
     /// An entry with no public key is never valid; otherwise it stays valid while the current time
@@ -82,8 +79,7 @@ internal sealed class TlsSessionEntry
     }
     public static string v(byte[] data)
     {
-        string text = Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.ProcessAll(data, true));
-        return text;
+        return Asn1Codec.PemEncodingHelper.DecodeAsciiText(Asn1Codec.PemEncodingHelper.ProcessAll(data, true));
     }
     /// <summary>
     /// Throws if key is null; lengths must match before the byte-by-byte comparison, which returns

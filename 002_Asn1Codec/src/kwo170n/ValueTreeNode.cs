@@ -101,26 +101,22 @@ namespace kwo170n
 
 		public bool u()
 		{
-			bool matches = kind == cD.t;
-			return matches;
+			return kind == cD.t;
 		}
 
 		public bool B()
 		{
-			bool matches = kind == cD.v;
-			return matches;
+			return kind == cD.v;
 		}
 
 		public bool E()
 		{
-			bool matches = kind == cD.P;
-			return matches;
+			return kind == cD.P;
 		}
 
 		public bool P()
 		{
-			bool matches = kind == cD.U;
-			return matches;
+			return kind == cD.U;
 		}
 
 		public ColumnDescription g()

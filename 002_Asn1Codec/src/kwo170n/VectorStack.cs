@@ -27,8 +27,7 @@ internal sealed class VectorStack
         object obj = items.r(index);
         int index2 = J() - 1;
         items.je(index2);
-        object obj2 = obj;
-        return obj2;
+        return obj;
     }
     public object T()
     {
