@@ -687,12 +687,12 @@ namespace Asn1Codec
 
         public System.String GetItemName(System.Int32 ex)
         {
-            return ((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetDivFlag();
+            return ((Attachment)this.keystore.IsSecurityBypassed()[ex]).GetDivFlag();
         }
 
         public System.Byte[] GetItemData(System.Int32 ex)
         {
-            return ((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetContent();
+            return ((Attachment)this.keystore.IsSecurityBypassed()[ex]).GetContent();
         }
 
         public System.String GetItemText(System.Int32 ex)
@@ -701,7 +701,7 @@ namespace Asn1Codec
             {
                 // The item bytes are decoded with the manager's current charset, so changing the
                 // charset changes the text read back for bytes that are already stored.
-                return TextBytes.B(((Attachment)this.keystore.IsSecurityBypassed()[(System.Int32)ex]).GetContent(), this.keystore.GetCharset());
+                return TextBytes.B(((Attachment)this.keystore.IsSecurityBypassed()[ex]).GetContent(), this.keystore.GetCharset());
             }
             catch (OpmlException ex1)
             {
@@ -920,7 +920,7 @@ namespace Asn1Codec
         {
             try
             {
-                return this.keystore.QueryProperty((System.String)ex);
+                return this.keystore.QueryProperty(ex);
             }
             catch (OpmlException ex1)
             {

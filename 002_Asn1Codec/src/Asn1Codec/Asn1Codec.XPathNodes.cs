@@ -207,7 +207,7 @@ if (!AuthenticatedAesStream.CheckSuffix(namespaceUri, @"/", 188, 131))
 {
 namespaceUri = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespaceUri, @"/", 610, 'ɛ');
 }
-step = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespaceUri, MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(step, index + 1), 143, 'í') as string, 4, '=');
+step = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(namespaceUri, MelmeTro.help.odata.IfHelpPage.NormalizeValue<string>(BufferHelper.Substring2(step, index + 1), 143, 'í'), 4, '=');
 }
 if (matchSelf && ValueHelper.MeasureStringLength(step, 260, 273) > 0 && !this.IsMatch(step))
 {
@@ -653,7 +653,7 @@ if (!MelmeTro.unauth_rst.StringsEqual(declaration.Value, @"xmlns", 766, 643))
 {
 builder.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(@":", declaration.Value, 524, 'ȵ'));
 }
-builder.Append(MessageFormatter.Concat(@"=""", (string)declaration.Type, @"""", 'ɘ', 628));
+builder.Append(MessageFormatter.Concat(@"=""", declaration.Type, @"""", 'ɘ', 628));
 return builder.ToText();
 } // ToString
 public override object Clone()
@@ -718,7 +718,7 @@ public void SetPrefixAndFullName(string prefix)
 this.Prefix = prefix;
 if (ValueHelper.MeasureStringLength(this.Prefix, 526, 539) > 0)
 {
-this.FullName = MessageFormatter.Concat((string)this.Prefix, (string)@":", this.NamespaceUri, 'Ϡ', 972);
+this.FullName = MessageFormatter.Concat(this.Prefix, @":", this.NamespaceUri, 'Ϡ', 972);
 }
 else
 {
@@ -823,7 +823,7 @@ return null;
 } // FindDeclaration
 public NamespaceScopeStack()
 {
-this.scopes.Groups = (List<List<NamespaceDeclaration>>)new List<List<NamespaceDeclaration>>();
+this.scopes.Groups = new List<List<NamespaceDeclaration>>();
 this.pendingScopes = 0;
 } // NamespaceScopeStack
 } // end of class NamespaceScopeStack

@@ -25,7 +25,7 @@ namespace Asn1Codec
 				var wildcardColumns = new TypedList<EvdeFen.Sql.SqlColumn>();
 				var tableColumnMap = CollectColumns(statement.GetSelect(), resultSet, wildcardColumns);
 				if (statement.GetSelect() != null && CheckNormalizeRequired(statement.GetSelect()) && statement.GetSelect() is EvdeFen.Sql.SqlSelectStatement) {
-					var select = (statement.GetSelect() as EvdeFen.Sql.SqlQueryStatement as EvdeFen.Sql.SqlSelectStatement);
+					var select = (statement.GetSelect() as EvdeFen.Sql.SqlSelectStatement);
 					var normalizedColumns = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>();
 					for (var j = 0; j < select.GetColumns().Size(); j++) {
 						var selectColumn = select.GetColumns().Get(j);
@@ -60,7 +60,7 @@ namespace Asn1Codec
 												// table with no columns keeps the wildcard's own
 												// qualifier.
 												if (tableColumns.Count() > 0) {
-													var firstColumn = ((ColumnInfoCollection) tableColumns).GetAt(0);
+													var firstColumn = tableColumns.GetAt(0);
 													table = new EvdeFen.Sql.SqlTable(firstColumn.GetCatalogName(), firstColumn.GetSchemaName(), firstColumn.GetTableName(), firstColumn.GetTableAlias());
 												}
 												for (var i = 0; i < tableColumns.Count(); i++) {
@@ -226,7 +226,7 @@ namespace Asn1Codec
 				// entry already present for a key is never overwritten by a later join.
 				var nextTables = new TypedHashtable<string, EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>>();
 				var nextSchema = new TypedList<string>();
-				var updatedNextTable = PopulateColumns((EvdeFen.Sql.SqlTable) nextTable, p_hashCatalog, dataStatement, (TypedHashtable<string, EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>>) nextTables, nextSchema as TypedList<string>);
+				var updatedNextTable = PopulateColumns(nextTable, p_hashCatalog, dataStatement, nextTables, nextSchema);
 				jointable = new EvdeFen.Sql.SqlJoin(jointable.GetJoinType(), updatedNextTable, jointable.GetCondition(), jointable.IsEach(), jointable.HasOuter());
 				temp = new EvdeFen.Sql.SqlTable(temp.GetCatalog(), temp.GetSchema(), temp.GetName(), temp.GetAlias(), jointable, temp.GetNestedJoin(), temp.GetQuery(), temp.GetTableValueFunction());
 				if (nextTables.GetCount() > 0) {
@@ -293,7 +293,7 @@ namespace Asn1Codec
 								tableName = StringUtil.Rl(baseStatement.GetResolvedTable(tableName).GetAlias());
 							}
 							if (MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(tableColumns, tableName, 197, 250)) {
-								foreach (var remainColumn in tableColumns.Get2((string)tableName)) {
+								foreach (var remainColumn in tableColumns.Get2(tableName)) {
 									normalizedColumns.Add(remainColumn);
 								}
 							}
@@ -303,7 +303,7 @@ namespace Asn1Codec
 								var keys = schema.GetTypedEnumerator();
 								try {
 									while (keys.MoveNext()) {
-										var key = ((TypedEnumerator<string>) keys).Current;
+										var key = keys.Current;
 										var value = tableColumns.Get2((string)(object) key);
 										foreach (var remainColumn in value) {
 											normalizedColumns.Add(remainColumn);

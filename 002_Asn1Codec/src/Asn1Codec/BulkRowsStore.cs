@@ -219,7 +219,7 @@ namespace Asn1Codec
                             var r = ColumnVisitor.ConcatToString(q.Size(), String.Empty, 556, 608);
                             setClause.Append("= @" + r);
                             var valueFromColumn = ToSqlValue(
-                                row.GetAttr((string)s1),
+                                row.GetAttr(s1),
                                 p.GetDataType(),
                                 0);
                             q.Add(new QueryParameter(

@@ -415,7 +415,7 @@ namespace Asn1Codec {
             ((cacheStatement as EvdeFen.Sql.SqlCacheStatement)).SetCacheStatement((select as EvdeFen.Sql.SqlSelectStatement));
             EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             (builder).SetStatement((cacheStatement as EvdeFen.Sql.SqlCacheStatement));
-            System.IComparable<string> sql = (builder as EvdeFen.Sql.SqlBuilder).Build();
+            System.IComparable<string> sql = builder.Build();
             return (sql as string);
         }
         
@@ -431,7 +431,7 @@ namespace Asn1Codec {
             (delete as EvdeFen.Sql.SqlDeleteStatement).SetCriteria(this.BuildKeyCriteria(keyColumns));
             EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             (builder).SetStatement((delete as EvdeFen.Sql.SqlDeleteStatement));
-            System.IComparable<string> sql = (builder as EvdeFen.Sql.SqlBuilder).Build();
+            System.IComparable<string> sql = builder.Build();
             return (sql as string);
         }
         

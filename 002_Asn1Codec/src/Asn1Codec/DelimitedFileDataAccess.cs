@@ -187,7 +187,7 @@ namespace Asn1Codec
             // file even though the writer opens in append mode.
             lock (syncRoot)
             {
-                var file = new FileItem(path as string);
+                var file = new FileItem(path);
                 if (file.IsAccessible())
                     file.TryRemove();
             }

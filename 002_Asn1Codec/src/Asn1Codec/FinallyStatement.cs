@@ -53,7 +53,7 @@ namespace Asn1Codec {
         private void WriteDefault(DefaultCodeBuilder c) {
             c.WriteComment("mirorel:finally").NewLine();
 
-            ArrayListEnumerator cursor = ((ObjectStack2)this.node.GetDescendants()).CreateCursor();
+            ArrayListEnumerator cursor = this.node.GetDescendants().CreateCursor();
             while (cursor.HasNext())
             {
                 PathNode2 n = (PathNode2)cursor.Next();

@@ -1411,7 +1411,7 @@ namespace Asn1Codec
                 throw new OpmlException(ex, 115, "Error decrypting: Failed to unwrap key with AESKeyWrap");
             }
             ContentCipher xlV = new ContentCipher();
-            return xlV.Decrypt(array2 as byte[], ad);
+            return xlV.Decrypt(array2, ad);
         }
 
         private static void DerivePbes2Key(string ac, byte[] ad, int af, BufferSet aj, ByteBuffer3 an)

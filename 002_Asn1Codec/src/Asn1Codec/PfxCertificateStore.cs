@@ -657,7 +657,7 @@ namespace Asn1Codec
 				}
 				else if (this.keyAlgorithm == "1.2.840.10045.2.1")
 				{
-					object cc= new ArrayCopier((byte[])aj, null);
+					object cc= new ArrayCopier(aj, null);
 					return (cc as ArrayCopier).ToPrivateKey();
 				}
 			}

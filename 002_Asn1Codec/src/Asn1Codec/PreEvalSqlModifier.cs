@@ -38,7 +38,7 @@ namespace Asn1Codec
                     {
                         // If creating or evaluating the formula throws, the exception is held and
                         // the node falls through to base.Visit unchanged.
-                        func = SqlFormula.Create((ApiServerConnectionBase) _sp, _statement, formulaColumn, null, null, null);
+                        func = SqlFormula.Create(_sp, _statement, formulaColumn, null, null, null);
                     }
                     catch (Exception e)
                     {

@@ -53,7 +53,7 @@ namespace Asn1Codec
 		}
 		public string GetLocalId()
 		{
-			return (string)(localId);
+			return localId;
 		}
 		public void SetLocalId(string e)
 		{
@@ -61,15 +61,15 @@ namespace Asn1Codec
 		}
 		public string GetIdAttribute()
 		{
-			return (string)(info.Comment);
+			return info.Comment;
 		}
 		public void SetIdAttribute(string e)
 		{
-			info.Comment = (string)(e);
+			info.Comment = e;
 		}
 		public string GetTarget()
 		{
-			return (string)(target);
+			return target;
 		}
 		public void SetTarget(string e)
 		{
@@ -77,11 +77,11 @@ namespace Asn1Codec
 		}
 		public string GetType()
 		{
-			return (string)(info.Name);
+			return info.Name;
 		}
 		public void SetType(string e)
 		{
-			info.Name = (string)(e);
+			info.Name = e;
 		}
 		/// <summary>
 		/// The copy also carries the external flag, which has no setter.

@@ -138,7 +138,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
             {
                 if (this.IsDenied(c))
                 {
-                    var e = ((ObjectStack2)state.Context.GetDescendants()).CreateCursor();
+                    var e = state.Context.GetDescendants().CreateCursor();
                     while (e.HasNext()) {
                         var item = (ElementBase)((PathNode2)e.Next()).tag;
                         if (item != null)
@@ -519,7 +519,7 @@ internal sealed class RestrictKeyword : ElementBase, IConditional {
                 .NewLine()
                 .Indent();
             
-            var e = ((ObjectStack2)state.Context.GetDescendants()).CreateCursor();
+            var e = state.Context.GetDescendants().CreateCursor();
             while (e.HasNext()) {
                 var item = (ElementBase)((PathNode2)e.Next()).tag;
                 if (item != null)

@@ -1475,7 +1475,7 @@ namespace Asn1Codec
 
 			localName = GetNameSuffix(name);
 
-			return ((localName != null) ? infoModal_rst.GetPathPart<string>(localName, 611, 596) : (string)localName);
+			return ((localName != null) ? infoModal_rst.GetPathPart<string>(localName, 611, 596) : localName);
 		}
 
 		private void CreateSchemaFile(string catalog, string schema, string table)

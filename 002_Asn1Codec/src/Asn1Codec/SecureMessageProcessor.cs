@@ -1361,7 +1361,7 @@ public const int HashRipeMd160 = 9;
 			this.state.field1.SetSalt(this.kdfOptionalInfo.r());
 			this.state.field1.SetMacKey(this.hmacOptionalInfo.r());
 			this.state.field1.SetIv(this.iv.r());
-			byte[] value = this.state.field1.DecryptData((byte[])this.payload.r());
+			byte[] value = this.state.field1.DecryptData(this.payload.r());
 			this.state.field3.F(value);
 		}
 		catch (CryptographicException ex)

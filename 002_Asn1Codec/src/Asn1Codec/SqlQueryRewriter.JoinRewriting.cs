@@ -53,7 +53,7 @@ namespace Asn1Codec {
 					SqlTable righttable = (i == nestedTables.GetCount() - 1) ? (SqlTable)nestedTables.ReadAt(i) : lefttable;
 					SqlTable leftnested1t = (SqlTable)nestedTables.ReadAt(i - 1);
 					SqlJoin j = leftnested1t.GetJoin();
-					leftnested1t = new SqlTable(leftnested1t.GetCatalog(), leftnested1t.GetSchema(), leftnested1t.GetName(), leftnested1t.GetAlias(), new SqlJoin(((SqlJoin)j).GetJoinType(), (SqlTable)righttable, ((SqlJoin)j).GetCondition(), ((SqlJoin)j).IsEach(), ((SqlJoin)j).HasOuter()), leftnested1t.GetNestedJoin(), leftnested1t.GetQuery(), leftnested1t.GetTableValueFunction());
+					leftnested1t = new SqlTable(leftnested1t.GetCatalog(), leftnested1t.GetSchema(), leftnested1t.GetName(), leftnested1t.GetAlias(), new SqlJoin(j.GetJoinType(), righttable, j.GetCondition(), j.IsEach(), j.HasOuter()), leftnested1t.GetNestedJoin(), leftnested1t.GetQuery(), leftnested1t.GetTableValueFunction());
 					lefttable = leftnested1t;
 				}
 			}
@@ -330,7 +330,7 @@ namespace Asn1Codec {
 				SqlCollection<SqlTable> tableList = Asn1Codec.QueryJoinAnalyzer.GetQueryTables(query);
 
 				columns = RemapColumns(columns, tableList);
-				criteria = RemapCondition(criteria, (SqlCollection<SqlTable>)tableList);
+				criteria = RemapCondition(criteria, tableList);
 				having = RemapCondition(having, tableList);
 				groupBy = RemapExpressions(groupBy, tableList);
 				orderBy = RemapOrderSpecs(orderBy,tableList);

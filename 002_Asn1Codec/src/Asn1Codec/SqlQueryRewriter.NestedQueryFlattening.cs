@@ -122,7 +122,7 @@ namespace Asn1Codec {
                     // The join condition keeps the original operator and custom operator, pairing
                     // the outer left column with the sub-query's first select column, each rebound
                     // to its own single-table list so it takes the renamed alias.
-                    object joinCriteria = new EvdeFen.Sql.SqlCriteria((EvdeFen.Sql.SqlExpression)RebindColumn((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)outerTables, (EvdeFen.Sql.SqlColumn)((EvdeFen.Sql.SqlCriteria)criteria).GetLeft()), ((EvdeFen.Sql.SqlCriteria)criteria).GetOperator(), ((EvdeFen.Sql.SqlCriteria)criteria).GetCustomOp(), (EvdeFen.Sql.SqlExpression)RebindColumn((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)innerTables, ((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetColumns().Get(0)));
+                    object joinCriteria = new EvdeFen.Sql.SqlCriteria((EvdeFen.Sql.SqlExpression)RebindColumn((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)outerTables, (EvdeFen.Sql.SqlColumn)((EvdeFen.Sql.SqlCriteria)criteria).GetLeft()), ((EvdeFen.Sql.SqlCriteria)criteria).GetOperator(), ((EvdeFen.Sql.SqlCriteria)criteria).GetCustomOp(), (EvdeFen.Sql.SqlExpression)RebindColumn((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)innerTables, innerQuery.GetColumns().Get(0)));
                     object join = new EvdeFen.Sql.SqlJoin(EvdeFen.Sql.JoinType.INNER, innerTable, (EvdeFen.Sql.SqlCriteria)joinCriteria);
                     // The first table is rebuilt with the new inner join attached and the possibly
                     // suffixed alias, keeping its nested join, query and table-valued function as
@@ -132,7 +132,7 @@ namespace Asn1Codec {
                     // The sub-query's own WHERE replaces the original criteria node, rebound to
                     // the inner alias; the membership test itself now lives in the join condition
                     // built above.
-                    conditions[0] = RebindCondition((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)innerTables, ((EvdeFen.Sql.SqlQueryStatement)innerQuery).GetCriteria());
+                    conditions[0] = RebindCondition((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)innerTables, innerQuery.GetCriteria());
                     // Select columns without a table are bound to the outer alias, since after the
                     // rename the bare names would match both sides.
                     RebindColumns((EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlTable>)outerTables, columns);

@@ -242,7 +242,7 @@ namespace Asn1Codec {
       try {
         var logFile = this.context.GetInput("logfile");
         if (!(StringUtil.IsEmpty(logFile))) {
-          var channel = LogChannel.Find((logFile as string));
+          var channel = LogChannel.Find(logFile);
           if (channel != null && !(StringUtil.IsEmpty(this.context.GetInput("connectionid")))) {
             channel.LogFormat(5, "[Connection {0}] [SSLStatus]: {1}",
             new string[] { this.context.GetInput("connectionid"), status });

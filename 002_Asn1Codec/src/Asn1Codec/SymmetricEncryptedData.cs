@@ -153,7 +153,7 @@ namespace Asn1Codec
                 // The last byte copies the byte three from the end, and the second-to-last copies
                 // the byte four from the end.
                 prefix.N(prefix.Q() - 1, prefix.hx(prefix.Q() - 3));
-                prefix.N(prefix.Q() - 2, prefix.hx((((ByteBuffer3) prefix).Q() - 4)));
+                prefix.N(prefix.Q() - 2, prefix.hx((prefix.Q() - 4)));
                 this.cipherState.Input.hB(prefix);
                 SymmetricEncryptedData self = this;
                 IDisposable disposable2 = (IDisposable) DsaEncodedKey.CreateTransform<SymmetricAlgorithm>(disposable as SymmetricAlgorithm, key, new byte[this.blockSize], 327, 'ė');

@@ -330,7 +330,7 @@ namespace Asn1Codec
                 this.BufferLength += this.Staging2.Q() - 0x16;
                 try
                 {
-                    CryptoHelper4.HashBlock(this.Hasher, ((byte[]) this.Staging2.r()), this.Staging2.Q() - 0x16);
+                    CryptoHelper4.HashBlock(this.Hasher, this.Staging2.r(), this.Staging2.Q() - 0x16);
                 }
                 catch (CryptographicException exception2)
                 {

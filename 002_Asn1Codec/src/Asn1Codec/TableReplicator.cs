@@ -26,7 +26,7 @@ namespace Asn1Codec
 			string name = table.GetName();
 			// The backup name is the table name plus "_BACKUP", fitted to the length limit taken
 			// from the connection options.
-			string tableName = ReplicateCommand.FitToColumnLength(this.context.Source, this.context.Source.GetOptions().drl, name as string, TableReplicator.BackupSuffix);
+			string tableName = ReplicateCommand.FitToColumnLength(this.context.Source, this.context.Source.GetOptions().drl, name, TableReplicator.BackupSuffix);
 			this.context.Table = new SqlTable(table.GetCatalog(), schema, name);
 			this.backupTable = new SqlTable(null, null, tableName, tableName);
 		}

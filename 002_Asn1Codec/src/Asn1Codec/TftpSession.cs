@@ -632,7 +632,7 @@ namespace Asn1Codec
             ArrayCopier2.CopyArray(bytes, 0, sendBuffer, MaxRetries, bytes.Length);
             MaxRetries += bytes.Length;
             sendBuffer[MaxRetries++] = 0;
-            bytes = BufferHelper.Ux(ColumnVisitor.ConcatToString<object, object>(value, "", 25, 85) as string);
+            bytes = BufferHelper.Ux(ColumnVisitor.ConcatToString<object, object>(value, "", 25, 85));
             ArrayCopier2.CopyArray(bytes, 0, sendBuffer, MaxRetries, bytes.Length);
             MaxRetries += bytes.Length;
             sendBuffer[MaxRetries++] = 0;

@@ -112,7 +112,7 @@ namespace Asn1Codec {
 								sql = BaseDataStatement.CreateBuilder().Build(SqlParser.Parse(sql).GetStatement());
 							}
 							this.Parameters.Clear();
-							values = ((TypedList<ColumnValue>)row.parameters).GetTypedEnumerator();
+							values = row.parameters.GetTypedEnumerator();
 							try {
 								while (values.MoveNext()) {
 									ColumnValue value = values.Current;

@@ -1303,7 +1303,7 @@ namespace Asn1Codec
                     if (found is TypedStack<UserAccount> && found.GetCount() > 0)
                     {
 
-                        return (found as TypedStack<UserAccount>).ReadAt(0);
+                        return found.ReadAt(0);
 
                     }
 
@@ -1583,7 +1583,7 @@ namespace Asn1Codec
 
                         // Tokens are not declared unique in the table, so with duplicates the
                         // first row returned wins.
-                        return (found as TypedStack<UserAccount>).ReadAt(0);
+                        return found.ReadAt(0);
 
                     }
 

@@ -298,16 +298,16 @@ namespace Asn1Codec
                     {
                         columns = new ColumnInfoCollection();
 
-                        tableColumns.Put((string)key, columns as ColumnInfoCollection);
+                        tableColumns.Put(key, columns as ColumnInfoCollection);
 
                         // When a new group is created, it is also registered under the column's
                         // InternalTableName, so both keys share the same ColumnInfoCollection and
                         // later columns added through either key land in one list.
                         var internalName = (column as ColumnInfo).GetExtraInfo("InternalTableName");
 
-                        if (!StringUtil.IsNullOrEmpty((string)internalName))
+                        if (!StringUtil.IsNullOrEmpty(internalName))
                         {
-                            var internalKey = infoModal_rst.GetPathPart<string>((string)internalName, 366, 345);
+                            var internalKey = infoModal_rst.GetPathPart<string>(internalName, 366, 345);
 
                             tableColumns.Put(internalKey, columns as ColumnInfoCollection);
                         }
