@@ -570,8 +570,7 @@ public class TypedList<SX> : System.Collections.Generic.IList<SX>, System.Collec
     }
 
     public TypedEnumerator<SX> GetTypedEnumerator() {
-        object enumerator = new TypedEnumerator<SX>(this);
-        return enumerator as TypedEnumerator<SX>;
+        return new TypedEnumerator<SX>(this);
     }
 
     /// <summary>

@@ -286,8 +286,7 @@ namespace Asn1Codec {
                 columns.Add(new EvdeFen.Sql.SqlGeneralColumn(timestampColumn));
             }
             (query as SqlStatement).SetColumns(columns);
-            EvdeFen.Sql.ISqlElement element = ((EvdeFen.Sql.SqlStatement)(((object)(query))));
-            return (element as EvdeFen.Sql.SqlStatement);
+            return ((EvdeFen.Sql.SqlStatement)(((object)(query))));
         }
         
         /// <summary>
@@ -415,8 +414,7 @@ namespace Asn1Codec {
             ((cacheStatement as EvdeFen.Sql.SqlCacheStatement)).SetCacheStatement((select as EvdeFen.Sql.SqlSelectStatement));
             EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             (builder).SetStatement((cacheStatement as EvdeFen.Sql.SqlCacheStatement));
-            System.IComparable<string> sql = builder.Build();
-            return (sql as string);
+            return builder.Build();
         }
         
         /// <summary>
@@ -431,8 +429,7 @@ namespace Asn1Codec {
             (delete as EvdeFen.Sql.SqlDeleteStatement).SetCriteria(this.BuildKeyCriteria(keyColumns));
             EvdeFen.Sql.SqlBuilder builder = EvdeFen.Sql.SqlBuilder.CreateBuilder();
             (builder).SetStatement((delete as EvdeFen.Sql.SqlDeleteStatement));
-            System.IComparable<string> sql = builder.Build();
-            return (sql as string);
+            return builder.Build();
         }
         
         /// <summary>

@@ -235,8 +235,7 @@ namespace Asn1Codec
 		public static int GetOffsetHoursFor(DateTime c)
 		{
 			object temp1 = TimeZoneCalls.B(66, 104);
-			int e = EvdeFen.Functions.JSON_AVG.GetUtcOffsetSpan<TimeZone>(temp1 as TimeZone, IsEmptyDate(c) ? DistinguishedNameWrapper.GetCurrentTime(172, 'ä') : c, 364, 341).Hours;
-			return e;
+			return EvdeFen.Functions.JSON_AVG.GetUtcOffsetSpan<TimeZone>(temp1 as TimeZone, IsEmptyDate(c) ? DistinguishedNameWrapper.GetCurrentTime(172, 'ä') : c, 364, 341).Hours;
 		}
 		
 		public static DateValue CreateDefault()

@@ -192,8 +192,7 @@ namespace Asn1Codec {
         /// Create the hash algorithm to be used for the inner and outer HMAC operations.
         /// </summary>
         protected virtual System.Security.Cryptography.HashAlgorithm CreateHashAlgorithm (string alg) {
-            System.Security.Cryptography.ICryptoTransform transform = CryptoHelper3.CreateHashAlgorithm(alg);
-            return (System.Security.Cryptography.HashAlgorithm)transform;
+            return CryptoHelper3.CreateHashAlgorithm(alg);
         }
 
         /// <summary>

@@ -21,8 +21,7 @@ namespace Asn1Codec
 
 		public int Count()
 		{
-			int current = this.count.Value;
-			return current;
+			return this.count.Value;
 		}
 
 		public  Object Peek()

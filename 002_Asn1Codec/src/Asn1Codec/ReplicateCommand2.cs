@@ -2495,8 +2495,7 @@ namespace Asn1Codec
 				proto = MessageFormatter.Concat((string)proto, FileItem.Separator, StatusFileName, 'ͪ', 838);
 			}
 			proto = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>("data source=file:", proto as string, 215, 'î');
-			var j = (proto as string);
-			return j;
+			return (proto as string);
 		}
 
 		private static bool SupportsCaching(IDataAccess f)

@@ -6,20 +6,17 @@ namespace Asn1Codec
 	{
 		public static string ToStringOrNull(string text)
 		{
-			object converted = EvdeFen.Sql.ReNameTableAction.t<string>(text, 438, 498);
-			return converted as string;
+			return EvdeFen.Sql.ReNameTableAction.t<string>(text, 438, 498);
 		}
 
 		public static string BytesToString(byte[] bytes)
 		{
-			object encoded = MelmeTro.help.odata.pg_serveriistls_rst.EncodeBytes(bytes, '̄', '̅');
-			return (string)encoded;
+			return MelmeTro.help.odata.pg_serveriistls_rst.EncodeBytes(bytes, '̄', '̅');
 		}
 
 		public static string ToComparableString(string text)
 		{
-			IComparable comparable = EvdeFen.Sql.ReNameTableAction.t<string>(text, 553, 620);
-			return (string)comparable;
+			return EvdeFen.Sql.ReNameTableAction.t<string>(text, 553, 620);
 		}
 	}
 }

@@ -21,8 +21,7 @@ namespace Asn1Codec
 
 		public int Count()
 		{
-			int current = this.count;
-			return current;
+			return this.count;
 		}
 
 		/// <summary>The names the pages and keywords call the page stack (SessionOptions.V) by.</summary>
