@@ -1271,7 +1271,7 @@ namespace Asn1Codec
 			              flag1 = true;
 			              // Only constructed elements (bit 0x20 set) have their content queued for
 			              // inspection; primitive content is opaque and is not parsed further.
-			              if ((cdj.tag & 32) == 32)
+			              if ((cdj.tag & ConstructedFlag) == ConstructedFlag)
 			                  byteArray1 = BufferHelper.F(cdj.buffer, cdj.position, index - cdj.position);
 			              if (index + 2 < cdj.bufferLength)
 			                  byteArray2 = BufferHelper.F(cdj.buffer, index + 2, cdj.bufferLength - index - 2);
@@ -1287,7 +1287,7 @@ namespace Asn1Codec
 			      // invalid.
 			      if (cdj.position + num1 > cdj.bufferLength)
 			          return false;
-			      if ((cdj.tag & 32) == 32)
+			      if ((cdj.tag & ConstructedFlag) == ConstructedFlag)
 			          byteArray1 = BufferHelper.F(cdj.buffer, cdj.position, num1);
 			      if (cdj.position + num1 < cdj.bufferLength)
 			          byteArray2 = BufferHelper.F(cdj.buffer, cdj.position + num1, cdj.bufferLength - cdj.position - num1);

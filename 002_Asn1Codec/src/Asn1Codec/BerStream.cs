@@ -1457,7 +1457,7 @@ namespace Asn1Codec {
 							if (flag3)
 							{
 								flag2 = true;
-								bool flag4 = (ne.Identifier & 32) == 32;
+								bool flag4 = (ne.Identifier & BerStream.ConstructedForm) == BerStream.ConstructedForm;
 								if (flag4)
 								{
 									array = PemEncodingHelper.CopyRange(ne.Buffer, ne.Position, i - ne.Position);
@@ -1481,7 +1481,7 @@ namespace Asn1Codec {
 						bool flag7 = ne.Position + contentLength <= ne.Limit;
 						if (flag7)
 						{
-							bool flag8 = (ne.Identifier & 32) == 32;
+							bool flag8 = (ne.Identifier & BerStream.ConstructedForm) == BerStream.ConstructedForm;
 							if (flag8)
 							{
 								array = PemEncodingHelper.CopyRange(ne.Buffer, ne.Position, contentLength);

@@ -11,7 +11,7 @@ namespace Asn1Codec
         protected internal override IResultSet CreateResultSet()
         {
             // Cache mode 1 skips the cache entirely.
-            if (CacheMode != 1 && ShouldCache())
+            if (CacheMode != Passthrough && ShouldCache())
             {
                 try
                 {

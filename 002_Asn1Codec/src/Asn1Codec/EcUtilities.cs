@@ -1223,7 +1223,7 @@ namespace Asn1Codec
 				BigNumber3.Remainder(random, order, ref secret);
 			}
 			while (BigNumber3.IsZero(secret));
-			if (curve.cR == 24577)
+			if (curve.cR == CurveParameters.PrimeField)
 			{
 				ll.H(baseX, baseY, prime, curveA, secret, curve.cP, ref publicX, ref publicY);
 			}
@@ -1875,7 +1875,7 @@ namespace Asn1Codec
 			}
 			ephemeralPublicKey = null;
 			EnsureCurve();
-			if (base.CurveSpec.cR == 24577)
+			if (base.CurveSpec.cR == CurveParameters.PrimeField)
 			{
 				HashLength = (CurveParameters.P(base.CurveSpec.ayc) + 7 >> 3 << 1) + 1;
 			}
@@ -2239,7 +2239,7 @@ namespace Asn1Codec
 			bool valid = false;
 			if (xLength > 0 && yLength > 0)
 			{
-				if (curve.cR == 24577)
+				if (curve.cR == CurveParameters.PrimeField)
 				{
 					valid = ll.w(qx, prime, prime) == -1 && ll.w(qy, prime, prime) == -1;
 				}
@@ -2251,7 +2251,7 @@ namespace Asn1Codec
 				{
 					return false;
 				}
-				if (curve.cR == 24577)
+				if (curve.cR == CurveParameters.PrimeField)
 				{
 					valid = ll.y(qx, qy, curveA, curveB, prime, curve.cP);
 				}
@@ -2273,7 +2273,7 @@ namespace Asn1Codec
 				}
 				if (xLength > 0 && yLength > 0)
 				{
-					if (curve.cR == 24577)
+					if (curve.cR == CurveParameters.PrimeField)
 					{
 						ll.H(baseX, baseY, prime, curveA, d, curve.cP, ref pointX, ref pointY);
 						valid = ll.w(qx, pointX, prime) == 0 && ll.w(qy, pointY, prime) == 0;

@@ -16,7 +16,7 @@ namespace Asn1Codec
 			this.endpoint.Target = "";
 			this.authFlags = 0;
 			base.Name = "";
-			this.authType = 0;
+			this.authType = AuthBasic;
 			this.endpoint.IsEmpty = false;
 			this.enabled = true;
 		}
@@ -37,7 +37,7 @@ namespace Asn1Codec
 			this.endpoint.Target = "";
 			this.authFlags = 0;
 			base.Name = "";
-			this.authType = 0;
+			this.authType = AuthBasic;
 			this.endpoint.IsEmpty = false;
 			this.enabled = true;
 			// The password is set before the username; each setter calls UpdateAuthorization, so

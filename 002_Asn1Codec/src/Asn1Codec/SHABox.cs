@@ -453,7 +453,7 @@ namespace Asn1Codec
 			if (bufferCount > 111)
 			{
 				buffer[bufferCount++] = 128;
-				while (bufferCount < 128)
+				while (bufferCount < BlockSize)
 				{
 					buffer[bufferCount++] = 0;
 				}

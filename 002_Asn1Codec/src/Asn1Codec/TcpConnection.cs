@@ -864,7 +864,7 @@ namespace Asn1Codec
         {
             host.PendingError = null;
             this.dataStart = (this.scanPos = this.dataEnd = 0);
-            this.state = 0;
+            this.state = StateIdle;
             if (this.remoteAddress == null)
             {
                 throw new OpmlException(0x66, "The RemoteHost address is invalid.");
@@ -1101,7 +1101,7 @@ namespace Asn1Codec
                     }
                     // Shutdown of the send side waits for an in-flight send to finish, unless the
                     // waiting thread is the sender itself, which would otherwise wait forever.
-                    while (this.isClosing && (this.state != 0) && (this.state != 2))
+                    while (this.isClosing && (this.state != StateIdle) && (this.state != StateWriting))
                     {
                         if (this.worker == SocketHelper.P())
                         {
@@ -1133,7 +1133,7 @@ namespace Asn1Codec
             // Buffer indexes and state go back to zero whether or not a socket existed, so the
             // next connect starts from an empty buffer.
             this.dataStart = (this.scanPos = this.dataEnd = 0);
-            this.state = 0;
+            this.state = StateIdle;
         }
 
         private void ResolveLocalHost(object token)
@@ -1322,7 +1322,7 @@ namespace Asn1Codec
                     if ((this.activeSocket != null) && MelmeTro.AppOps.WebEnd.IsSocketReady(this.activeSocket, 147, '\u00AB'))
                     {
                         this.ApplyOptions();
-                        this.state = 1;
+                        this.state = StateReading;
                         this.sendBlocked = this.hasWritten = true;
                         this.Shutdown();
                         // If the socket was swapped while the options were applied, the old

@@ -314,26 +314,26 @@ namespace Asn1Codec {
       else if (gfq.GetLength() == 0) {
         int pos = offset;
         switch (recordType) {
-          case 1:
+          case TypeA:
             gfq.Append(BufferHelper.Ux("" + (this.F[pos++] & 0xff))).AppendByte((byte)46);
             gfq.Append(BufferHelper.Ux("" + (this.F[pos++] & 0xff))).AppendByte((byte)46);
             gfq.Append(BufferHelper.Ux("" + (this.F[pos++] & 0xff))).AppendByte((byte)46);
             gfq.Append(BufferHelper.Ux("" + (this.F[pos++] & 0xff)));
             break;
-          case 2:
-          case 3:
-          case 4:
-          case 5:
-          case 7:
-          case 8:
-          case 9:
-          case 12:
-          case 19:
-          case 20:
-          case 39:
+          case TypeNs:
+          case TypeMd:
+          case TypeMf:
+          case TypeCname:
+          case TypeMb:
+          case TypeMg:
+          case TypeMr:
+          case TypePtr:
+          case TypeX25:
+          case TypeIsdn:
+          case TypeDname:
             pos = ReadName(this.F, pos, gfq);
             break;
-          case 28:
+          case TypeAaaa:
             byte[] colon = BufferHelper.Ux(":");
             byte[] doubleColon = BufferHelper.Ux("::");
             int end = pos + 16;
@@ -370,7 +370,7 @@ namespace Asn1Codec {
               pos += 2;
             }
             break;
-          case 6:
+          case TypeSoa:
             pos = ReadName(this.F, pos, gfq);
             if (index == 0) {
               break;
@@ -418,13 +418,13 @@ namespace Asn1Codec {
             pos += 4;
             break;
 
-          case 16:
+          case TypeTxt:
             gfq.Reset();    // txt
 
             gfq.Append(BufferHelper.F(this.F, pos + 1, this.F [pos] & 0xff));
             pos += (this.F [pos] + 1);
             break;
-          case 13:
+          case TypeHinfo:
             gfq.Reset();    // cpu
 
             gfq.Append(BufferHelper.F(this.F, pos + 1, this.F[pos] & 0xff));
@@ -436,17 +436,17 @@ namespace Asn1Codec {
             gfq.Append(BufferHelper.F(this.F, pos + 1, this.F [pos] & 0xff));
             pos += ((this.F [pos] & 0xff) + 1);
             break;
-          case 14:
-          case 17:
+          case TypeMinfo:
+          case TypeRp:
             pos = ReadName(this.F, pos, gfq);
             if (index == 0) {
               break;
             }
             pos = ReadName(this.F, pos, gfq);
             break;
-          case 15:
-          case 18:
-          case 21:
+          case TypeMx:
+          case TypeAfsdb:
+          case TypeRt:
             gfq.Append(BufferHelper.Ux("" + BufferHelper.a(this.F, pos, 2)));
             pos += 2;
             if (index == 0) {
@@ -454,7 +454,7 @@ namespace Asn1Codec {
             }
             pos = ReadName(this.F, pos, gfq);
             break;
-          case 11:
+          case TypeWks:
             gfq.Append(BufferHelper.Ux("" + (this.F [pos++] & 0xff))).AppendByte((byte)46);
             gfq.Append(BufferHelper.Ux("" + (this.F [pos++] & 0xff))).AppendByte((byte)46);
             gfq.Append(BufferHelper.Ux("" + (this.F [pos++] & 0xff))).AppendByte((byte)46);
@@ -481,7 +481,7 @@ namespace Asn1Codec {
             }
             break;
 
-          case 33:
+          case TypeSrv:
             gfq.Append(BufferHelper.Ux("" + BufferHelper.a(this.F, pos, 2)));
             pos += 2;
             if (index == 0) {
@@ -505,7 +505,7 @@ namespace Asn1Codec {
             pos = ReadName(this.F, pos, gfq);
             break;
 
-          case 35:
+          case TypeNaptr:
             gfq.Append(BufferHelper.Ux("" + BufferHelper.a(this.F, pos, 2)));
             pos += 2;
             if (index == 0) {
@@ -548,7 +548,7 @@ namespace Asn1Codec {
 
             break;
 
-          case 37:
+          case TypeCert:
             gfq.Append(BufferHelper.Ux("" + BufferHelper.a(this.F, pos, 2)));  // Type
 
             pos += 2;
@@ -574,7 +574,7 @@ namespace Asn1Codec {
 
             break;
 
-          case 38:
+          case TypeA6:
             int prefixLength = BufferHelper.a(this.F, pos, 1);
             gfq.Reset();
             gfq.Append(BufferHelper.Ux("" + prefixLength));  // PREFIX_LEN
