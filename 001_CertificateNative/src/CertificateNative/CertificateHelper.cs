@@ -377,7 +377,7 @@ namespace CertificateNative
 				byte* pbData = (byte*)(void*)(*(*cCert).pCertInfo).SerialNumber.pbData;
 				// Serial bytes are read from last to first, so the hex string is in the reverse of
 				// storage order. Example: stored bytes 01 AB give "AB01".
-				for (int ival = checked((int)(*(*cCert).pCertInfo).SerialNumber.cbData); ival > 0; ival--)
+				for (int ival = checked((*(*cCert).pCertInfo).SerialNumber.cbData); ival > 0; ival--)
 				{
 					int i = pbData[ival - 1];
 					sno += i.ToString("X2");

@@ -42,7 +42,7 @@ namespace CertificateNative{
 			Int32 a;
 			// Encoding type 65537 is X509_ASN_ENCODING (1) combined with PKCS_7_ASN_ENCODING
 			// (65536).
-			bool f = CryptApi.D(C, D, 65537, (CERT_PUBLIC_KEY_INFO*)b, ref B);
+			bool f = CryptApi.D(C, D, 65537, b, ref B);
 			if (!f)
 			{
 				a = Win32Errors.C();
@@ -213,9 +213,7 @@ unsafe internal static void SetKeyProviderInfo(string c, string d, uint e, int f
 		ElementCursorA* A = (ElementCursorA*)(void*)B;
 		A++;
 
-		IntPtr C = (IntPtr)A;
-
-		return C;
+		return (IntPtr)A;
 	}
 	
 
@@ -227,9 +225,7 @@ unsafe internal static void SetKeyProviderInfo(string c, string d, uint e, int f
 		ElementCursorB* A = (ElementCursorB*)(void*)B;
 		A++;
 
-		IntPtr C = (IntPtr)A;
-
-		return C;
+		return (IntPtr)A;
 	}
 }
 	/// <summary>   Macos dll.   </summary>
@@ -429,8 +425,7 @@ internal static extern void CFRelease(System.IntPtr p0);[DllImport("/System/Libr
 		fixed (IntPtr* B = A)
 		{
 			// When typeArrayCallBacks is Zero, CFArrayCreate gets no callbacks.
-			IntPtr    C = CFArrayCreate(IntPtr.Zero, (IntPtr)B, A.Length, typeArrayCallBacks);
-			return C;
+			return CFArrayCreate(IntPtr.Zero, (IntPtr)B, A.Length, typeArrayCallBacks);
 		}
 	}
 
@@ -448,8 +443,7 @@ internal static extern void CFRelease(System.IntPtr p0);[DllImport("/System/Libr
 			throw new NSSystemException("String should not be null.");
 		}
 
-		IntPtr B = CFStringCreateWithCharacters(IntPtr.Zero, A, A.Length);
-		return B;
+		return CFStringCreateWithCharacters(IntPtr.Zero, A, A.Length);
 	}
 
 	// 创建SSL策略，主机名转化为CFStringRef指针
