@@ -25,8 +25,7 @@ namespace APIServer.Cms
 
         protected internal override BerElement jF()
         {
-            object item = new KeyTransRecipientInfo();
-            return item as BerElement;
+            return new KeyTransRecipientInfo() as BerElement;
         }
     }
 }

@@ -64,7 +64,7 @@ namespace APIServer.Cms
                         }
                         else
                         {
-                            byte[] previous = TextByteUtil.J(base.t) as byte[];
+                            byte[] previous = TextByteUtil.J(base.t);
                             base.t = new byte[previous.Length + m];
                             RMO.y(previous, 0, base.t, 0, previous.Length);
                             RMO.y(data, contentStart, base.t, previous.Length, m);
@@ -103,7 +103,7 @@ namespace APIServer.Cms
                             }
                             else
                             {
-                                byte[] previous = TextByteUtil.J(base.t) as byte[];
+                                byte[] previous = TextByteUtil.J(base.t);
                                 base.t = new byte[previous.Length + m];
                                 RMO.y(previous, 0, base.t, 0, previous.Length);
                                 RMO.y(data, contentStart, base.t, previous.Length, m);
