@@ -85,9 +85,9 @@ namespace EvdeFen.ADO {
       // would fail on null.
       if (conn != null) {
         if (mode != null && mode.Equals("General", StringComparison.InvariantCultureIgnoreCase)) {
-          batchOpMgr = new BatchOperationMgr(((ADOConnectionImpl)conn).GetInnerConnection());
+          batchOpMgr = new BatchOperationMgr(conn.GetInnerConnection());
         } else {
-          batchOpMgr = new SqlBatchManager(((ADOConnectionImpl)conn).GetInnerConnection());
+          batchOpMgr = new SqlBatchManager(conn.GetInnerConnection());
         }
       }
     }
@@ -101,7 +101,7 @@ namespace EvdeFen.ADO {
 
       var parameters = ((ADOCommandImpl)command).CurrentParameters();
 
-      QueryParameterCollection queryParameterCollection = parameters as QueryParameterCollection;
+      QueryParameterCollection queryParameterCollection = parameters;
 
       // Command text is expanded before it is handed to the manager, so the batch holds the final
       // text rather than the raw CommandText.
@@ -226,7 +226,7 @@ namespace EvdeFen.ADO {
       // The connection's BatchSize setting, default 0, is applied on every Update unless
       // SetBatchSize was called first.
       if (conn != null && !readOnly) {
-        UpdateBatchSize = ((ADOConnectionImpl)conn).GetInnerConnection().GetConnectionInt("BatchSize", 0);
+        UpdateBatchSize = conn.GetInnerConnection().GetConnectionInt("BatchSize", 0);
       }
 
       // Call the base Update method.
@@ -403,13 +403,13 @@ namespace EvdeFen.ADO {
     }
 
     public override string GetName(int ordinal) {
-      return (rs.GetMetadata() == null) ? string.Empty : (String)(rs.GetMetadata()[ordinal].GetColumnAlias());
+      return (rs.GetMetadata() == null) ? string.Empty : rs.GetMetadata()[ordinal].GetColumnAlias();
     }
 
     public override int GetOrdinal(string name) {
       // Lookup is case-insensitive because the mapping keys are stored lower-cased in
       // AdvanceResultSet.
-      String colName = ((String)name.ToLower());
+      String colName = name.ToLower();
 
       // Before any result-set metadata has been loaded this returns -1 rather than throwing.
       if (fieldNameMappings == null) {
@@ -495,7 +495,7 @@ namespace EvdeFen.ADO {
 
     public override String GetDataTypeName(int ordinal) {
       var t = this.GetFieldType(ordinal);
-      return t != null ? ((Type)t).ToString() : (String)null;
+      return t != null ? t.ToString() : (String)null;
     }
 
     public override bool GetBoolean(int ordinal) {
@@ -724,7 +724,7 @@ namespace EvdeFen.ADO {
     /// The number of fields in the row.
     /// </summary>
     internal int GetColumnCount() {
-      return rs.GetMetadata() == null ? 0 : (int)rs.GetMetadata().Length;
+      return rs.GetMetadata() == null ? 0 : rs.GetMetadata().Length;
     }
 
     internal int GetRecordsAffected() {
@@ -1028,7 +1028,7 @@ namespace EvdeFen.ADO {
     /// </summary>
     internal string GetSourceColumn()
     {
-      return sourceColumn as string;
+      return sourceColumn;
     }
     internal void SetSourceColumn(string value)
     {
@@ -1053,7 +1053,7 @@ namespace EvdeFen.ADO {
     /// </summary>
     internal string GetBaseName()
     {
-      return baseName as string;
+      return baseName;
     }
     internal void SetBaseName(string value)
     {

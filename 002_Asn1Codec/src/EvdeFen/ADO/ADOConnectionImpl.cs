@@ -257,7 +257,7 @@ namespace EvdeFen.ADO {
     }
 
     internal BaseDataStatement CreateStatement(int type, string cmdText) {
-      BaseDataStatement statement = (BaseDataStatement)GetStatementCache().CreateStatement(InnerConnection, type, cmdText);
+      BaseDataStatement statement = GetStatementCache().CreateStatement(InnerConnection, type, cmdText);
       return statement;
     }
 
@@ -267,7 +267,7 @@ namespace EvdeFen.ADO {
     /// </summary>
     internal StatementCache GetStatementCache() {
       if (connectionCache.Signature == null) {
-        connectionCache.Signature = (StatementCache)InnerConnection.CreateDataContext();
+        connectionCache.Signature = InnerConnection.CreateDataContext();
       }
       var localStatementCache = connectionCache.Signature;
       return localStatementCache;
@@ -313,9 +313,7 @@ namespace EvdeFen.ADO {
     private IResultSet GetTables(string[] restrictionValues) {
       InnerConnection.LogMessage("ADOConnectionImpl.GetTables(" + StringifyRestrictions(restrictionValues) + ")", METADATA_CALL_INFO);
 
-      object result = RetrieveTables(restrictionValues, SchemaInfo2.TablesColumns);
-
-      return result as IResultSet;
+      return RetrieveTables(restrictionValues, SchemaInfo2.TablesColumns);
     }
 
     /// <summary>
@@ -359,9 +357,7 @@ namespace EvdeFen.ADO {
         procedureName = restrictionValues[2];
       }
 
-      object ret = SelectProperties("sys_procedures", new string[] { "CatalogName", "SchemaName", "ProcedureName" }, new string[] { databaseName, ownerName, procedureName }, SchemaInfo2.ProceduresColumns);
-
-      return ret as IResultSet;
+      return SelectProperties("sys_procedures", new string[] { "CatalogName", "SchemaName", "ProcedureName" }, new string[] { databaseName, ownerName, procedureName }, SchemaInfo2.ProceduresColumns);
     }
 
     /// <summary>
@@ -500,7 +496,7 @@ namespace EvdeFen.ADO {
     /// </summary>
     private string GetValue(string sql) {
       BaseDataStatement statement = CreateStatement(1, sql);
-      IResultSet result = (IResultSet)statement.ExecuteQuery2(statement.GetCommandParameters());
+      IResultSet result = statement.ExecuteQuery2(statement.GetCommandParameters());
       if (result.Next()) {
         object value = result.GetValue(0);
         return value == null ? "" : value.ToString();
@@ -598,9 +594,8 @@ namespace EvdeFen.ADO {
         column = restrictionValues[3];
       }
 
-      object ret = SelectProperties("sys_viewcolumns", new string[] { "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "ColumnName" },
+      return SelectProperties("sys_viewcolumns", new string[] { "TABLE_CATALOG", "TABLE_SCHEMA", "TABLE_NAME", "ColumnName" },
         new string[] { catalog, schema, table, column }, SchemaInfo2.AllColumnsDefinition);
-      return ret as IResultSet;
     }
 
     private IResultSet GetDataSourceInformation() {
@@ -654,23 +649,19 @@ namespace EvdeFen.ADO {
         dataSourceInformation = value;
       }
 
-      object result1 = ResultSetFromArray(SchemaInfo2.ColumnNameDefinitions, dataSourceInformation);
-
-      return result1 as IResultSet;
+      return ResultSetFromArray(SchemaInfo2.ColumnNameDefinitions, dataSourceInformation) as IResultSet;
     }
 
     private IResultSet GetMetadataCollection() {
       InnerConnection.LogMessage("ADOConnectionImpl.GetMetadataCollection()", METADATA_CALL_INFO);
 
-      object result = ResultSetFromArray(SchemaInfo2.DataSourceInfoColumns, GetMetadataCollectionRows());
-      return result as IResultSet;
+      return ResultSetFromArray(SchemaInfo2.DataSourceInfoColumns, GetMetadataCollectionRows()) as IResultSet;
     }
 
     private IResultSet GetRestrictions() {
       InnerConnection.LogMessage("ADOConnectionImpl.GetRestrictions()", METADATA_CALL_INFO);
 
-      object result = ResultSetFromArray(SchemaInfo2.CollectionColumns, GetRestrictionRows());
-      return result as IResultSet;
+      return ResultSetFromArray(SchemaInfo2.CollectionColumns, GetRestrictionRows()) as IResultSet;
     }
 
     /// <summary>
@@ -698,10 +689,8 @@ namespace EvdeFen.ADO {
         }
       }
 
-      object ret = SelectProperties("sys_indexes", new string[] { "INDEX_CATALOG", "INDEX_SCHEMA", "TABLE_NAME" },
+      return SelectProperties("sys_indexes", new string[] { "INDEX_CATALOG", "INDEX_SCHEMA", "TABLE_NAME" },
                  new string[] { catalog, schema, table }, SchemaInfo2.IndexesColumns);
-
-      return ret as IResultSet;
     }
 
     private IResultSet GetIndexColumns(string[] restrictionValues) {
@@ -753,9 +742,7 @@ namespace EvdeFen.ADO {
         table = restrictionValues[2];
       }
 
-      object ret = SelectProperties("sys_keycolumns", new string[] { "IsForeignKey", "TABLE_CAT", "TABLE_SCHEM", "TABLE_NAME" }, new string[] { "TRUE", catalog, schema, table }, SchemaInfo2.ForeignKeysColumns);
-
-      return ret as IResultSet;
+      return SelectProperties("sys_keycolumns", new string[] { "IsForeignKey", "TABLE_CAT", "TABLE_SCHEM", "TABLE_NAME" }, new string[] { "TRUE", catalog, schema, table }, SchemaInfo2.ForeignKeysColumns);
     }
 
     /// <summary>
@@ -769,7 +756,7 @@ namespace EvdeFen.ADO {
       if (sqlTypes == null) {
         var zsqlTypes = new ObjectStack2();
 
-        Type[] arrayTypes = (Type[])SchemaInfo2.GetDataTypes();
+        Type[] arrayTypes = SchemaInfo2.GetDataTypes();
 
         for (int i = 0; i < arrayTypes.Length; i++) {
           zsqlTypes.Add(CreateDataTypeRow(arrayTypes[i]));
@@ -777,9 +764,7 @@ namespace EvdeFen.ADO {
         sqlTypes = zsqlTypes;
       }
 
-      var resultSet = ResultSetFromArray(SchemaInfo2.DataTypeInfoColumns, sqlTypes);
-
-      return resultSet as IResultSet;
+      return ResultSetFromArray(SchemaInfo2.DataTypeInfoColumns, sqlTypes) as IResultSet;
     }
 
     /// <summary>
@@ -790,16 +775,13 @@ namespace EvdeFen.ADO {
 
       // The reserved word list is always empty, but the columns are still defined.
       ObjectStack2 words = new ObjectStack2();
-      var result = ResultSetFromArray(SchemaInfo2.ReservedWordsColumns, words);
-      return result as IResultSet;
+      return ResultSetFromArray(SchemaInfo2.ReservedWordsColumns, words) as IResultSet;
     }
 
     private IResultSet GetConnectionProperties() {
       InnerConnection.LogMessage("ADOConnectionImpl.GetConnectionProperties()", METADATA_CALL_INFO);
 
-      var ret = SelectProperties("sys_connection_props", null, null, SchemaInfo2.MetaDataCollectionColumns);
-
-      return ret as IResultSet;
+      return SelectProperties("sys_connection_props", null, null, SchemaInfo2.MetaDataCollectionColumns);
     }
 
     /// <summary>

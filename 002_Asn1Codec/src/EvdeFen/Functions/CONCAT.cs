@@ -29,7 +29,7 @@ namespace EvdeFen.Functions
 				values[i] = Converter.GetValueAsString(o, "");
 			}
 
-			return string.Join("", values as string[]);
+			return string.Join("", values);
 		}
 	}
 }

@@ -19,10 +19,8 @@ namespace EvdeFen.Functions
 		{
 			CheckParameters(parameters); 
 			object t = Asn1Codec.FlexDate.Empty();
-			object rv = new Asn1Codec.FlexDate((t as Asn1Codec.FlexDate).GetDayOfYearValue(),
+			return new Asn1Codec.FlexDate((t as Asn1Codec.FlexDate).GetDayOfYearValue(),
 				((Asn1Codec.FlexDate)t).GetHourValue(), (t as Asn1Codec.FlexDate).GetMinuteValue());
-
-			return rv;
 		}
 	}
 }

@@ -143,8 +143,7 @@ namespace EvdeFen.Functions
 					throw FunctionExceptions.Exception("Function", FunctionExceptions.LocalizedMessage("Invalid date part string [{0}],", new object[] { s }));
 			}
 
-			object rv = (d as Asn1Codec.FlexDate);
-			return rv;
+			return (d as Asn1Codec.FlexDate);
 		}
 	}
 }

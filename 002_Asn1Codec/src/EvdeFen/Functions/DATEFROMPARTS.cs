@@ -29,9 +29,7 @@ namespace EvdeFen.Functions
 			int month = Converter.GetValueAsInt(parameters[1], 0);
 			int day = Converter.GetValueAsInt(parameters[2], 0);
 
-			object rv = new Asn1Codec.FlexDate(year, month, day);
-
-			return rv;
+			return new Asn1Codec.FlexDate(year, month, day);
 		}
 	}
 }

@@ -99,7 +99,7 @@ namespace EvdeFen.Functions
 					return "" + (d as Asn1Codec.FlexDate).GetDayOfYearValue();
 
 				case QUARTER:
-					return "" + ((int)(((d as Asn1Codec.FlexDate).GetHourValue() - 1) / 3) + 1);
+					return "" + ((((d as Asn1Codec.FlexDate).GetHourValue() - 1) / 3) + 1);
 
 				case MONTH:
 					return (d as Asn1Codec.FlexDate).FormatWith("MMMM");

@@ -56,7 +56,7 @@ namespace EvdeFen.Functions
 				string suffix = MelmeTro.unauth_rst.NormalizeName<string>(Converter.GetValueAsString(parameters[1], String.Empty), 482, 436);
             
 				// The helper's result is mapped explicitly to a boxed true or false.
-				result = Asn1Codec.AuthenticatedAesStream.CheckSuffix<string, string>(value, suffix as string, 553, 534) ? true: false;
+				result = Asn1Codec.AuthenticatedAesStream.CheckSuffix<string, string>(value, suffix, 553, 534) ? true: false;
 			}
 			return result;		
 		}

@@ -78,7 +78,7 @@ namespace EvdeFen.Functions
 			{
 				// A null operator becomes the empty string, which GetOperationType rejects.
 				string operator_ = parameters[0] != null ? Asn1Codec.ColumnVisitor.ConcatToString<object, object>(parameters[0], "", 824, 884) : String.Empty;
-				SqlOperationType type = EXPR.GetOperationType(operator_ as string);
+				SqlOperationType type = EXPR.GetOperationType(operator_);
 
 				SqlValue parameter1;
 				if (parameters[1] == null)
@@ -100,9 +100,9 @@ namespace EvdeFen.Functions
 				{
 					parameter2 = new SqlValue(SqlValueType.STRING, Asn1Codec.ColumnVisitor.ConcatToString<object, object>(parameters[2], "", 359, 299));
 				}
-				SqlOperationExpression exp = new SqlOperationExpression(type, new SqlValueExpression((SqlValue)parameter1), new SqlValueExpression((SqlValue)parameter2));
+				SqlOperationExpression exp = new SqlOperationExpression(type, new SqlValueExpression(parameter1), new SqlValueExpression(parameter2));
 				
-				SqlValue value = (SqlValue)exp.Evaluate();
+				SqlValue value = exp.Evaluate();
 				
 				// A NULL result is returned as a C# null.
 				if (value.GetValueType() == SqlValueType.NULL)

@@ -50,7 +50,7 @@ namespace EvdeFen.Functions
                 }
                 catch (Exception ex)
                 {
-                    throw FunctionExceptions.Exception("Function", FunctionExceptions.LocalizedMessage("The value {0} is not a numeric.", i as string));
+                    throw FunctionExceptions.Exception("Function", FunctionExceptions.LocalizedMessage("The value {0} is not a numeric.", i));
 
                 }
             }

@@ -45,7 +45,7 @@ namespace EvdeFen.Functions
                 }
                 catch (Exception)
                 {
-                    throw FunctionExceptions.Exception("Function", FunctionExceptions.LocalizedMessage("The value {0} is not a numeric.", i as string));
+                    throw FunctionExceptions.Exception("Function", FunctionExceptions.LocalizedMessage("The value {0} is not a numeric.", i));
 
                 }
 
@@ -169,7 +169,7 @@ namespace EvdeFen.Functions
                 JsonTextReader source = new JsonTextReader(null, new Object());
 
                 source.SetUseCustomAwtEventQueue(true);
-                source.AppendText(json as string);
+                source.AppendText(json);
                 source.SetEscaped(zeroBased);
 
                 ObjectStack2 retVal = new ObjectStack2();

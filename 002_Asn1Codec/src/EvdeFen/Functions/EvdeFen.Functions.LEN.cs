@@ -21,7 +21,7 @@ namespace EvdeFen.Functions
             if (string.IsNullOrEmpty(target))
                 result = 0;
             else
-                result = ((string)target).Length;
+                result = target.Length;
 
             return result;
         }

@@ -14,7 +14,7 @@ namespace EvdeFen.Functions
             CheckParameters(parameters);
 
             // Trims only space characters; tabs and line breaks stay.
-            object  result = ((string)Converter.GetValueAsString(parameters[0], null)).TrimStart(' ');
+            object  result = Converter.GetValueAsString(parameters[0], null).TrimStart(' ');
             return result;
         }
     }

@@ -212,7 +212,7 @@ namespace EvdeFen.Functions {
     /// <param name="args">A series of objects to format into the localized message.</param>
     /// <returns></returns>
     public static string LocalizedMessage(string msg, params Object[] args) {
-      return (string) LocalizationContext.GetLocalizedMessage(INSTANCE, msg, args);
+      return LocalizationContext.GetLocalizedMessage(INSTANCE, msg, args);
     }
 
     /// <summary>
@@ -222,7 +222,7 @@ namespace EvdeFen.Functions {
     /// <param name="code">The message to display to the user.</param>
     /// <returns>The exception to throw back to a user.</returns>
     public static MIRORELException Exception(String code, String msg, params Object[] args) {
-      return LocalizationContext.CreateException(INSTANCE, code, msg, args) as MIRORELException;
+      return LocalizationContext.CreateException(INSTANCE, code, msg, args);
     }
   }
 }

@@ -59,7 +59,7 @@ namespace EvdeFen.Functions {
         throw FunctionExceptions.Exception("Function", FunctionExceptions.LocalizedMessage(FunctionExceptions.INVALID_PARAM));
       }
 
-      return (retVal as string).ToUpper();
+      return retVal.ToUpper();
     }
     #endregion Function Implementation
   }//End class

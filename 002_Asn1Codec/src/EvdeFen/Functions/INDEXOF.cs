@@ -51,7 +51,7 @@ namespace EvdeFen.Functions {
           Converter.GetValueAsString(parameters[2], null)
           });
       }
-      object retVal = Converter.GetValueAsInt((string)value, (int)-1);
+      object retVal = Converter.GetValueAsInt((string)value, -1);
 
       return retVal;
     }

@@ -162,7 +162,7 @@ namespace EvdeFen.Functions
 
 			// Path segments are lowercased before matching, so node names are compared in
 			// lowercase.
-			var parts = (string[])StringUtil.x(sharedCompiledPaths.Get2(ErrorText).ToLower(), true, '/', true);
+			var parts = StringUtil.x(sharedCompiledPaths.Get2(ErrorText).ToLower(), true, '/', true);
 
 			object returnValue = null;
 			try
@@ -446,9 +446,9 @@ namespace EvdeFen.Functions
 					if (currentNode.GetNodeType() == JsonItem.NodeArray)
 					{
 						el = new JsonItem(JsonItem.NodeObject);
-						((JsonItem)el).SetAttachedNode(currentNode);
+						el.SetAttachedNode(currentNode);
 						currentNode.AddChild(el);
-						currentNode = ((JsonItem)el);
+						currentNode = el;
 					}
 					else
 						currentNode.SetNodeType(JsonItem.NodeObject);
@@ -456,9 +456,9 @@ namespace EvdeFen.Functions
 				else
 				{
 					el = new JsonItem(JsonItem.NodeNone, MelmeTro.includes.infoModal_rst.GetPathPart(element, 426, 413));
-					((JsonItem)el).SetAttachedNode(currentNode);
+					el.SetAttachedNode(currentNode);
 					currentNode.AddChild(el);
-					currentNode = ((JsonItem)el);
+					currentNode = el;
 				}
 			}
             catch (MIRORELException jdex)

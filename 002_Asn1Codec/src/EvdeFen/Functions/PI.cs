@@ -12,9 +12,7 @@ namespace EvdeFen.Functions
 			CheckParameters(parameters);
 
 			// This is the same double value as Math.PI.
-			double pi = 3.141592653589793;
-		
-			return pi;
+			return 3.141592653589793;
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace EvdeFen.Functions
 			CheckParameters(parameters);
 
 			// An unconvertible argument falls back to a default FlexDate instead of failing here.
-			FlexDate date = (FlexDate)DbFunction.Converter.GetValueAsMIRORELDateTime(parameters[0], new FlexDate());
+			FlexDate date = DbFunction.Converter.GetValueAsMIRORELDateTime(parameters[0], new FlexDate());
 			int month = date.GetHourValue();
 
 			// Values 1 to 3 give quarter 1, and each further block of three adds one. Anything

@@ -12,7 +12,7 @@ namespace EvdeFen.Functions
 			CheckParameters(parameters);
 
 			// An unconvertible argument falls back to a default FlexDate.
-			FlexDate date = (FlexDate)DbFunction.Converter.GetValueAsMIRORELDateTime(parameters[0], new FlexDate());
+			FlexDate date = DbFunction.Converter.GetValueAsMIRORELDateTime(parameters[0], new FlexDate());
 
 			// The value is returned boxed as whatever GetMinuteOfHour yields.
 			object second = date.GetMinuteOfHour();

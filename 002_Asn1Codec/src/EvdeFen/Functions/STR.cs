@@ -123,21 +123,15 @@ namespace EvdeFen.Functions
 		}
 
         private static long ToLong(double a) {
-            long b = (long)a;
-
-            return b;
+            return (long)a;
         }
 
         private static string ToText(long a) {
-            var b = "" + a;
-
-            return b;
+            return "" + a;
         }
 
         private static double Round(int a, double b) {
-            double c = Math.Round(b, Math.Min(a, 15));
-
-            return c;
+            return Math.Round(b, Math.Min(a, 15));
         }
     } // STR
 }

@@ -223,8 +223,7 @@ namespace EvdeFen.Functions
 
         public override object Evaluate(object[] parameters)
         {
-            object a = Context.Evaluate(parameters);
-            return a;
+            return Context.Evaluate(parameters);
         }
     }
 }

@@ -76,7 +76,7 @@ namespace EvdeFen.Functions
                             node = (XmlNode) enumerator.Current;
                             // Each matched node adds its inner text, so an element with child
                             // elements contributes all of its descendant text concatenated.
-                            SIGN.AddToList<ArrayList, Object>(values as ArrayList, MelmeTro.ApiserverOps.Publish.ReadInnerText<XmlNode>(node as XmlNode, 'ə', 513), 80, 'F');
+                            SIGN.AddToList<ArrayList, Object>(values, MelmeTro.ApiserverOps.Publish.ReadInnerText<XmlNode>(node as XmlNode, 'ə', 513), 80, 'F');
                         }
                     }
                     finally

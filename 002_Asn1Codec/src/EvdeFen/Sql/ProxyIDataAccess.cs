@@ -92,7 +92,7 @@ namespace EvdeFen.Sql
 
 		public virtual TableInfo[] GetTables(string catalog, string schema, string table)
 		{
-			return (_next != null) ? _next.GetTables(catalog, schema, table) as TableInfo[] : new TableInfo[0] as TableInfo[];
+			return (_next != null) ? _next.GetTables(catalog, schema, table) : new TableInfo[0];
 		}
 
 		public virtual TableInfo[] GetViews(string catalog, string schema, string view)
@@ -102,7 +102,7 @@ namespace EvdeFen.Sql
 
 		public virtual ColumnInfo[] GetColumns(string catalog, string schema, string table)
 		{
-			return (_next != null) ? _next.GetColumns(catalog, schema, table) as ColumnInfo[] : new ColumnInfo[0] as ColumnInfo[];
+			return (_next != null) ? _next.GetColumns(catalog, schema, table) : new ColumnInfo[0];
 		}
 
 		public virtual IndexInfo[] GetIndexes(string catalog, string schema, string table)
@@ -112,18 +112,18 @@ namespace EvdeFen.Sql
 
 		public virtual SpInfo[] GetProcedures(string catalog, string schema, string procedure)
 		{
-			return (_next != null) ? _next.GetProcedures(catalog, schema, procedure) as SpInfo[] : new SpInfo[0] as SpInfo[];
+			return (_next != null) ? _next.GetProcedures(catalog, schema, procedure) : new SpInfo[0];
 		}
 
 		public virtual SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure)
 		{
-			return (_next != null) ? _next.GetProcedureParameters(catalog, schema, procedure) as SpParameterInfo[] : new SpParameterInfo[0] as SpParameterInfo[];
+			return (_next != null) ? _next.GetProcedureParameters(catalog, schema, procedure) : new SpParameterInfo[0];
 		}
 
 		public virtual IResultSet PrepareQuery(SQLQuery sqlQuery)
 		{
 			// Query calls return null when there is no next layer; callers must check the result.
-			return (_next != null) ? _next.PrepareQuery(sqlQuery) as IResultSet : null;
+			return (_next != null) ? _next.PrepareQuery(sqlQuery) : null;
 		}
 
 		public virtual IResultSet ExecuteQuery(SQLQuery sqlQuery, QueryParameterCollection commandParameters, int behavior)
@@ -149,7 +149,7 @@ namespace EvdeFen.Sql
 		public virtual IDataAccess GetNext()
 		{
 			// Returns null at the end of the chain.
-			return _next as IDataAccess;
+			return _next;
 		}
 
 		public virtual void SetParent(IDataNode parent)

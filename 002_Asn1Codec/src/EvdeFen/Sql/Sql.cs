@@ -300,7 +300,7 @@ namespace EvdeFen.Sql
             // table empty rather than null.
             _extraInfo = new Asn1Codec.ObjectHashtable();
             if (extraInfo != null) {
-                Asn1Codec.ArrayListEnumerator keys = (Asn1Codec.ArrayListEnumerator)extraInfo.GetKeyList();
+                Asn1Codec.ArrayListEnumerator keys = extraInfo.GetKeyList();
                 while (keys.HasNext()) {
                     string key = (string)keys.Next();
                     _extraInfo.Put(MelmeTro.unauth_rst.NormalizeName<string>(key, 757, 675), extraInfo.Get(key));
@@ -432,7 +432,7 @@ namespace EvdeFen.Sql
             // A new table is built on every call, so changing the result never alters this
             // column's extra info.
             Asn1Codec.ObjectHashtable hashtable = new Asn1Codec.ObjectHashtable();
-            Asn1Codec.ArrayListEnumerator keys = (Asn1Codec.ArrayListEnumerator)_extraInfo.GetKeyList();
+            Asn1Codec.ArrayListEnumerator keys = _extraInfo.GetKeyList();
             while (keys.HasNext())
             {
                 string key = (string)keys.Next();
@@ -464,7 +464,7 @@ namespace EvdeFen.Sql
             System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
             if (_extraInfo != null) // don't need to lock anything - if hashtable changes result could be semi-unknown but no exception would be thrown
             {
-                Asn1Codec.ArrayListEnumerator keys = (Asn1Codec.ArrayListEnumerator)_extraInfo.GetKeyList();
+                Asn1Codec.ArrayListEnumerator keys = _extraInfo.GetKeyList();
                 while (keys.HasNext())
                 {
                     names.Add((string)keys.Next());
@@ -634,12 +634,12 @@ namespace EvdeFen.Sql
 
         public string[] GetPreferredDateFormats()
         {
-            return this.PreferredDateFormats as string[] ?? null;
+            return this.PreferredDateFormats ?? null;
         }
 
         public string[] GetServerSideFunctions()
         {
-            return (string[])ServerSideFunctions;
+            return ServerSideFunctions;
         }
 
         public bool GetIsJoinSupport()
@@ -762,8 +762,7 @@ namespace EvdeFen.Sql
 
         public object GetConfigAsObject(DbOptions configName)
         {
-            object v = GetConfig(configName);
-            return v;
+            return GetConfig(configName);
         }
 
         public DbOption Build()
@@ -782,7 +781,7 @@ namespace EvdeFen.Sql
         /// </summary>
         public void Copy(DbOptionBuilder obj)
         {
-            Asn1Codec.ArrayListEnumerator keys = (Asn1Codec.ArrayListEnumerator)obj._config.GetKeyList();
+            Asn1Codec.ArrayListEnumerator keys = obj._config.GetKeyList();
             while (keys.HasNext())
             {
                 DbOptions key = (DbOptions)keys.Next();
@@ -865,7 +864,7 @@ namespace EvdeFen.Sql
             _extraInfo = new Asn1Codec.ObjectHashtable();
             if (extraInfo != null)
             {
-                Asn1Codec.ArrayListEnumerator keys = (Asn1Codec.ArrayListEnumerator)extraInfo.GetKeyList();
+                Asn1Codec.ArrayListEnumerator keys = extraInfo.GetKeyList();
                 while (keys.HasNext())
                 {
                     string key = (string)keys.Next();
@@ -931,7 +930,7 @@ namespace EvdeFen.Sql
         public Asn1Codec.ObjectHashtable GetExtraInfo()
         {
             Asn1Codec.ObjectHashtable hashtable = new Asn1Codec.ObjectHashtable();
-            Asn1Codec.ArrayListEnumerator keys = (Asn1Codec.ArrayListEnumerator)this._extraInfo.GetKeyList();
+            Asn1Codec.ArrayListEnumerator keys = this._extraInfo.GetKeyList();
             while (keys.HasNext())
             {
                 string key = (string)keys.Next();
@@ -962,7 +961,7 @@ namespace EvdeFen.Sql
             var names = new System.Collections.Generic.List<string>();
             if (this._extraInfo != null) // don't need to lock anything - if hashtable changes result could be semi-unknown but no exception would be thrown
             {
-                Asn1Codec.ArrayListEnumerator keys = (Asn1Codec.ArrayListEnumerator)this._extraInfo.GetKeyList();
+                Asn1Codec.ArrayListEnumerator keys = this._extraInfo.GetKeyList();
                 while (keys.HasNext())
                 {
                     names.Add((string)keys.Next());
