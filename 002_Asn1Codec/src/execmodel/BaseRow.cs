@@ -86,7 +86,7 @@ namespace execmodel {
         public override int GetHashCode() {
             int hash = 1;
 
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {
@@ -123,7 +123,7 @@ namespace execmodel {
             // values but different ids hash differently.
             int hash = id + 1;
 
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {

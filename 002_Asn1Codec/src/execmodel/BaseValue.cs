@@ -448,8 +448,7 @@ namespace execmodel
                 DateTime adate = (DateTime)a.GetValue();
                 DateTime bdate = ToDateTime(b, a.EvdefenType());
                 b.FixConstant(bdate);
-                int v = adate.CompareTo(bdate);
-                return v;
+                return adate.CompareTo(bdate);
             }
 
             /// <summary>
@@ -693,7 +692,7 @@ namespace execmodel
             /// </summary>
             public override IValue Convert(IValue a, int evdefenType)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return ((IValue)result);
             }
             public static ReversedShortBoolOperator ReversedShortBoolInstance = new ReversedShortBoolOperator();
@@ -743,7 +742,7 @@ namespace execmodel
             }
             public override IValue Convert(IValue a, int evdefenType)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return (IValue)result;
             }
             public static ReversedLongBoolOperator ReversedLongBoolInstance = new ReversedLongBoolOperator();
@@ -779,7 +778,7 @@ namespace execmodel
             }
             public override IValue Convert(IValue a, int evdefenType)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return (IValue)result;
             }
             public static ReversedFloatBoolOperator ReversedFloatBoolInstance = new ReversedFloatBoolOperator();
@@ -814,7 +813,7 @@ namespace execmodel
             }
             public override IValue Convert(IValue a, int evdefenType)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return ((IValue)result);
             }
             public static ReversedDoubleBoolOperator ReversedDoubleBoolInstance = new ReversedDoubleBoolOperator();
@@ -1034,7 +1033,7 @@ namespace execmodel
 
             public override IValue Convert(IValue a, int evdefenType)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return ((IValue)result);
             }
             public static IntStringOperator IntStringInstance = new IntStringOperator();
@@ -1116,7 +1115,7 @@ namespace execmodel
             }
             public override IValue Convert(IValue a, int evdefenType)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return (IValue)result;
             }
             public static LongOperator LongInstance = new LongOperator();
@@ -1568,7 +1567,7 @@ namespace execmodel
             }
             public override IValue Convert(IValue a, int c)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return (IValue)result;
             }
             public static LongIntOperator LongIntInstance = new LongIntOperator();
@@ -1620,7 +1619,7 @@ namespace execmodel
             }
             public override IValue Convert(IValue a, int evdefenType)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return ((IValue)result);
             }
             public static FloatIntOperator FloatIntInstance = new FloatIntOperator();
@@ -1646,7 +1645,7 @@ namespace execmodel
             }
             public override IValue Convert(IValue a, int evdefenType)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return ((IValue)result);
             }
             public static DoubleShortOperator DoubleShortInstance = new DoubleShortOperator();
@@ -1724,7 +1723,7 @@ namespace execmodel
             }
             public override IValue Convert(IValue a, int evdefenType)
             {
-                object result = (IValue)(a);
+                object result = a;
                 return (IValue)result;
             }
             public static DoubleLongOperator DoubleLongInstance = new DoubleLongOperator();
@@ -2624,7 +2623,7 @@ namespace execmodel
         {
             public static IValue ByteZero = (IValue)(new Value((object)(byte)0));
             public static IValue ShortZero = new Value((object)(short)0);
-            public static IValue IntZero = new Value((object)(int)0);
+            public static IValue IntZero = new Value((object)0);
             public static IValue LongZero = new Value((object)(long)0);
             public static IValue FloatZero = new Value((object)(float)0);
             public static IValue DoubleZero = new Value((object)(double)0);

@@ -271,10 +271,10 @@ namespace execmodel
                 seekEvdefenTypes = new int[k];
                 for (int i = 0; i < k; i++)
                 {
-                    IValue v = (IValue)seekProbe.Get(i);
+                    IValue v = seekProbe.Get(i);
                     seekSystemTypes[i] = v.SystemType();
                     seekEvdefenTypes[i] = v.EvdefenType();
-                    IValue t = (IValue)insertProbe.Get(i);
+                    IValue t = insertProbe.Get(i);
                     insertSystemTypes[i] = t.SystemType();
                     insertEvdefenTypes[i] = t.EvdefenType();
                 }
@@ -302,7 +302,7 @@ namespace execmodel
                     // contributes no value and shifts the later columns.
                     foreach (IOperator op in scopeEvaluators.Get3(key))
                     {
-                        IValue res = (IValue)op.Exec(probe);
+                        IValue res = op.Exec(probe);
                         if (insertSystemTypes != null)
                         {
                             // Seek values take the insert side's types.
@@ -322,7 +322,7 @@ namespace execmodel
                 int index = 0;
                 foreach (IPlugOperand key in keys)
                 {
-                    IValue res = (IValue)key.Exec(probe);
+                    IValue res = key.Exec(probe);
 
                     if (seekSystemTypes != null)
                     {
@@ -442,7 +442,7 @@ namespace execmodel
                     IValue value = null;
                     foreach (IOperator op in scopeEvaluators.Get3(operand))
                     {
-                        value = (IValue)op.Exec(leftRow);
+                        value = op.Exec(leftRow);
                         break;
                     }
                     key.Append(value);
@@ -717,7 +717,7 @@ namespace execmodel
         }
         public ColumnInfo[] GetMetadata()
         {
-            return queriedRowset.MetaData() as ColumnInfo[];
+            return queriedRowset.MetaData();
 
         }
 

@@ -27,7 +27,7 @@ namespace execmodel {
             }
 
             // Each child must be an IProjectedSqlCollection, or the cast throws.
-            kwo170n.nS<IOperand> children = (kwo170n.nS<IOperand>)ChildOperands().x();
+            kwo170n.nS<IOperand> children = ChildOperands().x();
 
             try {
                 while (children.MoveNext()) {
@@ -52,7 +52,7 @@ namespace execmodel {
                 return false;
             }
 
-            kwo170n.nS<object> items = (kwo170n.nS<object>)new kwo170n.ng<object>(sqlObjects).x();
+            kwo170n.nS<object> items = new kwo170n.ng<object>(sqlObjects).x();
 
             try {
                 while (items.MoveNext()) {
@@ -84,7 +84,7 @@ namespace execmodel {
         }
 
         public IOperator Parent() {
-            return (IOperator)a;
+            return a;
         }
 
         public void ReplaceChild(IOperand oldChild, IOperand newChild) {
@@ -95,7 +95,7 @@ namespace execmodel {
             }
 
             int index = 0;
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {
@@ -120,7 +120,7 @@ namespace execmodel {
         }
 
         public bool IsStaticValue() {
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {
@@ -186,7 +186,7 @@ namespace execmodel {
                 Q = mask;
             }
 
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {
@@ -205,7 +205,7 @@ namespace execmodel {
             // as a grouping or sort key.
             ColumnList result = new ColumnList(N, m, Q);
 
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {
@@ -230,7 +230,7 @@ namespace execmodel {
             // with equal values compare as equal in CompareToList.
             ColumnList result = new ColumnList(N, distinct, Q);
 
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {
@@ -253,7 +253,7 @@ namespace execmodel {
         }
 
         public bool GetIsNull() {
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {
@@ -290,7 +290,7 @@ namespace execmodel {
             }
 
             int index = 0;
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {
@@ -332,7 +332,7 @@ namespace execmodel {
         private kwo170n.ng<IOperand> ChildOperands() {
             kwo170n.ng<IOperand> children = new kwo170n.ng<IOperand>();
 
-            kwo170n.nS<IValue> values = (kwo170n.nS<IValue>)x();
+            kwo170n.nS<IValue> values = x();
 
             try {
                 while (values.MoveNext()) {
@@ -387,7 +387,7 @@ namespace execmodel {
         public IOperator[] GetResultDimensions() {
             kwo170n.ng<IOperator> dimensions = new kwo170n.ng<IOperator>();
 
-            kwo170n.nS<IOperand> children = (kwo170n.nS<IOperand>)ChildOperands().x();
+            kwo170n.nS<IOperand> children = ChildOperands().x();
 
             try {
                 while (children.MoveNext()) {

@@ -193,7 +193,7 @@ namespace execmodel
           if (isFedByNestedJoin && (Utilities.EqualsIgnoreCase__(targetMetaData.GetTableAlias(), source.GetAlias()) == false))
             continue;
 
-          IPlugOperand concreteOp = target_.MakeCopy(target_.NestedLevel(), target_.AssociatedNode()) as IPlugOperand;
+          IPlugOperand concreteOp = target_.MakeCopy(target_.NestedLevel(), target_.AssociatedNode());
           result.Add(concreteOp as IPlugOperand);
 
           // tag the plug with its index in the ordered buffer
@@ -485,8 +485,7 @@ namespace execmodel
 
     private string PrepareClausesForJoinedSource(TypedList<SqlTable> subSources)
     {
-      object result = optimizationAnalyzer.GetPushedClauses(TargetOperators(), subSources);
-      return result as string;
+      return optimizationAnalyzer.GetPushedClauses(TargetOperators(), subSources);
     }
 
     public TypedList<IOperator> TargetOperators()
@@ -564,7 +563,7 @@ namespace execmodel
         targetCollection.Add(key);
       }
 
-      IOperator[] sorted = (IOperator[])(targetCollection.ToArrayOf(typeof(IOperator)));
+      IOperator[] sorted = targetCollection.ToArrayOf(typeof(IOperator));
 
       // sort to ensure ordinals
       Array.Sort(sorted, new TargetRankComparator());
@@ -626,7 +625,7 @@ namespace execmodel
 
     public TypedList<IOperator> OrderingProjection()
     {
-      return orderColumns as TypedList<IOperator>;
+      return orderColumns;
     }
 
     public TypedList<SqlTable> JoinedTables(int level)
@@ -665,14 +664,12 @@ namespace execmodel
 
     public QueryParameterCollection GetPushedParameters(SqlTable sourceTable)
     {
-      SqlCollection<QueryParameter> parameters = optimizationAnalyzer.GetParameters(sourceTable);
-      return parameters as QueryParameterCollection;
+      return optimizationAnalyzer.GetParameters(sourceTable);
     }
 
     public DefaultSortedMap<IPlugOperand, ScopeList> GetOptimizationExecutors(SqlTable table, int sourceOffset)
     {
-      object result = optimizationAnalyzer.GetCalcOptimizationExecutors(TargetOperators(), table, sourceOffset);
-      return result as DefaultSortedMap<IPlugOperand, ScopeList>;
+      return optimizationAnalyzer.GetCalcOptimizationExecutors(TargetOperators(), table, sourceOffset);
     }
 
     public SqlParser BuildPushedQuery(SqlTable table, bool forNestedJoins, IDataStatement parentStatement)
@@ -743,8 +740,7 @@ namespace execmodel
       if (parentStatement != null)
         parentStatement.Normalize((SqlParser)result);
 
-      object returning = result as SqlParser;
-      return returning as SqlParser;
+      return result as SqlParser;
     }
 
     public class TargetRankComparator : IComparer<IOperator>

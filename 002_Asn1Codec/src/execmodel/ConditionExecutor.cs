@@ -14,7 +14,7 @@ namespace execmodel {
       : base("LOGICAL", parentOperator) {
       Condition = wrappedNode;
       AddSqlElement(wrappedNode);
-      var table = join == null ? null : (SqlTable) join.GetTable();
+      var table = join == null ? null : join.GetTable();
       // Stores the alias of the joined table, or null when there is no join or no table.
       // IsJoinCriteria and TargetRecordset both read it from here.
       _scopedCorrelationMap.Payload = table == null ? null : table.GetAlias();
@@ -22,8 +22,7 @@ namespace execmodel {
     }
 
     public SqlLogicalOperator GetLogicalOperator() {
-      var op = Condition.GetLogicOp();
-      return op;
+      return Condition.GetLogicOp();
     }
 
     /// <summary>
@@ -44,8 +43,7 @@ namespace execmodel {
     }
 
     protected override IValue CalcFinalizeFunction(IValue leftArg, IValue rightArg) {
-      var obj2 = CalcFunction(leftArg, rightArg);
-      return obj2 as IValue;
+      return CalcFunction(leftArg, rightArg);
     }
 
     public override bool IsHavingCriteria() {
@@ -65,8 +63,7 @@ namespace execmodel {
     }
 
     public override string TargetRecordset() {
-      var result = _scopedCorrelationMap.Payload;
-      return result as string;
+      return _scopedCorrelationMap.Payload;
     }
   }
 }

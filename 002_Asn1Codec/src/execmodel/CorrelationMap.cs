@@ -16,7 +16,7 @@ namespace execmodel {
     /// </summary>
     private static string MakeCorrelationKey(IOperator externalPlug) {
       var builder = externalPlug.TargetRecordset() + "->" + externalPlug.TargetName();
-      var result = builder as string;
+      var result = builder;
       return result;
     }
 
@@ -33,7 +33,7 @@ namespace execmodel {
           correlationValue = ContainsKey(targetKey) ? Get2(targetKey) : null;
       }
 
-      return correlationValue as SqlValue;
+      return correlationValue;
     }
 
     /// <summary>
@@ -46,7 +46,7 @@ namespace execmodel {
       var targetKey = MakeCorrelationKey(externalPlug);
 
       lock (syncRoot)
-        Put(targetKey as string, value);
+        Put(targetKey, value);
     }
 
     public bool IsActive() {

@@ -89,8 +89,7 @@ namespace execmodel {
     }
 
     public override string TargetRecordset() {
-      IComparable<string> targetRecordset = _targetRecordset;
-      return targetRecordset as string;
+      return _targetRecordset;
     }
 
     /// <summary>
@@ -121,13 +120,11 @@ namespace execmodel {
     }
 
     protected override IValue CalcFunction(IValue leftArg, IValue rightArg) {
-      var obj = backEndCriteria.Evaluate(leftArg, rightArg);
-      return (IValue) obj;
+      return (IValue)backEndCriteria.Evaluate(leftArg, rightArg);
     }
 
     protected override IValue CalcFinalizeFunction(IValue leftArg, IValue rightArg) {
-      var obj = CalcFunction(leftArg, rightArg);
-      return (IValue) obj;
+      return CalcFunction(leftArg, rightArg);
     }
 
     private static char LIKE_ESCAPE_CHAR = '\\';
@@ -150,8 +147,7 @@ namespace execmodel {
       protected abstract BooleanValue MatchValues(IValue leftArg, IValue rightArg);
 
       protected virtual bool HasNullOperand(IValue leftArg, IValue rightArg) {
-        var flag = leftArg.GetIsNull() || rightArg.GetIsNull();
-        return flag;
+        return leftArg.GetIsNull() || rightArg.GetIsNull();
       }
 
       public Constant Evaluate(IValue leftArg, IValue rightArg) {
@@ -188,43 +184,40 @@ namespace execmodel {
 
     private sealed class GreaterThanMatcher : ComparisonMatcher {
       protected override BooleanValue MatchValues(IValue leftArg, IValue rightArg) {
-        var result = leftArg.CompareTo(rightArg) > 0 ? BooleanValue.TrueValue : (BooleanValue) BooleanValue.FalseValue;
+        var result = leftArg.CompareTo(rightArg) > 0 ? BooleanValue.TrueValue : BooleanValue.FalseValue;
         return result;
       }
     }
 
     private sealed class GreaterOrEqualMatcher : ComparisonMatcher {
       protected override BooleanValue MatchValues(IValue leftArg, IValue rightArg) {
-        var result = leftArg.CompareTo(rightArg) >= 0 ? BooleanValue.TrueValue : (BooleanValue) BooleanValue.FalseValue;
+        var result = leftArg.CompareTo(rightArg) >= 0 ? BooleanValue.TrueValue : BooleanValue.FalseValue;
         return result;
       }
     }
 
     private class EqualMatcher : ComparisonMatcher {
       protected override BooleanValue MatchValues(IValue leftArg, IValue rightArg) {
-        Constant constant = leftArg.CompareTo(rightArg) == 0 ? BooleanValue.TrueValue : (Constant) BooleanValue.FalseValue;
-        return (BooleanValue) constant;
+        return (BooleanValue)(leftArg.CompareTo(rightArg) == 0 ? BooleanValue.TrueValue : (Constant) BooleanValue.FalseValue);
       }
     }
 
     private sealed class NotEqualMatcher : ComparisonMatcher {
       protected override BooleanValue MatchValues(IValue leftArg, IValue rightArg) {
-        var result = (BooleanValue) (leftArg.CompareTo(rightArg) == 0 ? BooleanValue.FalseValue : BooleanValue.TrueValue);
+        var result = leftArg.CompareTo(rightArg) == 0 ? BooleanValue.FalseValue : BooleanValue.TrueValue;
         return result;
       }
     }
 
     private sealed class LessThanMatcher : ComparisonMatcher {
       protected override BooleanValue MatchValues(IValue leftArg, IValue rightArg) {
-        Constant constant = leftArg.CompareTo(rightArg) < 0 ? BooleanValue.TrueValue : BooleanValue.FalseValue;
-        return constant as BooleanValue;
+        return leftArg.CompareTo(rightArg) < 0 ? BooleanValue.TrueValue : BooleanValue.FalseValue;
       }
     }
 
     private sealed class LessOrEqualMatcher : ComparisonMatcher {
       protected override BooleanValue MatchValues(IValue leftArg, IValue rightArg) {
-        Constant constant = leftArg.CompareTo(rightArg) <= 0 ? BooleanValue.TrueValue : BooleanValue.FalseValue;
-        return constant as BooleanValue;
+        return leftArg.CompareTo(rightArg) <= 0 ? BooleanValue.TrueValue : BooleanValue.FalseValue;
       }
     }
 
@@ -234,20 +227,17 @@ namespace execmodel {
     /// </summary>
     private sealed class IsNullMatcher : EqualMatcher {
       protected override bool HasNullOperand(IValue leftArg, IValue rightArg) {
-        var flag = false;
-        return flag;
+        return false;
       }
     }
 
     private sealed class NotNullMatcher : ComparisonMatcher {
       protected override bool HasNullOperand(IValue leftArg, IValue rightArg) {
-        var flag = false;
-        return flag;
+        return false;
       }
 
       protected override BooleanValue MatchValues(IValue leftArg, IValue rightArg) {
-        var result = leftArg.GetIsNull() ? BooleanValue.FalseValue : BooleanValue.TrueValue;
-        return result as BooleanValue;
+        return leftArg.GetIsNull() ? BooleanValue.FalseValue : BooleanValue.TrueValue;
       }
     }
 
@@ -281,7 +271,7 @@ namespace execmodel {
         var pattern = Convert.ToString(rightBackend.GetValue());
         var like = ConvertToRegEx(pattern);
         // Matching ignores case. Singleline lets % (".*") span newlines.
-        regex = new Regex(like as string, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        regex = new Regex(like, RegexOptions.IgnoreCase | RegexOptions.Singleline);
       }
 
       /// <summary>
@@ -302,12 +292,11 @@ namespace execmodel {
 
     private sealed class IsNotNullMatcher : ComparisonMatcher {
       protected override bool HasNullOperand(IValue leftArg, IValue rightArg) {
-        var flag = false;
-        return flag;
+        return false;
       }
 
       protected override BooleanValue MatchValues(IValue leftArg, IValue rightArg) {
-        var result = leftArg.GetIsNull() ? BooleanValue.FalseValue : (BooleanValue) BooleanValue.TrueValue;
+        var result = leftArg.GetIsNull() ? BooleanValue.FalseValue : BooleanValue.TrueValue;
         return result;
       }
     }
@@ -317,8 +306,7 @@ namespace execmodel {
       /// IN never yields NULL: a NULL left value gives false rather than unknown.
       /// </summary>
       protected override bool HasNullOperand(IValue leftArg, IValue rightArg) {
-        var flag = false;
-        return flag;
+        return false;
       }
 
       protected virtual bool ContainsValue(IValue leftArg, IValue rightArg) {
@@ -384,8 +372,7 @@ namespace execmodel {
 
     private sealed class NullMatcher : ComparisonMatcher {
       protected override BooleanValue MatchValues(IValue leftArg, IValue rightArg) {
-        Constant constant = BooleanValue.NullBoolean;
-        return constant as BooleanValue;
+        return BooleanValue.NullBoolean;
       }
     }
   }

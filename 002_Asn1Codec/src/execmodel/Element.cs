@@ -20,13 +20,12 @@ namespace execmodel {
                     OnAccept(visitor);
                 }
             } catch (Exception e) {
-                throw (Exception)e;
+                throw e;
             }
         }
 
         public IElement<P> Parent() {
-            object parentObj = S;
-            return parentObj as IElement<P>;
+            return S;
         }
     }
 }

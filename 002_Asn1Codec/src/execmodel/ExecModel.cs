@@ -15,7 +15,7 @@ namespace execmodel {
         private bool hasSourceExt;
 
         public ExecModel(IDataAccess source) {
-            innerSource = (IDataAccess) source;
+            innerSource = source;
             // The source is linked to this node before the asserts run, so a null source fails
             // here with a null reference and the first assert is never reached.
             innerSource.SetParent(this as IDataNode);
@@ -80,7 +80,7 @@ namespace execmodel {
             // type check on return always passes.
             IResultSet res = new Rowset(dataConnection, this, commandParameters);
             ((Rowset)res).Execute(hqlSelect, pushOptimizationContext, correlationMap);
-            return (IResultSet) (res is IResultSet ? res : null);
+            return res is IResultSet ? res : null;
         }
 
 
@@ -93,7 +93,7 @@ namespace execmodel {
             object columns = new SqlCollection<SqlColumn>();
             foreach (SqlColumn colUpdate in (SqlCollection<SqlColumn>) updateColumns) {
                 object colWHSUpdate = new SqlCollection<SqlExpression>();
-                ((SqlCollection<SqlExpression>) colWHSUpdate).Add(((SqlColumn) colUpdate).GetValueExpr());
+                ((SqlCollection<SqlExpression>) colWHSUpdate).Add(colUpdate.GetValueExpr());
                 object colNewValueExpr = new SqlFormulaColumn(FormulaColumnSource.FunctionValueMarker, (SqlCollection<SqlExpression>) colWHSUpdate);
                 ((SqlCollection<SqlColumn>) columns).Add((SqlColumn) colNewValueExpr);
             }
@@ -156,7 +156,7 @@ namespace execmodel {
                 for (int columnIndex = 0; columnIndex < ((ColumnInfo[])colInfo).Length; columnIndex++) {
                     //create UPDATE ... WHERE update criteria
                     object setParam = ((QueryParameterCollection) setParams).Get(columnIndex);
-                    object selectValue = ((IResultSet) selectedData).GetValue(columnIndex);
+                    object selectValue = selectedData.GetValue(columnIndex);
                     ((QueryParameter) setParam).SetValue(selectValue);
                     // Columns at or past the count of update columns come from the wildcard over
                     // the updated table; they make up the WHERE clause. With 2 update columns,
@@ -316,7 +316,7 @@ namespace execmodel {
         {
             // Preparing is not supported here; callers always get null.
             IResultSet res = null;
-            return (IResultSet) res;
+            return res;
         }
 
         public DbOption GetDbOption() {
@@ -332,7 +332,7 @@ namespace execmodel {
 
 
         public string[] GetCatalogs() {
-            return (string[]) OnGetCatalogs();
+            return OnGetCatalogs();
         }
 
         public SchemaInfo[] GetSchemas(string catalog) {

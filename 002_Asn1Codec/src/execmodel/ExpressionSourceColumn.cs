@@ -29,8 +29,7 @@ namespace execmodel
 
         protected override SourceColumn OnMakeCopy()
         {
-            IValue result = new ExpressionSourceColumn(this);
-            return result as SourceColumn;
+            return new ExpressionSourceColumn(this) as SourceColumn;
         }
     }
 }

@@ -392,7 +392,7 @@ namespace execmodel {
 
         private void _record(IRow row, BaseRow aggregatedRow, TypedList<IOperator> orAggregation, int numberOfOps, int appendOffset, Groups groupListener, ColumnList aggregatedColumns, bool bUseAccumulator) {
             for( int i=0; i<numberOfOps; i++ ) {
-                IOperator op = (IOperator)orAggregation[i];
+                IOperator op = orAggregation[i];
                 if( op.IsAggregatable() ) {
                     ((IAggregate)op).SetAccumulator(groupListener.GetAccumulatingRow(aggregatedColumns), i + appendOffset, bUseAccumulator );
                 }
@@ -584,7 +584,7 @@ namespace execmodel {
                     if( _IsLimited() ) break;
 
                     for(int i=0; i<m_nAggregationLength; i++) {
-                        IOperator op = (IOperator)m_orAggregation[i];
+                        IOperator op = m_orAggregation[i];
                         if( op.IsAggregatable() ) {
                             ((IAggregate)op).Finalize(row);
                         }
@@ -761,7 +761,7 @@ namespace execmodel {
 
             Debug.Assert(m_sourceReturnInfo != null);
             
-            IQueryContext queryContext = (IQueryContext)m_compilationInfo.GetQueryContext();
+            IQueryContext queryContext = m_compilationInfo.GetQueryContext();
             m_rightMetaData = _AcceptSourceMetaData(queryContext);
             m_nRightSourceWidth = m_rightMetaData.Length;
             _ActivateSourcePlugs();
@@ -831,7 +831,7 @@ namespace execmodel {
             for(int i=1; i<a.Count; i++) {
                 b.Add( a.Get(i) );
             }
-			return a.Count > 0 ? a.Get(0) as IOperator : (IOperator)null;
+			return a.Count > 0 ? a.Get(0) : (IOperator)null;
 		}
 
         private bool _IsFullCaching() { return m_jType != JoinType.NONE; }
@@ -844,7 +844,7 @@ namespace execmodel {
         }
 
         private void _ActivateCorrelatedData() {
-            CorrelationMap correlationMap = (CorrelationMap)m_compilationInfo.GetCorrelationMap();
+            CorrelationMap correlationMap = m_compilationInfo.GetCorrelationMap();
             if( correlationMap == null || !correlationMap.IsActive() ) {
                 return;
             }
@@ -949,7 +949,7 @@ namespace execmodel {
 		}
 
 		private bool _DoProbeQuery(bool topCaching) {
-			RowCache cache = m_queryResultCache as RowCache;
+			RowCache cache = m_queryResultCache;
 			if( cache != null ) {
 				cache.Clear(); // clears all
             }
@@ -1040,17 +1040,17 @@ namespace execmodel {
             int i = 0;
 
             for (int n = 0; n < m_nAggregationLength; n++) {
-                IOperator op = (IOperator)m_orAggregation.Get(n);
+                IOperator op = m_orAggregation.Get(n);
                 IOperator[] dims = op.GetResultDimensions();
                 for( int j =0; j < dims.Length; j++) {
-                    IOperator opr = (IOperator)dims[j];
+                    IOperator opr = dims[j];
                     object x = opr.GetTargetMetaData(i);
                     Debug.Assert(x is ColumnInfo);
                     collection.Add(x as ColumnInfo);
                     i++;
                 }
             }
-            return (m_smQueriedRowsetCollection = (ColumnInfo[])collection.ToArrayOf(typeof(ColumnInfo)));
+            return (m_smQueriedRowsetCollection = collection.ToArrayOf(typeof(ColumnInfo)));
         }
 
         public void AddNextPageWatcher(INextPageWatcher watcher) {
@@ -1070,7 +1070,7 @@ namespace execmodel {
                     nested ? ci.GetColumnName() + "::" + ci.GetTableAlias() : ci.GetColumnName();
                 dict.Put(key as String, ci);
             }
-            var nested_sources = (TypedList<SqlTable>)SelectStatement.ExtractNestedSources(sqlTable);
+            var nested_sources = SelectStatement.ExtractNestedSources(sqlTable);
             compilation.ActivateSourceAccess(selected, nested, nested_sources, dict, sourceMetaData, m_nLeftSourceWidth);
 		}
 

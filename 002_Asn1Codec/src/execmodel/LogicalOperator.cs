@@ -21,8 +21,7 @@ namespace execmodel
         /// </summary>
         protected override ColumnInfo CollectTargetMetaData()
         {
-            ColumnInfo ci = null as ColumnInfo;
-            return ci;
+            return null as ColumnInfo;
 
         }
     }

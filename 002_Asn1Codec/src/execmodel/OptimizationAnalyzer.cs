@@ -63,7 +63,7 @@ namespace execmodel {
 
     public DefaultSortedMap<IPlugOperand, ScopeList> GetCalcOptimizationExecutors(TypedList<IOperator> targets, SqlTable sourceTable, int sourceOffset) {
 
-      return optimizationStack.GetScopeEvaluators(sourceTable, sourceOffset) as DefaultSortedMap<IPlugOperand, ScopeList>;
+      return optimizationStack.GetScopeEvaluators(sourceTable, sourceOffset);
     }
 
     /// <summary>
@@ -85,7 +85,7 @@ namespace execmodel {
       using (TypedEnumerator<SqlTable> enu = sources.GetTypedEnumerator()) {
         while (enu.MoveNext()) {
           SqlTable table = enu.Current;
-          PushedCriteria criteria = this.pushedMetaDataQueryingInfo.ContainsKey(table) ? (PushedCriteria)this.pushedMetaDataQueryingInfo.Get2(table) : null;
+          PushedCriteria criteria = this.pushedMetaDataQueryingInfo.ContainsKey(table) ? this.pushedMetaDataQueryingInfo.Get2(table) : null;
 
           string clause = (criteria != null && criteria.Chunk() != null)
             ? criteria.Chunk() : "";
@@ -100,9 +100,9 @@ namespace execmodel {
 
       // Only the first source can have an ORDER BY clause; PushMetaData builds one only when there
       // is a single source.
-      SqlTable firstSource = (SqlTable)sources.Get(0);
+      SqlTable firstSource = sources.Get(0);
       string firstTableClause = noneCriteriaQueryInfo.ContainsKey(firstSource)
-        ? (string)noneCriteriaQueryInfo.Get2(firstSource) : "";
+        ? noneCriteriaQueryInfo.Get2(firstSource) : "";
 
       if (firstTableClause.Length > 0) {
         sbQuery.Append(firstTableClause);
@@ -122,7 +122,7 @@ namespace execmodel {
 
     public QueryParameterCollection GetParameters(SqlTable sourceTable) {
       string key = (string)unauth_rst.NormalizeName<string>(sourceTable.GetAlias(), 775, 849);
-      return (this.parameters.ContainsKey(key)?(QueryParameterCollection)this.parameters.Get2(key):null);
+      return (this.parameters.ContainsKey(key)?this.parameters.Get2(key):null);
     }
 
     /// <summary>
@@ -131,7 +131,7 @@ namespace execmodel {
     /// </summary>
     public bool IsPushedMetaDataQuerying(SqlTable table) {
 
-      object obj = this.pushedMetaDataQueryingInfo.ContainsKey(table) ? (PushedCriteria)this.pushedMetaDataQueryingInfo.Get2(table) : null;
+      object obj = this.pushedMetaDataQueryingInfo.ContainsKey(table) ? this.pushedMetaDataQueryingInfo.Get2(table) : null;
       return (obj is PushedCriteria) && ((PushedCriteria)obj).Equals(PushedCriteria.AlwaysFalse);
     }
 
@@ -156,7 +156,7 @@ namespace execmodel {
       bool accept = firstTable;
 
       for (int i = 0; i < targets.GetCount(); i++) {
-        IOperator target = (IOperator)targets.Get(i);
+        IOperator target = targets.Get(i);
 
 
         // Aggregates, grouping, join conditions and HAVING stay local, and their presence stops
@@ -317,8 +317,7 @@ namespace execmodel {
     }
 
     private TypedList<object> GetPushOptimizationNotSupportedList(PushOptimizationContext.OperationalRank rank) {
-      object pushOptimizationNotSupportedList = (pushOptimizationContext != null) ? pushOptimizationContext.GetNonSupportedList(rank) : null;
-      return pushOptimizationNotSupportedList as TypedList<object>;
+      return (pushOptimizationContext != null) ? pushOptimizationContext.GetNonSupportedList(rank) : null;
     }
 
     /// <summary>
@@ -351,7 +350,7 @@ namespace execmodel {
 
         QueryParameterCollection paramInfo;
         if (this.parameters.ContainsKey(key)) {
-          paramInfo = (QueryParameterCollection)this.parameters.Get2(key);
+          paramInfo = this.parameters.Get2(key);
         } else {
           paramInfo = new QueryParameterCollection();
           this.parameters.Put(key, paramInfo);

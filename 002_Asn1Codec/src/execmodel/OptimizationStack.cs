@@ -22,13 +22,13 @@ namespace execmodel {
 				joinOnCriteriaOptimizationStack.PutScopeEvaluators(tableToOptimize, columnToMakeKey, scopeEvaluators, true);
 			} else if (this.ContainsKey(tableToOptimize)) {
 
-				DefaultSortedMap<IPlugOperand, ScopeList> opt = (DefaultSortedMap<IPlugOperand, ScopeList>)this.Get2(tableToOptimize);
+				DefaultSortedMap<IPlugOperand, ScopeList> opt = this.Get2(tableToOptimize);
 				// 조회의 대상이 되는 컬럼의 스코프 평가자 목록
 
 				if (!opt.ContainsKey(columnToMakeKey)) {
 					opt.Replace(columnToMakeKey, scopeEvaluators);
 				} else {
-					ScopeList scopeEvaluatorsForCol = (ScopeList)opt.Get3(columnToMakeKey);
+					ScopeList scopeEvaluatorsForCol = opt.Get3(columnToMakeKey);
 
 					using (TypedEnumerator<IOperator> enu = scopeEvaluators.GetTypedEnumerator()) {
 						while (enu.MoveNext()) {
@@ -82,11 +82,11 @@ namespace execmodel {
 							continue;
 						}
 
-						evls = (ScopeList)joinOnCriteriaEvaluator.Get3(column);
+						evls = joinOnCriteriaEvaluator.Get3(column);
 
 					}
 
-					object newColumn = ((IPlugOperand)column).MakeCopy(((IPlugOperand)column).NestedLevel(), ((IPlugOperand)column).AssociatedNode());
+					object newColumn = column.MakeCopy(column.NestedLevel(), column.AssociatedNode());
 					((IPlugOperand)newColumn).SetSourcePosition(((IPlugOperand)newColumn).GetSourcePosition() - executionOffset);
 					newEvaluators.Replace((IPlugOperand)newColumn, evls);
 
@@ -114,11 +114,11 @@ namespace execmodel {
 
 					if ((evaluators != null && evaluators.ContainsKey(column))) continue;
 
-					ScopeList joinOnOperators = (ScopeList)joinOnCriteriaEvaluator.Get3(column);
+					ScopeList joinOnOperators = joinOnCriteriaEvaluator.Get3(column);
 
 					if (!joinOnOperators.IsActive()) continue;
 
-					object newColumn = ((IPlugOperand)column).MakeCopy(((IPlugOperand)column).NestedLevel(), ((IPlugOperand)column).AssociatedNode());
+					object newColumn = column.MakeCopy(column.NestedLevel(), column.AssociatedNode());
 					((IPlugOperand)newColumn).SetSourcePosition(((IPlugOperand)newColumn).GetSourcePosition() - executionOffset);
 					newEvaluators.Replace((IPlugOperand)newColumn, joinOnOperators);
 
@@ -137,14 +137,12 @@ namespace execmodel {
 			public int Compare(IPlugOperand a, IPlugOperand b) {
 				if (a == b) return 0;
 
-				int c = (int)Utilities.CompareToIgnoreCase__(a.SourcColumn(), b.SourcColumn());
+				int c = Utilities.CompareToIgnoreCase__(a.SourcColumn(), b.SourcColumn());
 
 				if (c != 0)
 					return c;
 
-				int d = (int)Utilities.CompareToIgnoreCase__(a.SourceTable().GetAlias(), b.SourceTable().GetAlias());
-
-				return d;
+				return Utilities.CompareToIgnoreCase__(a.SourceTable().GetAlias(), b.SourceTable().GetAlias());
 			}
 		}
 

@@ -78,7 +78,7 @@ namespace execmodel
 		/// </summary>
 		public override void ReplaceChild(IOperand oldChild, IOperand newChild) 
 		{
-			TypedList<IOperand> myChildren = Children() as TypedList<IOperand>;
+			TypedList<IOperand> myChildren = Children();
 
 			if(oldChild == null) 
 			{
@@ -105,7 +105,7 @@ namespace execmodel
 				pfuncArgs = new TypedList<IOperand>();
 			}
 
-			return pfuncArgs as TypedList<IOperand>;
+			return pfuncArgs;
 		}
 
 		/// <summary>
@@ -131,13 +131,13 @@ namespace execmodel
 			{
 				while (children.MoveNext())
 				{
-					((IOperand)children.Current).Prepare(queryCompilationResult);
+					children.Current.Prepare(queryCompilationResult);
 				}
 			}
 
             // Argument metadata must be prepared first, since the target type is computed from the
             // prepared children.
-            targetColType.ColumnInfo = PrepareMetaData() as ColumnInfo;
+            targetColType.ColumnInfo = PrepareMetaData();
 		}
 
 		public override IValue Exec(IRow source)
@@ -150,7 +150,7 @@ namespace execmodel
 				{
 					// A DateTime is wrapped in FlexDate before it reaches the function; every
 					// other value, null included, passes through unchanged.
-					object value = ((IOperand)children.Current).Exec(source).GetValue();
+					object value = children.Current.Exec(source).GetValue();
 					if (value != null && value is System.DateTime)
 						value = new FlexDate((DateTime)value);
 					values.Add(value);
@@ -159,7 +159,7 @@ namespace execmodel
 
             // If Prepare has not run, the result carries the type code -99 in place of a real
             // type.
-            return new Value(predx.Evaluate2(values.ToArrayOf(typeof(object)) as object[]), targetColType.ColumnInfo == null ? -99 : targetColType.ColumnInfo.GetDataType());
+            return new Value(predx.Evaluate2(values.ToArrayOf(typeof(object))), targetColType.ColumnInfo == null ? -99 : targetColType.ColumnInfo.GetDataType());
 		}
 
 		/// <summary>
@@ -192,7 +192,7 @@ namespace execmodel
 			}
 
             // Uses the same -99 type fallback as Exec.
-            return new Value(predx.Evaluate2(values.ToArrayOf(typeof(object)) as object[]), targetColType.ColumnInfo == null ? -99 : targetColType.ColumnInfo.GetDataType());
+            return new Value(predx.Evaluate2(values.ToArrayOf(typeof(object))), targetColType.ColumnInfo == null ? -99 : targetColType.ColumnInfo.GetDataType());
 		}
 	}
 }

@@ -77,14 +77,14 @@ namespace execmodel
             {
                 // If the verbosity property is missing or invalid, verbosity falls back to 0,
                 // which turns logging off.
-                verbosity = IntParser.A<string>((string)connection.GetConnectionProperty("verbosity"), 'R', 109);
+                verbosity = IntParser.A<string>(connection.GetConnectionProperty("verbosity"), 'R', 109);
             }
             catch (Exception e)
             {
                 verbosity = 0;
             }
 
-            string logfile = (string)connection.GetConnectionProperty("logfile");
+            string logfile = connection.GetConnectionProperty("logfile");
             // A log file is kept only when verbosity is at least minLogVerbosity (5) and the
             // logfile property is not empty.
             logFile = verbosity >= minLogVerbosity ? (string.IsNullOrEmpty(logfile) ? null : logfile) : null;
@@ -153,7 +153,7 @@ namespace execmodel
         /// </summary>
         public PushOptimizationContext GetPushOptimizationContext()
         {
-            return (PushOptimizationContext)pushContext.U;
+            return pushContext.U;
         }
         
         /// <summary>
@@ -161,7 +161,7 @@ namespace execmodel
         /// </summary>
         public QueryParameterCollection GetQueryParameters()
         {
-            return this.parameters as QueryParameterCollection;
+            return this.parameters;
         }
 
         /// <summary>
@@ -183,9 +183,9 @@ namespace execmodel
                     Debug.Assert(c.SourceTable() != null);
 
                     // User source has to be exactly the same as in table/query where plug came from.
-                    if (tableAlias != null || (c as IPlugOperand) is ExpressionSourceColumn)
+                    if (tableAlias != null || c is ExpressionSourceColumn)
                     {
-                        if (!Utilities.EqualsIgnoreCase__(((c as IPlugOperand).SourceTable().GetAlias()), tableAlias))
+                        if (!Utilities.EqualsIgnoreCase__((c.SourceTable().GetAlias()), tableAlias))
                         {
                             continue;
                         }
@@ -198,19 +198,19 @@ namespace execmodel
                         // Pseudo-column plugs that are WHERE-style criteria are skipped. Any other
                         // pseudo-column must serve a join, an aggregate, an order, a group or
                         // HAVING, or the query fails.
-                        if (c.IsCriteria() && !(c as IPlugOperand).IsHavingCriteria())
+                        if (c.IsCriteria() && !c.IsHavingCriteria())
                         {                           
                             continue;
                         }
 
-                        if (!(c.IsJoinCriteria() || c.IsAggregatable() || c.IsOrderBy() || c.IsGroupBy() || (c as IPlugOperand).IsHavingCriteria()))
+                        if (!(c.IsJoinCriteria() || c.IsAggregatable() || c.IsOrderBy() || c.IsGroupBy() || c.IsHavingCriteria()))
                         {
-                            throw new Exception("Query cannot be executed since there are no results for server function or pseudo-column value: " + (c as IPlugOperand).Name());
+                            throw new Exception("Query cannot be executed since there are no results for server function or pseudo-column value: " + c.Name());
                         }
                     }
 
-                    String alias = (c as IPlugOperand).SourceTable().GetAlias();
-                    Object o2 = (c as IPlugOperand).SourcColumn();
+                    String alias = c.SourceTable().GetAlias();
+                    Object o2 = c.SourcColumn();
                     if (o2 is String)
                     {
                         if (tableAlias == null && alias != null)
@@ -224,11 +224,11 @@ namespace execmodel
                     }
 
                     // To handle server function in the core engine, the qualified target table name is used as a key.
-                    if ((c as IPlugOperand).IsServerFunc())
+                    if (c.IsServerFunc())
                     {
-                        if (((c as IPlugOperand).TargetName() is String))
+                        if ((c.TargetName() is String))
                         {
-                            String name = MelmeTro.unauth_rst.NormalizeName<string>((String)(c as IPlugOperand).TargetName(), 272, 326);
+                            String name = MelmeTro.unauth_rst.NormalizeName<string>(c.TargetName(), 272, 326);
                             if ((o2 is String))
                             {
                                 // Server functions are keyed by their normalised target name, so
@@ -259,7 +259,7 @@ namespace execmodel
         /// </summary>
         public void AssignSources(TypedList<IPlugOperand> querySources)
         {
-            this.pushedSources = (TypedList<IPlugOperand>)querySources;
+            this.pushedSources = querySources;
         }
 
         private static int minLogVerbosity = 5;

@@ -52,7 +52,7 @@ namespace execmodel
 
 		public String Chunk()
 		{
-			return (String)chunk;
+			return chunk;
 		}
 		
 		/// <summary>
@@ -123,15 +123,15 @@ namespace execmodel
 
 			if(this.Equals(AlwaysTrue)) 
 			{
-				return negated != null ? new PushedCriteria((String)negated, false) : AlwaysFalse;
+				return negated != null ? new PushedCriteria(negated, false) : AlwaysFalse;
 			} 
 			else if(this.Equals(AlwaysFalse)) 
 			{
-				return negated != null ? new PushedCriteria((String)negated, true) : AlwaysTrue;
+				return negated != null ? new PushedCriteria(negated, true) : AlwaysTrue;
             }
 			    
 			// Negating Unknown, which has no text, gives Unknown.
-			return chunk != null ? new PushedCriteria((String)negated) : Unknown;
+			return chunk != null ? new PushedCriteria(negated) : Unknown;
 		}
 
 		/// <summary>
@@ -336,7 +336,7 @@ namespace execmodel
             this.resultInfo = result_info;
             if (subquery != null)
             {
-                statements.Second = (EvdeFen.Sql.SqlStatement)subquery.GetQuery().GetStatement();
+                statements.Second = subquery.GetQuery().GetStatement();
             }
         }
 
@@ -372,7 +372,7 @@ namespace execmodel
 				    }
 
 				    // record column which falls into current category
-				    ((TypedList<object>)noSupportList).Add(element);
+				    noSupportList.Add(element);
 
 				    // now find the highest rank of formula we are able to get
 				    if (highestRank.CompareTo(rank) > 0)
@@ -419,8 +419,7 @@ namespace execmodel
 		/// </summary>
 		public TypedList<object> GetNonSupportedList(OperationalRank rank)
 		{
-            object lst = this.nonSupported.ContainsKey(rank) ? this.nonSupported.Get2(rank) : null;
-            return lst as TypedList<object>;
+            return this.nonSupported.ContainsKey(rank) ? this.nonSupported.Get2(rank) : null;
 		}
 
         /// <summary>

@@ -12,8 +12,7 @@ namespace execmodel {
         }
 
         protected override SourceColumn CreateNewInstance(SqlSubQueryExpression wrappedSql, string levelMappingAlias, IOperator parent, IDataAccessExt queryExecutor, IDataConnection connection) {
-            IPlugOperand result = new ScalarSubQuery(wrappedSql, levelMappingAlias, parent, queryExecutor, connection);
-            return result as SourceColumn;
+            return new ScalarSubQuery(wrappedSql, levelMappingAlias, parent, queryExecutor, connection) as SourceColumn;
         }
 
         /// <summary>
@@ -29,8 +28,7 @@ namespace execmodel {
         protected override IValue OnAcceptQueryResult(IResultSet subQueryResult) {
             // An empty result yields Constant.NullValue; otherwise the first row's first column is
             // read with the type from its metadata.
-            IValue result = subQueryResult.Next() ? (IValue)new Value(subQueryResult.GetValue(0, subQueryResult.GetMetadata()[0].GetDataType())) : Constant.NullValue;
-            return result as IValue;
+            return subQueryResult.Next() ? (IValue)new Value(subQueryResult.GetValue(0, subQueryResult.GetMetadata()[0].GetDataType())) : Constant.NullValue;
         }
     }
 }

@@ -51,7 +51,7 @@ namespace execmodel {
             // A metadata-only query never reaches the data source. An empty rowset carrying the
             // table's column list is returned in its place.
             if (compilationResult.IsPushedMetaDataQuerying(sqlSourceTable)) {
-                return EmptyRowSet((EvdeFen.Sql.ColumnInfo[])dataAccessHolder.dataAccess.GetColumns(sqlSourceTable.GetCatalog(), sqlSourceTable.GetSchema(), sqlSourceTable.GetName()));
+                return EmptyRowSet(dataAccessHolder.dataAccess.GetColumns(sqlSourceTable.GetCatalog(), sqlSourceTable.GetSchema(), sqlSourceTable.GetName()));
             }
             object queryObj = new EvdeFen.Sql.SQLQuery((EvdeFen.Sql.SqlParser)clone, 1);
             // Cache tables run through a data context chain that the parent statement creates with
@@ -77,7 +77,7 @@ namespace execmodel {
         protected EvdeFen.Sql.IResultSet ExecuteAssociatedQuery(EvdeFen.Sql.SqlQueryStatement query, int behaviour, ICompilationResult compilation) {
             object optimizationContext = compilation.GetQueryContext().GetPushOptimizationContext();
             object parameters = new EvdeFen.Sql.QueryParameterCollection();
-            EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlValueExpression> paramsEnum = (EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlValueExpression>)query.GetParameterList().GetEnumerator();
+            EvdeFen.Sql.SqlCollectionEnum<EvdeFen.Sql.SqlValueExpression> paramsEnum = query.GetParameterList().GetEnumerator();
             try {
                 while (paramsEnum.MoveNext()) {
                     object expr = paramsEnum.Current;
@@ -173,7 +173,7 @@ namespace execmodel {
             public bool Next() { return false; }
             public bool Absolute(int rowIndex) { return false; }
             public void Close() { }
-            public EvdeFen.Sql.ColumnInfo[] GetMetadata() { return (EvdeFen.Sql.ColumnInfo[])holder.Columns; }
+            public EvdeFen.Sql.ColumnInfo[] GetMetadata() { return holder.Columns; }
             public object GetValue(int columnIndex) { return null; }
             public object GetValue(int rowIndex, int columnIndex) { return null; }
             public int GetColumnCount() { return holder.Columns.Length; }
@@ -264,7 +264,7 @@ namespace execmodel {
         }
 
         protected override IValue CalcFinalizeFunction(IValue arg) {
-            return arg as IValue;
+            return arg;
         }
 
         /// <summary>

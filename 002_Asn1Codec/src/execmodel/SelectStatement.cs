@@ -264,7 +264,7 @@ namespace execmodel
                         {
                             foreach (SqlTable nestedTable in ExtractNestedSources(queriedTable))
                             {
-                                IPlugOperand copy = (IPlugOperand)feedingOperand.MakeCopy(feedingOperand.NestedLevel(), feedingOperand.AssociatedNode());
+                                IPlugOperand copy = feedingOperand.MakeCopy(feedingOperand.NestedLevel(), feedingOperand.AssociatedNode());
                                 copy.SetSourceTable(nestedTable);
                                 RegisterPluggedOperand(copy);
                             }
@@ -577,7 +577,7 @@ namespace execmodel
             {
                 // The children are copied to an array first because a substitution below replaces
                 // children of the node being scanned.
-                IOperand[] items = (IOperand[])children.ToArrayOf(typeof(IOperand));
+                IOperand[] items = children.ToArrayOf(typeof(IOperand));
                 foreach (IOperand child in items)
                 {
                     plugs.AddRange(ExtractSourcePluggedOperands(child, selectColumns, join, havingClauseBranch, tables));

@@ -121,7 +121,7 @@ namespace execmodel
             // A null list counts as having nothing that cannot be pushed down.
             if (sqlObjects == null)
                 return false;
-            Asn1Codec.TypedEnumerator<object> items = sqlObjects.GetTypedEnumerator() as Asn1Codec.TypedEnumerator<object>;
+            Asn1Codec.TypedEnumerator<object> items = sqlObjects.GetTypedEnumerator();
             try
             {
                 while (items.MoveNext())
@@ -147,7 +147,7 @@ namespace execmodel
         /// </summary>
         public SqlExpression GetSqlPrimitive()
         {
-            return sqlProjectedPrimitiveExpression as SqlExpression;
+            return sqlProjectedPrimitiveExpression;
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace execmodel
         /// <returns>name of the source column of this path</returns>
         public string SourcColumn()
         {
-            return columnState.Text as string;
+            return columnState.Text;
         }
         /// <summary>
         /// Obtains the SqlTable of this path
@@ -188,15 +188,15 @@ namespace execmodel
         /// <returns>the SqlTable of this path</returns>
         public SqlTable SourceTable()
         {
-            return sqlTable as SqlTable;
+            return sqlTable;
         }
         public string TargetName()
         {
-            return (string)columnState.Alias;
+            return columnState.Alias;
         }
         public string TargetRecordset()
         {
-            return recordsetRef as string;
+            return recordsetRef;
         }
 
         /// <summary>
@@ -253,7 +253,7 @@ namespace execmodel
         /// <returns>The parent</returns>
         public IOperator Parent()
         {
-            return columnState.Operator as IOperator;
+            return columnState.Operator;
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace execmodel
         private QueryParameter FindParameterValue(string parameterName, IQueryContext queryContext)
         {
             // Throws when no parameters are assigned at all, not only when the name is missing.
-            QueryParameterCollection params0 = (QueryParameterCollection)queryContext.GetQueryParameters();
+            QueryParameterCollection params0 = queryContext.GetQueryParameters();
             if (params0 == null || params0.Size() == 0)
                 throw new Exception("Parameters not assigned");
             // Removes one leading '@', or one leading '?' when more text follows, on both sides
@@ -282,7 +282,7 @@ namespace execmodel
                 parameterName = Asn1Codec.ByteConverter.SubstringFrom(parameterName, 1);
             foreach (QueryParameter queryParameter in params0)
             {
-                string ordName = queryParameter.GetName() as string;
+                string ordName = queryParameter.GetName();
                 if (Asn1Codec.ColumnVisitor.ReadCharAt<string>(ordName, 0, '\u004D', '\u0022') == '@' || (Asn1Codec.ColumnVisitor.ReadCharAt<string>(ordName, 0, '\u0263', '\u020C') == '?' && Asn1Codec.ValueHelper.MeasureStringLength<string>(ordName, 183, 162) > 1))
                     ordName = Asn1Codec.ByteConverter.SubstringFrom(ordName, 1);
                 if (Utilities.EqualsIgnoreCase__(parameterName, ordName))
@@ -308,13 +308,13 @@ namespace execmodel
                 {
                     var sqlValue = columnState.Expression as SqlValueExpression;
                     var paramName = sqlValue.GetParameterName();
-                    var queryParameter = FindParameterValue((string)paramName, queryCompilationResult.GetQueryContext());
+                    var queryParameter = FindParameterValue(paramName, queryCompilationResult.GetQueryContext());
 
                     // Bound parameters keep their declared data type. The length in the metadata
                     // is the length of the value's string form.
                     currentValue = new Constant(queryParameter.GetOriginalValue(), queryParameter.GetValueAsString(), queryParameter.GetDataType());
 
-                    string strVal = Asn1Codec.ValueHelper2.ConvertToString<object>(currentValue, '\u0205', 550) as string;
+                    string strVal = Asn1Codec.ValueHelper2.ConvertToString<object>(currentValue, '\u0205', 550);
                     columnState.Column = MakeValueMeta(queryParameter.GetName(), queryParameter.GetDataType(), Asn1Codec.ValueHelper.MeasureStringLength<string>(strVal, 477, 456));
                 }
                 else
@@ -328,9 +328,9 @@ namespace execmodel
                     if (sqlValue.GetValueType() == SqlValueType.BOOLEAN)
                         currentValue = new Constant((sqlValue.GetOriginalValue() == null ? null : (object)sqlValue.GetValueAsBool(false)), valueAsString);
                     else if (sqlValue.GetValueType() == SqlValueType.DATETIME)
-                        currentValue = new Constant((sqlValue.GetOriginalValue() == null ? null : (object)sqlValue.GetValueAsDate(null)), valueAsString);
+                        currentValue = new Constant((sqlValue.GetOriginalValue() == null ? null : sqlValue.GetValueAsDate(null)), valueAsString);
                     else if (sqlValue.GetValueType() == SqlValueType.NUMBER)
-                        currentValue = new Constant((sqlValue.GetOriginalValue() == null ? null : (object)sqlValue.GetValueAsNumber(0d)), valueAsString);
+                        currentValue = new Constant((sqlValue.GetOriginalValue() == null ? null : sqlValue.GetValueAsNumber(0d)), valueAsString);
                     else if (sqlValue.GetValueType() == SqlValueType.NULL)
                         currentValue = Constant.NullValue;
                     else if (sqlValue.GetValueType() == SqlValueType.STRING)
@@ -460,7 +460,7 @@ namespace execmodel
                 }
                 // Both source tables are dereferenced, so both paths must have a source table at
                 // this point.
-                if (!Utilities.EqualsIgnoreCase__(SourcColumn(), path.SourcColumn()) || !Utilities.EqualsIgnoreCase__(SourceTable().GetAlias(), (path as IPlugOperand).SourceTable().GetAlias()))
+                if (!Utilities.EqualsIgnoreCase__(SourcColumn(), path.SourcColumn()) || !Utilities.EqualsIgnoreCase__(SourceTable().GetAlias(), path.SourceTable().GetAlias()))
                     return false;
             }
             else
@@ -477,11 +477,11 @@ namespace execmodel
 
         public SqlExpression ValueExpression()
         {
-            return (SqlExpression)columnState.Expression;
+            return columnState.Expression;
         }
         public IOperator[] GetResultDimensions()
         {
-            return new IOperator[] { this } as IOperator[];
+            return new IOperator[] { this };
         }
         /// <summary>
         /// Obtains the ColumnInfo of the resulting column of this path
@@ -489,7 +489,7 @@ namespace execmodel
         /// <returns>the ColumnInfo of the resulting column of this path</returns>
         public virtual ColumnInfo GetTargetMetaData(int expectedOrdinal)
         {
-            return new ColumnInfo(expectedOrdinal, (ColumnInfo)columnState.Column) as ColumnInfo;
+            return new ColumnInfo(expectedOrdinal, columnState.Column);
         }
         public void SetSourceMetaData(int feedingPosition, ColumnInfo meta)
         {
@@ -499,8 +499,8 @@ namespace execmodel
             // metadata is rebuilt.
             if (Utilities.EqualsIgnoreCase__(SourcColumn(), "*"))
             {
-                columnState.Text = (meta.GetColumnName() as string);
-                columnState.Alias = (meta.GetColumnAlias() as string);
+                columnState.Text = meta.GetColumnName();
+                columnState.Alias = meta.GetColumnAlias();
             }
             sourcePosition = feedingPosition;
             // Union columns take their table name and alias from the feeding metadata. Other
@@ -516,7 +516,7 @@ namespace execmodel
                 tableAlias = TargetRecordset();
             }
             // Copies the source metadata but uses this column's table, name and target name.
-            columnState.Column = (ColumnInfo)new ColumnInfo(meta.GetOrdinal(), meta.GetId(), meta.GetCatalogName(), meta.GetSchemaName(), (string)tableName, (tableAlias as string), Name(), TargetName(), meta.GetDataType(), meta.GetColumnSize(), meta.GetPrecision(), meta.GetScale(), meta.GetDataTypeName(), meta.GetIsDbGenerated(), meta.GetIsOwnedByDB(), meta.GetIsHidden(), meta.GetIsNullable(), meta.GetIsReadonly(), meta.GetIsKey(), meta.GetIsAutoIncrement(), meta.GetDescription(), meta.GetReference(), meta.GetExtraInfo());
+            columnState.Column = new ColumnInfo(meta.GetOrdinal(), meta.GetId(), meta.GetCatalogName(), meta.GetSchemaName(), (string)tableName, (tableAlias as string), Name(), TargetName(), meta.GetDataType(), meta.GetColumnSize(), meta.GetPrecision(), meta.GetScale(), meta.GetDataTypeName(), meta.GetIsDbGenerated(), meta.GetIsOwnedByDB(), meta.GetIsHidden(), meta.GetIsNullable(), meta.GetIsReadonly(), meta.GetIsKey(), meta.GetIsAutoIncrement(), meta.GetDescription(), meta.GetReference(), meta.GetExtraInfo());
         }
         public virtual bool IsPseudoSrc()
         {
@@ -541,7 +541,7 @@ namespace execmodel
         }
         public SelectStatement.SourceMap.SourceNode AssociatedNode()
         {
-            return sourceNode as SelectStatement.SourceMap.SourceNode;
+            return sourceNode;
         }
     }
 }

@@ -81,7 +81,7 @@ namespace execmodel
             // identifier early.
             name = Asn1Codec.IdentifierEscaper.Escape(name, "[", "]");
             builder.Append("[").Append(name).Append("]");
-            return (builder as Asn1Codec.TextBuilder);
+            return builder;
         }
     }
 }

@@ -27,8 +27,7 @@ namespace execmodel {
         }
 
         protected P Context() {
-            P tmp = context;
-            return tmp;
+            return context;
         }
 
         public TypedList<IElement<P>> Children() {
@@ -37,8 +36,7 @@ namespace execmodel {
         }
 
         public SqlStatement GetSqlStatement() {
-            object result = mSql;
-            return result as SqlStatement;
+            return mSql;
         }
 
         /// <summary>
@@ -117,7 +115,7 @@ namespace execmodel {
         private void Analyze(int currentLevel, ICompilationResult result) {
             using (TypedEnumerator<IElement<P>> children = Children().GetTypedEnumerator()) {
                 while (children.MoveNext()) {
-                    object child = children.Current as IElement<P>;
+                    object child = children.Current;
                     bool isStatement = child as Statement<P> != null;
                     if (isStatement) {
                         ((Statement<P>)child).Analyze(currentLevel + 1, result);
@@ -140,8 +138,7 @@ namespace execmodel {
         }
 
         protected virtual SqlTable OnExtractRootTable(SqlStatement sql) {
-            ISqlElement elements = sql.GetTable();
-            return elements as SqlTable;
+            return sql.GetTable();
         }
 
     }

@@ -49,7 +49,7 @@
        ((Statement<IDataConnection>)element).CollectSources(Result());
      }
 
-     return Result() as ICompilationResult;
+     return Result();
    }
 
    /// <summary>

@@ -31,7 +31,7 @@
      }
     internal StatementExecutor(IDataConnection connection, IDataAccessExt dataAccess, ICompilationResult compilationResult) : base(connection)
     {
-      this.handles.dataAccess = (IDataAccessExt)dataAccess;
+      this.handles.dataAccess = dataAccess;
       this.handles.compilation = compilationResult;
     }
     private IQueriedRowset PrepareRowset(Statement<IDataConnection> statement, IDataConnection connection)
@@ -39,7 +39,7 @@
       try {
         // The head of the join chain is kept as the result, so Result() returns null until the
         // root has been visited.
-        this.handles.rowset = OnPrepareStatement(statement, connection) as IQueriedRowset;
+        this.handles.rowset = OnPrepareStatement(statement, connection);
 
         handles.rowset.Prepare(handles.compilation, 0, null);
 
@@ -47,7 +47,7 @@
 
       } catch (Exception ex) {
         Exception ex2 = ex;
-        throw (Exception)ex2;
+        throw ex2;
       }
     }
 
@@ -58,15 +58,15 @@
       int offset = GetOffset(statement);
 
       // RecursiveCaching is fixed at 10 and cannot be set from the connection.
-      int mRcursiveCaching = (int)StatementExecutor.RecursiveCaching;
+      int mRcursiveCaching = StatementExecutor.RecursiveCaching;
 
-      int num = (int)StatementExecutor.DefaultCacheSize;
+      int num = StatementExecutor.DefaultCacheSize;
 
       IComparable<string> connectionProperty = connection.GetConnectionProperty("SQLEngineCacheSize");
       if ((string)connectionProperty != null) {
         // On a parse failure the default stays in effect and the bad value is only logged.
         try {
-          num = Asn1Codec.IntParser.A<string>((string)connectionProperty as string, '͘', 871);
+          num = Asn1Codec.IntParser.A<string>((string)connectionProperty, '͘', 871);
         } catch (Exception ex) {
           Exception ex2 = ex;
           if (QueryContext.IsLoggerAvailable()) {
@@ -74,7 +74,7 @@
               "Wrong connection property value: ",
               (string)connectionProperty,
               "[",
-              Asn1Codec.OperationDispatcher.GetExceptionMessage<Exception>((Exception)ex2, '+', 4),
+              Asn1Codec.OperationDispatcher.GetExceptionMessage<Exception>(ex2, '+', 4),
               "]"
             }), 2);
           }
@@ -120,7 +120,7 @@
       // Limit, offset and cache settings apply only to the head rowset.
       InitializeRowset(queriedRowset, statement, connection);
 
-      IQueriedRowset result = queriedRowset as IQueriedRowset;
+      IQueriedRowset result = queriedRowset;
 
       return result;
     }
@@ -151,9 +151,7 @@
     }
     protected override IQueriedRowset OnVisitStatementRoot(Statement<IDataConnection> statement, IDataConnection connection)
     {
-      IQueriedRowset queriedRowset = PrepareRowset(statement, connection);
-
-      return queriedRowset as IQueriedRowset;
+      return PrepareRowset(statement, connection);
     }
     protected override IQueriedRowset OnVisitStatementElement(IElement<IDataConnection> element, IDataConnection statementParameter)
     {

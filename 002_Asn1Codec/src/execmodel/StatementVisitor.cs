@@ -32,7 +32,7 @@
        try {
          return OnVisitStatementElement(element, parameter);
        } catch (Exception ex) {
-         throw (Exception)ex;
+         throw ex;
        }
      }
      private R VisitRoot(Statement<P> element, P parameter)

@@ -228,8 +228,7 @@ namespace execmodel
 		protected override execmodel.SourceColumn OnMakeCopy()
 		{
 			// The copy is rebuilt from the constructor inputs, so it starts with an empty cache.
-			SourceColumn copy = CreateNewInstance(_wrappedSql, expressionText, Parent(), _queryExecutor, connection);
-			return copy as SourceColumn;
+			return CreateNewInstance(_wrappedSql, expressionText, Parent(), _queryExecutor, connection);
 		}
 
 		public override EvdeFen.Sql.ColumnInfo GetTargetMetaData(int expectedOrdinal)

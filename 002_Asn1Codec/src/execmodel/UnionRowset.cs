@@ -65,15 +65,13 @@
 
      this.ResultSet = ExecuteAssociatedQuery(this.rightQuery, num, compilation);
 
-     IResultSet result = this.leftResult;
-
-    return result as IResultSet;
+     return this.leftResult;
   }
   protected override ColumnInfo[] OnAcceptSourceMetaData(IResultSet sourceQueryResult, IQueryContext queryContext)
   {
     this.topColumns = base.OnAcceptSourceMetaData(sourceQueryResult, queryContext);
 
-    this.bottomColumns.columns = this.ResultSet.GetMetadata() as ColumnInfo[];
+    this.bottomColumns.columns = this.ResultSet.GetMetadata();
 
     // Validation needs both metadata arrays, so the bottom metadata must be loaded first.
     ValidateColumns();
@@ -110,10 +108,10 @@
         num = num2;
 
         // ColumnInfo is rebuilt rather than changed, keeping every attribute except the size.
-        ci = new ColumnInfo(((ColumnInfo)ci).GetOrdinal(), ((ColumnInfo)ci).GetId(), ((ColumnInfo)ci).GetCatalogName(), ((ColumnInfo)ci).GetSchemaName(), ((ColumnInfo)ci).GetTableName(), ((ColumnInfo)ci).GetTableAlias(), ((ColumnInfo)ci).GetColumnName(), ((ColumnInfo)ci).GetColumnAlias(), ((ColumnInfo)ci).GetDataType(), num, ((ColumnInfo)ci).GetPrecision(), ((ColumnInfo)ci).GetScale(), ((ColumnInfo)ci).GetDataTypeName(), ((ColumnInfo)ci).GetIsDbGenerated(), ((ColumnInfo)ci).GetIsOwnedByDB(), ((ColumnInfo)ci).GetIsHidden(), ((ColumnInfo)ci).GetIsNullable(), ((ColumnInfo)ci).GetIsReadonly(), ((ColumnInfo)ci).GetIsKey(), ((ColumnInfo)ci).GetIsAutoIncrement(), ((ColumnInfo)ci).GetDescription(), ((ColumnInfo)ci).GetReference(), ((ColumnInfo)ci).GetExtraInfo());
+        ci = new ColumnInfo(ci.GetOrdinal(), ci.GetId(), ci.GetCatalogName(), ci.GetSchemaName(), ci.GetTableName(), ci.GetTableAlias(), ci.GetColumnName(), ci.GetColumnAlias(), ci.GetDataType(), num, ci.GetPrecision(), ci.GetScale(), ci.GetDataTypeName(), ci.GetIsDbGenerated(), ci.GetIsOwnedByDB(), ci.GetIsHidden(), ci.GetIsNullable(), ci.GetIsReadonly(), ci.GetIsKey(), ci.GetIsAutoIncrement(), ci.GetDescription(), ci.GetReference(), ci.GetExtraInfo());
       }
 
-      this.ColumnInfoCache.Put(MelmeTro.includes.infoModal_rst.GetPathPart<string>(((ColumnInfo)ci).GetColumnName(), 129, 182), ci);
+      this.ColumnInfoCache.Put(MelmeTro.includes.infoModal_rst.GetPathPart<string>(ci.GetColumnName(), 129, 182), ci);
     }
   }
        protected override void OnActivateSourcePlugs(SqlTable sqlTable, ICompilationResult compilation, ColumnInfo[] sourceMetaData)
@@ -130,13 +128,13 @@
 
          foreach (ColumnInfo columnInfo in columns) {
 
-           int ordinal = ((ColumnInfo)columnInfo).GetOrdinal();
+           int ordinal = columnInfo.GetOrdinal();
 
            IOperand operand = sourceColumn.MakeCopy(sourceColumn.NestedLevel(), sourceColumn.AssociatedNode());
 
            sC.Add(operand as IPlugOperand);
 
-           ((IPlugOperand)operand).SetSourceMetaData(ordinal, columnInfo as ColumnInfo);
+           ((IPlugOperand)operand).SetSourceMetaData(ordinal, columnInfo);
          }
 
          Asn1Codec.TypedList<IPlugOperand> result = sC;
@@ -190,9 +188,7 @@
            } while (this.ValueCache != null && MelmeTro.includes.uiInputBox_rst.HasKey<System.Collections.Hashtable, object>(this.ValueCache, this.GetRowHash(newRowInstance), 456, 503));
          }
 
-         object row = newRowInstance;
-
-         return row as IRow;
+         return newRowInstance;
        }
        private object ConvertValue(int column, object value)
        {

@@ -38,7 +38,7 @@
        isResolved = false;
      }
 
-     IValue value = result as IValue;
+     IValue value = result;
 
      return value;
     }
@@ -53,11 +53,7 @@
     protected override SourceColumn OnMakeCopy()
     {
       // The copy keeps position, source column, name and table but not the isResolved state.
-      IOperator operand = new UnionSourceColumn(GetTargetPosition(), SourcColumn(), TargetName(), SourceTable());
-
-      IOperator copy = operand;
-
-      return copy as SourceColumn;
+      return new UnionSourceColumn(GetTargetPosition(), SourcColumn(), TargetName(), SourceTable()) as SourceColumn;
     }
    }
   }

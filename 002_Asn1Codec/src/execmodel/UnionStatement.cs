@@ -28,7 +28,7 @@
        throw new Exception("Queries combined using a UNION operator must have an equal number of expressions in their target lists");
      }
 
-     SqlTable sqlTable = (SqlTable)tables.Get(0);
+     SqlTable sqlTable = tables.Get(0);
 
      // A single wildcard source over the first table stands for all of the union's columns.
      SqlWildcardColumn sqlExpression = new SqlWildcardColumn(sqlTable);
@@ -40,7 +40,7 @@
      Asn1Codec.TypedList<IPlugOperand> sC = ExtractSourcePluggedOperands((IOperand)sourceColumn, null, null, false, tables);
 
 
-     Asn1Codec.TypedEnumerator<IPlugOperand> enumerator = sC.GetTypedEnumerator() as Asn1Codec.TypedEnumerator<IPlugOperand>;
+     Asn1Codec.TypedEnumerator<IPlugOperand> enumerator = sC.GetTypedEnumerator();
      // The enumerator is disposed even if resolving an operand throws.
      try {
        while (enumerator.MoveNext()) {
@@ -76,9 +76,9 @@
    {
      SqlSelectUnionStatement sqlSelectUnionStatement = (SqlSelectUnionStatement)sql;
 
-     compilationResult.SetLimit(((SqlSelectUnionStatement)sqlSelectUnionStatement).GetLimit());
+     compilationResult.SetLimit(sqlSelectUnionStatement.GetLimit());
 
-     compilationResult.SetOffset(((SqlSelectUnionStatement)sqlSelectUnionStatement).GetOffset());
+     compilationResult.SetOffset(sqlSelectUnionStatement.GetOffset());
    }
   }
  }
