@@ -71,7 +71,7 @@ namespace dbops {
         finalColumnNames.Append(rebuildOptions.QuoteIdentifierWithDot(columnInfo.GetColumnAlias()));
         // Placeholder names run from @p1 to @pN and must match the names given to the parameters
         // in the second loop, or values bind to the wrong columns.
-        valuesPlaceholders.Append(new EvdeFen.Sql.SqlValueExpression($"@p{i+1}").GetValueAsNamedParameter(rebuildOptions as EvdeFen.Sql.RebuildOptions));
+        valuesPlaceholders.Append(new EvdeFen.Sql.SqlValueExpression($"@p{i+1}").GetValueAsNamedParameter(rebuildOptions));
       }
 
       var fullTableName = this.BuildTableName(table);
@@ -176,16 +176,16 @@ namespace dbops {
         throw new MelmeTro.MIRORELException("SQLite", "You must provide a value for the database to connect to.");
       } 
 
-      if (!new FileItem(db as string).IsAccessible()) {
-        throw new MelmeTro.MIRORELException("SQLite", "The specified database could not be found: " + ((string)db) + ".");
+      if (!new FileItem(db).IsAccessible()) {
+        throw new MelmeTro.MIRORELException("SQLite", "The specified database could not be found: " + db + ".");
       }
       var builder = new TextBuilder();
 
       // Only the file path goes into the connection string; other connection properties are
       // ignored.
-      builder.Append("Data Source=").Append(db as string);
+      builder.Append("Data Source=").Append(db);
 
-      return (string) builder.ToString();
+      return builder.ToString();
     }
 
     /// <summary>
@@ -209,7 +209,7 @@ namespace dbops {
           var columnInfo = new ColumnInfo(
               resultSet.GetInt("cid"),
               string.Format("[{0}].[{1}].[{2}].[{3}]", s2, s3, table, s4),
-              s2 as string,
+              s2,
               s3,
               table,
               (string) null,
@@ -232,7 +232,7 @@ namespace dbops {
               (ObjectHashtable) null);
 
           if (columnInfo != null) {
-            this.Log(string.Format("GetColumnInfosFromResultSet Name:{0}, Type:{1}, TypeCode:{2}", (columnInfo as ColumnInfo).GetColumnName(), columnInfo.GetDataTypeName(), "" + ((ColumnInfo)columnInfo).GetDataType()), RealDbDataAccess.VERBOSITY_INFO);
+            this.Log(string.Format("GetColumnInfosFromResultSet Name:{0}, Type:{1}, TypeCode:{2}", columnInfo.GetColumnName(), columnInfo.GetDataTypeName(), "" + columnInfo.GetDataType()), RealDbDataAccess.VERBOSITY_INFO);
             columnInfoCollection.Add(columnInfo);
           }
         }
@@ -243,7 +243,7 @@ namespace dbops {
 
       this.Log("Success getColumns. columnCount:" + columnInfoCollection.GetCount(), RealDbDataAccess.VERBOSITY_INFO);
 
-      return (ColumnInfo[]) columnInfoCollection.ToArrayOf(typeof(ColumnInfo));
+      return columnInfoCollection.ToArrayOf(typeof(ColumnInfo));
     }
 
     protected internal override object NormalizeValue(object value, int dbType, int options) {
@@ -295,8 +295,8 @@ namespace dbops {
       // cached; an empty format gives no prefix, so "p1" stays "p1".
       if (myDbParameterMarker == null) {
         var sr = dbFactory.GetParameterFormat();
-        if (!string.IsNullOrEmpty(sr as string)) {
-          myDbParameterMarker = (sr as string).Substring(0, 1);
+        if (!string.IsNullOrEmpty(sr)) {
+          myDbParameterMarker = sr.Substring(0, 1);
         } else {
           myDbParameterMarker = "";
         }

@@ -28,12 +28,12 @@ namespace dbops
 				throw new Exception("IDataConnection must be set.");
 
 			// Each setting falls back to its cache variant when the primary one is null or empty.
-			string provider = dataConnection.GetConnectionProperty("providername") as String;
+			string provider = dataConnection.GetConnectionProperty("providername");
 			if (StringUtil.IsNullOrEmpty(provider))
-				provider = dataConnection.GetConnectionProperty("cacheprovider") as String;
-			string connStr = dataConnection.GetConnectionProperty("connectionstring") as String;
+				provider = dataConnection.GetConnectionProperty("cacheprovider");
+			string connStr = dataConnection.GetConnectionProperty("connectionstring");
 			if (StringUtil.IsNullOrEmpty(connStr))
-				connStr = dataConnection.GetConnectionProperty("cacheconnection") as String;
+				connStr = dataConnection.GetConnectionProperty("cacheconnection");
 			dbFactory = ConnectionProvider.Create(provider);
 			rebuildOptions = GetRebuildOptions();
 			connection = dbFactory.CreateConnection2(connStr);
@@ -100,7 +100,7 @@ namespace dbops
 		protected internal override string GetName()
 		{
 			if (dataConnection != null) {
-				string providerName = dataConnection.GetConnectionProperty("providername") as String;
+				string providerName = dataConnection.GetConnectionProperty("providername");
 				if (!StringUtil.IsNullOrEmpty(providerName)) {
 					return providerName;
 				}
@@ -284,7 +284,7 @@ namespace dbops
 			string value;
 			if (info.ContainsKey(key_))
 			{
-				CapabilityPair sqlInfoCacher = (CapabilityPair)info.Get2(key_);
+				CapabilityPair sqlInfoCacher = info.Get2(key_);
 				value = sqlInfoCacher.Value;
 			}
 			else
@@ -382,7 +382,7 @@ namespace Asn1Codec
 			{
 				infos = columns; //When we cannot detect the table that's created/altered and create operation is not allowed then we need to use passed columns.
 			}
-			return (ColumnInfo[])infos;
+			return infos;
 		}
 
 		protected internal override RunStatus ExecuteCache(IResultSet srcResultSet, SqlTable destTable, SyncOptions options)

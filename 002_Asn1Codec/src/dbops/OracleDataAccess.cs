@@ -122,7 +122,7 @@ namespace dbops
             SchemaInfo[] sis = new SchemaInfo[EncryptedDataDecryptor.ComputeSignature<InternalDataCollectionBase>(RsaPrivateCrtKeySpec.GetTableRows<DataTable>((DataTable) src, 157, 159), 778, 770)];
             for (int i = 0; i < ((DataTable) src).Rows.Count; i++)
             {
-                object row = MelmeTro.publish_rst.GetRowAt<DataRowCollection>(RsaPrivateCrtKeySpec.GetTableRows<DataTable>((DataTable) src as DataTable, 85, 87), i, '\u032B', 895);
+                object row = MelmeTro.publish_rst.GetRowAt<DataRowCollection>(RsaPrivateCrtKeySpec.GetTableRows<DataTable>((DataTable) src, 85, 87), i, '\u032B', 895);
                 sis[i] = new SchemaInfo("EvdeFen", ProcessState.ReadColumnValue<string, DataRow>(row as DataRow, "Name", 290, 302) as string, null);
             }
             return sis;
@@ -141,9 +141,7 @@ namespace dbops
             table = BuildIdentifer(table, portNumber);
             table = rebuildOptions.GetStoresUpperCaseIdentifiers() ? StringUtil.ToUpper(table) : table;
 
-            object indexinfo = base.GetIndexes(catalog, schema, table);
-
-            return indexinfo as IndexInfo[];
+            return base.GetIndexes(catalog, schema, table);
         }
         
         /// Retrieves the column info for table names.
@@ -180,13 +178,13 @@ namespace dbops
             ColumnInfo[] cis = GetColumnInfosFromResultSet(rs as SafeResultSet, (TypedList<String>) pKeys, catalog, schema, table);
             // An empty result is taken to mean the name may be a synonym, so the lookup is retried
             // through the synonym's target table.
-            if (cis == null || ((ColumnInfo[])cis).Length == 0)
+            if (cis == null || cis.Length == 0)
             {
                 // The synonym lookup can call GetColumns again on the target; a synonym whose
                 // target also has no columns ends with an empty array.
                 return GetOracleSynonymColumnsInfo(catalog, schema, table);
             }
-            return cis as ColumnInfo[];
+            return cis;
         }
         
         /// Retrieves procedure metadata for the given catalog, schema and procedure.
@@ -212,12 +210,12 @@ namespace dbops
                 
                 sis[i] = new SpInfo("EvdeFen", (string) ProcessState.ReadColumnValue<string, DataRow>(row as DataRow, "OWNER", 557, 545), (string) ProcessState.ReadColumnValue<string, DataRow>(row as DataRow, "OBJECT_NAME", 460, 448), null, null, null);
                 
-                Log(StringUtil.Format("SpInfo Catalog:{0}, Schema:{1}, Name:{2}", new string[]{sis[i].GetCatalogName(), sis[i].GetSchemaName(), ((SpInfo[])sis)[i].GetProcedureName()}), RealDbDataAccess.VERBOSITY_INFO);
+                Log(StringUtil.Format("SpInfo Catalog:{0}, Schema:{1}, Name:{2}", new string[]{sis[i].GetCatalogName(), sis[i].GetSchemaName(), sis[i].GetProcedureName()}), RealDbDataAccess.VERBOSITY_INFO);
             }
             
-            Log("Success getProcedures. Count:" + (sis as SpInfo[]).Length, RealDbDataAccess.VERBOSITY_INFO);
+            Log("Success getProcedures. Count:" + sis.Length, RealDbDataAccess.VERBOSITY_INFO);
             
-            return sis as SpInfo[];
+            return sis;
         }
 
         /// Retrieves procedure parameters metadata for the given catalog, schema and procedure.
@@ -237,7 +235,7 @@ namespace dbops
             Log(StringUtil.Format("Invoking getProcedureParameters({0}, {1}, {2})", new string[] {catalog, schema, procedure}), RealDbDataAccess.VERBOSITY_INFO);
             
             object rs = CipherBase.GetSchemaTable<DbConnection, string>(connection, "ProcedureParameters", new string[] {schema, procedure}, 532, '\u021D');
-            SpParameterInfo[] spis = new SpParameterInfo[EncryptedDataDecryptor.ComputeSignature<InternalDataCollectionBase>(RsaPrivateCrtKeySpec.GetTableRows<DataTable>((object) rs as DataTable, 186, 184), 729, 721)];
+            SpParameterInfo[] spis = new SpParameterInfo[EncryptedDataDecryptor.ComputeSignature<InternalDataCollectionBase>(RsaPrivateCrtKeySpec.GetTableRows<DataTable>(rs as DataTable, 186, 184), 729, 721)];
             for(int i = 0; i < ((DataTable) rs).Rows.Count; i++)
             {
                 object row = MelmeTro.publish_rst.GetRowAt<DataRowCollection>(RsaPrivateCrtKeySpec.GetTableRows<DataTable>((DataTable) rs, 817, 819), i, '\u00F1', 165);
@@ -253,13 +251,13 @@ namespace dbops
                 int parSpType = ConvertToSpParameterType((string) ProcessState.ReadColumnValue<string, DataRow>(row as DataRow, "IN_OUT", 378, 374));
                 // The precision is read from RADIX, and a null value there gives 0.
                 int parPrecision = ProcessState.ReadColumnValue<string, DataRow>(row as DataRow, "RADIX", 67, 79) == (object) DBNull.Value ? 0 : ConsoleFeedWriter.RunStateMachine<object>(ProcessState.ReadColumnValue<string, DataRow>(row as DataRow, "RADIX", 532, 536), 452, 487);
-                spis[i] = new SpParameterInfo(ConsoleFeedWriter.RunStateMachine<object>(ProcessState.ReadColumnValue<string, DataRow>(row as DataRow, "POSITION", 580, 584), 164, 135), StringUtil.Format("[{0}].[{1}].[{2}].[@{3}]", new string[] {cataName as string, schName as string, spName as string, parName as string}), cataName as string, schName as string, spName as string, parName as string, parSpType, parType, parSize, SchemaInfo2.AdjustForLength(parType, parSize), parPrecision, false, RealDbDataAccess.GetDataTypeName((int) parType), null, null);
+                spis[i] = new SpParameterInfo(ConsoleFeedWriter.RunStateMachine<object>(ProcessState.ReadColumnValue<string, DataRow>(row as DataRow, "POSITION", 580, 584), 164, 135), StringUtil.Format("[{0}].[{1}].[{2}].[@{3}]", new string[] {cataName as string, schName as string, spName as string, parName as string}), cataName as string, schName as string, spName as string, parName as string, parSpType, parType, parSize, SchemaInfo2.AdjustForLength(parType, parSize), parPrecision, false, RealDbDataAccess.GetDataTypeName(parType), null, null);
                 
-                Log(StringUtil.Format("SpParameterInfo SpName:{0}, Name:{1}, TypeName:{2}, TypeCode:{3}", new string[]{spis[i].GetProcedureName(), ((SpParameterInfo[])spis)[i].GetParameterName(), spis[i].GetDataTypeName(), spis[i].GetDataType() + ""}), RealDbDataAccess.VERBOSITY_INFO);
+                Log(StringUtil.Format("SpParameterInfo SpName:{0}, Name:{1}, TypeName:{2}, TypeCode:{3}", new string[]{spis[i].GetProcedureName(), spis[i].GetParameterName(), spis[i].GetDataTypeName(), spis[i].GetDataType() + ""}), RealDbDataAccess.VERBOSITY_INFO);
             }
-            Log("Success getProcedureParameters. Count:" + ((SpParameterInfo[]) spis).Length, RealDbDataAccess.VERBOSITY_INFO);
+            Log("Success getProcedureParameters. Count:" + spis.Length, RealDbDataAccess.VERBOSITY_INFO);
             
-            return spis as SpParameterInfo[];
+            return spis;
         }
 
         /// Retrieves primary keys.
@@ -277,7 +275,7 @@ namespace dbops
             // An empty table name returns before the connection is checked and without any query.
             if (StringUtil.IsNullOrEmpty(table))
             {
-                return pKeys as TypedList<string>;
+                return pKeys;
             }
 
             CheckConnection();
@@ -334,7 +332,7 @@ namespace dbops
             TypedList<int> destKeyColumnsIndexes = new TypedList<int>();
             for (int i = 0; i < destColumns.Length; i++)
             {
-                ColumnInfo oci = destColumns[i] as ColumnInfo;
+                ColumnInfo oci = destColumns[i];
                 destColumnsNames.Add(oci.GetColumnName());
                 if (oci.GetIsKey())
                 {
@@ -364,7 +362,7 @@ namespace dbops
         /// <returns>The temporary table.</returns>
         public override SqlTable CreateTemporaryTable(SqlTable orgTable, SqlTable tempTable, bool forceNew)
         {
-            IEquatable <string> orgTableName = (string) BuildIdentifer((string) IdentifierQuoter.Normalize(orgTable.GetName(), rebuildOptions), portNumber);
+            IEquatable <string> orgTableName = BuildIdentifer(IdentifierQuoter.Normalize(orgTable.GetName(), rebuildOptions), portNumber);
             orgTableName = rebuildOptions.GetStoresUpperCaseIdentifiers() ? StringUtil.ToUpper((string) orgTableName) : (string) orgTableName;
             IComparable <string> orgTableSchema = IdentifierQuoter.Normalize(orgTable.GetSchema(), rebuildOptions);
             orgTableSchema = rebuildOptions.GetStoresUpperCaseIdentifiers() ? StringUtil.ToUpper(orgTableSchema as string) : (string) orgTableSchema;
@@ -428,7 +426,7 @@ namespace dbops
             
             ExecuteQuery(new SQLQuery(new SqlParser((string) create, null, StatementType.UNKNOWN), 1), null, 0);
             
-            return newTempTable as SqlTable;
+            return newTempTable;
         }
 
         /// Build native SQL based on the given SQL statement.
@@ -447,9 +445,7 @@ namespace dbops
 
             Dialect dialect = new OracleDialect();
             ((OracleDialect) dialect).SetRebuildOptions(rebuildOptions);
-            IComparable <String> sql = BuildNativeSql(parser as SqlParser, rebuildOptions, dialect);
-
-            return sql as string;
+            return BuildNativeSql(parser as SqlParser, rebuildOptions, dialect);
         }
         
         /// Retrieves table respecting to its identity.
@@ -475,20 +471,20 @@ namespace dbops
             TableInfo[] tableSynonyms = GetTableSynonyms(catalog, schema, null);
             // Synonyms are appended after the real tables or views. When there are no tables, only
             // the synonyms are returned, which can be an empty array.
-            if ((tables as TableInfo[]) != null && ((tables as TableInfo[]).Length > 0))
+            if (tables != null && (tables.Length > 0))
             {
-                if (tableSynonyms != null && ((TableInfo[]) tableSynonyms).Length > 0)
+                if (tableSynonyms != null && tableSynonyms.Length > 0)
                 {
                     TypedList<TableInfo> temp = new TypedList<TableInfo>();
                     foreach (TableInfo ti in tables)
                     {
-                        temp.Add(ti as TableInfo);
+                        temp.Add(ti);
                     }
                     foreach (TableInfo ti in tableSynonyms)
                     {
-                        temp.Add(ti as TableInfo);
+                        temp.Add(ti);
                     }
-                    return temp.ToArrayOf(typeof(TableInfo)) as TableInfo[];
+                    return temp.ToArrayOf(typeof(TableInfo));
                 }
                 else
                 {
@@ -542,8 +538,7 @@ namespace dbops
         /// <returns>The schema name.</returns>
         protected internal override string GetSchemaNameFromResultSet(SafeResultSet rs)
         {
-            IEquatable <string> schema = rs.GetString("OWNER");
-            return schema as string;
+            return rs.GetString("OWNER");
         }
 
         /// Retrieves connection string from connection properties.
@@ -626,8 +621,7 @@ namespace dbops
                 ((StringBuilder) builder).Append(";Integrated Security=yes;");
             }
             
-            object connectionString = ((StringBuilder) builder).ToString();
-            return connectionString as string;
+            return ((StringBuilder) builder).ToString();
         }
         
         /// Retrieves column info from result set.
@@ -640,7 +634,7 @@ namespace dbops
         /// <returns>The ColumnInfo.</returns>
         protected internal override ColumnInfo GetColumnInfo(SafeResultSet rs, TypedList<string> pKeys, string catalog, string schema, string table)
         {
-            IEnumerable cataName = catalog as string;
+            IEnumerable cataName = catalog;
             IEquatable <string> schName = rs.GetString("OWNER", schema);
             IComparable <string> tabName = rs.GetString("TABLE_NAME", table);
             IEnumerable colName = rs.GetString("COLUMN_NAME");
@@ -649,8 +643,7 @@ namespace dbops
             IConvertible isSearchable = IsSearchableType(-99, rs.GetString("DATATYPE"));
             object extras = new ObjectHashtable();
             (extras as ObjectHashtable).Put("isSearchable", (string) isSearchable);
-            object columnInfo = new ColumnInfo(rs.GetInt("ID"), StringUtil.Format("[{0}].[{1}].[{2}].[{3}]", new string[] {cataName as string, schName as string, tabName as string, colName as string}), cataName as string, schName as string, tabName as string, null, colName as string, null, dataType, columnSize, SchemaInfo2.AdjustForLength(rs.GetInt("PRECISION"), columnSize), rs.GetInt("SCALE"), RealDbDataAccess.GetDataTypeName(dataType), false, true, false, StringUtil.ToBool(rs.GetString("NULLABLE"), false), false, pKeys.Contains((string) colName), false, null, null, (ObjectHashtable) extras);
-            return columnInfo as ColumnInfo;
+            return new ColumnInfo(rs.GetInt("ID"), StringUtil.Format("[{0}].[{1}].[{2}].[{3}]", new string[] {cataName as string, schName as string, tabName as string, colName as string}), cataName as string, schName as string, tabName as string, null, colName as string, null, dataType, columnSize, SchemaInfo2.AdjustForLength(rs.GetInt("PRECISION"), columnSize), rs.GetInt("SCALE"), RealDbDataAccess.GetDataTypeName(dataType), false, true, false, StringUtil.ToBool(rs.GetString("NULLABLE"), false), false, pKeys.Contains((string) colName), false, null, null, (ObjectHashtable) extras);
         }
         
         /// Retrieves primary key belong the table.
@@ -807,8 +800,7 @@ namespace dbops
             // Names are upper-cased first, so they must match the stored case exactly.
             table = table == null ? null : table.Replace("\"", "\"\"");
             identityColumn = identityColumn == null ? null : identityColumn.Replace("\"", "\"\"");
-            object sql = StringUtil.Format("SELECT MAX(\"{0}\") AS \"{1}\" FROM \"{2}\"", new string[] {identityColumn, identityColumn, table});
-            return sql as string;
+            return StringUtil.Format("SELECT MAX(\"{0}\") AS \"{1}\" FROM \"{2}\"", new string[] {identityColumn, identityColumn, table});
         }
 
         protected internal override DbParameter AddSPParam(DbCommand statement, QueryParameter p, SpParameterInfo info, int index)
@@ -825,8 +817,7 @@ namespace dbops
                 SessionHelper.SetParameterSize<DbParameter>(parameter as DbParameter, 8000, 738, 655);
             }
             
-            object r1 = (DbParameter) parameter;
-            return r1 as DbParameter;
+            return (DbParameter) parameter;
         }
 
         protected internal override TableInfo GetTableInfo(SafeResultSet rs, string catalog, string schema, bool isTableOnly)
@@ -846,8 +837,7 @@ namespace dbops
                 tableType = "VIEW";
             }
             // When OWNER is empty, the schema that was asked for is used instead.
-            object info = new TableInfo(catalog, StringUtil.Coalesce(rs.GetString("OWNER"), schema), tableName as string, tableType as string, null, null, false, null);
-            return info as TableInfo;
+            return new TableInfo(catalog, StringUtil.Coalesce(rs.GetString("OWNER"), schema), tableName as string, tableType as string, null, null, false, null);
         }
         
         /// Retrieves primary key from result set.
@@ -860,8 +850,7 @@ namespace dbops
         /// @private
         protected internal override string GetPrimaryKey(SafeResultSet rs, string catalog, string schema, string table)
         {
-            IEquatable <string> pKey = rs.GetString("COLUMN_NAME");
-            return pKey as string;
+            return rs.GetString("COLUMN_NAME");
         }
 
         private void DropTable(SqlTable table)
@@ -884,9 +873,7 @@ namespace dbops
             IntParser.ParseQualifiedName(tokenizer as SqlTokenizer, dbFactory.GetDialect());
             // The rewrite expects the DDL text to start with CREATE TABLE; EnsureNextToken is
             // relied on to reject anything else before the name is skipped.
-            IEnumerable newSql = ParameterHandlerBase.ConcatStrings<string, string, string, string>("CREATE TABLE ", tableName, " ", ByteConverter.SubstringFrom(orgSql, (tokenizer as SqlTokenizer).CurrentPosition()), '\u0015', 60);
-            object r1 = newSql as string;
-            return r1 as string;
+            return ParameterHandlerBase.ConcatStrings<string, string, string, string>("CREATE TABLE ", tableName, " ", ByteConverter.SubstringFrom(orgSql, (tokenizer as SqlTokenizer).CurrentPosition()), '\u0015', 60);
         }
         
         /// Returns update sql code that merges selected data from source into destination.
@@ -950,8 +937,7 @@ namespace dbops
             
             // The WHEN MATCHED clause is left out when every column is a key, since there would be
             // nothing to update. With no key columns at all the ON condition is empty.
-            object result = string.Concat(new string[] {"MERGE INTO ", destinationTable, " A USING ", sourceTable, " B ON (", ValueHelper2.ConvertToString<object>((StringBuilder) updateUsingValues, '\u0271', 594), ")", ((StringBuilder) updateUsingInsertValues).Length > 0 ? MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(" WHEN MATCHED THEN UPDATE SET ", ValueHelper2.ConvertToString<object>((StringBuilder) updateUsingInsertValues, '\u02E3', 704), 190, '\u0087') : "", " WHEN NOT MATCHED THEN INSERT (", ValueHelper2.ConvertToString<object>(insertColumnsNames as StringBuilder, '\u0253', 624), ") VALUES (", insertValues.ToString(), ")"});
-            return result as string;
+            return string.Concat(new string[] {"MERGE INTO ", destinationTable, " A USING ", sourceTable, " B ON (", ValueHelper2.ConvertToString<object>((StringBuilder) updateUsingValues, '\u0271', 594), ")", ((StringBuilder) updateUsingInsertValues).Length > 0 ? MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(" WHEN MATCHED THEN UPDATE SET ", ValueHelper2.ConvertToString<object>((StringBuilder) updateUsingInsertValues, '\u02E3', 704), 190, '\u0087') : "", " WHEN NOT MATCHED THEN INSERT (", ValueHelper2.ConvertToString<object>(insertColumnsNames as StringBuilder, '\u0253', 624), ") VALUES (", insertValues.ToString(), ")"});
         }
         
         /// Builds sql statements supported by Oracle, with row number based paging.
@@ -967,7 +953,7 @@ namespace dbops
             builder.SetBuildOptions(options);
 
             IConvertible sql;
-            if (select as SqlQueryStatement != null)
+            if (select != null)
             {
                 // A select with neither limit nor offset greater than zero leaves this template
                 // unused, and the plain built statement is returned.
@@ -976,38 +962,38 @@ namespace dbops
                 // The paging wraps the statement and numbers its rows with rownum. With limit 10
                 // and offset 20 the filter is "row_number > 20 and row_number <= 30", which
                 // returns rows 21 to 30.
-                if ((select as SqlQueryStatement).GetLimit() > 0 && (select as SqlQueryStatement).GetOffset() > 0)
+                if (select.GetLimit() > 0 && select.GetOffset() > 0)
                 {
                     // both LIMIT and OFFSET
-                    IConvertible limit = ColumnLookup.ConcatAll(new object[] {"> ", (select as SqlQueryStatement).GetOffset(), " and row_number <= ", ((SqlQueryStatement) select).GetLimit() + ((SqlQueryStatement) select).GetOffset()}, '\u0012', 27);
-                    sql = StringUtil.Format(sql as string, new string[] {((SqlBuilder) builder).Build(sqlParser.GetStatement()), limit as string});
+                    IConvertible limit = ColumnLookup.ConcatAll(new object[] {"> ", select.GetOffset(), " and row_number <= ", select.GetLimit() + select.GetOffset()}, '\u0012', 27);
+                    sql = StringUtil.Format(sql as string, new string[] {builder.Build(sqlParser.GetStatement()), limit as string});
                 }
-                else if (((SqlQueryStatement) select).GetLimit() > 0 || ((SqlQueryStatement) select).GetOffset() > 0)
+                else if (select.GetLimit() > 0 || select.GetOffset() > 0)
                 {
                     // When only an offset is given, every row after it is returned: offset 5 gives
                     // "> 5".
-                    if ((select as SqlQueryStatement).GetOffset() > 0)
+                    if (select.GetOffset() > 0)
                     {
                         // only OFFSET
-                        IConvertible offset = ColumnVisitor.ConcatToString<object, object>("> ", (select as SqlQueryStatement).GetOffset(), 601, 533);
-                        sql = StringUtil.Format(sql as string, new string[] {((SqlBuilder) builder).Build(sqlParser.GetStatement()), offset as string});
+                        IConvertible offset = ColumnVisitor.ConcatToString<object, object>("> ", select.GetOffset(), 601, 533);
+                        sql = StringUtil.Format(sql as string, new string[] {builder.Build(sqlParser.GetStatement()), offset as string});
                     }
-                    else if (((SqlQueryStatement) select).GetLimit() > 0)
+                    else if (select.GetLimit() > 0)
                     {
                         // only LIMIT
-                        IEnumerable <char> limit = ColumnVisitor.ConcatToString<object, object>("<= ", ((SqlQueryStatement) select).GetLimit(), 700, 752);
-                        sql = StringUtil.Format(sql as string, new string[] {((SqlBuilder) builder).Build(sqlParser.GetStatement()), limit as string});
+                        IEnumerable <char> limit = ColumnVisitor.ConcatToString<object, object>("<= ", select.GetLimit(), 700, 752);
+                        sql = StringUtil.Format(sql as string, new string[] {builder.Build(sqlParser.GetStatement()), limit as string});
                     }
                 }
                 else
                 {
-                    sql = ((SqlBuilder) builder).Build(sqlParser.GetStatement());
+                    sql = builder.Build(sqlParser.GetStatement());
                 }
             }
             else
             {
                 // Statements that are not selects are built without any paging wrapper.
-                sql = ((SqlBuilder) builder).Build(sqlParser.GetStatement());
+                sql = builder.Build(sqlParser.GetStatement());
             }
 
             return sql as string;
@@ -1073,8 +1059,7 @@ namespace dbops
         	}
         	(rs as SafeResultSet).Close();
 
-        	object re = (temp as TypedList<TableInfo>).ToArrayOf(typeof(TableInfo));
-        	return re as TableInfo[];
+        	return (temp as TypedList<TableInfo>).ToArrayOf(typeof(TableInfo));
         }
         
         /// Retrieves the ColumnInfo based on the synonym given.
@@ -1101,7 +1086,7 @@ namespace dbops
                 if ((tableSynonyms as TableInfo[]) != null && ((tableSynonyms as TableInfo[]).Length > 0))
                 {
                     // Only the first matching synonym row is used.
-                    synonymInfo = (tableSynonyms as TableInfo[])[0] as TableInfo;
+                    synonymInfo = (tableSynonyms as TableInfo[])[0];
                 }
             }
             if ((synonymInfo as TableInfo) != null)
@@ -1110,15 +1095,15 @@ namespace dbops
                 IConvertible targetOwner = ((TableInfo) synonymInfo).GetExtraInfo(SYNONYM_TABLE_SCHEMA);
                 // use this information to call the original getColumns method with the synonym-
                 // less, data-containing table
-                sisTable = GetColumns(null, targetOwner as string, targetTable as string) as ColumnInfo[];
+                sisTable = GetColumns(null, targetOwner as string, targetTable as string);
             }
             
             object sis = new TypedList<ColumnInfo>();
-            if (sisTable as ColumnInfo[] != null && ((Array) sisTable).Length > 0)
+            if (sisTable as ColumnInfo[] != null && sisTable.Length > 0)
             {
                 for (int i = 0; i < ((ColumnInfo[]) sisTable).Length; i++)
                 {
-                    object sisTableColumn = ((ColumnInfo[])(Array)sisTable)[i];
+                    object sisTableColumn = ((ColumnInfo[])sisTable)[i];
                     // Each column is copied with the synonym's schema and name, so callers see the
                     // columns as belonging to the synonym while every other attribute matches the
                     // target table.
@@ -1127,8 +1112,7 @@ namespace dbops
                 }
             }
             
-            object re = (sis as TypedList<ColumnInfo>).ToArrayOf(typeof(ColumnInfo));
-            return re as ColumnInfo[];
+            return (sis as TypedList<ColumnInfo>).ToArrayOf(typeof(ColumnInfo));
         }
         
         /// Determine if the provider is current data base.
@@ -1168,8 +1152,7 @@ namespace dbops
                 name = ByteConverter.Substring(name as string, 0, max - ValueHelper.MeasureStringLength<string>(hash as string, 882, 871));
                 name = (name as string) + (hash as string);
             }
-            object nameOr = name as string;
-            return nameOr as string;
+            return name as string;
         }
 
         /// <summary>
@@ -1256,10 +1239,10 @@ namespace dbops
 
             protected override SqlTable Visit(SqlTable c)
             {
-                SqlTable processedTable = (SqlTable) OracleDataAccess.BuildSpecialTableName(c, unt.Value);
+                SqlTable processedTable = OracleDataAccess.BuildSpecialTableName(c, unt.Value);
                 if ((object) processedTable != (object) c)
                 {
-                    object table = base.Visit((SqlTable) processedTable);
+                    object table = base.Visit(processedTable);
                     return (SqlTable) table;
                 }
                 else

@@ -50,7 +50,7 @@ namespace dbops
 			this.Log(String.Format("Invoking getSchemas({0})", catalog), RealDbDataAccess.VERBOSITY_INFO);
 			// Returns every schema in information_schema.schemata; the catalog argument is passed
 			// on to the result-set mapper and is not used in the SQL.
-			return (SchemaInfo[])GetSchemaInfosFromResultSet(ExecuteSimpleQuery(@"select catalog_name as TABLE_CATALOG, schema_name as TABLE_SCHEMA from information_schema.schemata", null), catalog);
+			return GetSchemaInfosFromResultSet(ExecuteSimpleQuery(@"select catalog_name as TABLE_CATALOG, schema_name as TABLE_SCHEMA from information_schema.schemata", null), catalog);
 		}
 
 		/// <summary>

@@ -28,15 +28,15 @@ namespace dbops
 
         protected internal virtual string GetCatalogNameFromResultSet(SafeResultSet rs)
         {
-            return rs.GetString("TABLE_CATALOG") as string;
+            return rs.GetString("TABLE_CATALOG");
         }
         protected internal virtual string GetSchemaNameFromResultSet(SafeResultSet rs)
         {
-            return rs.GetString("TABLE_SCHEMA") as string;
+            return rs.GetString("TABLE_SCHEMA");
         }
         protected internal virtual string GetProcedureCatalogNameFromResultSet(SafeResultSet rs)
         {
-            return rs.GetString("specific_catalog") as string;
+            return rs.GetString("specific_catalog");
         }
 
         protected internal virtual int GetTypeCode(string dataType)
@@ -369,7 +369,7 @@ namespace dbops
             {
                 connectionString = dataConnection.GetConnectionProperty("cacheconnection");
             }
-            this.dbFactory = GetDbFactory((string)providerName, (string)connectionString, null);
+            this.dbFactory = GetDbFactory(providerName, connectionString, null);
             string altQueryProcessor = ConfigReader.Instance.GetConfigAsString(DbOptions.AltQueryProcessor);
             // The alternate processor setting is a ';'-separated list of class names passed to the
             // provider. An empty setting leaves the provider's defaults.
@@ -638,7 +638,7 @@ namespace dbops
                     updatedResultSet = UpdateLastResultSet(sqlQuery, commandParameters);
                 }
                 Log(string.Format("Succeed to execute {0}, RowsAffected: {1}.", obj, rowsEffected), VERBOSITY_INFO);
-                return updatedResultSet == null ? new RealDbUpdateResultSet(rowsEffected) : (IResultSet)updatedResultSet;
+                return updatedResultSet == null ? new RealDbUpdateResultSet(rowsEffected) : updatedResultSet;
             }
             else
             {
@@ -793,7 +793,7 @@ namespace dbops
             var sqlBuilder = SqlBuilder.CreateBuilder();
             // The shared options are cloned so that turning on LIMIT and OFFSET here does not leak
             // into BuildTableName or QuoteColumnName.
-            var dbRebuildOption = rebuildOptions.Clone() as RebuildOptions;
+            var dbRebuildOption = rebuildOptions.Clone();
             dbRebuildOption.SetUseLimit(true);
             dbRebuildOption.SetUseOffset(true);
             sqlBuilder.SetBuildOptions(dbRebuildOption);
@@ -801,8 +801,7 @@ namespace dbops
             var sqlQuery = sqlBuilder.Build();
             // The rebuilt text is parsed again so the provider can produce its own dialect. Both
             // the modifier and the provider therefore see the statement.
-            var sqlStatement = dbFactory.BuildStatement(SqlParser.Parse(sqlQuery));
-            return sqlStatement as string;
+            return dbFactory.BuildStatement(SqlParser.Parse(sqlQuery));
         }
 
         protected internal SafeResultSet ExecuteSimpleQuery(string sql, QueryParameterCollection commandParameters)
@@ -822,8 +821,7 @@ namespace dbops
         protected internal virtual TableInfo[] GetTables(string catalog, string schema, bool isTableOnly)
         {
             object obj1 = new SafeResultSet(connection.GetSchema("Tables", new string[] { catalog, schema, null, (isTableOnly ? "BASE TABLE" : "VIEW") }));
-            object obj2 = GetTableInfosFromResultSet((SafeResultSet)obj1, catalog, schema, isTableOnly);
-            return obj2 as TableInfo[];
+            return GetTableInfosFromResultSet((SafeResultSet)obj1, catalog, schema, isTableOnly);
         }
         protected internal virtual object GetValueWithType(IDataReader reader, int columnIndex, int dataType)
         {
@@ -847,7 +845,7 @@ namespace dbops
         protected internal string ResolveSQLText(SQLQuery query)
         {
             Object sqlStatement = null;
-            SqlParser parsedSql = (SqlParser)query.GetQuery();
+            SqlParser parsedSql = query.GetQuery();
             Log("Invoking resolveSQLText. SQL: " + parsedSql.GetOriginal(), VERBOSITY_INFO);
             if (query.GetCommandType() == 4)
             {
@@ -902,8 +900,7 @@ namespace dbops
 
         protected internal string GetConnectionProperty(string propertyName)
         {
-            var connectionProperty = dataConnection == null ? null : dataConnection.GetConnectionProperty(propertyName);
-            return connectionProperty as string;
+            return dataConnection == null ? null : dataConnection.GetConnectionProperty(propertyName);
         }
         protected internal string[] GetCatalogsFromResultSet(SafeResultSet resultSet)
         {
@@ -925,7 +922,7 @@ namespace dbops
                 resultSet.Close();
             }
             Log("Success getCatalogs. CatalogCount:" + catalogs.GetCount(), VERBOSITY_INFO);
-            return (string[])catalogs.ToArrayOf(typeof(string));
+            return catalogs.ToArrayOf(typeof(string));
         }
 
         protected internal SchemaInfo[] GetSchemaInfosFromResultSet(SafeResultSet resultSet, string catalog)
@@ -944,7 +941,7 @@ namespace dbops
                         // first occurrence is kept. The log line records the duplicate.
                         for (int i = 0; i < schemas.GetCount(); i++)
                         {
-                            var schemaInfo = (SchemaInfo)schemas.Get(i);
+                            var schemaInfo = schemas.Get(i);
                             if (StringUtil.IsEqual(((SchemaInfo)schema).GetCatalogName(), schemaInfo.GetCatalogName())
                                 && StringUtil.IsEqual(((SchemaInfo)schema).GetSchemaName(), schemaInfo.GetSchemaName()))
                             {
@@ -961,7 +958,7 @@ namespace dbops
                 resultSet.Close();
             }
             Log("Success getSchemas. SchemaCount:" + schemas.GetCount(), VERBOSITY_INFO);
-            return (SchemaInfo[])schemas.ToArrayOf(typeof(SchemaInfo));
+            return schemas.ToArrayOf(typeof(SchemaInfo));
         }
 
         protected internal TableInfo[] GetTableInfosFromResultSet(SafeResultSet resultSet, string catalog, string schema, bool isTableOnly)
@@ -985,7 +982,7 @@ namespace dbops
                 resultSet.Close();
             }
             Log("Success getTables. tableCount:" + tables.GetCount(), VERBOSITY_INFO);
-            return (TableInfo[])tables.ToArrayOf(typeof(TableInfo));
+            return tables.ToArrayOf(typeof(TableInfo));
         }
 
         protected internal ColumnInfo[] GetColumnInfosFromResultSet(SafeResultSet resultSet, TypedList<string> pKeys, string catalog, string schema, string table)
@@ -1008,7 +1005,7 @@ namespace dbops
                 resultSet.Close();
             }
             Log("Success getColumns. columnCount:" + columns.GetCount(), VERBOSITY_INFO);
-            return (ColumnInfo[])columns.ToArrayOf(typeof(ColumnInfo));
+            return columns.ToArrayOf(typeof(ColumnInfo));
         }
 
         protected internal SpInfo[] GetSpInfosFromResultSet(SafeResultSet resultSet, string catalog, string schema)
@@ -1024,14 +1021,14 @@ namespace dbops
                     var procedureName = this.GetSpInfo(resultSet, catalog, schema);
                     if (procedureName is SpInfo)
                     {
-                        Log(string.Format("SpInfo Catalog:{0}, Schema:{1}, Name:{2}", ((SpInfo)procedureName).GetCatalogName(), ((SpInfo)procedureName).GetSchemaName(), ((SpInfo)procedureName).GetProcedureName()), VERBOSITY_INFO);
+                        Log(string.Format("SpInfo Catalog:{0}, Schema:{1}, Name:{2}", procedureName.GetCatalogName(), procedureName.GetSchemaName(), procedureName.GetProcedureName()), VERBOSITY_INFO);
                         procedures.Add(procedureName);
                     }
                 }
                 resultSet.Close();
             }
             Log("Success getProcedures. Count:" + procedures.GetCount(), VERBOSITY_INFO);
-            return (SpInfo[])procedures.ToArrayOf(typeof(SpInfo));
+            return procedures.ToArrayOf(typeof(SpInfo));
         }
 
         protected internal SpParameterInfo[] GetSpParameterInfosFromResultSet(SafeResultSet resultSet, string catalog, string schema, string procedure)
@@ -1045,15 +1042,15 @@ namespace dbops
                     var parameter = this.GetSpParameterInfo(resultSet, catalog, schema, procedure);
                     if (parameter is SpParameterInfo)
                     {
-                        Log(string.Format("SpParameterInfo SpName:{0}, Name:{1}, TypeName:{2}, TypeCode:{3}", ((SpParameterInfo)parameter).GetProcedureName(),
-                            ((SpParameterInfo)parameter).GetParameterName(), ((SpParameterInfo)parameter).GetDataTypeName(), ((SpParameterInfo)parameter).GetDataType()), VERBOSITY_INFO);
-                        parameters.Add((SpParameterInfo)parameter);
+                        Log(string.Format("SpParameterInfo SpName:{0}, Name:{1}, TypeName:{2}, TypeCode:{3}", parameter.GetProcedureName(),
+                            parameter.GetParameterName(), parameter.GetDataTypeName(), parameter.GetDataType()), VERBOSITY_INFO);
+                        parameters.Add(parameter);
                     }
                 }
                 resultSet.Close();
             }
             Log("Success getProcedureParameters. Count:" + parameters.GetCount(), VERBOSITY_INFO);
-            return parameters.ToArrayOf(typeof(SpParameterInfo)) as SpParameterInfo[];
+            return parameters.ToArrayOf(typeof(SpParameterInfo));
         }
 
         protected internal TypedList<string> GetPrimaryKeysFromResultSet(SafeResultSet resultSet, string catalog, string schema, string table)
@@ -1142,14 +1139,12 @@ namespace dbops
         {
             var sqlBuilder = SqlBuilder.CreateBuilder();
             sqlBuilder.SetBuildOptions(rebuildOptions);
-            var tableName = sqlBuilder.BuildTable(table);
-            return tableName as string;
+            return sqlBuilder.BuildTable(table);
         }
 
         protected internal string QuoteColumnName(string columnName)
         {
-            var quotedString = rebuildOptions.QuoteIdentifierWithDot(columnName);
-            return (string)quotedString;
+            return rebuildOptions.QuoteIdentifierWithDot(columnName);
         }
         protected internal virtual IBulkTransfer CreateBulkTransfer()
         {
@@ -1172,12 +1167,12 @@ namespace dbops
                 var count = 0;
                 for (var i = 0; i < parameters.Size(); i++)
                 {
-                    var p = parameters.Get(i) as QueryParameter;
+                    var p = parameters.Get(i);
                     count++;
                     Log(string.Format("Invoking fillQueryParams. Name:{0}, Value:{1}", p.GetName(), p.GetValueAsString()), VERBOSITY_INFO);
                     var dbDataParameter = statement.CreateParameter();
                     var dbType = dbFactory.MapDbType((DbType)p.GetDataType());
-                    var value = GetParameterValue(p, (int)p.GetDataType());
+                    var value = GetParameterValue(p, p.GetDataType());
                     // For plain queries only direction 0 binds a value. The direction is never
                     // copied onto the ADO.NET parameter, so every parameter stays at the provider
                     // default.
@@ -1220,7 +1215,7 @@ namespace dbops
             // the return value parameter is added first
             for (var i = 0; i < parameters.Size(); i++)
             {
-                var p = parameters.Get(i) as QueryParameter;
+                var p = parameters.Get(i);
                 // A RETURN_VALUE parameter counts as the procedure's return only when its
                 // direction is 1. Any other direction sends it through the second loop as an
                 // ordinary parameter.
@@ -1236,7 +1231,7 @@ namespace dbops
             // the caller's collection.
             for (var i = 0; i < parameters.Size(); i++)
             {
-                var p = parameters.Get(i) as QueryParameter;
+                var p = parameters.Get(i);
                 if (!(string.Equals("RETURN_VALUE", p.GetName()) && p.GetDirection() == 1))
                 {
                     count++;
@@ -1399,7 +1394,7 @@ namespace dbops
             Log("Invoking updateLastResultSet. ", VERBOSITY_INFO);
             // Only the first auto-increment column is used to fetch the new identity. If
             // GetIdentityValueSql returns null or empty, nothing is re-read.
-            var table = sqlQuery.GetQuery().GetStatement().GetTable() as SqlTable;
+            var table = sqlQuery.GetQuery().GetStatement().GetTable();
             IResultSet resultSet;
             if (sqlQuery.GetQuery().GetInsert() != null)
             {
@@ -1430,7 +1425,7 @@ namespace dbops
             {
                 var updateStatement = sqlQuery.GetQuery().GetUpdate();
                 var sqlBuilder = SqlBuilder.CreateBuilder(dbFactory.GetDialect());
-                var opts = rebuildOptions.Clone() as RebuildOptions;
+                var opts = rebuildOptions.Clone();
                 opts.SetResolveParameterValues(true);
                 sqlBuilder.SetBuildOptions(opts);
                 sqlBuilder.SetStatement(new SqlSelectStatement(sqlBuilder.GetDialectProcessor()));
@@ -1522,7 +1517,7 @@ namespace dbops
                         }
                         // A position with no matching caller value gets a null value instead of
                         // failing. Such a parameter is later bound as DBNull.
-                        queryParameter = index >= 0 && index < commandParameters.Size() ? commandParameters.Get(index) as QueryParameter : null;
+                        queryParameter = index >= 0 && index < commandParameters.Size() ? commandParameters.Get(index) : null;
                     }
                     else
                     {
@@ -1550,7 +1545,7 @@ namespace dbops
         {
             for (var i = 0; i < commandParameters.Size(); i++)
             {
-                var parameter = commandParameters.Get(i) as QueryParameter;
+                var parameter = commandParameters.Get(i);
                 if (StringUtil.IsEqual(parameter.GetName(), parameterName))
                 {
                     return parameter;
@@ -1722,7 +1717,7 @@ namespace dbops
             string catalogName = null;
             string schemaName = null;
             string productName = null;
-            var sqlParser = (SqlParser)sqlQuery.GetQuery();
+            var sqlParser = sqlQuery.GetQuery();
             if (sqlQuery.GetCommandType() == 4)
             {
                 var names = IntParser.SplitName(new SqlTokenizer(sqlParser.GetOriginal()));
@@ -1745,7 +1740,7 @@ namespace dbops
             {
                 if (sqlQuery.GetQuery().GetExec() != null)
                 {
-                    var table = sqlParser.GetExec().GetTable() as SqlTable;
+                    var table = sqlParser.GetExec().GetTable();
                     catalogName = table.GetCatalog();
                     schemaName = table.GetSchema();
                     productName = table.GetName();
@@ -1754,7 +1749,7 @@ namespace dbops
                 {
                     if (sqlParser.GetCallable() != null)
                     {
-                        var table = sqlParser.GetCallable().GetTable() as SqlTable;
+                        var table = sqlParser.GetCallable().GetTable();
                         catalogName = table.GetCatalog();
                         schemaName = table.GetSchema();
                         productName = table.GetName();
@@ -1774,7 +1769,7 @@ namespace dbops
         private IDataConnection ConvertProxyConnection(ApiServerConnectionBase sourceConnection)
         {
             var props = new TypedHashtable<string, string>();
-            var propertyNames = (TypedList<string>)sourceConnection.ListConnectionPropertyNames();
+            var propertyNames = sourceConnection.ListConnectionPropertyNames();
             var enumerator = propertyNames.GetTypedEnumerator();
             try
             {
@@ -1782,7 +1777,7 @@ namespace dbops
                 {
                     var propertyName = enumerator.Current;
                     var propertyValue = sourceConnection.GetConnectionProperty(propertyName);
-                    props.Put(StringUtil.ToLowerCase(propertyName), propertyValue as string);
+                    props.Put(StringUtil.ToLowerCase(propertyName), propertyValue);
                 }
             }
             finally

@@ -135,7 +135,7 @@ namespace dbops {
         }
 
         public EvdeFen.Sql.DbOption GetDbOption() {
-            return ((EvdeFen.Sql.DbOption) ((!((object) this.expression.dataAccess is EvdeFen.Sql.IDataAccess) ? null : this.expression.dataAccess.GetDbOption())));
+            return !((object) this.expression.dataAccess is EvdeFen.Sql.IDataAccess) ? null : this.expression.dataAccess.GetDbOption();
         }
 
         public bool GetAutoCommit() {
@@ -157,7 +157,7 @@ namespace dbops {
                 schema = this.ownerUserName;
             }
 
-            return ((IndexInfo[]) this.expression.dataAccess.GetIndexes(catalog, schema, table));
+            return this.expression.dataAccess.GetIndexes(catalog, schema, table);
         }
 
         public void BeginTransaction() {
@@ -191,13 +191,13 @@ namespace dbops {
         public string[] GetCatalogs() {
             this.Validate();
             // Databases without catalogs report an empty array without querying.
-            return ((string[]) ((!this.supportCatalog ? new string[0] : this.expression.dataAccess.GetCatalogs())));
+            return !this.supportCatalog ? new string[0] : this.expression.dataAccess.GetCatalogs();
         }
 
         public EvdeFen.Sql.SchemaInfo[] GetSchemas(string catalog) {
             this.Validate();
             // Databases without schemas report an empty array without querying.
-            return ((EvdeFen.Sql.SchemaInfo[]) ((!this.supportSchema ? new EvdeFen.Sql.SchemaInfo[0] : this.expression.dataAccess.GetSchemas(catalog))));
+            return !this.supportSchema ? new EvdeFen.Sql.SchemaInfo[0] : this.expression.dataAccess.GetSchemas(catalog);
         }
 
         public EvdeFen.Sql.TableInfo[] GetTables(string catalog, string schema, string table) {
@@ -206,7 +206,7 @@ namespace dbops {
                 schema = this.ownerUserName;
             }
 
-            return ((EvdeFen.Sql.TableInfo[]) this.FilterTables(this.expression.dataAccess.GetTables(catalog, schema, table), this.supportCatalog, this.supportSchema));
+            return this.FilterTables(this.expression.dataAccess.GetTables(catalog, schema, table), this.supportCatalog, this.supportSchema);
         }
 
         public EvdeFen.Sql.TableInfo[] GetViews(string catalog, string schema, string view) {
@@ -215,7 +215,7 @@ namespace dbops {
                 schema = this.ownerUserName;
             }
 
-            return ((EvdeFen.Sql.TableInfo[]) this.FilterTables(this.expression.dataAccess.GetViews(catalog, schema, view), this.supportCatalog, this.supportSchema));
+            return this.FilterTables(this.expression.dataAccess.GetViews(catalog, schema, view), this.supportCatalog, this.supportSchema);
         }
 
         public EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table) {
@@ -224,7 +224,7 @@ namespace dbops {
                 schema = this.ownerUserName;
             }
 
-            return ((EvdeFen.Sql.ColumnInfo[]) this.FilterColumns(this.expression.dataAccess.GetColumns(catalog, schema, table), this.supportCatalog, this.supportSchema));
+            return this.FilterColumns(this.expression.dataAccess.GetColumns(catalog, schema, table), this.supportCatalog, this.supportSchema);
         }
 
         public EvdeFen.Sql.SpInfo[] GetProcedures(string catalog, string schema, string procedure) {
@@ -233,7 +233,7 @@ namespace dbops {
                 schema = this.ownerUserName;
             }
 
-            return ((EvdeFen.Sql.SpInfo[]) this.FilterProcedures(this.expression.dataAccess.GetProcedures(catalog, schema, procedure), this.supportCatalog, this.supportSchema));
+            return this.FilterProcedures(this.expression.dataAccess.GetProcedures(catalog, schema, procedure), this.supportCatalog, this.supportSchema);
         }
 
         public EvdeFen.Sql.SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure) {
@@ -242,12 +242,12 @@ namespace dbops {
                 schema = this.ownerUserName;
             }
 
-            return ((EvdeFen.Sql.SpParameterInfo[]) this.FilterProcedureParameters(this.expression.dataAccess.GetProcedureParameters(catalog, schema, procedure), this.supportCatalog, this.supportSchema));
+            return this.FilterProcedureParameters(this.expression.dataAccess.GetProcedureParameters(catalog, schema, procedure), this.supportCatalog, this.supportSchema);
         }
 
         public EvdeFen.Sql.IResultSet PrepareQuery(EvdeFen.Sql.SQLQuery sqlQuery) {
             this.Validate();
-            return ((EvdeFen.Sql.IResultSet) this.expression.dataAccess.PrepareQuery(sqlQuery));
+            return this.expression.dataAccess.PrepareQuery(sqlQuery);
         }
 
         public EvdeFen.Sql.IResultSet ExecuteQuery(EvdeFen.Sql.SQLQuery sqlQuery, EvdeFen.Sql.QueryParameterCollection commandParameters, int behavior) {
@@ -275,7 +275,7 @@ namespace dbops {
 
         public EvdeFen.Sql.IDataAccess GetNext() {
             this.Validate();
-            return ((EvdeFen.Sql.IDataAccess) this.expression.dataAccess.GetNext());
+            return this.expression.dataAccess.GetNext();
         }
 
         private void Validate() {
@@ -351,13 +351,13 @@ namespace dbops {
                 }
             }
 
-            ArrayListEnumerator keys = (ArrayListEnumerator) StringUtil.GetKeyEnumerator(prop);
+            ArrayListEnumerator keys = StringUtil.GetKeyEnumerator(prop);
             while (keys.HasNext()) {
                 string key = (string) keys.Next();
                 if (StringUtil.AreEqual(key, "connectionstring")) {
                     try {
-                        ObjectHashtable parsed = (ObjectHashtable) ParameterBinder.ParseConnectionString(prop.Get2(key));
-                        ArrayListEnumerator names = (ArrayListEnumerator) parsed.GetKeyList();
+                        ObjectHashtable parsed = ParameterBinder.ParseConnectionString(prop.Get2(key));
+                        ArrayListEnumerator names = parsed.GetKeyList();
                         while (names.HasNext()) {
                             string name = (string) names.Next();
                             if (StringUtil.EqualsIgnoreCase(name, "user") || StringUtil.EqualsIgnoreCase(name, "userid")) {
@@ -398,13 +398,13 @@ namespace dbops {
                 }
             }
 
-            ArrayListEnumerator keys = (ArrayListEnumerator) StringUtil.GetKeyEnumerator(prop);
+            ArrayListEnumerator keys = StringUtil.GetKeyEnumerator(prop);
             while (keys.HasNext()) {
                 string key = (string) keys.Next();
                 if (StringUtil.AreEqual(key, "connectionstring")) {
                     try {
-                        ObjectHashtable parsed = (ObjectHashtable) ParameterBinder.ParseConnectionString(prop.Get2(key));
-                        ArrayListEnumerator names = (ArrayListEnumerator) parsed.GetKeyList();
+                        ObjectHashtable parsed = ParameterBinder.ParseConnectionString(prop.Get2(key));
+                        ArrayListEnumerator names = parsed.GetKeyList();
                         while (names.HasNext()) {
                             string name = (string) names.Next();
                             if (StringUtil.EqualsIgnoreCase(name, "user") || StringUtil.EqualsIgnoreCase(name, "user id")) {

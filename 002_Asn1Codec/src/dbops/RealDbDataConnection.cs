@@ -72,7 +72,7 @@ namespace dbops {
         }
 
         public EvdeFen.Sql.ILogger GetLogger() {
-            return ((EvdeFen.Sql.ILogger) this.logger);
+            return this.logger;
         }
 
         /// <summary>

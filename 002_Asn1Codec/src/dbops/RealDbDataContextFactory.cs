@@ -35,7 +35,7 @@ namespace dbops
                 da.Connect();
                 
                 this._dataConnectionPool[hashKey] = da;
-                return da as IDataAccess;
+                return da;
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace dbops
 			}
 
             ida.SetConnection(new RealDbDataConnection(properties, _logger));
-            return ida is IDataAccess ? ida as IDataAccess : null;
+            return ida is IDataAccess ? ida : null;
 		}
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace dbops
                     keys.Add((string)enumerator.Current);
                 }
 
-                string[] keyStrs = StringUtil.GetStrings(keys.ToArray()) as string[];
+                string[] keyStrs = StringUtil.GetStrings(keys.ToArray());
                 for (int i = 0; i < keyStrs.Length; i++) {
                     string key = keyStrs[i];
                     // Every property value is cast to string, so a value of any other type throws
@@ -138,7 +138,7 @@ namespace dbops
                 }
                 builder.Append(builderKeys.ToString());
             }
-            return StringUtil.Hash(builder.ToString()) as string;
+            return StringUtil.Hash(builder.ToString());
         }
     }
 }

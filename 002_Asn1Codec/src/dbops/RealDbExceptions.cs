@@ -81,7 +81,7 @@ namespace dbops
 					localMsg = msgLoc;
 				}
 			}
-			return localMsg as string;
+			return localMsg;
 		}
 
 		/// <summary>
@@ -97,7 +97,7 @@ namespace dbops
 		/// "MySQLDataAccess".
 		/// </summary>
 		public static MIRORELException Exception(string providerName, string msg, params object[] args) {
-			return (MIRORELException)LocalizationContext.CreateException(INSTANCE, GetExceptionPrefix(providerName), msg, args);
+			return LocalizationContext.CreateException(INSTANCE, GetExceptionPrefix(providerName), msg, args);
 		}
 
 		private static string GetExceptionPrefix(string providerName) {

@@ -31,7 +31,7 @@ namespace dbops
 			this._isMetaDataReliable = true;
 			this._statement = null;
 			this._statement = statement;
-			this._dataAccess = dataAccess as RealDbDataAccess;
+			this._dataAccess = dataAccess;
 
             bool bHasResultSet = true;
             int nRowsAffected = -1;

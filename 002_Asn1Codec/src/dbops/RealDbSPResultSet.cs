@@ -52,7 +52,7 @@ namespace dbops
                 }
                 for (int i = 0; i < this._parameters.Size(); i++)
                 {
-                    QueryParameter p = this._parameters.Get(i) as QueryParameter;
+                    QueryParameter p = this._parameters.Get(i);
                     if (p != null && IsSameName(p.GetName(), dbParameter.ParameterName))
                     {
                         p.SetValue(dbParameter.Value is System.DBNull ? null : dbParameter.Value);

@@ -25,20 +25,20 @@ namespace dbops
 
             Log("Invoking getCatalogs()", RealDbDataAccess.VERBOSITY_INFO);
 
-            var schemaTable = ((System.Data.Common.DbConnection)connection).GetSchema("DataBases");
-            var ret = new string[((DataTable)schemaTable).Rows.Count];
+            var schemaTable = connection.GetSchema("DataBases");
+            var ret = new string[schemaTable.Rows.Count];
 
-            for (int r = 0; r < ((DataTable)schemaTable).Rows.Count; r++)
+            for (int r = 0; r < schemaTable.Rows.Count; r++)
             {
-                object item = ((DataTable)schemaTable).Rows[r];
+                object item = schemaTable.Rows[r];
                 ret[r] = (item as DataRow)["database_name"] as string;
 
-                Log(string.Format("CatalogInfo Catalog:{0}", (ret as string[])[r]), RealDbDataAccess.VERBOSITY_INFO);
+                Log(string.Format("CatalogInfo Catalog:{0}", ret[r]), RealDbDataAccess.VERBOSITY_INFO);
             }
 
-            Log("Success getCatalogs. CatalogCount:" + ((string[])ret).Length, RealDbDataAccess.VERBOSITY_INFO);
+            Log("Success getCatalogs. CatalogCount:" + ret.Length, RealDbDataAccess.VERBOSITY_INFO);
 
-            return ret as string[];
+            return ret;
         }
 
         public override SchemaInfo[] GetSchemas(string catalog)
@@ -57,24 +57,24 @@ namespace dbops
             var spInfos = base.GetProcedures(catalog, schema, procedure);
             var tmpList = new Asn1Codec.TypedStack<SpInfo>();
 
-            for (int i = 0; i < ((SpInfo[])spInfos).Length; i++)
+            for (int i = 0; i < spInfos.Length; i++)
             {
-                var spInfo = ((SpInfo[])spInfos)[i];
+                var spInfo = spInfos[i];
                 // When no schema is asked for, system procedures in sys and INFORMATION_SCHEMA are
                 // skipped.
                 if (string.IsNullOrEmpty(schema)
-                  && (Asn1Codec.StringUtil.rP("sys", ((SpInfo)spInfo).GetSchemaName()) || Asn1Codec.StringUtil.rP("INFORMATION_SCHEMA", (spInfo as SpInfo).GetSchemaName())))
+                  && (Asn1Codec.StringUtil.rP("sys", spInfo.GetSchemaName()) || Asn1Codec.StringUtil.rP("INFORMATION_SCHEMA", spInfo.GetSchemaName())))
                 {
                     continue;
                 }
                 // The ";n" group-number suffix that SQL Server metadata adds to procedure names is
                 // stripped.
-                tmpList.Add(new SpInfo(((SpInfo)spInfo).GetCatalogName(),
-                                                                  ((SpInfo)spInfo).GetSchemaName(),
-                                                                  RemoveProcedureNameSuffix(((SpInfo)spInfo).GetProcedureName()),
-                                                                  (spInfo as SpInfo).GetProcedureType(),
-                                                                  (spInfo as SpInfo).GetDescription(),
-                                                                  (spInfo as SpInfo).GetExtraInfo()));
+                tmpList.Add(new SpInfo(spInfo.GetCatalogName(),
+                                                                  spInfo.GetSchemaName(),
+                                                                  RemoveProcedureNameSuffix(spInfo.GetProcedureName()),
+                                                                  spInfo.GetProcedureType(),
+                                                                  spInfo.GetDescription(),
+                                                                  spInfo.GetExtraInfo()));
             }
             return (SpInfo[])(tmpList).ToArray(typeof(SpInfo));
         }
@@ -84,34 +84,34 @@ namespace dbops
             var spParameterInfos = base.GetProcedureParameters(catalog, schema, procedure);
             var tmpList = new Asn1Codec.TypedStack<SpParameterInfo>();
 
-            for (int i = 0; i < ((SpParameterInfo[])spParameterInfos).Length; i++)
+            for (int i = 0; i < spParameterInfos.Length; i++)
             {
-                var spParamInfo = ((SpParameterInfo[])spParameterInfos)[i];
+                var spParamInfo = spParameterInfos[i];
                 if (string.IsNullOrEmpty(schema)
-                  && (Asn1Codec.StringUtil.rP("sys", ((SpParameterInfo)spParamInfo).GetSchemaName()) || Asn1Codec.StringUtil.rP("INFORMATION_SCHEMA", ((SpParameterInfo)spParamInfo).GetSchemaName())))
+                  && (Asn1Codec.StringUtil.rP("sys", spParamInfo.GetSchemaName()) || Asn1Codec.StringUtil.rP("INFORMATION_SCHEMA", spParamInfo.GetSchemaName())))
                 {
                     continue;
                 }
 
                 // The leading "@" is removed so that parameter names match the ones callers use.
-                string fixedParmName = (((SpParameterInfo)spParamInfo).GetParameterName().StartsWith("@")) ? (spParamInfo as SpParameterInfo).GetParameterName().Substring(1) : ((SpParameterInfo)spParamInfo).GetParameterName();
-                tmpList.Add(new SpParameterInfo(((SpParameterInfo)spParamInfo).GetOrdinal(),
-                                                                            (spParamInfo as SpParameterInfo).GetId(),
-                                                                            (spParamInfo as SpParameterInfo).GetCatalogName(),
-                                                                            ((SpParameterInfo)spParamInfo).GetSchemaName(),
-                                                                            RemoveProcedureNameSuffix((spParamInfo as SpParameterInfo).GetProcedureName()),
-                                                                            fixedParmName as string,
-                                                                            ((SpParameterInfo)spParamInfo).GetParamType(),
-                                                                            (spParamInfo as SpParameterInfo).GetDataType(),
-                                                                            ((SpParameterInfo)spParamInfo).GetColumnSize(),
-                                                                            ((SpParameterInfo)spParamInfo).GetPrecision(),
-                                                                            (spParamInfo as SpParameterInfo).GetScale(),
-                                                                            (spParamInfo as SpParameterInfo).GetIsNullable(),
-                                                                            (spParamInfo as SpParameterInfo).GetDataTypeName(),
-                                                                            ((SpParameterInfo)spParamInfo).GetDescription(),
-                                                                            ((SpParameterInfo)spParamInfo).GetExtraInfo()));
+                string fixedParmName = (spParamInfo.GetParameterName().StartsWith("@")) ? spParamInfo.GetParameterName().Substring(1) : spParamInfo.GetParameterName();
+                tmpList.Add(new SpParameterInfo(spParamInfo.GetOrdinal(),
+                                                                            spParamInfo.GetId(),
+                                                                            spParamInfo.GetCatalogName(),
+                                                                            spParamInfo.GetSchemaName(),
+                                                                            RemoveProcedureNameSuffix(spParamInfo.GetProcedureName()),
+                                                                            fixedParmName,
+                                                                            spParamInfo.GetParamType(),
+                                                                            spParamInfo.GetDataType(),
+                                                                            spParamInfo.GetColumnSize(),
+                                                                            spParamInfo.GetPrecision(),
+                                                                            spParamInfo.GetScale(),
+                                                                            spParamInfo.GetIsNullable(),
+                                                                            spParamInfo.GetDataTypeName(),
+                                                                            spParamInfo.GetDescription(),
+                                                                            spParamInfo.GetExtraInfo()));
             }
-            return (SpParameterInfo[])(tmpList as Asn1Codec.TypedStack<SpParameterInfo>).ToArray(typeof(SpParameterInfo));
+            return (SpParameterInfo[])tmpList.ToArray(typeof(SpParameterInfo));
         }
 
         public override ColumnInfo[] GetColumns(string catalog, string schema, string table)
@@ -130,13 +130,11 @@ namespace dbops
             // Each filter parameter that is null matches every row, so a null catalog, schema or
             // table widens the search. The catalog is also put into the text as a bracket-quoted
             // prefix so that the INFORMATION_SCHEMA and sys views are read from that database.
-            var rs = ExecuteSimpleQuery("SELECT *, pk.IS_IDENTITY as IS_IDENTITY, pk.IS_KEY  FROM " + catalogName + "INFORMATION_SCHEMA.COLUMNS c LEFT JOIN (SELECT c.object_id as TABLE_ID, c.name as COLUMN_NAME, c.is_identity as IS_IDENTITY, 1 as IS_KEY FROM " + catalogName + "sys.key_constraints kc  INNER JOIN " + catalogName + "sys.index_columns ic ON kc.parent_object_id = ic.object_id  and kc.unique_index_id = ic.index_id  INNER JOIN " + catalogName + "sys.columns c ON ic.object_id = c.object_id AND ic.column_id = c.column_id WHERE kc.type = 'PK') as pk on pk.COLUMN_NAME = c.COLUMN_NAME AND pk.TABLE_ID = OBJECT_ID(QUOTENAME(TABLE_CATALOG) + '.' + QUOTENAME(TABLE_SCHEMA) + '.' + QUOTENAME(TABLE_NAME)) where (TABLE_CATALOG=@TABLE_CATALOG or @TABLE_CATALOG is null) and (TABLE_SCHEMA=@TABLE_SCHEMA or @TABLE_SCHEMA is null) and (TABLE_NAME=@TABLE_NAME or @TABLE_NAME is null)", parameters as QueryParameterCollection);
+            var rs = ExecuteSimpleQuery("SELECT *, pk.IS_IDENTITY as IS_IDENTITY, pk.IS_KEY  FROM " + catalogName + "INFORMATION_SCHEMA.COLUMNS c LEFT JOIN (SELECT c.object_id as TABLE_ID, c.name as COLUMN_NAME, c.is_identity as IS_IDENTITY, 1 as IS_KEY FROM " + catalogName + "sys.key_constraints kc  INNER JOIN " + catalogName + "sys.index_columns ic ON kc.parent_object_id = ic.object_id  and kc.unique_index_id = ic.index_id  INNER JOIN " + catalogName + "sys.columns c ON ic.object_id = c.object_id AND ic.column_id = c.column_id WHERE kc.type = 'PK') as pk on pk.COLUMN_NAME = c.COLUMN_NAME AND pk.TABLE_ID = OBJECT_ID(QUOTENAME(TABLE_CATALOG) + '.' + QUOTENAME(TABLE_SCHEMA) + '.' + QUOTENAME(TABLE_NAME)) where (TABLE_CATALOG=@TABLE_CATALOG or @TABLE_CATALOG is null) and (TABLE_SCHEMA=@TABLE_SCHEMA or @TABLE_SCHEMA is null) and (TABLE_NAME=@TABLE_NAME or @TABLE_NAME is null)", parameters);
 
             // An empty key list is passed because key status comes from the IS_KEY column joined
             // in the query.
-            var ret = GetColumnInfosFromResultSet(rs, new Asn1Codec.TypedList<string>(), catalog, schema, table);
-
-            return (ColumnInfo[])ret;
+            return GetColumnInfosFromResultSet(rs, new Asn1Codec.TypedList<string>(), catalog, schema, table);
         }
 
         public override void MergeTableRows(SqlTable source, SqlTable destination)
@@ -152,73 +150,73 @@ namespace dbops
             var cols = GetColumns(destination.GetCatalog(), destination.GetSchema(), destination.GetName());
             Asn1Codec.TypedList<string> columnNames = new Asn1Codec.TypedList<string>();
             Asn1Codec.TypedList<int> pkIndexList = new Asn1Codec.TypedList<int>();
-            for (int i = 0, count = (cols as ColumnInfo[]).Length; i < count; i++)
+            for (int i = 0, count = cols.Length; i < count; i++)
             {
-                var col = ((ColumnInfo[])cols)[i];
-                columnNames.Add((col as ColumnInfo).GetColumnName());
-                if ((col as ColumnInfo).GetIsKey())
+                var col = cols[i];
+                columnNames.Add(col.GetColumnName());
+                if (col.GetIsKey())
                 {
-                    (pkIndexList as Asn1Codec.TypedList<int>).Add(i);
+                    pkIndexList.Add(i);
                 }
             }
 
-            var pkIndexArray = new int[(pkIndexList as Asn1Codec.TypedList<int>).GetCount()];
-            for (int i = 0; i < (pkIndexArray as int[]).Length; i++)
+            var pkIndexArray = new int[pkIndexList.GetCount()];
+            for (int i = 0; i < pkIndexArray.Length; i++)
             {
-                (pkIndexArray as int[])[i] = ((Asn1Codec.TypedList<int>)pkIndexList).Get(i);
+                pkIndexArray[i] = pkIndexList.Get(i);
             }
 
-            var sql = dbFactory.BuildIndexStatement(BuildTableName(destination), BuildTableName(source), columnNames as Asn1Codec.TypedList<string>, pkIndexArray as int[]);
-            ExecuteQuery(new SQLQuery(new SqlParser((sql as string), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0);
+            var sql = dbFactory.BuildIndexStatement(BuildTableName(destination), BuildTableName(source), columnNames, pkIndexArray);
+            ExecuteQuery(new SQLQuery(new SqlParser(sql, null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0);
         }
 
         public override SqlTable CreateTemporaryTable(SqlTable orgTable, SqlTable tempTable, bool forceNew)
         {
             var tmpQuery = new System.Text.StringBuilder();
-            ((System.Text.StringBuilder)tmpQuery).Append("DECLARE @column_name nvarchar(255), @query nvarchar(max), @table_name nvarchar(255), @temp_table_name nvarchar(255), @primarykeys nvarchar(max), @force_new BIT\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("SET @table_name = '" + QuoteConstant(BuildTableName(orgTable)) + "'\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("SET @temp_table_name = '" + QuoteConstant(BuildTableName(tempTable)) + "'\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("SET @force_new = " + (forceNew ? "1" : "0") + "\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("IF (@force_new = 1) AND (OBJECT_ID(@temp_table_name, 'U') IS NOT NULL)\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("BEGIN\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("   SET @query = N'DROP TABLE ' + @temp_table_name\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("   EXEC sp_executesql @query;\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("END\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("SET @query = N'SELECT * INTO ' + @temp_table_name + ' FROM ' + @table_name + ' WHERE 1=0'\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("EXEC sp_executesql @query;\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("DECLARE contact_cursor CURSOR FOR\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("SELECT c.name as COLUMN_NAME FROM sys.key_constraints kc\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("  INNER JOIN sys.index_columns ic ON kc.parent_object_id = ic.object_id  and kc.unique_index_id = ic.index_id\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("  INNER JOIN sys.columns c ON ic.object_id = c.object_id AND ic.column_id = c.column_id WHERE kc.type = 'PK' and c.object_id = OBJECT_ID(@table_name);\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("OPEN contact_cursor;\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("FETCH NEXT FROM contact_cursor\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("INTO @column_name;\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("SET @primarykeys = NULL\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("WHILE @@FETCH_STATUS = 0\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("BEGIN\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("  IF @primarykeys IS NULL");
-            ((System.Text.StringBuilder)tmpQuery).Append("  BEGIN");
-            ((System.Text.StringBuilder)tmpQuery).Append("    SET @primarykeys = @column_name");
-            ((System.Text.StringBuilder)tmpQuery).Append("  END");
-            ((System.Text.StringBuilder)tmpQuery).Append("  ELSE");
-            ((System.Text.StringBuilder)tmpQuery).Append("  BEGIN");
-            ((System.Text.StringBuilder)tmpQuery).Append("    SET @primarykeys = @primarykeys + ',' + @column_name");
-            ((System.Text.StringBuilder)tmpQuery).Append("  END");
-            ((System.Text.StringBuilder)tmpQuery).Append("  FETCH NEXT FROM contact_cursor\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("    INTO @column_name;\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("END\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("CLOSE contact_cursor;\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("DEALLOCATE contact_cursor;");
-            ((System.Text.StringBuilder)tmpQuery).Append("SET @query = N'ALTER TABLE ' + @temp_table_name + ' ADD PRIMARY KEY (' + @primarykeys + ')'\n");
-            ((System.Text.StringBuilder)tmpQuery).Append("EXEC sp_executesql @query;\n");
-            ExecuteQuery(new SQLQuery(new SqlParser((tmpQuery as StringBuilder).ToString(), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0);
-            return (SqlTable)(tempTable);
+            tmpQuery.Append("DECLARE @column_name nvarchar(255), @query nvarchar(max), @table_name nvarchar(255), @temp_table_name nvarchar(255), @primarykeys nvarchar(max), @force_new BIT\n");
+            tmpQuery.Append("SET @table_name = '" + QuoteConstant(BuildTableName(orgTable)) + "'\n");
+            tmpQuery.Append("SET @temp_table_name = '" + QuoteConstant(BuildTableName(tempTable)) + "'\n");
+            tmpQuery.Append("SET @force_new = " + (forceNew ? "1" : "0") + "\n");
+            tmpQuery.Append("\n");
+            tmpQuery.Append("IF (@force_new = 1) AND (OBJECT_ID(@temp_table_name, 'U') IS NOT NULL)\n");
+            tmpQuery.Append("BEGIN\n");
+            tmpQuery.Append("   SET @query = N'DROP TABLE ' + @temp_table_name\n");
+            tmpQuery.Append("   EXEC sp_executesql @query;\n");
+            tmpQuery.Append("END\n");
+            tmpQuery.Append("\n");
+            tmpQuery.Append("SET @query = N'SELECT * INTO ' + @temp_table_name + ' FROM ' + @table_name + ' WHERE 1=0'\n");
+            tmpQuery.Append("EXEC sp_executesql @query;\n");
+            tmpQuery.Append("\n");
+            tmpQuery.Append("DECLARE contact_cursor CURSOR FOR\n");
+            tmpQuery.Append("SELECT c.name as COLUMN_NAME FROM sys.key_constraints kc\n");
+            tmpQuery.Append("  INNER JOIN sys.index_columns ic ON kc.parent_object_id = ic.object_id  and kc.unique_index_id = ic.index_id\n");
+            tmpQuery.Append("  INNER JOIN sys.columns c ON ic.object_id = c.object_id AND ic.column_id = c.column_id WHERE kc.type = 'PK' and c.object_id = OBJECT_ID(@table_name);\n");
+            tmpQuery.Append("\n");
+            tmpQuery.Append("OPEN contact_cursor;\n");
+            tmpQuery.Append("FETCH NEXT FROM contact_cursor\n");
+            tmpQuery.Append("INTO @column_name;\n");
+            tmpQuery.Append("\n");
+            tmpQuery.Append("SET @primarykeys = NULL\n");
+            tmpQuery.Append("WHILE @@FETCH_STATUS = 0\n");
+            tmpQuery.Append("BEGIN\n");
+            tmpQuery.Append("  IF @primarykeys IS NULL");
+            tmpQuery.Append("  BEGIN");
+            tmpQuery.Append("    SET @primarykeys = @column_name");
+            tmpQuery.Append("  END");
+            tmpQuery.Append("  ELSE");
+            tmpQuery.Append("  BEGIN");
+            tmpQuery.Append("    SET @primarykeys = @primarykeys + ',' + @column_name");
+            tmpQuery.Append("  END");
+            tmpQuery.Append("  FETCH NEXT FROM contact_cursor\n");
+            tmpQuery.Append("    INTO @column_name;\n");
+            tmpQuery.Append("END\n");
+            tmpQuery.Append("\n");
+            tmpQuery.Append("CLOSE contact_cursor;\n");
+            tmpQuery.Append("DEALLOCATE contact_cursor;");
+            tmpQuery.Append("SET @query = N'ALTER TABLE ' + @temp_table_name + ' ADD PRIMARY KEY (' + @primarykeys + ')'\n");
+            tmpQuery.Append("EXEC sp_executesql @query;\n");
+            ExecuteQuery(new SQLQuery(new SqlParser(tmpQuery.ToString(), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0);
+            return tempTable;
         }
 
         public override Asn1Codec.RunStatus Write(IResultSet srcResultSet, SqlTable destTable, Asn1Codec.SyncOptions options)
@@ -233,7 +231,7 @@ namespace dbops
 
                 if (string.IsNullOrEmpty(catalog))
                 {
-                    catalog = ((System.Data.Common.DbConnection)connection).Database;
+                    catalog = connection.Database;
                 }
 
                 if (string.IsNullOrEmpty(schema))
@@ -241,7 +239,7 @@ namespace dbops
                     schema = "dbo";
                 }
 
-                destTable = new SqlTable(catalog as string, schema, (destTable).GetName());
+                destTable = new SqlTable(catalog, schema, (destTable).GetName());
             }
 
             // A table with neither catalog nor schema is passed through unchanged.
@@ -274,16 +272,16 @@ namespace dbops
             // When no schema filter is given, tables in sys and INFORMATION_SCHEMA are dropped by
             // returning null.
             if (string.IsNullOrEmpty(schema)
-                && (Asn1Codec.StringUtil.rP("sys", ((TableInfo)tableInfo).GetSchemaName()) || Asn1Codec.StringUtil.rP("INFORMATION_SCHEMA", ((TableInfo)tableInfo).GetSchemaName())))
+                && (Asn1Codec.StringUtil.rP("sys", tableInfo.GetSchemaName()) || Asn1Codec.StringUtil.rP("INFORMATION_SCHEMA", tableInfo.GetSchemaName())))
             {
                 ti = null;
             }
             else
             {
-                ti = (TableInfo)tableInfo;
+                ti = tableInfo;
             }
 
-            return (TableInfo)ti;
+            return ti;
         }
 
         protected internal override string BuildConnectionString(Asn1Codec.TypedHashtable<string, string> connProps)
@@ -292,18 +290,18 @@ namespace dbops
             // "server" takes precedence over "datasource", and "database" over "initialcatalog".
             // The fallback applies only when the first key is missing (null), not when it is
             // empty.
-            string server = (string)(connProps.Get2("server"));
+            string server = connProps.Get2("server");
             if (server == null)
             {
-                server = connProps.Get2("datasource") as string;
+                server = connProps.Get2("datasource");
             }
-            if (string.IsNullOrEmpty(server as string))
+            if (string.IsNullOrEmpty(server))
             {
                 // Values are appended without escaping, so a ";" inside a value would start a new
                 // keyword in the connection string.
                 throw Exception("You must provide a database to connect.");
             }
-            (sb as Asn1Codec.TextBuilder).Append("Data Source=")
+            sb.Append("Data Source=")
              .Append(server)
              .Append(";");
 
@@ -314,7 +312,7 @@ namespace dbops
             }
             if (!string.IsNullOrEmpty(database as string))
             {
-                (sb as Asn1Codec.TextBuilder).Append("Initial Catalog=")
+                sb.Append("Initial Catalog=")
                  .Append(database as string)
                  .Append(";");
             }
@@ -322,7 +320,7 @@ namespace dbops
             IConvertible integratedsecurity = (connProps.Get2("integratedsecurity"));
             if ((!string.IsNullOrEmpty(integratedsecurity as string)))
             {
-                (sb as Asn1Codec.TextBuilder).Append("Integrated Security=")
+                sb.Append("Integrated Security=")
                  .Append(integratedsecurity as string)
                  .Append(";");
             }
@@ -335,7 +333,7 @@ namespace dbops
             }
             if (!string.IsNullOrEmpty(sqluser as string))
             {
-                (sb as Asn1Codec.TextBuilder).Append("User Id=")
+                sb.Append("User Id=")
                  .Append(sqluser as string)
                  .Append(";");
             }
@@ -343,12 +341,12 @@ namespace dbops
             IConvertible sqlpassword = (connProps.Get2("password"));
             if (!string.IsNullOrEmpty(sqlpassword as string))
             {
-                (sb as Asn1Codec.TextBuilder).Append("Password=")
+                sb.Append("Password=")
                  .Append(sqlpassword as string)
                  .Append(";");
             }
 
-            return (sb as Asn1Codec.TextBuilder).ToString() as string;
+            return sb.ToString();
         }
 
         /// <summary>
@@ -392,7 +390,7 @@ namespace dbops
 
             string isSearchable = IsSearchableType(-99, rs.GetString("data_type"));
             var colDescr = new Asn1Codec.ObjectHashtable();
-            (colDescr as Asn1Codec.ObjectHashtable).Put("isSearchable", isSearchable as string);
+            colDescr.Put("isSearchable", isSearchable);
 
             // Boolean columns (bit) always report a size of 1, overriding whatever the size
             // lookups produced.
@@ -403,12 +401,12 @@ namespace dbops
             // The id is the bracketed four-part name, e.g. [db].[dbo].[Orders].[Id]; names are not
             // escaped here, so a "]" inside a name is copied as is.
             return new ColumnInfo(rs.GetInt("ordinal_position"),
-                                         "[" + (string)(colCatalog) + "].[" + (string)(colSchema) + "].[" + (colTable as string) + "].[" + (colName as string) + "]",
-                                         (string)(colCatalog),
-                                         (colSchema) as string,
-                                         (colTable) as string,
+                                         "[" + colCatalog + "].[" + colSchema + "].[" + colTable + "].[" + colName + "]",
+                                         colCatalog,
+                                         colSchema,
+                                         colTable,
                                          null,
-                                         (string)(colName),
+                                         colName,
                                          null,
                                          typeCode,
                                          colSize,
@@ -432,19 +430,18 @@ namespace dbops
             // The statement takes the form SELECT TOP 1 IDENT_CURRENT('<full table name>') FROM
             // the table.
             SqlBuilder builder = SqlBuilder.CreateBuilder("Sqlite");
-            (builder as SqlBuilder).SetBuildOptions(RebuildOptions.SQL);
-            (builder as SqlBuilder).SetStatement(new SqlSelectStatement((builder as SqlBuilder).GetDialectProcessor()));
-            (builder as SqlBuilder).SetLimitOrTop(new SqlValueExpression(SqlValueType.NUMBER, "1"), null);
+            builder.SetBuildOptions(RebuildOptions.SQL);
+            builder.SetStatement(new SqlSelectStatement(builder.GetDialectProcessor()));
+            builder.SetLimitOrTop(new SqlValueExpression(SqlValueType.NUMBER, "1"), null);
             var cols = new SqlCollection<SqlColumn>();
             var exp = new SqlCollection<SqlExpression>();
             var table_ = new SqlTable(catalog, schema, table);
-            exp.Add(new SqlValueExpression(SqlValueType.STRING, (table_ as SqlTable).GetFullName()));
-            var col = new SqlFormulaColumn("IDENT_CURRENT", identityColumn, (exp as SqlCollection<SqlExpression>));
-            cols.Add(col as SqlFormulaColumn as SqlColumn);
-            (builder as SqlBuilder).SetColumns(cols);
-            (builder as SqlBuilder).SetTable(table_ as SqlTable);
-            var ret = (builder as SqlBuilder).Build();
-            return ret as string;
+            exp.Add(new SqlValueExpression(SqlValueType.STRING, table_.GetFullName()));
+            var col = new SqlFormulaColumn("IDENT_CURRENT", identityColumn, exp);
+            cols.Add(col as SqlColumn);
+            builder.SetColumns(cols);
+            builder.SetTable(table_);
+            return builder.Build();
         }
 
         protected internal override string IsSearchableType(int typeCode, string typeName)
@@ -459,7 +456,7 @@ namespace dbops
             {
                 isSearchable = base.IsSearchableType(typeCode, typeName);
             }
-            return isSearchable as string;
+            return isSearchable;
         }
 
         protected internal override object GetValueWithType(IDataReader reader, int columnIndex, int dataType)
@@ -578,16 +575,16 @@ namespace dbops
         {
             var sql = (string)null;
 
-            if (statement != null && (statement as SqlStatement) is SqlAlterTableStatement)
+            if (statement != null && statement is SqlAlterTableStatement)
             {
                 SqlAlterTableStatement alter = ((SqlAlterTableStatement)(statement));
-                if ((alter as SqlAlterTableStatement).GetAlterTableAction() is EvdeFen.Sql.ReNameTableAction)
+                if (alter.GetAlterTableAction() is EvdeFen.Sql.ReNameTableAction)
                 {
-                    EvdeFen.Sql.ReNameTableAction renameAction = (EvdeFen.Sql.ReNameTableAction)((SqlAlterTableStatement)(alter)).GetAlterTableAction();
+                    EvdeFen.Sql.ReNameTableAction renameAction = (EvdeFen.Sql.ReNameTableAction)alter.GetAlterTableAction();
                     // sp_rename takes the names as string literals, so single quotes are doubled.
                     // The new name is the bare table name because sp_rename does not move a table
                     // between schemas.
-                    sql = Asn1Codec.StringUtil.FM("EXEC sp_rename '{0}', '{1}'", new string[] { QuoteConstant(BuildTableName((alter as SqlAlterTableStatement).GetTable())), QuoteConstant((renameAction as EvdeFen.Sql.ReNameTableAction).GetNameToTable().GetName()) });
+                    sql = Asn1Codec.StringUtil.FM("EXEC sp_rename '{0}', '{1}'", new string[] { QuoteConstant(BuildTableName(alter.GetTable())), QuoteConstant(renameAction.GetNameToTable().GetName()) });
 
                 }
                 else if ((statement as SqlAlterTableStatement).GetAlterTableAction() is EvdeFen.Sql.ReNameColumnAction)
@@ -595,8 +592,8 @@ namespace dbops
                     EvdeFen.Sql.ReNameColumnAction renameAction = (ReNameColumnAction)(((SqlAlterTableStatement)(statement)).GetAlterTableAction());
                     // For columns, the old name is table.column, with the column quoted by the
                     // rebuild options, and the 'COLUMN' object type is given.
-                    var tableName = BuildTableName((statement as SqlAlterTableStatement).GetTable()) + "." + rebuildOptions.QuoteIdentifierWithDot((renameAction as EvdeFen.Sql.ReNameColumnAction).GetSrcColumn().GetColumnName());
-                    sql = Asn1Codec.StringUtil.FM("EXEC sp_rename '{0}', '{1}', 'COLUMN'", new string[] { QuoteConstant(tableName as string), QuoteConstant((renameAction as EvdeFen.Sql.ReNameColumnAction).GetNameToColumn().GetColumnName()) });
+                    var tableName = BuildTableName((statement as SqlAlterTableStatement).GetTable()) + "." + rebuildOptions.QuoteIdentifierWithDot(renameAction.GetSrcColumn().GetColumnName());
+                    sql = Asn1Codec.StringUtil.FM("EXEC sp_rename '{0}', '{1}', 'COLUMN'", new string[] { QuoteConstant(tableName), QuoteConstant(renameAction.GetNameToColumn().GetColumnName()) });
 
                 }
             }
@@ -608,7 +605,7 @@ namespace dbops
                 return base.BuildNativeSQL(statement);
             }
 
-            return sql as string;
+            return sql;
         }
 
         public static bool ProviderEquals(string provider)
@@ -626,59 +623,59 @@ namespace dbops
             string metaCoulmn = ("sys.schemas.name");
             if ((catalog != null))
             {
-                metaTableName = ((QuoteCatalogName(catalog) + "." + metaTableName as string));
-                metaCoulmn = ((QuoteCatalogName(catalog) + "." + metaCoulmn as string));
+                metaTableName = QuoteCatalogName(catalog) + "." + metaTableName;
+                metaCoulmn = QuoteCatalogName(catalog) + "." + metaCoulmn;
             }
-            var sql = ("select " + metaCoulmn + " 'TABLE_SCHEMA'," as string);
+            var sql = "select " + metaCoulmn + " 'TABLE_SCHEMA',";
 
             // An empty catalog string, which is not the same as null, selects only the excluded
             // system schemas and returns a null catalog. Any other catalog returns user schemas
             // with that catalog, or with DB_NAME() when null, and system schemas get a null
             // catalog.
-            if (("" as string).Equals(catalog))
+            if ("".Equals(catalog))
             {
-                sql += ("null 'TABLE_CATALOG' " as string);
+                sql += "null 'TABLE_CATALOG' ";
             }
             else
             {
-                sql += (" CASE WHEN " + metaCoulmn + "  IN " + (exSchemas) + " THEN null ELSE " as string);
-                if ((catalog as string) != null)
+                sql += " CASE WHEN " + metaCoulmn + "  IN " + (exSchemas) + " THEN null ELSE ";
+                if (catalog != null)
                 {
-                    sql += ("'" + QuoteConstant(catalog) + "' " as string);
+                    sql += "'" + QuoteConstant(catalog) + "' ";
                 }
                 else
                 {
-                    sql += (" DB_NAME() " as string);
+                    sql += " DB_NAME() ";
                 }
-                sql += (" END 'TABLE_CATALOG' " as string);
+                sql += " END 'TABLE_CATALOG' ";
 
             }
-            sql += ("   from " + (metaTableName) as string);
+            sql += "   from " + (metaTableName);
 
-            if (("" as string).Equals(catalog))
+            if ("".Equals(catalog))
             {
                 if ((null != schema))
                 {
-                    sql += (" where " + metaCoulmn + " like @schemaName  and " as string);
+                    sql += " where " + metaCoulmn + " like @schemaName  and ";
                 }
                 else
                 {
                     sql += (" where ");
                 }
-                sql += (metaCoulmn + " in " + exSchemas as string);
+                sql += metaCoulmn + " in " + exSchemas;
             }
             else
             {
                 if ((null != schema))
                 {
-                    sql += (" where " + metaCoulmn + " like @schemaName  " as string);
+                    sql += " where " + metaCoulmn + " like @schemaName  ";
                 }
             }
 
             // Results are sorted by catalog and then by schema name.
-            sql += (" order by 2, 1" as string);
+            sql += " order by 2, 1";
 
-            return (sql as string);
+            return sql;
         }
 
         private string QuoteConstant(string s)
@@ -687,7 +684,7 @@ namespace dbops
             // unchanged.
             if (s != null && (s).IndexOf("'") >= 0)
             {
-                s = (s as string).Replace("'", "''");
+                s = s.Replace("'", "''");
             }
             return s;
         }
@@ -708,7 +705,7 @@ namespace dbops
             if (!string.IsNullOrEmpty(procedureName))
             {
                 // Cuts the name at the first ";", e.g. "proc;1" becomes "proc".
-                var index = (procedureName as string).IndexOf(";");
+                var index = procedureName.IndexOf(";");
                 if (index >= 0)
                 {
                     procedureName = (procedureName).Substring(0, index);
@@ -744,36 +741,36 @@ namespace dbops
                         // nvarchar(max), because 4000 is the largest fixed nvarchar length.
                         if ((prec == -1) || (!(isAutoIncrement) && ((prec) > 4000)))
                         {
-                            (typeInfo as string[])[0] = ("nvarchar");
-                            (typeInfo as string[])[1] = ("max");
+                            typeInfo[0] = ("nvarchar");
+                            typeInfo[1] = ("max");
                         }
                         else
                         {
-                            ((string[])typeInfo)[0] = ("nvarchar");
-                            ((string[])typeInfo)[1] = (prec) + "";
+                            typeInfo[0] = ("nvarchar");
+                            typeInfo[1] = (prec) + "";
                         }
                         break;
                     case 11:
                         typeInfo[0] = ("int");
                         break;
                     case 8:
-                        ((string[])typeInfo)[0] = ("float");
-                        ((string[])typeInfo)[1] = ("53");
+                        typeInfo[0] = ("float");
+                        typeInfo[1] = ("53");
                         break;
                     case 6:
-                        ((string[])typeInfo)[0] = ("datetime");
+                        typeInfo[0] = ("datetime");
                         break;
                     case 17:
-                        (typeInfo as string[])[0] = ("time");
+                        typeInfo[0] = ("time");
                         break;
                     case 12:
-                        ((string[])typeInfo)[0] = ("bigint");
+                        typeInfo[0] = ("bigint");
                         break;
                     case 5:
-                        (typeInfo as string[])[0] = ("date");
+                        typeInfo[0] = ("date");
                         break;
                     case 7:
-                        (typeInfo as string[])[0] = ("decimal");
+                        typeInfo[0] = ("decimal");
                         // Precision is clamped to 1..38 and scale to 0..38 and then to no more
                         // than precision; e.g. precision 50, scale 60 gives decimal(38,38), and
                         // precision 0, scale 5 gives decimal(1,1).
@@ -797,31 +794,31 @@ namespace dbops
                         {
                             sc = prec;
                         }
-                        (typeInfo as string[])[1] = (prec) + "";
-                        ((string[])typeInfo)[2] = (sc) + "";
+                        typeInfo[1] = (prec) + "";
+                        typeInfo[2] = (sc) + "";
                         break;
                     case 1:
-                        ((string[])typeInfo)[0] = ("binary");
-                        ((string[])typeInfo)[1] = (prec) + "";
+                        typeInfo[0] = ("binary");
+                        typeInfo[1] = (prec) + "";
                         break;
                     case 3:
-                        ((string[])typeInfo)[0] = ("bit");
+                        typeInfo[0] = ("bit");
                         break;
                     case 15:
-                        ((string[])typeInfo)[0] = ("float");
-                        ((string[])typeInfo)[1] = ("24");
+                        typeInfo[0] = ("float");
+                        typeInfo[1] = ("24");
                         break;
                     case 10:
-                        (typeInfo as string[])[0] = ("smallint");
+                        typeInfo[0] = ("smallint");
                         break;
                     case 2:
-                        ((string[])typeInfo)[0] = ("tinyint");
+                        typeInfo[0] = ("tinyint");
                         break;
                     default:
                         // Type codes without a case here cannot appear in generated DDL.
                         throw RealDbExceptions.Exception("SQLServerDataAccess", "The data type {0} is not supported in DDL statement.", new object[] { type });
                 }
-                return typeInfo as string[];
+                return typeInfo;
             }
         }
     }

@@ -21,7 +21,7 @@ namespace dbops {
 				// Only one connection is allowed at a time for this source.
 				dbOption.AllowMultipleConnections = false;
 			}
-			return dbOption as DbOption;
+			return dbOption;
 		}
 
         /// <inheritdoc/>
@@ -178,11 +178,11 @@ namespace dbops {
         {
             // "database" takes priority. "datasource" is read only when "database" is absent, not
             // when it is empty.
-            var db = (string)connProps.Get2("database");
+            var db = connProps.Get2("database");
 
             if (db == null)
             {
-                db = (string)connProps.Get2("datasource");
+                db = connProps.Get2("datasource");
             }
 
             // The check runs after the fallback, so an empty value from either key is rejected
@@ -228,7 +228,7 @@ namespace dbops {
             // An example result is "[EvdeFen].[SQLite].[orders].[id]".
             var qualifiedName = string.Format("[{0}].[{1}].[{2}].[{3}]", catalogFromRS, (schemaFromRS), (tableFromRS),(columnName));
 
-            var columnInfo = new ColumnInfo((int)rs.GetInt("ordinal_position"), qualifiedName, catalogFromRS, (schemaFromRS),
+            var columnInfo = new ColumnInfo(rs.GetInt("ordinal_position"), qualifiedName, catalogFromRS, (schemaFromRS),
                 tableFromRS, null, columnName, null, dbtype, precision,
                 SchemaInfo2.AdjustForLength(dbtype, precision), numeric_scale, GetDataTypeName(dbtype),
                 false, true, false, rs.GetBool("isnullable"), rs.GetBool("ISREADONLY"),

@@ -143,15 +143,13 @@ namespace dbops
       public override string[] GetCatalogs()
       {
          base.CheckConnection();
-         object catalogs = this.GetCatalogsFromResultSet(base.ExecuteSimpleQuery("SELECT TABLE_CATALOG FROM sys_catalogs", null));
-         return catalogs as string[];
+         return this.GetCatalogsFromResultSet(base.ExecuteSimpleQuery("SELECT TABLE_CATALOG FROM sys_catalogs", null));
       }
 
       public override EvdeFen.Sql.SchemaInfo[] GetSchemas(string catalog)
       {
          base.CheckConnection();
-         object schemas = this.GetSchemaInfosFromResultSet(base.ExecuteSimpleQuery("SELECT TABLE_SCHEM as TABLE_SCHEMA, TABLE_CAT as TABLE_CATALOG FROM sys_schemas", null), catalog);
-         return schemas as EvdeFen.Sql.SchemaInfo[];
+         return this.GetSchemaInfosFromResultSet(base.ExecuteSimpleQuery("SELECT TABLE_SCHEM as TABLE_SCHEMA, TABLE_CAT as TABLE_CATALOG FROM sys_schemas", null), catalog);
       }
 
       protected internal override string GetName()
@@ -176,8 +174,7 @@ namespace dbops
          {
             throw new MIRORELException("GenericDataAccess", "Please set \"providername\" connection property.");
          }
-         object ee = new SqlDialect(this.providerName2, this.ResolveRebuildOptions(this.providerName2));
-         return ee as ConnectionProvider;
+         return new SqlDialect(this.providerName2, this.ResolveRebuildOptions(this.providerName2)) as ConnectionProvider;
       }
 
       protected internal override RealDbModifier GetRealDbModifier()
