@@ -49,8 +49,7 @@ namespace Asn1Codec {
         }
 
         public string EndAllElements() {
-            object value = session.A.GetHashAlgorithm();
-            return value as string;
+            return session.A.GetHashAlgorithm();
         }
 
         public void SetFileHashAlgorithm(string value) {

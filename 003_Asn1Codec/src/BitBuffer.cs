@@ -21,7 +21,7 @@ namespace Asn1Codec
 				// With only one byte left, that byte is taken alone; -1 if it does not cover the shortfall.
 				if (this.U.D == this.U.p - 1)
 				{
-					this.bitWord |= (int)(this.U.v[this.U.D++] & byte.MaxValue) << this.U.s;
+					this.bitWord |= (this.U.v[this.U.D++] & byte.MaxValue) << this.U.s;
 					this.U.s += 8;
 					if (this.U.s < count)
 					{
@@ -31,7 +31,7 @@ namespace Asn1Codec
 				}
 				else
 				{
-					this.bitWord |= ((int)(this.U.v[this.U.D++] & byte.MaxValue) | (int)(this.U.v[this.U.D++] & byte.MaxValue) << 8) << this.U.s;
+					this.bitWord |= ((this.U.v[this.U.D++] & byte.MaxValue) | (this.U.v[this.U.D++] & byte.MaxValue) << 8) << this.U.s;
 					this.U.s += 16;
 				}
 			}

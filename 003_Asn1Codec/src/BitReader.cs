@@ -53,8 +53,8 @@ namespace Asn1Codec
             int offset = BitPosition >> 3;
             // Three bytes are read little-endian, because a code of up to 16 bits starting up to 7
             // bits into a byte needs 23 bits. The mask keeps the low bits.
-            int result = (int)((((ByteAt(offset)) | ((ByteAt(offset + 1)) << 8) |
-                ((ByteAt(offset + 2)) << 16)) >> (BitPosition % 8)) & ~(-1 << bits));
+            int result = (((ByteAt(offset)) | ((ByteAt(offset + 1)) << 8) |
+                ((ByteAt(offset + 2)) << 16)) >> (BitPosition % 8)) & ~(-1 << bits);
             BitPosition += bits;
             return result;
         }

@@ -145,7 +145,7 @@ namespace Asn1Codec
 
 			result = exception;
 
-			return result as System.Exception;
+			return result;
 		}
 
 		public StatusException()

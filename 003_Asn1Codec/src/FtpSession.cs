@@ -1106,11 +1106,11 @@ namespace Asn1Codec
             else
             {
                 int separator = CHTTPContextWrapper.IndexOfString<string, string>(value, "|", 424, 'ƃ');
-                string[] parts = (string[])PemEncodingHelper.SplitWithOptions(PemEncodingHelper.SubstringRange(value, 0, separator), ",", true);
+                string[] parts = PemEncodingHelper.SplitWithOptions(PemEncodingHelper.SubstringRange(value, 0, separator), ",", true);
                 dirEntryNameIndex = SshCertificateStore.LookupTableIndex<string>(parts[0], '\u001D', 104);
                 dirEntrySizeIndex = SshCertificateStore.LookupTableIndex<string>(parts[1], 'Ä', 177);
                 dirEntryFileDateIndex = SshCertificateStore.LookupTableIndex<string>(parts[2], '\u0019', 108);
-                string[] dirItem = (string[])PemEncodingHelper.SplitWithOptions(parts[3], "=", true);
+                string[] dirItem = PemEncodingHelper.SplitWithOptions(parts[3], "=", true);
                 dirEntryDateIndex = SshCertificateStore.LookupTableIndex<string>(dirItem[0], 'ȑ', 612);
                 dataIpFilter = "";
                 if (dirItem.Length > 1)
@@ -1529,7 +1529,7 @@ namespace Asn1Codec
             {
                 if (extended)
                 {
-                    string[] fields = PemEncodingHelper.SplitString(portArgument, "|", true, true) as string[];
+                    string[] fields = PemEncodingHelper.SplitString(portArgument, "|", true, true);
                     if (fields.Length < 4)
                     {
                         return;
@@ -1545,7 +1545,7 @@ namespace Asn1Codec
                 }
                 else
                 {
-                    string[] fields = PemEncodingHelper.SplitWithOptions(portArgument, ",", true) as string[];
+                    string[] fields = PemEncodingHelper.SplitWithOptions(portArgument, ",", true);
                     if (fields.Length < 6)
                     {
                         return;
@@ -1694,7 +1694,7 @@ namespace Asn1Codec
                         string address = "";
                         if (extendedPassive)
                         {
-                            string[] fields = (string[])PemEncodingHelper.SplitString(arguments, "|", true, true);
+                            string[] fields = PemEncodingHelper.SplitString(arguments, "|", true, true);
                             if (fields.Length < 4)
                             {
                                 throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to EPSV command.");
@@ -1719,7 +1719,7 @@ namespace Asn1Codec
                         }
                         else
                         {
-                            string[] fields = (string[])PemEncodingHelper.SplitWithOptions(arguments, ",", true);
+                            string[] fields = PemEncodingHelper.SplitWithOptions(arguments, ",", true);
                             if (fields.Length < 6)
                             {
                                 throw new OpmlException(ProtocolErrorCode, "FTP protocol error: invalid server response to PASV command.");
@@ -1818,7 +1818,7 @@ namespace Asn1Codec
                         }
                         else
                         {
-                            string[] octets = (string[])PemEncodingHelper.SplitWithOptions(address, ".", true);
+                            string[] octets = PemEncodingHelper.SplitWithOptions(address, ".", true);
                             object[] parts = new object[5];
                             parts[0] = PemEncodingHelper.JoinWithSeparator(",", octets);
                             parts[1] = ",";
@@ -1887,7 +1887,7 @@ namespace Asn1Codec
             {
                 return remoteHost;
             }
-            string[] octets = (string[])PemEncodingHelper.SplitWithOptions(reportedAddress, ".", true);
+            string[] octets = PemEncodingHelper.SplitWithOptions(reportedAddress, ".", true);
             int first = PemEncodingHelper.ParseIntFromField(octets[0]);
             int second = PemEncodingHelper.ParseIntFromField(octets[1]);
             // A private address reported by the server is replaced by the control address

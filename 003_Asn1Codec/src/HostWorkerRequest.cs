@@ -17,7 +17,7 @@ namespace Asn1Codec
       context = new Asn1IPAddressReader.ConfigHolder();
       IComparer comparer = SignerInfo.GetStringComparer(581, 558);
       context.Comparer = (StringComparer)comparer;
-      context.Server = ctx as nsoftware.core.CHTTPContextWrapper;
+      context.Server = ctx;
       host = aspNetHost;
     }
 
@@ -56,47 +56,47 @@ namespace Asn1Codec
 
     public override string GetHttpVerbName()
     {
-      return this.context.Server.GetHttpMethod() as string;
+      return this.context.Server.GetHttpMethod();
     }
 
     public override string GetHttpVersion()
     {
-      return this.context.Server.GetHttpVersion() as string;
+      return this.context.Server.GetHttpVersion();
     }
 
     public override string GetLocalAddress()
     {
-      return (string)this.context.Server.GetLocalAddress();
+      return this.context.Server.GetLocalAddress();
     }
 
     public override int GetLocalPort()
     {
-      return (int)this.context.Server.GetServerPort();
+      return this.context.Server.GetServerPort();
     }
 
     public override string GetQueryString()
     {
-      return this.context.Server.GetQueryString() as string;
+      return this.context.Server.GetQueryString();
     }
 
     public override string GetRawUrl()
     {
-      return this.context.Server.GetRawUrl() as string;
+      return this.context.Server.GetRawUrl();
     }
 
     public override string GetRemoteAddress()
     {
-      return this.context.Server.GetRemoteAddress() as string;
+      return this.context.Server.GetRemoteAddress();
     }
 
     public override int GetRemotePort()
     {
-      return (int)this.context.Server.GetRemotePort();
+      return this.context.Server.GetRemotePort();
     }
 
     public override string GetUriPath()
     {
-      return this.context.Server.GetRequestUrlPath() as string;
+      return this.context.Server.GetRequestUrlPath();
     }
 
     public override void SendKnownResponseHeader(int index, string value)
@@ -185,7 +185,7 @@ namespace Asn1Codec
     {
       FileInfo info = new FileInfo(filename);
       SetType(info.Extension);
-      System.IO.Stream fileStream = new System.IO.FileStream((string)filename, System.IO.FileMode.Open, FileAccess.Read, FileShare.Read);
+      System.IO.Stream fileStream = new System.IO.FileStream(filename, System.IO.FileMode.Open, FileAccess.Read, FileShare.Read);
       try
       {
         fileStream.Seek(offset, SeekOrigin.Begin);
@@ -220,12 +220,12 @@ namespace Asn1Codec
 
     public override string GetAppPath()
     {
-      return host.VirtualPath as string;
+      return host.VirtualPath;
     }
 
     public override string GetAppPathTranslated()
     {
-      return host.PhysicalPath as string;
+      return host.PhysicalPath;
     }
 
     public override string GetFilePath()
@@ -234,12 +234,12 @@ namespace Asn1Codec
       string file = GetUriPath();
       if (file.Contains(".rsc/"))
         file = file.Substring(0, file.IndexOf(".rsc/") + 4);
-      return file as string;
+      return file;
     }
 
     public override string GetFilePathTranslated()
     {
-      return (string)GetPhysicalFilePath();
+      return GetPhysicalFilePath();
     }
 
     public override string MapPath(string uri)
@@ -247,34 +247,34 @@ namespace Asn1Codec
       string VirtualPath = host.VirtualPath.ToLower();
       string result = "";
       if (uri.Length == 0 || uri.Equals("/"))
-        result = (string)host.PhysicalPath;
+        result = host.PhysicalPath;
       else if (VirtualPath.Equals(uri.ToLower()))
-        result = (string)host.PhysicalPath;
+        result = host.PhysicalPath;
       else if (uri.ToLower().StartsWith(VirtualPath))
-        result = SecureCombine((string)host.PhysicalPath, uri.Substring(VirtualPath.Length));
+        result = SecureCombine(host.PhysicalPath, uri.Substring(VirtualPath.Length));
       else
-        result = SecureCombine((string)host.PhysicalPath, uri);
+        result = SecureCombine(host.PhysicalPath, uri);
       // The platform's folder separator (a backslash on Windows).
       string separator = Path.DirectorySeparatorChar.ToString();
-      result = ((string)result).Replace("/", separator);
-      if (((string)result).Contains(".rsc" + separator))
-        result = ((string)result).Substring(0, ((string)result).IndexOf(".rsc" + separator) + 4);
+      result = result.Replace("/", separator);
+      if (result.Contains(".rsc" + separator))
+        result = result.Substring(0, result.IndexOf(".rsc" + separator) + 4);
       return result;
     }
 
     public override string GetKnownRequestHeader(int index)
     {
-      return this.context.Server.GetHeader(GetKnownRequestHeaderName(index)) as string;
+      return this.context.Server.GetHeader(GetKnownRequestHeaderName(index));
     }
 
     public override string GetUnknownRequestHeader(string name)
     {
-      return (string)this.context.Server.GetHeader(name);
+      return this.context.Server.GetHeader(name);
     }
 
     public override byte[] GetQueryStringRawBytes()
     {
-      return (byte[])Encoding.UTF8.GetBytes((string)this.GetQueryString());
+      return Encoding.UTF8.GetBytes(this.GetQueryString());
     }
 
     public override string GetServerName()
@@ -284,7 +284,7 @@ namespace Asn1Codec
 
     public override string[][] GetUnknownRequestHeaders()
     {
-      return (string[][])this.context.Server.GetHeaders();
+      return this.context.Server.GetHeaders();
     }
 
     public override IntPtr GetUserToken()
@@ -294,12 +294,12 @@ namespace Asn1Codec
 
     public override bool IsSecure()
     {
-      return (bool)this.context.Server.IsSecure();
+      return this.context.Server.IsSecure();
     }
 
     public override long GetBytesRead()
     {
-      return (long)this.context.Server.GetPosition();
+      return this.context.Server.GetPosition();
     }
 
     public override int ReadEntityBody(byte[] buffer, int offset, int size)
@@ -307,22 +307,22 @@ namespace Asn1Codec
       byte[] data = buffer;
       int count = this.context.Server.ReadBody(ref data, offset, size);
       Array.Copy((Array)data, offset, (Array)buffer, offset, count);
-      return (int)count;
+      return count;
     }
 
     public override int ReadEntityBody(byte[] buffer, int size)
     {
-      return this.ReadEntityBody((byte[])buffer, 0, size);
+      return this.ReadEntityBody(buffer, 0, size);
     }
 
     public override byte[] GetClientCertificate()
     {
-      return this.context.Server.ExportCertificate() as byte[];
+      return this.context.Server.ExportCertificate();
     }
 
     public override byte[] GetClientCertificateBinaryIssuer()
     {
-      return this.context.Server.GetCertificateEncodedData() as byte[];
+      return this.context.Server.GetCertificateEncodedData();
     }
 
     public override int GetClientCertificateEncoding()
@@ -332,17 +332,17 @@ namespace Asn1Codec
 
     public override byte[] GetClientCertificatePublicKey()
     {
-      return (byte[])this.context.Server.GetPublicKeyData();
+      return this.context.Server.GetPublicKeyData();
     }
 
     public override DateTime GetClientCertificateValidFrom()
     {
-      return (DateTime)this.context.Server.GetCertificateEffectiveDate();
+      return this.context.Server.GetCertificateEffectiveDate();
     }
 
     public override DateTime GetClientCertificateValidUntil()
     {
-      return (DateTime)this.context.Server.GetCertificateExpiration();
+      return this.context.Server.GetCertificateExpiration();
     }
 
     public override string GetServerVariable(string name)
@@ -350,29 +350,29 @@ namespace Asn1Codec
       switch (name.ToUpper())
       {
       case "APPL_MD_PATH": return "";
-      case "APPL_PHYSICAL_PATH": return host.PhysicalPath as string;
+      case "APPL_PHYSICAL_PATH": return host.PhysicalPath;
       case "SERVER_NAME": return GetServerName();
-      case "SERVER_SOFTWARE": return host.ServerSoftware as string;
-      case "PATH_TRANSLATED": return GetPhysicalFilePath() as string;
-      case "SCRIPT_TRANSLATED": return GetScriptTranslatedPath() as string;
-      default: return this.context.Server.GetServerVariable(name) as string;
+      case "SERVER_SOFTWARE": return host.ServerSoftware;
+      case "PATH_TRANSLATED": return GetPhysicalFilePath();
+      case "SCRIPT_TRANSLATED": return GetScriptTranslatedPath();
+      default: return this.context.Server.GetServerVariable(name);
       }
     }
 
     public string GetPhysicalFilePath()
     {
-      string tembuf = this.context.Server.GetRequestUrlPath() as string;
+      string tembuf = this.context.Server.GetRequestUrlPath();
       if (tembuf.IndexOf('%') >= 0)
         tembuf = HttpUtility.UrlDecode(tembuf);
-      return MapPath(tembuf) as string;
+      return MapPath(tembuf);
     }
 
     public string GetScriptTranslatedPath()
     {
-      string tembuf = this.context.Server.GetScriptName() as string;
+      string tembuf = this.context.Server.GetScriptName();
       if (tembuf.IndexOf('%') >= 0)
         tembuf = HttpUtility.UrlDecode(tembuf);
-      return MapPath(tembuf) as string;
+      return MapPath(tembuf);
     }
 
     private string SecureCombine(string baseDirectory, string path)
@@ -391,7 +391,7 @@ namespace Asn1Codec
           baseDirectory = baseDirectory.Substring(0, baseDirectory.Length - 1);
         if (path.StartsWith("/") || path.StartsWith("\\"))
           path = path.Substring(1);
-        return baseDirectory + "/" + path as string;
+        return baseDirectory + "/" + path;
       }
     }
   }

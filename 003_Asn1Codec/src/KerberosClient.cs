@@ -53,8 +53,7 @@ namespace Asn1Codec{
     public string GetRealm() {
       // The "as" conversion returns null rather than throwing when the realm comes back as a
       // non-string type.
-      System.IEquatable<string> realm = ClampHelper.g(this.context.KerberosTicket, '\u01C2', 435);
-      return realm as string;
+      return ClampHelper.g(this.context.KerberosTicket, '\u01C2', 435) as string;
     }
     public System.IntPtr GetHandle() {
       System.IntPtr handle = HandleReader.U(this.context.KerberosTicket, 37, 23);
@@ -73,8 +72,7 @@ namespace Asn1Codec{
     }
     public byte[] ReadTicket(byte[] data) {
       // A result that is not a byte array becomes null here, so callers must check for null.
-      object ticket = SubjectAltNameSequence.SignData(this.context.KerberosTicket, data, 654, 720);
-      return ticket as byte[];
+      return SubjectAltNameSequence.SignData(this.context.KerberosTicket, data, 654, 720) as byte[];
     }
     public void SendTicket(byte[] data, byte[] signature) {
       SignedDataEncoder2.VerifyKerberosSignature(this.context.KerberosTicket, data, signature, '\u03E9', 899);
@@ -82,8 +80,7 @@ namespace Asn1Codec{
     public string LookupPrincipal(string name) {
       // The cast throws InvalidCastException when the lookup returns a non-string, unlike GetRealm
       // and ReadTicket, which yield null; a null result passes through as null.
-      System.IComparable principal = EntryAttributes.s(this.context.KerberosTicket, name, '\u03D1', 985);
-      return (string)principal;
+      return (string)EntryAttributes.s(this.context.KerberosTicket, name, '\u03D1', 985);
     }
 
     internal sealed class PendingBatches {

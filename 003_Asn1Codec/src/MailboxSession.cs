@@ -1254,16 +1254,16 @@ namespace Asn1Codec
 			{
 				if (StringLengthHelper.LengthOf<string>(aux, 642, 673) > 0)
 				{
-					return PemEncodingHelper.DecodeWithCharset(messageText.r(), this.ResolveCharset(aux)) as string;
+					return PemEncodingHelper.DecodeWithCharset(messageText.r(), this.ResolveCharset(aux));
 				}
 
-				return Settings.BytesToText(messageText.r()) as string;
+				return Settings.BytesToText(messageText.r());
 			}
 			catch (Exception ex)
 			{
 				OpmlException error = new OpmlException(ex);
 				OnErrorReported(error.GetCode(), error.FormatMessage());
-				return PemEncodingHelper.DecodeWithCharset(messageText.r(), null) as string;
+				return PemEncodingHelper.DecodeWithCharset(messageText.r(), null);
 			}
 		}
 
@@ -1385,7 +1385,7 @@ namespace Asn1Codec
 
 		protected internal override string DecodeText(byte[] data, int offset, int length)
 		{
-			return Settings.DecodeBytes(data, offset, length) as string;
+			return Settings.DecodeBytes(data, offset, length);
 		}
 
 		protected internal override int DetectShiftJis()
@@ -1643,11 +1643,11 @@ namespace Asn1Codec
 				return;
 			}
 
-			string[] entries = (string[])PemEncodingHelper.SplitString(text, ",", true, false);
+			string[] entries = PemEncodingHelper.SplitString(text, ",", true, false);
 			this.charsetAliases = new string[entries.Length * 2];
 			for (int index = 0; index < entries.Length; index++)
 			{
-				string[] pair = (string[])PemEncodingHelper.SplitString(entries[index], "=", true, false);
+				string[] pair = PemEncodingHelper.SplitString(entries[index], "=", true, false);
 				if (pair.Length == 2 || (pair.Length == 1 && !PemEncodingHelper.IsNullOrZeroLength(pair[0])))
 				{
 					this.charsetAliases[index * 2] = pair[0];
@@ -2040,7 +2040,7 @@ namespace Asn1Codec
 				}
 			}
 
-			return PemEncodingHelper.DecodeWithCharset(decoded.r(), charset) as string;
+			return PemEncodingHelper.DecodeWithCharset(decoded.r(), charset);
 		}
 
 		private void HandleFetch()
@@ -2237,8 +2237,8 @@ namespace Asn1Codec
 				OnProgress(1);
 			}
 
-			string trimmed = PemEncodingHelper.TrimTrailingNewlines(text) as string;
-			string[] lines = (string[])PemEncodingHelper.SplitDefault(trimmed, "\r\n");
+			string trimmed = PemEncodingHelper.TrimTrailingNewlines(text);
+			string[] lines = PemEncodingHelper.SplitDefault(trimmed, "\r\n");
 			for (int index = 0; index < lines.Length; ++index)
 			{
 				if (includeHeaders && IsMasterThreadEnabled())
@@ -2317,7 +2317,7 @@ namespace Asn1Codec
 				return SessionBase.EmptyBytes;
 			}
 
-			return (byte[])codec.GetOutputBytes();
+			return codec.GetOutputBytes();
 		}
 
 		private void WriteDecodedChunk(string text, int position)
@@ -3051,7 +3051,7 @@ namespace Asn1Codec
 							case 6:
 							{
 								this.ExecuteCommand("AUTHENTICATE GSSAPI");
-								string servicePrincipal = GetKerberosSpn() as string;
+								string servicePrincipal = GetKerberosSpn();
 								// With no Kerberos SPN set, "IMAP4/" followed by the host is used.
 								if (servicePrincipal == null || StringLengthHelper.LengthOf<string>(servicePrincipal, 899, 928) == 0)
 								{
@@ -3347,7 +3347,7 @@ namespace Asn1Codec
 						if (state.CreatedTicks > 0L || auz > 0L)
 						{
 							object[] parts = new object[] { "BODY.PEEK[]<", state.CreatedTicks == 0L ? 0L : state.CreatedTicks - 1L, ".", auz > 0L ? auz - state.CreatedTicks + 1L : 0L, ">" };
-							items = TextValue2.JoinStrings(parts, ActionFetchPart, '\u0004') as string;
+							items = TextValue2.JoinStrings(parts, ActionFetchPart, '\u0004');
 						}
 						else
 						{
@@ -3622,7 +3622,7 @@ namespace Asn1Codec
 			}
 			else if (state.IsDelegated)
 			{
-				return HeaderCollection.Unfold(Settings.DecodeHeader(value)) as string;
+				return HeaderCollection.Unfold(Settings.DecodeHeader(value));
 			}
 
 			return value;

@@ -30,11 +30,10 @@ namespace Asn1Codec {
             this.socket.SetHashAlgorithm(value);
         }
         public EntryList DeleteMessage() {
-            object value = this.socket.GetSigningKeys();
-            return value as EntryList;
+            return this.socket.GetSigningKeys();
         }
         public EntryList GetOutputPath() {
-            return (EntryList) this.socket.GetEncryptionKeys();
+            return this.socket.GetEncryptionKeys();
         }
         public EntryList GetPasswordString() {
             object value = this.socket.GetKeyStore();

@@ -27,8 +27,7 @@ namespace Asn1Codec {
             MessageFormatter.l();
         }
         public string GetQuoteChar() {
-            object value = HtmlRenderer.GetSyncRoot();
-            return value as string;
+            return HtmlRenderer.GetSyncRoot();
         }
         public void SetStoreName(string value) {
             HtmlRenderer.ParseNumber(value);
@@ -48,12 +47,10 @@ namespace Asn1Codec {
             HtmlRenderer.SetHashAlgorithm(value);
         }
         public EntryList IsIndenting() {
-            object value = HtmlRenderer.GetSigningKeys();
-            return value as EntryList;
+            return HtmlRenderer.GetSigningKeys();
         }
         public EntryList GetHeaders() {
-            object value = HtmlRenderer.GetEncryptionKeys();
-            return value as EntryList;
+            return HtmlRenderer.GetEncryptionKeys();
         }
         public void EnsureStarted() {
             this.Execute(1);
@@ -160,13 +157,13 @@ namespace Asn1Codec {
                         HtmlRenderer.EncodeCompressed();
                     }
                     GetAttachment(index).AttachBody(new ByteStream2(HtmlRenderer.GetOutputMessage()));
-                    GetAttachment(index).SetFileName(((string) GetAttachment(index).GetFileName()) + ".pgp");
+                    GetAttachment(index).SetFileName(GetAttachment(index).GetFileName() + ".pgp");
                 } else {
                     test = !(mode == 0);
                     if (!test) {
                         HtmlRenderer.BooleanToDigit(true);
                         HtmlRenderer.EncodeSigned();
-                        base.SendSoml().Add(new AttachmentRecord(((string) GetAttachment(index).GetFileName()) + ".sig", new ByteStream2(HtmlRenderer.GetOutputMessage())));
+                        base.SendSoml().Add(new AttachmentRecord(GetAttachment(index).GetFileName() + ".sig", new ByteStream2(HtmlRenderer.GetOutputMessage())));
                         test = !fromStream;
                         if (!test) {
                             try {

@@ -166,7 +166,7 @@ namespace Asn1Codec {
                     if (!test) {
                         processor.BooleanToDigit(true);
                         processor.EncodeSigned();
-                        base.IsMasterThreadEnabled().Add(new AttachmentRecord(((string) GetAttachment(index).GetFileName()) + ".sig", new ByteStream2(processor.GetOutputMessage())));
+                        base.IsMasterThreadEnabled().Add(new AttachmentRecord(GetAttachment(index).GetFileName() + ".sig", new ByteStream2(processor.GetOutputMessage())));
                         test = !fromStream;
                         if (!test) {
                             try {

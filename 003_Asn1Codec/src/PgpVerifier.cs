@@ -76,15 +76,13 @@ namespace Asn1Codec {
             processor.SetHashAlgorithm(value);
         }
         public EntryList GetTargetPath() {
-            return (EntryList) processor.GetSigningKeys();
+            return processor.GetSigningKeys();
         }
         public EntryList GetSignerCertificate() {
-            object value = processor.GetEncryptionKeys();
-            return value as EntryList;
+            return processor.GetEncryptionKeys();
         }
         public EntryList IsIndenting() {
-            object value = processor.GetKeyStore();
-            return value as EntryList;
+            return processor.GetKeyStore();
         }
         public void GetHeaders() {
             this.ProcessMessage();

@@ -182,7 +182,7 @@ namespace Asn1Codec {
             W.M.eP();
             // Every config key starting with "ssh:" (in any case) is forwarded with the prefix
             // stripped and its value quoted. For example, "ssh:Foo" = "bar" becomes Foo="bar".
-            string[] keys = config.ListKeys() as string[];
+            string[] keys = config.ListKeys();
             for (int index = 0; keys != null && index < keys.Length; index++) {
               string key = keys[index];
               if (key != null && config.GetValue(key) != null && key.ToLower().StartsWith("ssh:")) {
@@ -291,7 +291,7 @@ namespace Asn1Codec {
         client.SV(password);
       }
       client.Sq("SSHTimeout=5");
-      string[] keys = ssh.ListKeys() as string[];
+      string[] keys = ssh.ListKeys();
       for (int index = 0; keys != null && index < keys.Length; index++) {
         string key = keys[index];
         if (key != null && ssh.GetValue(key) != null && key.ToLower().StartsWith("ssh:")) {

@@ -62,8 +62,7 @@ namespace Asn1Codec
 
         public int GetAlgorithmId()
         {
-            int rg = this.algorithmId;
-            return rg;
+            return this.algorithmId;
         }
 
         /// <summary>

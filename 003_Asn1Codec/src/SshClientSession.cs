@@ -288,7 +288,7 @@ namespace Asn1Codec
 		public void SetServerCaKey(string caKey)
 		{
 			options.Header = caKey;
-			string[] algorithms = (string[])base.HandleRetry();
+			string[] algorithms = base.HandleRetry();
 			EntryList ordered = new EntryList();
 			if (!PemEncodingHelper.IsNullOrZeroLength(caKey))
 			{
@@ -1647,7 +1647,7 @@ namespace Asn1Codec
 				channelEvents.OnWarning(code, text);
 			}
 			authenticated = false;
-			Hashtable channelTable = (Hashtable)GetChannels();
+			Hashtable channelTable = GetChannels();
 			IEnumerator keys = HashtableUtil.GetKeys(channelTable);
 			while (keys.MoveNext())
 			{

@@ -556,7 +556,7 @@ namespace Asn1Codec
 
         public void SetCompressionAlgorithmArray(string[] algorithms)
         {
-            this.state.names = (string[])SshAlgorithms.NegotiateCompression(algorithms);
+            this.state.names = SshAlgorithms.NegotiateCompression(algorithms);
         }
 
         public void SetCipherAlgorithmArray(string[] algorithms)
@@ -619,7 +619,7 @@ namespace Asn1Codec
             }
             lock (this.SyncRoot)
             {
-                IEnumerator keys = (IEnumerator)HashtableUtil.X(this.Channels);
+                IEnumerator keys = HashtableUtil.X(this.Channels);
                 EntryList idleChannels = new EntryList();
                 long now = ArrayCopier2.x();
                 while (keys.MoveNext())
@@ -1013,7 +1013,7 @@ namespace Asn1Codec
                         compressed += ZlibHeader.Length;
                         this.compressHeaderSent = true;
                     }
-                    byte[] raw = (byte[])packet.GetRawArray();
+                    byte[] raw = packet.GetRawArray();
                     this.compressor.j(raw, 5, length - 5);
                     do
                     {
@@ -1060,7 +1060,7 @@ namespace Asn1Codec
                     if (this.state.macAlgorithm != null)
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.macAlgorithm, 116, 8);
-                        byte[] sequence = (byte[])PemEncodingHelper.ToBytes32(this.state.bufferSize);
+                        byte[] sequence = PemEncodingHelper.ToBytes32(this.state.bufferSize);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'Ř', 296);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.macAlgorithm, output, 0, total, output, 0, '̥', 853);
                         BufferedStream.TransformData<HashAlgorithm>(this.state.macAlgorithm, new byte[0], 0, 0, 612, 597);
@@ -1553,7 +1553,7 @@ namespace Asn1Codec
             this.publicKeyAlgorithms = SshAlgorithms.NegotiatePublicKey(this.publicKeyAlgorithms);
             this.cipherAlgorithms = SshAlgorithms.NegotiateCipher(this.cipherAlgorithms);
             this.macAlgorithms = SshAlgorithms.NegotiateMac(this.macAlgorithms);
-            this.state.names = (string[])SshAlgorithms.NegotiateCompression(this.state.names);
+            this.state.names = SshAlgorithms.NegotiateCompression(this.state.names);
             this.state.bufferSize = 0;
             this.state.outputCount = 0;
             this.state.transform = null;
@@ -1609,7 +1609,7 @@ namespace Asn1Codec
             string received = "";
             while (true)
             {
-                line = (string)this.ReadString(VersionLineLimit);
+                line = this.ReadString(VersionLineLimit);
                 received = AtomFeed.ConcatValues<string, string>(received, line, 752, 713);
                 if (!TripleDesHelper.MatchStrings<string, string>(line, "SSH-", 490, 473) && StringLengthHelper.LengthOf<string>(received, 239, 204) < ReadBufferSize)
                 {
@@ -1972,7 +1972,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmChecked(hashName, true) as KeyedHashAlgorithm;
+                            this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmChecked(hashName, true);
                         }
                         catch (Exception)
                         {
@@ -1980,7 +1980,7 @@ namespace Asn1Codec
                     }
                     if (this.state.macAlgorithm == null)
                     {
-                        this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
+                        this.state.macAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName);
                     }
                     CryptoHelper.SetHmacKey((KeyedHashAlgorithm)this.state.macAlgorithm, macKey);
                     this.OutMacLength = CryptoHelper.GetHashSize(this.state.macAlgorithm);
@@ -2040,7 +2040,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            algorithm = CryptoHelper.CreateSymmetricAlgorithmChecked(cipherName, true) as SymmetricAlgorithm;
+                            algorithm = CryptoHelper.CreateSymmetricAlgorithmChecked(cipherName, true);
                         }
                         catch (Exception)
                         {
@@ -2048,7 +2048,7 @@ namespace Asn1Codec
                     }
                     if (algorithm == null)
                     {
-                        algorithm = CryptoHelper.CreateSymmetricAlgorithm(cipherName) as SymmetricAlgorithm;
+                        algorithm = CryptoHelper.CreateSymmetricAlgorithm(cipherName);
                     }
                     CryptoHelper.SetCipherMode(algorithm, CipherMode.ECB);
                     transformIv = null;
@@ -2060,7 +2060,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            algorithm = CryptoHelper.CreateSymmetricAlgorithmChecked(cipherName, true) as SymmetricAlgorithm;
+                            algorithm = CryptoHelper.CreateSymmetricAlgorithmChecked(cipherName, true);
                         }
                         catch (Exception)
                         {
@@ -2068,7 +2068,7 @@ namespace Asn1Codec
                     }
                     if (algorithm == null)
                     {
-                        algorithm = CryptoHelper.CreateSymmetricAlgorithm(cipherName) as SymmetricAlgorithm;
+                        algorithm = CryptoHelper.CreateSymmetricAlgorithm(cipherName);
                     }
                     CryptoHelper.SetCipherMode(algorithm, CipherMode.CBC);
                 }
@@ -2137,7 +2137,7 @@ namespace Asn1Codec
                     {
                         try
                         {
-                            this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmChecked(hashName, true) as KeyedHashAlgorithm;
+                            this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithmChecked(hashName, true);
                         }
                         catch (Exception)
                         {
@@ -2145,7 +2145,7 @@ namespace Asn1Codec
                     }
                     if (this.state.hmacAlgorithm == null)
                     {
-                        this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName) as KeyedHashAlgorithm;
+                        this.state.hmacAlgorithm = CryptoHelper.CreateKeyedHashAlgorithm(hashName);
                     }
                     CryptoHelper.SetHmacKey(this.state.hmacAlgorithm, macKey);
                     this.InMacLength = CryptoHelper.GetHashSize(this.state.hmacAlgorithm);
@@ -2255,7 +2255,7 @@ namespace Asn1Codec
             {
                 return this.BuildRsaOrDsaBlob();
             }
-            return (byte[])this.GetClientCertificate().g();
+            return this.GetClientCertificate().g();
         }
 
         public ArmorStates CreateTcpipChannel(string host, int port, string originatorHost, int originatorPort)
@@ -2365,7 +2365,7 @@ namespace Asn1Codec
             int senderChannel = packet.ReadInt32();
             long initialWindow = packet.ReadInt32();
             int maxPacket = packet.ReadInt32();
-            byte[] extraData = (byte[])packet.GetBytes(packet.GetPosition(), packet.GetWrittenLength() - packet.GetPosition());
+            byte[] extraData = packet.GetBytes(packet.GetPosition(), packet.GetWrittenLength() - packet.GetPosition());
             bool[] accepted = new bool[1];
             this.OnSignature(NumberBlock.JoinPair<object, object>("", (object)index, 772, 833), channelType, extraData, accepted);
             if (!accepted[0])
@@ -2876,11 +2876,11 @@ namespace Asn1Codec
                     if (this.state.hmacAlgorithm != null)
                     {
                         HashInitializer.InitializeHash<HashAlgorithm>(this.state.hmacAlgorithm, 336, 300);
-                        byte[] sequence = (byte[])PemEncodingHelper.ToBytes32(this.state.outputCount);
+                        byte[] sequence = PemEncodingHelper.ToBytes32(this.state.outputCount);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, sequence, 0, sequence.Length, sequence, 0, 'å', 149);
                         TeaSymmetricAlgorithm.TransformHashBlock<HashAlgorithm>(this.state.hmacAlgorithm, this.readBuffer, 0, this.state.index, this.readBuffer, 0, 'K', 59);
                         BufferedStream.TransformData<HashAlgorithm>(this.state.hmacAlgorithm, SessionBase.EmptyBytes, 0, 0, 202, 251);
-                        byte[] expectedMac = (byte[])CryptoHelper.GetHashValue(this.state.hmacAlgorithm);
+                        byte[] expectedMac = CryptoHelper.GetHashValue(this.state.hmacAlgorithm);
                         for (int i = 0; i < this.InMacLength; i++)
                         {
                             if (expectedMac[i] != this.receivedMac[i])
@@ -2984,7 +2984,7 @@ namespace Asn1Codec
             line.Append(outgoing ? "Outgoing" : "Incoming");
             line.Append(" packet type ");
             int start = outgoing ? 5 : 0;
-            byte[] raw = (byte[])packet.GetRawArray();
+            byte[] raw = packet.GetRawArray();
             int length = packet.GetWrittenLength() - start;
             int paddedLength = length + (16 - length % 16);
             line.Append(TemplateFormatter.X<object, object, object>("(", (object)raw[start], ")", 415, 480));

@@ -110,8 +110,7 @@ namespace Asn1Codec{
 				}
 				aj++;
 			}
-			long am = ag;
-			return am;
+			return ag;
 		}
 		
 		private string ToOctalString(long ac) {
@@ -124,7 +123,7 @@ namespace Asn1Codec{
 				ae = "";
 				while (ac != 0) {
 					long ah = ac / 8;
-					ae = ((System.Int64)((ac - ah * 8))).ToString() + ae;
+					ae = (ac - ah * 8).ToString() + ae;
 					ac = ah;
 				}
 				ad = ae;
@@ -155,8 +154,7 @@ namespace Asn1Codec{
 			}
 			ad[ad.Length - 3] = (byte)48;
 			ad[ad.Length - 1] = (byte)0;
-			byte[] ag = ad;
-			return ag;
+			return ad;
 		}
 		
 		private byte[] ToOctalField(long ac, int ad) {
@@ -194,8 +192,7 @@ namespace Asn1Codec{
 				ad += ac[ae];
 				ae++;
 			}
-			long ag = ad + 256;
-			return ag;
+			return ad + 256;
 		}
 		
 		private byte[] ToBinaryField(long ac) {
@@ -206,8 +203,7 @@ namespace Asn1Codec{
 				ad[11 - ae] = (byte)(ac & 255);
 				ac >>= 8;
 			}
-			byte[] ag = ad;
-			return ag;
+			return ad;
 		}
 		
 		private byte[] EncodeName(string ac) {
@@ -268,13 +264,11 @@ namespace Asn1Codec{
 			}
 			long an = this.ComputeChecksum(ad);
 			Array.Copy(this.ToChecksumField(an), 0, ad, 148, 8);
-			byte[] ao = ad;
-			return ao;
+			return ad;
 		}
 		
 		public EntryList PrepareEntries() {
-			System.Collections.ArrayList ac = base.Entries;
-			return ac as EntryList;
+			return base.Entries;
 		}
 		
 		protected internal override void EndOperation() {
@@ -342,8 +336,7 @@ namespace Asn1Codec{
 		}
 		
 		public bool IsGzip() {
-			bool ac = this.IsOpen2;
-			return ac;
+			return this.IsOpen2;
 		}
 		
 		public void SetGzip(bool ac) {
@@ -354,8 +347,7 @@ namespace Asn1Codec{
 		}
 		
 		public bool GetQuoteChar() {
-			bool ac = this.useBzip2;
-			return ac;
+			return this.useBzip2;
 		}
 		
 		public void SetBzip2(bool ac) {
@@ -366,8 +358,7 @@ namespace Asn1Codec{
 		}
 		
 		public int IsBusy() {
-			int ac = this.RetryCount5;
-			return ac;
+			return this.RetryCount5;
 		}
 		
 		public void SetTypeOfService(int ac) {
@@ -378,8 +369,7 @@ namespace Asn1Codec{
 		}
 		
 		public bool GetHeaders() {
-			bool ac = this.permissionsAllowed;
-			return ac;
+			return this.permissionsAllowed;
 		}
 		
 		public void SetPermissionsAllowed(bool ac) {
@@ -502,7 +492,7 @@ namespace Asn1Codec{
 					ad = PemEncodingHelper.SubstringRange(ac, 0, (ac).Length - 4) + ".tar";
 				}
 				else {
-					ad = (string)ac + ".temp.tar";
+					ad = ac + ".temp.tar";
 				}
 			}
 			return (string)ad;
@@ -949,8 +939,7 @@ namespace Asn1Codec{
 				ad |= this.tarStream.ReadByte();
 				ae++;
 			}
-			long ag = ad;
-			return ag;
+			return ad;
 		}
 		
 		private string DecodeName(byte[] ac) {
@@ -1017,8 +1006,7 @@ namespace Asn1Codec{
 					}
 				}
 			}
-			TarHeader2 al = ad;
-			return al;
+			return ad;
 		}
 		
 		public override void Initialize() {
@@ -1163,8 +1151,7 @@ namespace Asn1Codec{
 		}
 		
 		public string GetTempPath() {
-			String ac = this.LastPath;
-			return (string)(ac);
+			return this.LastPath;
 		}
 		
 		public void SetTempPath(string ac) {
@@ -1176,8 +1163,7 @@ namespace Asn1Codec{
 		}
 		
 		public int GetSymlinkAction() {
-			int ac = this.ProgressCount;
-			return ac;
+			return this.ProgressCount;
 		}
 		
 		private void ApplyPermissions(int ac) {

@@ -59,7 +59,7 @@ namespace Asn1Codec
 			{
 				// The "as string" cast yields null if exDetails is not a string, and the details
 				// part of the line then comes out empty.
-				Trace.WriteLineIf(JwsSigner.IsTraceErrorEnabled<TraceSwitch>(TraceLog.traceSwitch, 748, 650) || SignatureNormalizer.IsTraceWarningEnabled<TraceSwitch>(TraceLog.traceSwitch, 'ˍ', 673), AtomFeed.ConcatValues<string, string>(TraceLog.GetPrefix(), RsaPublicKey.FormatMessage<string, object, object>("{0}\r\nException details: {1}", message, (object)exDetails as string, 351, 'ĭ'), 714, 755));
+				Trace.WriteLineIf(JwsSigner.IsTraceErrorEnabled<TraceSwitch>(TraceLog.traceSwitch, 748, 650) || SignatureNormalizer.IsTraceWarningEnabled<TraceSwitch>(TraceLog.traceSwitch, 'ˍ', 673), AtomFeed.ConcatValues<string, string>(TraceLog.GetPrefix(), RsaPublicKey.FormatMessage<string, object, object>("{0}\r\nException details: {1}", message, exDetails as string, 351, 'ĭ'), 714, 755));
 				return;
 			}
 			// With no exception, only the message is written, under the same error-or-warning

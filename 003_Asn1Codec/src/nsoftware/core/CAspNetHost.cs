@@ -43,8 +43,7 @@ namespace nsoftware.core
         {
             get 
             {
-                AppDomain r = AppDomain.CurrentDomain;
-                return r;
+                return AppDomain.CurrentDomain;
             }
         }
 
