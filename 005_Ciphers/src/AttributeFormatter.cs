@@ -12,8 +12,7 @@ namespace Ciphers {
 						|| (values[0] == null))) {
 				throw Asn1Codec.ErrorFactory2.Create("mirorel:evaluation", "The value of the attribute could not be accessed: The attribute does not exist.", new object[0]);
 			}
-			string fi = values[0];
-			return fi;
+			return values[0];
 		}
 
 		public string Info() {

@@ -15,7 +15,7 @@ namespace Ciphers {
 				request = new AzureFileService.StorageRequest(account);
 				// The upload stream is taken from the request at construction; all Stream members
 				// forward to it.
-				holder.Data = (Stream)request.GetWriteStream();
+				holder.Data = request.GetWriteStream();
 			}
 
 			protected override void Dispose(bool disposing) {

@@ -86,8 +86,7 @@ namespace Ciphers {
 			DateTime time = response.LastModified;
 			response.Close();
 			time = AesKeyDeriver.ToLocalTimeValue(ref time, '\u03FB', '\u03A4');
-			long num = EpochMilliseconds.E(time.Ticks);
-			return num;
+			return EpochMilliseconds.E(time.Ticks);
 		}
 		// The members of 002's FileService, as in StreamFileService.
 		public void MoveTo(String b, String e, String f) {
@@ -181,13 +180,13 @@ namespace Ciphers {
 			}
 			public String AccountName {
 				get {
-					String result = state.Target as String;
+					String result = state.Target;
 					return result;
 				}
 			}
 			public String SharedKey {
 				get {
-					String result = state.Message as String;
+					String result = state.Message;
 					return result;
 				}
 			}
@@ -199,7 +198,7 @@ namespace Ciphers {
 			}
 			public String Component {
 				get {
-					String result = state.Path as String;
+					String result = state.Path;
 					return result;
 				}
 				set {
@@ -208,7 +207,7 @@ namespace Ciphers {
 			}
 			public String ContentType {
 				get {
-					String result = state.Tag as String;
+					String result = state.Tag;
 					return result;
 				}
 			}
@@ -225,11 +224,11 @@ namespace Ciphers {
 			}
 			public StorageAccount Clone() {
 				StorageAccount file = new StorageAccount();
-				file.state.Target = state.Target as String;
+				file.state.Target = state.Target;
 				file.state.Code = state.Code;
 				file.scheme = scheme;
-				file.state.Message = state.Message as String;
-				file.state.Source = state.Source as String;
+				file.state.Message = state.Message;
+				file.state.Source = state.Source;
 				int index = state.Hint.IndexOf('/', isAzureHost ? 1 : state.Hint.IndexOf('/', 1) + 1);
 				if (index > 0) {
 					file.state.Hint = state.Hint.Substring(0, index);
@@ -278,19 +277,19 @@ namespace Ciphers {
 				return result;
 			}
 			private void ParseQuery(Uri b) {
-				ObjectList parameters = NameValueAttribute.ParseAttributes(b.Query.TrimStart('?'), '&') as ObjectList;
+				ObjectList parameters = NameValueAttribute.ParseAttributes(b.Query.TrimStart('?'), '&');
 				IEnumerator iter = parameters.GetEnumerator();
 				try {
 					while (iter.MoveNext() == true) {
 						NameValueAttribute parameter = (NameValueAttribute) iter.Current;
 						bool matches = parameter.MatchesName("ContentType");
 						if (matches) {
-							state.Tag = parameter.GetName() as String;
+							state.Tag = parameter.GetName();
 						}
 						else {
 							matches = parameter.MatchesName("SharedKey");
 							if (matches) {
-								state.Message = parameter.GetName() as String;
+								state.Message = parameter.GetName();
 							}
 						}
 					}
@@ -345,7 +344,7 @@ namespace Ciphers {
 			public HttpWebResponse GetProperties() {
 				webRequest.Request.Method = "HEAD";
 				Execute();
-				HttpWebResponse response = webRequest.Response as HttpWebResponse;
+				HttpWebResponse response = webRequest.Response;
 				return response;
 			}
 			public void Delete2() {
@@ -491,8 +490,7 @@ namespace Ciphers {
 						((IDisposable) stream).Dispose();
 					}
 				}
-				Exception e = new MIRORELException("rd:FileService", String.Format("({0}) {1}", code, message));
-				return e;
+				return new MIRORELException("rd:FileService", String.Format("({0}) {1}", code, message));
 			}
 			/// <summary>The request being made and the response it got.</summary>
 			private struct RequestResponse {

@@ -255,8 +255,7 @@ namespace Ciphers
 
         public static int IndexOf(byte[] e, byte[] i, int k)
         {
-            var l = ByteBuffer2.FindFrom(e, i, k, e.Length);
-            return l;
+            return ByteBuffer2.FindFrom(e, i, k, e.Length);
         }
 
         public static int FindFrom(byte[] e, byte[] i, int k, int l)
@@ -292,26 +291,22 @@ namespace Ciphers
 
         public static int IndexOf(byte[] e, byte[] i)
         {
-            var k = ByteBuffer2.FindFrom(e, i, 0, e.Length);
-            return k;
+            return ByteBuffer2.FindFrom(e, i, 0, e.Length);
         }
 
         public int IndexOfAt(byte[] e, int i)
         {
-            var k = ByteBuffer2.FindFrom(this.storage.w, e, i, this.count);
-            return k;
+            return ByteBuffer2.FindFrom(this.storage.w, e, i, this.count);
         }
 
         public int IndexOfIn(byte[] e, int i, int k)
         {
-            var l = ByteBuffer2.FindFrom(this.storage.w, e, i, k);
-            return l;
+            return ByteBuffer2.FindFrom(this.storage.w, e, i, k);
         }
 
         public int IndexOfBytes(byte[] e)
         {
-            var i = ByteBuffer2.FindFrom(this.storage.w, e, 0, this.count);
-            return i;
+            return ByteBuffer2.FindFrom(this.storage.w, e, 0, this.count);
         }
 
         public static int LastIndexOfFrom(byte[] e, byte[] i, int k, int l)
@@ -547,9 +542,8 @@ namespace Ciphers
 
         public string ToStringValue()
         {
-            object text = FrameDecoder.DecodeText<Encoding>(Md5Hasher.SelectEncoding(340, 'ų'),
+            return FrameDecoder.DecodeText<Encoding>(Md5Hasher.SelectEncoding(340, 'ų'),
                 this.storage.w, 0, this.count, 856, 796);
-            return text as string;
         }
 
         public string GetTextRange(int e, int i)

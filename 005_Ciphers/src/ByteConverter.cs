@@ -203,8 +203,7 @@ namespace Ciphers
         /// </summary>
         internal static int ReadBigEndianInt(byte[] bytes, int offset, int length)
         {
-            int t = ReadIntWithEndian(bytes, offset, length, false);
-            return t;
+            return ReadIntWithEndian(bytes, offset, length, false);
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace Ciphers {
       // current HttpContext is read directly.
       if(!(AtomFeedWriter3.GetStringLength<string>(cookieName, 'ï', 147) > 0)) {
         if(this.host.GetRequest().GetCookieValue(key) != null) {
-          value = this.host.GetRequest().GetCookieValue(key) as string;
+          value = this.host.GetRequest().GetCookieValue(key);
         }
       } else {
         HttpContext context = ContentWrapper.GetCurrentContext(854, '̤') as HttpContext;
@@ -80,7 +80,7 @@ namespace Ciphers {
       if(this.host != null) {
         HttpContext context = ContentWrapper.GetCurrentContext(44, '^') as HttpContext;
 
-        string[] cookieNames = FeedbackSizeWriter.GetAllKeys<HttpCookieCollection>(context.Request.Cookies, 'À', 157) as string[];
+        string[] cookieNames = FeedbackSizeWriter.GetAllKeys<HttpCookieCollection>(context.Request.Cookies, 'À', 157);
 
         for(int i = 0; i < cookieNames.Length; i++) {
           string cookieName = cookieNames[i];

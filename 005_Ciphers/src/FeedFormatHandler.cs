@@ -51,7 +51,7 @@ namespace Ciphers {
                 throw new MIRORELException("mirorel:context", "The context cannot be null.");
             }
 
-            string format = (string)ctx.GetInput("format");
+            string format = ctx.GetInput("format");
             FeedFormatHandler ret = null;
             format = (string)OtherPrimeInfoList.FormatText<string>(format, 243, 150);
             if (ObjectStack.AreStringsEqual<string, string>(format, "XML", 668, 738) == true) {
@@ -96,8 +96,7 @@ namespace Ciphers {
 		/// </summary>
 		/// <returns>Context</returns>
 		internal MIRORELContext GetContext() {
-			object obj = contextHolder.Context;
-			return (MIRORELContext)obj;
+			return (MIRORELContext)contextHolder.Context;
 		}
 		
 		protected internal void RequireContext() {

@@ -52,8 +52,7 @@ namespace Ciphers
 
       public int GetPosition()
       {
-         int y = this.position;
-         return y;
+         return this.position;
       }
 
       public void SetIndex(int value)
@@ -74,8 +73,7 @@ namespace Ciphers
 
       public string GetValue()
       {
-         string t = this.value;
-         return t;
+         return this.value;
       }
 
       public void SetFilter(string value)

@@ -21,7 +21,7 @@ namespace Ciphers
 
 			Item newitem = new Item(mirorelItem.IsCaseSensitive());
 			ArgumentTable newMap = newitem.GetAttributes();
-			ListEnumerator keys = (ListEnumerator)StringUtil.GetContextItem(mirorelItem.m_attributesMap);
+			ListEnumerator keys = StringUtil.GetContextItem(mirorelItem.m_attributesMap);
 			while (keys.HasNext())
 			{
 				string att = (string)keys.Next();
@@ -57,7 +57,7 @@ namespace Ciphers
 				else
 					m_attributesMap.Clear();
 
-				ListEnumerator keys = (ListEnumerator)StringUtil.GetContextItem(fromitem.m_attributesMap);
+				ListEnumerator keys = StringUtil.GetContextItem(fromitem.m_attributesMap);
 				while (keys.HasNext())
 				{
 					object att = keys.Next();
@@ -94,7 +94,7 @@ namespace Ciphers
 
 				ObjectList xtraAttrs = null;
 				string[] attrs = new string[num];
-				ListEnumerator keys = (ListEnumerator)StringUtil.GetContextItem(fromitem.m_attributesMap);
+				ListEnumerator keys = StringUtil.GetContextItem(fromitem.m_attributesMap);
 				while (keys.HasNext())
 				{
 					string att = (string)keys.Next();
@@ -256,7 +256,7 @@ namespace Ciphers
 
 		public void CollectMatches(ParseState ns, ArgumentTable names, bool nsOnly)
 		{
-			ListEnumerator keys = (ListEnumerator)StringUtil.GetContextItem(m_attributesMap);
+			ListEnumerator keys = StringUtil.GetContextItem(m_attributesMap);
 			while (keys.HasNext())
 			{
 				int pos = -1;

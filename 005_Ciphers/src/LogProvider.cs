@@ -26,8 +26,7 @@ namespace Ciphers {
 
     // Log configuration has only one instance.
     public override Asn1Codec.FeedElement CloneSelected(string pattern, bool flag) {
-      LogProvider self = this;
-      return (Asn1Codec.FeedElement) self;
+      return (Asn1Codec.FeedElement)this;
     }
 
     // Get the matching log property value based on the name.
@@ -75,7 +74,7 @@ namespace Ciphers {
       FinallyElement.AppendItem<object, ArrayList>(log, "info", 239, 'ª');
       FinallyElement.AppendItem<object, ArrayList>(log, "warning", 633, 'ȼ');
 
-      return (Asn1Codec.ObjectStack2) log;
+      return log;
     }
 
   } // END class LogProvider

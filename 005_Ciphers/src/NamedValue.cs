@@ -129,8 +129,7 @@ namespace Ciphers
                 this.Content,
                 c
             }));
-            object obj2 = (obj as TextBuilder).ToString();
-            return obj2 as string;
+            return (obj as TextBuilder).ToString();
         }
 
         /// <summary>

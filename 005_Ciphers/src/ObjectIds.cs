@@ -57,7 +57,7 @@ namespace Ciphers
                 }
             }
 
-            return (object)result as string;
+            return result as string;
         }
 
         internal static int GetCodePage<T0>(T0 encoding, int check1, int check2) where T0 : Encoding

@@ -1196,7 +1196,7 @@ namespace Ciphers
 				low += prob * (range >>= 14);
 				range *= BinScale - prob;
 				NormalizeEncoder(coder);
-				prob = (uint)(prob - ((prob + 32) >> 7));
+				prob = prob - ((prob + 32) >> 7);
 				binarySummary[row, column] = (ushort)prob;
 				initialEscape = ExpEscape[prob >> 10];
 				Array.Clear(masked, 0, 256);
@@ -1320,7 +1320,7 @@ namespace Ciphers
 					return symbol;
 				}
 				DecodeRange(prob, BinScale - prob);
-				prob = (uint)(prob - ((prob + 32) >> 7));
+				prob = prob - ((prob + 32) >> 7);
 				binarySummary[row, column] = (ushort)prob;
 				initialEscape = ExpEscape[prob >> 10];
 				Array.Clear(masked, 0, 256);

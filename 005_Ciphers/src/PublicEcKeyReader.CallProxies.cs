@@ -26,7 +26,7 @@ namespace Ciphers
 			switch ((check2 ^ check1) - 93 ^ num)
 			{
 				case 0:
-					result = CertLib.GetDEREncoded(certificateHandle) as byte[];
+					result = CertLib.GetDEREncoded(certificateHandle);
 					break;
 			}
 			return result;

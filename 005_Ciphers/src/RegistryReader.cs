@@ -9,14 +9,12 @@ namespace Ciphers
     {
         public static string ReadLocalMachineValue(string baseKey, string valueName)
         {
-            System.Collections.IEnumerable vs0 = RegistryReader.ReadValue(Microsoft.Win32.Registry.LocalMachine, baseKey, valueName);
-            return vs0 as System.String;
+            return RegistryReader.ReadValue(Microsoft.Win32.Registry.LocalMachine, baseKey, valueName);
         }
 
         public static string ReadCurrentUserValue(string baseKey, string valueName)
         {
-            System.IComparable<string> ic0 = RegistryReader.ReadValue(Microsoft.Win32.Registry.CurrentUser, baseKey, valueName);
-            return ic0 as System.String;
+            return RegistryReader.ReadValue(Microsoft.Win32.Registry.CurrentUser, baseKey, valueName);
         }
         
         /// <summary>

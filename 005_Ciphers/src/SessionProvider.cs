@@ -52,7 +52,7 @@ namespace Ciphers {
         }
       }
 
-      return (Asn1Codec.ObjectStack2) sess;
+      return sess;
     }
 
     // Populate the matching parameter object.

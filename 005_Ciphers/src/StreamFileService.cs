@@ -40,11 +40,11 @@ namespace Ciphers {
 
 			// Any mode without 'r' gives a write stream; "f" alone also writes.
 			if ((fileMode.IndexOf('r') >= 0)) {
-				StreamFileHandle connection = new StreamFileHandle((StreamFileOptions)url);
+				StreamFileHandle connection = new StreamFileHandle(url);
 				return connection.OpenRead();
 
 			} else {
-				return new StreamAdapter((StreamFileOptions)url);
+				return new StreamAdapter(url);
 			}
 
 		}
@@ -91,7 +91,7 @@ namespace Ciphers {
 		public void Delete(string fileURI) {
 			StreamFileOptions url = this.GetURL(fileURI);
 
-			StreamFileHandle s3connection = new StreamFileHandle((StreamFileOptions)url);
+			StreamFileHandle s3connection = new StreamFileHandle(url);
 
 			s3connection.DeleteObject();
 
@@ -100,7 +100,7 @@ namespace Ciphers {
 		public void CreateDir(string dirURI) {
 			StreamFileOptions url = this.GetURL(dirURI);
 
-			StreamFileHandle s3connection = new StreamFileHandle((StreamFileOptions)url);
+			StreamFileHandle s3connection = new StreamFileHandle(url);
 			s3connection.CreateBucket();
 
 		}
@@ -131,7 +131,7 @@ namespace Ciphers {
 		public long GetLastModified(string fileURI) {
 			StreamFileOptions url = this.GetURL(fileURI);
 
-			StreamFileHandle s3connection = new StreamFileHandle((StreamFileOptions)url);
+			StreamFileHandle s3connection = new StreamFileHandle(url);
 
 			HttpWebResponse resp = s3connection.Head();
 			DateTime result = resp.LastModified;

@@ -36,8 +36,7 @@ namespace Ciphers {
     }
 
     public static String ToStringOrEmpty(Object value) {
-      String text = value == null ? "" : MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString(value, 883, 876);
-      return (String)text;
+      return value == null ? "" : MelmeTro.FeedOps.MIRORELItemSorter.ConvertToString(value, 883, 876);
     }
 
     internal static String ResolveTempPath(Int16 selector, Int32 key) {

@@ -71,7 +71,7 @@ namespace Ciphers
 			// The sum starts at delta times rounds, wrapped to 32 bits, so that it counts back
 			// down in step with encryption. The literal used for 32 rounds equals 2654435769 * 32
 			// mod 2^32.
-			uint num2 = (rounds == 32) ? 3337565984u : ((uint)(num * (uint)rounds));
+			uint num2 = (rounds == 32) ? 3337565984u : (num * (uint)rounds);
 			uint num3 = TeaCipher.ReadUInt32(block, 0);
 			uint num4 = TeaCipher.ReadUInt32(block, 4);
 			int num5;

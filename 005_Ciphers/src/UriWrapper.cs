@@ -23,8 +23,7 @@ namespace Ciphers
 
 		public string ToAbsoluteString()
 		{
-			string value = uri.AbsoluteUri;
-			return value as string;
+			return uri.AbsoluteUri;
 		}
 
 		public string Host()
@@ -35,8 +34,7 @@ namespace Ciphers
 
 		public string Authority()
 		{
-			object value = ConfigKeys.GetUriPart(uri, 30, 59);
-			return value as string;
+			return ConfigKeys.GetUriPart(uri, 30, 59);
 		}
 
 		public int Port()

@@ -81,7 +81,7 @@ namespace Ciphers {
         if (StringUtil2.IsBlank(prefix)) {
           prefix = "*";
         }
-        String[] attributes = (String[])context.GetInputItem().ListAttrs(prefix);
+        String[] attributes = context.GetInputItem().ListAttrs(prefix);
         ObjectList standard = new ObjectList();
         ObjectList custom = new ObjectList();
         for (Int32 index = 0; index < attributes.Length; index++) {
@@ -183,7 +183,7 @@ namespace Ciphers {
     }
 
     private void CollectParameters(String attribute, Int32 position, ObjectList parameters) {
-      ListEnumerator keys = (ListEnumerator)this.card.owner.GetKeyEnumerator();
+      ListEnumerator keys = this.card.owner.GetKeyEnumerator();
       while (keys.HasNext()) {
         String key = (String)keys.Next();
         if (ZipEntryMetadata.EvaluateStringCondition(key, attribute, 205, 188) && key.Length > attribute.Length && !char.IsLetterOrDigit(key[attribute.Length])) {

@@ -17,14 +17,14 @@ namespace MelmeTro
 		private MIRORELDataItem _item;
 		public MIRORELDataItem Item { 
 			get { 
-				return (MIRORELDataItem) _item; 
+				return _item; 
 			} 
 		}
 
 		// Summary:
 		//     Initializes a new instance of the MIRORELItemEventArgs class.
 		public MIRORELItemEventArgs(MIRORELDataItem item) {
-			_item = (MIRORELDataItem)item;
+			_item = item;
 		}
 
 	}
@@ -43,10 +43,10 @@ namespace MelmeTro
 		/// </summary>
 		public MIRORELItem DataItem { 
 			get { 
-				return (MIRORELItem) _dataItem;
+				return _dataItem;
 			} 
 			set { 
-				_dataItem=(MIRORELItem)value; 
+				_dataItem=value; 
 			} 
 		}
 
@@ -58,7 +58,7 @@ namespace MelmeTro
 
 		public string this[string name, int index] {
 			get {
-				return (string) DataItem.GetAttr(name, index);
+				return DataItem.GetAttr(name, index);
 			}
 		}
 
@@ -73,7 +73,7 @@ namespace MelmeTro
 		/// IDs scoped to it.
 		/// </summary>
 		public MIRORELDataItem(MIRORELItem item) {
-			_dataItem = (MIRORELItem)item;
+			_dataItem = item;
 		}
 	}
 

@@ -118,8 +118,7 @@ namespace MelmeTro
 		{
 			get 
 			{
-				string s = m_sFeed;
-				return s; 
+				return m_sFeed; 
 			}
 			set
 			{
@@ -254,7 +253,7 @@ namespace MelmeTro
 				string[] pairs = Input.Split('&');
 				for (int i=0;i<pairs.Length;i++)
 				{
-					string[] keys = ((string) pairs[i]).Split('=');
+					string[] keys = pairs[i].Split('=');
 					this.SetInput(keys[0], keys.Length > 1 ? keys[1] : "");
 				}
 			}

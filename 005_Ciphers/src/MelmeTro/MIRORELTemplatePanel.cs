@@ -148,7 +148,7 @@ namespace MelmeTro
                 // on the item is given after the request values.
                 _runtime.SetInput(HttpContext.Current);
             }
-            MIRORELItem ir = (MIRORELItem)_runtime.CreateItem();
+            MIRORELItem ir = _runtime.CreateItem();
             foreach (Arg a in InputArgs)
             {
                 ir.SetAttr(a.Name, a.Value);
@@ -185,7 +185,7 @@ namespace MelmeTro
         {
             // The incoming item is copied into a new engine item before it is stored in the
             // rendered item.
-            MIRORELItem ri = (MIRORELItem)_runtime.CreateItem();
+            MIRORELItem ri = _runtime.CreateItem();
             ri.CopyFrom(item);
             MIRORELDataItem di = RenderItem(ItemTemplate, ri, true);
         }
