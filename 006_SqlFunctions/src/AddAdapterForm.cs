@@ -278,7 +278,7 @@ namespace SqlFunctions
 				{
 					this.m_pParamGroupBox = new GroupBox();
 					this.m_pParamGroupBox.Text = ParameterText;
-					this.m_pParamGroupBox.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right));
+					this.m_pParamGroupBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 					this.m_pPanel.Controls.Add(this.m_pParamGroupBox);
 
 				}

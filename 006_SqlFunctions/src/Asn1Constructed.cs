@@ -92,7 +92,7 @@ namespace	SqlFunctions
 			if(!cmpVal)
 			{
 				// In indefinite form, the element ends only when two zero bytes follow a child.
-				cmpVal = ((data.Length <= offset + 1) || ((int) ReadByteAt(data,offset) != 0) || ((int) ReadByteAt(data,offset +
+				cmpVal = ((data.Length <= offset + 1) || (ReadByteAt(data,offset) != 0) || (ReadByteAt(data,offset +
 					 1) != 0));
 				if(!cmpVal)
 				{

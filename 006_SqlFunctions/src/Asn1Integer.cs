@@ -34,7 +34,7 @@ namespace	SqlFunctions
 			Value = ((Content[0] & 128) != 0) ? -1 : 0;
 			for (index = 0; index < this.ContentLength; index++)
 			{
-				Value = (Value << 8) | (int) (Content[index] & 255);
+				Value = (Value << 8) | (Content[index] & 255);
 			}
 		}
 

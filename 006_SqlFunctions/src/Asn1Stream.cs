@@ -229,7 +229,7 @@ namespace	SqlFunctions
 				// Extra leading bytes beyond four must be zero, otherwise the value would not fit.
 				for(index=0;index < (Length - 4);index++)
 				{
-					cmpVal = ((int) this.ReadByte() == 0);
+					cmpVal = (this.ReadByte() == 0);
 	
 					if(!cmpVal)
 					{
@@ -243,7 +243,7 @@ namespace	SqlFunctions
 	
 			for(index = 0;index < Math.Min(Length, 4);index++)
 			{
-				number = (number << 8) | (int) this.ReadByte();
+				number = (number << 8) | this.ReadByte();
 			}
 
 			result = number;
@@ -740,7 +740,7 @@ namespace	SqlFunctions
 			uint mask = 4286578688u;
 			int count = 4;
 
-			while (((((int) value & mask) == 0) || ((int) value & mask) == mask) && ((int) count > 1))
+			while ((((value & mask) == 0) || (value & mask) == mask) && (count > 1))
 			{
 				count--;
 				value <<= 8;
@@ -756,7 +756,7 @@ namespace	SqlFunctions
 
 			mask = 4278190080u;
 
-			while (((int) count > 0))
+			while ((count > 0))
 			{
 				this.buffer.Write((int) (byte) ((value & (int) mask) >> 24));
 				value <<= 8;

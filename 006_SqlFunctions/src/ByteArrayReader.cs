@@ -113,7 +113,7 @@ namespace SqlFunctions
         {
             // Pre-increments position and reads in one step, bypassing the cache used by the base
             // class.
-            int result = (int)(0xff & data[position = position + 1]);
+            int result = 0xff & data[position = position + 1];
             return result;
         }
 

@@ -44,14 +44,12 @@ internal sealed class CatalogCache : TimedCacheNode {
 
  public string GetName()
  {
-  string c = name;
-  return c;
+  return name;
  }
 
  public ExpressionList<SchemaCache> GetSchemas()
  {
-  ExpressionList<SchemaCache> c = schemas;
-  return c;
+  return schemas;
  }
 
  public int IndexOfSchema(string c)
@@ -82,8 +80,7 @@ internal sealed class CatalogCache : TimedCacheNode {
 
  public int GetState()
  {
-  int c = state;
-  return c;
+  return state;
  }
 
  public SchemaCache FindSchema(string c)

@@ -57,8 +57,7 @@ namespace SqlFunctions
         /// </returns>
         public virtual bool IsReusable()
         {
-            bool v = this.canReuseTransform;
-            return v;
+            return this.canReuseTransform;
         }
 
         /// <summary>
@@ -69,8 +68,7 @@ namespace SqlFunctions
         /// </returns>
         public virtual bool IsMultipleBlock()
         {
-            bool v = this.canTransformMultipleBlocks;
-            return v;
+            return this.canTransformMultipleBlocks;
         }
 
         /// <summary>
@@ -79,8 +77,7 @@ namespace SqlFunctions
         /// <returns>The size of the input data blocks in bytes.</returns>
         public virtual int GetBlockSizeValue()
         {
-            int v = this.blockSize;
-            return v;
+            return this.blockSize;
         }
 
         /// <summary>
@@ -90,16 +87,14 @@ namespace SqlFunctions
         public virtual int GetOutputBlockSize()
         {
             // The feedback size is reported as the output block size.
-            int v = this.feedbackSize;
-            return v;
+            return this.feedbackSize;
         }
 
         public virtual bool CanReuseTransform
         {
             get
             {
-                bool v = IsReusable();
-                return v;
+                return IsReusable();
             }
         }
 
@@ -107,8 +102,7 @@ namespace SqlFunctions
         {
             get
             {
-                bool v = IsMultipleBlock();
-                return v;
+                return IsMultipleBlock();
             }
         }
 
@@ -116,8 +110,7 @@ namespace SqlFunctions
         {
             get
             {
-                int v = GetBlockSizeValue();
-                return v;
+                return GetBlockSizeValue();
             }
         }
 
@@ -125,8 +118,7 @@ namespace SqlFunctions
         {
             get
             {
-                int v = GetOutputBlockSize();
-                return v;
+                return GetOutputBlockSize();
             }
         }
 
@@ -259,8 +251,7 @@ namespace SqlFunctions
 
 			// Returns the bytes written, not the bytes consumed. A call that only buffers input
 			// returns 0.
-			int v = numWholeBlocks;
-            return v;
+			return numWholeBlocks;
         }
 
         protected abstract void TransformEcb(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset);

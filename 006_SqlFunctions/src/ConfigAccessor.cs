@@ -62,7 +62,7 @@ namespace SqlFunctions
         /// <returns>The value of the number of queue elements.</returns> 
         public int GetCount()
         {
-            int result = (int)items.GetCount();
+            int result = items.GetCount();
             return result;
         }
 

@@ -40,8 +40,7 @@ internal sealed class DatabaseCache : TimedCacheNode {
 
  public ExpressionList<CatalogCache> GetCatalogs()
  {
-  ExpressionList<CatalogCache> c = catalogs;
-  return c;
+  return catalogs;
  }
 
  public string[] GetCatalogNames(int c)
@@ -113,8 +112,7 @@ internal sealed class DatabaseCache : TimedCacheNode {
 
  public int GetState()
  {
-  int c = state;
-  return c;
+  return state;
  }
 
  public void LoadCatalogNames(string[] c)

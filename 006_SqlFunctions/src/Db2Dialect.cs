@@ -84,8 +84,7 @@ namespace SqlFunctions
 
         public override object ConvertParameterValue(object value, DbType type)
         {
-            object obj = value;
-            return obj;
+            return value;
         }
 
         public override bool SupportsLimit()

@@ -25,8 +25,7 @@ namespace SqlFunctions {
         }
 
         protected internal override Asn1Element CreateChild() {
-            Asn1Element c = new AlgorithmIdentifier();
-            return c;
+            return new AlgorithmIdentifier();
         }
     }
 }

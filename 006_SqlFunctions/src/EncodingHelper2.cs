@@ -14,8 +14,7 @@ namespace SqlFunctions
         {
             // A null charset selects the default ANSI code page encoding, the same as
             // StringUtil.GetDefaultBytes.
-            byte[] v = StringUtil.GetBytesWithCharset(src, null);
-            return v;
+            return StringUtil.GetBytesWithCharset(src, null);
         }
 	}
 }

@@ -238,8 +238,7 @@ namespace SqlFunctions
         /// </summary>
         public static string FormatUnsupportedDataType(int dataType)
         {
-            string s = string.Concat("The data type '", dataType, "' is not supported.");
-            return s;
+            return string.Concat("The data type '", dataType, "' is not supported.");
         }
 
     }

@@ -37,8 +37,7 @@ namespace SqlFunctions {
     /// <param name="msgId">An integer representation of the message id</param>
     /// <returns>Exception with error code</returns>
     internal static Exception CreateException(int msgId) {
-      Exception ex = new Exception(GetMessage(msgId));
-      return ex;
+      return new Exception(GetMessage(msgId));
     }
     
     /// <summary>
@@ -51,8 +50,7 @@ namespace SqlFunctions {
     internal static Exception CreateExceptionWithDetail(int msgId, string serverMsg) {
       // The server detail is appended after a colon, for example "The connection is already
       // open.:detail".
-      Exception ex = new Exception(GetMessage(msgId) + ":" + serverMsg);
-      return ex;
+      return new Exception(GetMessage(msgId) + ":" + serverMsg);
     }
 
     /// <summary>

@@ -33,8 +33,7 @@ namespace SqlFunctions
             object old = this[key];
             this[key] = value;
 
-            object v = old;
-            return v;
+            return old;
         }
 
         /// <summary>
@@ -45,8 +44,7 @@ namespace SqlFunctions
             object old = this[key];
             this.Remove(key);
 
-            object v = old;
-            return v;
+            return old;
         }
 
         // Names the callers use for GetValue and PutValue.
@@ -57,16 +55,14 @@ namespace SqlFunctions
 
         public new int GetCount()
         {
-            int v = this.Count;
-            return v;
+            return this.Count;
         }
 
         public new ListEnumerator GetKeys()
         {
             // The keys are copied into a new ArrayList, so later changes to the map do not alter
             // this enumeration.
-            ListEnumerator v = new ListEnumerator(new ArrayList(this.Keys));
-            return v;
+            return new ListEnumerator(new ArrayList(this.Keys));
         }
 
         /// <summary>
@@ -80,8 +76,7 @@ namespace SqlFunctions
             {
                 cht.Add(e.Key, e.Value);
             }
-            object v = cht;
-            return v;
+            return cht;
         }
     }
 }

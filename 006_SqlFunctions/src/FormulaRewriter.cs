@@ -15,14 +15,14 @@ namespace SqlFunctions
             // base rewriter.
             if (!(expr is SqlOperationExpression)) return base.RewriteExpression(expr);
             SqlOperationExpression expr2 = (SqlOperationExpression)expr;
-            SqlExpression exprLeft = ((SqlExpression)(expr2.GetLeft()));
-            SqlExpression exprRight = ((SqlExpression)(expr2.GetRight()));
+            SqlExpression exprLeft = expr2.GetLeft();
+            SqlExpression exprRight = expr2.GetRight();
             SqlCollection<SqlExpression> parameters = new SqlCollection<SqlExpression>();
             parameters.Add(((SqlExpression)(new SqlValueExpression(SqlValueType.STRING, (expr2.GetOperatorAsString())))));
             // Operands are rewritten recursively, so "a + b * c" becomes EXPR('+', a, EXPR('*', b,
             // c)).
-            parameters.Add(RewriteExpression(((SqlExpression)(exprLeft))));
-            parameters.Add(RewriteExpression(((SqlExpression)(exprRight))));
+            parameters.Add(RewriteExpression(exprLeft));
+            parameters.Add(RewriteExpression(exprRight));
             return new SqlFormulaColumn("EXPR", parameters);
         }
 
@@ -40,9 +40,9 @@ namespace SqlFunctions
         {
             // Only an "EXPR" formula wrapping exactly one operation is unwrapped; any other
             // formula keeps its parameters.
-            if (Utilities.EqualsIgnoreCase("EXPR", column.GetColumnName()) && column.GetParameters().Size() == 1 && (((SqlExpression)(column.GetParameters().Get(0))) is SqlOperationExpression))
+            if (Utilities.EqualsIgnoreCase("EXPR", column.GetColumnName()) && column.GetParameters().Size() == 1 && (column.GetParameters().Get(0) is SqlOperationExpression))
             {
-                SqlFormulaColumn wrap = ((SqlFormulaColumn)(RewriteExpression(((SqlExpression)(column.GetParameters().Get(0))))));
+                SqlFormulaColumn wrap = ((SqlFormulaColumn)(RewriteExpression(column.GetParameters().Get(0))));
                 // The name, alias and over clause stay those of the outer column; only the
                 // parameters are replaced with the flattened form.
                 return new SqlFormulaColumn(column.GetColumnName(), column.GetAlias(), wrap.GetParameters(), column.GetOverClause());

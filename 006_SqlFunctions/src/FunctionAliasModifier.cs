@@ -46,13 +46,11 @@ namespace SqlFunctions {
     /// Aliases are rewritten locally only when the source does not resolve them.
     /// </summary>
     private bool ShouldResolveAliases() {
-      bool r = !dbOption.GetSourceResolvesAliases();
-      return r;
+      return !dbOption.GetSourceResolvesAliases();
     }
 
     private bool IsServerSideFunction(string tableName, SqlFormulaColumn column) {
-      bool r = functionResolver.IsServerSideFunction(tableName, column.GetColumnName());
-      return r;
+      return functionResolver.IsServerSideFunction(tableName, column.GetColumnName());
     }
 
     protected override SqlColumn Visit(SqlColumn c) {

@@ -26,8 +26,7 @@ namespace SqlFunctions {
         }
 
         protected internal override Asn1Element CreateChild() {
-            Asn1Element c = new GeneralName();
-            return c;
+            return new GeneralName();
         }
     }
 }

@@ -23,14 +23,12 @@ namespace SqlFunctions
             list.RemoveAt(count - 1);
             count--;
 
-            T v = value;
-            return v;
+            return value;
         }
 
         public int GetCount()
         {
-            int v = count;
-            return v;
+            return count;
         }
 
 		private ArrayList list = new ArrayList();

@@ -13,8 +13,7 @@ namespace SqlFunctions
 
         public static string GetNewLine()
         {
-            string v = Environment.NewLine;
-            return v;
+            return Environment.NewLine;
         }
         public static string CarriageReturn = '\r'.ToString();
         public static string LineFeed = '\n'.ToString();
@@ -37,8 +36,7 @@ namespace SqlFunctions
         public static string GetRuntimeName()
         {
             // Only the major version is used. For example, every 4.x runtime gives "DN4".
-            string v = "DN" + Environment.Version.Major;
-            return v;
+            return "DN" + Environment.Version.Major;
         }
 
         public static string RuntimeName = GetRuntimeName();

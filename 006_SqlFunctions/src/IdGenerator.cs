@@ -6,8 +6,7 @@ namespace SqlFunctions {
 		/// The full 128-bit GUID is written as hex, so ids are unique in practice.
 		/// </summary>
 		public static string NewId() {
-			string s = Guid.NewGuid().ToString("N");
-			return s;
+			return Guid.NewGuid().ToString("N");
 		}
 	}
 }

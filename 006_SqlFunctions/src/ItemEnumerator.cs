@@ -72,8 +72,7 @@ namespace SqlFunctions
             {
                 // Returns default(T) before the first MoveNext. After MoveNext returns false, it
                 // still returns the last item reached.
-                T v = this.curr;
-                return v;
+                return this.curr;
             }
         }
 

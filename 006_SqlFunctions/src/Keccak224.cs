@@ -27,8 +27,7 @@ namespace SqlFunctions
 		{
 			Keccak224 c = new Keccak224();
 			CopyStateTo(c);
-			object e = (object) c;
-			return e;
+			return (object) c;
 		}
 	}
 	
@@ -54,8 +53,7 @@ namespace SqlFunctions
 		{
 			Keccak256 c = new Keccak256();
 			CopyStateTo(c);
-			object e = (object) c;
-			return e;
+			return (object) c;
 		}
 	}
 	
@@ -81,8 +79,7 @@ namespace SqlFunctions
 		{
 			Keccak384 c = new Keccak384();
 			CopyStateTo(c);
-			object e = (object) c;
-			return e;
+			return (object) c;
 		}
 	}
 }

@@ -96,8 +96,7 @@ namespace SqlFunctions
 		{
 			KeccakHash c = new KeccakHash();
 			CopyStateTo(c);
-			System.Object e = (System.Object) c;
-			return e;
+			return (System.Object) c;
 		}
 		
 		/// <summary>
@@ -134,8 +133,7 @@ namespace SqlFunctions
 					}
 				}
 			}
-			byte[] p = HashValue;
-			return p;
+			return HashValue;
 		}
 		
 		protected override void HashCore(byte[] c, int e, int h)
@@ -269,8 +267,7 @@ namespace SqlFunctions
 		private static ulong ReadLane(byte[] c, int e)
 		{
 			// Lanes are read little-endian: byte e is the lowest eight bits.
-			ulong h = (ulong) (c[e + 7] & 0xFF) << 56 |(ulong) (c[e + 6] & 0xFF) << 48 |(ulong) (c[e + 5] & 0xFF) << 40 |(ulong) (c[e + 4] & 0xFF) << 32 |(ulong) (c[e + 3] & 0xFF) << 24 |(ulong) (c[e + 2] & 0xFF) << 16 |(ulong) (c[e + 1] & 0xFF) << 8 |(ulong) (c[e] & 0xFF);
-			return h;
+			return (ulong) (c[e + 7] & 0xFF) << 56 |(ulong) (c[e + 6] & 0xFF) << 48 |(ulong) (c[e + 5] & 0xFF) << 40 |(ulong) (c[e + 4] & 0xFF) << 32 |(ulong) (c[e + 3] & 0xFF) << 24 |(ulong) (c[e + 2] & 0xFF) << 16 |(ulong) (c[e + 1] & 0xFF) << 8 |(ulong) (c[e] & 0xFF);
 		}
 		
 		/// <summary>

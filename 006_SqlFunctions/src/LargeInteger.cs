@@ -18,8 +18,7 @@ namespace SqlFunctions
         /// </returns>
         public override String ToString()
         {
-            string text = FormatValue(this);
-            return text;
+            return FormatValue(this);
         }
 
         /// <summary>

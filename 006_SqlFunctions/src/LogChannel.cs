@@ -34,8 +34,7 @@ namespace SqlFunctions
         /// <summary> Return the key of this Log </summary>
         public string GetKey()
         {
-            string fn = mKey;
-            return fn;
+            return mKey;
         }
 
 

@@ -8,14 +8,12 @@ namespace SqlFunctions
 	{
         public long n()
         {
-            long v = this.innerStream.Length;
-            return v;
+            return this.innerStream.Length;
         }
 
         public byte[] S()
         {
-            byte[] v = ToByteArray();
-            return v;
+            return ToByteArray();
         }
 
         public void g()

@@ -252,8 +252,7 @@ namespace SqlFunctions
 		{
 			byte[] bytes = packetQueue.ReadPacket(true, true);
 			int byteCount = (bytes == null) ? 0 : bytes.Length;
-			int num = PacketHelpers.ReadLengthEncodedInt(bytes, byteCount);
-			return num;
+			return PacketHelpers.ReadLengthEncodedInt(bytes, byteCount);
 		}
 
 		/// <summary>
@@ -752,7 +751,7 @@ namespace SqlFunctions
 				}
 			}
 
-			return (ColumnMetadata[])list.ToTypedArray(typeof(ColumnMetadata));
+			return list.ToTypedArray(typeof(ColumnMetadata));
 		}
 
 		/// <summary>

@@ -14,13 +14,11 @@ namespace SqlFunctions
 
         public int GetCount()
 		{
-			int v = this.Count;
-			return v;
+			return this.Count;
 		}
         public object GetItem(int index)
 		{
-			object v = this[index];
-			return v;
+			return this[index];
 		}
 	}
 }

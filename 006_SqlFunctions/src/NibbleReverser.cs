@@ -22,7 +22,7 @@ namespace SqlFunctions
 
 		public static short ReverseNibbles(int value)
 		{
-			return (short)((int)(NibbleReverser.table[value & 15] << 12 | NibbleReverser.table[value >> 4 & 15] << 8 | NibbleReverser.table[value >> 8 & 15] << 4 | NibbleReverser.table[value >> 12 & 15] & 15));
+			return (short)(NibbleReverser.table[value & 15] << 12 | NibbleReverser.table[value >> 4 & 15] << 8 | NibbleReverser.table[value >> 8 & 15] << 4 | NibbleReverser.table[value >> 12 & 15] & 15);
 		}
 	}
 }

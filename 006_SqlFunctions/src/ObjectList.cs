@@ -83,8 +83,7 @@ internal class ObjectList : System.Collections.ArrayList {
       builder.Append(this[i].ToString());
     }
     builder.Append(']');
-    String text = builder.ToString();
-    return text;
+    return builder.ToString();
   }
   public override Object Clone() {
     Object copy = new ObjectList(this);

@@ -114,7 +114,7 @@ namespace SqlFunctions
             }
             if (type == DbType.Boolean && !(value is bool))
             {
-                return value.Equals((Int32)1);
+                return value.Equals(1);
             }
             return base.ConvertParameterValue(value, type);
         }

@@ -61,8 +61,7 @@ namespace SqlFunctions {
 
             // Marked Complete without checking that all bytes were present or consumed.
             Complete = true;
-            int s = g;
-            return s;
+            return g;
         }
 
         public override void WriteTo(Asn1Stream c) {

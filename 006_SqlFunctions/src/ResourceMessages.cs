@@ -70,8 +70,7 @@ namespace SqlFunctions
 
         public static NamedException CreateException(String type, String textFormat, params Object[] args)
 		{
-            NamedException e = Localizer.CreateError(ResourceMessages.Default, ToType(type), textFormat, args);
-			return e;
+            return Localizer.CreateError(ResourceMessages.Default, ToType(type), textFormat, args);
 		}
 
 		// type could be for example: Standard

@@ -91,8 +91,7 @@ internal sealed class SchemaCache : TimedCacheNode {
 
  public SchemaInfo GetSchemaInfo()
  {
-  SchemaInfo c = schemaInfo;
-  return c;
+  return schemaInfo;
  }
 
  public void MarkTablesState(string c)

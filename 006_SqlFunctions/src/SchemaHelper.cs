@@ -161,8 +161,7 @@ namespace SqlFunctions {
       return commandBehavior;
     }
     public static int CommandBehaviorToInt(CommandBehavior behavior) {
-      int num = (int)behavior;
-      return num;
+      return (int)behavior;
     }
     public static bool ParseBoolean(string value) {
       if (value == null || value.Length <= 0) {
@@ -310,8 +309,7 @@ namespace SqlFunctions {
       return value;
     }
     public static bool IsNumeric(object value) {
-      bool flag = value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint || value is long || value is ulong || value is float || value is double || value is decimal;
-      return flag;
+      return value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint || value is long || value is ulong || value is float || value is double || value is decimal;
     }
     public static int ParseInt(string text) {
       try {
@@ -407,8 +405,7 @@ namespace SqlFunctions {
       if (array == null || array.Length == 0) {
         throw ErrorFactory.CreateException("ListColumns", "A table could not be found that matches {0}.", new object[] { table });
       }
-      ColumnInfo[] array2 = array;
-      return array2;
+      return array;
     }
     private static Regex SafeValuePattern;
 

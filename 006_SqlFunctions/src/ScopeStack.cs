@@ -26,22 +26,19 @@ namespace SqlFunctions
             list.RemoveAt(count - 1);
             count--;
 
-            object v = value;
-            return v;
+            return value;
         }
 
         public int GetCount()
         {
-            int v = count;
-            return v;
+            return count;
         }
 
         public object Peek()
         {
             object value = list[count - 1];
 
-            object v = value;
-            return v;
+            return value;
         }
 
         /// <summary>
@@ -51,8 +48,7 @@ namespace SqlFunctions
         {
             object value = list[index];
 
-            object v = value;
-            return v;
+            return value;
         }
 
         public void SetAt(object item, int index)
@@ -64,8 +60,7 @@ namespace SqlFunctions
         {
             object value = list[index];
 
-            object v = value;
-            return v;
+            return value;
         }
 
 		private ArrayList list = new ArrayList();

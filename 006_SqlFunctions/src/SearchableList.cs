@@ -23,8 +23,7 @@ namespace SqlFunctions
 
         public int Count()
         {
-            int num = items.GetCount();
-            return num;
+            return items.GetCount();
         }
 
         public void Sort()

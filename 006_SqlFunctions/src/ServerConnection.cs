@@ -380,7 +380,7 @@ namespace SqlFunctions
                     PacketHelpers.WriteSslRequest(charsetMap.GetTimeout(), maxPacketSize, sslRequest);
                     logger.Log(3, "Handshake",
                         "SSL request packet is sending.");
-                    SendPacket(network, sslRequest, (byte) (sequence++), false);
+                    SendPacket(network, sslRequest, sequence++, false);
                     logger.Log(3, "Handshake", "Switching SSL mode.");
                     // The TLS upgrade happens here, between the TLS request and the login packet,
                     // so the credentials go over the upgraded channel.
@@ -395,7 +395,7 @@ namespace SqlFunctions
                        login);
                 logger.Log(3, "Handshake",
                     "Handshake response packet is sending.");
-                SendPacket(network, login, (byte) (sequence++), true);
+                SendPacket(network, login, sequence++, true);
 
                 PacketQueue responseQueue = network.GetResponseQueue();
                 byte[] response = responseQueue.Read(true);
@@ -417,12 +417,12 @@ namespace SqlFunctions
                     if (Utilities.EqualsIgnoreCase2("mysql_old_password", pluginName)) {
                         sequence =
                             this.SendOldPassword(password.GetText(), scramble,
-                                   (byte) sequence);
+                                   sequence);
                     } else if (Utilities.EqualsIgnoreCase2("mysql_native_password",
                                      pluginName)) {
                         sequence =
                             this.SendNativePassword(password.GetText(),
-                                   reader.ReadBytes(20), (byte) sequence);
+                                   reader.ReadBytes(20), sequence);
                     } else {
                         logger.Log(0, "Error",
                             "Unsupported authentication plugin name: " +

@@ -50,8 +50,7 @@ namespace SqlFunctions {
 		}
 		
 		public int GetCount() {
-			int e = client.GetReadCount();
-			return e;
+			return client.GetReadCount();
 		}
 		
 		public void SetKeepAlive(bool e) {
@@ -191,8 +190,7 @@ namespace SqlFunctions {
 		}
 		
 		public int GetMode() {
-			int e = client.GetAttempts();
-			return e;
+			return client.GetAttempts();
 		}
 		
 		public void SetTimeoutSeconds(int e) {

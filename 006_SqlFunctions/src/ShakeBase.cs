@@ -72,8 +72,7 @@ namespace SqlFunctions
 				c = new byte[this.BlockSize];
 			}
 			
-			byte[] p = HashValue;
-			return p;
+			return HashValue;
 		}
 		
 		private byte[] PadShake(byte[] c, int e)
@@ -89,8 +88,7 @@ namespace SqlFunctions
 			// Add last padding bit
 			m[BlockSize - 1] ^= 0x80;
 
-			byte[] n = m;
-			return n;
+			return m;
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace SqlFunctions {
 				
 				// Choosing sqlite is stored on the instance, so it stays set for later calls on
 				// the same object.
-				if (((String) parameters[0]).ToLower().Equals("sqlite")) {
+				if (parameters[0].ToLower().Equals("sqlite")) {
 					this.dbType = 1;
 				}
 			}
@@ -33,7 +33,7 @@ namespace SqlFunctions {
 				
 				// Only the exact text "false" (ignoring case) turns off the quoting of literal
 				// runs.
-				if (((String) parameters[1]).ToLower().Equals("false")) {
+				if (parameters[1].ToLower().Equals("false")) {
 					quote = false;
 				}
 			}

@@ -21,13 +21,11 @@ namespace SqlFunctions {
         protected internal bool Rewrite(SqlExpression c) {
             Expression = c;
             rewritten = RewriteExpression(Expression);
-            bool e = !(rewritten == Expression);
-            return e;
+            return !(rewritten == Expression);
         }
 
         protected internal SqlExpression GetRewritten() {
-            SqlExpression c = rewritten;
-            return c;
+            return rewritten;
         }
 
         protected internal virtual SqlExpression RewriteExpression(SqlExpression c) {
@@ -92,8 +90,7 @@ namespace SqlFunctions {
         }
 
         protected internal virtual SqlColumn RewriteGeneralColumn(SqlGeneralColumn c) {
-            SqlColumn e = c;
-            return e;
+            return c;
         }
 
         /// <summary>
@@ -146,13 +143,11 @@ namespace SqlFunctions {
         }
 
         protected internal virtual SqlColumn RewriteSubQueryColumn(SqlSubQueryColumn c) {
-            SqlColumn e = c;
-            return e;
+            return c;
         }
 
         protected internal virtual SqlColumn RewriteConstantColumn(SqlConstantColumn c) {
-            SqlColumn e = c;
-            return e;
+            return c;
         }
 
         protected internal virtual SqlConditionNode RewriteConditionNode(SqlConditionNode c) {

@@ -60,7 +60,7 @@ namespace SqlFunctions {
     /// </summary>
     public virtual bool IsEvaluatedOnServer() {
       // Subclasses return true when evaluation must be left to the server.
-      bool a = false; return a;
+      return false;
     }
     #endregion
 

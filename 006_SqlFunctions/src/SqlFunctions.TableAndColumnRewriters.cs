@@ -158,13 +158,13 @@ namespace SqlFunctions
             int index;
             for (index = 0; index < count; index++)
             {
-                ColumnRule rule = (ColumnRule)rules.GetAt(index);
+                ColumnRule rule = rules.GetAt(index);
                 if (table == null && rule.Matches(scope, null, null, null, column.GetColumnName()) || table != null && rule.Matches(scope, table.GetCatalog(), table.GetSchema(), table.GetName(), column.GetColumnName()))
                 {
                     matching.Add(rule);
                 }
             }
-            ColumnRule[] result = (ColumnRule[])matching.ToTypedArray(typeof(ColumnRule));
+            ColumnRule[] result = matching.ToTypedArray(typeof(ColumnRule));
             return result;
         }
         private int GetClauseScope(SqlColumn column)

@@ -47,7 +47,7 @@ namespace SqlFunctions
 		{
 			try
 			{
-				return GetValueInternal((string)name);
+				return GetValueInternal(name);
 			}
 			catch (Exception t)
 			{

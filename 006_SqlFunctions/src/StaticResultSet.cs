@@ -32,7 +32,7 @@ namespace SqlFunctions
 					i++;
 				}
 			}
-			metadata = (EvdeFen.Sql.ColumnInfo[]) list.ToTypedArray(typeof(ColumnInfo));
+			metadata = list.ToTypedArray(typeof(ColumnInfo));
 			value = resultValue;
 			this.position = -1;
 		}

@@ -10,8 +10,7 @@ namespace SqlFunctions
     {
         public static string OrEmpty(string s)
         {
-            string v = s == null ? EmptyString : s;
-            return v;
+            return s == null ? EmptyString : s;
         }
 
         /// <summary>
@@ -89,14 +88,12 @@ namespace SqlFunctions
 
         public static string[] SplitTrimmed(string s, string token, bool trim)
         {
-            string[] v = SplitInternal(s, token, trim, false);
-            return v;
+            return SplitInternal(s, token, trim, false);
         }
 
         public static string[] Split(string s, string token)
         {
-            string[] v = SplitTrimmed(s, token, false);
-            return v;
+            return SplitTrimmed(s, token, false);
         }
 
         /// <summary>
@@ -104,26 +101,22 @@ namespace SqlFunctions
         /// </summary>
         public static string SubstringRange(TextBuilder sb, int start, int end)
         {
-            string v = sb.Substring(start, end - start);
-            return v;
+            return sb.Substring(start, end - start);
         }
 
         public static string SubstringFrom(TextBuilder sb, int start)
         {
-            string v = SubstringRange(sb, start, sb.GetLength());
-            return v;
+            return SubstringRange(sb, start, sb.GetLength());
         }
 
         public static string TailOf(string s, int start)
         {
-            string v = s.Substring(start);
-            return v;
+            return s.Substring(start);
         }
 
         public static string SliceOf(string s, int start, int end)
         {
-            string v = s.Substring(start, end - start);
-            return v;
+            return s.Substring(start, end - start);
         }
 
         // Names the callers use for the members above.
@@ -144,8 +137,7 @@ namespace SqlFunctions
 
         public static bool EqualsIgnoreCase(string str1, string str2)
         {
-            bool v = CompareIgnoreCase(str1, str2) == 0;
-            return v;
+            return CompareIgnoreCase(str1, str2) == 0;
         }
 
         /// <summary>
@@ -154,15 +146,13 @@ namespace SqlFunctions
         /// </summary>
         public static int CompareIgnoreCase(string str1, string str2)
         {
-            int v = String.Compare(str1, str2, StringComparison.OrdinalIgnoreCase);
-            return v;
+            return String.Compare(str1, str2, StringComparison.OrdinalIgnoreCase);
         }
 
         internal static Encoding DefaultEncoding()
         {
             // Code page 0 selects the system default ANSI code page on .NET Framework.
-            Encoding v = Encoding.GetEncoding(0);
-            return v;
+            return Encoding.GetEncoding(0);
         }
         internal static byte[] GetBytesWithCharset(string str, string cs)
         {
@@ -184,8 +174,7 @@ namespace SqlFunctions
 
         internal static byte[] GetDefaultBytes(string str)
         {
-            byte[] v = DefaultEncoding().GetBytes(str);
-            return v;
+            return DefaultEncoding().GetBytes(str);
         }
 
         internal static byte[] GetPlatformBytes(string str)

@@ -16,8 +16,7 @@ namespace SqlFunctions
         /// <returns>The size, in bits, of the key to use in this instance.</returns>
         public virtual int GetKeySize()
         {
-            int v = KeySize;
-            return v;
+            return KeySize;
         }
 
         /// <summary>
@@ -37,8 +36,7 @@ namespace SqlFunctions
         /// <returns>The size, in bits, of the data block to use in this instance.</returns>
         public virtual int GetBlockSize()
         {
-            int v = BlockSize;
-            return v;
+            return BlockSize;
         }
 
         /// <summary>
@@ -62,8 +60,7 @@ namespace SqlFunctions
         /// </remarks>
         public virtual int GetFeedbackSize()
         {
-            int v = FeedbackSize;
-            return v;
+            return FeedbackSize;
         }
 
         /// <summary>
@@ -92,8 +89,7 @@ namespace SqlFunctions
         public virtual byte[] GetIV()
         {
             // The base IV getter calls GenerateIV when no IV is set yet.
-            byte[] v = this.IV;
-            return v;
+            return this.IV;
         }
 
         /// <summary>
@@ -114,8 +110,7 @@ namespace SqlFunctions
         /// <remarks>The cipher key for this cryptographic session.</remarks>
         public virtual byte[] GetKey()
         {
-            byte[] v = Key;
-            return v;
+            return Key;
         }
 
         /// <summary>
@@ -135,8 +130,7 @@ namespace SqlFunctions
         {
             get
             {
-                CipherMode v = base.Mode;
-                return v;
+                return base.Mode;
             }
             set
             {

@@ -55,8 +55,7 @@ namespace SqlFunctions {
                 }
             }
 
-            SqlColumn n = c;
-            return n;
+            return c;
         }
 
         protected override SqlOrderSpec Visit(SqlOrderSpec c) {

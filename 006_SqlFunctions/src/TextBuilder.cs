@@ -15,8 +15,7 @@ namespace SqlFunctions
         [System.Runtime.CompilerServices.SpecialName]
         public int GetLength()
         {
-            int v = buffer.Length;
-            return v;
+            return buffer.Length;
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -31,8 +30,7 @@ namespace SqlFunctions
         public char GetItem(int index)
         {
             // Throws IndexOutOfRangeException outside 0..Length-1.
-            char v = buffer[index];
-            return v;
+            return buffer[index];
         }
 
         /// <summary>
@@ -69,8 +67,7 @@ namespace SqlFunctions
             // AppendBytes to decode bytes as characters.
             this.buffer.Append(value);
 
-            TextBuilder v = this;
-            return v;
+            return this;
         }
 
         /// <summary>
@@ -81,8 +78,7 @@ namespace SqlFunctions
         public virtual TextBuilder AppendObject(object ovrrde)
         {
             // A null argument throws NullReferenceException from the ToString call.
-            TextBuilder v = Append(ovrrde.ToString());
-            return v;
+            return Append(ovrrde.ToString());
         }
 
         /// <summary>
@@ -92,8 +88,7 @@ namespace SqlFunctions
         /// <returns>This instance.</returns>
         public virtual TextBuilder AppendBuilder(TextBuilder ovrrde)
         {
-            TextBuilder v = Append(ovrrde.ToString());
-            return v;
+            return Append(ovrrde.ToString());
         }
 
         /// <summary>
@@ -103,8 +98,7 @@ namespace SqlFunctions
         /// <returns>This instance.</returns>
         public virtual TextBuilder AppendBytes(byte[] bytes)
         {
-            TextBuilder v = AppendByteRange(bytes, 0, bytes.Length);
-            return v;
+            return AppendByteRange(bytes, 0, bytes.Length);
         }
 
         /// <summary>
@@ -120,8 +114,7 @@ namespace SqlFunctions
             // kept, so a multi-byte character must not be split across calls.
             this.buffer.Append(StringUtil.DefaultEncoding().GetChars(bytes, offset, count));
 
-            TextBuilder v = this;
-            return v;
+            return this;
         }
 
         /// <summary>
@@ -134,8 +127,7 @@ namespace SqlFunctions
             // A null string appends nothing.
             this.buffer.Append(ovrrde);
 
-            TextBuilder v = this;
-            return v;
+            return this;
         }
 
         // TO is the name the callers use for the appends.
@@ -157,8 +149,7 @@ namespace SqlFunctions
         {
             this.buffer.Append(value);
 
-            TextBuilder v = this;
-            return v;
+            return this;
         }
 
         /// <summary>
@@ -171,8 +162,7 @@ namespace SqlFunctions
         {
             this.buffer.Insert(position, ovrrde);
 
-            TextBuilder v = this;
-            return v;
+            return this;
         }
 
         /// <summary>
@@ -187,8 +177,7 @@ namespace SqlFunctions
             // positions 2, 3 and 4.
             this.buffer.Remove(start, end - start);
 
-            TextBuilder v = this;
-            return v;
+            return this;
         }
 
         /// <summary>
@@ -200,8 +189,7 @@ namespace SqlFunctions
         {
             this.buffer.Append(chars, offset, count);
 
-            TextBuilder v = this;
-            return v;
+            return this;
         }
 
         /// <summary>
@@ -211,8 +199,7 @@ namespace SqlFunctions
         /// <returns>A character represeting the character at the <paramref name="index" /> position.</returns>
         public char CharAt(int index)
         {
-            char v = this.buffer[index];
-            return v;
+            return this.buffer[index];
         }
 
         /// <summary>
@@ -223,8 +210,7 @@ namespace SqlFunctions
         {
             // Encodes with the default ANSI code page, so characters it cannot represent are
             // replaced.
-            byte[] v = StringUtil.GetDefaultBytes(this.ToString());
-            return v;
+            return StringUtil.GetDefaultBytes(this.ToString());
         }
 
         /// <summary>
@@ -233,8 +219,7 @@ namespace SqlFunctions
         /// <returns>The value of this instance.</returns>
         public override string ToString()
         {
-            string v = this.buffer.ToString();
-            return v;
+            return this.buffer.ToString();
         }
 
         /// <summary>
@@ -246,23 +231,20 @@ namespace SqlFunctions
             char[] chars = this.buffer.ToString().ToCharArray();
             Array.Reverse(chars);
 
-            TextBuilder v = new TextBuilder(new string(chars));
-            return v;
+            return new TextBuilder(new string(chars));
         }
 
         public string Substring(int startIndex, int length)
         {
             // length is a character count, unlike SubstringRange, which takes an end index.
-            string v = this.buffer.ToString(startIndex, length);
-            return v;
+            return this.buffer.ToString(startIndex, length);
         }
 
         public int LastIndexOf2(string value)
         {
             // Uses the current culture's comparison, as string.LastIndexOf(string) does. Returns
             // -1 when the value is not found.
-            int v = this.buffer.ToString().LastIndexOf(value);
-            return v;
+            return this.buffer.ToString().LastIndexOf(value);
         }
     }
 }

@@ -19,8 +19,7 @@ namespace SqlFunctions
         {
             get
             {
-                bool v = true;
-                return v;
+                return true;
             }
         }
 
@@ -28,8 +27,7 @@ namespace SqlFunctions
         {
             get
             {
-                bool v = false;
-                return v;
+                return false;
             }
         }
 
@@ -37,8 +35,7 @@ namespace SqlFunctions
         {
             get
             {
-                bool v = false;
-                return v;
+                return false;
             }
         }
         
@@ -111,8 +108,7 @@ namespace SqlFunctions
         public override int ReadByte()
         {
             // Returned as is. Stream callers treat -1 as end of stream.
-            int v = transformer.ReadNextByte();
-            return v;
+            return transformer.ReadNextByte();
         }
         
         public override long Seek(long offset, SeekOrigin origin)

@@ -19,8 +19,7 @@ namespace SqlFunctions
         {
             get
             {
-                bool v = false;
-                return v;
+                return false;
             }
         }
 
@@ -28,8 +27,7 @@ namespace SqlFunctions
         {
             get
             {
-                bool v = false;
-                return v;
+                return false;
             }
         }
 
@@ -37,8 +35,7 @@ namespace SqlFunctions
         {
             get
             {
-                bool v = true;
-                return v;
+                return true;
             }
         }
 

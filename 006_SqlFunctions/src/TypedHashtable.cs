@@ -10,8 +10,7 @@ namespace SqlFunctions
 	public class TypedHashtable<TKey, TValue> : Hashtable
 	{
 		public TValue Get (TKey c) {
-			TValue e = (TValue) base [c];
-			return e;
+			return (TValue) base [c];
 		}
 
 		/// <summary>
@@ -38,22 +37,18 @@ namespace SqlFunctions
 		public TValue Take (TKey c) {
 			TValue e = (TValue) base [c];
 			base.Remove (c);
-			TValue g = e;
-			return g;
+			return e;
 		}
 
 		public int Size () {
-			int c = base.Count;
-			return c;
+			return base.Count;
 		}
 
 		/// <summary>
 		/// Copies the keys first, so the list is not affected by later changes to the table.
 		/// </summary>
 		public ListEnumerator GetKeyList () {
-			ListEnumerator c = new ListEnumerator (new ArrayList (base.Keys));
-			ListEnumerator e = c;
-			return e;
+			return new ListEnumerator (new ArrayList (base.Keys));
 		}
 
 		public ICollection<TKey> GetKeys () {
@@ -62,8 +57,7 @@ namespace SqlFunctions
 				c.Add ((TKey) e);
 			}
 
-			ICollection<TKey> g = c;
-			return g;
+			return c;
 		}
 
 		public ICollection<TValue> GetValues () {
@@ -72,8 +66,7 @@ namespace SqlFunctions
 				c.Add ((TValue) e);
 			}
 
-			ICollection<TValue> g = c;
-			return g;
+			return c;
 		}
 
 		/// <summary>
@@ -87,8 +80,7 @@ namespace SqlFunctions
 				c.Add (e.Key, e.Value);
 			}
 
-			object g = c;
-			return g;
+			return c;
 		}
 
 	}

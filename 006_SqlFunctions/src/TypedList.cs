@@ -59,8 +59,7 @@ internal class TypedList<T> : System.Collections.ArrayList {
       i++;
     }
     builder.Append(']');
-    String text = builder.ToString();
-    return text;
+    return builder.ToString();
   }
   public override Object Clone() {
     Object copy = new TypedList<T>(this);

@@ -56,8 +56,7 @@ namespace SqlFunctions
         /// </summary>
         public bool Matches(string c)
         {
-            bool e = ((StringUtil.n(this.Alias, c) || StringUtil.n(this.RelativePath, c)) || StringUtil.n(c, this.BuildFullPath()));
-            return e;
+            return ((StringUtil.n(this.Alias, c) || StringUtil.n(this.RelativePath, c)) || StringUtil.n(c, this.BuildFullPath()));
         }
     }
 }

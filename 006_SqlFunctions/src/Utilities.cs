@@ -32,8 +32,7 @@ namespace SqlFunctions
             try
               {
                 FileService o = Utilities.GetFileService (i);
-                System.IO.Stream s = o.Open (r, "r", false);
-                return s;
+                return o.Open (r, "r", false);
               }
             catch(Exception e)
               {
@@ -80,16 +79,14 @@ namespace SqlFunctions
         public static string GetResolvedName(string i)
           {
           	FileHandle r = new FileHandle(ToLocalPath(i));
-          	string s = r.GetName();
-            return s;
+          	return r.GetName();
           }
 
         // Get the length of a file.
         public static long GetResolvedSize(string i)
           {
           	FileHandle r = new FileHandle(ToLocalPath(i));
-          	long s = r.GetLastModified();
-            return s;
+          	return r.GetLastModified();
           }
 
         // It will return a local file spec. If the input is actually already a
@@ -408,8 +405,7 @@ namespace SqlFunctions
         public static string GetParentDirectory(string i)
           {
         	string s = Path.GetDirectoryName(i);
-        	string r = Path.GetFullPath(s);
-            return r;
+        	return Path.GetFullPath(s);
           }
 
         // If the wanted directory does not exists, let's create it.
@@ -424,22 +420,19 @@ namespace SqlFunctions
         // Get only the file name from a file spec.
         public static string GetFileBaseName(ElementFactory i, string r)
           {
-            string s = GetFileBaseName(r);
-            return s;
+            return GetFileBaseName(r);
           }
 
         // Get only the file name from a file spec without its extension.
         public static string GetFileBaseName(string i)
           {
-        	string s = Path.GetFileNameWithoutExtension(i);
-            return s;
+        	return Path.GetFileNameWithoutExtension(i);
           }
 
         // Get all the file in the specified file path.
         public static string[] ListFiles(string i, string r)
           {
-        	string[] s = Directory.GetFiles(i, r);
-            return s;
+        	return Directory.GetFiles(i, r);
           }
 
         // Check wether the file is a directory.
@@ -474,8 +467,7 @@ namespace SqlFunctions
 
         public static bool IsRootedPath(string i)
           {
-        	bool s = Path.IsPathRooted(i);
-            return s;
+        	return Path.IsPathRooted(i);
           }
 
         // Check whether the string is a number.
@@ -800,29 +792,25 @@ namespace SqlFunctions
         // Convert the boolean to a string.
         public static string ToTrueFalseString(bool i)
           {
-        	string s = i ? @"True" : @"False";
-            return s;
+        	return i ? @"True" : @"False";
           }
 
         // Convert the integer to a string.
         public static string IntToString(int i)
           {
-            string s = i.ToString();
-            return s;
+            return i.ToString();
           }
 
         // Convert the long to a string.
         public static string LongToString(long i)
           {
-            string s = i.ToString();
-            return s;
+            return i.ToString();
           }
 
         // Convert the double to a string.
         public static string DoubleToString(double i)
           {
-        	string s = i.ToString();
-            return s;
+        	return i.ToString();
           }
 
         // Check if the parameters contains the specified argument.
@@ -868,8 +856,7 @@ namespace SqlFunctions
         // Test if the input is null or a zero length string.
         public static bool IsNullOrEmpty(string i)
           {
-        	bool s = ((i == null) || (!(i.Length > 0)));
-        	return s;
+        	return ((i == null) || (!(i.Length > 0)));
           }
 
         // Convert a message into quote-safe form.
@@ -882,8 +869,7 @@ namespace SqlFunctions
         // Convert a message into URL-safe form.
         public static string UrlEncode(string i)
           {
-        	string s = Encoder.UrlEncode(i);
-            return s;
+        	return Encoder.UrlEncode(i);
           }
 
         // Converts a string (a name or a tag) into a legal name.
@@ -1656,15 +1642,13 @@ namespace SqlFunctions
         // Returns the string for the bytes, using the default encoding.
         public static string BytesToString(byte[] i)
           {
-        	string s = Utilities.BytesToString (i, 0, i.Length);
-            return s;
+        	return Utilities.BytesToString (i, 0, i.Length);
           }
 
         // Returns the string for a portion of the bytes, using the default encoding.
         public static string BytesToString(byte[] i, int r, int w)
           {
-        	string s = Encoding.Default.GetString (i, r, w);
-          	return s;
+        	return Encoding.Default.GetString (i, r, w);
           }
 
         // Returns a new byte array, with the number written in it.
@@ -1691,15 +1675,13 @@ namespace SqlFunctions
         // This will dump any number into a string.
         public static string LongToHex(long i, int r, bool w)
           {
-          	string s = Utilities.BytesToString (BytesToHex (LongToBytes(i, r), w));
-            return s;
+          	return Utilities.BytesToString (BytesToHex (LongToBytes(i, r), w));
           }
 
         // Makes the bytes into something Displayable.
         public static byte[] BytesToHex(byte[] i, bool r)
           {
-        	byte[] s = Utilities.BytesToHex (i, 0, i.Length, r);
-            return s;
+        	return Utilities.BytesToHex (i, 0, i.Length, r);
           }
 
         // Transform a whole portion of bytes into a string. We use this for
@@ -1712,8 +1694,7 @@ namespace SqlFunctions
               }
             byte[] ah = new byte[w*2];
             Utilities.EncodeHex (i, r, ah, 0, w, ag);
-            byte[] ai = ah;
-            return ai;
+            return ah;
           }
 
         // Transform a whole portion of bytes into a string. We use this for
@@ -1745,15 +1726,13 @@ namespace SqlFunctions
                 w[ag++] = (byte)(al[(b) & 0xF]);
                 r++;
               }
-            int ap = ah * 2;
-            return ap;
+            return ah * 2;
           }
 
         // Convert hexa to a long number.
         internal static long ParseHexLong(string i)
           {
-            long r = long.Parse (i, NumberStyles.HexNumber);
-            return r;
+            return long.Parse (i, NumberStyles.HexNumber);
           }
 
         // Escape UTF-8 character codes into HTML entity references.
@@ -1906,8 +1885,7 @@ namespace SqlFunctions
         // Encodes the UTF-8 bytes of a string into Base64 from RFC2045.
         public static string EncodeBase64(string i)
           {
-            string s = Utilities.EncodeBase642(Utilities.GetEncodedBytes (i, "utf-8"));
-            return s;
+            return Utilities.EncodeBase642(Utilities.GetEncodedBytes (i, "utf-8"));
           }
 
         // Encodes a byte array into a Base64 string from RFC2045.
@@ -1917,15 +1895,13 @@ namespace SqlFunctions
               {
                 return "";
               }
-            string s = Utilities.BytesToUtf8 (Utilities.EncodeBase64 (i));
-            return s;
+            return Utilities.BytesToUtf8 (Utilities.EncodeBase64 (i));
           }
 
         // Encodes a byte array into Base64 UTF8 from RFC2045.
         public static byte[] EncodeBase64(byte[] i)
           {
-            byte[] s = Utilities.EncodeBase64 (i, false);
-            return s;
+            return Utilities.EncodeBase64 (i, false);
           }
 
         // Encodes a byte array into Base64 from RFC2045, or base64url from
@@ -2009,8 +1985,7 @@ namespace SqlFunctions
                 return "";
               }
             byte[] s = Utilities.DecodeBase64(i);
-            string r = Utilities.BytesToEncodedString (s, "utf-8");
-            return r;
+            return Utilities.BytesToEncodedString (s, "utf-8");
           }
 
         // Decodes a base64 string into a byte array.
@@ -2022,8 +1997,7 @@ namespace SqlFunctions
               }
             try
               {
-                byte[] r = Utilities.DecodeBase64 (Utilities.GetUtf8Bytes(i));
-                return r;
+                return Utilities.DecodeBase64 (Utilities.GetUtf8Bytes(i));
               }
             catch(Exception w)
               {
@@ -2034,8 +2008,7 @@ namespace SqlFunctions
         // Decodes a base64 byte array into a byte array.
         public static byte[] DecodeBase64(byte[] i)
           {
-            byte[] s = Utilities.DecodeBase64 (i, false);
-            return s;
+            return Utilities.DecodeBase64 (i, false);
           }
 
         // Decodes a base64 byte array into a byte array.
@@ -2139,8 +2112,7 @@ namespace SqlFunctions
                       break;
                   }
               }
-            byte[] aw = ah.ToArray();
-            return aw;
+            return ah.ToArray();
           }
 
         // Replace the occurrences and well as returns the original string when
@@ -2228,8 +2200,7 @@ namespace SqlFunctions
         // Returns the byte array equivalent to the input string.
         public static byte[] GetUtf8Bytes(string i)
           {
-        	byte[] s = Utilities.GetEncodedBytes (i, "utf-8");
-            return s;
+        	return Utilities.GetEncodedBytes (i, "utf-8");
           }
 
         // Returns the byte array equivalent to the input string.
@@ -2398,15 +2369,13 @@ namespace SqlFunctions
         // Return an error message out of an exception.
         public static string GetMessage(Exception i)
           {
-            string s = i.Message;
-            return s;
+            return i.Message;
           }
 
         // Return the stack trace from an exception.
         public static string GetStackTrace(Exception i)
           {
-            string s = i.StackTrace;
-            return s;
+            return i.StackTrace;
           }
 
         // Return the file.service from an execution engine.
@@ -2423,29 +2392,25 @@ namespace SqlFunctions
         // Returns true if the first date is strictly after the second.
         public static bool IsAfter(DateTime i, DateTime r)
           {
-        	bool s = i.CompareTo(r) > 0;
-            return s;
+        	return i.CompareTo(r) > 0;
           }
 
         // Returns true if the first date is strictly before the second.
         public static bool IsBefore(DateTime i, DateTime r)
           {
-        	bool s = i.CompareTo(r) < 0;
-            return s;
+        	return i.CompareTo(r) < 0;
           }
 
         // Returns a date from a string.
         public static DateTime ParseDate(string i)
           {
-        	DateTime s = Utilities.ParseDate (i, false);
-            return s;
+        	return Utilities.ParseDate (i, false);
           }
 
         // Update it to match any format possible.
         public static DateTime ParseDate(string i, bool r)
           {
-          	DateTime s = Utilities.ParseDate (i, r, null, CultureInfo.InvariantCulture);
-            return s;
+          	return Utilities.ParseDate (i, r, null, CultureInfo.InvariantCulture);
           }
 
         // Update it to match any format possible.
@@ -2500,8 +2465,7 @@ namespace SqlFunctions
         // Gets a date as a string in RFC1123 format.
         public static string ToRfc1123String(DateTime i)
           {
-            string s = i.ToUniversalTime().ToString("r");
-            return s;
+            return i.ToUniversalTime().ToString("r");
           }
 
         // Gets a date as a string in the provided format.
@@ -2585,8 +2549,7 @@ namespace SqlFunctions
         // Always returns false.
         public static bool IsDisabled()
           {
-            bool i = false;
-            return i;
+            return false;
           }
 
         // Return the "human-designed" type of the object.
@@ -2692,8 +2655,7 @@ namespace SqlFunctions
         // Returns the keys from a map.
         public static ListEnumerator GetRecords<K, V>(TypedHashtable<K, V> i)
           {
-          	ListEnumerator s = i.GetKeyList();
-            return s;
+          	return i.GetKeyList();
           }
 
         // Tells whether the subject is like the specified pattern.

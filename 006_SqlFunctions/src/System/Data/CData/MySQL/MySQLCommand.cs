@@ -580,8 +580,7 @@ namespace System.Data.CData.MySQL {
 
 		object ICloneable.Clone ()
 		{
-			object o = new MySQLCommand (this);
-			return o;
+			return new MySQLCommand (this);
 		}
 
 		#endregion
