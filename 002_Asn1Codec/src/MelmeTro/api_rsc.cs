@@ -13,7 +13,7 @@ namespace MelmeTro {
       _.SetMethods("");
       SetInfo(_);
       // Access is limited to the "admin" and "evdefen_admin" roles.
-      RestrictKeyword __ = new RestrictKeyword(0, "admin", "evdefen_admin", null, ((bool)((true))), null, GetScriptName());
+      RestrictKeyword __ = new RestrictKeyword(0, "admin", "evdefen_admin", null, true, null, GetScriptName());
       XV(__);
     }
     protected internal override void Exec(RequestContext _) {

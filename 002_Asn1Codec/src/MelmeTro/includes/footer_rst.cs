@@ -87,9 +87,7 @@ namespace MelmeTro.includes{
       "</html>\r\n\r\n", false, false)), ctx);
     }
     public Asn1Codec.KeywordBase GetRootKeyWord(){
-      Asn1Codec.KeywordBase root =
-      this  ;
-      return root;
+      return this;
     }
     public void ExecMIROREL(Asn1Codec.RequestContext ctx){
       Asn1Codec.KeywordBase.B(this, ctx);

@@ -51,8 +51,7 @@ namespace MelmeTro.includes
 
         public KeywordBase GetRootKeyWord()
         {
-            KeywordBase root = this;
-            return root;
+            return this;
         }
 
         public void ExecMIROREL(RequestContext ctx)

@@ -61,8 +61,7 @@ namespace MelmeTro.includes
 		/// </summary>
 		public Asn1Codec.KeywordBase GetRootKeyWord()
 		{
-			Asn1Codec.KeywordBase root=this;
-			return root;
+			return this;
 		}
 		/// <summary>
 		/// Entry point that hands this page to the shared keyword runner with the request context.

@@ -93,8 +93,7 @@ namespace MelmeTro.includes {
     }
     
     public Asn1Codec.KeywordBase GetRootKeyWord() {
-      Asn1Codec.KeywordBase rt = this;
-      return rt;
+      return this;
     }
 
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)

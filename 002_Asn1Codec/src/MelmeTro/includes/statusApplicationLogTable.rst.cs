@@ -70,8 +70,7 @@ namespace MelmeTro.includes
         /// </summary>
         public KeywordBase GetRootKeyWord()
         {
-            KeywordBase root = this;
-            return root;
+            return this;
         }
         
         /// <summary>

@@ -38,7 +38,7 @@ internal sealed class uiCheckBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 		Asn1Codec.HttpRequestWrapper req;
 		// Rejects with 403 a request whose referer is empty or whose authority does not equal the
 		// Host header, but only at the outermost output level.
-		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
+		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(req.GetHeader("referer"), req.GetHeader("host") ?? "")))   {
 			Asn1Codec.ResponseWriter __outH;
 			if((__outH = res.GetResponse()) != (Asn1Codec.ResponseWriter)null)   {
 				__outH.SetStatusCode(403);
@@ -85,7 +85,7 @@ internal sealed class uiCheckBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMirorel
 		// Each other:* input becomes an extra attribute on the input tag. The delegate is cached
 		// in a static field so it is built only once.
 		Asn1Codec.EnumKeyword.Enumerate(new Asn1Codec.EnumKeyword((string)null, "other:*", (string)null, (string)null, (string)null, (
-		string)null, (string)null, (string)null, false, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)otherAttributeAction == null ? (Asn1Codec.ContextAction)(otherAttributeAction = new Asn1Codec.ContextAction(WriteOtherAttribute)) : otherAttributeAction, (Asn1Codec.ContextAction)null), ctx);
+		string)null, (string)null, (string)null, false, (Asn1Codec.ContextAction)null, otherAttributeAction == null ? (otherAttributeAction = new Asn1Codec.ContextAction(WriteOtherAttribute)) : otherAttributeAction, (Asn1Codec.ContextAction)null), ctx);
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  />", false, false), ctx);
 		if(Asn1Codec.CheckStatement.EvaluateCheck(new Asn1Codec.CheckStatement((string)null, "label", "hasvalue", (string)null, (string)null, (string)null, (string)null), ctx))   {
 			Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n    <span>[label]</span>", false, false), ctx);

@@ -39,7 +39,7 @@ internal sealed partial class uiInputBox_rst : Asn1Codec.KeywordBase, Asn1Codec.
 		Asn1Codec.HttpRequestWrapper req;
 		// Same referer and Host check as the other pages: an empty or foreign referer gets 403 at
 		// the outermost output level.
-		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
+		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(req.GetHeader("referer"), req.GetHeader("host") ?? "")))   {
 			Asn1Codec.ResponseWriter __outH;
 			if((__outH = res.GetResponse()) != (Asn1Codec.ResponseWriter)null)   {
 				__outH.SetStatusCode(403);
@@ -89,7 +89,7 @@ internal sealed partial class uiInputBox_rst : Asn1Codec.KeywordBase, Asn1Codec.
 		// Extra other:* inputs become attributes on the text input, written after placeholder and
 		// tip.
 		Asn1Codec.EnumKeyword.Enumerate(new Asn1Codec.EnumKeyword((string)null, "other:*", (string)null, (string)null, (string)null, (
-		string)null, (string)null, (string)null, false, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)otherAttributeAction == null ? (Asn1Codec.ContextAction)(otherAttributeAction = new Asn1Codec.ContextAction(WriteOtherAttribute)) : otherAttributeAction, (Asn1Codec.ContextAction)null), ctx);
+		string)null, (string)null, (string)null, false, (Asn1Codec.ContextAction)null, otherAttributeAction == null ? (otherAttributeAction = new Asn1Codec.ContextAction(WriteOtherAttribute)) : otherAttributeAction, (Asn1Codec.ContextAction)null), ctx);
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n    />\r\n  </div>\r\n</div>", false, false), ctx);
 	}
 	public Asn1Codec.KeywordBase GetRootKeyWord()   {

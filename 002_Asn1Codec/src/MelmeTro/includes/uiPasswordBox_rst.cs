@@ -41,7 +41,7 @@ internal sealed class uiPasswordBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMiro
 		Asn1Codec.HttpRequestWrapper req;
 		// Empty or cross-host referers get 403 and no markup; the check runs only at the outermost
 		// output level.
-		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = (Asn1Codec.HttpRequestWrapper)res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(((string)(req.GetHeader("referer"))), req.GetHeader("host") ?? "")))   {
+		if(res != (Asn1Codec.WebContext)null && ctx.output.V.E() <= 1 && (req = res.GetRequest()) != (Asn1Codec.HttpRequestWrapper)null && (Asn1Codec.Utilities2.IsEmpty(req.GetHeader("referer")) || !Asn1Codec.Utilities2.RefererMatchesHost(req.GetHeader("referer"), req.GetHeader("host") ?? "")))   {
 			Asn1Codec.ResponseWriter __outH;
 			if((__outH = res.GetResponse()) != (Asn1Codec.ResponseWriter)null)   {
 				__outH.SetStatusCode(403);
@@ -102,7 +102,7 @@ internal sealed class uiPasswordBox_rst : Asn1Codec.KeywordBase, Asn1Codec.IMiro
 		}
 		
 		Asn1Codec.EnumKeyword.Enumerate(new Asn1Codec.EnumKeyword((string)null, "other:*", (string)null, (string)null, (string)null, (
-		string)null, (string)null, (string)null, false, (Asn1Codec.ContextAction)null, (Asn1Codec.ContextAction)otherAttributeAction == null ? (Asn1Codec.ContextAction)(otherAttributeAction = new Asn1Codec.ContextAction(WriteOtherAttribute)) : otherAttributeAction, (Asn1Codec.ContextAction)null), ctx);
+		string)null, (string)null, (string)null, false, (Asn1Codec.ContextAction)null, otherAttributeAction == null ? (otherAttributeAction = new Asn1Codec.ContextAction(WriteOtherAttribute)) : otherAttributeAction, (Asn1Codec.ContextAction)null), ctx);
 		Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("\r\n  />", false, false), ctx);
 		// iftrue yields nothing for false, so notnull here is true only when unmasked is true,
 		// which matches the div opened above.

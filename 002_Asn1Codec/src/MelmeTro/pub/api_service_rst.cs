@@ -60,8 +60,7 @@ namespace MelmeTro.pub
 
     public KeywordBase GetRootKeyWord()
     {
-      KeywordBase ws = this;
-      return ws;
+      return this;
     }
 
     public void ExecMIROREL(RequestContext ctx)

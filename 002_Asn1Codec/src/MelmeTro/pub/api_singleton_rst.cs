@@ -82,7 +82,7 @@ namespace MelmeTro.pub {
 					temp =new Asn1Codec.ContextState();
 					backup =ctx.GetBuffer();
 					ctx.SetBuffer(temp);
-					Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\"Property1\": 1, \"Property2\": \"Two\""), (bool)false, (bool)false)), ctx);
+					Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\"Property1\": 1, \"Property2\": \"Two\""), false, false)), ctx);
 					output =Asn1Codec.StringUtil.cH(temp.O());
 					Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output), (string)null, (string)null)), ctx);
 				}
@@ -90,26 +90,26 @@ namespace MelmeTro.pub {
 					ctx.SetBuffer(backup);
 				}
 			}
-			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "\r\n" + " <h3 class=\"title\">/[tmp.apiurl]/[singleton | urlencode]/</h3>\r\n" + "  \r\n" + "  <p id=\"api-desc\">[page.description]</p>\r\n" + "  \r\n" + "  <h4>HTTP メソッド</h4>\r\n" + "  <div class=\"panel-group\" id=\"accordion\">\r\n" + "    \r\n" + "    \r\n" + "    <div class=\"panel panel-default\">\r\n" + "      <div class=\"panel-heading cursor panel-head-http collapsed\" data-toggle=\"collapse\" data-parent=\"#accordion\" data-target=\"#collapseOne\">\r\n" + "        <div class=\"btn-group \">\r\n" + "          <a class=\"btn btn-default btn-primary btn-http-method\">GET</a>\r\n" + "        </div>\r\n" + "        <i class=\"icon fa fa-plus pull-right panel-icon\"></i>\r\n" + "        <span class=\"panel-head-url\">\r\n" + "          [page.url]/[singleton | urlencode]/\r\n" + "        </span>\r\n" + "      </div>\r\n" + "          \r\n" + "      <div id=\"collapseOne\" class=\"panel-collapse collapse\">\r\n" + "        <div class=\"panel-body\">\r\n" + "          <p>\r\n" + "            このリクエストは [page.name] アイテムを取得します。 \r\n" + "          </p>\r\n" + "          \r\n" + "          <div class=\"btn-group pull-right\">\r\n" + "            <button type=\"button\" class=\"btn btn-default dropdown-toggle format-btn\" data-toggle=\"dropdown\">\r\n" + "              JavaScript <span class=\"caret\"></span>\r\n" + "            </button>\r\n" + "            <ul class=\"dropdown-menu\" role=\"menu\">\r\n" + "              <li><a href=\"#\" onclick=\"mirorel.getJavascript();\">JavaScript</a></li>\r\n" + "              <li><a href=\"#\" onclick=\"mirorel.getCURL();\">CURL</a></li>\r\n" + "            </ul>\r\n" + "          </div>\r\n" + "          \r\n" + "          <h4>例</h4>\r\n" + "          <div class=\"ex-curl\">\r\n" + "            <h5>リクエスト:</h5>\r\n" + "            <kbd>curl --header \"x-[app.companyshort | tolower]-authtoken: MY_AUTH_TOKEN\" \"[page.url]/[singleton]/\"</kbd>\r\n" + "            \r\n" + "            <h5>レスポンス:</h5>\r\n" + "            <kbd>\r\n" + "              {\"@odata.context\":\"[page.url]/$metadata#[singleton]\", [page.resp]}\r\n" + "            </kbd>\r\n" + "          </div>\r\n" + "          \r\n" + "          <div class=\"ex-javascript\">\r\n" + "            <h5>リクエスト:</h5>\r\n" + "<pre><code class=\"javascript\">$.get(\"[page.url]/[singleton]/\", { \"@authtoken\": \"MY_AUTH_TOKEN\" }, function(data) {\r\n" + "  $(\"#result\").html(JSON.stringify(data));\r\n" + "});</code></pre>\r\n" + "            \r\n" + "            <h5>レスポンス:</h5>\r\n" + "<pre><code class=\"javascript\">{\"@odata.context\":\"[page.url]/$metadata#[singleton]\", [page.resp]}</code></pre>\r\n" + "          </div>\r\n" + "        </div>\r\n" + "      </div>\r\n" + "    </div>\r\n" + "    \r\n" + "    "), (bool)false, (bool)false)), ctx);
+			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "\r\n" + " <h3 class=\"title\">/[tmp.apiurl]/[singleton | urlencode]/</h3>\r\n" + "  \r\n" + "  <p id=\"api-desc\">[page.description]</p>\r\n" + "  \r\n" + "  <h4>HTTP メソッド</h4>\r\n" + "  <div class=\"panel-group\" id=\"accordion\">\r\n" + "    \r\n" + "    \r\n" + "    <div class=\"panel panel-default\">\r\n" + "      <div class=\"panel-heading cursor panel-head-http collapsed\" data-toggle=\"collapse\" data-parent=\"#accordion\" data-target=\"#collapseOne\">\r\n" + "        <div class=\"btn-group \">\r\n" + "          <a class=\"btn btn-default btn-primary btn-http-method\">GET</a>\r\n" + "        </div>\r\n" + "        <i class=\"icon fa fa-plus pull-right panel-icon\"></i>\r\n" + "        <span class=\"panel-head-url\">\r\n" + "          [page.url]/[singleton | urlencode]/\r\n" + "        </span>\r\n" + "      </div>\r\n" + "          \r\n" + "      <div id=\"collapseOne\" class=\"panel-collapse collapse\">\r\n" + "        <div class=\"panel-body\">\r\n" + "          <p>\r\n" + "            このリクエストは [page.name] アイテムを取得します。 \r\n" + "          </p>\r\n" + "          \r\n" + "          <div class=\"btn-group pull-right\">\r\n" + "            <button type=\"button\" class=\"btn btn-default dropdown-toggle format-btn\" data-toggle=\"dropdown\">\r\n" + "              JavaScript <span class=\"caret\"></span>\r\n" + "            </button>\r\n" + "            <ul class=\"dropdown-menu\" role=\"menu\">\r\n" + "              <li><a href=\"#\" onclick=\"mirorel.getJavascript();\">JavaScript</a></li>\r\n" + "              <li><a href=\"#\" onclick=\"mirorel.getCURL();\">CURL</a></li>\r\n" + "            </ul>\r\n" + "          </div>\r\n" + "          \r\n" + "          <h4>例</h4>\r\n" + "          <div class=\"ex-curl\">\r\n" + "            <h5>リクエスト:</h5>\r\n" + "            <kbd>curl --header \"x-[app.companyshort | tolower]-authtoken: MY_AUTH_TOKEN\" \"[page.url]/[singleton]/\"</kbd>\r\n" + "            \r\n" + "            <h5>レスポンス:</h5>\r\n" + "            <kbd>\r\n" + "              {\"@odata.context\":\"[page.url]/$metadata#[singleton]\", [page.resp]}\r\n" + "            </kbd>\r\n" + "          </div>\r\n" + "          \r\n" + "          <div class=\"ex-javascript\">\r\n" + "            <h5>リクエスト:</h5>\r\n" + "<pre><code class=\"javascript\">$.get(\"[page.url]/[singleton]/\", { \"@authtoken\": \"MY_AUTH_TOKEN\" }, function(data) {\r\n" + "  $(\"#result\").html(JSON.stringify(data));\r\n" + "});</code></pre>\r\n" + "            \r\n" + "            <h5>レスポンス:</h5>\r\n" + "<pre><code class=\"javascript\">{\"@odata.context\":\"[page.url]/$metadata#[singleton]\", [page.resp]}</code></pre>\r\n" + "          </div>\r\n" + "        </div>\r\n" + "      </div>\r\n" + "    </div>\r\n" + "    \r\n" + "    "), false, false)), ctx);
 			// The PUT panel appears only when the summary's method list contains "put". A value of
 			// -1 from arrayfind means it is not there.
 			if(Asn1Codec.IfStatement.EvaluateCondition((new Asn1Codec.IfStatement((string)null, (string)null, ("notnull"), (string)null, ("[page.methods | arrayfind(\'put\')] > -1"), (string)null)), ctx)) {
-				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "      <div class=\"panel panel-default\">\r\n" + "        <div class=\"panel-heading cursor panel-head-http collapsed\" data-toggle=\"collapse\" data-parent=\"#accordion\" data-target=\"#collapseFour\">\r\n" + "          <span>\r\n" + "            <div class=\"btn-group \">\r\n" + "              <a href=\"#\" class=\"btn btn-default btn-info btn-http-method\">PUT</a>\r\n" + "            </div>\r\n" + "          </span>\r\n" + "          <i class=\"icon fa fa-plus pull-right panel-icon\"></i>\r\n" + "          <span class=\"panel-head-url\">\r\n" + "            [page.url]/[singleton]/\r\n" + "          </span>\r\n" + "        </div>\r\n" + "        <div id=\"collapseFour\" class=\"panel-collapse collapse\">\r\n" + "          <div class=\"panel-body\">\r\n" + "            <p>\r\n" + "              このリクエストは一つの既存 [page.name] アイテムを更新します。\r\n" + "            </p>          \r\n" + "            \r\n" + "            <div class=\"btn-group pull-right\">\r\n" + "              <button type=\"button\" class=\"btn btn-default dropdown-toggle format-btn\" data-toggle=\"dropdown\">\r\n" + "                コードフォーマット: JavaScript <span class=\"caret\"></span>\r\n" + "              </button>\r\n" + "              <ul class=\"dropdown-menu\" role=\"menu\">\r\n" + "                <li><a href=\"#\" onclick=\"mirorel.getJavascript();\">JavaScript</a></li>\r\n" + "                <li><a href=\"#\" onclick=\"mirorel.getCURL();\">CURL</a></li>\r\n" + "              </ul>\r\n" + "            </div>   \r\n" + "            \r\n" + "            <h4>例</h4>\r\n" + "            <div class=\"ex-curl\">\r\n" + "              <h5>リクエスト:</h5>\r\n" + "              <kbd>curl --header \"x-[app.companyshort | tolower]-authtoken: MY_AUTH_TOKEN\" -X PUT -H \"Content-Type: application/json\" -d \'{[page.resp]}\' \"[page.url]/[singleton]\"</kbd>\r\n" + "              \r\n" + "              <h5>レスポンス:</h5>\r\n" + "              <kbd>{\"@odata.context\":\"[page.url]/$metadata#[singleton]\", [page.resp]}</kbd>\r\n" + "            </div>\r\n" + "            \r\n" + "            <div class=\"ex-javascript\">\r\n" + "              <h5>リクエスト:</h5>\r\n" + "  <pre><code class=\"javascript\">var putdata = {\"@odata.type\" : \"[app.companyshort]API.[page.name]\", [page.resp]};\r\n" + "\r\n" + "$.ajax({\r\n" + "  type: \"PUT\",\r\n" + "  url: \"[page.url]/[singleton]?@authtoken=MY_AUTH_TOKEN\",\r\n" + "  processData: false,\r\n" + "  contentType: \'application/json\',\r\n" + "  data: JSON.stringify(putdata),\r\n" + "  success: function(data) {\r\n" + "    $(\"#result\").html(JSON.stringify(data));\r\n" + "  }\r\n" + "});</code></pre>\r\n" + "              \r\n" + "              <h5>レスポンス:</h5>\r\n" + "  <pre><code class=\"javascript\">{\"@odata.context\":\"[page.url]/$metadata#[singleton]\", [page.resp]}</code></pre>\r\n" + "            </div>\r\n" + "            <br/>\r\n" + "          </div>\r\n" + "        </div>\r\n" + "      </div>"), (bool)false, (bool)false)), ctx);
+				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "      <div class=\"panel panel-default\">\r\n" + "        <div class=\"panel-heading cursor panel-head-http collapsed\" data-toggle=\"collapse\" data-parent=\"#accordion\" data-target=\"#collapseFour\">\r\n" + "          <span>\r\n" + "            <div class=\"btn-group \">\r\n" + "              <a href=\"#\" class=\"btn btn-default btn-info btn-http-method\">PUT</a>\r\n" + "            </div>\r\n" + "          </span>\r\n" + "          <i class=\"icon fa fa-plus pull-right panel-icon\"></i>\r\n" + "          <span class=\"panel-head-url\">\r\n" + "            [page.url]/[singleton]/\r\n" + "          </span>\r\n" + "        </div>\r\n" + "        <div id=\"collapseFour\" class=\"panel-collapse collapse\">\r\n" + "          <div class=\"panel-body\">\r\n" + "            <p>\r\n" + "              このリクエストは一つの既存 [page.name] アイテムを更新します。\r\n" + "            </p>          \r\n" + "            \r\n" + "            <div class=\"btn-group pull-right\">\r\n" + "              <button type=\"button\" class=\"btn btn-default dropdown-toggle format-btn\" data-toggle=\"dropdown\">\r\n" + "                コードフォーマット: JavaScript <span class=\"caret\"></span>\r\n" + "              </button>\r\n" + "              <ul class=\"dropdown-menu\" role=\"menu\">\r\n" + "                <li><a href=\"#\" onclick=\"mirorel.getJavascript();\">JavaScript</a></li>\r\n" + "                <li><a href=\"#\" onclick=\"mirorel.getCURL();\">CURL</a></li>\r\n" + "              </ul>\r\n" + "            </div>   \r\n" + "            \r\n" + "            <h4>例</h4>\r\n" + "            <div class=\"ex-curl\">\r\n" + "              <h5>リクエスト:</h5>\r\n" + "              <kbd>curl --header \"x-[app.companyshort | tolower]-authtoken: MY_AUTH_TOKEN\" -X PUT -H \"Content-Type: application/json\" -d \'{[page.resp]}\' \"[page.url]/[singleton]\"</kbd>\r\n" + "              \r\n" + "              <h5>レスポンス:</h5>\r\n" + "              <kbd>{\"@odata.context\":\"[page.url]/$metadata#[singleton]\", [page.resp]}</kbd>\r\n" + "            </div>\r\n" + "            \r\n" + "            <div class=\"ex-javascript\">\r\n" + "              <h5>リクエスト:</h5>\r\n" + "  <pre><code class=\"javascript\">var putdata = {\"@odata.type\" : \"[app.companyshort]API.[page.name]\", [page.resp]};\r\n" + "\r\n" + "$.ajax({\r\n" + "  type: \"PUT\",\r\n" + "  url: \"[page.url]/[singleton]?@authtoken=MY_AUTH_TOKEN\",\r\n" + "  processData: false,\r\n" + "  contentType: \'application/json\',\r\n" + "  data: JSON.stringify(putdata),\r\n" + "  success: function(data) {\r\n" + "    $(\"#result\").html(JSON.stringify(data));\r\n" + "  }\r\n" + "});</code></pre>\r\n" + "              \r\n" + "              <h5>レスポンス:</h5>\r\n" + "  <pre><code class=\"javascript\">{\"@odata.context\":\"[page.url]/$metadata#[singleton]\", [page.resp]}</code></pre>\r\n" + "            </div>\r\n" + "            <br/>\r\n" + "          </div>\r\n" + "        </div>\r\n" + "      </div>"), false, false)), ctx);
 			}
-			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "  </div>\r\n" + "  "), (bool)false, (bool)false)), ctx);
+			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "  </div>\r\n" + "  "), false, false)), ctx);
 			if(Asn1Codec.IfStatement.EvaluateCondition((new Asn1Codec.IfStatement((string)null, (string)null, ("notnull"), (string)null, ("[page.hasattrs] == true"), (string)null)), ctx)) {
-				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "    <h4>プロパティ</h4>\r\n" + "    \r\n" + "    <table class=\"table xxs-table api-table\">\r\n" + "      <tbody id=\"api-props-tbody\">\r\n" + "        "), (bool)false, (bool)false)), ctx);
+				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "    <h4>プロパティ</h4>\r\n" + "    \r\n" + "    <table class=\"table xxs-table api-table\">\r\n" + "      <tbody id=\"api-props-tbody\">\r\n" + "        "), false, false)), ctx);
 				if(propertyRowCallback == null) {
 					propertyRowCallback = new Asn1Codec.ContextAction(OnPropertyRow);
 				}
 				// This calls the operation named by _feeds.info a second time to list columns for
 				// the table. OnPropertyRow writes only entries of type "data".
 				Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword(("[_feeds.info]"), (string)null, (string)null, ("_meta"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, GetScriptPath(), GetScriptName(), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, false, ((Asn1Codec.ContextAction)(null)), propertyRowCallback, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ErrorHandler)(null)))), ctx);
-				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "      \r\n" + "      </tbody>\r\n" + "    </table>"), (bool)false, (bool)false)), ctx);
+				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "      \r\n" + "      </tbody>\r\n" + "    </table>"), false, false)), ctx);
 			}
-			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "</div>\r\n" + "  "), (bool)false, (bool)false)), ctx);
+			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "</div>\r\n" + "  "), false, false)), ctx);
 			Asn1Codec.IncludeTag.ExecuteScript((new Asn1Codec.IncludeTag(("~/includes/api-format.rst"), (string)null, GetScriptPath())), ctx);
-			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "  \r\n" + "<script>\r\n" + "$(\'#accordion .panel-collapse\').on(\'shown.bs.collapse\', function () {\r\n" + "  $(this).prev().find(\"i\").removeClass(\"fa fa-plus\").addClass(\"fa fa-minus\");\r\n" + "});\r\n" + "\r\n" + "$(\'#accordion .panel-collapse\').on(\'hidden.bs.collapse\', function () {\r\n" + "  $(this).prev().find(\"i\").removeClass(\"fa fa-minus\").addClass(\"fa fa-plus\");\r\n" + "});\r\n" + "</script>\r\n"), (bool)false, (bool)false)), ctx);
+			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "  \r\n" + "<script>\r\n" + "$(\'#accordion .panel-collapse\').on(\'shown.bs.collapse\', function () {\r\n" + "  $(this).prev().find(\"i\").removeClass(\"fa fa-plus\").addClass(\"fa fa-minus\");\r\n" + "});\r\n" + "\r\n" + "$(\'#accordion .panel-collapse\').on(\'hidden.bs.collapse\', function () {\r\n" + "  $(this).prev().find(\"i\").removeClass(\"fa fa-minus\").addClass(\"fa fa-plus\");\r\n" + "});\r\n" + "</script>\r\n"), false, false)), ctx);
 		}
 		
 		public 			Asn1Codec.KeywordBase GetRootKeyWord() {
@@ -144,7 +144,7 @@ namespace MelmeTro.pub {
 				}
 				// The comma-separated method list is split, and each method is appended to the
 				// page.methods array by OnMethod.
-				Asn1Codec.EnumKeyword.Enumerate((new Asn1Codec.EnumKeyword((string)null, (string)null, (string)null, (","), (string)null, (string)null, ("[info:methods]"), (string)null, (bool)false, ((Asn1Codec.ContextAction)(null)), methodCallback, ((Asn1Codec.ContextAction)(null)))), ctx1);
+				Asn1Codec.EnumKeyword.Enumerate((new Asn1Codec.EnumKeyword((string)null, (string)null, (string)null, (","), (string)null, (string)null, ("[info:methods]"), (string)null, false, ((Asn1Codec.ContextAction)(null)), methodCallback, ((Asn1Codec.ContextAction)(null)))), ctx1);
 			}
 			if(Asn1Codec.IfStatement.EvaluateCondition((new Asn1Codec.IfStatement((string)null, ("info:type"), ("equals"), ("data"), (string)null, (string)null)), ctx1)) {
 				Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("page.hasattrs"), ("true"), (string)null, (string)null)), ctx1);
@@ -182,7 +182,7 @@ namespace MelmeTro.pub {
 								// lets the first column start from an empty page.resp, and
 								// tmp.comma is still empty then, so a first column "Id" gives `
 								// "Id": 1` and a second "Qty" gives ` "Id": 1, "Qty": 1`.
-								Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": 1"), (bool)false, (bool)false)), ctx1);
+								Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": 1"), false, false)), ctx1);
 								output =Asn1Codec.StringUtil.cH(temp.O());
 								Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output), (string)null, (string)null)), ctx1);
 							}
@@ -205,7 +205,7 @@ namespace MelmeTro.pub {
 								// formatted with page.datetimeformat. That format is set in Exec
 								// before mirorelGetInfo runs, so it is always there when this callback
 								// runs.
-								Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": \"[null | now(\'[page.datetimeformat]\')]\""), (bool)false, (bool)false)), ctx1);
+								Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": \"[null | now(\'[page.datetimeformat]\')]\""), false, false)), ctx1);
 								output1 =Asn1Codec.StringUtil.cH(temp1.O());
 								Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output1), (string)null, (string)null)), ctx1);
 							}
@@ -220,7 +220,7 @@ namespace MelmeTro.pub {
 								temp2 =new Asn1Codec.ContextState();
 								backup2 =ctx1.GetBuffer();
 								ctx1.SetBuffer(temp2);
-								Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": \"[null | now(\'[page.datetimeformat]\')]\""), (bool)false, (bool)false)), ctx1);
+								Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": \"[null | now(\'[page.datetimeformat]\')]\""), false, false)), ctx1);
 								output2 =Asn1Codec.StringUtil.cH(temp2.O());
 								Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output2), (string)null, (string)null)), ctx1);
 							}
@@ -238,7 +238,7 @@ namespace MelmeTro.pub {
 							temp3 =new Asn1Codec.ContextState();
 							backup3 =ctx1.GetBuffer();
 							ctx1.SetBuffer(temp3);
-							Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": \"[info:name]_1\""), (bool)false, (bool)false)), ctx1);
+							Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[page.resp | def][tmp.comma] \"[info:name]\": \"[info:name]_1\""), false, false)), ctx1);
 							output3 =Asn1Codec.StringUtil.cH(temp3.O());
 							Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetCopyElement((string)null, ("page.resp"), (output3), (string)null, (string)null)), ctx1);
 						}
@@ -262,29 +262,29 @@ namespace MelmeTro.pub {
 		/// </summary>
 		private 			static void OnPropertyRow(Asn1Codec.RequestContext ctx1) {
 			if(Asn1Codec.IfStatement.EvaluateCondition((new Asn1Codec.IfStatement((string)null, ("info:type"), ("equals"), ("data"), (string)null, (string)null)), ctx1)) {
-				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "            <tr>\r\n" + "              <td>"), (bool)false, (bool)false)), ctx1);
+				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "            <tr>\r\n" + "              <td>"), false, false)), ctx1);
 				Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("columnname"), ("[info:name]"), (string)null, (string)null)), ctx1);
 				if(Asn1Codec.CheckStatement.EvaluateCheck((new Asn1Codec.CheckStatement((string)null, ("info:alias"), ("hasvalue"), (string)null, (string)null, (string)null, (string)null)), ctx1)) {
 					if(Asn1Codec.IfStatement.EvaluateCondition((new Asn1Codec.IfStatement((string)null, ("info:alias"), ("notequals"), (""), (string)null, (string)null)), ctx1)) {
 						Asn1Codec.SetElement.ApplyTo((new Asn1Codec.SetElement((string)null, ("columnname"), ("[info:alias]"), (string)null, (string)null)), ctx1);
 					}
 				}
-				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "                [columnname]"), (bool)false, (bool)false)), ctx1);
+				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "                [columnname]"), false, false)), ctx1);
 				// A column is marked as required when it is a key or is flagged as required.
 				if(Asn1Codec.IfStatement.EvaluateCondition((new Asn1Codec.IfStatement((string)null, (string)null, ("notnull"), (string)null, ("[info:iskey] == true || [info:required] == true"), (string)null)), ctx1)) {
-					Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "                  <br/><span style=\'color: #b3b3b3;\'>必須</span>"), (bool)false, (bool)false)), ctx1);
+					Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "                  <br/><span style=\'color: #b3b3b3;\'>必須</span>"), false, false)), ctx1);
 				}
-				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "              </td>\r\n" + "              <td>\r\n" + "                [info:description]"), (bool)false, (bool)false)), ctx1);
+				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "              </td>\r\n" + "              <td>\r\n" + "                [info:description]"), false, false)), ctx1);
 				// The allowed values are listed only when the column has at least one info:value
 				// entry. Each one is printed after its separator.
 				if(Asn1Codec.CheckStatement.EvaluateCheck((new Asn1Codec.CheckStatement((string)null, ("info:value#"), ("hasvalue"), (string)null, (string)null, (string)null, (string)null)), ctx1)) {
-					Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "                  <br/><br/><em>有効な値:</em> "), (bool)false, (bool)false)), ctx1);
+					Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "                  <br/><br/><em>有効な値:</em> "), false, false)), ctx1);
 					if(valueCallback == null) {
 						valueCallback = new Asn1Codec.ContextAction(OnValue);
 					}
-					Asn1Codec.EnumKeyword.Enumerate((new Asn1Codec.EnumKeyword((string)null, ("info:value"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, (bool)true, ((Asn1Codec.ContextAction)(null)), valueCallback, ((Asn1Codec.ContextAction)(null)))), ctx1);
+					Asn1Codec.EnumKeyword.Enumerate((new Asn1Codec.EnumKeyword((string)null, ("info:value"), (string)null, (string)null, (string)null, (string)null, (string)null, (string)null, true, ((Asn1Codec.ContextAction)(null)), valueCallback, ((Asn1Codec.ContextAction)(null)))), ctx1);
 				}
-				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "              </td>\r\n" + "            </tr>"), (bool)false, (bool)false)), ctx1);
+				Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("\r\n" + "              </td>\r\n" + "            </tr>"), false, false)), ctx1);
 			}
 		}
 		
@@ -293,7 +293,7 @@ namespace MelmeTro.pub {
 		}
 		
 		private 			static void OnValue(Asn1Codec.RequestContext ctx2) {
-			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[_separator] [_value]"), (bool)false, (bool)false)), ctx2);
+			Asn1Codec.PrintTagHandler.WriteOutput((new Asn1Codec.PrintTagHandler(("[_separator] [_value]"), false, false)), ctx2);
 		}
 	}
 }

@@ -61,8 +61,7 @@ namespace MelmeTro.src {
     }
     
     public Asn1Codec.KeywordBase GetRootKeyWord() {
-      Asn1Codec.KeywordBase rt = this;
-      return rt;
+      return this;
     }
 
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)

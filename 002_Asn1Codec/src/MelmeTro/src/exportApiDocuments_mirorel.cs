@@ -148,7 +148,7 @@ namespace MelmeTro.src{
       // in a static field, which works because writeFileEntry is static and needs no instance.
       Asn1Codec.MirorelCallKeyword.Run((new Asn1Codec.MirorelCallKeyword("fileListDir", "ui", "out", "_meta", ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null))
       , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), GetScriptPath(), GetScriptName(), ((string)(null))
-      , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), false, ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(( (( fileEntryAction )) != (( null ))) ? (( fileEntryAction )) : (( fileEntryAction = new Asn1Codec.ContextAction(writeFileEntry) )))), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null))
+      , ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), ((string)(null)), false, ((Asn1Codec.ContextAction)(null)), ( (( fileEntryAction )) != (( null ))) ? (( fileEntryAction )) : (( fileEntryAction = new Asn1Codec.ContextAction(writeFileEntry) )), ((Asn1Codec.ContextAction)(null)), ((Asn1Codec.ContextAction)(null))
       , ((Asn1Codec.ErrorHandler)(null))))
       , ctx);
     }
@@ -164,9 +164,7 @@ namespace MelmeTro.src{
       return next == '/' || next == '?' || next == '#';
     }
     public Asn1Codec.KeywordBase GetRootKeyWord(){
-      Asn1Codec.KeywordBase root =
-      this  ;
-      return root;
+      return this;
     }
     public void ExecMIROREL(Asn1Codec.RequestContext ctx){
       Asn1Codec.KeywordBase.B(this, ctx);

@@ -56,9 +56,7 @@ namespace MelmeTro.src{
       , ctx);
     }
     public Asn1Codec.KeywordBase GetRootKeyWord(){
-      Asn1Codec.KeywordBase root =
-      this  ;
-      return root;
+      return this;
     }
     public void ExecMIROREL(Asn1Codec.RequestContext ctx){
       Asn1Codec.KeywordBase.B(this, ctx);

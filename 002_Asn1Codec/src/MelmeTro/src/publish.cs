@@ -123,8 +123,7 @@ using System.Diagnostics.CodeAnalysis;
     
     public KeywordBase GetRootKeyWord()
     {
-      KeywordBase tmp67 = this;
-      return tmp67;
+      return this;
     }
     public void ExecMIROREL(RequestContext ctx)
     {
@@ -634,8 +633,7 @@ using System.Diagnostics.CodeAnalysis;
     
     public KeywordBase GetRootKeyWord()
     {
-      KeywordBase tmp67 = this;
-      return tmp67;
+      return this;
     }
     public void ExecMIROREL(RequestContext ctx)
     {

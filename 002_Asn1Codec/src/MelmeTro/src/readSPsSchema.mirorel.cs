@@ -67,8 +67,7 @@ namespace MelmeTro.src {
                     new MirorelCallKeyword(operationName, null, outputName, metaName, null, null, null, null, null, null, null, null, null, null, null, null, null, ns, id, null, null, null, null, null, null, flag, null, outputAction, null, null, null), ctx);
         }
         public KeywordBase GetRootKeyWord() {
-            KeywordBase root = this;
-            return root;
+            return this;
         }
         public void ExecMIROREL(RequestContext ctx) {
             KeywordBase.B(this, ctx);

@@ -80,8 +80,7 @@ namespace MelmeTro.src {
                         getMethod, ctx);
         }
         public KeywordBase GetRootKeyWord() {
-            KeywordBase root = this;
-            return root;
+            return this;
         }
         public void ExecMIROREL(RequestContext ctx) {
             KeywordBase.B(this, ctx);

@@ -96,8 +96,7 @@ namespace MelmeTro.src {
             }
         }
         public KeywordBase GetRootKeyWord() {
-            KeywordBase root = this;
-            return root;
+            return this;
         }
         public void ExecMIROREL(RequestContext ctx) {
             KeywordBase.B(this, ctx);

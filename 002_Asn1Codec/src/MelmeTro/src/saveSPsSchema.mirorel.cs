@@ -105,8 +105,7 @@ namespace MelmeTro.src {
                         new PushElement("out", null, null, null, null, null), ctx);
         }
         public KeywordBase GetRootKeyWord() {
-            KeywordBase root = this;
-            return root;
+            return this;
         }
         public void ExecMIROREL(RequestContext ctx) {
             KeywordBase.B(this, ctx);

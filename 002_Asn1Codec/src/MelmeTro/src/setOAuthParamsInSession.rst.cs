@@ -34,8 +34,7 @@ namespace MelmeTro.src {
                     new EnumKeyword(inputName, null, null, null, null, null, null, null, flag, null, paramAction, null), ctx);
         }
         public KeywordBase GetRootKeyWord() {
-            KeywordBase root = this;
-            return root;
+            return this;
         }
         public void ExecMIROREL(RequestContext ctx) {
             KeywordBase.B(this, ctx);

@@ -65,8 +65,7 @@ namespace MelmeTro.src {
     }
     
     public Asn1Codec.KeywordBase GetRootKeyWord() {
-      Asn1Codec.KeywordBase rt = this;
-      return rt;
+      return this;
     }
 
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)
@@ -133,8 +132,7 @@ namespace MelmeTro {
     }
 
     public Asn1Codec.KeywordBase GetRootKeyWord() {
-      Asn1Codec.KeywordBase rt = this;
-      return rt;
+      return this;
     }
 
     public void ExecMIROREL(Asn1Codec.RequestContext ctx)

@@ -123,8 +123,7 @@ namespace MelmeTro.help.odata
 		/// </summary>
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase root = this;
-			return root;
+			return this;
 		}
 		/// <summary>
 		/// Runs the page through the shared keyword entry point rather than calling Exec directly,
@@ -241,8 +240,7 @@ namespace MelmeTro.help.odata
 		}
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase root = this;
-			return root;
+			return this;
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{
@@ -372,8 +370,7 @@ internal sealed class ReaderHolder
 		}
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase root = this;
-			return root;
+			return this;
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{
@@ -501,8 +498,7 @@ internal sealed class ReadState
 		}
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase root = this;
-			return root;
+			return this;
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{
@@ -620,8 +616,7 @@ internal sealed class ReadState
 		}
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase root = this;
-			return root;
+			return this;
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{
@@ -717,8 +712,7 @@ internal sealed class ReadState
 		}
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase root = this;
-			return root;
+			return this;
 		}
 		public void ExecMIROREL(RequestContext ctx)
 		{

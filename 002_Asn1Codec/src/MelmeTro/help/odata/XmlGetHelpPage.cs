@@ -41,8 +41,7 @@ PrintTagHandler.WriteOutput(new PrintTagHandler("<! -- END CONTENT -->", false, 
 /// </summary>
 public KeywordBase GetRootKeyWord()
 {
-KeywordBase b=this;
-return b;
+return this;
 }
 /// <summary>
 /// Hands execution to KeywordBase.B together with the request context.

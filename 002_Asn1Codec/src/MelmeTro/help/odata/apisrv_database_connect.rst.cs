@@ -58,8 +58,7 @@ namespace MelmeTro.help.odata
 		/// </summary>
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase rootkeyword = this;
-			return rootkeyword;
+			return this;
 		}
 
 		/// <summary>
@@ -106,8 +105,7 @@ namespace MelmeTro.help.odata
 		/// </summary>
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase rootkeyword = this;
-			return rootkeyword;
+			return this;
 		}
 
 		/// <summary>
@@ -153,8 +151,7 @@ namespace MelmeTro.help.odata
 		/// </summary>
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase rootkeyword = this;
-			return rootkeyword;
+			return this;
 		}
 
 		/// <summary>
@@ -201,8 +198,7 @@ namespace MelmeTro.help.odata
 		/// </summary>
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase rootkeyword = this;
-			return rootkeyword;
+			return this;
 		}
 
 		/// <summary>

@@ -50,8 +50,7 @@ namespace MelmeTro.help.odata
 		/// This page returns itself as the root keyword.
 		/// </summary>
 		public Asn1Codec.KeywordBase GetRootKeyWord() {
-			Asn1Codec.KeywordBase Tx = this;
-			return Tx;
+			return this;
 		}
 		
 		/// <summary>

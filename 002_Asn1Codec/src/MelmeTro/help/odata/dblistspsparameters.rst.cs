@@ -52,8 +52,7 @@ namespace MelmeTro.help.odata
 		/// The page is its own root keyword. The shown code has no parent keyword.
 		/// </summary>
 		public Asn1Codec.KeywordBase GetRootKeyWord() {
-			Asn1Codec.KeywordBase Tx = this;
-			return Tx;
+			return this;
 		}
 		
 		/// <summary>

@@ -45,8 +45,7 @@ namespace MelmeTro.help.odata
 		/// This page is its own root.
 		/// </summary>
 		public Asn1Codec.KeywordBase GetRootKeyWord() {
-			Asn1Codec.KeywordBase Tx = this;
-			return Tx;
+			return this;
 		}
 		
 		/// <summary>

@@ -42,7 +42,7 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
  /// <summary>
  /// The page is its own root keyword, so running it starts from this instance.
  /// </summary>
- public Asn1Codec.KeywordBase GetRootKeyWord() { var t = this; return t; }
+ public Asn1Codec.KeywordBase GetRootKeyWord() { return this; }
  public void ExecMIROREL (Asn1Codec.RequestContext ctx) {
   // Runs through the shared keyword dispatcher, which calls Exec above.
   Asn1Codec.KeywordBase.B(this, ctx); } }

@@ -43,7 +43,7 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
  /// <summary>
  /// Returns this instance, making the page its own root.
  /// </summary>
- public Asn1Codec.KeywordBase GetRootKeyWord() { var t = this; return t; }
+ public Asn1Codec.KeywordBase GetRootKeyWord() { return this; }
  public void ExecMIROREL (Asn1Codec.RequestContext ctx) {
   // Runs the page through the shared keyword dispatcher rather than calling Exec directly.
   Asn1Codec.KeywordBase.B(this, ctx); } }

@@ -45,7 +45,7 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
  /// <summary>
  /// The page acts as its own root keyword.
  /// </summary>
- public Asn1Codec.KeywordBase GetRootKeyWord() { var t = this; return t; }
+ public Asn1Codec.KeywordBase GetRootKeyWord() { return this; }
  public void ExecMIROREL (Asn1Codec.RequestContext ctx) {
   // Delegates to the shared dispatcher, which ends up in Exec.
   Asn1Codec.KeywordBase.B(this, ctx); } }

@@ -77,8 +77,7 @@ namespace MelmeTro.help.odata {
         /// The page is its own root keyword.
         /// </summary>
         public Asn1Codec.KeywordBase GetRootKeyWord() {
-            Asn1Codec.KeywordBase root = this;
-            return root;
+            return this;
         }
 
         /// <summary>

@@ -70,8 +70,7 @@ namespace MelmeTro.help.odata {
         /// Returns this instance, since the page is its own root.
         /// </summary>
         public Asn1Codec.KeywordBase GetRootKeyWord() {
-            Asn1Codec.KeywordBase root = this;
-            return root;
+            return this;
         }
 
         /// <summary>

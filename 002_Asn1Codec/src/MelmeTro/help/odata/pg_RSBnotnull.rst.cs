@@ -73,8 +73,7 @@ namespace MelmeTro.help.odata {
         /// The page acts as its own root keyword.
         /// </summary>
         public Asn1Codec.KeywordBase GetRootKeyWord() {
-            Asn1Codec.KeywordBase root = this;
-            return root;
+            return this;
         }
 
         /// <summary>

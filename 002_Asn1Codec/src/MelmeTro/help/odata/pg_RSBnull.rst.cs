@@ -69,8 +69,7 @@ namespace MelmeTro.help.odata {
         /// Returns this page as the root.
         /// </summary>
         public Asn1Codec.KeywordBase GetRootKeyWord() {
-            Asn1Codec.KeywordBase root = this;
-            return root;
+            return this;
         }
 
         /// <summary>

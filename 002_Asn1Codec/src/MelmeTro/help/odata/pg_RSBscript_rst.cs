@@ -39,8 +39,7 @@ namespace MelmeTro.help.odata
       /// </summary>
       public KeywordBase GetRootKeyWord()
       {
-        KeywordBase a = this;
-        return a;
+        return this;
       }
       /// <summary>
       /// Runs through the base routine shared by all these pages.

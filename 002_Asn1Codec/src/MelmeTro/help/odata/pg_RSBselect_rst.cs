@@ -39,8 +39,7 @@ namespace MelmeTro.help.odata
       /// </summary>
       public KeywordBase GetRootKeyWord()
       {
-        KeywordBase a = this;
-        return a;
+        return this;
       }
       /// <summary>
       /// Goes through KeywordBase.B rather than calling Exec itself.

@@ -115,8 +115,7 @@ None
     /// Returns this page as its own root keyword.
     /// </summary>
     public KeywordBase GetRootKeyWord() {
-      KeywordBase th = this;
-      return th;
+      return this;
     }
 
     /// <summary>

@@ -101,8 +101,7 @@ namespace MelmeTro.help.odata {
     /// The page is its own root keyword.
     /// </summary>
     public KeywordBase GetRootKeyWord() {
-      KeywordBase th = this;
-      return th;
+      return this;
     }
     /// <summary>
     /// Delegates to the shared executor so the page runs through the common keyword path.

@@ -61,8 +61,7 @@ namespace MelmeTro.help.odata {
     /// Returns this page itself as the root keyword.
     /// </summary>
     public KeywordBase GetRootKeyWord() {
-      KeywordBase t1 = this;
-      return t1;
+      return this;
     }
     
     /// <summary>

@@ -97,8 +97,7 @@ PrintTagHandler.WriteOutput(new PrintTagHandler(@"<! -- END CONTENT -->", false,
 		
 		public KeywordBase GetRootKeyWord()
 		{
-			KeywordBase kw = this;
-			return kw;
+			return this;
 		}
 		
 		/// <summary>

@@ -169,8 +169,7 @@ internal sealed class pg_apiresources_rst : Asn1Codec.KeywordBase, Asn1Codec.IMi
   /// </summary>
   public Asn1Codec.KeywordBase GetRootKeyWord()
   {
-    Asn1Codec.KeywordBase root = this;
-    return root;
+    return this;
   }
 
   /// <summary>

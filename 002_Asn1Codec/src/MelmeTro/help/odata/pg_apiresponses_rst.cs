@@ -92,8 +92,7 @@ internal sealed class pg_apiresponses_rst : Asn1Codec.KeywordBase, Asn1Codec.IMi
   /// </summary>
   public Asn1Codec.KeywordBase GetRootKeyWord()
   {
-    Asn1Codec.KeywordBase root = this;
-    return root;
+    return this;
   }
 
   /// <summary>

@@ -220,8 +220,7 @@ will result in the following query being passed to the database provider:
   /// </summary>
   public Asn1Codec.KeywordBase GetRootKeyWord()
   {
-    Asn1Codec.KeywordBase root = this;
-    return root;
+    return this;
   }
 
   /// <summary>

@@ -111,8 +111,7 @@ internal sealed class pg_apisrvbuild_rst : Asn1Codec.KeywordBase, Asn1Codec.IMir
   /// </summary>
   public Asn1Codec.KeywordBase GetRootKeyWord()
   {
-    Asn1Codec.KeywordBase root = this;
-    return root;
+    return this;
   }
 
   /// <summary>

@@ -259,8 +259,7 @@ protected internal override void Exec(RequestContext ctx) {
 /// The page is its own root keyword, so this always returns this instance.
 /// </summary>
 public KeywordBase GetRootKeyWord () {
-	KeywordBase root = this;
-	return root;
+	return this;
 	}
 	
 /// <summary>

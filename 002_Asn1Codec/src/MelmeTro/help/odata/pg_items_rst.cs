@@ -162,8 +162,7 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
         /// never creates a new one.
         /// </summary>
         public Asn1Codec.KeywordBase GetRootKeyWord() {
-            Asn1Codec.KeywordBase t = this;
-            return t;
+            return this;
         }
         /// <summary>
         /// Hands this instance and the context to the static KeywordBase.B. Any work it does beyond

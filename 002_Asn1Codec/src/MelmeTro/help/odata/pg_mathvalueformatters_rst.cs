@@ -173,8 +173,7 @@ Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END C
         /// Always returns this same instance as the root keyword. No copy is made.
         /// </summary>
         public Asn1Codec.KeywordBase GetRootKeyWord() {
-            Asn1Codec.KeywordBase t = this;
-            return t;
+            return this;
         }
         /// <summary>
         /// Delegates to the static KeywordBase.B with this instance and the same context. This page

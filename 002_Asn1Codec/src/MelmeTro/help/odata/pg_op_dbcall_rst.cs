@@ -120,8 +120,7 @@ namespace MelmeTro.help.odata
         /// </summary>
         public Asn1Codec.KeywordBase GetRootKeyWord()
         {
-            Asn1Codec.KeywordBase root = this;
-            return root;
+            return this;
         }
 
         /// <summary>

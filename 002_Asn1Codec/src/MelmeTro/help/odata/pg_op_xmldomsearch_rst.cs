@@ -38,8 +38,7 @@ PrintTagHandler.WriteOutput(new PrintTagHandler("<! -- END CONTENT -->", false, 
 /// </summary>
 public KeywordBase GetRootKeyWord()
 {
-KeywordBase b=this;
-return b;
+return this;
 }
 public void ExecMIROREL(RequestContext ctx)
 {

@@ -44,8 +44,7 @@ namespace MelmeTro.help.odata
       /// </summary>
       public KeywordBase GetRootKeyWord()
       {
-        KeywordBase a = this;
-        return a;
+        return this;
       }
       /// <summary>
       /// Execution goes through the shared base routine rather than calling Exec directly.

@@ -41,8 +41,7 @@ namespace MelmeTro.help.odata
       /// </summary>
       public KeywordBase GetRootKeyWord()
       {
-        KeywordBase a = this;
-        return a;
+        return this;
       }
       /// <summary>
       /// Routes through KeywordBase.B so base handling wraps this page's Exec.

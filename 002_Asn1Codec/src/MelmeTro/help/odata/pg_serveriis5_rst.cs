@@ -115,8 +115,7 @@ namespace MelmeTro.help.odata {
     /// Returns this instance as the root keyword.
     /// </summary>
     public KeywordBase GetRootKeyWord() {
-      KeywordBase th = this;
-      return th;
+      return this;
     }
 
     /// <summary>

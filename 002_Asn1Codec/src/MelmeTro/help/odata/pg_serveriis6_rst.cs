@@ -134,8 +134,7 @@ API Server は、インストールディレクトリに位置する、www フ�
     /// The page acts as its own root keyword.
     /// </summary>
     public KeywordBase GetRootKeyWord() {
-      KeywordBase th = this;
-      return th;
+      return this;
     }
 
     /// <summary>

@@ -49,8 +49,7 @@ namespace MelmeTro.help.odata {
         /// The page is its own root keyword, so this always returns the same instance.
         /// </summary>
         public KeywordBase GetRootKeyWord() {
-            KeywordBase rootKeyWord = this;
-            return rootKeyWord;
+            return this;
         }
         /// <summary>
         /// Execution is delegated to KeywordBase.B with this page as the keyword. Exec is the

@@ -45,8 +45,7 @@ namespace MelmeTro.help.odata {
         /// Always returns this instance; the page acts as its own root keyword.
         /// </summary>
         public KeywordBase GetRootKeyWord() {
-            KeywordBase rootKeyWord = this;
-            return rootKeyWord;
+            return this;
         }
         /// <summary>
         /// Runs the page through KeywordBase.B, passing this instance and the request context

@@ -41,8 +41,7 @@ namespace MelmeTro.help.odata {
         /// Always returns this instance.
         /// </summary>
         public KeywordBase GetRootKeyWord() {
-            KeywordBase rootKeyWord = this;
-            return rootKeyWord;
+            return this;
         }
         /// <summary>
         /// Delegates execution to KeywordBase.B with this page.

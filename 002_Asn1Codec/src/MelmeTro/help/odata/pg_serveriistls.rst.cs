@@ -85,8 +85,7 @@ namespace MelmeTro.help.odata {
 		/// The page is its own root keyword, so it returns itself.
 		/// </summary>
 		public Asn1Codec.KeywordBase GetRootKeyWord() {
-			Asn1Codec.KeywordBase RScriptContext = this;
-			return RScriptContext;
+			return this;
 		}
 
 		/// <summary>
@@ -191,8 +190,7 @@ namespace MelmeTro.help.odata {
 		}
 
 		public Asn1Codec.KeywordBase GetRootKeyWord() {
-			Asn1Codec.KeywordBase RScriptContext = this;
-			return RScriptContext;
+			return this;
 		}
 
 		public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
@@ -301,8 +299,7 @@ namespace MelmeTro.help.odata {
 		}
 
 		public Asn1Codec.KeywordBase GetRootKeyWord() {
-			Asn1Codec.KeywordBase RScriptContext = this;
-			return RScriptContext;
+			return this;
 		}
 
 		public void ExecMIROREL(Asn1Codec.RequestContext ctx) {

@@ -34,8 +34,7 @@ internal sealed partial class pg_serverjettymft_rst : KeywordBase, IMirorelPage 
 		/// The page is its own root keyword, so the page and its root are the same object.
 		/// </summary>
 		public KeywordBase GetRootKeyWord(){
-			KeywordBase root = this;
-			return root;
+			return this;
 			}
 			
 		/// <summary>

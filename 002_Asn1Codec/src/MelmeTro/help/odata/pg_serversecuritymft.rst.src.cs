@@ -35,8 +35,7 @@ internal sealed class pg_serversecuritymft_rst : KeywordBase, IMirorelPage {
 		/// Returns this instance; the page has no separate root keyword.
 		/// </summary>
 		public KeywordBase GetRootKeyWord(){
-			KeywordBase root = this;
-			return root;
+			return this;
 			}
 			
 		/// <summary>

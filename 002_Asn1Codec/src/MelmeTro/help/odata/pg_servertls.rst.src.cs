@@ -34,8 +34,7 @@ internal sealed class pg_servertls_rst : KeywordBase, IMirorelPage {
 		/// The root keyword is the page itself.
 		/// </summary>
 		public KeywordBase GetRootKeyWord(){
-			KeywordBase root = this;
-			return root;
+			return this;
 			}
 			
 		/// <summary>

@@ -33,8 +33,7 @@ internal sealed class pg_servertomcatmft_rst : KeywordBase, IMirorelPage {
 		/// Returns this page as its own root.
 		/// </summary>
 		public KeywordBase GetRootKeyWord(){
-			KeywordBase root = this;
-			return root;
+			return this;
 			}
 			
 		/// <summary>

@@ -62,8 +62,7 @@ namespace MelmeTro.help.odata {
         /// The page is its own root keyword, so callers get back this same instance.
         /// </summary>
         public Asn1Codec.KeywordBase GetRootKeyWord() {
-            Asn1Codec.KeywordBase root = this;
-            return root;
+            return this;
         }
         /// <summary>
         /// Runs the page through the shared base entry point B, passing this instance and the

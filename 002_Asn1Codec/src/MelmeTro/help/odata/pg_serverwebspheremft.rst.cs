@@ -68,8 +68,7 @@ namespace MelmeTro.help.odata {
         /// Returns this instance as the root keyword.
         /// </summary>
         public Asn1Codec.KeywordBase GetRootKeyWord() {
-            Asn1Codec.KeywordBase root = this;
-            return root;
+            return this;
         }
         /// <summary>
         /// Runs the page through the base entry point B with this instance.

@@ -45,8 +45,7 @@ namespace MelmeTro.help.odata {
             Asn1Codec.PrintTagHandler.WriteOutput(new Asn1Codec.PrintTagHandler("<! -- END CONTENT -->", false, false), ctx);
         }
         public Asn1Codec.KeywordBase GetRootKeyWord() {
-            Asn1Codec.KeywordBase root = this;
-            return root;
+            return this;
         }
         public void ExecMIROREL(Asn1Codec.RequestContext ctx) {
             Asn1Codec.KeywordBase.B(this, ctx);
