@@ -174,7 +174,7 @@ namespace Asn1Codec {
         private int CountChildren(bool catches, bool finals) {
             int count = 0;
             if (element != null) {
-                ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+                ArrayListEnumerator cursor = element.GetDescendants().CreateCursor();
                 while (cursor.HasNext()) {
                     if (IsPart(((PathNode2)cursor.Next()).tag as ElementBase, catches, finals)) {
                         count++;
@@ -185,7 +185,7 @@ namespace Asn1Codec {
         }
 
         private void CompileChildren(CodeBuilder vc, bool catches, bool finals) {
-            ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+            ArrayListEnumerator cursor = element.GetDescendants().CreateCursor();
             while (cursor.HasNext()) {
                 ElementBase child = ((PathNode2)cursor.Next()).tag as ElementBase;
                 if (IsPart(child, catches, finals)) {
@@ -198,7 +198,7 @@ namespace Asn1Codec {
             if (element == null) {
                 return;
             }
-            ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+            ArrayListEnumerator cursor = element.GetDescendants().CreateCursor();
             while (cursor.HasNext()) {
                 ElementBase child = ((PathNode2)cursor.Next()).tag as ElementBase;
                 if (child != null) {

@@ -31,14 +31,14 @@ namespace Asn1Codec {
         /// </summary>
         public KeywordBase(PathNode2 node) {
             element = node;
-            ArrayListEnumerator attributes = (ArrayListEnumerator)node.conditions.CreateCursor();
+            ArrayListEnumerator attributes = node.conditions.CreateCursor();
             while (attributes.HasNext()) {
                 SettingEntry attribute = (SettingEntry)attributes.Next();
                 string name = attribute.GetKey();
                 if (ByteConverter.EqualsOrdinalIgnoreCase(name, "method")) {
-                    method = attribute.GetValue() as string;
+                    method = attribute.GetValue();
                 } else if (ByteConverter.EqualsOrdinalIgnoreCase(name, "language")) {
-                    language = attribute.GetValue() as string;
+                    language = attribute.GetValue();
                 }
             }
         }
@@ -120,7 +120,7 @@ namespace Asn1Codec {
             if (element == null) {
                 return;
             }
-            ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+            ArrayListEnumerator cursor = element.GetDescendants().CreateCursor();
             while (cursor.HasNext()) {
                 ElementBase child = (ElementBase)((PathNode2)cursor.Next()).tag;
                 if (child != null) {
@@ -145,7 +145,7 @@ namespace Asn1Codec {
             DefaultCodeBuilder code = (DefaultCodeBuilder)builder;
             code.Write("KeywordBase.B(new KeywordBase(" + Quote(method) + ", " + Quote(language) + ", null, \"*\", delegate(RequestContext ");
             code.WriteContextVariable().Write(") {").NewLine().Indent();
-            ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+            ArrayListEnumerator cursor = element.GetDescendants().CreateCursor();
             while (cursor.HasNext()) {
                 ElementBase child = (ElementBase)((PathNode2)cursor.Next()).tag;
                 if (child != null) {
@@ -215,7 +215,7 @@ namespace Asn1Codec {
         /// </summary>
         public OperationInfo GetInfo() {
             if (info == null && element != null) {
-                ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+                ArrayListEnumerator cursor = element.GetDescendants().CreateCursor();
                 while (info == null && cursor.HasNext()) {
                     object tag = ((PathNode2)cursor.Next()).tag;
                     if (tag is InfoKeywordExecutor) {
@@ -228,7 +228,7 @@ namespace Asn1Codec {
                 // as a compiled page has them set.
                 if (info != null && string.IsNullOrEmpty(info.GetMethods())) {
                     string methods = "";
-                    cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+                    cursor = element.GetDescendants().CreateCursor();
                     while (cursor.HasNext()) {
                         KeywordBase block = ((PathNode2)cursor.Next()).tag as KeywordBase;
                         if (block != null && !string.IsNullOrEmpty(block.method)) {
@@ -252,7 +252,7 @@ namespace Asn1Codec {
         /// <summary>The mirorel:cache keyword directly under the script node, if there is one.</summary>
         public CacheKeyword GetCache() {
             if (cache == null && element != null) {
-                ArrayListEnumerator cursor = (ArrayListEnumerator)((ObjectStack2)element.GetDescendants()).CreateCursor();
+                ArrayListEnumerator cursor = element.GetDescendants().CreateCursor();
                 while (cache == null && cursor.HasNext()) {
                     cache = ((PathNode2)cursor.Next()).tag as CacheKeyword;
                 }

@@ -51,14 +51,14 @@ internal class HttpContextFacade : IHttpContextFacade
     {
         // Captures the context once at construction; later members use this copy even after
         // HttpContext.Current changes.
-        this._context = (HttpContext)HttpContext.Current;
+        this._context = HttpContext.Current;
     }
 
     public String AuthType
     {
         // Throws when User is null, unlike the User and IsInRole members below, which check for
         // it.
-        get { return (String)this._getContext().User.Identity.AuthenticationType; }
+        get { return this._getContext().User.Identity.AuthenticationType; }
     }
 
     public IHttpRequestFacade Request

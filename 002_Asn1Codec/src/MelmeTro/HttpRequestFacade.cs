@@ -42,7 +42,7 @@ namespace MelmeTro
         }
         public String AppPath
         {
-	        get { return (String)req.ApplicationPath; }
+	        get { return req.ApplicationPath; }
         }
 
         /// <summary>
@@ -192,8 +192,7 @@ namespace MelmeTro
 
         public string GetKey(string key)
         {
-            var tmp = req.QueryString[key];
-            return (String)tmp;
+            return req.QueryString[key];
         }
 
         public string GetFormValue(String key)

@@ -16,7 +16,7 @@ namespace MelmeTro {
             int total = _context.Session == null ? 0 : _context.Session.Count;
             String[] names = new String[total];
             for (int i = 0; i < total; i++)
-                names[i] = (String)_context.Session.Keys[i];
+                names[i] = _context.Session.Keys[i];
             return names;
         }
     }

@@ -858,7 +858,7 @@ namespace MelmeTro.ApiserverOps
 
         private static String GetAttr(MIRORELContext ctx, string prefix, string name)
         {
-            return ctx.GetInput(prefix + ":" + name) as string;
+            return ctx.GetInput(prefix + ":" + name);
         }
 
         /// <summary>
@@ -960,8 +960,7 @@ namespace MelmeTro.ApiserverOps
         /// </summary>
         private static RequestContext cginteractive(MIRORELContext ctx)
         {
-            object isg = ((OperationContext)ctx).GetSource();
-            return isg as RequestContext;
+            return ((OperationContext)ctx).GetSource();
         }
 
         /// <summary>

@@ -76,11 +76,11 @@ namespace MelmeTro.AppOps
     {
       // Returns false when the setting is absent or cannot be parsed. The storage is closed even
       // if opening it failed.
-      ApiSession storage = (ApiSession)DatabaseConnector.CreateStorage(context);
+      ApiSession storage = DatabaseConnector.CreateStorage(context);
       try
       {
         storage.Open();
-        TypedHashtable<string, string> settings = (TypedHashtable<string, string>)storage.Load("Application");
+        TypedHashtable<string, string> settings = storage.Load("Application");
         if (settings.ContainsKey("allowauthtokeninurl"))
         {
           return StringUtil.ParseBool(settings.Get2("allowauthtokeninurl"), false);

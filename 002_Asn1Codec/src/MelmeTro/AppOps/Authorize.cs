@@ -36,7 +36,7 @@ namespace MelmeTro.AppOps
           // user name equals the authenticated web user name.
           if (webContext is WebContext && ((WebContext)webContext).IsSecureRequest() && string.Equals((string)user, ((WebContext)webContext).GetUserName()))
           {
-            TypedStack<UserAccount> groupUsers = UserAccount.GetGroupUsers(context) as TypedStack<UserAccount>;
+            TypedStack<UserAccount> groupUsers = UserAccount.GetGroupUsers(context);
             // Stops at the first group that both contains the user and passes the role checks.
             for (int i = 0; !allow && groupUsers != null && i < groupUsers.GetCount(); i++)
             {
@@ -51,7 +51,7 @@ namespace MelmeTro.AppOps
         }
       }
 
-      ApiSession storage = (ApiSession)DatabaseConnector.CreateStorage(context);
+      ApiSession storage = DatabaseConnector.CreateStorage(context);
       try
       {
         if (allow)
@@ -66,7 +66,7 @@ namespace MelmeTro.AppOps
           else
           {
             storage.Open();
-            TypedHashtable<string, string> settings = (TypedHashtable<string, string>)storage.Load("Application");
+            TypedHashtable<string, string> settings = storage.Load("Application");
             if (settings.ContainsKey("trustedip"))
             {
               string[] trustedIP = StringUtil.gy(settings.Get2("trustedip"), true, ",");
@@ -279,11 +279,11 @@ namespace MelmeTro.AppOps
 
         if (ip is byte[] && start is byte[] && end is byte[])
         {
-          if (((byte[])ip).Length <= 4 && ((byte[])start).Length <= 4 && ((byte[])end).Length <= 4)
+          if (ip.Length <= 4 && start.Length <= 4 && end.Length <= 4)
           {
-            long address = StringUtil.FromBytes(ip, 0, ((byte[])ip).Length);
-            long startAddress = StringUtil.FromBytes(start, 0, ((byte[])start).Length);
-            long endAddress = StringUtil.FromBytes(end, 0, ((byte[])end).Length);
+            long address = StringUtil.FromBytes(ip, 0, ip.Length);
+            long startAddress = StringUtil.FromBytes(start, 0, start.Length);
+            long endAddress = StringUtil.FromBytes(end, 0, end.Length);
 
             if (startAddress > endAddress)
             {

@@ -13,7 +13,7 @@ namespace MelmeTro.AppOps
 		{
 			try {
 				object obj = (context as Asn1Codec.OperationContext).GetSource();
-				MIRORELFileService fileService = (Asn1Codec.FileService)(object)context.GetService("file.service");
+				MIRORELFileService fileService = (Asn1Codec.FileService)context.GetService("file.service");
 				this.CompileDirectory(context, (obj as Asn1Codec.RequestContext).GetOutputSettings().Audience, "", (Asn1Codec.FileService)fileService);
 			} catch (Exception e) {
 				System.Runtime.InteropServices._Exception exception = e;

@@ -17,21 +17,21 @@ namespace MelmeTro.AppOps{
 		public void Exec(MIRORELContext cxt)
 		{
 			#region
-			ApiSession provider = (ApiSession)DatabaseConnector.CreateStorage(cxt);
+			ApiSession provider = DatabaseConnector.CreateStorage(cxt);
 			provider.Open();
 			try
 			{
 			#endregion
 				// Comments are inserted above the numbered lines; the opening region calls Open
 				// before the try, so a failed Open never reaches the Close in finally.
-				string ipAddress = (string)cxt.GetInput("ipaddress");
+				string ipAddress = cxt.GetInput("ipaddress");
 				string trustedip = null;
-				TypedHashtable<string, string> appSettings = (TypedHashtable<string, string>)provider.Load("Application");
+				TypedHashtable<string, string> appSettings = provider.Load("Application");
 				// With no "trustedip" key, trustedip stays null and the value is later stored
 				// through Add rather than Update.
 				if (appSettings.ContainsKey("trustedip"))
 				{
-					trustedip = (string)appSettings.Get2("trustedip");
+					trustedip = appSettings.Get2("trustedip");
 				}
 				// check the IP exist or not.
 				if (Exists(trustedip, ipAddress) != true)

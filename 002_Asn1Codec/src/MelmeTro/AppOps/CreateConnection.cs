@@ -15,7 +15,7 @@ namespace MelmeTro.AppOps {
 		/// <param name="cxt">A MIRORELContext object.</param>
 		public void Exec(MIRORELContext cxt) {
 			// Check the connecionname  is null or not
-			string name = cxt.GetInput("name") as string;
+			string name = cxt.GetInput("name");
 			if (StringUtil.IsNullOrEmpty(name)) {
 				throw new MIRORELException("CreateConnection", "The connection name cannot be null or empty.");
 			}
@@ -26,13 +26,13 @@ namespace MelmeTro.AppOps {
 				provideName = cxt.GetInput("providerclass");
 			}
 			object connectionstring = cxt.GetInput("ConnectionString");
-			ApiSession provider = (ApiSession)DatabaseConnector.CreateStorage(cxt);
+			ApiSession provider = DatabaseConnector.CreateStorage(cxt);
 			try {
-				((ApiSession)provider).Open();
-				TypedHashtable<string, string> connectionsRow = (TypedHashtable<string, string>)((ApiSession)provider).Load("Connections");
+				provider.Open();
+				TypedHashtable<string, string> connectionsRow = provider.Load("Connections");
 				// Names are matched ignoring case, so "Sales" and "sales" count as the same
 				// connection.
-				ArrayListEnumerator connectionNames = (ArrayListEnumerator)StringUtil.Fl<string, string>(connectionsRow);
+				ArrayListEnumerator connectionNames = StringUtil.Fl<string, string>(connectionsRow);
 				while (connectionNames.HasNext()) {
 					string connectionname = (string)connectionNames.Next();
 					if (StringUtil.EqualsIgnoreCase(name, connectionname)) {
@@ -40,19 +40,19 @@ namespace MelmeTro.AppOps {
 						throw new MIRORELException("CreateConnection", "The data connection \"" + name + "\" already exists.");
 					}
 				}
-				((ApiSession)provider).Add("Connections", (string)name, StringUtil.Join("|", new string[] { (string)provideName, (string)connectionstring }));
+				provider.Add("Connections", name, StringUtil.Join("|", new string[] { (string)provideName, (string)connectionstring }));
 			} catch (Exception e) {
 				throw new MIRORELException("CreateConnection", MimeCodecException.GetExceptionText(e));
 			} finally {
 				// CreateStorage runs before the try, so a failure there skips this finally; within
 				// the try a failed Open still leads to Close.
 				if (provider != null) {
-					((ApiSession)provider).Close();
+					provider.Close();
 				}
 			}
 			// Outputs are set only after the store is closed and only when no exception was
 			// thrown, so a failed create pushes no item.
-			cxt.SetOutput("name", (string)name);
+			cxt.SetOutput("name", name);
 			cxt.SetOutput("providername", (string)provideName);
 			// This reads "connectionString" with a capital S, a different key from the
 			// "ConnectionString" read at the start.

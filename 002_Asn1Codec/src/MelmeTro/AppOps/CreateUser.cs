@@ -28,7 +28,7 @@ namespace MelmeTro.AppOps
 					// The token is produced by the language service's "randomtext" formatter, with
 					// "20" passed as its argument.
 					IConvertible randomToken = srv.Format("randomtext", new string[]{""}, new string[]{"20"});
-					user.SetUserName((string)cxt.GetInput("user"));
+					user.SetUserName(cxt.GetInput("user"));
 					user.SetAuthToken((string)randomToken);
 					// Active defaults to true; maxrequest and maxconcurrent default to -1 when the
 					// input is missing or not a number.
@@ -60,7 +60,7 @@ namespace MelmeTro.AppOps
 		private bool Exists(MIRORELContext cxt)
 		{
 			// check the username is null or not.
-			string name = cxt.GetInput("user") as string;
+			string name = cxt.GetInput("user");
 			if (StringUtil.IsNullOrEmpty(name)) {
 				throw new MIRORELException("CreateUser", "The username cannot be null or empty.");
 			}
@@ -80,7 +80,7 @@ namespace MelmeTro.AppOps
 			// yields "*", while "GET","POST" yields "GET,POST". With no privileges the result is
 			// an empty string.
 			for (int index = 0; index < cxt.GetInputCount("privileges"); index++) {
-				string temp =  (string)cxt.GetInput("privileges", index);
+				string temp =  cxt.GetInput("privileges", index);
 				cxt.SetOutput("privileges", temp, index);
 				if (string.Equals(temp, "*")){
 					result = "*";
@@ -92,8 +92,7 @@ namespace MelmeTro.AppOps
 					methods = ",";
 				}
 			}
-			object res = result;
-			return res as string;
+			return result;
 		}
 		
 		///<summary>
@@ -101,7 +100,7 @@ namespace MelmeTro.AppOps
 		///</summary>
 		///<return>The info that describes this operation's availability.</return>
 		public string Info(){
-			object metaInfo = "<mirorel:info desc='Creates the users.'>"
+			return "<mirorel:info desc='Creates the users.'>"
 				+"<input name='user' description='The user identifier.' required='true'/>"
                     + "<input name='privileges#' description='The HTTP methods that are allowed for this user.' default='GET'/>"
 				+"<input name='active' description='The user active state.' default='True'/>"
@@ -109,7 +108,6 @@ namespace MelmeTro.AppOps
 				+"<input name='maxconcurrent' description='The Max concurrent that are allowed for this user.' />"
 				+"<input name='isgroup' description='The user is group or not.' />"
 				+"</mirorel:info>";
-			return metaInfo as string;
 		}
 	}
 }

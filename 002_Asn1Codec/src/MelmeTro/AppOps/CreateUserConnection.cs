@@ -24,10 +24,10 @@ namespace MelmeTro.AppOps
 				try
 				{
 					UserConnection userConn = new UserConnection();
-					userConn.SetUserName(cxt.GetInput("username") as string);
-					userConn.SetConnectionName(cxt.GetInput("connectionname") as string);
+					userConn.SetUserName(cxt.GetInput("username"));
+					userConn.SetConnectionName(cxt.GetInput("connectionname"));
                     // A connection string is optional, and a missing value is stored as null.
-                    userConn.SetConnectionString(cxt.GetInput("connectionstring") as string);
+                    userConn.SetConnectionString(cxt.GetInput("connectionstring"));
 					UserConnection.Insert(cxt, userConn);
 					cxt.SetOutput("username", userConn.GetUserName());
 					cxt.SetOutput("connectionname", userConn.GetConnectionName());
@@ -72,7 +72,7 @@ namespace MelmeTro.AppOps
 		///</summary>
 		///<return>The infomation that describes the operation.</return>
 		public string Info(){
-			object metaInfo = "<mirorel:info desc='Create the user connection.'>"
+			return "<mirorel:info desc='Create the user connection.'>"
 				+"<input name='username' description='The user identifier.' required='true'/>" 
 				+"<input name='connectionname' description='The connection name.' required='true'/>"
 				+"<input name='connectionstring' description='The connection string.'/>"
@@ -80,7 +80,6 @@ namespace MelmeTro.AppOps
 				+"<output name='connectionname' description='The connection name.'/>"
 				+"<output name='connectionstring' description='The connection string.'/>"	
 				+"</mirorel:info>";
-			return metaInfo as string;
 		}
 	}
 }

@@ -22,17 +22,17 @@ namespace MelmeTro.AppOps
 			// The input is read before storage is created; the try starts before Open, so a failed
 			// Open still closes the store.
 			object ipaddress = cxt.GetInput("ipaddress");
-			ApiSession provider = (ApiSession)DatabaseConnector.CreateStorage(cxt);
+			ApiSession provider = DatabaseConnector.CreateStorage(cxt);
 			try
 			{
 			#endregion
 				provider.Open();
-				TypedHashtable<string, string> appSsetings = (TypedHashtable<string, string>)provider.Load("Application");
+				TypedHashtable<string, string> appSsetings = provider.Load("Application");
 				// If no "trustedip" setting exists, nothing is written and removing the address
 				// does nothing.
 				if (appSsetings.ContainsKey("trustedip"))
 				{
-					provider.Update("Application", "trustedip", GetDeleteValue(appSsetings.Get2("trustedip") as string, (string)ipaddress));
+					provider.Update("Application", "trustedip", GetDeleteValue(appSsetings.Get2("trustedip"), (string)ipaddress));
 				}
 			#region
 			}

@@ -20,7 +20,7 @@ namespace MelmeTro.AppOps
                 EnsureInitialized(cxt);
                 object sqlQuery = "DELETE FROM [app_logs]";
                 // Without a timestamp, every row in app_logs is deleted.
-                if (!StringUtil.IsNullOrEmpty((string)cxt.GetInput("TimeStamp")))
+                if (!StringUtil.IsNullOrEmpty(cxt.GetInput("TimeStamp")))
                 {
                     // Only entries strictly older than the given timestamp are removed, and the
                     // value is passed as a parameter instead of being spliced into the SQL.

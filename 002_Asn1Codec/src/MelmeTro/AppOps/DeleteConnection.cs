@@ -18,7 +18,7 @@ namespace MelmeTro.AppOps
 		public void Exec(MIRORELContext cxt)
 		{
             #region
-            string name =(string) (cxt).GetInput("name");
+            string name =(cxt).GetInput("name");
             if (StringUtil.IsNullOrEmpty(name))
             {
                 throw new MIRORELException("DeleteConnection", "The connection name can not be empty");
@@ -49,7 +49,7 @@ namespace MelmeTro.AppOps
         {
             // Every API is gathered through the GetAPI feed, and each item's "connection"
             // attribute is compared with the name ignoring case.
-            MIRORELItem[] APIDetails = cxt.GetFeed(new GetAPI(), cxt.CreateItem()) as MIRORELItem[];
+            MIRORELItem[] APIDetails = cxt.GetFeed(new GetAPI(), cxt.CreateItem());
             string APIList1 = "";
             object APIList2 = "";
             if (APIDetails != null && APIDetails.Length > 0)
@@ -110,8 +110,7 @@ namespace MelmeTro.AppOps
 		///</summary>
 		public string Info()
 		{
-			object metaInfo = "<mirorel:info desc='Deletes the data connections.'>" + "<input name='name' description='The name of the data connection' required='true'/></mirorel:info>";
-			return metaInfo as string;
+			return "<mirorel:info desc='Deletes the data connections.'>" + "<input name='name' description='The name of the data connection' required='true'/></mirorel:info>";
 		}
 	}
 }

@@ -31,11 +31,10 @@ namespace MelmeTro.AppOps
 		///</summary>
 		public string Info()
 		{
-			string metaInfo = "<mirorel:info desc='Deletes the users.'>"
+			return "<mirorel:info desc='Deletes the users.'>"
 				+"<input name='user' description='The user identifier.' required='true'/>"
                     + "<input name='privileges#' description='The HTTP methods that are allowed for this user.' default='GET'/>"
 				+"</mirorel:info>";
-			return metaInfo as string;
 		}
 	}
 }

@@ -24,7 +24,7 @@ namespace MelmeTro.AppOps
 			// error.
 			if (username != null && connectionname != null) {
 				// Unequal counts throw before any delete, so a mismatched request removes nothing.
-				if (((string[])username).Length != connectionname.Length) {
+				if (username.Length != connectionname.Length) {
 					throw new MIRORELException("DeleteUserConnection", "The username and connectionname are mismatch.");
 				}
 				for (int index = 0; index < username.Length; index++) {

@@ -41,7 +41,7 @@ namespace MelmeTro.AppOps
 						{
 							foreach (String file in files)
 							{
-								if (IsScriptFile((string)file))
+								if (IsScriptFile(file))
 								{
 									// Names are keyed without their extension, so files sharing a
 									// base name, e.g. a.rsd and a.mirorel, collapse to whichever is
@@ -51,7 +51,7 @@ namespace MelmeTro.AppOps
 							}
 						}
 					}
-					ArrayListEnumerator names = (ArrayListEnumerator)allNames.GetKeyList();
+					ArrayListEnumerator names = allNames.GetKeyList();
 					while (names.HasNext())
 					{
 						string name = (string)names.Next();
@@ -138,8 +138,8 @@ namespace MelmeTro.AppOps
 			IComparable<string> match;
 			// The extension match ignores case, so ".RSD" also counts as a script file.
 			for (int z = 0; z < ((string[])allExtensions).Length; z++) {
-				match = (string)((Array)allExtensions).GetValue(z);
-				if (StringUtil.EqualsIgnoreCase((string)extension, (string)match))
+				match = (string)allExtensions.GetValue(z);
+				if (StringUtil.EqualsIgnoreCase(extension, (string)match))
 				{
 					return true;
 				}

@@ -34,7 +34,7 @@ namespace MelmeTro.AppOps
             {
                 this.EnsureInitialized(Context);
 
-                string _user = (string)Context.GetInput("user");
+                string _user = Context.GetInput("user");
                 int _days = StringUtil.rW(Context.GetInput("days"), 7);
                 if (_days <= 0)
                 {
@@ -72,45 +72,45 @@ namespace MelmeTro.AppOps
                         string _uri = StringUtil.RD(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(0), 385, 461));
                         string _method = ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(1) as object, 388, 456);
                         UsageStats _activity = null;
-                        if (uiInputBox_rst.HasKey<Hashtable, object>(_urilist, _uri as string, 5, 58))
+                        if (uiInputBox_rst.HasKey<Hashtable, object>(_urilist, _uri, 5, 58))
                         {
-                            _activity = _urilist.Get2(_uri as string);
+                            _activity = _urilist.Get2(_uri);
                         }
                         else
                         {
                             _activity = new UsageStats();
-                            ((UsageStats)_activity).Label = ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(0), 1020, 944);
-                            ((UsageStats)_activity).SuccessCounts = new int[_days];
-                            (_activity as UsageStats).FailureCounts = new int[_days];
-                            _urilist.Put(_uri as string, _activity);
+                            _activity.Label = ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(0), 1020, 944);
+                            _activity.SuccessCounts = new int[_days];
+                            _activity.FailureCounts = new int[_days];
+                            _urilist.Put(_uri, _activity);
                         }
 
                         if (StringUtil.rP(_method, "get"))
                         {
-                            ((UsageStats)_activity).GetCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 475, 407), 0);
+                            _activity.GetCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 475, 407), 0);
                             continue;
                         }
                         else if (StringUtil.rP(_method, "post"))
                         {
-                            ((UsageStats)_activity).PostCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 385, 461), 0);
+                            _activity.PostCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 385, 461), 0);
                             continue;
                         }
-                        else if (StringUtil.rP(_method as string, "put") || StringUtil.rP(_method as string, "merge") || StringUtil.rP(_method as string, "patch"))
+                        else if (StringUtil.rP(_method, "put") || StringUtil.rP(_method, "merge") || StringUtil.rP(_method, "patch"))
                         {
-                            ((UsageStats)_activity).PutCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 34, 110), 0);
+                            _activity.PutCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 34, 110), 0);
                             continue;
                         }
-                        else if (StringUtil.rP(_method as string, "delete")) 
+                        else if (StringUtil.rP(_method, "delete")) 
                         {
-                            ((UsageStats)_activity).DeleteCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 524, 576), 0);
+                            _activity.DeleteCount = StringUtil.rW(ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(2), 524, 576), 0);
                         }
                     }
                 }
                 finally
                 {
-                    if (_localdata as DataNode != null)
+                    if (_localdata != null)
                     {
-                        (_localdata as DataNode).Close();
+                        _localdata.Close();
                     }
                 }
 
@@ -150,23 +150,23 @@ namespace MelmeTro.AppOps
                             {
                                 continue;
                             }
-                            UsageStats _activity = _urilist.Get2(_uri as string);
+                            UsageStats _activity = _urilist.Get2(_uri);
                             string _status = ColumnVisitor.ConcatToString<object, object>("", _localdata.GetValue(1) as object, 1012, 952);
                             if (StringUtil.rP("SUCCESS", _status))
                             {
-                                ((UsageStats)_activity).SuccessCounts[_i]++;
+                                _activity.SuccessCounts[_i]++;
                             }
                             else
                             {
-                                (_activity as UsageStats).FailureCounts[_i]++;
+                                _activity.FailureCounts[_i]++;
                             }
                         }
                     }
                     finally
                     {
-                        if (_localdata as DataNode != null)
+                        if (_localdata != null)
                         {
-                            (_localdata as DataNode).Close();
+                            _localdata.Close();
                         }
                     }
                 }
@@ -176,19 +176,19 @@ namespace MelmeTro.AppOps
                 {
                     UsageStats _activity = _urilist.Get2((string)((ArrayListEnumerator)_uris).Next());
 
-                    Context.SetOutput("table", ((UsageStats)_activity).Label);
-                    Context.SetOutput("activity", StringUtil.Join(",", FormatCounts((_activity as UsageStats).SuccessCounts, ((UsageStats)_activity).FailureCounts)));
+                    Context.SetOutput("table", _activity.Label);
+                    Context.SetOutput("activity", StringUtil.Join(",", FormatCounts(_activity.SuccessCounts, _activity.FailureCounts)));
 
-                    Context.SetOutput("methods", StringUtil.Join(",", FormatCounts(new int[] { ((UsageStats)_activity).GetCount,
-                                                                                        (_activity as UsageStats).PostCount,
-                                                                                        ((UsageStats)_activity).PutCount, 
-                                                                                        (_activity as UsageStats).DeleteCount}, null)));
+                    Context.SetOutput("methods", StringUtil.Join(",", FormatCounts(new int[] { _activity.GetCount,
+                                                                                        _activity.PostCount,
+                                                                                        _activity.PutCount, 
+                                                                                        _activity.DeleteCount}, null)));
                     Context.PushItem();
                 }
             }
             catch (Exception e)
             {
-                if (e as Exception is MIRORELException)
+                if (e is MIRORELException)
                 {
                     throw;
                 }
@@ -220,7 +220,7 @@ namespace MelmeTro.AppOps
                 }
             }
 
-            return (string[])_actlist;
+            return _actlist;
         }
     }
 }

@@ -33,8 +33,7 @@ namespace MelmeTro.AppOps
                     }
                 }
             }
-            object _sql = DatabaseConnector.BuildSql(_statement);
-            return _sql as string;
+            return DatabaseConnector.BuildSql(_statement);
         }
 
         public void Exec(MIRORELContext Context)
@@ -46,13 +45,13 @@ namespace MelmeTro.AppOps
                 _typemaps.Put("timestamp", "datetime");
                 _typemaps.Put("id", "int");
                 _typemaps.Put("bytes", "long");
-                MIRORELItem _request = (MIRORELItem)Context.GetMetaItem();
-                object _odataselect = StringUtil.rj(((MIRORELItem)_request).GetAttr("odata:select"), "*");
-                object _odatafilter = ((MIRORELItem)_request).GetAttr("odata:filter");
-                object _odatatop = (_request as MIRORELItem).GetAttr("odata:top");
-                object _odataskip = (_request as MIRORELItem).GetAttr("odata:skip");
-                object _odataorderby = StringUtil.rj((_request as MIRORELItem).GetAttr("odata:orderby"), "timestamp desc");
-                object _datasource = StringUtil.rj(((MIRORELItem)_request).GetAttr("odata:navigation"), "app_requests");
+                MIRORELItem _request = Context.GetMetaItem();
+                object _odataselect = StringUtil.rj(_request.GetAttr("odata:select"), "*");
+                object _odatafilter = _request.GetAttr("odata:filter");
+                object _odatatop = _request.GetAttr("odata:top");
+                object _odataskip = _request.GetAttr("odata:skip");
+                object _odataorderby = StringUtil.rj(_request.GetAttr("odata:orderby"), "timestamp desc");
+                object _datasource = StringUtil.rj(_request.GetAttr("odata:navigation"), "app_requests");
                 object _orderbylist = DatabaseConnector.GetKeys(_request as MIRORELItem);
                 int _count = -1;
                 if (DatabaseConnector.IsCountRequested(Context))
@@ -60,10 +59,10 @@ namespace MelmeTro.AppOps
                     try
                     {
                         ODataParser _parser = ODataParser.ParseSelect("app_requests/$count", "app_requests", (string)null, (string)_odatafilter, (string)null, (string)null,
-                                (string)null, (TypedStack<string>)null, _typemaps as TypedHashtable<string, string>);
-                        object _countsql = PrepareStatement(((ODataParser)_parser).Statement);
-                        _count = DatabaseConnector.ExecuteCount(Connection, (string)_countsql, ((ODataParser)_parser).ParameterNames,
-                            ((ODataParser)_parser).ParameterValues, ((ODataParser)_parser).ParameterTypeMap);
+                                (string)null, (TypedStack<string>)null, _typemaps);
+                        object _countsql = PrepareStatement(_parser.Statement);
+                        _count = DatabaseConnector.ExecuteCount(Connection, (string)_countsql, _parser.ParameterNames,
+                            _parser.ParameterValues, _parser.ParameterTypeMap);
 
                         if (DatabaseConnector.IsCountOnly(Context))
                         {
@@ -74,21 +73,21 @@ namespace MelmeTro.AppOps
                     }
                     catch (Exception e)
                     {
-                        throw new MIRORELException("GetAPIRequestLogs", MimeCodecException.GetExceptionText(e as Exception));
+                        throw new MIRORELException("GetAPIRequestLogs", MimeCodecException.GetExceptionText(e));
                     }
                 }
 
                 try
                 {
                     ODataParser _parser = ODataParser.ParseSelect((string)_datasource, "app_requests", _odataselect as string, (string)_odatafilter,
-                        (string)_odatatop, (string)_odataskip, (string)_odataorderby, (TypedStack<string>)_orderbylist, _typemaps as TypedHashtable<string, string>);
-                    object _selectsql = PrepareStatement((_parser as ODataParser).Statement);
-                    DatabaseConnector.BindParameters(Connection, (_parser as ODataParser).ParameterNames, ((ODataParser)_parser).ParameterValues, ((ODataParser)_parser).ParameterTypeMap);
+                        (string)_odatatop, (string)_odataskip, (string)_odataorderby, (TypedStack<string>)_orderbylist, _typemaps);
+                    object _selectsql = PrepareStatement(_parser.Statement);
+                    DatabaseConnector.BindParameters(Connection, _parser.ParameterNames, _parser.ParameterValues, _parser.ParameterTypeMap);
                     DatabaseConnector.WriteRowsLimited(Context, Connection.QueryRows((string)_selectsql), _count);
                 }
                 catch (Exception e)
                 {
-                    throw new MIRORELException("GetAPIRequestLogs", MimeCodecException.GetExceptionText(e as Exception));
+                    throw new MIRORELException("GetAPIRequestLogs", MimeCodecException.GetExceptionText(e));
                 }
             }
             finally

@@ -17,7 +17,7 @@ namespace MelmeTro.AppOps
 				{
 					string[] files;
 					files = StringUtil.GetFiles(systemPath.GetPathOrDefault(), "*.*");
-					if (files != null && ((string[])files).Length > 0)
+					if (files != null && files.Length > 0)
 					{
 						Array candidates = (Array)files;
 						for (int i = 0; i < ((string[])candidates).Length; i++)

@@ -29,7 +29,7 @@ namespace MelmeTro.AppOps
 					}
 					string[] _ips;
 					_ips = StringUtil.gy((string)accolist, true, ",");
-					if ((_ips is string[]) && ((_ips as string[]).Length > 0))
+					if ((_ips is string[]) && (_ips.Length > 0))
 					{
 						int _i;
 						_i = 0;

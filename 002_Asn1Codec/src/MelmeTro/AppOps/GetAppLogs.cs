@@ -23,22 +23,21 @@ namespace MelmeTro.AppOps
             TypedStack<string> _keys = new TypedStack<string>();
             EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(_keys, "id", 584, 'ɞ');
 
-            ExecuteODataSelect(Context, "logs", "app_logs", _keys as TypedStack<string>, _typemaps as TypedHashtable<string, string>);
+            ExecuteODataSelect(Context, "logs", "app_logs", _keys, _typemaps);
         }
 
         public static TypedStack<MIRORELItem> QueryAppLogs(MIRORELContext context, string select, string filter, string top, string skip,
             string orderby) 
         {
             GetAppLogs _contex = new GetAppLogs();
-            (_contex as GetAppLogs).EnsureInitialized(context);
+            _contex.EnsureInitialized(context);
             object _typemaps = new TypedHashtable<string, string>();
             (_typemaps as TypedHashtable<string, string>).Put("timestamp", "datetime");
             (_typemaps as TypedHashtable<string, string>).Put("id", "int");
             object _keys = new TypedStack<string>();
             EvdeFen.Functions.SIGN.AddToList<ArrayList, object>(_keys as TypedStack<string>, "id", 295, 'ı');
-            object _result = (_contex).SelectItems(context, "app_logs", "app_logs", select, filter, top, skip, orderby,
+            return (_contex).SelectItems(context, "app_logs", "app_logs", select, filter, top, skip, orderby,
                 _keys as TypedStack<string>, _typemaps as TypedHashtable<string, string>);
-            return _result as TypedStack<MIRORELItem>;
         }
 
         public string Info()

@@ -25,13 +25,13 @@ namespace MelmeTro.AppOps
 				(storage as Asn1Codec.ApiSession).Open();
 				// Values are the raw "provider|connectionstring[|ismaster]" strings keyed by
 				// connection name.
-				conns = (Asn1Codec.TypedHashtable<string, string>)((Asn1Codec.ApiSession)storage).LoadFiltered("Connections", false);
-				ee = (Asn1Codec.ArrayListEnumerator)Asn1Codec.StringUtil.Fl<string, string>(conns);
+				conns = ((Asn1Codec.ApiSession)storage).LoadFiltered("Connections", false);
+				ee = Asn1Codec.StringUtil.Fl<string, string>(conns);
 				while (ee.HasNext())
 				{
 					string connName = (string)ee.Next();
-					string cinfo = (string)conns.Get2(connName);
-					data = (string[])Asn1Codec.StringUtil.x(cinfo, false, '|', true);
+					string cinfo = conns.Get2(connName);
+					data = Asn1Codec.StringUtil.x(cinfo, false, '|', true);
 					// The split happens before the filter check, so skipped entries are still
 					// parsed; a null cinfo reaches Split here for every entry.
 					if (!Asn1Codec.StringUtil.IsNullOrEmpty(connFilter) && !Asn1Codec.StringUtil.AreEqual(connFilter, connName))
@@ -81,15 +81,15 @@ namespace MelmeTro.AppOps
 			try
 			{
 				((Asn1Codec.ApiSession)storage).Open();
-				Asn1Codec.TypedHashtable<string, string> conns = (Asn1Codec.TypedHashtable<string, string>)(storage as Asn1Codec.ApiSession).LoadFiltered("Connections", false);
+				Asn1Codec.TypedHashtable<string, string> conns = (storage as Asn1Codec.ApiSession).LoadFiltered("Connections", false);
 				// The count covers all stored connections, not just those matching connFilter.
 				Result.Put("conncount", "" + conns.GetCount());
-				Asn1Codec.ArrayListEnumerator ee = (Asn1Codec.ArrayListEnumerator)Asn1Codec.StringUtil.Fl<string, string>(conns);
+				Asn1Codec.ArrayListEnumerator ee = Asn1Codec.StringUtil.Fl<string, string>(conns);
 				while (ee.HasNext())
 				{
 					string connName = (string)ee.Next();
-					string cinfo = (string)conns.Get2(connName);
-					string[] data = (string[])Asn1Codec.StringUtil.x(cinfo, false, '|', true);
+					string cinfo = conns.Get2(connName);
+					string[] data = Asn1Codec.StringUtil.x(cinfo, false, '|', true);
 					if (!Asn1Codec.StringUtil.IsNullOrEmpty(connFilter) && !Asn1Codec.StringUtil.AreEqual(connFilter, connName))
 					{
 						continue;
@@ -128,14 +128,14 @@ namespace MelmeTro.AppOps
 		{
 			// Type 2 is the same driver type GetProviderClass searches; the lookup goes by class
 			// name only.
-			Asn1Codec.DriverInfo driver = Asn1Codec.DriverInfo.FindDriver(null, 2, driverClass) as Asn1Codec.DriverInfo;
+			Asn1Codec.DriverInfo driver = Asn1Codec.DriverInfo.FindDriver(null, 2, driverClass);
 			string result;
 			if (driver != null)
 			{
 				// ParseConnectionUrl mode 4 is paired with BuildConnectionString mode 1 here;
 				// ResolveLabel uses the reverse pair (1 then 4).
-				Asn1Codec.TypedHashtable<string, string> parts = driver.ParseConnectionUrl(input, null, 4) as Asn1Codec.TypedHashtable<string, string>;
-				result = driver.BuildConnectionString(parts, null, 1, null) as string;
+				Asn1Codec.TypedHashtable<string, string> parts = driver.ParseConnectionUrl(input, null, 4);
+				result = driver.BuildConnectionString(parts, null, 1, null);
 			}
 			else
 			{
@@ -150,12 +150,12 @@ namespace MelmeTro.AppOps
 		/// </summary>
 		public static string ResolveLabel(string input, string driverClass)
 		{
-			Asn1Codec.DriverInfo driver = Asn1Codec.DriverInfo.FindDriver(null, 2, driverClass) as Asn1Codec.DriverInfo;
+			Asn1Codec.DriverInfo driver = Asn1Codec.DriverInfo.FindDriver(null, 2, driverClass);
 			string result;
 			if (driver != null)
 			{
-				Asn1Codec.TypedHashtable<string, string> parts = (Asn1Codec.TypedHashtable<string, string>)driver.ParseConnectionUrl(input, null, 1);
-				result = driver.BuildConnectionString(parts, null, 4, null) as string;
+				Asn1Codec.TypedHashtable<string, string> parts = driver.ParseConnectionUrl(input, null, 1);
+				result = driver.BuildConnectionString(parts, null, 4, null);
 			}
 			else
 			{

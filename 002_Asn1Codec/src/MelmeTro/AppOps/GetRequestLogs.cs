@@ -40,8 +40,7 @@ namespace MelmeTro.AppOps
 			Asn1Codec.TypedStack<string> appRequestColumns_1 = new Asn1Codec.TypedStack<string>();
 			appRequestColumns_1.Add("id");
 			// Returns null if SelectItems yields anything other than a TypedStack of MIRORELItem.
-			System.Object result = op.SelectItems(context, "app_requests", "app_requests", select, filter, top, skip, orderBy, appRequestColumns_1, comps_1);
-			return result as Asn1Codec.TypedStack<MelmeTro.MIRORELItem>;
+			return op.SelectItems(context, "app_requests", "app_requests", select, filter, top, skip, orderBy, appRequestColumns_1, comps_1);
 		}
 		/// <summary>
 		/// 결과물 정의.

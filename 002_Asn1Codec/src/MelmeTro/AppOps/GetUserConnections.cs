@@ -18,9 +18,9 @@ namespace MelmeTro.AppOps
 			{
 				// Output is produced only when Find returns a UserConnection; any other result
 				// type is ignored silently.
-				context.SetOutput("username", (user as Asn1Codec.UserConnection).GetUserName());
-				context.SetOutput("connectionname", ((Asn1Codec.UserConnection)user).GetConnectionName());
-				context.SetOutput("connectionstring", (user as Asn1Codec.UserConnection).GetConnectionString());
+				context.SetOutput("username", user.GetUserName());
+				context.SetOutput("connectionname", user.GetConnectionName());
+				context.SetOutput("connectionstring", user.GetConnectionString());
 				context.PushItem();
 			}
 		}

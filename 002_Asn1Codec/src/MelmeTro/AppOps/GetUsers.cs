@@ -21,7 +21,7 @@ namespace MelmeTro.AppOps
 			// A given userName skips all OData paging, filtering and external-user logic.
 			if (!Asn1Codec.StringUtil.IsNullOrEmpty(context.GetInput("userName")))
 			{
-				var user = Asn1Codec.UserAccount.FindUserByName(context, context.GetInput("userName")) as Asn1Codec.UserAccount;
+				var user = Asn1Codec.UserAccount.FindUserByName(context, context.GetInput("userName"));
 				if (user != null)
 				{
 					result.Put(MelmeTro.includes.infoModal_rst.GetPathPart<string>(user.GetUserName(), 909, 954), user);
@@ -53,8 +53,8 @@ namespace MelmeTro.AppOps
 					{
 						// The count query uses only the filter, so top and skip do not affect the
 						// total.
-						var countParsed = EvdeFen.OData.ODataParser.ParseSelect("app_users/$count", "app_users", null, filter, null, null, null, (Asn1Codec.TypedStack<string>)null, (Asn1Codec.TypedHashtable<string, string>)null) as EvdeFen.OData.ODataParser;
-						var countStatement = (string)Asn1Codec.DatabaseConnector.BuildSql(countParsed.Statement);
+						var countParsed = EvdeFen.OData.ODataParser.ParseSelect("app_users/$count", "app_users", null, filter, null, null, null, (Asn1Codec.TypedStack<string>)null, (Asn1Codec.TypedHashtable<string, string>)null);
+						var countStatement = Asn1Codec.DatabaseConnector.BuildSql(countParsed.Statement);
 						cnt = Asn1Codec.UserAccount.CountUsers(context, countStatement, callGetParameterCollection(countParsed));
 						if (Asn1Codec.DatabaseConnector.IsCountOnly(context))
 						{
@@ -65,10 +65,10 @@ namespace MelmeTro.AppOps
 							return;
 						}
 					}
-					parsed = EvdeFen.OData.ODataParser.ParseSelect(navigation, "app_users", "*", filter, top, skip, orderBy, (Asn1Codec.TypedStack<string>)null, (Asn1Codec.TypedHashtable<string, string>)null) as EvdeFen.OData.ODataParser;
-					var statement = (string)Asn1Codec.DatabaseConnector.BuildSql(parsed.Statement);
+					parsed = EvdeFen.OData.ODataParser.ParseSelect(navigation, "app_users", "*", filter, top, skip, orderBy, (Asn1Codec.TypedStack<string>)null, (Asn1Codec.TypedHashtable<string, string>)null);
+					var statement = Asn1Codec.DatabaseConnector.BuildSql(parsed.Statement);
 					System.Object item1 = null;
-					var storage = Asn1Codec.DatabaseConnector.CreateStorage(context, Asn1Codec.DatabaseConnector.GetPortId(context)) as Asn1Codec.ApiSession;
+					var storage = Asn1Codec.DatabaseConnector.CreateStorage(context, Asn1Codec.DatabaseConnector.GetPortId(context));
 					try
 					{
 						storage.Open();
@@ -103,8 +103,8 @@ namespace MelmeTro.AppOps
 						{
 							// External users are paged with the same top and skip as the main
 							// query and ordered by user.
-							parsed = EvdeFen.OData.ODataParser.ParseSelect("app_requests", "app_requests", "user", filter1, top, skip, "user asc", (Asn1Codec.TypedStack<string>)null, (Asn1Codec.TypedHashtable<string, string>)null) as EvdeFen.OData.ODataParser;
-							statement = (string)Asn1Codec.DatabaseConnector.BuildSql(parsed.Statement);
+							parsed = EvdeFen.OData.ODataParser.ParseSelect("app_requests", "app_requests", "user", filter1, top, skip, "user asc", (Asn1Codec.TypedStack<string>)null, (Asn1Codec.TypedHashtable<string, string>)null);
+							statement = Asn1Codec.DatabaseConnector.BuildSql(parsed.Statement);
 							Asn1Codec.DatabaseConnector.BindParameters(Connection, parsed.ParameterNames, parsed.ParameterValues, parsed.ParameterTypeMap);
 						}
 						else
@@ -115,7 +115,7 @@ namespace MelmeTro.AppOps
 						}
 						try
 						{
-							users = Connection.QueryRows(statement) as Asn1Codec.DataNode;
+							users = Connection.QueryRows(statement);
 							while (users.Read())
 							{
 								var username = (System.String)users.GetValue(0);
@@ -140,7 +140,7 @@ namespace MelmeTro.AppOps
 			// With no users nothing is pushed, not even a count of zero.
 			if (result.GetCount() > 0)
 			{
-				var keys = (Asn1Codec.ArrayListEnumerator)result.GetKeyList();
+				var keys = result.GetKeyList();
 				while (keys.HasNext())
 				{
 					var user = ((Asn1Codec.UserAccount)result.Get(keys.Next()));
@@ -175,7 +175,7 @@ namespace MelmeTro.AppOps
 			 + "<output name='maxconcurrent' description='The HTTP methods that are allowed by this user.'/>"
 			 + "<output name='isgroup' description='The user is group or not.'/>"
 			 + "</mirorel:info>";
-			return ((System.String)info);
+			return info;
 		}
 		/// <summary>
 		/// Parameters are named by their 1-based position and all take data type 16; when names or

@@ -333,7 +333,7 @@ namespace MelmeTro.AppOps
 			{
 				MIRORELItem config = data.CreateItem();
 				config.SetAttr("settings:autotaskinterval","");
-				MIRORELItem[] result = (MIRORELItem[])data.GetFeed(new Settings(), config, data.GetMetaItem());
+				MIRORELItem[] result = data.GetFeed(new Settings(), config, data.GetMetaItem());
 				int interval = 30;
 				if ((result != null && result.Length > 0))
 				{
@@ -429,7 +429,7 @@ namespace MelmeTro.AppOps
 			{
 				MIRORELItem config = data.CreateItem();
 				config.SetAttr("settings:autotaskinterval","");
-				MIRORELItem[] result = (MIRORELItem[])data.GetFeed(new Settings(), config, data.GetMetaItem());
+				MIRORELItem[] result = data.GetFeed(new Settings(), config, data.GetMetaItem());
 				int interval = 30;
 				if ((result != null && result.Length > 0))
 				{

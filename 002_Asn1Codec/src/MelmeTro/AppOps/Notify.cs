@@ -49,7 +49,7 @@ namespace MelmeTro.AppOps
       else{
         results = context.GetFeed("appSettings", context.CreateItem());
       }
-      return (MIRORELItem)((MIRORELItem[])results)[0];
+      return ((MIRORELItem[])results)[0];
     }
     
     private static bool IsSkipNotify(string code, string value) {
@@ -58,7 +58,7 @@ namespace MelmeTro.AppOps
         value = "401,403";
       }
       if (!StringUtil.aR(code) && !StringUtil.aR(value)) {
-        string[] skips = StringUtil.Fx(value, ',') as string[];
+        string[] skips = StringUtil.Fx(value, ',');
         if (skips != null)
           for (int i = 0; i < skips.Length; i++) {
             if (StringUtil.rP(code, skips[i])) {

@@ -15,12 +15,12 @@ namespace MelmeTro.AppOps
 		///<param name="cxt">A MIRORELContext object.</param>
 		public void Exec(MIRORELContext cxt)
 		{
-			string name = cxt.GetInput("name") as string;
-			string providerName = cxt.GetInput("providerName") as string;
+			string name = cxt.GetInput("name");
+			string providerName = cxt.GetInput("providerName");
 			if (StringUtil.EqualsText(providerName, "other")) {
-				providerName = cxt.GetInput("providerclass") as string;
+				providerName = cxt.GetInput("providerclass");
 			}
-			string connectionString = cxt.GetInput("connectionString") as string;
+			string connectionString = cxt.GetInput("connectionString");
 			SaveConnection(cxt, connectionString, providerName, name);
 			cxt.SetOutput("name", name);
 			cxt.SetOutput("providername", providerName);

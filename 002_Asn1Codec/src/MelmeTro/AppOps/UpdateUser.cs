@@ -13,7 +13,7 @@ namespace MelmeTro.AppOps
 		///<param name="cxt">A MIRORELContext object.</param>
 		public void Exec(MIRORELContext cxt)
 		{
-			string name = cxt.GetInput("user") as string;
+			string name = cxt.GetInput("user");
 			if (StringUtil.IsNullOrEmpty(name)) {
 				throw new MIRORELException("UpdateUser", "The username cannot be null or empty.");
 			}
@@ -23,9 +23,9 @@ namespace MelmeTro.AppOps
 			}
 			try
 			{
-				string newName = cxt.GetInput("newuser") as string;
+				string newName = cxt.GetInput("newuser");
 				user.SetNewUserName(StringUtil.IsNullOrEmpty(newName) ? user.GetUserName() : newName);
-				string token = cxt.GetInput("authtoken") as string;
+				string token = cxt.GetInput("authtoken");
 				if (!StringUtil.IsNullOrEmpty(token)) {
 					user.SetAuthToken(token);
 				}

@@ -16,8 +16,7 @@ namespace MelmeTro.AppOps
 	{
 		public string Info()
 		{
-			string text = "<mirorel:info desc='Called when the Web application is shut down.'><ns prefix='app' name='http://www.melmetro.com/ns?AppOps/v1/'/></mirorel:info>";
-            return text;
+			return "<mirorel:info desc='Called when the Web application is shut down.'><ns prefix='app' name='http://www.melmetro.com/ns?AppOps/v1/'/></mirorel:info>";
 		}
 		public void Exec(MIRORELContext context)
 		{

@@ -139,7 +139,7 @@ namespace MelmeTro.BeldeVio
 
                 if (!Utilities2.IsEmpty(context.GetInput("odata:postdata")))
                 {
-                    FeedElement postData = request.GetOrAddItem("_postdata") as FeedElement;
+                    FeedElement postData = request.GetOrAddItem("_postdata");
                     string postText = context.GetInput("odata:postdata");
                     Utilities2.MapPostData(request, postData, postText, false);
                 }
@@ -298,7 +298,7 @@ namespace MelmeTro.BeldeVio
         private static void ExecSharepoint(RequestContext request, FeedElement settings, string operation)
         {
             request.GetOutputSettings().ServiceName = "sharepoint";
-            FeedElement source = request.FindItem("_input") as FeedElement;
+            FeedElement source = request.FindItem("_input");
             FeedElement input = new FeedElement(false);
             if (source != null)
             {
@@ -480,8 +480,8 @@ namespace MelmeTro.BeldeVio
 
         private static void CallOperation(RequestContext request, FeedElement settings, string name, MIRORELCallback callback)
         {
-            FeedElement postData = request.FindItem("_postdata") as FeedElement;
-            FeedElement source = request.FindItem("_input") as FeedElement;
+            FeedElement postData = request.FindItem("_postdata");
+            FeedElement source = request.FindItem("_input");
             FeedElement input = new FeedElement(false);
 
             if (source != null)

@@ -14,7 +14,7 @@ namespace MelmeTro.BeldeVio
     {
         public void Exec(MIRORELContext context)
         {
-            RequestContext request = ((OperationContext)context).GetSource() as RequestContext;
+            RequestContext request = ((OperationContext)context).GetSource();
 
             int itype = OperationInfo.SummaryMode;
 
@@ -26,10 +26,10 @@ namespace MelmeTro.BeldeVio
                 info.WriteResponse(request);
                 return;
             }
-            string strType = context.GetInput("type") as string;
+            string strType = context.GetInput("type");
             object assemblyName = context.GetInput("assembly");
             object info_xml = context.GetInput("info_xml");
-            object file = context.MapPath(context.GetInput("info_file") as string);
+            object file = context.MapPath(context.GetInput("info_file"));
 
             if (string.Equals(strType, "input", StringComparison.OrdinalIgnoreCase))
             {

@@ -25,12 +25,12 @@ namespace MelmeTro.BeldeVio
 
         public void Exec(MIRORELContext context)
         {
-            RequestContext request = ((OperationContext)context).GetSource() as RequestContext;
+            RequestContext request = ((OperationContext)context).GetSource();
           
             object mask = context.GetInput("mask");
             object source = context.GetInput("source");
 
-            FeedElement config = (FeedElement)request.LookupItem(ProfileObject.ProfileName);
+            FeedElement config = request.LookupItem(ProfileObject.ProfileName);
 
             _profile = new SortedList();
             object names = config.FindAttrs( "*" );

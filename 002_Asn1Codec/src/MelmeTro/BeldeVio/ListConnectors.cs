@@ -77,7 +77,7 @@ namespace MelmeTro.BeldeVio {
         infoFile = mirorelContext.MapPath(mirorelContext.GetInput("info_file"));
         bool bListInfo = execmodel.SelectStatement.ParseBoolFlag<string>(mirorelContext.GetInput("listinfo"), 'm', 89);
 
-        Asn1Codec.RequestContext opCtx = (Asn1Codec.RequestContext)((Asn1Codec.OperationContext)mirorelContext).GetSource();
+        Asn1Codec.RequestContext opCtx = ((Asn1Codec.OperationContext)mirorelContext).GetSource();
 
         Asn1Codec.ConnectorCatalog infoLib = null;
             //check if you are listing operations from the MIROREL file cache.

@@ -100,7 +100,7 @@ namespace MelmeTro.BeldeVio {
       }
 
 		public void Exec(MIRORELContext ctx) {
-			RequestContext server = (RequestContext)((OperationContext)ctx).GetSource();
+			RequestContext server = ((OperationContext)ctx).GetSource();
 			string mask = ctx.GetInput("mask");
 			string assembly = ctx.GetInput("assembly");
 			mode = ctx.GetInput("type");

@@ -40,7 +40,7 @@ namespace MelmeTro.BeldeVio {
 					mirorelContext.SetOutput("mirorel:connector" , connString);
 					mirorelContext.SetOutput("mirorel:library" , method.Namespace);
 					if (execmodel.SelectStatement.ParseBoolFlag<string>(mirorelContext.GetInput("listinfo"), '\u00F5', 193))
-						mirorelContext.SetOutput("mirorel:info" , (string)Asn1Codec.MirorelSupport.ConvertToText(opInfo));
+						mirorelContext.SetOutput("mirorel:info" , Asn1Codec.MirorelSupport.ConvertToText(opInfo));
 					if (listsource){
 						string source = "";
 						for (  int j = 0; j < opInfo.inputs.GetCount(); j++){
@@ -55,7 +55,7 @@ namespace MelmeTro.BeldeVio {
 		}
 
 		public void Exec(MIRORELContext mirorelContext){
-            Asn1Codec.RequestContext opCtx = (Asn1Codec.RequestContext)((Asn1Codec.OperationContext)mirorelContext).GetSource();
+            Asn1Codec.RequestContext opCtx = ((Asn1Codec.OperationContext)mirorelContext).GetSource();
             string mask = mirorelContext.GetInput("mask");
             string connector = mirorelContext.GetInput("connector");
             string _assembly = mirorelContext.GetInput("assembly");
@@ -87,7 +87,7 @@ namespace MelmeTro.BeldeVio {
 				}
 			} else {
 				Asn1Codec.AssemblyLoader loader = new Asn1Codec.AssemblyLoader(System.IO.Path.GetDirectoryName(_assembly), opCtx.config);
-				Asn1Codec.OperationResult opResult = (Asn1Codec.OperationResult)loader.GetAssembly(_assembly);
+				Asn1Codec.OperationResult opResult = loader.GetAssembly(_assembly);
 				foreach (Asn1Codec.FormatterDescriptor descriptor in opResult.r(1)) {
 					Asn1Codec.CallInfo method = new Asn1Codec.CallInfo();
 					method.Payload = descriptor.Formatter;

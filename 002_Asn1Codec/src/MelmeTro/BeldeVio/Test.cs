@@ -19,7 +19,7 @@ namespace MelmeTro.BeldeVio {
       }
 
 		public void Exec (MIRORELContext ctx) {
-         RequestContext server = (RequestContext)((OperationContext)ctx).GetSource();
+         RequestContext server = ((OperationContext)ctx).GetSource();
          string file = MelmeTro.help.odata.IfHelpPage.NormalizeValue(ctx.GetInput("file"));
          string outputfile = ctx.GetInput("output");
          string saveto = ctx.GetInput("saveto");
@@ -29,7 +29,7 @@ namespace MelmeTro.BeldeVio {
          Stream soutput = null;
 
          try {
-            RequestContext server2 = (RequestContext)server.CloneContext((DateBound)new FeedRequestHandler(null), null, (OutputStream)(Stream)output);
+            RequestContext server2 = server.CloneContext((DateBound)new FeedRequestHandler(null), null, (OutputStream)(Stream)output);
             server2.RunOperation(file, null, null, null, null);
 
             if (outputfile != null) {

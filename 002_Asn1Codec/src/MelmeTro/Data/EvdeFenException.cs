@@ -72,7 +72,7 @@ namespace MelmeTro.Data
 		{
 			// The result has the form message:details. For example, 201 with "x" gives "Cannot
 			// execute a command on a closed connection.:x".
-			return new Exception(MsgCode(code) + ":" + errorMessages) as Exception;
+			return new Exception(MsgCode(code) + ":" + errorMessages);
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace MelmeTro.Data
 
 		internal static Exception WrapException (Exception e)
 		{
-			Exception ce = e as Exception;
+			Exception ce = e;
 			if (ce != null)
 			    return ce;
 			else

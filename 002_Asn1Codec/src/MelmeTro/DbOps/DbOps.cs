@@ -83,7 +83,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 			}
 
 			// Parse and load any output parameters.
-			string[] outParams = (string[])GetOutParams(context);
+			string[] outParams = GetOutParams(context);
 			for (int i = 0; i < outParams.Length; i++) {
 				string param = outParams[i];
 				int type = cso.GetDefaultCount();
@@ -129,7 +129,7 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 			bool docommit = true;	// Default to commit.
 
 			if (!StringUtil.IsNullOrEmpty(GetTransactionAction(context))) {
-				string type = (string)GetTransactionAction(context);
+				string type = GetTransactionAction(context);
 				if (ByteConverter.EqualsOrdinalIgnoreCase(type, "commit")) {
 					docommit = true;
 				} else if (ByteConverter.EqualsOrdinalIgnoreCase(type, "rollback")) {
@@ -269,13 +269,13 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 		}
 
 		void AddQueryParameters(DbConnection2 cso, MIRORELContext context) {
-			string[] inParams = (string[])GetParamNames(context);
-			string[] inParamVals = (string[])GetParamValues(context);
+			string[] inParams = GetParamNames(context);
+			string[] inParamVals = GetParamValues(context);
 			if (inParams.Length != inParamVals.Length)
 			{
 				throw new LocalizedException("The number of param names and values do not match.");
 			}
-			int[] inParamType = (int[])GetParamTypeCodes(context, 8);
+			int[] inParamType = GetParamTypeCodes(context, 8);
 
 			for (int i = 0; i < inParamVals.Length; i++)
 			{
@@ -372,9 +372,9 @@ BuildConnectionInputsFull("db", "", true, true, true) +
 
 		public string GetReturningId(MIRORELContext context, DbConnection2 cso, string columnName) {
 			string query = "BEGIN " + context.GetInput("query") + " RETURNING " + columnName + " INTO :last_id; END;";
-			string[] inParams = (string[])GetParamNames(context);
-			string[] inParamVals = (string[])GetParamValues(context);
-			string[] inParamType = (string[])GetIndexedAttributes(context, "paramtype");
+			string[] inParams = GetParamNames(context);
+			string[] inParamVals = GetParamValues(context);
+			string[] inParamType = GetIndexedAttributes(context, "paramtype");
 			if (inParams.Length != inParamVals.Length)
 			{
 				throw new MIRORELException("INSERT", "The number of param names and values do not match.");

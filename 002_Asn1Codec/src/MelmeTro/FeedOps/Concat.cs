@@ -38,7 +38,7 @@ namespace MelmeTro.FeedOps
 			{
 				var n = af.GetInput("maxitems", m);
 				// A missing or unparseable maxitems gives -1, which means no cap.
-				if((n as string) == null)
+				if(n == null)
 				{
 					j = -1L;
 				}
@@ -46,7 +46,7 @@ namespace MelmeTro.FeedOps
 				{
 					try
 					{
-						j = long.Parse((string) n);
+						j = long.Parse(n);
 					}
 					catch(Exception)
 					{
@@ -54,12 +54,12 @@ namespace MelmeTro.FeedOps
 					}
 				}
 				var p = new Asn1Codec.ItemForwarder();
-				(p as Asn1Codec.ItemForwarder).context = af;
-				(p as Asn1Codec.ItemForwarder).ownerContext = af;
-				(p as Asn1Codec.ItemForwarder).eventName = af.GetInput("feed", m);
-				(p as Asn1Codec.ItemForwarder).Limit = j;
-				(p as Asn1Codec.ItemForwarder).syncRoot = itemLock;
-				k[m] = p as Asn1Codec.ItemForwarder;
+				p.context = af;
+				p.ownerContext = af;
+				p.eventName = af.GetInput("feed", m);
+				p.Limit = j;
+				p.syncRoot = itemLock;
+				k[m] = p;
 				ppm[m] = af.GetInput("feed", m);
 			}
 			if("true" == af.GetInput("nolocal"))
@@ -93,9 +93,9 @@ namespace MelmeTro.FeedOps
 				for(int m = 0; m < k.Length - 1; m++)
 				{
 					var s = k[m];
-					if((s as Asn1Codec.ItemForwarder).error != null)
+					if(s.error != null)
 					{
-						throw new MIRORELException("feed:concat", Asn1Codec.MimeCodecException.GetExceptionText((s as Asn1Codec.ItemForwarder).error));
+						throw new MIRORELException("feed:concat", Asn1Codec.MimeCodecException.GetExceptionText(s.error));
 					}
 				}
 			}
@@ -136,12 +136,12 @@ namespace Asn1Codec
 				{
 					context.GetOutputItem().CopyFrom(c);
 				}
-				var d = ((OperationContext) ownerContext).GetSource().PeekItem() as FeedElement;
+				var d = ((OperationContext) ownerContext).GetSource().PeekItem();
 				// Missing channel fields become "" rather than null.
 				var e = (object) ((d.nt("rss:title", false)) == null ? "" : d.nt("rss:title", false));
 				IEquatable<string> f = ((d.nt("rss:description", false)) == null ? "" : d.nt("rss:description", false));
 				var h = (object) ((d.nt("rss:link", false)) == null ? "" : d.nt("rss:link", false));
-				context.SetOutput("feed:title", (string)(object)e);
+				context.SetOutput("feed:title", (string)e);
 				context.SetOutput("feed:description", (object) f as string);
 				context.SetOutput("feed:link", (string)h);
 				context.SetOutput("feed:source", eventName);

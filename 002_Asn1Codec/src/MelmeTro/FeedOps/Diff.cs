@@ -12,7 +12,7 @@ namespace MelmeTro.FeedOps
 	{
 		public string Info()
 		{
-			var f = "<mirorel:info desc='Gets the difference between two feeds, returning items that are present in feed but not in base.'><ns prefix='feed' name='http://www.melmetro.com/ns?BeldeVio/v2/'/>"+
+			return "<mirorel:info desc='Gets the difference between two feeds, returning items that are present in feed but not in base.'><ns prefix='feed' name='http://www.melmetro.com/ns?BeldeVio/v2/'/>"+
 				ProxyInputSchema+NoLocalInputSchema+
 				"<input name=feed desc='The url of the feed that is the superset.' required=true/>"+
 				"<input name=base desc='The url of the feed that is the subset.' required=true/>"+
@@ -25,7 +25,6 @@ namespace MelmeTro.FeedOps
 				"<input name=filter desc='A comma separated list of attributes used to determine commonality. for e.g. cust:name, cust:email' default='rss:guid' />" +
 				Asn1Codec.FeedOperationBase.ParallelInputSchema +
 				"<output name='feed:source' desc='The source feed of the item.' /><output name='*:*' desc='Attributes from the feeds specified.'/></mirorel:info>";
-			return (string) f;
 		}
 		public void Exec(MIRORELContext af)
 		{
@@ -37,15 +36,15 @@ namespace MelmeTro.FeedOps
 			bool k = execmodel.SelectStatement.ParseBoolFlag<string>(af.GetInput("parallel"), 'Ŗ', 354);
 			this.filterAttributes =  Asn1Codec.Utilities2.SplitWords(af.GetInput("filter"), " ,");
 			var m = new Asn1Codec.AuthenticatedFeedHandler();
-			(m as Asn1Codec.AuthenticatedFeedHandler).context = af;
-			(m as Asn1Codec.AuthenticatedFeedHandler).ownerContext = af;
-			(m as Asn1Codec.AuthenticatedFeedHandler).eventName = ((feedUrl) = af.GetInput("feed"));
-			(m as Asn1Codec.AuthenticatedFeedHandler).inputSource = "feed:";			
+			m.context = af;
+			m.ownerContext = af;
+			m.eventName = ((feedUrl) = af.GetInput("feed"));
+			m.inputSource = "feed:";			
 			var n = new Asn1Codec.AuthenticatedFeedHandler();
-			(n as Asn1Codec.AuthenticatedFeedHandler).context = af;
-			(n as Asn1Codec.AuthenticatedFeedHandler).ownerContext = af;
-			(n as Asn1Codec.AuthenticatedFeedHandler).eventName = (baseUrl = af.GetInput("base"));
-			(n as Asn1Codec.AuthenticatedFeedHandler).inputSource = "base:";
+			n.context = af;
+			n.ownerContext = af;
+			n.eventName = (baseUrl = af.GetInput("base"));
+			n.inputSource = "base:";
 			j[0] = feedUrl;
 			j[1] = baseUrl;
 			if("true" == af.GetInput("nolocal"))
@@ -55,7 +54,7 @@ namespace MelmeTro.FeedOps
 			// base may be fetched on a pool thread while feed is fetched on this one.
 			if(k)
 			{
-				Asn1Codec.FeedOperationBase.QueueWorker(n as Asn1Codec.AuthenticatedFeedHandler);
+				Asn1Codec.FeedOperationBase.QueueWorker(n);
 			}
 			else
 			{
@@ -64,9 +63,9 @@ namespace MelmeTro.FeedOps
 			m.ExecuteCall();
 			// This error check runs before base has finished. An error that is set later is
 			// checked again after waiting for base.
-			if(k && (n as Asn1Codec.AuthenticatedFeedHandler).error != null)
+			if(k && n.error != null)
 			{
-				throw new MIRORELException("feed:diff", Asn1Codec.MimeCodecException.GetExceptionText((n as Asn1Codec.AuthenticatedFeedHandler).error));
+				throw new MIRORELException("feed:diff", Asn1Codec.MimeCodecException.GetExceptionText(n.error));
 			}
 			// The feed items are grouped first, while collectFeedItems is still true, so that each
 			// one creates its group.
@@ -78,33 +77,33 @@ namespace MelmeTro.FeedOps
 			if(k)
 			{
 				n.completed.WaitOne();
-				if((n as Asn1Codec.AuthenticatedFeedHandler).error != null)
+				if(n.error != null)
 				{
-					throw new MIRORELException("feed:diff", Asn1Codec.MimeCodecException.GetExceptionText((n as Asn1Codec.AuthenticatedFeedHandler).error));
+					throw new MIRORELException("feed:diff", Asn1Codec.MimeCodecException.GetExceptionText(n.error));
 				}
 			}
 			// From here on, base items only remove matching groups and never add new ones.
 			itemCounter = (m.collectedItems.CountItems());
 			collectFeedItems = false;
-			for(int q = 0; q < ((n as Asn1Codec.AuthenticatedFeedHandler).collectedItems.CountItems()); q++)
+			for(int q = 0; q < (n.collectedItems.CountItems()); q++)
 			{
-				var u = (MIRORELItem) (n as Asn1Codec.AuthenticatedFeedHandler).collectedItems.GetItem(q);
+				var u = (MIRORELItem) n.collectedItems.GetItem(q);
 				GroupItem(u);
 			}
-			var v = (Asn1Codec.ArrayListEnumerator) groups.GetKeyList();
+			var v = groups.GetKeyList();
 			while(v.HasNext())
 			{
 				af.GetOutputItem().ClearAttrs("*");
 				var x = (string)v.Next();
-				var y = (ItemGroup) groups.Get((string)x);
+				var y = (ItemGroup) groups.Get(x);
 				// feed:count is the number of sources in the group. Only feedUrl is ever added, so
 				// the count is always 1.
 				af.SetOutput("feed:count", Asn1Codec.ColumnVisitor.ConcatToString<object, object>("", (object)(y.sources.CountItems()), 727, 667));
 				for(int z = 0; z < (y.sources.CountItems()); z++)
 				{
-					af.SetOutput("feed:source", (string) (y as ItemGroup).sources.GetItem(z), z);
+					af.SetOutput("feed:source", (string) y.sources.GetItem(z), z);
 				}
-				af.GetOutputItem().CopyFrom(((ItemGroup) y).Item);
+				af.GetOutputItem().CopyFrom(y.Item);
 				af.PushItem();
 			}
 		}
@@ -121,33 +120,33 @@ namespace MelmeTro.FeedOps
 			for(int j = 0; j < (filterAttributes.GetCount()); j++)
 			{
 				var k = (string) filterAttributes.GetAt(j);
-				f = Asn1Codec.MessageFormatter.y<string, string, string>((string)(object)f, (string)(object)k, ":", 'ƭ', 385);
-				if((a.GetAttrCount((string)k) == 0))
+				f = Asn1Codec.MessageFormatter.y<string, string, string>((string)f, (string)(object)k, ":", 'ƭ', 385);
+				if((a.GetAttrCount(k) == 0))
 				{
 					f = Asn1Codec.MessageFormatter2.r<object, object, object>((string)f, "", (object)itemCounter, 'ɒ', 'ɛ');
 				}
-				for(int m = 0; m < (a.GetAttrCount((string) k)); m++)
+				for(int m = 0; m < (a.GetAttrCount(k)); m++)
 				{
-					f = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(f as string, a.GetAttr((string) k, m), 523, 'Ȳ');
+					f = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(f as string, a.GetAttr(k, m), 523, 'Ȳ');
 				}
 			}
 			// In collect mode, a duplicate key keeps the first item. In remove mode, any match
 			// deletes the group.
-			var n = (ItemGroup) groups.Get((object) f as string);
+			var n = (ItemGroup) groups.Get(f as string);
 			if(((object) n as ItemGroup) == null)
 			{
 				if(collectFeedItems)
 				{
 					n = new ItemGroup();
-					(n as ItemGroup).Item = b;
-					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(((ItemGroup)(n)).sources, feedUrl, 689, 'ʧ');
-					groups.Put((string)(object)f, n as ItemGroup);
+					n.Item = b;
+					EvdeFen.Functions.SIGN.AddToList<System.Collections.ArrayList, object>(n.sources, feedUrl, 689, 'ʧ');
+					groups.Put((string)f, n);
 				}
 			}
 			else
 			{
 				if(!collectFeedItems){
-					groups.RemoveAndReturn((string)(object)f);
+					groups.RemoveAndReturn((string)f);
 				}
 			}
 		}

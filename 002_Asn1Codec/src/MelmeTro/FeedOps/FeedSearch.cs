@@ -162,7 +162,7 @@ namespace MelmeTro.FeedOps {
 
       
       public void FireItem(MIRORELItem item) {
-         MIRORELItem i= (MIRORELItem) Context.CreateItem();
+         MIRORELItem i= Context.CreateItem();
          
          XmlProcessor rssUtil = new XmlProcessor();
          

@@ -12,7 +12,7 @@ namespace MelmeTro.FeedOps {
 		}
 
 		public void Exec(MIRORELContext context) {
-			RequestContext ro = (RequestContext) ((OperationContext) context).GetSource();
+			RequestContext ro = ((OperationContext) context).GetSource();
 
 			if (Utilities2.IsDisabled())
 				Utilities2.CheckGaeUnsupported(context, new String[] {"cachefile"});
@@ -23,16 +23,16 @@ namespace MelmeTro.FeedOps {
 				String feedpath = context.GetMetaItem().GetAttr("_path");
 				int timeout = (int) NamespaceParser.ParseLong(context.GetInput("timeout"));
             IConvertible i = context.GetInput("cachefile");
-				String[] xq = (String[])feeds;
-				xq[0] = (String) context.GetInput("feed");
-				IConvertible feed = xq[0] as String;
-				IComparable push = (String) context.GetInput("push");
+				String[] xq = feeds;
+				xq[0] = context.GetInput("feed");
+				IConvertible feed = xq[0];
+				IComparable push = context.GetInput("push");
 				
 				FeedOperationBase.ApplyFeedAuth(context);
 				_context = FeedOperationBase.SwapProxySettings(context);
 
 				if ("true".Equals(context.GetInput("nolocal")))
-					FeedOperationBase.RequireRemoteFeeds((String[]) feeds);
+					FeedOperationBase.RequireRemoteFeeds(feeds);
 
 				if ("new".Equals((String) push) && (String) i == null)
 					throw new MIRORELException("feed:get", "Please specify a cache-file. A feed has to be cached to get 'new' items.");
@@ -51,20 +51,20 @@ namespace MelmeTro.FeedOps {
 				
 				ca.Merge(ro);
 				
-				FeedElement result = (FeedElement) ((AttributeItem) context.GetMetaItem()).GetNode();
+				FeedElement result = ((AttributeItem) context.GetMetaItem()).GetNode();
 				result.RemoveAttribute("*");
 
-				FeedElement _item = (FeedElement) ca.GetItem(0);
+				FeedElement _item = ca.GetItem(0);
 				result.MergeChildren(_item, false);
 				
 				for (int j = 1; j < ca.GetCount(); j++) {
-					FeedElement item = (FeedElement) ro.PeekSource();
-					item.MergeChildren((FeedElement) ca.GetItem(j), false);
+					FeedElement item = ro.PeekSource();
+					item.MergeChildren(ca.GetItem(j), false);
 					context.PushItem();
 				}
             
 				object ecode = _item.GetValue("mirorel:ecode");
-				IComparable emessage = (String) _item.GetValue("mirorel:emessage");
+				IComparable emessage = _item.GetValue("mirorel:emessage");
 				if (ecode != null || emessage != null) {
 					if (ecode == null)
 						ecode = "feed:get";

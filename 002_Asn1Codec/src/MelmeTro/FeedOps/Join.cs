@@ -38,7 +38,7 @@ return ("<mirorel:info desc='Joins the items of the feeds.'><ns prefix='feed' na
 			
 			Object m=ctx.GetInput("master"), d=ctx.GetInput("detail");
 			FeedReader mG=new FeedReader(ctx,m as String,"master:"), dG=new FeedReader(ctx,d as String,"detail:");
-			jointype=infoModal_rst.GetPathPart((String)ctx.GetInput("jointype"), 881, 838);
+			jointype=infoModal_rst.GetPathPart(ctx.GetInput("jointype"), 881, 838);
 			populateConditionList(ctx);
 			if(SelectStatement.ParseBoolFlag(ctx.GetInput("nolocal"), '˝', 745)){
 				RequireRemoteFeeds(new String[]{(String)m, (String)d});
@@ -124,7 +124,7 @@ return ("<mirorel:info desc='Joins the items of the feeds.'><ns prefix='feed' na
 		/// renamed.
 		/// </summary>
 		static MIRORELItem join(MIRORELItem master, MIRORELItem detail, MIRORELContext ctx, ObjectHashtable cache) {
-			MIRORELItem rst=(MIRORELItem) ctx.CreateItem();
+			MIRORELItem rst=ctx.CreateItem();
 			
 			if (master!=null) {
 				rst.CopyFrom(master);
@@ -191,7 +191,7 @@ return ("<mirorel:info desc='Joins the items of the feeds.'><ns prefix='feed' na
 			for (int i=0; i<mcnt;i++) {
 				String op=null;
 				if (copcnt>i) {
-					op=(String)ctx.GetInput("conditionop",i);
+					op=ctx.GetInput("conditionop",i);
 				}
 				// A missing or empty operator defaults to "=".
 				conditionList.Add(new JoinCondition(ctx.GetInput("master:attr",i), ctx.GetInput("detail:attr",i), JoinHelpers.IsEmpty(op)? "=":op));

@@ -43,7 +43,7 @@ public class Save : MIRORELOperation, MIRORELCallback
         {
             throw new MIRORELException("", "Oops! This operation doesn't work in GAE platform.");
         }
-        string file = (string) ctx.GetInput("file");
+        string file = ctx.GetInput("file");
         Object context = null;
         doc = ((OperationContext) ctx).GetSource();
         try
@@ -64,7 +64,7 @@ public class Save : MIRORELOperation, MIRORELCallback
                 sent = -1;
             }
             MIRORELFileService service = (MIRORELFileService) doc.GetService("file.service");
-            myout = (OutputStream) service.OpenWrite((string) file, "wf", true);
+            myout = (OutputStream) service.OpenWrite(file, "wf", true);
 
             FeedOperationBase.ApplyFeedAuth(ctx);
             context = FeedOperationBase.SwapProxySettings(ctx);

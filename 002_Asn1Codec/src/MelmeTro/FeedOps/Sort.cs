@@ -56,8 +56,8 @@ public partial class Sort : FeedOperationBase, MIRORELOperation, MIRORELCallback
             ((OperationContext) ctx).Call(ctx.GetInput("feed"), ctx.CreateItem(), this);
             context = FeedOperationBase.SwapProxySettings(ctx);
 
-            ObjectStack2 sort = (ObjectStack2) Utilities2.SplitWords(ctx.GetInput("sort"), " ,");
-            ObjectStack2 def = (ObjectStack2) Utilities2.SplitWords(ctx.GetInput("type"), " ,");
+            ObjectStack2 sort = Utilities2.SplitWords(ctx.GetInput("sort"), " ,");
+            ObjectStack2 def = Utilities2.SplitWords(ctx.GetInput("type"), " ,");
 
             string[] sort1 = new string[sort.GetCount()];
             bool[] asc = new bool[sort.GetCount()];
@@ -106,11 +106,11 @@ public partial class Sort : FeedOperationBase, MIRORELOperation, MIRORELCallback
                 }
 
                 sort1[i] = (string) sel;
-                ((bool[]) asc)[i] = dir;
-                ((int[]) defs)[i] = type;
+                asc[i] = dir;
+                defs[i] = type;
             }
 
-            Object sc = new ItemComparer((string[]) sort1, (bool[]) asc, (int[]) defs);
+            Object sc = new ItemComparer(sort1, asc, defs);
             items.InsertionSort((ItemComparer) sc);
 
             for (int i = 0; i < items.CountItems(); ++i)

@@ -67,7 +67,7 @@ namespace MelmeTro.FileOps
 
             m_mask = context.GetInput("mask");
 
-            m_recurse = ((String)context.GetInput("recurse")).ToBool();
+            m_recurse = context.GetInput("recurse").ToBool();
 
             // The query of a URL (the keys of an s3:// or mscs:// path) is no mask.
             string masked = path.IndexOf("://") > 0 ? path.Split('?')[0] : path;

@@ -37,7 +37,7 @@ namespace MelmeTro.FileOps
             }
 
             String force = "";
-            if (((String)context.GetInput("force")).ToBool())
+            if (context.GetInput("force").ToBool())
             {
                 force = "f";
             }

@@ -32,7 +32,7 @@ namespace MelmeTro.FileOps
             this.context = context;
             isFile = false;
 
-            forceCreate = ((String)context.GetInput("force")).ToBool();
+            forceCreate = context.GetInput("force").ToBool();
 
             String source, destination;
             try
@@ -74,7 +74,7 @@ namespace MelmeTro.FileOps
 
             if (isFile)
             {
-                string destinationPath = (String)destination;
+                string destinationPath = destination;
                 int pos = destinationPath.LastIndexOf(FileItem.Separator);
                 if (pos != -1)
                 {
@@ -90,43 +90,43 @@ namespace MelmeTro.FileOps
                         }
                         else
                         {
-                            FileHelper.ThrowError("The destination directory \"" + (String)destinationPath + "\" does not exist.");
+                            FileHelper.ThrowError("The destination directory \"" + destinationPath + "\" does not exist.");
                         }
                     }
 
-                    InnerMove(sourcePath, (String)destination);
+                    InnerMove(sourcePath, destination);
                 }
                 catch (IOException e)
                 {
-                    FileHelper.ThrowWrapped(e, "Unable to move file \"" + sourcePath + "\" to \"" + (String)destination + "\". Error: " + FileHelper.GetErrorMessage(e) + ".");
+                    FileHelper.ThrowWrapped(e, "Unable to move file \"" + sourcePath + "\" to \"" + destination + "\". Error: " + FileHelper.GetErrorMessage(e) + ".");
                 }
             }
             else 
             {
                 try
                 {
-                    if (fileService.ReadText((String)destination, "") == "file" && fileService.FileExists((String)destination, ""))
+                    if (fileService.ReadText(destination, "") == "file" && fileService.FileExists(destination, ""))
                     {
                         FileHelper.ThrowError("The source specfied can be one or more files which cannot be moved to a single file.");
                     }
 
-                    if (!fileService.FileExists((String)destination, ""))
+                    if (!fileService.FileExists(destination, ""))
                     {
                         if (forceCreate)
                         {
-                            fileService.ReplaceFile((String)destination, "f");
+                            fileService.ReplaceFile(destination, "f");
                         }
                         else
                         {
-                            FileHelper.ThrowError("The destination directory \"" + (String)destination + "\" does not exist.");
+                            FileHelper.ThrowError("The destination directory \"" + destination + "\" does not exist.");
                         }
                     }
 
-                    RecursiveMove(sourcePath, (String)destination);
+                    RecursiveMove(sourcePath, destination);
                 }
                 catch (Exception e)
                 {
-                    FileHelper.ThrowWrapped(e, "Unable to move directory \"" + sourcePath + "\" to \"" + (String)destination + "\". Error: " + FileHelper.GetErrorMessage(e) + ".");
+                    FileHelper.ThrowWrapped(e, "Unable to move directory \"" + sourcePath + "\" to \"" + destination + "\". Error: " + FileHelper.GetErrorMessage(e) + ".");
                 }
             }
         }
@@ -151,15 +151,15 @@ namespace MelmeTro.FileOps
                 String newDestination = destination + FileItem.Separator + entry.Host;
                 if (entry.Token == "dir")
                 {
-                    RecursiveMove(entry.UserName, (String)newDestination);
+                    RecursiveMove(entry.UserName, newDestination);
 
                     context.SetOutput("source", entry.UserName);
-                    context.SetOutput("destination", (String)newDestination);
-                    context.PushItem(entry.UserName, "Directory \"" + entry.UserName + "\" was moved to \"" + (String)newDestination + "\" on " + FileHelper.CurrentTimestamp() + ".");
+                    context.SetOutput("destination", newDestination);
+                    context.PushItem(entry.UserName, "Directory \"" + entry.UserName + "\" was moved to \"" + newDestination + "\" on " + FileHelper.CurrentTimestamp() + ".");
                 }
                 else if (entry.Token == "file")
                 {
-                    InnerMove(entry.UserName, (String)newDestination);
+                    InnerMove(entry.UserName, newDestination);
                 }
             }
             fileSystem.Rename(source, "");

@@ -152,14 +152,14 @@ namespace MelmeTro.FileOps
 
                         // Get the current request
                         WebContext webContext = ContextHolder.GetCurrent();
-                        HttpRequestWrapper request = (HttpRequestWrapper)webContext.GetRequest();
+                        HttpRequestWrapper request = webContext.GetRequest();
 
                         // Decode and write the contents
                         String readFromRequest = context.GetInput("ReadFromRequest");
                         if (readFromRequest != null && ByteConverter.EqualsOrdinalIgnoreCase(readFromRequest, "true"))
                         {
                             // The file is being uploaded and will be read directly from the request body.
-                            OutputStream ins = (OutputStream)request.GetRequestEncoding();
+                            OutputStream ins = request.GetRequestEncoding();
                             byte[]TempBuffer = new byte[65536];
 
                             while (true)

@@ -27,8 +27,7 @@ namespace MelmeTro.Formatters
 
     public String Info()
     {
-      String s =
-        "<mirorel:info title='JSON_EXTRACT(json, jsonpath)' " +
+      return "<mirorel:info title='JSON_EXTRACT(json, jsonpath)' " +
         "desc='Selects a value in json according to the JSONPath expression. The JSONPath must be a string constant. Returns the value in JSON string format.'>" +
         "<ns prefix=SqlString         name=http://www.melmetro.com/formatters/string />" +
         "<input name='json' desc='The JSON document to extract.' required='true'/>" +
@@ -38,7 +37,6 @@ namespace MelmeTro.Formatters
         "jsonpath parameter must be a string constant. Returns the value in JSON string format.' " +
         "xsi:type='string'/>" +
         "</mirorel:info>";
-      return s;
     }
 
     /// <summary>

@@ -8,8 +8,7 @@ namespace MelmeTro.Formatters
   {
     public String Info()
     {
-      String s =
-        "<mirorel:info title='JSON_MIN(json, jsonpath)' " +
+      return "<mirorel:info title='JSON_MIN(json, jsonpath)' " +
         "desc='Get the minimum value in json according to the JSONPath expression. Return value is numeric or null.'>" +
         "<ns prefix=SqlString         name=http://www.melmetro.com/formatters/string />" +
         "<input name='json' desc='The JSON document to compute.' required='true'/>" +
@@ -17,7 +16,6 @@ namespace MelmeTro.Formatters
         "<output desc='Get the minimum value in json according to the JSONPath expression. Return value is numeric or null.' " +
         "xsi:type='string'/>" +
         "</mirorel:info>";
-      return s;
     }
 
     public override string Format(string[] param)

@@ -10,8 +10,7 @@ namespace MelmeTro.Formatters
 		/// </summary>
 		internal static DateTime AddTimeSpanOrDefault
 		(ref DateTime value, TimeSpan span, int seed, int salt) {
-		    DateTime obj = value.Add(span);
-		    return obj;
+		    return value.Add(span);
 		}
 	}
 }

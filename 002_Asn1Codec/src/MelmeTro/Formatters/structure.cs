@@ -233,7 +233,7 @@ namespace MelmeTro.Formatters
     {
       // A missing, null or empty argument yields "0" instead of throwing.
       if (param.Length <= 0 || param[0] == null || param[0].Length == 0)
-        return "" + ((int)0);
+        return "" + 0;
       // Returns the UTF-16 code of the first char, so values can go above 255 for non-ASCII text.
       char firstc = param[0][0];
       return "" + (int)firstc;

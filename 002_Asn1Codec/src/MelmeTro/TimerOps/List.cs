@@ -38,9 +38,9 @@ namespace MelmeTro.TimerOps
 
 			ArrayList taskList = TimerHelper.GetAllTasks();
 			
-			for(int i = 0; i < ((ArrayList)taskList).Count; i++)
+			for(int i = 0; i < taskList.Count; i++)
 			{
-				object sib = (TimerTask)((ArrayList)taskList)[i];
+				object sib = (TimerTask)taskList[i];
 
 				c.SetOutput("url", ((TimerTask)sib).GetUrl());
 				c.SetOutput("interval", "" + TimerHelper.MillisecondsToMinutes((sib as TimerTask).GetIntervalMs()));

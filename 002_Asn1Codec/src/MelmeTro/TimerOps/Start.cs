@@ -36,7 +36,7 @@ namespace MelmeTro.TimerOps
 
 		public void Exec(MIRORELContext c)
 		{
-			string url = (string)c.GetInput("url");
+			string url = c.GetInput("url");
 			bool result = false;
 			object logfile = c.GetInput("logfile");
 
@@ -44,7 +44,7 @@ namespace MelmeTro.TimerOps
 			{
 				int interval = TimerHelper.MinutesToMilliseconds(TimerHelper.ParseDoubleOrDefault(c.GetInput("interval"), 1));		//	minutes -> milliseconds
 				int timeout = TimerHelper.ParseIntOrDefault(c.GetInput("timeout"), 60);				//	seconds
-				string sslCertAccept = TimerHelper.GetStringOrDefault((string)(c.GetInput("sslacceptcert")), "*");
+				string sslCertAccept = TimerHelper.GetStringOrDefault(c.GetInput("sslacceptcert"), "*");
 				int count = TimerHelper.ParseIntOrDefault(c.GetInput("runcount"), -1);
 
 				TimerHelper.UpsertTimer(url, interval, timeout, sslCertAccept, count, logfile as string

@@ -41,9 +41,9 @@ internal sealed class ExecOperation : MIRORELOperation {
 	/// </summary>
 	public void			Exec(MIRORELContext ctx) {
 		
-		if (!Asn1Codec.StringUtil.aR((string)ctx.GetInput(QueryKey))) {
+		if (!Asn1Codec.StringUtil.aR(ctx.GetInput(QueryKey))) {
 						
-			object sqlparser_ = EvdeFen.Sql.SqlParser.Parse((string)ctx.GetInput(QueryKey));
+			object sqlparser_ = EvdeFen.Sql.SqlParser.Parse(ctx.GetInput(QueryKey));
 			
 			if (null != ((EvdeFen.Sql.SqlParser)sqlparser_).GetStatement()) {
 
@@ -111,7 +111,7 @@ internal sealed class ExecOperation : MIRORELOperation {
 					// Any failure while binding, executing or writing rows is rethrown as an
 					// MIRORELException tagged "ExecOperation", so partial output may already have been
 					// pushed.
-					throw new MIRORELException("ExecOperation", Asn1Codec.StringUtil.cP(ex as Exception));
+					throw new MIRORELException("ExecOperation", Asn1Codec.StringUtil.cP(ex));
 				}
 
 			}
