@@ -1462,7 +1462,7 @@ namespace Asn1Codec
 
 		protected internal override bool HandleUserAuthMessage(ByteBuffer packet)
 		{
-			if (KexState != 4)
+			if (KexState != KexStateComplete)
 			{
 				return HandleKexMessage(packet);
 			}
@@ -1583,20 +1583,20 @@ namespace Asn1Codec
 				switch (GetMessageType(packet))
 				{
 					case 31:
-						if (KexState != 1)
+						if (KexState != KexStateNegotiated)
 						{
 							throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_GROUP from server.");
 						}
 						HandleDhGroupReply(packet);
-						KexState = 2;
+						KexState = KexStateExchanging;
 						break;
 					case 33:
-						if (KexState != 2)
+						if (KexState != KexStateExchanging)
 						{
 							throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEX_DH_GEX_REPLY from server.");
 						}
 						HandleDhReply(packet);
-						KexState = 3;
+						KexState = KexStateAwaitingNewKeys;
 						break;
 					default:
 						return base.HandleUserAuthMessage(packet);
@@ -1608,12 +1608,12 @@ namespace Asn1Codec
 				{
 					return base.HandleUserAuthMessage(packet);
 				}
-				if (KexState != 1)
+				if (KexState != KexStateNegotiated)
 				{
 					throw new OpmlException(13003, "Received unexpected message SSH_MSG_KEXDH_REPLY from server.");
 				}
 				HandleDhReply(packet);
-				KexState = 3;
+				KexState = KexStateAwaitingNewKeys;
 			}
 			return true;
 		}
