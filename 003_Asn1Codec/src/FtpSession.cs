@@ -2109,7 +2109,7 @@ namespace Asn1Codec
                         {
                             if (deadline.CompareTo2(DateValue.CreateDefault()) < 0)
                             {
-                                throw new OpmlException(201, "Timeout.");
+                                throw new OpmlException(SessionBase.TimeoutErrorCode, "Timeout.");
                             }
                             HashtableUtil.Wait(SyncRoot, 20);
                         }

@@ -3476,7 +3476,7 @@ namespace Asn1Codec
 					{
 						// A status code of 201 closes the connection here, and any error from that
 						// close is ignored.
-						if (PendingError.GetCode() == 201)
+						if (PendingError.GetCode() == SessionBase.TimeoutErrorCode)
 						{
 							try
 							{

@@ -561,7 +561,7 @@ namespace Asn1Codec {
                     lock (SyncRoot) {
                         this.context.Q = OperationReset;
                         if (PendingError != null) {
-                            if (PendingError.GetCode() == 201) {
+                            if (PendingError.GetCode() == SessionBase.TimeoutErrorCode) {
                                 ProcessConnection(false, false);
                             }
                             ((SessionBase)this).ThrowPendingErrors();
