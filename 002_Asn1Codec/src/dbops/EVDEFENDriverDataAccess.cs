@@ -248,8 +248,8 @@ namespace dbops
 				{
 				while (((IResultSet)rs).Next())
 				{
-					string name = (string)((IResultSet)rs).GetValue(nameOrdinal, 16);
-					object value = (string)((IResultSet)rs).GetValue(valueOrdinal, 16);
+					string name = (string)((IResultSet)rs).GetValue(nameOrdinal, ColumnInfo.DATA_TYPE_VARCHAR);
+					object value = (string)((IResultSet)rs).GetValue(valueOrdinal, ColumnInfo.DATA_TYPE_VARCHAR);
 					// Rows with an empty name are skipped, and a repeated name overwrites the
 					// earlier entry.
 					if (!StringUtil.IsNullOrEmpty(name))

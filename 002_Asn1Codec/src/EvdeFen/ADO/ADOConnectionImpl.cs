@@ -404,13 +404,13 @@ namespace EvdeFen.ADO {
 
         while ((procedureColumns as IResultSet).Next()) {
 
-          string paramName = ((string)(procedureColumns as IResultSet).GetValue(columnNameIndexOf, 16)).Trim();
-          string procName = ((string)(procedureColumns as IResultSet).GetValue(procedureNameIndexOf, 16)).Trim();
+          string paramName = ((string)(procedureColumns as IResultSet).GetValue(columnNameIndexOf, ColumnInfo.DATA_TYPE_VARCHAR)).Trim();
+          string procName = ((string)(procedureColumns as IResultSet).GetValue(procedureNameIndexOf, ColumnInfo.DATA_TYPE_VARCHAR)).Trim();
           string hashName = procName + "," + paramName;
 
           if (hash.ContainsKey(hashName)) {
             // in the case of in/out pair it will appear as in and out in the procedure columns, so handle those
-            string paramMode = (string)(procedureColumns as IResultSet).GetValue(parameterModeIndexOf, 16);
+            string paramMode = (string)(procedureColumns as IResultSet).GetValue(parameterModeIndexOf, ColumnInfo.DATA_TYPE_VARCHAR);
             ObjectStack2 arrayList = (ObjectStack2)hash[hashName];
             string existingParamMode = (string)arrayList.ReadAt(parameterModeIndexOf);
             if ((StringUtil.AreEqual(paramMode, "IN") && StringUtil.AreEqual(existingParamMode, "OUT")) || (StringUtil.AreEqual(paramMode, "OUT") && StringUtil.AreEqual(existingParamMode, "IN"))) {

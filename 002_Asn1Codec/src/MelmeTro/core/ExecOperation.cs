@@ -100,9 +100,9 @@ internal sealed class ExecOperation : MIRORELOperation {
 					object tranda = ((EvdeFen.Sql.IDataAccess)da).GetNext();
 					object rs		= null;
 					if(null != tranda){
-						rs				= ((EvdeFen.Sql.IDataAccess)tranda).ExecuteQuery( (EvdeFen.Sql.SQLQuery)sql, (EvdeFen.Sql.QueryParameterCollection)ps, 0);
+						rs				= ((EvdeFen.Sql.IDataAccess)tranda).ExecuteQuery( (EvdeFen.Sql.SQLQuery)sql, (EvdeFen.Sql.QueryParameterCollection)ps, EvdeFen.Sql.CommandBehaviors.DEFAULT);
 					}else{
-						rs				= ((EvdeFen.Sql.IDataAccess)da).ExecuteQuery( sql as EvdeFen.Sql.SQLQuery, (EvdeFen.Sql.QueryParameterCollection)ps, 0 );
+						rs				= ((EvdeFen.Sql.IDataAccess)da).ExecuteQuery( sql as EvdeFen.Sql.SQLQuery, (EvdeFen.Sql.QueryParameterCollection)ps, EvdeFen.Sql.CommandBehaviors.DEFAULT );
 					}
 										
 					WriteColumns(ctx, rs as EvdeFen.Sql.IResultSet);
@@ -164,7 +164,7 @@ internal sealed class ExecOperation : MIRORELOperation {
 			for (int i = 0; i < (md as EvdeFen.Sql.ColumnInfo[]).Length; i++) {
 					// Values are added in metadata order so that position i in the value list
 					// matches ordinal i in the key index.
-					EvdeFen.Functions.SIGN.AddToList<ArrayList, object>((Asn1Codec.ObjectStack2)al, (string)rs.GetValue(i, 16), 912, '\u0386');
+					EvdeFen.Functions.SIGN.AddToList<ArrayList, object>((Asn1Codec.ObjectStack2)al, (string)rs.GetValue(i, EvdeFen.Sql.ColumnInfo.DATA_TYPE_VARCHAR), 912, '\u0386');
 			}
 			((MIRORELItem)it).SetKeyIndex((Hashtable)(om as Asn1Codec.ObjectHashtable));
 			(it as MIRORELItem).SetValues((ArrayList)(al as Asn1Codec.ObjectStack2));
