@@ -39,7 +39,7 @@ namespace MelmeTro {
 
         // A compiled class is looked up as package plus "." plus class name, both taken from the
         // path with "~/" removed.
-        if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(classns), ".", classname), 5) != null) {
+        if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(classns), ".", classname), Asn1Codec.FormatterLoader.ScriptKind) != null) {
           eng.Call(string.Concat("compiled://", classns));
         }
         else {

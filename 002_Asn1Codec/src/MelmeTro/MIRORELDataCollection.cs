@@ -85,7 +85,7 @@ namespace MelmeTro {
 
         string classname = Asn1Codec.CodeBuilder.GetClassName(classns);
 
-        if (l.GetWriter().ResolveType(Asn1Codec.CodeBuilder.GetPackageName(classns) + "." + classname, 5) != null) {
+        if (l.GetWriter().ResolveType(Asn1Codec.CodeBuilder.GetPackageName(classns) + "." + classname, Asn1Codec.FormatterLoader.ScriptKind) != null) {
           eng.Call("compiled://" + classns);
         }
         else {

@@ -71,7 +71,7 @@ namespace MelmeTro {
 
           eng.Call(contentCmd);
         }
-        else if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), 5) != null) {
+        else if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), Asn1Codec.FormatterLoader.ScriptKind) != null) {
           Asn1Codec.FeedElement currentTemplate = l.GetOrAddItem("_master");
           l.output.Payload.Add("_master");
 
@@ -83,7 +83,7 @@ namespace MelmeTro {
         }
       }
       else {
-        if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), 5) != null) {
+        if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(templateName), "._rst"), Asn1Codec.FormatterLoader.ScriptKind) != null) {
           Asn1Codec.FeedElement currentTemplate = l.GetOrAddItem("_master");
           l.output.Payload.Add("_master");
 
@@ -97,7 +97,7 @@ namespace MelmeTro {
           currentTemplate.SetAttribute("content", relativePath);
           eng.Call(contentCmd);
         }
-        else if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(relativePath), ".", Asn1Codec.CodeBuilder.GetClassName(relativePath)), 5) != null) {
+        else if (l.GetWriter().ResolveType(string.Concat(Asn1Codec.CodeBuilder.GetPackageName(relativePath), ".", Asn1Codec.CodeBuilder.GetClassName(relativePath)), Asn1Codec.FormatterLoader.ScriptKind) != null) {
           eng.Call(string.Concat("compiled://", relativePath));
         }
         else {
