@@ -132,15 +132,13 @@ namespace dbops {
     public override EvdeFen.Sql.SpInfo[] GetProcedures(string catalog, string schema, string procedure) {
       this.CheckConnection();
       this.Log(string.Format("Invoking getProcedures({0}, {1})", catalog, schema), RealDbDataAccess.VERBOSITY_INFO);
-      object rs = new EvdeFen.Sql.SpInfo[0]; // SQLite does not support stored procedures
-      return rs as EvdeFen.Sql.SpInfo[];
+      return new EvdeFen.Sql.SpInfo[0]; // SQLite does not support stored procedures
     }
 
     public override EvdeFen.Sql.SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure) {
       this.CheckConnection();
       this.Log(string.Format("Invoking getProcedureParameters({0}, {1}, {2})", catalog, schema, procedure), RealDbDataAccess.VERBOSITY_INFO);
-      object rs = new EvdeFen.Sql.SpParameterInfo[0]; // SQLite does not support stored procedures
-      return rs as EvdeFen.Sql.SpParameterInfo[];
+      return new EvdeFen.Sql.SpParameterInfo[0]; // SQLite does not support stored procedures
     }
 
 

@@ -46,8 +46,7 @@
         return handles.rowset;
 
       } catch (Exception ex) {
-        Exception ex2 = ex;
-        throw ex2;
+        throw ex;
       }
     }
 
