@@ -917,8 +917,7 @@ namespace	SqlFunctions
 			}
 			catch (System.IO.IOException exception)
 			{
-				AuthException exception2 = new AuthException(exception);
-				throw exception2;
+				throw new AuthException(exception);
 			}
 		}
 

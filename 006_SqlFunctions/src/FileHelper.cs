@@ -21,8 +21,7 @@ namespace SqlFunctions
 
 		public static void ThrowError(string msg)
 		{
-			NamedException ex = new NamedException(null, msg);
-			throw ex;
+			throw new NamedException(null, msg);
 		}
 
 		public static void RethrowAsFileError(Exception exception, string msg)
@@ -35,8 +34,7 @@ namespace SqlFunctions
 			}
 			else
 			{
-				NamedException ex = new NamedException(null, msg);
-				throw ex;
+				throw new NamedException(null, msg);
 			}
 		}
 

@@ -209,8 +209,7 @@ namespace SqlFunctions
             else
             {
                 ThrowIndexOutOfRange(index);
-                TItem val = default(TItem);
-                result = val;
+                result = default(TItem);
             }
             return result;
         }
