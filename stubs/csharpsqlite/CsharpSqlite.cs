@@ -1,14 +1,17 @@
 // Stands in for the C#-SQLite ADO.NET provider (Community.CsharpSqlite.SQLiteClient, which the
 // code loads from its WelviVel assembly) that the cache database is written with: its connection
-// SZC, its factory SqliteClientFactory and its data reader type SZi. That provider is not part of
-// this code. The factory hands out Mono's own SQLite provider (Mono.Data.Sqlite, loaded by name as
-// ConnectionFallback loads it); SZC is its connection under C#-SQLite's connection string, whose
-// data source is a "file:" URI, and its Columns schema; no reader of that provider is an
-// SZi, so the cache reads a column's type from its .NET type, as for any other provider.
+// SqliteConnection, its factory SqliteClientFactory and its data reader type SqliteDataReader. That
+// provider is not part of this code. The factory hands out Mono's own SQLite provider
+// (Mono.Data.Sqlite, loaded by name as ConnectionFallback loads it); SqliteConnection is its
+// connection under C#-SQLite's connection string, whose data source is a "file:" URI, and its Columns
+// schema; no reader of that provider is a SqliteDataReader, so the cache reads a column's type from
+// its .NET type, as for any other provider.
 using System.Data;
 using System.Data.Common;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Asn1Codec;
+using Community.CsharpSqlite.SQLiteClient;
 
 namespace Asn1Codec
 {
@@ -25,16 +28,19 @@ namespace Asn1Codec
 			Inner = (DbProviderFactory)sqlite.GetType("Mono.Data.Sqlite.SqliteFactory").GetField("Instance").GetValue(null);
 		}
 
-		public override DbConnection CreateConnection() { return new SZC(); }
+		public override DbConnection CreateConnection() { return new SqliteConnection(); }
 		public override DbCommand CreateCommand() { return Inner.CreateCommand(); }
 		public override DbParameter CreateParameter() { return Inner.CreateParameter(); }
 		public override DbDataAdapter CreateDataAdapter() { return Inner.CreateDataAdapter(); }
 		public override DbCommandBuilder CreateCommandBuilder() { return Inner.CreateCommandBuilder(); }
 		public override DbConnectionStringBuilder CreateConnectionStringBuilder() { return Inner.CreateConnectionStringBuilder(); }
 	}
+}
 
+namespace Community.CsharpSqlite.SQLiteClient
+{
 	/// <summary>The provider's connection: "data source=file:path" opens the database file at path.</summary>
-	internal sealed class SZC : DbConnection
+	internal sealed class SqliteConnection : DbConnection
 	{
 		private readonly DbConnection inner = SqliteClientFactory.Instance.Inner.CreateConnection();
 
@@ -95,7 +101,7 @@ namespace Asn1Codec
 	}
 
 	/// <summary>The provider's data reader, which reports a column's declared database type.</summary>
-	internal abstract class SZi : DbDataReader
+	internal abstract class SqliteDataReader : DbDataReader
 	{
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
+using Community.CsharpSqlite.SQLiteClient;
 using EvdeFen.Sql;
 using MelmeTro;
 
@@ -121,10 +122,10 @@ namespace Asn1Codec
 				// For this reader type, the database type name replaces the type mapped from the
 				// .NET DataType for these five names, so the provider type shows the database's
 				// own name.
-				if (treader is SZi)
+				if (treader is SqliteDataReader)
 				{
-					System.Data.IDataRecord sqlItemReader = (SZi)treader;
-					object databaseDataType = DbDataHelper.GetTypeName<System.Data.Common.DbDataReader>((SZi)sqlItemReader, colIdx, '\n', 'g');
+					System.Data.IDataRecord sqlItemReader = (SqliteDataReader)treader;
+					object databaseDataType = DbDataHelper.GetTypeName<System.Data.Common.DbDataReader>((SqliteDataReader)sqlItemReader, colIdx, '\n', 'g');
 					if (StringUtil.ru("tinyint", databaseDataType as string))
 					{
 						providerType = databaseDataType as string;

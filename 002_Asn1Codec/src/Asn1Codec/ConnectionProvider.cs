@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using Community.CsharpSqlite.SQLiteClient;
 using EvdeFen.Sql;
 using MelmeTro;
 
@@ -507,7 +508,7 @@ namespace Asn1Codec
             // this product rather than through DbProviderFactories.
             if (String.Compare(provider, "Community.CsharpSqlite.SQLiteClient.SqliteConnection", true) == 0)
             {
-                conn = (DbConnection)Activator.CreateInstance(typeof(SZC));
+                conn = (DbConnection)Activator.CreateInstance(typeof(SqliteConnection));
                 m_CacheProvider = provider;
             }
 
