@@ -111,7 +111,7 @@ namespace MelmeTro.Tests
       // ZipArchive2 (APIServer.PgpZipArchive.cs), the PGPZip component over PgpProcessor, with the code's own
       // member names: AddSelectionNamed adds an encryption key, GetEntryByName sets a processor
       // setting, TestArchive encodes, GetExtractedBytes is the output message.
-      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "melmetro-sweep-" + Guid.NewGuid().ToString("N"));
+      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "melmetro-pgpzip-" + Guid.NewGuid().ToString("N"));
       string home = System.IO.Path.Combine(dir, "home"), src = System.IO.Path.Combine(dir, "src");
       System.IO.Directory.CreateDirectory(home);
       System.IO.Directory.CreateDirectory(src);
