@@ -1403,13 +1403,13 @@ namespace kwo170n {
         public static byte[] wN = new byte[] { 0x2B, 0x65, 0x72 };
         public static byte[] wu = new byte[] { 0x2B, 0x65, 0x73 };
 
-        public byte[] fxe;
+        public byte[] FieldPrime;
         public byte[] c;
-        public byte[] fxf;
-        public byte[] fxg;
-        public byte[] fxh;
-        public byte[] fxi;
-        public byte[] fxj;
+        public byte[] CurveCoefficientB;
+        public byte[] BasePointX;
+        public byte[] BasePointY;
+        public byte[] CurveOrder;
+        public byte[] CurveSeed;
         public int YZ;
         public string fxk;
 
@@ -1423,13 +1423,13 @@ namespace kwo170n {
 
         public EZM ()
         {
-            this.fxe = null;
+            this.FieldPrime = null;
             this.c = null;
-            this.fxf = null;
-            this.fxg = null;
-            this.fxh = null;
-            this.fxi = null;
-            this.fxj = null;
+            this.CurveCoefficientB = null;
+            this.BasePointX = null;
+            this.BasePointY = null;
+            this.CurveOrder = null;
+            this.CurveSeed = null;
             this.YZ = 1;
             this.fxk = "";
             this.term3 = 0;
@@ -1443,13 +1443,13 @@ namespace kwo170n {
         public EZM (byte[] prime, byte[] a, byte[] b, byte[] gx, byte[] gy,
             byte[] order, byte[] seed, string name)
         {
-            this.fxe = null;
+            this.FieldPrime = null;
             this.c = null;
-            this.fxf = null;
-            this.fxg = null;
-            this.fxh = null;
-            this.fxi = null;
-            this.fxj = null;
+            this.CurveCoefficientB = null;
+            this.BasePointX = null;
+            this.BasePointY = null;
+            this.CurveOrder = null;
+            this.CurveSeed = null;
             this.YZ = 1;
             this.fxk = "";
             this.term3 = 0;
@@ -1458,52 +1458,52 @@ namespace kwo170n {
             this.Md = EZM.fwz;
             this.curveInfo.D = EZM.FA;
             this.curveInfo.X = null as byte [];
-            this.fxe = TextByteUtil.J (prime);
+            this.FieldPrime = TextByteUtil.J (prime);
             this.c = TextByteUtil.J (a);
-            this.fxf = TextByteUtil.J (b);
-            this.fxg = TextByteUtil.J (gx);
-            this.fxh = TextByteUtil.J (gy);
-            this.fxi = TextByteUtil.J (order);
-            this.fxj = TextByteUtil.J (seed);
+            this.CurveCoefficientB = TextByteUtil.J (b);
+            this.BasePointX = TextByteUtil.J (gx);
+            this.BasePointY = TextByteUtil.J (gy);
+            this.CurveOrder = TextByteUtil.J (order);
+            this.CurveSeed = TextByteUtil.J (seed);
             this.fxk = name;
         }
 
         protected void K (EZM target)
         {
-            if (this.fxe != null)
-                target.fxe =
+            if (this.FieldPrime != null)
+                target.FieldPrime =
                     (byte[]) ndF.T<System.
-                        Array> (this.fxe, ';', '\u0344');
+                        Array> (this.FieldPrime, ';', '\u0344');
 
             if (this.c != null)
                 target.c =
                     (byte[]) ndF.T<System.
                         Array> (this.c, 'Ͻ', 'χ');
 
-            if (this.fxf != null)
-                target.fxf =
+            if (this.CurveCoefficientB != null)
+                target.CurveCoefficientB =
                     (byte[]) ndF.T<System.
-                        Array> (this.fxf, 'e', '_');
+                        Array> (this.CurveCoefficientB, 'e', '_');
 
-            if (this.fxg != null)
-                target.fxg =
+            if (this.BasePointX != null)
+                target.BasePointX =
                     (byte[]) ndF.T<System.
-                        Array> (this.fxg, 'ź', 'ŀ');
+                        Array> (this.BasePointX, 'ź', 'ŀ');
 
-            if (this.fxh != null)
-                target.fxh =
+            if (this.BasePointY != null)
+                target.BasePointY =
                     (byte[]) ndF.T<System.
-                        Array> (this.fxh, '˩', '˓');
+                        Array> (this.BasePointY, '˩', '˓');
 
-            if (this.fxi != null)
-                target.fxi =
+            if (this.CurveOrder != null)
+                target.CurveOrder =
                     (byte[]) ndF.T<System.
-                        Array> (this.fxi, 'Ü', 'æ');
+                        Array> (this.CurveOrder, 'Ü', 'æ');
 
-            if (this.fxj != null)
-                target.fxj =
+            if (this.CurveSeed != null)
+                target.CurveSeed =
                     (byte[]) ndF.T<System.
-                        Array> (this.fxj, '\u034F', '͵');
+                        Array> (this.CurveSeed, '\u034F', '͵');
 
             target.YZ = this.YZ;
             target.fieldBits = this.fieldBits;
@@ -1624,14 +1624,14 @@ namespace kwo170n {
 
         public void u (byte[] prime)
         {
-            this.fxe = TextByteUtil.J (prime);
-            if (this.fxe.Length == 0) {
+            this.FieldPrime = TextByteUtil.J (prime);
+            if (this.FieldPrime.Length == 0) {
                 this.fieldBits = this.term1 = this.curveInfo.y = this.term3 = 0;
                 return;
             }
             if (this.Md == fxa) {
                 Rnv polynomial = new Rnv ();
-                Rnv.a (this.fxe, polynomial);
+                Rnv.a (this.FieldPrime, polynomial);
                 int[] bitsOut =
                     new int[1] {
                         this.fieldBits
@@ -1661,7 +1661,7 @@ namespace kwo170n {
         {
             if (this.Md == fxa)
                 return this.fieldBits;
-            return L (this.fxe);
+            return L (this.FieldPrime);
         }
 
         public bool L ()
@@ -1674,10 +1674,10 @@ namespace kwo170n {
             if (this.MF < d || this.MF > fxd)
                 return false;
 
-            if (this.c.Length == 0 || this.fxf.Length == 0 ||
-                this.fxe.Length == 0 ||
-                this.fxi.Length == 0 || this.fxg.Length == 0 ||
-                this.fxh.Length == 0)
+            if (this.c.Length == 0 || this.CurveCoefficientB.Length == 0 ||
+                this.FieldPrime.Length == 0 ||
+                this.CurveOrder.Length == 0 || this.BasePointX.Length == 0 ||
+                this.BasePointY.Length == 0)
                 return false;
 
             return true;
@@ -1689,7 +1689,7 @@ namespace kwo170n {
             kwo170n.EZC.L (polynomial,
                 this.fieldBits, this.term1, this.curveInfo.y, this.term3);
             int length = (Rnv.yk (polynomial) + 7) / 8;
-            this.fxe =
+            this.FieldPrime =
                 kwo170n.EZC.vv (polynomial, length);
         }
 
@@ -2039,7 +2039,7 @@ namespace kwo170n {
             int num;
 
             if (domain.Md == j)
-                num = domain.fxe.Length;
+                num = domain.FieldPrime.Length;
             else
                 num = (domain.fieldBits + 7) >> 3;
 
@@ -2066,7 +2066,7 @@ namespace kwo170n {
                     Rnv polynomial = new Rnv ();
                     Rnv.a (xCoord, xValue);
                     Rnv.a (yCoord, yValue);
-                    Rnv.a (domain.fxe, polynomial);
+                    Rnv.a (domain.FieldPrime, polynomial);
                     num2 =
                         kwo170n.EZC.HH (xValue, yValue, polynomial,
                             domain.MF);
@@ -2108,7 +2108,7 @@ namespace kwo170n {
             int num;
 
             if (domain.Md == j)
-                num = domain.fxe.Length;
+                num = domain.FieldPrime.Length;
             else
                 num = (domain.fieldBits + 7) >> 3;
 
@@ -2145,9 +2145,9 @@ namespace kwo170n {
                         Rnv yValue = new Rnv ();
                         Rnv a = new Rnv ();
                         Rnv b = new Rnv ();
-                        S (domain.fxe, null, ref prime);
+                        S (domain.FieldPrime, null, ref prime);
                         S (domain.c, prime, ref a);
-                        S (domain.fxf, prime, ref b);
+                        S (domain.CurveCoefficientB, prime, ref b);
                         byte[] array = new byte[num3];
                         nFj.x<System.Array, System.Array> (encoded, 1, array, 0, num, 172, 252);
                         S (array, prime, ref xValue);
@@ -2171,9 +2171,9 @@ namespace kwo170n {
                         Rnv a = new Rnv ();
                         Rnv b = new Rnv ();
 
-                        S (domain.fxe, null, ref polynomial);
+                        S (domain.FieldPrime, null, ref polynomial);
                         S (domain.c, polynomial, ref a);
-                        S (domain.fxf, polynomial, ref b);
+                        S (domain.CurveCoefficientB, polynomial, ref b);
                         byte[] array3 = new byte[num];
                         nFj.x<System.Array, System.Array> (encoded, 1, array3,
                             0, num, 455, 407);
@@ -2220,167 +2220,167 @@ namespace kwo170n {
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime112, false, 0));
-                    target.c = D (EZM.fxy, false, target.fxe.Length);
-                    target.fxf = D (EZM.fxz, false, target.fxe.Length);
-                    target.fxi = D (EZM.s, false, 0);
+                    target.c = D (EZM.fxy, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fxz, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.s, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.fya, false, target.fxe.Length);
-                    target.fxh = D (EZM.fyb, false, target.fxe.Length);
-                    target.fxj = D (EZM.z, false, 0);
+                    target.BasePointX = D (EZM.fya, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fyb, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.z, false, 0);
                     break;
                 case KK:
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime112, false, 0));
-                    target.c = D (EZM.ft, false, target.fxe.Length);
-                    target.fxf = D (EZM.ff, false, target.fxe.Length);
-                    target.fxi = D (EZM.fP, false, 0);
+                    target.c = D (EZM.ft, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.ff, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fP, false, 0);
                     target.YZ = 4;
-                    target.fxg = D (EZM.fW, false, target.fxe.Length);
-                    target.fxh = D (EZM.fD, false, target.fxe.Length);
-                    target.fxj = D (EZM.fh, false, 0);
+                    target.BasePointX = D (EZM.fW, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fD, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.fh, false, 0);
                     break;
                 case Kj:
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime128, false, 0));
-                    target.c = D (EZM.fV, false, target.fxe.Length);
-                    target.fxf = D (EZM.fY, false, target.fxe.Length);
-                    target.fxi = D (EZM.fo, false, 0);
+                    target.c = D (EZM.fV, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fY, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fo, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.fb, false, target.fxe.Length);
-                    target.fxh = D (EZM.fE, false, target.fxe.Length);
-                    target.fxj = D (EZM.fx, false, 0);
+                    target.BasePointX = D (EZM.fb, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fE, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.fx, false, 0);
                     break;
                 case Ku:
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime128, false, 0));
-                    target.c = D (EZM.fr, false, target.fxe.Length);
-                    target.fxf = D (EZM.fl, false, target.fxe.Length);
-                    target.fxi = D (EZM.fa, false, 0);
+                    target.c = D (EZM.fr, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fl, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fa, false, 0);
                     target.YZ = 4;
-                    target.fxg = D (EZM.fI, false, target.fxe.Length);
-                    target.fxh = D (EZM.fj, false, target.fxe.Length);
-                    target.fxj = D (EZM.fK, false, 0);
+                    target.BasePointX = D (EZM.fI, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fj, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.fK, false, 0);
                     break;
                 case KF:
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime160k, false, 0));
-                    target.c = D (EZM.fc, false, target.fxe.Length);
-                    target.fxf = D (EZM.fu, false, target.fxe.Length);
-                    target.fxi = D (EZM.fn, false, 0);
+                    target.c = D (EZM.fc, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fu, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fn, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.fs, false, target.fxe.Length);
-                    target.fxh = D (EZM.fM, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.fs, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fM, false, target.FieldPrime.Length);
                     break;
                 case Kd:
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime160r1, false, 0));
-                    target.c = D (EZM.fQ, false, target.fxe.Length);
-                    target.fxf = D (EZM.fg, false, target.fxe.Length);
-                    target.fxi = D (EZM.fz, false, 0);
+                    target.c = D (EZM.fQ, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fg, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fz, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Pt, false, target.fxe.Length);
-                    target.fxh = D (EZM.Pf, false, target.fxe.Length);
-                    target.fxj = D (EZM.PP, false, 0);
+                    target.BasePointX = D (EZM.Pt, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Pf, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.PP, false, 0);
                     break;
                 case Ko:
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime160k, false, 0));
-                    target.c = D (EZM.PW, false, target.fxe.Length);
-                    target.fxf = D (EZM.PD, false, target.fxe.Length);
-                    target.fxi = D (EZM.Ph, false, 0);
+                    target.c = D (EZM.PW, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.PD, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Ph, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.PV, false, target.fxe.Length);
-                    target.fxh = D (EZM.PY, false, target.fxe.Length);
-                    target.fxj = D (EZM.Po, false, 0);
+                    target.BasePointX = D (EZM.PV, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.PY, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Po, false, 0);
                     break;
                 case KY:
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime192k1, false, 0));
-                    target.c = D (EZM.Pb, false, target.fxe.Length);
-                    target.fxf = D (EZM.PE, false, target.fxe.Length);
-                    target.fxi = D (EZM.Px, false, 0);
+                    target.c = D (EZM.Pb, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.PE, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Px, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Pr, false, target.fxe.Length);
-                    target.fxh = D (EZM.Pl, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.Pr, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Pl, false, target.FieldPrime.Length);
                     break;
                 case KM:
                     target.O (X);
-                    target.c = D (EZM.Pa, false, target.fxe.Length);
-                    target.fxf = D (EZM.PI, false, target.fxe.Length);
-                    target.fxi = D (EZM.Pj, false, 0);
+                    target.c = D (EZM.Pa, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.PI, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Pj, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.PK, false, target.fxe.Length);
-                    target.fxh = D (EZM.Pc, false, target.fxe.Length);
-                    target.fxj = D (EZM.Pu, false, 0);
+                    target.BasePointX = D (EZM.PK, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Pc, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Pu, false, 0);
                     break;
                 case KX:
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime224k1, false, 0));
-                    target.c = D (EZM.Pn, false, target.fxe.Length);
-                    target.fxf = D (EZM.Ps, false, target.fxe.Length);
-                    target.fxi = D (EZM.PM, false, 0);
+                    target.c = D (EZM.Pn, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Ps, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.PM, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.PQ, false, target.fxe.Length);
-                    target.fxh = D (EZM.Pg, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.PQ, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Pg, false, target.FieldPrime.Length);
                     break;
                 case KS:
                     target.O (h);
-                    target.c = D (EZM.Pz, false, target.fxe.Length);
-                    target.fxf = D (EZM.Wt, false, target.fxe.Length);
-                    target.fxi = D (EZM.Wf, false, 0);
+                    target.c = D (EZM.Pz, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Wt, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Wf, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.WP, false, target.fxe.Length);
-                    target.fxh = D (EZM.WW, false, target.fxe.Length);
-                    target.fxj = D (EZM.WD, false, 0);
+                    target.BasePointX = D (EZM.WP, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.WW, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.WD, false, 0);
                     break;
                 case Kh:
                     target.O (d);
                     target.g (j);
                     target.u (D (EZM.prime256k1, false, 0));
-                    target.c = D (EZM.Wh, false, target.fxe.Length);
-                    target.fxf = D (EZM.WV, false, target.fxe.Length);
-                    target.fxi = D (EZM.WY, false, 0);
+                    target.c = D (EZM.Wh, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.WV, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.WY, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Wo, false, target.fxe.Length);
-                    target.fxh = D (EZM.Wb, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.Wo, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Wb, false, target.FieldPrime.Length);
                     break;
                 case p:
                     target.O (v);
-                    target.c = D (EZM.WE, false, target.fxe.Length);
-                    target.fxf = D (EZM.Wx, false, target.fxe.Length);
-                    target.fxi = D (EZM.Wr, false, 0);
+                    target.c = D (EZM.WE, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Wx, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Wr, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Wl, false, target.fxe.Length);
-                    target.fxh = D (EZM.Wa, false, target.fxe.Length);
-                    target.fxj = D (EZM.WI, false, 0);
+                    target.BasePointX = D (EZM.Wl, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Wa, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.WI, false, 0);
                     break;
                 case C:
                     target.O (l);
-                    target.c = D (EZM.Wj, false, target.fxe.Length);
-                    target.fxf = D (EZM.WK, false, target.fxe.Length);
-                    target.fxi = D (EZM.Wc, false, 0);
+                    target.c = D (EZM.Wj, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.WK, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Wc, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Wu, false, target.fxe.Length);
-                    target.fxh = D (EZM.Wn, false, target.fxe.Length);
-                    target.fxj = D (EZM.Ws, false, 0);
+                    target.BasePointX = D (EZM.Wu, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Wn, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Ws, false, 0);
                     break;
                 case Z:
                     target.O (t);
-                    target.c = D (EZM.WM, false, target.fxe.Length);
-                    target.fxf = D (EZM.WQ, false, target.fxe.Length);
-                    target.fxi = D (EZM.Wg, false, 0);
+                    target.c = D (EZM.WM, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.WQ, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Wg, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Wz, false, target.fxe.Length);
-                    target.fxh = D (EZM.Dt, false, target.fxe.Length);
-                    target.fxj = D (EZM.Df, false, 0);
+                    target.BasePointX = D (EZM.Wz, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Dt, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Df, false, 0);
                     break;
                 case Kv:
                     target.g (fxa);
@@ -2389,13 +2389,13 @@ namespace kwo170n {
                     target.a (9);
                     target.i (0);
                     target.D (0);
-                    target.c = D (EZM.DP, false, target.fxe.Length);
-                    target.fxf = D (EZM.DW, false, target.fxe.Length);
-                    target.fxi = D (EZM.DD, false, 0);
+                    target.c = D (EZM.DP, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.DW, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.DD, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.Dh, false, target.fxe.Length);
-                    target.fxh = D (EZM.DV, false, target.fxe.Length);
-                    target.fxj = D (EZM.DY, false, 0);
+                    target.BasePointX = D (EZM.Dh, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.DV, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.DY, false, 0);
                     break;
                 case Kl:
                     target.g (fxa);
@@ -2404,13 +2404,13 @@ namespace kwo170n {
                     target.a (9);
                     target.i (0);
                     target.D (0);
-                    target.c = D (EZM.Do, false, target.fxe.Length);
-                    target.fxf = D (EZM.Db, false, target.fxe.Length);
-                    target.fxi = D (EZM.DE, false, 0);
+                    target.c = D (EZM.Do, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Db, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.DE, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.Dx, false, target.fxe.Length);
-                    target.fxh = D (EZM.Dr, false, target.fxe.Length);
-                    target.fxj = D (EZM.Dl, false, 0);
+                    target.BasePointX = D (EZM.Dx, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Dr, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Dl, false, 0);
                     break;
                 case Kt:
                     target.g (fxa);
@@ -2419,13 +2419,13 @@ namespace kwo170n {
                     target.a (2);
                     target.i (3);
                     target.D (8);
-                    target.c = D (EZM.Da, false, target.fxe.Length);
-                    target.fxf = D (EZM.DI, false, target.fxe.Length);
-                    target.fxi = D (EZM.Dj, false, 0);
+                    target.c = D (EZM.Da, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.DI, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Dj, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.DK, false, target.fxe.Length);
-                    target.fxh = D (EZM.Dc, false, target.fxe.Length);
-                    target.fxj = D (EZM.Du, false, 0);
+                    target.BasePointX = D (EZM.DK, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Dc, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Du, false, 0);
                     break;
                 case Kg:
                     target.g (fxa);
@@ -2434,42 +2434,42 @@ namespace kwo170n {
                     target.a (2);
                     target.i (3);
                     target.D (8);
-                    target.c = D (EZM.Dn, false, target.fxe.Length);
-                    target.fxf = D (EZM.Ds, false, target.fxe.Length);
-                    target.fxi = D (EZM.DM, false, 0);
+                    target.c = D (EZM.Dn, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Ds, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.DM, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.DQ, false, target.fxe.Length);
-                    target.fxh = D (EZM.Dg, false, target.fxe.Length);
-                    target.fxj = D (EZM.Dz, false, 0);
+                    target.BasePointX = D (EZM.DQ, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Dg, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Dz, false, 0);
                     break;
                 case KA:
                     target.O (fxb);
-                    target.c = D (EZM.ht, false, target.fxe.Length);
-                    target.fxf = D (EZM.hf, false, target.fxe.Length);
-                    target.fxi = D (EZM.hP, false, 0);
+                    target.c = D (EZM.ht, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.hf, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.hP, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.hW, false, target.fxe.Length);
-                    target.fxh = D (EZM.hD, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.hW, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.hD, false, target.FieldPrime.Length);
                     break;
                 case Kn:
                     target.O (fxb);
-                    target.c = D (EZM.hh, false, target.fxe.Length);
-                    target.fxf = D (EZM.hV, false, target.fxe.Length);
-                    target.fxi = D (EZM.hY, false, 0);
+                    target.c = D (EZM.hh, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.hV, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.hY, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.ho, false, target.fxe.Length);
-                    target.fxh = D (EZM.hb, false, target.fxe.Length);
-                    target.fxj = D (EZM.hE, false, 0);
+                    target.BasePointX = D (EZM.ho, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.hb, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.hE, false, 0);
                     break;
                 case Kw:
                     target.O (fxb);
-                    target.c = D (EZM.hx, false, target.fxe.Length);
-                    target.fxf = D (EZM.hr, false, target.fxe.Length);
-                    target.fxi = D (EZM.hl, false, 0);
+                    target.c = D (EZM.hx, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.hr, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.hl, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.ha, false, target.fxe.Length);
-                    target.fxh = D (EZM.hI, false, target.fxe.Length);
-                    target.fxj = D (EZM.hj, false, 0);
+                    target.BasePointX = D (EZM.ha, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.hI, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.hj, false, 0);
                     break;
                 case KQ:
                     target.g (fxa);
@@ -2478,13 +2478,13 @@ namespace kwo170n {
                     target.a (15);
                     target.i (0);
                     target.D (0);
-                    target.c = D (EZM.hK, false, target.fxe.Length);
-                    target.fxf = D (EZM.hc, false, target.fxe.Length);
-                    target.fxi = D (EZM.hu, false, 0);
+                    target.c = D (EZM.hK, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.hc, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.hu, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.hn, false, target.fxe.Length);
-                    target.fxh = D (EZM.hs, false, target.fxe.Length);
-                    target.fxj = D (EZM.hM, false, 0);
+                    target.BasePointX = D (EZM.hn, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.hs, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.hM, false, 0);
                     break;
                 case Kb:
                     target.g (fxa);
@@ -2493,32 +2493,32 @@ namespace kwo170n {
                     target.a (15);
                     target.i (0);
                     target.D (0);
-                    target.c = D (EZM.hQ, false, target.fxe.Length);
-                    target.fxf = D (EZM.hg, false, target.fxe.Length);
-                    target.fxi = D (EZM.hz, false, 0);
+                    target.c = D (EZM.hQ, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.hg, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.hz, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.Vt, false, target.fxe.Length);
-                    target.fxh = D (EZM.Vf, false, target.fxe.Length);
-                    target.fxj = D (EZM.VP, false, 0);
+                    target.BasePointX = D (EZM.Vt, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Vf, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.VP, false, 0);
                     break;
                 case Kr:
                     target.O (n);
-                    target.c = D (EZM.VW, false, target.fxe.Length);
-                    target.fxf = D (EZM.VD, false, target.fxe.Length);
-                    target.fxi = D (EZM.Vh, false, 0);
+                    target.c = D (EZM.VW, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.VD, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Vh, false, 0);
                     target.YZ = 4;
-                    target.fxg = D (EZM.VV, false, target.fxe.Length);
-                    target.fxh = D (EZM.VY, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.VV, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.VY, false, target.FieldPrime.Length);
                     break;
                 case KI:
                     target.O (n);
-                    target.c = D (EZM.Vo, false, target.fxe.Length);
-                    target.fxf = D (EZM.Vb, false, target.fxe.Length);
-                    target.fxi = D (EZM.VE, false, 0);
+                    target.c = D (EZM.Vo, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Vb, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.VE, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.Vx, false, target.fxe.Length);
-                    target.fxh = D (EZM.Vr, false, target.fxe.Length);
-                    target.fxj = D (EZM.Vl, false, 0);
+                    target.BasePointX = D (EZM.Vx, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Vr, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Vl, false, 0);
                     break;
                 case Kp:
                     target.g (fxa);
@@ -2527,311 +2527,311 @@ namespace kwo170n {
                     target.a (158);
                     target.i (0);
                     target.D (0);
-                    target.c = D (EZM.Va, false, target.fxe.Length);
-                    target.fxf = D (EZM.VI, false, target.fxe.Length);
-                    target.fxi = D (EZM.Vj, false, 0);
+                    target.c = D (EZM.Va, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.VI, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Vj, false, 0);
                     target.YZ = 4;
-                    target.fxg = D (EZM.VK, false, target.fxe.Length);
-                    target.fxh = D (EZM.Vc, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.VK, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Vc, false, target.FieldPrime.Length);
                     break;
                 case KC:
                     target.O (fxc);
-                    target.c = D (EZM.Vu, false, target.fxe.Length);
-                    target.fxf = D (EZM.Vn, false, target.fxe.Length);
-                    target.fxi = D (EZM.Vs, false, 0);
+                    target.c = D (EZM.Vu, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Vn, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Vs, false, 0);
                     target.YZ = 4;
-                    target.fxg = D (EZM.VM, false, target.fxe.Length);
-                    target.fxh = D (EZM.VQ, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.VM, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.VQ, false, target.FieldPrime.Length);
                     break;
                 case KZ:
                     target.O (fxc);
-                    target.c = D (EZM.Vg, false, target.fxe.Length);
-                    target.fxf = D (EZM.Vz, false, target.fxe.Length);
-                    target.fxi = D (EZM.fyc, false, 0);
+                    target.c = D (EZM.Vg, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Vz, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fyc, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.Yf, false, target.fxe.Length);
-                    target.fxh = D (EZM.YP, false, target.fxe.Length);
-                    target.fxj = D (EZM.YW, false, 0);
+                    target.BasePointX = D (EZM.Yf, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.YP, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.YW, false, 0);
                     break;
                 case je:
                     target.O (Q);
-                    target.c = D (EZM.YD, false, target.fxe.Length);
-                    target.fxf = D (EZM.fyd, false, target.fxe.Length);
-                    target.fxi = D (EZM.YV, false, 0);
+                    target.c = D (EZM.YD, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fyd, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.YV, false, 0);
                     target.YZ = 4;
-                    target.fxg = D (EZM.fye, false, target.fxe.Length);
-                    target.fxh = D (EZM.fyf, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.fye, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fyf, false, target.FieldPrime.Length);
                     break;
                 case jK:
                     target.O (Q);
-                    target.c = D (EZM.fyg, false, target.fxe.Length);
-                    target.fxf = D (EZM.YE, false, target.fxe.Length);
-                    target.fxi = D (EZM.Yx, false, 0);
+                    target.c = D (EZM.fyg, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.YE, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Yx, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.fyh, false, target.fxe.Length);
-                    target.fxh = D (EZM.fyi, false, target.fxe.Length);
-                    target.fxj = D (EZM.Ya, false, 0);
+                    target.BasePointX = D (EZM.fyh, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fyi, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Ya, false, 0);
                     break;
                 case jj:
                     target.O (fxd);
-                    target.c = D (EZM.fyj, false, target.fxe.Length);
-                    target.fxf = D (EZM.fyk, false, target.fxe.Length);
-                    target.fxi = D (EZM.fyl, false, 0);
+                    target.c = D (EZM.fyj, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fyk, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fyl, false, 0);
                     target.YZ = 4;
-                    target.fxg = D (EZM.Yc, false, target.fxe.Length);
-                    target.fxh = D (EZM.fym, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.Yc, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fym, false, target.FieldPrime.Length);
                     break;
                 case ju:
                     target.O (fxd);
-                    target.c = D (EZM.fyn, false, target.fxe.Length);
-                    target.fxf = D (EZM.Ys, false, target.fxe.Length);
-                    target.fxi = D (EZM.fyo, false, 0);
+                    target.c = D (EZM.fyn, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Ys, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fyo, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.fyp, false, target.fxe.Length);
-                    target.fxh = D (EZM.fyq, false, target.fxe.Length);
-                    target.fxj = D (EZM.Yz, false, 0);
+                    target.BasePointX = D (EZM.fyp, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fyq, false, target.FieldPrime.Length);
+                    target.CurveSeed = D (EZM.Yz, false, 0);
                     break;
                 case ub:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.oP, false, 0));
-                    target.c = D (EZM.fyr, false, target.fxe.Length);
-                    target.fxf = D (EZM.of, false, target.fxe.Length);
-                    target.fxi = D (EZM.oW, false, 0);
+                    target.c = D (EZM.fyr, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.of, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.oW, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.oD, false, target.fxe.Length);
-                    target.fxh = D (EZM.fys, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.oD, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fys, false, target.FieldPrime.Length);
                     break;
                 case ur:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.fyu, false, 0));
-                    target.c = D (EZM.oV, false, target.fxe.Length);
-                    target.fxf = D (EZM.fyt, false, target.fxe.Length);
-                    target.fxi = D (EZM.fyv, false, 0);
+                    target.c = D (EZM.oV, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fyt, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fyv, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.oE, false, target.fxe.Length);
-                    target.fxh = D (EZM.ox, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.oE, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.ox, false, target.FieldPrime.Length);
                     break;
                 case uI:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.oa, false, 0));
-                    target.c = D (EZM.fyw, false, target.fxe.Length);
-                    target.fxf = D (EZM.fyx, false, target.fxe.Length);
-                    target.fxi = D (EZM.fyy, false, 0);
+                    target.c = D (EZM.fyw, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fyx, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.fyy, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.fyz, false, target.fxe.Length);
-                    target.fxh = D (EZM.fza, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.fyz, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fza, false, target.FieldPrime.Length);
                     break;
                 case up:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.fzc, false, 0));
-                    target.c = D (EZM.oc, false, target.fxe.Length);
-                    target.fxf = D (EZM.fzb, false, target.fxe.Length);
-                    target.fxi = D (EZM.os, false, 0);
+                    target.c = D (EZM.oc, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.fzb, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.os, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.fzd, false, target.fxe.Length);
-                    target.fxh = D (EZM.fze, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.fzd, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.fze, false, target.FieldPrime.Length);
                     break;
                 case uC:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.bt, false, 0));
-                    target.c = D (EZM.fzf, false, target.fxe.Length);
-                    target.fxf = D (EZM.oz, false, target.fxe.Length);
-                    target.fxi = D (EZM.bf, false, 0);
+                    target.c = D (EZM.fzf, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.oz, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.bf, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.bP, false, target.fxe.Length);
-                    target.fxh = D (EZM.bW, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.bP, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.bW, false, target.FieldPrime.Length);
                     break;
                 case uZ:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.bV, false, 0));
-                    target.c = D (EZM.bD, false, target.fxe.Length);
-                    target.fxf = D (EZM.bh, false, target.fxe.Length);
-                    target.fxi = D (EZM.bY, false, 0);
+                    target.c = D (EZM.bD, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.bh, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.bY, false, 0);
                     target.YZ = 2;
-                    target.fxg = D (EZM.bo, false, target.fxe.Length);
-                    target.fxh = D (EZM.bb, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.bo, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.bb, false, target.FieldPrime.Length);
                     break;
                 case Fe:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.br, false, 0));
-                    target.c = D (EZM.bE, false, target.fxe.Length);
-                    target.fxf = D (EZM.bx, false, target.fxe.Length);
-                    target.fxi = D (EZM.bl, false, 0);
+                    target.c = D (EZM.bE, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.bx, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.bl, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.ba, false, target.fxe.Length);
-                    target.fxh = D (EZM.bI, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.ba, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.bI, false, target.FieldPrime.Length);
                     break;
                 case FK:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.bc, false, 0));
-                    target.c = D (EZM.bj, false, target.fxe.Length);
-                    target.fxf = D (EZM.bK, false, target.fxe.Length);
-                    target.fxi = D (EZM.bu, false, 0);
+                    target.c = D (EZM.bj, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.bK, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.bu, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.bn, false, target.fxe.Length);
-                    target.fxh = D (EZM.bs, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.bn, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.bs, false, target.FieldPrime.Length);
                     break;
                 case Fj:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.bg, false, 0));
-                    target.c = D (EZM.bM, false, target.fxe.Length);
-                    target.fxf = D (EZM.bQ, false, target.fxe.Length);
-                    target.fxi = D (EZM.bz, false, 0);
+                    target.c = D (EZM.bM, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.bQ, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.bz, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Et, false, target.fxe.Length);
-                    target.fxh = D (EZM.Ef, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.Et, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Ef, false, target.FieldPrime.Length);
                     break;
                 case Fu:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.ED, false, 0));
-                    target.c = D (EZM.EP, false, target.fxe.Length);
-                    target.fxf = D (EZM.EW, false, target.fxe.Length);
-                    target.fxi = D (EZM.Eh, false, 0);
+                    target.c = D (EZM.EP, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.EW, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Eh, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.EV, false, target.fxe.Length);
-                    target.fxh = D (EZM.EY, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.EV, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.EY, false, target.FieldPrime.Length);
                     break;
                 case FF:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.EE, false, 0));
-                    target.c = D (EZM.Eo, false, target.fxe.Length);
-                    target.fxf = D (EZM.Eb, false, target.fxe.Length);
-                    target.fxi = D (EZM.Ex, false, 0);
+                    target.c = D (EZM.Eo, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Eb, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.Ex, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Er, false, target.fxe.Length);
-                    target.fxh = D (EZM.El, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.Er, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.El, false, target.FieldPrime.Length);
                     break;
                 case Fd:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.Ej, false, 0));
-                    target.c = D (EZM.Ea, false, target.fxe.Length);
-                    target.fxf = D (EZM.EI, false, target.fxe.Length);
-                    target.fxi = D (EZM.EK, false, 0);
+                    target.c = D (EZM.Ea, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.EI, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.EK, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Ec, false, target.fxe.Length);
-                    target.fxh = D (EZM.Eu, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.Ec, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Eu, false, target.FieldPrime.Length);
                     break;
                 case Fo:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.EM, false, 0));
-                    target.c = D (EZM.En, false, target.fxe.Length);
-                    target.fxf = D (EZM.Es, false, target.fxe.Length);
-                    target.fxi = D (EZM.EQ, false, 0);
+                    target.c = D (EZM.En, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.Es, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.EQ, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.Eg, false, target.fxe.Length);
-                    target.fxh = D (EZM.Ez, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.Eg, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.Ez, false, target.FieldPrime.Length);
                     break;
                 case FY:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.xP, false, 0));
-                    target.c = D (EZM.xt, false, target.fxe.Length);
-                    target.fxf = D (EZM.xf, false, target.fxe.Length);
-                    target.fxi = D (EZM.xW, false, 0);
+                    target.c = D (EZM.xt, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.xf, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.xW, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.xD, false, target.fxe.Length);
-                    target.fxh = D (EZM.xh, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.xD, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.xh, false, target.FieldPrime.Length);
                     break;
                 case FM:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.xo, false, 0));
-                    target.c = D (EZM.xV, false, target.fxe.Length);
-                    target.fxf = D (EZM.xY, false, target.fxe.Length);
-                    target.fxi = D (EZM.xb, false, 0);
+                    target.c = D (EZM.xV, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.xY, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.xb, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.xE, false, target.fxe.Length);
-                    target.fxh = D (EZM.xx, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.xE, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.xx, false, target.FieldPrime.Length);
                     break;
                 case FX:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.xa, false, 0));
-                    target.c = D (EZM.xr, false, target.fxe.Length);
-                    target.fxf = D (EZM.xl, false, target.fxe.Length);
-                    target.fxi = D (EZM.xI, false, 0);
+                    target.c = D (EZM.xr, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.xl, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.xI, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.xj, false, target.fxe.Length);
-                    target.fxh = D (EZM.xK, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.xj, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.xK, false, target.FieldPrime.Length);
                     break;
                 case FS:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.xn, false, 0));
-                    target.c = D (EZM.xc, false, target.fxe.Length);
-                    target.fxf = D (EZM.xu, false, target.fxe.Length);
-                    target.fxi = D (EZM.xs, false, 0);
+                    target.c = D (EZM.xc, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.xu, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.xs, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.xM, false, target.fxe.Length);
-                    target.fxh = D (EZM.xQ, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.xM, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.xQ, false, target.FieldPrime.Length);
                     break;
                 case Fh:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.rt, false, 0));
-                    target.c = D (EZM.xg, false, target.fxe.Length);
-                    target.fxf = D (EZM.xz, false, target.fxe.Length);
-                    target.fxi = D (EZM.rf, false, 0);
+                    target.c = D (EZM.xg, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.xz, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.rf, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.rP, false, target.fxe.Length);
-                    target.fxh = D (EZM.rW, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.rP, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.rW, false, target.FieldPrime.Length);
                     break;
                 case Fv:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.rV, false, 0));
-                    target.c = D (EZM.rD, false, target.fxe.Length);
-                    target.fxf = D (EZM.rh, false, target.fxe.Length);
-                    target.fxi = D (EZM.rY, false, 0);
+                    target.c = D (EZM.rD, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.rh, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.rY, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.ro, false, target.fxe.Length);
-                    target.fxh = D (EZM.rb, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.ro, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.rb, false, target.FieldPrime.Length);
                     break;
                 case Fl:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.rr, false, 0));
-                    target.c = D (EZM.rE, false, target.fxe.Length);
-                    target.fxf = D (EZM.rx, false, target.fxe.Length);
-                    target.fxi = D (EZM.rl, false, 0);
+                    target.c = D (EZM.rE, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.rx, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.rl, false, 0);
                     target.YZ = 1;
-                    target.fxg = D (EZM.ra, false, target.fxe.Length);
-                    target.fxh = D (EZM.rI, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.ra, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.rI, false, target.FieldPrime.Length);
                     break;
                 case Ft:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.rc, false, 0));
-                    target.c = D (EZM.rj, false, target.fxe.Length);
-                    target.fxf = D (EZM.rK, false, target.fxe.Length);
-                    target.fxi = D (EZM.ru, false, 0);
+                    target.c = D (EZM.rj, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.rK, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.ru, false, 0);
                     target.YZ = 8;
-                    target.fxg = D (EZM.rn, false, target.fxe.Length);
-                    target.fxh = D (EZM.rs, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.rn, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.rs, false, target.FieldPrime.Length);
                     break;
                 case Fg:
                     target.g (j);
                     target.O (d);
                     target.u (D (EZM.rg, false, 0));
-                    target.c = D (EZM.rM, false, target.fxe.Length);
-                    target.fxf = D (EZM.rQ, false, target.fxe.Length);
-                    target.fxi = D (EZM.rz, false, 0);
+                    target.c = D (EZM.rM, false, target.FieldPrime.Length);
+                    target.CurveCoefficientB = D (EZM.rQ, false, target.FieldPrime.Length);
+                    target.CurveOrder = D (EZM.rz, false, 0);
                     target.YZ = 4;
-                    target.fxg = D (EZM.lt, false, target.fxe.Length);
-                    target.fxh = D (EZM.lf, false, target.fxe.Length);
+                    target.BasePointX = D (EZM.lt, false, target.FieldPrime.Length);
+                    target.BasePointY = D (EZM.lf, false, target.FieldPrime.Length);
                     break;
                 default:
                     throw new

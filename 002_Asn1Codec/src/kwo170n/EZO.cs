@@ -102,11 +102,11 @@ namespace kwo170n
 
 		public static int C(EZM value)
 		{
-			if (BytesEqual(value.fxe, EZM.x.fxe) && BytesEqual(value.c, EZM.x.c) && BytesEqual(value.fxf, EZM.x.fxf) && BytesEqual(value.fxg, EZM.x.fxg) && BytesEqual(value.fxh, EZM.x.fxh) && BytesEqual(value.fxi, EZM.x.fxi))
+			if (BytesEqual(value.FieldPrime, EZM.x.FieldPrime) && BytesEqual(value.c, EZM.x.c) && BytesEqual(value.CurveCoefficientB, EZM.x.CurveCoefficientB) && BytesEqual(value.BasePointX, EZM.x.BasePointX) && BytesEqual(value.BasePointY, EZM.x.BasePointY) && BytesEqual(value.CurveOrder, EZM.x.CurveOrder))
 				return 0;
-			if (BytesEqual(value.fxe, EZM.y.fxe) && BytesEqual(value.c, EZM.y.c) && BytesEqual(value.fxf, EZM.y.fxf) && BytesEqual(value.fxg, EZM.y.fxg) && BytesEqual(value.fxh, EZM.y.fxh) && BytesEqual(value.fxi, EZM.y.fxi))
+			if (BytesEqual(value.FieldPrime, EZM.y.FieldPrime) && BytesEqual(value.c, EZM.y.c) && BytesEqual(value.CurveCoefficientB, EZM.y.CurveCoefficientB) && BytesEqual(value.BasePointX, EZM.y.BasePointX) && BytesEqual(value.BasePointY, EZM.y.BasePointY) && BytesEqual(value.CurveOrder, EZM.y.CurveOrder))
 				return 1;
-			if (BytesEqual(value.fxe, EZM.k.fxe) && BytesEqual(value.c, EZM.k.c) && BytesEqual(value.fxf, EZM.k.fxf) && BytesEqual(value.fxg, EZM.k.fxg) && BytesEqual(value.fxh, EZM.k.fxh) && BytesEqual(value.fxi, EZM.k.fxi))
+			if (BytesEqual(value.FieldPrime, EZM.k.FieldPrime) && BytesEqual(value.c, EZM.k.c) && BytesEqual(value.CurveCoefficientB, EZM.k.CurveCoefficientB) && BytesEqual(value.BasePointX, EZM.k.BasePointX) && BytesEqual(value.BasePointY, EZM.k.BasePointY) && BytesEqual(value.CurveOrder, EZM.k.CurveOrder))
 				return 2;
 			return t;
 		}
@@ -1217,28 +1217,28 @@ namespace kwo170n
 			Rnv pointX  =  new Rnv();
 			Rnv pointY  =  new Rnv();
 			Rnv random  =  new Rnv();
-			Rnv.T(keyCurve.fxe, 0, keyCurve.fxe.Length, prime);
-			Rnv.T(keyCurve.fxi, 0, keyCurve.fxi.Length, order);
-			EZM.S(keyCurve.fxg, prime, ref generatorX);
-			EZM.S(keyCurve.fxh, prime, ref generatorY);
+			Rnv.T(keyCurve.FieldPrime, 0, keyCurve.FieldPrime.Length, prime);
+			Rnv.T(keyCurve.CurveOrder, 0, keyCurve.CurveOrder.Length, order);
+			EZM.S(keyCurve.BasePointX, prime, ref generatorX);
+			EZM.S(keyCurve.BasePointY, prime, ref generatorY);
 			EZM.S(keyCurve.c, prime, ref curveA);
-			EZM.S(keyCurve.fxf, prime, ref curveB);
+			EZM.S(keyCurve.CurveCoefficientB, prime, ref curveB);
 			do
 			{
 				Rnv.y(random, order.N);
 				Rnv.B(random, order, ref privateKey);
 			}
 			while (Rnv.B(privateKey));
-			int privateSize  =  EZM.L(keyCurve.fxi) + 7 >> 3;
+			int privateSize  =  EZM.L(keyCurve.CurveOrder) + 7 >> 3;
 			int publicSize;
 			if (keyCurve.Md == 24577)
 			{
-				publicSize  =  EZM.L(keyCurve.fxe) + 7 >> 3;
+				publicSize  =  EZM.L(keyCurve.FieldPrime) + 7 >> 3;
 				EZC.t(generatorX, generatorY, prime, curveA, privateKey, keyCurve.MF, ref pointX, ref pointY);
 			}
 			else if (keyCurve.Md == 24578)
 			{
-				publicSize  =  EZM.L(keyCurve.fxe) + 7 - 1 >> 3;
+				publicSize  =  EZM.L(keyCurve.FieldPrime) + 7 - 1 >> 3;
 				EZC.h(generatorX, generatorY, curveA, curveB, prime, privateKey, keyCurve.MF, ref pointX, ref pointY);
 			}
 			else
@@ -1253,13 +1253,13 @@ namespace kwo170n
 		private byte[] SignHashManaged(byte[] hash)
 		{
 			this.EnsureCurve();
-			byte[] orderBytes  =  curve.fxi;
-			byte[] primeBytes  =  curve.fxe;
+			byte[] orderBytes  =  curve.CurveOrder;
+			byte[] primeBytes  =  curve.FieldPrime;
 			byte[] privateKeyBytes  =  base.u;
 			byte[] curveABytes  =  curve.c;
-			byte[] curveBBytes  =  curve.fxf;
-			byte[] generatorXBytes  =  curve.fxg;
-			byte[] generatorYBytes  =  curve.fxh;
+			byte[] curveBBytes  =  curve.CurveCoefficientB;
+			byte[] generatorXBytes  =  curve.BasePointX;
+			byte[] generatorYBytes  =  curve.BasePointY;
 			int fieldParameter  =  curve.MF;
 			int fieldType  =  curve.Md;
 			bool valid  =  orderBytes != null && orderBytes.Length != 0 && primeBytes != null && primeBytes.Length != 0 && privateKeyBytes != null && privateKeyBytes.Length != 0 && curveABytes != null && curveABytes.Length != 0 && curveBBytes != null && curveBBytes.Length != 0 && generatorXBytes != null && generatorXBytes.Length != 0 && generatorYBytes != null && generatorYBytes.Length != 0;
@@ -1375,12 +1375,12 @@ namespace kwo170n
 				parts.D  =  new byte[rest];
 				nFj.x<Array, Array>(signature, partSize, parts.D, 0, rest, 48, 96);
 			}
-			byte[] orderBytes  =  curve.fxi;
-			byte[] primeBytes  =  curve.fxe;
+			byte[] orderBytes  =  curve.CurveOrder;
+			byte[] primeBytes  =  curve.FieldPrime;
 			byte[] curveABytes  =  curve.c;
-			byte[] curveBBytes  =  curve.fxf;
-			byte[] generatorXBytes  =  curve.fxg;
-			byte[] generatorYBytes  =  curve.fxh;
+			byte[] curveBBytes  =  curve.CurveCoefficientB;
+			byte[] generatorXBytes  =  curve.BasePointX;
+			byte[] generatorYBytes  =  curve.BasePointY;
 			byte[] keyX  =  publicX;
 			byte[] keyY  =  publicY;
 			int fieldParameter  =  curve.MF;
@@ -1610,10 +1610,10 @@ namespace kwo170n
 			EZM keyCurve  =  otherKey.R;
 			byte[] pointXBytes  =  otherKey.t;
 			byte[] pointYBytes  =  otherKey.M;
-			byte[] orderBytes  =  keyCurve.fxi;
-			byte[] primeBytes  =  keyCurve.fxe;
+			byte[] orderBytes  =  keyCurve.CurveOrder;
+			byte[] primeBytes  =  keyCurve.FieldPrime;
 			byte[] curveABytes  =  keyCurve.c;
-			byte[] curveBBytes  =  keyCurve.fxf;
+			byte[] curveBBytes  =  keyCurve.CurveCoefficientB;
 			int fieldParameter  =  keyCurve.MF;
 			int fieldType  =  keyCurve.Md;
 			Rnv pointX  =  new Rnv();
@@ -1875,11 +1875,11 @@ namespace kwo170n
 			this.EnsureCurve();
 			if (curve.Md == 24577)
 			{
-				ephemeralKeyLength  =  (EZM.L(curve.fxe) + 7 >> 3 << 1) + 1;
+				ephemeralKeyLength  =  (EZM.L(curve.FieldPrime) + 7 >> 3 << 1) + 1;
 			}
 			else
 			{
-				ephemeralKeyLength  =  (EZM.L(curve.fxe) + 7 - 1 >> 3 << 1) + 1;
+				ephemeralKeyLength  =  (EZM.L(curve.FieldPrime) + 7 - 1 >> 3 << 1) + 1;
 			}
 		}
 
@@ -2347,12 +2347,12 @@ namespace kwo170n
 			Rnv privateKey  =  new Rnv();
 			Rnv pointX  =  new Rnv();
 			Rnv pointY  =  new Rnv();
-			Rnv.T(keyCurve.fxe, 0, keyCurve.fxe.Length, prime);
-			Rnv.T(keyCurve.fxi, 0, keyCurve.fxi.Length, order);
+			Rnv.T(keyCurve.FieldPrime, 0, keyCurve.FieldPrime.Length, prime);
+			Rnv.T(keyCurve.CurveOrder, 0, keyCurve.CurveOrder.Length, order);
 			EZM.S(keyCurve.c, prime, ref curveA);
-			EZM.S(keyCurve.fxf, prime, ref curveB);
-			EZM.S(keyCurve.fxg, prime, ref generatorX);
-			EZM.S(keyCurve.fxh, prime, ref generatorY);
+			EZM.S(keyCurve.CurveCoefficientB, prime, ref curveB);
+			EZM.S(keyCurve.BasePointX, prime, ref generatorX);
+			EZM.S(keyCurve.BasePointY, prime, ref generatorY);
 			if (xLength > 0)
 			{
 				EZM.S(pointXBytes, prime, ref pointX);

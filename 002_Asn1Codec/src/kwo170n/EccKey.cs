@@ -225,11 +225,11 @@ internal sealed class EccKey : RdE {
 
     // Field description: field-type OID followed by the prime as an integer.
     node.Hn("1.2.840.10045.1.1");
-    node.r(curveParameters.fxe, 2);
+    node.r(curveParameters.FieldPrime, 2);
     node.ta();
 
     coefficients.O(curveParameters.c, 4);
-    coefficients.O(curveParameters.fxf, 4);
+    coefficients.O(curveParameters.CurveCoefficientB, 4);
     coefficients.ta();
 
     domain.HV(1);
@@ -237,9 +237,9 @@ internal sealed class EccKey : RdE {
     domain.HD(coefficients);
     point.D();
     // The generator is written as an uncompressed point built from its two coordinates.
-    point.SR(EZO.u(false, curveParameters.fxg, curveParameters.fxh));
+    point.SR(EZO.u(false, curveParameters.BasePointX, curveParameters.BasePointY));
     domain.O(point.w(), 4);
-    domain.r(curveParameters.fxi, 2);
+    domain.r(curveParameters.CurveOrder, 2);
     domain.HV(1);
     domain.ta();
 
@@ -325,25 +325,25 @@ internal sealed class EccKey : RdE {
       if (prime.Sp(0) == '\0') {
         prime.Sz(1);
       }
-      curveParameters.fxe = prime.w();
+      curveParameters.FieldPrime = prime.w();
 
       item = parameters.WQ();
       curveParameters.c = item.WL();
-      curveParameters.fxf = item.WL();
+      curveParameters.CurveCoefficientB = item.WL();
 
       basePoint.SR(parameters.WL());
       // An uncompressed point is one prefix byte plus two equal halves; example: 65 bytes give
       // 32-byte coordinates.
-      curveParameters.fxg = new byte[(basePoint.O() - 1) / 2];
-      curveParameters.fxh = new byte[(basePoint.O() - 1) / 2];
-      EZO.B(basePoint.w(), ref curveParameters.fxg, ref curveParameters.fxh);
+      curveParameters.BasePointX = new byte[(basePoint.O() - 1) / 2];
+      curveParameters.BasePointY = new byte[(basePoint.O() - 1) / 2];
+      EZO.B(basePoint.w(), ref curveParameters.BasePointX, ref curveParameters.BasePointY);
 
       GrowableByteBuffer order = new GrowableByteBuffer();
       order.SR(parameters.WL());
       if (order.Sp(0) == '\0') {
         order.Sz(1);
       }
-      curveParameters.fxi = order.w();
+      curveParameters.CurveOrder = order.w();
     } catch (CodedException) {
       throw new CodedException(105, "Cannot decode the key.");
     }
