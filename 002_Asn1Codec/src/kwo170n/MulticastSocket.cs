@@ -36,12 +36,12 @@ namespace kwo170n
             bool result;
             lock (this.A)
             {
-                if (this.gsh != null)
+                if (this.ipSocket != null)
                 {
                     try
                     {
                         // A failed read is ignored and the last stored value is returned.
-                        this.loopback = Convert.ToBoolean(this.gsh.GetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback));
+                        this.loopback = Convert.ToBoolean(this.ipSocket.GetSocketOption(this.isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback));
                     }
                     catch
                     {
@@ -57,11 +57,11 @@ namespace kwo170n
             lock (this.A)
             {
                 this.loopback = value;
-                if (this.gsh != null)
+                if (this.ipSocket != null)
                 {
                     try
                     {
-                        this.gsh.SetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, value);
+                        this.ipSocket.SetSocketOption(this.isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastLoopback, value);
                     }
                     catch (Exception ex)
                     {
@@ -110,11 +110,11 @@ namespace kwo170n
                 // The name is stored before the socket is touched, so it is kept even when setting
                 // the option fails, and sY applies it again later.
                 this.settings.j = value;
-                if (this.gsh != null)
+                if (this.ipSocket != null)
                 {
                     try
                     {
-                        if (this.gry)
+                        if (this.isIPv6)
                         {
                             // On IPv6 an empty interface name is replaced by "0" before the
                             // lookup.
@@ -123,7 +123,7 @@ namespace kwo170n
                         // The first resolved address is taken; an empty address list throws and is
                         // reported as an CodedException error.
                         Object addressBytes = Asn1Codec.IpAddressResolver.GetAddressBytes(Dns.GetHostEntry(value).AddressList[0]);
-                        this.gsh.SetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastInterface, addressBytes as byte[]);
+                        this.ipSocket.SetSocketOption(this.isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastInterface, addressBytes as byte[]);
                     }
                     catch (Exception ex)
                     {
@@ -137,11 +137,11 @@ namespace kwo170n
         {
             lock (this.A)
             {
-                if (this.gsh != null)
+                if (this.ipSocket != null)
                 {
                     try
                     {
-                        this.settings.j = (String)this.gsh.GetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastInterface);
+                        this.settings.j = (String)this.ipSocket.GetSocketOption(this.isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastInterface);
                     }
                     catch
                     {
@@ -162,7 +162,7 @@ namespace kwo170n
                     this.settings.t = "";
                     return;
                 }
-                if (this.gsh == null)
+                if (this.ipSocket == null)
                 {
                     throw new CodedException(109, "Control must be Active for this operation.");
                 }
@@ -188,7 +188,7 @@ namespace kwo170n
                 IPAddress localAddress = null;
                 SocketOptionLevel optionLevel;
                 Object optionValue;
-                if (this.gry)
+                if (this.isIPv6)
                 {
                     optionLevel = SocketOptionLevel.IPv6;
                     IPAddress[] array = localAddressList;
@@ -232,14 +232,14 @@ namespace kwo170n
                 {
                     try
                     {
-                        this.gsh.SetSocketOption(optionLevel, optionName, optionValue);
+                        this.ipSocket.SetSocketOption(optionLevel, optionName, optionValue);
                     }
                     catch
                     {
                         // If the join or leave fails with the interface chosen from localHost, it
                         // is retried once with no interface, letting the system pick one; only a
                         // failure of this retry reaches the outer handler.
-                        if (this.gry)
+                        if (this.isIPv6)
                         {
                             optionValue = new IPv6MulticastOption(groupAddress);
                         }
@@ -247,7 +247,7 @@ namespace kwo170n
                         {
                             ((MulticastOption)optionValue).LocalAddress = null;
                         }
-                        this.gsh.SetSocketOption(optionLevel, optionName, optionValue);
+                        this.ipSocket.SetSocketOption(optionLevel, optionName, optionValue);
                         // After a join that worked only without the chosen interface, localHost is
                         // cleared so later joins skip straight to the system-chosen interface.
                         if (optionName == SocketOptionName.AddMembership)
@@ -276,29 +276,29 @@ namespace kwo170n
 
         internal override Int32 sR()
         {
-            if (this.gsh != null)
+            if (this.ipSocket != null)
             {
                 try
                 {
-                    this.gsa = (Int32)this.gsh.GetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive);
+                    this.ttlValue = (Int32)this.ipSocket.GetSocketOption(this.isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive);
                 }
                 catch
                 {
                 }
             }
-            return this.gsa;
+            return this.ttlValue;
         }
 
         internal override void jt(Int32 value)
         {
             // A negative value stores 255 and does not touch the socket; a value of 0 or more is
             // stored and applied.
-            this.gsa = value >= 0 ? value : 255;
-            if (this.gsh != null && value >= 0)
+            this.ttlValue = value >= 0 ? value : 255;
+            if (this.ipSocket != null && value >= 0)
             {
                 try
                 {
-                    this.gsh.SetSocketOption(this.gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, value);
+                    this.ipSocket.SetSocketOption(this.isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, value);
                 }
                 catch (Exception ex)
                 {
@@ -315,14 +315,14 @@ namespace kwo170n
             if (this.gsd != 0 || this.gse != 0)
             {
                 this.st();
-                EMY.K(null, this.gsh, this.gsl, ref this.gsf, this.gsd, ref this.gsg, this.gse);
+                EMY.K(null, this.ipSocket, this.remoteIPEndPoint, ref this.gsf, this.gsd, ref this.gsg, this.gse);
             }
         }
 
         protected override void so()
         {
-            // Runs before the base step, while gsh is still the socket these sizes belong to.
-            EMY.S(this.gsh, null, ref this.gsf, this.gsd, ref this.gsg);
+            // Runs before the base step, while ipSocket is still the socket these sizes belong to.
+            EMY.S(this.ipSocket, null, ref this.gsf, this.gsd, ref this.gsg);
             base.so();
         }
 

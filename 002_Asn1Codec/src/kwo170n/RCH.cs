@@ -111,13 +111,13 @@ namespace kwo170n
 		{
 			try
 			{
-				if( (gsh != null) && (value >= 0) && (value <= 3) )
+				if( (ipSocket != null) && (value >= 0) && (value <= 3) )
 				{
 					byte[] dwBufferIn = new byte[4];
 
 					dwBufferIn[0] = (byte)value;
 
-					gsh.IOControl(IOControlCode.ReceiveAll, dwBufferIn, ComponentCore.gfr);
+					ipSocket.IOControl(IOControlCode.ReceiveAll, dwBufferIn, ComponentCore.gfr);
 				}
 				mObj.X = value;
 			}
@@ -277,7 +277,7 @@ namespace kwo170n
 		protected override ProtocolType sp()
 		{
 			ProtocolType pType;
-			if (true == gry)
+			if (true == isIPv6)
 			{
 				pType = ProtocolType.IcmpV6;
 			}
@@ -291,12 +291,12 @@ namespace kwo170n
 
 		protected override void st()
 		{
-			if(null == gsl)
+			if(null == remoteIPEndPoint)
 			{
-				if(null == gsk)
+				if(null == remoteIPAddress)
 					throw new CodedException(102, "The RemoteHost address is invalid.");
 
-				gsl = new IPEndPoint(gsk, this.Bd());
+				remoteIPEndPoint = new IPEndPoint(remoteIPAddress, this.Bd());
 			}
 		}
 
@@ -378,7 +378,7 @@ namespace kwo170n
 			{
 				if( (true == P()) || (true == u()) )
 				{
-					if(true == gry)
+					if(true == isIPv6)
 					{
 						throw new CodedException(ComponentCore.r, "IPv6 is not supported when the UseICMPDLL configuration is set to true.");
 					}
@@ -401,22 +401,22 @@ namespace kwo170n
 				byte[] message = new byte[length];
 
 				// create pseudo header
-				if(true == gry)
+				if(true == isIPv6)
 				{
 					pseudoHeader =new byte[40];
 					byte[] sockIp = null;
 					
-					if (null != gsh.LocalEndPoint) {
-						IPEndPoint endpoint = gsh.LocalEndPoint as IPEndPoint;
+					if (null != ipSocket.LocalEndPoint) {
+						IPEndPoint endpoint = ipSocket.LocalEndPoint as IPEndPoint;
 						sockIp = endpoint.Address.GetAddressBytes();
 					}
 					else
-						sockIp = gsi.GetAddressBytes();
+						sockIp = localIPAddress.GetAddressBytes();
 					
 					Array.Copy(sockIp, 0, pseudoHeader, 0, sockIp.Length);
 
 
-					sockIp = gsk.GetAddressBytes();
+					sockIp = remoteIPAddress.GetAddressBytes();
 					Array.Copy(sockIp, 0, pseudoHeader, 16, sockIp.Length);
 
 
@@ -444,7 +444,7 @@ namespace kwo170n
 
 		private void SendICMPDLLMsg(byte[] buffer, int index, int size)
 		{
-			if(null == gsk)
+			if(null == remoteIPAddress)
 				throw new CodedException(102, "The RemoteHost address is invalid."); 
 
 			if(IntPtr.Zero == mIcmpDLLHandle)
@@ -547,11 +547,11 @@ namespace kwo170n
 				{
 					if(true == u())
 					{
-						rt.R = EBH.P(mIcmpDLLHandle, (int)gsk.Address, rt.e, (short)rt.e.Length, ref rt.f, rt.b, rt.S, FU());
+						rt.R = EBH.P(mIcmpDLLHandle, (int)remoteIPAddress.Address, rt.e, (short)rt.e.Length, ref rt.f, rt.b, rt.S, FU());
 					}
 					else
 					{
-						rt.R = EBL.n(mIcmpDLLHandle, (int)gsk.Address, rt.e, (short)rt.e.Length, ref rt.f, rt.b, rt.S, FU());	
+						rt.R = EBL.n(mIcmpDLLHandle, (int)remoteIPAddress.Address, rt.e, (short)rt.e.Length, ref rt.f, rt.b, rt.S, FU());	
 					}
 				}
 			}
@@ -595,28 +595,28 @@ namespace kwo170n
 
 		internal override int sR()
 		{
-			if (null != gsh)
+			if (null != ipSocket)
 			{
 				try
 				{
-					gsa = (int)gsh.GetSocketOption((gry? SocketOptionLevel.IPv6: SocketOptionLevel.IP), SocketOptionName.IpTimeToLive);
+					ttlValue = (int)ipSocket.GetSocketOption((isIPv6? SocketOptionLevel.IPv6: SocketOptionLevel.IP), SocketOptionName.IpTimeToLive);
 				}
 				catch {}
 			}
 
-			return gsa;
+			return ttlValue;
 		}
 
 		internal override void jt(int value)
 		{
-			gsa = value > 0? value : 255;
+			ttlValue = value > 0? value : 255;
 
-			if(	gsh != null &&
+			if(	ipSocket != null &&
 				0 != value )
 			{
 				try
 				{
-					gsh.SetSocketOption((gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP), SocketOptionName.IpTimeToLive, value);
+					ipSocket.SetSocketOption((isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP), SocketOptionName.IpTimeToLive, value);
 				}
 				catch(Exception excep)
 				{
@@ -627,11 +627,11 @@ namespace kwo170n
 
 		private int MulticastTTL()
 		{
-			if (null != gsh)
+			if (null != ipSocket)
 			{
 				try
 				{
-					mMulticastTTL = (int)gsh.GetSocketOption((gry? SocketOptionLevel.IPv6: SocketOptionLevel.IP), SocketOptionName.MulticastTimeToLive);
+					mMulticastTTL = (int)ipSocket.GetSocketOption((isIPv6? SocketOptionLevel.IPv6: SocketOptionLevel.IP), SocketOptionName.MulticastTimeToLive);
 				}
 				catch {}
 			}
@@ -643,12 +643,12 @@ namespace kwo170n
 		{
 			mMulticastTTL = value > 0? value : 1;
 
-			if( gsh != null &&
+			if( ipSocket != null &&
 				0 != value )
 			{
 				try
 				{
-					gsh.SetSocketOption((gry ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP), SocketOptionName.MulticastTimeToLive, value);
+					ipSocket.SetSocketOption((isIPv6 ? SocketOptionLevel.IPv6 : SocketOptionLevel.IP), SocketOptionName.MulticastTimeToLive, value);
 				}
 				catch(Exception excep)
 				{
@@ -682,7 +682,7 @@ namespace kwo170n
 
 			mMessageReceived = true;
 
-			if (true == gry)
+			if (true == isIPv6)
 			{
 				type = (byte)messageBuffer[0];
 				code = (byte)messageBuffer[1];
@@ -697,13 +697,13 @@ namespace kwo170n
 				ipAddress = IPAddress.Parse(address);
 				Array.Copy(ipAddress.GetAddressBytes(), 0, pseudoHeader, 0, ipAddress.GetAddressBytes().Length );
 
-				if (null != gsh.LocalEndPoint) 
+				if (null != ipSocket.LocalEndPoint) 
 				{
-					IPEndPoint endpoint = gsh.LocalEndPoint as IPEndPoint;
+					IPEndPoint endpoint = ipSocket.LocalEndPoint as IPEndPoint;
 					hostIPAddress = endpoint.Address;
 				}
 				else
-					hostIPAddress = gsi;
+					hostIPAddress = localIPAddress;
 
 				Array.Copy(hostIPAddress.GetAddressBytes(), 0, pseudoHeader, 16, hostIPAddress.GetAddressBytes().Length );
 				

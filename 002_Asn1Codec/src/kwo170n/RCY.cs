@@ -137,13 +137,13 @@ namespace kwo170n
 			{
 				try
 				{
-					if (gsh != null)
+					if (ipSocket != null)
 					{
 						byte[] optionInValue = BitConverter.GetBytes(mode);
 						// -1744830463 is SioRcvAll (2550136833) reinterpreted as a signed int,
 						// since Socket.IOControl takes an int code; 2550136833 - 4294967296 =
 						// -1744830463.
-						gsh.IOControl(-1744830463, optionInValue, new byte[0]);
+						ipSocket.IOControl(-1744830463, optionInValue, new byte[0]);
 					}
 					// The mode is stored even when there is no socket yet, so sY can apply it once
 					// the socket exists. If the control call throws, the old mode is kept.
@@ -161,7 +161,7 @@ namespace kwo170n
 		{
 			// Each entry of the list is reported as a string through the listener, then B() is
 			// called.
-			ArrayList arrayList = (ArrayList)RCR.K(gry);
+			ArrayList arrayList = (ArrayList)RCR.K(isIPv6);
 			for (int i = 0; i < arrayList.Count; i++)
 			{
 				ReportItem(arrayList[i].ToString());
@@ -685,7 +685,7 @@ namespace kwo170n
 			// Applies the stored receive-all mode to the new socket. A failure here throws error
 			// 202 and stops setup before Broadcast is set.
 			K(receiveAllMode);
-			gsh.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
+			ipSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
 			try
 			{
 				// A failure of this step is swallowed, so socket setup still completes.

@@ -336,8 +336,8 @@ namespace kwo170n
             SetBusy(true);
             ResetHops();
             base.tB(host);
-            // base.m gets 128 for gry or an IPv6 target and 8 otherwise.
-            if (gry || (gsk != null && pC.r<IPAddress>(gsk, 585, 558) == AddressFamily.InterNetworkV6))
+            // base.m gets 128 for isIPv6 or an IPv6 target and 8 otherwise.
+            if (isIPv6 || (remoteIPAddress != null && pC.r<IPAddress>(remoteIPAddress, 585, 558) == AddressFamily.InterNetworkV6))
             {
                 base.m(128);
             }
@@ -586,15 +586,15 @@ namespace kwo170n
                 case 11:
                     if (!(P() || u()))
                     {
-                        if (data.Length < 32 + (gry ? PayloadLength : 0))
+                        if (data.Length < 32 + (isIPv6 ? PayloadLength : 0))
                         {
                             return;
                         }
 
                         // Error replies quote the original probe. Its id starts at offset 29, or
-                        // PayloadLength bytes later when gry is set, and the hop index sits in the
+                        // PayloadLength bytes later when isIPv6 is set, and the hop index sits in the
                         // byte just before it.
-                        int offset = 29 + (gry ? PayloadLength : 0);
+                        int offset = 29 + (isIPv6 ? PayloadLength : 0);
                         id = data[offset] | (data[offset + 1] << 8) + (data[offset + 2] << 16);
                         if (id != d)
                         {
@@ -609,8 +609,8 @@ namespace kwo170n
                     }
 
                     // The error type is mapped to state 2 (unreachable, reported as ikd) or state
-                    // 3. Which type means unreachable depends on gry.
-                    if (gry)
+                    // 3. Which type means unreachable depends on isIPv6.
+                    if (isIPv6)
                     {
                         state.e[hop] = type == 1 ? 2 : 3;
                     }

@@ -28,9 +28,9 @@ namespace kwo170n
     private bool acceptData;
     private bool connectedMode;
     private bool dontRoute;
-    protected bool gry;
+    protected bool isIPv6;
     protected int grz;
-    protected int gsa;
+    protected int ttlValue;
     private bool dontFragment;
     protected int gsc;
     protected short gsd;
@@ -38,12 +38,12 @@ namespace kwo170n
     protected IntPtr gsf;
     protected int gsg;
     private int resolveId;
-    protected Socket gsh;
-    protected IPAddress gsi;
-    protected EndPoint gsj;
-    protected IPAddress gsk;
-    protected EndPoint gsl;
-    protected EndPoint gsm;
+    protected Socket ipSocket;
+    protected IPAddress localIPAddress;
+    protected EndPoint localBindEndPoint;
+    protected IPAddress remoteIPAddress;
+    protected EndPoint remoteIPEndPoint;
+    protected EndPoint senderEndPoint;
     private IntPtr reservedHandle;
     private Rkn.k state;
     internal bool b;
@@ -66,10 +66,10 @@ namespace kwo170n
       this.acceptData = true;
       this.connectedMode = false;
       this.dontRoute = false;
-      this.gry = false;
+      this.isIPv6 = false;
       this.grz = 0;
       base.h = false;
-      this.gsa = 0;
+      this.ttlValue = 0;
       this.state.t = false;
       this.dontFragment = false;
       this.gsc = 0;
@@ -78,12 +78,12 @@ namespace kwo170n
       this.gsf = IntPtr.Zero;
       this.gsg = 0;
       this.resolveId = 0;
-      this.gsh = (Socket) null;
-      this.gsi = (IPAddress) null;
-      this.gsj = (EndPoint) null;
-      this.gsk = (IPAddress) null;
-      this.gsl = (EndPoint) null;
-      this.gsm = (EndPoint) null;
+      this.ipSocket = (Socket) null;
+      this.localIPAddress = (IPAddress) null;
+      this.localBindEndPoint = (EndPoint) null;
+      this.remoteIPAddress = (IPAddress) null;
+      this.remoteIPEndPoint = (EndPoint) null;
+      this.senderEndPoint = (EndPoint) null;
       this.state.l = (IPAddress) null;
       this.state.y = AddressFamily.Unknown;
       this.o = false;
@@ -109,9 +109,9 @@ namespace kwo170n
       this.acceptData = true;
       this.connectedMode = false;
       this.dontRoute = false;
-      this.gry = false;
+      this.isIPv6 = false;
       base.h = false;
-      this.gsa = 0;
+      this.ttlValue = 0;
       this.state.t = false;
       this.gsc = 0;
       this.gsd = (short) 0;
@@ -119,12 +119,12 @@ namespace kwo170n
       this.gsf = IntPtr.Zero;
       this.gsg = 0;
       this.resolveId = 0;
-      this.gsh = (Socket) null;
-      this.gsi = (IPAddress) null;
-      this.gsj = (EndPoint) null;
-      this.gsk = (IPAddress) null;
-      this.gsl = (EndPoint) null;
-      this.gsm = (EndPoint) null;
+      this.ipSocket = (Socket) null;
+      this.localIPAddress = (IPAddress) null;
+      this.localBindEndPoint = (EndPoint) null;
+      this.remoteIPAddress = (IPAddress) null;
+      this.remoteIPEndPoint = (EndPoint) null;
+      this.senderEndPoint = (EndPoint) null;
       this.state.l = (IPAddress) null;
       this.state.y = AddressFamily.Unknown;
       this.o = false;
@@ -224,19 +224,19 @@ namespace kwo170n
       {
         if (ab.a())
         {
-          str1 = ConcatProxy.K<object, object>("", (object) this.gry, '\\', '#');
+          str1 = ConcatProxy.K<object, object>("", (object) this.isIPv6, '\\', '#');
         }
         else
         {
           if (StringEqualsProxy.Q<string, string>(SE.V<string>(ab.C(), 759, 711), ConcatProxy.K<object, object>((object) 2, "", 'E', ':'), 311, 269))
           {
-            this.gry = true;
+            this.isIPv6 = true;
             this.grz = 2;
           }
           else
           {
-            this.gry = ab.B();
-            this.grz = this.gry ? 1 : 0;
+            this.isIPv6 = ab.B();
+            this.grz = this.isIPv6 ? 1 : 0;
           }
           str1 = "";
         }
@@ -350,7 +350,7 @@ namespace kwo170n
       {
         if (this.state.V)
           this.so();
-        this.gsh = (Socket) ab;
+        this.ipSocket = (Socket) ab;
       }
       finally
       {
@@ -360,7 +360,7 @@ namespace kwo170n
 
     internal object T()
     {
-      object obj = (object) this.gsh;
+      object obj = (object) this.ipSocket;
       return obj;
     }
 
@@ -376,24 +376,24 @@ namespace kwo170n
       {
         try
         {
-          this.gsa = (int) up.T<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, '÷', 161) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.ReuseAddress, '˨', 'ʟ');
+          this.ttlValue = (int) up.T<Socket>(this.ipSocket, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.ipSocket, '÷', 161) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.ReuseAddress, '˨', 'ʟ');
         }
         catch
         {
         }
       }
-      num = this.gsa;
+      num = this.ttlValue;
       return num;
     }
 
     internal virtual void jt(int ab)
     {
-      this.gsa = ab >= 0 && ab <= (int) byte.MaxValue ? ab : (int) byte.MaxValue;
+      this.ttlValue = ab >= 0 && ab <= (int) byte.MaxValue ? ab : (int) byte.MaxValue;
       if (!this.state.V || ab == 0)
         return;
       try
       {
-        MelmeTro.ApiOps.Update.x<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, 'ȯ', 633) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.ReuseAddress, ab, 925, 983);
+        MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.ipSocket, 'ȯ', 633) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.ReuseAddress, ab, 925, 983);
       }
       catch (Exception exception)
       {
@@ -408,7 +408,7 @@ namespace kwo170n
       {
         try
         {
-          this.gsc = (int) up.T<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, '`', 54) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, 'Ƣ', 'Ǖ');
+          this.gsc = (int) up.T<Socket>(this.ipSocket, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.ipSocket, '`', 54) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, 'Ƣ', 'Ǖ');
         }
         catch
         {
@@ -425,7 +425,7 @@ namespace kwo170n
         return;
       try
       {
-        MelmeTro.ApiOps.Update.x<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, 'Χ', 1009) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, ab, 354, 296);
+        MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.ipSocket, 'Χ', 1009) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, ab, 354, 296);
       }
       catch (Exception exception)
       {
@@ -491,13 +491,13 @@ namespace kwo170n
       try
       {
         if (this.inBufferSize > 2048)
-          MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, this.inBufferSize, 987, 913);
+          MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, this.inBufferSize, 987, 913);
       }
       catch
       {
         try
         {
-          this.inBufferSize = (int) up.T<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, 'x', '\u000F');
+          this.inBufferSize = (int) up.T<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, 'x', '\u000F');
         }
         catch
         {
@@ -506,13 +506,13 @@ namespace kwo170n
       try
       {
         if (this.ggs > 2048)
-          MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.SendBuffer, this.ggs, 696, 754);
+          MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.SendBuffer, this.ggs, 696, 754);
       }
       catch
       {
         try
         {
-          this.ggs = (int) up.T<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.SendBuffer, 'Ƣ', 'Ǖ');
+          this.ggs = (int) up.T<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.SendBuffer, 'Ƣ', 'Ǖ');
         }
         catch
         {
@@ -521,13 +521,13 @@ namespace kwo170n
       try
       {
         if (this.dontRoute)
-          MelmeTro.BeldeVio.ReadItem.t<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.DontRoute, this.dontRoute, 641, 745);
+          MelmeTro.BeldeVio.ReadItem.t<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.DontRoute, this.dontRoute, 641, 745);
       }
       catch
       {
         try
         {
-          this.dontRoute = (bool) up.T<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.DontRoute, 'ʍ', '˺');
+          this.dontRoute = (bool) up.T<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.DontRoute, 'ʍ', '˺');
         }
         catch
         {
@@ -535,13 +535,13 @@ namespace kwo170n
       }
       try
       {
-        MelmeTro.ApiOps.Update.x<Socket>(this.gsh, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.gsh, '̷', 865) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, this.gsc, 348, 278);
+        MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, (SocketOptionLevel) (Http2ConnectionState.s<Socket>(this.ipSocket, '̷', 865) == AddressFamily.InterNetworkV6 ? 41 : 0), SocketOptionName.TypeOfService, this.gsc, 348, 278);
       }
       catch
       {
         try
         {
-          this.gsc = (int) up.T<Socket>(this.gsh, (SocketOptionLevel) (this.gry ? 41 : 0), SocketOptionName.TypeOfService, '\u001C', 'k');
+          this.gsc = (int) up.T<Socket>(this.ipSocket, (SocketOptionLevel) (this.isIPv6 ? 41 : 0), SocketOptionName.TypeOfService, '\u001C', 'k');
         }
         catch
         {
@@ -549,16 +549,16 @@ namespace kwo170n
       }
       try
       {
-        this.jt(this.gsa);
+        this.jt(this.ttlValue);
       }
       catch
       {
-        this.gsa = this.sR();
+        this.ttlValue = this.sR();
       }
-      bool flag = (int) this.gsh.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast) != 0;
+      bool flag = (int) this.ipSocket.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast) != 0;
       if (flag == this.J())
         return;
-      this.gsh.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, this.J() ? 1 : 0);
+      this.ipSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, this.J() ? 1 : 0);
     }
 
     protected virtual bool sk()
@@ -569,7 +569,7 @@ namespace kwo170n
 
     protected IPAddress u()
     {
-      long num = this.gsk == null ? 0L : nQk.v<IPAddress>(this.gsk, 184, 184);
+      long num = this.remoteIPAddress == null ? 0L : nQk.v<IPAddress>(this.remoteIPAddress, 184, 184);
       ICollection icollection = RCR.K(true);
       if (num > 0L)
       {
@@ -608,25 +608,25 @@ namespace kwo170n
 
     protected bool J()
     {
-      bool flag = (object) this.gsk == (object) IPAddress.Broadcast;
+      bool flag = (object) this.remoteIPAddress == (object) IPAddress.Broadcast;
       return flag;
     }
 
     protected virtual void st()
     {
-      if (this.gsl != null)
+      if (this.remoteIPEndPoint != null)
         return;
-      if (this.gsk == null)
+      if (this.remoteIPAddress == null)
         throw new CodedException(102, "The RemoteHost address is invalid.");
       if (base.g == 0)
         throw new CodedException(n, "RemotePort can't be zero. Please specify a valid service port number.");
-      this.gsl = (EndPoint) new IPEndPoint(this.gsk, base.g);
+      this.remoteIPEndPoint = (EndPoint) new IPEndPoint(this.remoteIPAddress, base.g);
     }
 
     protected virtual string sU()
     {
       string str;
-      if (this.gry)
+      if (this.isIPv6)
         str = "";
       else
         str = FSZ.d(192, 166);
@@ -638,7 +638,7 @@ namespace kwo170n
       AddressFamily addressFamily;
       if ((int) this.state.y >= 0)
         addressFamily = this.state.y;
-      else if (this.gry)
+      else if (this.isIPv6)
         addressFamily = AddressFamily.InterNetworkV6;
       else
         addressFamily = AddressFamily.InterNetwork;
@@ -661,48 +661,48 @@ namespace kwo170n
     {
       try
       {
-        if (this.gsh == null)
+        if (this.ipSocket == null)
         {
-          this.gsh = new Socket(this.N(), this.sW(), this.sp());
+          this.ipSocket = new Socket(this.N(), this.sW(), this.sp());
           if (this.state.t)
-            MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1, 946, 1016);
+            MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1, 946, 1016);
           if (this.dontFragment)
-            MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.IP, SocketOptionName.DontFragment, 1, 686, 740);
-          if (this.gsi == null && aR.h<string>(this.localHost, 'Ɠ', 'Ƕ') == 0)
+            MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, SocketOptionLevel.IP, SocketOptionName.DontFragment, 1, 686, 740);
+          if (this.localIPAddress == null && aR.h<string>(this.localHost, 'Ɠ', 'Ƕ') == 0)
           {
             if (StringEqualsProxy.Q<string, string>(this.remoteHost, "127.0.0.1", 913, 939) || StringEqualsProxy.Q<string, string>(this.remoteHost, "localhost", 583, 637))
               this.S("127.0.0.1");
             else
               this.S(this.sU());
           }
-          if (this.gsi == null)
+          if (this.localIPAddress == null)
           {
-            if (this.gry)
+            if (this.isIPv6)
             {
               if (this.sk())
-                this.gsi = this.u();
+                this.localIPAddress = this.u();
               else
-                this.gsi = IPAddress.IPv6Any;
+                this.localIPAddress = IPAddress.IPv6Any;
             }
             else
-              this.gsi = IPAddress.Any;
+              this.localIPAddress = IPAddress.Any;
           }
-          this.gsj = (EndPoint) new IPEndPoint(this.gsi, this.ggr);
-          SocketBindProxy.E<EndPoint, Socket>(this.gsh, this.gsj, 248, 131);
+          this.localBindEndPoint = (EndPoint) new IPEndPoint(this.localIPAddress, this.ggr);
+          SocketBindProxy.E<EndPoint, Socket>(this.ipSocket, this.localBindEndPoint, 248, 131);
           this.sY();
           if (this.connectedMode)
           {
             this.st();
-            niR.b<Socket, EndPoint>(this.gsh, this.gsl, 380, 343);
+            niR.b<Socket, EndPoint>(this.ipSocket, this.remoteIPEndPoint, 380, 343);
           }
         }
         else
         {
-          this.gsj = MelmeTro.BeldeVio.DataServices.e<Socket>(this.gsh, 270, 'ĉ');
-          this.gsl = AtomDocument.m<Socket>(this.gsh, 287, 362);
+          this.localBindEndPoint = MelmeTro.BeldeVio.DataServices.e<Socket>(this.ipSocket, 270, 'ĉ');
+          this.remoteIPEndPoint = AtomDocument.m<Socket>(this.ipSocket, 287, 362);
         }
-        pH.x<Socket>(this.gsh, false, 664, 759);
-        this.gsm = (EndPoint) null;
+        pH.x<Socket>(this.ipSocket, false, 664, 759);
+        this.senderEndPoint = (EndPoint) null;
         this.state.h = new byte[this.state.M];
         this.Bv();
         base.h = true;
@@ -716,24 +716,24 @@ namespace kwo170n
 
     protected virtual void so()
     {
-      if (this.gsh != null)
+      if (this.ipSocket != null)
       {
         try
         {
-          FFE.e<Socket>(this.gsh, SocketShutdown.Both, 454, 422);
+          FFE.e<Socket>(this.ipSocket, SocketShutdown.Both, 454, 422);
         }
         catch
         {
         }
         try
         {
-          HT.f<Socket>(this.gsh, 862, '̽');
+          HT.f<Socket>(this.ipSocket, 862, '̽');
         }
         catch
         {
         }
       }
-      this.gsh = (Socket) null;
+      this.ipSocket = (Socket) null;
       base.h = false;
     }
 
@@ -797,7 +797,7 @@ namespace kwo170n
         {
           base.h = false;
           this.st();
-          RuX.k<Socket, EndPoint>(this.gsh, ab, ac, ae, SocketFlags.None, this.gsl, 'Ž', 'ĩ');
+          RuX.k<Socket, EndPoint>(this.ipSocket, ab, ac, ae, SocketFlags.None, this.remoteIPEndPoint, 'Ž', 'ĩ');
           this.dc(ae);
           base.h = true;
         }
@@ -805,7 +805,7 @@ namespace kwo170n
         {
           if (ex is SocketException && CodedException.u(ex) == 10035)
           {
-            ELg.y<object, WaitCallback>(this.state.j, this.gsh, 863, 842);
+            ELg.y<object, WaitCallback>(this.state.j, this.ipSocket, 863, 842);
             throw new CodedException(RvO.p, "Operation would block.");
           }
           base.h = true;
@@ -820,13 +820,13 @@ namespace kwo170n
 
     private void WaitForWritable(object ab)
     {
-      if (this.gsh == null || ab != this.gsh)
+      if (this.ipSocket == null || ab != this.ipSocket)
         return;
       while (!base.h)
       {
         try
         {
-          base.h = dB.G<Socket>(this.gsh, 10000, SelectMode.SelectWrite, 218, 139);
+          base.h = dB.G<Socket>(this.ipSocket, 10000, SelectMode.SelectWrite, 218, 139);
           base.dI(1);
         }
         catch (Exception)
@@ -837,7 +837,7 @@ namespace kwo170n
       Yd.w<object>(A = this.A, 97, 86);
       try
       {
-        if (ab != this.gsh)
+        if (ab != this.ipSocket)
           return;
         base.h = true;
         try
@@ -872,7 +872,7 @@ namespace kwo170n
         {
           try
           {
-            MelmeTro.BeldeVio.ReadItem.t<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.DontRoute, ab, 492, 388);
+            MelmeTro.BeldeVio.ReadItem.t<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.DontRoute, ab, 492, 388);
           }
           catch (Exception ex)
           {
@@ -894,7 +894,7 @@ namespace kwo170n
       {
         try
         {
-          this.dontRoute = (bool) up.T<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.DontRoute, '\u0003', 't');
+          this.dontRoute = (bool) up.T<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.DontRoute, '\u0003', 't');
         }
         catch
         {
@@ -926,7 +926,7 @@ namespace kwo170n
           try
           {
             if (ab > 2048)
-              MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, ab, 264, 322);
+              MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.ReceiveBuffer, ab, 264, 322);
           }
           catch (Exception ex)
           {
@@ -958,7 +958,7 @@ namespace kwo170n
           try
           {
             if (ab > 2048)
-              MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.SendBuffer, ab, 324, 270);
+              MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.SendBuffer, ab, 324, 270);
           }
           catch (Exception ex)
           {
@@ -988,22 +988,22 @@ namespace kwo170n
         if (this.state.V)
           throw new CodedException(q, "Cannot change the LocalHost while control is Active.");
         ++this.resolveId;
-        this.gsi = (IPAddress) null;
-        this.gsj = (EndPoint) null;
+        this.localIPAddress = (IPAddress) null;
+        this.localBindEndPoint = (EndPoint) null;
         this.localHost = ab != null ? ab : "";
         if (aR.h<string>(this.localHost, 'ũ', 'Č') == 0)
           return;
-        if (ContentEncryptionAlgorithmIdentifier.u<string>(ab, ref this.gsi, '\u0080', '°'))
+        if (ContentEncryptionAlgorithmIdentifier.u<string>(ab, ref this.localIPAddress, '\u0080', '°'))
         {
           if (this.grz == 2)
-            this.gry = pC.r<IPAddress>(this.gsi, 901, 994) == AddressFamily.InterNetworkV6;
+            this.isIPv6 = pC.r<IPAddress>(this.localIPAddress, 901, 994) == AddressFamily.InterNetworkV6;
         }
         else
         {
           this.gga = (CodedException) null;
           this.S();
           EpQ.o<AsyncCallback, string, object>(this.localHost, this.state.f, (object) this.resolveId, 994, 'ϯ');
-          while (this.gsi == null && this.gga == null)
+          while (this.localIPAddress == null && this.gga == null)
             this.dI(100);
         }
       }
@@ -1024,18 +1024,18 @@ namespace kwo170n
         try
         {
           IPHostEntry iphostEntry = (IPHostEntry) nXw.W<IAsyncResult>(ab, 861, 868);
-          this.gsi = ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'Ļ', 347)[0];
+          this.localIPAddress = ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'Ļ', 347)[0];
           for (int index = 0; index < ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'Ͷ', 790).Length; ++index)
           {
-            if ((int) pC.r<IPAddress>(ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ɼ', 540)[index], 544, 583) == (this.gry ? 23 : 2))
+            if ((int) pC.r<IPAddress>(ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ɼ', 540)[index], 544, 583) == (this.isIPv6 ? 23 : 2))
             {
-              this.gsi = ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, '7', 87)[index];
+              this.localIPAddress = ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, '7', 87)[index];
               break;
             }
           }
           if (this.grz == 2)
-            this.gry = pC.r<IPAddress>(this.gsi, 834, 805) == AddressFamily.InterNetworkV6;
-          this.localHost = nXk.Y<object>(this.gsi, 1019, 'ζ');
+            this.isIPv6 = pC.r<IPAddress>(this.localIPAddress, 834, 805) == AddressFamily.InterNetworkV6;
+          this.localHost = nXk.Y<object>(this.localIPAddress, 1019, 'ζ');
         }
         catch (Exception ex)
         {
@@ -1056,8 +1056,8 @@ namespace kwo170n
       Yd.w<object>(A = this.A, ComponentCore.o, 652);
       try
       {
-        if (this.state.V && this.gsh != null)
-          str = nXk.Y<object>(Xp.u<IPEndPoint>((IPEndPoint) MelmeTro.BeldeVio.DataServices.e<Socket>(this.gsh, 509, 'Ǻ'), 'Ȟ', 522), 342, 'ě');
+        if (this.state.V && this.ipSocket != null)
+          str = nXk.Y<object>(Xp.u<IPEndPoint>((IPEndPoint) MelmeTro.BeldeVio.DataServices.e<Socket>(this.ipSocket, 509, 'Ǻ'), 'Ȟ', 522), 342, 'ě');
         else
           str = this.sU();
       }
@@ -1076,7 +1076,7 @@ namespace kwo170n
       {
         if (this.state.V)
           throw new CodedException(106, "Cannot change the LocalPort at this time. A connection is in progress.");
-        this.gsj = (EndPoint) null;
+        this.localBindEndPoint = (EndPoint) null;
         this.ggr = ab;
       }
       finally
@@ -1093,7 +1093,7 @@ namespace kwo170n
       try
       {
         if (this.state.V)
-          port = iE.C<IPEndPoint>((IPEndPoint) MelmeTro.BeldeVio.DataServices.e<Socket>(this.gsh, 332, 'ŋ'), 764, 714);
+          port = iE.C<IPEndPoint>((IPEndPoint) MelmeTro.BeldeVio.DataServices.e<Socket>(this.ipSocket, 332, 'ŋ'), 764, 714);
         else
           port = this.ggr;
       }
@@ -1113,41 +1113,41 @@ namespace kwo170n
         if (this.state.V && this.connectedMode)
           throw new CodedException(101, "Cannot change the RemoteHost at this time. A connection is in progress.");
         ++this.resolveId;
-        this.gsk = (IPAddress) null;
-        this.gsl = (EndPoint) null;
+        this.remoteIPAddress = (IPAddress) null;
+        this.remoteIPEndPoint = (EndPoint) null;
         this.remoteHost = ab != null ? ab : "";
         if (aR.h<string>(this.remoteHost, 'Θ', 'Ͻ') == 0)
           return;
-        if (this.gsh != null)
+        if (this.ipSocket != null)
         {
-          int num = (int) up.T<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.Broadcast, '¼', 'Ë');
+          int num = (int) up.T<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.Broadcast, '¼', 'Ë');
           if (num != 0)
-            MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.Broadcast, 0, 235, 161);
+            MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.Broadcast, 0, 235, 161);
         }
         if (StringEqualsProxy.Q<string, string>(ab, "255.255.255.255", 789, 815))
         {
-          this.gsk = IPAddress.Broadcast;
-          if (this.gsh != null)
+          this.remoteIPAddress = IPAddress.Broadcast;
+          if (this.ipSocket != null)
           {
-            int num = (int) up.T<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.Broadcast, 'Λ', 'Ϭ');
+            int num = (int) up.T<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.Broadcast, 'Λ', 'Ϭ');
             if (num != 1)
-              MelmeTro.ApiOps.Update.x<Socket>(this.gsh, SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1, 67, 9);
+              MelmeTro.ApiOps.Update.x<Socket>(this.ipSocket, SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1, 67, 9);
           }
         }
-        else if (ContentEncryptionAlgorithmIdentifier.u<string>(this.remoteHost, ref this.gsk, 'ş', 'ů'))
+        else if (ContentEncryptionAlgorithmIdentifier.u<string>(this.remoteHost, ref this.remoteIPAddress, 'ş', 'ů'))
         {
           if (this.grz == 2)
           {
-            this.gry = pC.r<IPAddress>(this.gsk, 917, 1010) == AddressFamily.InterNetworkV6;
-            if (this.gsi != null && pC.r<IPAddress>(this.gsi, 564, 595) != pC.r<IPAddress>(this.gsk, 906, 1005))
-              this.gsi = (IPAddress) null;
+            this.isIPv6 = pC.r<IPAddress>(this.remoteIPAddress, 917, 1010) == AddressFamily.InterNetworkV6;
+            if (this.localIPAddress != null && pC.r<IPAddress>(this.localIPAddress, 564, 595) != pC.r<IPAddress>(this.remoteIPAddress, 906, 1005))
+              this.localIPAddress = (IPAddress) null;
           }
         }
         else
         {
           this.gga = (CodedException) null;
           System.Net.Dns.BeginGetHostEntry(this.remoteHost, this.state.c, (object) this.resolveId);
-          while (this.gsk == null && this.gga == null)
+          while (this.remoteIPAddress == null && this.gga == null)
             this.dI(100);
         }
       }
@@ -1170,21 +1170,21 @@ namespace kwo170n
           IPHostEntry iphostEntry = (IPHostEntry) nXw.W<IAsyncResult>(ab, 143, 182);
           for (int index = 0; index < ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ǂ', 418).Length; ++index)
           {
-            if ((int) pC.r<IPAddress>(ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ˉ', 681)[index], 883, 788) == (this.gry ? 23 : 2))
+            if ((int) pC.r<IPAddress>(ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ˉ', 681)[index], 883, 788) == (this.isIPv6 ? 23 : 2))
             {
-              this.gsk = ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ì', 140)[index];
+              this.remoteIPAddress = ConnectionDescriptorFragments.T<IPHostEntry>(iphostEntry, 'ì', 140)[index];
               break;
             }
           }
-          if (this.grz == 2 && this.gsk != null)
+          if (this.grz == 2 && this.remoteIPAddress != null)
           {
-            this.gry = pC.r<IPAddress>(this.gsk, 715, 684) == AddressFamily.InterNetworkV6;
-            if (this.gsi != null && pC.r<IPAddress>(this.gsi, 782, 873) != pC.r<IPAddress>(this.gsk, 448, 423))
-              this.gsi = (IPAddress) null;
+            this.isIPv6 = pC.r<IPAddress>(this.remoteIPAddress, 715, 684) == AddressFamily.InterNetworkV6;
+            if (this.localIPAddress != null && pC.r<IPAddress>(this.localIPAddress, 782, 873) != pC.r<IPAddress>(this.remoteIPAddress, 448, 423))
+              this.localIPAddress = (IPAddress) null;
           }
-          if (this.gsk == null)
-            throw new CodedException(102, TwoPartConcatProxy.B<string, string>(this.gry ? "IPv6 address" : "Address", " not found for specified host.", 'Ƚ', 557));
-          this.remoteHost = this.gsk.ToString();
+          if (this.remoteIPAddress == null)
+            throw new CodedException(102, TwoPartConcatProxy.B<string, string>(this.isIPv6 ? "IPv6 address" : "Address", " not found for specified host.", 'Ƚ', 557));
+          this.remoteHost = this.remoteIPAddress.ToString();
         }
         catch (Exception ex)
         {
@@ -1206,7 +1206,7 @@ namespace kwo170n
 
     public string BL()
     {
-      object host = this.gsm != null ? nXk.Y<object>(Xp.u<IPEndPoint>((IPEndPoint) this.gsm, 'Ι', 909), 268, 'Ł') : (object) this.remoteHost;
+      object host = this.senderEndPoint != null ? nXk.Y<object>(Xp.u<IPEndPoint>((IPEndPoint) this.senderEndPoint, 'Ι', 909), 268, 'Ł') : (object) this.remoteHost;
       return host as string;
     }
 
@@ -1218,7 +1218,7 @@ namespace kwo170n
       {
         if (this.state.V && this.connectedMode)
           throw new CodedException(100, "Cannot change the RemotePort at this time. A connection is in progress.");
-        this.gsl = (EndPoint) null;
+        this.remoteIPEndPoint = (EndPoint) null;
         base.g = ab;
       }
       finally
@@ -1257,18 +1257,18 @@ namespace kwo170n
     internal void Bv()
     {
       bool flag = false;
-      while (this.gsh != null && !flag)
+      while (this.ipSocket != null && !flag)
       {
         try
         {
-          if (this.gry)
-            this.gsm = (EndPoint) new IPEndPoint(IPAddress.IPv6Any, 0);
+          if (this.isIPv6)
+            this.senderEndPoint = (EndPoint) new IPEndPoint(IPAddress.IPv6Any, 0);
           else
-            this.gsm = (EndPoint) new IPEndPoint(IPAddress.Any, 0);
+            this.senderEndPoint = (EndPoint) new IPEndPoint(IPAddress.Any, 0);
           if (this.o)
-            sNA.V<AsyncCallback, Socket, object>(this.gsh, this.state.h, 0, this.state.M, SocketFlags.None, ref this.gsm, this.state.g, this.gsh, 316, 367);
+            sNA.V<AsyncCallback, Socket, object>(this.ipSocket, this.state.h, 0, this.state.M, SocketFlags.None, ref this.senderEndPoint, this.state.g, this.ipSocket, 316, 367);
           else
-            HkI.t<AsyncCallback, Socket, object>(this.gsh, this.state.h, 0, this.state.M, SocketFlags.None, ref this.gsm, this.state.g, this.gsh, 'ɳ', 619);
+            HkI.t<AsyncCallback, Socket, object>(this.ipSocket, this.state.h, 0, this.state.M, SocketFlags.None, ref this.senderEndPoint, this.state.g, this.ipSocket, 'ɳ', 619);
           flag = true;
         }
         catch (Exception ex)
@@ -1285,7 +1285,7 @@ namespace kwo170n
       Yd.w<object>(A = this.A, 194, 245);
       try
       {
-        if (ab.AsyncState != this.gsh)
+        if (ab.AsyncState != this.ipSocket)
           return;
         try
         {
@@ -1294,25 +1294,25 @@ namespace kwo170n
           {
             SocketFlags socketFlags = SocketFlags.None;
             IPPacketInformation packetInfo = default(IPPacketInformation);
-            num = FFg.I<IAsyncResult, Socket>(this.gsh, ab, ref socketFlags, ref this.gsm, ref packetInfo, 728, 705);
+            num = FFg.I<IAsyncResult, Socket>(this.ipSocket, ab, ref socketFlags, ref this.senderEndPoint, ref packetInfo, 728, 705);
             this.state.l = (IPAddress) FBw.T(ref packetInfo, 'Ŭ', 326);
           }
           else
-            num = TH.x<Socket, IAsyncResult>(this.gsh, ab, ref this.gsm, 246, 227);
+            num = TH.x<Socket, IAsyncResult>(this.ipSocket, ab, ref this.senderEndPoint, 246, 227);
           while (!this.acceptData)
           {
             HashtableProxy.P(this.A, 100);
-            if (ab.AsyncState != this.gsh)
+            if (ab.AsyncState != this.ipSocket)
               return;
           }
           byte[] data = new byte[num];
           nFj.x<Array, Array>(this.state.h, 0, data, 0, num, 704, 656);
           this.dc(num);
-          IPEndPoint remote = (IPEndPoint) this.gsm;
+          IPEndPoint remote = (IPEndPoint) this.senderEndPoint;
           string host = nXk.Y<object>(Xp.u<IPEndPoint>(remote, '\u0010', 4), 542, 'ɓ');
           int port = iE.C<IPEndPoint>(remote, 452, 498);
           this.cW(data, host, port);
-          if (ab.AsyncState != this.gsh)
+          if (ab.AsyncState != this.ipSocket)
             return;
         }
         catch (Exception ex)
