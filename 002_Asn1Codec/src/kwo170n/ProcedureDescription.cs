@@ -11,7 +11,7 @@ namespace kwo170n {
         public readonly string P;
         public readonly string U;
         public readonly string w;
-        public readonly nk dsg;
+        public readonly nk ProcedureProperties;
 
         public ProcedureDescription(string first, string second, string third, string fourth, string fifth, nk properties) {
             this.t = first;
@@ -21,12 +21,12 @@ namespace kwo170n {
             this.w = fifth;
             // A new map is always made, so later changes to the caller's map never reach this
             // record and a null argument leaves an empty map.
-            this.dsg = new nk();
+            this.ProcedureProperties = new nk();
             if (properties != null) {
                 a keyEnumerator = (a)properties.k();
                 while (keyEnumerator.l()) {
                     string key = (string)keyEnumerator.A();
-                    this.dsg.R(ResultColumn.F<string>(key, 228, 'Ù'), properties.K(key));
+                    this.ProcedureProperties.R(ResultColumn.F<string>(key, 228, 'Ù'), properties.K(key));
                 }
             }
         }
@@ -57,10 +57,10 @@ namespace kwo170n {
         /// </summary>
         public nk C() {
             nk copy = new nk();
-            a keyEnumerator = dsg.k();
+            a keyEnumerator = ProcedureProperties.k();
             while (keyEnumerator.l()) {
                 string key = (string)keyEnumerator.A();
-                copy.R(ResultColumn.F<string>(key, 808, '\u0315'), dsg.K(key));
+                copy.R(ResultColumn.F<string>(key, 808, '\u0315'), ProcedureProperties.K(key));
             }
             return copy;
         }
@@ -69,10 +69,10 @@ namespace kwo170n {
         /// Returns null when the key is null or absent, and also when the stored value is null.
         /// </summary>
         public string r(string key) {
-            if (dsg != null && key != null) {
+            if (ProcedureProperties != null && key != null) {
                 string lookupKey = ResultColumn.F<string>(key, 77, 'p');
-                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(dsg, lookupKey, 664, 'ʜ')) {
-                    return (string)dsg.K(lookupKey);
+                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(ProcedureProperties, lookupKey, 664, 'ʜ')) {
+                    return (string)ProcedureProperties.K(lookupKey);
                 }
             }
             return null;
@@ -83,8 +83,8 @@ namespace kwo170n {
         /// </summary>
         public string[] y() {
             ng<string> keys = new ng<string>();
-            if (dsg != null) {
-                a keyEnumerator = dsg.k();
+            if (ProcedureProperties != null) {
+                a keyEnumerator = ProcedureProperties.k();
                 while (keyEnumerator.l()) {
                     keys.Add((string)keyEnumerator.A());
                 }
@@ -97,7 +97,7 @@ namespace kwo170n {
         /// share a map.
         /// </summary>
         public ProcedureDescription E() {
-            return new ProcedureDescription(t, v, P, U, w, dsg);
+            return new ProcedureDescription(t, v, P, U, w, ProcedureProperties);
         }
     }
 }

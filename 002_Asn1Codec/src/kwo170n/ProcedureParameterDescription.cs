@@ -30,7 +30,7 @@ namespace kwo170n {
         public readonly bool K;
         public readonly string dsm;
         public readonly string dsn;
-        public readonly nk dso;
+        public readonly nk ParameterProperties;
 
         public const int T = 0;
 
@@ -51,12 +51,12 @@ namespace kwo170n {
             dsn = text7;
             // Always made new, so a null properties argument gives an empty map and the caller's
             // map stays separate.
-            dso = new nk();
+            ParameterProperties = new nk();
             if (properties != null) {
                 a keyEnumerator = (a)properties.k();
                 while (keyEnumerator.l()) {
                     string key = (string)keyEnumerator.A();
-                    dso.R(ResultColumn.F<string>(key, 898, 'ο'), properties.K(key));
+                    ParameterProperties.R(ResultColumn.F<string>(key, 898, 'ο'), properties.K(key));
                 }
             }
         }
@@ -122,10 +122,10 @@ namespace kwo170n {
         /// </summary>
         public nk bN() {
             nk copy = new nk();
-            a keyEnumerator = (a)dso.k();
+            a keyEnumerator = (a)ParameterProperties.k();
             while (keyEnumerator.l()) {
                 string key = (string)keyEnumerator.A();
-                copy.R(ResultColumn.F<string>(key, 742, '˛'), dso.K(key));
+                copy.R(ResultColumn.F<string>(key, 742, '˛'), ParameterProperties.K(key));
             }
             return copy;
         }
@@ -135,10 +135,10 @@ namespace kwo170n {
         /// null value.
         /// </summary>
         public string L(string key) {
-            if (dso != null && key != null) {
+            if (ParameterProperties != null && key != null) {
                 string lookupKey = ResultColumn.F<string>(key, 135, 'º');
-                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(dso, lookupKey, 158, '\u009A')) {
-                    return (string)dso.K(lookupKey);
+                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(ParameterProperties, lookupKey, 158, '\u009A')) {
+                    return (string)ParameterProperties.K(lookupKey);
                 }
             }
             return null;
@@ -149,8 +149,8 @@ namespace kwo170n {
         /// </summary>
         public string[] bu() {
             ng<string> keys = new ng<string>();
-            if (dso != null) {
-                a keyEnumerator = dso.k();
+            if (ParameterProperties != null) {
+                a keyEnumerator = ParameterProperties.k();
                 while (keyEnumerator.l()) {
                     keys.Add((string)keyEnumerator.A());
                 }
@@ -162,7 +162,7 @@ namespace kwo170n {
         /// Copying through the constructor copies the map, so the clone holds its own map.
         /// </summary>
         public ProcedureParameterDescription bv() {
-            return new ProcedureParameterDescription(F, dsi, dsj, dsk, dsl, t, B, G, O, E, S, K, dsm, dsn, dso);
+            return new ProcedureParameterDescription(F, dsi, dsj, dsk, dsl, t, B, G, O, E, S, K, dsm, dsn, ParameterProperties);
         }
     }
 }

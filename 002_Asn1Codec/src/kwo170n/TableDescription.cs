@@ -12,7 +12,7 @@ namespace kwo170n {
         public readonly string F;
         public readonly string dsq;
         public readonly bool i;
-        public readonly nk dsr;
+        public readonly nk TableProperties;
         public readonly string d = "OTHER:";
 
         public TableDescription(string selection, string marketName, string categoryCode, string rollCover, string freeBet, string runnerListBook, bool presunzione, nk selectionBody) {
@@ -25,12 +25,12 @@ namespace kwo170n {
             this.i = presunzione;
             // New map always, filled from selectionBody when given, so the record never shares the
             // caller's map.
-            this.dsr = new nk();
+            this.TableProperties = new nk();
             if (selectionBody != null) {
                 a keyEnumerator = selectionBody.k();
                 while (keyEnumerator.l()) {
                     string key = (string)keyEnumerator.A();
-                    dsr.R(ResultColumn.F<string>(key, 461, 'ǰ'), selectionBody.K(key));
+                    TableProperties.R(ResultColumn.F<string>(key, 461, 'ǰ'), selectionBody.K(key));
                 }
             }
         }
@@ -68,19 +68,19 @@ namespace kwo170n {
         /// </summary>
         public nk D() {
             nk copy = new nk();
-            a keyEnumerator = (a)dsr.k();
+            a keyEnumerator = (a)TableProperties.k();
             while (keyEnumerator.l()) {
                 string key = (string)keyEnumerator.A();
-                copy.R(ResultColumn.F<string>(key, 237, 'Ð'), dsr.K(key));
+                copy.R(ResultColumn.F<string>(key, 237, 'Ð'), TableProperties.K(key));
             }
             return copy;
         }
 
         public string w(string key) {
-            if (dsr != null && key != null) {
+            if (TableProperties != null && key != null) {
                 string lookupKey = ResultColumn.F<string>(key, 774, '\u033B');
-                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(dsr, lookupKey, 696, 'ʼ')) {
-                    return (string)dsr.K(lookupKey);
+                if (OrdinalKeyList.b<object, System.Collections.Hashtable>(TableProperties, lookupKey, 696, 'ʼ')) {
+                    return (string)TableProperties.K(lookupKey);
                 }
                 // When the key is not found and does not already carry the prefix d, the lookup is
                 // retried once with the prefix added; the prefixed key fails this test, so
@@ -94,8 +94,8 @@ namespace kwo170n {
 
         public string[] E() {
             ng<string> keys = new ng<string>();
-            if (dsr != null) {
-                a keyEnumerator = dsr.k();
+            if (TableProperties != null) {
+                a keyEnumerator = TableProperties.k();
                 while (keyEnumerator.l()) {
                     keys.Add((string)keyEnumerator.A());
                 }
@@ -104,7 +104,7 @@ namespace kwo170n {
         }
 
         public TableDescription g() {
-            return new TableDescription(k, n, dsp, R, F, dsq, i, dsr);
+            return new TableDescription(k, n, dsp, R, F, dsq, i, TableProperties);
         }
 
         /// <summary>
