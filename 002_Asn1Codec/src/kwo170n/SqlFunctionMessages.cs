@@ -65,71 +65,71 @@ namespace kwo170n
         public const string yr = "You must specify an integer for the start position.";
         public const string yE = "You must specify an integer for the length.";
 
-        private nn<string, string> dop = null;
+        private nn<string, string> japaneseTranslations = null;
 
 		// Constructor
 		protected internal SqlFunctionMessages()
 		{
 			
-            dop = new nn<string, string>();
+            japaneseTranslations = new nn<string, string>();
 												
-			dop.t (y, "");
-			dop.t ("You must provide an integer. Provided [{0}].", "整数を設定する必要があります。[{0}]が提供されています。");
-			dop.t (h, "");
-			dop.t (J, "");
+			japaneseTranslations.t (y, "");
+			japaneseTranslations.t ("You must provide an integer. Provided [{0}].", "整数を設定する必要があります。[{0}]が提供されています。");
+			japaneseTranslations.t (h, "");
+			japaneseTranslations.t (J, "");
                         
-			dop.t(M, "少なくとも1つのパラメータを設定する必要があります。");
+			japaneseTranslations.t(M, "少なくとも1つのパラメータを設定する必要があります。");
             
-			dop.t (W, "");
-			dop.t (h, "");
-			dop.t (yd, "");
-			dop.t (yy, "");
-			dop.t (yA, "");
-			dop.t (yW, "");
-			dop.t (yk, "");
-			dop.t (yt, "");
-			dop.t (yG, "");
-			dop.t (yv, "");
-			dop.t (u, "");
-			dop.t (Q, "");
-  			dop.t (L, "日付の値が無効です。");
-			dop.t (yM, "");
-			dop.t (yf, "");                        
-			dop.t ("Two parameters are required.", "2つのパラメータを設定する必要があります。");
-			dop.t (I, "");
-			dop.t (P, "");                        
-			dop.t ("You must set at least two parameters.", "少なくとも2つのパラメータを設定する必要があります。");
-			dop.t (N, "");
-			dop.t (yN, "");
-			dop.t (b, "");
-			dop.t (c, "");
-			dop.t (x, "");
-			dop.t (r, "");
-  			dop.t (E, "時間の値が無効です。");
-			dop.t (G, "");
-			dop.t (o, "");
-			dop.t (t, "");
-			dop.t (yS, "");
-			dop.t ("tart_date is not a valid date.", "tart_dateは有効な日付ではありません。");
-			dop.t (z, "");
-			dop.t (S, "");
-			dop.t (yh, "");
-			dop.t (yJ, "");
-			dop.t (yu, "");
-			dop.t (yQ, "");
-			dop.t (v, "");
-			dop.t (yI, "");
-			dop.t (yP, "");
-   			dop.t (k, "5つのパラメータを設定する必要があります。");
-			dop.t (yb, "");
-			dop.t (yc, "");
-			dop.t (yx, "");
-			dop.t (yr, "");
-			dop.t (yE, "");
-			dop.t (yc, "");
-			dop.t (yL, "");
-			dop.t ("You must set at least two parameters.", "2つのパラメータを設定することができます。");
-			dop.t ("Two parameters are required.", "2つのパラメータを設定する必要があります。");
+			japaneseTranslations.t (W, "");
+			japaneseTranslations.t (h, "");
+			japaneseTranslations.t (yd, "");
+			japaneseTranslations.t (yy, "");
+			japaneseTranslations.t (yA, "");
+			japaneseTranslations.t (yW, "");
+			japaneseTranslations.t (yk, "");
+			japaneseTranslations.t (yt, "");
+			japaneseTranslations.t (yG, "");
+			japaneseTranslations.t (yv, "");
+			japaneseTranslations.t (u, "");
+			japaneseTranslations.t (Q, "");
+  			japaneseTranslations.t (L, "日付の値が無効です。");
+			japaneseTranslations.t (yM, "");
+			japaneseTranslations.t (yf, "");                        
+			japaneseTranslations.t ("Two parameters are required.", "2つのパラメータを設定する必要があります。");
+			japaneseTranslations.t (I, "");
+			japaneseTranslations.t (P, "");                        
+			japaneseTranslations.t ("You must set at least two parameters.", "少なくとも2つのパラメータを設定する必要があります。");
+			japaneseTranslations.t (N, "");
+			japaneseTranslations.t (yN, "");
+			japaneseTranslations.t (b, "");
+			japaneseTranslations.t (c, "");
+			japaneseTranslations.t (x, "");
+			japaneseTranslations.t (r, "");
+  			japaneseTranslations.t (E, "時間の値が無効です。");
+			japaneseTranslations.t (G, "");
+			japaneseTranslations.t (o, "");
+			japaneseTranslations.t (t, "");
+			japaneseTranslations.t (yS, "");
+			japaneseTranslations.t ("tart_date is not a valid date.", "tart_dateは有効な日付ではありません。");
+			japaneseTranslations.t (z, "");
+			japaneseTranslations.t (S, "");
+			japaneseTranslations.t (yh, "");
+			japaneseTranslations.t (yJ, "");
+			japaneseTranslations.t (yu, "");
+			japaneseTranslations.t (yQ, "");
+			japaneseTranslations.t (v, "");
+			japaneseTranslations.t (yI, "");
+			japaneseTranslations.t (yP, "");
+   			japaneseTranslations.t (k, "5つのパラメータを設定する必要があります。");
+			japaneseTranslations.t (yb, "");
+			japaneseTranslations.t (yc, "");
+			japaneseTranslations.t (yx, "");
+			japaneseTranslations.t (yr, "");
+			japaneseTranslations.t (yE, "");
+			japaneseTranslations.t (yc, "");
+			japaneseTranslations.t (yL, "");
+			japaneseTranslations.t ("You must set at least two parameters.", "2つのパラメータを設定することができます。");
+			japaneseTranslations.t ("Two parameters are required.", "2つのパラメータを設定する必要があります。");
 		}
 
 		public string GetLocalizedString(string key, string def)
@@ -141,7 +141,7 @@ namespace kwo170n
                         
                         if (!cgr)
                         {
-                                local = dop.e(def);
+                                local = japaneseTranslations.e(def);
                                 cgr = (string)local == null;
                                 if (!cgr)
                                 {
@@ -156,14 +156,14 @@ namespace kwo170n
 
 		public static string i(string key, params object[] values)
 		{
-			return MessageLocalizer.S(doo, key, values);
+			return MessageLocalizer.S(DefaultMessages, key, values);
 		}
 
 		public static ua f(string key, string innerExceptionMessage, params object[] values)
 		{
-			return MessageLocalizer.r(doo, key, innerExceptionMessage, values);
+			return MessageLocalizer.r(DefaultMessages, key, innerExceptionMessage, values);
 		}
 
-		public static SqlFunctionMessages doo = new SqlFunctionMessages();
+		public static SqlFunctionMessages DefaultMessages = new SqlFunctionMessages();
 	}
 }
