@@ -408,7 +408,7 @@ internal sealed class nEj: uH
 	{
 		node=keywordNode;
 		text.l(node.bez);
-		a attributes=(a)node.B.amr();
+		a attributes=(a)node.B.GetItemIterator();
 		while (attributes.l())
 		{
 			vH attribute=(vH)attributes.A();
@@ -632,7 +632,7 @@ internal sealed class nEY: uH
 		state=new nCu.B();
 		state.t=null;
 		node=keywordNode;
-		a attributes=(a)node.B.amr();
+		a attributes=(a)node.B.GetItemIterator();
 		while (attributes.l())
 		{
 			vH attribute=(vH)attributes.A();
@@ -795,7 +795,7 @@ keyword.state.f.v(context),keyword.node);
 				return;
 			}
 			ArrayList children=node.ab();
-			a iterator=(a)((p)children).amr();
+			a iterator=(a)((p)children).GetItemIterator();
 			while (iterator.l())
 			{
 				uH child=(uH)((vj)iterator.A()).t;
@@ -855,7 +855,7 @@ keyword.state.f.v(context),keyword.node);
 		{
 			writer.X(1).S("/*@*/) {/*@*/").w().a();
 			writer.S("/*@*/protected void execChildren/*@*//*#, delegate#*/(MIRORELIntContext ").S(writer.f()).S(") throws MIRORELException {").w().a();
-			a iterator=(a)((p)children).amr();
+			a iterator=(a)((p)children).GetItemIterator();
 			while (iterator.l())
 			{
 				uH child=(uH)((vj)iterator.A()).t;

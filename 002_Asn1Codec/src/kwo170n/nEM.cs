@@ -36,7 +36,7 @@ namespace kwo170n {
                     throw new uQ("mirorel:restrict", "mirorel:restrict can only appear at the top of the script.", node);
             }
 
-            a attributes = (a)node.B.amr();
+            a attributes = (a)node.B.GetItemIterator();
             while (attributes.l()) {
                 vH attribute = (vH)attributes.A();
 
@@ -114,7 +114,7 @@ namespace kwo170n {
         public void Is(nnH rx) {
             if (q == x) {
                 if (E(rx)) {
-                    a children = (a)((p)state.M.ab()).amr();
+                    a children = (a)((p)state.M.ab()).GetItemIterator();
                     while (children.l()) {
                         vj child = (vj)children.A();
                         uH block = (uH)child.t;
@@ -390,7 +390,7 @@ namespace kwo170n {
             info.L("MIRORELRestrictKeyWord", arguments).S(".isAuthorized(");
             info.N().S(")) {").w().a();
 
-            a children = (a)((p)state.M.ab()).amr();
+            a children = (a)((p)state.M.ab()).GetItemIterator();
             while (children.l()) {
                 vj child = (vj)children.A();
                 uH block = (uH)child.t;

@@ -35,7 +35,7 @@ namespace kwo170n
             object workingDirectory = this.tag.bfd.bgg;
             this.options.Q = workingDirectory as string;
             this.options.G = new p();
-            a parameters = (a)node.B.amr();
+            a parameters = (a)node.B.GetItemIterator();
             while (parameters.l())
             {
                 vH parameter = (vH)parameters.A();

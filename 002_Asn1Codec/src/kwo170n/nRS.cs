@@ -16,7 +16,7 @@ namespace kwo170n
     public nRS(vj element)
     {
       this.A = element;
-      a attributesEnumerator = (a) this.A.B.amr();
+      a attributesEnumerator = (a) this.A.B.GetItemIterator();
       while (attributesEnumerator.l())
       {
         vH current = (vH) attributesEnumerator.A();

@@ -14,7 +14,7 @@ namespace kwo170n
     public nRd(vj element)
     {
       this.node = element;
-      a attributesEnumerator = (a) this.node.B.amr();
+      a attributesEnumerator = (a) this.node.B.GetItemIterator();
       while (attributesEnumerator.l())
       {
         vH current = (vH) attributesEnumerator.A();

@@ -29,7 +29,7 @@ namespace kwo170n
       context.yh(this.state.cpl.bfc);
       try
       {
-        a childEnumerator = (a) ((p) (object) this.state.cpl.ab()).amr();
+        a childEnumerator = (a) ((p) (object) this.state.cpl.ab()).GetItemIterator();
         while (childEnumerator.l())
         {
           uH child = (uH) ((vj) childEnumerator.A()).t;
@@ -109,7 +109,7 @@ namespace kwo170n
     {
       writer.D("mirorel:try").w();
       writer.S("try {").w().a();
-      a childEnumerator = (a) ((p) (object) this.state.cpl.ab()).amr();
+      a childEnumerator = (a) ((p) (object) this.state.cpl.ab()).GetItemIterator();
       while (childEnumerator.l())
       {
         uH child = (uH) ((vj) childEnumerator.A()).t;

@@ -11,7 +11,7 @@ internal sealed class nRn : uH {
     string code = settings.B.aa();
     string ns = null;
 
-    for (a attributes = (a)settings.B.B.amr(); attributes.l(); ) {
+    for (a attributes = (a)settings.B.B.GetItemIterator(); attributes.l(); ) {
       vH attribute = (vH)attributes.A();
       string name = (string)attribute.K();
       string value = (string)attribute.C();

@@ -9,7 +9,7 @@ internal sealed class nEu : uH, Zk {
   public nEu(vj node) {
     element = node;
 
-    for (a attributes = (a)element.B.amr(); attributes.l(); ) {
+    for (a attributes = (a)element.B.GetItemIterator(); attributes.l(); ) {
       vH attribute = (vH)attributes.A();
       string name = (string)attribute.K();
       string value = (string)attribute.C();
@@ -49,7 +49,7 @@ internal sealed class nEu : uH, Zk {
     try {
       if (key != null) {
         p children = (p)element.ab();
-        for (a items = (a)children.amr(); items.l(); ) {
+        for (a items = (a)children.GetItemIterator(); items.l(); ) {
           vj child = (vj)items.A();
           if (child.t is ZE) {
             ZE option = (ZE)child.t;
@@ -145,7 +145,7 @@ internal sealed class nEu : uH, Zk {
     writer.K("if ({0} != null) ", new string[] { matchVar }).S("{").w().a();
 
     p children = (p)element.ab();
-    for (a items = (a)children.amr(); items.l(); ) {
+    for (a items = (a)children.GetItemIterator(); items.l(); ) {
       vj child = (vj)items.A();
       if (child.t is ZE) {
         ((ZE)child.t).y(writer, matchVar, foundVar);

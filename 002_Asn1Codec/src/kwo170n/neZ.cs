@@ -18,7 +18,7 @@ internal class nEZ : uH {
     string ns = null;
     string copyFrom = null;
 
-    for (a attributes = (a)R.B.amr(); attributes.l(); ) {
+    for (a attributes = (a)R.B.GetItemIterator(); attributes.l(); ) {
       vH attribute = (vH)attributes.A();
       string name = (string)attribute.K();
       string text = (string)attribute.C();
@@ -165,7 +165,7 @@ internal class nEZ : uH {
 
         p children = (p)R.ab();
 
-        for (a items = (a)children.amr(); items.l(); ) {
+        for (a items = (a)children.GetItemIterator(); items.l(); ) {
           uH child = (uH)((vj)items.A()).t;
 
           if (child != null) {
@@ -214,7 +214,7 @@ internal class nEZ : uH {
 
       p children = (p)R.ab();
 
-      for (a items = (a)children.amr(); items.l(); ) {
+      for (a items = (a)children.GetItemIterator(); items.l(); ) {
         uH child = (uH)((vj)items.A()).t;
 
         if (child != null) {

@@ -605,7 +605,7 @@ namespace kwo170n
 		{
 			context.T();
 			context.yh(this.element.A.bfc);
-			a children = (a)((p)this.element.A.ab()).amr();
+			a children = (a)((p)this.element.A.ab()).GetItemIterator();
 			while (children.l())
 			{
 				vj child = (vj)children.A();
@@ -632,7 +632,7 @@ namespace kwo170n
 		private void WriteJava(CT writer)
 		{
 			writer.D("mirorel:finally").w();
-			a children = (a)((p)this.element.A.ab()).amr();
+			a children = (a)((p)this.element.A.ab()).GetItemIterator();
 			while (children.l())
 			{
 				vj child = (vj)children.A();

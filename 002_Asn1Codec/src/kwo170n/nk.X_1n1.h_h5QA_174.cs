@@ -27,7 +27,7 @@ namespace kwo170n
 			context.T();
 			context.yh(this.element.A.bfc);
 
-			a children = (a)((p)this.element.A.ab()).amr();
+			a children = (a)((p)this.element.A.ab()).GetItemIterator();
 			while (children.l())
 			{
 				vj child = (vj)children.A();
@@ -54,7 +54,7 @@ namespace kwo170n
 		private void WriteJava(CT writer)
 		{
 			writer.D("mirorel:first").w();
-			a children = (a)((p)this.element.A.ab()).amr();
+			a children = (a)((p)this.element.A.ab()).GetItemIterator();
 			while (children.l())
 			{
 				vj child = (vj)children.A();

@@ -80,7 +80,7 @@ namespace kwo170n {
                     // "op". Otherwise it is a plain push. The scan stops at the first such
                     // attribute.
                     bool hasOp = false;
-                    object items = b.B.amr();
+                    object items = b.B.GetItemIterator();
 
                     while ((items as a).l()) {
                         vH attr = (vH) (items as a).A();

@@ -12,7 +12,7 @@ namespace kwo170n
 		{
 			cri = element;
 			crg = null;
-			object enumerator = cri.B.amr();
+			object enumerator = cri.B.GetItemIterator();
 			while (((a)enumerator).l())
 			{
 				vH attribute = (vH)((a)enumerator).A();

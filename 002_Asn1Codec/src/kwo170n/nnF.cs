@@ -21,7 +21,7 @@ namespace kwo170n
 			this.x = c;
 			this.basePath = this.x.bfd.bgg;
 			nnC.v(c.O());
-			object enumerator = this.x.B.amr();
+			object enumerator = this.x.B.GetItemIterator();
 			while (((a)enumerator).l())
 			{
 				vH attribute = (vH)((a)enumerator).A();

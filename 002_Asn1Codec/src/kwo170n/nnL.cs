@@ -23,7 +23,7 @@ namespace kwo170n {
       string restrictRole = "";
       nn<string, string> others = new nn<string, string>();
       nnC.v(this.state.p.O());
-      object attributes = this.state.p.B.amr();
+      object attributes = this.state.p.B.GetItemIterator();
       while (((a) attributes).l()) {
         vH attribute = (vH) ((a) attributes).A();
         string name = attribute.K();
@@ -92,7 +92,7 @@ namespace kwo170n {
         builder.l(">");
 
         ArrayList children = this.state.p.ab();
-        object childEnumerator = ((p) (object) children).amr();
+        object childEnumerator = ((p) (object) children).GetItemIterator();
         while (((a) childEnumerator).l()) {
           vj child = (vj) ((a) childEnumerator).A();
 

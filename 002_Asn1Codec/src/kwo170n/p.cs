@@ -44,7 +44,7 @@ namespace kwo170n
 			RemoveAt(index);
 		}
 
-		public a amr()
+		public a GetItemIterator()
 		{
 			return new a(this);
 		}
