@@ -1005,7 +1005,7 @@ namespace kwo170n
                     // write out CRLF
                     if (!signedText)
                     {
-                        Write(Rdn.geg, 0, 2);
+                        Write(Rdn.CrLfPair, 0, 2);
                     }
                 }
             }
@@ -1033,7 +1033,7 @@ namespace kwo170n
                 for (var encoded = base.D.w(); remaining >= this.context.I;)
                 {
                     Write(encoded, offset, this.context.I);
-                    Write(Rdn.geg, 0, 2);
+                    Write(Rdn.CrLfPair, 0, 2);
                     offset += this.context.I;
                     remaining -= this.context.I;
                 }

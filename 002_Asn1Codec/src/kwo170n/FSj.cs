@@ -83,11 +83,11 @@ namespace kwo170n
 			this.state.O = null;
 			this.state.b = null;
 			base.w = null;
-			this.state.a = Rdn.gec;
+			this.state.a = Rdn.ZeroLengthBytes;
 			this.state.C = null;
 			base.k = false;
 			this.state.M = true;
-			this.trailerBytes = Rdn.gec;
+			this.trailerBytes = Rdn.ZeroLengthBytes;
 			this.state.j = entryName;
 			base.x = filePath;
 			this.WC("644");
@@ -114,11 +114,11 @@ namespace kwo170n
 			this.state.O = null;
 			this.state.b = null;
 			base.w = null;
-			this.state.a = Rdn.gec;
+			this.state.a = Rdn.ZeroLengthBytes;
 			this.state.C = null;
 			base.k = false;
 			this.state.M = true;
-			this.trailerBytes = Rdn.gec;
+			this.trailerBytes = Rdn.ZeroLengthBytes;
 			this.state.j = entryName;
 			base.w = stream;
 			this.WC("644");
@@ -145,11 +145,11 @@ namespace kwo170n
 			this.state.O = null;
 			this.state.b = null;
 			base.w = null;
-			this.state.a = Rdn.gec;
+			this.state.a = Rdn.ZeroLengthBytes;
 			this.state.C = null;
 			base.k = false;
 			this.state.M = true;
-			this.trailerBytes = Rdn.gec;
+			this.trailerBytes = Rdn.ZeroLengthBytes;
 			base.x = filePath;
 			// The entry name is derived from the file name part of the path.
 			this.state.j = FSj.WQ(filePath);
@@ -177,11 +177,11 @@ namespace kwo170n
 			this.state.O = null;
 			this.state.b = null;
 			base.w = null;
-			this.state.a = Rdn.gec;
+			this.state.a = Rdn.ZeroLengthBytes;
 			this.state.C = null;
 			base.k = false;
 			this.state.M = true;
-			this.trailerBytes = Rdn.gec;
+			this.trailerBytes = Rdn.ZeroLengthBytes;
 			this.WC("644");
 		}
 

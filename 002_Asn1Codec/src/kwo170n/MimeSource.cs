@@ -42,7 +42,7 @@ namespace kwo170n
 		protected internal string charset = "";
 		protected internal StreamWrapperBase inputStream = null;
 		protected internal StreamWrapperBase outputStream = null;
-		public byte[] Data = Rdn.gec;
+		public byte[] Data = Rdn.ZeroLengthBytes;
 		public int EncodingIndex = -1;
 		protected internal bool loaded = true;
 		private RpB loader = null;
@@ -612,7 +612,7 @@ namespace kwo170n
 				// are guessed again from the new file.
 				if (this.Data.Length != 0)
 				{
-					Data = Rdn.gec;
+					Data = Rdn.ZeroLengthBytes;
 					transferEncoding = "";
 					contentType = "";
 				}
@@ -646,7 +646,7 @@ namespace kwo170n
 		
 		public void SetData(byte[] data)
 		{
-			Data = (data != null) ? data : Rdn.gec;
+			Data = (data != null) ? data : Rdn.ZeroLengthBytes;
 			
 			// Bytes replace a file: the file based name, disposition, type and encoding are reset.
 			// SetFileName runs with an empty name, so no type is guessed there.

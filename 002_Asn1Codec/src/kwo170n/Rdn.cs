@@ -29,7 +29,7 @@ namespace kwo170n
 
 		public const string f = "\\";
 
-		public static byte[] gec = new byte[0];
+		public static byte[] ZeroLengthBytes = new byte[0];
 
 		public static char[] Y = new char[0];
 
@@ -49,7 +49,7 @@ namespace kwo170n
 
 		public static byte[] q = new byte[1] { 9 };
 
-		public static byte[] geg = new byte[2] { 13, 10 };
+		public static byte[] CrLfPair = new byte[2] { 13, 10 };
 
 		/// <summary>
 		/// Two CRLF pairs, the blank line that ends a header block.

@@ -162,7 +162,7 @@ internal sealed class Rjn : TextByteUtil {
 
       // Cuts the output back to the word start, writes the fold sequence, then re-appends the
       // word, so the column becomes the word's length.
-      output.i(lineStart).m(Rdn.geg).m(fold);
+      output.i(lineStart).m(Rdn.CrLfPair).m(fold);
       column = fold.Length;
     }
 
@@ -172,7 +172,7 @@ internal sealed class Rjn : TextByteUtil {
   private static void WriteWord(ByteArrayBuilder output, string text, string charset, string previous, int maxLength) {
     // Column counts from just past the last fold sequence (two bytes); when none exists TQ gives
     // -1, so the +2 yields 1, which is reset to 0 to mean the buffer start.
-    int lineStart = output.TQ(Rdn.geg) + 2;
+    int lineStart = output.TQ(Rdn.CrLfPair) + 2;
     if (lineStart == 1) {
       lineStart = 0;
     }
@@ -261,7 +261,7 @@ internal sealed class Rjn : TextByteUtil {
           // Every word except the last is followed by a fold, so long text becomes several encoded
           // words on separate lines.
           if (chunkSize < aR.h<string>(text, 'Ɠ', 'Ƕ')) {
-            d.B(Rdn.geg, 0, Rdn.geg.Length);
+            d.B(Rdn.CrLfPair, 0, Rdn.CrLfPair.Length);
           }
 
           column = Fold(output, d.D(), column, maxLength);

@@ -16,7 +16,7 @@ namespace kwo170n
 		public RpT() : this("", "", 0)
 		{
 		}
-		public RpT(string name) : this(name, Rdn.gec, 0)
+		public RpT(string name) : this(name, Rdn.ZeroLengthBytes, 0)
 		{
 		}
 		public RpT(string name, string text) : this(name, text, 0)

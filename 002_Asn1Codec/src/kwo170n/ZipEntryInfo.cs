@@ -169,7 +169,7 @@ namespace kwo170n
 			Size = -1L;
 			fields.DiskNumber = -1;
 			fields.AesVersion = 0;
-			buffer = Rdn.gec;
+			buffer = Rdn.ZeroLengthBytes;
 		}
 
 		public ZipEntryInfo(string name)
@@ -200,7 +200,7 @@ namespace kwo170n
 			Size = -1L;
 			fields.DiskNumber = -1;
 			fields.AesVersion = 0;
-			buffer = Rdn.gec;
+			buffer = Rdn.ZeroLengthBytes;
 			fields.Name = name;
 		}
 

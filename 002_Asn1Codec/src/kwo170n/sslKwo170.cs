@@ -131,7 +131,7 @@ namespace kwo170n
 
 		public int P = 0;
 
-		public byte[] hkb = Rdn.gec;
+		public byte[] hkb = Rdn.ZeroLengthBytes;
 
 		/// <summary>
 		/// Reads fields in the order f writes them: type, length, then that many bytes.

@@ -65,7 +65,7 @@ namespace WelviVel.Common
 
 		public static byte[] nonNull(byte[] value)
 		{
-			return value == null ? Rdn.gec : value;
+			return value == null ? Rdn.ZeroLengthBytes : value;
 		}
 
 		public static string EmptyIfNull(string value)
@@ -75,7 +75,7 @@ namespace WelviVel.Common
 
 		public static byte[] Copy(byte[] value)
 		{
-			return value == null ? Rdn.gec : CopyRange(value, 0, value.Length);
+			return value == null ? Rdn.ZeroLengthBytes : CopyRange(value, 0, value.Length);
 		}
 
 		/// <summary>
@@ -86,7 +86,7 @@ namespace WelviVel.Common
 		{
 			if (data == null)
 			{
-				return Rdn.gec;
+				return Rdn.ZeroLengthBytes;
 			}
 			if (offset < 0)
 			{
@@ -116,7 +116,7 @@ namespace WelviVel.Common
 
 		internal static byte[] GetUtf8Bytes(string theString)
 		{
-			return theString == null ? Rdn.gec : GetBytes(theString);
+			return theString == null ? Rdn.ZeroLengthBytes : GetBytes(theString);
 		}
 
 		/// <summary>
@@ -236,7 +236,7 @@ namespace WelviVel.Common
 			}
 			catch (CodedException)
 			{
-				return Rdn.gec;
+				return Rdn.ZeroLengthBytes;
 			}
 			return d.P();
 		}
@@ -268,7 +268,7 @@ namespace WelviVel.Common
 			}
 			catch (CodedException)
 			{
-				return Rdn.gec;
+				return Rdn.ZeroLengthBytes;
 			}
 			return d.u();
 		}
@@ -333,7 +333,7 @@ namespace WelviVel.Common
 			}
 			catch (CodedException)
 			{
-				return Rdn.gec;
+				return Rdn.ZeroLengthBytes;
 			}
 			return e.P();
 		}
@@ -546,7 +546,7 @@ namespace WelviVel.Common
 		{
 			if (theBytes == null || theBytes.Length == 0)
 			{
-				return Rdn.gec;
+				return Rdn.ZeroLengthBytes;
 			}
 			if (theCrLf == null)
 			{
@@ -576,7 +576,7 @@ namespace WelviVel.Common
 			}
 			// Appends the shared line ending only when the body does not already end with it, so
 			// the footer always starts a new line.
-			byte[] appended = ByteArrayBuilder.S(theBytes, Rdn.geg) ? Rdn.gec : Rdn.geg;
+			byte[] appended = ByteArrayBuilder.S(theBytes, Rdn.CrLfPair) ? Rdn.ZeroLengthBytes : Rdn.CrLfPair;
 			return new ByteArrayBuilder().m(header).g(theCrLf).m(theBytes).m(appended).m(footer).D();
 		}
 
@@ -616,7 +616,7 @@ namespace WelviVel.Common
 		{
 			if (data == null || data.Length == 0)
 			{
-				return Rdn.gec;
+				return Rdn.ZeroLengthBytes;
 			}
 			byte[] header = GetLatin1Bytes("-----BEGIN " + theType.ToUpper() + "-----");
 			byte[] footer = GetLatin1Bytes("-----END " + theType.ToUpper() + "-----");
@@ -648,7 +648,7 @@ namespace WelviVel.Common
 					}
 					catch (IOException)
 					{
-						return Rdn.gec;
+						return Rdn.ZeroLengthBytes;
 					}
 				}
 				begin = buffer.Z(header);
@@ -1400,7 +1400,7 @@ namespace WelviVel.Common
 		{
 			if (IsEmpty(theUUID))
 			{
-				return Rdn.gec;
+				return Rdn.ZeroLengthBytes;
 			}
 			return new Guid(theUUID).ToByteArray();
 		}
