@@ -1724,7 +1724,7 @@ namespace kwo170n
 			int inputOffset  =  0;
 			int outputOffset  =  0;
 			this.Q();
-			int macSize  =  EZd.yF(fvm) / 8;
+			int macSize  =  EZd.yF(hmacEngine) / 8;
 			int blockSize  =  EZd.yk(base.e);
 			int keyLength  =  base.r.Length;
 			int size  =  keyLength + macSize + total + blockSize - total % blockSize;
@@ -1765,7 +1765,7 @@ namespace kwo170n
 				return EmptyBytes;
 			}
 			bool writeKey  =  false;
-			if (base.e == null && fvm == null)
+			if (base.e == null && hmacEngine == null)
 			{
 				this.Q();
 			}
@@ -1821,7 +1821,7 @@ namespace kwo170n
 				{
 					throw new CryptographicException(EYR.T<Exception>(ex, 628, 'Ȕ'));
 				}
-				ETd.W<HashAlgorithm>(fvm, output, outputOffset, written, output, outputOffset, 'ƒ', 407);
+				ETd.W<HashAlgorithm>(hmacEngine, output, outputOffset, written, output, outputOffset, 'ƒ', 407);
 				outputOffset += written;
 				inputOffset += written;
 				inputLength -= written;
@@ -1838,7 +1838,7 @@ namespace kwo170n
 		{
 			int blockSize  =  EZd.yk(base.e);
 			int pendingLength  =  pendingData == null ? 0 : pendingData.Length;
-			int size  =  blockSize + EZd.yF(fvm) / 8;
+			int size  =  blockSize + EZd.yF(hmacEngine) / 8;
 			byte[] output  =  new byte[size];
 			int outputOffset  =  0;
 			if (pendingData == null)
@@ -1856,11 +1856,11 @@ namespace kwo170n
 			}
 			nFj.x<Array, Array>(finalBlock, 0, output, outputOffset, finalBlock.Length, 662, 710);
 			outputOffset += finalBlock.Length;
-			ETd.W<HashAlgorithm>(fvm, finalBlock, 0, finalBlock.Length, finalBlock, 0, 'Φ', 931);
-			byte[] mac  =  ComputeMac(fvm, macSharedInfo, settings.t);
+			ETd.W<HashAlgorithm>(hmacEngine, finalBlock, 0, finalBlock.Length, finalBlock, 0, 'Φ', 931);
+			byte[] mac  =  ComputeMac(hmacEngine, macSharedInfo, settings.t);
 			nFj.x<Array, Array>(mac, 0, output, outputOffset, mac.Length, 768, 848);
 			base.e  =  null;
-			fvm  =  null;
+			hmacEngine  =  null;
 			pendingData  =  null;
 			return output;
 		}
@@ -1950,7 +1950,7 @@ namespace kwo170n
 					inputLength  =  count;
 				}
 			}
-			int macSize  =  EZd.yF(fvm) / 8;
+			int macSize  =  EZd.yF(hmacEngine) / 8;
 			byte[] output  =  EmptyBytes;
 			if (inputLength > macSize)
 			{
@@ -1961,7 +1961,7 @@ namespace kwo170n
 				{
 					output  =  new byte[blocks * blockSize];
 					int outputOffset  =  0;
-					ETd.W<HashAlgorithm>(fvm, input, inputOffset, output.Length, input, inputOffset, 'ʄ', 641);
+					ETd.W<HashAlgorithm>(hmacEngine, input, inputOffset, output.Length, input, inputOffset, 'ʄ', 641);
 					while (blocks > 0)
 					{
 						int written;
@@ -1988,11 +1988,11 @@ namespace kwo170n
 
 		public byte[] lN()
 		{
-			if (fvm == null)
+			if (hmacEngine == null)
 			{
 				throw new CryptographicException("Invalid cipher.");
 			}
-			int macSize  =  EZd.yF(fvm) / 8;
+			int macSize  =  EZd.yF(hmacEngine) / 8;
 			if (pendingData == null || pendingData.Length < macSize)
 			{
 				throw new CryptographicException("Invalid cipher.");
@@ -2001,9 +2001,9 @@ namespace kwo170n
 			byte[] result  =  EmptyBytes;
 			if (dataLength > 0)
 			{
-				ETd.W<HashAlgorithm>(fvm, pendingData, 0, dataLength, pendingData, 0, 'ʝ', 664);
+				ETd.W<HashAlgorithm>(hmacEngine, pendingData, 0, dataLength, pendingData, 0, 'ʝ', 664);
 			}
-			byte[] mac  =  ComputeMac(fvm, macSharedInfo, settings.t);
+			byte[] mac  =  ComputeMac(hmacEngine, macSharedInfo, settings.t);
 			int difference  =  mac.Length ^ macSize;
 			for (int index  =  0; index < mac.Length && index < macSize; index++)
 			{
@@ -2072,30 +2072,30 @@ namespace kwo170n
 			}
 			if (hmacAlgorithm == 0)
 			{
-				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA1");
+				hmacEngine  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA1");
 			}
 			else if (hmacAlgorithm == 1)
 			{
-				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA224");
+				hmacEngine  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA224");
 			}
 			else if (hmacAlgorithm == 2)
 			{
-				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA256");
+				hmacEngine  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA256");
 			}
 			else if (hmacAlgorithm == 3)
 			{
-				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA384");
+				hmacEngine  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA384");
 			}
 			else if (hmacAlgorithm == 4)
 			{
-				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA512");
+				hmacEngine  =  (Asn1Codec.HmacBase)EZd.yj("HMACSHA512");
 			}
 			else
 			{
-				fvm  =  (Asn1Codec.HmacBase)EZd.yj("HMACRIPEMD160");
+				hmacEngine  =  (Asn1Codec.HmacBase)EZd.yj("HMACRIPEMD160");
 			}
-			RSn.x<HashAlgorithm>(fvm, 360, 284);
-			int macKeySize  =  EZd.yF(fvm) / 8;
+			RSn.x<HashAlgorithm>(hmacEngine, 360, 284);
+			int macKeySize  =  EZd.yF(hmacEngine) / 8;
 			int keySize  =  EZd.C(cipher) / 8;
 			byte[] secret  =  P(privateKey, otherKey, settings.H);
 			if (settings.t)
@@ -2136,7 +2136,7 @@ namespace kwo170n
 			{
 				base.e  =  cipher.CreateDecryptor(key, iv);
 			}
-			fvm.GV(macKey);
+			hmacEngine.GV(macKey);
 		}
 
 		public byte[] RQ(byte[] data)

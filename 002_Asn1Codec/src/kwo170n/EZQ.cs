@@ -12,7 +12,7 @@ namespace kwo170n
         internal PaddingMode o;
         internal byte[] E;
         internal ICryptoTransform e;
-        internal Asn1Codec.HmacBase fvm;
+        internal Asn1Codec.HmacBase hmacEngine;
         internal byte[] r;
         internal bool U;
         internal byte[] F;

@@ -40,7 +40,7 @@ namespace kwo170n
 		private const int StateHashFinished = 4;
 		private const int Sha3VersionOne = 1;
 		private const int Sha3VersionTwo = 2;
-		protected internal HashAlgorithm iqv;
+		protected internal HashAlgorithm hashEngine;
 		protected internal Fni iqw;
 		protected internal StreamWrapperBase iqx;
 		protected internal GrowableByteBuffer iqy;
@@ -158,7 +158,7 @@ namespace kwo170n
 			int size;
 			if (this.De == 0 || this.De == 4)
 			{
-				size = EZd.yF(this.iqv);
+				size = EZd.yF(this.hashEngine);
 			}
 			else
 			{
@@ -216,7 +216,7 @@ namespace kwo170n
 			{
 				if (this.De == 4)
 				{
-					RSn.x<HashAlgorithm>(this.iqv, 74, 62);
+					RSn.x<HashAlgorithm>(this.hashEngine, 74, 62);
 					this.De = 0;
 				}
 				else if (this.De == 3)
@@ -247,7 +247,7 @@ namespace kwo170n
 				// the SHA3 variants.
 				if (this.keyedState.N <= 20 && this.keyedState.N >= RZd.o)
 				{
-					((REY)this.iqv).K(this.sha3Version);
+					((REY)this.hashEngine).K(this.sha3Version);
 				}
 			}
 			if (isLast)
@@ -262,8 +262,8 @@ namespace kwo170n
 					}
 					else
 					{
-						RYO.l<HashAlgorithm>(this.iqv, data, 0, length, '˓', 725);
-						this.hashValue.SR(EZd.yP(this.iqv));
+						RYO.l<HashAlgorithm>(this.hashEngine, data, 0, length, '˓', 725);
+						this.hashValue.SR(EZd.yP(this.hashEngine));
 						this.De = 4;
 					}
 				}
@@ -284,7 +284,7 @@ namespace kwo170n
 					}
 					else
 					{
-						ETd.W<HashAlgorithm>(this.iqv, data, 0, length, new byte[length], 0, 'L', 73);
+						ETd.W<HashAlgorithm>(this.hashEngine, data, 0, length, new byte[length], 0, 'L', 73);
 					}
 				}
 				catch (Exception ex)
@@ -362,9 +362,9 @@ namespace kwo170n
 			try
 			{
 				this.yF();
-				if (this.iqv != null)
+				if (this.hashEngine != null)
 				{
-					RSn.x<HashAlgorithm>(this.iqv, 663, 739);
+					RSn.x<HashAlgorithm>(this.hashEngine, 663, 739);
 				}
 				if (this.keyedState.u != null)
 				{
@@ -393,51 +393,51 @@ namespace kwo170n
 				switch (this.keyedState.N)
 				{
 					case 0:
-						this.iqv = EZd.yW("sha1");
+						this.hashEngine = EZd.yW("sha1");
 						this.De = 0;
 						break;
 					case 1:
-						this.iqv = EZd.yW("sha224");
+						this.hashEngine = EZd.yW("sha224");
 						this.De = 0;
 						break;
 					case 2:
-						this.iqv = EZd.yW("sha256");
+						this.hashEngine = EZd.yW("sha256");
 						this.De = 0;
 						break;
 					case 3:
-						this.iqv = EZd.yW("sha384");
+						this.hashEngine = EZd.yW("sha384");
 						this.De = 0;
 						break;
 					case 4:
-						this.iqv = EZd.yW("sha512");
+						this.hashEngine = EZd.yW("sha512");
 						this.De = 0;
 						break;
 					case 21:
-						this.iqv = EZd.yW("SHA512/224");
+						this.hashEngine = EZd.yW("SHA512/224");
 						this.De = 0;
 						break;
 					case 22:
-						this.iqv = EZd.yW("SHA512/256");
+						this.hashEngine = EZd.yW("SHA512/256");
 						this.De = 0;
 						break;
 					case 5:
-						this.iqv = EZd.yW("md2");
+						this.hashEngine = EZd.yW("md2");
 						this.De = 0;
 						break;
 					case 6:
-						this.iqv = EZd.yW("md4");
+						this.hashEngine = EZd.yW("md4");
 						this.De = 0;
 						break;
 					case 7:
-						this.iqv = EZd.yW("md5");
+						this.hashEngine = EZd.yW("md5");
 						this.De = 0;
 						break;
 					case 8:
-						this.iqv = EZd.yW("ripemd160");
+						this.hashEngine = EZd.yW("ripemd160");
 						this.De = 0;
 						break;
 					case 9:
-						this.iqv = EZd.yW("md5sha1");
+						this.hashEngine = EZd.yW("md5sha1");
 						this.De = 0;
 						break;
 					case 10:
@@ -469,19 +469,19 @@ namespace kwo170n
 						this.De = 1;
 						break;
 					case 17:
-						this.iqv = EZd.yW("sha3_224");
+						this.hashEngine = EZd.yW("sha3_224");
 						this.De = 0;
 						break;
 					case 18:
-						this.iqv = EZd.yW("sha3_256");
+						this.hashEngine = EZd.yW("sha3_256");
 						this.De = 0;
 						break;
 					case 19:
-						this.iqv = EZd.yW("sha3_384");
+						this.hashEngine = EZd.yW("sha3_384");
 						this.De = 0;
 						break;
 					case 20:
-						this.iqv = EZd.yW("sha3_512");
+						this.hashEngine = EZd.yW("sha3_512");
 						this.De = 0;
 						break;
 					default:

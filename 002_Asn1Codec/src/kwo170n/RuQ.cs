@@ -78,7 +78,7 @@ namespace kwo170n
 
 		private const int HmacIterations = 10000;
 
-		protected internal SymmetricAlgorithm iom;
+		protected internal SymmetricAlgorithm symmetricCipher;
 
 		protected internal GrowableByteBuffer ion;
 
@@ -249,14 +249,14 @@ namespace kwo170n
 
 		public void D(int value)
 		{
-			nSM.R<SymmetricAlgorithm>(iom, value, 116, 24);
+			nSM.R<SymmetricAlgorithm>(symmetricCipher, value, 116, 24);
 		}
 
 		public int pr()
 		{
 			try
 			{
-				return EZd.C(iom);
+				return EZd.C(symmetricCipher);
 			}
 			catch (CryptographicException)
 			{
@@ -268,7 +268,7 @@ namespace kwo170n
 		{
 			try
 			{
-				EZd.B(iom, value);
+				EZd.B(symmetricCipher, value);
 			}
 			catch (CryptographicException)
 			{
@@ -391,15 +391,15 @@ namespace kwo170n
 			{
 				if (base.Hq == 0)
 				{
-					iom = EZd.yU("xxtea");
+					symmetricCipher = EZd.yU("xxtea");
 				}
 				else if (base.Hq == 1)
 				{
-					iom = EZd.yU("xtea");
+					symmetricCipher = EZd.yU("xtea");
 				}
 				else if (base.Hq == 2)
 				{
-					iom = EZd.yU("tea");
+					symmetricCipher = EZd.yU("tea");
 				}
 			}
 			catch (CryptographicException ex)
@@ -418,11 +418,11 @@ namespace kwo170n
 			base.Hi = value;
 			if (base.Hq == 2)
 			{
-				((REZ)iom).S(base.Hi);
+				((REZ)symmetricCipher).S(base.Hi);
 			}
 			else if (base.Hq == 1)
 			{
-				((RRj)iom).P(base.Hi);
+				((RRj)symmetricCipher).P(base.Hi);
 			}
 		}
 
@@ -753,34 +753,34 @@ namespace kwo170n
 				switch (base.Ha)
 				{
 				case 0:
-					iom = EZd.yU("aes");
+					symmetricCipher = EZd.yU("aes");
 					break;
 				case 3:
-					iom = EZd.yU("des");
+					symmetricCipher = EZd.yU("des");
 					break;
 				case 4:
-					iom = EZd.yU("idea");
+					symmetricCipher = EZd.yU("idea");
 					break;
 				case 5:
-					iom = EZd.yU("rc2");
+					symmetricCipher = EZd.yU("rc2");
 					break;
 				case 6:
-					iom = EZd.yU("rc4");
+					symmetricCipher = EZd.yU("rc4");
 					break;
 				case 11:
-					iom = EZd.yU("chacha20");
+					symmetricCipher = EZd.yU("chacha20");
 					break;
 				case 8:
-					iom = EZd.yU("3des");
+					symmetricCipher = EZd.yU("3des");
 					break;
 				case 1:
-					iom = EZd.yU("blowfish");
+					symmetricCipher = EZd.yU("blowfish");
 					break;
 				case 9:
-					iom = EZd.yU("twofish");
+					symmetricCipher = EZd.yU("twofish");
 					break;
 				case 2:
-					iom = EZd.yU("cast5");
+					symmetricCipher = EZd.yU("cast5");
 					break;
 				case 7:
 					if (base.Hq == 0 || base.Hq == 1 || base.Hq == 2)
@@ -793,7 +793,7 @@ namespace kwo170n
 					}
 					break;
 				case 10:
-					iom = EZd.yU("Rijndael");
+					symmetricCipher = EZd.yU("Rijndael");
 					break;
 				default:
 					throw new CodedException(101, "Unsupported algorithm");
@@ -819,7 +819,7 @@ namespace kwo170n
 				He(base.Hi);
 				if (base.Hq == 1)
 				{
-					((RRj)iom).u(settings.e);
+					((RRj)symmetricCipher).u(settings.e);
 				}
 			}
 		}
@@ -935,7 +935,7 @@ namespace kwo170n
 				{
 					try
 					{
-						iom = Euj.u();
+						symmetricCipher = Euj.u();
 					}
 					catch (CryptographicException)
 					{
@@ -945,7 +945,7 @@ namespace kwo170n
 				{
 					try
 					{
-						iom = Euj.N(aeadKind);
+						symmetricCipher = Euj.N(aeadKind);
 					}
 					catch (CryptographicException)
 					{
@@ -1009,7 +1009,7 @@ namespace kwo170n
 				{
 					throw new CodedException(102, "No Key specified.");
 				}
-				Fkg.l<SymmetricAlgorithm>(iom, settings.K.w(), 'Ë', 229);
+				Fkg.l<SymmetricAlgorithm>(symmetricCipher, settings.K.w(), 'Ë', 229);
 				ioo.SN(ion);
 				if (base.Ha != 6 && f() != 1)
 				{
@@ -1026,14 +1026,14 @@ namespace kwo170n
 				{
 					if (aead)
 					{
-						if (!((Euj)iom).L(ioo.w()))
+						if (!((Euj)symmetricCipher).L(ioo.w()))
 						{
 							throw new CodedException(123, "Specified IV is not a valid size for this algorithm.");
 						}
 					}
 					else
 					{
-						aX.t<SymmetricAlgorithm>(iom, ioo.w(), 954, 'φ');
+						aX.t<SymmetricAlgorithm>(symmetricCipher, ioo.w(), 954, 'φ');
 					}
 				}
 				if (aead)
@@ -1047,7 +1047,7 @@ namespace kwo170n
 						additionalAuthData.D();
 						Fnp.T(settings.g.i(), additionalAuthData);
 					}
-					((Euj)iom).i(additionalAuthData.w());
+					((Euj)symmetricCipher).i(additionalAuthData.w());
 					if (encrypt)
 					{
 						if (gcm)
@@ -1061,7 +1061,7 @@ namespace kwo170n
 						{
 							try
 							{
-								((Euj)iom).Q(authTag.w());
+								((Euj)symmetricCipher).Q(authTag.w());
 							}
 							catch (CryptographicException ex)
 							{
@@ -1077,7 +1077,7 @@ namespace kwo170n
 					{
 						try
 						{
-							((Euj)iom).u(authTagLength);
+							((Euj)symmetricCipher).u(authTagLength);
 						}
 						catch (CryptographicException ex)
 						{
@@ -1089,30 +1089,30 @@ namespace kwo170n
 				{
 					if (base.Ha == 11)
 					{
-						((EZE)iom).Q(YZ());
+						((EZE)symmetricCipher).Q(YZ());
 					}
 					if (encrypt)
 					{
-						cryptoTransform = QY.Q<SymmetricAlgorithm>(iom, 929, 1008);
+						cryptoTransform = QY.Q<SymmetricAlgorithm>(symmetricCipher, 929, 1008);
 					}
 					else
 					{
-						cryptoTransform = RvR.m<SymmetricAlgorithm>(iom, '̪', 'ͱ');
+						cryptoTransform = RvR.m<SymmetricAlgorithm>(symmetricCipher, '̪', 'ͱ');
 					}
 				}
 				else
 				{
 					if (settings.a)
 					{
-						((EZn)iom).w(YZ());
+						((EZn)symmetricCipher).w(YZ());
 					}
 					if (encrypt)
 					{
-						cryptoTransform = QY.Q<SymmetricAlgorithm>((Euj)iom, 625, 544);
+						cryptoTransform = QY.Q<SymmetricAlgorithm>((Euj)symmetricCipher, 625, 544);
 					}
 					else
 					{
-						cryptoTransform = RvR.m<SymmetricAlgorithm>((Euj)iom, 'ʇ', '˜');
+						cryptoTransform = RvR.m<SymmetricAlgorithm>((Euj)symmetricCipher, 'ʇ', '˜');
 					}
 				}
 				if (cryptoTransform is EuS)
@@ -1347,7 +1347,7 @@ namespace kwo170n
 			{
 				padding = PaddingMode.ISO10126;
 			}
-			EZd.L(iom, padding);
+			EZd.L(symmetricCipher, padding);
 		}
 
 		private void ApplyCipherMode(int mode)
@@ -1378,7 +1378,7 @@ namespace kwo170n
 			default:
 				throw new CodedException(101, "Invalid CipherMode.");
 			}
-			EZd.a(iom, cipherMode);
+			EZd.a(symmetricCipher, cipherMode);
 		}
 
 		private void ValidateKeyPasswordAlgorithm()
@@ -1436,14 +1436,14 @@ namespace kwo170n
 
 		private int GetDefaultBlockSize()
 		{
-			return EZd.m(iom);
+			return EZd.m(symmetricCipher);
 		}
 
 		private void ApplyBlockSize(int blockSize)
 		{
 			try
 			{
-				RnB.f<SymmetricAlgorithm>(iom, blockSize, 976, 898);
+				RnB.f<SymmetricAlgorithm>(symmetricCipher, blockSize, 976, 898);
 			}
 			catch (CryptographicException)
 			{
