@@ -22,7 +22,7 @@ namespace kwo170n {
 			DbCommand command=null;
 			object result;
 			try {
-				object connection=eaq.GetDbConnection();
+				object connection=dbDataAccess.GetDbConnection();
 				Yd.w<object>(connection, 426, 413);
 				try {
 					command=xo(table, reader.GetMetadata(), out schema);
@@ -53,11 +53,11 @@ namespace kwo170n {
 
 		protected internal override DbCommand xo(StatementTable table, ColumnDescription[] columns, out DataTable schema){
 			DbCommand command=null;
-			if(ear != null) {
-				ear.xx(4, "", "Preparing upsert statement.");
+			if(providerLog != null) {
+				providerLog.xx(4, "", "Preparing upsert statement.");
 			}
 			// The schema out-parameter comes from the same call that builds the upsert command.
-			command=(DbCommand)eaq.PrepareUpsertStatement(table, columns, out schema);
+			command=(DbCommand)dbDataAccess.PrepareUpsertStatement(table, columns, out schema);
 			return command;
 		}
 	}

@@ -28,20 +28,20 @@ namespace kwo170n {
 			// Errors from creating, loading or merging are logged and not rethrown; the caller
 			// then gets the result set so far, or an empty nid.
 			try {
-				if(ear != null) {
-					ear.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "Begin to transfer rows into the table {0}.", 
+				if(providerLog != null) {
+					providerLog.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "Begin to transfer rows into the table {0}.", 
 					new string[]{table.J('[',']')});
 				}
-				object connection=eaq.GetDbConnection();
+				object connection=dbDataAccess.GetDbConnection();
 				Yd.w<object>(connection, 922, 941);
 				// Create a temporary table
 				try {
 					// The name is the target's f() plus "(evdefen_temporary_table)"; the object
 					// CreateTemporaryTable returns replaces it and is the one dropped later.
 					tempTable=new StatementTable(table.y(), table.v(), table.f()+"(evdefen_temporary_table)");
-					tempTable=eaq.CreateTemporaryTable(table, tempTable, true) as StatementTable;
-					if(ear != null) {
-						ear.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "The temporary table {0} was created. ", 
+					tempTable=dbDataAccess.CreateTemporaryTable(table, tempTable, true) as StatementTable;
+					if(providerLog != null) {
+						providerLog.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "The temporary table {0} was created. ", 
 						new string[]{tempTable.J('[',']')});
 					}
 					command=xo(tempTable, reader.GetMetadata(), out schema);
@@ -52,42 +52,42 @@ namespace kwo170n {
 						settings.W=settings.U*500;
 					}
 					result=y(command, schema, reader, columns, settings);
-					if(ear != null) {
-						ear.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "{0} row(s) is inserted into the temporary table {1}", 
+					if(providerLog != null) {
+						providerLog.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "{0} row(s) is inserted into the temporary table {1}", 
 						new string[]{result is nid ? (result as nid).R.ToString() : "0", tempTable.J('[',']')});
 					}
 					// The merge runs only after every row is in the temporary table; options.dlz
 					// decides whether it runs inside a transaction.
 					MergeTable(tempTable, table, options.dlz);
-					if(ear != null) {
-						ear.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "Merge rows from table {0} to {1}", 
+					if(providerLog != null) {
+						providerLog.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "Merge rows from table {0} to {1}", 
 						new string[]{tempTable.J('[',']'), table.J('[',']')});
 					}
 				} finally {
 					// This is in a finally so it follows the Yd.w call on every path.
 					MonitorExitProxy.e<object>(connection, 774, 'Ͳ');
 				}
-				if(ear != null) {
-					ear.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "{0} row(s) is inserted/updated into the table {1}.", 
+				if(providerLog != null) {
+					providerLog.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "{0} row(s) is inserted/updated into the table {1}.", 
 					new string[]{result is nid ? (result as nid).R.ToString() : "0", table.J('[',']')});
 				}
 			} catch(Exception ex) {
-				if(ear != null) {
-					ear.xx(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "Unable to transfer rows. "+StringTools.FK(ex));
+				if(providerLog != null) {
+					providerLog.xx(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "Unable to transfer rows. "+StringTools.FK(ex));
 				}
 			} finally {
 				// The drop runs whether or not the transfer failed; a drop error is only logged as
 				// a warning, so it never replaces the outcome above.
 				if(tempTable != null) {
 					try {
-						ETa.K(eaq, tempTable);
-						if(ear != null) {
-							ear.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "The temporary table {0} is deleted.", 
+						ETa.K(dbDataAccess, tempTable);
+						if(providerLog != null) {
+							providerLog.q(dbops.RealDbDataAccess.VERBOSITY_INFO, "[Temporary Table Mode] ", "The temporary table {0} is deleted.", 
 							new string[]{tempTable.J('[',']')});
 						}
 					} catch(Exception dropError) {
-						if(ear != null) {
-							ear.q(dbops.RealDbDataAccess.VERBOSITY_WARNING, "[Temporary Table Mode] ", "Unable to delete the temporary table: {0}. Error: {1}", 
+						if(providerLog != null) {
+							providerLog.q(dbops.RealDbDataAccess.VERBOSITY_WARNING, "[Temporary Table Mode] ", "Unable to delete the temporary table: {0}. Error: {1}", 
 							new string[]{tempTable.J('[',']'), StringTools.FK(dropError)});
 						}
 					}
@@ -115,24 +115,24 @@ namespace kwo170n {
 			statement=new EFv(null);
 			statement.Wh(table);
 			statement.Wd(parameters);
-			sql=eaq.BuildNativeSQL(statement);
+			sql=dbDataAccess.BuildNativeSQL(statement);
 			return sql;
 		}
 
 		private void MergeTable(StatementTable source, StatementTable target, bool useTransaction){
 			if(useTransaction) {
-				eaq.BeginTransaction();
+				dbDataAccess.BeginTransaction();
 			}
 			try {
-				eaq.MergeTableRows(source, target);
+				dbDataAccess.MergeTableRows(source, target);
 				if(useTransaction) {
-					eaq.CommitTransaction();
+					dbDataAccess.CommitTransaction();
 				}
 			} catch(Exception ex) {
 				// The transaction, if one was started, is rolled back before the exception goes
 				// back to M.
 				if(useTransaction) {
-					eaq.RollbackTransaction();
+					dbDataAccess.RollbackTransaction();
 				}
 				throw ex;
 			}

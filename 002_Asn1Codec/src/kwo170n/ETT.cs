@@ -22,7 +22,7 @@ namespace kwo170n
 
             try
             {
-                lock (eaq.GetDbConnection())
+                lock (dbDataAccess.GetDbConnection())
                 {
                     command = xo(table, source.GetMetadata(), out DataTable tempTable);
                     niS dBBuildProperties = databaseBuildProperties.i();
@@ -72,7 +72,7 @@ namespace kwo170n
             ERZ select = new ERZ((njv)null);
             select.Wh(table);
             select.Wj((ERQ)whereExpression);
-            string sql = eaq.BuildNativeSQL(select);
+            string sql = dbDataAccess.BuildNativeSQL(select);
             return sql;
         }
     }

@@ -21,7 +21,7 @@ namespace kwo170n {
 			DbCommand command=null;
 			object result;
 			try {
-				object connection=eaq.GetDbConnection();
+				object connection=dbDataAccess.GetDbConnection();
 				Yd.w<object>(connection, 833, 886);
 				try {
 					command=xo(table, reader.GetMetadata(), out schema);
@@ -52,7 +52,7 @@ namespace kwo170n {
 		protected internal override string cz(StatementTable table, ColumnDescription[] columns){
 			CloneableList<ERj> parameters=new CloneableList<ERj>();
 			// Placeholders are numbered from 1 in column order, so columns [a, b] map to @p1 and
-			// @p2; eaq turns the resulting statement into native SQL.
+			// @p2; dbDataAccess turns the resulting statement into native SQL.
 			for(int i=0; i < columns.Length; i++)
 			parameters.Add(new EFg(columns[i].r(), new EgM("@p"+(i+1))));
 			string sql;
@@ -60,7 +60,7 @@ namespace kwo170n {
 			statement=new EFv(null);
 			statement.Wh(table);
 			statement.Wd(parameters);
-			sql=eaq.BuildNativeSQL(statement);
+			sql=dbDataAccess.BuildNativeSQL(statement);
 			return sql;
 		}
 	}

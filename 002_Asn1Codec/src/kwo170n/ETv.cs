@@ -12,15 +12,15 @@ namespace kwo170n
 	internal abstract class ETv
 	{
 		protected bool x;
-		protected internal RealDbDataAccess eaq;
-		protected internal IProviderLog ear;
+		protected internal RealDbDataAccess dbDataAccess;
+		protected internal IProviderLog providerLog;
 		public abstract nid M(IResultCursor p0, StatementTable p1, ColumnDescription[] p2, niS p3);
 		protected internal abstract string cz(StatementTable p0, ColumnDescription[] p1);
 
 		protected internal ETv(RealDbDataAccess b, IProviderLog c)
 		{
-			eaq = b;
-			ear = c;
+			dbDataAccess = b;
+			providerLog = c;
 			x = true;
 		}
 
@@ -47,14 +47,14 @@ namespace kwo170n
 			bool checkSizes;
 			if (options.f(2) && targetColumns != null && targetColumns.Length > 0)
 			{
-				checkSizes = eaq.GetDbFactory().pM();
+				checkSizes = dbDataAccess.GetDbFactory().pM();
 			}
 			else
 			{
 				checkSizes = false;
 			}
 			DbTransaction transaction = null;
-			object connectionClass = eaq.GetDbFactory().pe();
+			object connectionClass = dbDataAccess.GetDbFactory().pe();
 			IDbDataAdapter adapter;
 			if (StringTools.Fb(connectionClass as string, "Community.CsharpSqlite.SQLiteClient.SqliteConnection"))
 			{
@@ -105,15 +105,15 @@ namespace kwo170n
 								{
 									EFH.W<DbTransaction, DbCommand>(ObjectIdentifierElement.x<DbDataAdapter>(dataAdapter, '̪', 875), transaction, 'ē', 284);
 								}
-								if (this.ear != null)
+								if (this.providerLog != null)
 								{
-									this.ear.xx(RealDbDataAccess.VERBOSITY_INFO, "", RealDbExceptions.LocalizedMessage("Started transaction", new object[0]));
+									this.providerLog.xx(RealDbDataAccess.VERBOSITY_INFO, "", RealDbExceptions.LocalizedMessage("Started transaction", new object[0]));
 								}
 							}
 						}
 						else if (MetadataCacheNode.p<DbCommand>(ObjectIdentifierElement.x<DbDataAdapter>(dataAdapter, 'ɼ', 573), 929, 'Ξ') == null)
 						{
-							EFH.W<DbTransaction, DbCommand>(ObjectIdentifierElement.x<DbDataAdapter>(dataAdapter, 'ʅ', 708), this.eaq.GetDbTransaction(), 'ʇ', 648);
+							EFH.W<DbTransaction, DbCommand>(ObjectIdentifierElement.x<DbDataAdapter>(dataAdapter, 'ʅ', 708), this.dbDataAccess.GetDbTransaction(), 'ʇ', 648);
 						}
 						EF parameterLog = null;
 						for (int i = 0; i < metadata.Length; i++)
@@ -126,7 +126,7 @@ namespace kwo170n
 							}
 							catch (Exception)
 							{
-								if (this.ear != null)
+								if (this.providerLog != null)
 								{
 									object[] args = new object[3];
 									string text;
@@ -141,7 +141,7 @@ namespace kwo170n
 									args[0] = text;
 									args[1] = column.P();
 									args[2] = column.ab();
-									this.ear.xx(RealDbDataAccess.VERBOSITY_ERROR, "", RealDbExceptions.LocalizedMessage("The value [{0}] for column [{1}] is not suitable for type: [{2}].", args));
+									this.providerLog.xx(RealDbDataAccess.VERBOSITY_ERROR, "", RealDbExceptions.LocalizedMessage("The value [{0}] for column [{1}] is not suitable for type: [{2}].", args));
 								}
 								// A value that fails to convert is stored as DBNull, so the row is
 								// still cached.
@@ -173,7 +173,7 @@ namespace kwo170n
 									{
 										truncated = false;
 									}
-									if (this.ear != null)
+									if (this.providerLog != null)
 									{
 										// The warning array is created on first use, and each
 										// column warns only once per run.
@@ -195,12 +195,12 @@ namespace kwo170n
 											// Warnings use verbosity level 3; truncation only
 											// happens when option 2 is set, and otherwise the
 											// message says the value "may be" truncated.
-											this.ear.xx(3, "", SystemCertificateStore.B(parts, '϶', 978));
+											this.providerLog.xx(3, "", SystemCertificateStore.B(parts, '϶', 978));
 										}
 									}
 								}
 							}
-							if (this.ear != null)
+							if (this.providerLog != null)
 							{
 								if (parameterLog == null)
 								{
@@ -233,9 +233,9 @@ namespace kwo170n
 							}
 							if (timestamp == null && timeValue != null)
 							{
-								if (this.ear != null)
+								if (this.providerLog != null)
 								{
-									this.ear.xx(RealDbDataAccess.VERBOSITY_INFO, "", "Can not collect the max time value from the invalid time check column.");
+									this.providerLog.xx(RealDbDataAccess.VERBOSITY_INFO, "", "Can not collect the max time value from the invalid time check column.");
 								}
 							}
 							// The first row sets the maximum even when its timestamp is null; a
@@ -253,11 +253,11 @@ namespace kwo170n
 						{
 							nQY.i(options.dlv, 1L);
 						}
-						if (this.ear != null)
+						if (this.providerLog != null)
 						{
 							object[] args = new object[1];
 							args[0] = nXk.Y<object>(parameterLog, 19, '^');
-							this.ear.xx(RealDbDataAccess.VERBOSITY_INFO, "", RealDbExceptions.LocalizedMessage("Prepared Parameters: {0}.", args));
+							this.providerLog.xx(RealDbDataAccess.VERBOSITY_INFO, "", RealDbExceptions.LocalizedMessage("Prepared Parameters: {0}.", args));
 						}
 						if (cacheSize > 0 && rowCount % cacheSize == 0)
 						{
@@ -275,9 +275,9 @@ namespace kwo170n
 								result.v(this.P(dataAdapter, table, options.Y));
 							}
 							this.P(ref transaction);
-							if (this.ear != null)
+							if (this.providerLog != null)
 							{
-								this.ear.xx(RealDbDataAccess.VERBOSITY_INFO, "", RealDbExceptions.LocalizedMessage("Ended transaction", new object[0]));
+								this.providerLog.xx(RealDbDataAccess.VERBOSITY_INFO, "", RealDbExceptions.LocalizedMessage("Ended transaction", new object[0]));
 							}
 						}
 					}
@@ -301,9 +301,9 @@ namespace kwo170n
 					EF message = new EF();
 					message.l("Failed to cache row [").l((object)rowCount).l("] ").l(StringTools.FK(ex)).l(" ");
 					result.Q = new Exception(nXk.Y<object>(message, 391, 'Ǌ'), ex);
-					if (this.ear != null)
+					if (this.providerLog != null)
 					{
-						this.ear.xx(0, "", message.ToString());
+						this.providerLog.xx(0, "", message.ToString());
 					}
 					// When failures are tolerated, the error is kept in the result; the open
 					// transaction is rolled back either way.
@@ -331,12 +331,12 @@ namespace kwo170n
 		{
 			string statement = this.cz(b, c);
 
-			if (this.ear != null)
+			if (this.providerLog != null)
 			{
-				this.ear.xx(4, "", RvB.J<string, string, string>("Preparing statement: [", statement, "].", 'ď', 313));
+				this.providerLog.xx(4, "", RvB.J<string, string, string>("Preparing statement: [", statement, "].", 'ď', 313));
 			}
-			object rebuildOptions = this.eaq.GetRebuildOptions();
-			DbCommand command = RMw.K<DbConnection>(this.eaq.GetDbConnection(), 147, 238) as DbCommand;
+			object rebuildOptions = this.dbDataAccess.GetRebuildOptions();
+			DbCommand command = RMw.K<DbConnection>(this.dbDataAccess.GetDbConnection(), 147, 238) as DbCommand;
 			MelmeTro.OdataOps.ListSchemaColumns.R<DbCommand, string>(command, statement, 80, 120);
 			nEv.b<DbCommand>(command, UpdateRowSource.None, '͟', 849);
 			e = new DataTable();
@@ -386,7 +386,7 @@ namespace kwo170n
 
 		protected internal DbTransaction y()
 		{
-			return (DbTransaction)ELF.x<DbConnection>(this.eaq.GetDbConnection(), 340, 307);
+			return (DbTransaction)ELF.x<DbConnection>(this.dbDataAccess.GetDbConnection(), 340, 307);
 		}
 
 		/// <summary>
@@ -431,9 +431,9 @@ namespace kwo170n
 					int dataType = b[index].m();
 					if (dataType != 6 && dataType != 5)
 					{
-						if (this.ear != null)
+						if (this.providerLog != null)
 						{
-							this.ear.xx(RealDbDataAccess.VERBOSITY_WARNING, "", RvB.J<string, string, string>("Unable to check timestamp value of the '", c, "' column. It is not a valid datetime field.", '̈', 830));
+							this.providerLog.xx(RealDbDataAccess.VERBOSITY_WARNING, "", RvB.J<string, string, string>("Unable to check timestamp value of the '", c, "' column. It is not a valid datetime field.", '̈', 830));
 						}
 						index = -1;
 					}
@@ -450,7 +450,7 @@ namespace kwo170n
 			{
 				num = RealDbDataAccess.NV_REPLACE_INVALID_DATES_WITH_NULL;
 			}
-			return this.eaq.NormalizeValue(b, c.m(), num);
+			return this.dbDataAccess.NormalizeValue(b, c.m(), num);
 		}
 
 		internal static void N<T0, T1>(T0 list, int index, T1 value, int key1, int key2) where T0 : ArrayList
