@@ -2202,7 +2202,7 @@ namespace kwo170n {
             Rnv.T (data, 0, data.Length, result);
             if (modulus != null) {
                 for (int index = result.N; index < modulus.N; ++index)
-                    result.gbc [index] = 0u;
+                    result.DigitWords [index] = 0u;
 
                 result.N = modulus.N;
             }

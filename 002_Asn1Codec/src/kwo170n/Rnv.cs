@@ -18,7 +18,7 @@ namespace kwo170n
         /// </summary>
         public static short i = 768;
         public int N;
-        public uint[] gbc;
+        public uint[] DigitWords;
         public static String S = "Number too large";
         public static String W = "Division by zero";
         public bool r;
@@ -33,8 +33,8 @@ namespace kwo170n
         /// </summary>
         public Rnv()
         {
-            gbc = new uint[Rnv.i];
-            gbc[0] = 1;
+            DigitWords = new uint[Rnv.i];
+            DigitWords[0] = 1;
             N = 1;
             r = true;
             gbd = false;
@@ -55,11 +55,11 @@ namespace kwo170n
         public static void y(Rnv b)
         {
             b.N = 1;
-            b.gbc[0] = 1;
+            b.DigitWords[0] = 1;
             int c = 1;
             while (c < Rnv.i)
             {
-                b.gbc[c++] = 0;
+                b.DigitWords[c++] = 0;
             }
             b.r = true;
             b.gbd = false;
@@ -84,14 +84,14 @@ namespace kwo170n
             for (int j = 0; j < c; j++)
             {
                 asp.GetBytes(buffer);
-                b.gbc[j] = BitConverter.ToUInt32(buffer, 0);
+                b.DigitWords[j] = BitConverter.ToUInt32(buffer, 0);
             }
             b.N = c;
             b.r = true;
 
             for (int k = b.N; k < Rnv.i; k++)
             {
-                b.gbc[k] = 0;
+                b.DigitWords[k] = 0;
             }
         }
 
@@ -138,7 +138,7 @@ namespace kwo170n
         public static void T(byte[] b, int c, int e, Rnv f)
         {
             // The bytes are read as big-endian, despite the summary: the last four bytes become
-            // digit 0. For example, bytes 01 02 03 04 05 give gbc[0] = 0x02030405 and gbc[1] =
+            // digit 0. For example, bytes 01 02 03 04 05 give DigitWords[0] = 0x02030405 and DigitWords[1] =
             // 0x01.
             if (e >> 2 > Rnv.i)
             {
@@ -149,7 +149,7 @@ namespace kwo170n
             int j = 0;
             while (j < f.N)
             {
-                f.gbc[j] = ((uint)b[c + x - 4] & 255) << 24 | ((uint)b[c + x - 3] & 255) << 16 | ((uint)b[c + x - 2] & 255) << 8 | ((uint)b[c + x - 1] & 255);
+                f.DigitWords[j] = ((uint)b[c + x - 4] & 255) << 24 | ((uint)b[c + x - 3] & 255) << 16 | ((uint)b[c + x - 2] & 255) << 8 | ((uint)b[c + x - 1] & 255);
                 x -= 4;
                 j++;
             }
@@ -157,16 +157,16 @@ namespace kwo170n
             if (x > 0)
             {
                 f.N++;
-                f.gbc[f.N - 1] = 0;
+                f.DigitWords[f.N - 1] = 0;
                 for (int k = 0; x > 0; k += 8)
                 {
-                    f.gbc[f.N - 1] = (uint)(f.gbc[f.N - 1] | (((uint)b[c + x - 1] & 255) << k));
+                    f.DigitWords[f.N - 1] = (uint)(f.DigitWords[f.N - 1] | (((uint)b[c + x - 1] & 255) << k));
                     x--;
                 }
             }
             // Leading zero digits are trimmed, but N stays at least 1, so zero is stored as N = 1
-            // and gbc[0] = 0.
-            while (f.gbc[f.N - 1] == 0 && f.N > 1)
+            // and DigitWords[0] = 0.
+            while (f.DigitWords[f.N - 1] == 0 && f.N > 1)
             {
                 f.N--;
             }
@@ -182,7 +182,7 @@ namespace kwo170n
         {
             // Bit numbers here are 1-based: c = 1 is the lowest bit. By contrast, yx(b, c) and
             // y(b, c, e) use 0-based indexes.
-            int result = (int)(b.gbc[(c - 1) >> 5] >> ((c - 1) & 31)) & 1;
+            int result = (int)(b.DigitWords[(c - 1) >> 5] >> ((c - 1) & 31)) & 1;
             return result;
         }
 
@@ -202,11 +202,11 @@ namespace kwo170n
             }
             if (e)
             {
-                b.gbc[c >> 5] = (b.gbc[c >> 5] | (1u << (c & 31)));
+                b.DigitWords[c >> 5] = (b.DigitWords[c >> 5] | (1u << (c & 31)));
             }
             else
             {
-                b.gbc[c >> 5] = (b.gbc[c >> 5] & ~(1u << (c & 31)));
+                b.DigitWords[c >> 5] = (b.DigitWords[c >> 5] & ~(1u << (c & 31)));
             }
             if (c >> 5 >= b.N)
             {
@@ -237,13 +237,13 @@ namespace kwo170n
             }
             // The word just above the top digit is cleared so it can receive the carried-out bit.
             // This is why N must stay below capacity.
-            b.gbc[b.N] = 0;
+            b.DigitWords[b.N] = 0;
             for (int i = b.N; i >= 1; i--)
             {
-                b.gbc[i] = ((b.gbc[i] << 1) | (b.gbc[i - 1] >> 31));
+                b.DigitWords[i] = ((b.DigitWords[i] << 1) | (b.DigitWords[i - 1] >> 31));
             }
-            b.gbc[0] = b.gbc[0] << 1;
-            if (b.gbc[b.N] != 0)
+            b.DigitWords[0] = b.DigitWords[0] << 1;
+            if (b.DigitWords[b.N] != 0)
             {
                 b.N += 1;
             }
@@ -271,11 +271,11 @@ namespace kwo170n
             {
                 for (int i = b.N - 1; i >= 0; i--)
                 {
-                    b.gbc[i + num] = b.gbc[i];
+                    b.DigitWords[i + num] = b.DigitWords[i];
                 }
                 for (int i = num - 1; i >= 0; i--)
                 {
-                    b.gbc[i] = 0;
+                    b.DigitWords[i] = 0;
                 }
                 b.N += num;
             }
@@ -283,17 +283,17 @@ namespace kwo170n
             {
                 // The bits shifted out of the top word go into a new top digit, which is kept only
                 // if it is non-zero.
-                b.gbc[b.N + num] = b.gbc[b.N - 1] >> 32 - num2;
+                b.DigitWords[b.N + num] = b.DigitWords[b.N - 1] >> 32 - num2;
                 for (int i = b.N - 1; i >= 1; i--)
                 {
-                    b.gbc[i + num] = ((b.gbc[i] << num2) | (b.gbc[i - 1] >> 32 - num2));
+                    b.DigitWords[i + num] = ((b.DigitWords[i] << num2) | (b.DigitWords[i - 1] >> 32 - num2));
                 }
-                b.gbc[num] = b.gbc[0] << num2;
+                b.DigitWords[num] = b.DigitWords[0] << num2;
                 for (int i = num - 1; i >= 0; i--)
                 {
-                    b.gbc[i] = 0;
+                    b.DigitWords[i] = 0;
                 }
-                if (b.gbc[b.N + num] != 0)
+                if (b.DigitWords[b.N + num] != 0)
                 {
                     b.N = b.N + num + 1;
                     return;
@@ -323,7 +323,7 @@ namespace kwo170n
             uint num3 = 0u;
             while ((long)num3 < (long)num + (long)b.N + 1L)
             {
-                e.gbc[(int)num3] = 0u;
+                e.DigitWords[(int)num3] = 0u;
                 num3 += 1u;
             }
             uint num4 = 0u;
@@ -331,7 +331,7 @@ namespace kwo170n
             // position in e. It is slow but needs no word alignment.
             while (Rnv.B(gnf) == false)
             {
-                int num5 = (int)(gnf.gbc[0] & 1u);
+                int num5 = (int)(gnf.DigitWords[0] & 1u);
                 // The + 1 here and the - 1 at the store cancel each other. num6 - 1 is the target
                 // word index.
                 uint num6 = (uint)(num4 >> 5) + (uint)num + 1u;
@@ -341,7 +341,7 @@ namespace kwo170n
                     num7 -= 32;
                     num6 += 1u;
                 }
-                e.gbc[(int)(num6 - 1u)] = (e.gbc[(int)(num6 - 1u)] | (uint)(num5 << num7));
+                e.DigitWords[(int)(num6 - 1u)] = (e.DigitWords[(int)(num6 - 1u)] | (uint)(num5 << num7));
                 Rnv.C(gnf);
                 num4 += 1u;
             }
@@ -361,12 +361,12 @@ namespace kwo170n
             }
             // The word above the top digit is zeroed so that the top word takes a 0 bit as it
             // shifts in.
-            b.gbc[b.N] = 0u;
+            b.DigitWords[b.N] = 0u;
             for (int i = 0; i < b.N; i++)
             {
-                b.gbc[i] = ((b.gbc[i] >> 1) | (b.gbc[i + 1] << 31));
+                b.DigitWords[i] = ((b.DigitWords[i] >> 1) | (b.DigitWords[i + 1] << 31));
             }
-            if (b.gbc[b.N - 1] == 0u && b.N > 1)
+            if (b.DigitWords[b.N - 1] == 0u && b.N > 1)
             {
                 b.N--;
             }
@@ -393,26 +393,26 @@ namespace kwo170n
             if (num >= b.N)
             {
                 b.N = 1;
-                b.gbc[0] = 0;
+                b.DigitWords[0] = 0;
                 return;
             }
             if (num2 == 0)
             {
                 for (int i = 0; i < b.N - num; i++)
                 {
-                    b.gbc[i] = b.gbc[i + num];
+                    b.DigitWords[i] = b.DigitWords[i + num];
                 }
                 b.N -= num;
                 return;
             }
             for (int i = 0; i < b.N - num - 1; i++)
             {
-                b.gbc[i] = ((b.gbc[i + num + 1] << 32 - num2) | (b.gbc[i + num] >> num2));
+                b.DigitWords[i] = ((b.DigitWords[i + num + 1] << 32 - num2) | (b.DigitWords[i + num] >> num2));
             }
             // The top word, shifted alone, can become zero, and then N drops by one, but never
             // below one word. This assumes the value had no leading zero digit.
-            b.gbc[b.N - num - 1] = b.gbc[b.N - 1] >> num2;
-            if (b.gbc[b.N - num - 1] == 0)
+            b.DigitWords[b.N - num - 1] = b.DigitWords[b.N - 1] >> num2;
+            if (b.DigitWords[b.N - num - 1] == 0)
             {
                 b.N = Math.Max(b.N - num - 1, 1);
                 return;
@@ -439,21 +439,21 @@ namespace kwo170n
             }
             // This test asks whether the low word overflows when c is added. If it does, the carry
             // ripples through words of 0xFFFFFFFF, which become zero.
-            if ((b.gbc[0] & 4294967295L) > (4294967295L - (c & 4294967295L)))
+            if ((b.DigitWords[0] & 4294967295L) > (4294967295L - (c & 4294967295L)))
             {
-                e.gbc[0] = b.gbc[0] + c;
+                e.DigitWords[0] = b.DigitWords[0] + c;
                 int i;
-                for (i = 1; i < b.N && b.gbc[i] == 4294967295u; i++)
+                for (i = 1; i < b.N && b.DigitWords[i] == 4294967295u; i++)
                 {
-                    e.gbc[i] = 0u;
+                    e.DigitWords[i] = 0u;
                 }
                 if (i < b.N)
                 {
-                    e.gbc[i] = b.gbc[i] + 1u;
+                    e.DigitWords[i] = b.DigitWords[i] + 1u;
                     i++;
                     for (; i < b.N; i++)
                     {
-                        e.gbc[i] = b.gbc[i];
+                        e.DigitWords[i] = b.DigitWords[i];
                     }
                 }
                 else
@@ -464,15 +464,15 @@ namespace kwo170n
                     {
                         throw new CryptographicException(Rnv.S);
                     }
-                    e.gbc[i] = 1u;
+                    e.DigitWords[i] = 1u;
                     e.N++;
                 }
                 return;
             }
-            e.gbc[0] = b.gbc[0] + c;
+            e.DigitWords[0] = b.DigitWords[0] + c;
             for (int i = 1; i < b.N; i++)
             {
-                e.gbc[i] = b.gbc[i];
+                e.DigitWords[i] = b.DigitWords[i];
             }
         }
 
@@ -530,7 +530,7 @@ namespace kwo170n
                     {
                         // Sums are done in long so that word + word + carry, at most 2^33 - 1,
                         // cannot overflow. Anything above 0xFFFFFFFF becomes a carry of 1.
-                        num2 = ((long)b.gbc[i] & 4294967295L) + ((long)c.gbc[i] & 4294967295L) + ((long)num & 4294967295L);
+                        num2 = ((long)b.DigitWords[i] & 4294967295L) + ((long)c.DigitWords[i] & 4294967295L) + ((long)num & 4294967295L);
                         if (num2 > 4294967295L)
                         {
                             num2 -= 4294967296L;
@@ -540,12 +540,12 @@ namespace kwo170n
                         {
                             num = 0;
                         }
-                        gnf.gbc[i] = (uint)num2;
+                        gnf.DigitWords[i] = (uint)num2;
                         i++;
                     }
                     for (i = c.N; i < b.N; i++)
                     {
-                        num2 = ((long)b.gbc[i] & 4294967295L) + ((long)num & 4294967295L);
+                        num2 = ((long)b.DigitWords[i] & 4294967295L) + ((long)num & 4294967295L);
                         if (num2 > 4294967295L)
                         {
                             num2 -= 4294967296L;
@@ -555,7 +555,7 @@ namespace kwo170n
                         {
                             num = 0;
                         }
-                        gnf.gbc[i] = (uint)num2;
+                        gnf.DigitWords[i] = (uint)num2;
                     }
                     if (num > 0)
                     {
@@ -563,7 +563,7 @@ namespace kwo170n
                         {
                             throw new CryptographicException(Rnv.S);
                         }
-                        gnf.gbc[b.N] = 1u;
+                        gnf.DigitWords[b.N] = 1u;
                         gnf.N = b.N + 1;
                     }
                     else
@@ -645,25 +645,25 @@ namespace kwo170n
                                 }
                                 else
                                 {
-                                    num2 = c.gbc[i];
+                                    num2 = c.DigitWords[i];
                                 }
-                                long num3 = ((long)b.gbc[i] & 4294967295L) - ((long)num2 & 4294967295L) - ((long)num & 4294967295L);
+                                long num3 = ((long)b.DigitWords[i] & 4294967295L) - ((long)num2 & 4294967295L) - ((long)num & 4294967295L);
                                 // A borrow is needed when the minuend word is smaller than the
                                 // subtrahend word plus the incoming borrow. The long arithmetic
                                 // keeps that comparison exact.
-                                if ((long)b.gbc[i] < ((long)num2 & 4294967295L) + ((long)num & 4294967295L))
+                                if ((long)b.DigitWords[i] < ((long)num2 & 4294967295L) + ((long)num & 4294967295L))
                                 {
-                                    gnf.gbc[i] = (uint)(num3 + 4294967296L);
+                                    gnf.DigitWords[i] = (uint)(num3 + 4294967296L);
                                     num = 1;
                                 }
                                 else
                                 {
-                                    gnf.gbc[i] = (uint)num3;
+                                    gnf.DigitWords[i] = (uint)num3;
                                     num = 0;
                                 }
                             }
                             gnf.N = b.N;
-                            while (gnf.gbc[gnf.N - 1] == 0u && gnf.N > 1)
+                            while (gnf.DigitWords[gnf.N - 1] == 0u && gnf.N > 1)
                             {
                                 gnf.N--;
                             }
@@ -718,7 +718,7 @@ namespace kwo170n
             Rnv.yy(eee[0]);
             for (int i = 0; i < c.N; i++)
             {
-                Rnv.yx(b, c.gbc[i], gnf);
+                Rnv.yx(b, c.DigitWords[i], gnf);
                 Rnv.ys(gnf, i);
                 Rnv.L(ege[0], gnf, eee[0]);
                 // Ping-ponging the sum between two slots avoids a copy per word. The check below
@@ -745,7 +745,7 @@ namespace kwo170n
 
         /// <summary>
         /// This method normalizes the Rnv, e.g., it sets the number of bytes used
-        /// in the &apos;gbc&apos; array to the correct value.
+        /// in the &apos;DigitWords&apos; array to the correct value.
         /// </summary>
         /// <param name="b">The number to normalize.</param>
         public static void m(Rnv b)
@@ -755,7 +755,7 @@ namespace kwo170n
                 throw new CryptographicException(Rnv.S);
             }
             int num = b.N - 1;
-            while (num > 0 && b.gbc[num] == 0u)
+            while (num > 0 && b.DigitWords[num] == 0u)
             {
                 num--;
             }
@@ -783,7 +783,7 @@ namespace kwo170n
         {
             // N < 1, or a single zero digit, counts as zero. Longer values are scanned because
             // unnormalized leading zeros can occur.
-            if (b.N < 1 || (b.N == 1 && b.gbc[0] == 0u))
+            if (b.N < 1 || (b.N == 1 && b.DigitWords[0] == 0u))
             {
                 return true;
             }
@@ -793,7 +793,7 @@ namespace kwo170n
             }
             for (int i = 0; i < b.N; i++)
             {
-                if (b.gbc[i] != 0u)
+                if (b.DigitWords[i] != 0u)
                 {
                     return false;
                 }
@@ -816,7 +816,7 @@ namespace kwo170n
             }
             else
             {
-                result = (((long)b.gbc[c >> 5] & (1L << (int)(c & 31))) != 0L);
+                result = (((long)b.DigitWords[c >> 5] & (1L << (int)(c & 31))) != 0L);
             }
             return result;
         }
@@ -842,11 +842,11 @@ namespace kwo170n
                 return n > jr;
             }
             int k = n - 1;
-            while (k > 0 && b.gbc[k] == c.gbc[k])
+            while (k > 0 && b.DigitWords[k] == c.DigitWords[k])
             {
                 k--;
             }
-            return b.gbc[k] > c.gbc[k];
+            return b.DigitWords[k] > c.DigitWords[k];
         }
 
         /// <summary>
@@ -874,7 +874,7 @@ namespace kwo170n
             }
             for (int i = 0; i < b.N; i++)
             {
-                if (b.gbc[i] != c.gbc[i])
+                if (b.DigitWords[i] != c.DigitWords[i])
                 {
                     return false;
                 }
@@ -890,7 +890,7 @@ namespace kwo170n
         public static bool yx(Rnv b)
         {
             bool result;
-            if ((b.gbc[0] & 1u) == 0u)
+            if ((b.DigitWords[0] & 1u) == 0u)
             {
                 result = true;
             }
@@ -909,12 +909,12 @@ namespace kwo170n
         {
             // The sign flag is left as it was, so a negative value set to zero keeps r false until
             // it is next written.
-            b.gbc[0] = 0u;
+            b.DigitWords[0] = 0u;
             b.N = 1;
             int j = 1;
             while (j < Rnv.i)
             {
-                b.gbc[j] = 0u;
+                b.DigitWords[j] = 0u;
                 j++;
             }
         }
@@ -932,12 +932,12 @@ namespace kwo170n
             }
             // Only N digits are copied, and the rest is cleared, so the destination holds no stale
             // words above the length.
-            Array.Copy(c.gbc, 0, b.gbc, 0, c.N);
+            Array.Copy(c.DigitWords, 0, b.DigitWords, 0, c.N);
             b.N = c.N;
             b.r = c.r;
             for (int j = b.N; j < Rnv.i; j++)
             {
-                b.gbc[j] = 0u;
+                b.DigitWords[j] = 0u;
             }
         }
 
@@ -953,11 +953,11 @@ namespace kwo170n
                 throw new CryptographicException(Rnv.S);
             }
             int num = b.N - 1;
-            while (num > 0 && b.gbc[num] == 0u)
+            while (num > 0 && b.DigitWords[num] == 0u)
             {
                 num--;
             }
-            uint num2 = b.gbc[num];
+            uint num2 = b.DigitWords[num];
             num <<= 5;
             while (num2 != 0u)
             {
@@ -988,11 +988,11 @@ namespace kwo170n
             }
             for (int i = b.N - 1; i >= 0; i--)
             {
-                b.gbc[c + i] = b.gbc[i];
+                b.DigitWords[c + i] = b.DigitWords[i];
             }
             for (int i = 0; i < c; i++)
             {
-                b.gbc[i] = 0u;
+                b.DigitWords[i] = 0u;
             }
             b.N += c;
         }
@@ -1023,7 +1023,7 @@ namespace kwo170n
             {
                 Rnv.L(e);
                 // L takes a 1-based bit number, so i runs from the bit length down to 1.
-                e.gbc[0] = e.gbc[0] | (uint)Rnv.L(b, i);
+                e.DigitWords[0] = e.DigitWords[0] | (uint)Rnv.L(b, i);
                 if (Rnv.yy(e, c))
                 {
                     Rnv.C(e, c, gnf);
@@ -1061,7 +1061,7 @@ namespace kwo170n
                 // positive range. The num2 < 0 test catches that case, and >> 32 still yields the
                 // right high word, since the arithmetic shift of the negative long keeps the same
                 // low 32 bits.
-                long num2 = ((long)b.gbc[i] & 4294967295L) * ((long)c & 4294967295L) + ((long)num & 4294967295L);
+                long num2 = ((long)b.DigitWords[i] & 4294967295L) * ((long)c & 4294967295L) + ((long)num & 4294967295L);
                 if (num2 > 4294967295L || num2 < 0L)
                 {
                     num = (uint)(num2 >> 32);
@@ -1071,7 +1071,7 @@ namespace kwo170n
                 {
                     num = 0u;
                 }
-                e.gbc[i] = (uint)num2;
+                e.DigitWords[i] = (uint)num2;
                 i++;
             }
             if (num != 0u)
@@ -1080,7 +1080,7 @@ namespace kwo170n
                 {
                     throw new CryptographicException(Rnv.S);
                 }
-                e.gbc[b.N] = num;
+                e.DigitWords[b.N] = num;
                 e.N = b.N + 1;
             }
             else
@@ -1089,7 +1089,7 @@ namespace kwo170n
             }
             // Leading zero digits are trimmed, but N is kept at least 1.
             int num3 = e.N - 1;
-            while (num3 > 0 && e.gbc[num3] == 0u)
+            while (num3 > 0 && e.DigitWords[num3] == 0u)
             {
                 num3--;
             }
@@ -1132,29 +1132,29 @@ namespace kwo170n
             // gnf is set to 2^32 (digits 0 and 1), the word base used to derive the Montgomery
             // constant.
             gnf.N = 2;
-            gnf.gbc[0] = 0u;
-            gnf.gbc[1] = 1u;
+            gnf.DigitWords[0] = 0u;
+            gnf.DigitWords[1] = 1u;
             // Only the low word of e is needed to find e^-1 mod 2^32. egej receives the inverse
             // coefficient from the extended GCD.
-            egei[0].gbc[0] = e.gbc[0];
+            egei[0].DigitWords[0] = e.DigitWords[0];
             Rnv.L(egei[0], gnf, ref egem, ref egej[0]);
             // Negating the inverse mod 2^32 gives num = -e^-1 mod 2^32, the f argument that j
             // expects. For example, if e = 3, the inverse is 0xAAAAAAAB, and num becomes
             // 0x55555555.
-            uint num = 4294967295u - egej[0].gbc[0] + 1u;
+            uint num = 4294967295u - egej[0].DigitWords[0] + 1u;
             int num2 = e.N;
             // gnf becomes R = 2^(32*num2): a 1 placed one word above the top digit of e.
             gnf.N = num2 + 1;
-            gnf.gbc[gnf.N - 1] = 1u;
+            gnf.DigitWords[gnf.N - 1] = 1u;
             for (int i = 0; i < num2; i++)
             {
-                gnf.gbc[i] = 0u;
+                gnf.DigitWords[i] = 0u;
             }
             // Words of b above its length are cleared because j reads num2 words of each operand
             // whatever their N is.
             for (int i = b.N; i < num2; i++)
             {
-                b.gbc[i] = 0u;
+                b.DigitWords[i] = 0u;
             }
             // R mod e, times b, mod e gives the base in Montgomery form (b * R mod e). It is kept
             // in egem as the fixed multiplier.
@@ -1163,7 +1163,7 @@ namespace kwo170n
             Rnv.B(egej[0], e, ref egem);
             for (int i = egem.N; i < num2; i++)
             {
-                egem.gbc[i] = 0u;
+                egem.DigitWords[i] = 0u;
             }
             // N is padded to num2 so the Montgomery form has the fixed width that j assumes.
             egem.N = num2;
@@ -1188,10 +1188,10 @@ namespace kwo170n
             // A Montgomery multiply by plain 1 takes the result out of Montgomery form: x*R * 1 *
             // R^-1 = x mod e.
             egej[0].N = 1;
-            egej[0].gbc[0] = 1u;
+            egej[0].DigitWords[0] = 1u;
             for (int j = 1; j < num2; j++)
             {
-                egej[0].gbc[j] = 0u;
+                egej[0].DigitWords[j] = 0u;
             }
             Rnv.j(egei[0], egej[0], e, num, num2, ref f);
             Rnv.m(f);
@@ -1253,7 +1253,7 @@ namespace kwo170n
                 egem
             };
             eeeo[0].N = 1;
-            eeeo[0].gbc[0] = 1u;
+            eeeo[0].DigitWords[0] = 1u;
             // Common factors of two are stripped and counted in eeeo. The GCD is scaled back by
             // them at the end.
             while (Rnv.yx(gnf) && Rnv.yx(obj))
@@ -1267,7 +1267,7 @@ namespace kwo170n
             Rnv.yy(eeek[0]);
             Rnv.yy(eeel[0]);
             eeem[0].N = 1;
-            eeem[0].gbc[0] = 1u;
+            eeem[0].DigitWords[0] = 1u;
             while (true)
             {
                 while (Rnv.yx(egek))
@@ -1377,48 +1377,48 @@ namespace kwo170n
             }
             for (int i = 0; i < h + 1; i++)
             {
-                l.gbc[i] = 0u;
+                l.DigitWords[i] = 0u;
             }
-            uint num = c.gbc[0];
+            uint num = c.DigitWords[0];
 
             // loop through each byte b_i in b (assuming digit - m - 1 contain leading 0's)
             for (int i = 0; i < h; i++)
             {
-                uint num2 = b.gbc[i];
+                uint num2 = b.DigitWords[i];
                 // This is the quotient digit that makes the low word of l + b_i*c + q*e zero, so
                 // dividing by 2^32 at each step loses nothing. The uint arithmetic wraps mod 2^32
                 // on purpose.
-                uint num3 = (l.gbc[0] + num2 * num) * f;
+                uint num3 = (l.DigitWords[0] + num2 * num) * f;
                 uint num4 = 0u;
                 uint num5 = 0u;
                 ulong num7;
                 // Each product of two 32-bit words fits in a ulong. The low halves and the high
                 // halves are summed separately so that no partial sum can overflow 64 bits.
-                ulong num6 = (ulong)((ulong)(num2 & 4294967295u) * (ulong)((ulong)c.gbc[0] & 4294967295u));
-                ulong num8 = (ulong)((ulong)(num3 & 4294967295u) * (ulong)((ulong)e.gbc[0] & 4294967295u));
+                ulong num6 = (ulong)((ulong)(num2 & 4294967295u) * (ulong)((ulong)c.DigitWords[0] & 4294967295u));
+                ulong num8 = (ulong)((ulong)(num3 & 4294967295u) * (ulong)((ulong)e.DigitWords[0] & 4294967295u));
                 // The low word of this sum is zero by the choice of num3, so it is dropped. Only
                 // its carry (num7 >> 32) moves forward, which is the divide by 2^32.
-                num7 = (ulong)(num6 & 4294967295u) + (ulong)(num8 & 4294967295u) + (ulong)((ulong)l.gbc[0] & 4294967295u) + (ulong)(num5 & 4294967295u);
+                num7 = (ulong)(num6 & 4294967295u) + (ulong)(num8 & 4294967295u) + (ulong)((ulong)l.DigitWords[0] & 4294967295u) + (ulong)(num5 & 4294967295u);
                 num7 = (ulong)((ulong)(num7 >> 32) + (ulong)(num6 >> 32) + (ulong)(num8 >> 32) + (ulong)(num4 & 4294967295u));
                 num5 = (uint)num7;
                 num4 = (uint)(num7 >> 32);
                 for (int j = 1; j < h; j++)
                 {
-                    num6 = (ulong)((ulong)(num2 & 4294967295u) * (ulong)((ulong)c.gbc[j] & 4294967295u));
-                    num8 = (ulong)((ulong)(num3 & 4294967295u) * (ulong)((ulong)e.gbc[j] & 4294967295u));
-                    num7 = (ulong)(num6 & 4294967295u) + (ulong)(num8 & 4294967295u) + (ulong)((ulong)l.gbc[j] & 4294967295u) + (ulong)(num5 & 4294967295u);
+                    num6 = (ulong)((ulong)(num2 & 4294967295u) * (ulong)((ulong)c.DigitWords[j] & 4294967295u));
+                    num8 = (ulong)((ulong)(num3 & 4294967295u) * (ulong)((ulong)e.DigitWords[j] & 4294967295u));
+                    num7 = (ulong)(num6 & 4294967295u) + (ulong)(num8 & 4294967295u) + (ulong)((ulong)l.DigitWords[j] & 4294967295u) + (ulong)(num5 & 4294967295u);
                     // Storing at j - 1 shifts the accumulator down one word on each outer pass.
-                    l.gbc[j - 1] = (uint)num7;
+                    l.DigitWords[j - 1] = (uint)num7;
                     num7 = (ulong)((ulong)(num7 >> 32) + (ulong)(num6 >> 32) + (ulong)(num8 >> 32) + (ulong)(num4 & 4294967295u));
                     num5 = (uint)num7;
                     num4 = (uint)(num7 >> 32);
                 }
                 // The top word of l takes the remaining carries. It can be at most one bit beyond
                 // h words before the final reduction.
-                num7 = (ulong)((ulong)(l.gbc[h] & 4294967295u) + (ulong)(num5 & 4294967295u));
-                l.gbc[h - 1] = (uint)num7;
+                num7 = (ulong)((ulong)(l.DigitWords[h] & 4294967295u) + (ulong)(num5 & 4294967295u));
+                l.DigitWords[h - 1] = (uint)num7;
                 num7 = (ulong)((ulong)(num7 >> 32) + (ulong)(num4 & 4294967295u));
-                l.gbc[h] = (uint)num7;
+                l.DigitWords[h] = (uint)num7;
             }
             l.N = h + 1;
             Rnv.m(l);
