@@ -1129,11 +1129,11 @@ namespace kwo170n {
                         SendCommand("PASV");
                     }
                     if (RBg.m<string>(base.b, 0, '\u03A2', 'ή') == '2' && RBg.m<string>(base.b, 1, 'Ȳ', 'Ⱦ') == '2') {
-                        if (ghz == null) {
+                        if (firewallConfig == null) {
                             state.D.Fe(null);
                         } else {
                             try {
-                                state.D.Fe((RLg)ghz.Clone());
+                                state.D.Fe((RLg)firewallConfig.Clone());
                             } catch (System.Exception) {
                             }
                         }

@@ -197,7 +197,7 @@ namespace kwo170n
 
         private string kerberosSpn;
 
-        protected internal RLg ghz;
+        protected internal RLg firewallConfig;
 
         private RHi digestAuth;
 
@@ -339,7 +339,7 @@ namespace kwo170n
             ghy = false;
             hq = 0;
             kerberosSpn = "";
-            ghz = new RLg();
+            firewallConfig = new RLg();
             state.j = ComponentCore.gfr;
             ggo = false;
             base.U = ComponentCore.gfr;
@@ -445,7 +445,7 @@ namespace kwo170n
             ghy = false;
             hq = 0;
             kerberosSpn = "";
-            ghz = new RLg();
+            firewallConfig = new RLg();
             state.j = ComponentCore.gfr;
             ggo = false;
             base.U = ComponentCore.gfr;
@@ -820,45 +820,45 @@ namespace kwo170n
             }
             else if (ab.y("FirewallAutoDetect"))
             {
-                if (ghz == null) ghz = new RLg();
-                if (ab.a()) return ConcatProxy.K<object, object>("", ghz.S(), 'ģ', 'Ŝ');
-                ghz.w(ab.B());
+                if (firewallConfig == null) firewallConfig = new RLg();
+                if (ab.a()) return ConcatProxy.K<object, object>("", firewallConfig.S(), 'ģ', 'Ŝ');
+                firewallConfig.w(ab.B());
             }
             else if (ab.y("FirewallType"))
             {
-                if (ghz == null) ghz = new RLg();
-                if (ab.a()) return ConcatProxy.K<object, object>("", ghz.m(), 'Ŵ', 'ċ');
-                ghz.v(ab.yx());
+                if (firewallConfig == null) firewallConfig = new RLg();
+                if (ab.a()) return ConcatProxy.K<object, object>("", firewallConfig.m(), 'Ŵ', 'ċ');
+                firewallConfig.v(ab.yx());
             }
             else if (ab.y("FirewallHost"))
             {
-                if (ghz == null) ghz = new RLg();
-                if (ab.a()) return ghz.D();
-                ghz.u(ab.C());
+                if (firewallConfig == null) firewallConfig = new RLg();
+                if (ab.a()) return firewallConfig.D();
+                firewallConfig.u(ab.C());
             }
             else if (ab.y("FirewallPort"))
             {
-                if (ghz == null) ghz = new RLg();
-                if (ab.a()) return ConcatProxy.K<object, object>("", ghz.y(), 'ŗ', 'Ĩ');
-                ghz.S(ab.yx());
+                if (firewallConfig == null) firewallConfig = new RLg();
+                if (ab.a()) return ConcatProxy.K<object, object>("", firewallConfig.y(), 'ŗ', 'Ĩ');
+                firewallConfig.S(ab.yx());
             }
             else if (ab.y("FirewallUser"))
             {
-                if (ghz == null) ghz = new RLg();
-                if (ab.a()) return ghz.C();
-                ghz.g(ab.C());
+                if (firewallConfig == null) firewallConfig = new RLg();
+                if (ab.a()) return firewallConfig.C();
+                firewallConfig.g(ab.C());
             }
             else if (ab.y("FirewallPassword"))
             {
-                if (ghz == null) ghz = new RLg();
-                if (ab.a()) return ghz.B();
-                ghz.X(ab.C());
+                if (firewallConfig == null) firewallConfig = new RLg();
+                if (ab.a()) return firewallConfig.B();
+                firewallConfig.X(ab.C());
             }
             else if (ab.y("FirewallAuthorization"))
             {
-                if (ghz == null) ghz = new RLg();
-                if (ab.a()) return ghz.r();
-                ghz.K(ab.C());
+                if (firewallConfig == null) firewallConfig = new RLg();
+                if (ab.a()) return firewallConfig.r();
+                firewallConfig.K(ab.C());
             }
             else if (ab.y("CloseStreamAfterTransfer"))
             {
@@ -1671,7 +1671,7 @@ namespace kwo170n
 
         public virtual RLg mN()
         {
-            return ghz;
+            return firewallConfig;
         }
 
         public virtual void Fe(RLg ab)
@@ -1686,17 +1686,17 @@ namespace kwo170n
                     {
                         try
                         {
-                            ghz = (RLg)ab.Clone();
+                            firewallConfig = (RLg)ab.Clone();
                         }
                         catch (Exception)
                         {
-                            ghz = ab;
+                            firewallConfig = ab;
                         }
-                        ghz.Z(false);
+                        firewallConfig.Z(false);
                     }
                     else
                     {
-                        ghz = null;
+                        firewallConfig = null;
                     }
                 }
                 else
@@ -1962,7 +1962,7 @@ namespace kwo170n
                 if (ab)
                 {
                     bn();
-                    if (!mI() && ghz != null && ghz.S())
+                    if (!mI() && firewallConfig != null && firewallConfig.S())
                     {
                         if (!RjL.i(remoteHost, hK, null))
                         {
@@ -1970,18 +1970,18 @@ namespace kwo170n
                         }
                         else
                         {
-                            ghz.v(0);
+                            firewallConfig.v(0);
                         }
                     }
                     bool bypassProxy = RjL.S(bK(), remoteHost, hK, (string)null);
-                    if (ghz != null)
+                    if (firewallConfig != null)
                     {
-                        ghz.C(!bypassProxy);
+                        firewallConfig.C(!bypassProxy);
                     }
-                    if (ghz != null && ghz.m() != 0 && !bypassProxy)
+                    if (firewallConfig != null && firewallConfig.m() != 0 && !bypassProxy)
                     {
-                        ghv.bh(ghz.D());
-                        ghv.bM(ghz.y());
+                        ghv.bh(firewallConfig.D());
+                        ghv.bM(firewallConfig.y());
                     }
                     else
                     {
@@ -2130,17 +2130,17 @@ namespace kwo170n
                 Q(TwoPartConcatProxy.B<string, string>("https://", remoteHost, '|', 108), ref proxyHost, ref proxyPort);
                 if (aR.h<string>(proxyHost, 'Ȗ', 'ɳ') > 0 && proxyPort > -1)
                 {
-                    ghz.u(proxyHost);
-                    ghz.S(proxyPort);
-                    ghz.v(1);
+                    firewallConfig.u(proxyHost);
+                    firewallConfig.S(proxyPort);
+                    firewallConfig.v(1);
                     return;
                 }
                 Q(SystemCertificateStore.B(new object[] { "socks://", remoteHost, ":", hK }, 'ʑ', 693), ref proxyHost, ref proxyPort);
                 if (aR.h<string>(proxyHost, '̬', '͉') > 0 && proxyPort > -1)
                 {
-                    ghz.u(proxyHost);
-                    ghz.S(proxyPort);
-                    ghz.v(3);
+                    firewallConfig.u(proxyHost);
+                    firewallConfig.S(proxyPort);
+                    firewallConfig.v(3);
                     return;
                 }
             }
@@ -2164,9 +2164,9 @@ namespace kwo170n
             }
             if (aR.h<string>(socksHost, '\u007F', '\u001A') > 0 && socksPort > -1)
             {
-                ghz.u(socksHost);
-                ghz.S(socksPort);
-                ghz.v(3);
+                firewallConfig.u(socksHost);
+                firewallConfig.S(socksPort);
+                firewallConfig.v(3);
             }
         }
 
@@ -2768,7 +2768,7 @@ namespace kwo170n
 
         private string UserAgentHeader()
         {
-            string userAgent = ghz.f();
+            string userAgent = firewallConfig.f();
             if (!TextByteUtil.ca(userAgent))
             {
                 return RvB.J<string, string, string>("User-Agent: ", userAgent, "\r\n", 'ž', 328);
@@ -2779,7 +2779,7 @@ namespace kwo170n
         private void SendTunnelConnect()
         {
             string request = SystemCertificateStore.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\n" }, '˛', 767);
-            string authorization = ghz.r();
+            string authorization = firewallConfig.r();
             if (aR.h<string>(authorization, 'ξ', 'ϛ') > 0)
             {
                 request = kwo170n.FL.t<string, string, string, string>(request, "Proxy-Authorization: Basic ", authorization, "\r\n", 587, 'ȟ');
@@ -2844,7 +2844,7 @@ namespace kwo170n
 
         private string ProxyAuthScheme()
         {
-            return ghz.m() == 4 ? "NTLM" : "Negotiate";
+            return firewallConfig.m() == 4 ? "NTLM" : "Negotiate";
         }
 
         private object ChannelBindingData()
@@ -2936,7 +2936,7 @@ namespace kwo170n
 
         private void SendNtlmConnect()
         {
-            string token = B(this.ProxyAuthScheme(), ghz.C(), ghz.B(), mV(), "");
+            string token = B(this.ProxyAuthScheme(), firewallConfig.C(), firewallConfig.B(), mV(), "");
             string request = SystemCertificateStore.B(new object[] { "CONNECT ", remoteHost, ":", hK, " HTTP/1.0\r\nProxy-Authorization: ", this.ProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", UserAgentHeader(), "\r\n" }, '}', 89);
             this.dd(TextByteUtil.HP(nXk.Y<object>(request, 691, '˾')));
             if (state.j.Length > 0)
@@ -3088,8 +3088,8 @@ namespace kwo170n
                 }
                 if (sendCredentials)
                 {
-                    digestAuth.r(ghz.C(), ghz.B());
-                    digestAuth.f("CONNECT", ghz.J(), ComponentCore.gfr);
+                    digestAuth.r(firewallConfig.C(), firewallConfig.B());
+                    digestAuth.f("CONNECT", firewallConfig.J(), ComponentCore.gfr);
                     string authorization = digestAuth.i();
                     string request = SystemCertificateStore.B(new object[] { "CONNECT ", mV(), ":", mK(), " HTTP/1.0\r\nContent-Length: 0\r\nProxy-Connection: Keep-Alive\r\nPragma: no-cache\r\nProxy-Authorization: ", authorization, "\r\n", UserAgentHeader(), "\r\n" }, 'ʜ', 696);
                     this.dd(TextByteUtil.HP(request));
@@ -3190,7 +3190,7 @@ namespace kwo170n
                         qw = 6;
                         return;
                     }
-                    string token = B(this.ProxyAuthScheme(), ghz.C(), ghz.B(), mV(), state.d.H());
+                    string token = B(this.ProxyAuthScheme(), firewallConfig.C(), firewallConfig.B(), mV(), state.d.H());
                     string request = SystemCertificateStore.B(new object[] { "CONNECT ", mV(), ":", mK(), " HTTP/1.0\r\nProxy-Authorization: ", this.ProxyAuthScheme(), " ", token, "\r\nProxy-Connection: Keep-Alive\r\n", UserAgentHeader(), "\r\n" }, '®', 138);
                     this.dd(TextByteUtil.HP(request));
                     base.d = false;
@@ -3252,7 +3252,7 @@ namespace kwo170n
                     throw new CodedException(xx, "Firewall error. Only resolved ip addresses are accepted.");
                 }
             }
-            byte[] user = TextByteUtil.HP(ghz.C());
+            byte[] user = TextByteUtil.HP(firewallConfig.C());
             byte[] request = new byte[user.Length + 9];
             request[0] = 4;
             request[1] = 1;
@@ -3295,7 +3295,7 @@ namespace kwo170n
                 {
                     throw error;
                 }
-                byte[] user = TextByteUtil.HP(ghz.C());
+                byte[] user = TextByteUtil.HP(firewallConfig.C());
                 byte[] address = this.EncodeSocksAddress(remoteHost);
                 int addressLength = address.Length;
                 byte[] request = new byte[8 + user.Length + 1 + (addressLength - 2) + 1];
@@ -3325,8 +3325,8 @@ namespace kwo170n
 
         private void SendSocks5Credentials()
         {
-            byte[] user = TextByteUtil.HP(ghz.C());
-            byte[] password = TextByteUtil.HP(ghz.B());
+            byte[] user = TextByteUtil.HP(firewallConfig.C());
+            byte[] password = TextByteUtil.HP(firewallConfig.B());
             byte[] request = new byte[3 + user.Length + password.Length];
             request[0] = 1;
             request[1] = (byte)user.Length;
@@ -3529,7 +3529,7 @@ namespace kwo170n
                     }
                     else
                     {
-                        throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. User ", ghz.C(), " not accepted.", 'Ð', 230));
+                        throw new CodedException(xx, RvB.J<string, string, string>("Firewall error. User ", firewallConfig.C(), " not accepted.", 'Ð', 230));
                     }
                     break;
                 case 3:
@@ -3577,7 +3577,7 @@ namespace kwo170n
             ty();
             try
             {
-                if (ghz == null || ghz.m() == 0 || !ghz.P())
+                if (firewallConfig == null || firewallConfig.m() == 0 || !firewallConfig.P())
                 {
                     this.CompleteConnection();
                 }
@@ -3586,7 +3586,7 @@ namespace kwo170n
                     ggo = ghv.hl();
                     base.U = ghv.hx();
                     ghv.bx(false);
-                    switch (ghz.m())
+                    switch (firewallConfig.m())
                     {
                         case 1:
                             ghv.be(ComponentCore.gft);
@@ -3696,7 +3696,7 @@ namespace kwo170n
             {
                 try
                 {
-                    if (ghz == null || ghz.m() == 0 || !ghz.P())
+                    if (firewallConfig == null || firewallConfig.m() == 0 || !firewallConfig.P())
                     {
                         object marker = ghv.sV();
                         while (marker == ghv.sV() && qY != 3)
@@ -3711,11 +3711,11 @@ namespace kwo170n
                     }
                     else
                     {
-                        if (ghz.m() != 1)
+                        if (firewallConfig.m() != 1)
                         {
                             this.dj(ab);
                         }
-                        switch (ghz.m())
+                        switch (firewallConfig.m())
                         {
                             case 1:
                                 ProcessTunnelResponse(ab, ac);
@@ -3775,9 +3775,9 @@ namespace kwo170n
             {
                 this.jL(gga);
             }
-            if (ghz != null)
+            if (firewallConfig != null)
             {
-                ghz.Z(false);
+                firewallConfig.Z(false);
             }
         }
 
@@ -3935,7 +3935,7 @@ namespace kwo170n
         private void CompleteConnection()
         {
             tu();
-            if (ghz != null && ghz.m() != 0 && ghz.P())
+            if (firewallConfig != null && firewallConfig.m() != 0 && firewallConfig.P())
             {
                 WF("Firewall connection complete.", null);
             }
@@ -4289,9 +4289,9 @@ namespace kwo170n
                 return;
             }
             qY = ab == null ? 2 : 0;
-            if (ghz != null)
+            if (firewallConfig != null)
             {
-                ghz.Z(qY == 2);
+                firewallConfig.Z(qY == 2);
             }
             if (ab != null)
             {
@@ -4300,7 +4300,7 @@ namespace kwo170n
             else
             {
                 this.YY(0, "OK");
-                if (ghz != null && ghz.m() != 0 && ghz.P())
+                if (firewallConfig != null && firewallConfig.m() != 0 && firewallConfig.P())
                 {
                     this.FireReadyToSend();
                 }
@@ -4317,9 +4317,9 @@ namespace kwo170n
             }
             hn = 0;
             qY = 0;
-            if (ghz != null)
+            if (firewallConfig != null)
             {
-                ghz.Z(false);
+                firewallConfig.Z(false);
             }
             WF("Remote host disconnected.", ab);
             if (ab != null)
