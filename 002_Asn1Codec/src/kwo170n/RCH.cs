@@ -345,7 +345,7 @@ namespace kwo170n
 			}
 		}
 
-		internal override void cU(byte[] buffer, int index, int size)
+		internal override void SendToRemote(byte[] buffer, int index, int size)
 		{
 			if( (null == buffer) || (size == 0) )
 				return;
@@ -438,7 +438,7 @@ namespace kwo170n
 				byte[] temp = System.BitConverter.GetBytes(checkSum);
 				System.Array.Copy(temp, 0, message, 2, 2);
 
-				base.cU(message, 0, message.Length);
+				base.SendToRemote(message, 0, message.Length);
 			}
 		}
 

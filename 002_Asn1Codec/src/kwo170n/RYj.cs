@@ -681,7 +681,7 @@ namespace kwo170n
 			{
 				int retries = this.state.d;
 				this.state.u = false;
-				this.cU(this.state.x, 0, this.z);
+				this.SendToRemote(this.state.x, 0, this.z);
 				this.tK(true);
 				// The reply may already have arrived during the send. In that case the wait below
 				// is skipped.
@@ -717,7 +717,7 @@ namespace kwo170n
 						{
 							break;
 						}
-						this.cU(this.state.x, 0, this.z);
+						this.SendToRemote(this.state.x, 0, this.z);
 						deadline = RMO.v() + this.vb * 1000;
 						--retries;
 					}

@@ -366,7 +366,7 @@ namespace kwo170n
 
     internal void B(byte[] ab)
     {
-      this.cU(ab, 0, ab.Length);
+      this.SendToRemote(ab, 0, ab.Length);
     }
 
     internal virtual int sR()
@@ -781,7 +781,7 @@ namespace kwo170n
       return M;
     }
 
-    internal virtual void cU(byte[] ab, int ac, int ae)
+    internal virtual void SendToRemote(byte[] ab, int ac, int ae)
     {
       if (ab == null || ae == 0)
         return;
@@ -859,7 +859,7 @@ namespace kwo170n
     {
       if (ab == null || ab.Length == 0)
         return;
-      this.cU(ab, 0, ab.Length);
+      this.SendToRemote(ab, 0, ab.Length);
     }
 
     internal void C(bool ab)
