@@ -167,15 +167,15 @@ namespace kwo170n
         private void ParseTable(EgS parser)
         {
             parser.u("INTO");
-            string[] parts = (string[])Edd.L(parser, doz);
+            string[] parts = (string[])Edd.L(parser, commandDialect);
             // An empty table name means the statement ended after INTO.
             if (StringTools.jd(parts[2]))
             {
                 throw parser.m(Asn1Codec.ErrorFactory2.Format("Expected table name but statement ended prematurely.", new object[0]));
             }
 
-            dpa = parts[2];
-            dpb = new StatementTable(parts[0], parts[1], dpa, dpa);
+            commandObjectName = parts[2];
+            commandTable = new StatementTable(parts[0], parts[1], commandObjectName, commandObjectName);
         }
 
         private bool TryParseDefaultValues(EgS parser)

@@ -79,8 +79,8 @@ namespace kwo170n
             string[] parts = (string[])Edd.L(parser, f());
             // parts[2] is the table name; parts[0] and parts[1] qualify it, and the alias is set
             // to the name.
-            dpa = parts[2];
-            dpb = new StatementTable(parts[0], parts[1], dpa, dpa);
+            commandObjectName = parts[2];
+            commandTable = new StatementTable(parts[0], parts[1], commandObjectName, commandObjectName);
         }
     }
 }

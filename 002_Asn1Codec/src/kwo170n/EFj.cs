@@ -10,8 +10,8 @@ namespace kwo170n
         public EFj(string tableName, string text, njv context)
         : base(context)
         {
-            dpa = tableName;
-            dpb = new StatementTable(dpa);
+            commandObjectName = tableName;
+            commandTable = new StatementTable(commandObjectName);
             state.F = text;
         }
 
@@ -20,8 +20,8 @@ namespace kwo170n
         {
             parser.S();
             // The table token is read with E(), and then the text with S().
-            dpa = parser.E().G;
-            dpb = new StatementTable(dpa);
+            commandObjectName = parser.E().G;
+            commandTable = new StatementTable(commandObjectName);
             state.F = parser.S().G;
             Edd.J(this, parser);
         }

@@ -61,11 +61,11 @@ namespace kwo170n {
       //Obtain origin-qualified table name, the method return an array of three strings =>
       //Database name, Database Owner and Table name, so we get the Table Name that would be in position [2] of the array
       accessorStringArray = Edd.L(tokenStream, f());
-      this.dpa = ((string[])(accessorStringArray))[2];
-      this.dpb=new StatementTable(((string[])(accessorStringArray))[0], //Database name
+      this.commandObjectName = ((string[])(accessorStringArray))[2];
+      this.commandTable=new StatementTable(((string[])(accessorStringArray))[0], //Database name
         ((string[])(accessorStringArray))[1],                 //Database Owner
-        this.dpa,                                      //Table Name
-        this.dpa);                                     //Alias
+        this.commandObjectName,                                      //Table Name
+        this.commandObjectName);                                     //Alias
     }
 
   }

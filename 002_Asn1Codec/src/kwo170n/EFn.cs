@@ -30,8 +30,8 @@ namespace kwo170n {
     public EFn(StatementTable name,
         CloneableList<ERj> parameters,
         njv c) : base(c) {
-      this.dpb = name;
-      this.dpa = name.f();
+      this.commandTable = name;
+      this.commandObjectName = name.f();
       this._params.i = parameters;
     }
 
@@ -63,15 +63,15 @@ namespace kwo170n {
 
     private void E(EgS tokenStream) {
       Array accessorStringArray;
-      accessorStringArray = Edd.L(tokenStream, this.doz);
+      accessorStringArray = Edd.L(tokenStream, this.commandDialect);
       if (null == ((string[])(accessorStringArray))[2] || 0 == aR.h<string>(((string[])(accessorStringArray))[2], 'Ͻ', 'Θ')) {
         throw tokenStream.m(Asn1Codec.ErrorFactory2.Format("Expected stored procedure name but statement ended prematurely."));
       }
-      this.dpa=((string[])(accessorStringArray))[2];
-      this.dpb = new StatementTable(((string[])(accessorStringArray))[0], //Database name
+      this.commandObjectName=((string[])(accessorStringArray))[2];
+      this.commandTable = new StatementTable(((string[])(accessorStringArray))[0], //Database name
         ((string[])(accessorStringArray))[1],                 //Database Owner
-        this.dpa,                                      //Procedure Name
-        this.dpa);                                     //Alias
+        this.commandObjectName,                                      //Procedure Name
+        this.commandObjectName);                                     //Alias
     }
 
     private void g(EgS tokenStream) {

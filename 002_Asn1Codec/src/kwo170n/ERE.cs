@@ -7,9 +7,9 @@ namespace kwo170n
 /// WM override that calls this one first.
 /// </summary>
 public abstract class ERE : ISqlVisitable, ICopyable {
-    protected StatementTable dpb;
-    protected njv doz = null;
-    protected string dpa = null;
+    protected StatementTable commandTable;
+    protected njv commandDialect = null;
+    protected string commandObjectName = null;
     internal ColumnAlterClause A = null;
     internal bool y = false;
     internal bool n = false;
@@ -28,15 +28,15 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     protected CloneableList<string> V = new CloneableList<string>();
     protected CloneableList<EgM> dpc = new CloneableList<EgM>();
     protected int dpd = 0;
-    protected CloneableList<StatementTable> dpe = null;
+    protected CloneableList<StatementTable> preparedTables = null;
     protected ERE(njv schema) {
-        this.doz = schema;
+        this.commandDialect = schema;
     }
     public njv f() {
-        return this.doz as njv;
+        return this.commandDialect as njv;
     }
     public virtual StatementTable nk() {
-        return this.dpb as StatementTable;
+        return this.commandTable as StatementTable;
     }
     public CloneableList<string> r() {
         return this.V as CloneableList<string>;
@@ -47,10 +47,10 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     public virtual void Wd(CloneableList<ERj> columnsToReturn) {
     }
     public virtual void C(CloneableList<StatementTable> prepareTables) {
-        this.dpe = prepareTables;
+        this.preparedTables = prepareTables;
     }
     public virtual CloneableList<StatementTable> X() {
-        return this.dpe;
+        return this.preparedTables;
     }
     public virtual ERQ nU() {
         return null as ERQ;
@@ -182,11 +182,11 @@ public abstract class ERE : ISqlVisitable, ICopyable {
         return this.dpd;
     }
     /// <summary>
-    /// When Edd.K rejects dpa, the name comes from the target table's owning object if it is a
+    /// When Edd.K rejects commandObjectName, the name comes from the target table's owning object if it is a
     /// named StatementTable. Otherwise this returns an empty string, never null.
     /// </summary>
     public string E() {
-        if (!Edd.K(this.dpa)) {
+        if (!Edd.K(this.commandObjectName)) {
             if (this.nk() != null) {
                 ISqlVisitable owningObject = this.nk().E();
                 if (owningObject is StatementTable && (owningObject as StatementTable).f() != null) {
@@ -195,13 +195,13 @@ public abstract class ERE : ISqlVisitable, ICopyable {
             }
             return "" as string;
         }
-        return dpa as string;
+        return commandObjectName as string;
     }
     public virtual void Wh(StatementTable tableDef) {
-        this.dpb = tableDef;
+        this.commandTable = tableDef;
     }
     public void N(string tableName) {
-        this.dpa = tableName;
+        this.commandObjectName = tableName;
     }
     public bool g() {
         if (this is EFZ) {
@@ -210,15 +210,15 @@ public abstract class ERE : ISqlVisitable, ICopyable {
         return false;
     }
     /// <summary>
-    /// V gets its own copy through nY(). dpc is a new list holding the same parameter objects. dpb
-    /// and dpe are shared with the source.
+    /// V gets its own copy through nY(). dpc is a new list holding the same parameter objects. commandTable
+    /// and preparedTables are shared with the source.
     /// </summary>
     protected virtual void WM(ERE otherCommand) {
-        this.doz = otherCommand.doz;
+        this.commandDialect = otherCommand.commandDialect;
         this.V = (otherCommand.V == null)?null:otherCommand.V.nY() as CloneableList<string>;
-        this.dpa = otherCommand.dpa;
-        this.dpb = otherCommand.dpb;
-        this.dpe = otherCommand.dpe;
+        this.commandObjectName = otherCommand.commandObjectName;
+        this.commandTable = otherCommand.commandTable;
+        this.preparedTables = otherCommand.preparedTables;
         if (null == otherCommand.dpc) {
             this.dpc = null;
         } else {

@@ -19,9 +19,9 @@ public class ERR : ERE {
 	public ERR(EgS stream, njv schema) : base(schema) {
 		stream.u("TABLE");
 		this.isReplace = Edd.i(stream);
-		string[] qualifiers = Edd.L(stream,this.doz);
-                this.dpa = qualifiers[2];
-                this.dpb = new StatementTable(qualifiers[0],qualifiers[1],this.dpa,this.dpa);
+		string[] qualifiers = Edd.L(stream,this.commandDialect);
+                this.commandObjectName = qualifiers[2];
+                this.commandTable = new StatementTable(qualifiers[0],qualifiers[1],this.commandObjectName,this.commandObjectName);
 
 		// The schema may parse the action first. The built-in parser runs only when there is no
 		// schema or it returns null.
@@ -78,16 +78,16 @@ public class ERR : ERE {
 				stream.u("EXISTS");
 				ifNotExists = true;
 	
-				ColumnDeclaration column = Edd.Po(stream, this.doz);
+				ColumnDeclaration column = Edd.Po(stream, this.commandDialect);
 				subparts.Add(column as ColumnDeclaration);
 			}
 	
 			else {
 			    if (stream.g().Equals(Egd.c)) {
-			        Edd.g(stream,subparts,this.doz);
+			        Edd.g(stream,subparts,this.commandDialect);
 			    }
 			    else {
-				    ColumnDeclaration column = Edd.Po(stream, this.doz);
+				    ColumnDeclaration column = Edd.Po(stream, this.commandDialect);
 				    subparts.Add(column as ColumnDeclaration);
 				}
 			}
@@ -115,7 +115,7 @@ public class ERR : ERE {
 			stream.S();
 			stream.u("COLUMN");
 	
-			ColumnDeclaration column = Edd.Po(stream, this.doz);
+			ColumnDeclaration column = Edd.Po(stream, this.commandDialect);
 			subparts.Add(column as ColumnDeclaration);
 	
 			return new AlterColumnClause(subparts);

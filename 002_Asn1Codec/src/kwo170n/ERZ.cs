@@ -92,18 +92,18 @@ namespace kwo170n {
       // skip FROM
       tokenStream.u("FROM");
 
-      accessorStringArray = Edd.L(tokenStream, this.doz);
+      accessorStringArray = Edd.L(tokenStream, this.commandDialect);
 
       // The emptiness test applies only to the table-name part; the database and owner parts may
       // be empty.
       if (StringTools.jd(((string[])(accessorStringArray))[2])) {
         throw tokenStream.m(Asn1Codec.ErrorFactory2.Format("Expected table name but statement ended prematurely."));
       }
-      this.dpa=((string[])(accessorStringArray))[2];
-      this.dpb=new StatementTable(((string[])(accessorStringArray))[0], //Database name
+      this.commandObjectName=((string[])(accessorStringArray))[2];
+      this.commandTable=new StatementTable(((string[])(accessorStringArray))[0], //Database name
         ((string[])(accessorStringArray))[1],                 //Database Owner
-        this.dpa,                                      //Table Name
-        this.dpa);                                     //Alias
+        this.commandObjectName,                                      //Table Name
+        this.commandObjectName);                                     //Alias
     }
 
     public EFC K() {

@@ -15,13 +15,13 @@ public class ERd : ERE {
     private ERd(njv schema) : base(schema) {
     }
     private void ParseProcedureName(EgS stream) {
-	string[] qualifiers = Edd.L(stream,this.doz);
+	string[] qualifiers = Edd.L(stream,this.commandDialect);
 	// A missing name part throws instead of building a table with a null name.
 	if (qualifiers[2] == null || 0 == aR.h<string>(qualifiers[2], 'Ϸ', 'Β')) {
 		throw stream.m(Asn1Codec.ErrorFactory2.Format("Expected stored procedure name but statement ended prematurely.", new object[0]));
 	}
-	this.dpa = qualifiers[2];
-	this.dpb = new StatementTable(qualifiers[0],qualifiers[1],this.dpa,this.dpa);
+	this.commandObjectName = qualifiers[2];
+	this.commandTable = new StatementTable(qualifiers[0],qualifiers[1],this.commandObjectName,this.commandObjectName);
     }
     /// <summary>
     /// Parameters are comma-separated. Each must be an EgM unless Edd.m lets it pass. The list must
@@ -49,7 +49,7 @@ public class ERd : ERE {
     public override void WG(nSg contextSchema) {
     }
     public string Q() {
-	    return this.dpa;
+	    return this.commandObjectName;
     }
     public override object nY() {
         // The private constructor leaves the schema null until WM copies it from this command.

@@ -35,7 +35,7 @@ namespace kwo170n {
       tokenStream.N("TABLE");
       // do rest of administration
       this.g(tokenStream);
-      Edd.g(tokenStream, _definition.h, this.doz);
+      Edd.g(tokenStream, _definition.h, this.commandDialect);
     }
     
     
@@ -61,11 +61,11 @@ namespace kwo170n {
       accessorStringArray = Edd.L(tokenStream, f());
       // The qualifier array holds the database name, owner and table name in that order, so index
       // 2 is the table name, which also serves as the alias.
-      this.dpa=((string[])(accessorStringArray))[2];
-      this.dpb=new StatementTable(((string[])(accessorStringArray))[0], //Database name
+      this.commandObjectName=((string[])(accessorStringArray))[2];
+      this.commandTable=new StatementTable(((string[])(accessorStringArray))[0], //Database name
         ((string[])(accessorStringArray))[1],                 //Database Owner
-        this.dpa,                                      //Table Name               
-        this.dpa);                                     //Alias
+        this.commandObjectName,                                      //Table Name               
+        this.commandObjectName);                                     //Alias
 
     }
     /// <summary>
