@@ -712,9 +712,9 @@ namespace kwo170n
 			reader.f(xml, true, false);
 			if (this.R > -1)
 			{
-				base.O.K(reader.ica, this.R);
+				base.O.K(reader.currentDomNode, this.R);
 			}
-			this.gmk = reader.ica;
+			this.gmk = reader.currentDomNode;
 			this.cache.F = xml;
 			this.gml = false;
 		}

@@ -731,7 +731,7 @@ namespace kwo170n {
 			Reset();
 			RYQ rssIn = new RYQ(this, new object());
 			rssIn.J(xml, true);
-			object root = rssIn.ica;
+			object root = rssIn.currentDomNode;
 			// The root itself is loaded without children so its text holds no raw markup. Its
 			// direct children are then added as elements, each carrying its own subtree as text.
 			Load(rssIn, (RaF)root, false);

@@ -82,8 +82,8 @@ namespace kwo170n
         private bool collectNamespaces;
         private bool resolveXPathOnSet;
         protected internal ObjectVector ibz;
-        protected internal RaF ica;
-        protected internal RaF icb;
+        protected internal RaF currentDomNode;
+        protected internal RaF selectedDomNode;
         private RaF lastXPathResult;
         private string lastXPath;
         private bool inScript;
@@ -208,8 +208,8 @@ namespace kwo170n
             this.state.m = "";
             this.resolveXPathOnSet = true;
             this.ibz = null;
-            this.ica = null;
-            this.icb = null;
+            this.currentDomNode = null;
+            this.selectedDomNode = null;
             this.hh = 3;
             this.state.S = true;
             this.inScript = false;
@@ -243,8 +243,8 @@ namespace kwo170n
             this.ibz = null;
             this.ibw = null;
             this.nameTable = null;
-            this.ica = null;
-            this.icb = null;
+            this.currentDomNode = null;
+            this.selectedDomNode = null;
             this.t = null;
             base.GV(disposing);
         }
@@ -585,8 +585,8 @@ namespace kwo170n
             RXH.a<ArrayList>(this.ibu, 65, 61);
             this.state.u.Clear();
             this.namespaceScopes.P();
-            this.ica = null;
-            this.icb = null;
+            this.currentDomNode = null;
+            this.selectedDomNode = null;
             RXH.a<ArrayList>(this.ibz, 541, 609);
             RXH.a<ArrayList>(this.ibw, 957, 961);
             this.nameTable = new Rav();
@@ -677,14 +677,14 @@ namespace kwo170n
         /// </summary>
         public string DX(string prefix)
         {
-            if (this.icb != null)
+            if (this.selectedDomNode != null)
             {
-                return this.icb.a(prefix);
+                return this.selectedDomNode.a(prefix);
             }
 
-            if (this.ica != null)
+            if (this.currentDomNode != null)
             {
-                return this.ica.a(prefix);
+                return this.currentDomNode.a(prefix);
             }
 
             return "";
@@ -845,7 +845,7 @@ namespace kwo170n
                     }
                 }
 
-                if (this.ica != null)
+                if (this.currentDomNode != null)
                 {
                     this.XX("/");
                 }
@@ -898,7 +898,7 @@ namespace kwo170n
                 return false;
             }
 
-            if (this.ica == null)
+            if (this.currentDomNode == null)
             {
                 return false;
             }
@@ -908,7 +908,7 @@ namespace kwo170n
 
         public void DR(string text)
         {
-            if (!(this.state.x && this.ica != null))
+            if (!(this.state.x && this.currentDomNode != null))
             {
                 throw new CodedException(210, "BuildDOM must have been enabled when parsing the file");
             }
@@ -933,7 +933,7 @@ namespace kwo170n
         /// </summary>
         public ObjectVector bX()
         {
-            return this.icb != null ? this.icb.p : this.ibz;
+            return this.selectedDomNode != null ? this.selectedDomNode.p : this.ibz;
         }
 
         internal void K(string prefix, string name, string uri, string value)
@@ -944,7 +944,7 @@ namespace kwo170n
         public RaF Dw(int index)
         {
             this.DJ(index);
-            return (RaF)this.icb.FG(index);
+            return (RaF)this.selectedDomNode.FG(index);
         }
 
         /// <summary>
@@ -952,7 +952,7 @@ namespace kwo170n
         /// </summary>
         internal void DJ(int index)
         {
-            if (!(index >= 0 && index < this.icb.T()))
+            if (!(index >= 0 && index < this.selectedDomNode.T()))
             {
                 throw new CodedException(h, "Invalid ElementIndex.");
             }
@@ -960,22 +960,22 @@ namespace kwo170n
 
         public ObjectVector bJ()
         {
-            if (this.icb == null)
+            if (this.selectedDomNode == null)
             {
                 return new ObjectVector();
             }
 
-            return (ObjectVector)this.icb.Fh();
+            return (ObjectVector)this.selectedDomNode.Fh();
         }
 
         public int YE()
         {
-            if (this.icb == null)
+            if (this.selectedDomNode == null)
             {
                 return 0;
             }
 
-            return this.icb.T();
+            return this.selectedDomNode.T();
         }
 
         public Rag DB(int index)
@@ -1253,7 +1253,7 @@ namespace kwo170n
                 throw new CodedException(206, "Document contains unbalanced elements.");
             }
 
-            if (this.state.x && requireDom && this.ica == null)
+            if (this.state.x && requireDom && this.currentDomNode == null)
             {
                 throw new CodedException(210, "DOM tree unavailable: no XML markup was found in input text.");
             }
@@ -1270,22 +1270,22 @@ namespace kwo170n
         /// </summary>
         public string pg()
         {
-            if (!(this.icb != null && this.state.q))
+            if (!(this.selectedDomNode != null && this.state.q))
             {
                 return "";
             }
 
-            return this.w(this.icb.idh, this.icb.l);
+            return this.w(this.selectedDomNode.idh, this.selectedDomNode.l);
         }
 
         public string pO()
         {
-            if (!(this.icb != null && this.state.q))
+            if (!(this.selectedDomNode != null && this.state.q))
             {
                 return "";
             }
 
-            return this.w(this.icb.idi, this.icb.idj);
+            return this.w(this.selectedDomNode.idi, this.selectedDomNode.idj);
         }
 
         public string w(int start, int end)
@@ -1295,82 +1295,82 @@ namespace kwo170n
 
         public string pr()
         {
-            if (this.icb == null)
+            if (this.selectedDomNode == null)
             {
                 return "";
             }
 
-            return this.icb.X();
+            return this.selectedDomNode.X();
         }
 
         public string pw()
         {
-            if (this.icb == null)
+            if (this.selectedDomNode == null)
             {
                 return "";
             }
 
-            return this.icb.J();
+            return this.selectedDomNode.J();
         }
 
         public string pm()
         {
-            if (this.icb == null)
+            if (this.selectedDomNode == null)
             {
                 return "";
             }
 
-            return this.icb.a() as string;
+            return this.selectedDomNode.a() as string;
         }
 
         public string pi()
         {
-            if (this.icb == null)
+            if (this.selectedDomNode == null)
             {
                 return "";
             }
 
-            return this.icb.v();
+            return this.selectedDomNode.v();
         }
 
         public string pf()
         {
-            if (!(this.icb != null && this.icb.Z() != null))
+            if (!(this.selectedDomNode != null && this.selectedDomNode.Z() != null))
             {
                 return "";
             }
 
-            return this.icb.Z().J();
+            return this.selectedDomNode.Z().J();
         }
 
         public int pX()
         {
-            if (this.icb == null)
+            if (this.selectedDomNode == null)
             {
                 return 0;
             }
 
-            return this.icb.FF();
+            return this.selectedDomNode.FF();
         }
 
         public string pJ()
         {
-            if (this.icb == null)
+            if (this.selectedDomNode == null)
             {
                 return "";
             }
 
-            return this.icb.Q();
+            return this.selectedDomNode.Q();
         }
 
         public string UE()
         {
-            if (this.icb == null)
+            if (this.selectedDomNode == null)
             {
                 return "";
             }
 
-            return nXk.Y<object>(this.icb.j, 730, 'ʗ');
+            return nXk.Y<object>(this.selectedDomNode.j, 730, 'ʗ');
         }
 
         public string Ug()
@@ -1385,7 +1385,7 @@ namespace kwo170n
                 return false;
             }
 
-            if (this.ica == null)
+            if (this.currentDomNode == null)
             {
                 return false;
             }
@@ -1416,13 +1416,13 @@ namespace kwo170n
             }
 
             RdE node;
-            if (!absolute && this.icb != null)
+            if (!absolute && this.selectedDomNode != null)
             {
-                node = this.icb;
+                node = this.selectedDomNode;
             }
             else
             {
-                node = this.ica;
+                node = this.currentDomNode;
             }
 
             Asn1Codec.StringTokenizer steps = new Asn1Codec.StringTokenizer(xpath, "/");
@@ -1463,7 +1463,7 @@ namespace kwo170n
                 return false;
             }
 
-            if (this.ica == null)
+            if (this.currentDomNode == null)
             {
                 throw new CodedException(210, "DOM tree unavailable (set BuildDOM to true and reparse).");
             }
@@ -1471,9 +1471,9 @@ namespace kwo170n
             RaF match = this.XD(xpath);
             if (match != null)
             {
-                this.icb = match;
-                this.ibz = this.icb.p;
-                this.ibw = this.icb.i;
+                this.selectedDomNode = match;
+                this.ibz = this.selectedDomNode.p;
+                this.ibw = this.selectedDomNode.i;
                 if (this.resolveXPathOnSet)
                 {
                     xpath = match.N();
@@ -1545,9 +1545,9 @@ namespace kwo170n
             if (aR.h<string>(text, '4', 'Q') > 0)
             {
                 this.hW(text);
-                if (this.state.x && this.ica != null)
+                if (this.state.x && this.currentDomNode != null)
                 {
-                    RaF node = this.ica;
+                    RaF node = this.currentDomNode;
                     node.j = TwoPartConcatProxy.B<string, string>(node.j, text, 'Ŭ', 380);
                 }
 
@@ -1586,9 +1586,9 @@ namespace kwo170n
                     // While a tree is being built, reported text is also appended to the content
                     // of the current node, so node content is the concatenation of its text
                     // chunks.
-                    if (this.state.x && this.ica != null)
+                    if (this.state.x && this.currentDomNode != null)
                     {
-                        RaF node = this.ica;
+                        RaF node = this.currentDomNode;
                         node.j = TwoPartConcatProxy.B<string, string>(node.j, text, 'ͱ', 865);
                     }
 
@@ -1613,9 +1613,9 @@ namespace kwo170n
                     {
                         text = EFZ.v<StringBuilder>(this.t, this.state.v, end - this.state.v, 634, 593);
                         this.hW(text);
-                        if (this.state.x && this.ica != null)
+                        if (this.state.x && this.currentDomNode != null)
                         {
-                            RaF node = this.ica;
+                            RaF node = this.currentDomNode;
                             node.j = TwoPartConcatProxy.B<string, string>(node.j, text, '̶', 806);
                         }
                     }
@@ -1638,9 +1638,9 @@ namespace kwo170n
                         text = EFZ.v<StringBuilder>(this.t, this.state.v, end - this.state.v, 844, 871);
                         this.hW(text);
                         base.hG = this.tokenEnd;
-                        if (this.state.x && this.ica != null)
+                        if (this.state.x && this.currentDomNode != null)
                         {
-                            RaF node = this.ica;
+                            RaF node = this.currentDomNode;
                             node.j = TwoPartConcatProxy.B<string, string>(node.j, text, ':', 42);
                         }
                     }
@@ -1862,7 +1862,7 @@ namespace kwo170n
                 this.ld(element.r, element.f, this.elementName, isEmpty);
                 if (this.state.x)
                 {
-                    this.ica = new RaF(this.ica, element, this.ibz, this.ibw, this.hT, this.position);
+                    this.currentDomNode = new RaF(this.currentDomNode, element, this.ibz, this.ibw, this.hT, this.position);
                 }
             }
             else
@@ -1906,27 +1906,27 @@ namespace kwo170n
                 }
 
                 this.lj(element.r, element.f, name, isEmpty);
-                if (this.state.x && this.ica != null)
+                if (this.state.x && this.currentDomNode != null)
                 {
-                    this.ica.l = this.position;
+                    this.currentDomNode.l = this.position;
                     if (isEmpty)
                     {
-                        this.ica.idj = this.ica.idi;
+                        this.currentDomNode.idj = this.currentDomNode.idi;
                     }
                     else
                     {
-                        this.ica.idj = this.hT;
+                        this.currentDomNode.idj = this.hT;
                     }
 
                     // With whitespace preserved, a node that has no text but whose inner span is
                     // all whitespace gets that whitespace as its content. Otherwise the span would
                     // read back as empty.
-                    if (this.preserveWhitespace && aR.h<string>(this.ica.FJ(), '̚', 'Ϳ') == 0)
+                    if (this.preserveWhitespace && aR.h<string>(this.currentDomNode.FJ(), '̚', 'Ϳ') == 0)
                     {
-                        if (this.ica.idj > this.ica.idi)
+                        if (this.currentDomNode.idj > this.currentDomNode.idi)
                         {
                             bool onlyWhitespace = true;
-                            for (int i = this.ica.idi; onlyWhitespace && i < this.ica.idj; i++)
+                            for (int i = this.currentDomNode.idi; onlyWhitespace && i < this.currentDomNode.idj; i++)
                             {
                                 if ((this.charClasses[nFQ.T<StringBuilder>(this.t, i, 500, 416)] & WhitespaceFlag) == 0)
                                 {
@@ -1934,10 +1934,10 @@ namespace kwo170n
                                 }
                             }
 
-                            string content = this.w(this.ica.idi, this.ica.idj);
+                            string content = this.w(this.currentDomNode.idi, this.currentDomNode.idj);
                             if (onlyWhitespace)
                             {
-                                this.ica.FI(content);
+                                this.currentDomNode.FI(content);
                             }
                         }
                     }
@@ -1945,11 +1945,11 @@ namespace kwo170n
                     // The node is attached to its parent only on close, and the current node then
                     // moves up. The root node has no parent, so it stays current after the
                     // document ends.
-                    RaF parent = (RaF)this.ica.Z();
+                    RaF parent = (RaF)this.currentDomNode.Z();
                     if (parent != null)
                     {
-                        parent.E(this.ica);
-                        this.ica = parent;
+                        parent.E(this.currentDomNode);
+                        this.currentDomNode = parent;
                     }
                 }
 
@@ -2064,9 +2064,9 @@ namespace kwo170n
             // The keyword is passed through the helper before it reaches the listener. The
             // comparison with the character-data keyword uses the raw keyword.
             this.kY(SE.V<string>(keyword, 694, 646), content);
-            if (this.state.x && StringEqualsProxy.Q<string, string>(keyword, CharacterDataKeyword, 406, 428) && this.ica != null)
+            if (this.state.x && StringEqualsProxy.Q<string, string>(keyword, CharacterDataKeyword, 406, 428) && this.currentDomNode != null)
             {
-                RaF node = this.ica;
+                RaF node = this.currentDomNode;
                 node.j = TwoPartConcatProxy.B<string, string>(node.j, content, 'Ș', 520);
             }
 

@@ -209,7 +209,7 @@ namespace kwo170n
 									xc.DK(true);
 									xc.DD(input as string);
 									ObjectVector xp = new ObjectVector();
-									ParseXmlKey(xc.ica, m_store, m_certificateCache, xp);
+									ParseXmlKey(xc.currentDomNode, m_store, m_certificateCache, xp);
 									if(!(m_certificateCache.v() > 0 || xp.v() > 0))
 									{
 										throw new CodedException(271, "Cannot open certificate store: XML encoding method is unknown.");

@@ -38,7 +38,7 @@ namespace kwo170n
           this.ReadSignature(stream);
           document.Fe();
           document.DK(true);
-          document.ica = this.ReadNode(stream, document, null);
+          document.currentDomNode = this.ReadNode(stream, document, null);
         }
         catch (Exception exception)
         {

@@ -21,7 +21,7 @@ namespace kwo170n
                 {
                     stream = (StreamWrapperBase)RMM.J(path, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
                     WriteHeader(stream);
-                    WriteElement(stream, (RaF)(object)parser.ica);
+                    WriteElement(stream, (RaF)(object)parser.currentDomNode);
                 }
                 catch (Exception ex)
                 {

@@ -264,8 +264,8 @@ namespace kwo170n
 
         public String Z(String pProp) 
         {
-			if (gll.ica == null) {
-				gll.ica = state.R.P();
+			if (gll.currentDomNode == null) {
+				gll.currentDomNode = state.R.P();
 			}
 			
 			String ns = "";
@@ -409,10 +409,10 @@ namespace kwo170n
 				dz(buffer);
 				
 				glm.DD(gfz.K(EI()));
-				state.D = new AtomFeedEntry(glm.ica, glm.ica.Z(), -1, glm.pO());
+				state.D = new AtomFeedEntry(glm.currentDomNode, glm.currentDomNode.Z(), -1, glm.pO());
 				
 				state.S.Clear();
-				state.S.Add(new AtomFeedEntry(glm.ica, glm.ica.Z(), -1, glm.pO()));
+				state.S.Add(new AtomFeedEntry(glm.currentDomNode, glm.currentDomNode.Z(), -1, glm.pO()));
 			}
 			
 			state.A = EI();
@@ -445,10 +445,10 @@ namespace kwo170n
 				jA(buffer);
 
                 glm.DD(gfz.K(EI()));
-				state.D = new AtomFeedEntry(glm.ica, glm.ica.Z(), -1, glm.pO());
+				state.D = new AtomFeedEntry(glm.currentDomNode, glm.currentDomNode.Z(), -1, glm.pO());
 				
 				state.S.Clear();
-				state.S.Add(new AtomFeedEntry(glm.ica, glm.ica.Z(), -1, glm.pO()));
+				state.S.Add(new AtomFeedEntry(glm.currentDomNode, glm.currentDomNode.Z(), -1, glm.pO()));
             }
 			
 			state.A = EI();
@@ -492,18 +492,18 @@ namespace kwo170n
 			namespaces = gll.Yg();
 
 			gll.XX("/feed");
-			state.R.v(gll.ica);
+			state.R.v(gll.currentDomNode);
 
 			
-            state.S = new Rdw(gll.ica);
-            Object item = gll.ica.m();
+            state.S = new Rdw(gll.currentDomNode);
+            Object item = gll.currentDomNode.m();
             for (int i=0; item != null; i++) {
                 
                 if (TextByteUtil.Be(EntryElement, ((RaF)item).J())) {
                     // Each entry is saved, to speed up the process.
                     //
                     if (state.j == -1 || state.S.v() < state.j) {
-                        state.S.X(new AtomFeedEntry((RaF)item, gll.ica, i, ""));
+                        state.S.X(new AtomFeedEntry((RaF)item, gll.currentDomNode, i, ""));
                     }
                 }
                 item = ((RaF)item).S();
@@ -553,24 +553,24 @@ namespace kwo170n
 				// Get the entry element.
 				//
 				gll.XX("/entry");
-				state.S = new Rdw(gll.ica);
-				state.S.X(new AtomFeedEntry(gll.ica, gll.ica, 0, ""));
+				state.S = new Rdw(gll.currentDomNode);
+				state.S.X(new AtomFeedEntry(gll.currentDomNode, gll.currentDomNode, 0, ""));
 			} else {
 				try {
 					gll.XX("/feed");
 				} catch (Exception) {
 					throw new CodedException("Invalid feed: feed element not found.");
 				}
-				state.R.v(gll.ica);
+				state.R.v(gll.currentDomNode);
 
-				state.S = new Rdw(gll.ica);
-				Object item = gll.ica.m();
+				state.S = new Rdw(gll.currentDomNode);
+				Object item = gll.currentDomNode.m();
 				for (int i=0; item != null; i++) {
 					if (TextByteUtil.Be(EntryElement, ((RaF)item).J())) {
 						// Each entry is saved, to speed up the process.
 						//
 						if (state.j == -1 || state.S.v() < state.j) {
-							state.S.X(new AtomFeedEntry((RaF)item, gll.ica, i, ""));
+							state.S.X(new AtomFeedEntry((RaF)item, gll.currentDomNode, i, ""));
 						}
 					}
 					item = ((RaF)item).S();

@@ -784,7 +784,7 @@ namespace kwo170n
                     }
                     i = (i + 1);
                 }
-                this.parseNode(null, m_xmlRSS.ica);
+                this.parseNode(null, m_xmlRSS.currentDomNode);
             }
             m_state.s = false;
         }
