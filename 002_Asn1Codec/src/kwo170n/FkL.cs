@@ -227,12 +227,12 @@ namespace kwo170n
 		}
 		private void CollectAttributes(Fpv ab, Fpv ac)
 		{
-			int num = this.ibz.v();
+			int num = this.elementAttributes.v();
 			int num2 = 0;
 			while (num2 < num)
 			{
 				GrowableByteBuffer fpd = new GrowableByteBuffer();
-				Rak rak = (Rak)this.ibz.r(num2);
+				Rak rak = (Rak)this.elementAttributes.r(num2);
 				string prefix = rak.X() as string;
 				string text = (string)rak.y();
 				string text2 = rak.C() as string;

@@ -1228,9 +1228,9 @@ namespace kwo170n
         m_bInPre = true;
       }
 
-      for (int i = 0; i < m_data.c.ibz.v(); i++)
+      for (int i = 0; i < m_data.c.elementAttributes.v(); i++)
       {
-        Rak attribute = (Rak)m_data.c.ibz.i(i);
+        Rak attribute = (Rak)m_data.c.elementAttributes.i(i);
         string attrName = attribute.y() as string;
         string attrValue = attribute.C() as string;
 

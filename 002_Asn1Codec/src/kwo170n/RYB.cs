@@ -65,9 +65,9 @@ for (int index = 0; index < this.context.E.v(); index++)
   catch (Exception)
    {}
 
-for (int index = 0; index < this.ibz.v(); index++)
+for (int index = 0; index < this.elementAttributes.v(); index++)
    {
-     Rak attribute = (Rak)this.ibz.i(index);
+     Rak attribute = (Rak)this.elementAttributes.i(index);
      try
       {
           builder.Fz(attribute.y());
@@ -80,7 +80,7 @@ for (int index = 0; index < this.ibz.v(); index++)
         B(ex);
       }
    }
-this.context.x = (ObjectVector)gM.u(this.ibz, 775, 820);
+this.context.x = (ObjectVector)gM.u(this.elementAttributes, 775, 820);
 object result = builder.B();
 return (string)result;
 } // end of kwo170n_RYB.BuildAttributes()

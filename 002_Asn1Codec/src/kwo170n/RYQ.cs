@@ -76,12 +76,12 @@ namespace kwo170n
         private string elementName;
         protected internal StringBuilder t;
         private bool validate;
-        protected internal ObjectVector ibu;
+        protected internal ObjectVector openElementStack;
         private RaS namespaceScopes;
-        protected internal ObjectVector ibw;
+        protected internal ObjectVector elementNamespaces;
         private bool collectNamespaces;
         private bool resolveXPathOnSet;
-        protected internal ObjectVector ibz;
+        protected internal ObjectVector elementAttributes;
         protected internal RaF currentDomNode;
         protected internal RaF selectedDomNode;
         private RaF lastXPathResult;
@@ -202,12 +202,12 @@ namespace kwo170n
             this.state.x = false;
             this.state.q = true;
             this.state.h = false;
-            this.ibu = null;
-            this.ibw = null;
+            this.openElementStack = null;
+            this.elementNamespaces = null;
             this.collectNamespaces = true;
             this.state.m = "";
             this.resolveXPathOnSet = true;
-            this.ibz = null;
+            this.elementAttributes = null;
             this.currentDomNode = null;
             this.selectedDomNode = null;
             this.hh = 3;
@@ -238,10 +238,10 @@ namespace kwo170n
 
         public override void GV(bool disposing)
         {
-            this.ibu = null;
+            this.openElementStack = null;
             this.namespaceScopes = null;
-            this.ibz = null;
-            this.ibw = null;
+            this.elementAttributes = null;
+            this.elementNamespaces = null;
             this.nameTable = null;
             this.currentDomNode = null;
             this.selectedDomNode = null;
@@ -450,7 +450,7 @@ namespace kwo170n
                 Rag ns = new Rag(uri, prefix);
                 if (this.collectNamespaces)
                 {
-                    ListAddProxy.R<object, ArrayList>(this.ibw, ns, 659, 752);
+                    ListAddProxy.R<object, ArrayList>(this.elementNamespaces, ns, 659, 752);
                 }
 
                 if (this.state.u.Count > 0)
@@ -555,10 +555,10 @@ namespace kwo170n
 
         private void Initialize()
         {
-            this.ibu = new ObjectVector();
+            this.openElementStack = new ObjectVector();
             this.namespaceScopes = new RaS();
-            this.ibz = new ObjectVector();
-            this.ibw = new ObjectVector();
+            this.elementAttributes = new ObjectVector();
+            this.elementNamespaces = new ObjectVector();
             this.Reset();
         }
 
@@ -582,13 +582,13 @@ namespace kwo170n
             this.hX = 0;
             this.ha = 0;
             this.state.O = 0;
-            RXH.a<ArrayList>(this.ibu, 65, 61);
+            RXH.a<ArrayList>(this.openElementStack, 65, 61);
             this.state.u.Clear();
             this.namespaceScopes.P();
             this.currentDomNode = null;
             this.selectedDomNode = null;
-            RXH.a<ArrayList>(this.ibz, 541, 609);
-            RXH.a<ArrayList>(this.ibw, 957, 961);
+            RXH.a<ArrayList>(this.elementAttributes, 541, 609);
+            RXH.a<ArrayList>(this.elementNamespaces, 957, 961);
             this.nameTable = new Rav();
             this.t = new StringBuilder();
             this.L("utf-8");
@@ -596,17 +596,17 @@ namespace kwo170n
 
         internal int bm()
         {
-            return this.ibz.v();
+            return this.elementAttributes.v();
         }
 
         internal string K(int index)
         {
-            return ((Rak)this.ibz.i(index)).y();
+            return ((Rak)this.elementAttributes.i(index)).y();
         }
 
         internal string v(int index)
         {
-            return ((Rak)this.ibz.i(index)).C();
+            return ((Rak)this.elementAttributes.i(index)).C();
         }
 
         /// <summary>
@@ -615,9 +615,9 @@ namespace kwo170n
         /// </summary>
         internal string Z(string name)
         {
-            for (int i = 0; i < this.ibz.v(); i++)
+            for (int i = 0; i < this.elementAttributes.v(); i++)
             {
-                Rak attribute = (Rak)this.ibz.i(i);
+                Rak attribute = (Rak)this.elementAttributes.i(i);
                 if (StringEqualsProxy.Q<string, string>(attribute.y(), name, 284, 294))
                 {
                     return attribute.C();
@@ -639,9 +639,9 @@ namespace kwo170n
                 return this.Z(name);
             }
 
-            for (int i = 0; i < this.ibz.v(); i++)
+            for (int i = 0; i < this.elementAttributes.v(); i++)
             {
-                Rak attribute = (Rak)this.ibz.i(i);
+                Rak attribute = (Rak)this.elementAttributes.i(i);
                 if (TextByteUtil.Be(attribute.y(), name))
                 {
                     return attribute.C();
@@ -933,12 +933,12 @@ namespace kwo170n
         /// </summary>
         public ObjectVector bX()
         {
-            return this.selectedDomNode != null ? this.selectedDomNode.p : this.ibz;
+            return this.selectedDomNode != null ? this.selectedDomNode.p : this.elementAttributes;
         }
 
         internal void K(string prefix, string name, string uri, string value)
         {
-            ListAddProxy.R<object, ArrayList>(this.ibz, new Rak(prefix, name, uri, value), 360, 267);
+            ListAddProxy.R<object, ArrayList>(this.elementAttributes, new Rak(prefix, name, uri, value), 360, 267);
         }
 
         public RaF Dw(int index)
@@ -981,12 +981,12 @@ namespace kwo170n
         public Rag DB(int index)
         {
             this.Da(index);
-            return (Rag)this.ibw.i(index);
+            return (Rag)this.elementNamespaces.i(index);
         }
 
         internal void Da(int index)
         {
-            if (!(index >= 0 && index < this.ibw.v()))
+            if (!(index >= 0 && index < this.elementNamespaces.v()))
             {
                 throw new CodedException(h, "Invalid NamespaceIndex.");
             }
@@ -994,12 +994,12 @@ namespace kwo170n
 
         public ObjectVector Yg()
         {
-            return this.ibw;
+            return this.elementNamespaces;
         }
 
         public int YO()
         {
-            return this.ibw.v();
+            return this.elementNamespaces.v();
         }
 
         public string Yr()
@@ -1248,7 +1248,7 @@ namespace kwo170n
             }
 
             this.FlushText(FlushBeforeMarkup);
-            if (this.validate && this.ibu.v() > 0)
+            if (this.validate && this.openElementStack.v() > 0)
             {
                 throw new CodedException(206, "Document contains unbalanced elements.");
             }
@@ -1472,8 +1472,8 @@ namespace kwo170n
             if (match != null)
             {
                 this.selectedDomNode = match;
-                this.ibz = this.selectedDomNode.p;
-                this.ibw = this.selectedDomNode.i;
+                this.elementAttributes = this.selectedDomNode.p;
+                this.elementNamespaces = this.selectedDomNode.i;
                 if (this.resolveXPathOnSet)
                 {
                     xpath = match.N();
@@ -1748,7 +1748,7 @@ namespace kwo170n
             if (this.validate)
             {
                 this.namespaceScopes.a();
-                this.ibu.u(this.elementName);
+                this.openElementStack.u(this.elementName);
             }
         }
 
@@ -1782,13 +1782,13 @@ namespace kwo170n
                 Rag ns = new Rag(uri, prefix);
                 if (this.collectNamespaces)
                 {
-                    ListAddProxy.R<object, ArrayList>(this.ibw, ns, 67, 32);
+                    ListAddProxy.R<object, ArrayList>(this.elementNamespaces, ns, 67, 32);
                 }
 
                 this.namespaceScopes.y(ns);
-                for (int i = 0; i < this.ibz.v(); i++)
+                for (int i = 0; i < this.elementAttributes.v(); i++)
                 {
-                    Rak attribute = (Rak)this.ibz.r(i);
+                    Rak attribute = (Rak)this.elementAttributes.r(i);
                     if (attribute != null && StringEqualsProxy.Q<string, string>(prefix, attribute.X(), 955, 897))
                     {
                         attribute.T(uri);
@@ -1862,7 +1862,7 @@ namespace kwo170n
                 this.ld(element.r, element.f, this.elementName, isEmpty);
                 if (this.state.x)
                 {
-                    this.currentDomNode = new RaF(this.currentDomNode, element, this.ibz, this.ibw, this.hT, this.position);
+                    this.currentDomNode = new RaF(this.currentDomNode, element, this.elementAttributes, this.elementNamespaces, this.hT, this.position);
                 }
             }
             else
@@ -1873,7 +1873,7 @@ namespace kwo170n
             base.hG = this.tokenEnd;
             if (!this.streamAttributes)
             {
-                this.ibz = new ObjectVector();
+                this.elementAttributes = new ObjectVector();
             }
         }
 
@@ -1957,12 +1957,12 @@ namespace kwo170n
                 {
                     // The open-name list must be non-empty, and its last name must equal the
                     // closing name. For example, "<a><b></a>" fails here.
-                    if (this.ibu.S() || !EwT.t<object, object>(name, this.ibu.g(), 186, 135))
+                    if (this.openElementStack.S() || !EwT.t<object, object>(name, this.openElementStack.g(), 186, 135))
                     {
                         throw new CodedException(201, TwoPartConcatProxy.B<string, string>(UnbalancedTagMessage, name, 'ũ', 377));
                     }
 
-                    this.ibu.je(this.ibu.v() - 1);
+                    this.openElementStack.je(this.openElementStack.v() - 1);
                     List<Rag> scope = (List<Rag>)this.namespaceScopes.y();
                     if (scope != null)
                     {
@@ -2022,7 +2022,7 @@ namespace kwo170n
                         }
                         else
                         {
-                            ListAddProxy.R<object, ArrayList>(this.ibz, new Rak(name, "", "", value), 917, 1014);
+                            ListAddProxy.R<object, ArrayList>(this.elementAttributes, new Rak(name, "", "", value), 917, 1014);
                         }
                     }
                     while (match.Q());
@@ -2034,7 +2034,7 @@ namespace kwo170n
             // attached to the next element.
             if (!this.streamAttributes)
             {
-                RXH.a<ArrayList>(this.ibz, 1007, 915);
+                RXH.a<ArrayList>(this.elementAttributes, 1007, 915);
             }
 
             base.hG = this.tokenEnd;

@@ -308,7 +308,7 @@ namespace kwo170n
 			{
 				// attribute in this element.
 				//
-				Rak attr = FindAttribute(gll.ibz, ns);
+				Rak attr = FindAttribute(gll.elementAttributes, ns);
 				if (attr == null) {
 					throw new CodedException(e, "Invalid property name");
 				}

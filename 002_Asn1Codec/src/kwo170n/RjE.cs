@@ -107,8 +107,8 @@ internal sealed class RjE : RdS {
     String created = "";
     String description = "";
 
-    for (int i = 0; i < reader.ibz.v(); i++) {
-      Rak at = (Rak)reader.ibz.i(i);
+    for (int i = 0; i < reader.elementAttributes.v(); i++) {
+      Rak at = (Rak)reader.elementAttributes.i(i);
       if (StringEqualsProxy.Q<string, string>(at.y(), "text", 264, ComponentCore.s)) {
         text = at.C();
       } else if (StringEqualsProxy.Q<string, string>(at.y(), "type", 166, 156)) {

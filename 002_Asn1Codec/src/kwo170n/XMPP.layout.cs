@@ -4130,9 +4130,9 @@ internal sealed class RaH:RdH, ITransferListener
     }
 
     // Attributes.
-    for (int i = 0; i < this.state.Y.ibz.v(); ++i)
+    for (int i = 0; i < this.state.Y.elementAttributes.v(); ++i)
     {
-      Rak attribute = (Rak) this.state.Y.ibz.i(i);
+      Rak attribute = (Rak) this.state.Y.elementAttributes.i(i);
       string attributeName = attribute.y();
       string attributeValue = attribute.C();
 
