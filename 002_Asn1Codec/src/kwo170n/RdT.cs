@@ -18,8 +18,8 @@ namespace kwo170n
 
         private ObjectVector namespaces;
         
-		protected internal RYQ gll;
-        protected internal RYQ glm;
+		protected internal RYQ feedXmlParser;
+        protected internal RYQ entryXmlParser;
         private String fileName;
         private String slug;
         private RaB owner;
@@ -31,8 +31,8 @@ namespace kwo170n
 			state.S = null;
 			state.D = new AtomFeedEntry();
 			state.A = ComponentCore.gfr;
-			gll = null;
-			glm = null;
+			feedXmlParser = null;
+			entryXmlParser = null;
 			fileName = "";
 			slug = "";
 			state.k = "";
@@ -46,8 +46,8 @@ namespace kwo170n
 
             UE(0L);
 
-			gll = new RYQ(this, pcbOfSource);
-			glm = new RYQ(this, pcbOfSource);
+			feedXmlParser = new RYQ(this, pcbOfSource);
+			entryXmlParser = new RYQ(this, pcbOfSource);
 			
 			gfz.P("UTF-8");
 
@@ -62,11 +62,11 @@ namespace kwo170n
 		}
 
         public override void GV(Boolean disposing) {
-            if (gll != null) {
-		        gll.Dispose();
+            if (feedXmlParser != null) {
+		        feedXmlParser.Dispose();
 			}
-            if (gll != null) {
-		        glm.Dispose();
+            if (feedXmlParser != null) {
+		        entryXmlParser.Dispose();
 			}
 			base.GV(disposing);
         }
@@ -84,14 +84,14 @@ namespace kwo170n
             state.D = new AtomFeedEntry();
             state.A = ComponentCore.gfr;
             namespaces.Clear();
-			gll.Fx();
-			gll.DK(true);
+			feedXmlParser.Fx();
+			feedXmlParser.DK(true);
 			
-			glm.Fx();
-			glm.DK(true);
+			entryXmlParser.Fx();
+			entryXmlParser.DK(true);
 
-			gll.J(AtomNamespace);
-			glm.J(AtomNamespace);
+			feedXmlParser.J(AtomNamespace);
+			entryXmlParser.J(AtomNamespace);
 		}
 
 		public void w(byte[] buffer) {
@@ -264,8 +264,8 @@ namespace kwo170n
 
         public String Z(String pProp) 
         {
-			if (gll.currentDomNode == null) {
-				gll.currentDomNode = state.R.P();
+			if (feedXmlParser.currentDomNode == null) {
+				feedXmlParser.currentDomNode = state.R.P();
 			}
 			
 			String ns = "";
@@ -298,7 +298,7 @@ namespace kwo170n
 			
 			try {
 				// element from the root
-				gll.XX(pProp);
+				feedXmlParser.XX(pProp);
 			} catch (Exception) {
 					throw new CodedException(e, "Invalid property name");
 			}
@@ -308,16 +308,16 @@ namespace kwo170n
 			{
 				// attribute in this element.
 				//
-				Rak attr = FindAttribute(gll.elementAttributes, ns);
+				Rak attr = FindAttribute(feedXmlParser.elementAttributes, ns);
 				if (attr == null) {
 					throw new CodedException(e, "Invalid property name");
 				}
 
 				val = attr.C();
 			} else {
-				val = gll.UE();
+				val = feedXmlParser.UE();
 			}
-			gll.XX("/");
+			feedXmlParser.XX("/");
 
 			return (val as String);
 		}
@@ -408,11 +408,11 @@ namespace kwo170n
 				bc(qx.D());
 				dz(buffer);
 				
-				glm.DD(gfz.K(EI()));
-				state.D = new AtomFeedEntry(glm.currentDomNode, glm.currentDomNode.Z(), -1, glm.pO());
+				entryXmlParser.DD(gfz.K(EI()));
+				state.D = new AtomFeedEntry(entryXmlParser.currentDomNode, entryXmlParser.currentDomNode.Z(), -1, entryXmlParser.pO());
 				
 				state.S.Clear();
-				state.S.Add(new AtomFeedEntry(glm.currentDomNode, glm.currentDomNode.Z(), -1, glm.pO()));
+				state.S.Add(new AtomFeedEntry(entryXmlParser.currentDomNode, entryXmlParser.currentDomNode.Z(), -1, entryXmlParser.pO()));
 			}
 			
 			state.A = EI();
@@ -444,11 +444,11 @@ namespace kwo170n
 
 				jA(buffer);
 
-                glm.DD(gfz.K(EI()));
-				state.D = new AtomFeedEntry(glm.currentDomNode, glm.currentDomNode.Z(), -1, glm.pO());
+                entryXmlParser.DD(gfz.K(EI()));
+				state.D = new AtomFeedEntry(entryXmlParser.currentDomNode, entryXmlParser.currentDomNode.Z(), -1, entryXmlParser.pO());
 				
 				state.S.Clear();
-				state.S.Add(new AtomFeedEntry(glm.currentDomNode, glm.currentDomNode.Z(), -1, glm.pO()));
+				state.S.Add(new AtomFeedEntry(entryXmlParser.currentDomNode, entryXmlParser.currentDomNode.Z(), -1, entryXmlParser.pO()));
             }
 			
 			state.A = EI();
@@ -487,23 +487,23 @@ namespace kwo170n
             
 			// Get the feed element.
 			//
-			gll.DH(xml);
-			gll.XX("/");
-			namespaces = gll.Yg();
+			feedXmlParser.DH(xml);
+			feedXmlParser.XX("/");
+			namespaces = feedXmlParser.Yg();
 
-			gll.XX("/feed");
-			state.R.v(gll.currentDomNode);
+			feedXmlParser.XX("/feed");
+			state.R.v(feedXmlParser.currentDomNode);
 
 			
-            state.S = new Rdw(gll.currentDomNode);
-            Object item = gll.currentDomNode.m();
+            state.S = new Rdw(feedXmlParser.currentDomNode);
+            Object item = feedXmlParser.currentDomNode.m();
             for (int i=0; item != null; i++) {
                 
                 if (TextByteUtil.Be(EntryElement, ((RaF)item).J())) {
                     // Each entry is saved, to speed up the process.
                     //
                     if (state.j == -1 || state.S.v() < state.j) {
-                        state.S.X(new AtomFeedEntry((RaF)item, gll.currentDomNode, i, ""));
+                        state.S.X(new AtomFeedEntry((RaF)item, feedXmlParser.currentDomNode, i, ""));
                     }
                 }
                 item = ((RaF)item).S();
@@ -543,34 +543,34 @@ namespace kwo170n
 		{
 			SetModified(false);
 			
-			gll.DD(xml);
-			gll.XX("/");
-			namespaces = gll.Yg();
+			feedXmlParser.DD(xml);
+			feedXmlParser.XX("/");
+			namespaces = feedXmlParser.Yg();
 			
             // Determine if input contains entry or feed element.
             //
-            if (StringEqualsProxy.Q<string, string>(gll.pw(), EntryElement, 985, 995)) {
+            if (StringEqualsProxy.Q<string, string>(feedXmlParser.pw(), EntryElement, 985, 995)) {
 				// Get the entry element.
 				//
-				gll.XX("/entry");
-				state.S = new Rdw(gll.currentDomNode);
-				state.S.X(new AtomFeedEntry(gll.currentDomNode, gll.currentDomNode, 0, ""));
+				feedXmlParser.XX("/entry");
+				state.S = new Rdw(feedXmlParser.currentDomNode);
+				state.S.X(new AtomFeedEntry(feedXmlParser.currentDomNode, feedXmlParser.currentDomNode, 0, ""));
 			} else {
 				try {
-					gll.XX("/feed");
+					feedXmlParser.XX("/feed");
 				} catch (Exception) {
 					throw new CodedException("Invalid feed: feed element not found.");
 				}
-				state.R.v(gll.currentDomNode);
+				state.R.v(feedXmlParser.currentDomNode);
 
-				state.S = new Rdw(gll.currentDomNode);
-				Object item = gll.currentDomNode.m();
+				state.S = new Rdw(feedXmlParser.currentDomNode);
+				Object item = feedXmlParser.currentDomNode.m();
 				for (int i=0; item != null; i++) {
 					if (TextByteUtil.Be(EntryElement, ((RaF)item).J())) {
 						// Each entry is saved, to speed up the process.
 						//
 						if (state.j == -1 || state.S.v() < state.j) {
-							state.S.X(new AtomFeedEntry((RaF)item, gll.currentDomNode, i, ""));
+							state.S.X(new AtomFeedEntry((RaF)item, feedXmlParser.currentDomNode, i, ""));
 						}
 					}
 					item = ((RaF)item).S();
