@@ -425,8 +425,8 @@ namespace kwo170n {
         }
 
         public void FetchMessagePart(string part) {
-            if (!settings.W && giw.Length > 0) {
-                if (new RMM(giw).i()) {
+            if (!settings.W && localOutputFile.Length > 0) {
+                if (new RMM(localOutputFile).i()) {
                     throw new CodedException(ErrorFileExists, "LocalFile already exists and Overwrite is False.");
                 }
             }
@@ -439,7 +439,7 @@ namespace kwo170n {
             try {
                 if (T() && includeHeaders) {
                     try {
-                        if (giw.Length != 0) {
+                        if (localOutputFile.Length != 0) {
                             O(0L);
                         }
                     } catch (CodedException e) {
@@ -455,15 +455,15 @@ namespace kwo170n {
         }
 
         public void FetchMessageText() {
-            if (!settings.W && giw.Length > 0) {
-                if (new RMM(giw).i()) {
+            if (!settings.W && localOutputFile.Length > 0) {
+                if (new RMM(localOutputFile).i()) {
                     throw new CodedException(ErrorFileExists, "LocalFile already exists and Overwrite is False.");
                 }
             }
             try {
                 if (T() && includeHeaders) {
                     try {
-                        if (giw.Length != 0) {
+                        if (localOutputFile.Length != 0) {
                             O(0L);
                         }
                     } catch (CodedException e) {
@@ -535,8 +535,8 @@ namespace kwo170n {
 
         public void HandleError(StreamWrapperBase error) {
             B(error);
-            if (giy != null) {
-                giw = "";
+            if (localOutputStream != null) {
+                localOutputFile = "";
             }
         }
 
@@ -1590,7 +1590,7 @@ namespace kwo170n {
             settings.t = new ByteArrayBuilder();
             if (T() && !includeHeaders) {
                 try {
-                    if (giw.Length != 0) {
+                    if (localOutputFile.Length != 0) {
                         O(0L);
                     }
                 } catch (CodedException e) {

@@ -915,7 +915,7 @@ namespace kwo170n
 			if (total != 0L || useStream)
 			{
 				gja[0].q = total;
-				giz = 0L;
+				totalBytesTransferred = 0L;
 				ds(0);
 				ByteArrayBuilder data = (ByteArrayBuilder)new ByteArrayBuilder().J(body);
 				P(Rjn.r(data).D(), 2, gjq);

@@ -402,7 +402,7 @@ namespace kwo170n {
         public void K(StreamWrapperBase stream) {
             u(stream);
             if (stream != null) {
-                giw = "";
+                localOutputFile = "";
             }
         }
         public void wi(byte[] data) {
@@ -411,7 +411,7 @@ namespace kwo170n {
         public void ww(StreamWrapperBase stream) {
             B(stream);
             if (stream != null) {
-                giw = "";
+                localOutputFile = "";
             }
         }
         protected internal override string dx(RTZ setting) {
@@ -646,7 +646,7 @@ namespace kwo170n {
         }
         public void wj(string localFile) {
             this.T(localFile);
-            if (aR.h<string>(giw, 'ʵ', 'ː') != 0) {
+            if (aR.h<string>(localOutputFile, 'ʵ', 'ː') != 0) {
                 base.t = null;
             }
         }
@@ -703,7 +703,7 @@ namespace kwo170n {
         private void ResetSettings() {
             remoteFile = "";
             base.yk = "";
-            giw = "";
+            localOutputFile = "";
             account = "";
             state.b = "";
             user = "";
@@ -1443,8 +1443,8 @@ namespace kwo170n {
             StreamWrapperBase uploadStream = null;
             StreamWrapperBase downloadStream = null;
             RMM localFile = null;
-            if (aR.h<string>(giw, 'Ŗ', 'ĳ') > 0) {
-                localFile = new RMM(giw);
+            if (aR.h<string>(localOutputFile, 'Ŗ', 'ĳ') > 0) {
+                localFile = new RMM(localOutputFile);
             }
             bool closeStreams = gic;
             long startByte = 0L;
@@ -1540,7 +1540,7 @@ namespace kwo170n {
                             downloadStream = (StreamWrapperBase)(System.IO.Stream)new RCd((System.IO.Stream)(StreamWrapperBase)new RiM(localFile, startByte > 0L || state.a));
                             closeStreams = true;
                         } else {
-                            downloadStream = giy;
+                            downloadStream = localOutputStream;
                         }
                         gja[1].q = 0L;
                         if (state.n) {

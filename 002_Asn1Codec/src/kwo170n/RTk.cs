@@ -302,15 +302,15 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// After the error is reported, giw is cleared so that a failed fetch does not keep writing
+        /// After the error is reported, localOutputFile is cleared so that a failed fetch does not keep writing
         /// to the same header target.
         /// </summary>
         public void K(StreamWrapperBase error)
         {
             B(error);
-            if (this.giy != null)
+            if (this.localOutputStream != null)
             {
-                this.giw = "";
+                this.localOutputFile = "";
             }
         }
 
@@ -558,7 +558,7 @@ namespace kwo170n
             if (total != 0L)
             {
                 gja[0].q = total;
-                giz = 0L;
+                totalBytesTransferred = 0L;
                 ds(0);
                 if (this.messageText != null)
                 {
@@ -1333,10 +1333,10 @@ namespace kwo170n
                     {
                         if (line.Length == 0)
                         {
-                            // When a header target (giw) is set, it is opened here, at the blank
+                            // When a header target (localOutputFile) is set, it is opened here, at the blank
                             // line, before any body data is written. A failure is reported as an
                             // error event but does not stop reading.
-                            if (aR.h<string>(this.giw, '̖', 'ͳ') != 0)
+                            if (aR.h<string>(this.localOutputFile, '̖', 'ͳ') != 0)
                             {
                                 try
                                 {

@@ -38,7 +38,7 @@ namespace kwo170n
         /// <summary>
         /// Name of the local file to write to.
         /// </summary>
-        protected internal string giw;
+        protected internal string localOutputFile;
         
         /// <summary>
         /// Error handling mode used when the local output file cannot be opened.
@@ -48,14 +48,14 @@ namespace kwo170n
         /// <summary>
         /// Local output stream.
         /// </summary>
-        protected internal StreamWrapperBase giy;
+        protected internal StreamWrapperBase localOutputStream;
         
         protected internal int A;
         
         /// <summary>
         /// Total bytes transferred.
         /// </summary>
-        internal long giz;
+        internal long totalBytesTransferred;
         
         protected internal RHQ[] gja;
         internal int k;
@@ -184,11 +184,11 @@ namespace kwo170n
             b = null;
             t = null;
             giv = "";
-            giw = "";
+            localOutputFile = "";
             gix = 0;
-            giy = null;
+            localOutputStream = null;
             outputHolder.T = null;
-            giz = 0L;
+            totalBytesTransferred = 0L;
             gja = new RHQ[]{new RHQ(), new RHQ()};
             this.k = 0;
             // de(60) and w(true) are applied during construction, before any command is sent.
@@ -255,7 +255,7 @@ namespace kwo170n
         public string a()
         {
             object fileName;
-            fileName = giw;
+            fileName = localOutputFile;
             return (String) fileName;
         }
         
@@ -264,12 +264,12 @@ namespace kwo170n
         /// </summary>
         public void T(string fileName)
         {
-            this.giw = TextByteUtil.H(fileName);
+            this.localOutputFile = TextByteUtil.H(fileName);
             // A nonempty file name drops any output stream set earlier, so the file and the stream
             // never compete as targets.
-            if(aR.h<string>(giw, '\u03AF', '\u03CA') != 0)
+            if(aR.h<string>(localOutputFile, '\u03AF', '\u03CA') != 0)
             {
-                giy = null;
+                localOutputStream = null;
             }
         }
         
@@ -279,7 +279,7 @@ namespace kwo170n
         public StreamWrapperBase L()
         {
             object stream;
-            stream = giy;
+            stream = localOutputStream;
             return (StreamWrapperBase) stream;
         }
         
@@ -288,7 +288,7 @@ namespace kwo170n
         /// </summary>
         public void B(StreamWrapperBase stream)
         {
-            this.giy = stream;
+            this.localOutputStream = stream;
         }
         
         /// <summary>
@@ -582,7 +582,7 @@ namespace kwo170n
         {
             bool inUse;
             // Output counts as in use when either a stream or a nonempty file name is set.
-            inUse = (this.giy != null) || (aR.h<string>(this.giw, '2', 'W') != 0);
+            inUse = (this.localOutputStream != null) || (aR.h<string>(this.localOutputFile, '2', 'W') != 0);
             return inUse;
         }
         
@@ -649,14 +649,14 @@ namespace kwo170n
                 // is reopened for writing.
                 if(offset == 0L)
                 {
-                    RMM file = new RMM(giw);
+                    RMM file = new RMM(localOutputFile);
                     if(file.i() == true)
                     {
                         file.X();
                     }
                 }
                 
-                this.outputHolder.T = new Rja(this.giw, "w");
+                this.outputHolder.T = new Rja(this.localOutputFile, "w");
                 
                 // A nonzero offset resumes the download. The file is positioned at the offset so
                 // new data follows the bytes already present.
@@ -669,7 +669,7 @@ namespace kwo170n
             }
             catch(System.IO.IOException)
             {
-                CodedException error = new CodedException(304, RvB.J<string, string, string>("Cannot open/write file \"", this.giw, "\".", '\u02D7', 737));
+                CodedException error = new CodedException(304, RvB.J<string, string, string>("Cannot open/write file \"", this.localOutputFile, "\".", '\u02D7', 737));
                 // gix selects the reaction to an open failure. Mode 0 throws, mode 1 passes the
                 // error to B, and any other value ignores it, leaving no output open.
                 switch(this.gix)
@@ -704,16 +704,16 @@ namespace kwo170n
         /// <exception cref="CodedException">when I/O error occurs</exception>
         protected internal void E(byte[] data, int offset, int count, byte[] delimiter)
         {
-            if(this.giy != null)
+            if(this.localOutputStream != null)
             {
                 try
                 {
-                    this.giy.ck(data, offset, count);
+                    this.localOutputStream.ck(data, offset, count);
                     
                     // An empty delimiter writes nothing after the data. A null delimiter throws.
                     if(delimiter.Length > 0)
                     {
-                        this.giy.jY(delimiter);
+                        this.localOutputStream.jY(delimiter);
                     }
                 }
                 catch(System.IO.IOException)
@@ -738,7 +738,7 @@ namespace kwo170n
                 catch(System.IO.IOException)
                 {
                     w();
-                    throw new CodedException(304, RvB.J<string, string, string>("Cannot write file \"", giw, "\".", '\u01FD', 459));
+                    throw new CodedException(304, RvB.J<string, string, string>("Cannot write file \"", localOutputFile, "\".", '\u01FD', 459));
                 }
             }
         }
@@ -750,13 +750,13 @@ namespace kwo170n
         {
             // A caller-supplied stream is closed only when bw() returns true. Otherwise the
             // reference stays and the stream remains usable.
-            if(this.giy != null && bw())
+            if(this.localOutputStream != null && bw())
             {
                 try
                 {
                     try
                     {
-                        this.giy.bF();
+                        this.localOutputStream.bF();
                     }
                     catch(System.IO.IOException)
                     {
@@ -764,7 +764,7 @@ namespace kwo170n
                 }
                 finally
                 {
-                    giy = null;
+                    localOutputStream = null;
                 }
             }
             
@@ -1082,9 +1082,9 @@ namespace kwo170n
             {
                 // The running total only grows while no error is recorded in gga, so bytes moved
                 // after a failure are neither counted nor reported.
-                giz += count;
+                totalBytesTransferred += count;
                 
-                cc(0, giz, data);
+                cc(0, totalBytesTransferred, data);
             }
         }
         

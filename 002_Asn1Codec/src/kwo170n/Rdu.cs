@@ -255,7 +255,7 @@ namespace kwo170n
         public void a(StreamWrapperBase value)
         {
             f(value);
-            if (giy != null)
+            if (localOutputStream != null)
             {
                 goe = "";
             }

@@ -323,9 +323,9 @@ public string S(string value)
 public void D(StreamWrapperBase error)
 {
     B(error);
-    if (giy != null)
+    if (localOutputStream != null)
     {
-        giw = "";
+        localOutputFile = "";
     }
 }
 
@@ -673,7 +673,7 @@ private void RunAction(int action)
                 // Part 4: If includeheaders are on.
                 if (includeHeaders)
                 {
-                    if (TextByteUtil.i(giw) != 0)
+                    if (TextByteUtil.i(localOutputFile) != 0)
                     {
                         try
                         {
@@ -1343,7 +1343,7 @@ private void EndHeaders()
 {
     if (!includeHeaders)
     {
-        if (TextByteUtil.i(giw) != 0)
+        if (TextByteUtil.i(localOutputFile) != 0)
         {
             try
             {
