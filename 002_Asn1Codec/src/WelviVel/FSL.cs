@@ -155,11 +155,11 @@ namespace WelviVel
         {
             this.state.p = this.FJ(directory);
             // A separator is appended only when the directory is not empty and does not already
-            // end in '/' or '\\'. For example, "out" becomes "out" followed by FRk.izw, while
+            // end in '/' or '\\'. For example, "out" becomes "out" followed by FRk.localSeparator, while
             // "out/" stays as it is.
             if (!(StringEqualsProxy.Q<string, string>(directory, "", 288, 282) || FSL.EndsWithSeparator(directory)))
             {
-                this.state.p = ConcatProxy.K<object, object>(this.state.p, FRk.izw, '\u013C', '\u0143');
+                this.state.p = ConcatProxy.K<object, object>(this.state.p, FRk.localSeparator, '\u013C', '\u0143');
             }
         }
 

@@ -15,11 +15,11 @@ namespace kwo170n
         protected internal const int U = 3;
         protected internal abstract void Vp();
         protected internal static int izu = 4096;
-        protected internal static char izw = RMM.T;
+        protected internal static char localSeparator = RMM.T;
         /// <summary>
         /// This is true when the local separator is already the archive separator '/'.
         /// </summary>
-        protected internal static bool izx = '/' == izw;
+        protected internal static bool separatorIsSlash = '/' == localSeparator;
         protected internal const char izp = '/';
 
 // Misc Variables
@@ -912,7 +912,7 @@ namespace kwo170n
         // Converts archive separators in the specified pathname to the local separator
         protected internal string FJ(string ab)
         {
-            var ac = nLF.n<string>(ab, '/', izw, 'ĕ', 'ŏ');
+            var ac = nLF.n<string>(ab, '/', localSeparator, 'ĕ', 'ŏ');
             return (string)ac;
         }
         // Removes the drive from the specified pathname and uses archive separators
@@ -927,7 +927,7 @@ namespace kwo170n
             {
                 ab = TextByteUtil.BI(ab, ac + 1);
             }
-            ae = nLF.n<string>(ab, izw, '/', 'ʄ', '˞');
+            ae = nLF.n<string>(ab, localSeparator, '/', 'ʄ', '˞');
             return (string)ae;
         }
         // Extracts the path from a complete archive path

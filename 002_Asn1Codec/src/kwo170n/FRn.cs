@@ -280,7 +280,7 @@ namespace kwo170n
 
 			if (!(StringEqualsProxy.Q<string, string>(value, "", 961, 1019) || yW(value)))
 			{
-				jaf = jaf + FRk.izw;
+				jaf = jaf + FRk.localSeparator;
 			}
 		}
 
@@ -766,9 +766,9 @@ namespace kwo170n
 			else
 			{
 				last = RBg.m<string>(path, aR.h<string>(path, '͊', '̯') - 1, 'ǘ', 'ǔ');
-				if ((last != FRk.izw) && (last != '/'))
+				if ((last != FRk.localSeparator) && (last != '/'))
 				{
-					result = path + FRk.izw;
+					result = path + FRk.localSeparator;
 				}
 				else
 				{
@@ -821,9 +821,9 @@ namespace kwo170n
 				dI(0);
 				fullName = directory;
 				last = RBg.m<string>(directory, aR.h<string>(directory, 'ɪ', 'ȏ') - 1, 'ı', 'Ľ');
-				if (!(last == FRk.izw || last == '/'))
+				if (!(last == FRk.localSeparator || last == '/'))
 				{
-					fullName = ConcatProxy.K<object, object>(fullName, FRk.izw, '`', '\u001F');
+					fullName = ConcatProxy.K<object, object>(fullName, FRk.localSeparator, '`', '\u001F');
 				}
 
 				fullName = TwoPartConcatProxy.B<string, string>(fullName, names[index], 'Þ', 206);
@@ -974,7 +974,7 @@ namespace kwo170n
 							directory = new RMM(FQ(pattern)).H();
 							if (!yW(directory))
 							{
-								directory = ConcatProxy.K<object, object>(directory, FRk.izw, 'ɣ', 'Ȝ');
+								directory = ConcatProxy.K<object, object>(directory, FRk.localSeparator, 'ɣ', 'Ȝ');
 							}
 							pattern = TwoPartConcatProxy.B<string, string>(directory, FX(pattern), 'ɱ', 609);
 						}
@@ -991,7 +991,7 @@ namespace kwo170n
 							directory = new RMM(FQ(path)).H();
 							if (!yW(directory))
 							{
-								directory = ConcatProxy.K<object, object>(directory, FRk.izw, '͝', '̢');
+								directory = ConcatProxy.K<object, object>(directory, FRk.localSeparator, '͝', '̢');
 							}
 							path = TwoPartConcatProxy.B<string, string>(directory, FX(path), 'Ą', 276);
 						}
@@ -1059,15 +1059,15 @@ namespace kwo170n
 
 
 		/// <summary>
-		/// Compares two paths for equality after turning every FRk.izw separator into '/', so "a\b"
-		/// and "a/b" compare equal; case is folded unless FRk.izx is set.
+		/// Compares two paths for equality after turning every FRk.localSeparator separator into '/', so "a\b"
+		/// and "a/b" compare equal; case is folded unless FRk.separatorIsSlash is set.
 		/// </summary>
 		protected internal bool u(string first, string second)
 		{
-			first = nLF.n<string>(first, FRk.izw, '/', 'Ġ', 'ź');
-			second = nLF.n<string>(second, FRk.izw, '/', 'ʑ', 'ˋ');
+			first = nLF.n<string>(first, FRk.localSeparator, '/', 'Ġ', 'ź');
+			second = nLF.n<string>(second, FRk.localSeparator, '/', 'ʑ', 'ˋ');
 			bool result;
-			if (!FRk.izx)
+			if (!FRk.separatorIsSlash)
 			{
 				first = ResultColumn.F<string>(first, 347, 'Ŧ');
 				second = ResultColumn.F<string>(second, 380, 'Ł');
@@ -1085,7 +1085,7 @@ namespace kwo170n
 		protected internal bool K(string value, string prefix)
 		{
 			bool result;
-			if (!FRk.izx)
+			if (!FRk.separatorIsSlash)
 			{
 				value = ResultColumn.F<string>(value, 798, '̣');
 				prefix = ResultColumn.F<string>(prefix, 704, '˽');
@@ -1099,13 +1099,13 @@ namespace kwo170n
 		protected internal bool a(string name, string pattern)
 		{
 			bool result;
-			if (!FRk.izx)
+			if (!FRk.separatorIsSlash)
 			{
 				name = ResultColumn.F<string>(name, 544, 'ȝ');
 				pattern = ResultColumn.F<string>(pattern, 146, '¯');
 			}
 
-			// Case is folded on both sides only when FRk.izx is false, so matching is
+			// Case is folded on both sides only when FRk.separatorIsSlash is false, so matching is
 			// case-insensitive unless that flag is set.
 			result = SqlFunctions.WildcardMatcher.Match(name, pattern, false);
 			return result;

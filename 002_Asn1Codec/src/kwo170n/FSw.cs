@@ -269,7 +269,7 @@ internal const int l=1;
 		jjo = FJ(path);
 		if (!(StringEqualsProxy.Q<string, string>(path, "", 335, 373) || y(path)))
 		{
-			jjo = jjo + FRk.izw;
+			jjo = jjo + FRk.localSeparator;
 		}
 	}
 
