@@ -30,7 +30,7 @@ namespace kwo170n
             ddx = null;
 
 	        // Default cache file name. Z() and ww() combine it with the chosen directory.
-	        ddy = "cache.db";
+	        databaseFileName = "cache.db";
 	        // -1 means the query cache size was never set. L() and B() replace it.
 	        queryCacheSize = -1;
 	        cacheKey = "";
@@ -76,7 +76,7 @@ namespace kwo170n
     public nuT ddx;
 
         // This is the name of the database file on disk.
-    public string ddy;
+    public string databaseFileName;
 	    private nvL connection;
         private int queryCacheSize;
 
@@ -1059,13 +1059,13 @@ namespace kwo170n
 	        string physicalDirectory = connection.u(connection.mV(), false) as string;
 	        if (StringTools.jd(requestedPath) == false)
 	        {
-	            return StringTools.T(requestedPath, ddy) as string;
+	            return StringTools.T(requestedPath, databaseFileName) as string;
 	        }
 
 	        if (StringTools.jd(physicalDirectory) == false)
 	        {
 	            // The combined path from this call is discarded.
-	            StringTools.T(physicalDirectory, ddy);
+	            StringTools.T(physicalDirectory, databaseFileName);
 	        }
 
 	        // Attempt to write to the path, should there be an exception, write to the app data directory
@@ -1176,7 +1176,7 @@ namespace kwo170n
 	            {
 	                // When this check holds, the default file name is added after the path
 	                // separator from kwo170n.L.T, which makes a directory into a file path.
-	                realConnection = RvB.J<string, string, string>(realConnection as string, kwo170n.L.T, ddy, 'ʐ', 678);
+	                realConnection = RvB.J<string, string, string>(realConnection as string, kwo170n.L.T, databaseFileName, 'ʐ', 678);
 	            }
 
 
