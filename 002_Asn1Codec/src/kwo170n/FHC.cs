@@ -65,7 +65,7 @@ namespace kwo170n
 		internal byte[] joh;
 		
 		// Uncompressed bytes written for the current entry.
-		internal long joi;
+		internal long entryUncompressedBytes;
 		
 		private void  WriteChunked(byte[] buffer, int offset, int count)
 		{
@@ -99,7 +99,7 @@ namespace kwo170n
 			state.F = null;
 			state.R = new ObjectVector();
 			base.t = new RjT();
-			joi = 0L;
+			entryUncompressedBytes = 0L;
 			t = 0L;
 			H = "";
 			H = encoding;
@@ -113,7 +113,7 @@ namespace kwo170n
 			state.F = null;
 			state.R = new ObjectVector();
 			base.t = new RjT();
-			joi = 0L;
+			entryUncompressedBytes = 0L;
 			t = 0L;
 			H = "";
 			H = encoding;
@@ -280,7 +280,7 @@ namespace kwo170n
 			
 			A.YU(b.WS(), 0, qlen);
 			
-			joi = 0;
+			entryUncompressedBytes = 0;
 			state.F = b;
 			base.t.i();
 			// Methods 8, 98 and 12 use a compressor, which is reset here for each new entry.
@@ -349,7 +349,7 @@ namespace kwo170n
 			
 			// Compressed entries take their size from the compressor; stored entries use the bytes
 			// written.
-			long compressedSize = (state.F.B() == 8 || state.F.B() == 98 || state.F.B() == 12)?base.S.r():joi;
+			long compressedSize = (state.F.B() == 8 || state.F.B() == 98 || state.F.B() == 12)?base.S.r():entryUncompressedBytes;
 			if (state.F.WC().Length > 0 && state.F.Q())
 			{
 				if (!state.F.P())
@@ -375,7 +375,7 @@ namespace kwo170n
 				state.F.Q(base.t.Mo());
 			}
 			
-			state.F.f(joi);
+			state.F.f(entryUncompressedBytes);
 			state.F.H(compressedSize);
 
 			t += compressedSize;
@@ -396,7 +396,7 @@ namespace kwo170n
 			// Either go back and fill in the local header, or write a data descriptor.
 			bool canPatchHeader = A.zh("descriptor");
 			long compressedSize = state.F.f();
-			joi = state.F.J();
+			entryUncompressedBytes = state.F.J();
 			// A data descriptor is written when the header can't be patched or when the entry's S
 			// flag is set.
 			if (state.F.S() || !canPatchHeader)
@@ -410,12 +410,12 @@ namespace kwo170n
 				if (useZip64)
 				{
 					w(compressedSize);
-					w(joi);
+					w(entryUncompressedBytes);
 				}
 				else
 				{
 					base.Q((int) (compressedSize));
-					base.Q((int) (joi));
+					base.Q((int) (entryUncompressedBytes));
 				}
 				t += 16;
 				if (useZip64)
@@ -442,13 +442,13 @@ namespace kwo170n
 					f(1);
 					// extra data length
 					f(16);
-					w(joi);
+					w(entryUncompressedBytes);
 					w(compressedSize);
 				}
 				else
 				{
 					base.Q((int) (compressedSize));
-					base.Q((int) (joi));
+					base.Q((int) (entryUncompressedBytes));
 				}
 				A.zd();
 			}
@@ -490,7 +490,7 @@ namespace kwo170n
 			{
 				base.Yt(b, c, e);
 			}
-			joi += e;
+			entryUncompressedBytes += e;
 		}
 		
 		public void YI(byte[] buffer, int offset, int count)

@@ -47,13 +47,13 @@ namespace kwo170n
 		// Number of header and trailer bytes added to the entry.
 		internal int b = 0;
 		// This is true if the end has been reached.
-		internal bool jof = false;
+		internal bool endReachedFlag = false;
 		
 		// Holds bytes until a full 16-byte block is available.
 		internal byte[] s = new byte[16];
 		
 		// Number of bytes held in s.
-		internal int jog = 0;
+		internal int heldByteCount = 0;
 		public FHM(IArchiveOutput output, int mode, byte[] password, Fdu keys)
 		{
 			this.L = output;
@@ -90,7 +90,7 @@ namespace kwo170n
 		public void YU(byte[] buffer, int offset, int count)
 		{
 			
-			if (jof)
+			if (endReachedFlag)
 			{
 				throw new System.IO.IOException("Zip AES output was already finished.");
 			}
@@ -99,23 +99,23 @@ namespace kwo170n
 			{
 				// Topping up a partly filled block first keeps each block boundary in the same
 				// place however the caller splits its writes.
-				if (jog > 0)
+				if (heldByteCount > 0)
 				{
 					int free = 0;
-					free = 16 - jog;
+					free = 16 - heldByteCount;
 					if (count < free)
 					{
 						free = count;
 					}
-					RMO.y(buffer, offset, s, jog, free);
-					jog += free;
-					if (jog == 16)
+					RMO.y(buffer, offset, s, heldByteCount, free);
+					heldByteCount += free;
+					if (heldByteCount == 16)
 					{
 						jod.T(s);
 						byte[] macOutput = new byte[s.Length];
 						ETd.W<System.Security.Cryptography.HashAlgorithm>(joe, s, 0, s.Length, macOutput, 0, 'Ǧ', 483);
 						L.YU(s, 0, 16);
-						jog = 0;
+						heldByteCount = 0;
 					}
 					offset += free;
 					count -= free;
@@ -137,7 +137,7 @@ namespace kwo170n
 					
 					// Copy the remainder over.
 					RMO.y(buffer, offset + blockBytes, s, 0, count % 16);
-					jog = count % 16;
+					heldByteCount = count % 16;
 				}
 			}
 			catch (Exception ex)
@@ -155,7 +155,7 @@ namespace kwo170n
 		{
 			object result;
 
-			if (jof == false)
+			if (endReachedFlag == false)
 			{
 				this.Finish();
 			}
@@ -167,20 +167,20 @@ namespace kwo170n
 		{
 			try
 			{
-				// The last partial block is encrypted as a full block, but only jog bytes are
+				// The last partial block is encrypted as a full block, but only heldByteCount bytes are
 				// written and added to the MAC.
-				if (jog > 0)
+				if (heldByteCount > 0)
 				{
 					jod.T(s);
-					ETd.W<System.Security.Cryptography.HashAlgorithm>(joe, s, 0, jog, s, 0, 'ą', 256);
-					L.YU(s, 0, jog);
+					ETd.W<System.Security.Cryptography.HashAlgorithm>(joe, s, 0, heldByteCount, s, 0, 'ą', 256);
+					L.YU(s, 0, heldByteCount);
 				}
 				RYO.l<System.Security.Cryptography.HashAlgorithm>(joe, ComponentCore.gfr, 0, 0, 'ł', 324);
 				byte[] mac = (byte[]) EZd.yP((System.Security.Cryptography.HashAlgorithm) joe);
 				// Only the first 10 bytes of the MAC are stored.
 				L.YU(mac, 0, 10);
 				b += 10;
-				jof = true;
+				endReachedFlag = true;
 			}
 			catch (Exception ex)
 			{
@@ -190,7 +190,7 @@ namespace kwo170n
 		
 		public void zq()
 		{
-			if (jof == false)
+			if (endReachedFlag == false)
 			{
 				Finish();
 				return ;
