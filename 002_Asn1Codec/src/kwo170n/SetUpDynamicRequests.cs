@@ -416,7 +416,7 @@ namespace kwo170n {
             this.WriteMessage(builder, nRY.u, TwoPartConcatProxy.B<string, string>("tns:", responseName, 'Ǽ', 492));
             this.WritePortType(builder, operationName, nRY.n, nRY.u);
             this.WriteBinding(builder, operationName);
-            this.WriteService(builder, operationName, operation.csy, TwoPartConcatProxy.B<string, string>(serviceUrl, "?@soap=", 'Ƈ', 407));
+            this.WriteService(builder, operationName, operation.OperationTitle, TwoPartConcatProxy.B<string, string>(serviceUrl, "?@soap=", 'Ƈ', 407));
             builder.l("</definitions>");
             return builder.ToString();
         }

@@ -42,9 +42,9 @@ internal sealed class nEp: iZ, iu
 				state.p=(nnS)query.Y.K(title);
 			}
 		}
-		if (state.p!=null&&!CO.m(state.p.csy))
+		if (state.p!=null&&!CO.m(state.p.OperationTitle))
 		{
-			title=state.p.csy;
+			title=state.p.OperationTitle;
 		}
 		output.l(O(title));
 		output.l("<div data-role=\"page\" id=\"items\">\n  <div data-role=\"header\">\n");

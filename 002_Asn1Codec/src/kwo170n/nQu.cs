@@ -550,14 +550,14 @@ IScriptItem result = nBk.y();
 nkB reader = this.OpenReader(f);
 Object rsbheaders = reader.csn.P();
 if(rsbheaders is nnS) {
-result.xz("mirorel:methods", ((nnS) rsbheaders).ctf);
+result.xz("mirorel:methods", ((nnS) rsbheaders).allowedMethods);
 result.xz("mirorel:properties", ((nnS) rsbheaders).ctg);
 result.xz("mirorel:description", ((nnS) rsbheaders).I);
-if (((nnS) rsbheaders).ctn != null && ((nnS) rsbheaders).ctn.x() > 0) {
-a othr = (a) ((nnS) rsbheaders).ctn.k();
+if (((nnS) rsbheaders).OtherAttributes != null && ((nnS) rsbheaders).OtherAttributes.x() > 0) {
+a othr = (a) ((nnS) rsbheaders).OtherAttributes.k();
 while (othr.l()) {
 string key = (string) othr.A();
-result.xz(TwoPartConcatProxy.B<string, string>("other:", key, 'ɛ', 587), (string) ((nnS) rsbheaders).ctn.K(key));
+result.xz(TwoPartConcatProxy.B<string, string>("other:", key, 'ɛ', 587), (string) ((nnS) rsbheaders).OtherAttributes.K(key));
 }
 }
 }
@@ -623,14 +623,14 @@ string fullpath = item.YY("mirorel:fullpath");
 nkB reader = this.OpenReader(fullpath);
 Object rsbheaders = reader.csn.P();
 if(rsbheaders is nnS) {
-item.xz("mirorel:methods", ((nnS) rsbheaders).ctf);
+item.xz("mirorel:methods", ((nnS) rsbheaders).allowedMethods);
 item.xz("mirorel:properties", ((nnS) rsbheaders).ctg);
 item.xz("mirorel:description", ((nnS) rsbheaders).I);
-if (((nnS) rsbheaders).ctn != null && ((nnS) rsbheaders).ctn.x() > 0) {
-a othr = (a) ((nnS) rsbheaders).ctn.k();
+if (((nnS) rsbheaders).OtherAttributes != null && ((nnS) rsbheaders).OtherAttributes.x() > 0) {
+a othr = (a) ((nnS) rsbheaders).OtherAttributes.k();
 while (othr.l()) {
 string key = (string) othr.A();
-item.xz(TwoPartConcatProxy.B<string, string>("other:", key, 'Ȧ', 566), (string) ((nnS) rsbheaders).ctn.K(key));
+item.xz(TwoPartConcatProxy.B<string, string>("other:", key, 'Ȧ', 566), (string) ((nnS) rsbheaders).OtherAttributes.K(key));
 }
 }
 }

@@ -12,25 +12,25 @@ namespace kwo170n {
     public            p       csu     = null;
     internal            p       csw  = null;
     internal            p       csx = null;
-    public  string   csy = "";
+    public  string   OperationTitle = "";
     internal string   csz  = "";
     internal string   cta    = "";
     internal            string   ctb   = "";
     internal string   ctc   = "";
     public  string   I  = "";
-    internal string   ctd    = "";
+    internal string   styleName    = "";
     internal string   cte = null;
     internal string   p    = null;
-    internal string   ctf     = "";
+    internal string   allowedMethods     = "";
     internal string   ctg = "";
     internal int      e          = 0;
     internal bool     A          = false;
-    internal int      cth       = -1;
+    internal int      validateSetting       = -1;
     internal bool     cti        = false;
-    public  string   ctk  = "";
-    public  string   ctl = "";
-    public  string   ctm = "";
-    public  nk         ctn          = new nk();
+    public  string   ConnectionSetting  = "";
+    public  string   UserRestriction = "";
+    public  string   RoleRestriction = "";
+    public  nk         OtherAttributes          = new nk();
     public  bool       cto             = false;
     private vY      parser       = null;
 
@@ -52,15 +52,15 @@ namespace kwo170n {
       csx = new p();
 
       cta   = c.xW ("info:operation",false);
-      csy  = c.xW ("info:operation@title",false);
+      OperationTitle  = c.xW ("info:operation@title",false);
       I = c.xW ("info:operation@description",false);
-      ctf   = c.xW ("info:operation@methods",false);
+      allowedMethods   = c.xW ("info:operation@methods",false);
 
       if (cta == null ) throw new ua("info","Info was not found in the item specified.");
 
-      if (csy == null ) csy = "";
+      if (OperationTitle == null ) OperationTitle = "";
       if ( I == null ) I = "";
-      if ( ctf == null ) ctf = "";
+      if ( allowedMethods == null ) allowedMethods = "";
 
       LoadAttributes (c, "input");
       LoadAttributes (c, "output");
@@ -81,7 +81,7 @@ namespace kwo170n {
 
     string DisplayName()
     {
-      return CO.m(csy) || "MIRORELOperation".Equals(cta) == false ? cta : csy;
+      return CO.m(OperationTitle) || "MIRORELOperation".Equals(cta) == false ? cta : OperationTitle;
     }
 
     private void LoadAttributes (IFeedElement source, string kind) {
@@ -180,7 +180,7 @@ namespace kwo170n {
       text = text + "-------------\n\n";
       text = text + " " + PadLabel("Name") + DisplayName() + "\n";
       text = text + " " + PadLabel("Description") + I + "\n";
-      text = text + " " + PadLabel("Methods") + ctf + "\n";
+      text = text + " " + PadLabel("Methods") + allowedMethods + "\n";
 
       if (csu.R() == 0) {
         for (int k = 0; k < b.R(); k++) {
@@ -371,7 +371,7 @@ namespace kwo170n {
     private string BuildPhonePage()
     {
       EF page = new EF();
-      string title = csy;
+      string title = OperationTitle;
 
       if (title == null)
         title = DisplayName();
@@ -510,10 +510,10 @@ namespace kwo170n {
         string title = "";
         string description = "";
 
-        if (csy == null || StringEqualsProxy.Q<string,string> (csy, "", 778, 816)) {
+        if (OperationTitle == null || StringEqualsProxy.Q<string,string> (OperationTitle, "", 778, 816)) {
           title = DisplayName();
         } else {
-          title = csy;
+          title = OperationTitle;
         }
 
         if (I == null || StringEqualsProxy.Q<string,string> (I, "", 546, 536)) {
@@ -533,14 +533,14 @@ namespace kwo170n {
         IFeedElement channel = (IFeedElement) c.bb();
         channel.xo ("rss:title", title);
         channel.xo ("rss:description", description);
-        channel.xo ("info:methods", ctf);
+        channel.xo ("info:methods", allowedMethods);
         channel.xo ("info:keywords", ctb);
         channel.xo ("info:url", this.p);
         channel.xo ("info:treatas", cte);
         channel.xo ("info:properties", ctg);
-        channel.xo ("info:connection", ctk);
-        channel.xo ("info:restrictuser", ctl);
-        channel.xo ("info:restrictrole", ctm);
+        channel.xo ("info:connection", ConnectionSetting);
+        channel.xo ("info:restrictuser", UserRestriction);
+        channel.xo ("info:restrictrole", RoleRestriction);
 
         IFeedElement item = (IFeedElement) c.bm();
         item.xG ("info", "http://www.melmetro.com/ns?BeldeVio/v2/info");
@@ -550,19 +550,19 @@ namespace kwo170n {
           item.xo ("info:name", title);
           item.xo ("info:title", title);
           item.xo ("info:description", description);
-          item.xo ("info:methods", ctf);
+          item.xo ("info:methods", allowedMethods);
           item.xo ("info:keywords", ctb);
           item.xo ("info:url", this.p);
           item.xo ("info:treatas", cte);
           item.xo ("info:properties", ctg);
-          item.xo ("info:connection", ctk);
-          item.xo ("info:restrictuser", ctl);
-          item.xo ("info:restrictrole", ctm);
+          item.xo ("info:connection", ConnectionSetting);
+          item.xo ("info:restrictuser", UserRestriction);
+          item.xo ("info:restrictrole", RoleRestriction);
 
-          a other = (a) ctn.k();
+          a other = (a) OtherAttributes.k();
           while (other.l()) {
             string key = (string) other.A();
-            string value = (string) ctn.K (key);
+            string value = (string) OtherAttributes.K (key);
             item.xo ("other:" + key, value);
           }
           c.yj (item);
@@ -726,7 +726,7 @@ namespace kwo170n {
       href = href + "?@igoogle";
       xml = xml + "<?xml version=\"1.0\" encoding=\"UTF-8\" ?>";
       xml = xml + "\n\t<Module>";
-      xml = xml + "\n\t\t<ModulePrefs title=\"" + csy + "\"";
+      xml = xml + "\n\t\t<ModulePrefs title=\"" + OperationTitle + "\"";
       xml = xml + "\n\t\t\t title_url=\"" + titleUrl + "\"";
       xml = xml + "\n\t\t\t height=\"" + height + "\"";
       xml = xml + "\n\t\t\t width=\"" + width + "\"";
@@ -789,9 +789,9 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "url", '\u008E', 205))
             this.p = value;
           else if (Fwa.K<string,string> (name, "title", 'π', 899))
-            csy = value;
+            OperationTitle = value;
           else if (Fwa.K<string,string> (name, "style", 'ϥ', 934))
-            ctd = value;
+            styleName = value;
           else if (StringEqualsProxy.Q<string,string> (name, "link", 995, 985))
             csz = value;
           else if (Ek.p (name, "strict"))
@@ -803,17 +803,17 @@ namespace kwo170n {
           else if (Fwa.K<string,string> (name, "prop", 'ƾ', 509))
             ctg = value;
           else if (Ek.p (name, "validate"))
-            cth = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 19, '4'), "true", 313, 259) ? 1 : 0;
+            validateSetting = StringEqualsProxy.Q<string,string> (Http2ConnectionState.T<string> (value, 19, '4'), "true", 313, 259) ? 1 : 0;
           else if (Ek.p (name, "compileoptions"))
             compileOptions = ParseCompileOptions (value);
           else if (Ek.p (name, "connection"))
-            ctk = value;
+            ConnectionSetting = value;
           else if (Ek.p (name, "restrictuser"))
-            ctl = value;
+            UserRestriction = value;
           else if (Ek.p (name, "restrictrole"))
-            ctm = value;
+            RoleRestriction = value;
           else if (StringEqualsProxy.Q<string,string> (entry.f (), "other", 204, 246))
-            ctn.R (name, value);
+            OtherAttributes.R (name, value);
         }
       } else
       if (StringEqualsProxy.Q<string,string> (j, "input", 549, 543)) {
@@ -1156,7 +1156,7 @@ namespace kwo170n {
               }
             }
 
-            if (IsValidating (cth) || IsValidating (attr.v)) {
+            if (IsValidating (validateSetting) || IsValidating (attr.v)) {
               if (IsSafeInput (value) == false) {
                 throw nFR.J ("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attr.H, DisplayName() });
               }
@@ -1190,7 +1190,7 @@ namespace kwo170n {
                 }
               }
 
-              if (IsValidating (cth) || IsValidating (attr.v)) {
+              if (IsValidating (validateSetting) || IsValidating (attr.v)) {
                 if (IsSafeInput (value) == false)
                   throw nFR.J ("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attr.H, DisplayName() });
               }
@@ -1214,8 +1214,8 @@ namespace kwo170n {
 
       data.xq ("_opname", DisplayName());
 
-      if (csy.Length > 0) {
-        data.xo ("rss:title", csy);
+      if (OperationTitle.Length > 0) {
+        data.xo ("rss:title", OperationTitle);
       } else {
         data.xo ("rss:title", DisplayName());
       }
@@ -1271,7 +1271,7 @@ namespace kwo170n {
               }
             }
 
-            if (IsValidating (cth) || IsValidating (input.v))
+            if (IsValidating (validateSetting) || IsValidating (input.v))
               if (IsSafeInput (value) == false)
                 throw nFR.J ("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { input.H, DisplayName() });
           } else if (count > 1)
@@ -1329,7 +1329,7 @@ namespace kwo170n {
                   }
                 }
 
-                if (IsValidating (cth) || IsValidating (input.v)) {
+                if (IsValidating (validateSetting) || IsValidating (input.v)) {
                   if (IsSafeInput (value) == false) {
                     throw nFR.J ("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { input.H, DisplayName() });
                   }
@@ -1368,7 +1368,7 @@ namespace kwo170n {
                     }
                   }
 
-                  if (IsValidating (cth) || IsValidating (input.v)) {
+                  if (IsValidating (validateSetting) || IsValidating (input.v)) {
                     if (IsSafeInput (value) == false) {
                       throw nFR.J ("mirorel:info_check", "Invalid input for attribute {0} to operation {1}.", new object[] { attrName, DisplayName() });
                     }
@@ -1391,8 +1391,8 @@ namespace kwo170n {
       CheckInputs (j, item, c, path);
       data.xq ("_opname", DisplayName());
 
-      if (csy.Length > 0) {
-        data.xo ("rss:title", csy);
+      if (OperationTitle.Length > 0) {
+        data.xo ("rss:title", OperationTitle);
       } else {
         data.xo ("rss:title", DisplayName());
       }
@@ -1429,9 +1429,9 @@ namespace kwo170n {
 
     public void K (IFeedElement c) {
       c.xq ("info:operation", cta);
-      c.xq ("info:operation@title", csy);
+      c.xq ("info:operation@title", OperationTitle);
       c.xq ("info:operation@description", I);
-      c.xq ("info:operation@methods", ctf);
+      c.xq ("info:operation@methods", allowedMethods);
 
       if (csu.R() == 0) {
         p prefixes = new p();
@@ -1577,8 +1577,8 @@ namespace kwo170n {
       string xml = "";
       xml = "<info xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" ";
       xml = xml + "xmlns:xs=\"http://www.w3.org/2001/XMLSchema-instance\" ";
-      xml = xml + "title=\"" + csy + "\"";
-      xml = xml + " methods=\"" + ctf + "\"";
+      xml = xml + "title=\"" + OperationTitle + "\"";
+      xml = xml + " methods=\"" + allowedMethods + "\"";
       xml = xml + " description=\"" + this.L () + "\">\n";
 
       if (csu.R() == 0) {
@@ -1710,11 +1710,11 @@ namespace kwo170n {
     }
 
     public string WW () {
-      string json = "{\"name\":\"" + uv.K(csy) + "\",";
+      string json = "{\"name\":\"" + uv.K(OperationTitle) + "\",";
       json = json + "\"description\":\"" + uv.K(this.L()) + "\",";
       json = json + "\"methods\":[";
 
-      string[] methods = Su.O (ctf, ",", true, false) as string[];
+      string[] methods = Su.O (allowedMethods, ",", true, false) as string[];
 
       for (int j = 0; j < methods.Length; j ++) {
         if (j > 0)
@@ -1809,8 +1809,8 @@ namespace kwo170n {
     public string WY () {
       string xml = "<mirorel:info ";
 
-      if (CO.m(csy) == false) {
-        xml = xml + "title=\"" + csy + "\" ";
+      if (CO.m(OperationTitle) == false) {
+        xml = xml + "title=\"" + OperationTitle + "\" ";
       }
 
       if (CO.m(I) == false) {
@@ -1821,8 +1821,8 @@ namespace kwo170n {
         xml = xml + "url=\"" + this.p + "\" ";
       }
 
-      if (CO.m(ctd) == false) {
-        xml = xml + "style=\"" + ctd + "\" ";
+      if (CO.m(styleName) == false) {
+        xml = xml + "style=\"" + styleName + "\" ";
       }
 
       if (CO.m(csz) == false) {
@@ -1845,20 +1845,20 @@ namespace kwo170n {
         xml = xml + "properties=\"" + ctg + "\" ";
       }
 
-      if (CO.m(ctk) == false) {
-        xml = xml + "connection=\"" + ctk + "\" ";
+      if (CO.m(ConnectionSetting) == false) {
+        xml = xml + "connection=\"" + ConnectionSetting + "\" ";
       }
 
-      if (CO.m(ctl) == false) {
-        xml = xml + "restrictuser=\"" + ctl + "\" ";
+      if (CO.m(UserRestriction) == false) {
+        xml = xml + "restrictuser=\"" + UserRestriction + "\" ";
       }
 
-      if (CO.m(ctm) == false) {
-        xml = xml + "restrictrole=\"" + ctm + "\" ";
+      if (CO.m(RoleRestriction) == false) {
+        xml = xml + "restrictrole=\"" + RoleRestriction + "\" ";
       }
 
-      if (cth != -1) {
-        xml = xml + "validate=\"" + (cth == 1 ? "true" : "false") + "\" ";
+      if (validateSetting != -1) {
+        xml = xml + "validate=\"" + (validateSetting == 1 ? "true" : "false") + "\" ";
       }
 
       xml = xml + ">\n";
@@ -2080,12 +2080,12 @@ namespace kwo170n {
 
     public void NT (string c) {
       if (c != null && "".Equals (c) == false) {
-        ctf = c;
+        allowedMethods = c;
       }
     }
 
     public string WF () {
-      return ctf;
+      return allowedMethods;
     }
 
     private static bool IsSafeInput (string value) {
