@@ -42,7 +42,7 @@ namespace kwo170n {
 
 			// The capacity is sized to the source span when children are loaded, and to 16
 			// otherwise.
-			Riw builder = new Riw(loadChildren ? (reader.l - reader.idh) : 16);
+			Riw builder = new Riw(loadChildren ? (reader.l - reader.elementStartOffset) : 16);
 
 			builder.Fz(nXk.Y<object>(reader.j, 333, 'Ā'));
 			if(loadChildren) {
@@ -51,7 +51,7 @@ namespace kwo170n {
 					// The children are stored as raw markup cut from the source, and that markup
 					// is appended to the element's text. Only LoadXml's direct children become
 					// RssElement objects.
-					builder.Fz(rssIn.w(((RaF)child).idi, ((RaF)child).idj));
+					builder.Fz(rssIn.w(((RaF)child).contentStartOffset, ((RaF)child).contentEndOffset));
 					child = ((RaF)child).S();
 				}
 			}
@@ -711,7 +711,7 @@ namespace kwo170n {
 				}
 			}
 
-			inner.Fz(">" + rssIn.w(reader.idi, reader.idj) + "</item>");
+			inner.Fz(">" + rssIn.w(reader.contentStartOffset, reader.contentEndOffset) + "</item>");
 
 			cachedXml = inner.B();
 		}

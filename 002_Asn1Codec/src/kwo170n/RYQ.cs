@@ -1275,7 +1275,7 @@ namespace kwo170n
                 return "";
             }
 
-            return this.w(this.selectedDomNode.idh, this.selectedDomNode.l);
+            return this.w(this.selectedDomNode.elementStartOffset, this.selectedDomNode.l);
         }
 
         public string pO()
@@ -1285,7 +1285,7 @@ namespace kwo170n
                 return "";
             }
 
-            return this.w(this.selectedDomNode.idi, this.selectedDomNode.idj);
+            return this.w(this.selectedDomNode.contentStartOffset, this.selectedDomNode.contentEndOffset);
         }
 
         public string w(int start, int end)
@@ -1911,11 +1911,11 @@ namespace kwo170n
                     this.currentDomNode.l = this.position;
                     if (isEmpty)
                     {
-                        this.currentDomNode.idj = this.currentDomNode.idi;
+                        this.currentDomNode.contentEndOffset = this.currentDomNode.contentStartOffset;
                     }
                     else
                     {
-                        this.currentDomNode.idj = this.hT;
+                        this.currentDomNode.contentEndOffset = this.hT;
                     }
 
                     // With whitespace preserved, a node that has no text but whose inner span is
@@ -1923,10 +1923,10 @@ namespace kwo170n
                     // read back as empty.
                     if (this.preserveWhitespace && aR.h<string>(this.currentDomNode.FJ(), '̚', 'Ϳ') == 0)
                     {
-                        if (this.currentDomNode.idj > this.currentDomNode.idi)
+                        if (this.currentDomNode.contentEndOffset > this.currentDomNode.contentStartOffset)
                         {
                             bool onlyWhitespace = true;
-                            for (int i = this.currentDomNode.idi; onlyWhitespace && i < this.currentDomNode.idj; i++)
+                            for (int i = this.currentDomNode.contentStartOffset; onlyWhitespace && i < this.currentDomNode.contentEndOffset; i++)
                             {
                                 if ((this.charClasses[nFQ.T<StringBuilder>(this.t, i, 500, 416)] & WhitespaceFlag) == 0)
                                 {
@@ -1934,7 +1934,7 @@ namespace kwo170n
                                 }
                             }
 
-                            string content = this.w(this.currentDomNode.idi, this.currentDomNode.idj);
+                            string content = this.w(this.currentDomNode.contentStartOffset, this.currentDomNode.contentEndOffset);
                             if (onlyWhitespace)
                             {
                                 this.currentDomNode.FI(content);

@@ -17,17 +17,17 @@ namespace kwo170n
 
     internal ObjectVector p;
 
-    internal ObjectVector idg;
+    internal ObjectVector childNodeList;
 
     internal string j;
 
-    internal int idh;
+    internal int elementStartOffset;
 
     internal int l;
 
-    internal int idi;
+    internal int contentStartOffset;
 
-    internal int idj;
+    internal int contentEndOffset;
 
     private bool ownsName;
 
@@ -49,8 +49,8 @@ namespace kwo170n
       this.ownsName = true;
       this.p = attributes;
       this.i = namespaces;
-      this.idh = startPosition;
-      this.idi = endPosition;
+      this.elementStartOffset = startPosition;
+      this.contentStartOffset = endPosition;
       this.j = "";
     }
 
@@ -61,8 +61,8 @@ namespace kwo170n
       this.ownsName = false;
       this.p = attributes;
       this.i = namespaces;
-      this.idh = startPosition;
-      this.idi = endPosition;
+      this.elementStartOffset = startPosition;
+      this.contentStartOffset = endPosition;
       this.j = "";
     }
 
@@ -169,15 +169,15 @@ namespace kwo170n
 
     public ObjectVector Fh()
     {
-      if (this.idg == null)
+      if (this.childNodeList == null)
       {
-        this.idg = new ObjectVector(this.state.r);
+        this.childNodeList = new ObjectVector(this.state.r);
         for (RaF child = this.state.d; child != null; child = child.nextSibling)
         {
-          this.idg.Add(child);
+          this.childNodeList.Add(child);
         }
       }
-      return this.idg;
+      return this.childNodeList;
     }
 
     public int X(string name)
@@ -482,7 +482,7 @@ namespace kwo170n
         {
           next.previousSibling = child;
         }
-        this.idg = null;
+        this.childNodeList = null;
       }
       else
       {
@@ -505,7 +505,7 @@ namespace kwo170n
         this.state.d.previousSibling = child;
         this.state.d = child;
       }
-      this.idg = null;
+      this.childNodeList = null;
     }
 
     public void FR(string path)
@@ -539,7 +539,7 @@ namespace kwo170n
       {
         next.previousSibling = previous;
       }
-      this.idg = null;
+      this.childNodeList = null;
     }
 
     public void Fh(int index)
@@ -549,7 +549,7 @@ namespace kwo170n
       {
         this.FF(child);
       }
-      this.idg = null;
+      this.childNodeList = null;
     }
 
     public RaF FJ(string name)
