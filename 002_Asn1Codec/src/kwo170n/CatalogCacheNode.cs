@@ -88,17 +88,17 @@ namespace kwo170n {
 			this.G.Clear();
 			this.A = 3;
 			for (int i = 0; i < tables.Length; i++) {
-				this.G.Add(new SchemaCacheNode(tables[i], base.ded));
+				this.G.Add(new SchemaCacheNode(tables[i], base.metadataConnection));
 			}
 		}
 
 		public SchemaCacheNode Q(string name) {
 			int num = -1;
-			object obj = new SchemaCacheNode(new SchemaDescription(base.f, name, null), base.ded);
+			object obj = new SchemaCacheNode(new SchemaDescription(base.f, name, null), base.metadataConnection);
 			// The entry is built before a null name falls back to the connection's schema name, so
 			// only the lookup uses that name.
 			if (name == null) {
-				name = base.ded.GetSchemaName();
+				name = base.metadataConnection.GetSchemaName();
 			}
 			name = ResultColumn.F<string>(name, 994, '\u03DF');
 			for (int i = 0; i < this.G.h(); i++) {

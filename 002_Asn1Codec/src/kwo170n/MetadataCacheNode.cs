@@ -1,7 +1,7 @@
 namespace kwo170n {
 	internal abstract class MetadataCacheNode {
 		protected internal MetadataCacheNode(IConnectionInfo connection) {
-			this.ded = connection;
+			this.metadataConnection = connection;
 			this.createdAt = E.T();
 		}
 
@@ -20,7 +20,7 @@ namespace kwo170n {
 
 		protected internal string T;
 
-		protected internal IConnectionInfo ded;
+		protected internal IConnectionInfo metadataConnection;
 
 		internal int b;
 

@@ -94,7 +94,7 @@ namespace kwo170n {
 		}
 
 		public CatalogCacheNode Q(string name) {
-			int num = this.w(new CatalogCacheNode(name, base.ded));
+			int num = this.w(new CatalogCacheNode(name, base.metadataConnection));
 			if (num > -1) {
 				return this.t.Get(num);
 			}
@@ -126,7 +126,7 @@ namespace kwo170n {
 			this.t.Clear();
 			this.b = 3;
 			for (int i = 0; i < names.Length; i++) {
-				this.t.Add(new CatalogCacheNode(names[i], base.ded));
+				this.t.Add(new CatalogCacheNode(names[i], base.metadataConnection));
 			}
 		}
 
@@ -134,7 +134,7 @@ namespace kwo170n {
 		/// Adds or replaces in place, keeping a schema's position in the list.
 		/// </summary>
 		public CatalogCacheNode f(string name) {
-			object obj = new CatalogCacheNode(name, base.ded);
+			object obj = new CatalogCacheNode(name, base.metadataConnection);
 			int num = this.w(obj as CatalogCacheNode);
 			if (num > -1) {
 				this.t.x(num, obj as CatalogCacheNode);

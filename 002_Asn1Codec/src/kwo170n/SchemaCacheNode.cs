@@ -44,9 +44,9 @@ namespace kwo170n
 			base.j = metadata;
 			if (metadata.r() == null)
 			{
-				// With no name from the metadata, the name from ded.GetSchemaName() is used
+				// With no name from the metadata, the name from metadataConnection.GetSchemaName() is used
 				// instead.
-				base.T = ResultColumn.F<string>(ded.GetSchemaName(), 46, '\u0013');
+				base.T = ResultColumn.F<string>(metadataConnection.GetSchemaName(), 46, '\u0013');
 			}
 			else
 			{
