@@ -32,7 +32,7 @@ namespace WelviVel
             this.jae = ComponentCore.gfr;
             if (EventParameter is Fvg)
             {
-                this.izv = ((Fvg) EventParameter);
+                this.archiveEvents = ((Fvg) EventParameter);
             }
         }
 
@@ -112,7 +112,7 @@ namespace WelviVel
             base.a(data);
             // Loading data to compress clears the archive file name, so later steps do not also
             // fall back to a file on disk.
-            this.jab = "";
+            this.archiveFilePath = "";
         }
 
         public void L(byte[] data)
@@ -299,7 +299,7 @@ namespace WelviVel
                 this.X(125, "Component is busy.");
             }
             // Fails only when there is no archive stream and the archive file name is empty.
-            if (!(this.e != null || !StringEqualsProxy.Q<string, string>(this.jab, "", 332, 374)))
+            if (!(this.e != null || !StringEqualsProxy.Q<string, string>(this.archiveFilePath, "", 332, 374)))
             {
                 this.X(119, "A valid archive filename must be specified.");
             }
@@ -336,7 +336,7 @@ namespace WelviVel
 
         public void YI(byte[] data, int offset, int length)
         {
-            this.H(data, length, this.jab, this.l);
+            this.H(data, length, this.archiveFilePath, this.l);
         }
 
         /// <summary>
@@ -373,9 +373,9 @@ namespace WelviVel
                     {
                         // With no output stream and an empty target name, FSd receives a null
                         // output.
-                        if (!StringEqualsProxy.Q<string, string>(this.jab, "", 133, 191))
+                        if (!StringEqualsProxy.Q<string, string>(this.archiveFilePath, "", 133, 191))
                         {
-                            output = new RiM(this.jab, extractAll);
+                            output = new RiM(this.archiveFilePath, extractAll);
                         }
                         else
                         {
@@ -409,7 +409,7 @@ namespace WelviVel
                         this.l = this.l + read;
                         if (!this.G)
                         {
-                            this.H(null, 0, this.jab, this.l);
+                            this.H(null, 0, this.archiveFilePath, this.l);
                         }
                         decompressor.f(buffer, 0, read);
                         this.dI(0);
@@ -429,7 +429,7 @@ namespace WelviVel
                     // deleted through RMM.X().
                     if (this.F && this.izq)
                     {
-                        new RMM(this.jab).X();
+                        new RMM(this.archiveFilePath).X();
                         this.F = false;
                     }
                     this.Z(0);
@@ -468,7 +468,7 @@ namespace WelviVel
 
         private void DoNextMultiDiskCore()
         {
-            if (!(this.e != null || !StringEqualsProxy.Q<string, string>(this.jab, "", 584, 626)))
+            if (!(this.e != null || !StringEqualsProxy.Q<string, string>(this.archiveFilePath, "", 584, 626)))
             {
                 this.X(119, "A valid archive stream or filename must be specified.");
             }
@@ -559,16 +559,16 @@ namespace WelviVel
 
         private void CheckTarget(bool extractAll)
         {
-            if (!StringEqualsProxy.Q<string, string>(this.jab, "", 134, 188))
+            if (!StringEqualsProxy.Q<string, string>(this.archiveFilePath, "", 134, 188))
             {
                 if (!extractAll)
                 {
                     string[] names = new string[1];
-                    names[0] = this.jab;
+                    names[0] = this.archiveFilePath;
                     this.K(names, 0, false);
-                    this.jab = names[0];
+                    this.archiveFilePath = names[0];
                 }
-                string target = new RMM(this.jab).H();
+                string target = new RMM(this.archiveFilePath).H();
                 // An archive given as a stream has no path, so its name is an empty string in this
                 // comparison.
                 string archive = (this.state.U == null) ? new RMM(this.state.Y).H() : "";
@@ -599,11 +599,11 @@ namespace WelviVel
                         this.state.g = new FSv(this.e);
                         this.state.g.B(this.I);
                     }
-                    else if (aR.h<string>(this.jab, '\u00A1', '\u00C4') > 0)
+                    else if (aR.h<string>(this.archiveFilePath, '\u00A1', '\u00C4') > 0)
                     {
-                        RMM fileInfo = new RMM(this.jab);
+                        RMM fileInfo = new RMM(this.archiveFilePath);
                         // FSv takes the file's Y value from RMM in addition to the file stream.
-                        this.state.g = new FSv(new RiX(this.jab), fileInfo.Y);
+                        this.state.g = new FSv(new RiX(this.archiveFilePath), fileInfo.Y);
                     }
                 }
                 catch (IOException ex)
@@ -648,7 +648,7 @@ namespace WelviVel
             else
             {
                 bool useArchiveName = (aR.h<string>(folder, '\u03F9', '\u039C') == 0) && (aR.h<string>(this.state.Y, '\u0354', '\u0331') > 0);
-                string fileName = this.FX(useArchiveName ? this.state.Y : this.jab);
+                string fileName = this.FX(useArchiveName ? this.state.Y : this.archiveFilePath);
                 // A trailing ".bz2" is removed. For example, "data.bz2" becomes "data".
                 if (FRC.F<string, string>(Http2ConnectionState.T<string>(fileName, 650, '\u02AD'), ".bz2", 701, 647))
                 {

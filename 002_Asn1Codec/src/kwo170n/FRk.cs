@@ -43,7 +43,7 @@ namespace kwo170n
        protected internal StreamWrapperBase e = null;
        protected internal bool b = false;
        protected internal string y = "";
-       internal IArchiveEvents izv = null;
+       internal IArchiveEvents archiveEvents = null;
        protected internal bool izy = true;
        protected internal bool s = false;
        protected internal bool izz = false;
@@ -51,7 +51,7 @@ namespace kwo170n
        protected internal bool G = false;
        protected internal long l = 0;
        protected internal long x = 0;
-       protected internal string jab = "";
+       protected internal string archiveFilePath = "";
 
         public FRk(object ab) : base(ab)
         {
@@ -206,7 +206,7 @@ namespace kwo170n
             // Any earlier open state is reset first, then a new source is built from the supplied
             // bytes and the archive name is cleared.
             e = new RiB(ab);
-            jab = "";
+            archiveFilePath = "";
         }
         // Reset the File Status
         protected internal void J()
@@ -302,11 +302,11 @@ namespace kwo170n
             {
                 this.X(125, "Component is busy.");
             }
-            jab = ab;
+            archiveFilePath = ab;
         }
         public string K()
         {
-            object ab = jab;
+            object ab = archiveFilePath;
             return ab as string;
         }
         // Abort the current operation
@@ -401,7 +401,7 @@ namespace kwo170n
             F = false;
             // With no archive name, output has to go to the izt stream or to streaming (G).
             // Otherwise nothing would be produced, and error 119 is raised.
-            ah = !StringEqualsProxy.Q<string, string>(jab, "", 590, 628);
+            ah = !StringEqualsProxy.Q<string, string>(archiveFilePath, "", 590, 628);
             if (!ah)
             {
                 ah = !(izt == null);
@@ -419,17 +419,17 @@ namespace kwo170n
             {
                 try
                 {
-                    ab = new string[] { this.jab };
+                    ab = new string[] { this.archiveFilePath };
                     // The folders are made first, so the test open in K finds them. The name is
                     // passed in an array so the overwrite handler can change it; the folders of a
                     // changed name are made below.
-                    S(this.jab);
+                    S(this.archiveFilePath);
                     ac = K(ab, 0, false);
-                    this.jab = ab[0];
+                    this.archiveFilePath = ab[0];
                     ah = !ac;
                     if (!ah)
                     {
-                        S(this.jab);
+                        S(this.archiveFilePath);
                     }
                     bd = ac;
                 }
@@ -503,11 +503,11 @@ namespace kwo170n
             bh = StringEqualsProxy.Q<string, string>(ab, "", 431, 405) || !izs;
             if (!bh)
             {
-                bh = StringEqualsProxy.Q<string, string>(jab, "", 987, 993);
+                bh = StringEqualsProxy.Q<string, string>(archiveFilePath, "", 987, 993);
                 if (!bh)
                 {
                     // This stops the entry being written over the archive file that is being read.
-                    bh = !StringEqualsProxy.Q<string, string>(new RMM(ab).H(), new RMM(jab).H(), 569, 515);
+                    bh = !StringEqualsProxy.Q<string, string>(new RMM(ab).H(), new RMM(archiveFilePath).H(), 569, 515);
                     if (!bh)
                     {
                         throw new IOException("Archive may not be overwritten when decompressing.");
@@ -866,47 +866,47 @@ namespace kwo170n
         // Fires an Overall Progress Event
         protected internal virtual void xs(byte[] ab, string ac, long ae, int af)
         {
-            var ah = this.izv == null;
+            var ah = this.archiveEvents == null;
             if (!ah)
             {
-                izv.xz(ab, ac, ae, af);
+                archiveEvents.xz(ab, ac, ae, af);
             }
         }
         // Fires an ArchiveConfirmOverwrite Event
         public void S(string[] ab, bool[] ac)
         {
-            var ae = (this.izv == null);
+            var ae = (this.archiveEvents == null);
             if (!ae)
             {
-                this.izv.nn(ab, ac);
+                this.archiveEvents.nn(ab, ac);
             }
         }
         // Fires an Error Event
         public void u(string ab, int ac, int ae, string af, bool[] ah)
         {
-            var al = (izv == null);
+            var al = (archiveEvents == null);
             if (!al)
             {
-                this.izv.lM(ab, ac, ae, af, ah);
+                this.archiveEvents.lM(ab, ac, ae, af, ah);
             }
         }
         // Fires a ArchiveDecompressionStart Event
         public void v(int ab, bool[] ac)
         {
-            var ae = (this.izv == null);
+            var ae = (this.archiveEvents == null);
             if (!ae)
             {
-                this.izv.no(ab, ac);
+                this.archiveEvents.no(ab, ac);
             }
         }
         // Fires the ArchiveDecompressionEnd event
         public void Z(int ab)
         {
 
-            var ac = this.izv == null;
+            var ac = this.archiveEvents == null;
             if (!ac)
             {
-                this.izv.zU(ab);
+                this.archiveEvents.zU(ab);
             }
         }
         // Converts archive separators in the specified pathname to the local separator

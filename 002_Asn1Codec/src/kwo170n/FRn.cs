@@ -403,10 +403,10 @@ namespace kwo170n
 			}
 			else
 			{
-				if (!StringEqualsProxy.Q<string, string>(jab, "", 401, 427))
+				if (!StringEqualsProxy.Q<string, string>(archiveFilePath, "", 401, 427))
 				{
 					entryPath = new RMM(((FSj)i.i(index)).yF()).H();
-					archivePath = new RMM(jab).H();
+					archivePath = new RMM(archiveFilePath).H();
 					if (StringEqualsProxy.Q<string, string>(entryPath, archivePath, 1008, 970))
 					{
 						return true;
@@ -695,9 +695,9 @@ namespace kwo170n
 			}
 
 			fullPath = info.H();
-			if (!StringEqualsProxy.Q<string, string>(jab, "", 575, 517))
+			if (!StringEqualsProxy.Q<string, string>(archiveFilePath, "", 575, 517))
 			{
-				archivePath = new RMM(jab).H();
+				archivePath = new RMM(archiveFilePath).H();
 				if (StringEqualsProxy.Q<string, string>(fullPath, archivePath, 668, 678))
 				{
 					return;

@@ -24,7 +24,7 @@ namespace kwo170n
             bool flag = source is FvZ;
             if (flag)
             {
-                this.izv = (FvZ)source;
+                this.archiveEvents = (FvZ)source;
             }
         }
 

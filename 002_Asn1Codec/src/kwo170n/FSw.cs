@@ -41,13 +41,13 @@ internal const int l=1;
 		details.B = 0L;
 		if (options is FvS)
 		{
-			izv = (FvS)options;
+			archiveEvents = (FvS)options;
 		}
 	}
 
 	public void YI(byte[] buffer, int offset, int count)
 	{
-		H(buffer, count, jab, base.l);
+		H(buffer, count, archiveFilePath, base.l);
 	}
 
 	public string f()
@@ -142,9 +142,9 @@ internal const int l=1;
 				reader = new Fvi(e);
 				reader.P(I);
 			}
-			else if (aR.h<string>(jab, '\u00cc', '\u00a9') > 0)
+			else if (aR.h<string>(archiveFilePath, '\u00cc', '\u00a9') > 0)
 			{
-				reader = new Fvi(new RiX(jab));
+				reader = new Fvi(new RiX(archiveFilePath));
 			}
 			else if (jac != null && jac.Length > 0)
 			{
@@ -258,7 +258,7 @@ internal const int l=1;
 		}
 		J();
 		jac = data;
-		jab = "";
+		archiveFilePath = "";
 	}
 
 	/*
@@ -336,9 +336,9 @@ internal const int l=1;
 				{
 					return;
 				}
-				if (!StringEqualsProxy.Q<string, string>(jab, "", 846, 884))
+				if (!StringEqualsProxy.Q<string, string>(archiveFilePath, "", 846, 884))
 				{
-					string archivePath = new RMM(jab).H();
+					string archivePath = new RMM(archiveFilePath).H();
 					string sourcePath = source != null ? "" : new RMM(outputFileName).H();
 					if (StringEqualsProxy.Q<string, string>(archivePath, sourcePath, 188, 134))
 					{
@@ -369,7 +369,7 @@ internal const int l=1;
 				base.w = 2;
 				if (archive == null)
 				{
-					archive = !StringEqualsProxy.Q<string, string>(jab, "", 667, 673) ? new RiM(jab) : null;
+					archive = !StringEqualsProxy.Q<string, string>(archiveFilePath, "", 667, 673) ? new RiM(archiveFilePath) : null;
 				}
 				writer = new Fvu(archive, this.d, G ? (FRE)this : null);
 				if (source == null)
@@ -394,7 +394,7 @@ internal const int l=1;
 					base.l = base.l + count;
 					if (!G)
 					{
-						H(null, 0, jab, base.l);
+						H(null, 0, archiveFilePath, base.l);
 					}
 					writer.ck(buffer, 0, count);
 					dI(0);
@@ -407,7 +407,7 @@ internal const int l=1;
 				}
 				if (F && izq)
 				{
-					new RMM(jab).X();
+					new RMM(archiveFilePath).X();
 					F = false;
 				}
 				base.w = 1;
@@ -454,7 +454,7 @@ internal const int l=1;
 		{
 			try
 			{
-				archive = new RiM(jab);
+				archive = new RiM(archiveFilePath);
 			}
 			catch (IOException)
 			{
@@ -495,7 +495,7 @@ internal const int l=1;
 				{
 					x = 0L;
 				}
-				LzwCodec.T(source, archive, izv, x);
+				LzwCodec.T(source, archive, archiveEvents, x);
 			}
 			catch (IOException ex)
 			{
@@ -572,7 +572,7 @@ internal const int l=1;
 		{
 			X(125, "Component is busy.");
 		}
-		if (!(e != null || !StringEqualsProxy.Q<string, string>(jab, "", 868, 862) || jac != null && jac.Length > 0))
+		if (!(e != null || !StringEqualsProxy.Q<string, string>(archiveFilePath, "", 868, 862) || jac != null && jac.Length > 0))
 		{
 			X(119, "A valid archive stream or filename must be specified.");
 		}
@@ -586,7 +586,7 @@ internal const int l=1;
 			try
 			{
 				base.l = 0L;
-				x = new RMM(jab).Y;
+				x = new RMM(archiveFilePath).Y;
 				OpenReader();
 				w();
 				base.w = 3;
@@ -657,7 +657,7 @@ internal const int l=1;
 		{
 			X(125, "Component is busy.");
 		}
-		if (!(e != null || !StringEqualsProxy.Q<string, string>(jab, "", 706, 760) || jac != null && jac.Length > 0))
+		if (!(e != null || !StringEqualsProxy.Q<string, string>(archiveFilePath, "", 706, 760) || jac != null && jac.Length > 0))
 		{
 			X(119, "A valid archive filename must be specified.");
 		}
@@ -668,7 +668,7 @@ internal const int l=1;
 				if (compressionMethod == 1)
 				{
 					string name;
-					if (StringEqualsProxy.Q<string, string>(jab, "", 735, 741))
+					if (StringEqualsProxy.Q<string, string>(archiveFilePath, "", 735, 741))
 					{
 						if (!(jac != null && jac.Length > 0))
 						{
@@ -678,7 +678,7 @@ internal const int l=1;
 					}
 					else
 					{
-						name = (string)(object)this.FX(jab);
+						name = (string)(object)this.FX(archiveFilePath);
 						if (FRC.F<string, string>(name, ".Z", 176, 138))
 						{
 							name = (string)(object)TextByteUtil.Sk(name, 0, Ekp.x<string, string>(name, ".Z", 56, 3));
@@ -750,17 +750,17 @@ internal const int l=1;
 	*/
 	private string GetDefaultHeaderName()
 	{
-		string name = (string)(object)TwoPartConcatProxy.B<string, string>(jab, ".zipped", 'j', 122);
+		string name = (string)(object)TwoPartConcatProxy.B<string, string>(archiveFilePath, ".zipped", 'j', 122);
 		if (!StringEqualsProxy.Q<string, string>(outputFileName, "", 1002, 976))
 		{
 			name = outputFileName;
 		}
-		else if (aR.h<string>(jab, '\u00e1', '\u0084') > 4)
+		else if (aR.h<string>(archiveFilePath, '\u00e1', '\u0084') > 4)
 		{
-			string extension = (string)(object)Http2ConnectionState.T<string>(jab, 389, '\u01A2');
+			string extension = (string)(object)Http2ConnectionState.T<string>(archiveFilePath, 389, '\u01A2');
 			if (FRC.F<string, string>(extension, ".gz", 398, 436))
 			{
-				name = (string)(object)TextByteUtil.Sk(jab, 0, jab.Length - 3);
+				name = (string)(object)TextByteUtil.Sk(archiveFilePath, 0, archiveFilePath.Length - 3);
 			}
 		}
 		return (string)(object)this.FX(name);
@@ -768,17 +768,17 @@ internal const int l=1;
 
 	private string GetDefaultOutputName()
 	{
-		string name = (string)(object)SystemCertificateStore.B(new object[] { jab, ".", entryIndex, ".unzipped" }, '\u01C8', 492);
+		string name = (string)(object)SystemCertificateStore.B(new object[] { archiveFilePath, ".", entryIndex, ".unzipped" }, '\u01C8', 492);
 		if (!StringEqualsProxy.Q<string, string>(headerFileName, "", 1020, 966))
 		{
 			name = headerFileName;
 		}
-		else if (aR.h<string>(jab, '\u032D', '\u0348') > 4)
+		else if (aR.h<string>(archiveFilePath, '\u032D', '\u0348') > 4)
 		{
-			string extension = (string)(object)Http2ConnectionState.T<string>(jab, 69, 'b');
+			string extension = (string)(object)Http2ConnectionState.T<string>(archiveFilePath, 69, 'b');
 			if (FRC.F<string, string>(extension, ".gz", 244, 206))
 			{
-				name = (string)(object)TextByteUtil.Sk(jab, 0, aR.h<string>(jab, '\u01E9', '\u018C') - 3) + (entryIndex > 0 ? string.Concat((object)".", (object)entryIndex) : "");
+				name = (string)(object)TextByteUtil.Sk(archiveFilePath, 0, aR.h<string>(archiveFilePath, '\u01E9', '\u018C') - 3) + (entryIndex > 0 ? string.Concat((object)".", (object)entryIndex) : "");
 			}
 		}
 		return (string)(object)this.FX(name);
@@ -790,7 +790,7 @@ internal const int l=1;
 		{
 			X(125, "Component is busy.");
 		}
-		if (!(!StringEqualsProxy.Q<string, string>(jab, "", 633, 579) || jac != null && jac.Length > 0))
+		if (!(!StringEqualsProxy.Q<string, string>(archiveFilePath, "", 633, 579) || jac != null && jac.Length > 0))
 		{
 			X(119, "A valid archive filename must be specified.");
 		}
@@ -808,9 +808,9 @@ internal const int l=1;
 				source = e;
 				closeSource = I;
 			}
-			else if (!StringEqualsProxy.Q<string, string>(jab, "", 537, 547))
+			else if (!StringEqualsProxy.Q<string, string>(archiveFilePath, "", 537, 547))
 			{
-				source = new RiX(jab);
+				source = new RiX(archiveFilePath);
 			}
 			else
 			{
@@ -820,7 +820,7 @@ internal const int l=1;
 		}
 		catch (IOException)
 		{
-			throw new CodedException(119, RvB.J<string, string, string>("Archive file ", jab, " was not found.", '\u000E', 56));
+			throw new CodedException(119, RvB.J<string, string, string>("Archive file ", archiveFilePath, " was not found.", '\u000E', 56));
 		}
 		try
 		{
@@ -834,7 +834,7 @@ internal const int l=1;
 				{
 					x = 0L;
 				}
-				LzwCodec.B(source, target, izv, x);
+				LzwCodec.B(source, target, archiveEvents, x);
 			}
 			catch (IOException ex)
 			{
@@ -870,7 +870,7 @@ internal const int l=1;
 		{
 			X(121, "Append not supported for in-memory archives.");
 		}
-		if (aR.h<string>(jab, '\u011e', '\u017b') == 0)
+		if (aR.h<string>(archiveFilePath, '\u011e', '\u017b') == 0)
 		{
 			X(119, "A valid archive filename must be specified.");
 		}
@@ -892,9 +892,9 @@ internal const int l=1;
 			try
 			{
 				base.l = 0L;
-				if (!StringEqualsProxy.Q<string, string>(jab, "", 883, 841))
+				if (!StringEqualsProxy.Q<string, string>(archiveFilePath, "", 883, 841))
 				{
-					string archivePath = new RMM(jab).H();
+					string archivePath = new RMM(archiveFilePath).H();
 					string sourcePath = source != null ? "" : new RMM(outputFileName).H();
 					if (StringEqualsProxy.Q<string, string>(archivePath, sourcePath, 136, 178))
 					{
@@ -917,7 +917,7 @@ internal const int l=1;
 					}
 				}
 				base.w = 2;
-				archive = !StringEqualsProxy.Q<string, string>(jab, "", 190, 132) ? new RiM(jab, true) : null;
+				archive = !StringEqualsProxy.Q<string, string>(archiveFilePath, "", 190, 132) ? new RiM(archiveFilePath, true) : null;
 				writer = new Fvu(archive, this.d, G ? (FRE)this : null);
 				if (source == null)
 				{
@@ -941,7 +941,7 @@ internal const int l=1;
 					base.l = base.l + count;
 					if (!G)
 					{
-						H(null, 0, jab, base.l);
+						H(null, 0, archiveFilePath, base.l);
 					}
 					writer.ck(buffer, 0, count);
 					dI(0);
@@ -951,7 +951,7 @@ internal const int l=1;
 				archive.bF();
 				if (F && izq)
 				{
-					new RMM(jab).X();
+					new RMM(archiveFilePath).X();
 					F = false;
 				}
 				base.w = 1;
