@@ -1027,7 +1027,7 @@ namespace kwo170n
 			}
 			// This check runs after any automatic change, so it tests the hash that will actually
 			// be used.
-			aq = FgL.w(OpenPgpConstants.jcj, 7, am);
+			aq = FgL.w(OpenPgpConstants.HashAlgorithmIds, 7, am);
 			if (!aq)
 			{
 				((GrowableByteBuffer)al).m("Unsupported hash: ");
@@ -1116,7 +1116,7 @@ namespace kwo170n
 					Vh(((GrowableByteBuffer)am).i());
 				}
 			}
-			at = FgL.w(OpenPgpConstants.jcj, 7, ao);
+			at = FgL.w(OpenPgpConstants.HashAlgorithmIds, 7, ao);
 			if (!at)
 			{
 				(am as GrowableByteBuffer).m("Unsupported hash: ");
@@ -1318,7 +1318,7 @@ namespace kwo170n
 					Vh(((GrowableByteBuffer)al).i());
 				}
 			}
-			ax = FgL.w(OpenPgpConstants.jcj, 7, am);
+			ax = FgL.w(OpenPgpConstants.HashAlgorithmIds, 7, am);
 			if (!ax)
 			{
 				(al as GrowableByteBuffer).m("Unsupported hash: ");
@@ -1411,7 +1411,7 @@ namespace kwo170n
 					Vh((al as GrowableByteBuffer).i());
 				}
 			}
-			ar = FgL.w(OpenPgpConstants.jcj, 7, am);
+			ar = FgL.w(OpenPgpConstants.HashAlgorithmIds, 7, am);
 			if (!ar)
 			{
 				(al as GrowableByteBuffer).m("Unsupported hash: ");

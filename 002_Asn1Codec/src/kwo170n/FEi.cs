@@ -873,8 +873,8 @@ namespace kwo170n
 									if (verify) {
 										if (context.T.v() <= 0) {
 											for (int h = 0; h < 7; h++) {
-												context.i.SA(OpenPgpConstants.jcj[h]);
-												HashAlgorithm hash = FgL.B((int)OpenPgpConstants.jcj[h]);
+												context.i.SA(OpenPgpConstants.HashAlgorithmIds[h]);
+												HashAlgorithm hash = FgL.B((int)OpenPgpConstants.HashAlgorithmIds[h]);
 												ListAddProxy.R<object, ArrayList>(context.T, hash, 627, 528);
 											}
 										}
@@ -1041,8 +1041,8 @@ namespace kwo170n
 				} while (end <= hashNames.O());
 			} else {
 				for (int i = 0; i < 7; i++) {
-					hashIds.SA(OpenPgpConstants.jcj[i]);
-					HashAlgorithm hash = FgL.B((int)OpenPgpConstants.jcj[i]);
+					hashIds.SA(OpenPgpConstants.HashAlgorithmIds[i]);
+					HashAlgorithm hash = FgL.B((int)OpenPgpConstants.HashAlgorithmIds[i]);
 					ListAddProxy.R<object, ArrayList>(hashes, hash, 186, 217);
 				}
 			}
@@ -1529,7 +1529,7 @@ namespace kwo170n
 				text.S(yo());
 				LogInfo(text.i());
 				byte hashId = FgL.Qu(yo());
-				if (!FgL.w(OpenPgpConstants.jcj, 7, hashId)) {
+				if (!FgL.w(OpenPgpConstants.HashAlgorithmIds, 7, hashId)) {
 					GrowableByteBuffer message = new GrowableByteBuffer();
 					message.m("Unsupported signing algorithm: ");
 					message.S(yo());
@@ -1630,7 +1630,7 @@ namespace kwo170n
 
 		private void ClearSignStreaming() {
 			byte hashId = FgL.Qu(yo());
-			if (!FgL.w(OpenPgpConstants.jcj, 7, hashId)) {
+			if (!FgL.w(OpenPgpConstants.HashAlgorithmIds, 7, hashId)) {
 				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
@@ -1850,7 +1850,7 @@ namespace kwo170n
 
 		private void SignDetached(ObjectVector packets) {
 			byte hashId = FgL.Qu(yo());
-			if (!FgL.w(OpenPgpConstants.jcj, 7, hashId)) {
+			if (!FgL.w(OpenPgpConstants.HashAlgorithmIds, 7, hashId)) {
 				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());
@@ -1955,7 +1955,7 @@ namespace kwo170n
 
 		private void SignLiteral(FRO literal, ObjectVector packets) {
 			byte hashId = FgL.Qu(yo());
-			if (!FgL.w(OpenPgpConstants.jcj, 7, hashId)) {
+			if (!FgL.w(OpenPgpConstants.HashAlgorithmIds, 7, hashId)) {
 				GrowableByteBuffer message = new GrowableByteBuffer();
 				message.m("Unsupported signing algorithm: ");
 				message.S(yo());

@@ -89,7 +89,7 @@ namespace kwo170n
             }
             else
             {
-                buffer.u(OpenPgpConstants.jcj, 7);
+                buffer.u(OpenPgpConstants.HashAlgorithmIds, 7);
             }
         }
 
@@ -103,7 +103,7 @@ namespace kwo170n
             }
             else
             {
-                buffer.u(OpenPgpConstants.jcl, 4);
+                buffer.u(OpenPgpConstants.CompressionAlgorithmIds, 4);
             }
         }
 
@@ -207,7 +207,7 @@ namespace kwo170n
                 m_signature.g(0x13);
                 m_signature.E(0x13);
                 m_signature.i(0xf);
-                m_signature.S(OpenPgpConstants.jcj[0]);
+                m_signature.S(OpenPgpConstants.HashAlgorithmIds[0]);
 
                 m_status = 2;
             }

@@ -91,13 +91,13 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The same lazy default as N(), here the first 7 bytes of OpenPgpConstants.jcj.
+        /// The same lazy default as N(), here the first 7 bytes of OpenPgpConstants.HashAlgorithmIds.
         /// </summary>
         public static byte[] B()
         {
             if (hashPreferences.O() <= 0)
             {
-                hashPreferences.g(OpenPgpConstants.jcj, 7);
+                hashPreferences.g(OpenPgpConstants.HashAlgorithmIds, 7);
             }
             return hashPreferences.w();
         }
@@ -114,13 +114,13 @@ namespace kwo170n
         }
 
         /// <summary>
-        /// The same lazy default, here the first 4 bytes of OpenPgpConstants.jcl.
+        /// The same lazy default, here the first 4 bytes of OpenPgpConstants.CompressionAlgorithmIds.
         /// </summary>
         public static byte[] E()
         {
             if (compressionPreferences.O() <= 0)
             {
-                compressionPreferences.g(OpenPgpConstants.jcl, 4);
+                compressionPreferences.g(OpenPgpConstants.CompressionAlgorithmIds, 4);
             }
             return compressionPreferences.w();
         }
@@ -1220,7 +1220,7 @@ namespace kwo170n
         {
             if (pa(A))
             {
-                return OpenPgpConstants.jcj[0];
+                return OpenPgpConstants.HashAlgorithmIds[0];
             }
             GrowableByteBuffer name = new GrowableByteBuffer();
             name.m(A);
@@ -1520,7 +1520,7 @@ namespace kwo170n
         {
             if (pa(A))
             {
-                return OpenPgpConstants.jcl[0];
+                return OpenPgpConstants.CompressionAlgorithmIds[0];
             }
             GrowableByteBuffer name = new GrowableByteBuffer();
             name.m(A);

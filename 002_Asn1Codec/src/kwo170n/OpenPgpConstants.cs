@@ -405,7 +405,7 @@ namespace kwo170n
         /// Default list used by FRj.L when a user ID has no signature; FRj.K also takes its first
         /// entry, 2.
         /// </summary>
-        public static byte[] jcj = new byte[] { 2, 8, 9, 10, 11, 1, 3 };
+        public static byte[] HashAlgorithmIds = new byte[] { 2, 8, 9, 10, 11, 1, 3 };
 
         /// <summary>
         /// Three-entry byte list, values 1, 16 and 17.
@@ -420,7 +420,7 @@ namespace kwo170n
         /// <summary>
         /// Default list used by FRj.i when a user ID has no signature.
         /// </summary>
-        public static byte[] jcl = new byte[] { 1, 2, 3, 0 };
+        public static byte[] CompressionAlgorithmIds = new byte[] { 1, 2, 3, 0 };
 
         #endregion
     }
