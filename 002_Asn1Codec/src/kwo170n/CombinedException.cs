@@ -15,7 +15,7 @@ namespace kwo170n
             {
                 // A separator goes in only once the builder already holds text, so it never leads
                 // and never trails.
-                if (builder.x > 0) builder.l(StringTools.dyp);
+                if (builder.x > 0) builder.l(StringTools.MessageSeparator);
                 builder.l(StringTools.FK(exception));
             }
             return nXk.Y<object>(builder, 990, 'Γ');

@@ -11,7 +11,7 @@ namespace kwo170n
 		/// <summary>
 		/// The line separator put between joined messages.
 		/// </summary>
-		public static string dyp = Environment.NewLine;
+		public static string MessageSeparator = Environment.NewLine;
 
 		/// <summary>
 		/// The short name of the object's class, as used for error codes.
