@@ -42,7 +42,7 @@ namespace kwo170n
                 if ((lastPath as XPathStep).L == XPathStep.h)
                 {
                     return handler.n(
-                        ((XPathStep)lastPath).dzx);
+                        ((XPathStep)lastPath).KeyText);
                 }
                 return handler.a();
             }
@@ -102,7 +102,7 @@ namespace kwo170n
                         "@Attribute should at end of xpath");
                 }
 
-                IEnumerable n = (p as XPathStep).dzx;
+                IEnumerable n = (p as XPathStep).KeyText;
                 if ((string)n == "..")
                 {
                     builder = new EF();
@@ -165,13 +165,13 @@ namespace kwo170n
             if (p.T == null
                 || p.T.x() <= 0)
             {
-                return (p as XPathStep).dzx;
+                return (p as XPathStep).KeyText;
             }
 
             if (!handler.v(
                 TwoPartConcatProxy.B<string, string>(
                     newPath,
-                    (p as XPathStep).dzx, 'ª', 186)))
+                    (p as XPathStep).KeyText, 'ª', 186)))
             {
                 return null;
             }
@@ -213,7 +213,7 @@ namespace kwo170n
                 if (StringEqualsProxy.Q<string, string>(
                     (string)first, (string)second, 98, 88))
                 {
-                    return (p as XPathStep).dzx;
+                    return (p as XPathStep).KeyText;
                 }
 
                 try
@@ -221,7 +221,7 @@ namespace kwo170n
                     for (var j2 = 1; ; ++j2)
                     {
                         object newpath = new object[4];
-                        ((object[])newpath)[0] = (p as XPathStep).dzx as string;
+                        ((object[])newpath)[0] = (p as XPathStep).KeyText as string;
                         ((object[])newpath)[1] = "[";
                         ((object[])newpath)[2] = j2;
                         ((object[])newpath)[3] = "]";
@@ -329,7 +329,7 @@ namespace kwo170n
                 switch (c)
                 {
                     case '/':
-                        currentPath.dzx = nXk.Y<object>(sigmentBuilder as EF, 961, 'Ό');
+                        currentPath.KeyText = nXk.Y<object>(sigmentBuilder as EF, 961, 'Ό');
                         returnValue.Add(currentPath);
                         currentPath = new XPathStep();
                         ((EF)sigmentBuilder).j(0);
@@ -390,7 +390,7 @@ namespace kwo170n
             }
             if (sigmentBuilder.x > 0)
             {
-                currentPath.dzx = sigmentBuilder.ToString();
+                currentPath.KeyText = sigmentBuilder.ToString();
                 returnValue.Add(currentPath);
             }
             return returnValue;

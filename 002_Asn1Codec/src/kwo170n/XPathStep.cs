@@ -24,7 +24,7 @@ namespace kwo170n
 		/// <summary>
 		/// The value of the key.
 		/// </summary>
-		public string dzx = null; // Key value
+		public string KeyText = null; // Key value
 
         /// <summary>
         /// The probes that used to locate the key.
