@@ -43,7 +43,7 @@ namespace kwo170n
         /// <summary>
         /// Error handling mode used when the local output file cannot be opened.
         /// </summary>
-        protected internal int gix;
+        protected internal int outputFileErrorMode;
         
         /// <summary>
         /// Local output stream.
@@ -185,7 +185,7 @@ namespace kwo170n
             t = null;
             giv = "";
             localOutputFile = "";
-            gix = 0;
+            outputFileErrorMode = 0;
             localOutputStream = null;
             outputHolder.T = null;
             totalBytesTransferred = 0L;
@@ -670,9 +670,9 @@ namespace kwo170n
             catch(System.IO.IOException)
             {
                 CodedException error = new CodedException(304, RvB.J<string, string, string>("Cannot open/write file \"", this.localOutputFile, "\".", '\u02D7', 737));
-                // gix selects the reaction to an open failure. Mode 0 throws, mode 1 passes the
+                // outputFileErrorMode selects the reaction to an open failure. Mode 0 throws, mode 1 passes the
                 // error to B, and any other value ignores it, leaving no output open.
-                switch(this.gix)
+                switch(this.outputFileErrorMode)
                 {
                     case 0:
                         throw error;
