@@ -13,10 +13,10 @@ namespace kwo170n
 		internal string l;
 		private bool optionFlag;
 		internal string j;
-		protected internal byte[] jny;
+		protected internal byte[] archivePassword;
 		public virtual void K(byte[] password)
 		{
-			jny = password;
+			archivePassword = password;
 		}
 		public int jnz;
 		private byte[] copyBuffer;
@@ -35,7 +35,7 @@ namespace kwo170n
 			l = "";
 			j = "";
 			optionFlag = false;
-			jny = new byte[0];
+			archivePassword = new byte[0];
 			jnz = -1;
 			W = null;
 			savedTimestamp = 0L;
@@ -1189,21 +1189,21 @@ namespace kwo170n
 			object stream = new FHa(G, dataStart, entry.f());
 			if (entry.Q())
 			{
-				if (jny.Length == 0)
+				if (archivePassword.Length == 0)
 				{
 					throw new CodedException(105, "A password is required, but was not supplied.");
 				}
 				if (entry.P())
 				{
-					stream = new FSk((StreamWrapperBase)stream, jny, entry.WB(), entry.f(), jnu);
+					stream = new FSk((StreamWrapperBase)stream, archivePassword, entry.WB(), entry.f(), jnu);
 				}
 				else if (entry.WD())
 				{
-					stream = new FLC((StreamWrapperBase)stream, jny, entry.f());
+					stream = new FLC((StreamWrapperBase)stream, archivePassword, entry.f());
 				}
 				else
 				{
-					stream = new FHw((StreamWrapperBase)stream, jny, entry.g(), entry.rr());
+					stream = new FHw((StreamWrapperBase)stream, archivePassword, entry.g(), entry.rr());
 				}
 			}
 			// The CRC is not checked when K() is set.
