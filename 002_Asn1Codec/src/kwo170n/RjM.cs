@@ -324,6 +324,6 @@ internal sealed class RjM
 	[StructLayout(LayoutKind.Auto)]
 	internal struct T
 	{
-		internal Uri hpd;
+		internal Uri parsedUri;
 	}
 }

@@ -9,27 +9,27 @@ namespace kwo170n
 	{
 		public UrlInfo(string url)
 		{
-			this.data.hpd = new Uri(url);
+			this.data.parsedUri = new Uri(url);
 		}
 
 		public string GetAbsolutePath()
 		{
-			return this.data.hpd.AbsolutePath;
+			return this.data.parsedUri.AbsolutePath;
 		}
 
 		public string GetAbsoluteUri()
 		{
-			return this.data.hpd.AbsoluteUri;
+			return this.data.parsedUri.AbsoluteUri;
 		}
 
 		public string GetLocalPath()
 		{
-			return this.data.hpd.LocalPath;
+			return this.data.parsedUri.LocalPath;
 		}
 
 		public int GetPort()
 		{
-			return this.data.hpd.Port;
+			return this.data.parsedUri.Port;
 		}
 
 		/// <summary>
@@ -61,13 +61,13 @@ namespace kwo170n
 
 		public string GetScheme()
 		{
-			string result = this.data.hpd.Scheme;
+			string result = this.data.parsedUri.Scheme;
 			return result;
 		}
 
 		public bool IsDefaultPort()
 		{
-			return this.data.hpd.IsDefaultPort;
+			return this.data.parsedUri.IsDefaultPort;
 		}
 
 		private RjM.T data;
