@@ -86,9 +86,9 @@ namespace kwo170n
 
 		public int R;
 
-		protected internal RaF gmk;
+		protected internal RaF entryNode;
 
-		public bool gml;
+		public bool XmlStale;
 
 		private EdY.SharedText cache;
 
@@ -127,28 +127,28 @@ namespace kwo170n
 			this.summaryType = 0;
 			this.titleType = 0;
 			this.R = -1;
-			this.gmk = null;
+			this.entryNode = null;
 			base.O = null;
-			this.gml = true;
+			this.XmlStale = true;
 			this.cache.F = "";
 			this.i = new ObjectVector();
 			if (root == null)
 			{
 				root = new RaF(parent, "", "entry", "", "entry", new ObjectVector(), new ObjectVector(), -1, -1);
 			}
-			this.gmk = root;
+			this.entryNode = root;
 			base.O = parent;
 			this.R = index;
 			if (aR.h<string>(xml, 'ǅ', 'Ơ') > 0)
 			{
-				this.gml = false;
+				this.XmlStale = false;
 			}
 			this.cache.F = xml;
 		}
 
 		public RaF f()
 		{
-			return this.gmk;
+			return this.entryNode;
 		}
 
 		public RaF w()
@@ -182,7 +182,7 @@ namespace kwo170n
 		
 		public int B(string path)
 		{
-			RaF node = this.gmk;
+			RaF node = this.entryNode;
 			string attribute = TextByteUtil.BI(path, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 30, 84) + 1);
 			path = TextByteUtil.Sk(path, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 571, 625));
 			node = node.FJ(path);
@@ -196,7 +196,7 @@ namespace kwo170n
 		public string y(string path)
 		{
 			string[] parts = (string[])TextByteUtil.Bv(path, "/");
-			RaF node = this.gmk;
+			RaF node = this.entryNode;
 			string attribute = "";
 			int index = 0;
 			while (index < parts.Length)
@@ -549,12 +549,12 @@ namespace kwo170n
 		
 		private void SetType(string path, int type, bool remove)
 		{
-			RaF node = this.gmk;
+			RaF node = this.entryNode;
 			string attribute = TextByteUtil.BI(path, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 598, 540) + 1);
 			path = TextByteUtil.Sk(path, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(path, "@", 965, 911));
 			if (remove)
 			{
-				this.gmk.FR(path);
+				this.entryNode.FR(path);
 			}
 			if (node.FJ(path) == null)
 			{
@@ -571,7 +571,7 @@ namespace kwo170n
 			{
 				typeAttribute.A = this.TypeToString(type);
 			}
-			this.gml = true;
+			this.XmlStale = true;
 		}
 		
 		public void K(string path, string value)
@@ -583,7 +583,7 @@ namespace kwo170n
 			else
 			{
 				string[] parts = (string[])TextByteUtil.Bv(path, "/");
-				RaF node = this.gmk;
+				RaF node = this.entryNode;
 				string attribute = "";
 				int index = 0;
 				while (index < parts.Length)
@@ -619,12 +619,12 @@ namespace kwo170n
 					{
 						found.A = value;
 					}
-					this.gml = true;
+					this.XmlStale = true;
 				}
 				else
 				{
 					node.FI(value);
-					this.gml = true;
+					this.XmlStale = true;
 				}
 			}
 		}
@@ -632,7 +632,7 @@ namespace kwo170n
 		private void RemovePath(string path)
 		{
 			string[] parts = (string[])TextByteUtil.Bv(path, "/");
-			RaF node = this.gmk;
+			RaF node = this.entryNode;
 			string attribute = "";
 			int index = 0;
 			while (index < parts.Length)
@@ -671,7 +671,7 @@ namespace kwo170n
 				node.FF(child);
 				index--;
 			}
-			this.gml = true;
+			this.XmlStale = true;
 		}
 		
 		private bool HasOnlyTypeAttributes(ObjectVector attributes)
@@ -691,17 +691,17 @@ namespace kwo170n
 
 		public string fP()
 		{
-			if (this.gmk == null || this.gmk.T() == 0)
+			if (this.entryNode == null || this.entryNode.T() == 0)
 			{
 				return "";
 			}
-			if (this.gml || this.cache.F == null || aR.h<string>(this.cache.F, '+', 'N') <= 0)
+			if (this.XmlStale || this.cache.F == null || aR.h<string>(this.cache.F, '+', 'N') <= 0)
 			{
 				ByteArrayBuilder writer = new ByteArrayBuilder();
 				this.rV(writer);
 				this.cache.F = writer.H();
 			}
-			this.gml = false;
+			this.XmlStale = false;
 			return this.cache.F;
 		}
 		
@@ -714,9 +714,9 @@ namespace kwo170n
 			{
 				base.O.K(reader.currentDomNode, this.R);
 			}
-			this.gmk = reader.currentDomNode;
+			this.entryNode = reader.currentDomNode;
 			this.cache.F = xml;
-			this.gml = false;
+			this.XmlStale = false;
 		}
 		
 		public void rV(ByteArrayBuilder writer)
@@ -747,7 +747,7 @@ namespace kwo170n
 				index++;
 			}
 			writer.g(">");
-			this.WriteElements(this.gmk, writer, TwoPartConcatProxy.B<string, string>(indent, "\t", 'Ɩ', 390));
+			this.WriteElements(this.entryNode, writer, TwoPartConcatProxy.B<string, string>(indent, "\t", 'Ɩ', 390));
 			writer.g("\r\n" + indent + "</entry>");
 		}
 

@@ -653,9 +653,9 @@ namespace kwo170n
             if (gmm == null)
             {
                 gmm = new ObjectVector();
-                if (gmk != null)
+                if (entryNode != null)
                 {
-                    rP = gmk.m() as RaF;
+                    rP = entryNode.m() as RaF;
                     while (rP != null)
                     {
                         if (RTL.y("link", rP.a()))
@@ -751,12 +751,12 @@ namespace kwo170n
             strComposedNs = "";
             strEdmNs = "";
             oRaLme.D("1.0", true, true);
-            if (RTL.Do(gmk.v()))
+            if (RTL.Do(entryNode.v()))
             {
-                gmk.J("http://www.w3.org/2005/Atom");
+                entryNode.J("http://www.w3.org/2005/Atom");
             }
 
-            oRaLme.f(gmk.J(), gmk.v());
+            oRaLme.f(entryNode.J(), entryNode.v());
             for (int index = 0; index < namespaces.v(); ++index)
             {
                 var oRdERN_cur = (Rag)namespaces.r(index);
@@ -1018,7 +1018,7 @@ namespace kwo170n
                 }
 
                 x_x.ur(sPValue);
-                gml = true;
+                XmlStale = true;
             }
             else
             {
@@ -1038,12 +1038,12 @@ namespace kwo170n
         {
             RaF rp;
 
-            if (state.Q == null && gmk != null)
+            if (state.Q == null && entryNode != null)
             {
                 state.Q = new ObjectVector();
-                if (gmk != null)
+                if (entryNode != null)
                 {
-                    rp = gmk.m() as RaF;
+                    rp = entryNode.m() as RaF;
                     while (rp != null)
                     {
                         // For format 3 the properties are inside the content element, otherwise

@@ -122,7 +122,7 @@ namespace kwo170n
             }
             int i=0;
             for (; i<state.S.v(); i++) {
-                if (((AtomFeedEntry)state.S.r(i)).gml) {
+                if (((AtomFeedEntry)state.S.r(i)).XmlStale) {
                     return true;
                 }
             }
@@ -134,7 +134,7 @@ namespace kwo170n
         {
             state.R.glv = b;
             for (int i=0; i< state.S.v(); i++) {
-                ((AtomFeedEntry)state.S.r(i)).gml = b;
+                ((AtomFeedEntry)state.S.r(i)).XmlStale = b;
             }
         }
 
