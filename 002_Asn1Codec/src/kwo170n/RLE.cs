@@ -94,7 +94,7 @@ namespace kwo170n
 
 		private string hiddenCommandText;
 
-		internal RMM gux;
+		internal RMM tempMessageFile;
 
 		internal bool Y;
 

@@ -35,7 +35,7 @@ namespace kwo170n
 			this.currentAction = 0;
 			this.message.W = "";
 			this.message.r = false;
-			this.gux = null;
+			this.tempMessageFile = null;
 			this.message.h = new ObjectVector();
 			this.message.D = 1;
 			this.overrideFilename = false;
@@ -54,7 +54,7 @@ namespace kwo170n
 			this.currentAction = 0;
 			this.message.W = "";
 			this.message.r = false;
-			this.gux = null;
+			this.tempMessageFile = null;
 			this.message.h = new ObjectVector();
 			this.message.D = 1;
 			this.overrideFilename = false;
@@ -267,12 +267,12 @@ namespace kwo170n
 				{
 					// The temporary file's path is passed to the base class, so the message body
 					// is read from that file.
-					this.gux = RMM.P("ipw", "tmp");
-					this.message.o.S(TextByteUtil.HP(this.gux.Z()));
+					this.tempMessageFile = RMM.P("ipw", "tmp");
+					this.message.o.S(TextByteUtil.HP(this.tempMessageFile.Z()));
 					this.message.o.QM(3);
 					this.message.W = this.message.o.ua();
 					this.eJ("\r\nThis is a message encoded in MIME format.\r\n\r\n");
-					base.L(this.gux.Z());
+					base.L(this.tempMessageFile.Z());
 				}
 				else
 				{
@@ -338,20 +338,20 @@ namespace kwo170n
 						// Cleanup runs even if the send fails. The message is marked unprepared,
 						// the temporary file is removed, and the object returns to idle.
 						this.message.r = false;
-						flag = this.gux != null;
+						flag = this.tempMessageFile != null;
 						if (flag)
 						{
 							try
 							{
-								this.gux.X();
+								this.tempMessageFile.X();
 							}
 							catch (Exception)
 							{
 								// A temporary file that cannot be deleted is reported through B
 								// instead of being thrown, so currentAction is still reset.
-								this.B(new CodedException(304, RvB.J<string, string, string>("Could not delete temporary file \"", this.gux.r(), "\".", '\u0329', 799)));
+								this.B(new CodedException(304, RvB.J<string, string, string>("Could not delete temporary file \"", this.tempMessageFile.r(), "\".", '\u0329', 799)));
 							}
-							this.gux = null;
+							this.tempMessageFile = null;
 						}
 						Yd.w<object>(lockObject = ((ComponentCore)this).A, 727, 736);
 						try
