@@ -418,7 +418,7 @@ namespace kwo170n
 
         internal long t = 0L;
 
-        internal string igo = "";
+        internal string transferFileName = "";
 
         internal string E = "";
 
@@ -447,7 +447,7 @@ namespace kwo170n
             }
             else
             {
-                flag2 = (directory != null && aR.h<string>(directory, 'Γ', '϶') > 0 && igo != null && aR.h<string>(igo, 'Ν', 'ϸ') > 0);
+                flag2 = (directory != null && aR.h<string>(directory, 'Γ', '϶') > 0 && transferFileName != null && aR.h<string>(transferFileName, 'Ν', 'ϸ') > 0);
                 if (flag2)
                 {
                     T = true;
@@ -459,14 +459,14 @@ namespace kwo170n
                         directory = TwoPartConcatProxy.B<string, string>(directory, "/", 'ϒ', 962);
                     }
                     // This refuses to replace an existing file unless overwrite is allowed.
-                    flag2 = (!overwrite && new RMM(TwoPartConcatProxy.B<string, string>(directory, igo, 'ʟ', 655)).i());
+                    flag2 = (!overwrite && new RMM(TwoPartConcatProxy.B<string, string>(directory, transferFileName, 'ʟ', 655)).i());
                     if (flag2)
                     {
                         throw new CodedException(613, "LocalFile exists and Overwrite is set to False.");
                     }
                     try
                     {
-                        ign = new RCd(new RiM(TwoPartConcatProxy.B<string, string>(directory, igo, 'ʅ', 661)));
+                        ign = new RCd(new RiM(TwoPartConcatProxy.B<string, string>(directory, transferFileName, 'ʅ', 661)));
                     }
                     catch (IOException ex)
                     {
@@ -488,11 +488,11 @@ namespace kwo170n
                 flag2 = (fileName == null || !(aR.h<string>(fileName, ';', '^') > 0));
                 if (flag2)
                 {
-                    igo = "unnamedfile";
+                    transferFileName = "unnamedfile";
                 }
                 else
                 {
-                    igo = fileName;
+                    transferFileName = fileName;
                 }
             }
             else
@@ -505,7 +505,7 @@ namespace kwo170n
                     N = true;
                     W = new RCg(new RiX(path));
                     FileSystemInfo left = new FileInfo(path);
-                    igo = FgO.x<FileSystemInfo>(left as FileInfo, 897, '\u038B');
+                    transferFileName = FgO.x<FileSystemInfo>(left as FileInfo, 897, '\u038B');
                     // The timestamp is written in the fixed UTC pattern yyyy-MM-ddTHH:mm:ssZ.
                     this.E = RdQ.r(RRO.t<FileSystemInfo>((FileInfo)left, 'ʠ', 755), "yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'");
                 }

@@ -2186,7 +2186,7 @@ internal sealed class RaH:RdH, ITransferListener
     } // catch
 
     bool[] accept = new bool[] { true };
-    string[] fileName = new string[] { sessionData.igo };
+    string[] fileName = new string[] { sessionData.transferFileName };
     this.f(sessionData.igq,
            sessionData.l, 
            buddy, 
@@ -2194,13 +2194,13 @@ internal sealed class RaH:RdH, ITransferListener
            sessionData.E, 
            sessionData.q, 
            accept);
-    sessionData.igo = fileName[0];
+    sessionData.transferFileName = fileName[0];
 
-    if (!(accept[0] && sessionData.igo != null && aR.h<string>(sessionData.igo, '÷', '\u0092') > 0))
+    if (!(accept[0] && sessionData.transferFileName != null && aR.h<string>(sessionData.transferFileName, '÷', '\u0092') > 0))
     {
       this.EndTransfer(sessionData, null, false, false);
 
-      if (!(sessionData.igo != null && aR.h<string>(sessionData.igo, '\u038B', 'Ϯ') > 0))
+      if (!(sessionData.transferFileName != null && aR.h<string>(sessionData.transferFileName, '\u038B', 'Ϯ') > 0))
       {
         throw new CodedException(611, "Cannot send file: filename cannot be empty.");
       }
@@ -2209,7 +2209,7 @@ internal sealed class RaH:RdH, ITransferListener
     {
       string file = "<file xmlns='http://jabber.org/protocol/si/profile/file-transfer'";
 
-      file = kwo170n.FL.t<string, string, string, string>(file, " name='", this.EscapeXml(sessionData.igo), "'", 871, '̳');
+      file = kwo170n.FL.t<string, string, string, string>(file, " name='", this.EscapeXml(sessionData.transferFileName), "'", 871, '̳');
       if (!(sessionData.E == null || aR.h<string>(sessionData.E, 'Ļ', 'Ş') <= 0))
       {
         file = kwo170n.FL.t<string, string, string, string>(file, " date='", sessionData.E, "'", 111, ';');
@@ -3000,7 +3000,7 @@ internal sealed class RaH:RdH, ITransferListener
 
         this.Q(session.igq, 
                session.l, 
-               session.igo, 
+               session.transferFileName, 
                session.t,
                session.v(), 
                ComponentCore.gfr, 
@@ -3083,7 +3083,7 @@ internal sealed class RaH:RdH, ITransferListener
 
       this.Q(session.igq, 
              session.l, 
-             session.igo, 
+             session.transferFileName, 
              session.t + data.Length,
              session.u(session.t + data.Length), 
              session.ign == null ? data : ComponentCore.gfr, 
@@ -3181,7 +3181,7 @@ internal sealed class RaH:RdH, ITransferListener
       {
         this.v(session.igq, 
                session.l,
-               session.igo, 
+               session.transferFileName, 
                result && session.t >= session.q);
 
         object sync = base.A;
@@ -3245,7 +3245,7 @@ internal sealed class RaH:RdH, ITransferListener
       }
       else
       {
-        session.igo = RaH.FileNameOnly(this.state.p.Dy("name"));
+        session.transferFileName = RaH.FileNameOnly(this.state.p.Dy("name"));
         session.E = this.state.p.Dy("date");
         session.f = id;
         session.q = TextByteUtil.Ha(this.state.p.Dy("size"));
@@ -3261,7 +3261,7 @@ internal sealed class RaH:RdH, ITransferListener
         }
         else
         {
-          string[] fileName = new string[] { session.igo };
+          string[] fileName = new string[] { session.transferFileName };
           bool[] accept = new bool[] { true };
 
           this.f(session.igq, 
@@ -3272,13 +3272,13 @@ internal sealed class RaH:RdH, ITransferListener
                  session.q, 
                  accept);
 
-          session.igo = fileName[0];
+          session.transferFileName = fileName[0];
 
-          if (!(accept[0] && session.igo != null && aR.h<string>(session.igo, 'Ǯ', 'Ƌ') > 0))
+          if (!(accept[0] && session.transferFileName != null && aR.h<string>(session.transferFileName, 'Ǯ', 'Ƌ') > 0))
           {
             this.SendIqError(id, from, "not-acceptable");
             this.EndTransfer(session, from, false, false);
-            if (!(session.igo != null && aR.h<string>(session.igo, '̵', '͐') > 0))
+            if (!(session.transferFileName != null && aR.h<string>(session.transferFileName, '̵', '͐') > 0))
             {
               throw new CodedException(611, "Cannot send file: filename cannot be empty.");
             } // if
