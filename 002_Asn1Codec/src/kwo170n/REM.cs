@@ -20,7 +20,7 @@ public void J(int hashSize)
 
 		protected override byte[] HashFinal()
 		{
-			byte[] pad = PadXofMessage(gcr, gcs);
+			byte[] pad = PadXofMessage(pendingBlock, pendingBlockLength);
 			HashValue = new byte[HashSizeValue / 8];
 			int i = 0;
 			// Squeezes one rate block per pass; each pass after the first permutes a zero block so

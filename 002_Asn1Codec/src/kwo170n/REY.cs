@@ -29,9 +29,9 @@ internal class REY : System.Security.Cryptography.HashAlgorithm
 
 		protected ulong[][] gcq = null;
 
-		protected byte[] gcr = null;
+		protected byte[] pendingBlock = null;
 
-		protected int gcs = 0;
+		protected int pendingBlockLength = 0;
 
 public REY()
 		{
@@ -66,8 +66,8 @@ protected void H(REY target)
 					target.gcq[row][column] = gcq[row][column];
 				}
 			}
-			nFj.x<System.Array, System.Array>(gcr, 0, target.gcr, 0, gcr.Length, 488, 440);
-			target.gcs = gcs;
+			nFj.x<System.Array, System.Array>(pendingBlock, 0, target.pendingBlock, 0, pendingBlock.Length, 488, 440);
+			target.pendingBlockLength = pendingBlockLength;
 			target.gct = gct;
 			target.HashSizeValue = HashSizeValue;
 			target.j = j;
@@ -83,7 +83,7 @@ public virtual object jl()
 		protected override byte[] HashFinal()
 		{
 			// The padded tail is always a whole number of rate blocks, so Q accepts it.
-			byte[] pad = PadMessage(gcr, gcs);
+			byte[] pad = PadMessage(pendingBlock, pendingBlockLength);
 			Q(pad, this.gct);
 			HashValue = new byte[HashSizeValue / 8];
 			int i = 0;
@@ -123,19 +123,19 @@ public virtual object jl()
 				throw new System.ArgumentNullException("data");
 			}
 			// Input that does not fill the pending block is only buffered; no permutation runs.
-			if (cbSize < gct - gcs)
+			if (cbSize < gct - pendingBlockLength)
 			{
-				nFj.x<System.Array, System.Array>(array, ibStart, gcr, gcs, cbSize, 202, 154);
-				gcs += cbSize;
+				nFj.x<System.Array, System.Array>(array, ibStart, pendingBlock, pendingBlockLength, cbSize, 202, 154);
+				pendingBlockLength += cbSize;
 				return;
 			}
 			int consumed = 0;
-			if (gcs > 0)
+			if (pendingBlockLength > 0)
 			{
 				// Top up the partial block first so it is absorbed before any later data.
-				consumed = gct - gcs;
-				nFj.x<System.Array, System.Array>(array, ibStart, gcr, gcs, consumed, 874, 826);
-				Q(gcr, gct);
+				consumed = gct - pendingBlockLength;
+				nFj.x<System.Array, System.Array>(array, ibStart, pendingBlock, pendingBlockLength, consumed, 874, 826);
+				Q(pendingBlock, gct);
 			}
 			if (cbSize - consumed >= gct)
 			{
@@ -145,17 +145,17 @@ public virtual object jl()
 				nFj.x<System.Array, System.Array>(array, ibStart + consumed, pad, 0, pad.Length, 261, 341);
 				Q(pad, pad.Length);
 			}
-			// The remainder is kept in gcr until the next call or HashFinal.
-			gcs = (cbSize - consumed) % gct;
-			if (gcs > 0)
+			// The remainder is kept in pendingBlock until the next call or HashFinal.
+			pendingBlockLength = (cbSize - consumed) % gct;
+			if (pendingBlockLength > 0)
 			{
-				System.Array.Copy(array, ibStart + cbSize - gcs, gcr, 0, gcs);
+				System.Array.Copy(array, ibStart + cbSize - pendingBlockLength, pendingBlock, 0, pendingBlockLength);
 			}
 		}
 
 		public override void Initialize()
 		{
-			gcs = 0;
+			pendingBlockLength = 0;
 			gcq = new ulong[5][];
 			for (int i = 0; i < gcq.Length; i++)
 			{
@@ -163,7 +163,7 @@ public virtual object jl()
 			}
 			// The buffer is at least 144 bytes, the largest rate used by these classes, so one
 			// buffer fits any rate.
-			gcr = new byte[gct > 144 ? gct : 144];
+			pendingBlock = new byte[gct > 144 ? gct : 144];
 		}
 
 		private byte[] PadMessage(byte[] array, int length)
