@@ -18,12 +18,12 @@ namespace kwo170n
 			this.t = EZd.yU("aes");
 			EZd.a(this.t, CipherMode.ECB);
 			this.A = CreateEncryptorProxy.C<SymmetricAlgorithm>(this.t, key, new byte[this.i], '\u031B', 890);
-			for (int index = 1; index < this.jhr.Length; index++)
+			for (int index = 1; index < this.keystreamCounter.Length; index++)
 			{
-				this.jhr[index] = 0;
+				this.keystreamCounter[index] = 0;
 			}
 			// The counter starts at 1 in its first byte with all other bytes zero.
-			this.jhr[0] = 1;
+			this.keystreamCounter[0] = 1;
 		}
 
 		public int y()
@@ -37,10 +37,10 @@ namespace kwo170n
 		/// </summary>
 		private void IncrementCounter()
 		{
-			for (int index = 0; index < this.jhr.Length; index++)
+			for (int index = 0; index < this.keystreamCounter.Length; index++)
 			{
-				this.jhr[index] = (byte)((int)this.jhr[index] + 1 & 255);
-				if (this.jhr[index] != 0)
+				this.keystreamCounter[index] = (byte)((int)this.keystreamCounter[index] + 1 & 255);
+				if (this.keystreamCounter[index] != 0)
 				{
 					return;
 				}
@@ -49,16 +49,16 @@ namespace kwo170n
 
 		public byte[] X()
 		{
-			byte[] block = new byte[this.jhr.Length];
+			byte[] block = new byte[this.keystreamCounter.Length];
 			// Encrypts the counter before advancing it, so the first block uses counter value 1.
-			this.A.TransformBlock(this.jhr, 0, 16, block, 0);
+			this.A.TransformBlock(this.keystreamCounter, 0, 16, block, 0);
 			this.IncrementCounter();
 			return block;
 		}
 
 		public void Q(byte[] data)
 		{
-			if (data.Length != this.jhr.Length)
+			if (data.Length != this.keystreamCounter.Length)
 			{
 				throw new IOException("Wrong data size for AES encryption.");
 			}
@@ -117,7 +117,7 @@ namespace kwo170n
 
 		internal ICryptoTransform A = null;
 
-		internal byte[] jhr = new byte[16];
+		internal byte[] keystreamCounter = new byte[16];
 
 		internal int i = 16;
 	}
