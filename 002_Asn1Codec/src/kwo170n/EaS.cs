@@ -103,7 +103,7 @@ namespace kwo170n {
 							ConfigurePooled(config);
 					} else {
 						state.G = new EwC((EYO) eventHandler);
-						state.G.Jl("KeepAlive=True");
+						state.G.ConfigSetting("KeepAlive=True");
 						pooledConnection = new EaS.Wq(state.G);
 						if (config != null)
 							ConfigureNew(config);
@@ -119,7 +119,7 @@ namespace kwo170n {
 					ConfigureNew(config);
 			}
 
-			state.G.Jl("AllowNTLMFallback=True");
+			state.G.ConfigSetting("AllowNTLMFallback=True");
 		}
 
 		// Public Methods
@@ -280,7 +280,7 @@ namespace kwo170n {
 			return state.G.f();
 		}
 		public string S(string selection) {
-			return (string)state.G.Jl(selection);
+			return (string)state.G.ConfigSetting(selection);
 		}
 		public void bE() {
 			responseText = null;
@@ -374,7 +374,7 @@ namespace kwo170n {
 		}
 		public bool bq() {
 			try {
-				return StringTools.FV(state.G.Jl("KeepAlive"),false);
+				return StringTools.FV(state.G.ConfigSetting("KeepAlive"),false);
 			} catch (ua) {
 				return false;
 			}
@@ -431,9 +431,9 @@ namespace kwo170n {
 		}
 		public void dl(string additionalAuthorization) {
 			if (!StringTools.jd(additionalAuthorization))
-				state.G.Jl("Authorization=\"" + additionalAuthorization + "\"");
+				state.G.ConfigSetting("Authorization=\"" + additionalAuthorization + "\"");
 			else
-				state.G.Jl("Authorization=");
+				state.G.ConfigSetting("Authorization=");
 		}
 		public void dH(string protocolVersion) {
 			string newHttpVersion = "1.1";
@@ -445,16 +445,16 @@ namespace kwo170n {
 				newHttpVersion = "1.1";
 			else
 				throw new Asn1Codec.LocalizedException("Unknown HTTP Protocol version: " + protocolVersion);
-			state.G.Jl("HTTPVersion=" + newHttpVersion);
+			state.G.ConfigSetting("HTTPVersion=" + newHttpVersion);
 		}
 		public void dx(string httpVersion) {
 			state.G.cm(httpVersion);
 		}
 		public void dO(bool keepAlive) {
 			if (keepAlive == true)
-				state.G.Jl("KeepAlive=true");
+				state.G.ConfigSetting("KeepAlive=true");
 			else
-				state.G.Jl("KeepAlive=false");
+				state.G.ConfigSetting("KeepAlive=false");
 		}
 		public void dF(string method) {
 			otherHeaders = method;
@@ -588,9 +588,9 @@ namespace kwo170n {
 					state.G.P(5);
 			}
 			if (!StringTools.jd((string) kerberosSPN))
-				state.G.Jl("KerberosSPN=\"" + kerberosSPN + "\"");
+				state.G.ConfigSetting("KerberosSPN=\"" + kerberosSPN + "\"");
 			if (!StringTools.jd((string) kerberosToken)) {
-				state.G.Jl("KerberosToken=\"" + kerberosToken + "\"");
+				state.G.ConfigSetting("KerberosToken=\"" + kerberosToken + "\"");
 			}
       if (!StringTools.jd((string) httpUser))
         state.G.Ja((string) httpUser);
@@ -602,27 +602,27 @@ namespace kwo170n {
 			if (config.Yk("internalconfig") > 0) {
 				int len = config.Yk("internalconfig");
 				for (int i = 0; i < len; i++)
-					state.G.Jl(config.xV("internalconfig",i));
+					state.G.ConfigSetting(config.xV("internalconfig",i));
 			}
 
 			// Handle the connection side logging
 			object recordFile = config.YY("recordtofile");
 			if (!StringTools.jd((string) recordFile)) {
-				state.G.Jl("RecordToFile=\"" + recordFile + "\"");
+				state.G.ConfigSetting("RecordToFile=\"" + recordFile + "\"");
 			}
 
 			// Handle the security layer
 			if (StringTools.FV(config.YY("UseInternalSecurityAPI"), false)) {
-				state.G.Jl("UseInternalSecurityAPI=true");
+				state.G.ConfigSetting("UseInternalSecurityAPI=true");
 			}	else if (StringTools.FV(config.YY("UseManagedSecurityAPI"), false)) {
-				state.G.Jl("UseManagedSecurityAPI=true");
+				state.G.ConfigSetting("UseManagedSecurityAPI=true");
 			}
 			if (StringTools.FV(config.YY("UsePlatformHTTP"), false)) {
-				state.G.Jl("UsePlatformHTTPClient=true");
-				state.G.Jl("KeepAlive=True");
+				state.G.ConfigSetting("UsePlatformHTTPClient=true");
+				state.G.ConfigSetting("KeepAlive=True");
 			}
       if (!StringTools.jd(config.YY("SSLEnabledProtocols"))) {
-          state.G.Jl("SSLEnabledProtocols=" + config.YY("SSLEnabledProtocols"));
+          state.G.ConfigSetting("SSLEnabledProtocols=" + config.YY("SSLEnabledProtocols"));
       }
 		}
 		private void ReadErrorHandling(IScriptItem config) {
@@ -731,7 +731,7 @@ namespace kwo170n {
 				if (!StringTools.jd(proxyPass))
 					state.G.cQ(proxyPass);
 				if (!StringTools.jd(proxyAuthToken)) {
-					state.G.Jl("ProxyAuthorization=" + proxyAuthToken);
+					state.G.ConfigSetting("ProxyAuthorization=" + proxyAuthToken);
 				}
 
 				if (Ek.p(proxySSLType,"auto"))
@@ -744,10 +744,10 @@ namespace kwo170n {
 					state.G.cw(3);
 
 				if (!StringTools.jd(proxyExceptions))
-					state.G.Jl("ProxyExceptionsList=" + proxyExceptions);
+					state.G.ConfigSetting("ProxyExceptionsList=" + proxyExceptions);
 			}
 			if (StringEqualsProxy.Q<string, string>(proxyAuto, "true", 240, 202)) {
-				state.G.Jl("RaiseProxyReadErrors=false");
+				state.G.ConfigSetting("RaiseProxyReadErrors=false");
 				state.G.TZ(true);
 			}
 			// End proxy logic
@@ -794,7 +794,7 @@ namespace kwo170n {
 				hideResponse = StringTools.FV(config.YY("hideresponsefromlogfile"),false);
 				connectionId = (string) config.YY("connectionid");
 				try {
-					state.G.Jl("LogLevel=" + ToLogLevel(logVerbosity));
+					state.G.ConfigSetting("LogLevel=" + ToLogLevel(logVerbosity));
 				} catch (System.Exception) {}
 
 				if (!StringTools.jd((string) config.YY("sensitiveurlparams"))) {
@@ -842,15 +842,15 @@ namespace kwo170n {
 		private void ApplyDefaults(IScriptItem config) {
 			// Set up the standard config
 			state.G.Js(0L);
-			state.G.Jl("SynchronizeEvents=false");
-			state.G.Jl("OutBufferSize=0x10100");
-			state.G.Jl("InBufferSize=0x10100");
-			state.G.Jl("SSLIncludeCertChain=True");
+			state.G.ConfigSetting("SynchronizeEvents=false");
+			state.G.ConfigSetting("OutBufferSize=0x10100");
+			state.G.ConfigSetting("InBufferSize=0x10100");
+			state.G.ConfigSetting("SSLIncludeCertChain=True");
 			if (StringTools.jd((string) config.YY("useragent")))
-				state.G.Jl("UserAgent=" + UserAgentText);
+				state.G.ConfigSetting("UserAgent=" + UserAgentText);
 			else
-				state.G.Jl("UserAgent=" + config.YY("useragent"));
-      state.G.Jl("HTTPVersion=1.1");
+				state.G.ConfigSetting("UserAgent=" + config.YY("useragent"));
+      state.G.ConfigSetting("HTTPVersion=1.1");
 			state.G.J(true);
       state.G.TN(1);
       state.G.JP(60);
@@ -1084,9 +1084,9 @@ namespace kwo170n {
 				} finally {
 					if (!StringTools.jd(logFile)) {
 						if (!StringTools.jd(connectionId))
-							ELu.O(logFile).P(2, "[Connection: {0}]\t[Response] {1}, {2} Bytes Transferred", new string[] { connectionId, state.G.jH(), state.G.Jl("BytesTransferred") });
+							ELu.O(logFile).P(2, "[Connection: {0}]\t[Response] {1}, {2} Bytes Transferred", new string[] { connectionId, state.G.jH(), state.G.ConfigSetting("BytesTransferred") });
 						else
-							ELu.O(logFile).P(2, "[Response] {0}, {1} Bytes Transferred", new string[] { state.G.jH(), state.G.Jl("BytesTransferred") });
+							ELu.O(logFile).P(2, "[Response] {0}, {1} Bytes Transferred", new string[] { state.G.jH(), state.G.ConfigSetting("BytesTransferred") });
 						EF logText = new EF();
 						if (!StringTools.jd(connectionId))
 							logText.l("[Connection: ").l(connectionId).l("]\t");
@@ -1101,9 +1101,9 @@ namespace kwo170n {
 							}
 						}
 						if (state.G.r() == 5) {
-							logText.l("\r\nKerberos: ").l(state.G.Jl("KerberosLog")).l("\r\n");
+							logText.l("\r\nKerberos: ").l(state.G.ConfigSetting("KerberosLog")).l("\r\n");
 						}
-						logText.l(RedactUrl(state.G.Jl("SentHeaders")));
+						logText.l(RedactUrl(state.G.ConfigSetting("SentHeaders")));
 						if (logVerbosity >= 1) {
 							byte[] sentData = state.G.qd() as byte[];
 							if (sentData != null) {

@@ -2755,7 +2755,7 @@ namespace kwo170n
 			throw new FpB(ex);
 		}
 		}
-		public string Jl(string value)
+		public string ConfigSetting(string value)
 		{
 		object result6;
 		try

@@ -486,36 +486,36 @@ namespace kwo170n
             {
                 EwC nativeHTTP = new EwC(this);
 
-                nativeHTTP.Jl("OutBufferSize=0x10100"); nativeHTTP.Jl("InBufferSize=0x10100");
+                nativeHTTP.ConfigSetting("OutBufferSize=0x10100"); nativeHTTP.ConfigSetting("InBufferSize=0x10100");
 
-                nativeHTTP.Jl("SynchronizeEvents=false");
+                nativeHTTP.ConfigSetting("SynchronizeEvents=false");
 
-                nativeHTTP.Jl("SSLIncludeCertChain=True");
+                nativeHTTP.ConfigSetting("SSLIncludeCertChain=True");
 
                 bool usePlatformHTTP = StringTools.FV(base.T.Rx("UsePlatformHTTP"), false);
 
                 if (usePlatformHTTP)
                 {
-                    nativeHTTP.Jl("UsePlatformHTTPClient=true");
+                    nativeHTTP.ConfigSetting("UsePlatformHTTPClient=true");
                 }
                 if (fes)
-                    nativeHTTP.Jl("UseManagedSecurityAPI=true");
+                    nativeHTTP.ConfigSetting("UseManagedSecurityAPI=true");
 
                 nativeHTTP.J(true);
 
 
-                nativeHTTP.Jl("UserAgent=" + E());
+                nativeHTTP.ConfigSetting("UserAgent=" + E());
                 if (!StringTools.jd(vY))
-                    nativeHTTP.Jl("RecordToFile=\"" + vY + "\"");
+                    nativeHTTP.ConfigSetting("RecordToFile=\"" + vY + "\"");
 
                 if (!StringTools.jd(vj))
-                    nativeHTTP.Jl("Authorization=\"" + vj + "\"");
+                    nativeHTTP.ConfigSetting("Authorization=\"" + vj + "\"");
 
                 if (fdw != null && fdw.Length > 0)
                 {
                     for (System.Int32 i = 0; (i < fdw.Length); ++i)
                     {
-                        nativeHTTP.Jl(fdw[i]);
+                        nativeHTTP.ConfigSetting(fdw[i]);
                     }
                 }
 
@@ -554,7 +554,7 @@ namespace kwo170n
 
                 if (!StringTools.jd(fdy))
                 {
-                    nativeHTTP.Jl("KerberosSPN=\"" + fdy + "\"");
+                    nativeHTTP.ConfigSetting("KerberosSPN=\"" + fdy + "\"");
                 }
 
 
@@ -568,7 +568,7 @@ namespace kwo170n
                         nativeHTTP.Jg(this.Y + "?" + y(feo));
                     }
                 }
-                nativeHTTP.Jl("HTTPVersion=" + base.w);
+                nativeHTTP.ConfigSetting("HTTPVersion=" + base.w);
 
                 if (vs != null)
                 {
@@ -650,7 +650,7 @@ namespace kwo170n
 
                 if (string.Equals(j, "true"))
                 {
-                    nativeHTTP.Jl("RaiseProxyReadErrors=false");
+                    nativeHTTP.ConfigSetting("RaiseProxyReadErrors=false");
                     nativeHTTP.TZ(true);
                 }
 
@@ -703,7 +703,7 @@ namespace kwo170n
 
                     if (!StringTools.jd(authtoken))
                     {
-                        nativeHTTP.Jl("ProxyAuthorization=" + authtoken);
+                        nativeHTTP.ConfigSetting("ProxyAuthorization=" + authtoken);
                     }
                     string proxytunnelping = Gh();
 
@@ -983,7 +983,7 @@ namespace kwo170n
                                 sb.l("NTLM: The server requested authentication but credentials were not specified and none were found in credential cache.\r\n");
                             }
                         }
-                        sb.l(MaskAuthorization(nativeHTTP.Jl("SentHeaders")));
+                        sb.l(MaskAuthorization(nativeHTTP.ConfigSetting("SentHeaders")));
                         // Bodies are written to the log only when fep is set or the log level in
                         // fer is 4 or higher.
                         if (fep || fer >= 4)
