@@ -403,7 +403,7 @@ namespace kwo170n {
 		}
 		public void da(string url) {
 			this.url = url;
-			state.G.Jg(url);
+			state.G.SetTargetUrl(url);
 		}
 		public void dd(string formParams) {
 			postData = formParams;
@@ -914,14 +914,14 @@ namespace kwo170n {
 				responseText = null;
 				responseCookies = new nk();
 				responseHeaders = new nk();
-				state.G.Jg(url);
+				state.G.SetTargetUrl(url);
 
 				// See if we need to copy querystring to url
 				if (Ek.p(method, "post")) {
 					string reqType = requestType;
 					if (!StringTools.jd(reqType) && Ek.p(reqType, "querystring")) {
 						method = "get";
-						state.G.Jg(url + "?" + BuildQueryString(state.C));
+						state.G.SetTargetUrl(url + "?" + BuildQueryString(state.C));
 					}
 				}
 
@@ -960,7 +960,7 @@ namespace kwo170n {
 				} else if (Ek.p(method, "post")) {
 					string reqType = requestType;
 					if (Ek.p(reqType, "querystring")) {
-						state.G.Jg(url + "?" + BuildQueryString(state.C));
+						state.G.SetTargetUrl(url + "?" + BuildQueryString(state.C));
 						state.G.Tg("GET");
 					} else if (Ek.p(reqType, "multipartformdata")) {
 						if (StringTools.jd(boundary))

@@ -2653,7 +2653,7 @@ namespace kwo170n
 		object result = m_WrappedObject.lJ();
 		return result as string;
 		}
-		public void Jg(string aValue)
+		public void SetTargetUrl(string aValue)
 		{
 		try
 		{

@@ -526,7 +526,7 @@ namespace kwo170n
                 fel = new nk();
 
 
-                nativeHTTP.Jg(this.Y);
+                nativeHTTP.SetTargetUrl(this.Y);
 
                 if (!StringTools.jd(fdx))
                 {
@@ -565,7 +565,7 @@ namespace kwo170n
                     if (!StringTools.jd(z) && Ek.p(z, "querystring"))
                     {
                         feg = "get";
-                        nativeHTTP.Jg(this.Y + "?" + y(feo));
+                        nativeHTTP.SetTargetUrl(this.Y + "?" + y(feo));
                     }
                 }
                 nativeHTTP.ConfigSetting("HTTPVersion=" + base.w);
@@ -779,7 +779,7 @@ namespace kwo170n
                     nativeHTTP.a(base.i);
                     if (Ek.p(z, "querystring"))
                     {
-                        nativeHTTP.Jg(this.Y + "?" + y(feo));
+                        nativeHTTP.SetTargetUrl(this.Y + "?" + y(feo));
                         nativeHTTP.Tg("GET");
                     }
                     else if (Ek.p(z, "multipartformdata"))
