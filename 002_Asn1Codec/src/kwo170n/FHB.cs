@@ -15,7 +15,7 @@ namespace kwo170n
 		public FHB(string path, Fva settings, string encoding, IArchiveEvents owner):base(owner)
 		{
 			j = path;
-			jnw = encoding;
+			entryNameEncoding = encoding;
 			
 			if (!new RMM(path).i())
 			{

@@ -9,7 +9,7 @@ namespace kwo170n
 		internal FHv G;
 		internal FHp[] E;
 		internal long jnv;
-		internal string jnw;
+		internal string entryNameEncoding;
 		internal string l;
 		private bool optionFlag;
 		internal string j;
@@ -31,7 +31,7 @@ namespace kwo170n
 			settings.o = lenient;
 			jnu = null;
 			jnv = 0L;
-			jnw = "";
+			entryNameEncoding = "";
 			l = "";
 			j = "";
 			optionFlag = false;
@@ -48,7 +48,7 @@ namespace kwo170n
 			FHj archive = this;
 			object file;
 			archive.settings.o = lenient;
-			jnw = encoding;
+			entryNameEncoding = encoding;
 			j = path;
 			file = new RMM(path);
 			// Files larger than 0xFFFFFFFF bytes are read as Zip64 from the start.
@@ -72,7 +72,7 @@ namespace kwo170n
 		{
 			FHj archive = this;
 			archive.settings.o = lenient;
-			jnw = encoding;
+			entryNameEncoding = encoding;
 			j = "";
 			G = new FHv(data);
 			zs();
@@ -81,7 +81,7 @@ namespace kwo170n
 		{
 			FHj archive = this;
 			archive.settings.o = lenient;
-			jnw = encoding;
+			entryNameEncoding = encoding;
 			j = "";
 			G = new FHv(stream);
 			zs();
@@ -145,7 +145,7 @@ namespace kwo170n
 			byte[] buffer = new byte[length];
 			G.a(buffer, 0, buffer.Length);
 			// An empty encoding name selects the default text decoding.
-			object text = (StringEqualsProxy.Q<string, string>(jnw, "", 54, 12) ? TextByteUtil.Hi(buffer) : TextByteUtil.BO(buffer, jnw));
+			object text = (StringEqualsProxy.Q<string, string>(entryNameEncoding, "", 54, 12) ? TextByteUtil.Hi(buffer) : TextByteUtil.BO(buffer, entryNameEncoding));
 			return (string)text;
 		}
 		internal void C(long endRecord)
@@ -896,7 +896,7 @@ namespace kwo170n
 						remaining -= chunk;
 					}
 					G.m((int)remaining);
-					FHQ entryWriter = new FHi((StreamWrapperBase)output, context.Bd(), jnw);
+					FHQ entryWriter = new FHi((StreamWrapperBase)output, context.Bd(), entryNameEncoding);
 					((object)entryWriter as FHi).zq(false);
 					if (((FRk)context).x > ZipFormatConstants.joc)
 					{
@@ -1157,18 +1157,18 @@ namespace kwo170n
 			object encoded;
 			try
 			{
-				if (StringEqualsProxy.Q<string, string>(jnw, "", 427, 401))
+				if (StringEqualsProxy.Q<string, string>(entryNameEncoding, "", 427, 401))
 				{
 					encoded = TextByteUtil.HP(text);
 				}
 				else
 				{
-					encoded = TextByteUtil.BK(text, jnw);
+					encoded = TextByteUtil.BK(text, entryNameEncoding);
 				}
 			}
 			catch (CodedException)
 			{
-				throw new System.IO.IOException("Invalid encoding " + jnw + ".");
+				throw new System.IO.IOException("Invalid encoding " + entryNameEncoding + ".");
 			}
 			return (byte[])encoded;
 		}
