@@ -80,7 +80,7 @@ namespace kwo170n
                 }
                 u();
                 state = StateBusy;
-                ghw = domain;
+                authDomain = domain;
             }
             finally
             {

@@ -185,7 +185,7 @@ namespace kwo170n
 
         protected RHX ghv;
 
-        protected internal string ghw;
+        protected internal string authDomain;
 
         private bool noLmResponse;
 
@@ -332,7 +332,7 @@ namespace kwo170n
             ghu = false;
             this.k = "";
             ghv = null;
-            ghw = "";
+            authDomain = "";
             state.K = null;
             noLmResponse = true;
             U = false;
@@ -438,7 +438,7 @@ namespace kwo170n
             W = "";
             ghu = false;
             this.k = "";
-            ghw = "";
+            authDomain = "";
             state.K = null;
             noLmResponse = true;
             U = false;
@@ -605,8 +605,8 @@ namespace kwo170n
         {
             if (ab.y("Domain"))
             {
-                if (ab.a()) return ghw;
-                ghw = ab.m();
+                if (ab.a()) return authDomain;
+                authDomain = ab.m();
             }
             else if (ab.y("ShareLocalPort"))
             {
@@ -2864,7 +2864,7 @@ namespace kwo170n
             {
                 state.K.P(noLmResponse);
                 byte[] challenge = TextByteUtil.u(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin(ah));
-                byte[] token = state.K.T(ab, ac, ghw, ae, af, challenge, this.ChannelBindingData());
+                byte[] token = state.K.T(ab, ac, authDomain, ae, af, challenge, this.ChannelBindingData());
                 if (token == null)
                 {
                     return "";
