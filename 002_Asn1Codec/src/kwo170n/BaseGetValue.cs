@@ -803,7 +803,7 @@ namespace kwo170n
 
 	public abstract class EFC : ERE
 	{
-		protected SqlExpressionNode dpu;
+		protected SqlExpressionNode havingCondition;
 		protected SqlExpressionNode d;
 		protected SqlExpressionNode dpv;
 		[System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
@@ -880,12 +880,12 @@ namespace kwo170n
 
 		public void P(SqlExpressionNode pHaving)
 		{
-			dpu = pHaving;
+			havingCondition = pHaving;
 		}
 
 		public SqlExpressionNode E()
 		{
-			object tHaving = dpu;
+			object tHaving = havingCondition;
 			return (SqlExpressionNode)tHaving;
 		}
 
@@ -921,8 +921,8 @@ namespace kwo170n
 			try
 			{
 				// Returns -1 when there is no HAVING value or its conversion throws.
-				tResult = dpu != null
-					? dpu.nn().H(tDefaultValue)
+				tResult = havingCondition != null
+					? havingCondition.nn().H(tDefaultValue)
 					: tDefaultValue;
 			}
 			catch (Exception pExc)
@@ -953,7 +953,7 @@ namespace kwo170n
 		{
 			base.WM(pStatementType);
 			ERE tSelInt = (EFC)pStatementType;
-			dpu = ((EFC)tSelInt).dpu != null ? (SqlExpressionNode)((EFC)tSelInt).dpu.nY() : null;
+			havingCondition = ((EFC)tSelInt).havingCondition != null ? (SqlExpressionNode)((EFC)tSelInt).havingCondition.nY() : null;
 			// The WHERE, HAVING and dpv expressions are deep-copied, while the CTE structure G is
 			// shared by reference.
 			this.d = ((EFC)pStatementType).d != null ? ((object)tSelInt as EFC).d != null ? (SqlExpressionNode)((object)tSelInt as EFC).d.nY() : null : null;
