@@ -98,7 +98,7 @@ namespace kwo170n
 		
 		internal int gmn;
 
-		internal string gmo;
+		internal string entitySetName;
 		
 		public AtomFeedEntry(string title) : this(title, "", "")
 		{

@@ -42,7 +42,7 @@ namespace kwo170n
             RpR oPresultJsonItem = null;
             state.J = oPresultJsonItem;
             gmn = 0;
-            gmo = "";
+            entitySetName = "";
             metadataLevel = MetadataMinimal;
             string oPresultODataType = null;
             state.i = oPresultODataType;
@@ -50,7 +50,7 @@ namespace kwo170n
             basePath = basePathValue;
             state.J = jsonItem;
             gmn = entityKey;
-            gmo = entitySet;
+            entitySetName = entitySet;
             metadataLevel = metadataLevelValue;
             state.i = odataContext;
             state.W = editLink;
@@ -118,7 +118,7 @@ namespace kwo170n
 
 
         {
-            return state.t ? gmo : (string)fP();
+            return state.t ? entitySetName : (string)fP();
 
         }
 
@@ -468,7 +468,7 @@ namespace kwo170n
             RpR oPresultJsonItem = null;
             state.J = oPresultJsonItem;
             gmn = 0;
-            gmo = "";
+            entitySetName = "";
             metadataLevel = MetadataMinimal;
             string oPresultODataType = null;
             state.i = oPresultODataType;
@@ -493,7 +493,7 @@ namespace kwo170n
             RpR oPresultJsonItem = null;
             state.J = oPresultJsonItem;
             gmn = 0;
-            gmo = "";
+            entitySetName = "";
             metadataLevel = MetadataMinimal;
             string oPresultODataType = null;
             state.i = oPresultODataType;
