@@ -20,7 +20,7 @@ namespace kwo170n
 
         protected internal const int G = 1;
 
-        protected internal int hgh;
+        protected internal int timeProtocol;
 
         private int pendingAction;
 
@@ -33,7 +33,7 @@ namespace kwo170n
         public RpC(object owner, object site) : base(owner, site)
         {
             state = new FvE.t();
-            hgh = 0;
+            timeProtocol = 0;
             pendingAction = 0;
             utcTime = "";
             state.jkh = "";
@@ -53,7 +53,7 @@ namespace kwo170n
 
         private void Reset()
         {
-            hgh = 0;
+            timeProtocol = 0;
             pendingAction = 0;
             utcTime = "";
             state.jkh = "";
@@ -161,7 +161,7 @@ namespace kwo170n
             request = new ByteArrayBuilder();
             try
             {
-                if (hgh == 1)
+                if (timeProtocol == 1)
                 {
                     // SNTP request: 48 bytes whose first byte 27 (0x1B) encodes version 3, client
                     // mode.
@@ -235,7 +235,7 @@ namespace kwo170n
 
         public int WJ()
         {
-            int protocol = hgh;
+            int protocol = timeProtocol;
             return protocol;
         }
 
@@ -243,7 +243,7 @@ namespace kwo170n
         {
             if (protocol < 0 || protocol > 1)
                 throw new CodedException(202, "Invalid Protocol.");
-            hgh = protocol;
+            timeProtocol = protocol;
             // Switching protocol also resets the port to that protocol's standard one, overriding
             // any custom port.
             if (protocol == 1)
@@ -262,7 +262,7 @@ namespace kwo170n
         {
             // Time protocol replies hold just 4 seconds bytes at offset 0; SNTP replies need the
             // transmit timestamp at offset 40 as well.
-            int minimumLength = (hgh == 1 ? SntpSecondsOffset : 0) + 4;
+            int minimumLength = (timeProtocol == 1 ? SntpSecondsOffset : 0) + 4;
             if (data == null || data.Length < minimumLength)
                 return;
             try
@@ -276,7 +276,7 @@ namespace kwo170n
             int fractionOffset;
             secondsOffset = 0;
             fractionOffset = -1;
-            if (hgh == 1)
+            if (timeProtocol == 1)
             {
                 secondsOffset = SntpSecondsOffset;
                 fractionOffset = SntpFractionOffset;
