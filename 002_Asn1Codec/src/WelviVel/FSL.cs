@@ -143,7 +143,7 @@ namespace WelviVel
 
         public void m(StreamWrapperBase stream)
         {
-            this.izt = stream;
+            this.archiveOutputStream = stream;
         }
 
         public string T()
@@ -348,7 +348,7 @@ namespace WelviVel
         {
             this.l = 0L;
             StreamWrapperBase source = this.state.U;
-            StreamWrapperBase output = this.izt;
+            StreamWrapperBase output = this.archiveOutputStream;
             FSd decompressor = null;
             try
             {
@@ -418,7 +418,7 @@ namespace WelviVel
                     decompressor.y();
                     // The output is closed only when this method created it, or when izr is set
                     // for an output stream supplied by the caller.
-                    if (this.izt == null || this.izr)
+                    if (this.archiveOutputStream == null || this.izr)
                     {
                         if (output != null)
                         {

@@ -39,7 +39,7 @@ namespace kwo170n
        protected internal bool I = true;
        protected internal bool izs = true;
        protected internal bool n = true;
-       protected internal StreamWrapperBase izt = null;
+       protected internal StreamWrapperBase archiveOutputStream = null;
        protected internal StreamWrapperBase e = null;
        protected internal bool b = false;
        protected internal string y = "";
@@ -399,12 +399,12 @@ namespace kwo170n
             }
             l = 0;
             F = false;
-            // With no archive name, output has to go to the izt stream or to streaming (G).
+            // With no archive name, output has to go to the archiveOutputStream stream or to streaming (G).
             // Otherwise nothing would be produced, and error 119 is raised.
             ah = !StringEqualsProxy.Q<string, string>(archiveFilePath, "", 590, 628);
             if (!ah)
             {
-                ah = !(izt == null);
+                ah = !(archiveOutputStream == null);
                 if (!ah)
                 {
                     ah = G;

@@ -308,7 +308,7 @@ internal const int l=1;
 
 	public void E(StreamWrapperBase stream)
 	{
-		izt = stream;
+		archiveOutputStream = stream;
 	}
 
 	/*
@@ -325,7 +325,7 @@ internal const int l=1;
 		{
 			X(125, "Component is busy.");
 		}
-		StreamWrapperBase archive = izt;
+		StreamWrapperBase archive = archiveOutputStream;
 		Fvu writer = null;
 		StreamWrapperBase source = inputStream;
 		try
@@ -401,7 +401,7 @@ internal const int l=1;
 				}
 				source.bF();
 				writer.bF();
-				if (!(izt != null && !izr))
+				if (!(archiveOutputStream != null && !izr))
 				{
 					archive.bF();
 				}
@@ -449,7 +449,7 @@ internal const int l=1;
 
 	private void CompressUnix()
 	{
-		StreamWrapperBase archive = izt;
+		StreamWrapperBase archive = archiveOutputStream;
 		if (archive == null)
 		{
 			try
@@ -470,7 +470,7 @@ internal const int l=1;
 			}
 			catch (IOException)
 			{
-				if (archive != izt)
+				if (archive != archiveOutputStream)
 				{
 					try
 					{
