@@ -13,7 +13,7 @@ namespace kwo170n
         protected internal Rjp M;
         internal int b;
         protected internal bool q;
-        protected internal StreamWrapperBase jkz;
+        protected internal StreamWrapperBase wrappedInput;
         internal bool jla;
         internal string F;
 
@@ -30,7 +30,7 @@ namespace kwo170n
             q = false;
             x = false;
             base.b = false;
-            jkz = input;
+            wrappedInput = input;
             h = new FLk();
             this.E = 0;
             n = new byte[4096];
@@ -46,7 +46,7 @@ namespace kwo170n
             q = false;
             x = false;
             base.b = false;
-            jkz = input;
+            wrappedInput = input;
             h = decoder;
             this.E = 0;
             n = new byte[bufferSize];
@@ -63,7 +63,7 @@ namespace kwo170n
             q = false;
             x = false;
             base.b = false;
-            jkz = input;
+            wrappedInput = input;
             h = decoder;
             this.E = 0;
             n = new byte[bufferSize];
@@ -117,7 +117,7 @@ namespace kwo170n
             // with the caller by default.
             if (q)
             {
-                jkz.bF();
+                wrappedInput.bF();
             }
             this.T = true;
         }
@@ -137,7 +137,7 @@ namespace kwo170n
         /// </summary>
         protected internal int a()
         {
-            this.E = jkz.cY(n, 0, n.Length);
+            this.E = wrappedInput.cY(n, 0, n.Length);
             S += this.E;
             if (base.b && this.E <= 0)
             {
@@ -260,7 +260,7 @@ namespace kwo170n
             int index = 0;
             while (index < 4)
             {
-                int value = jkz.bM();
+                int value = wrappedInput.bM();
                 S++;
                 if (value == - 1)
                 {
@@ -301,7 +301,7 @@ namespace kwo170n
         /// </summary>
         protected internal void r()
         {
-            if (jkz.bM() == - 1)
+            if (wrappedInput.bM() == - 1)
             {
                 throw new CodedException(102, "The header is invalid.");
             }
@@ -324,7 +324,7 @@ namespace kwo170n
                     int index = (buffered as byte[]).Length;
                     while (index < length)
                     {
-                        int value = jkz.bM();
+                        int value = wrappedInput.bM();
                         S++;
                         if (value == - 1)
                         {
