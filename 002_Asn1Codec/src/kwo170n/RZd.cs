@@ -42,7 +42,7 @@ namespace kwo170n
 		private const int Sha3VersionTwo = 2;
 		protected internal HashAlgorithm hashEngine;
 		protected internal Fni iqw;
-		protected internal StreamWrapperBase iqx;
+		protected internal StreamWrapperBase hashInputStream;
 		protected internal GrowableByteBuffer iqy;
 		protected internal FpS x;
 		private GrowableByteBuffer hashValue;
@@ -58,7 +58,7 @@ namespace kwo170n
 		{
 			this.keyedState = new Mw.J();
 			this.iqw = null;
-			this.iqx = null;
+			this.hashInputStream = null;
 			this.iqy = new GrowableByteBuffer();
 			this.x = new FpS();
 			this.hashValue = new GrowableByteBuffer();
@@ -181,7 +181,7 @@ namespace kwo170n
 				{
 					do
 					{
-						read = this.iqx.jR(buffer);
+						read = this.hashInputStream.jR(buffer);
 						if (read > 0)
 						{
 							this.r(TextByteUtil.S(buffer, 0, read), false);
@@ -302,7 +302,7 @@ namespace kwo170n
 
 		public void K(StreamWrapperBase input)
 		{
-			this.iqx = input;
+			this.hashInputStream = input;
 		}
 
 		protected internal override string dx(RTZ request)
@@ -505,7 +505,7 @@ namespace kwo170n
 			this.totalBytes = this.processedBytes = 0L;
 			this.closeInput = false;
 			bool fromFile = false;
-			if (this.iqx == null)
+			if (this.hashInputStream == null)
 			{
 				this.closeInput = true;
 				if (this.iqy.O() > 0)
@@ -513,7 +513,7 @@ namespace kwo170n
 					fromFile = true;
 					try
 					{
-						this.iqx = new RiX(this.iqy.i());
+						this.hashInputStream = new RiX(this.iqy.i());
 					}
 					catch (FileNotFoundException ex)
 					{
@@ -522,7 +522,7 @@ namespace kwo170n
 				}
 				else
 				{
-					this.iqx = new RiB(this.x.u());
+					this.hashInputStream = new RiB(this.x.u());
 				}
 			}
 			else
@@ -537,7 +537,7 @@ namespace kwo170n
 				}
 				else
 				{
-					this.totalBytes = this.iqx.bh();
+					this.totalBytes = this.hashInputStream.bh();
 				}
 			}
 			catch (IOException)
@@ -551,10 +551,10 @@ namespace kwo170n
 		{
 			try
 			{
-				if (this.closeInput && this.iqx != null)
+				if (this.closeInput && this.hashInputStream != null)
 				{
-					this.iqx.bF();
-					this.iqx = null;
+					this.hashInputStream.bF();
+					this.hashInputStream = null;
 				}
 			}
 			catch (IOException)
