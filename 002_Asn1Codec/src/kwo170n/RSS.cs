@@ -204,8 +204,8 @@ namespace kwo170n {
 			for(int n = 0; n < attributes.v(); n++) {
 				Rak attr = (Rak)attributes.i(n);
 				builder.Fz(" ");
-				if(aR.h<string>(attr.idf, '\u00A0', 'Å') > 0) {
-					builder.Fz(TwoPartConcatProxy.B<string, string>(attr.idf, ":", 'ȸ', 552));
+				if(aR.h<string>(attr.attributePrefix, '\u00A0', 'Å') > 0) {
+					builder.Fz(TwoPartConcatProxy.B<string, string>(attr.attributePrefix, ":", 'ȸ', 552));
 				}
 				builder.Fz(FL.t<string, string, string, string>(attr.R, "=\"", Escape(attr.A, true), "\"", 319, 'ū'));
 			}

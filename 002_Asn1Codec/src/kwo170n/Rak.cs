@@ -11,7 +11,7 @@ namespace kwo170n
 
         internal string S;
 
-        internal string idf;
+        internal string attributePrefix;
 
         internal string A;
 
@@ -19,7 +19,7 @@ namespace kwo170n
         {
             R = name;
             S = namespaceUri;
-            idf = prefix;
+            attributePrefix = prefix;
             A = value;
         }
 
@@ -27,7 +27,7 @@ namespace kwo170n
         {
             R = "";
             S = "";
-            idf = "";
+            attributePrefix = "";
             A = "";
         }
 
@@ -48,7 +48,7 @@ namespace kwo170n
 
         public string X()
         {
-            return idf;
+            return attributePrefix;
         }
 
         public string C()
@@ -60,7 +60,7 @@ namespace kwo170n
         {
             if (MelmeTro.OdataOps.DeleteTable.t<string, string>(name, ":", 778, 832) > 0)
             {
-                return StringEqualsProxy.Q<string, string>(name, RvB.J<string, string, string>(idf, ":", R, 'ͼ', 842), 739, 729);
+                return StringEqualsProxy.Q<string, string>(name, RvB.J<string, string, string>(attributePrefix, ":", R, 'ͼ', 842), 739, 729);
             }
             return name.Equals(R);
         }
@@ -87,9 +87,9 @@ namespace kwo170n
         public override string ToString()
         {
             Riw builder = new Riw();
-            if (aR.h<string>(idf, 'τ', 'Ρ') > 0)
+            if (aR.h<string>(attributePrefix, 'τ', 'Ρ') > 0)
             {
-                builder.Fz(TwoPartConcatProxy.B<string, string>(idf, ":", '\u0087', 151));
+                builder.Fz(TwoPartConcatProxy.B<string, string>(attributePrefix, ":", '\u0087', 151));
             }
             char quote = MelmeTro.OdataOps.DeleteTable.t<string, string>(A, "\"", 123, 49) >= 0 ? '\'' : '"';
             builder.Fz(string.Concat(new object[] { R, "=", quote, A, quote }));
