@@ -15,7 +15,7 @@ namespace kwo170n
 			this._MessageCode = StatusMessageInfo.MSG_EQUALS;
 			this.F = "";
 			this.R = -1;
-			this.cpo = -1;
+			this._ErrorCode = -1;
 		}
 
 		public StatusMessageInfo(string MessageCode, string Message) : base(MessageCode, Message)
@@ -26,7 +26,7 @@ namespace kwo170n
 			this._MessageCode = StatusMessageInfo.MSG_EQUALS;
 			this.F = "";
 			this.R = -1;
-			this.cpo = -1;
+			this._ErrorCode = -1;
 		}
 
 		public void SetNumber(int number)
@@ -41,12 +41,12 @@ namespace kwo170n
 
 		public void SetErrorCode(int errorCode)
 		{
-			this.cpo = errorCode;
+			this._ErrorCode = errorCode;
 		}
 
 		public int GetErrorCode()
 		{
-			return this.cpo;
+			return this._ErrorCode;
 		}
 
 		public void SetMessage(string message)
@@ -96,7 +96,7 @@ namespace kwo170n
 		public void CopyFrom(StatusMessageInfo other)
 		{
 			this.R = other.GetNumber();
-			this.cpo = other.GetErrorCode();
+			this._ErrorCode = other.GetErrorCode();
 			this._Message.F = other.GetMessage();
 			this.j = other.GetDetails();
 			this._MessageCode = other.GetMessageCode();
@@ -111,7 +111,7 @@ namespace kwo170n
 
 		private int R;
 
-		private int cpo;
+		private int _ErrorCode;
 
 		private string j;
 
