@@ -172,13 +172,13 @@ namespace kwo170n
                     catch (Exception e)
                     {
                         // For target types accepted by base.Q, a failed conversion is reported
-                        // through dei when present and yields null. For any other type the
+                        // through cursorConnection when present and yields null. For any other type the
                         // original exception propagates.
                         if (base.Q(targetType))
                         {
-                            if (dei != null)
+                            if (cursorConnection != null)
                             {
-                                dei.et(vk.L(e), 0);
+                                cursorConnection.et(vk.L(e), 0);
                             }
                             return null;
                         }

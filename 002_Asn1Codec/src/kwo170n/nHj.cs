@@ -17,13 +17,13 @@ namespace kwo170n
 			}
 		}
 
-		protected internal nvL dei;
+		protected internal nvL cursorConnection;
 
 		protected internal nLX R;
 
 		protected internal ERE t;
 
-		protected internal ColumnDescription[] dej;
+		protected internal ColumnDescription[] columnDescriptions;
 
 		protected internal DatabaseOptions e;
 
@@ -56,16 +56,16 @@ namespace kwo170n
 		protected internal nHj(ERE query, nvL connection, nLX owner)
 		{
 			this.t = query;
-			this.dei = connection;
+			this.cursorConnection = connection;
 			this.R = owner;
 			this.i = null;
-			if (this.dei != null)
+			if (this.cursorConnection != null)
 			{
-				this.dek = this.dei.mk();
-				this.v = this.dei.mD();
+				this.dek = this.cursorConnection.mk();
+				this.v = this.cursorConnection.mD();
 				// The ignoretypeerrors property is a comma-separated list of type codes. A "*"
 				// anywhere in the list yields an empty array, which means every type is ignored.
-				object ignoredTypes = this.dei.GetConnectionProperty("ignoretypeerrors");
+				object ignoredTypes = this.cursorConnection.GetConnectionProperty("ignoretypeerrors");
 				if (!StringTools.jd(ignoredTypes as string))
 				{
 					string[] parts = (string[])StringTools.RN(ignoredTypes as string, ',');
@@ -81,7 +81,7 @@ namespace kwo170n
 						this.i[index] = nwZ.g(part);
 					}
 				}
-				this.e = this.dei.mS();
+				this.e = this.cursorConnection.mS();
 			}
 			else
 			{
@@ -90,7 +90,7 @@ namespace kwo170n
 				this.v = npZ.x;
 			}
 			CloneableList<ERj> columns = (this.t == null) ? new CloneableList<ERj>() : this.t.nt();
-			this.dej = new ColumnDescription[columns.v()];
+			this.columnDescriptions = new ColumnDescription[columns.v()];
 			for (int index = 0; index < columns.v(); index++)
 			{
 				ERj column = (ERj)(object)columns.u(index);
@@ -99,7 +99,7 @@ namespace kwo170n
 				string tableName = (table == null) ? null : table.N();
 				string name = source.v();
 				// Column metadata is indexed by position in the query.
-				this.dej[index] = new ColumnDescription(index, nwZ.y(name, tableName, source.P(), source.r()), name, tableName, source);
+				this.columnDescriptions[index] = new ColumnDescription(index, nwZ.y(name, tableName, source.P(), source.r()), name, tableName, source);
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace kwo170n
 
 		public ColumnDescription[] GetMetadata()
 		{
-			return this.dej;
+			return this.columnDescriptions;
 		}
 
 		public virtual void Close()
@@ -142,12 +142,12 @@ namespace kwo170n
 		public virtual object en(int column, int type)
 		{
 			int scale = 0;
-			if (column > -1 && this.dej != null)
+			if (column > -1 && this.columnDescriptions != null)
 			{
 				// Scale is read only for types 7, 8 and 15; all other types get 0.
 				if (type == 7 || type == 8 || type == 15)
 				{
-					ColumnDescription metadata = this.dej[column];
+					ColumnDescription metadata = this.columnDescriptions[column];
 					scale = metadata.X();
 				}
 			}
@@ -160,9 +160,9 @@ namespace kwo170n
 			// index.
 			int type = 16;
 			int scale = 0;
-			if (column > -1 && this.dej != null)
+			if (column > -1 && this.columnDescriptions != null)
 			{
-				ColumnDescription metadata = this.dej[column];
+				ColumnDescription metadata = this.columnDescriptions[column];
 				type = metadata.m();
 				if (type == 7 || type == 8 || type == 15)
 				{
@@ -179,7 +179,7 @@ namespace kwo170n
 
 		public virtual int GetColumnCount()
 		{
-			return this.dej.Length;
+			return this.columnDescriptions.Length;
 		}
 
 		public ERE K()
@@ -229,10 +229,10 @@ namespace kwo170n
 		/// </summary>
 		protected internal virtual void tW(nHj target)
 		{
-			target.dei = this.dei;
+			target.cursorConnection = this.cursorConnection;
 			target.R = this.R;
 			target.t = this.t;
-			target.dej = this.dej;
+			target.columnDescriptions = this.columnDescriptions;
 			target.e = this.e;
 			if (this.dek != null)
 			{
