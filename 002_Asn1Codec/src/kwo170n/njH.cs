@@ -322,10 +322,10 @@ namespace kwo170n
 					return false;
 				}
 
-				if(dgr != null)
+				if(boundConnection != null)
 				{
-					var _functionResolver = dgr.GetFunctionResolver();
-                    // When dgr is null, or its resolver is not an nHp, the resolver check is
+					var _functionResolver = boundConnection.GetFunctionResolver();
+                    // When boundConnection is null, or its resolver is not an nHp, the resolver check is
                     // skipped.
                     if (_functionResolver is nHp && ((nHp)_functionResolver).ep(_args, _name) == false)
                     {
@@ -445,14 +445,14 @@ namespace kwo170n
 
 		protected internal virtual bool K(SqlExpressionNode operand)
 		{
-			// A function operand passes only when dgr's resolver is an nHp that accepts it. With
+			// A function operand passes only when boundConnection's resolver is an nHp that accepts it. With
 			// no connection set, it is rejected.
 			if (operand is EFR)
 				{
 					var _function = (EFR)operand;
-					if (dgr != null)
+					if (boundConnection != null)
 					{
-						var _functionResolver = dgr.GetFunctionResolver();
+						var _functionResolver = boundConnection.GetFunctionResolver();
 						if (_functionResolver is nHp && ((nHp)_functionResolver).ep(((EFR)_function).D(), ((EFR)_function).f()) == true)
 						{
 							return true;
@@ -530,16 +530,16 @@ namespace kwo170n
 
 		public void SetConnection(IConnectionInfo connection)
 		{ 
-			dgr = connection;
+			boundConnection = connection;
 		}
 
 		public IConnectionInfo Up()
 		{
-			object connection = this.dgr;
+			object connection = this.boundConnection;
 			return (IConnectionInfo)connection;
 		}
 
-		protected IConnectionInfo dgr;
+		protected IConnectionInfo boundConnection;
 
 		protected internal virtual bool r(string value)
 		{
