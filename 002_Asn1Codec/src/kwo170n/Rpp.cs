@@ -38,7 +38,7 @@ namespace kwo170n
 		{
 			this.state = new uC.A();
 			this.state.b = null;
-			this.state.cpp = filter;
+			this.state.filterBytes = filter;
 			this.position = offset;
 		}
 		/// <summary>
@@ -48,18 +48,18 @@ namespace kwo170n
 		/// </summary>
 		private Rpp NextFilter()
 		{
-			while (this.state.cpp[this.position] == 32 || this.state.cpp[this.position] >= 9 && this.state.cpp[this.position] <= 13)
+			while (this.state.filterBytes[this.position] == 32 || this.state.filterBytes[this.position] >= 9 && this.state.filterBytes[this.position] <= 13)
 			{
 				this.position++;
 			}
 			Rpp result = null;
 			int depth = 0;
 			int start = this.position;
-			if (this.state.cpp[this.position] == OpenParen)
+			if (this.state.filterBytes[this.position] == OpenParen)
 			{
-				while (this.position < this.state.cpp.Length)
+				while (this.position < this.state.filterBytes.Length)
 				{
-					byte current = this.state.cpp[this.position++];
+					byte current = this.state.filterBytes[this.position++];
 					switch (current)
 					{
 					// A backslash skips the byte after it, so an escaped paren never changes
@@ -76,7 +76,7 @@ namespace kwo170n
 					}
 					if (depth == 0)
 					{
-						result = new Rpp(this.state.cpp, start);
+						result = new Rpp(this.state.filterBytes, start);
 						return result;
 					}
 				}
@@ -142,11 +142,11 @@ namespace kwo170n
 			BerEncodingBuffer substrings = null;
 			try
 			{
-				while (this.state.cpp[this.position] != EqualsChar)
+				while (this.state.filterBytes[this.position] != EqualsChar)
 				{
 					this.position++;
 				}
-				byte operatorChar = this.state.cpp[this.position - 1];
+				byte operatorChar = this.state.filterBytes[this.position - 1];
 				switch (operatorChar)
 				{
 				case TildeChar:
@@ -160,10 +160,10 @@ namespace kwo170n
 					break;
 				case Colon:
 				{
-					string attribute = TextByteUtil.Sj(this.state.cpp, start, this.position - 1 - start);
+					string attribute = TextByteUtil.Sj(this.state.filterBytes, start, this.position - 1 - start);
 					// The value runs to the end of the buffer and is then cut at the first ')', so
 					// trailing filter text is dropped.
-					string value = TextByteUtil.Sj(this.state.cpp, this.position + 1, this.state.cpp.Length - (this.position + 1));
+					string value = TextByteUtil.Sj(this.state.filterBytes, this.position + 1, this.state.filterBytes.Length - (this.position + 1));
 					if (MelmeTro.OdataOps.DeleteTable.t<string, string>(value, ")", 533, 607) > 0)
 					{
 						value = TextByteUtil.Sk(value, 0, MelmeTro.OdataOps.DeleteTable.t<string, string>(value, ")", 8, 66));
@@ -178,13 +178,13 @@ namespace kwo170n
 				// at '='.
 				int end = (filterType != 0) ? (this.position - 1) : this.position;
 				byte[] attributeName = new byte[end - start];
-				RMO.y(this.state.cpp, start, attributeName, 0, end - start);
+				RMO.y(this.state.filterBytes, start, attributeName, 0, end - start);
 				item.Hb(attributeName);
 				this.position++;
 				MemoryStreamWrapper buffer = new MemoryStreamWrapper();
 				while (true)
 				{
-					byte current = this.state.cpp[this.position++];
+					byte current = this.state.filterBytes[this.position++];
 					// Stars drive the type: a first star with nothing before it gives present;
 					// more text or stars turn that into substrings. Text before the first star
 					// becomes the initial part (tag 0) and parts between stars become any parts
@@ -266,13 +266,13 @@ namespace kwo170n
 						{
 							// A backslash followed by a hex digit is read as a two-digit hex byte,
 							// "\2a" for example; any other escaped byte is taken as it is.
-							if ((this.state.cpp[this.position] < 48 || this.state.cpp[this.position] > 57) && (this.state.cpp[this.position] < 65 || this.state.cpp[this.position] > 70) && (this.state.cpp[this.position] < 97 || this.state.cpp[this.position] > 102))
+							if ((this.state.filterBytes[this.position] < 48 || this.state.filterBytes[this.position] > 57) && (this.state.filterBytes[this.position] < 65 || this.state.filterBytes[this.position] > 70) && (this.state.filterBytes[this.position] < 97 || this.state.filterBytes[this.position] > 102))
 							{
-								current = this.state.cpp[this.position++];
+								current = this.state.filterBytes[this.position++];
 							}
 							else
 							{
-								current = Asn1Codec.TextCodec2.ParseHexByte(this.state.cpp, this.position);
+								current = Asn1Codec.TextCodec2.ParseHexByte(this.state.filterBytes, this.position);
 								this.position += 2;
 							}
 						}
@@ -294,14 +294,14 @@ namespace kwo170n
 		{
 			try
 			{
-				byte first = this.state.cpp[this.position++];
+				byte first = this.state.filterBytes[this.position++];
 				if (first != OpenParen)
 				{
 					// A filter must start with '(', with no whitespace before it.
 					throw new CodedException(335, "Error in filter.");
 				}
 				this.state.b = new BerEncodingBuffer();
-				byte operatorChar = this.state.cpp[this.position];
+				byte operatorChar = this.state.filterBytes[this.position];
 				int filterType;
 				if (operatorChar != AndChar)
 				{

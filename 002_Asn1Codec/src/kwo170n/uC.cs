@@ -9,7 +9,7 @@ namespace kwo170n
 		{
 			internal BerEncodingBuffer b;
 
-			internal byte[] cpp;
+			internal byte[] filterBytes;
 		}
 	}
 }
