@@ -133,7 +133,7 @@ namespace kwo170n {
             Pa = 0;
             messageDate = "";
             messageInternalDate = "";
-            gjs = "";
+            imapMessageFlags = "";
             settings.jec = "";
             PR = -1;
             settings.I = new ObjectVector();
@@ -517,7 +517,7 @@ namespace kwo170n {
         }
 
         public void AddMessageFlags(string flags) {
-            gjs = flags;
+            imapMessageFlags = flags;
             DoAction(ActionAddFlags);
         }
 
@@ -736,11 +736,11 @@ namespace kwo170n {
         }
 
         public string GetMessageFlags() {
-            return gjs;
+            return imapMessageFlags;
         }
 
         public void SetMessageFlags(string flags) {
-            gjs = flags != null ? flags : "";
+            imapMessageFlags = flags != null ? flags : "";
         }
 
         public string GetMessageFrom() {
@@ -1378,7 +1378,7 @@ namespace kwo170n {
             contentEncoding = "";
             settings.R = "";
             envelopeMessageId = "";
-            gjs = "";
+            imapMessageFlags = "";
             settings.jec = "";
             c = "";
             messageReplyTo = "";
@@ -1398,7 +1398,7 @@ namespace kwo170n {
                 if (TextByteUtil.Be(item, "UID")) {
                     messageId = value;
                 } else if (TextByteUtil.Be(item, "FLAGS")) {
-                    gjs = NilToEmpty(value);
+                    imapMessageFlags = NilToEmpty(value);
                 } else if (TextByteUtil.Be(item, "INTERNALDATE")) {
                     messageInternalDate = NilToEmpty(value);
                 } else if (TextByteUtil.Be(item, "RFC822.SIZE")) {
@@ -1417,7 +1417,7 @@ namespace kwo170n {
                     this.M = DecodeMailboxName(NilToEmpty(value));
                 }
             }
-            AddMessageInfo(messageId, gjt, messageDate, settings.jec, gjs, messageSize, gmailMessageId, settings.Y, this.M);
+            AddMessageInfo(messageId, gjt, messageDate, settings.jec, imapMessageFlags, messageSize, gmailMessageId, settings.Y, this.M);
         }
 
         private void ParseHeadersResponse() {
@@ -1983,7 +1983,7 @@ namespace kwo170n {
                             messageReplyTo = "";
                             c = "";
                             settings.jec = "";
-                            gjs = "";
+                            imapMessageFlags = "";
                             envelopeMessageId = "";
                             settings.R = "";
                             messageId = "";
@@ -2018,8 +2018,8 @@ namespace kwo170n {
                         CheckMailboxSelected();
                         string message = (settings.I.v() > 0 ? FormatHeaders(true) + "\r\n" : "") + GetMessageText();
                         string flags = null;
-                        if (gjs != null && gjs.Length > 0) {
-                            flags = Parenthesize(gjs);
+                        if (imapMessageFlags != null && imapMessageFlags.Length > 0) {
+                            flags = Parenthesize(imapMessageFlags);
                         }
                         if (settings.z != null && settings.z.Length > 0) {
                             if (flags != null && flags.Length > 0) {
@@ -2207,7 +2207,7 @@ namespace kwo170n {
                 argument = argument + "-";
             }
             if (storeDataItem.Length == 0) {
-                argument = argument + "FLAGS " + Parenthesize(gjs);
+                argument = argument + "FLAGS " + Parenthesize(imapMessageFlags);
             } else {
                 argument = argument + storeDataItem + " " + Parenthesize(storeDataValue);
             }

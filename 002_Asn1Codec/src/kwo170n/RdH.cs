@@ -124,7 +124,7 @@ namespace kwo170n
         internal string ya;
         internal int Pn;
         internal int Pa;
-        internal string gjs;
+        internal string imapMessageFlags;
         internal int PR;
         internal string c;
         internal string M;
