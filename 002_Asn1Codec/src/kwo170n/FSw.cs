@@ -13,7 +13,7 @@ internal const int l=1;
 	private int entryIndex;
 	private Fvi reader;
 
-	protected internal string jjo;
+	protected internal string extractDirectory;
 	private int compressionMethod;
 	private StreamWrapperBase inputStream;
 
@@ -29,7 +29,7 @@ internal const int l=1;
 		entryIndex = 0;
 		R = false;
 		reader = null;
-		jjo = "";
+		extractDirectory = "";
 		compressionMethod = jjn;
 		inputStream = null;
 		jac = null;
@@ -266,16 +266,16 @@ internal const int l=1;
 	*/
 	public void Q(string path)
 	{
-		jjo = FJ(path);
+		extractDirectory = FJ(path);
 		if (!(StringEqualsProxy.Q<string, string>(path, "", 335, 373) || y(path)))
 		{
-			jjo = jjo + FRk.localSeparator;
+			extractDirectory = extractDirectory + FRk.localSeparator;
 		}
 	}
 
 	public string g()
 	{
-		return jjo;
+		return extractDirectory;
 	}
 
 	protected internal bool y(string path)
@@ -598,12 +598,12 @@ internal const int l=1;
 				}
 				else
 				{
-					if (!StringEqualsProxy.Q<string, string>(jjo, "", 769, 827))
+					if (!StringEqualsProxy.Q<string, string>(extractDirectory, "", 769, 827))
 					{
-						new RMM(jjo).Wi();
+						new RMM(extractDirectory).Wi();
 					}
-					string target = aR.h<string>(jjo, '\u008f', '\u00ea') > 0
-						? (string)(object)TwoPartConcatProxy.B<string, string>(jjo, outputFileName, '\u01D9', 457)
+					string target = aR.h<string>(extractDirectory, '\u008f', '\u00ea') > 0
+						? (string)(object)TwoPartConcatProxy.B<string, string>(extractDirectory, outputFileName, '\u01D9', 457)
 						: outputFileName;
 					if (!K(target, headerFileName, (StreamWrapperBase)reader, reader.X(), 0, false))
 					{
@@ -816,7 +816,7 @@ internal const int l=1;
 			{
 				source = new RiB(jac);
 			}
-			target = new RiM((string)(object)TwoPartConcatProxy.B<string, string>(jjo, outputFileName, '\u01DC', 460));
+			target = new RiM((string)(object)TwoPartConcatProxy.B<string, string>(extractDirectory, outputFileName, '\u01DC', 460));
 		}
 		catch (IOException)
 		{
