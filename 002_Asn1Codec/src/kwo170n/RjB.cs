@@ -4,7 +4,7 @@ namespace kwo170n
 {
 	/// <summary>
 	/// Fetches a document, picks the XML parser (K) or the JSON parser from the content type, and
-	/// reads from whichever parsed last. hpb records which one that is. Events reach the owner only
+	/// reads from whichever parsed last. lastParsedXml records which one that is. Events reach the owner only
 	/// when it implements RQT.
 	/// </summary>
 	internal sealed class RjB: Rdp, ITransferListener, RHZ
@@ -15,7 +15,7 @@ namespace kwo170n
 		protected internal const int hoz = 3;
 		protected internal RYQ K;
 		private Rpg jsonParser;
-		protected internal bool hpb = true;
+		protected internal bool lastParsedXml = true;
 		private RQT events;
 		private int stringProcessingOptions = 0;
 		/// <summary>
@@ -228,12 +228,12 @@ namespace kwo170n
 			}
 		}
 		/// <summary>
-		/// hpb is set first so the accessors read XML results even when this method throws. Options
+		/// lastParsedXml is set first so the accessors read XML results even when this method throws. Options
 		/// 0 and 1 map to mode 0, and options 2 and 3 map to mode 1.
 		/// </summary>
 		protected internal void Q()
 		{
-			this.hpb = true;
+			this.lastParsedXml = true;
 			this.K.Fx();
 			this.K.O(this.stringProcessingOptions <= 1 ? 0 : 1);
 			this.K.DD(TextByteUtil.Hi(this.EI()));
@@ -256,7 +256,7 @@ namespace kwo170n
 		/// </summary>
 		private void ParseJson()
 		{
-			this.hpb = false;
+			this.lastParsedXml = false;
 			this.jsonParser.i();
 			this.jsonParser.L(this.stringProcessingOptions);
 			this.jsonParser.yt(TextByteUtil.Hi(this.EI()));
@@ -277,12 +277,12 @@ namespace kwo170n
 		/// </summary>
 		public string T(string path)
 		{
-			object result = this.hpb ? this.K.Dy(path) : "";
+			object result = this.lastParsedXml ? this.K.Dy(path) : "";
 			return result as string;
 		}
 		public bool v(string path)
 		{
-			bool result = this.hpb ? this.K.De(path) : this.jsonParser.ys(path);
+			bool result = this.lastParsedXml ? this.K.De(path) : this.jsonParser.ys(path);
 			return result;
 		}
 		public bool i()
@@ -300,7 +300,7 @@ namespace kwo170n
 		}
 		public bool v()
 		{
-			bool result = this.hpb ? this.K.YX() : this.jsonParser.C();
+			bool result = this.lastParsedXml ? this.K.YX() : this.jsonParser.C();
 			return result;
 		}
 		public void P(bool value)
@@ -328,7 +328,7 @@ namespace kwo170n
 		}
 		public ObjectVector O()
 		{
-			object result = this.hpb ? this.K.Yg() : new ObjectVector();
+			object result = this.lastParsedXml ? this.K.Yg() : new ObjectVector();
 			return (ObjectVector) result;
 		}
 		/// <summary>
@@ -339,7 +339,7 @@ namespace kwo170n
 		public ObjectVector S()
 		{
 			object result;
-			bool flag = !this.hpb;
+			bool flag = !this.lastParsedXml;
 			if (!flag)
 			{
 				result = this.K.bJ();
@@ -361,22 +361,22 @@ namespace kwo170n
 		}
 		public string a()
 		{
-			object result = this.hpb ? this.K.pw() : this.jsonParser.ii();
+			object result = this.lastParsedXml ? this.K.pw() : this.jsonParser.ii();
 			return (string) result;
 		}
 		public string B()
 		{
-			object result = this.hpb ? this.K.pi() : "";
+			object result = this.lastParsedXml ? this.K.pi() : "";
 			return result as string;
 		}
 		public string WQ()
 		{
-			object result = this.hpb ? this.K.pf() : this.jsonParser.iP();
+			object result = this.lastParsedXml ? this.K.pf() : this.jsonParser.iP();
 			return result as string;
 		}
 		public string WJ()
 		{
-			object result = this.hpb ? this.K.Ug() : this.jsonParser.iH();
+			object result = this.lastParsedXml ? this.K.Ug() : this.jsonParser.iH();
 			return result as string;
 		}
 		/// <summary>
@@ -384,7 +384,7 @@ namespace kwo170n
 		/// </summary>
 		public void E(string path)
 		{
-			bool flag = !this.hpb;
+			bool flag = !this.lastParsedXml;
 			if (!flag)
 			{
 				this.K.XX(path);
@@ -396,22 +396,22 @@ namespace kwo170n
 		}
 		public string Wi()
 		{
-			object result = this.hpb ? this.K.pJ() : "";
+			object result = this.lastParsedXml ? this.K.pJ() : "";
 			return (string) result;
 		}
 		public string Wv()
 		{
-			object result = this.hpb ? this.K.pg() : this.jsonParser.it();
+			object result = this.lastParsedXml ? this.K.pg() : this.jsonParser.it();
 			return (string) result;
 		}
 		public string WL()
 		{
-			object result = this.hpb ? this.K.UE() : this.jsonParser.iE();
+			object result = this.lastParsedXml ? this.K.UE() : this.jsonParser.iE();
 			return (string) result;
 		}
 		public ObjectVector WO()
 		{
-			object result = this.hpb ? this.K.bX() : new ObjectVector();
+			object result = this.lastParsedXml ? this.K.bX() : new ObjectVector();
 			return result as ObjectVector;
 		}
 		public string WS()
