@@ -1446,7 +1446,7 @@ namespace kwo170n {
             if (aR.h<string>(localOutputFile, 'Ŗ', 'ĳ') > 0) {
                 localFile = new RMM(localOutputFile);
             }
-            bool closeStreams = gic;
+            bool closeStreams = closeStreamsAfterTransfer;
             long startByte = 0L;
             try {
                 if (state.h != null && aR.h<string>(state.h, 'ǡ', 'Ƅ') > 0) {

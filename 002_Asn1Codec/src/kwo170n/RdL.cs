@@ -191,7 +191,7 @@ namespace kwo170n
 
         protected internal bool U;
 
-        protected internal bool ghy;
+        protected internal bool useExtendedProtection;
 
         protected internal int hq;
 
@@ -203,7 +203,7 @@ namespace kwo170n
 
         private byte[] tunnelResponse;
 
-        protected internal bool gic;
+        protected internal bool closeStreamsAfterTransfer;
 
         private bool sendingFile;
 
@@ -336,7 +336,7 @@ namespace kwo170n
             state.K = null;
             noLmResponse = true;
             U = false;
-            ghy = false;
+            useExtendedProtection = false;
             hq = 0;
             kerberosSpn = "";
             firewallConfig = new RLg();
@@ -355,7 +355,7 @@ namespace kwo170n
             state.o = null;
             state.Y = false;
             state.M = null;
-            gic = true;
+            closeStreamsAfterTransfer = true;
             ggp = true;
             sendingFile = false;
             state.X = false;
@@ -419,7 +419,7 @@ namespace kwo170n
             bool extendedProtectionUnsupported = RMp.R<System.OperatingSystem>(REB.T(129, '¾'), 169, 133) != System.PlatformID.Win32NT || uS.x<System.Version>(nBd.G<System.OperatingSystem>(REB.T(635, 'Ʉ'), 947, 'Ϧ'), 'ĝ', 'ķ') <= 6 && (uS.x<System.Version>(nBd.G<System.OperatingSystem>(REB.T(784, '̯'), 347, 'Ď'), 'ʎ', 'ʤ') != 6 || !(System.Environment.OSVersion.Version.Minor > 0));
             if (!extendedProtectionUnsupported)
             {
-                ghy = true;
+                useExtendedProtection = true;
             }
         }
 
@@ -442,7 +442,7 @@ namespace kwo170n
             state.K = null;
             noLmResponse = true;
             U = false;
-            ghy = false;
+            useExtendedProtection = false;
             hq = 0;
             kerberosSpn = "";
             firewallConfig = new RLg();
@@ -460,7 +460,7 @@ namespace kwo170n
             base.n = false;
             state.Y = false;
             state.M = null;
-            gic = true;
+            closeStreamsAfterTransfer = true;
             ggp = true;
             sendingFile = false;
             state.X = false;
@@ -815,8 +815,8 @@ namespace kwo170n
             }
             else if (ab.y("ExtendedProtection"))
             {
-                if (ab.a()) return ConcatProxy.K<object, object>("", ghy, 'ˌ', 'ʳ');
-                ghy = ab.B();
+                if (ab.a()) return ConcatProxy.K<object, object>("", useExtendedProtection, 'ˌ', 'ʳ');
+                useExtendedProtection = ab.B();
             }
             else if (ab.y("FirewallAutoDetect"))
             {
@@ -862,8 +862,8 @@ namespace kwo170n
             }
             else if (ab.y("CloseStreamAfterTransfer"))
             {
-                if (ab.a()) return ConcatProxy.K<object, object>("", gic, '\u0083', 'ü');
-                gic = ab.B();
+                if (ab.a()) return ConcatProxy.K<object, object>("", closeStreamsAfterTransfer, '\u0083', 'ü');
+                closeStreamsAfterTransfer = ab.B();
             }
             else if (ab.y("UseSystemSSPI"))
             {
@@ -1166,12 +1166,12 @@ namespace kwo170n
 
         public bool bw()
         {
-            return gic;
+            return closeStreamsAfterTransfer;
         }
 
         public void WQ(bool ab)
         {
-            gic = ab;
+            closeStreamsAfterTransfer = ab;
         }
 
         public bool bV()
@@ -2287,7 +2287,7 @@ namespace kwo170n
         public void Fi(StreamWrapperBase ab)
         {
             sendingFile = false;
-            this.YR(ab, gic);
+            this.YR(ab, closeStreamsAfterTransfer);
         }
 
         public virtual void YR(StreamWrapperBase ab, bool ac)
@@ -2856,7 +2856,7 @@ namespace kwo170n
         {
             if (state.K == null)
             {
-                state.K = new RTn(false, U, ghy);
+                state.K = new RTn(false, U, useExtendedProtection);
                 state.K.f(bF());
                 state.K.r(mj());
             }

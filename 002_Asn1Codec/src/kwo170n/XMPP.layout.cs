@@ -2177,7 +2177,7 @@ internal sealed class RaH:RdH, ITransferListener
     }
     catch (IOException ex)
     {
-      sessionData.v(gic);
+      sessionData.v(closeStreamsAfterTransfer);
       throw new CodedException(611, 
                     TwoPartConcatProxy.B<string, string>("Cannot send file: ", 
                                           EYR.T<Exception>(ex, 879, '̏'), 
@@ -2283,7 +2283,7 @@ internal sealed class RaH:RdH, ITransferListener
   {
     for (int i = 0; i < this.transferSessions.v(); ++i)
     {
-      ((Raj) this.transferSessions.r(i)).v(gic);
+      ((Raj) this.transferSessions.r(i)).v(closeStreamsAfterTransfer);
     }
 
     RXH.a<ArrayList>(this.transferSessions, 527, 627);
@@ -3166,7 +3166,7 @@ internal sealed class RaH:RdH, ITransferListener
       {
         try
         {
-          session.i(gic);
+          session.i(closeStreamsAfterTransfer);
         }
         catch (IOException ex)
         {
