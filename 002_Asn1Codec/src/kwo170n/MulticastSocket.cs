@@ -310,19 +310,19 @@ namespace kwo170n
         protected override void sn()
         {
             base.sn();
-            // Buffer sizes are applied only when at least one of gsd or gse is non-zero; with both
+            // Buffer sizes are applied only when at least one of qosTrafficClass or gse is non-zero; with both
             // zero the system defaults stay.
-            if (this.gsd != 0 || this.gse != 0)
+            if (this.qosTrafficClass != 0 || this.gse != 0)
             {
                 this.st();
-                EMY.K(null, this.ipSocket, this.remoteIPEndPoint, ref this.gsf, this.gsd, ref this.gsg, this.gse);
+                EMY.K(null, this.ipSocket, this.remoteIPEndPoint, ref this.gsf, this.qosTrafficClass, ref this.gsg, this.gse);
             }
         }
 
         protected override void so()
         {
             // Runs before the base step, while ipSocket is still the socket these sizes belong to.
-            EMY.S(this.ipSocket, null, ref this.gsf, this.gsd, ref this.gsg);
+            EMY.S(this.ipSocket, null, ref this.gsf, this.qosTrafficClass, ref this.gsg);
             base.so();
         }
 

@@ -33,7 +33,7 @@ namespace kwo170n
     protected int ttlValue;
     private bool dontFragment;
     protected int gsc;
-    protected short gsd;
+    protected short qosTrafficClass;
     protected int gse;
     protected IntPtr gsf;
     protected int gsg;
@@ -73,7 +73,7 @@ namespace kwo170n
       this.state.t = false;
       this.dontFragment = false;
       this.gsc = 0;
-      this.gsd = (short) 0;
+      this.qosTrafficClass = (short) 0;
       this.gse = 0;
       this.gsf = IntPtr.Zero;
       this.gsg = 0;
@@ -114,7 +114,7 @@ namespace kwo170n
       this.ttlValue = 0;
       this.state.t = false;
       this.gsc = 0;
-      this.gsd = (short) 0;
+      this.qosTrafficClass = (short) 0;
       this.gse = 0;
       this.gsf = IntPtr.Zero;
       this.gsg = 0;
@@ -245,24 +245,24 @@ namespace kwo170n
       {
         if (ab.a())
         {
-          str1 = ConcatProxy.K<object, object>("", (object) this.gsd, '\u000E', 'q');
+          str1 = ConcatProxy.K<object, object>("", (object) this.qosTrafficClass, '\u000E', 'q');
         }
         else
         {
           if (TextByteUtil.Be(ab.C(), "BestEffort"))
-            this.gsd = (short) 0;
+            this.qosTrafficClass = (short) 0;
           else if (TextByteUtil.Be(ab.C(), "Background"))
-            this.gsd = (short) 1;
+            this.qosTrafficClass = (short) 1;
           else if (TextByteUtil.Be(ab.C(), "ExcellentEffort"))
-            this.gsd = (short) 2;
+            this.qosTrafficClass = (short) 2;
           else if (TextByteUtil.Be(ab.C(), "AudioVideo"))
-            this.gsd = (short) 3;
+            this.qosTrafficClass = (short) 3;
           else if (TextByteUtil.Be(ab.C(), "Voice"))
-            this.gsd = (short) 4;
+            this.qosTrafficClass = (short) 4;
           else if (TextByteUtil.Be(ab.C(), "Control"))
-            this.gsd = (short) 5;
+            this.qosTrafficClass = (short) 5;
           else
-            this.gsd = (short) ab.yx();
+            this.qosTrafficClass = (short) ab.yx();
           str1 = "";
         }
       }
