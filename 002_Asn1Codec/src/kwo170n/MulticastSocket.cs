@@ -315,14 +315,14 @@ namespace kwo170n
             if (this.qosTrafficClass != 0 || this.gse != 0)
             {
                 this.st();
-                EMY.K(null, this.ipSocket, this.remoteIPEndPoint, ref this.gsf, this.qosTrafficClass, ref this.gsg, this.gse);
+                EMY.K(null, this.ipSocket, this.remoteIPEndPoint, ref this.qosFlowHandle, this.qosTrafficClass, ref this.gsg, this.gse);
             }
         }
 
         protected override void so()
         {
             // Runs before the base step, while ipSocket is still the socket these sizes belong to.
-            EMY.S(this.ipSocket, null, ref this.gsf, this.qosTrafficClass, ref this.gsg);
+            EMY.S(this.ipSocket, null, ref this.qosFlowHandle, this.qosTrafficClass, ref this.gsg);
             base.so();
         }
 

@@ -29,13 +29,13 @@ namespace kwo170n
     private bool connectedMode;
     private bool dontRoute;
     protected bool isIPv6;
-    protected int grz;
+    protected int ipv6PreferenceMode;
     protected int ttlValue;
     private bool dontFragment;
     protected int gsc;
     protected short qosTrafficClass;
     protected int gse;
-    protected IntPtr gsf;
+    protected IntPtr qosFlowHandle;
     protected int gsg;
     private int resolveId;
     protected Socket ipSocket;
@@ -67,7 +67,7 @@ namespace kwo170n
       this.connectedMode = false;
       this.dontRoute = false;
       this.isIPv6 = false;
-      this.grz = 0;
+      this.ipv6PreferenceMode = 0;
       base.h = false;
       this.ttlValue = 0;
       this.state.t = false;
@@ -75,7 +75,7 @@ namespace kwo170n
       this.gsc = 0;
       this.qosTrafficClass = (short) 0;
       this.gse = 0;
-      this.gsf = IntPtr.Zero;
+      this.qosFlowHandle = IntPtr.Zero;
       this.gsg = 0;
       this.resolveId = 0;
       this.ipSocket = (Socket) null;
@@ -116,7 +116,7 @@ namespace kwo170n
       this.gsc = 0;
       this.qosTrafficClass = (short) 0;
       this.gse = 0;
-      this.gsf = IntPtr.Zero;
+      this.qosFlowHandle = IntPtr.Zero;
       this.gsg = 0;
       this.resolveId = 0;
       this.ipSocket = (Socket) null;
@@ -133,8 +133,8 @@ namespace kwo170n
     public override void GV(bool ab)
     {
       base.GV(ab);
-      if (FBB.K(this.gsf, IntPtr.Zero, 746, 'ʻ'))
-        RCB.E(ref this.gsf);
+      if (FBB.K(this.qosFlowHandle, IntPtr.Zero, 746, 'ʻ'))
+        RCB.E(ref this.qosFlowHandle);
     }
 
     protected internal override string dx(RTZ ab)
@@ -231,12 +231,12 @@ namespace kwo170n
           if (StringEqualsProxy.Q<string, string>(SE.V<string>(ab.C(), 759, 711), ConcatProxy.K<object, object>((object) 2, "", 'E', ':'), 311, 269))
           {
             this.isIPv6 = true;
-            this.grz = 2;
+            this.ipv6PreferenceMode = 2;
           }
           else
           {
             this.isIPv6 = ab.B();
-            this.grz = this.isIPv6 ? 1 : 0;
+            this.ipv6PreferenceMode = this.isIPv6 ? 1 : 0;
           }
           str1 = "";
         }
@@ -995,7 +995,7 @@ namespace kwo170n
           return;
         if (ContentEncryptionAlgorithmIdentifier.u<string>(ab, ref this.localIPAddress, '\u0080', '°'))
         {
-          if (this.grz == 2)
+          if (this.ipv6PreferenceMode == 2)
             this.isIPv6 = pC.r<IPAddress>(this.localIPAddress, 901, 994) == AddressFamily.InterNetworkV6;
         }
         else
@@ -1033,7 +1033,7 @@ namespace kwo170n
               break;
             }
           }
-          if (this.grz == 2)
+          if (this.ipv6PreferenceMode == 2)
             this.isIPv6 = pC.r<IPAddress>(this.localIPAddress, 834, 805) == AddressFamily.InterNetworkV6;
           this.localHost = nXk.Y<object>(this.localIPAddress, 1019, 'ζ');
         }
@@ -1136,7 +1136,7 @@ namespace kwo170n
         }
         else if (ContentEncryptionAlgorithmIdentifier.u<string>(this.remoteHost, ref this.remoteIPAddress, 'ş', 'ů'))
         {
-          if (this.grz == 2)
+          if (this.ipv6PreferenceMode == 2)
           {
             this.isIPv6 = pC.r<IPAddress>(this.remoteIPAddress, 917, 1010) == AddressFamily.InterNetworkV6;
             if (this.localIPAddress != null && pC.r<IPAddress>(this.localIPAddress, 564, 595) != pC.r<IPAddress>(this.remoteIPAddress, 906, 1005))
@@ -1176,7 +1176,7 @@ namespace kwo170n
               break;
             }
           }
-          if (this.grz == 2 && this.remoteIPAddress != null)
+          if (this.ipv6PreferenceMode == 2 && this.remoteIPAddress != null)
           {
             this.isIPv6 = pC.r<IPAddress>(this.remoteIPAddress, 715, 684) == AddressFamily.InterNetworkV6;
             if (this.localIPAddress != null && pC.r<IPAddress>(this.localIPAddress, 782, 873) != pC.r<IPAddress>(this.remoteIPAddress, 448, 423))
