@@ -46,17 +46,17 @@ namespace kwo170n
         {
             // The slot and permit are taken before any setup. Wl releases them in its finally
             // block, so WA must be followed by a Wl call or the permit is never returned.
-            this.pageState.v = nQM.AcquireIterator(this.T, this.queryId, this.dki);
+            this.pageState.v = nQM.AcquireIterator(this.T, this.queryId, this.extraOptions);
             this.f();
             object query = (this.F == null) ? null : this.F.y();
-            if (this.dki == null)
+            if (this.extraOptions == null)
             {
-                this.dki = new nk();
+                this.extraOptions = new nk();
             }
-            this.x(this.F, this.E, query as EFX, this.S, this.dki, this.B, null);
+            this.x(this.F, this.E, query as EFX, this.S, this.extraOptions, this.B, null);
             if (this.a != null)
             {
-                base.t = this.OpenSource(this.a, this.dki, this.pageState.R);
+                base.t = this.OpenSource(this.a, this.extraOptions, this.pageState.R);
             }
             else
             {
@@ -65,7 +65,7 @@ namespace kwo170n
                 // straight to the source without resolving a table.
                 if (this.m == 0 || StringTools.Kj(fileName))
                 {
-                    base.t = this.OpenSource(fileName, this.dki, this.pageState.R);
+                    base.t = this.OpenSource(fileName, this.extraOptions, this.pageState.R);
                 }
                 else
                 {
@@ -75,7 +75,7 @@ namespace kwo170n
                     object text = StringTools.T(value as string, value2 as string);
                     if (StringTools.Kj(text as string))
                     {
-                        base.t = this.OpenStoredQuery(text as string, this.dki);
+                        base.t = this.OpenStoredQuery(text as string, this.extraOptions);
                     }
                     else
                     {
@@ -94,7 +94,7 @@ namespace kwo170n
                             }), 2);
                             return;
                         }
-                        base.t = this.OpenTable(value3 as string, value2 as string, value as string, this.dki, this.pageState.R);
+                        base.t = this.OpenTable(value3 as string, value2 as string, value as string, this.extraOptions, this.pageState.R);
                     }
                 }
             }

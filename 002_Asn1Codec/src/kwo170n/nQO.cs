@@ -15,7 +15,7 @@ namespace kwo170n
 
         protected internal FOg e;
 
-        protected internal nLX dkg;
+        protected internal nLX boundStatement;
 
         protected internal nvL T;
 
@@ -27,7 +27,7 @@ namespace kwo170n
 
         protected internal ESa F;
 
-        protected internal nk dki;
+        protected internal nk extraOptions;
 
         protected internal StatementParameterList E;
 
@@ -45,7 +45,7 @@ namespace kwo170n
         {
             this.K = context;
             this.T = connection;
-            this.dkg = statement;
+            this.boundStatement = statement;
             this.e = natProcs;
             this.F = querydef;
             this.E = pdef;
@@ -53,7 +53,7 @@ namespace kwo170n
             this.dkh = object_;
             this.B = resultTypes;
             this.m = dataAccess;
-            this.dki = moreOptions;
+            this.extraOptions = moreOptions;
             this.Q = bufferManager;
         }
 
@@ -129,9 +129,9 @@ namespace kwo170n
             });
             // The statement item is added only when one was supplied, so scripts must allow for it
             // being absent.
-            if (this.dkg != null)
+            if (this.boundStatement != null)
             {
-                this.K.GetContext().xe("statement", this.dkg);
+                this.K.GetContext().xe("statement", this.boundStatement);
             }
         }
     }

@@ -21,13 +21,13 @@ namespace kwo170n
             this.f();
             // Creates an empty option set when none was given, because x writes the HTTP method
             // into it.
-            if (this.dki == null)
+            if (this.extraOptions == null)
             {
-                this.dki = new nk();
+                this.extraOptions = new nk();
             }
             this.responseCallBack = new nTg();
             object query = (this.F == null) ? null : this.F.y();
-            this.x(this.F, this.E, query as EFX, this.S, this.dki, this.B, this.responseCallBack);
+            this.x(this.F, this.E, query as EFX, this.S, this.extraOptions, this.B, this.responseCallBack);
             if (this.a != null)
             {
                 this.K.Call(this.a);
