@@ -13,7 +13,7 @@ namespace kwo170n
         {
             state.R = joinType;
             this.table = table;
-            state.dsy = condition;
+            state.joinOnCondition = condition;
             state.h = flag;
             this.isOuter = isOuter;
         }
@@ -85,7 +85,7 @@ namespace kwo170n
 
         public ERQ w()
         {
-            return state.dsy;
+            return state.joinOnCondition;
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace kwo170n
         /// </summary>
         public object nY()
         {
-            return new EFL(state.R, table, state.dsy, state.h, isOuter);
+            return new EFL(state.R, table, state.joinOnCondition, state.h, isOuter);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace kwo170n
 		{
 			internal JoinKind R;
 
-			internal ERQ dsy;
+			internal ERQ joinOnCondition;
 
 			internal bool h;
 		}
