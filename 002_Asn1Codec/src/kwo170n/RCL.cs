@@ -15,7 +15,7 @@ namespace kwo170n {
     }
 
     private event EMj.Wr storeListed;
-    public bool ihw = false;
+    public bool managedCodeOnly = false;
     public const int j = 1024;
 
     private dbops.RealDbMultipleResultSet.a state = new dbops.RealDbMultipleResultSet.a();
@@ -53,7 +53,7 @@ namespace kwo170n {
       if (listener is Ewj) {
         state.j = (Ewj)listener;
       }
-      ihw = managedOnly;
+      managedCodeOnly = managedOnly;
       if (!managedOnly) {
         InitStoreCallback();
       }
@@ -61,7 +61,7 @@ namespace kwo170n {
     }
 
     internal bool y() {
-      return ComponentCore.l && !ihw;
+      return ComponentCore.l && !managedCodeOnly;
     }
 
     private void InitStoreCallback() {

@@ -6275,7 +6275,7 @@ namespace kwo170n
 					RwZ.Fs ah = this;
 					System.Collections.IDictionary af = new System.Collections.Hashtable();
 					ah.f.v = (object)af as System.Collections.Hashtable;
-					((object)q as RCL).ihw = true;
+					((object)q as RCL).managedCodeOnly = true;
 					((object)q as RCL).K(Asn1Codec.PemEncodingHelper.EncodeAsciiOrLatin("Root"));
 					((object)q as RCL).O(1);
 					((object)q as RCL).yo();
