@@ -650,7 +650,7 @@ namespace kwo170n
 				this.settings.y.a(true);
 				this.settings.y.yt(response);
 				this.settings.y.yP("/");
-				RpR node = this.settings.y.hdl.m() as RpR;
+				RpR node = this.settings.y.currentJsonNode.m() as RpR;
 				while (node != null)
 				{
 					ListAddProxy.R<object, ArrayList>(this.settings.e, new RTv(node.u(), node.D(), false), 743, 644);
@@ -1310,7 +1310,7 @@ namespace kwo170n
 				this.settings.y.a(true);
 				this.settings.y.yt(response);
 				this.settings.y.yP("/");
-				RpR node = this.settings.y.hdl.m() as RpR;
+				RpR node = this.settings.y.currentJsonNode.m() as RpR;
 				while (node != null)
 				{
 					string name = Http2ConnectionState.T(node.u(), 621, 'Ɋ');

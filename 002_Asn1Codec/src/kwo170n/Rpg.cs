@@ -59,9 +59,9 @@ namespace kwo170n
 
         private RpS root;
 
-        protected internal RpR hdl;
+        protected internal RpR currentJsonNode;
 
-        protected internal RpR hdm;
+        protected internal RpR selectedJsonNode;
 
         // The text received so far
         private string buffer;
@@ -84,8 +84,8 @@ namespace kwo170n
         {
             state.m = new Rpd();
             root = null;
-            hdl = null;
-            hdm = null;
+            currentJsonNode = null;
+            selectedJsonNode = null;
             state.W = 0;
             tQ = 0;
             buffer = null;
@@ -129,8 +129,8 @@ namespace kwo170n
             // slicing used by CurrentToken.
             state.r = 1;
             buffer = null;
-            hdl = null;
-            hdm = null;
+            currentJsonNode = null;
+            selectedJsonNode = null;
             L("utf-8");
         }
 
@@ -281,10 +281,10 @@ namespace kwo170n
         {
             if (buildDom)
             {
-                if (hdm != null)
-                    return hdm.y();
-                else if (hdl != null)
-                    return hdl.y();
+                if (selectedJsonNode != null)
+                    return selectedJsonNode.y();
+                else if (currentJsonNode != null)
+                    return currentJsonNode.y();
             }
             else
                 return root.a();
@@ -294,40 +294,40 @@ namespace kwo170n
 
         public ObjectVector iJ()
         {
-            if (hdm == null)
+            if (selectedJsonNode == null)
                 return new ObjectVector();
             else
-                return hdm.r();
+                return selectedJsonNode.r();
         }
 
         public string ii()
         {
-            if (hdm == null)
+            if (selectedJsonNode == null)
                 return "";
             else
-                return hdm.u();
+                return selectedJsonNode.u();
         }
 
         public string iP()
         {
-            if (hdm == null || hdm.X() == null)
+            if (selectedJsonNode == null || selectedJsonNode.X() == null)
                 return "";
             else
-                return hdm.X().u();
+                return selectedJsonNode.X().u();
         }
 
         public int iC()
         {
-            if (hdm == null)
+            if (selectedJsonNode == null)
                 return 0;
             else
-                return hdm.O();
+                return selectedJsonNode.O();
         }
 
         public bool ys(string xpath)
         {
             bool attrNode = IsAttributePath(xpath);
-            return (xpath != null && !StringEqualsProxy.Q(xpath, (""), 531, 553) && !StringEqualsProxy.Q(xpath, (attrNode ? "@" : "."), 243, 201) && hdl != null &&
+            return (xpath != null && !StringEqualsProxy.Q(xpath, (""), 531, 553) && !StringEqualsProxy.Q(xpath, (attrNode ? "@" : "."), 243, 201) && currentJsonNode != null &&
                 this.E(xpath, attrNode) != null);
         }
 
@@ -349,7 +349,7 @@ namespace kwo170n
         public bool yn(string xpath)
         {
             bool attrNode = IsAttributePath(xpath);
-            return (xpath != null && !StringEqualsProxy.Q(xpath, (""), 740, 734) && !StringEqualsProxy.Q(xpath, (attrNode ? "@" : "."), 1000, 978) && hdl != null &&
+            return (xpath != null && !StringEqualsProxy.Q(xpath, (""), 740, 734) && !StringEqualsProxy.Q(xpath, (attrNode ? "@" : "."), 1000, 978) && currentJsonNode != null &&
                 this.L(xpath, attrNode));
         }
 
@@ -365,13 +365,13 @@ namespace kwo170n
             if (xpath == null || StringEqualsProxy.Q(xpath, (""), 644, ComponentCore.r) || StringEqualsProxy.Q(xpath, (withAttributes ? "@" : "."), 899, 953))
                 return false;
 
-            if (hdl == null)
+            if (currentJsonNode == null)
                 throw new CodedException(Rpg.hcx, "DOM tree unavailable (set BuildDOM to true and reparse).");
 
             RpR nodeEl = this.E(xpath, withAttributes);
             if (nodeEl != null)
             {
-                hdm = nodeEl;
+                selectedJsonNode = nodeEl;
                 // When normalizePath is set, currentPath is rebuilt from the node found; otherwise
                 // the caller's text is kept.
                 if (normalizePath)
@@ -389,7 +389,7 @@ namespace kwo170n
 
         public RpR E(string xpath, bool withAttributes)
         {
-            RdE nodeEl = hdm;
+            RdE nodeEl = selectedJsonNode;
             if (withAttributes)
             {
                 RpL XPathParsed = new RpL();
@@ -397,9 +397,9 @@ namespace kwo170n
                 XPathParsed.K(xpath);
                 // Attribute paths starting with '$' resolve from the DOM root, and so does any
                 // path when there is no current node.
-                bool absolute = Fwa.K(xpath, "$", '\'', 100) || hdm == null;
+                bool absolute = Fwa.K(xpath, "$", '\'', 100) || selectedJsonNode == null;
                 if (absolute)
-                    nodeEl = hdl;
+                    nodeEl = currentJsonNode;
                 if (XPathParsed.L() && (nodeEl is RpR))
                     nodeEl = ((RpR) nodeEl).m(XPathParsed);
             }
@@ -407,11 +407,11 @@ namespace kwo170n
             {
                 // Slash paths resolve from the root when they are absolute or there is no current
                 // node; otherwise they resolve relative to the current node.
-                bool sx = Fwa.K(xpath, "/", '˔', 663) || hdm == null;
+                bool sx = Fwa.K(xpath, "/", '˔', 663) || selectedJsonNode == null;
                 Asn1Codec.StringTokenizer xp = new Asn1Codec.StringTokenizer(xpath, "/");
 
                 if (sx)
-                    nodeEl = hdl;
+                    nodeEl = currentJsonNode;
                 if ((xp).K() && nodeEl is RpR)
                     nodeEl = ((RpR) nodeEl).D(xp, sx, state.t);
             }
@@ -421,10 +421,10 @@ namespace kwo170n
         public string it()
         {
             // Source text can be sliced only while the full buffer is cached.
-            if (hdm == null || !cacheContent)
+            if (selectedJsonNode == null || !cacheContent)
                 return "";
             else
-                return O(hdm.j, hdm.t);
+                return O(selectedJsonNode.j, selectedJsonNode.t);
         }
 
         public string O(int start, int end)
@@ -434,16 +434,16 @@ namespace kwo170n
 
         public string iE()
         {
-            if (hdm == null)
+            if (selectedJsonNode == null)
                 return "";
             else
             {
                 // The raw buffer slice is used only when rawContent is set, the node has no
                 // collected text, and its value start lies after its own start.
-                if (!rawContent || !cacheContent || hdm.hcs.k_ > 0 || hdm.M <= hdm.j)
-                    return hdm.hcs.B();
+                if (!rawContent || !cacheContent || selectedJsonNode.hcs.k_ > 0 || selectedJsonNode.M <= selectedJsonNode.j)
+                    return selectedJsonNode.hcs.B();
                 else
-                    return (string) TextByteUtil.Sk(buffer, hdm.M, hdm.t);
+                    return (string) TextByteUtil.Sk(buffer, selectedJsonNode.M, selectedJsonNode.t);
             }
         }
 
@@ -649,7 +649,7 @@ namespace kwo170n
                         // character; that character has already been consumed.
                         --state.r;
                         if (buildDom)
-                            hdl.M = state.r;
+                            currentJsonNode.M = state.r;
 
                         if (charForMatcher == CharNumber)
                             tQ = StateNumber;
@@ -736,7 +736,7 @@ namespace kwo170n
                                 // empty child node that was opened for a member which never came,
                                 // so the parser steps back to its parent.
                                 if (buildDom && (lastChar == '{' || lastChar == ','))
-                                    hdl = hdl.X();
+                                    currentJsonNode = currentJsonNode.X();
 
                                 if (state.i) {
                                     CloseContainer(ObjectClose);
@@ -771,7 +771,7 @@ namespace kwo170n
                                     if (!state.i)
                                         CloseContainer("");
                                     if (buildDom)
-                                        hdl = hdl.X();
+                                        currentJsonNode = currentJsonNode.X();
                                 }
 
                                 if (state.i) {
@@ -815,8 +815,8 @@ namespace kwo170n
                                 {
                                     // Keys go to the current DOM node in raw or unquoted form,
                                     // depending on tb.
-                                    if (hdl != null)
-                                        hdl.E((tb == Rpg.tc) ? CurrentToken() : Unquote(buffer, state.r, state.W - 1));
+                                    if (currentJsonNode != null)
+                                        currentJsonNode.E((tb == Rpg.tc) ? CurrentToken() : Unquote(buffer, state.r, state.W - 1));
                                     FlushToken(Rpg.ti);
                                     tQ = StateColon;
                                     break;
@@ -1079,11 +1079,11 @@ namespace kwo170n
                 state.m.g(containerStateChange);
             if (buildDom)
             {
-                if (hdl == null)
+                if (currentJsonNode == null)
                 {
                     // The DOM root starts one character back so its span includes the opening
                     // bracket.
-                    hdl = new RpR(hdl, RootName, state.W - Rpg.tL);
+                    currentJsonNode = new RpR(currentJsonNode, RootName, state.W - Rpg.tL);
                     EmitToken(RootName);
                 }
             }
@@ -1099,7 +1099,7 @@ namespace kwo170n
             if (containerStateChange == StateObject)
             {
                 if (buildDom)
-                    hdl = new RpR(hdl, state.W);
+                    currentJsonNode = new RpR(currentJsonNode, state.W);
                 if (state.i && saveThisHandler) {
                     if (!buildDom && markDeleted && StringEqualsProxy.Q(root.L(), ArrayOpen, 25, 35))
                         root.m();
@@ -1110,7 +1110,7 @@ namespace kwo170n
             else
             {
                 if (buildDom)
-                    hdl = new RpR(hdl, "", state.W);
+                    currentJsonNode = new RpR(currentJsonNode, "", state.W);
                 if (state.i)
                 {
                     if (saveThisHandler) {
@@ -1136,13 +1136,13 @@ namespace kwo170n
         {
             if (buildDom)
             {
-                hdl.t = state.W;
-                hdl.u(asContainerType);
-                yI(hdl.u());
-                if (hdl.X() != null)
+                currentJsonNode.t = state.W;
+                currentJsonNode.u(asContainerType);
+                yI(currentJsonNode.u());
+                if (currentJsonNode.X() != null)
                 {
-                    hdl.X().uu(hdl);
-                    hdl = hdl.X();
+                    currentJsonNode.X().uu(currentJsonNode);
+                    currentJsonNode = currentJsonNode.X();
                 }
             }
             else
@@ -1174,9 +1174,9 @@ namespace kwo170n
                         // tb.
                         string theToken = (tb == Rpg.tc) ? CurrentToken() : Unquote(buffer, state.r, state.W - Rpg.tL);
                         yL(theToken);
-                        if (hdl != null)
+                        if (currentJsonNode != null)
                         {
-                            hdl.hcs.Fz(theToken);
+                            currentJsonNode.hcs.Fz(theToken);
                         }
                     }
 
