@@ -72,17 +72,17 @@ namespace kwo170n {
         }
         public void Q(string FaultActor) {
             // Only the first recorded error is kept; later calls return without reaching nx.
-            if (this.fbr != null) {
+            if (this.recordedError != null) {
                 return;
             }
             try {
                 if (FRH.f<string, string>(Http2ConnectionState.T<string>(nXk.Y<object>(this.faz, 654, '˃'), 55, '\u0010'), "/soap:fault/", 831, '͠')) {
-                    this.fbr = new Asn1Codec.LocalizedException ("SOAP Fault: " + FaultActor);
+                    this.recordedError = new Asn1Codec.LocalizedException ("SOAP Fault: " + FaultActor);
                 }
             }
             catch (System.Exception error) {
                 // A failure while checking for a fault is itself recorded as the call's error.
-                this.fbr = error;
+                this.recordedError = error;
             }
             nx(FaultActor);
         }

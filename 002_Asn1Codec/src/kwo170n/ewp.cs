@@ -58,7 +58,7 @@ namespace kwo170n
 			protected internal IOperationContext fbo;
 			internal FBa fbp;
 			protected internal nwL fbq;
-			protected internal Exception fbr;
+			protected internal Exception recordedError;
 			internal T<int> fbt;
 			internal bool fbu;
 			private FHd.j state;
@@ -428,13 +428,13 @@ namespace kwo170n
 			}
 			private void ThrowIfFailed()
 			{
-				if (this.fbr != null)
+				if (this.recordedError != null)
 				{
-					if (this.fbr is ua)
+					if (this.recordedError is ua)
 					{
-						throw (ua) this.fbr;
+						throw (ua) this.recordedError;
 					}
-					throw new ua("XML parsing error.", StringTools.FK(this.fbr));
+					throw new ua("XML parsing error.", StringTools.FK(this.recordedError));
 				}
 			}
 			private nk BuildColumnIndex()
@@ -773,7 +773,7 @@ namespace kwo170n
 			}
 			public void nx(string ab)
 			{
-				if (this.fbr == null)
+				if (this.recordedError == null)
 				{
 					try
 					{
@@ -781,13 +781,13 @@ namespace kwo170n
 					}
 					catch (Exception ex)
 					{
-						this.fbr = ex;
+						this.recordedError = ex;
 					}
 				}
 			}
 			public void z(string ab, string ac, string ae, bool af)
 			{
-				if (this.fbr != null)
+				if (this.recordedError != null)
 				{
 					return;
 				}
@@ -1047,7 +1047,7 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					this.fbr = ex;
+					this.recordedError = ex;
 				}
 				// Text gathered before a child opens is discarded, so only the text after the last
 				// child start reaches V.
@@ -1055,7 +1055,7 @@ namespace kwo170n
 			}
 			public void V(string ab, string ac, string ae, bool af)
 			{
-				if (this.fbr != null)
+				if (this.recordedError != null)
 				{
 					return;
 				}
@@ -1322,14 +1322,14 @@ namespace kwo170n
 				}
 				catch (Exception ex)
 				{
-					this.fbr = ex;
+					this.recordedError = ex;
 				}
 				// Every open pushed the offsets of the three path buffers at this depth, so the
 				// text after the saved offset must be exactly the name being closed; a mismatch
 				// records an unbalanced-tag error that later calls rethrow.
 				if (!this.fba.ToString().Substring(this.fbc[this.state.h] + 1).Equals(ac))
 				{
-					this.fbr = new ua("MIRORELXmlBaseFireEndElement", "Unbalanced element tag: " + this.fba.ToString().Substring(this.fbc[this.state.h] + 1));
+					this.recordedError = new ua("MIRORELXmlBaseFireEndElement", "Unbalanced element tag: " + this.fba.ToString().Substring(this.fbc[this.state.h] + 1));
 				}
 				// Truncating each buffer back to the offset saved when the element opened pops one
 				// path segment without rebuilding the string.
@@ -1361,7 +1361,7 @@ namespace kwo170n
 			}
 			public void Ie(string ab, string ac)
 			{
-				if (this.fbr == null)
+				if (this.recordedError == null)
 				{
 					this.fay.l(ac);
 				}
