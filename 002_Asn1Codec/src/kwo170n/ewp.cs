@@ -29,10 +29,10 @@ namespace kwo170n
 			protected internal p E;
 			protected internal EF fay;
 			protected internal EF faz;
-			protected internal EF fba;
+			protected internal EF fullElementPath;
 			protected internal EF p;
 			protected internal int[] fbb;
-			protected internal int[] fbc;
+			protected internal int[] fullElementPathOffsets;
 			protected internal int[] fbd;
 			private nk explicitIndexPaths;
 			protected internal string G;
@@ -95,10 +95,10 @@ namespace kwo170n
 				this.E = new p();
 				this.fay = new EF();
 				this.faz = new EF(1024);
-				this.fba = new EF(1024);
+				this.fullElementPath = new EF(1024);
 				this.p = new EF(1024);
 				this.fbb = new int[64];
-				this.fbc = new int[64];
+				this.fullElementPathOffsets = new int[64];
 				this.fbd = new int[64];
 				this.state.h = -1;
 				this.explicitIndexPaths = new nk();
@@ -683,7 +683,7 @@ namespace kwo170n
 						this.fbl.Get(level).Clear();
 					}
 				}
-				string current = this.state.o ? this.faz.ToString() : this.fba.ToString();
+				string current = this.state.o ? this.faz.ToString() : this.fullElementPath.ToString();
 				// The row root and sub-row roots are never indexed, so each record's own element
 				// keeps an unindexed path.
 				if (current == this.fbe || this.subRowPaths.Contains(current))
@@ -730,9 +730,9 @@ namespace kwo170n
 				{
 					// Inside a sub-record, names are taken relative to the row root, but only once
 					// the path has reached the sub-row path.
-					if (this.w.Length <= this.fba.x)
+					if (this.w.Length <= this.fullElementPath.x)
 					{
-						ab = this.fba.ToString().Substring(this.fbe.Length + (this.fbe == "/" ? 0 : 1));
+						ab = this.fullElementPath.ToString().Substring(this.fbe.Length + (this.fbe == "/" ? 0 : 1));
 					}
 				}
 				else if (this.W)
@@ -743,11 +743,11 @@ namespace kwo170n
 					// give "a/b".
 					if (rootLength == 1 && this.fbe == "/")
 					{
-						ab = this.state.o ? this.faz.ToString().Substring(rootLength) : this.fba.ToString().Substring(rootLength);
+						ab = this.state.o ? this.faz.ToString().Substring(rootLength) : this.fullElementPath.ToString().Substring(rootLength);
 					}
-					else if (rootLength < (this.state.o ? this.faz.x : this.fba.x))
+					else if (rootLength < (this.state.o ? this.faz.x : this.fullElementPath.x))
 					{
-						ab = this.state.o ? this.faz.ToString().Substring(rootLength + 1) : this.fba.ToString().Substring(rootLength + 1);
+						ab = this.state.o ? this.faz.ToString().Substring(rootLength + 1) : this.fullElementPath.ToString().Substring(rootLength + 1);
 					}
 				}
 				char[] chars = new char[ab.Length];
@@ -814,7 +814,7 @@ namespace kwo170n
 				{
 					if (this.state.X && this.state.d)
 					{
-						string current = this.state.o ? this.faz.ToString() : this.fba.ToString();
+						string current = this.state.o ? this.faz.ToString() : this.fullElementPath.ToString();
 						if (!this.state.n.ContainsKey(current))
 						{
 							this.state.n[current] = "";
@@ -823,14 +823,14 @@ namespace kwo170n
 					string wildcard = "";
 					if (this.state.Q)
 					{
-						wildcard = (this.state.o ? this.faz.ToString() : this.fba.ToString()) + "/*";
+						wildcard = (this.state.o ? this.faz.ToString() : this.fullElementPath.ToString()) + "/*";
 					}
 					// The offsets are saved before each path is extended, so that V can cut every
 					// buffer back to the same point.
 					this.state.h++;
 					this.fbm = this.fbp.KK();
-					this.fbc[this.state.h] = this.fba.x;
-					this.fba.l("/").l(ac);
+					this.fullElementPathOffsets[this.state.h] = this.fullElementPath.x;
+					this.fullElementPath.l("/").l(ac);
 					if (this.state.o)
 					{
 						this.fbb[this.state.h] = this.faz.x;
@@ -848,13 +848,13 @@ namespace kwo170n
 					}
 					if (this.hasJoinedColumnMap)
 					{
-						this.state.v = this.state.o ? this.faz.ToString() : this.fba.ToString();
+						this.state.v = this.state.o ? this.faz.ToString() : this.fullElementPath.ToString();
 					}
 					if (this.state.o || this.capturingFragment)
 					{
 						this.CountSibling(ac);
 					}
-					string path = this.fba.ToString();
+					string path = this.fullElementPath.ToString();
 					if (!this.W)
 					{
 						if (this.state.Q && this.state.K.Contains(wildcard))
@@ -1067,7 +1067,7 @@ namespace kwo170n
 				{
 					ac = ac.Substring(ac.IndexOf(':') + 1);
 				}
-				string path = this.fba.ToString();
+				string path = this.fullElementPath.ToString();
 				string current = this.state.o ? this.faz.ToString() : path;
 				string order = "";
 				try
@@ -1327,13 +1327,13 @@ namespace kwo170n
 				// Every open pushed the offsets of the three path buffers at this depth, so the
 				// text after the saved offset must be exactly the name being closed; a mismatch
 				// records an unbalanced-tag error that later calls rethrow.
-				if (!this.fba.ToString().Substring(this.fbc[this.state.h] + 1).Equals(ac))
+				if (!this.fullElementPath.ToString().Substring(this.fullElementPathOffsets[this.state.h] + 1).Equals(ac))
 				{
-					this.recordedError = new ua("MIRORELXmlBaseFireEndElement", "Unbalanced element tag: " + this.fba.ToString().Substring(this.fbc[this.state.h] + 1));
+					this.recordedError = new ua("MIRORELXmlBaseFireEndElement", "Unbalanced element tag: " + this.fullElementPath.ToString().Substring(this.fullElementPathOffsets[this.state.h] + 1));
 				}
 				// Truncating each buffer back to the offset saved when the element opened pops one
 				// path segment without rebuilding the string.
-				this.fba.j(this.fbc[this.state.h]);
+				this.fullElementPath.j(this.fullElementPathOffsets[this.state.h]);
 				if (this.state.o)
 				{
 					this.faz.j(this.fbb[this.state.h]);
@@ -1354,7 +1354,7 @@ namespace kwo170n
 				}
 				if (this.hasJoinedColumnMap)
 				{
-					this.state.v = this.state.o ? this.faz.ToString() : this.fba.ToString();
+					this.state.v = this.state.o ? this.faz.ToString() : this.fullElementPath.ToString();
 				}
 				this.G = "";
 				this.fay.j(0);
@@ -1512,7 +1512,7 @@ namespace kwo170n
 				{
 					this.state.g.T(ab, ac, EaQ<EaO>.I);
 				}
-				string current = this.fba.ToString();
+				string current = this.fullElementPath.ToString();
 				string wildcardPath = this.p.ToString();
 				// The fragment ends when its mapped root element closes (attribute writes never
 				// end it); its text becomes the column value and the writer is reset for the next
@@ -1555,11 +1555,11 @@ namespace kwo170n
 				for (int level = 0; level <= this.state.h; level++)
 				{
 					pathOffsets[level] = this.fbb[level];
-					fullPathOffsets[level] = this.fbc[level];
+					fullPathOffsets[level] = this.fullElementPathOffsets[level];
 					wildcardOffsets[level] = this.fbd[level];
 				}
 				this.fbb = pathOffsets;
-				this.fbc = fullPathOffsets;
+				this.fullElementPathOffsets = fullPathOffsets;
 				this.fbd = wildcardOffsets;
 			}
 			protected internal string BM(string ab)
