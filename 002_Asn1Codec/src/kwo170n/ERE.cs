@@ -26,7 +26,7 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     public abstract void WG(nSg contextSchema);
     public abstract object nY();
     protected CloneableList<string> V = new CloneableList<string>();
-    protected CloneableList<EgM> dpc = new CloneableList<EgM>();
+    protected CloneableList<EgM> parsedParameters = new CloneableList<EgM>();
     protected int dpd = 0;
     protected CloneableList<StatementTable> preparedTables = null;
     protected ERE(njv schema) {
@@ -176,7 +176,7 @@ public abstract class ERE : ISqlVisitable, ICopyable {
         return (foundTable as StatementTable);
     }
     public CloneableList<EgM> m() {
-        return this.dpc as CloneableList<EgM>;
+        return this.parsedParameters as CloneableList<EgM>;
     }
     public int S() {
         return this.dpd;
@@ -210,7 +210,7 @@ public abstract class ERE : ISqlVisitable, ICopyable {
         return false;
     }
     /// <summary>
-    /// V gets its own copy through nY(). dpc is a new list holding the same parameter objects. commandTable
+    /// V gets its own copy through nY(). parsedParameters is a new list holding the same parameter objects. commandTable
     /// and preparedTables are shared with the source.
     /// </summary>
     protected virtual void WM(ERE otherCommand) {
@@ -219,12 +219,12 @@ public abstract class ERE : ISqlVisitable, ICopyable {
         this.commandObjectName = otherCommand.commandObjectName;
         this.commandTable = otherCommand.commandTable;
         this.preparedTables = otherCommand.preparedTables;
-        if (null == otherCommand.dpc) {
-            this.dpc = null;
+        if (null == otherCommand.parsedParameters) {
+            this.parsedParameters = null;
         } else {
-           this.dpc = new CloneableList<EgM>();
-           foreach (EgM p in otherCommand.dpc) {
-              this.dpc.Add(p);
+           this.parsedParameters = new CloneableList<EgM>();
+           foreach (EgM p in otherCommand.parsedParameters) {
+              this.parsedParameters.Add(p);
            }
         }
     }

@@ -32,7 +32,7 @@ public class ERd : ERE {
 		AlterTableClause param = Edd.N(stream, this);
 		if (!Edd.m(param as SqlExpressionNode)) {
 			if (param is EgM) {
-				this.dpc.Add(param as EgM);
+				this.parsedParameters.Add(param as EgM);
 			} else {
 				throw stream.m(Asn1Codec.ErrorFactory2.Format("Expected '?' but found: {0}.", new object[] { stream.K().G }));
 			}
