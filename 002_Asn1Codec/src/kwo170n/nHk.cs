@@ -1679,7 +1679,7 @@ namespace kwo170n
             // The id is normalized before it is stored, but the duplicate check above uses the raw
             // id. Ids that only match after normalizing therefore replace an existing entry.
             transactionCaches.t(ResultColumn.F<string>(criteria.nF(), 847, 'Ͳ'), cache);
-            cache.dnv = true;
+            cache.KeepAutoCommit = true;
             cache.B();
 
             cache.S().X(false);
@@ -1820,7 +1820,7 @@ namespace kwo170n
                         connection.mE().ddt.dnp =
                             new nig(cache, reader.GetMetadata(), criteria);
                         connection.mE().ddt.dnp.w(criteria);
-                        connection.mE().ddt.dnv = true;
+                        connection.mE().ddt.KeepAutoCommit = true;
                     }
 
                     cache.o(table as StatementTable, statement, reader.GetMetadata(), dropMissing, cacheSchema, settings.j);

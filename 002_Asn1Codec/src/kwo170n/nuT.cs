@@ -31,7 +31,7 @@ namespace kwo170n
         private bool caching;
         private nug database;
         private bool autoCommit;
-        public bool dnv;
+        public bool KeepAutoCommit;
         private RSO.aia state = new RSO.aia();
 
         public nuT(string driver, string connectionString) : this(driver, connectionString, nip.c, new niL(), null)
@@ -52,7 +52,7 @@ namespace kwo170n
             this.dnr = new nn<string, ng<string>>();
             this.state.Q = new niL();
             this.state.N = 0;
-            this.dnv = false;
+            this.KeepAutoCommit = false;
             // A driver or connection string that is null or has no content is rejected before the
             // database object is created.
             if (driver == null || aR.h<string>(driver, '˩', 'ʌ') <= 0)
@@ -310,9 +310,9 @@ namespace kwo170n
             {
                 this.h(table, this.state.d, columns, alter);
             }
-            // Unless dnv is set, auto-commit is switched off so the change set's rows form one
+            // Unless KeepAutoCommit is set, auto-commit is switched off so the change set's rows form one
             // transaction that P commits or rolls back.
-            if (!this.dnv)
+            if (!this.KeepAutoCommit)
             {
                 this.database.X(false);
             }
@@ -364,7 +364,7 @@ namespace kwo170n
             try
             {
                 this.state.t = null;
-                if (this.caching && !this.dnv)
+                if (this.caching && !this.KeepAutoCommit)
                 {
                     if (commit || this.autoCommit)
                     {
@@ -1244,11 +1244,11 @@ namespace kwo170n
         /// <summary>
         /// Commits every dmm changes and starts a new transaction. The counter is checked before it
         /// is incremented, so with dmm = 3 the commit happens just before the fourth change. It
-        /// does nothing when dnv is set or dmm is zero or less.
+        /// does nothing when KeepAutoCommit is set or dmm is zero or less.
         /// </summary>
         private void CountBatchedChange()
         {
-            if (this.dnv || this.state.Q.dmm <= 0)
+            if (this.KeepAutoCommit || this.state.Q.dmm <= 0)
             {
                 return;
             }
