@@ -32,7 +32,7 @@ namespace kwo170n
 				
 				zs();
 				
-				W.zn(base.jnt);
+				W.zn(base.isZip64Archive);
 				W.f(base.E);
 			}
 			catch (System.Exception ex)
@@ -63,15 +63,15 @@ namespace kwo170n
 		}
 		public void  zo(FHp entry)
 		{
-			// A nonzero jnv marks where new entries start; the file is moved there and the restore
+			// A nonzero centralDirectoryOffset marks where new entries start; the file is moved there and the restore
 			// point reset once, before the first entry is written.
-			if (jnv != 0L)
+			if (centralDirectoryOffset != 0L)
 			{
-				G.S(jnv);
-				v.X(jnv);
-				W.zd(jnv);
+				G.S(centralDirectoryOffset);
+				v.X(centralDirectoryOffset);
+				W.zd(centralDirectoryOffset);
 				W.Q();
-				jnv = 0L;
+				centralDirectoryOffset = 0L;
 			}
 			W.zo(entry);
 		}

@@ -4,11 +4,11 @@ namespace kwo170n
 
 	internal class FHj
 	{
-		protected internal bool jnt;
+		protected internal bool isZip64Archive;
 		internal Fdu jnu;
 		internal FHv G;
 		internal FHp[] E;
-		internal long jnv;
+		internal long centralDirectoryOffset;
 		internal string entryNameEncoding;
 		internal string l;
 		private bool optionFlag;
@@ -18,7 +18,7 @@ namespace kwo170n
 		{
 			archivePassword = password;
 		}
-		public int jnz;
+		public int CentralEntryCount;
 		private byte[] copyBuffer;
 		private long savedTimestamp;
 		private bool isSuspended;
@@ -26,17 +26,17 @@ namespace kwo170n
 		public FHj(IArchiveEvents owner)
 		{
 			settings = new CH.w();
-			jnt = false;
+			isZip64Archive = false;
 			bool lenient = false;
 			settings.o = lenient;
 			jnu = null;
-			jnv = 0L;
+			centralDirectoryOffset = 0L;
 			entryNameEncoding = "";
 			l = "";
 			j = "";
 			optionFlag = false;
 			archivePassword = new byte[0];
-			jnz = -1;
+			CentralEntryCount = -1;
 			W = null;
 			savedTimestamp = 0L;
 			isSuspended = false;
@@ -54,7 +54,7 @@ namespace kwo170n
 			// Files larger than 0xFFFFFFFF bytes are read as Zip64 from the start.
 			if ((file as RMM).Y > F)
 			{
-				jnt = true;
+				isZip64Archive = true;
 			}
 			G = new FHv((RMM)file, "r");
 			try
@@ -197,9 +197,9 @@ namespace kwo170n
 					{
 						throw new CodedException(101, "Invalid number of entries in the Zip64 central directory.");
 					}
-					jnz = (int)totalEntries;
+					CentralEntryCount = (int)totalEntries;
 					zj();
-					jnv = zj();
+					centralDirectoryOffset = zj();
 					return;
 				}
 				throw new CodedException(101, "The archive was created using an unsupported version of Zip.");
@@ -373,14 +373,14 @@ namespace kwo170n
 				throw new CodedException(101, "Archives spanning multiple disks are not supported.");
 			}
 			G.S(endRecord + 10L);
-			jnz = zG();
+			CentralEntryCount = zG();
 			G.S(endRecord + 16L);
-			jnv = (long)zd() & 4294967295L;
+			centralDirectoryOffset = (long)zd() & 4294967295L;
 			// A 16-bit count of 65535 or a 32-bit offset of 0xFFFFFFFF means the real values are
 			// held in the Zip64 records, which C reads in their place.
-			if (jnv == 4294967295L || jnz == 65535)
+			if (centralDirectoryOffset == 4294967295L || CentralEntryCount == 65535)
 			{
-				jnt = true;
+				isZip64Archive = true;
 				this.C(endRecord);
 			}
 			G.S(endRecord + 20L);
@@ -389,10 +389,10 @@ namespace kwo170n
 			{
 				l = f(commentLength);
 			}
-			G.S(jnv);
-			E = new FHp[jnz];
+			G.S(centralDirectoryOffset);
+			E = new FHp[CentralEntryCount];
 			bool recovered = false;
-			for (int index = 0; index < jnz; index++)
+			for (int index = 0; index < CentralEntryCount; index++)
 			{
 				long headerStart = G.w();
 				// 33639248 is the central file header signature. After a first mismatch there is
@@ -408,8 +408,8 @@ namespace kwo170n
 					long found = this.O(position);
 					if (found >= 0L)
 					{
-						jnv = found;
-						G.S(jnv);
+						centralDirectoryOffset = found;
+						G.S(centralDirectoryOffset);
 						index--;
 						continue;
 					}
@@ -435,7 +435,7 @@ namespace kwo170n
 				long localOffset = (long)zd() & 4294967295L;
 				if (localOffset == 4294967295L || compressedSize == 4294967295L || size == 4294967295L)
 				{
-					jnt = true;
+					isZip64Archive = true;
 				}
 				// An offset of zero on any header but the first, or once recovery has run, is
 				// treated as damage; the offset is replaced by the position of the index-th local
@@ -479,7 +479,7 @@ namespace kwo170n
 					entry.ty(extra);
 					// Once any Zip64 marker has been seen, every entry's 0xFFFFFFFF fields are
 					// filled from its Zip64 extra field.
-					if (jnt)
+					if (isZip64Archive)
 					{
 						ApplyZip64Extra(entry);
 					}
@@ -667,7 +667,7 @@ namespace kwo170n
 				long entryLength;
 				if (index == this.E.Length - 1)
 				{
-					entryLength = jnv - this.E[index].Wf();
+					entryLength = centralDirectoryOffset - this.E[index].Wf();
 				}
 				else
 				{
@@ -784,7 +784,7 @@ namespace kwo170n
 			// The Zip64 end record and locator are copied with new counts, sizes and offsets; the
 			// locator points at dataLength plus directoryLength, which is where the new Zip64
 			// record starts.
-			if (jnt)
+			if (isZip64Archive)
 			{
 				CopyData(G, output, 24L, null);
 				WriteBytes(output, (long)keptCount, 8);
@@ -809,7 +809,7 @@ namespace kwo170n
 				WriteBytes(output, (long)recordCount, 2);
 			}
 			WriteBytes(output, (long)directoryLength, 4);
-			if (jnt)
+			if (isZip64Archive)
 			{
 				WriteBytes(output, -1L, 4);
 			}
@@ -866,7 +866,7 @@ namespace kwo170n
 				long entryLength;
 				if (index == this.E.Length - 1)
 				{
-					entryLength = jnv - this.E[index].Wf();
+					entryLength = centralDirectoryOffset - this.E[index].Wf();
 				}
 				else
 				{
@@ -1045,7 +1045,7 @@ namespace kwo170n
 				output.jY(comment);
 				directoryLength += 46 + name.Length + comment.Length + this.E[index].WS().Length + zip64Length;
 			}
-			if (jnt)
+			if (isZip64Archive)
 			{
 				CopyData(G, output, 24L, null);
 				WriteBytes(output, (long)entryCount, 8);
@@ -1069,7 +1069,7 @@ namespace kwo170n
 				WriteBytes(output, (long)recordCount, 2);
 			}
 			WriteBytes(output, (long)directoryLength, 4);
-			if (jnt)
+			if (isZip64Archive)
 			{
 				WriteBytes(output, -1L, 4);
 			}
