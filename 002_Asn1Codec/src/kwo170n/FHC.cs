@@ -21,21 +21,21 @@ namespace kwo170n
 		{
 			jkx = new FHH(password);
 			// Random encryption header; the last bytes are used for password verification.
-			joh = new byte[12];
+			zipCryptoHeader = new byte[12];
 			using (System.Security.Cryptography.RandomNumberGenerator rng = System.Security.Cryptography.RandomNumberGenerator.Create())
 			{
-				rng.GetBytes(joh);
+				rng.GetBytes(zipCryptoHeader);
 			}
 			// The last header byte carries either the time or the CRC high byte, which is what the
 			// reader checks the password against.
 			if (useTime)
 			{
-				joh[11] = (byte) (time >> 8);
+				zipCryptoHeader[11] = (byte) (time >> 8);
 			}
 			else
 			{
-				joh[10] = (byte) (crc >> 16);
-				joh[11] = (byte) (crc >> 24);
+				zipCryptoHeader[10] = (byte) (crc >> 16);
+				zipCryptoHeader[11] = (byte) (crc >> 24);
 			}
 			
 			int i = 0;
@@ -43,9 +43,9 @@ namespace kwo170n
 			{
 				// Each header byte is encrypted, and the key state is updated with its plain
 				// value.
-				byte temp = (byte) (joh[i] ^ jkx.P());
-				jkx.Q(joh[i]);
-				joh[i] = temp;
+				byte temp = (byte) (zipCryptoHeader[i] ^ jkx.P());
+				jkx.Q(zipCryptoHeader[i]);
+				zipCryptoHeader[i] = temp;
 				
 				i++;
 			}
@@ -62,7 +62,7 @@ namespace kwo170n
 			useZip64 = enabled;
 		}
 
-		internal byte[] joh;
+		internal byte[] zipCryptoHeader;
 		
 		// Uncompressed bytes written for the current entry.
 		internal long entryUncompressedBytes;
@@ -326,7 +326,7 @@ namespace kwo170n
 				else
 				{
 					CreateEncryptionHeader(b.WC(), b.g(), b.rr(), b.S());
-					A.YU(joh, 0, joh.Length);
+					A.YU(zipCryptoHeader, 0, zipCryptoHeader.Length);
 				}
 			}
 			else
@@ -360,7 +360,7 @@ namespace kwo170n
 						// compressed size.
 						state.F.Q(base.t.Mo());
 					}
-					compressedSize += joh.Length;
+					compressedSize += zipCryptoHeader.Length;
 				}
 				else
 				{
