@@ -6,7 +6,7 @@ namespace Asn1Codec {
 
 	internal partial class AesGcmCipher {
 		internal sealed partial class AesGcmEncryptor {
-			/// <summary>State of a Node (SkyBranch.cs): its column metadata and its children.</summary>
+			/// <summary>State of a Node (Node.cs): its column metadata and its children.</summary>
 			internal sealed class GcmEncryptState {
 				internal EvdeFen.Sql.ColumnInfo N;
 				internal TypedList<Node> k;
