@@ -5,7 +5,7 @@ namespace kwo170n
         internal byte[] data;
         internal int count = 0;
 
-        // BerEncodingBuffer (BerBuffer.cs) reads and sets the bytes as T and the count as gfd.
+        // BerEncodingBuffer (BerEncodingBuffer.cs) reads and sets the bytes as T and the count as gfd.
         internal byte[] T
         {
             get { return data; }
