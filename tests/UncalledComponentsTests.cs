@@ -108,7 +108,7 @@ namespace MelmeTro.Tests
     [Fact]
     public void ZipArchive2WritesAPgpZipThatGpgAndTarRead()
     {
-      // ZipArchive2 (APIServer.PgpZipArchive.cs), the PGPZip component over PgpProcessor, with the code's own
+      // ZipArchive2 (PgpZipArchive.cs), the PGPZip component over PgpProcessor, with the code's own
       // member names: AddSelectionNamed adds an encryption key, GetEntryByName sets a processor
       // setting, TestArchive encodes, GetExtractedBytes is the output message.
       string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "melmetro-pgpzip-" + Guid.NewGuid().ToString("N"));
