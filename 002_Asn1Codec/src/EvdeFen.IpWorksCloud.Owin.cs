@@ -3,7 +3,7 @@ using kwo170n;
 /// <summary>
 /// Maps the numeric "Direction" field of a parameter row to the information-schema parameter mode.
 /// </summary>
-internal sealed class ParameterDirectionConverter : IComputedColumn
+internal sealed class ParameterDirectionConverter : IColumnValueConverter
 {
     public object kU(object row)
     {
@@ -84,7 +84,7 @@ internal sealed class ParameterDirectionConverter : IComputedColumn
 /// <summary>
 /// Maps the "TableType" field of a table row to an information-schema table type.
 /// </summary>
-internal sealed class TableTypeConverter : IComputedColumn
+internal sealed class TableTypeConverter : IColumnValueConverter
 {
     public object kU(object row)
     {
@@ -122,7 +122,7 @@ internal sealed class TableTypeConverter : IComputedColumn
 /// Produces the numeric precision for a column, or null when it does not apply to the column's
 /// type.
 /// </summary>
-internal sealed class ColumnNumericPrecisionConverter : IComputedColumn
+internal sealed class ColumnNumericPrecisionConverter : IColumnValueConverter
 {
     public object kU(object row)
     {
@@ -188,7 +188,7 @@ internal sealed class ColumnNumericPrecisionConverter : IComputedColumn
 /// <summary>
 /// Produces the datetime precision for a column, or null for types that have none.
 /// </summary>
-internal sealed class ColumnDateTimePrecisionConverter : IComputedColumn
+internal sealed class ColumnDateTimePrecisionConverter : IColumnValueConverter
 {
     public object kU(object row)
     {
@@ -241,7 +241,7 @@ internal sealed class ColumnDateTimePrecisionConverter : IComputedColumn
 /// <summary>
 /// Produces the numeric scale for a column, or null when it does not apply.
 /// </summary>
-internal sealed class ColumnNumericScaleConverter : IComputedColumn
+internal sealed class ColumnNumericScaleConverter : IColumnValueConverter
 {
     public object kU(object row)
     {
@@ -315,7 +315,7 @@ internal sealed class ColumnNumericScaleConverter : IComputedColumn
     }
 }
 
-internal sealed class ParameterNumericPrecisionConverter : IComputedColumn
+internal sealed class ParameterNumericPrecisionConverter : IColumnValueConverter
 {
     public object kU(object row)
     {
@@ -378,7 +378,7 @@ internal sealed class ParameterNumericPrecisionConverter : IComputedColumn
 /// <summary>
 /// Produces the datetime precision for a parameter.
 /// </summary>
-internal sealed class ParameterDateTimePrecisionConverter : IComputedColumn
+internal sealed class ParameterDateTimePrecisionConverter : IColumnValueConverter
 {
     public object kU(object row)
     {
@@ -426,7 +426,7 @@ internal sealed class ParameterDateTimePrecisionConverter : IComputedColumn
     }
 }
 
-internal sealed class ParameterNumericScaleConverter : IComputedColumn
+internal sealed class ParameterNumericScaleConverter : IColumnValueConverter
 {
     public object kU(object row)
     {
@@ -498,7 +498,7 @@ internal sealed class ParameterNumericScaleConverter : IComputedColumn
 /// <summary>
 /// Produces the character length for a column, or null for non-character type codes.
 /// </summary>
-internal sealed class CharacterLengthConverter : IComputedColumn
+internal sealed class CharacterLengthConverter : IColumnValueConverter
 {
     public object kU(object row)
     {
@@ -625,7 +625,7 @@ internal sealed class ColumnMapping
     public int DataType;
     public int Flags;
     public string TargetName;
-    public IComputedColumn Converter;
+    public IColumnValueConverter Converter;
 
     /// <summary>
     /// Uses the same name for source and target.
@@ -637,11 +637,11 @@ internal sealed class ColumnMapping
     /// <summary>
     /// Leaves Converter null, so the value is taken from the source field without conversion.
     /// </summary>
-    public ColumnMapping(string sourceName, string targetName, int dataType, int flags) : this(sourceName, targetName, dataType, flags, (IComputedColumn) null)
+    public ColumnMapping(string sourceName, string targetName, int dataType, int flags) : this(sourceName, targetName, dataType, flags, (IColumnValueConverter) null)
     {
     }
 
-    public ColumnMapping(string sourceName, string targetName, int dataType, int flags, IComputedColumn converter)
+    public ColumnMapping(string sourceName, string targetName, int dataType, int flags, IColumnValueConverter converter)
     {
         SourceName = sourceName;
         Flags = flags;

@@ -5,7 +5,7 @@ namespace kwo170n
         public string t = "";
 
         public string f;
-        public IComputedColumn T;
+        public IColumnValueConverter T;
         public bool j;
         private EQv.R holder = new EQv.R();
         public bool dpk = true;

@@ -92,7 +92,7 @@ namespace kwo170n
             // string.
             try
             {
-                text = ((IComputedColumn)owner.T).kU(null);
+                text = ((IColumnValueConverter)owner.T).kU(null);
             }
             catch (System.Exception)
             {

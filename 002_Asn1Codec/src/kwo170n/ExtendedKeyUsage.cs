@@ -29,7 +29,7 @@ namespace kwo170n {
         }
         [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
         internal struct LookupData {
-            internal nn<string, IComputedColumn> Map;
+            internal nn<string, IColumnValueConverter> Map;
         }
     }
 }

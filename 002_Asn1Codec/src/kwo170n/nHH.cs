@@ -57,7 +57,7 @@ namespace kwo170n
 			public ct(nvL connection)
 			{
 				this.connection = connection;
-				this.functionColumns.R = new nn<string, IComputedColumn>();
+				this.functionColumns.R = new nn<string, IColumnValueConverter>();
 			}
 
 			public void w(EFZ query)
@@ -90,12 +90,12 @@ namespace kwo170n
 				}
 			}
 
-			public IComputedColumn tk(string name)
+			public IColumnValueConverter tk(string name)
 			{
 				string key = StringTools.Kb(name) as string;
 				if (OrdinalKeyList.b<object, Hashtable>(this.functionColumns.R, key, 987, '\u03DF'))
 				{
-					return (IComputedColumn)this.functionColumns.R.e(key);
+					return (IColumnValueConverter)this.functionColumns.R.e(key);
 				}
 				return null;
 			}

@@ -247,25 +247,25 @@ namespace kwo170n
         internal const string dz = "Required";
 
         internal const string uT = "Value";
-        private static IComputedColumn directionConverter;
+        private static IColumnValueConverter directionConverter;
 
-        private static IComputedColumn tableTypeConverter;
+        private static IColumnValueConverter tableTypeConverter;
 
-        private static IComputedColumn numericPrecisionConverter;
+        private static IColumnValueConverter numericPrecisionConverter;
 
-        private static IComputedColumn numericScaleConverter;
+        private static IColumnValueConverter numericScaleConverter;
 
-        private static IComputedColumn datetimePrecisionConverter;
+        private static IColumnValueConverter datetimePrecisionConverter;
 
-        private static IComputedColumn parameterPrecisionConverter;
+        private static IColumnValueConverter parameterPrecisionConverter;
 
-        private static IComputedColumn parameterScaleConverter;
+        private static IColumnValueConverter parameterScaleConverter;
 
-        private static IComputedColumn parameterDatetimePrecisionConverter;
+        private static IColumnValueConverter parameterDatetimePrecisionConverter;
 
-        private static IComputedColumn characterLengthConverter;
+        private static IColumnValueConverter characterLengthConverter;
 
-        private static IComputedColumn characterSetConverter;
+        private static IColumnValueConverter characterSetConverter;
 
         internal static nvn dan;
 

@@ -15,8 +15,8 @@ namespace kwo170n
 		public njE(nvL c)
 		{
 			this.state = new MelmeTro.AppOps.DeleteAppLogs.N();
-			object columnMap = new nn<string, IComputedColumn>();
-			this.state.y = (columnMap as nn<string, IComputedColumn>);
+			object columnMap = new nn<string, IColumnValueConverter>();
+			this.state.y = (columnMap as nn<string, IColumnValueConverter>);
 			this.literals = new nn<string, SqlLiteral>();
 			this.connection = c;
 			IConvertible defaultFormat = null;
@@ -26,7 +26,7 @@ namespace kwo170n
 		/// Returns null when the name has no computed-column entry. The name is transformed the
 		/// same way as at insertion so lookups match.
 		/// </summary>
-		public IComputedColumn tk(string c)
+		public IColumnValueConverter tk(string c)
 		{
 			object key = ResultColumn.F<string>(c, 70, '{');
 			object result;
@@ -38,7 +38,7 @@ namespace kwo170n
 			{
 				result = null;
 			}
-			return (IComputedColumn)result;
+			return (IColumnValueConverter)result;
 		}
 		/// <summary>
 		/// Returns null when the name has no literal entry. The key uses the same transformation as

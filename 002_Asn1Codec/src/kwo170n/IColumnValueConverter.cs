@@ -4,7 +4,7 @@ namespace kwo170n
 	/// A computed column: kU gives its value at the current row of the result set (null where
 	/// there is none).
 	/// </summary>
-	public interface IComputedColumn
+	public interface IColumnValueConverter
 	{
 		object kU(IResultCursor resultSet);
 	}
