@@ -6,7 +6,7 @@ namespace kwo170n
     /// <summary>
     /// SET whose entries must all be AttributeElement; decoded entries are created as AttributeElement too.
     /// </summary>
-    internal sealed class AttributeSetElement : SetOfElement
+    internal sealed class AttributeSetElement : CollectionElement
     {
         public AttributeSetElement()
         {

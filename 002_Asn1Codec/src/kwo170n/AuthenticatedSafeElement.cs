@@ -17,7 +17,7 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE whose elements must all be ContentInfo; jF makes each new element while parsing.
    /// </summary>
-   internal sealed partial class AuthenticatedSafeElement : SetOfElement
+   internal sealed partial class AuthenticatedSafeElement : CollectionElement
    {
       public AuthenticatedSafeElement()
       {

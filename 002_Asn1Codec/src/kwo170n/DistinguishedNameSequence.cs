@@ -6,7 +6,7 @@ namespace kwo170n
     /// <summary>
     /// Full distinguished name: a SEQUENCE of RelativeDistinguishedNameElement components, in order.
     /// </summary>
-    internal sealed class DistinguishedNameSequence : SetOfElement
+    internal sealed class DistinguishedNameSequence : CollectionElement
     {
         public DistinguishedNameSequence()
         {

@@ -8,7 +8,7 @@ namespace kwo170n
     /// <summary>
     /// SET of values that must all be BerElement; tag 49 is SET constructed.
     /// </summary>
-    internal sealed class ElementSet : SetOfElement
+    internal sealed class ElementSet : CollectionElement
     {
         public ElementSet()
         {

@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// SEQUENCE OF object identifiers, one for each key purpose.
     /// </summary>
-    internal sealed class ExtendedKeyUsage : SetOfElement {
+    internal sealed class ExtendedKeyUsage : CollectionElement {
         public ExtendedKeyUsage() {
             x = 48;
         }

@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// SEQUENCE OF CertificateExtension; jF supplies the element type used while decoding.
     /// </summary>
-    internal sealed class ExtensionList : SetOfElement {
+    internal sealed class ExtensionList : CollectionElement {
         public ExtensionList() {
             base.x = 48;
         }

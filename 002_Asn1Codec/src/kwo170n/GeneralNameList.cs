@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// SEQUENCE OF GeneralName, for example the entries of a subject alternative name.
     /// </summary>
-    internal sealed class GeneralNameList : SetOfElement {
+    internal sealed class GeneralNameList : CollectionElement {
         public GeneralNameList() {
             x = 48;
         }

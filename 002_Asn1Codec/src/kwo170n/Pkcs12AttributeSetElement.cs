@@ -15,7 +15,7 @@ namespace kwo170n
    /// <summary>
    /// A SET (tag 49) whose elements must all be Pkcs12AttributeElement.
    /// </summary>
-   internal sealed class Pkcs12AttributeSetElement : SetOfElement
+   internal sealed class Pkcs12AttributeSetElement : CollectionElement
    {
       public Pkcs12AttributeSetElement()
       {

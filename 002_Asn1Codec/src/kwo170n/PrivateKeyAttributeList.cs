@@ -4,7 +4,7 @@ namespace kwo170n {
     /// <summary>
     /// SEQUENCE OF AttributeElement attribute entries; jF supplies the element used for decoding.
     /// </summary>
-    internal sealed class PrivateKeyAttributeList : SetOfElement {
+    internal sealed class PrivateKeyAttributeList : CollectionElement {
         public PrivateKeyAttributeList() {
             x = 48;
         }

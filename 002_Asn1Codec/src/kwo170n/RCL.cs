@@ -660,7 +660,7 @@ namespace kwo170n {
         byte[] encoded = new byte[size];
         try {
           if (!TextByteUtil.ca(requestAltNames)) {
-            SetOfElement altNames = RSv.fn(requestAltNames);
+            CollectionElement altNames = RSv.fn(requestAltNames);
             BerEncodingBuffer altNameExtension = new BerEncodingBuffer();
             altNameExtension.ta();
             altNameExtension.Hn("2.5.29.17");
@@ -730,7 +730,7 @@ namespace kwo170n {
         }
 
         if (!TextByteUtil.ca(requestAltNames)) {
-          SetOfElement altNames = RSv.fn(requestAltNames);
+          CollectionElement altNames = RSv.fn(requestAltNames);
 
           BerEncodingBuffer altNameExtension = new BerEncodingBuffer();
           altNameExtension.ta();

@@ -320,7 +320,7 @@ namespace kwo170n
         /// </summary>
         private void ParseSafeContents(byte[] contents)
         {
-            SetOfElement iihd = new SafeContentsElement();
+            CollectionElement iihd = new SafeContentsElement();
             ((SafeContentsElement) iihd).u(contents);
             for (int index = 0; index < ((SafeContentsElement) iihd).f(); index++)
             {
@@ -519,7 +519,7 @@ namespace kwo170n
         {
             BerElement iihd = new PfxElement();
             ((PfxElement) iihd).u(storeData);
-            SetOfElement iihe = new AuthenticatedSafeElement();
+            CollectionElement iihe = new AuthenticatedSafeElement();
             if (((PfxElement) iihd).S.o.b is ROC)
             {
                 ((AuthenticatedSafeElement) iihe).u(((ROC) ((PfxElement) iihd).S.o.b).t);

@@ -10,7 +10,7 @@ namespace kwo170n
     /// <summary>
     /// One distinguished name component: a SET of AttributeTypeAndValueElement type and value pairs.
     /// </summary>
-    internal sealed class RelativeDistinguishedNameElement : SetOfElement
+    internal sealed class RelativeDistinguishedNameElement : CollectionElement
     {
         public RelativeDistinguishedNameElement()
         {

@@ -15,7 +15,7 @@ namespace kwo170n
    /// <summary>
    /// A SEQUENCE whose elements must all be SafeBagElement; any other type throws error 222 during writing.
    /// </summary>
-   internal sealed partial class SafeContentsElement : SetOfElement
+   internal sealed partial class SafeContentsElement : CollectionElement
    {
       public SafeContentsElement()
       {

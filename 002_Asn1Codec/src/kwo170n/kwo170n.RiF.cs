@@ -600,7 +600,7 @@ namespace kwo170n {
 			certificate.Q.ihe.t.x.R = "1.2.840.113549.1.1.1";
 			certificate.Q.ihe.T = request.F.E.T;
 			certificate.T.x.R = certificate.Q.j.x.R;
-			SetOfElement attributes = request.F.a;
+			CollectionElement attributes = request.F.a;
 			AttributeSetElement extensionRequest = attributes as AttributeSetElement;
 			if (extensionRequest != null && extensionRequest.f() > 0) {
 				certificate.Q.ihf.gdy = true;

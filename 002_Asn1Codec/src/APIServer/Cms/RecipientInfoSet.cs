@@ -1,7 +1,7 @@
 using kwo170n;
 namespace APIServer.Cms
 {
-    internal sealed partial class RecipientInfoSet : SetOfElement
+    internal sealed partial class RecipientInfoSet : CollectionElement
     {
         public RecipientInfoSet()
         {

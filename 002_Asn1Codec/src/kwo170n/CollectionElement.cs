@@ -4,7 +4,7 @@ namespace kwo170n
 	/// <summary>
 	/// Sequence with tag 49 whose children are created by jF and decoded one after another.
 	/// </summary>
-	internal abstract class SetOfElement : BerElement
+	internal abstract class CollectionElement : BerElement
 	{
 		internal ObjectVector K;
 
@@ -14,7 +14,7 @@ namespace kwo170n
 
 		protected internal abstract BerElement jF();
 
-		public SetOfElement()
+		public CollectionElement()
 		{
 			// i.A counts the bytes that child elements have used so far, compared against m to
 			// detect the end.
