@@ -37,7 +37,7 @@ namespace kwo170n
             
             internal System.Boolean n;
             
-            internal ITransferListener p;
+            internal IXmlParseListener p;
             
             internal System.Boolean i;
             

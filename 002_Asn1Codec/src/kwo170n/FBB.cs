@@ -5,7 +5,7 @@ using System.Data.Common;
 
 namespace kwo170n
 {
-    internal class FBB : ITransferListener, IDisposable
+    internal class FBB : IXmlParseListener, IDisposable
     {
         private RYQ inner = null;
 

@@ -7,7 +7,7 @@ namespace kwo170n
    * Builds outgoing MIME email messages from HTML content, with a plain text alternative, inline images and
    * attachments.
    */
-  internal sealed class RLB : RLE, ITransferListener
+  internal sealed class RLB : RLE, IXmlParseListener
   {
     //Parsing Constants
     private const char LT_CHAR = '\u0001';

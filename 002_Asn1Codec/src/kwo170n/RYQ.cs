@@ -228,9 +228,9 @@ namespace kwo170n
             this.entityMode = 0;
             this.detectedEncoding = "";
             this.state.u = new Stack<Rad>();
-            if (listener is ITransferListener)
+            if (listener is IXmlParseListener)
             {
-                this.state.p = (ITransferListener)listener;
+                this.state.p = (IXmlParseListener)listener;
             }
 
             this.Initialize();
@@ -251,9 +251,9 @@ namespace kwo170n
 
         public void y(object listener)
         {
-            if (listener is ITransferListener)
+            if (listener is IXmlParseListener)
             {
-                this.state.p = (ITransferListener)listener;
+                this.state.p = (IXmlParseListener)listener;
             }
         }
 

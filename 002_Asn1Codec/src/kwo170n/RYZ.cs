@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace kwo170n
 {
-    internal sealed class RYZ : ComponentCore, ITransferListener, RYu
+    internal sealed class RYZ : ComponentCore, IXmlParseListener, RYu
     {
         private RYQ parser;
 

@@ -5,7 +5,7 @@ namespace kwo170n
     using System.Collections;
     using System.IO;
     
-    internal sealed class Rju : Rdp, Rji, ITransferListener
+    internal sealed class Rju : Rdp, Rji, IXmlParseListener
     {
         public const int hpf = 230;
         

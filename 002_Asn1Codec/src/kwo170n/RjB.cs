@@ -7,7 +7,7 @@ namespace kwo170n
 	/// reads from whichever parsed last. lastParsedXml records which one that is. Events reach the owner only
 	/// when it implements RQT.
 	/// </summary>
-	internal sealed class RjB: Rdp, ITransferListener, RHZ
+	internal sealed class RjB: Rdp, IXmlParseListener, RHZ
 	{	
 		protected internal const int w = 0;
 		protected internal const int F = 1;

@@ -9,7 +9,7 @@ using System.Web;
 namespace kwo170n {
 /// <summary>   The XMPP component (implements XMPP instant messaging client).  </summary>
 
-internal sealed class RaH:RdH, ITransferListener
+internal sealed class RaH:RdH, IXmlParseListener
 {
   public const int R = 600;
   public const int idz = 601;

@@ -3,7 +3,7 @@ namespace kwo170n
 	/// <summary>
 	/// Receives the headers, texts and status of a transfer, as RLB, RaH, FBB, Rju, RYZ and RjB do.
 	/// </summary>
-	internal interface ITransferListener
+	internal interface IXmlParseListener
 	{
 		void YG(string name, string[] values);
 
