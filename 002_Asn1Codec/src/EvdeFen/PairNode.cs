@@ -5,7 +5,7 @@ namespace EvdeFen {
 	/// <summary>
 	/// Query element holding two values, returned as given by GetFirst and GetSecond.
 	/// </summary>
-	public sealed class PairNode : ColumnAlterClause
+	public sealed class PairNode : AlterTableActionClause
 	{
 		private readonly EvdeFen.Sql.SqlColumn first;
 		private EvdeFen.Sql.SqlColumn second;

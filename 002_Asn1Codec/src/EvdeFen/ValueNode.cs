@@ -5,7 +5,7 @@ namespace EvdeFen {
 	/// <summary>
 	/// Query element holding one value fixed at construction.
 	/// </summary>
-	public sealed class ValueNode : ColumnAlterClause {
+	public sealed class ValueNode : AlterTableActionClause {
 		private readonly StatementTable value;
 
 		public ValueNode(StatementTable value) : base(AlterTableActionKind.l, new CloneableList<ColumnDeclaration>(), false, false, false) {

@@ -3,7 +3,7 @@ namespace kwo170n {
 	/// Passes all into the distinct slot and distinct into the all slot, so m() returns the all
 	/// argument.
 	/// </summary>
-	public sealed class AddColumnClause : ColumnAlterClause {
+	public sealed class AddColumnClause : AlterTableActionClause {
 		public AddColumnClause(CloneableList<ColumnDeclaration> defines, bool distinct, bool all) : base(AlterTableActionKind.y, defines, all, distinct, false) { }
     }
 }

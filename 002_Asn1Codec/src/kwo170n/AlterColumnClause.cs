@@ -1,5 +1,5 @@
 namespace kwo170n {
-    public sealed class AlterColumnClause : ColumnAlterClause {
+    public sealed class AlterColumnClause : AlterTableActionClause {
         /// <summary>
         /// Kind u with every flag false.
         /// </summary>

@@ -1,6 +1,6 @@
 namespace kwo170n {
 	/// <summary>
-	/// Empty abstract root for ColumnAlterClause and its subclasses.
+	/// Empty abstract root for AlterTableActionClause and its subclasses.
 	/// </summary>
 	public abstract partial class AlterTableClause {
 		protected AlterTableClause() { }

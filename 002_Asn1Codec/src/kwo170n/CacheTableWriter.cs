@@ -375,7 +375,7 @@ namespace kwo170n
             CloneableList<ColumnDeclaration> definitions = new CloneableList<ColumnDeclaration>();
             definitions.Add(definition);
             AddColumnClause addClause = new AddColumnClause(definitions, false, false);
-            ERR statement = new ERR(false, (ColumnAlterClause)addClause);
+            ERR statement = new ERR(false, (AlterTableActionClause)addClause);
             statement.Wh(table);
             nTw dialect = nTw.K("Sqlite") as nTw;
             ESa query = new ESa(EFX.m(dialect.qf(statement)), 1);
@@ -475,7 +475,7 @@ namespace kwo170n
             definitions.Add(definition);
             definition.R = columnName;
             DropColumnClause dropClause = new DropColumnClause(definitions, false);
-            ERR statement = new ERR(false, (ColumnAlterClause)dropClause);
+            ERR statement = new ERR(false, (AlterTableActionClause)dropClause);
             statement.Wh(table);
             nTw dialect = nTw.K("Sqlite") as nTw;
             ESa query = new ESa(EFX.m(dialect.qf(statement)), 1);

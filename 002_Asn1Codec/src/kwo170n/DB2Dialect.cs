@@ -41,13 +41,13 @@ namespace kwo170n
 		/// </summary>
 		public override string UY(AlterTableClause b)
 		{
-			bool flag = b is ColumnAlterClause;
+			bool flag = b is AlterTableActionClause;
 			string result;
 			if (flag)
 			{
-				object obj = (ColumnAlterClause)b;
-				object obj2 = ((ColumnAlterClause)obj).K();
-				AlterTableActionKind obj3 = ((ColumnAlterClause)obj).S();
+				object obj = (AlterTableActionClause)b;
+				object obj2 = ((AlterTableActionClause)obj).K();
+				AlterTableActionKind obj3 = ((AlterTableActionClause)obj).S();
 				flag = (obj3 == AlterTableActionKind.y);
 				if (flag)
 				{
@@ -99,7 +99,7 @@ namespace kwo170n
 							flag = (obj3 == AlterTableActionKind.E);
 							if (flag)
 							{
-								object obj9 = (EEu)(ColumnAlterClause)obj;
+								object obj9 = (EEu)(AlterTableActionClause)obj;
 								object obj10 = new EF();
 								((EF)obj10).l(" RENAME COLUMN");
 								((EF)obj10).l(" ").l(DB2Dialect.identifierStyle.r(Edg.P(((EEu)obj9).S().f(), DB2Dialect.identifierStyle)));

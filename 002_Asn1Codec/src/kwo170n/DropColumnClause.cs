@@ -1,5 +1,5 @@
 namespace kwo170n {
-    public sealed class DropColumnClause : ColumnAlterClause {
+    public sealed class DropColumnClause : AlterTableActionClause {
         /// <summary>
         /// The all flag is always true; only distinctRow varies.
         /// </summary>

@@ -10,7 +10,7 @@ public abstract class ERE : ISqlVisitable, ICopyable {
     protected StatementTable commandTable;
     protected njv commandDialect = null;
     protected string commandObjectName = null;
-    internal ColumnAlterClause A = null;
+    internal AlterTableActionClause A = null;
     internal bool y = false;
     internal bool n = false;
     internal bool U = false;

@@ -8,7 +8,7 @@ using System.Collections;
 public class ERR : ERE {
 	private bool isReplace = false;
 	public ERR(njv schema) : base(schema) {    }
-	public ERR(bool isReplace, ColumnAlterClause sourceExpr) : base(null) {
+	public ERR(bool isReplace, AlterTableActionClause sourceExpr) : base(null) {
 	    this.isReplace = isReplace;
 	    this.A = sourceExpr;
 	}
@@ -37,10 +37,10 @@ public class ERR : ERE {
 	public bool T() {
 		return this.isReplace;
 	}
-	public ColumnAlterClause N() {
+	public AlterTableActionClause N() {
 		return this.A;
 	}
-	public void N(ColumnAlterClause action) {
+	public void N(AlterTableActionClause action) {
 		this.A = action;
 	}
 	public override object nY() {
@@ -57,7 +57,7 @@ public class ERR : ERE {
 	    this.isReplace = alter.isReplace;
 	    this.A = alter.A;
 	}
-	private ColumnAlterClause ParseAlterAction(EgS stream) {
+	private AlterTableActionClause ParseAlterAction(EgS stream) {
 		bool ifExists = false;
 		bool ifNotExists = false;
 		bool hasColumnKeyword = false;

@@ -764,7 +764,7 @@ ERR alterTable=(ERR)(object)((EFX)query).FV();
 nk parameters=new nk();
 parameters.R("table",alterTable.E());
 parameters.R("query",((EFX)query).C());
-ColumnAlterClause alteration=(ColumnAlterClause)(object)alterTable.N();
+AlterTableActionClause alteration=(AlterTableActionClause)(object)alterTable.N();
 AlterTableActionKind alterOption=alteration.S();
 switch(alterOption){
 case AlterTableActionKind.y: parameters.R("alteroption","ADD COLUMN");break;

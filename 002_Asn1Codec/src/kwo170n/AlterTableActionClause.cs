@@ -2,7 +2,7 @@ namespace kwo170n {
     /// <summary>
     /// Holds the kind, definition list and three flags; subclasses fix the kind and some flags.
     /// </summary>
-    public abstract class ColumnAlterClause : AlterTableClause {
+    public abstract class AlterTableActionClause : AlterTableClause {
         protected readonly AlterTableActionKind dor;
         protected readonly bool i;
         protected readonly bool l;
@@ -15,7 +15,7 @@ namespace kwo170n {
         /// <summary>
         /// Argument order is distinct, all, distinctRow; subclasses must pass them in this order.
         /// </summary>
-        protected ColumnAlterClause(AlterTableActionKind kind, CloneableList<ColumnDeclaration> define, bool distinct, bool all, bool distinctRow) {
+        protected AlterTableActionClause(AlterTableActionKind kind, CloneableList<ColumnDeclaration> define, bool distinct, bool all, bool distinctRow) {
             this.dor = kind;
             this.M = define;
             this.i = distinct;
@@ -26,7 +26,7 @@ namespace kwo170n {
         /// <summary>
         /// Starts with an empty definition list and all flags false.
         /// </summary>
-        protected ColumnAlterClause(AlterTableActionKind kind) : this(kind, new CloneableList<ColumnDeclaration>(), false, false, false) { }
+        protected AlterTableActionClause(AlterTableActionKind kind) : this(kind, new CloneableList<ColumnDeclaration>(), false, false, false) { }
 
         public CloneableList<ColumnDeclaration> K() {
             return M;
