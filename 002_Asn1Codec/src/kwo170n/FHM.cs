@@ -47,7 +47,7 @@ namespace kwo170n
 		// Number of header and trailer bytes added to the entry.
 		internal int b = 0;
 		// This is true if the end has been reached.
-		internal bool endReachedFlag = false;
+		internal bool outputFinished = false;
 		
 		// Holds bytes until a full 16-byte block is available.
 		internal byte[] s = new byte[16];
@@ -90,7 +90,7 @@ namespace kwo170n
 		public void YU(byte[] buffer, int offset, int count)
 		{
 			
-			if (endReachedFlag)
+			if (outputFinished)
 			{
 				throw new System.IO.IOException("Zip AES output was already finished.");
 			}
@@ -155,7 +155,7 @@ namespace kwo170n
 		{
 			object result;
 
-			if (endReachedFlag == false)
+			if (outputFinished == false)
 			{
 				this.Finish();
 			}
@@ -180,7 +180,7 @@ namespace kwo170n
 				// Only the first 10 bytes of the MAC are stored.
 				L.YU(mac, 0, 10);
 				b += 10;
-				endReachedFlag = true;
+				outputFinished = true;
 			}
 			catch (Exception ex)
 			{
@@ -190,7 +190,7 @@ namespace kwo170n
 		
 		public void zq()
 		{
-			if (endReachedFlag == false)
+			if (outputFinished == false)
 			{
 				Finish();
 				return ;
