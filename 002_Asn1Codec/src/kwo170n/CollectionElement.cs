@@ -2,7 +2,8 @@ using kwo170n;
 namespace kwo170n
 {
 	/// <summary>
-	/// Sequence with tag 49 whose children are created by jF and decoded one after another.
+	/// A SET OF (tag 49) or, where a subclass sets tag 48, SEQUENCE OF: its children are created by jF and decoded one
+	/// after another.
 	/// </summary>
 	internal abstract class CollectionElement : BerElement
 	{

@@ -1,7 +1,7 @@
 namespace kwo170n
 {
 	/// <summary>
-	/// A computed column: kU gives its value at the current row of the result set (null where
+	/// Converts a row into a column value: kU gives the value at the current row of the result set (null where
 	/// there is none).
 	/// </summary>
 	public interface IColumnValueConverter

@@ -1,7 +1,8 @@
 namespace kwo170n
 {
 	/// <summary>
-	/// Receives the headers, texts and status of a transfer, as RLB, RaH, FBB, Rju, RYZ and RjB do.
+	/// Receives what the XML parser RYQ reads: elements, prefix mappings, entities, processing instructions, texts and
+	/// errors, as RLB, RaH, FBB, Rju, RYZ and RjB do.
 	/// </summary>
 	internal interface IXmlParseListener
 	{
