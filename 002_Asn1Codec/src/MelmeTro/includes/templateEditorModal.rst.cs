@@ -835,7 +835,7 @@ namespace MelmeTro.includes {
                         "\r\n" +
                         "    var _startEditCell = function (elem) {\r\n" +
                         "      if (elem.hasClass(\"edit\")) return;\r\n" +
-                        "      elem.html(\"<input onclick=\'mirorel.stopPropagation(event);\' onfocus=\'this.value=this.value;\' type=\'text\' value=\\\"\" + elem.text() + \"\\\" />\");\r\n" +
+                        "      elem.html($(\"<input onclick=\'mirorel.stopPropagation(event);\' onfocus=\'this.value=this.value;\' type=\'text\' />\").val(elem.text()));\r\n" +
                         "      elem.find(\"input\").on(\"focusout\", _stopEditCell).focus().on(\"keyup\", function(e) {\r\n" +
                         "        if (e.keyCode == 27 || e.keyCode == 13) _stopEditCell();\r\n" +
                         "      });\r\n" +
