@@ -48,7 +48,7 @@ internal sealed class nEp: iZ, iu
 		}
 		output.l(O(title));
 		output.l("<div data-role=\"page\" id=\"items\">\n  <div data-role=\"header\">\n");
-		output.l("    <h1>").l(title).l("</h1>\n");
+		output.l("    <h1>").l(CO.X(title)).l("</h1>\n");
 		output.l("  </div>\n  <div data-role=\"content\">\n    <ul data-role=\"listview\" data-filter=\"true\">\n");
 		Flush(context);
 	}
