@@ -141,7 +141,7 @@ namespace Ciphers
                         {
                             result = Sha256Hash.ConcatPair<object, object>(result as string, (object)',', '\u03DD', '\u03AA');
                         }
-                        result = MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(result as string, StringUtil.StripChars((string)values.ItemAt(i), new char[] { ',' }, '/'), 503, 396);
+                        result = MelmeTro.BeldeVio.ListFeeds.ConcatStrings<string, string>(result as string, StringUtil.StripChars(StringUtil.EscapeXml((string)values.ItemAt(i)), new char[] { ',' }, '/'), 503, 396);
                     }
                 }
             }
