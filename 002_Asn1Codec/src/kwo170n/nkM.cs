@@ -186,7 +186,7 @@ namespace kwo170n
 							result = result + ',';
 						}
 						result = result +
-							CO.L(values.e(i) as string, new char[1]
+							CO.L(CO.X(values.e(i) as string), new char[1]
 							{
 								','
 							}, '/');
