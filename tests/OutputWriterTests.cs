@@ -89,5 +89,14 @@ namespace MelmeTro.Tests
       soap.ProcessFault();
       Assert.Equal("  5  ", soap.GetParameterValue("sum"));
     }
+
+    [Fact]
+    public void ServiceDocumentEscapesItsBaseUri()
+    {
+      var writer = new Asn1Codec.ODataServiceDocumentWriter();
+      writer.ServiceBaseUri = "http://h/api.rsc/@a&b/";
+      writer.WriteServiceHeader("Default");
+      Assert.Contains("<service xml:base=\"http://h/api.rsc/@a&amp;b/\" ", writer.OutputBuffer.ToString());
+    }
   }
 }

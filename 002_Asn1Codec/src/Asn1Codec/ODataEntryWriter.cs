@@ -318,7 +318,7 @@ namespace Asn1Codec {
             if (!hasTitle) {
                 title = "Default";
             }
-            OutputBuffer.Append(this.ServiceBaseUri);
+            OutputBuffer.Append(Utilities2.XmlEscape(this.ServiceBaseUri));
             OutputBuffer.Append("\" ");
             OutputBuffer.Append("xmlns:atom=\"http://www.w3.org/2005/Atom\" ");
             OutputBuffer.Append("xmlns:app=\"http://www.w3.org/2007/app\" ");
