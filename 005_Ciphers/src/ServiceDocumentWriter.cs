@@ -46,7 +46,7 @@ namespace Ciphers
             {
                 title = "Default";
             }
-            OutputWriter.AppendString(BaseUri);
+            OutputWriter.AppendString(StringUtil.EscapeXml(BaseUri));
             OutputWriter.AppendString("\" ");
             // Add XML namespace info.
             OutputWriter.AppendString("xmlns:atom=\"http://www.w3.org/2005/Atom\" ");
