@@ -62,7 +62,7 @@ namespace SqlFunctions
 				schema = "Default";
 			}
 
-			this.Output.TO(this.ServiceBaseUri);
+			this.Output.TO(StringHelpers2.EncodeXml(this.ServiceBaseUri));
 			this.Output.TO("\" ");
 
 			this.Output.TO("xmlns:atom=\"http://www.w3.org/2005/Atom\" ");
