@@ -73,7 +73,7 @@ namespace Asn1Codec {
                 ResponseWriter.Append("").Append(AtomNamespace).Append("\"");
                 ResponseWriter.Append("").Append(this.GetMetadataNamespace()).Append("\"");
                 ResponseWriter.Append("").Append("http://ops.example/ns?Ops/v2/").Append("\"");
-                ResponseWriter.Append("").Append(baseUri).Append("\"");
+                ResponseWriter.Append("").Append(Utilities2.XmlEscape(baseUri)).Append("\"");
             }
             string select = Query.nt("odata:select", true);
             if (!Utilities2.IsEmpty(select)) {
@@ -260,7 +260,7 @@ namespace Asn1Codec {
         protected internal virtual void WriteFeedHeader(RequestContext context, FeedElement item) {
             OutputBuffer.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
             OutputBuffer.Append("<feed xmlns=\"http://www.w3.org/2005/Atom\" ");
-            OutputBuffer.Append(MessageFormatter.y<string, string, string>("xml:base=\"", baseUri, "\" ", 'Ʉ', 616));
+            OutputBuffer.Append(MessageFormatter.y<string, string, string>("xml:base=\"", Utilities2.XmlEscape(baseUri), "\" ", 'Ʉ', 616));
             OutputBuffer.Append(MessageFormatter.y<string, string, string>("xmlns:m=\"", this.GetMetadataNamespace(), "\" ", 'ˀ', 748));
             OutputBuffer.Append("xmlns:info=\"http://ops.example/ns?Ops/v2/\" ");
             OutputBuffer.Append("").Append(GetDataNamespace()).Append("\"");
@@ -268,7 +268,7 @@ namespace Asn1Codec {
             OutputBuffer.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(IndentUnit, "<title type=\"text\">", 304, 'ĉ'));
             OutputBuffer.Append(this.entityName);
             OutputBuffer.Append("</title>\r\n");
-            OutputBuffer.Append(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[] { IndentUnit, "<id>", baseUri, this.entityName, "/</id>\r\n" }, 230, 251));
+            OutputBuffer.Append(MelmeTro.help.odata.pg_datevalueformatters_rst.ConcatStrings(new string[] { IndentUnit, "<id>", Utilities2.XmlEscape(baseUri), this.entityName, "/</id>\r\n" }, 230, 251));
             OutputBuffer.Append(MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(IndentUnit, "<updated>", 579, 'ɺ'));
             if (Query.nt("atom:updated", true) == null) {
                 OutputBuffer.Append(Utilities2.GetIsoTimestamp());
