@@ -84,7 +84,7 @@ namespace Ciphers {
         options.NamespaceAttributes.AppendString(" xmlns=\"").AppendString("http://www.w3.org/2005/Atom").AppendString("\"");
         options.NamespaceAttributes.AppendString(" xmlns:m=\"").AppendString(GetMetadataNamespaceUri()).AppendString("\"");
         options.NamespaceAttributes.AppendString(" xmlns:info=\"").AppendString("http://www.melmetro.com/ns?BeldeVio/v2/").AppendString("\"");
-        options.NamespaceAttributes.AppendString(" xml:base=\"").AppendString(BaseUri).AppendString("\"");
+        options.NamespaceAttributes.AppendString(" xml:base=\"").AppendString(StringUtil.EscapeXml(BaseUri)).AppendString("\"");
       }
 
       string select = Source.Lookup("odata:select", true);
@@ -285,7 +285,7 @@ namespace Ciphers {
     protected internal virtual void WriteFeedHeader(FeedContext context, AnnotationSource row){
       OutputWriter.AppendString("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
       OutputWriter.AppendString("<feed xmlns=\"http://www.w3.org/2005/Atom\" ");
-      OutputWriter.AppendString("xml:base=\"" + BaseUri + "\" ");
+      OutputWriter.AppendString("xml:base=\"" + StringUtil.EscapeXml(BaseUri) + "\" ");
       OutputWriter.AppendString("xmlns:m=\"" + GetMetadataNamespaceUri() + "\" ");
       OutputWriter.AppendString("xmlns:info=\"http://www.melmetro.com/ns?BeldeVio/v2/\" ");
       OutputWriter.AppendString("").AppendString(GetDataNamespaceUri()).AppendString("\"");
@@ -293,7 +293,7 @@ namespace Ciphers {
       OutputWriter.AppendString(Indent + "<title type=\"text\">");
       OutputWriter.AppendString(FeedTitle);
       OutputWriter.AppendString("</title>\r\n");
-      OutputWriter.AppendString(string.Concat(Indent, "<id>", BaseUri, FeedTitle, "/</id>\r\n"));
+      OutputWriter.AppendString(string.Concat(Indent, "<id>", StringUtil.EscapeXml(BaseUri), FeedTitle, "/</id>\r\n"));
       OutputWriter.AppendString(Indent + "<updated>");
       string updated = Source.Lookup("atom:updated", true);
       if (updated == null) {
