@@ -80,7 +80,7 @@ namespace SqlFunctions
 				entryAttributes.TO("").TO("http://www.w3.org/2005/Atom").TO("\"");
 				entryAttributes.TO("").TO(this.GetMetadataNamespace()).TO("\"");
 				entryAttributes.TO("").TO("http://www.melmetro.com/ns?BeldeVio/v2/").TO("\"");
-				entryAttributes.TO("").TO(BaseUri).TO("\"");
+				entryAttributes.TO("").TO(StringHelpers2.EncodeXml(BaseUri)).TO("\"");
 			}
 
 			string select = this.QueryOptions.FindFirstValue("odata:select", true);
@@ -386,7 +386,7 @@ namespace SqlFunctions
 		{
 			this.Output.TO("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
 			this.Output.TO("<feed xmlns=\"http://www.w3.org/2005/Atom\" ");
-			this.Output.TO("xml:base=\"" + this.BaseUri + "\" ");
+			this.Output.TO("xml:base=\"" + StringHelpers2.EncodeXml(this.BaseUri) + "\" ");
 			this.Output.TO("xmlns:m=\"" + GetMetadataNamespace() + "\" ");
 			this.Output.TO("xmlns:info=\"http://www.melmetro.com/ns?BeldeVio/v2/\" ");
 			this.Output.TO("").TO(this.GetDataNamespace()).TO("\"");
@@ -396,7 +396,7 @@ namespace SqlFunctions
 			this.Output.TO(this.CollectionTitle);
 			this.Output.TO("</title>\r\n");
 
-			this.Output.TO(ResponseWriterBase.Indent + "<id>" + this.BaseUri + CollectionTitle + "/</id>\r\n");
+			this.Output.TO(ResponseWriterBase.Indent + "<id>" + StringHelpers2.EncodeXml(this.BaseUri) + CollectionTitle + "/</id>\r\n");
 			this.Output.TO(ResponseWriterBase.Indent + "<updated>");
 			if (this.QueryOptions.FindFirstValue("atom:updated", true) == null)
 			{
