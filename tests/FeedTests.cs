@@ -79,6 +79,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PhonePageEscapesAnItemsDescriptionAsTheHtmlTableDoes()
+    {
+      using (var s = new Server("feed.rss", "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>News</title>"
+        + "<item><title>Beta</title><description>a &lt;b&gt; c</description></item></channel></rss>"))
+      {
+        var r = Melmetro.Run(s.Url + "feed.rss", "-@format", "phone");
+        Assert.Equal(0, r.code);
+        Assert.Contains("a &lt;b&gt; c", r.output);
+      }
+    }
+
+    [Fact]
     public void FeedSortOrdersTheItems()
     {
       using (var s = new Server("feed.rss", Rss))

@@ -124,8 +124,7 @@ namespace Asn1Codec {
 
 				IEnumerable<char> m;
 
-				m = ValuesText(@in.SelectNodes((string) q, true), !((ParseState) v).Label.Equals(
-					"rss:description"));
+				m = ValuesText(@in.SelectNodes((string) q, true), true);
 
 				if (MelmeTro.help.odata.CalviLia_p_CacheConnection_rst.HasPrefix<string, string>(
 					MelmeTro.includes.infoModal_rst.GetPathPart<string>((string) (m), 541, 554), "http://", 506, 466) ||
