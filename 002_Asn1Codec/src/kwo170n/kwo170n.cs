@@ -96,7 +96,7 @@ internal sealed class nEp: iZ, iu
 				target=detailPages;
 			}
 			target.l("<h4>").l(column.a).l("</h4>\n");
-			string value=JoinValues(item.xU(fieldName,true),column.a!="rss:description");
+			string value=JoinValues(item.xU(fieldName,true),true);
 			if (value.ToLower().StartsWith("http://")||value.ToLower().StartsWith("https://"))
 			{
 				target.l("<a href=\"").l(value).l("\" rel=\"external\">").l(value).l("</a>");
