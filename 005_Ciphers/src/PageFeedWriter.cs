@@ -101,7 +101,7 @@ namespace Ciphers
 
 				target.AppendString("<h4>").AppendString(parsed.Text).AppendString("</h4>\n");
 
-				var value = GetFmtValue(entry.GetList(name, true), !ObjectStack.AreStringsEqual<string, string>(parsed.Text, "rss:description", 592, 558));
+				var value = GetFmtValue(entry.GetList(name, true), true);
 
 				if (ZipEntryMetadata.EvaluateStringCondition<string, string>(CsvWriter.TransformValue<string>(value, 1007, 1013), "http://", 139, 250) || ZipEntryMetadata.EvaluateStringCondition<string, string>(CsvWriter.TransformValue<string>(value, 1002, 1008), "https://", 302, 351))
 					target.AppendString("<a href=\"").AppendString(value).AppendString("\" rel=\"external\">").AppendString(value).AppendString("</a>");
