@@ -80,7 +80,7 @@ namespace SqlFunctions {
                         target = pages;
                     }
                     target.Append("<h4>").Append(parsed.ElementValue).Append("</h4>\n");
-                    string value = JoinValues(item.FindValues(name, true), !parsed.ElementValue.Equals("rss:description"));
+                    string value = JoinValues(item.FindValues(name, true), true);
                     if (value.ToLower().StartsWith("http://") || value.ToLower().StartsWith("https://")) {
                         target.Append("<a href=\"").Append(value).Append("\" rel=\"external\">").Append(value).Append("</a>");
                     } else {
