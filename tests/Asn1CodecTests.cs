@@ -403,6 +403,20 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AesGcmRefusesATagCutToFourBytes()
+    {
+      // The AES-GCM the crypto provider makes for "aes-gcm" takes tags of 12 to 16 bytes.
+      byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray(), iv = AeadNonce;
+      var gcm = new Asn1Codec.GaloisCounterMode();
+      gcm.SetTagSize(128);
+      var sealer = gcm.CreateEncryptorCore(key, iv, AeadData);
+      byte[] sealedText = sealer.TransformFinalBlock(AeadPlaintext, 0, AeadPlaintext.Length);
+      Assert.Equal(AeadPlaintext, gcm.CreateDecryptorCore(key, iv, AeadData, sealer.GetBlock()).TransformFinalBlock(sealedText, 0, sealedText.Length));
+      var opener = gcm.CreateDecryptorCore(key, iv, AeadData, sealer.GetBlock().Take(4).ToArray());
+      Assert.ThrowsAny<Exception>(() => opener.TransformFinalBlock(sealedText, 0, sealedText.Length));
+    }
+
+    [Fact]
     public void BigNumberShiftedToZeroStaysOneWord()
     {
       var one = new Asn1Codec.BigNumber3();

@@ -713,6 +713,11 @@ namespace Asn1Codec
 				{
 					throw new MimeCodecException("Tag must be specified.");
 				}
+				// Only the legal tag sizes, 96 to 128 bits (12 to 16 bytes), are compared.
+				if (this.j.secondary.Length < 96 / 8 || this.j.secondary.Length > 128 / 8)
+				{
+					throw new MimeCodecException("Tag length is not valid.");
+				}
 				byte[] array = new byte[inputCount];
 				Clock.c(inputBuffer, inputOffset, array, 0, inputCount);
 				byte[] result = this.ApplyKeystreamDecrypt(array);
