@@ -214,7 +214,7 @@ internal sealed class AeadProcessor : AesGcmAlgorithm {
             }
             // On decrypt the given tag is compared with the computed one, and a mismatch throws
             // MimeCodecException. The state is reset to 0 only when they match.
-            if (!PemEncodingHelper.BytesEqual(tag, x.Mac.GetTag())) {
+            if (!ChaCha20Poly1305Cipher.TagEquals(tag, x.Mac.GetTag())) {
                 throw new MimeCodecException(ErrorCode, "Failed to decrypt: invalid cipher/tag.");
             }
         }

@@ -294,7 +294,7 @@ namespace Asn1Codec
 		/// Compares both tags in time that does not depend on where they differ. Tags of different
 		/// lengths never match.
 		/// </summary>
-		private static bool TagEquals(byte[] expected, byte[] tag)
+		internal static bool TagEquals(byte[] expected, byte[] tag)
 		{
 			int diff = expected.Length ^ tag.Length;
 			for (int i = 0; i < expected.Length && i < tag.Length; i++)
