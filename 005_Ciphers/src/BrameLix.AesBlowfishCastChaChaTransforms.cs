@@ -197,21 +197,29 @@ if (!valid)
 {
 throw new CodecException("Tag must be specified.");
 }
+// Only the legal tag sizes, 96 to 128 bits (12 to 16 bytes), are compared.
+valid = O.Length >= 96 / 8 && O.Length <= 128 / 8;
+if (!valid)
+{
+throw new CodecException("Tag length is not valid.");
+}
 input = new byte[count];
 ArrayUtil.m(buffer, offset, input as byte[], 0, count);
 output = (System.Array)DecryptBlocks(input as byte[]);
-// The computed tag is sized from the supplied tag, so a shortened tag is checked only over its own
-// length.
+// The computed tag is sized from the supplied tag, so a shortened legal tag is checked only over its
+// own length.
 computedTag = new byte[O.Length];
 GcmMode.ComputeTag(S, computedTag as byte[]);
-// Any byte that differs throws error 2001, and the decrypted bytes are never returned.
+// Every byte is compared, so the time taken does not depend on where the tags first differ. A
+// mismatch throws error 2001, and the decrypted bytes are never returned.
+int diff = 0;
 for (index = 0; index < O.Length; index++)
 {
-valid = (computedTag as byte[])[index] == O[index];
-if (!valid)
+diff |= (computedTag as byte[])[index] ^ O[index];
+}
+if (diff != 0)
 {
 throw new CodecException(2001, "Failed to decrypt: invalid cipher/tag.");
-}
 }
 result = output as byte[];
 return result as byte[];
