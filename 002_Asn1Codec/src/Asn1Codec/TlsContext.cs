@@ -302,7 +302,7 @@ namespace Asn1Codec
 		public bool IsRsaKeyExchangeUnsupported()
 		{
 			bool result;
-			if (this.ClientConnectionState.token.IsRsaKeyExchange())
+			if (!this.ClientConnectionState.token.IsRsaKeyExchange())
 			{
 				result = false;
 			}
