@@ -1122,6 +1122,21 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void EcPublicKeyPemHoldsNoPrivatePart()
+    {
+      // A new P-256 key: the public PEM is a PUBLIC KEY block; the private part goes only into
+      // the private PEM.
+      var processor = new Asn1Codec.SecureMessageProcessor(null, new object());
+      processor.SetUseInternalApi(false);
+      processor.GenerateKeyPair();
+      Asn1Codec.EcKeyMaterial key = processor.GetKeyStore();
+      string pem = key.ExportPublicPem();
+      Assert.StartsWith("-----BEGIN PUBLIC KEY-----", pem);
+      Assert.DoesNotContain("PRIVATE", pem);
+      Assert.Contains("-----BEGIN EC PRIVATE KEY-----", key.ExportPrivatePem());
+    }
+
+    [Fact]
     public void Pkcs12KeyDerivationMatchesRfc7292()
     {
       // KeyDeriver is the PKCS#12 key derivation (RFC 7292 B.2): the password as big-endian

@@ -274,7 +274,7 @@ namespace Asn1Codec
         /// <summary>
         /// Gets the key as PEM text without the private part.
         /// </summary>
-        public string ExportPrivatePem()
+        public string ExportPublicPem()
         {
             string text;
             // HasData returns true when every part is empty, so an empty container exports as an
@@ -298,7 +298,7 @@ namespace Asn1Codec
         /// <summary>
         /// Reads the key from PEM text without the private part.
         /// </summary>
-        public void ImportPrivatePem(string text)
+        public void ImportPublicPem(string text)
         {
             // Null or empty text is a no-op and leaves the current key parts unchanged.
             if (text != null && ValueHelper.MeasureStringLength<string>(text, 256, 277) > 0)
@@ -314,7 +314,7 @@ namespace Asn1Codec
         /// <summary>
         /// Gets the key as PEM text including the private part.
         /// </summary>
-        public string ExportPublicPem()
+        public string ExportPrivatePem()
         {
             string text;
             // IsEmpty is true unless a private part is present, so a public-only key exports as an
@@ -336,7 +336,7 @@ namespace Asn1Codec
         /// <summary>
         /// Reads the key from PEM text including the private part.
         /// </summary>
-        public void ImportPublicPem(string text)
+        public void ImportPrivatePem(string text)
         {
             if (text != null && ValueHelper.MeasureStringLength<string>(text, 282, 271) > 0)
             {
