@@ -138,7 +138,7 @@ namespace Asn1Codec
             parts.j = kind;
         }
 
-        public string ExportPrivateKeyPem()
+        public string ExportPublicKeyPem()
         {
             // Returns an empty string only when all five fields are empty.
             if (IsEmpty())
@@ -163,7 +163,7 @@ namespace Asn1Codec
             return exportBuffer.Q();
         }
 
-        public void ImportPrivateKeyPem(string x)
+        public void ImportPublicKeyPem(string x)
         {
             // A null string, or one whose LengthOf result is zero or less, is ignored silently and
             // no error is raised. Anything else is validated before decoding, so badly formed text
@@ -184,7 +184,7 @@ namespace Asn1Codec
             }
         }
 
-        public string ExportPublicKeyPem()
+        public string ExportPrivateKeyPem()
         {
             // Returns an empty string whenever the private value is missing, even if public fields
             // are set.
@@ -208,7 +208,7 @@ namespace Asn1Codec
             return privateExportBuffer.Q();
         }
 
-        public void ImportPublicKeyPem(string x)
+        public void ImportPrivateKeyPem(string x)
         {
             if (x == null || StringUtil.LengthOf(x, 717, 750) <= 0)
             {
