@@ -1313,6 +1313,36 @@ namespace MelmeTro.Tests
       Assert.Contains("Error decrypting", error.Message);
     }
 
+    [Fact]
+    public void JwePbes2TokenWithAnEnormousP2cIsRefusedQuickly()
+    {
+      // PBES2-HS256+A128KW with A128GCM: a token made here (p2c 1000) decrypts back; the same token with
+      // its header's p2c set to 2000000000 is refused before any key derivation.
+      var writer = new Asn1Codec.JweWriter(null, new object());
+      writer.SetEncryptionAlgorithm(14);
+      writer.SetContentEncryptionAlgorithm(3);
+      writer.SetPartyUInfo("secret");
+      writer.WriteProtectedHeader(System.Text.Encoding.UTF8.GetBytes("payload text"));
+      writer.Encrypt();
+      string token = System.Text.Encoding.ASCII.GetString(writer.GetSecondaryHeader());
+      var reader = new Asn1Codec.JweWriter(null, new object());
+      reader.SetPartyUInfo("secret");
+      reader.WriteProtectedHeader(System.Text.Encoding.ASCII.GetBytes(token));
+      reader.Decrypt();
+      Assert.Equal("payload text", System.Text.Encoding.UTF8.GetString(reader.GetSecondaryHeader()));
+
+      string[] parts = token.Split('.');
+      string header = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(parts[0].Replace('-', '+').Replace('_', '/').PadRight((parts[0].Length + 3) / 4 * 4, '=')));
+      Assert.Contains("\"p2c\":1000", header);
+      parts[0] = B64Url(System.Text.Encoding.UTF8.GetBytes(header.Replace("\"p2c\":1000", "\"p2c\":2000000000")));
+      var huge = new Asn1Codec.JweWriter(null, new object());
+      huge.SetPartyUInfo("secret");
+      huge.WriteProtectedHeader(System.Text.Encoding.ASCII.GetBytes(string.Join(".", parts)));
+      var run = System.Threading.Tasks.Task.Run(() => huge.Decrypt());
+      Assert.True(((IAsyncResult)run).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(20)), "decrypting ran on past 20 s");
+      Assert.Contains("p2c", run.Exception.InnerException.Message);
+    }
+
     private static string B64Url(byte[] data)
     {
       return Convert.ToBase64String(data).TrimEnd('=').Replace('+', '-').Replace('/', '_');

@@ -18,6 +18,8 @@ namespace Asn1Codec
         protected internal CryptoContextBase Sink;
         private bool strictValidation;
         private MelmeTro.help.odata.pg_op_xmlopen_rst.XmlOpenState state;
+        // The most PBES2 iterations a token may ask for; this writer uses 1000 unless told otherwise.
+        private const int MaxPbes2Count = 1000000;
 
 
         public JweWriter(object ac, object ad) : base(ad)
@@ -1391,6 +1393,10 @@ namespace Asn1Codec
             if (ajgh)
             {
                 throw new OpmlException(105, "Error decrypting: The p2c header is not present.");
+            }
+            if (num > MaxPbes2Count)
+            {
+                throw new OpmlException(105, "Error decrypting: The p2c header is too large.");
             }
             object array = ad.Header.GetPbes2Salt();
             ajgh = (!(array is byte[]) || (array as byte[]).Length == 0);
