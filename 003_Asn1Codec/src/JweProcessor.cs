@@ -26,6 +26,8 @@ namespace Asn1Codec
 		private int iterationCount;
 		private bool strictValidation;
 		private StringLengthHelper.aag state;
+		// The most PBES2 iterations a token may ask for; this class uses 1000 unless told otherwise.
+		private const int MaxPbes2Count = 1000000;
 
 		/// <summary>
 		/// Defaults are a 16-byte PBES2 salt, 1000 iterations, compact serialization, and both
@@ -1358,10 +1360,14 @@ namespace Asn1Codec
 		private static byte[] DecryptKeyPbes2(string password, BufferSet set)
 		{
 			int iterations = set.Context.H();
-			// A missing or non-positive p2c header is rejected before any key derivation.
+			// A missing or non-positive p2c header, or one above MaxPbes2Count, is rejected before any key derivation.
 			if (iterations <= 0)
 			{
 				throw new PgpException(105, "Error decrypting: The p2c header is not present.");
+			}
+			if (iterations > MaxPbes2Count)
+			{
+				throw new PgpException(105, "Error decrypting: The p2c header is too large.");
 			}
 
 			byte[] salt = (byte[])set.Context.W();
