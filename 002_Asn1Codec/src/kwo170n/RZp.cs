@@ -20,6 +20,8 @@ namespace kwo170n
 		private int m_pbes2Count;
 		private bool m_strictValidation;
 		private FgM.alf m_state;
+		// The most PBES2 iterations a token may ask for; this class uses 1000 unless told otherwise.
+		private const int MaxPbes2Count = 1000000;
 
 		public RZp(object owner, object resource)
 			: base(resource)
@@ -1270,6 +1272,10 @@ namespace kwo170n
 			if (count <= 0)
 			{
 				throw new CodedException(105, "Error decrypting: The p2c header is not present.");
+			}
+			if (count > MaxPbes2Count)
+			{
+				throw new CodedException(105, "Error decrypting: The p2c header is too large.");
 			}
 
 			object salt = jwe.y.y();
