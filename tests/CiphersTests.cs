@@ -888,6 +888,52 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TheZipComponentGivesEachAesEntryItsOwnSalt()
+    {
+      // two files with the same text, AES-256 with one password: the entries' salts (the first 16 bytes of
+      // each entry's data) and encrypted bytes differ, and both files extract again
+      string folder = Path.Combine(Path.GetTempPath(), "melmetro-zip-" + System.Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
+      {
+        File.WriteAllText(Path.Combine(folder, "a.txt"), FoxText());
+        File.WriteAllText(Path.Combine(folder, "b.txt"), FoxText());
+        string archive = Path.Combine(folder, "fox.zip");
+        var zip = new Asn1Codec.ZipArchiveWriter(null, new object());
+        zip.SetArchivePath(archive);
+        zip.SetDestination("secret");
+        zip.SetVerbosity(3);
+        zip.SetRecordFile(Path.Combine(folder, "a.txt") + "|" + Path.Combine(folder, "b.txt"));
+        zip.Validate();
+        byte[] written = File.ReadAllBytes(archive);
+        var data = new System.Collections.Generic.List<string>();
+        for (int at = 0; at + 30 < written.Length; at++)
+        {
+          if (System.BitConverter.ToInt32(written, at) == 0x04034b50)
+          {
+            Assert.Equal(99, System.BitConverter.ToUInt16(written, at + 8));
+            int start = at + 30 + System.BitConverter.ToUInt16(written, at + 26) + System.BitConverter.ToUInt16(written, at + 28);
+            data.Add(System.BitConverter.ToString(written, start, 64));
+          }
+        }
+        Assert.Equal(2, data.Count);
+        Assert.NotEqual(data[0].Substring(0, 47), data[1].Substring(0, 47));
+        Assert.NotEqual(data[0].Substring(54), data[1].Substring(54));
+        var again = new Asn1Codec.ZipArchiveWriter(null, new object());
+        again.SetArchivePath(archive);
+        again.SetDestination("secret");
+        again.SetBasePath(Path.Combine(folder, "out"));
+        again.Extract();
+        Assert.Equal(FoxText(), File.ReadAllText(Path.Combine(folder, "out", "a.txt")));
+        Assert.Equal(FoxText(), File.ReadAllText(Path.Combine(folder, "out", "b.txt")));
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
+    }
+
+    [Fact]
     public void TheZipComponentWritesAnArchiveIntoAFolderThatDoesNotExistYet()
     {
       string folder = Path.Combine(Path.GetTempPath(), "melmetro-zip-" + System.Guid.NewGuid().ToString("N"));

@@ -803,9 +803,10 @@ namespace Asn1Codec
 				if (crc == null)
 				{
 					crc = new PasswordKeyDeriver();
-					crc.SetReuseSalt(!entry.GetIsUnicode());
 				}
-				// A salt supplied with the entry replaces the random one and is reused.
+				// Each entry draws a fresh random salt, so no two entries share a key and counter stream.
+				crc.SetReuseSalt(false);
+				// A salt supplied with the entry replaces the random one for this entry.
 				if (entry.GetRawData() != null && entry.GetRawData().Length > 0)
 				{
 					crc.Salt = entry.GetRawData();
