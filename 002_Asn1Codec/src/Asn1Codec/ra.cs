@@ -1013,10 +1013,10 @@ namespace Asn1Codec
 						{
 							EncryptionKeys obj = new EncryptionKeys();
 							this.state.Source = obj;
-							// One key source is kept per writer. Its salt is reused when no data
-							// descriptor is used, or when the entry supplies its own salt.
-							this.state.Source.SetReuseSalt(!h.GetHasDataDescriptor());
 						}
+						// One key source is kept per writer. Each entry draws a fresh random salt,
+						// unless the entry supplies its own salt.
+						this.state.Source.SetReuseSalt(false);
 						if (h.GetLocalExtra() != null && h.GetLocalExtra().Length > 0)
 						{
 							this.state.Source.salt = h.GetLocalExtra();
