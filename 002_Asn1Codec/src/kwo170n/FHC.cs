@@ -305,10 +305,10 @@ namespace kwo170n
 					if (jky == null)
 					{
 						jky = new Fdu();
-						// The key object is created once and reused for later AES entries; an
-						// entry-level value, when one is set, replaces u.
-						jky.f(!b.Wy());
 					}
+					// The key object is created once and reused for later AES entries, each with a
+					// fresh random salt; an entry-level value, when one is set, replaces u.
+					jky.f(false);
 					
 					if (b.Wm() != null && b.Wm().Length > 0)
 					{
