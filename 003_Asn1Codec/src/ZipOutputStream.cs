@@ -223,12 +223,12 @@ namespace Asn1Codec {
 			}
 			if (entry.IsSymbolicLink()) {
 				if (entry.IsEncryptedMode()) {
-					// One key header is shared by every AES entry in the archive. Its salt comes
-					// from the entry when the entry supplies key data.
+					// One key header is shared by every AES entry in the archive. Each entry draws a
+					// fresh random salt; it comes from the entry when the entry supplies key data.
 					if (entryRecord.Info == null) {
 						entryRecord.Info = new KeyHeader();
-						entryRecord.Info.SetUseCachedSalt(!entry.GetHasZip64());
 					}
+					entryRecord.Info.SetUseCachedSalt(false);
 					if (entry.GetEncryptionKeyData() != null && entry.GetEncryptionKeyData().Length > 0) {
 						entryRecord.Info.Salt = entry.GetEncryptionKeyData();
 						entryRecord.Info.SetUseCachedSalt(true);
