@@ -241,8 +241,9 @@ internal sealed class ZipWriter : Model, Asn1Codec.IArchiveCallback
 			if (e.IsAesEncrypted()) {
 				if (base.Options == null) {
 					base.Options = new AesKeyDeriver();
-					base.Options.SetInitialized(! e.IsEncryptionPending());
 				}
+				// Each entry draws a fresh random salt unless it supplies its own.
+				base.Options.SetInitialized(false);
 				if (e.GetSalt() != null && e.GetSalt().Length > 0) {
 					base.Options.CachedNonce = e.GetSalt();
 					base.Options.SetInitialized(true);
