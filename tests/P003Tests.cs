@@ -91,9 +91,13 @@ namespace MelmeTro.Tests
         // The site's settings and bin are never served, though they are there.
         Assert.Equal(404, Get("http://127.0.0.1:" + port + "/web.config").status);
         Assert.Equal(404, Get("http://127.0.0.1:" + port + "/bin/marker.txt").status);
+        // A file beside the site's folder, named through an encoded "../", is not found.
+        File.WriteAllText(dir + ".txt", "beside");
+        Assert.Equal(404, Get("http://127.0.0.1:" + port + "/..%252f" + Path.GetFileName(dir) + ".txt").status);
       }
       finally
       {
+        File.Delete(dir + ".txt");
         server.ex();
         // The site's application domain stays up after the listener stops and may still write there.
         try { Directory.Delete(dir, true); } catch (IOException) { }

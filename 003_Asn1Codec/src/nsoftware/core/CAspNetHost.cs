@@ -144,9 +144,11 @@ namespace nsoftware.core
             {
                 var appPath = (VirtualPath ?? "").TrimEnd('/');
                 var relPath = filePath.StartsWith(appPath, StringComparison.OrdinalIgnoreCase) ? filePath.Substring(appPath.Length) : filePath;
-                // Returns 404 for a missing directory, for paths under /bin, /app_code or
-                // /app_data, and for any .config file, so these are never served.
+                // Returns 404 for a missing directory, for a path outside the site's folder (a
+                // decoded "../"), for paths under /bin, /app_code or /app_data, and for any .config
+                // file, so these are never served.
                 if (!Directory.Exists(directory) ||
+                    !(Path.GetFullPath(path) + Path.DirectorySeparatorChar).StartsWith(Path.GetFullPath(PhysicalPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) ||
                     relPath.StartsWith("/bin", StringComparison.OrdinalIgnoreCase) ||
                     relPath.StartsWith("/app_code", StringComparison.OrdinalIgnoreCase) ||
                     relPath.StartsWith("/app_data", StringComparison.OrdinalIgnoreCase) ||
