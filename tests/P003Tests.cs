@@ -198,6 +198,14 @@ namespace MelmeTro.Tests
       Assert.Contains("Could not agree on GSSAPI Mechanism", refused.Message);
     }
 
+    /// <summary>An empty list of ciphers is refused, not taken as "none"; "none" is had only where the list names it.</summary>
+    [Fact]
+    public void SshEmptyCipherListIsRefused()
+    {
+      Assert.Throws<OpmlException>(() => SshAlgorithms.NegotiateCipher(new string[0]));
+      Assert.Equal(new[] { "none" }, SshAlgorithms.NegotiateCipher(new[] { "none" }));
+    }
+
     /// <summary>
     /// SSH AES-GCM packets (RFC 5647): the length goes in clear, the rest is encrypted under the
     /// packet counter nonce with a 16-byte tag; the reader waits for a whole packet, steps its

@@ -220,14 +220,13 @@ namespace Asn1Codec
             return ((PemEncodingHelper.EqualsIgnoreCase(name, "ecdh-sha2-nistp256") || PemEncodingHelper.EqualsIgnoreCase(name, "ecdh-sha2-nistp384")) || PemEncodingHelper.EqualsIgnoreCase(name, "ecdh-sha2-nistp521"));
         }
         /// <summary>
-        /// "none" always comes first so that NegotiateAlgorithm can pick it when the peer sends an
-        /// empty list. Each family is added only when the current provider reports it.
+        /// "none" comes last, so NegotiateAlgorithm never picks it for an empty list: only a list
+        /// that names it gets it. Each family is added only when the current provider reports it.
         /// </summary>
         public static string[] BuildCipherAlgorithms()
         {
             CryptoProviderBase2 provider = CryptoProviderBase2.GetDefaultProvider();
             ArrayList list = new ArrayList();
-            list.Add("none");
             if (provider.IsSymmetricName("AES"))
             {
                 list.Add("aes256-ctr");
@@ -259,6 +258,7 @@ namespace Asn1Codec
                 list.Add("arcfour128");
                 list.Add("arcfour256");
             }
+            list.Add("none");
             return (string[]) list.ToArray(typeof(string));
         }
         /// <summary>
