@@ -198,11 +198,12 @@ namespace MelmeTro.Tests
       Assert.Contains("Could not agree on GSSAPI Mechanism", refused.Message);
     }
 
-    /// <summary>An empty list of ciphers is refused, not taken as "none"; "none" is had only where the list names it.</summary>
+    /// <summary>An empty list of ciphers or MACs is refused, not taken as "none"; "none" is had only where the list names it.</summary>
     [Fact]
-    public void SshEmptyCipherListIsRefused()
+    public void SshEmptyCipherOrMacListIsRefused()
     {
       Assert.Throws<OpmlException>(() => SshAlgorithms.NegotiateCipher(new string[0]));
+      Assert.Throws<OpmlException>(() => SshAlgorithms.NegotiateMac(new string[0]));
       Assert.Equal(new[] { "none" }, SshAlgorithms.NegotiateCipher(new[] { "none" }));
     }
 

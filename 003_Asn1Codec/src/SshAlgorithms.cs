@@ -297,14 +297,13 @@ namespace Asn1Codec
             return (string[]) list.ToArray(typeof(string));
         }
         /// <summary>
-        /// "none" comes first here as well. Within each family the order differs: for SHA1 the
+        /// "none" comes last here as well. Within each family the order differs: for SHA1 the
         /// 96-bit variant is listed first, for the others the full-length one is.
         /// </summary>
         public static string[] BuildMacAlgorithms()
         {
             CryptoProviderBase2 provider = CryptoProviderBase2.GetDefaultProvider();
             ArrayList list = new ArrayList();
-            list.Add("none");
             if (provider.IsKeyedHashName("HMACSHA1"))
             {
                 list.Add(HmacSha196Name);
@@ -330,6 +329,7 @@ namespace Asn1Codec
                 list.Add(HmacRipemd160Name);
                 list.Add(HmacRipemd16096Name);
             }
+            list.Add("none");
             return (string[]) list.ToArray(typeof(string));
         }
         /// <summary>
