@@ -399,6 +399,33 @@ namespace MelmeTro.Tests
       Assert.False(session.Verify(blob.ToArray(), "ecdsa-sha2-nistp256", signature(rs[1].Add(Org.BouncyCastle.Math.BigInteger.One)), data));
     }
 
+    /// <summary>
+    /// A host certificate (ssh-keygen -s, an ssh-rsa signature) signed by its CA reads as valid for the host it
+    /// names.
+    /// </summary>
+    [Fact]
+    public void SshHostCertificateIsTakenForTheHostItNames()
+    {
+      string dir = Path.Combine(Path.GetTempPath(), "melmetro-cert-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(dir);
+      Action<string> keygen = args =>
+      {
+        using (var run = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/ssh-keygen", args) { UseShellExecute = false, WorkingDirectory = dir }))
+          run.WaitForExit();
+      };
+      keygen("-q -t rsa -b 2048 -m PEM -N \"\" -f ca");
+      keygen("-q -t rsa -b 2048 -m PEM -N \"\" -f host");
+      Func<string, string> check = signing =>
+      {
+        keygen("-q -s ca -t ssh-rsa -I host " + signing + " host.pub");
+        var session = new ExecSession();
+        session.SetHost("127.0.0.1");
+        return (string)session.ParseSignedHostKey(Convert.FromBase64String(File.ReadAllText(Path.Combine(dir, "host-cert.pub")).Split(' ')[1]))["Result"];
+      };
+      Assert.Equal("True", check("-V -1d:+1d -h -n 127.0.0.1"));
+      Directory.Delete(dir, true);
+    }
+
     /// <summary>A key the server does not list is refused, and the logon ends there with the methods the server offers.</summary>
     [Fact]
     public void SshRefusedKeyEndsLogon()

@@ -1536,7 +1536,7 @@ namespace Asn1Codec
 				reader.ReadPrefixedBytes();
 				byte[] caKey = reader.ReadPrefixedBytes();
 				ByteBuffer caReader = new ByteBuffer(caKey);
-				caReader.ReadString();
+				caReader.ReadDefaultString();
 				byte[] caExponent = caReader.ReadPrefixedBytes();
 				byte[] caModulus = caReader.ReadPrefixedBytes();
 				long now = PemEncodingHelper.UnixTimeSeconds();
@@ -1552,10 +1552,10 @@ namespace Asn1Codec
 					byte[] signedData = reader.ReadBytes(signedLength);
 					byte[] signatureBlob = reader.ReadPrefixedBytes();
 					ByteBuffer signatureReader = new ByteBuffer(signatureBlob);
-					signatureReader.ReadString();
+					signatureReader.ReadDefaultString();
 					byte[] signature = signatureReader.ReadPrefixedBytes();
 					RSAParameters caParameters = new RSAParameters() { Exponent = caExponent, Modulus = caModulus };
-					if (!CryptoHelper.VerifySignature(caParameters, signature, signedData, "SHA1"))
+					if (!CryptoHelper.VerifyData(caParameters, signature, signedData, "SHA1"))
 					{
 						this.LogMessage("Failed to verify signed host key.");
 						result["Result"] = "False";
