@@ -401,7 +401,7 @@ namespace MelmeTro.Tests
 
     /// <summary>
     /// A host certificate (ssh-keygen -s, an ssh-rsa signature) signed by its CA reads as valid for the host it
-    /// names.
+    /// names, within its validity or with none.
     /// </summary>
     [Fact]
     public void SshHostCertificateIsTakenForTheHostItNames()
@@ -423,6 +423,8 @@ namespace MelmeTro.Tests
         return (string)session.ParseSignedHostKey(Convert.FromBase64String(File.ReadAllText(Path.Combine(dir, "host-cert.pub")).Split(' ')[1]))["Result"];
       };
       Assert.Equal("True", check("-V -1d:+1d -h -n 127.0.0.1"));
+      // ssh-keygen's default validity: forever (up to 2^64 - 1 seconds).
+      Assert.Equal("True", check("-h -n 127.0.0.1"));
       Directory.Delete(dir, true);
     }
 

@@ -1540,7 +1540,7 @@ namespace Asn1Codec
 				byte[] caExponent = caReader.ReadPrefixedBytes();
 				byte[] caModulus = caReader.ReadPrefixedBytes();
 				long now = PemEncodingHelper.UnixTimeSeconds();
-				if (now < validAfter || now > validBefore)
+				if ((ulong)now < (ulong)validAfter || (ulong)now > (ulong)validBefore)
 				{
 					this.LogMessage("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
 					result["Result"] = "False";
