@@ -401,7 +401,7 @@ namespace MelmeTro.Tests
 
     /// <summary>
     /// A host certificate (ssh-keygen -s, an ssh-rsa signature) signed by its CA reads as valid for the host it
-    /// names, within its validity or with none.
+    /// names, within its validity or with none; only as a host certificate, and only for that host.
     /// </summary>
     [Fact]
     public void SshHostCertificateIsTakenForTheHostItNames()
@@ -425,6 +425,10 @@ namespace MelmeTro.Tests
       Assert.Equal("True", check("-V -1d:+1d -h -n 127.0.0.1"));
       // ssh-keygen's default validity: forever (up to 2^64 - 1 seconds).
       Assert.Equal("True", check("-h -n 127.0.0.1"));
+      // Not for a certificate of another host, nor for a user's certificate; one naming no host is for any.
+      Assert.Equal("False", check("-h -n elsewhere.example"));
+      Assert.Equal("False", check("-n 127.0.0.1"));
+      Assert.Equal("True", check("-h"));
       Directory.Delete(dir, true);
     }
 

@@ -1526,9 +1526,15 @@ namespace Asn1Codec
 				byte[] exponent = reader.ReadPrefixedBytes();
 				byte[] modulus = reader.ReadPrefixedBytes();
 				reader.ReadBytes(8);
-				reader.ReadInt32();
+				int certType = reader.ReadInt32();
 				reader.ReadDefaultString();
-				reader.ReadPrefixedBytes();
+				// The names the certificate is valid for; none means any host.
+				ByteBuffer principals = new ByteBuffer(reader.ReadPrefixedBytes());
+				bool hostNamed = principals.GetRemaining() == 0;
+				while (principals.GetRemaining() > 0)
+				{
+					hostNamed |= PemEncodingHelper.EqualsIgnoreCase(principals.ReadDefaultString(), GetRemoteHost());
+				}
 				long validAfter = reader.ReadInt64();
 				long validBefore = reader.ReadInt64();
 				reader.ReadPrefixedBytes();
@@ -1543,6 +1549,11 @@ namespace Asn1Codec
 				if ((ulong)now < (ulong)validAfter || (ulong)now > (ulong)validBefore)
 				{
 					this.LogMessage("The server host key is expired.(valid after: " + FormatUnixTime(validAfter) + "  valid before: " + FormatUnixTime(validBefore) + ").");
+					result["Result"] = "False";
+				}
+				else if (certType != 2 || !hostNamed)
+				{
+					this.LogMessage("The server host key is not a host certificate for \"" + GetRemoteHost() + "\".");
 					result["Result"] = "False";
 				}
 				else
