@@ -1741,6 +1741,21 @@ namespace MelmeTro.Tests
       }
     }
     [Fact]
+    public void AtomFeedWriterEscapesTheFeedsUntypedText()
+    {
+      const string feedXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><feed xmlns=\"http://www.w3.org/2005/Atom\"><title>Notes</title>"
+        + "<author><name>Ann &amp; Bob</name></author></feed>";
+      using (var server = new FeedServer("application/atom+xml", feedXml))
+      using (var atom = new Asn1Codec.AtomFeedWriter(null, new object()))
+      {
+        atom.AppendFeedText(server.Url + "notes");
+        Assert.Equal("Ann & Bob", atom.GetState().AuthorName());
+        atom.SetState(atom.GetState());
+        string output = Encoding.UTF8.GetString(atom.GetOutput());
+        Assert.Contains("<name>Ann &amp; Bob</name>", output);
+      }
+    }
+    [Fact]
     public void ODataClientQueriesAnEntitySetWithItsOptionsAndReadsTheEntries()
     {
       const string people = "{\"@odata.context\":\"http://svc.test/$metadata#People\",\"value\":["

@@ -554,7 +554,7 @@ internal class AtomEntry : ConnectionBase {
 	}
 	private void WriteText(XmlElement element, ByteBuffer3 output) {
 		if (FindChild(((XmlElement) element).NamespaceDeclarations, "type") == null) {
-			output.O(((XmlElement) element).GetText());
+			output.O(EscapeText((((XmlElement) element).GetText()), false));
 			return;
 		}
 		string type = FindChild(((XmlElement) element).NamespaceDeclarations, "type").GetValue();

@@ -661,7 +661,7 @@ namespace Asn1Codec
 			bool flag = this.FindAttribute(p.attributes, "type") == null;
 			if (flag)
 			{
-				ac.AppendText(p.GetText6());
+				ac.AppendText(AtomFeed.EscapeText(p.GetText6(), false));
 			}
 			else
 			{

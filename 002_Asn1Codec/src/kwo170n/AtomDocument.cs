@@ -484,7 +484,7 @@ namespace kwo170n {
 		}
 		private void WriteContent(RaF element, ByteArrayBuilder writer) {
 			if (this.a(element.p, "type") == null) {
-				writer.g(element.FJ());
+				writer.g(Escape(element.FJ(), false));
 				return;
 			}
 			string text = this.a(element.p, "type").C();

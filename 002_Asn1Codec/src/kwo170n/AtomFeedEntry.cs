@@ -804,7 +804,7 @@ namespace kwo170n
 		{
 			if (this.f(element.p, "type") == null)
 			{
-				writer.g(element.FJ());
+				writer.g(EscapeXml(element.FJ(), false));
 			}
 			else
 			{
