@@ -1741,10 +1741,10 @@ namespace MelmeTro.Tests
       }
     }
     [Fact]
-    public void AtomFeedWriterEscapesTheFeedsUntypedText()
+    public void AtomFeedWriterEscapesTheFeedsUntypedTextAndAttributeValues()
     {
       const string feedXml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><feed xmlns=\"http://www.w3.org/2005/Atom\"><title>Notes</title>"
-        + "<author><name>Ann &amp; Bob</name></author></feed>";
+        + "<author><name>Ann &amp; Bob</name></author><link href=\"http://notes.test/?a=1&amp;b=2\"/></feed>";
       using (var server = new FeedServer("application/atom+xml", feedXml))
       using (var atom = new Asn1Codec.AtomFeedWriter(null, new object()))
       {
@@ -1753,6 +1753,7 @@ namespace MelmeTro.Tests
         atom.SetState(atom.GetState());
         string output = Encoding.UTF8.GetString(atom.GetOutput());
         Assert.Contains("<name>Ann &amp; Bob</name>", output);
+        Assert.Contains("<link href=\"http://notes.test/?a=1&amp;b=2\"/>", output);
       }
     }
     [Fact]

@@ -532,7 +532,7 @@ internal class AtomEntry : ConnectionBase {
 			for (int j = 0; j < ((XmlElement) child).NamespaceDeclarations.ItemCount(); j++) {
 				object attribute = (QualifiedName) ((XmlElement) child).NamespaceDeclarations.GetItem(j);
 				string name = (!string.IsNullOrEmpty(((QualifiedName) attribute).GetPrefix())) ? (((QualifiedName) attribute).GetPrefix()) + ":" + ((QualifiedName) attribute).GetLocalName() : ((QualifiedName) attribute).GetLocalName();
-				output.O(" " + name + "=\"" + ((QualifiedName) attribute).GetValue() + "\"");
+				output.O(" " + name + "=\"" + EscapeText(((QualifiedName) attribute).GetValue(), true) + "\"");
 			}
 			if (((XmlElement) child).CountChildren() == 0 && ((XmlElement) child).GetText().Equals("")) {
 				output.O("/>");

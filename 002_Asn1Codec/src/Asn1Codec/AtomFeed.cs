@@ -615,7 +615,7 @@ namespace Asn1Codec
 								" ",
 								text,
 								"=\"",
-								obj2.GetValue(),
+								AtomFeed.EscapeText(obj2.GetValue(), true),
 								"\""
 							}, 853, 840));
 							num++;

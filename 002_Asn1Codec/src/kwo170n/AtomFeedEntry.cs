@@ -767,7 +767,7 @@ namespace kwo170n
 					pieces[0] = " ";
 					pieces[1] = name;
 					pieces[2] = "=\"";
-					pieces[3] = attribute.C();
+					pieces[3] = EscapeXml(attribute.C(), true);
 					pieces[4] = "\"";
 					writer.g(EkR.f(pieces, '\u0301', 807));
 					attributeIndex++;
