@@ -18,6 +18,12 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void AddressTakesTheDomainOfABracketedSender()
+    {
+      Assert.Equal("ann@example.com", Asn1Codec.AddressHelpers.NormalizeAddress("ann", "<bob@example.com>"));
+    }
+
+    [Fact]
     public void AppDataTokenBecomesTheSystemFolder()
     {
       string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData).TrimEnd('/', '\\');

@@ -414,7 +414,7 @@ namespace Asn1Codec
 
 		public static string NormalizeAddress(string input, string noname)
 		{
-			if (noname.IndexOf("<", StringComparison.Ordinal) > 0)
+			if (noname.IndexOf("<", StringComparison.Ordinal) >= 0)
 			{
 				int num = noname.IndexOf("<", StringComparison.Ordinal) + 1;
 				if (num > 0)
