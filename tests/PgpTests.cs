@@ -132,6 +132,21 @@ namespace MelmeTro.Tests
       Assert.StartsWith("pub:r:", Gpg(home, "--list-keys --with-colons").Split('\n')[1]);
     });
 
+    /// <summary>
+    /// A new expiration time is signed into the public half the key loaded, which keeps what only it holds (here a
+    /// user id added after the secret keyring was exported).
+    /// </summary>
+    [Fact]
+    public void ChangedExpirationKeepsThePublicKeyring() => WithKeys((dir, fpr, home) =>
+    {
+      Gpg(home, "--quick-add-uid " + fpr + " 'Alice Two <alice2@example.test>'");
+      Gpg(home, "--yes --output " + Path.Combine(dir, "pubring.gpg") + " --export");
+      var key = new PgpKey2(dir, "*");
+      Assert.Equal(2, key.GetPublicKeyStore().GetUserIds().GetCount());
+      key.ChangeExpiration(86400);
+      Assert.Equal(2, key.GetPublicKeyStore().GetUserIds().GetCount());
+    });
+
     private sealed class Events : IPgpEventSink
     {
       public string Verified = "";

@@ -788,7 +788,7 @@ namespace Asn1Codec
 			Object obj = new ByteBuffer2();
 			ResolvePassphrase((ByteBuffer2) obj);
 			GetSecretPackets().SignKey(GetSecretPackets(), (String) ((ByteBuffer2) obj).Q(), expireTime);
-			if (!HasPublicKey()) 
+			if (HasPublicKey()) 
 			{
 				GetPublicPackets().SignKey(GetSecretPackets(), (String) ((ByteBuffer2) obj).Q(), expireTime);
 			}

@@ -778,7 +778,7 @@ internal sealed class PgpKey2: KeyBase
 
         GetSecretKeyStore().ApplyCertifications(GetSecretKeyStore(), passphrase.o(), seconds);
 
-        if (!HasPublicKey()) {
+        if (HasPublicKey()) {
             GetPublicKeyStore().ApplyCertifications(GetSecretKeyStore(), passphrase.o(), seconds);
         } else {
             SetRevocationStore(new PgpKeyRing());

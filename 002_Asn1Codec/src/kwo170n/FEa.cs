@@ -983,7 +983,7 @@ namespace kwo170n {
 
             bool hasPublic = this.w();
 
-            if (!hasPublic) {
+            if (hasPublic) {
                 this.qO().g(qH(), passphrase.i(), expirationRelativeTime);
 
             } else {
