@@ -905,6 +905,28 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void CertificateRequestIsSignedWithTheSignatureAlgorithm()
+    {
+      // Without the platform API the request is signed by the framework's RSA key container
+      // (Mono makes its key on first use), with the signature algorithm set (SHA256 by default).
+      var manager = new Asn1Codec.CertificateManager(null, new object(), true);
+      string container = "req-" + Guid.NewGuid().ToString("N");
+      try
+      {
+        string pem = manager.CreateCertificateRequest("CN=requester", container);
+        string body = System.Text.RegularExpressions.Regex.Replace(pem, "-----[^-]+-----|\\s", "");
+        var request = new Org.BouncyCastle.Pkcs.Pkcs10CertificationRequest(Convert.FromBase64String(body));
+        Assert.Equal("1.2.840.113549.1.1.11", request.SignatureAlgorithm.Algorithm.Id);
+        Assert.True(request.Verify());
+        Assert.Equal("CN=requester", request.GetCertificationRequestInfo().Subject.ToString());
+      }
+      finally
+      {
+        manager.DeleteKeyContainer(container);
+      }
+    }
+
+    [Fact]
     public void CertificateSelectorListsAPfxStore()
     {
       // The WinForms picker needs an X display.

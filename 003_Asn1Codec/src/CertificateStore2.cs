@@ -685,8 +685,8 @@ namespace Asn1Codec {
         attribute.encryptedData.Y((Asn1DeferredReader)values);
         request.PrimaryBlock.r.Y(attribute);
       }
-      request.SecondaryBlock.X.K = "1.2.840.113549.1.1.5";
-      byte[] signature = (byte[])rsa.SignData(request.PrimaryBlock.W(), new SHA1CryptoServiceProvider());
+      request.SecondaryBlock.X.K = CertificateHelper.MapSignatureAlgorithmOid(GetSignatureAlgorithm());
+      byte[] signature = (byte[])rsa.SignData(request.PrimaryBlock.W(), GetSignatureAlgorithm());
       byte[] signatureBits = new byte[signature.Length + 1];
       Array.Copy(signature, 0, signatureBits, 1, signature.Length);
       request.TrailerBlock.r = signatureBits;

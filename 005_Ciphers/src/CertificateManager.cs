@@ -810,9 +810,9 @@ namespace Ciphers
           request.Version.B.w(attribute);
         }
 
-        request.Algorithm.F.P = "1.2.840.113549.1.1.5";
+        request.Algorithm.F.P = CertificateHelper.GetSignatureOidForHash(GetSignatureAlgorithm());
 
-        byte[] signature = rsa.SignData(request.Version.DecodeValue(), new SHA1CryptoServiceProvider());
+        byte[] signature = rsa.SignData(request.Version.DecodeValue(), GetSignatureAlgorithm());
 
         byte[] signatureBits = new byte[signature.Length + 1];
         Array.Copy(signature, 0, signatureBits, 1, signature.Length);

@@ -820,9 +820,9 @@ namespace Asn1Codec
         requestInformation.RequestInfo.Attributes.Add(attribute);
       }
 
-      requestInformation.SignatureAlgorithm.Oid.Value = "1.2.840.113549.1.1.5";
+      requestInformation.SignatureAlgorithm.Oid.Value = CertificateKeyExtractor.hb(GetSignatureAlgorithm());
 
-      byte[] signature = rsa.SignData(requestInformation.RequestInfo.ToBytes(), new SHA1CryptoServiceProvider());
+      byte[] signature = rsa.SignData(requestInformation.RequestInfo.ToBytes(), GetSignatureAlgorithm());
 
       byte[] signatureWithLeadingZeroes = new byte[signature.Length + 1];
       Array.Copy(signature, 0, signatureWithLeadingZeroes, 1, signature.Length);

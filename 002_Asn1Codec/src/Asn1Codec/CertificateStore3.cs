@@ -907,8 +907,8 @@ namespace Asn1Codec
 				(obj15 as BagAttributeSequence).items.AddNode(obj16 as AsnConstructed);
 				(obj10 as PublicKeyInfo).Subject.Attributes.AddNode((BagAttributeSequence)obj15);
 			}
-			(obj10 as PublicKeyInfo).Issuer.Identifier.Value = "1.2.840.113549.1.1.5";
-			encoded = (iCspAsymmetricAlgorithm as System.Security.Cryptography.RSACryptoServiceProvider).SignData((obj10 as PublicKeyInfo).Subject.GetBytes(), (object)new System.Security.Cryptography.SHA1CryptoServiceProvider());
+			(obj10 as PublicKeyInfo).Issuer.Identifier.Value = KeyFormatUtil.MapHashToSignatureOid(GetSignatureAlgorithm());
+			encoded = (iCspAsymmetricAlgorithm as System.Security.Cryptography.RSACryptoServiceProvider).SignData((obj10 as PublicKeyInfo).Subject.GetBytes(), (object)GetSignatureAlgorithm());
 			object obj17 = new byte[(encoded as byte[]).Length + 1];
 			System.Array.Copy((System.Array)(byte[])encoded, 0, (System.Array)(byte[])obj17, 1, ((byte[])encoded).Length);
 			(obj10 as PublicKeyInfo).Signature.contents = (byte[])obj17;

@@ -754,11 +754,11 @@ namespace kwo170n {
           request.F.a.a(extensionRequest);
         }
 
-        request.n.x.R = "1.2.840.113549.1.1.5";
+        request.n.x.R = RSv.fE(yP());
         byte[] signature = kwo170n.p.b<RSACryptoServiceProvider, object>(
           rsa,
           request.F.u(),
-          new SHA1CryptoServiceProvider(),
+          yP(),
           'Ķ',
           355);
         byte[] signatureBits = new byte[signature.Length + 1];
