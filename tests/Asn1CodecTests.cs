@@ -542,6 +542,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void UncompressedGeneratorDecodesIntoEmptyHolders()
+    {
+      var curve = new Asn1Codec.EcCurve3();
+      curve.SetCurveId(0x00); // prime256v1
+      byte[] encoded = Asn1Codec.EcCurve3.EncodePoint(curve.GeneratorX, curve.GeneratorY, curve, false, false);
+      byte[][] x = new byte[1][], y = new byte[1][];
+      Assert.True(Asn1Codec.EcCurve3.TryDecodePoint(encoded, curve, x, y));
+      Assert.Equal(curve.GeneratorX, x[0]);
+      Assert.Equal(curve.GeneratorY, y[0]);
+    }
+
+    [Fact]
     public void DateValueReadsTheHttpDateExampleAsItsUnixTime()
     {
       // RFC 7231 section 7.1.1.1: Sun, 06 Nov 1994 08:49:37 GMT is 784111777 seconds after 1970.

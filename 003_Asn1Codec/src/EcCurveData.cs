@@ -987,6 +987,8 @@ namespace Asn1Codec
                 {
                     return false;
                 }
+                x[0] = new byte[byteLen];
+                y[0] = new byte[byteLen];
                 Array.Copy(encoded, 1, x[0], 0, byteLen);
                 Array.Copy(encoded, byteLen + 1, y[0], 0, byteLen);
                 return true;

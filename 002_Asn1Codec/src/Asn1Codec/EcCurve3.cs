@@ -1129,6 +1129,8 @@ namespace Asn1Codec
                 {
                     return false;
                 }
+                xOut[0] = new byte[size];
+                yOut[0] = new byte[size];
                 Array.Copy(data, 1, xOut[0], 0, size);
                 Array.Copy(data, 1 + size, yOut[0], 0, size);
                 return true;

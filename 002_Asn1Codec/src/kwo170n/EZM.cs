@@ -2130,6 +2130,8 @@ namespace kwo170n {
                     int num2 = length - 1 >> 1;
                     if (num2 != num)
                         return false;
+                    xOut [0] = new byte[num];
+                    yOut [0] = new byte[num];
                     nFj.x<System.Array, System.Array> (encoded, 1, xOut [0], 0, num, 96, 48);
                     nFj.x<System.Array, System.Array> (encoded, num + 1, yOut [0],
                         0, num, 255, 175);
