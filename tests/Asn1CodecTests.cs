@@ -893,6 +893,18 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void NtlmNegotiateCarriesTheWorkstationNameSet()
+    {
+      var ntlm = new Asn1Codec.NtlmAuthenticator(false);
+      ntlm.SetWorkstationName("DESK1");
+      byte[] token = ntlm.Authenticate("NTLM", "user", "corp", "secret", "server", null, null);
+      // The workstation field of a negotiate message: length, length again, offset (bytes 24-31).
+      Assert.Equal(5, BitConverter.ToInt16(token, 24));
+      Assert.Equal("DESK1", System.Text.Encoding.ASCII.GetString(token, BitConverter.ToInt32(token, 28), 5));
+      Assert.Equal("DESK1", ntlm.GetWorkstationName());
+    }
+
+    [Fact]
     public void PacketBufferRefusesACStringWithNoTerminator()
     {
       var packet = new Asn1Codec.PacketBuffer(System.Text.Encoding.ASCII.GetBytes("NTLMSSP"));

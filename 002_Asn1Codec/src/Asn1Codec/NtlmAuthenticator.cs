@@ -155,12 +155,12 @@ namespace Asn1Codec
             isAnonymous = value;
         }
 
-        public void SetPassword(string value)
+        public void SetWorkstationName(string value)
         {
             state.y = value;
         }
 
-        public string GetPassword()
+        public string GetWorkstationName()
         {
             return state.y;
         }

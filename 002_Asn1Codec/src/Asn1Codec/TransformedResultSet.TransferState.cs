@@ -6,7 +6,7 @@ namespace Asn1Codec
     {
         /// <summary>
         /// An NTLM authenticator's state (NtlmAuthenticator): the charset (A), the user, password
-        /// and server last used (j, u, X), the text setting y, the SSPI credential and context handles
+        /// and server last used (j, u, X), the workstation name y, the SSPI credential and context handles
         /// (I, C), the sealing transform (G), the server signing key (n), the sequence number (W),
         /// the session-key and second flags (m, div) and the message text built (L).
         /// </summary>
