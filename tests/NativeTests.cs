@@ -81,6 +81,28 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SignatureAlgorithmOidStaysReadableAfterACollection()
+    {
+      // The structure is held on the heap; after a collection, new arrays take the memory the
+      // OID bytes had unless they stay pinned. The encode call reads the OID through the pointer.
+      var info = new CERT_INFO[1];
+      CertificateNative.CertificateHelper2.SetSignatureAlgorithmOid(Encoding.ASCII.GetBytes("1.2.840.113549.1.1.11\0"), ref info[0]);
+      GC.Collect();
+      for (int i = 0; i < 100000; i++)
+        Encoding.ASCII.GetBytes("0.0.000000000.0.0.00\0");
+      IntPtr algorithm = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CRYPT_ALGORITHM_IDENTIFIER)));
+      try
+      {
+        Marshal.StructureToPtr(info[0].SignatureAlgorithm, algorithm, false);
+        Assert.Equal("1.2.840.113549.1.1.11", Marshal.PtrToStringAnsi(Marshal.ReadIntPtr(algorithm)));
+      }
+      finally
+      {
+        Marshal.FreeHGlobal(algorithm);
+      }
+    }
+
+    [Fact]
     public void PingLoopbackEchoesData()
     {
       IntPtr handle = CICMPDLL.IcmpCreateFile();

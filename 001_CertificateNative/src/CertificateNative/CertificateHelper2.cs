@@ -16,14 +16,12 @@ namespace CertificateNative{
 	{
 		/// <summary>
 		/// After this call, b's signature algorithm OID pointer holds the address of a's first
-		/// byte.
+		/// byte. a stays pinned from then on, so the encode call that reads the pointer later
+		/// still finds the OID there.
 		/// </summary>
 		unsafe internal static void SetSignatureAlgorithmOid(byte[] a, ref CERT_INFO b)
 		{
-			fixed (byte* B = a)
-			{
-				b.SignatureAlgorithm.pszObjId = B;
-			}
+			b.SignatureAlgorithm.pszObjId = (byte*)GCHandle.Alloc(a, GCHandleType.Pinned).AddrOfPinnedObject();
 		}
 	
 #endregion

@@ -7,8 +7,9 @@ namespace CertificateNative {
 /// </summary>
 internal sealed class CertificateHelper {
     unsafe internal static void SetSignatureAlgorithmObjectId(byte[] objectId, ref CERT_INFO certInfo) {
-        fixed(byte* objectIdPtr=objectId) {
-            certInfo.SignatureAlgorithm.pszObjId=objectIdPtr;}
+        // objectId stays pinned from then on, so the encode call that reads the pointer later
+        // still finds the object id there.
+        certInfo.SignatureAlgorithm.pszObjId=(byte*)System.Runtime.InteropServices.GCHandle.Alloc(objectId, System.Runtime.InteropServices.GCHandleType.Pinned).AddrOfPinnedObject();
         return;
     }
     /// <summary>
