@@ -2014,5 +2014,21 @@ namespace MelmeTro.Tests
     {
       Assert.Equal("INBOX", new Asn1Codec.ValueReader("\"INBOX\"").ReadQuoted());
     }
+
+    [Fact]
+    public void SharePointModelFiltersOnTheComparisonColumn()
+    {
+      // The odata:sharepoint settings name the column and the operator of the read-all method's comparison filter.
+      var writer = new Asn1Codec.BdcModelWriter();
+      var type = typeof(Asn1Codec.BdcModelWriter);
+      var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+      type.GetField("context", flags).SetValue(writer, new EvdeFen.Functions.LDWEEK.WeekContext { Zone = new Asn1Codec.FeedElement(), Label = "Person", Lookup = new Asn1Codec.TypedHashtable<string, string>(), Sorter = new Asn1Codec.OperationInfo("people") });
+      type.GetField("builder", flags).SetValue(writer, new Asn1Codec.TextBuilder());
+      type.GetMethod("ParseSettings", flags).Invoke(writer, new object[] { "comparisoncolumn:Name,comparisonoperation:>=,comparisonvalue:M" });
+      type.GetMethod("WriteReadAllMethod", flags).Invoke(writer, null);
+      string model = type.GetField("builder", flags).GetValue(writer).ToString();
+      Assert.Contains("Type=\"Comparison\" FilterField=\"Name\">", model);
+      Assert.Contains("Name ge '@Comparison'", model);
+    }
   }
 }

@@ -264,7 +264,7 @@ internal sealed partial class BdcModelBuilder : IFeedHandler, IMetadataHandler {
     output.AppendString("                <FilterDescriptor Name=\"LimitFilter\" DefaultDisplayName=\"LimitFilter\" Type=\"Limit\"/>\r\n");
     if (hasComparison)
     {
-      output.AppendString("                <FilterDescriptor Name=\"ComparisonFilter\" DefaultDisplayName=\"ComparisonFilter\" Type=\"Comparison\" FilterField=\"" + operation + "\">\r\n");
+      output.AppendString("                <FilterDescriptor Name=\"ComparisonFilter\" DefaultDisplayName=\"ComparisonFilter\" Type=\"Comparison\" FilterField=\"" + column + "\">\r\n");
       output.AppendString("                  <Properties>\r\n");
       output.AppendString("                    <Property Name=\"Comparator\" Type=\"System.String\">Equals</Property>\r\n");
       output.AppendString("                  </Properties>\r\n");

@@ -306,7 +306,7 @@ namespace Asn1Codec
             this.builder.Append("                <FilterDescriptor Name=\"LimitFilter\" DefaultDisplayName=\"LimitFilter\" Type=\"Limit\"/>\r\n");
             if (hasComparison)
             {
-                this.builder.Append(String.Format("                <FilterDescriptor Name=\"ComparisonFilter\" DefaultDisplayName=\"ComparisonFilter\" Type=\"Comparison\" FilterField=\"{0}\">\r\n", operation));
+                this.builder.Append(String.Format("                <FilterDescriptor Name=\"ComparisonFilter\" DefaultDisplayName=\"ComparisonFilter\" Type=\"Comparison\" FilterField=\"{0}\">\r\n", column));
                 this.builder.Append("                  <Properties>\r\n");
                 this.builder.Append("                    <Property Name=\"Comparator\" Type=\"System.String\">Equals</Property>\r\n");
                 this.builder.Append("                  </Properties>\r\n");
