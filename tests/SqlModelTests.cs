@@ -298,5 +298,22 @@ namespace MelmeTro.Tests
       SqlCriteria where = Assert.IsType<SqlCriteria>(select.GetCriteria());
       Assert.Equal(ComparisonType.FALSE, where.GetOperator());
     }
+
+    [Fact]
+    public void CompositeTransformRunsTheRowStepOfEachTransform()
+    {
+      // A cache query with a top joins its own transform and the column transformer this way.
+      var both = new Asn1Codec.CompositeTransform(new MarkRow(), new MarkRow());
+      var args = new TransformEventArgs(null, new ColumnInfo[0]);
+      args.Row = new TransformRow(new object[] { "a" });
+      both.TransformRow(args);
+      Assert.Equal("a!!", args.Row.Values[0]);
+    }
+
+    private sealed class MarkRow : Asn1Codec.ConnectionSettings2
+    {
+      public void TransformColumns(TransformEventArgs e) { }
+      public void TransformRow(TransformEventArgs e) { e.Row.Values[0] = e.Row.Values[0] + "!"; }
+    }
   }
 }

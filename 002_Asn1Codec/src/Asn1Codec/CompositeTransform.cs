@@ -39,8 +39,8 @@ internal sealed class CompositeTransform : ConnectionSettings2 {
 		if (transforms == null) {
 			return;
 		}
-		if (transforms.GetCount() > 0) {
-			transforms.Get(0).TransformColumns(args);
+		for (int i = 0; i < transforms.GetCount(); i++) {
+			transforms.Get(i).TransformRow(args);
 		}
 	}
 }

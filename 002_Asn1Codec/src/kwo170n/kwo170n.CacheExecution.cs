@@ -849,9 +849,9 @@ namespace kwo170n
 			{
 				return;
 			}
-			if (w.R.h() > 0)
+			for (int i = 0; i < w.R.h(); i++)
 			{
-				w.R.Get(0).kY(row);
+				w.R.Get(i).kk(row);
 			}
 		}
 
