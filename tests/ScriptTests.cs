@@ -613,5 +613,24 @@ namespace MelmeTro.Tests
       Assert.Equal(2, keys.Count);
       Assert.NotEqual(keys[0].Groups[1].Value, keys[1].Groups[1].Value);
     }
+
+    [Fact]
+    public void UnsetWithANamespaceSkipsAMissingItemAndRefusesABadDeclaration()
+    {
+      string missing = Script("unsetns.mirorel",
+        "<mirorel:set attr=\"greeting\" value=\"Hello\"/>\n" +
+        "<mirorel:unset item=\"missing\" ns=\"xmlns:a=&quot;http://example.org/a&quot;\"/>\n" +
+        "<mirorel:push/>\n");
+      var r = Melmetro.Run(missing);
+      Assert.Equal(0, r.code);
+      Assert.Contains("Hello", r.output);
+      string bad = Script("unsetbad.mirorel",
+        "<mirorel:set attr=\"greeting\" value=\"Hello\"/>\n" +
+        "<mirorel:unset ns=\"nonsense\"/>\n" +
+        "<mirorel:push/>\n");
+      var e = Melmetro.Run(bad);
+      Assert.NotEqual(0, e.code);
+      Assert.Contains("Invalid namespace declaration: nonsense", e.output + e.error);
+    }
   }
 }

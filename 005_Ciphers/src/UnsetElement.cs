@@ -81,9 +81,11 @@ namespace Ciphers
             if (hasNamespace)
             {
                 XmlNamespaceDeclaration declaration = new XmlNamespaceDeclaration(element.namespaceTemplate.Render(context));
-                // The namespace is declared before the removal, and the item is used here without
-                // a null check.
-                item.ko(declaration.Prefix, declaration.Uri);
+                // The namespace is declared on the item, when there is one, before the removal.
+                if (item != null)
+                {
+                    item.ko(declaration.Prefix, declaration.Uri);
+                }
             }
             bool hasTarget = item != null;
             if (hasTarget)

@@ -464,11 +464,14 @@ internal sealed class UnsetElement : ElementBase
             if (d.ns != null)
             {
                 object l = new XmlNamespaceDeclaration(d.ns.Render(f));
-                // This branch registers the rendered namespace prefix and URI on the target item
-                // before any attribute is removed.
-                if (l as XmlNamespaceDeclaration != null)
+                // A declaration that parsed removes the rendered namespace prefix and URI from the
+                // target item, when there is one, before any attribute is removed.
+                if ((l as XmlNamespaceDeclaration).Prefix != null)
                 {
-                    (h as FeedElement).RemoveAttributeEntry((l as XmlNamespaceDeclaration).Prefix, (l as XmlNamespaceDeclaration).NamespaceUri);
+                    if (h as FeedElement != null)
+                    {
+                        (h as FeedElement).RemoveAttributeEntry((l as XmlNamespaceDeclaration).Prefix, (l as XmlNamespaceDeclaration).NamespaceUri);
+                    }
                 }
                 else
                 {

@@ -61,11 +61,13 @@ namespace kwo170n
       }
       if (keyword.nsName != null)
       {
-        // A namespace value is applied to the selected item before anything is removed.
+        // A namespace value that parses is applied to the selected item, when there is one,
+        // before anything is removed.
         switch (new CX(keyword.nsName.v(context)))
         {
-          case CX cx:
-            attrib.xd(cx.e, cx.j);
+          case CX cx when cx.e != null:
+            if (attrib != null)
+              attrib.xd(cx.e, cx.j);
             break;
           default:
             throw new uQ("mirorel:unset", "Invalid namespace declaration: " + keyword.nsName.v(context), keyword.node);
