@@ -59,8 +59,8 @@ namespace kwo170n
 			
 			if (result > 0)
 			{
-				// The position advances by the requested count, not by result.
-				V += count;
+				// The position advances by the bytes actually read.
+				V += result;
 			}
 			
 			return result;
