@@ -644,5 +644,92 @@ namespace MelmeTro.Tests
         connection.CloseConnection();
       }
     }
+
+    /// <summary>
+    /// A MySQL server on a loopback port that offers TLS with a self-signed certificate: it sends
+    /// its greeting, takes the client's TLS request, starts TLS and answers a login packet with an
+    /// error. The provider's data access connects to it with useSSL and the given SSLServerCert
+    /// (none when null); the result is whether the login came and the client's error.
+    /// </summary>
+    private static System.Tuple<bool, string> ConnectOverTls(string serverCert)
+    {
+      var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(
+        Asn1Codec.CertificateKeyExtractor.BuildPfx("CN=localhost", 3, "pw", 0, 30, null, null, null, 2048, "SHA256"), "pw");
+      var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+      listener.Start();
+      bool login = false;
+      var server = new System.Threading.Thread(() =>
+      {
+        try
+        {
+          using (var client = listener.AcceptTcpClient())
+          {
+            var stream = client.GetStream();
+            stream.ReadTimeout = 10000;
+            // Protocol 10, version, thread id, 8 scramble bytes, filler, capabilities 0xFFFF (TLS
+            // 0x800 among them), charset, status, upper capabilities 0x0008 (plugin name), scramble
+            // length 21, 10 reserved bytes, 12 scramble bytes and their terminator, plugin name.
+            var body = new System.Collections.Generic.List<byte> { 10 };
+            body.AddRange(System.Text.Encoding.ASCII.GetBytes("5.5.5-test\0"));
+            body.AddRange(new byte[] { 1, 0, 0, 0, 1, 2, 3, 4, 5, 6, 7, 8, 0, 0xFF, 0xFF, 33, 2, 0, 8, 0, 21 });
+            body.AddRange(new byte[10]);
+            body.AddRange(new byte[] { 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 0 });
+            body.AddRange(System.Text.Encoding.ASCII.GetBytes("mysql_native_password\0"));
+            stream.Write(new byte[] { (byte)body.Count, 0, 0, 0 }, 0, 4);
+            stream.Write(body.ToArray(), 0, body.Count);
+            // The TLS request: a 4-byte header and 32 bytes of flags, packet size and charset.
+            new System.IO.BinaryReader(stream).ReadBytes(36);
+            var ssl = new System.Net.Security.SslStream(stream, false);
+            ssl.AuthenticateAsServer(certificate, false, System.Security.Authentication.SslProtocols.Tls | System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12, false);
+            login = ssl.Read(new byte[4096], 0, 4096) > 0;
+            // An error packet: marker 0xFF, code 1045, SQL state 28000 and the message.
+            var error = new System.Collections.Generic.List<byte> { 0xFF, 0x15, 0x04 };
+            error.AddRange(System.Text.Encoding.ASCII.GetBytes("#28000No login here"));
+            ssl.Write(new byte[] { (byte)error.Count, 0, 0, 3 }, 0, 4);
+            ssl.Write(error.ToArray(), 0, error.Count);
+            ssl.Flush();
+            client.Client.Receive(new byte[16]);
+          }
+        }
+        catch (System.Exception)
+        {
+        }
+      });
+      server.Start();
+      var connection = new Asn1Codec.PooledConnection("MySQL");
+      connection.SetConnectionProperty("server", "127.0.0.1");
+      connection.SetConnectionProperty("port", ((System.Net.IPEndPoint)listener.LocalEndpoint).Port.ToString());
+      connection.SetConnectionProperty("user", "someone");
+      connection.SetConnectionProperty("password", "secret");
+      connection.SetConnectionProperty("timeout", "10");
+      connection.SetConnectionProperty("useSSL", "true");
+      if (serverCert != null) connection.SetConnectionProperty("SSLServerCert", serverCert);
+      var access = new MySqlDataAccess();
+      access.SetConnection(connection);
+      try
+      {
+        System.Exception error = Record.Exception(() => access.Connect());
+        Assert.True(server.Join(20000));
+        return System.Tuple.Create(login, error == null ? null : error.Message);
+      }
+      finally
+      {
+        listener.Stop();
+      }
+    }
+
+    [Fact]
+    public void MySqlLoginOverTlsGoesOnlyToATrustedOrAcceptedServerCertificate()
+    {
+      // Without SSLServerCert the system's verdict holds: the self-signed certificate is refused
+      // and the login never leaves the client.
+      var refused = ConnectOverTls(null);
+      Assert.False(refused.Item1);
+      Assert.Contains("SSL handshake failed", refused.Item2);
+      // SSLServerCert=* accepts any certificate, so the login reaches the server.
+      var accepted = ConnectOverTls("*");
+      Assert.True(accepted.Item1);
+      Assert.Contains("No login here", accepted.Item2);
+    }
   }
 }

@@ -70,7 +70,7 @@ namespace SqlFunctions
             sslClientCertPassword = null;
             sslClientCertSubject = "*";
             sslClientCertType = ParseCertStoreType(null);
-            sslServerCert = "*";
+            sslServerCert = "";
             useSsl = false;
             firewallHost.Clear();
             firewallUser.Clear();
