@@ -509,7 +509,12 @@ namespace Asn1Codec {
 				else
 				{
 					// Before encryption is active, data is passed through unchanged along with the
-					// caller's eom value.
+					// caller's eom value. Once a secured session has ended (close-notify sent or
+					// received), nothing more is sent: WSAESHUTDOWN (10058).
+					if (session.X || session.m)
+					{
+						throw new SocketException(10058);
+					}
 					session.L.SendWithSequence(big, pos, len, eom, len);
 				}
 			}

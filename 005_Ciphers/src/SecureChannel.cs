@@ -529,7 +529,13 @@ namespace Ciphers
 				}
 				else
 				{
-					// Before the channel is secured, bytes go out unencrypted.
+					// Before the channel is secured, bytes go out unencrypted. Once a secured
+					// session has ended (shutdown sent or the peer's close received), nothing more
+					// is sent: WSAESHUTDOWN (10058).
+					if (state.IsOpen || state.IsSecure)
+					{
+						throw new SocketException(10058);
+					}
 					connection.SendWithAction(array, ai, am, an, am);
 				}
 			}
@@ -1175,8 +1181,8 @@ namespace Ciphers
 						}
 					}
 				}
-				// isConnected is cleared even when no record was sent, so later sends go out
-				// unencrypted and shutdown never repeats.
+				// isConnected is cleared even when no record was sent, so shutdown never repeats
+				// and Fill sends nothing more.
 				isConnected = false;
 			}
 		}

@@ -400,6 +400,12 @@ internal sealed class SslChannel : ScriptSession, IStreamReader {
                 }
             }
             else {
+                // Once the secured session has ended (shutdown sent or the peer's close
+                // received), nothing more is sent: WSAESHUTDOWN (10058).
+                if (this.IsInteractive || this.state.isOptional)
+                {
+                    throw new SocketException(10058);
+                }
                 this.state.source.WriteBuffer(buffer, offset, count, mode, count);
             }
         }

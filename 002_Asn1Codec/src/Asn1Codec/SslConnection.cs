@@ -434,6 +434,12 @@ namespace Asn1Codec {
                 }
                 else
                 {
+                    // Once the secured session has ended (shutdown sent or the peer's close
+                    // received), nothing more is sent: WSAESHUTDOWN (10058).
+                    if (state.HasOrder || state.IsOuter)
+                    {
+                        throw new System.Net.Sockets.SocketException(10058);
+                    }
                     state.Formatter.SendWithStatus(buffer, offset, size, sendType, size);
                 }
             }
@@ -1007,8 +1013,8 @@ namespace Asn1Codec {
                         ConnectionStringEntry.ReleaseBuffer(_outPacket, 633, 635);
                     }
                 }
-                // HasGroup is cleared so later writes are no longer encrypted and shutdown is not
-                // sent twice.
+                // HasGroup is cleared so shutdown is not sent twice; later writes are refused
+                // (WriteApplicationData).
                 state.HasGroup = false;
             }
         }

@@ -320,6 +320,11 @@ namespace kwo170n
                         offset += chunk;
                     }
                 } else {
+                    // Once a secured session has ended (close notify sent or received), nothing
+                    // more is sent: WSAESHUTDOWN (10058).
+                    if (m_Connected || base.r) {
+                        throw new SocketException(10058);
+                    }
                     m_State.J.lp(data, offset, count, kind, count);
                 }
             }
