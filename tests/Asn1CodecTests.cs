@@ -2030,5 +2030,33 @@ namespace MelmeTro.Tests
       Assert.Contains("Type=\"Comparison\" FilterField=\"Name\">", model);
       Assert.Contains("Name ge '@Comparison'", model);
     }
+
+    [Fact]
+    public void SettingsUpdatedFromSeveralThreadsAtOnceKeepTheFileWhole()
+    {
+      // As DatabaseConnector makes it: settings.cfg with the one lock all its users share.
+      string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "melmetro-settings-" + Guid.NewGuid().ToString("N"));
+      string file = System.IO.Path.Combine(dir, "settings.cfg");
+      var storage = new Asn1Codec.FileSettingsStorage(file, new Asn1Codec.HybridLock());
+      try
+      {
+        storage.Update("users", "u0", "0");
+        var errors = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+        var threads = Enumerable.Range(1, 8).Select(t => new System.Threading.Thread(() =>
+        {
+          for (int i = 0; i < 400; i++)
+          {
+            try { storage.Update("users", "u" + t, "" + i); }
+            catch (Exception e) { errors.Enqueue(e); }
+          }
+        })).ToList();
+        threads.ForEach(t => t.Start());
+        threads.ForEach(t => t.Join());
+        Assert.Empty(errors);
+        Assert.False(System.IO.File.Exists(file + ".tmp"));
+        Assert.Equal("0", storage.Load("users").Get2("u0"));
+      }
+      finally { System.IO.Directory.Delete(dir, true); }
+    }
   }
 }

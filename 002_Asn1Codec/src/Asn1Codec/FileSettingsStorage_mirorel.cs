@@ -123,29 +123,25 @@ namespace Asn1Codec
 		{
 			if (Asn1Codec.StringUtil.IsNullOrEmpty(filePath))
 				throw new MelmeTro.MIRORELException("FileStorage", "FilePath must not be empty.");
-			if (Asn1Codec.StringUtil.FileExists(filePath))
+			try
 			{
-				try
-				{
-					// Loading holds the write lock (exclusive) while saving holds the read lock,
-					// so several saves may overlap but none runs during a load.
-					if (settingsLock != null)
-						settingsLock.AcquireWriteLock();
+				// Loading holds the read lock (shared) while saving holds the write lock, so loads
+				// may overlap but a save runs alone; the file is looked for under the lock too,
+				// since a save deletes it before moving the new one in.
+				if (settingsLock != null)
+					settingsLock.AcquireReadLock();
+				if (Asn1Codec.StringUtil.FileExists(filePath))
 					return Asn1Codec.IniFile.Load(filePath);
-				}
-				finally
-				{
-					if (settingsLock != null)
-						settingsLock.ReleaseWriteLock();
-				}
 			}
-			else
+			finally
 			{
-                // A missing file gives an empty store and creates its directory, so the first save
-                // has somewhere to write.
-                Asn1Codec.StringUtil.CreateDirectory(System.IO.Path.GetDirectoryName(filePath));
-				return new Asn1Codec.IniFile();
+				if (settingsLock != null)
+					settingsLock.ReleaseReadLock();
 			}
+            // A missing file gives an empty store and creates its directory, so the first save
+            // has somewhere to write.
+            Asn1Codec.StringUtil.CreateDirectory(System.IO.Path.GetDirectoryName(filePath));
+			return new Asn1Codec.IniFile();
 		}
 
 		void SaveIniFile(Asn1Codec.IniFile fileStorage)
@@ -153,13 +149,13 @@ namespace Asn1Codec
 			try
 			{
 				if (settingsLock != null)
-					settingsLock.AcquireReadLock();
+					settingsLock.AcquireWriteLock();
 				fileStorage.SafeSave(filePath);
 			}
 			finally
 			{
 				if (settingsLock != null)
-					settingsLock.ReleaseReadLock();
+					settingsLock.ReleaseWriteLock();
 			}
 		}
 		#endregion
