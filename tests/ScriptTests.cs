@@ -572,6 +572,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void IncludeWithResolveLocalRunsTheNamedScriptInItsParentsPlace()
+    {
+      // resolvelocal reads the named script while the page is parsed, before any request exists.
+      Script("globals.mirorel",
+        "<mirorel:set attr=\"companyname\" value=\"Sample Firm\"/>\n" +
+        "<mirorel:push/>\n");
+      string s = Script("local.mirorel", "<mirorel:include file=\"globals.mirorel\" resolvelocal=\"true\"/>\n");
+      var r = Melmetro.Run(s, "-@json");
+      Assert.True(r.code == 0, r.output + r.error);
+      Assert.Contains("\"companyname\":\"Sample Firm\"", r.output);
+    }
+
+    [Fact]
     public void CacheReplaysTheSavedFeedUntilUpdateIsAsked()
     {
       // The help page's mirorel:cache file example: a second run within the duration reads the

@@ -351,7 +351,7 @@ namespace SqlFunctions
                         // used to look up a precompiled component for this file.
                         String fileKey = CodeBuilderBase.ToNamespace(normalizedFilename) + "."
                             + CodeBuilderBase.GetClassName(normalizedFilename);
-                        if (context.GetFilterChain().rH(fileKey, 5) != null)
+                        if (context != null && context.GetFilterChain().rH(fileKey, 5) != null)
                         {
                             fContentInfo = context.GetComponent(fileKey);
                             ScriptReference.Configure(context, fContentInfo, baseDirectory, filenameToInclude);
@@ -367,7 +367,7 @@ namespace SqlFunctions
 
                         // Text supplied by the context for this path takes precedence over the
                         // file on disk.
-                        string contents = context.GetItemText(relativePath);
+                        string contents = context != null ? context.GetItemText(relativePath) : null;
                         if (contents != null)
                         {
                             fContent = new ScriptParser((string) null);

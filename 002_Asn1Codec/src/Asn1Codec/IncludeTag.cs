@@ -175,7 +175,7 @@ namespace Asn1Codec {
 
                         // A failure while looking up a precompiled writer is swallowed so the
                         // script falls back to parsing from source.
-                        if (scriptProcess.GetWriter().ResolveType(key, 5) != null) {
+                        if (scriptProcess != null && scriptProcess.GetWriter().ResolveType(key, 5) != null) {
                             sol = scriptProcess.GetWriterFor(key);
                             if (sol != null)
                                 CompiledPage.SetLocation(scriptProcess, sol, state.kjj, pathName);
@@ -186,7 +186,7 @@ namespace Asn1Codec {
                     // If the script is still null, load it as a single resource.
                     if (sol == null) {
                         ScriptDocument z;
-                        var reader = scriptProcess.ReadContent(colLan);
+                        var reader = scriptProcess != null ? scriptProcess.ReadContent(colLan) : null;
                         // A string result is parsed directly as script text; any other result
                         // opens the script by name and scheme.
                         if (reader is string) {
