@@ -161,6 +161,19 @@ namespace MelmeTro.Tests
       Assert.Equal(new[] { "hop 1 127.0.0.1" }, log.Lines);
       Assert.Equal(1, trace.AcquireMasterThread().Count);
     }
+
+    [Fact]
+    public void AClonedHopIsChangedWithoutChangingTheOriginal()
+    {
+      var hop = new Asn1Codec.HopRecord("10.0.0.1", "", 5);
+      hop.SetHostName("gw");
+      var copy = (Asn1Codec.HopRecord)hop.Clone();
+      copy.SetAddress("10.0.0.2");
+      copy.SetLatency(7);
+      copy.SetHostName("next");
+      Assert.Equal("10.0.0.1 5 gw", hop.GetAddress() + " " + hop.GetLatency() + " " + hop.GetHostName());
+      Assert.Equal("10.0.0.2 7 next", copy.GetAddress() + " " + copy.GetLatency() + " " + copy.GetHostName());
+    }
       [Fact]
     public void IcmpEchoOverRawSocketGetsReplyFromLoopback()
     {

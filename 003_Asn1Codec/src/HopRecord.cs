@@ -88,10 +88,14 @@ namespace Asn1Codec {
         }
 
         /// <summary>
-        /// Shallow copy, so the clone shares the same record object and its Name and Id.
+        /// The clone gets its own copy of the record object, so its Name and Id are not shared.
         /// </summary>
         public object Clone() {
-            return MemberwiseClone();
+            HopRecord copy = (HopRecord)MemberwiseClone();
+            copy.record = new CryptoHelpers.FileRecord();
+            copy.record.Name = record.Name;
+            copy.record.Id = record.Id;
+            return copy;
         }
     }
 	/// <summary>

@@ -2,8 +2,8 @@ using System;
 
 namespace Asn1Codec {
     /// <summary>
-    /// Holds one hop of a trace. Address, latency and host name live in the shared state object, so
-    /// a shallow clone shares that object with the original.
+    /// Holds one hop of a trace. Address, latency and host name live in the state object, which
+    /// Clone copies for the clone.
     /// </summary>
     internal sealed class HopRecord : ICloneable {
 
@@ -55,12 +55,17 @@ namespace Asn1Codec {
             state.Alias = value;
         }
         /// <summary>
-        /// MemberwiseClone copies only the reference to the state object, so setting the address,
-        /// latency or host name on the clone also changes the original.
+        /// The clone gets its own copy of the state object, so setting the address, latency or
+        /// host name on the clone leaves the original as it was.
         /// </summary>
         public object Clone()
         {
-          return MemberwiseClone();
+          HopRecord copy = (HopRecord)MemberwiseClone();
+          copy.state = new execmodel.ConditionExecutor.ConditionState();
+          copy.state.Name = state.Name;
+          copy.state.Alias = state.Alias;
+          copy.state.Position = state.Position;
+          return copy;
         }
     }
 }

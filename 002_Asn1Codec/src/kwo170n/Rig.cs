@@ -92,7 +92,11 @@ namespace kwo170n
 
         public object Clone()
         {
-            return MemberwiseClone();
+            Rig copy = (Rig)MemberwiseClone();
+            copy.result = new Fu.C();
+            copy.result.u = result.u;
+            copy.result.y = result.y;
+            return copy;
         }
     }
 
