@@ -254,6 +254,15 @@ namespace Asn1Codec
           }
         }//ends
 
+        // A value with no digit at all, such as "-" or "$", is not a number of any kind.
+        if ((flags.Dirty || flags.Nullable || flags.Locked || isCurrency) && !hasDigit)
+        {
+          flags.Dirty = false;
+          flags.Nullable = false;
+          flags.Locked = false;
+          isCurrency = false;
+        }
+
         if (flags.Dirty)
         {
           int minlen;
