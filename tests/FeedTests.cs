@@ -202,6 +202,23 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void JoinGreaterThanPairsAMasterWithTheSmallerDetails()
+    {
+      const string Master = "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>M</title><link>http://example.com/</link><description>d</description>"
+        + "<item><title>Five</title><guid>5</guid></item></channel></rss>";
+      const string Detail = "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>D</title><link>http://example.com/</link><description>d</description>"
+        + "<item><title>Three</title><guid>3</guid></item><item><title>Seven</title><guid>7</guid></item></channel></rss>";
+      using (var s = new Server("m.rss", Master, "d.rss", Detail))
+      {
+        var r = Melmetro.Run("feedJoin", "-master", s.Url + "m.rss", "-detail", s.Url + "d.rss", "-jointype", "Inner Join",
+          "-master:attr", "rss:guid", "-conditionop", ">", "-detail:attr", "rss:guid", "-@json");
+        Assert.Equal(0, r.code);
+        Assert.Contains("\"rss:title_detail\":\"Three\"", r.output);
+        Assert.DoesNotContain("Seven", r.output);
+      }
+    }
+
+    [Fact]
     public void FeedSaveWritesTheFeedToAFile()
     {
       using (var s = new Server("feed.rss", Rss))

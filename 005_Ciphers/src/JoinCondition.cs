@@ -72,19 +72,19 @@ namespace Ciphers
 			}
 			else if (String.Equals(OpGreater, this.op, StringComparison.OrdinalIgnoreCase))
 			{
-				return compareResult < 0;
+				return compareResult > 0;
 			}
 			else if (String.Equals(OpLess, this.op, StringComparison.OrdinalIgnoreCase))
 			{
-				return compareResult > 0;
+				return compareResult < 0;
 			}
 			else if (String.Equals(OpGreaterOrEqual, this.op, StringComparison.OrdinalIgnoreCase))
 			{
-				return compareResult <= 0;
+				return compareResult >= 0;
 			}
 			else if (String.Equals(OpLessOrEqual, this.op, StringComparison.OrdinalIgnoreCase))
 			{
-				return compareResult >= 0;
+				return compareResult <= 0;
 			}
 			else
 			{

@@ -46,14 +46,14 @@ namespace Asn1Codec{
 			} else if (_op.Equals(NotEqualOp)) {
 				rtrn_b = (i!=0);
 			} else if (_op.Equals(GreaterOp)) {
-				// With master 3 and detail 5, i is -1, so ">" holds and "<" does not.
-				rtrn_b = (i<0);
-			} else if (_op.Equals(LessOp)) {
+				// With master 3 and detail 5, i is -1, so "<" holds and ">" does not.
 				rtrn_b = (i>0);
+			} else if (_op.Equals(LessOp)) {
+				rtrn_b = (i<0);
 			} else if (_op.Equals(GreaterEqualOp)) {
-				rtrn_b = (i<=0);
-			} else if (_op.Equals(LessEqualOp)) {
 				rtrn_b = (i>=0);
+			} else if (_op.Equals(LessEqualOp)) {
+				rtrn_b = (i<=0);
 			} else {
 				throw JoinHelpers.CreateException("Invalid operator "+ _op);
 			}
