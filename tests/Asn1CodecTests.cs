@@ -1463,6 +1463,27 @@ namespace MelmeTro.Tests
       Assert.ThrowsAny<Exception>(() => altered.Verify());
     }
 
+    [Fact]
+    public void JwsVerifierReusedForASecondTokenKeepsNoHeaderValueOfTheFirst()
+    {
+      // One JwsSigner verifies two HS256 tokens in turn: the first names a key id ("kid"), the
+      // second does not, so after the second run the key id is empty again.
+      byte[] key = Enumerable.Range(1, 32).Select(i => (byte)(i * 5)).ToArray();
+      Func<string, string> token = header =>
+      {
+        string input = B64Url(System.Text.Encoding.UTF8.GetBytes(header)) + "." + B64Url(System.Text.Encoding.UTF8.GetBytes("{\"iss\":\"joe\"}"));
+        return input + "." + B64Url(new System.Security.Cryptography.HMACSHA256(key).ComputeHash(System.Text.Encoding.ASCII.GetBytes(input)));
+      };
+      var verifier = new Asn1Codec.JwsSigner(null, new object());
+      verifier.SetKey(key);
+      verifier.SetPayload(System.Text.Encoding.ASCII.GetBytes(token("{\"alg\":\"HS256\",\"kid\":\"k1\"}")));
+      verifier.Verify();
+      Assert.Equal("k1", verifier.GetHeaderValue());
+      verifier.SetPayload(System.Text.Encoding.ASCII.GetBytes(token("{\"alg\":\"HS256\"}")));
+      verifier.Verify();
+      Assert.Equal("", verifier.GetHeaderValue());
+    }
+
     private static byte[] FromB64Url(string text)
     {
       string b64 = text.Replace('-', '+').Replace('_', '/');

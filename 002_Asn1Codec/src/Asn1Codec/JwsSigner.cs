@@ -637,7 +637,7 @@ namespace Asn1Codec
 			// Header parameters from an earlier parse are cleared so the list holds only this
 			// token's entries.
 			TableInfoCollection.ClearList<ArrayList>(this.headerParams, 605, 634);
-			header.GetX5tS256();
+			header.GetJwkSetUrl();
 			// The raw encoded header is kept as given, so the signing input can be rebuilt from
 			// the same bytes that were signed.
 			header.SetAlgorithm(encodedHeader);
