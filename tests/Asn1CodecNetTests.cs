@@ -1499,6 +1499,29 @@ namespace MelmeTro.Tests
       }
     }
 
+    [Fact]
+    public void LdapSearchSendsNeverDereferenceAsZero()
+    {
+      // RFC 4511 derefAliases: neverDerefAliases is 0 (3 is derefAlways); it follows the
+      // scope (wholeSubtree, 2) in the search request.
+      using (var server = new LdapServer())
+      {
+        var events = new LdapEntries();
+        using (var ldap = new Asn1Codec.LdapConnection2(events))
+        {
+          events.Client = ldap;
+          ldap.SetServerName("127.0.0.1");
+          ldap.SetServerPort(server.Port);
+          ldap.SetDn("dc=test");
+          ldap.SetAliasDeref(Asn1Codec.LdapConnection.DerefNever);
+          ldap.Search("(uid=alice)");
+          ldap.Unbind();
+        }
+        string sent = BitConverter.ToString(server.Messages.Single(m => m[4] == 0x63));
+        Assert.Contains("-0A-01-02-0A-01-00-", sent);
+      }
+    }
+
     /// <summary>An HTTP server for one request on a loopback port: it keeps the request (head and body) and sends the answer given.</summary>
     private static System.Threading.Thread StartHttpServer(System.Net.Sockets.TcpListener listener, string answer, Action<string> seen)
     {

@@ -46,9 +46,9 @@ namespace Asn1Codec
         public const int ScopeBase = 0;
         public const int ScopeOneLevel = 1;
         public const int ScopeSubtree = 2;
-        public const int DerefNever = 3;
-        public const int DerefSearching = 4;
-        public const int DerefAlways = 6;
+        public const int DerefNever = 0;
+        public const int DerefSearching = 1;
+        public const int DerefAlways = 3;
 
         private const int ActionNone = 0;
         private const int ActionBind = 1;
