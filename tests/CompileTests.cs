@@ -50,6 +50,16 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void SetcCompilesToItsOwnKeywordWithTheRawValue()
+    {
+      string s = Script("copy.mirorel", "<mirorel:setc attr=\"a\" value=\"[x]\"/>\n");
+      var r = Melmetro.Run(s, "-@compile");
+      Assert.Equal(0, r.code);
+      Assert.Contains("MIRORELSetcKeyWord.Exec(new MIRORELSetcKeyWord(null, \"a\", \"[x]\", null, null), ctx);", r.output);
+      Assert.DoesNotContain("MIRORELSetKeyWord", r.output);
+    }
+
+    [Fact]
     public void CatchUnderTheScriptGoesIntoProcessException()
     {
       string s = Script("guarded.mirorel",

@@ -189,7 +189,7 @@ namespace Ciphers
 			return text;
 		}
 
-		public void WriteCode(CodeBuilder output)
+		public virtual void WriteCode(CodeBuilder output)
 		{
 			if (!(output is DefaultCodeBuilder))
 			{

@@ -31,7 +31,7 @@ namespace Ciphers
 			return result;
 		}
 
-		public void WriteSetcCode(CodeBuilder output)
+		public override void WriteCode(CodeBuilder output)
 		{
 			if (!(output is DefaultCodeBuilder))
 			{

@@ -177,7 +177,7 @@ namespace Asn1Codec
 			return val;
 		}
 
-		public void Generate(CodeBuilder builder)
+		public virtual void Generate(CodeBuilder builder)
 		{
 			if (builder is DefaultCodeBuilder)
 			{
@@ -265,7 +265,7 @@ namespace Asn1Codec
 			return val;
 		}
 
-		public void Generate2(CodeBuilder builder)
+		public override void Generate(CodeBuilder builder)
 		{
 			if (builder is DefaultCodeBuilder)
 			{

@@ -26,7 +26,7 @@ internal sealed class nRk : nEZ {
     return result;
   }
 
-  public void K(Cp writer) {
+  public override void Ih(Cp writer) {
     CT codeWriter = writer as CT;
     if (codeWriter != null) {
       D(codeWriter, "MIRORELSetcKeyWord");

@@ -184,7 +184,7 @@ internal class nEZ : uH {
     return result;
   }
 
-  public void Ih(Cp writer) {
+  public virtual void Ih(Cp writer) {
     CT codeWriter = writer as CT;
     if (codeWriter != null) {
       D(codeWriter, "MIRORELSetKeyWord");
