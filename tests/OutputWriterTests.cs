@@ -98,5 +98,27 @@ namespace MelmeTro.Tests
       writer.WriteServiceHeader("Default");
       Assert.Contains("<service xml:base=\"http://h/api.rsc/@a&amp;b/\" ", writer.OutputBuffer.ToString());
     }
+
+    [Fact]
+    public void ODataFeedOfAScriptWhoseKeyHasAPrefixIsWritten()
+    {
+      // The key cust:id is taken as id; the run is stopped if it is not done in a minute.
+      string script = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "odata-key-" + System.Guid.NewGuid().ToString("N") + ".mirorel");
+      System.IO.File.WriteAllText(script, "<mirorel:info desc=\"Customers.\"><attr name=\"cust:id\" key=\"true\"/><attr name=\"cust:name\"/></mirorel:info>\n"
+        + "<mirorel:set attr=\"cust:name\" value=\"Ann\"/>\n<mirorel:push/>\n");
+      var info = new System.Diagnostics.ProcessStartInfo("timeout", "60 mono \"" + Melmetro.Exe + "\" \"" + script + "\" -@format odata")
+      {
+        UseShellExecute = false,
+        RedirectStandardOutput = true,
+      };
+      using (var run = System.Diagnostics.Process.Start(info))
+      {
+        string output = run.StandardOutput.ReadToEnd();
+        run.WaitForExit();
+        System.IO.File.Delete(script);
+        Assert.Equal(0, run.ExitCode);
+        Assert.Contains(">Ann</d:cust:name>", output);
+      }
+    }
   }
 }

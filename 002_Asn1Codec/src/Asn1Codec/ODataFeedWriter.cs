@@ -112,7 +112,7 @@ namespace Asn1Codec {
             for (int i = 0; i < keyNames.GetCount(); i++) {
                 string keyName = keyNames.ReadAt(i);
                 if (keyName != null && ResponseState.FindCharIndex<string>(keyName, ':', '̠', '̜') > -1) {
-                    keyNames.InsertItemAt(ByteConverter.SubstringFrom(keyName, ResponseState.FindCharIndex<string>(keyName, ':', 'ʔ', 'ʨ') + 1), i);
+                    keyNames[i] = ByteConverter.SubstringFrom(keyName, ResponseState.FindCharIndex<string>(keyName, ':', 'ʔ', 'ʨ') + 1);
                 }
             }
             topCount = StringUtil.rW(Query.Y("odata:top"), -1);
