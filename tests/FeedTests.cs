@@ -91,6 +91,19 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void PhonePageGivesAnItemWithAnInfoUrlOneHeadingLinkingToIt()
+    {
+      string script = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "phone-" + System.Guid.NewGuid().ToString("N") + ".mirorel");
+      System.IO.File.WriteAllText(script, "<mirorel:set attr=\"rss:title\" value=\"Alpha\"/>\n"
+        + "<mirorel:set attr=\"mirorel:infourl\" value=\"http://example.com/a\"/>\n<mirorel:push/>\n");
+      var r = Melmetro.Run(script, "-@format", "phone");
+      System.IO.File.Delete(script);
+      Assert.Equal(0, r.code);
+      Assert.Single(System.Text.RegularExpressions.Regex.Matches(r.output, "ui-li-heading"));
+      Assert.Contains("<h3 class=\"ui-li-heading\"><a href=\"http://example.com/a\" rel=\"external\">Alpha", r.output);
+    }
+
+    [Fact]
     public void FeedSortOrdersTheItems()
     {
       using (var s = new Server("feed.rss", Rss))

@@ -64,7 +64,10 @@ namespace Ciphers
 			{
 				output.AppendString("        <h3 class=\"ui-li-heading\"><a href=\"").AppendString(infoUrl).AppendString("\" rel=\"external\">").AppendString(title).AppendString("");
 			}
-			output.AppendString("        <h3 class=\"ui-li-heading\"><a href=\"#").AppendString(id).AppendString("\">").AppendString(title).AppendString("");
+			else
+			{
+				output.AppendString("        <h3 class=\"ui-li-heading\"><a href=\"#").AppendString(id).AppendString("\">").AppendString(title).AppendString("");
+			}
 			var shortDesc = GetFmtValue(entry.GetList("phone:shortdesc", true));
 			if (!StringUtil.IsNullOrEmpty(shortDesc))
 			{

@@ -74,10 +74,10 @@ namespace Asn1Codec {
 				this.page.Append(
 					"        <h3 class=\"ui-li-heading\"><a href=\"").Append(
 					(string) u).Append("\" rel=\"external\">").Append(t as string).Append("");
+			} else {
+				this.page.Append("        <h3 class=\"ui-li-heading\"><a href=\"#").Append(
+					(string) i).Append("\">").Append((string) t).Append("");
 			}
-
-			this.page.Append("        <h3 class=\"ui-li-heading\"><a href=\"#").Append(
-				(string) i).Append("\">").Append((string) t).Append("");
 
 			IConvertible j = (IConvertible) EscapedText(@in.SelectNodes("phone:shortdesc", true));
 

@@ -63,7 +63,10 @@ internal sealed class nEp: iZ, iu
 		{
 			output.l("        <h3 class=\"ui-li-heading\"><a href=\"").l(infoUrl).l("\" rel=\"external\">").l(title).l("");
 		}
-		output.l("        <h3 class=\"ui-li-heading\"><a href=\"#").l(pageId).l("\">").l(title).l("");
+		else
+		{
+			output.l("        <h3 class=\"ui-li-heading\"><a href=\"#").l(pageId).l("\">").l(title).l("");
+		}
 		string shortDescription=JoinEscaped(item.xU("phone:shortdesc",true));
 		if (!CO.m(shortDescription))
 		{
