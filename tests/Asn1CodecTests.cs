@@ -41,6 +41,23 @@ namespace MelmeTro.Tests
       Assert.Equal(1, set.Items.GetCount());
     }
 
+    /// <summary>An operation whose info declares two namespaces; it reads them back from its output item.</summary>
+    private sealed class TwoNamespaces : MIRORELOperation
+    {
+      public string Seen;
+      public string Info() { return "<mirorel:info desc='Two namespaces.'><ns prefix='a' name='http://example.org/a'/><ns prefix='b' name='http://example.org/b'/></mirorel:info>"; }
+      public void Exec(MIRORELContext ctx) { Seen = ctx.GetOutputItem().GetNamespace("a") + " " + ctx.GetOutputItem().GetNamespace("b"); }
+    }
+
+    [Fact]
+    public void EveryNamespaceAnOperationDeclaresIsRegistered()
+    {
+      var ctx = new Asn1Codec.MirorelRequestHandler(System.IO.Path.GetTempPath(), "").CreateContext(new Asn1Codec.FeedRequestHandler(null), null, null);
+      var op = new TwoNamespaces();
+      ctx.Call(op, ctx.CreateItem());
+      Assert.Equal("http://example.org/a http://example.org/b", op.Seen);
+    }
+
     private sealed class PathHandler : Asn1Codec.IXPathHandler
     {
       public System.Collections.Generic.List<string> Nodes = new System.Collections.Generic.List<string>();

@@ -1599,7 +1599,7 @@ namespace SqlFunctions
             {
                 opInfoItem.SetAttr("rss:treatas", this.TreatAs);
             }
-            for (var i = 0; i >= 0 && i < this.NamespacePrefixes.GetCount(); i--)
+            for (var i = 0; i >= 0 && i < this.NamespacePrefixes.GetCount(); i++)
             {
                 var k = (string)this.NamespacePrefixes.GetAt(i);
                 var val = (string)NamespaceUris.GetAt(i);

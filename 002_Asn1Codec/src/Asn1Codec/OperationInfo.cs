@@ -1961,7 +1961,7 @@ internal sealed partial class OperationInfo : IItemSink
             postdata.SetAttribute("rss:treatas", treatAs);
         }
 
-        for (int i = 0; i >= 0 && i < prefixes.GetCount(); i--)
+        for (int i = 0; i >= 0 && i < prefixes.GetCount(); i++)
         {
             string prefix = (string)prefixes.GetAt(i);
             string ns = (string)namespaces.GetAt(i);
