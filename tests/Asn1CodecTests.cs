@@ -58,6 +58,27 @@ namespace MelmeTro.Tests
       Assert.Equal("http://example.org/a http://example.org/b", op.Seen);
     }
 
+    [Fact]
+    public void ACloneAppendedElsewhereLeavesTheOriginalsListAlone()
+    {
+      var parent = new Asn1Codec.PathNode2();
+      var first = new Asn1Codec.PathNode2();
+      var second = new Asn1Codec.PathNode2();
+      parent.AppendChild(first);
+      parent.AppendChild(second);
+      new Asn1Codec.PathNode2().AppendChild((Asn1Codec.PathNode2)first.Clone());
+      Assert.Same(second, first.GetNextSibling());
+
+      var node = new Asn1Codec.XPathNode();
+      var a = new Asn1Codec.XPathNode();
+      var b = new Asn1Codec.XPathNode();
+      node.AppendChild(a);
+      node.AppendChild(b);
+      new Asn1Codec.XPathNode().AppendChild((Asn1Codec.XPathNode)a.Clone());
+      Assert.Same(b, a.GetNextSibling());
+      Assert.Same(node, a.GetParent());
+    }
+
     private sealed class PathHandler : Asn1Codec.IXPathHandler
     {
       public System.Collections.Generic.List<string> Nodes = new System.Collections.Generic.List<string>();

@@ -448,9 +448,16 @@ namespace Asn1Codec {
 			Text = aF;
 		}
 
-		// created by memberwise.
+		// created by memberwise, with links of its own.
 		public override object Clone() {
-			return MemberwiseClone();
+			XmlElement copy = (XmlElement)MemberwiseClone();
+			copy.links = new RecordSet.Selection();
+			copy.links.Slot1 = links.Slot1;
+			copy.links.Slot2 = links.Slot2;
+			copy.links.Slot3 = links.Slot3;
+			copy.links.Slot4 = links.Slot4;
+			copy.links.IsActive = links.IsActive;
+			return copy;
 		}
 
 		internal static string FormatValue<T0>(ref ushort value, T0 format, short key1, int key2) where T0: class {

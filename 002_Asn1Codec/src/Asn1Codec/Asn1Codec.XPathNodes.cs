@@ -549,7 +549,13 @@ this.text = text;
 } // SetText
 public override object Clone()
 {
-return this.MemberwiseClone();
+XPathNode copy = (XPathNode)this.MemberwiseClone();
+copy.links = new BdcModelWriter.FieldSet();
+copy.links.Primary = this.links.Primary;
+copy.links.Secondary = this.links.Secondary;
+copy.links.Tertiary = this.links.Tertiary;
+copy.links.Count = this.links.Count;
+return copy;
 } // Clone
 /// <summary>A node that XmlParser built (PathNode2) and its subtree as nodes of this tree: the same names, attributes, namespaces, text and inner span.</summary>
 internal static XPathNode FromParsed(PathNode2 parsed, XPathNode parent)

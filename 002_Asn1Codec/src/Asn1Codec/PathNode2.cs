@@ -598,7 +598,10 @@ namespace Asn1Codec
 
 			public override object Clone()
 			{
-				return MemberwiseClone();
+				PathNode2 copy = (PathNode2)MemberwiseClone();
+				copy.nextSibling = new Holder();
+				copy.nextSibling.Value = nextSibling.Value;
+				return copy;
 			}
     }
   }

@@ -599,7 +599,13 @@ namespace kwo170n
 
     public override object Clone()
     {
-      return base.MemberwiseClone();
+      RaF copy = (RaF)base.MemberwiseClone();
+      copy.state = new RwF.ait();
+      copy.state.f = this.state.f;
+      copy.state.d = this.state.d;
+      copy.state.r = this.state.r;
+      copy.state.X = this.state.X;
+      return copy;
     }
 
     internal sealed class aiy
