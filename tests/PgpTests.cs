@@ -205,6 +205,25 @@ namespace MelmeTro.Tests
     });
 
     /// <summary>
+    /// A message gpg encrypts to Bob, the second key of the keyring whose first key (Alice) the processor holds, is
+    /// decrypted with the key the processor finds by searching the keyring for the recipient.
+    /// </summary>
+    [Fact]
+    public void MessageToAnotherKeyOfTheKeyringOpens() => WithKeys((dir, fpr, home) =>
+    {
+      Gpg(home, "--quick-gen-key 'Bob <bob@example.test>' rsa2048 sign,cert never");
+      string bob = Gpg(home, "--list-keys --with-colons bob@example.test").Split('\n')[2].Split(':')[9];
+      Gpg(home, "--quick-add-key " + bob + " rsa2048 encr never");
+      Gpg(home, "--yes --output " + Path.Combine(dir, "pubring.gpg") + " --export");
+      Gpg(home, "--yes --output " + Path.Combine(dir, "secring.gpg") + " --export-secret-keys");
+      string sent = Gpg(home, "--armor --trust-model always --encrypt --recipient bob@example.test", "hello bob");
+      var pgp = Processor(new Events(), dir, false);
+      pgp.SetInputMessage(System.Text.Encoding.ASCII.GetBytes(sent));
+      pgp.DecodeMessage();
+      Assert.Equal("hello bob", System.Text.Encoding.UTF8.GetString(pgp.GetOutputMessage()));
+    });
+
+    /// <summary>
     /// A clear-signed text the processor makes verifies in gpg and in the processor; changed, it fails there.
     /// </summary>
     [Fact]

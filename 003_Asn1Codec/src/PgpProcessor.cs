@@ -1477,6 +1477,7 @@ namespace Asn1Codec
 						key.aG(this);
 						key.aC(keyPacket);
 						sessionKey.X(keyPacket.GetEncryptedSessionKey(), keyPacket.IsSubpacketType());
+						algorithm = keyPacket.MarkIdle();
 					}
 				}
 			}
@@ -2140,6 +2141,7 @@ namespace Asn1Codec
 						key.aG(this);
 						key.aC(keyPacket);
 						sessionKey.X(keyPacket.GetEncryptedSessionKey(), keyPacket.IsSubpacketType());
+						algorithm = keyPacket.MarkIdle();
 					}
 				}
 			}

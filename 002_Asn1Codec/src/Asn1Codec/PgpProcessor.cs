@@ -1285,6 +1285,7 @@ namespace Asn1Codec
 						key.SetOptions(this);
 						key.SignKey(keyPacket);
 						sessionKey.B(keyPacket.GetSessionKey(), keyPacket.ReadPacket());
+						algorithm = keyPacket.MarkComplete();
 					}
 				}
 			}
@@ -1934,6 +1935,7 @@ namespace Asn1Codec
 						key.SetOptions(this);
 						key.SignKey(keyPacket);
 						sessionKey.B(keyPacket.GetSessionKey(), keyPacket.ReadPacket());
+						algorithm = keyPacket.MarkComplete();
 					}
 				}
 				if (sessionKey.Q() <= 0)

@@ -1002,6 +1002,7 @@ namespace kwo170n
 						key.Jt(this);
 						key.tJ(keyPacket);
 						sessionKey.g(keyPacket.P(), keyPacket.Q());
+						algorithm = keyPacket.J();
 					}
 				}
 			}
