@@ -117,10 +117,7 @@ namespace Asn1Codec
         public override object Clone()
         {
             FilterCondition2 copy = (FilterCondition2)MemberwiseClone();
-            copy.state = new execmodel.ConditionExecutor.ConditionState();
-            copy.state.Name = state.Name;
-            copy.state.Alias = state.Alias;
-            copy.state.Position = state.Position;
+            copy.state = state.Copy();
             return copy;
         }
     }

@@ -61,10 +61,7 @@ namespace Asn1Codec {
         public object Clone()
         {
           HopRecord copy = (HopRecord)MemberwiseClone();
-          copy.state = new execmodel.ConditionExecutor.ConditionState();
-          copy.state.Name = state.Name;
-          copy.state.Alias = state.Alias;
-          copy.state.Position = state.Position;
+          copy.state = state.Copy();
           return copy;
         }
     }

@@ -4,6 +4,9 @@ namespace execmodel {
       internal string Name;
       internal string Alias;
       internal int Position;
+      internal ConditionState Copy() {
+        return (ConditionState)MemberwiseClone();
+      }
     }
   }
 }
