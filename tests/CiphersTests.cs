@@ -672,6 +672,11 @@ namespace MelmeTro.Tests
       // The file is read as UTF-8.
       Assert.Contains("\"mirorel:title\":\"A & B caf\u00e9\"", r.output);
       Assert.Contains("\"mirorel:link_href\":\"http://x/1\"", r.output);
+      // Text between two elements, after a closing tag, is passed over.
+      r = ReadItem(".xml", "<item><title>A</title> and <link>x</link></item>");
+      Assert.Equal(0, r.code);
+      Assert.Contains("\"mirorel:title\":\"A\"", r.output);
+      Assert.Contains("\"mirorel:link\":\"x\"", r.output);
     }
 
     [Fact]

@@ -238,7 +238,9 @@ namespace Ciphers {
 
 
 		public void FireCharacters(string s) {
-			this.textBuffer.AppendString(s);
+			if (this.textBuffer != null) {
+				this.textBuffer.AppendString(s);
+			}
 		}
 		
 		public void FireComment(string comment) {

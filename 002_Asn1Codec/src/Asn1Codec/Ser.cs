@@ -325,7 +325,9 @@ namespace Asn1Codec {
     }
 
     public void nI(string text) {
-      xmlBuffer.Append(text);
+      if (xmlBuffer != null) {
+        xmlBuffer.Append(text);
+      }
     }
 
     public void nC(string text) {

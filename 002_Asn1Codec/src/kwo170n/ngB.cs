@@ -243,7 +243,10 @@ namespace kwo170n
 
 		public void lk(string b)
 		{
-			this.j.l(b);
+			if (this.j != null)
+			{
+				this.j.l(b);
+			}
 		}
 
 		public void lt(string b)
