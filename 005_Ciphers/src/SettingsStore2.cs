@@ -170,8 +170,8 @@ namespace Ciphers
         AnnotationSource request = context.NewItem();
         request.AppendValue("action", cache == null ? "GET" : "GETIFNEW");
         Call(context, SettingsFeedName, request, handler);
+        return cache;
       }
-      return cache;
     }
 
     private static void Call(FeedContext context, string feed, AnnotationSource request, IMetadataHandler handler)

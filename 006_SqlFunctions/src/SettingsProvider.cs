@@ -122,8 +122,8 @@ internal sealed class SettingsProvider : ComputedItem, ISchemaApplier {
       request = context.NewItem();
       request.SetAttr( "action" , cachedSettings == null?"GET":"GETIFNEW" );
       RunSettingsFunction(context, "appSettings", request, applier);
+      result = cachedSettings;
     }
-    result = cachedSettings;
     return result;
   }
   static private void RunSettingsFunction(RequestContext context, String functionName, AttributeItem request, ISchemaApplier applier) {

@@ -255,6 +255,7 @@ namespace Asn1Codec
 		static private FeedElement GetSettings(RequestContext context, IResponseWriter writer )
 		{
 			object request;
+			FeedElement snapshot;
 
 			// write. lock it
             Monitor.Enter(syncLock);
@@ -265,14 +266,14 @@ namespace Asn1Codec
 				(request as FeedElement).SetAttr("action", (lastSnapshot == null)? "GET":"GETIFNEW");
 
 				RunSettingsOperation(context, AppSettingsOperation, (request as FeedElement), writer);
+
+				// snapshot of the call, taken before another call can clear it
+				snapshot = lastSnapshot ;
             }
             finally
             {
                 Monitor.Exit(syncLock);
             }
-
-			// snapshot of the call
-			FeedElement snapshot = lastSnapshot ;
 
 			return snapshot;
 		}

@@ -151,10 +151,10 @@ namespace kwo170n {
                 IFeedElement request = context.m();
                 request.xo("action", (cachedSettings == null ? "GET" : "GETIFNEW"));
                 Dispatch(context, SettingsSection, request, owner);
+                return cachedSettings;
             } finally {
                 MonitorExitProxy.e<object>(syncRoot, 334, 'ĺ');
             }
-            return cachedSettings;
         }
         private static void Dispatch(nnH context, string section, IFeedElement request, iu owner) {
             context.y(section, request, owner, context.m(), (IFeedElement)null);
