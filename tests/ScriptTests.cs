@@ -44,6 +44,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void TextBetweenTwoTagsIsPrinted()
+    {
+      var r = Melmetro.Run(Script("text.mirorel", "<mirorel:set attr=\"a\" value=\"1\"/>hello<mirorel:set attr=\"b\" value=\"2\"/>world"));
+      Assert.Equal(0, r.code);
+      Assert.Equal("helloworld", r.output.Trim());
+    }
+
+    [Fact]
     public void HelpPrintsTheScriptsInfoWithoutRunningIt()
     {
       string s = Script("info.mirorel",
