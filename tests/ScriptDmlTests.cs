@@ -59,6 +59,35 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void EditedRowIsUpdatedByEachKeyOfTheTableEvenWhenSelectedInAnotherOrder()
+    {
+      // The table's key is (a, b); the query selects b before a.
+      File.WriteAllText(Path.Combine(dir, "pairs.rsd"),
+        "<mirorel:script xmlns:mirorel=\"http://www.melmetro.com/ns?BeldeVio/v2/\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\">\n" +
+        "<mirorel:info title=\"pairs\"><attr name=\"a\" xs:type=\"string\" key=\"true\"/><attr name=\"b\" xs:type=\"string\" key=\"true\"/><attr name=\"v\" xs:type=\"string\"/></mirorel:info>\n" +
+        "<mirorel:script method=\"GET\"><mirorel:set attr=\"a\" value=\"1\"/><mirorel:set attr=\"b\" value=\"2\"/><mirorel:set attr=\"v\" value=\"x\"/><mirorel:push/></mirorel:script>\n" +
+        "<mirorel:script method=\"MERGE\"><mirorel:set attr=\"file\" value=\"" + Path.Combine(dir, "pairs.txt") + "\"/>" +
+        "<mirorel:set attr=\"data\" value=\"[_input.a | def('none')] [_input.b | def('none')] [_input.v | def('none')]\"/><mirorel:call op=\"fileWrite\"/></mirorel:script>\n</mirorel:script>\n");
+      var connection = new Asn1Codec.PooledConnection("APIServer");
+      connection.SetConnectionProperty("Location", dir);
+      connection.OpenConnection();
+      try
+      {
+        var rows = connection.CreateDataContext().CreateStatement(connection, 1, "SELECT b, a, v FROM pairs").ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
+        Assert.True(rows.Next());
+        var editable = new Asn1Codec.UpdatableResultSet(connection, rows);
+        editable.MoveNext();
+        editable.SetValue(2, "y");
+        editable.UpdateRow(new EvdeFen.Sql.SqlTable("pairs"));
+        Assert.Equal("1 2 y", File.ReadAllText(Path.Combine(dir, "pairs.txt")));
+      }
+      finally
+      {
+        connection.CloseConnection();
+      }
+    }
+
+    [Fact]
     public void DeleteHandsTheScriptTheKey()
     {
       Assert.Equal("7 none", Run("DELETE", "DELETE FROM people WHERE id = 7"));

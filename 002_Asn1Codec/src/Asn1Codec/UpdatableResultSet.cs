@@ -111,7 +111,7 @@ namespace Asn1Codec
             ColumnInfo[] columns = state.Context.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName());
             // The SET list and the parameter list both walk the metadata in order and take only
             // assigned columns. They must stay aligned because placeholders are positional.
-            string sql = BuildUpdateSql(table.GetName(), state.Results.GetMetadata(), GetPendingRow());
+            string sql = BuildUpdateSql(table.GetName(), columns, state.Results.GetMetadata(), GetPendingRow());
             BaseDataStatement statement = new CacheStatementFactory().CreateStatement(state.Context, 1, sql);
             QueryParameterCollection parameters = BuildUpdateParameters(row, columns, state.Results.GetMetadata());
             IResultSet result = statement.ExecuteQuery2(parameters);
@@ -163,7 +163,7 @@ namespace Asn1Codec
 
             ColumnInfo[] columns = state.Context.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName());
             ColumnInfo[] metadata = state.Results.GetMetadata();
-            string sql = BuildSelectSql(table.GetName(), metadata);
+            string sql = BuildSelectSql(table.GetName(), columns, metadata);
             BaseDataStatement statement = new CacheStatementFactory().CreateStatement(state.Context, 1, sql);
             QueryParameterCollection parameters = BuildSelectParameters(row, columns, metadata);
             IResultSet result = statement.ExecuteQuery2(parameters);
@@ -352,9 +352,10 @@ namespace Asn1Codec
 
         /// <summary>
         /// Produces UPDATE t SET a = ?, b = ? WHERE (k = ?). Only assigned columns appear in SET;
-        /// unassigned ones keep their stored values.
+        /// unassigned ones keep their stored values. The WHERE keys follow the table's columns, as
+        /// the key parameters do.
         /// </summary>
-        private static string BuildUpdateSql(string tableName, ColumnInfo[] metadata, CachedRow row)
+        private static string BuildUpdateSql(string tableName, ColumnInfo[] columns, ColumnInfo[] metadata, CachedRow row)
         {
             RebuildOptions options = GetRebuildOptions();
             TextBuilder setClause = new TextBuilder();
@@ -374,7 +375,7 @@ namespace Asn1Codec
             }
 
             TextBuilder whereClause = new TextBuilder();
-            foreach (ColumnInfo column in metadata)
+            foreach (ColumnInfo column in columns)
             {
                 if (column.GetIsKey())
                 {
@@ -399,9 +400,10 @@ namespace Asn1Codec
         }
 
         /// <summary>
-        /// Selects every result column, in metadata order, for the row with the given key values.
+        /// Selects every result column, in metadata order, for the row with the given key values
+        /// (the table's keys, in the table's order, as the key parameters).
         /// </summary>
-        private static string BuildSelectSql(string tableName, ColumnInfo[] metadata)
+        private static string BuildSelectSql(string tableName, ColumnInfo[] columns, ColumnInfo[] metadata)
         {
             RebuildOptions options = GetRebuildOptions();
             TextBuilder selectList = new TextBuilder();
@@ -416,7 +418,7 @@ namespace Asn1Codec
                 selectList.Append(options.QuoteIdentifier(column.GetColumnName()));
             }
 
-            foreach (ColumnInfo column in metadata)
+            foreach (ColumnInfo column in columns)
             {
                 if (column.GetIsKey())
                 {

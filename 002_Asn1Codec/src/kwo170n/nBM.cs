@@ -95,7 +95,7 @@ namespace kwo170n
 				return;
 			}
 			ColumnDescription[] columns = state.L.GetColumns(table.y(), table.v(), table.f()) as ColumnDescription[];
-			string sql = BuildUpdateSql(table.f(), state.q.GetMetadata(), pendingRow);
+			string sql = BuildUpdateSql(table.f(), columns, state.q.GetMetadata(), pendingRow);
 			nLX statement = (nLX)new nLT().lV(state.L, 1, sql);
 			StatementParameterList parameters = BuildUpdateParameters(pendingRow, columns, state.q.GetMetadata());
 			IResultCursor result = statement.tA(parameters) as IResultCursor;
@@ -140,7 +140,7 @@ namespace kwo170n
 			}
 			ColumnDescription[] columns = state.L.GetColumns(table.y(), table.v(), table.f()) as ColumnDescription[];
 			ColumnDescription[] metadata = state.q.GetMetadata();
-			string sql = BuildSelectSql(table.f(), metadata);
+			string sql = BuildSelectSql(table.f(), columns, metadata);
 			nLX statement = (nLX)new nLT().lV(state.L, 1, sql);
 			StatementParameterList parameters = BuildKeyParameters(row, columns, metadata);
 			IResultCursor result = statement.tA(parameters) as IResultCursor;
@@ -310,7 +310,7 @@ namespace kwo170n
 			return parameters;
 		}
 
-		private static string BuildUpdateSql(string tableName, ColumnDescription[] metadata, nBi row)
+		private static string BuildUpdateSql(string tableName, ColumnDescription[] columns, ColumnDescription[] metadata, nBi row)
 		{
 			EEi dialect = CreateDialect();
 			EF assignments = new EF();
@@ -328,11 +328,11 @@ namespace kwo170n
 				}
 			}
 			EF conditions = new EF();
-			// WHERE keys are taken from result metadata, while parameters come from table columns.
-			// Both lists must give the same keys in the same order.
-			for (int index = 0; index < metadata.Length; index++)
+			// WHERE keys are taken from the table columns, as the parameters are, so both give the
+			// same keys in the same order.
+			for (int index = 0; index < columns.Length; index++)
 			{
-				ColumnDescription column = metadata[index];
+				ColumnDescription column = columns[index];
 				if (column.af())
 				{
 					if (conditions.x > 0)
@@ -352,7 +352,7 @@ namespace kwo170n
 			return (string)nXk.Y<object>(sql, 972, '\u0381');
 		}
 
-		private static string BuildSelectSql(string tableName, ColumnDescription[] metadata)
+		private static string BuildSelectSql(string tableName, ColumnDescription[] columns, ColumnDescription[] metadata)
 		{
 			EEi dialect = CreateDialect();
 			EF selectList = new EF();
@@ -365,9 +365,9 @@ namespace kwo170n
 				}
 				selectList.l(dialect.P(metadata[index].P()));
 			}
-			for (int index = 0; index < metadata.Length; index++)
+			for (int index = 0; index < columns.Length; index++)
 			{
-				ColumnDescription column = metadata[index];
+				ColumnDescription column = columns[index];
 				if (column.af())
 				{
 					if (conditions.x > 0)
