@@ -60,6 +60,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void JoinTableNamesListEachJoinedTable()
+    {
+      var builder = new Asn1Codec.SqlTextBuilder();
+      Assert.Equal("b,c", builder.BuildJoinTableNames(SqlParser.Parse("SELECT * FROM a JOIN b ON b.x = a.x JOIN c ON c.x = b.x").GetStatement()));
+      Assert.Equal("false", builder.BuildJoinTableNames(SqlParser.Parse("SELECT * FROM a").GetStatement()));
+    }
+
+    [Fact]
     public void ConditionOfLiteralsIsEvaluatedByTheSqlRules()
     {
       SqlParser parser = SqlParser.Parse("SELECT * FROM t WHERE NOT (2 + 3 * 4 BETWEEN 10 AND 13) OR NULL = NULL OR 'abc' LIKE 'a_c'");

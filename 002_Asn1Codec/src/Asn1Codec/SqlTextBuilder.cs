@@ -495,19 +495,20 @@ namespace Asn1Codec {
     }
 
     /// <summary>
-    /// Gets the joined table name of a select statement. This is for schema only.
+    /// Gets the joined table names of a select statement. This is for schema only.
     /// </summary>
     /// <param name="stmt">stmt</param>
-    /// <returns>the joined table name, or "false" when there is no join</returns>
+    /// <returns>the joined table names, separated by commas, or "false" when there is no join</returns>
     public string BuildJoinTableNames(SqlStatement stmt) {
       string joinKey = "false";
       if(stmt is SqlSelectStatement) {
         if(((SqlSelectStatement)stmt).GetJoins() != null && ((SqlSelectStatement)stmt).GetJoins().Size() > 0) {
+          joinKey = "";
           foreach(SqlJoin sqljoin in ((SqlSelectStatement)stmt).GetJoins()) {
             if(joinKey.Length > 0) {
               joinKey = joinKey + ",";
             }
-            joinKey = sqljoin.GetTableName();
+            joinKey = joinKey + sqljoin.GetTableName();
           }
         }
       }

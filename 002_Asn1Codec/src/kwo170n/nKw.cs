@@ -280,13 +280,14 @@ namespace kwo170n {
 		public string tM(ERE query) {
 			var result = "false";
 			if (query is EFZ && ((EFZ)query).nV() != null && ((EFZ)query).nV().v() > 0) {
+				result = String.Empty;
 				var enumerator = ((EFZ)query).nV().g();
 				try {
 					while (enumerator.MoveNext()) {
 						EFL item = enumerator.i;
 						if (aR.h<string>(result, 'ɸ', 'ȝ') > 0)
 							result = TwoPartConcatProxy.B<string, string>(result, ",", '̎', 798);
-						result = item.v();
+						result = TwoPartConcatProxy.B<string, string>(result, item.v(), '̎', 798);
 					}
 				}
 				finally {
