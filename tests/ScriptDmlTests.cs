@@ -88,6 +88,32 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void UpdategramDropsTheStagedRowsOfEachTablesGroup()
+    {
+      // Two people rows then one pets row make two groups; each group's rows are staged in its
+      // table's #Temp table (held in the connection's metadata store under the table's name).
+      File.Copy(Path.Combine(dir, "people.rsd"), Path.Combine(dir, "pets.rsd"));
+      var connection = new Asn1Codec.PooledConnection("APIServer");
+      connection.SetConnectionProperty("Location", dir);
+      connection.SetConnectionProperty("allowupdategrams", "true");
+      Asn1Codec.ConfigReader.i.Config(EvdeFen.Sql.DbOptions.IsBulkModeSupport, true);
+      connection.OpenConnection();
+      try
+      {
+        string gram = "<sync><after><people id='1'/></after><after><people id='2'/></after><after><pets id='3'/></after></sync>";
+        connection.CreateDataContext().CreateStatement(connection, 1, gram).ExecuteQuery2(new EvdeFen.Sql.QueryParameterCollection());
+        var staged = connection.GetSchemaCache().GetMetadataCache();
+        Assert.Empty(staged.GetColumns(null, null, "people"));
+        Assert.Empty(staged.GetColumns(null, null, "pets"));
+      }
+      finally
+      {
+        Asn1Codec.ConfigReader.i.Config(EvdeFen.Sql.DbOptions.IsBulkModeSupport, false);
+        connection.CloseConnection();
+      }
+    }
+
+    [Fact]
     public void DeleteHandsTheScriptTheKey()
     {
       Assert.Equal("7 none", Run("DELETE", "DELETE FROM people WHERE id = 7"));

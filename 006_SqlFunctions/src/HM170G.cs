@@ -634,9 +634,9 @@ namespace SqlFunctions
                         for (int j = 0; j < groups.GetCount(); j++)
                         {
                             BulkChangeBuilder group = groups.GetAt(j);
-                            // The temp table name comes from the change at the same position as
-                            // the group. It is dropped after the group's final statement.
-                            string text = block.ChangeAt(j).TableName + "#Temp";
+                            // The temp table name comes from the group's table. It is dropped
+                            // after the group's final statement.
+                            string text = group.TableName + "#Temp";
                             for (int k = 0; k < group.ParameterSets.GetCount(); k++)
                             {
                                 ExpressionList<NameValuePair> parameterSet = group.ParameterSets.GetAt(k);

@@ -60,9 +60,9 @@ namespace Asn1Codec {
 							int batchIndex;
 							string mergeSql;
 							group = groups.Get(groupIndex);
-							// The temp table is named from the row at the same index as the group.
-							// The merge reads from this table, and it is dropped afterwards.
-							tempTable = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(block.GetRow(groupIndex).tableName, "#Temp", 553, 'Ȑ');
+							// The temp table is named from the group's table. The merge reads from
+							// this table, and it is dropped afterwards.
+							tempTable = MelmeTro.Formatters.smalldatetimefromparts.ConcatPair<string, string>(group.TableName, "#Temp", 553, 'Ȑ');
 							batchIndex = 0;
 							while (batchIndex < group.Batches.GetCount()) {
 								TypedList<ColumnValue> batch;
