@@ -308,6 +308,22 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DistinctWithAnAggregateKeepsWhereAndHavingOnTheInnerQueryOnly()
+    {
+      SqlStatement query = SqlParser.Parse("SELECT DISTINCT a, COUNT(b) AS n FROM t WHERE c = 1 GROUP BY a HAVING COUNT(b) > 1 LIMIT 5 OFFSET 2").GetStatement();
+      SqlSelectStatement outer = (SqlSelectStatement) Asn1Codec.SqlQueryRewriter.NormalizeOrThrow(NormalizationOption.BuildNormalizationOption(new[] { "Distinct" }), query);
+
+      SqlSelectStatement inner = (SqlSelectStatement) outer.GetTable().GetQuery();
+      Assert.NotNull(inner.GetCriteria());
+      Assert.NotNull(inner.GetHavingClause());
+      Assert.Null(inner.GetOffsetExpr());
+      Assert.NotNull(outer.GetOffsetExpr());
+      // The outer query reads only a and n: b is not in the derived table.
+      Assert.Null(outer.GetCriteria());
+      Assert.Null(outer.GetHavingClause());
+    }
+
+    [Fact]
     public void CompositeTransformRunsTheRowStepOfEachTransform()
     {
       // A cache query with a top joins its own transform and the column transformer this way.

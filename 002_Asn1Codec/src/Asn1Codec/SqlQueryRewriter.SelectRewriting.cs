@@ -196,7 +196,8 @@ namespace Asn1Codec
 
                     // The inner copy keeps the clauses of the original except limit and offset,
                     // which stay on the outer query, and has distinct set to false. The outer
-                    // statement is then rewritten in place.
+                    // statement is then rewritten in place, without the where and having the
+                    // inner copy applies.
                     SqlSelectStatement selectStmt_ = new SqlSelectStatement(innerColumns, ssec.GetHavingClause(), ssec.GetCriteria(), ssec.GetOrderBy(), ssec.GetGroupBy(), ssec.GetEachGroupBy(), ssec.GetTable(), ssec.GetParameterList(), ssec.GetFromLast(), null, null, false, ssec.GetDialectProcessor());
                     // The derived table reuses the original table's alias, so qualified references
                     // in the outer columns still resolve.
@@ -206,6 +207,7 @@ namespace Asn1Codec
                     ssec.SetGroupByClause(newgroupby, ssec.GetEachGroupBy());
                     ssec.SetTable(newtable);
                     ssec.SetCriteria(null);
+                    ssec.SetHavingClause(null);
                     ssec.SetDistinct(false);
 
                     return (SqlQueryStatement)ssec;
