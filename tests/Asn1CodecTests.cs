@@ -2117,5 +2117,28 @@ namespace MelmeTro.Tests
       }
       finally { System.IO.Directory.Delete(dir, true); }
     }
+
+    /// <summary>A request to /api.rsc/$swagger that came in over TLS.</summary>
+    private sealed class SecureRequest : System.Web.Hosting.SimpleWorkerRequest
+    {
+      public SecureRequest() : base("/", System.IO.Path.GetTempPath(), "api.rsc/$swagger", "", new System.IO.StringWriter()) { }
+      public override string GetServerVariable(string name) { return name == "HTTPS" ? "on" : base.GetServerVariable(name); }
+    }
+
+    [Fact]
+    public void SwaggerDocumentServedOverTlsListsHttps()
+    {
+      var sink = new System.IO.MemoryStream();
+      var ctx = ((Asn1Codec.OperationContext)new Asn1Codec.MirorelRequestHandler(System.IO.Path.GetTempPath(), "").CreateContext(new Asn1Codec.FeedRequestHandler(null), new Asn1Codec.OutputStream(sink), null)).GetSource();
+      var writer = new Asn1Codec.SwaggerWriter();
+      System.Web.HttpContext.Current = new System.Web.HttpContext(new SecureRequest());
+      try
+      {
+        writer.SetResponseHeaders(ctx);
+        writer.CompleteWriting(ctx);
+      }
+      finally { System.Web.HttpContext.Current = null; }
+      Assert.Contains("\"schemes\":[\"https\"]", System.Text.Encoding.UTF8.GetString(sink.ToArray()));
+    }
   }
 }

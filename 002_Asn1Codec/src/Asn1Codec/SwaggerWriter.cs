@@ -60,7 +60,7 @@ namespace Asn1Codec
 				if (flag6)
 				{
 					this.dbp.V.WriteProperty("host", (request as HttpRequestWrapper).GetHeader("host"));
-					this.dbp.V.WriteName("schemes").BeginArray().WriteValue(StringUtil.rP((request as HttpRequestWrapper).GetServerVariable("use"), "ON") ? "https" : "http").EndArray();
+					this.dbp.V.WriteName("schemes").BeginArray().WriteValue(StringUtil.rP((request as HttpRequestWrapper).GetServerVariable("HTTPS"), "ON") ? "https" : "http").EndArray();
 					string uri = (request as HttpRequestWrapper).GetRequestUri();
 					int num = StringUtil.RD(uri).IndexOf("$swagger", StringComparison.Ordinal);
 					if (num > 0)
