@@ -2140,5 +2140,18 @@ namespace MelmeTro.Tests
       finally { System.Web.HttpContext.Current = null; }
       Assert.Contains("\"schemes\":[\"https\"]", System.Text.Encoding.UTF8.GetString(sink.ToArray()));
     }
+
+    [Fact]
+    public void TarEntryReaderFollowsNewData()
+    {
+      var entry = new Asn1Codec.TarHeader();
+      var buffer = new byte[8];
+      entry.SetData(new byte[] { 1, 2, 3 });
+      entry.GetReader();
+      entry.SetData(new byte[] { 4, 5 });
+      Assert.Equal(new byte[] { 4, 5 }, buffer.Take(entry.GetReader().ReadBlock(buffer, 0, 8)));
+      entry.LoadData(new byte[] { 6, 7, 8 }, 1, 2);
+      Assert.Equal(new byte[] { 7, 8 }, buffer.Take(entry.GetReader().ReadBlock(buffer, 0, 8)));
+    }
   }
 }

@@ -344,6 +344,7 @@ namespace Asn1Codec
         public void SetHeaderData(byte[] bytes)
         {
             state.Buffer = bytes;
+            this.Destination = null;
         }
 
         public void WriteData(byte[] buffer, int offset, int length)
@@ -351,6 +352,7 @@ namespace Asn1Codec
             // Copies the data into a new array, so later changes to the caller's buffer do not
             // reach the entry.
             state.Buffer = new byte[length];
+            this.Destination = null;
             Clock.c(buffer, offset, state.Buffer, 0, length);
         }
 
