@@ -19,6 +19,23 @@ namespace MelmeTro.Tests
       Assert.Equal("<a xmlns=\"urn:x\" xmlns:p=\"urn:p\" b=\"1\" z=\"2\"><p:c></p:c>x &amp; y</a>", output.o());
     }
 
+    [Theory]
+    [InlineData("http://www.w3.org/2000/09/xmldsig#enveloped-signature", "ENVELOPED")]
+    [InlineData("http://www.w3.org/2000/09/xmldsig#base64", "BASE64")]
+    [InlineData("http://www.w3.org/TR/2001/REC-xml-c14n-20010315", "C14N")]
+    [InlineData("http://www.w3.org/TR/2001/REC-xml-c14n-20010315#WithComments", "C14N_COMMENTS")]
+    [InlineData("http://www.w3.org/2006/12/xml-c14n11#WithComments", "C14N11_COMMENTS")]
+    public void TransformUriIsMappedToItsName(string uri, string name)
+    {
+      var mapper = new Asn1Codec.XmlTransform(null, new object());
+      var name1 = new Asn1Codec.ByteBuffer3();
+      var name2 = new Asn1Codec.ByteBuffer3();
+      mapper.MapCanonicalUriToName(uri, name1);
+      mapper.MapCanonicalUriToShortName(uri, name2);   // the canonicalization methods only
+      Assert.Equal(name, name1.o());
+      Assert.Equal(name.StartsWith("C14N") ? name : "", name2.o());
+    }
+
     const string Doc = "<doc id=\"d\"><item n=\"1\">one</item><item n=\"2\"/></doc>";
 
     [Fact]

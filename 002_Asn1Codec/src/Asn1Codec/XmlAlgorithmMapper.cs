@@ -210,19 +210,19 @@ namespace Asn1Codec
 
     public void MapCanonicalUriToName(string uri, ByteBuffer3 result)
     {
-      if (StartsWithText(uri, EnvelopedName))
+      if (StartsWithText(uri, EnvelopedSignatureUri))
       {
         result.x(EnvelopedName);
       }
-      else if (StartsWithText(uri, Base64Name))
+      else if (StartsWithText(uri, Base64Uri))
       {
         result.x(Base64Name);
       }
-      else if (StartsWithText(uri, C14NName))
+      else if (StartsWithText(uri, C14NUri))
       {
         result.x(C14NName);
       }
-      else if (StartsWithText(uri, C14NCommentsName))
+      else if (StartsWithText(uri, C14NWithCommentsUri))
       {
         result.x(C14NCommentsName);
       }
@@ -230,7 +230,7 @@ namespace Asn1Codec
       {
         result.x(C14N11Name);
       }
-      else if (StartsWithText(uri, C14NWithCommentsUri))
+      else if (StartsWithText(uri, C14N11WithCommentsUri))
       {
         result.x(C14N11CommentsName);
       }
@@ -268,10 +268,10 @@ namespace Asn1Codec
 
     public void MapCanonicalUriToShortName(string uri, ByteBuffer3 result)
     {
-      if (StartsWithText(uri, C14NName))	result.x(C14NName);
-      else if (StartsWithText(uri, C14NCommentsName))	result.x(C14NCommentsName);
+      if (StartsWithText(uri, C14NUri))	result.x(C14NName);
+      else if (StartsWithText(uri, C14NWithCommentsUri))	result.x(C14NCommentsName);
       else if (StartsWithText(uri, C14N11Uri))	result.x(C14N11Name);
-      else if (StartsWithText(uri, C14NWithCommentsUri))	result.x(C14N11CommentsName);
+      else if (StartsWithText(uri, C14N11WithCommentsUri))	result.x(C14N11CommentsName);
       else if (StartsWithText(uri, ExcC14NUri))	result.x(ExcC14NName);
       else if (StartsWithText(uri, ExcC14NWithCommentsUri))	result.x(ExcC14NCommentsName);
     }

@@ -181,7 +181,7 @@ namespace kwo170n
 
         public void i(string value, GrowableByteBuffer result)
         {
-            if (wi(value, FkS.itl))
+            if (wi(value, FkS.itu))
             {
                 result.m(FkS.Hq);
             }
