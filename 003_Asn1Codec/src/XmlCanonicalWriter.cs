@@ -343,7 +343,9 @@ namespace Asn1Codec {
 							}
 							handled.N(i);
 							if (IsExclusive()) {
-								scope.AddUsedNamespace(prefix.Q());
+								if (scope != null) {
+									scope.AddUsedNamespace(prefix.Q());
+								}
 								UpdateScopes(prefix.Q(), value.Q());
 							}
 						}

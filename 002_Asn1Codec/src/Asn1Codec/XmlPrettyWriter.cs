@@ -466,7 +466,10 @@ namespace Asn1Codec
                             handled.Q(i);
                             if (this.IsDocumentStarted())
                             {
-                                usage.AddNamespace(name.o());
+                                if (usage != null)
+                                {
+                                    usage.AddNamespace(name.o());
+                                }
                                 ReleaseNamespace(name.o(), value.o());
                             }
                         }

@@ -474,7 +474,8 @@ namespace kwo170n
 						matched.Q(index);
 						if (this.IsExclusiveMode())
 						{
-							scope.g(prefix.i());
+							if (scope != null)
+								scope.g(prefix.i());
 							PruneScopes(prefix.i(), value.i());
 						}
 					}
