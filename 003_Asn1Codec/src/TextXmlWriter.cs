@@ -508,7 +508,7 @@ namespace Asn1Codec
 				if (!attribute.IsDeclared())
 				{
 					attribute.SetIsDeclaration(true);
-					this.WriteText(" ");
+					this.WriteText(" xmlns");
 					if (attribute.GetTag().Length > 0)
 					{
 						this.WriteText(":" + attribute.GetTag());

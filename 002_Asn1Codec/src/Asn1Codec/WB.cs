@@ -646,7 +646,7 @@ namespace Asn1Codec
 				if (!flag)
 				{
 					hD1.SetSelected(true);
-					this.WriteText("");
+					this.WriteText(" xmlns");
 					bool flag1 = hD1.GetProductLabel().Length > 0;
 					if (flag1)
 					{

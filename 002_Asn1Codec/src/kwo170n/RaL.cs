@@ -618,7 +618,7 @@ namespace kwo170n
 				if (flag)
 				{
 					mapping.L(true);
-					this.WriteRaw("");
+					this.WriteRaw(" xmlns");
 					bool flag2 = aR.h<string>(mapping.K(), 'ơ', 'Ǆ') > 0;
 					if (flag2)
 					{
