@@ -36,6 +36,14 @@ namespace MelmeTro.Tests
       Assert.Equal(name.StartsWith("C14N") ? name : "", name2.o());
     }
 
+    [Fact]
+    public void Sha1MaskGenerationHashIsWrittenAsMgf1Sha1()
+    {
+      var uri = new Asn1Codec.ByteBuffer3();
+      Asn1Codec.XmlAlgorithmMapper.MapDigestNameToMgf1Uri("SHA1", uri);
+      Assert.Equal("http://www.w3.org/2009/xmlenc11#mgf1sha1", uri.o());
+    }
+
     const string Doc = "<doc id=\"d\"><item n=\"1\">one</item><item n=\"2\"/></doc>";
 
     [Fact]

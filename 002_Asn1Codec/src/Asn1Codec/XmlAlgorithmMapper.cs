@@ -361,7 +361,8 @@ namespace Asn1Codec
 
     public static void MapDigestNameToMgf1Uri(string name, ByteBuffer3 result)
     {
-      if (StartsWithText(name, Sha224Name))		result.x(Mgf1Sha224Uri);
+      if (StartsWithText(name, Sha1Name))		result.x(Mgf1Sha1Uri);
+      else if (StartsWithText(name, Sha224Name))	result.x(Mgf1Sha224Uri);
       else if (StartsWithText(name, Sha256Name))	result.x(Mgf1Sha256Uri);
       else if (StartsWithText(name, Sha384Name))	result.x(Mgf1Sha384Uri);
       else if (StartsWithText(name, Sha512Name))	result.x(Mgf1Sha512Uri);
