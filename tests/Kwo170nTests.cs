@@ -55,6 +55,17 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void DatePartIsoWeekFollowsTheIsoRules()
+    {
+      // 2021-01-01 and 2021-01-03 lie in ISO week 53 of 2020 and 2007-12-31 in week 1 of 2008, whatever datefirst is.
+      Assert.Equal("53", new EvdeFen.Functions.DATEPART().Evaluate(new object[] { "isowk", "2021-01-01" }));
+      Assert.Equal("53", new EvdeFen.Functions.DATEPART().Evaluate(new object[] { "iso_week", "2021-01-03", "1" }));
+      Assert.Equal("1", new EvdeFen.Functions.DATEPART().Evaluate(new object[] { "isoww", "2007-12-31" }));
+      Assert.Equal("53", new MelmeTro.Formatters.datepart().Format(new[] { "isowk", "2021-01-01" }));
+      Assert.Equal("1", new MelmeTro.Formatters.datepart().Format(new[] { "isowk", "2007-12-31", "1" }));
+    }
+
+    [Fact]
     public void ReplaceFunctionGivesNullForANullArgument()
     {
       Assert.Null(new MelmeTro.Formatters.replace2().Format(new[] { "a,b", null, "-" }));

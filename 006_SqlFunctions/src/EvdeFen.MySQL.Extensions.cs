@@ -158,7 +158,9 @@ namespace SqlFunctions
 					throw ErrorMessages.CreateError("Function", message, new object[0]);
 				}
 			case 14:
-				result = string.Concat(System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(dateValue.ToDateTime(), System.Globalization.CalendarWeekRule.FirstDay, (DayOfWeek)(num - 1)));
+				// ISO 8601: weeks start on Monday and a week is in the year of its Thursday, whatever datefirst is.
+				DateTime t = dateValue.ToDateTime();
+				result = string.Concat(System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(t.AddDays(3 - ((int)t.DayOfWeek + 6) % 7), System.Globalization.CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday));
 				return result;
 			}
 			string message2 = ErrorMessages.Format("Invalid date-part string.");

@@ -155,7 +155,9 @@ namespace kwo170n
                 case 13:
                     throw nXj.f("Function", nXj.S("TZoffset is not yet supported.", new object[0]), new object[0]);
                 case 14:
-                    return (CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(date.yI(), CalendarWeekRule.FirstDay, (DayOfWeek)(dateFirst - 1)) + "");
+                    // ISO 8601: weeks start on Monday and a week is in the year of its Thursday, whatever datefirst is.
+                    DateTime t = date.yI();
+                    return (CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(t.AddDays(3 - ((int)t.DayOfWeek + 6) % 7), CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday) + "");
                 default:
                     throw nXj.f("Function", nXj.S("Invalid date-part string.", new object[0]), new object[0]);
             }

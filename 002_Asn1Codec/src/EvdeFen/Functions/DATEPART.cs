@@ -195,7 +195,9 @@ namespace EvdeFen.Functions
 					throw FunctionExceptions.Exception("Function", FunctionExceptions.LocalizedMessage("TZoffset is not yet supported."));
 
 				case ISO_WEEK:
-					return "" + System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear((d as Asn1Codec.FlexDate).ToDateTime(), System.Globalization.CalendarWeekRule.FirstDay, ((System.DayOfWeek)(v - 1)));
+					/* ISO 8601: weeks start on Monday and a week is in the year of its Thursday, whatever datefirst is. */
+					System.DateTime t = (d as Asn1Codec.FlexDate).ToDateTime();
+					return "" + System.Globalization.CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(t.AddDays(3 - ((int)t.DayOfWeek + 6) % 7), System.Globalization.CalendarWeekRule.FirstFourDayWeek, System.DayOfWeek.Monday);
 
 				default:
 					throw FunctionExceptions.Exception("Function", FunctionExceptions.LocalizedMessage("Invalid date-part string."));

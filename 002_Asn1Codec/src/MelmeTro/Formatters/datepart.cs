@@ -234,11 +234,13 @@ namespace MelmeTro.Formatters {
                 throw MessageFactory.CreateException(this.GetType().FullName, "TZoffset is not yet supported.", new object[0]);
 
             case ISO_WEEK:
+                // ISO 8601: weeks start on Monday and a week is in the year of its Thursday, whatever datefirst is.
+                System.DateTime t = time.ToDateTime();
                 output = "" + System.Globalization.CultureInfo
                 .CurrentCulture
                 .Calendar
-                .GetWeekOfYear(time.ToDateTime(), System.Globalization.CalendarWeekRule.FirstDay, 
-                                    (System.DayOfWeek)(firstDay - 1));
+                .GetWeekOfYear(t.AddDays(3 - ((int)t.DayOfWeek + 6) % 7), System.Globalization.CalendarWeekRule.FirstFourDayWeek, 
+                                    System.DayOfWeek.Monday);
                 break;
 
             default:

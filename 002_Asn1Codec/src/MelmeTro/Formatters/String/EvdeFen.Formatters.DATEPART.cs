@@ -209,7 +209,9 @@ public class DATEPART : StringFunctionFormatter, IFormatter
       case _tzOffset:
         throw AppException.CreateException(FunctionName, "TZoffset is not yet supported.");
       case _iso_week:
-        result = "" + CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(timeStamp.DateTime, CalendarWeekRule.FirstDay, (DayOfWeek)(dateFirst - 1));
+        // ISO 8601: weeks start on Monday and a week is in the year of its Thursday, whatever datefirst is.
+        DateTime t = timeStamp.DateTime;
+        result = "" + CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(t.AddDays(3 - ((int)t.DayOfWeek + 6) % 7), CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
         break;
       default:
         throw new DataException(AppException.SR("Invalid date-part string."));
