@@ -66,6 +66,15 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void FormatTakesTheFormatBeforeTheCulture()
+    {
+      Assert.Equal("2006", new EvdeFen.Functions.FORMAT().Evaluate(new object[] { "2006-11-04", "yyyy", "en-US" }));
+      Assert.Equal("2006-11-04", new EvdeFen.Functions.FORMAT().Evaluate(new object[] { "04/11/2006", "yyyy-MM-dd", "en-GB" }));
+      Assert.Equal("2006-11", new EvdeFen.Functions.FORMAT().Evaluate(new object[] { new Asn1Codec.FlexDate(2006, 11, 4), "yyyy-MM", "en-US" }));
+      Assert.Equal("12", new EvdeFen.Functions.FORMAT().Evaluate(new object[] { 12.345, "0", "en-US" }));
+    }
+
+    [Fact]
     public void ReplaceFunctionGivesNullForANullArgument()
     {
       Assert.Null(new MelmeTro.Formatters.replace2().Format(new[] { "a,b", null, "-" }));

@@ -918,12 +918,12 @@ namespace SqlFunctions
 			else
 			{
 				string text = null;
-				string format = null;
+				string culture = null;
 				bool flag3 = c.Length > 2;
 				if (flag3)
 				{
-					format = ValidatedFunctionBase.converter.ToText(c[1], null);
-					text = ValidatedFunctionBase.converter.ToText(c[2], null);
+					text = ValidatedFunctionBase.converter.ToText(c[1], null);
+					culture = ValidatedFunctionBase.converter.ToText(c[2], null);
 				}
 				else
 				{
@@ -935,10 +935,10 @@ namespace SqlFunctions
 					try
 					{
 						DateValue dateValue;
-						bool flag5 = format != null;
+						bool flag5 = culture != null;
 						if (flag5)
 						{
-							dateValue = DateValue.ParseExact((string)obj, format);
+							dateValue = DateValue.ParseWithCulture((string)obj, false, new System.Globalization.CultureInfo(culture));
 						}
 						else
 						{

@@ -26,8 +26,8 @@ namespace WelviVel
                 // get the culture and the format
                 if (args.Length > 2)
                 {
-                    culture = Values.GetString(args[1], null);
-                    format = Values.GetString(args[2], null);
+                    format = Values.GetString(args[1], null);
+                    culture = Values.GetString(args[2], null);
                 }
                 else
                 {

@@ -65,8 +65,8 @@ namespace EvdeFen.Functions {
       object format = null;
       object culture = null;
       if (parameters.Length > 2) {// Culture
-        culture =  Converter.GetValueAsString(parameters[1], null);
-        format =  Converter.GetValueAsString(parameters[2], null);
+        format =  Converter.GetValueAsString(parameters[1], null);
+        culture =  Converter.GetValueAsString(parameters[2], null);
       }
       else {
         format =  Converter.GetValueAsString(parameters[1], null);
@@ -75,7 +75,7 @@ namespace EvdeFen.Functions {
       // What format type do we have.
       if (expression is string) {
         try {
-          object dt = (culture as string)!=null?FlexDate.ParseExact((string)(expression), culture as string):FlexDate.TryParse((string)(expression));
+          object dt = (culture as string)!=null?FlexDate.ParseCulture((string)(expression), false, new System.Globalization.CultureInfo(culture as string)):FlexDate.TryParse((string)(expression));
           // if they didn't throw an exception this is a date.
           return (dt as FlexDate).FormatWith((string)format);
         }catch (Exception) {
