@@ -339,5 +339,58 @@ namespace MelmeTro.Tests
       public void TransformColumns(TransformEventArgs e) { }
       public void TransformRow(TransformEventArgs e) { e.Row.Values[0] = e.Row.Values[0] + "!"; }
     }
+
+    [Fact]
+    public void TransformedResultSetSkipsALongRunOfDroppedRows()
+    {
+      // The transform drops every row but the last; a small stack shows a call per dropped row.
+      System.Exception error = null;
+      System.Threading.Thread run = new System.Threading.Thread(() =>
+      {
+        try
+        {
+          IResultSet rows = new Asn1Codec.TransformedResultSet(new DropAllButLast(), null, new CountingRows(100000));
+          Assert.True(rows.Next());
+          Assert.Equal(100000, rows.GetValue(0));
+          Assert.False(rows.Next());
+          rows = new SqlFunctions.TransformedResultSet(new DropAllButLast(), null, new CountingRows(100000));
+          Assert.True(rows.Next());
+          Assert.Equal(100000, rows.GetValue(0));
+          Assert.False(rows.Next());
+        }
+        catch (System.Exception e)
+        {
+          error = e;
+        }
+      }, 256 * 1024);
+      run.Start();
+      run.Join();
+      Assert.Null(error);
+    }
+
+    private sealed class DropAllButLast : Asn1Codec.ConnectionSettings2, SqlFunctions.ITransformListener
+    {
+      public void TransformColumns(TransformEventArgs e) { }
+      public void TransformRow(TransformEventArgs e) { e.TransformedRows = (int) e.Row.Values[0] < 100000 ? new TransformRow[0] : null; }
+      public void OnTransforming(TransformEventArgs e) { }
+      public void OnTransformed(TransformEventArgs e) { TransformRow(e); }
+    }
+
+    private sealed class CountingRows : IResultSet
+    {
+      private readonly int count;
+      private int row;
+      public CountingRows(int count) { this.count = count; }
+      public bool Next() { return ++row <= count; }
+      public bool Previous() { return false; }
+      public bool Absolute(int row) { return false; }
+      public void Close() { }
+      public ColumnInfo[] GetMetadata() { return new[] { new ColumnInfo("n", 11, 10) }; }
+      public int GetColumnCount() { return 1; }
+      public object GetValue(int column) { return row; }
+      public object GetValue(int column, int field) { return row; }
+      public int GetRowsAffected() { return 0; }
+      public void AddNextPageWatcher(INextPageWatcher watcher) { }
+    }
   }
 }

@@ -49,7 +49,7 @@ namespace SqlFunctions {
 				}
 			}
 			
-			if (source.Next()) {
+			while (source.Next()) {
 				if (eventArgs.Row == null) {
 					eventArgs.Row = new EvdeFen.Sql.TransformRow(ReadValues());
 				} else {
@@ -62,7 +62,7 @@ namespace SqlFunctions {
 				}
 
 				if (eventArgs.TransformedRows.Length == 0) {
-					return Next();
+					continue;
 				}
 				
 				transformedRows = eventArgs.TransformedRows;

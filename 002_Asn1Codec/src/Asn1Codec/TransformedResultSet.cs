@@ -30,7 +30,7 @@ internal sealed partial class TransformedResultSet : IResultSet {
 			this.state.Rows = null;
 			rowIndex = -1;
 		}
-		if (this.inner.Next()) {
+		while (this.inner.Next()) {
 			if (this.args.Row == null) {
 				this.args.Row = new TransformRow(ReadValues());
 			} else {
@@ -42,16 +42,14 @@ internal sealed partial class TransformedResultSet : IResultSet {
 				return true;
 			}
 			if (this.args.TransformedRows.Length == 0) {
-				return Next();
+				continue;
 			}
 			this.state.Rows = this.args.TransformedRows;
 			rowIndex = 0;
 			current = this.state.Rows[0];
 			return true;
 		}
-		else {
-			return false;
-		}
+		return false;
 	}
 	public Boolean Absolute(Int32 row) {
 		return false;

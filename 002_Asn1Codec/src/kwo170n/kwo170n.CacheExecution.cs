@@ -670,33 +670,33 @@ namespace kwo170n
 				cursor.x = null;
 				this.pendingIndex = -1;
 			}
-			if (!cursor.T.Next())
+			while (cursor.T.Next())
 			{
-				return false;
-			}
-			if (this.buffer.i == null)
-			{
-				this.buffer.i = new RowValues(this.ReadValues());
-			}
-			else
-			{
-				this.buffer.i.l = this.ReadValues();
-			}
-			this.transformer.kk(this.buffer);
-			if (this.buffer.S == null)
-			{
-				this.currentRow = this.buffer.i;
+				if (this.buffer.i == null)
+				{
+					this.buffer.i = new RowValues(this.ReadValues());
+				}
+				else
+				{
+					this.buffer.i.l = this.ReadValues();
+				}
+				this.transformer.kk(this.buffer);
+				if (this.buffer.S == null)
+				{
+					this.currentRow = this.buffer.i;
+					return true;
+				}
+				if (this.buffer.S.Length == 0)
+				{
+					continue;
+				}
+				object rows = this.buffer.S;
+				cursor.x = (RowValues[])rows;
+				this.pendingIndex = 0;
+				this.currentRow = cursor.x[0];
 				return true;
 			}
-			if (this.buffer.S.Length == 0)
-			{
-				return this.Next();
-			}
-			object rows = this.buffer.S;
-			cursor.x = (RowValues[])rows;
-			this.pendingIndex = 0;
-			this.currentRow = cursor.x[0];
-			return true;
+			return false;
 		}
 
 		public bool Absolute(int position)
