@@ -108,6 +108,9 @@ namespace MelmeTro.Tests
       ProviderBase provider = ProviderBase.ForProviderName("IBM.Data.DB2");
       string sql = provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t ALTER price SET DATA TYPE DECIMAL(10,2)", provider.GetDialect()));
       Assert.EndsWith(" SET DATA TYPE DECIMAL(10,2)", sql);
+      // An ALTER with no SET DATA TYPE goes to the common parser from its ALTER keyword.
+      sql = provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t ALTER price DECIMAL(10,2)", provider.GetDialect()));
+      Assert.EndsWith(" SET DATA TYPE DECIMAL(10,2)", sql);
     }
 
     [Fact]

@@ -154,14 +154,14 @@ namespace SqlFunctions
             {
                 var columnDefinitions = new SqlCollection<SqlColumnDefinition>();
                 SqlColumnDefinition columnDefinition;
+                int mark = tokenizer.Mark();
                 tokenizer.NextToken();
                 nextToken = tokenizer.NextToken();
                 columnDefinition = new SqlColumnDefinition();
                 columnDefinition.ColumnName = DataTypeParser.J(nextToken, this);
                 nextToken = tokenizer.LookaheadToken2();
-                // Only ALTER col SET DATA TYPE is handled here; other forms fall back to the base
-                // parser after tokens were already consumed, so it sees the stream from the
-                // current position.
+                // Only ALTER col SET DATA TYPE is handled here; other forms go back to the ALTER
+                // keyword and fall back to the base parser.
                 if (nextToken.Equals("SET"))
                 {
                     tokenizer.NextToken();
@@ -187,11 +187,13 @@ namespace SqlFunctions
                     }
                     else
                     {
+                        tokenizer.Reset(mark);
                         alterAction = base.ParseAlterAction(tokenizer);
                     }
                 }
                 else
                 {
+                    tokenizer.Reset(mark);
                     alterAction = base.ParseAlterAction(tokenizer);
                 }
             }

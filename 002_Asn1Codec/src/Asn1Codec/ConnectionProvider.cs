@@ -130,6 +130,7 @@ namespace Asn1Codec
             if (object.Equals(sqlToken, "ALTER"))
             {
                 SqlCollection<SqlColumnDefinition> sqlColumnDefinitionArray_2 = new SqlCollection<SqlColumnDefinition>();
+                int mark = tokenizer.Mark();
                 tokenizer.NextToken();
                 sqlToken = tokenizer.NextToken();
                 SqlColumnDefinition columnDefinition = new SqlColumnDefinition
@@ -137,8 +138,8 @@ namespace Asn1Codec
                     ColumnName = DataTypeHelper.GetIdentifierName(sqlToken, this)
                 };
                 sqlToken = tokenizer.LookaheadToken2();
-                // An ALTER that is not followed by SET DATA TYPE falls through to the base parser
-                // after tokens have already been consumed.
+                // An ALTER that is not followed by SET DATA TYPE goes back to the ALTER keyword
+                // and falls through to the base parser.
                 if (object.Equals(sqlToken, "SET"))
                 {
                     _ = tokenizer.NextToken();
@@ -163,6 +164,7 @@ namespace Asn1Codec
                         return new AlterColumnAction(sqlColumnDefinitionArray_2);
                     }
                 }
+                tokenizer.Reset(mark);
             }
             else if (object.Equals(sqlToken, "DROP"))
             {

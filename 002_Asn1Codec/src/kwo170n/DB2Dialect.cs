@@ -141,6 +141,7 @@ namespace kwo170n
 			if (flag)
 			{
 				object obj3 = new CloneableList<ColumnDeclaration>();
+				int position = b.O();
 				b.S();
 				obj = b.S();
 				object obj4 = new ColumnDeclaration();
@@ -172,6 +173,7 @@ namespace kwo170n
 						return new AlterColumnClause((CloneableList<ColumnDeclaration>)obj3);
 					}
 				}
+				b.v(position);
 				return base.UR(b);
 			}
 			flag = EwT.t<object, object>((Egd)obj, "DROP", 316, 257);
