@@ -609,7 +609,7 @@ namespace CDataconverters {
             atts.Append("<" + name);
             if (attrKeys != null) {
                 for (int i = 0; i < attrKeys.Length; i++) {
-                    if (Utilities.isEmptyString(attrValues[i])) {
+                    if (!Utilities.isEmptyString(attrValues[i])) {
                         atts.Append(" " + attrKeys[i] + "=\"" + escapeOrEmpty(attrValues[i]) + "\"");
                     }
                 }
