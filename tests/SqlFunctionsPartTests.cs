@@ -114,6 +114,14 @@ namespace MelmeTro.Tests
     }
 
     [Fact]
+    public void Db2DialectReadsTheColumnOfARename()
+    {
+      ProviderBase provider = ProviderBase.ForProviderName("IBM.Data.DB2");
+      string sql = provider.BuildStatement(EvdeFen.Sql.SqlParser.Parse("ALTER TABLE t RENAME COLUMN a TO b", provider.GetDialect()));
+      Assert.EndsWith(" RENAME COLUMN \"A\" TO \"B\"", sql);
+    }
+
+    [Fact]
     public void OleDbDialectIsFoundByProviderNameAndPagesAsSqlServerDoes()
     {
       ProviderBase provider = ProviderBase.ForProviderName("system.data.oledb");

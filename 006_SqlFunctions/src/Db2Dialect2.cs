@@ -225,7 +225,6 @@ namespace SqlFunctions
                 string tableName = null;
                 string src = null;
                 string dst = null;
-                tokenizer.NextToken();
                 var identifierParts = ExpressionChecker.t(tokenizer, this);
                 // Qualified names are split by part count: three parts are schema, table, column;
                 // two are table, column; the catalog is never set.

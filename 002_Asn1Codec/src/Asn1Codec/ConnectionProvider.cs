@@ -194,7 +194,6 @@ namespace Asn1Codec
                 string columnName = null;
                 string newColumnName = null;
 
-                _ = tokenizer.NextToken();
                 // The qualified name is read right-to-left into column, table and schema. The
                 // catalog is never set from the input.
                 string[] tblPart = (string[])IntParser.ParseQualifiedName(tokenizer, this);

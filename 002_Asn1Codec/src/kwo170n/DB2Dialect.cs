@@ -207,7 +207,6 @@ namespace kwo170n
 			string newName = null;
 			// The old name may be column, table.column or schema.table.column. More than three
 			// parts or zero parts throws. The catalog is always null here.
-			b.S();
 			string[] array = Edd.L(b, this);
 			bool flag3 = array.Length == 3;
 			if (flag3)
